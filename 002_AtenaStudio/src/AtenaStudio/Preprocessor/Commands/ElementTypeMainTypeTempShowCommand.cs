@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using System.Windows;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.ViewModels.UserInterface.DataCenter.EditorControls;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Resources;
+using CCGeometry;
+
+namespace AtenaStudio.Preprocessor.Commands
+{
+	/// <summary>
+	/// Temporarily hides every element type outside one ElementMainType in all model views and
+	/// restores their saved display state on exit.
+	/// </summary>
+	public sealed class ElementTypeMainTypeTempShowCommand : InteractiveCommand
+	{
+		private static readonly ElementTypeMainTypeTempShowCommand _instance;
+
+		ElementMainType _mainType;
+
+		static ElementTypeMainTypeTempShowCommand()
+		{
+			_instance = new ElementTypeMainTypeTempShowCommand();
+		}
+
+		public static ElementTypeMainTypeTempShowCommand Instance
+		{
+			get { return _instance; }
+		}
+
+		private ElementTypeMainTypeTempShowCommand() : base(string.Empty)
+		{ }
+
+		public event Action<ElementMainType, bool> ElementTypesShowRaised;
+
+
+		protected override void StartCommand(object parameter)
+		{
+			ActiveState.CanRedrawViewports = false;
+
+			base.StartCommand(parameter);
+
+			ActiveState.CanRedrawViewports = true;
+		}
+
+		/// <summary>
+		/// Tuple(main type, true) enters the mode and Tuple(main type, false) exits it. A bare
+		/// ElementMainType enters; any other parameter is ignored.
+		/// </summary>
+		protected override void DoExecute(object parameter)
+		{
+			if (parameter is Tuple<ElementMainType, bool>)
+			{
+				var data = parameter as Tuple<ElementMainType, bool>;
+				_mainType = data.Item1;
+				if (data.Item2)
+				{
+					ActiveState.TempShowCommand = this;
+					this.showHideElementTypes(data.Item2);
+				}
+				else
+				{
+					this.Exit();
+				}
+			}
+			else if (parameter is ElementMainType)
+			{
+				_mainType = (ElementMainType)parameter;
+				ActiveState.TempShowCommand = this;
+				this.showHideElementTypes(true);
+			}
+		}
+
+
+		public override void Undo(CommandStamp stamp)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override void Redo(CommandStamp stamp)
+		{
+			throw new NotImplementedException();
+		}
+
+		public override void Escape()
+		{
+			this.Exit();
+		}
+
+		public override void Exit()
+		{
+			this.showHideElementTypes(false);
+			ActiveState.TempShowCommand = null;
+			base.Exit();
+		}
+
+		private void showHideElementTypes(bool show)
+		{
+			foreach (ModelViewViewModel vm in PreWindowManager.Instance.Anchorables.OfType<ModelViewViewModel>())
+			{
+				// Only BE, RE, Spring and Interface have a per-view flag. For any other main type,
+				// only the visibility of the types below changes.
+				switch (_mainType)
+				{
+					case ElementMainType.BE:
+						vm.PreScene.Settings.ShowTemporarilyBETypes = show;
+						break;
+					case ElementMainType.RE:
+						vm.PreScene.Settings.ShowTemporarilyREType = show;
+						break;
+					case ElementMainType.Spring:
+						vm.PreScene.Settings.ShowTemporarilySpringTypes = show;
+						break;
+					case ElementMainType.Interface:
+						vm.PreScene.Settings.ShowTemporarilyInterfaceTypes = show;
+						break;
+					default:
+						break;
+				}
+			}
+
+			if (show)
+			{
+				// The save and restore filters must select the same set. Changing _mainType
+				// between entering and leaving would restore the wrong types.
+				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != _mainType))
+				{
+					et.SaveDrawableState();
+					et.IsVisible = false;
+				}
+			}
+			else
+			{
+				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != _mainType))
+				{
+					et.RestoreDrawableState();
+				}
+			}
+
+			this.ElementTypesShowRaised?.Invoke(_mainType, show);
+			base.RaiseForceToRedraw(null);
+			return;
+		}
+	}
+}

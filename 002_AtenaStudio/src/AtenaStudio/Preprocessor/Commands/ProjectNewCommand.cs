@@ -1,0 +1,83 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+using AtenaStudio.Preprocessor.Bases;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Data.Storage;
+
+namespace AtenaStudio.Preprocessor.Commands
+{
+    public sealed class ProjectNewCommand : BaseCommand
+    {
+        #region Singleton
+
+        private static readonly ProjectNewCommand _instance;
+
+        static ProjectNewCommand()
+        {
+            _instance = new ProjectNewCommand();
+        }
+
+        private ProjectNewCommand() { }
+
+        public static ProjectNewCommand Instance
+        {
+            get
+            {
+                return _instance;
+            }
+        }
+
+        #endregion Singleton
+
+        /// <summary>
+        /// Starts a new project after an optional save. Cancelling the save prompt or the
+        /// new-project dialog leaves the current project untouched.
+        /// </summary>
+        protected override void DoExecute(Object parameter)
+        {
+            Boolean cont = false;
+
+            if (PreProject.Instance.NeedToSave)
+            {
+                MessageBoxResult result = RegularMessages.AskToSaveProject();
+                if (result == MessageBoxResult.Yes)
+                {
+                    ProjectSaveCommand.Instance.Execute(this);
+                    cont = true;
+                }
+                else if (result == MessageBoxResult.No)
+                {
+                    cont = true;
+                }
+            }
+            else
+            {
+                cont = true;
+            }
+
+            if (cont)
+            {
+                NewPreProjectDialog dlg = new NewPreProjectDialog();
+                if (dlg.ShowDialog() != true)
+                    return;
+
+                // All data is cleared only after the dialog is confirmed. The windows are then
+                // reinitialized, and the project is marked unchanged before the redraw.
+                ProjectHelper.ClearAll();
+
+                PreWindowManager.Instance.Initialize();
+                if (PreWindowManager.Instance.CollectionVM != null)
+                    PreWindowManager.Instance.CollectionVM.UpdateAllSwitches();
+
+                PreProject.Instance.NeedToSave = false;
+
+                PreWindowManager.Instance.RedrawAllViewports(true, true);
+            }
+        }
+    }
+}

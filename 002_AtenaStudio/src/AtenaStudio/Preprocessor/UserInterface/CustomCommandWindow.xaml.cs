@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace AtenaStudio.Preprocessor.UserInterface
+{
+    public partial class CustomCommandWindow
+    {
+        /// <summary>
+        /// The view only builds its XAML-defined content.
+        /// </summary>
+        public CustomCommandWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

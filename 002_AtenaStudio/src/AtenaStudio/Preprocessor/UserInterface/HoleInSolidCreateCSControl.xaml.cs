@@ -1,0 +1,29 @@
+using System.Windows;
+using System.Windows.Controls;
+using AtenaStudio.CoreInterface;
+using AtenaStudio.Localization;
+using AtenaStudio.ObjectModel;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.UndoRedo;
+using AtenaStudio.Preprocessor.Undo;
+using GShark.Geometry;
+using CALMENO.GeometryLibrary;
+using AtenaStudio.Common;
+
+namespace AtenaStudio.Preprocessor.UserInterface
+{
+	/// <summary>
+	/// Interaction logic for HoleInSolidCreateCSControl.xaml
+	/// </summary>
+	public partial class HoleInSolidCreateCSControl
+	{
+		/// <summary>
+		/// Only builds the hole-in-solid panel from its markup; it adds no focus handling of its
+		/// own.
+		/// </summary>
+		public HoleInSolidCreateCSControl()
+		{
+			InitializeComponent();
+		}
+	}
+}

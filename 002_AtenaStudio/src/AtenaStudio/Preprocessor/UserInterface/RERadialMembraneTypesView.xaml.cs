@@ -1,0 +1,155 @@
+using System;
+using System.Windows;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Localization;
+
+namespace AtenaStudio.Preprocessor.UserInterface
+{
+    /// <summary>
+    /// Interaction logic for RERadialMembraneTypesView.xaml
+    /// </summary>
+    public partial class RERadialMembraneTypesView : ElementTypesControl
+    {
+        // ------------------------ Constants -----------------------------------------------
+        private readonly string _showAxiRotationalTypesButtonContent = ElementTypes.ShowAxiRotationalTypes;
+
+        // =================================================================================
+        #region Constructors
+
+        public RERadialMembraneTypesView() : base(EntityDataTypes.RETypesRadialMembrane)
+        {
+            // Must run first, since every named control used below is created here.
+            InitializeComponent();
+
+            // Disable non-default buttons
+            createButton.IsEnabled = true;
+            // Reuses the caption text as tooltip, so the tooltip is only as current as the text at
+            // construction time.
+            createButton.ToolTip = createButtonText.Text;
+            editButton.IsEnabled = false;
+            deleteButton.IsEnabled = false;
+            assignGeometryButton.IsEnabled = false;
+            // Tag holds (caption, second value); the start and finish handlers keep Item2 and swap
+            // only the caption, so Tag must be this tuple type before either runs.
+            assignGeometryButton.Tag = new Tuple<string, string>(General.AssignGeometry, null);
+            cancelAssignButton.Visibility = Visibility.Hidden;
+            showMainTypeButton.IsEnabled = true;
+            showMainTypeButton.Content = ElementTypes.ShowAllRETypes;
+            // Initial parameter asks to show; the handler below flips it after each raise.
+            showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.RE, true);
+            showTypeButton.IsEnabled = true;
+            showTypeButton.Content = _showAxiRotationalTypesButtonContent;
+            // Starts on the axi-rotational group; later raises reuse whatever main type the
+            // command reports.
+            showTypeButton.CommandParameter = new Tuple<REMainType, bool>(REMainType.AxiRotationalType, true);
+
+            // Add event delegates
+            ElementType.ColorChanged += Item_ColorChanged;
+            ElementType.IsVisibleChanged += Item_IsVisibleChanged;
+            // These commands are singletons that outlive the panel, so every subscription here
+            // must be removed in Dispose or the panel stays referenced and keeps reacting.
+            ElementTypeMainTypeTempShowCommand.Instance.ElementTypesShowRaised += ElementTypesMainTypeAll_ElementTypesShowRaised;
+            RETypeMainTypeTempShowCommand.Instance.ElementTypesShowRaised += RETendonTypesShow_Raised;
+            ElementTypeToGeometryAssignCommand.Instance.StartAssigningChanged += Instance_StartAssigningChanged;
+            ElementTypeToGeometryAssignCommand.Instance.FinishAssigningChanged += Instance_FinishAssigningChanged;
+        }
+
+        private void ElementTypesMainTypeAll_ElementTypesShowRaised(ElementMainType mainType, bool shown)
+        {
+            ElementTypesShowMainType_Raised(mainType, shown, showMainTypeButton, ElementTypes.ShowAllRETypes);
+        }
+
+        /// <summary>
+        /// The show state comes from the shared command, so the button follows it even when another
+        /// panel triggered the change.
+        /// </summary>
+        private void RETendonTypesShow_Raised(REMainType mainType, bool shown)
+        {
+            if (shown)
+            {
+                showTypeButton.Content = RestoreViewContent;
+                showTypeButton.CommandParameter = new Tuple<REMainType, bool>(mainType, false);
+            }
+            else
+            {
+                showTypeButton.Content = _showAxiRotationalTypesButtonContent;
+                showTypeButton.CommandParameter = new Tuple<REMainType, bool>(mainType, true);
+            }
+        }
+
+        private void Instance_StartAssigningChanged()
+        {
+            // Throws if Tag is no longer a string tuple, since the cast result is dereferenced
+            // directly.
+            assignGeometryButton.Tag = new Tuple<string, string>(General.FinishAssigning, (assignGeometryButton.Tag as Tuple<string, string>).Item2);
+            assignGeometryButton.IsEnabled = true;
+            // While assigning, the button becomes the finish action and passes true to its
+            // command.
+            assignGeometryButton.CommandParameter = true;
+            cancelAssignButton.Visibility = Visibility.Visible;
+            // Grid is locked during assigning so the selection being assigned cannot change
+            // midway.
+            dataGrid.IsEnabled = false;
+        }
+
+        private void Instance_FinishAssigningChanged()
+        {
+            // Tag caption goes back to assign, keeping the second item from the start step.
+            assignGeometryButton.Tag = new Tuple<string, string>(General.AssignGeometry, (assignGeometryButton.Tag as Tuple<string, string>).Item2);
+            // Stays disabled until a selection change enables it again.
+            assignGeometryButton.IsEnabled = false;
+            assignGeometryButton.CommandParameter = null;
+            cancelAssignButton.Visibility = Visibility.Hidden;
+            dataGrid.IsEnabled = true;
+        }
+
+        #endregion
+
+        // =================================================================================
+        #region Event handlers
+
+        public override void DataGrid_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            // Selection events can fire while the grid is being torn down; handling them then
+            // would touch controls and data being released.
+            if(IsDisposing)
+            {
+                return;
+            }
+            // Visibility of buttons
+            WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(sender as System.Windows.Controls.DataGrid, editButton, null, deleteButton, assignGeometryButton);
+
+            // Add updating for all other user interface parts
+            if (WpfHelper.SelectIfRowsSelectionWasChanged(DataCenter.Instance.ElementTypes, e))
+            {
+                // Raised only when the row selection actually changed, so cell-only changes do not
+                // notify other views.
+                RaiseSelectedRowsChanged(e.AddedItems);
+            }
+        }
+
+        #endregion
+
+        // =================================================================================
+        #region Dispose
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            // Removed in the reverse pairing of the constructor; any handler added there needs its
+            // removal here.
+            ElementType.ColorChanged -= Item_ColorChanged;
+            ElementType.IsVisibleChanged -= Item_IsVisibleChanged;
+            ElementTypeMainTypeTempShowCommand.Instance.ElementTypesShowRaised -= ElementTypesMainTypeAll_ElementTypesShowRaised;
+            RETypeMainTypeTempShowCommand.Instance.ElementTypesShowRaised -= RETendonTypesShow_Raised;
+            ElementTypeToGeometryAssignCommand.Instance.StartAssigningChanged -= Instance_StartAssigningChanged;
+            ElementTypeToGeometryAssignCommand.Instance.FinishAssigningChanged -= Instance_FinishAssigningChanged;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,54 @@
+using AtenaStudio.Preprocessor.Controller;
+using AtenaStudio.Preprocessor.Data.Common;
+using AtenaStudio.Preprocessor.Data.Profiles;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+
+namespace AtenaStudio.Preprocessor.UserInterface
+{
+    /// <summary>
+    /// Interaction logic for RegularShapeHollowProfilesView.xaml
+    /// </summary>
+    public partial class RegularShapeHollowProfilesView : UserControl
+    {
+        public RegularShapeHollowProfilesView()
+        {
+            InitializeComponent();
+        }
+        /// <summary>
+        /// Zero rows disable both buttons; one row passes an int Id; several rows pass delete a
+        /// List&lt;int&gt; of Ids.
+        /// </summary>
+        private void DataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            DataGrid dataGrid = sender as DataGrid;
+            if (dataGrid.SelectedItems.Count == 0)
+            {
+                this.editButton.IsEnabled = false;
+                this.deleteButton.IsEnabled = false;
+            }
+            else if (dataGrid.SelectedItems.Count == 1)
+            {
+                this.editButton.IsEnabled = true;
+                this.editButton.CommandParameter = ((Profile)dataGrid.SelectedItem).Id;
+                this.deleteButton.IsEnabled = true;
+                this.deleteButton.CommandParameter = ((Profile)dataGrid.SelectedItem).Id;
+            }
+            else if (dataGrid.SelectedItems.Count > 1)
+            {
+                this.editButton.IsEnabled = false;
+                this.deleteButton.IsEnabled = true;
+                // Selecting three rows, for example, gives delete a three-element List<int> built
+                // in selection order.
+                List<int> items = new List<int>();
+                foreach (object item in dataGrid.SelectedItems)
+                {
+                    items.Add(((Profile)item).Id);
+                }
+                this.deleteButton.CommandParameter = items;
+            }
+        }
+    }
+}

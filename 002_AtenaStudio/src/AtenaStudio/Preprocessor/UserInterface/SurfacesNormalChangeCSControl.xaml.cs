@@ -1,0 +1,65 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using AtenaStudio.CoreInterface;
+using AtenaStudio.Localization;
+using AtenaStudio.ObjectModel;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.UndoRedo;
+using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.Undo;
+
+namespace AtenaStudio.Preprocessor.UserInterface
+{
+	/// <summary>
+	/// Interaction logic for SurfacesNormalChangeCSControl.xaml
+	/// </summary>
+	public partial class SurfacesNormalChangeCSControl
+	{
+		public SurfacesNormalChangeCSControl()
+		{
+			InitializeComponent();
+		}
+
+		public override void FocusNextElement()
+		{
+			// Steps through selection, then to apply; when focus is outside selection nothing
+			// happens.
+			if (selectGeometryName.IsFocusedAnyElement && !selectGeometryName.FocusNextElement())
+			{
+				applyCommandName.Focus();
+			}
+		}
+
+		public override void FocusPrevElement()
+		{
+			// Stepping backwards out of selection also lands on apply.
+			if (selectGeometryName.IsFocusedAnyElement && !selectGeometryName.FocusPrevElement())
+			{
+				applyCommandName.Focus();
+			}
+		}
+
+		protected override TextBox GetFocusedParametricTextBox()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// After applying, focus returns to the first selection field so the next surfaces can be
+		/// picked.
+		/// </summary>
+		protected override void Command_WasApplied(object sender, EventArgs e)
+		{
+			selectGeometryName.FocusFirstElement();
+		}
+
+		/// <summary>
+		/// Escape resets focus to the first selection field.
+		/// </summary>
+		protected override void Command_WasEscaped(object sender, EventArgs e)
+		{
+			selectGeometryName.FocusFirstElement();
+		}
+	}
+}

@@ -1,0 +1,72 @@
+using TelreZa.Preprocessor.Helpers;
+using System.Windows;
+using TelreZa.Preprocessor.UserInterface;
+using TelreZa.Preprocessor.ViewModel;
+using TelreZa.UserInterface;
+using TelreZa.Utils;
+
+namespace TelreZa.Preprocessor.Commands {
+    /// <summary>
+    /// Copies the active model view to the clipboard at a size the user picks in a dialog; it
+    /// writes no script entry.
+    /// </summary>
+    public sealed class CopyToClipboardCommand : BaseCommand {
+
+        private static CopyToClipboardCommand _instance;
+
+        public static CopyToClipboardCommand Instance => _instance;
+
+        static CopyToClipboardCommand() {
+            _instance = new CopyToClipboardCommand();
+        }
+
+
+
+        private CopyToClipboardCommand() {
+        }
+
+        /// <summary>
+        /// Left empty on purpose, overriding the base start and end steps with nothing.
+        /// </summary>
+        protected override void StartCommand(object parameter) {
+        }
+
+        protected override void EndCommand() {
+        }
+
+        protected override void DoExecute(object parameter) {
+            if ( PreWindowManager.Instance.ActiveDocument == null )
+                return;
+
+            var windowVM = PreWindowManager.Instance.ActiveDocument as ModelViewViewModel;
+            // Does nothing unless the active document is a model view that is visible, selected
+            // and active.
+            if ( windowVM == null || windowVM.IsVisible == false || windowVM.IsSelected == false || windowVM.IsActive == false )
+                return;
+
+            var viewElem = windowVM.ModelViewView;
+            // Converts device-independent units to pixels at the primary monitor's DPI; for
+            // example, 800 units at 144 DPI gives 800 * 144 / 96 = 1200 pixels. The result is
+            // truncated to an integer.
+            int origWidth = (int)(viewElem.ActualWidth * HelperFunctions.GetDpiOfPrimaryMonitor() / 96);
+            int origHeight = (int)(viewElem.ActualHeight * HelperFunctions.GetDpiOfPrimaryMonitor() / 96);
+
+            var dialog = new CopyToClipboardDialog(origWidth, origHeight);
+            if ( dialog.ShowDialog() == true ) {
+                int x = dialog.XDimension;
+                int y = dialog.YDimension;
+
+                viewElem.CopyToClipboard(x, y);
+            }
+        }
+
+        /// <summary>
+        /// Checks only that some document is active; the narrower model-view checks happen in
+        /// DoExecute, which then returns quietly.
+        /// </summary>
+        public override bool CanExecute(object parameter) {
+            return PreWindowManager.Instance.ActiveDocument != null;
+        }
+
+    }
+}

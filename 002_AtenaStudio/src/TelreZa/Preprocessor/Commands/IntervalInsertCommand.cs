@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using TelreZa.Preprocessor.Base;
+using TelreZa.Preprocessor.Collections;
+using TelreZa.Preprocessor.CommandsManagement;
+using TelreZa.Preprocessor.Data.AnalyticModel;
+using TelreZa.Preprocessor.Data.Scripting;
+using TelreZa.Preprocessor.Data.Storage;
+using TelreZa.Preprocessor.Helpers;
+using TelreZa.Preprocessor.Interfaces;
+using TelreZa.Preprocessor.Messaging;
+using TelreZa.Preprocessor.Settings;
+using Tuple = System.Tuple;
+
+namespace TelreZa.Preprocessor.Commands
+{
+    /// <summary>
+    /// Singleton command that inserts a named interval at a list position in a task, refuses a name
+    /// already used in that task and renumbers all intervals.
+    /// </summary>
+    public sealed class IntervalInsertCommand : BaseCommand, IScriptable
+    {
+        private static readonly IntervalInsertCommand _instance;
+
+        static IntervalInsertCommand()
+        {
+            _instance = new IntervalInsertCommand();
+        }
+
+        public static IntervalInsertCommand Instance => _instance;
+
+        private IntervalInsertCommand()
+        { }
+
+        protected override void DoExecute(object parameter)
+        {
+            if (parameter is Tuple<AmTask, string, int>)
+            {
+                var param = parameter as Tuple<AmTask, string, int>;
+                var task = param.Item1;
+                var intervalName = param.Item2;
+                var index = param.Item3;
+
+                // Names must be unique within a task's intervals; on a duplicate an error is shown
+                // and the method returns before saving or changing anything.
+                var regression = task.Intervals.FirstOrDefault(n => n.Name == intervalName);
+
+                if (regression != null)
+                {
+                    RegularMessages.ErrorNameAlreadyExists(intervalName, regression.Id);
+                    return;
+                }
+
+                // The save comes after the name check, so a refused insert stores no state for the
+                // script stamp.
+                if (ActiveState.StampOfScriptExecuteCommand != null)
+                {
+                    DataCenter.Instance.AmTasks.Save(task, ActiveState.StampOfScriptExecuteCommand);
+                }
+
+                AmInterval interval = new AmInterval(task, index);
+                interval.Name = intervalName;
+                // The index must lie between 0 and the interval count or Insert throws; the name
+                // is set before the interval enters the list.
+                task.Intervals.Insert(index, interval);
+
+                int renum_id = 0;
+                // IDs are rebuilt from list order; inserting at position 0 makes the new interval
+                // id 1 and moves every other interval up by one.
+                foreach (var renumberInt in task.Intervals)
+                {
+                    renumberInt.IdLock = AccessLocks.EntityIdLock;
+                    renumberInt.SetId(renum_id + 1);
+                    renumberInt.IdLock = 0;
+                    renumberInt.RaisePropertyChanged(() => renumberInt.Id);
+                    renum_id++;
+                }
+
+                string cmd = ToScript(interval);
+                ScriptManager.Instance.ScriptHistory.AddScript(cmd);
+            }
+            else
+                throw new NotImplementedException();
+
+        }
+
+        public string ToScript(object parameter)
+        {
+            if (parameter is AmInterval)
+            {
+                var interval = parameter as AmInterval;
+                string atr = ConvertHelper.ToStringSeparatedByComma(new object[] { interval.Task.Name,
+                                                                                   interval.Name,
+                                                                                   interval.Id },
+                                                                    new[] { "task", "interval", "index" });
+
+                return ScriptManager.CreateScript(GetType().Name, atr, "");
+            }
+            else
+                throw new NotImplementedException();
+        }
+
+        public bool TryParseScript(object[] args, out object result)
+        {
+            result = null;
+            // Expects task name, interval name and index; the result matches the tuple DoExecute
+            // accepts, so a recorded insert can be replayed.
+            if (args.Length == 3)
+            {
+                AmTask amTask;
+
+                if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.AmTasks,
+                                              out amTask))
+                {
+                    return false;
+                }
+
+                int index;
+                if (!ParserHelper.TryParse(args[2].ToString(), out index))
+                {
+                    return false;
+                }
+
+                result = new Tuple<AmTask, string, int>(amTask, args[1].ToString(), index);
+                return true;
+            }
+            return false;
+        }
+    }
+}

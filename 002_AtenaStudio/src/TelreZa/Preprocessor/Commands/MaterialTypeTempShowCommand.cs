@@ -1,0 +1,143 @@
+using TelreZa.Preprocessor.Data.Materials;
+using TelreZa.Preprocessor.Data.Storage;
+using TelreZa.Preprocessor.Settings;
+using TelreZa.Preprocessor.UserInterface;
+using TelreZa.Preprocessor.ViewModel;
+using System;
+using System.Linq;
+
+namespace TelreZa.Preprocessor.Commands
+{
+    /// <summary>
+    /// Singleton command that hides every material not of one type, then restores their saved
+    /// drawing state when the command exits or is escaped.
+    /// </summary>
+    public sealed class MaterialTypeTempShowCommand : InteractiveCommand
+    {
+        #region Static Fields and Constants - - - - - - - - - - - - - - -    
+
+        private static readonly MaterialTypeTempShowCommand _instance;
+
+        #endregion Static Fields and Constants - - - - - - - - - - - - - -
+
+        #region Fields - - - - - - - - - - - - - - - - - - - - - - - - - -
+
+        private MaterialType _materialType;
+
+        #endregion Fields - - - - - - - - - - - - - - - - - - - - - - - - -
+
+        #region Constructors and Destructors - - - - - - - - - - - - - - - 
+
+        private MaterialTypeTempShowCommand() : base(string.Empty) { }
+
+        static MaterialTypeTempShowCommand()
+        {
+            _instance = new MaterialTypeTempShowCommand();
+        }
+
+        #endregion Constructors and Destructors - - - - - - - - - - - - - - - -
+
+        #region Events - - - - - - - - - - - - - - - - - - - - - - - - - 
+
+        public event Action<MaterialType, bool> MaterialsShowRaised;
+
+        #endregion Events - - - - - - - - - - - - - - - - - - - - - - - - -
+
+        #region Properties and Indexers - - - - - - - - - - - - - - - -
+
+        public static MaterialTypeTempShowCommand Instance
+        {
+            get
+            {
+                return _instance;
+            }
+        }
+
+        #endregion Properties and Indexers - - - - - - - - - - - - - - -
+
+        protected override void StartCommand(object parameter)
+        {
+            // Redrawing is suspended while the base start runs so the viewports repaint once,
+            // after the show, not part way through it.
+            ActiveState.CanRedrawViewports = false;
+            base.StartCommand(parameter);
+            ActiveState.CanRedrawViewports = true;
+        }
+
+        #region Methods - - - - - - - - - - - - - - - - - - - - - - - - -
+
+        protected override void DoExecute(object parameter)
+        {
+            // A tuple with false ends the temporary show; a tuple with true or a bare type starts
+            // it for that type.
+            if (parameter is Tuple<MaterialType, bool>)
+            {
+                Tuple<MaterialType, bool> tp = parameter as Tuple<MaterialType, bool>;
+                _materialType = tp.Item1;
+                if (tp.Item2)
+                {
+                    // Registering as the active temporary show command lets that state exit this
+                    // command later.
+                    ActiveState.TempShowCommand = this;
+                    showHideMaterials(tp.Item2);
+                }
+                else
+                    Exit();
+            }
+            else if (parameter is MaterialType)
+            {
+                _materialType = (MaterialType)parameter;
+                ActiveState.TempShowCommand = this;
+                showHideMaterials(true);
+            }
+        }
+
+        public override void Escape()
+        {
+            Exit();
+        }
+
+        public override void Exit()
+        {
+            // Restoring happens before the command is cleared from the active state and before the
+            // base exit.
+            showHideMaterials(false);
+            ActiveState.TempShowCommand = null;
+            base.Exit();
+        }
+
+        private void showHideMaterials(bool show)
+        {
+            foreach (ModelViewViewModel vm in PreWindowManager.Instance.Anchorables.OfType<ModelViewViewModel>())
+                vm.PreScene.Settings.ShowTemporarilyMaterials = show;
+            // For the empty type no material is hidden or restored, but viewports, the event and
+            // the redraw still run.
+            if (_materialType != MaterialType.Empty)
+            {
+                if (show)
+                {
+                    // Each hidden material saves its drawable state first, so a later restore
+                    // brings back its own visibility rather than forcing it on.
+                    foreach (Material material in DataCenter.Instance.Materials.Where(m => !(m.Type == _materialType)))
+                    {
+                        material.SaveDrawableState();
+                        material.IsVisible = false;
+                    }
+                }
+                else
+                {
+                    // This restores the same filter as the hide pass; if the type or the material
+                    // list changes in between, the saved states no longer match.
+                    foreach (Material material in DataCenter.Instance.Materials.Where(m => !(m.Type == _materialType)))
+                    {
+                        material.RestoreDrawableState();
+                    }
+                }
+            }
+            MaterialsShowRaised?.Invoke(_materialType, show);
+            RaiseForceToRedraw(null);
+        }
+
+        #endregion Methods - - - - - - - - - - - - - - - - - - - - - - - -
+    }
+}

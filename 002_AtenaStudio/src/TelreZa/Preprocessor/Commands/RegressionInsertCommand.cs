@@ -1,0 +1,116 @@
+using System;
+using TelreZa.Preprocessor.Base;
+using TelreZa.Preprocessor.Collections;
+using TelreZa.Preprocessor.CommandsManagement;
+using TelreZa.Preprocessor.Data.AnalyticModel;
+using TelreZa.Preprocessor.Data.Scripting;
+using TelreZa.Preprocessor.Data.Storage;
+using TelreZa.Preprocessor.Helpers;
+using TelreZa.Preprocessor.Interfaces;
+using TelreZa.Preprocessor.Settings;
+using Tuple = System.Tuple;
+
+namespace TelreZa.Preprocessor.Commands
+{
+    /// <summary>
+    /// Singleton command that inserts a new regression at a list position in a task, renumbers all
+    /// regressions of the task and records the insertion as a script line.
+    /// </summary>
+    public sealed class RegressionInsertCommand : BaseCommand, IScriptable
+    {
+        private static readonly RegressionInsertCommand _instance;
+
+        static RegressionInsertCommand()
+        {
+            _instance = new RegressionInsertCommand();
+        }
+
+        public static RegressionInsertCommand Instance => _instance;
+
+        private RegressionInsertCommand()
+        { }
+
+        protected override void DoExecute(object parameter)
+        {
+            // Only a Tuple<AmTask, int> is executed; TryParseScript below yields a Tuple<AmTask,
+            // string, int>, which this check does not accept.
+            if (parameter is Tuple<AmTask, int>)
+            {
+                var param = parameter as Tuple<AmTask, int>;
+                var task = param.Item1;
+                var index = param.Item2;
+
+
+                if (ActiveState.StampOfScriptExecuteCommand != null)
+                {
+                    DataCenter.Instance.AmTasks.Save(task, ActiveState.StampOfScriptExecuteCommand);
+                }
+
+                AmRegression regression = new AmRegression(task, index);
+                // The index must lie between 0 and the regression count, or List-style Insert
+                // throws before anything is renumbered or recorded.
+                task.Regressions.Insert(index, regression);
+
+                int renum_id = 0;
+                // IDs are reassigned from list order, so every regression after the insertion
+                // point moves up by one: inserting at 1 into 1,2,3 gives 1,2(new),3,4.
+                foreach (var renumberInt in task.Regressions)
+                {
+                    renumberInt.IdLock = AccessLocks.EntityIdLock;
+                    renumberInt.SetId(renum_id + 1);
+                    renumberInt.IdLock = 0;
+                    renumberInt.RaisePropertyChanged(() => renumberInt.Id);
+                    renum_id++;
+                }
+
+                // Recorded after renumbering so the script's index is the new regression's final
+                // id, which is one more than the zero-based insert position.
+                string cmd = ToScript(regression);
+                ScriptManager.Instance.ScriptHistory.AddScript(cmd);
+            }
+            else
+                throw new NotImplementedException();
+        }
+
+        public string ToScript(object parameter)
+        {
+            if (parameter is AmRegression)
+            {
+                var regression = parameter as AmRegression;
+                string atr = ConvertHelper.ToStringSeparatedByComma(new object[] { regression.Task.Name,
+                                                                                   regression.Name,
+                                                                                   regression.Id },
+                                                                    new[] { "task", "regression", "index" });
+
+                return ScriptManager.CreateScript(GetType().Name, atr, "");
+            }
+            else
+                throw new NotImplementedException();
+        }
+
+        public bool TryParseScript(object[] args, out object result)
+        {
+            result = null;
+            if (args.Length == 3)
+            {
+                AmTask amTask;
+
+                if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.AmTasks,
+                                              out amTask))
+                {
+                    return false;
+                }
+
+                int index;
+                if (!ParserHelper.TryParse(args[2].ToString(), out index))
+                {
+                    return false;
+                }
+
+                result = new Tuple<AmTask, string, int>(amTask, args[1].ToString(), index);
+                return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using TelreZa.Preprocessor.Commands;
+using TelreZa.Preprocessor.Data.Storage;
+using TelreZa.Preprocessor.Helpers;
+using TelreZa.Preprocessor.Interfaces;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace TelreZa.Preprocessor.UserInterface {
+
+    public partial class CollectionDataGrid : DataGrid {
+        public CollectionDataGrid() {
+            InitializeComponent();
+        }
+
+        private void dataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            // Row changes are not forwarded to the owning control while a select-all switch is in
+            // progress.
+            if (!Settings.ActiveState.IsSwitchSelectAllInProcess) {
+                if (WpfHelper.TryFindAncestor(this, out CollectionUserControl userControl)) {
+                    userControl.DataGrid_SelectionChanged(sender, e);
+                }
+            }
+        }
+
+        private void dataGrid_RowDoubleClick(object sender, MouseButtonEventArgs e) {
+            CollectionDataGrid collectionDataGrid = sender as CollectionDataGrid;
+            if (collectionDataGrid != null && collectionDataGrid.SelectedItem != null) {
+                IProjectEntity projectEntity = collectionDataGrid.SelectedItem as IProjectEntity;
+                if (projectEntity != null) {
+                    PreWindowManager.Instance.CollectionVM.ShowEditDialogOfEntity(projectEntity);
+                }
+            }
+        }
+
+        private void dataGrid_KeyDown(object sender, KeyEventArgs e) {
+            if (e.Key == Key.Delete) {
+                var entitiesDeleteCommand = (BaseCommand)EntitiesDeleteCommand.Instance;
+                // Only selected rows that are IProjectEntity are passed to the delete command;
+                // OfType drops any other row objects.
+                entitiesDeleteCommand.Execute(this.SelectedItems.OfType<IProjectEntity>());
+            }
+
+            base.OnKeyDown(e);
+        }
+
+        private void dataGrid_Loaded(object sender, RoutedEventArgs e) {
+            Setter trimming = new Setter(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis);
+
+            foreach (DataGridTextColumn column in this.Columns.OfType<DataGridTextColumn>()) {
+                // Basing the new style on the column's existing element style keeps its setters,
+                // and trimming is added on top of them.
+                Style existingStyle = new Style(typeof(TextBlock), column.ElementStyle);
+                existingStyle.Setters.Add(trimming);
+                column.ElementStyle = existingStyle;
+            }
+        }
+
+        private void SelectAll_Executed(object sender, ExecutedRoutedEventArgs e) {
+            var collectionVM = (this.DataContext as ViewModel.CollectionViewModel);
+            // A null switch counts as false, so the first toggle from null sets it to true.
+            collectionVM.SelectAllSwitch = !collectionVM.SelectAllSwitch.GetValueOrDefault();
+        }
+
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace TelreZa.Preprocessor.UserInterface {
+    public partial class TaskCreepUserControl : UserControl {
+        /// <summary>
+        /// Loads the XAML-defined creep task panel; there is no further logic here.
+        /// </summary>
+        public TaskCreepUserControl() {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,156 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using TelreZa.ViewModel;
+
+namespace TelreZa.UserInterface
+{
+	/// <summary>
+	/// Interaction logic for ActivitiesDialog.xaml
+	/// </summary>
+	public partial class ActivitiesDialog : Window
+	{
+		public ActivitiesDialog()
+		{
+			InitializeComponent();
+
+			MainWindow.SetOwnerAndIconOf(this);
+		}
+
+
+		private void checkBoxGroups_Checked(object sender, RoutedEventArgs e)
+		{
+			checkOrUncheckSelectedGroups(sender, true);
+		}
+
+		private void checkBoxGroups_Unchecked(object sender, RoutedEventArgs e)
+		{
+			checkOrUncheckSelectedGroups(sender, false);
+		}
+
+		private void checkBoxSelections_Checked(object sender, RoutedEventArgs e)
+		{
+			checkOrUncheckSelectedSelections(sender, true);
+		}
+
+		private void checkBoxSelections_Unchecked(object sender, RoutedEventArgs e)
+		{
+			checkOrUncheckSelectedSelections(sender, false);
+		}
+
+		private void checkBoxLayers_Checked(object sender, RoutedEventArgs e)
+		{
+			checkOrUncheckSelectedLayers(sender, true);
+		}
+
+		private void checkBoxLayers_Unchecked(object sender, RoutedEventArgs e)
+		{
+			checkOrUncheckSelectedLayers(sender, false);
+		}
+
+		/// <summary>
+		/// Keeps CheckedGroups in step with the ticked check boxes and spreads a tick across all
+		/// selected group rows.
+		/// </summary>
+		private void checkOrUncheckSelectedGroups(object sender, bool check)
+		{
+			var cb = sender as CheckBox;
+			var vm = this.DataContext as ActivitiesViewModel;
+
+			if (cb != null && vm != null)
+			{
+				var edv = cb.DataContext as ActivitiesViewModel.GroupView;
+
+				if (edv != null)
+				{
+					// A tick on a row that belongs to the multi-selection is copied to every
+					// selected row; setting IsChecked on them raises this handler again for each
+					// one.
+					if (!vm.CheckedGroupsInternalUpdating && vm.SelectedGroups.Contains(edv))
+						foreach (var sg in vm.SelectedGroups)
+							sg.IsChecked = check;
+
+					if (check)
+					{
+						// Membership is tested by ID, so a second view object with the same ID is
+						// not added twice.
+						if (!vm.CheckedGroups.Select(g => g.ID).Contains(edv.ID))
+							vm.CheckedGroups.Add(edv);
+					}
+					else if (!check)
+					{
+						// The match is by ID but Remove uses the instance, so a different instance
+						// with the same ID stays in the list.
+						if (vm.CheckedGroups.Select(g => g.ID).Contains(edv.ID))
+							vm.CheckedGroups.Remove(edv);
+					}
+				}
+			}
+		}
+
+		private void checkOrUncheckSelectedSelections(object sender, bool check)
+		{
+			var cb = sender as CheckBox;
+			var vm = this.DataContext as ActivitiesViewModel;
+
+			if (cb != null && vm != null)
+			{
+				var edv = cb.DataContext as ActivitiesViewModel.SelectionView;
+
+				if (edv != null)
+				{
+					// The InternalUpdating flag stops the spread while the view model itself is
+					// changing ticks.
+					if (!vm.CheckedSelectionsInternalUpdating && vm.SelectedSelections.Contains(edv))
+						foreach (var ss in vm.SelectedSelections)
+							ss.IsChecked = check;
+
+					if (check)
+					{
+						if (!vm.CheckedSelections.Select(s => s.ID).Contains(edv.ID))
+							vm.CheckedSelections.Add(edv);
+					}
+					else if (!check)
+					{
+						if (vm.CheckedSelections.Select(s => s.ID).Contains(edv.ID))
+							vm.CheckedSelections.Remove(edv);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Layer rows are bound to SelectionView items as well, so the cast uses that type and not
+		/// a layer type.
+		/// </summary>
+		private void checkOrUncheckSelectedLayers(object sender, bool check)
+		{
+			var cb = sender as CheckBox;
+			var vm = this.DataContext as ActivitiesViewModel;
+
+			if (cb != null && vm != null)
+			{
+				var edv = cb.DataContext as ActivitiesViewModel.SelectionView;
+
+				if (edv != null)
+				{
+					if (!vm.CheckedLayersInternalUpdating && vm.SelectedLayers.Contains(edv))
+						foreach (var sl in vm.SelectedLayers)
+							sl.IsChecked = check;
+
+					if (check)
+					{
+						if (!vm.CheckedLayers.Select(l => l.ID).Contains(edv.ID))
+							vm.CheckedLayers.Add(edv);
+					}
+					else if (!check)
+					{
+						if (vm.CheckedLayers.Select(l => l.ID).Contains(edv.ID))
+							vm.CheckedLayers.Remove(edv);
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using TelreZa.ViewModel;
+
+namespace TelreZa.UserInterface
+{
+    /// <summary>
+    /// Interaction logic for AnalysisControlView.xaml
+    /// </summary>
+    public partial class AnalysisControlView : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML; the interrupt toggle has no handler here.
+        /// </summary>
+        public AnalysisControlView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+using TelreZa.ViewModel;
+
+namespace TelreZa.UserInterface
+{
+    /// <summary>
+    /// Interaction logic for ClippingPlanesEditor.xaml
+    /// </summary>
+    public partial class ClippingPlanesEditor : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML; this class keeps no state.
+        /// </summary>
+        public ClippingPlanesEditor()
+        {
+            InitializeComponent();
+        }
+    }
+}

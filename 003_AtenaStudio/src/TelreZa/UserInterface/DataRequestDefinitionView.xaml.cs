@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using TelreZa.ViewModel;
+
+namespace TelreZa.UserInterface
+{
+	public partial class DataRequestDefinitionView : UserControl
+	{
+		/// <summary>
+		/// Only loads the XAML; no DataContext is set, so it is inherited.
+		/// </summary>
+		public DataRequestDefinitionView()
+		{
+			this.InitializeComponent();
+
+        }
+    }
+}

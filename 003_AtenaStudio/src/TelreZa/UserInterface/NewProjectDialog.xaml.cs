@@ -1,0 +1,40 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Xceed.Wpf.Toolkit;
+using System.Windows.Forms;
+using System.Windows.Media.Media3D;
+using TelreZa.ViewModel;
+
+namespace TelreZa.UserInterface
+{
+    /// <summary>
+    /// Interaction logic for NewProjectDialog.xaml
+    /// </summary>
+    public partial class NewProjectDialog : Window
+    {
+        public NewProjectDialog()
+        {
+            InitializeComponent();
+            MainWindow.SetOwnerAndIconOf(this);
+
+            DataContext = new NewProjectViewModel();
+        }
+
+        /// <summary>
+        /// Disposes the view model this dialog created. The type check skips it if DataContext now
+        /// holds something else. Disposal happens before base.OnClosed, so Closed handlers see it
+        /// already disposed.
+        /// </summary>
+        protected override void OnClosed(System.EventArgs e)
+        {
+            var viewModel = this.DataContext as NewProjectViewModel;
+            if (viewModel != null)
+            {
+                viewModel.Dispose();
+            }
+            base.OnClosed(e);
+        }
+
+    }
+}

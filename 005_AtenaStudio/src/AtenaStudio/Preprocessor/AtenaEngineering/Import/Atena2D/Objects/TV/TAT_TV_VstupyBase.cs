@@ -1,0 +1,18 @@
+using System;
+
+namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.TV
+{
+    class TAT_TV_VstupyBase : TAT_TV_Base
+    {
+        public UInt32 Version;
+
+        public override bool Read(FineBinaryReader ar)
+        {
+            base.Read(ar);
+
+            Version = ar.ReadUInt32();
+
+            return true;
+        }
+    }
+}

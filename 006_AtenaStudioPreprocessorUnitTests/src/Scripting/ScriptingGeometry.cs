@@ -1,0 +1,204 @@
+using System;
+using System.Linq;
+using System.Text;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.UnitTests.Common;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.UnitTests.DynamicFiles;
+using CALMENO.GeometryLibrary;
+using AtenaStudio.Localization;
+
+namespace AtenaStudio.Preprocessor.UnitTests.Scripting
+{
+    [TestClass]
+    public class ScriptingGeometry
+    {
+        private TestContext testContextInstance;
+
+        public TestContext TestContext
+        {
+            get { return testContextInstance; }
+            set { testContextInstance = value; }
+        }
+
+        #region Test Initialization and Cleanup
+
+        [ClassInitialize]
+        public static void TestClassInitialize(TestContext testContext)
+        {
+            CommonUnitTestsClass.TestClassInitialize();
+        }
+
+        [TestCleanup]
+        public void TestCleanup()
+        {
+            CommonUnitTestsClass.TestCleanup();
+        }
+
+        [TestInitialize]
+        public void TestInitialize()
+        {
+            CommonUnitTestsClass.TestInitialize(true);
+        }
+
+        #endregion
+
+        [TestMethod]
+        public void CreateCircularArcs_StartInteriorEnd()
+        {
+            // Each call adds its points, curves and surfaces to DataCenter, and the asserts below
+            // read them by the ids they get, starting at 1 in the order created.
+            var script = new StringBuilder();
+            // The circle through these three points has centre (1.5, -3.3) and radius about 1.53.
+            // Running start, then interior, then end sweeps 270 degrees, which is asserted below.
+            script.AppendLine("circularArc(method = \"StartInteriorEnd\", startPoint = [3, -3, 0], interiorPoint = [0, -3, 0], endPoint = [1.2, -1.8, 0], createCircle = \"False\", createCircularSurface = \"False\") # id = 0");
+            // With createCircle set, the full circle is built as two 180 degree arcs joined at two
+            // shared points, and the filled surface is bounded by those two arcs.
+            script.AppendLine("circularArc(method = \"StartInteriorEnd\", startPoint = [0, 0.5, 0], interiorPoint = [-1.5, 0.5, 0], endPoint = [-1.5, -0.5, 0], createCircle = \"True\", createCircularSurface = \"True\") # id = 1");
+
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            // There are 2 points per call, giving 4. The curves are the first arc plus the two
+            // half circles, giving 3. Only the second call makes a surface.
+            Assert.AreEqual(DataCenter.Instance.GmPoints.Count, 4);
+            Assert.AreEqual(DataCenter.Instance.GmCurves.Count, 3);
+            Assert.AreEqual(DataCenter.Instance.GmSurfaces.Count, 1);
+
+            var arcCurve1 = DataCenter.Instance.GmCurves[1] as GmCircularArcCurve;
+            Assert.AreEqual(arcCurve1.StartPoint.Location, new CcPoint3d(3, -3, 0));
+            Assert.AreEqual(arcCurve1.EndPoint.Location, new CcPoint3d(1.2, -1.8, 0));
+            Assert.AreEqual(arcCurve1.CcCircularArcCurve.AngleDegrees, 270);
+            Assert.AreEqual(DataCenter.Instance.GmPoints[1].ParentCurves.First(), arcCurve1);
+            Assert.AreEqual(DataCenter.Instance.GmPoints[2].ParentCurves.First(), arcCurve1);
+
+            var surface2 = DataCenter.Instance.GmSurfaces[1];
+            var arcCurve2 = DataCenter.Instance.GmCurves[2] as GmCircularArcCurve;
+            Assert.AreEqual(arcCurve2.ParentSurfaces.First(), surface2);
+            Assert.AreEqual(arcCurve2.CcCircularArcCurve.AngleDegrees, 180);
+            var arcCurve3 = DataCenter.Instance.GmCurves[3] as GmCircularArcCurve;
+            Assert.AreEqual(arcCurve3.ParentSurfaces.First(), surface2);
+            // Rounded because the computed sweep is only close to 180. arcCurve2 gives exactly 180
+            // and is compared directly.
+            Assert.AreEqual(Math.Round(arcCurve3.CcCircularArcCurve.AngleDegrees, 5), 180);
+            Assert.IsTrue(surface2.OuterBoundary.Edges.Contains(arcCurve2));
+            Assert.IsTrue(surface2.OuterBoundary.Edges.Contains(arcCurve3));
+
+            // Undoing must remove everything the script created.
+            ScriptingCommon.UndoLastAndAsserts(true);
+        }
+
+        [TestMethod]
+        public void CreateCircularArcs_StartEndInterior()
+        {
+            var script = new StringBuilder();
+            // The start and end points are 1.5 apart and the interior point lies below them, so
+            // the arc is a half circle with radius 0.75.
+            script.AppendLine("circularArc(method = \"StartEndInterior\", startPoint = [1.5, -0.5, 0], endPoint = [0, -0.5, 0], interiorPoint = [0.3, -1.1, 0], createCircle = \"False\", createCircularSurface = \"False\") # id = 0");
+            // The centre is at x = -1, halfway between the start and end points. Making it the
+            // same distance from the interior point gives y = 0.125, so the radius is 0.625. The
+            // name argument must not change the geometry.
+            script.AppendLine("circularArc(method = \"StartEndInterior\", startPoint = [-0.5, 0.5, 0], endPoint = [-1.5, 0.5, 0], interiorPoint = [-1, -0.5, 0], createCircle = \"False\", createCircularSurface = \"False\", name = \"my arc\") # id = 1");
+            // Making a circle from this arc gives two half circles that share both end points
+            // (points 5 and 6), and no surface.
+            script.AppendLine("circularArc(method = \"StartEndInterior\", startPoint = [1, 1, 0], endPoint = [1, 0, 0], interiorPoint = [0.6, 0.2, 0], createCircle = \"True\", createCircularSurface = \"False\") # id = 2");
+
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            // Each call adds 2 points, giving 6. The curves are 1 + 1 + 2 = 4, and no call asks
+            // for a surface.
+            Assert.AreEqual(DataCenter.Instance.GmPoints.Count, 6);
+            Assert.AreEqual(DataCenter.Instance.GmCurves.Count, 4);
+            Assert.AreEqual(DataCenter.Instance.GmSurfaces.Count, 0);
+
+            var arcCurve1 = DataCenter.Instance.GmCurves[1] as GmCircularArcCurve;
+            Assert.AreEqual(arcCurve1.StartPoint.Location, new CcPoint3d(1.5, -0.5, 0));
+            Assert.AreEqual(arcCurve1.EndPoint.Location, new CcPoint3d(0, -0.5, 0));
+            Assert.AreEqual((arcCurve1.StartPoint.Location - arcCurve1.EndPoint.Location).Length, 1.5);
+            Assert.AreEqual(Math.Round(arcCurve1.CcCircularArcCurve.AngleDegrees, 5), 180);
+            Assert.AreEqual(Math.Round(arcCurve1.CcCircularArcCurve.Radius, 5), 0.75);
+
+            var arcCurve2 = DataCenter.Instance.GmCurves[2] as GmCircularArcCurve;
+            Assert.AreEqual(arcCurve2.StartPoint.Location, new CcPoint3d(-0.5, 0.5, 0));
+            Assert.AreEqual(arcCurve2.EndPoint.Location, new CcPoint3d(-1.5, 0.5, 0));
+            // Rounded because subtracting these coordinates is not exact in floating point.
+            Assert.AreEqual(Math.Round((arcCurve2.StartPoint.Location - arcCurve2.EndPoint.Location).Length, 5), 1);
+            Assert.AreEqual(arcCurve2.CcCircularArcCurve.Radius, 0.625);
+
+            var arcCurve3 = DataCenter.Instance.GmCurves[3] as GmCircularArcCurve;
+            var arcCurve4 = DataCenter.Instance.GmCurves[4] as GmCircularArcCurve;
+            var point5 = DataCenter.Instance.GmPoints[5];
+            var point6 = DataCenter.Instance.GmPoints[6];
+            Assert.AreEqual(point5.Location, new CcPoint3d(1, 1, 0));
+            Assert.IsTrue(point5.ParentCurves.Contains(arcCurve3));
+            Assert.IsTrue(point5.ParentCurves.Contains(arcCurve4));
+            Assert.IsTrue(point6.ParentCurves.Contains(arcCurve3));
+            Assert.IsTrue(point6.ParentCurves.Contains(arcCurve4));
+            Assert.AreEqual(Math.Round(arcCurve3.CcCircularArcCurve.AngleDegrees, 5), 180);
+            Assert.AreEqual(Math.Round(arcCurve4.CcCircularArcCurve.AngleDegrees, 5), 180);
+
+            ScriptingCommon.UndoLastAndAsserts(true);
+        }
+
+        [TestMethod]
+        public void CreateCircularArcs_CenterStartAngle()
+        {
+            var script = new StringBuilder();
+            // The radius is the distance from the centre to the start point, here 1. The asserted
+            // sweep equals angleInDegrees.
+            script.AppendLine("circularArc(method = \"CenterStartAngle\", centerPoint = [1.5, 0, 0], startPoint = [1.5, -1, 0], angleInDegrees = 135, anglePoint = [-2.4, 3.6, 0], createCircle = \"False\", createCircularSurface = \"False\") # id = 0");
+            // The parameter is defined before the next call, so "alpha" can be resolved to 125
+            // there.
+            script.AppendLine("globalParameter(equation = \"alpha = 125\") # id = 1");
+            // The centre and start point are 2 apart, giving radius 2, and the sweep comes from
+            // alpha.
+            script.AppendLine("circularArc(method = \"CenterStartAngle\", centerPoint = [0, 1, 0], startPoint = [0, -1, 0], angleInDegrees = \"alpha\", anglePoint = [-2.4, 3.3, 0], createCircle = \"False\", createCircularSurface = \"False\") # id = 1");
+            script.AppendLine("circularArc(method = \"CenterStartAngle\", centerPoint = [0, 1.5, 0], startPoint = [-1, 0.5, 0], angleInDegrees = 45, anglePoint = [-2.5, 3.3, 0], createCircle = \"False\", createCircularSurface = \"False\") # id = 2");
+            // With createCircle set, the 45 degree angle does not appear in the result. The circle
+            // of radius about 1.41 is built as two 180 degree arcs, and they bound the surface.
+            script.AppendLine("circularArc(method = \"CenterStartAngle\", centerPoint = [0.5, 2, 0], startPoint = [-0.5, 1, 0], angleInDegrees = 45, anglePoint = [-0.7, 2, 0], createCircle = \"True\", createCircularSurface = \"True\") # id = 3");
+
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            // Each call adds a start point and an end point, giving 8 points; centre points are
+            // not counted. The curves are 3 single arcs plus the 2 half circles, giving 5.
+            Assert.AreEqual(DataCenter.Instance.GmPoints.Count, 8);
+            Assert.AreEqual(DataCenter.Instance.GmCurves.Count, 5);
+            Assert.AreEqual(DataCenter.Instance.GmSurfaces.Count, 1);
+            Assert.AreEqual(DataCenter.Instance.GlobalParameters.Count, 1);
+
+            var arcCurve1 = DataCenter.Instance.GmCurves[1] as GmCircularArcCurve;
+            Assert.AreEqual(arcCurve1.StartPoint.Location, new CcPoint3d(1.5, -1, 0));
+            Assert.AreEqual(Math.Round(arcCurve1.CcCircularArcCurve.AngleDegrees, 5), 135);
+            Assert.AreEqual(Math.Round(arcCurve1.CcCircularArcCurve.Radius, 5), 1);
+
+            // Global parameters are also read from id 1 onwards.
+            var param1 = DataCenter.Instance.GlobalParameters[1];
+            Assert.AreEqual(param1.Name, "alpha");
+            Assert.AreEqual(param1.ExpressionResult, 125);
+
+            var arcCurve2 = DataCenter.Instance.GmCurves[2] as GmCircularArcCurve;
+            Assert.AreEqual(Math.Round(arcCurve2.CcCircularArcCurve.AngleDegrees, 5), 125);
+            Assert.AreEqual(Math.Round(arcCurve2.CcCircularArcCurve.Radius, 5), 2);
+
+            var arcCurve3 = DataCenter.Instance.GmCurves[3] as GmCircularArcCurve;
+            Assert.AreEqual(Math.Round(arcCurve3.CcCircularArcCurve.AngleDegrees, 5), 45);
+
+            // The names follow the script's ids, not the collection indexes. The circle's arcs are
+            // curves 4 and 5, and the surface is the only one, at id 1.
+            var surface4 = DataCenter.Instance.GmSurfaces[1];
+            var arcCurve5 = DataCenter.Instance.GmCurves[4] as GmCircularArcCurve;
+            var arcCurve6 = DataCenter.Instance.GmCurves[5] as GmCircularArcCurve;
+            Assert.IsTrue(surface4.OuterBoundary.Edges.Contains(arcCurve5));
+            Assert.IsTrue(surface4.OuterBoundary.Edges.Contains(arcCurve6));
+            Assert.AreEqual(arcCurve5.ParentSurfaces.First(), surface4);
+            Assert.AreEqual(arcCurve6.ParentSurfaces.First(), surface4);
+            Assert.AreEqual(Math.Round(arcCurve5.CcCircularArcCurve.AngleDegrees, 5), 180);
+            Assert.AreEqual(Math.Round(arcCurve6.CcCircularArcCurve.AngleDegrees, 5), 180);
+
+            ScriptingCommon.UndoLastAndAsserts(true);
+        }
+    }
+}

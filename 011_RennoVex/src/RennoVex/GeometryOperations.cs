@@ -1,0 +1,9 @@
+namespace RennoVex;
+
+/// <summary>
+/// Holds no members.
+/// </summary>
+public class GeometryOperations
+{
+
+}

@@ -1,0 +1,4 @@
+namespace AtenaStudio.Preprocessor.Ifc.Import {
+	public sealed partial class IfcSharedImporter : IfcMainImporter {
+	}
+}

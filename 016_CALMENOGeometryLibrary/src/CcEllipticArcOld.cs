@@ -1,0 +1,70 @@
+namespace CALMENO.GeometryLibrary
+{
+    /// <summary>
+    /// Elliptic arc given as an ellipse plus start and end angles in radians. No ordering or range
+    /// is enforced on the angles.
+    /// </summary>
+    public struct CcEllipticArcOld
+    {
+        internal CcEllipse _ellipse;
+        internal double _startAngle;
+        internal double _endAngle;
+
+        public CcEllipticArcOld(CcEllipse ellipse, double startAngleRadians, double endAngleRadians)
+        {
+            _ellipse = ellipse;
+            _startAngle = startAngleRadians;
+            _endAngle = endAngleRadians;
+        }
+
+        public CcEllipse Ellipse
+        {
+            get => _ellipse;
+            set => _ellipse = value;
+        }
+
+        public double StartAngle
+        {
+            get => _startAngle;
+            set => _startAngle = value;
+        }
+
+        public double EndAngle
+        {
+            get => _endAngle;
+            set => _endAngle = value;
+        }
+        
+        /// <summary>
+        /// Degree views convert on every access; the stored value is always radians.
+        /// </summary>
+        public double StartAngleDegrees
+        {
+            get => _startAngle * CcSettings.RadiansToDegrees;
+            set => _startAngle = value * CcSettings.DegreesToRadians;
+        }
+
+        public double EndAngleDegrees
+        {
+            get => _endAngle * CcSettings.RadiansToDegrees;
+            set => _endAngle = value * CcSettings.DegreesToRadians;
+        }
+
+        /// <summary>
+        /// True only when the ellipse and both angles are all unset.
+        /// </summary>
+        public bool IsUnset => _ellipse.IsUnset
+                               && _startAngle == CcSettings.UnsetDouble
+                               && _endAngle == CcSettings.UnsetDouble;
+
+        /// <summary>
+        /// Angles need only be finite; any order or magnitude is accepted.
+        /// </summary>
+        public bool IsValid => _ellipse.IsValid
+                               && _startAngle.IsValidDouble()
+                               && _endAngle.IsValidDouble();
+
+        public static CcEllipticArcOld Unset =>
+            new CcEllipticArcOld(CcEllipse.Unset, CcSettings.UnsetDouble, CcSettings.UnsetDouble);
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using Rhino.Geometry;
+
+namespace CALMENO.GeometryLibrary
+{
+    /// <summary>
+    /// The values are implicit and Unknown is 0, the default of an unset field.
+    /// </summary>
+    [Serializable]
+    public enum PointRelation
+    {
+        Unknown,
+        Inside,
+        Outside,
+        OutOfPlane,
+        OnVertex,
+        OnEdge,
+        OnSurface
+    }
+}

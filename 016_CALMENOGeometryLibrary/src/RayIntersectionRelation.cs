@@ -1,0 +1,17 @@
+using System;
+using Rhino.Geometry;
+
+namespace CALMENO.GeometryLibrary
+{
+    /// <summary>
+    /// The values are implicit and Unknown is 0, the default of an unset field.
+    /// </summary>
+    [Serializable]
+    public enum RayIntersectionRelation
+    {
+        Unknown,
+        Boundary,
+        Inside,
+        Outside
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Collections.ObjectModel;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.Common;
+using AtenaStudio.Preprocessor.Data.Profiles;
+
+namespace AtenaStudio.Preprocessor.Data.Collections
+{
+    /// <summary>
+    /// Keeps the profiles with sorted sub-lists for rectangle and hollow rectangle profiles.
+    /// </summary>
+    [SerializeName("Profiles")]
+    [ClassDisplayString("Profiles", ResourceType = typeof(Localization.Collections))]
+    public sealed class ProfilesCollection : PreprocessorCollectionWithSubCollections<Profile>
+    {
+        private ObservableCollection<RectangleProfile> _rectangleProfiles = new ObservableCollection<RectangleProfile>();
+        private ObservableCollection<RectangleHollowProfile> _rectangleHollowProfiles = new ObservableCollection<RectangleHollowProfile>();
+
+        public ProfilesCollection()
+            : base(CollectionDataTypes.ProfilesCollection)
+        {
+        }
+
+        public ObservableCollection<RectangleProfile> RectangleProfiles
+        {
+            get { return _rectangleProfiles; }
+        }
+
+        public ObservableCollection<RectangleHollowProfile> RectangleHollowProfiles
+        {
+            get { return _rectangleHollowProfiles; }
+        }
+
+        /// <summary>
+        /// Profiles of other kinds are kept only in the main list; unlike materials, no exception
+        /// is thrown for them.
+        /// </summary>
+        protected override void OnMainColectionItemAdded(object item)
+        {
+            int id = ((Preprocessor.Interfaces.IProjectEntity)item).Id;
+
+            if (item is RectangleProfile)
+            {
+                this.AddOrInsert<RectangleProfile>(id, item, _rectangleProfiles);
+            }
+            else if (item is RectangleHollowProfile)
+            {
+                this.AddOrInsert<RectangleHollowProfile>(id, item, _rectangleHollowProfiles);
+            }
+        }
+
+        protected override void OnMainColectionItemRemoved(object item)
+        {
+            if (item is RectangleProfile)
+            {
+                _rectangleProfiles.Remove(item as RectangleProfile);
+            }
+            else if (item is RectangleHollowProfile)
+            {
+                _rectangleHollowProfiles.Remove(item as RectangleHollowProfile);
+            }
+        }
+
+        /// <summary>
+        /// The branch is chosen by the old item's type, and the generic Update does the in-place
+        /// swap in that sub-list.
+        /// </summary>
+        protected override void OnMainColectionItemReplaced(object newItem, object oldItem)
+        {
+            if (oldItem is RectangleProfile)
+            {
+                this.Update<RectangleProfile>(newItem, oldItem, _rectangleProfiles);
+            }
+            else if (oldItem is RectangleHollowProfile)
+            {
+                this.Update<RectangleHollowProfile>(newItem, oldItem, _rectangleHollowProfiles);
+            }
+        }
+
+        /// <summary>
+        /// Both sub-lists are cleared to stay in step with the emptied main list.
+        /// </summary>
+        protected override void OnMainCollectionCleared()
+        {
+            _rectangleProfiles.Clear();
+            _rectangleHollowProfiles.Clear();
+        }
+
+        /// <summary>
+        /// All four profile types can be saved, even though only two have sub-lists.
+        /// </summary>
+        protected override void AddAllSerializableItemTypes()
+        {
+            this.SerializableItemTypes.Clear();
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.RectangleProfileEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.RectangleHollowProfileEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.CircleHollowProfileEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.CircleProfileEntity));
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using System.Linq;
+
+using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.Materials;
+using AtenaStudio.Preprocessor.Data.Sets;
+using AtenaStudio.Preprocessor.Data.TimeDependentFunctions.Decomposed;
+using AtenaStudio.Preprocessor.Data.TimeDependentFunctions.Formulated;
+
+using CALMENO.GeometryLibrary;
+
+namespace AtenaStudio.Preprocessor.Data.Common;
+
+public static class CollectionDataTypesMap {
+    public static Dictionary<EntityDataTypes, IEnumerable<CollectionDataTypes>> Dictionary = new Dictionary<EntityDataTypes, IEnumerable<CollectionDataTypes>>() {
+        { EntityDataTypes.Void, new CollectionDataTypes[]{ CollectionDataTypes.Undefined} }
+    };
+
+    /// <summary>
+    /// Reverse lookup: returns every entity type whose collection list contains the given
+    /// collection, in dictionary order; an empty list if none match.
+    /// </summary>
+    public static List<EntityDataTypes> Convert(CollectionDataTypes type) {
+        var outTypes = new List<EntityDataTypes>();
+        foreach(var pair in Dictionary) {
+            if(pair.Value.Contains(type)) {
+                outTypes.Add(pair.Key);
+            }
+        }
+        return outTypes;
+    }
+    public static IEnumerable<CollectionDataTypes> Convert(EntityDataTypes type) {
+        // Throws KeyNotFoundException for an entity type that has no entry in Dictionary.
+        return Dictionary[type];
+    }
+    public static IEnumerable<CollectionDataTypes> Convert(object obj) {
+        // A null object maps to Undefined instead of being resolved through EntityDataTypesMap.
+        if(obj == null) {
+            return new CollectionDataTypes[]{ CollectionDataTypes.Undefined };
+        }
+        return Dictionary[EntityDataTypesMap.Convert(obj)];
+    }
+    /// <summary>
+    /// Merges the collections of all given entity types with duplicates removed, keeping first-seen
+    /// order; null input gives null, not an empty list.
+    /// </summary>
+    public static List<CollectionDataTypes> Convert(IEnumerable<EntityDataTypes> types) {
+        if(types == null) { return null; }
+
+        var outTypes = new List<CollectionDataTypes>();
+        foreach(var i in types) {
+            foreach(var j in Dictionary[i]) {
+                if(!outTypes.Contains(j)) {
+                    outTypes.Add(j);
+                }
+            }
+        }
+        return outTypes;
+    }
+    /// <summary>
+    /// Unlike the entity-to-collection overload, this one keeps duplicates, so an entity type
+    /// shared by two given collections appears twice.
+    /// </summary>
+    public static List<EntityDataTypes> Convert(IEnumerable<CollectionDataTypes> types) {
+        if(types == null) { return null; }
+
+        var outTypes = new List<EntityDataTypes>();
+        foreach(var i in types) {
+            outTypes.AddRange(Convert(i));
+        }
+        return outTypes;
+    }
+
+    /// <summary>
+    /// Matching is case-insensitive through ToLower; a null string throws. Any unrecognised name
+    /// gives Undefined.
+    /// </summary>
+    public static CollectionDataTypes Convert(string collectionText) {
+        switch(collectionText.ToLower()) {
+            case "globalparameters":
+                return CollectionDataTypes.GlobalParameters;
+            case "points":
+                return CollectionDataTypes.Points;
+            case "curves":
+                return CollectionDataTypes.Curves;
+            case "surfaces":
+                return CollectionDataTypes.Surfaces;
+            case "solids":
+                return CollectionDataTypes.Solids;
+            case "interfaces2d":
+                return CollectionDataTypes.Interfaces2D;
+            case "interfaces3d":
+                return CollectionDataTypes.Interfaces3D;
+            case "gmgroups":
+                return CollectionDataTypes.GMGroups;
+            case "materials":
+                return CollectionDataTypes.Materials;
+            // All element-type family names share the single ElementTypes collection, so
+            // converting back cannot recover which name was used.
+            case "betypes":
+            case "retypes":
+            case "springtypes":
+            case "interfacetypes":
+            case "elementtypes":
+                return CollectionDataTypes.ElementTypes;
+            case "boundaryconditions":
+                return CollectionDataTypes.BoundaryConditions;
+            case "loadcases":
+                return CollectionDataTypes.LoadCases;
+            case "selections":
+                return CollectionDataTypes.Selections;
+            case "solutionparameters":
+                return CollectionDataTypes.SolutionParameters;
+            case "tasks":
+                return CollectionDataTypes.Tasks;
+            case "functions":
+                return CollectionDataTypes.Functions;
+            case "constructionprocesses":
+                return CollectionDataTypes.ConstructionProcesses;
+        }
+
+        return CollectionDataTypes.Undefined;
+    }
+}

@@ -1,0 +1,255 @@
+using AtenaStudio.Common.Validation;
+using AtenaStudio.Localization;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Materials;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Resources;
+using AtenaStudio.Preprocessor.Settings;
+using System;
+using System.Collections.Generic;
+using System.Windows.Media.Media3D;
+
+namespace AtenaStudio.Preprocessor.Data.ElementTypes {
+    public static class RETypeConstants {
+
+        #region Fields
+
+        public static readonly Dictionary<string, object> DefaultValues =
+            new Dictionary<string, object> {
+            };
+
+        public static readonly Dictionary<string, object> DefaultValuesBar =
+           new Dictionary<string, object> {
+           };
+
+
+        public static readonly Dictionary<string, object> DefaultValuesMesh =
+           new Dictionary<string, object> {
+           };
+
+        /// <summary>
+        /// Tendons start with a tension force of 0.0.
+        /// </summary>
+        public static readonly Dictionary<string, object> DefaultValuesTendon =
+            new Dictionary<string, object> {
+                { nameof(GeometryTruss.TensionForce) , 0.0 },
+            };
+
+        public static readonly Dictionary<string, object> DefaultValuesAxisymmetricTypes =
+            new Dictionary<string, object> {
+            };
+
+        #region Element types
+        public static EntityDataTypes[] REType_2d_3d = {
+            EntityDataTypes.DT_ELE_TENDON,
+            EntityDataTypes.DT_ELE_TRUSS,
+            EntityDataTypes.DT_ELE_MEMBRANE,
+        };
+
+        /// <summary>
+        /// Tendons are left out of the axisymmetric list; only truss and membrane are offered
+        /// there.
+        /// </summary>
+        public static EntityDataTypes[] REType_Axisymetric = {
+            EntityDataTypes.DT_ELE_TRUSS,
+            EntityDataTypes.DT_ELE_MEMBRANE,
+        };
+
+        #endregion // Element types
+
+        #region Geometry types
+        public static ElementGeometryType[] ElementGeometryTypes_2d_3d_Axisymmetric = {
+            ElementGeometryType.GeometryTruss,
+            ElementGeometryType.Geometry2D
+        };
+        #endregion // Geometry types
+
+        // Target types
+
+        public static GmObjectType[] GmTargetTypes_2d = new GmObjectType[] { GmObjectType.Curve, GmObjectType.Surface };
+        public static GmObjectType[] GmTargetTypes_3d = new GmObjectType[] { GmObjectType.Curve, GmObjectType.Surface };
+        /// <summary>
+        /// Axisymmetric reinforcement targets only curves, although the circumferential bar itself
+        /// sets a point target.
+        /// </summary>
+        public static GmObjectType[] GmTargetTypes_Axisymmetric = new GmObjectType[] { GmObjectType.Curve };
+
+        // Rules
+
+        public static RulesCollection Rules = new RulesCollection() {
+			{ nameof(REType.RebarPropertiesReference), new HashSet<RuleRecord>() {
+				Rule.CallValidImmediate(),
+			} },
+			{ nameof(REType.Material), new HashSet<RuleRecord>() {
+				Rule.IsNull(true,null, null),
+                Rule.RecordMethodCall(ErrorType.Error, (t, p) => validateMaterial(t, p), null) ,
+			} },
+		};
+
+        /// <summary>
+        /// Each calculator field passes only while the validated curve type has IsCalculator set;
+        /// otherwise it reports EnabledUnchecked.
+        /// </summary>
+        public static RulesCollection RulesBar = new RulesCollection() {
+			{ nameof(RECurveType.UseVariableCrossSection), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(RECurveType.NumProfiles), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(RECurveType.MinCrossSectionArea), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,			
+			} },
+			{ nameof(RECurveType.MaxCrossSectionArea), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(RECurveType.ProfileArea), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(RECurveType.ProfileDiameter), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+		};
+        public static RulesCollection RulesMesh = new RulesCollection() {
+			{ nameof(REMeshType.UseVariableCrossSection), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(REMeshType.MCRotationAngle), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(REMeshType.MinCrossSectionArea), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(REMeshType.MaxCrossSectionArea), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(REMeshType.ReinforcingPercent), new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(REMeshType.ProfileArea), new HashSet<RuleRecord> () {
+				 Rule.RecordMethodCall(ErrorType.Error, (t,p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(REMeshType.ProfileDiameter), new HashSet<RuleRecord> () {
+				 Rule.RecordMethodCall(ErrorType.Error, (t,p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+			} },
+		};
+        public static RulesCollection RulesTendon = new RulesCollection() {
+			{ nameof(REType.Material), new HashSet<RuleRecord>() {
+				Rule.IsNull(true,null, null),
+			} },
+		};
+
+        /// <summary>
+        /// Axisymmetric types must have both normal direction components equal to 0.0.
+        /// </summary>
+        public static RulesCollection RulesAxisymmetricTypes = new RulesCollection() {
+			{ nameof(REType.DirNormJy), new HashSet<RuleRecord>() {
+				Rule.RecordEqual(ErrorType.Error, 0.0, Validation.EnabledUnchecked) ,
+			} },
+			{ nameof(REType.DirNormJz), new HashSet<RuleRecord>() {
+				Rule.RecordEqual(ErrorType.Error, 0.0, Validation.EnabledUnchecked) ,
+			} },
+		};
+
+        #endregion // Fields
+
+        #region Methods
+
+        /// <summary>
+        /// Thermal analysis never offers reinforcement, so an empty array is returned for any
+        /// space.
+        /// </summary>
+        public static EntityDataTypes[] GetAvailableREType(AnalysisType analysisType, SpaceType spaceType) {
+            if (analysisType == AnalysisType.Thermal) {
+                return new EntityDataTypes[0];
+            }
+
+            switch (spaceType) {
+                case SpaceType.Space3D:
+                case SpaceType.Space2D:
+                    return REType_2d_3d;
+                case SpaceType.Axissymetric:
+                    return REType_Axisymetric;
+                default:
+                    throw new NotImplementedException();
+            }
+        }
+
+        public static GmObjectType[] GetAvailableGmTargetTypes(SpaceType spaceType) {
+            switch (spaceType) {
+                case SpaceType.Space3D:
+                    return GmTargetTypes_3d;
+                case SpaceType.Space2D:
+                    return GmTargetTypes_2d;
+                case SpaceType.Axissymetric:
+                    return GmTargetTypes_Axisymmetric;
+                default:
+                    throw new System.NotImplementedException();
+            }
+        }
+
+        public static ElementGeometryType[] GetAvailableElementGeometryTypes(SpaceType spaceType) {
+            switch (spaceType) {
+                case SpaceType.Space3D:
+                case SpaceType.Space2D:
+                case SpaceType.Axissymetric:
+                    return ElementGeometryTypes_2d_3d_Axisymmetric;
+                default:
+                    throw new NotImplementedException();
+            }
+        }
+
+        #region Validations
+
+        /// <summary>
+        /// Returns false when the validated object is not an RECurveType, so every mesh rule using
+        /// this check fails for REMeshType unless it derives from RECurveType.
+        /// </summary>
+        static bool isCalculatorChecked(ErrorType errorType, object param) {
+            var parentObject = (ActiveState.ValidatedObject as RECurveType);
+            if (parentObject == null) return false;
+            return parentObject.IsCalculator;
+        }
+
+        /// <summary>
+        /// Validates the param value as the material, unlike the interface version that reads it
+        /// from the validated object.
+        /// </summary>
+        static bool validateMaterial(ErrorType errorType, object param) {
+            Validator.ClearMessages();
+
+            var material = param as Material;
+            if (material == null) {
+                Validator.BuildMessages(errorType, Validation.NotNullRequired);
+                return false;
+            }
+
+            // Reinforcement, steel and elastic materials are accepted, yet the error names only
+            // ReinforcementMaterial.
+            if (material is ReinforcementMaterial || material is SteelMaterial || material is ElasticMaterial) {
+                //check the validity of the material
+                var old = ActiveState.ValidatedObject;
+                bool isMaterialValid = material.IsValid;
+                ActiveState.ValidatedObject = old;
+                if (!isMaterialValid) {
+                    Validator.BuildMessages(errorType, Validation.ValueValid);
+                    return false;
+                }
+            } else {
+                Validator.BuildMessages(errorType, string.Format(Validation.MustBETypeOf, AttributeHelper.GetClassDisplayString(typeof(ReinforcementMaterial))));
+                return false;
+            }
+
+
+            return true;
+        }
+
+        #endregion // Validations
+        #endregion // Methods
+    }
+}

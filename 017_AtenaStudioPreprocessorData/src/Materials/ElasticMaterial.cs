@@ -1,0 +1,63 @@
+using System.Xml;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Localization;
+
+namespace AtenaStudio.Preprocessor.Data.Materials
+{
+    /// <summary>
+    /// The SerializeName value is the XML element name that Serialize writes for this material.
+    /// Changing it alters the saved project format.
+    /// </summary>
+    [SerializeName("ElasticMaterial")]
+    [ClassDisplayString("Elastic material")]
+    public sealed class ElasticMaterial : Material
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="ElasticMaterial"/> class.
+        /// </summary>
+        /// <param name="name">The name.</param>
+        /// <param name="isMine">Indicating whether the instance is mine.</param>
+        public ElasticMaterial(string name, bool isMine = false)
+            : base(MaterialType.Elastic, name, isMine)
+        {
+        }
+
+        /// <summary>
+        /// Copying constructor
+        /// </summary>
+        /// <param name="elastic"></param>
+        /// <param name="cloneType"></param>
+        public ElasticMaterial(ElasticMaterial elastic, CloneTypes cloneType)
+            : base(elastic, cloneType)
+        { }
+
+        /// <summary>
+        /// Keeps the elastic subtype on copy; cloneType is passed on to the base copy constructor.
+        /// </summary>
+        public override Material CreateClone(CloneTypes cloneType)
+        {
+            return new ElasticMaterial(this, cloneType);
+        }
+        
+
+        #region Methods
+
+        /// <summary>
+        /// Serialize instance to the XML file.
+        /// </summary>
+        /// <param name="writer">The XML writer.</param>
+        public override void Serialize(XmlWriter writer)
+        {
+            // Reads the element name from the runtime type's SerializeName attribute, so the base
+            // data is wrapped in an "ElasticMaterial" element.
+            SerializeNameAttribute attribute = AttributeHelper.GetAttribute<SerializeNameAttribute>(this.GetType(), true);
+            writer.WriteStartElement(attribute.Name);
+            base.Serialize(writer);
+            writer.WriteEndElement();
+        }
+
+        #endregion
+    }
+}

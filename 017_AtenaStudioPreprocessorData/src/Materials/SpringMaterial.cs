@@ -1,0 +1,46 @@
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Helpers;
+using System.Xml;
+
+namespace AtenaStudio.Preprocessor.Data.Materials
+{
+    /// <summary>
+    /// Element name for XML comes from SerializeName, read back in Serialize.
+    /// </summary>
+    [SerializeName("SpringMaterial")]
+    [ClassDisplayString("Spring material")]
+    public sealed class SpringMaterial : Material
+    {
+        public SpringMaterial(string name, bool isMine = false) : base(MaterialType.Spring, name, isMine)
+        {
+        }
+
+        public SpringMaterial(SpringMaterial springMaterial, CloneTypes cloneType)
+            : base(springMaterial, cloneType)
+        {
+        }
+
+        /// <summary>
+        /// Clones through the copy constructor so the result stays a SpringMaterial.
+        /// </summary>
+        public override Material CreateClone(CloneTypes cloneType)
+        {
+            return new SpringMaterial(this, cloneType);
+        }
+
+        /// <summary>
+        /// The base content is written inside an element named by this type's SerializeName
+        /// attribute, looked up from the runtime type.
+        /// </summary>
+        public override void Serialize(XmlWriter writer)
+        {
+            var attr = AttributeHelper.GetAttribute<SerializeNameAttribute>(GetType(), true);
+            writer.WriteStartElement(attr.Name);
+
+            base.Serialize(writer);
+
+            writer.WriteEndElement();
+        }
+    }
+}

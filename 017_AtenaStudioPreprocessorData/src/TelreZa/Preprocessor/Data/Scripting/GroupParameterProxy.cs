@@ -1,0 +1,258 @@
+using TelreZa.Preprocessor.Data.Scripting;
+using TelreZa.Preprocessor.Data.Storage;
+using TelreZa.Preprocessor.Data.Templating;
+using TelreZa.Preprocessor.Helpers;
+using TelreZa.Preprocessor.Settings;
+using TelreZa.Utils;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Dynamic;
+using System.IO;
+using System.Linq;
+
+namespace TelreZa.Preprocessor.Data.Scripting
+{
+	/// <summary>
+	/// Script-facing dynamic wrapper over ActiveState.GroupTemplateParameter; function and
+	/// Python-object calls act on ActiveState.PluginObject instead.
+	/// </summary>
+	public class GroupParameterProxy : AbstractCommonProxy
+	{
+		#region Constructors
+
+		public GroupParameterProxy() { }
+
+		#endregion
+
+		public Dictionary<string, Dictionary<string, double>> SectionDatabase { get; set; }
+
+		/// <summary>
+		/// Reads a JSON file of name-to-values maps from the roaming plugin database folder into
+		/// SectionDatabase and also returns the raw text.
+		/// </summary>
+		public string LoadJSONFile(string fileName)
+		{
+			var allText = File.ReadAllText(AppFoldersHelper.PreprocessorTemplatesRoamingFolder + @"Plugins\Files\Databases\" + fileName);
+			var profiles = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, double>>>(allText);
+			SectionDatabase = profiles;
+			return allText;
+		}
+
+		#region Methods
+
+		public override bool TryGetMember(GetMemberBinder binder, out object result)
+		{
+			var xres = base.TryGetMember(binder, out result);
+			if (xres) return true;
+
+			result = this;
+
+			// Clearing the selections on every access keeps a stale member name from routing a
+			// later call.
+			var parameter = ActiveState.GroupTemplateParameter as Data.Templating.GroupTemplateParameter<Plugin>;
+
+			_parameters = null;
+			_memberName = null;
+
+			switch (binder.Name)
+			{
+				case "Parameters":
+					_parameters = parameter.Parameters;
+					return true;
+				case "Name":
+					result = parameter.Name;
+					return true;
+				case "IsValid":
+					result = parameter.IsValid;
+					return true;
+				// The file folder depends on whether the parent plugin is the user's own.
+				case "GetFilesPath":
+					result = TemplatesManager.GetPluginFileDirectoryPath(parameter.ParentObject.IsMine);
+					return true;
+				case "SavePlugin":
+					_memberName = binder.Name;
+					return true;
+				case "AddFunction":
+					_memberName = binder.Name;
+					return true;
+				case "DeleteFunction":
+					_memberName = binder.Name;
+					return true;
+				case "Deserializing":
+					result = ActiveState.Deserializing;
+					return true;
+				case "GetPythonObject":
+				case "SavePythonObject":
+				case "SetSerializeFormat":
+				case "ClearPythonObjects":
+					this._memberName = binder.Name;
+					return true;
+				case "SerializeFormat":
+					result = parameter.ParentObject.SavedPythonObjectsFormat;
+					return true;
+				default:
+					return false;
+			}
+		}
+
+		public override bool TryInvoke(InvokeBinder binder, object[] args, out object result)
+		{
+			var xres = base.TryInvoke(binder, args, out result);
+			if (xres) return true;
+
+			result = null;
+
+			if (_parameters != null && _parameters.Count > 0 && args.Length == 1)
+			{
+				string parameterKey = args[0] as string;
+				if (_parameters.ContainsKey(parameterKey))
+				{
+					result = _parameters[parameterKey];
+					return true;
+				}
+				else
+				{
+					// When the dictionary key misses, the search falls back to each parameter's
+					// Key; no match still returns true with a null result.
+					result = _parameters.Values.FirstOrDefault((param) => param.Key == parameterKey);
+					return true;
+				}
+			}
+
+			if (args.Length == 1 && _memberName == "AddFunction")
+			{
+				var name = args[0].ToString();
+				// Outside a running plugin there is nothing to register the function on, so the
+				// call is reported as unhandled.
+				if (!(ActiveState.PluginObject is Plugin plugin))
+				{
+					//in python delegate execution
+					return false;
+				}
+
+				if (plugin.Parameters.TryGetValue(name, out var param) && param is FunctionTemplateParameter<Plugin> parameter)
+				{
+					// An unsaved plugin has Id 0, so the id it will receive is used to prefix the
+					// function name, e.g. "12_Load".
+					var id = plugin.Id == 0 ? DataCenter.Instance.Plugins.NextId : plugin.Id;
+
+					var func = parameter.Function;
+
+					var functionName = id.ToString() + "_" + param.Name;
+
+					//check for duplicated name
+					if (DataCenter.Instance.AmFunctions.Values.FirstOrDefault((f) => f.Name == functionName) != null)
+					{
+						functionName = functionName.GetSuitableName(DataCenter.Instance.AmFunctions.Values.Select((f) => f.Name));
+					}
+
+					// Id 0 marks a function not yet stored, which is then added under the
+					// generated name.
+					if (func.Id == 0)
+					{
+						func.Name = functionName;
+						DataCenter.Instance.AmFunctions.Add(func);
+					}
+					else if (!DataCenter.Instance.AmFunctions.Contains(func)) //generator may be duplicated
+					{
+						// A stored function missing from the collection is cloned from the
+						// template plugin of the same name, so the copy does not share the
+						// original.
+						var newPlugin = TemplatesManager.Plugins.FirstOrDefault((p) => p.Name == plugin.Name);
+						if (newPlugin != null && newPlugin.Parameters.TryGetValue(param.Name, out var newparam) && newparam is FunctionTemplateParameter<Plugin>)
+						{
+							var newfunc = func.CreateClone(Base.CloneTypes.FullObject);
+							newfunc.Name = functionName;
+
+							DataCenter.Instance.AmFunctions.Add(newfunc);
+							(param as FunctionTemplateParameter<Plugin>).SetFunction(newfunc);
+						}
+					}
+					return true;
+				}
+			}
+
+			if (args.Length == 1 && _memberName == "DeleteFunction")
+			{
+				var name = args[0].ToString();
+				// Only the first function with the given name is removed; an unknown name still
+				// returns true.
+				foreach (var item in DataCenter.Instance.AmFunctions)
+				{
+					if (item.Name == name)
+					{
+						DataCenter.Instance.AmFunctions.Remove(item.Id);
+						break;
+					}
+				}
+				return true;
+			}
+
+			//Python interaction
+			if (args.Length == 0 && _memberName == "SavePlugin")
+			{
+				// Saving is deferred: the plugin is written when the running undoable command is
+				// cancelled, and only for a plugin that already has an Id.
+				if (ActiveState.ExecutingCommand is Commands.UndoableCommand command && (ActiveState.PluginObject as Plugin).Id > 0)
+				{
+					//Reload the saved version of the plugin
+					Action<Commands.CommandStamp> undoCastling = (s) =>
+					{
+						DataCenter.Instance.Plugins.Save(ActiveState.PluginObject as Plugin, s);
+					};
+					command.ReplaceCloneAfterCancel(command.Stamp, undoCastling);
+				}
+				return true;
+			}
+
+			// Stored objects are kept as strings under their name; a repeated name overwrites the
+			// earlier content.
+			if (args.Length == 2 && _memberName == "SavePythonObject")
+			{
+				var name = args[0].ToString();
+				var content = args[1].ToString();
+
+
+				(ActiveState.PluginObject as Plugin).SavedPythonObjects[name] = content;
+
+				return true;
+			}
+			// An unknown name returns false rather than null.
+			if (args.Length == 1 && _memberName == "GetPythonObject")
+			{
+				var name = args[0].ToString();
+
+				if (!(ActiveState.PluginObject as Plugin).SavedPythonObjects.ContainsKey(name))
+				{
+					return false;
+				}
+				result = (ActiveState.PluginObject as Plugin).SavedPythonObjects[name];
+				return true;
+			}
+
+			if (args.Length == 0 && _memberName == "ClearPythonObjects")
+			{
+				(ActiveState.PluginObject as Plugin).SavedPythonObjects.Clear();
+				return true;
+			}
+
+			if (args.Length == 1 && _memberName == "SetSerializeFormat")
+			{
+
+				(ActiveState.PluginObject as Plugin).SavedPythonObjectsFormat = args[0].ToString();
+				return true;
+			}
+
+			return false;
+		}
+
+		#endregion
+
+		#region Data members
+
+		private Dictionary<string, TemplateParameter<Plugin>> _parameters;
+
+		#endregion
+	}
+}
