@@ -8,7 +8,7 @@ using System.Text;
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
     [TestClass]
-    public class ScriptingGeometry
+    public partial class ScriptingGeometry
     {
         [TestMethod]
         public void DeleteInterface3dBetweenTwoSurfaces()

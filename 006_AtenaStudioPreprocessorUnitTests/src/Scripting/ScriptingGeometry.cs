@@ -14,7 +14,7 @@ using AtenaStudio.Localization;
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
     [TestClass]
-    public class ScriptingGeometry
+    public partial class ScriptingGeometry
     {
         private TestContext testContextInstance;
 

@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// coefficients against the literals in the XML.
     /// </summary>
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         /// <summary>
         /// Checks that an initial stress on a solid keeps all three axes after the round trip. That

@@ -17,7 +17,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// store.
     /// </summary>
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         /// <summary>
         /// Checks that an initial velocity keeps its activation flags, its unit per axis and its

@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
   /// loading, so the tests do not depend on the order they run in.
   /// </summary>
   [TestClass]
-  public class DeserializeAmConditions
+  public partial class DeserializeAmConditions
   {
     /// <summary>
     /// Covers a distributed load on a surface: the three axis switches, the force and distance

@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// activation and function link through a load, save and reload cycle.
     /// </summary>
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         [TestMethod]
         public void DeserializeAmNeumannHumidity()

@@ -12,7 +12,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         [TestMethod]
         public void DeserializeAmAccelerations()

@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// not depend on the order in which tests run.
     /// </summary>
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         [TestMethod]
         public void DeserializeAmNeumannTemperature()

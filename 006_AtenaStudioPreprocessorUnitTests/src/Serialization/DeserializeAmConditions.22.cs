@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// Deserialization tests of conditions
     /// </summary>
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         /// <summary>
         /// Test AmRotation

@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// DataCenter singleton.
     /// </summary>
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         [TestMethod]
         public void DeserializeAmTemperature()

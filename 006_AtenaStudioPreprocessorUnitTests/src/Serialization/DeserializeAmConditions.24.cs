@@ -9,7 +9,7 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization;
 
 [TestClass]
-public class DeserializeAmConditions
+public partial class DeserializeAmConditions
 {
     /// <summary>
     /// Per-volume weight on two surfaces must keep its three direction switches, units and

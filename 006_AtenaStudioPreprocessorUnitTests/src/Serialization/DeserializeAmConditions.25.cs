@@ -9,7 +9,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// save and reload cycle.
     /// </summary>
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         /// <summary>
         /// Tests deserialization of AmChlorides and AmCarbonation Generators.

@@ -9,7 +9,7 @@ using System.Text;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         [TestMethod]
         public void DeserializeAmMoistureTemperatureBoundary_Generators()

@@ -9,7 +9,7 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         [TestMethod]
         public void DeserializeAmASR_Generators()

@@ -13,7 +13,7 @@ using AtenaStudio.Preprocessor.UnitTests;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         [TestMethod]
         public void DeserializeAmASR()

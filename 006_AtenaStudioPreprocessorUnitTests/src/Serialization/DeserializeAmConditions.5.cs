@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 	/// the helper to replace all previous model data.
 	/// </summary>
 	[TestClass]
-	public class DeserializeAmConditions
+	public partial class DeserializeAmConditions
 	{
 		/// <summary>
 		/// Test method to check deserialization of AmDirichletHumidity.

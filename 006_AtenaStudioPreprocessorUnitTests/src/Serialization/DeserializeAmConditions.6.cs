@@ -11,7 +11,7 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         [TestMethod]
         public void DeserializeAmDisplacements()

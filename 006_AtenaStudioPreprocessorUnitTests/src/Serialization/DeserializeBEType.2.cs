@@ -29,7 +29,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// through load, save and load, and asserts on the objects left in DataCenter.Instance.
     /// </summary>
     [TestClass]
-    public class DeserializeBEType
+    public partial class DeserializeBEType
     {
         /// <summary>
         /// Covers one axisymmetric column type with a thickness. After the round trip it checks

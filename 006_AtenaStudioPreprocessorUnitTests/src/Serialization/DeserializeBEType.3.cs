@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization;
 /// the first load therefore still fails here.
 /// </summary>
 [TestClass]
-public class DeserializeBEType
+public partial class DeserializeBEType
 {
     /// <summary>
     /// The geometry is four hexahedral solids built the same way. Each has 8 points, 12 line

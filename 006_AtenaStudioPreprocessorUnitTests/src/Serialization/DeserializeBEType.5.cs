@@ -11,7 +11,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// project XML.
     /// </summary>
     [TestClass()]
-    public class DeserializeBEType
+    public partial class DeserializeBEType
     {
         /// <summary>
         /// This test covers a 3D curved beam whose orientation is reversed and whose orientation

@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// and the asserts check what came back.
     /// </summary>
     [TestClass]
-    public class DeserializeBEType
+    public partial class DeserializeBEType
     {
         /// <summary>
         /// Covers one slab type shared by a planar surface bounded by two circular arcs and a

@@ -20,7 +20,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 	/// load, so a property lost on saving fails here just as one lost on loading does.
 	/// </summary>
 	[TestClass]
-	public class DeserializeBEType
+	public partial class DeserializeBEType
 	{
 		[TestMethod]
 		public void DeserializeBEType_Beam3d()

@@ -17,7 +17,7 @@ using static AtenaStudio.Preprocessor.Common.UnitsConverter;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     [TestClass]
-    public class DeserializeBEType
+    public partial class DeserializeBEType
     {
         [TestMethod]
         public void DeserializeBEType_Shell3d()

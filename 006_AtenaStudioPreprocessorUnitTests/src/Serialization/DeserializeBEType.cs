@@ -11,7 +11,7 @@ using System.Windows.Media;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     [TestClass]
-    public class DeserializeBEType
+    public partial class DeserializeBEType
     {
         [TestMethod]
         public void DeserializeBEType_2d_Thickness()

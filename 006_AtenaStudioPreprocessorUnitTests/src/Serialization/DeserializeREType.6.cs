@@ -11,7 +11,7 @@ using System.Text;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization;
 
 [TestClass]
-public class DeserializeREType
+public partial class DeserializeREType
 {
     [TestMethod]
     public void DeserializeReinforcingCircumferentialMembraneType()

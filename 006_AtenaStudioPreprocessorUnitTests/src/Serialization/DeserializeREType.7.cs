@@ -31,7 +31,7 @@ using System.Windows.Media;
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     [TestClass]
-    public class DeserializeREType
+    public partial class DeserializeREType
     {
         [TestMethod]
         public void DeserializeRERadialMembraneType()

@@ -12,7 +12,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// Round-trip test for reinforcing bar types whose bond law comes from a sub-generator.
     /// </summary>
     [TestClass]
-    public class DeserializeREType
+    public partial class DeserializeREType
     {
         [TestMethod]
         public void DeserializeREBarType_SubGenerators()

@@ -1,4 +1,4 @@
-namespace TelreZa.Graphics
+namespace AtenaStudio.Graphics
 {
     public enum PredefinedView
     {

@@ -3,21 +3,21 @@ using System.IO;
 using System.Windows;
 using System.Xml.Linq;
 using CALMENO.GeometryLibrary;
-using TelreZa.Utils;
+using AtenaStudio.Utils;
 using ColorConverter = System.Windows.Media.ColorConverter;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Processing;
 using SixLabors.ImageSharp.PixelFormats;
-using TelreZa.ObjectModel;
+using AtenaStudio.ObjectModel;
 using RennoVex;
-using OpenGLControl = TelreZa.UserInterface.OpenGLControl;
+using OpenGLControl = AtenaStudio.UserInterface.OpenGLControl;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
-using TelreZa.Graphics.ArcBallRotation;
-using TelreZa.UserInterface;
+using AtenaStudio.Graphics.ArcBallRotation;
+using AtenaStudio.UserInterface;
 
-namespace TelreZa.Graphics
+namespace AtenaStudio.Graphics
 {
 	/// <summary>
 	/// Base for OpenGL scenes: owns the arcball and the trial and demo texture handles, and raises

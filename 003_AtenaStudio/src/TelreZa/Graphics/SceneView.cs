@@ -1,12 +1,12 @@
 using System.Xml;
 using System.Xml.Linq;
-using TelreZa.UserInterface;
+using AtenaStudio.UserInterface;
 using RennoVex;
-using TelreZa.ObjectModel;
-using TelreZa.ViewModel;
+using AtenaStudio.ObjectModel;
+using AtenaStudio.ViewModel;
 using System.Linq;
 
-namespace TelreZa.Graphics
+namespace AtenaStudio.Graphics
 {
     /// <summary>
     /// A named saved view. The scene is null for views made with the title constructor, and

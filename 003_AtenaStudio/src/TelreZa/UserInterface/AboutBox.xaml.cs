@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
 	public partial class AboutBox : Window
 	{

@@ -1,8 +1,8 @@
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using TelreZa.ViewModel;
+using AtenaStudio.ViewModel;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// Interaction logic for AnalysisControlView.xaml

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
 	/// <summary>
 	/// Attached property that lets a view model close a dialog by binding to DialogResult, which is

@@ -1,8 +1,8 @@
-using TelreZa.Graphics.ColorScale;
+using AtenaStudio.Graphics.ColorScale;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// Interaction logic for ColorScalePropertiesView.xaml

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Data;
 using System.Windows.Media;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
 	[ValueConversion(typeof(Color), typeof(Brush))]
 	public class ColorToBrushConverter : IValueConverter

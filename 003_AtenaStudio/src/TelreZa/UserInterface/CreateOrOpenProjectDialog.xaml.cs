@@ -1,8 +1,8 @@
-using TelreZa.ViewModel;
+using AtenaStudio.ViewModel;
 using System;
 using System.Windows;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// CreateOrOpenProjectDialog.xaml 的交互逻辑

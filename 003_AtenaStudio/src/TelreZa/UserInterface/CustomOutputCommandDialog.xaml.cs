@@ -1,7 +1,7 @@
 using System.Windows;
-using TelreZa.ViewModel;
+using AtenaStudio.ViewModel;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// Interaction logic for CustomOutputCommandDialog.xaml

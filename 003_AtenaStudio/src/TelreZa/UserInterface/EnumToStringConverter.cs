@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Data;
 using RennoVex;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
 	[ValueConversion(typeof(Enum), typeof(String))]
 	public class EnumToStringConverter : IValueConverter

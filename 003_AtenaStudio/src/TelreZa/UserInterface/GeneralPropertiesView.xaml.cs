@@ -1,10 +1,10 @@
-using TelreZa.Common;
-using TelreZa.CoreInterface;
-using TelreZa.ViewModel;
+using AtenaStudio.Common;
+using AtenaStudio.CoreInterface;
+using AtenaStudio.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// GeneralPropertiesView.xaml 的交互逻辑

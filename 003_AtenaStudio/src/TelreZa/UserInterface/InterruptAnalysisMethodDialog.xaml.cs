@@ -1,7 +1,7 @@
 using System.Windows;
 using RennoVex;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// Dialog for determining how the Interrupt Analysis command will execute.

@@ -4,9 +4,9 @@ using System.Windows.Controls;
 using Xceed.Wpf.Toolkit;
 using System.Windows.Forms;
 using System.Windows.Media.Media3D;
-using TelreZa.ViewModel;
+using AtenaStudio.ViewModel;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// Interaction logic for NewProjectDialog.xaml

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     public partial class NumberUpDownView : UserControl
     {

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     public partial class PointSelectionView : UserControl
     {

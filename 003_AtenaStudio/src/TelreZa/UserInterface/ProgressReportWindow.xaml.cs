@@ -4,7 +4,7 @@ using System.Windows.Interop;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// Interaction logic for ProgressReportWindow.xaml

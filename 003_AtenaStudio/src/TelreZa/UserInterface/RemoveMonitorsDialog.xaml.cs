@@ -3,9 +3,9 @@ using System.Windows.Controls;
 using Xceed.Wpf.Toolkit;
 using System.Windows.Forms;
 using System.Windows.Media.Media3D;
-using TelreZa.ViewModel;
+using AtenaStudio.ViewModel;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// Interaction logic for RemoveMonitorsDialog.xaml

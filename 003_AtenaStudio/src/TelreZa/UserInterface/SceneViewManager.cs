@@ -3,15 +3,15 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows;
 using System.Collections.Generic;
-using TelreZa;
-using TelreZa.Graphics;
-using TelreZa.ObjectModel;
-using TelreZa.Utils;
+using AtenaStudio;
+using AtenaStudio.Graphics;
+using AtenaStudio.ObjectModel;
+using AtenaStudio.Utils;
 using RennoVex;
 using System.Xml.Linq;
 using System.Linq;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     public static class SceneViewManager
     {

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
 	/// <summary>
 	/// Interaction logic for SimpleColorPicker.xaml

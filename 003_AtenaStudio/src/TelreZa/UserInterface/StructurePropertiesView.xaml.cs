@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// StructurePropertiesView.xaml 的交互逻辑

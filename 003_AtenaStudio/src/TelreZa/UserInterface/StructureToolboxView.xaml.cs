@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Controls;
-using TelreZa.ViewModel;
+using AtenaStudio.ViewModel;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
 	/// <summary>
 	/// Interaction logic for StructureToolboxView.xaml

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace TelreZa.UserInterface
+namespace AtenaStudio.UserInterface
 {
     /// <summary>
     /// Interaction logic for TensorPropertiesView.xaml

@@ -1,7 +1,7 @@
 using System;
 using System.Linq.Expressions;
 
-namespace TelreZa.Utils
+namespace AtenaStudio.Utils
 {
     public static class Member
     {

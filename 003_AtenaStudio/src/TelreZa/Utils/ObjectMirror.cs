@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-namespace TelreZa.Utils
+namespace AtenaStudio.Utils
 {
     public static class ObjectMirror
     {

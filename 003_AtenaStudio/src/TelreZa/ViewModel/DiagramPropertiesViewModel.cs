@@ -5,11 +5,11 @@ using System.Windows;
 
 using RennoVex;
 
-using TelreZa.ObjectModel;
-using TelreZa.UserInterface;
-using TelreZa.Utils;
+using AtenaStudio.ObjectModel;
+using AtenaStudio.UserInterface;
+using AtenaStudio.Utils;
 
-namespace TelreZa.ViewModel
+namespace AtenaStudio.ViewModel
 {
     public class DiagramPropertiesViewModel : DialogViewModel, System.ComponentModel.IDataErrorInfo
 	{
@@ -1174,7 +1174,7 @@ namespace TelreZa.ViewModel
 		{
 			// Create returns null and an error text when the expression is invalid. The add box
 			// then stays open and shows the error.
-			var newComplexSeries = TelreZa.ObjectModel.DiagramComplexSeries.Create(NewExpression, Diagram, out string error);
+			var newComplexSeries = AtenaStudio.ObjectModel.DiagramComplexSeries.Create(NewExpression, Diagram, out string error);
 			if (newComplexSeries is null)
 			{
 				ExpressionError = error;
@@ -1227,9 +1227,9 @@ namespace TelreZa.ViewModel
 			if (DiagramSeries.Count == 0)
 				num = 1;
 			else
-				num = DiagramSeries.Select(s => TelreZa.ObjectModel.DiagramSeries.GetNumberFromLabel(s.Label)).Max() + 1;
+				num = DiagramSeries.Select(s => AtenaStudio.ObjectModel.DiagramSeries.GetNumberFromLabel(s.Label)).Max() + 1;
 
-			var newSeries = new DiagramSeries(TelreZa.ObjectModel.DiagramSeries.GetLabel(num));
+			var newSeries = new DiagramSeries(AtenaStudio.ObjectModel.DiagramSeries.GetLabel(num));
 			newSeries.Data = data;
 			DiagramSeries.Add(newSeries);
 			SelectedDiagramSeriesIndex = DiagramSeries.IndexOf(newSeries);

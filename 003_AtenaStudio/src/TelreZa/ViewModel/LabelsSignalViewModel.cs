@@ -4,13 +4,13 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
-using TelreZa.ViewModel;
+using AtenaStudio.ViewModel;
 using RennoVex;
-using TelreZa.UserInterface;
-using TelreZa.Graphics;
+using AtenaStudio.UserInterface;
+using AtenaStudio.Graphics;
 
 
-namespace TelreZa.ViewModel
+namespace AtenaStudio.ViewModel
 {
     /// <summary>
     /// A view model to manage post model labels for signaling

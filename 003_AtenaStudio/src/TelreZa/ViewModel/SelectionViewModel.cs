@@ -1,7 +1,7 @@
-using TelreZa.Graphics;
-using TelreZa.ObjectModel;
-using TelreZa.UserInterface;
-using TelreZa.Utils;
+using AtenaStudio.Graphics;
+using AtenaStudio.ObjectModel;
+using AtenaStudio.UserInterface;
+using AtenaStudio.Utils;
 using RennoVex;
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-namespace TelreZa.ViewModel
+namespace AtenaStudio.ViewModel
 {
     public class SelectionViewModel : ViewModelBase, ITextBoxController
     {

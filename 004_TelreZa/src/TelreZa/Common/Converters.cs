@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 
-namespace TelreZa.Common
+namespace AtenaStudio.Common
 {
     /// <summary>
     /// Passes values through toward the view unchanged and only rewrites text typed by the user, so

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 
-namespace TelreZa.Common
+namespace AtenaStudio.Common
 {
     /// <summary>
     /// Reflection helpers that read and write public instance properties by name.

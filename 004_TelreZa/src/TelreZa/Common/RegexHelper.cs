@@ -1,5 +1,5 @@
-using TelreZa.Common.Validation;
-using TelreZa.Localization;
+using AtenaStudio.Common.Validation;
+using AtenaStudio.Localization;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -7,7 +7,7 @@ using System.Net.Mail;
 using System.Reflection;
 using System.Text.RegularExpressions;
 
-namespace TelreZa.Common
+namespace AtenaStudio.Common
 {
     // http://msdn.microsoft.com/en-us/library/ms998267.aspx
     public static class RegexHelper

@@ -1,4 +1,4 @@
-namespace TelreZa.Localization {
+namespace AtenaStudio.Localization {
     using System;
     
     
@@ -24,7 +24,7 @@ namespace TelreZa.Localization {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if ((resourceMan == null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("TelreZa.Localization.Resources.Analysis", typeof(Analysis).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("AtenaStudio.Localization.Resources.Analysis", typeof(Analysis).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace TelreZa.Localization {
+namespace AtenaStudio.Localization {
     
     
     /// <summary>
@@ -30,7 +30,7 @@ namespace TelreZa.Localization {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if ((resourceMan == null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("TelreZa.Localization.Resources.Collections", typeof(Collections).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("AtenaStudio.Localization.Resources.Collections", typeof(Collections).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

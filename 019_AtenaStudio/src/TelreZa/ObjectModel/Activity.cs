@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 
-namespace TelreZa.ObjectModel {
+namespace AtenaStudio.ObjectModel {
     public class Activity : INotifyPropertyChanged {
         private static int instanceCounter;
 

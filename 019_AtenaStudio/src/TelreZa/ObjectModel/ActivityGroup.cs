@@ -1,4 +1,4 @@
-namespace TelreZa.ObjectModel {
+namespace AtenaStudio.ObjectModel {
     public class ActivityGroup {
         /// <summary>
         /// The showOnlyOutline argument is stored in ShowOnlyLines.

@@ -1,4 +1,4 @@
-namespace TelreZa.ObjectModel
+namespace AtenaStudio.ObjectModel
 {
     /// <summary>
     /// Mutable pair of a result file location and a description shown to users.

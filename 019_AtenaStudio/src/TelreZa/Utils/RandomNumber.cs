@@ -1,6 +1,6 @@
 using System;
 
-namespace TelreZa.Utils {
+namespace AtenaStudio.Utils {
     public static class RandomNumber {
         /// <summary>
         ///  For random, this provides the next random number seeded on the basis of the current date/time, you don't have to worry about doing this

@@ -42,7 +42,7 @@ namespace AtenaStudio.Preprocessor.Tests
     /// <summary>
     /// テスト用クラス
     /// </summary>
-    public static class TestCC
+    public static partial class TestCC
     {
         #region 直線と曲線のスイープサーフェスの形状比較テスト
 

@@ -6,7 +6,7 @@ using System;
 
 namespace AtenaStudio.Preprocessor.Tests
 {
-    public static class TestCC
+    public static partial class TestCC
     {
         #region Methods
         #region CcNurbsCurve

@@ -13,7 +13,7 @@ namespace AtenaStudio.Preprocessor.Tests
     /// Developer test handlers that rebuild a fresh model and place a shape beside its pieces split
     /// by the horizontal plane z = 0.
     /// </summary>
-    public static class TestCC
+    public static partial class TestCC
     {
         /// <summary>
         /// A vertical line from z = -2 to z = 2 is split at its midpoint by z = 0. Copies are

@@ -13,7 +13,7 @@ namespace AtenaStudio.Preprocessor.Tests
 	/// Developer checks of how GmSurface.Create classifies flat outlines built from straight
 	/// curves.
 	/// </summary>
-	public static class TestPP
+	public static partial class TestPP
 	{
 		/// <summary>
 		/// Each outline sits in its own band of x (0–1, 1.5–2.5, 3–4, 4.5–5.5, 6–7) at y 0–1, and

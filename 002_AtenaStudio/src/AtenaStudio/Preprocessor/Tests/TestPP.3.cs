@@ -1,5 +1,5 @@
 namespace AtenaStudio.Preprocessor.Tests;
-public static class TestPP
+public static partial class TestPP
 {
     /// <summary>
     /// Builds a six-faced solid whose top face is the bottom face shifted by (2, 2, 3), so the side

@@ -6,7 +6,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 
 namespace AtenaStudio.Preprocessor.Tests
 {
-    public static class TestPP
+    public static partial class TestPP
     {
         /// <summary>
         /// Test handler that replaces the whole model with one stepped solid. Every entity is built

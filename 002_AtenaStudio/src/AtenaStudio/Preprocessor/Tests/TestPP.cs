@@ -18,7 +18,7 @@ namespace AtenaStudio.Preprocessor.Tests
     /// through the preprocessor's data and output paths, and leave the results for inspection in
     /// the debugger.
     /// </summary>
-    public static class TestPP
+    public static partial class TestPP
     {
         #region Common
 

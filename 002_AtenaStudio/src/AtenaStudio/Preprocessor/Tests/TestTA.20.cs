@@ -13,7 +13,7 @@ using AtenaStudio.Preprocessor.ViewModel;
 
 namespace AtenaStudio.Preprocessor.Tests
 {
-    public static class TestTA
+    public static partial class TestTA
     {
         //Nadefinuje beamy
         private static void ShearBeam_Dynamic_BETypes(BETypeViewModel beamVM, BETypeViewModel platesVM)

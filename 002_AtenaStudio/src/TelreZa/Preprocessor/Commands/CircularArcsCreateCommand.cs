@@ -1,28 +1,28 @@
-using TelreZa.Graphics;
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Data.Geometric;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.Tools;
-using TelreZa.Preprocessor.Enums;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.GlobalParameters;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Helpers.Parsing;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Interfaces.Scriptable;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.UserInterface.Commands;
+using AtenaStudio.Graphics;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.Geometric;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.Tools;
+using AtenaStudio.Preprocessor.Enums;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.GlobalParameters;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Helpers.Parsing;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Interfaces.Scriptable;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.UserInterface.Commands;
 using CALMENO.GeometryLibrary;
 using OpenTK;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Creates circular arcs or circles from three points.

@@ -1,11 +1,11 @@
-using TelreZa.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Helpers;
 using System.Windows;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.ViewModel;
-using TelreZa.UserInterface;
-using TelreZa.Utils;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.UserInterface;
+using AtenaStudio.Utils;
 
-namespace TelreZa.Preprocessor.Commands {
+namespace AtenaStudio.Preprocessor.Commands {
     /// <summary>
     /// Copies the active model view to the clipboard at a size the user picks in a dialog; it
     /// writes no script entry.

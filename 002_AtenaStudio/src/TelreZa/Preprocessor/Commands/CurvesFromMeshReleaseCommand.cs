@@ -1,12 +1,12 @@
-using TelreZa.Preprocessor.Data;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Graphics;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Graphics;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 using CALMENO.GeometryLibrary.BaseInterfaces;
 using CALMENO.GeometryLibrary.Exceptions;
@@ -15,7 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Singleton command that releases selected curves from the mesh they are fixed to, either

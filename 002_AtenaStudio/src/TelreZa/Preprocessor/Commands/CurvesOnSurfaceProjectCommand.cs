@@ -1,22 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TelreZa.Graphics;
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Enums;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Graphics;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
+using AtenaStudio.Graphics;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Enums;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Graphics;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Class implementing curves projection command.

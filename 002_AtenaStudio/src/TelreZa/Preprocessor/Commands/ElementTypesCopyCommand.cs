@@ -1,13 +1,13 @@
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
-    using TelreZa.Preprocessor.Base;
-    using TelreZa.Preprocessor.Data.ElementTypes;
-    using TelreZa.Preprocessor.Data.Scripting;
-    using TelreZa.Preprocessor.Data.Storage;
-    using TelreZa.Preprocessor.Helpers;
-    using TelreZa.Preprocessor.Interfaces;
-    using TelreZa.Preprocessor.Messaging;
-    using TelreZa.Preprocessor.Settings;
+    using AtenaStudio.Preprocessor.Base;
+    using AtenaStudio.Preprocessor.Data.ElementTypes;
+    using AtenaStudio.Preprocessor.Data.Scripting;
+    using AtenaStudio.Preprocessor.Data.Storage;
+    using AtenaStudio.Preprocessor.Helpers;
+    using AtenaStudio.Preprocessor.Interfaces;
+    using AtenaStudio.Preprocessor.Messaging;
+    using AtenaStudio.Preprocessor.Settings;
     using System;
     using System.Linq;
 

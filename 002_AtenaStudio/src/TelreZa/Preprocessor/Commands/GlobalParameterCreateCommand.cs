@@ -1,15 +1,15 @@
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.Tools;
-using TelreZa.Preprocessor.GlobalParameters;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.Tools;
+using AtenaStudio.Preprocessor.GlobalParameters;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
 using System;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Single shared command that handles three kinds of input: typed text, a replayed script line

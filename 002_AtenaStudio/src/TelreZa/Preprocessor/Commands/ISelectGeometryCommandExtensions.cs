@@ -1,6 +1,6 @@
-using TelreZa.Preprocessor.Graphics;
+using AtenaStudio.Preprocessor.Graphics;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Lets geometry-selecting commands remember the selection entity type and restore it later.

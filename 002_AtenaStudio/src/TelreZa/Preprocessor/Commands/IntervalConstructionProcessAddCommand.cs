@@ -1,13 +1,13 @@
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.ElementTypes;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
 using System;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Settings;
 
-namespace TelreZa.Preprocessor.Commands {
+namespace AtenaStudio.Preprocessor.Commands {
     /// <summary>
     /// Scriptable command that creates a construction process on an interval from a base element
     /// type.

@@ -1,26 +1,26 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Builders;
-using TelreZa.Preprocessor.EventArgs;
-using TelreZa.Preprocessor.Data;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.Interfaces.Data;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.UserInterface.Dialogs;
-using TelreZa.Preprocessor.Logging;
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Builders;
+using AtenaStudio.Preprocessor.EventArgs;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Interfaces.Data;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.UserInterface.Dialogs;
+using AtenaStudio.Preprocessor.Logging;
+using AtenaStudio.Preprocessor.ViewModel;
 using ICSharpCode.TreeView;
 using System.Windows;
-using TelreZa.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Messaging;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Lifts each given layer one level, from its parent to its grandparent, or to the top level

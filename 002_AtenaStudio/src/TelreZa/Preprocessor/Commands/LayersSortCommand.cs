@@ -1,22 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Builders;
-using TelreZa.Preprocessor.EventArgs;
-using TelreZa.Preprocessor.Data;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.Interfaces.Data;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.ViewModel;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Builders;
+using AtenaStudio.Preprocessor.EventArgs;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Interfaces.Data;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Extensions;
 using ICSharpCode.TreeView;
-using TelreZa.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Messaging;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Sorts layers by name at every tree level, ascending or descending, by rewriting each layer's

@@ -1,18 +1,18 @@
-using TelreZa.Graphics;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Graphics;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
+using AtenaStudio.Graphics;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Graphics;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 using OpenTK;
 using System;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Two-step command: the first point picked is the start, the second is the end, and picking

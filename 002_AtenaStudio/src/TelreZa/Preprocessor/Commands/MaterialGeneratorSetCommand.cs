@@ -1,16 +1,16 @@
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Data.ElementTypes;
-using TelreZa.Preprocessor.Data.Materials;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.Materials;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
 using System;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Undoable command that applies a generator to the templated material, keeping the id and

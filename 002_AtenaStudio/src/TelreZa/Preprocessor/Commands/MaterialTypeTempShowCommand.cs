@@ -1,12 +1,12 @@
-using TelreZa.Preprocessor.Data.Materials;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.Data.Materials;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.ViewModel;
 using System;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Singleton command that hides every material not of one type, then restores their saved

@@ -1,18 +1,18 @@
 using System;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.ViewModel;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Data.Scripting;
 using System.Reflection;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Base;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Undoable command that edits a monitor either through the dialog (parameter is an int id) or

@@ -1,12 +1,12 @@
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Templating;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Templating;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
 using System;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Deletes one row of a grid parameter on a plugin sub-generator and records the deletion in

@@ -3,18 +3,18 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
 
 #endregion // Using Directives
 
-namespace TelreZa.Preprocessor.Commands {
+namespace AtenaStudio.Preprocessor.Commands {
     /// <summary>
     /// Undoable singleton command that sets one property of a 3D-printer settings object by
     /// reflection and records the change as a script.

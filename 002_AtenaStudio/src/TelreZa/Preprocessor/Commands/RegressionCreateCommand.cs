@@ -1,16 +1,16 @@
 using System;
 using System.Linq;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.CommandsManagement;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.CommandsManagement;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Settings;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Singleton command that appends a new regression to a task and records the creation as a

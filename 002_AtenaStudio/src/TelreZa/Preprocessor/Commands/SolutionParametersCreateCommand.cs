@@ -1,23 +1,23 @@
 using System;
 using System.Collections.Generic;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.ViewModel;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Helpers;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Singleton command that adds a set of solution parameters, either through the dialog (null
     /// argument), by name from a script (string) or from a ready object (AmParameters); each route
     /// records one script line.
     /// </summary>
-    public sealed class SolutionParametersCreateCommand:UndoableCommand, TelreZa.Preprocessor.Interfaces.IScriptable 
+    public sealed class SolutionParametersCreateCommand:UndoableCommand, AtenaStudio.Preprocessor.Interfaces.IScriptable 
     {
         private static readonly SolutionParametersCreateCommand _instance;
 

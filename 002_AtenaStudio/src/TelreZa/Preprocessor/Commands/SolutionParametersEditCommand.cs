@@ -1,27 +1,27 @@
 using System;
-using TelreZa.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.Storage;
 using System.Reflection;
-using TelreZa.Preprocessor.ViewModel;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.Helpers.Extensions;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Helpers;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Corelibrary;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Helpers.Extensions;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Helpers;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Corelibrary;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Data.Scripting;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
     /// Singleton command that changes settings of an existing parameter set, either through the
     /// dialog (int id) or one property at a time from a script (object, property, value tuple).
     /// </summary>
-    public sealed class SolutionParametersEditCommand : UndoableCommand, TelreZa.Preprocessor.Interfaces.IScriptable
+    public sealed class SolutionParametersEditCommand : UndoableCommand, AtenaStudio.Preprocessor.Interfaces.IScriptable
     {
         private static readonly SolutionParametersEditCommand _instance;
         static SolutionParametersEditCommand()

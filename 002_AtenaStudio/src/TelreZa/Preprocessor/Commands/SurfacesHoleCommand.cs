@@ -2,20 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CALMENO.GeometryLibrary;
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Enums;
-using TelreZa.Preprocessor.Graphics;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
-using Commands = TelreZa.Localization.Commands;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Enums;
+using AtenaStudio.Preprocessor.Graphics;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
+using Commands = AtenaStudio.Localization.Commands;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
     #region Public Classes
 

@@ -1,23 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Corelibrary;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Helpers.Extensions;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Corelibrary;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Helpers.Extensions;
 
-namespace TelreZa.Preprocessor.Commands 
+namespace AtenaStudio.Preprocessor.Commands 
 {
     /// <summary>
     /// Singleton command that copies tasks, either a UI selection under generated names or one
     /// named pair from a script.
     /// </summary>
-    public sealed class TasksCopyCommand : UndoableCommand, TelreZa.Preprocessor.Interfaces.IScriptable
+    public sealed class TasksCopyCommand : UndoableCommand, AtenaStudio.Preprocessor.Interfaces.IScriptable
     {
         private static readonly TasksCopyCommand _instance;
 
@@ -44,12 +44,12 @@ namespace TelreZa.Preprocessor.Commands
                     AmTask task = DataCenter.Instance.AmTasks[entity.Id];
                     // The name is picked against the current collection, which already holds
                     // earlier clones from this loop, so copies in one call get different names.
-                    string newName = NamesHelper.GetSuitableName(TelreZa.Localization.Analysis.Task, DataCenter.Instance.AmTasks.Select(t => t.Name));
+                    string newName = NamesHelper.GetSuitableName(AtenaStudio.Localization.Analysis.Task, DataCenter.Instance.AmTasks.Select(t => t.Name));
 
 
                     // Each clone takes its own generated name in place of the copied one, so the
                     // source name is never duplicated.
-                    AmTask clone = task.CreateClone(TelreZa.Preprocessor.Base.CloneTypes.Copy);
+                    AmTask clone = task.CreateClone(AtenaStudio.Preprocessor.Base.CloneTypes.Copy);
                     clone.Name = newName;
 
                     clone.ValidateAllAndUpdateHasProperties();
@@ -82,7 +82,7 @@ namespace TelreZa.Preprocessor.Commands
                 // The source is looked up by exact name; TryParseScript has already confirmed it
                 // exists.
                 AmTask sample = DataCenter.Instance.AmTasks.FirstOrDefault(m => m.Name == copyFromTaskName);
-                AmTask clone = sample.CreateClone(TelreZa.Preprocessor.Base.CloneTypes.Copy);
+                AmTask clone = sample.CreateClone(AtenaStudio.Preprocessor.Base.CloneTypes.Copy);
                 clone.Name = copyToTaskName;
 
                 string script = ToScript(new Tuple<string, string>(sample.Name, clone.Name));
@@ -157,13 +157,13 @@ namespace TelreZa.Preprocessor.Commands
 
                     if (dublicate != null)
                     {
-                        TelreZa.Preprocessor.Messaging.RegularMessages.ErrorNameAlreadyExists(copyToName, dublicate.Id);
+                        AtenaStudio.Preprocessor.Messaging.RegularMessages.ErrorNameAlreadyExists(copyToName, dublicate.Id);
                         return false;
                     }
                 }
                 else
                 {
-                    copyToName = NamesHelper.GetSuitableName(TelreZa.Localization.Analysis.Task, DataCenter.Instance.AmTasks.Select(m=>m.Name));
+                    copyToName = NamesHelper.GetSuitableName(AtenaStudio.Localization.Analysis.Task, DataCenter.Instance.AmTasks.Select(m=>m.Name));
                 }
 
                 result = new Tuple<string, string>(copyFromName, copyToName);

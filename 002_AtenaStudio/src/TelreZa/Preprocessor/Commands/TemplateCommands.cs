@@ -1,23 +1,23 @@
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.EngineModel;
-using TelreZa.Preprocessor.Data.GeometryModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.Templating;
-using TelreZa.Preprocessor.Data.Templating.FunctionsGenerationTools;
-using TelreZa.Preprocessor.Data.Undo;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Modules.DocumentModule;
-using TelreZa.Preprocessor.Modules.GlobaModule.Dialogs;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.EngineModel;
+using AtenaStudio.Preprocessor.Data.GeometryModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.Templating;
+using AtenaStudio.Preprocessor.Data.Templating.FunctionsGenerationTools;
+using AtenaStudio.Preprocessor.Data.Undo;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Modules.DocumentModule;
+using AtenaStudio.Preprocessor.Modules.GlobaModule.Dialogs;
+using AtenaStudio.Preprocessor.Settings;
 using System;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.Commands
+namespace AtenaStudio.Preprocessor.Commands
 {
 
     public sealed class TaskSubGeneratorGridRowDeleteCommand : UndoableCommand, IScriptable

@@ -5,20 +5,20 @@ using OpenTK.Graphics.OpenGL;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Data;
-using TelreZa.Preprocessor.WorkingPlane;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Labels;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.ObjectModel;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.WorkingPlane;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Labels;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.ObjectModel;
 using CALMENO.GeometryLibrary;
-using TelreZa.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Helpers;
 using System.Collections;
 
-namespace TelreZa.Preprocessor.Graphics;
+namespace AtenaStudio.Preprocessor.Graphics;
 
 public partial class Rendering
 {

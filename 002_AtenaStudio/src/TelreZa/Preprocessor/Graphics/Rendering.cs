@@ -3,19 +3,19 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Media.Media3D;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.submodel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Graphics.Enums;
-using TelreZa.Preprocessor.Graphics.Helpers;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.submodel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Graphics.Enums;
+using AtenaStudio.Preprocessor.Graphics.Helpers;
+using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
 using QuickFont;
 
-namespace TelreZa.Preprocessor.Graphics {
+namespace AtenaStudio.Preprocessor.Graphics {
     public partial class Rendering {
         void drawBoundaryConditionLabels() {
             if(cannotDrawEntityType(SelectionEntityType.BoundaryConditions) || !this.Settings.ShowConditions) {

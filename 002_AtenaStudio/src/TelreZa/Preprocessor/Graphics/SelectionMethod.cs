@@ -1,4 +1,4 @@
-namespace TelreZa.Preprocessor.Graphics
+namespace AtenaStudio.Preprocessor.Graphics
 {
     /// <summary>
     /// Chooses how objects under the cursor are identified in the 3D view.

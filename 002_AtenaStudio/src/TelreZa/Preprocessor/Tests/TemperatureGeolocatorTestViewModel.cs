@@ -1,23 +1,23 @@
 using System.Collections.ObjectModel;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using System.Windows;
 using System.Net;
 using System.IO;
 using System.Web.Script.Serialization;
 using System.Collections.Generic;
-using TelreZa.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Messaging;
 using System.Linq;
 using System;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.ViewModel;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 
-namespace TelreZa.Preprocessor.Tests
+namespace AtenaStudio.Preprocessor.Tests
 {
     //! [Address]
     [DataContract]

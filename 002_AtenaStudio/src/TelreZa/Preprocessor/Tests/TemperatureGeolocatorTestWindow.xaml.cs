@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace TelreZa.Preprocessor.Tests
+namespace AtenaStudio.Preprocessor.Tests
 {
     /// <summary>
     /// Interaction logic for TemperatureGeolocatorTestWindow.xaml

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace TelreZa.Preprocessor.UserInterface {
+namespace AtenaStudio.Preprocessor.UserInterface {
     public partial class AnalysesTreeView : UserControl {
         public AnalysesTreeView() {
             this.InitializeComponent();

@@ -1,4 +1,4 @@
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.ViewModel;
 using CALMENO.GeometryLibrary;
 using OpenTK;
 using OpenTK.Graphics;
@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Forms.Integration;
 using Windows = System.Windows;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     /// <summary>
     /// Logica di interazione per BeamPreviewGLControl.xaml

@@ -1,13 +1,13 @@
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace TelreZa.Preprocessor.UserInterface {
+namespace AtenaStudio.Preprocessor.UserInterface {
 
     public partial class CollectionDataGrid : DataGrid {
         public CollectionDataGrid() {

@@ -5,7 +5,7 @@ using OpenTK.Graphics.OpenGL;
 using System;
 using System.Windows.Controls;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     /// <summary>
     /// Base for OpenGL previews hosted in WPF through a WindowsFormsHost. Subclasses override Draw

@@ -3,11 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Enums;
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Enums;
+using AtenaStudio.Preprocessor.ViewModel;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     public partial class EntitiesTranslateCSControl : CommandSettingsBaseControl
     {

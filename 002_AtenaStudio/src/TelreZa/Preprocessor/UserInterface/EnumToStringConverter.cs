@@ -5,7 +5,7 @@ using System.Linq;
 using System.Windows.Data;
 
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     /// <summary>
     /// Конвертер, используемый глобально, подставляет DisplayName

@@ -1,4 +1,4 @@
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     /// <summary>
     /// Adds nothing to DialogGLControl. BeamPreviewGLControl derives from it.

@@ -3,9 +3,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.ViewModel;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     public partial class GeometrySelectTemplate : UserControl
     {

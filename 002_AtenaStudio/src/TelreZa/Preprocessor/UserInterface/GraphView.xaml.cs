@@ -1,6 +1,6 @@
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Extensions;
 using Swordfish.WPF.Charts;
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
 	/// <summary>
 	/// Interaction logic for GraphView.xaml

@@ -5,7 +5,7 @@ using System.Windows.Data;
 using System.Windows.Markup;
 
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     /// <summary>
     /// Данный конвертер инвертирует значение <see cref="Visibility"/>.

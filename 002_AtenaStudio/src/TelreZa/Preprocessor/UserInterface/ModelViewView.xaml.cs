@@ -6,19 +6,19 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.Graphics;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Items;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Graphics;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Items;
 using CALMENO.GeometryLibrary;
 using System.Windows.Input;
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.ViewModel;
 using Swordfish.WPF.Charts;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
 	public partial class ModelViewView: System.Windows.Controls.UserControl, IDisposable
 	{
@@ -45,7 +45,7 @@ namespace TelreZa.Preprocessor.UserInterface
 		/// </summary>
 		private void updateProjectionButtons()
 		{
-			if (TelreZa.Preprocessor.Settings.ProjectSettings.Instance.IsInvertedZAxis)
+			if (AtenaStudio.Preprocessor.Settings.ProjectSettings.Instance.IsInvertedZAxis)
 			{
 				// With an inverted Z axis the first four buttons are reassigned (Top, Back, Front,
 				// Right) and use the "_Inversed" icons; buttons 5 and 6 keep the same projection

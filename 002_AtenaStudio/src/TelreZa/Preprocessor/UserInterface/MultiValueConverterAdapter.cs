@@ -4,7 +4,7 @@ using System.Windows.Data;
 using System.Windows.Markup;
 
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     /// <summary>
     /// Адаптирует последовательность значений Binding'а к обычному конвертеру.

@@ -1,4 +1,4 @@
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.ViewModel;
 using CALMENO.GeometryLibrary;
 
 using OpenTK;
@@ -9,7 +9,7 @@ using System.Linq;
 using System.Windows.Media;
 using FWindows = System.Windows;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     /// <summary>
     /// Logica di interazione per ProfilePreviewGLControl.xaml

@@ -1,9 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using TelreZa.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Commands;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     public partial class RedoDialog : Window
     {

@@ -1,7 +1,7 @@
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.ViewModel;
 using System.Windows.Controls;
 
-namespace TelreZa.Preprocessor.UserInterface {
+namespace AtenaStudio.Preprocessor.UserInterface {
     public partial class TaskDynamicUserControl : UserControl {
         public TaskDynamicUserControl() {
             InitializeComponent();

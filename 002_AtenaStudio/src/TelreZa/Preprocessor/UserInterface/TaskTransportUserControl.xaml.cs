@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace TelreZa.Preprocessor.UserInterface {
+namespace AtenaStudio.Preprocessor.UserInterface {
     public partial class TaskTransportUserControl : UserControl {
         /// <summary>
         /// Loads the XAML-defined transport task panel; there is no further logic here.

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     /// <summary>
     /// TemplateDefinitionView.xaml에 대한 상호 작용 논리

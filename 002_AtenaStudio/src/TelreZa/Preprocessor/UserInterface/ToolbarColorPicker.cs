@@ -1,4 +1,4 @@
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     using System.Windows;
     using System.Windows.Media;

@@ -2,12 +2,12 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Markup;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Messaging;
 
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
     /// <summary>
     /// Converts values in default units to displayed units.

@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using TelreZa.Common;
-using TelreZa.ObjectModel;
-using TelreZa.Preprocessor.Localization;
+using AtenaStudio.Common;
+using AtenaStudio.ObjectModel;
+using AtenaStudio.Preprocessor.Localization;
 
-namespace TelreZa.Preprocessor.UserInterface
+namespace AtenaStudio.Preprocessor.UserInterface
 {
 	/// <summary>
 	/// Interaction logic for ViewportsGridSettingsControl.xaml

@@ -4,12 +4,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using TelreZa.Common;
-using TelreZa.Preprocessor.ViewModel;
-using TelreZa.UserInterface;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.UserInterface;
+using AtenaStudio.Preprocessor.Settings;
 
-namespace TelreZa.Preprocessor.UserInterface {
+namespace AtenaStudio.Preprocessor.UserInterface {
 	/// <summary>
 	/// DistanceDirectionTemplate.xaml の相互作用ロジック
 	/// </summary>

@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using TelreZa.Preprocessor;
-using TelreZa.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.ViewModel;
 
-namespace TelreZa.Preprocessor.UserInterface {
+namespace AtenaStudio.Preprocessor.UserInterface {
 	/// <summary>
 	/// Printer3dSettingsDialog.xaml の相互作用ロジック
 	/// </summary>

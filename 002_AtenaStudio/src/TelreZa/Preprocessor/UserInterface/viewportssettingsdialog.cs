@@ -2,11 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
-using TelreZa.Preprocessor;
-using TelreZa.Preprocessor.ViewModel;
-using TelreZa.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.Extensions;
 
-namespace TelreZa.Preprocessor.UserInterface {
+namespace AtenaStudio.Preprocessor.UserInterface {
 	/// <summary>
 	/// ViewportsSettingsDialog.xaml の相互作用ロジック
 	/// </summary>

@@ -3,12 +3,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.Scripting;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// View model for an acceleration boundary condition with three axis values, units and time

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Settings;
 
-namespace TelreZa.Preprocessor.ViewModel {
+namespace AtenaStudio.Preprocessor.ViewModel {
   public abstract class AmConditionSubViewModel : ValidatedObject {
     protected AmConditionsViewModel _parentViewModel;
     private AmCondition _condition;

@@ -1,14 +1,14 @@
-using TelreZa.Common;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
+using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
   public sealed class AmDirichletTemperatureViewModel
     : AmConditionSubViewModel

@@ -1,13 +1,13 @@
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     public sealed class AmFixedContactViewModel : AmConditionSubViewModel
     {

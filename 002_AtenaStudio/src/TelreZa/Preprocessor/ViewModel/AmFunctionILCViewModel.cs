@@ -1,7 +1,7 @@
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     public sealed class AmFunctionILCViewModel: ObservableObject
     {

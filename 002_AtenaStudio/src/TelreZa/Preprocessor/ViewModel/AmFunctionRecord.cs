@@ -1,12 +1,12 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using TelreZa.Common.Validation;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Common.Validation;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Settings;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// One row of a tabular function: a single horizontal value plus one vertical value per

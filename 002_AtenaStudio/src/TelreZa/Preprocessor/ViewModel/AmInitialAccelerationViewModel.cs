@@ -1,10 +1,10 @@
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Core.ViewModels;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Core.ViewModels;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
 using System;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// View model for one initial-acceleration condition: each axis has an on/off switch, a value

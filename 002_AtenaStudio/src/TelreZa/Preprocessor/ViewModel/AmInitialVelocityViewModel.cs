@@ -1,8 +1,8 @@
-using TelreZa.Preprocessor.Data;
-using TelreZa.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using System;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// View model for one initial-velocity condition. Each setter follows the same order: skip if

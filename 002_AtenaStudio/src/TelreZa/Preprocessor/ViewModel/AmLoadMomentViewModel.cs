@@ -1,11 +1,11 @@
-using TelreZa.Localization;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Localization;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Settings;
 using System.Collections.Generic;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// \ingroup TelreZaPreprocessorViewModel
     public sealed class AmLoadMomentViewModel : AmConditionSubViewModel

@@ -1,15 +1,15 @@
 using System.Windows.Input;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Core;
-using TelreZa.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Core;
+using AtenaStudio.Preprocessor.Data.Scripting;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// The ViewModel handling the temperature flux boundary condition.

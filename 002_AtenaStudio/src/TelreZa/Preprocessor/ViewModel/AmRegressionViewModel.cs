@@ -1,12 +1,12 @@
 using System;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Commands;
 using System.ComponentModel;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.GUI;
-using TelreZa.Preprocessor.Data.Scripting;
-namespace TelreZa.Preprocessor.ViewModel
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.GUI;
+using AtenaStudio.Preprocessor.Data.Scripting;
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// View model over one AmRegression that writes each edit straight into the regression, records

@@ -1,10 +1,10 @@
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Settings;
 using System.ComponentModel;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
 	public abstract class AmViewModel : PreDialogViewModel
 	{

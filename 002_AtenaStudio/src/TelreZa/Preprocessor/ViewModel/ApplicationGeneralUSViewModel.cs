@@ -1,13 +1,13 @@
-using TelreZa.Common;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Utils;
+using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Utils;
 using System;
 using System.Linq;
 using System.Windows;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// Settings page for application-wide defaults: start mode, language, analysis type, units and

@@ -1,13 +1,13 @@
 using System;
 using System.Linq.Expressions;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Enums;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Enums;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Messaging;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// Dialog view model for splitting one geometry by another; the selected pair type decides

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Enums;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Utils;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Enums;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Utils;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// Dialog for creating 2D interfaces automatically from curve pairs. The list mirrors the

@@ -1,19 +1,19 @@
-using TelreZa.Common.Validation;
-using TelreZa.Localization;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Properties;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Common.Validation;
+using AtenaStudio.Localization;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Properties;
+using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Forms;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// View model for the shared print-path settings of a macro element; every setter writes

@@ -4,15 +4,15 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Logging;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.UserInterface;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Logging;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.UserInterface;
 using Microsoft.Win32;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// Backs the Messages dialog: it filters the message history and the records of one selected

@@ -1,14 +1,14 @@
-using TelreZa.Common;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Graphics;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Utils;
+using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Graphics;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Utils;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Linq;
 using System.Windows;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// Settings page for viewport behaviour: rendering mode, selection, zoom direction, smoothing,

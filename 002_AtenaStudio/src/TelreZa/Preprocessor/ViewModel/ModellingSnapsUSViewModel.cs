@@ -1,9 +1,9 @@
 using System.Linq.Expressions;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Settings;
 
-using TelreZa.ObjectModel;
+using AtenaStudio.ObjectModel;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
 	/// <summary>
 	/// Edits the snap settings through local copies so nothing reaches the settings object until

@@ -1,6 +1,6 @@
-using TelreZa.Utils;
+using AtenaStudio.Utils;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
 	/// <summary>
 	/// Settings page for autosave. It edits the shared settings object chosen by the base class

@@ -1,8 +1,8 @@
-using TelreZa.Common;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Utils;
+using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Utils;
 
 using System;
 using System.Linq;
@@ -11,7 +11,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// Settings page for the project's analysis type, units, space type and location.

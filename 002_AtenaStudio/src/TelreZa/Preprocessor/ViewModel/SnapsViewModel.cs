@@ -1,8 +1,8 @@
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Settings;
 using System;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
 	public class SnapsViewModel : ObservableObject
 	{

@@ -1,15 +1,15 @@
 using System;
 using System.Linq;
-using TelreZa.Preprocessor.Data;
-using TelreZa.Preprocessor.Data.Commands;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.PreprocessorModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data.Commands;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.PreprocessorModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.UserInterface;
 using System.Windows.Forms;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     /// <summary>
     /// Dialog view model over the shared SolidsBySurfacesCreateCommand instance; all state lives in

@@ -1,6 +1,6 @@
-using TelreZa.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.UserInterface;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
 	public class SourceViewModel : AnchorableViewModel
 	{

@@ -1,7 +1,7 @@
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     public struct SurfacesVectorV1Item
     {

@@ -1,9 +1,9 @@
-using TelreZa.Preprocessor.T3d;
-using TelreZa.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.T3d;
+using AtenaStudio.Preprocessor.UserInterface;
 using System.Linq.Expressions;
 using System.ComponentModel;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
 	public class T3dOutViewModel : AnchorableViewModel
 	{

@@ -1,19 +1,19 @@
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Graphics;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UserInterface;
-using TelreZa.Preprocessor.WorkingPlane;
-using TelreZa.UserInterface;
-using TelreZa.Utils;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Graphics;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.WorkingPlane;
+using AtenaStudio.UserInterface;
+using AtenaStudio.Utils;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-namespace TelreZa.Preprocessor.ViewModel
+namespace AtenaStudio.Preprocessor.ViewModel
 {
     public class ViewportsGridUSViewModel : SharedSettingsAbstractViewModel
     {

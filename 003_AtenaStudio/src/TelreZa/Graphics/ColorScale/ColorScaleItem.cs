@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Windows.Media;
 using Xceed.Wpf.Toolkit;
 
-namespace TelreZa.Graphics.ColorScale
+namespace AtenaStudio.Graphics.ColorScale
 {
     public class ColorScaleItem : INotifyPropertyChanged
     {

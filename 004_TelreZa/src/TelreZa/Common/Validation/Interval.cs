@@ -1,5 +1,5 @@
-using TelreZa.Common.Validation;
-using TelreZa.Localization;
+using AtenaStudio.Common.Validation;
+using AtenaStudio.Localization;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,7 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
     // http://en.wikipedia.org/wiki/Interval_(mathematics)
     public struct Interval<T> where T : struct, IComparable

@@ -1,10 +1,10 @@
-using TelreZa.Common;
-using TelreZa.Localization;
+using AtenaStudio.Common;
+using AtenaStudio.Localization;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
     /// <summary>
     /// Factory shortcuts that wrap intervals of T into interval rules.

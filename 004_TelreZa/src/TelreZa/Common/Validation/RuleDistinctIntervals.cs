@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
 	/// <summary>
 	/// A rule for the parameter with a MyComparable type T value to be inside at least one from a collection of given intervals.

@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
 	/// <summary>
 	/// A rule which specifies if the file at the inputted string path already exists. 

@@ -1,9 +1,9 @@
 using System;
 using System.Reflection;
 
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
 	/// <summary>
 	/// A rule describing that a parameter with a MyComparable type T value needs to lie inside a provided interval.

@@ -1,7 +1,7 @@
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 using System;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
 	/// <summary>
 	/// A rule which describes that the string parameter length has to be greater or equal to the specified parameter value.

@@ -1,8 +1,8 @@
 using System;
 
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
 	/// <summary>
 	/// A rule which describes that the string parameter length has to be between two values, both included.

@@ -1,9 +1,9 @@
 using System;
 using System.Reflection;
 
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
 	/// <summary>
 	/// A rule which calls outer method as a delegate.

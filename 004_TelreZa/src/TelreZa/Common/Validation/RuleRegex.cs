@@ -1,8 +1,8 @@
 using System;
 
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
 	/// <summary>
 	/// A rule which verifies if a string parameter value suits a given pattern. 

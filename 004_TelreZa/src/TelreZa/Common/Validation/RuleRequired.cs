@@ -1,8 +1,8 @@
 using System;
 
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
 	/// <summary>
 	/// A rule which describes an optional property (means, we don't know about it) in a class that requires the 

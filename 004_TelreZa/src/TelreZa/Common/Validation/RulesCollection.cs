@@ -8,9 +8,9 @@ using System.Windows;
 using System.Windows.Controls;
 using CALMENO.GeometryLibrary;
 
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 
-namespace TelreZa.Common.Validation
+namespace AtenaStudio.Common.Validation
 {
 	/// <summary>
 	/// Rules are keyed by property name and kept sorted by that name, so Dump lists properties

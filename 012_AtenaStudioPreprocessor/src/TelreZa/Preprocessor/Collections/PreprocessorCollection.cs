@@ -8,20 +8,20 @@ using System.Linq.Expressions;
 using System.Reflection;
 using System.Xml;
 
-using TelreZa.Preprocessor.Attributes;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.Tools;
-using TelreZa.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Tools;
+using AtenaStudio.Preprocessor.UserInterface;
 
-using TelreZa.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Collections;
 
-namespace TelreZa.Preprocessor.Collections
+namespace AtenaStudio.Preprocessor.Collections
 {
  	/// <summary>
  	/// Keyed by entity id. NextId is always one past the id handed out last, and undo and redo

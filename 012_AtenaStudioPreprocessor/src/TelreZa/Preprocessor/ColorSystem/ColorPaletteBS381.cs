@@ -1,4 +1,4 @@
-namespace TelreZa.Preprocessor.ColorSystem
+namespace AtenaStudio.Preprocessor.ColorSystem
 {
     /// <summary>
     /// An sRGB-based color palette implementation whose colors correspond to the standard colors from British Standards

@@ -1,4 +1,4 @@
-namespace TelreZa.Preprocessor.ColorSystem
+namespace AtenaStudio.Preprocessor.ColorSystem
 {
     /// <summary>
     /// Palette of special crayon colours grouped by series. The series in the description appear in

@@ -1,4 +1,4 @@
-namespace TelreZa.Preprocessor.ColorSystem
+namespace AtenaStudio.Preprocessor.ColorSystem
 {
     /// <summary>
     /// Palette of the standard crayon colours. It is filled in the constructor in the listed order,

@@ -1,4 +1,4 @@
-namespace TelreZa.Preprocessor.ColorSystem
+namespace AtenaStudio.Preprocessor.ColorSystem
 {
     /// <summary>
     /// A fixed palette of RAL catalogue colours. Each entry pairs a packed integer colour with a

@@ -1,4 +1,4 @@
-namespace TelreZa.Preprocessor.ColorSystem
+namespace AtenaStudio.Preprocessor.ColorSystem
 {
     /// <summary>
     /// Palette of the common web and desktop named colours. All entries are added in the

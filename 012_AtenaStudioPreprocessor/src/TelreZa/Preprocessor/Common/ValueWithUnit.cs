@@ -1,6 +1,6 @@
-using TelreZa.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Base;
 using System.Windows;
-namespace TelreZa.Preprocessor.Common
+namespace AtenaStudio.Preprocessor.Common
 {
 	public class ValueWithUnit
 	{

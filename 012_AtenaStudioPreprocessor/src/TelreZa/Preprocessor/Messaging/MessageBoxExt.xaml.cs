@@ -1,4 +1,4 @@
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 using System;
 using System.Linq;
 using System.Windows;
@@ -6,7 +6,7 @@ using System.Windows.Controls;
 
 
 
-namespace TelreZa.Preprocessor.Messaging;
+namespace AtenaStudio.Preprocessor.Messaging;
 
 
 

@@ -1,11 +1,11 @@
-using TelreZa.Localization;
+using AtenaStudio.Localization;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace TelreZa.Preprocessor.Messaging
+namespace AtenaStudio.Preprocessor.Messaging
 {
     /// <summary>
     /// Interaction logic for MessageBoxStd.xaml

@@ -1,13 +1,13 @@
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Logging;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Logging;
 using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
 
-namespace TelreZa.Preprocessor.Messaging;
+namespace AtenaStudio.Preprocessor.Messaging;
 
 
 /// <summary>

@@ -1,12 +1,12 @@
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Helpers;
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Settings;
 
-namespace TelreZa.Preprocessor.Messaging
+namespace AtenaStudio.Preprocessor.Messaging
 {
     /// <summary>
     /// This is a process-wide progress state, bound to the UI through property change

@@ -1,17 +1,17 @@
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Settings;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System.Linq;
 using System.Text;
-using TelreZa.Common;
+using AtenaStudio.Common;
 
-namespace TelreZa.Preprocessor.UnitTests.Serialization
+namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     [TestClass]
-    public class DeserializeAmConditions
+    public partial class DeserializeAmConditions
     {
         /// <summary>
         /// Moisture temperature boundary deserialize test.

@@ -1,9 +1,9 @@
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System.Xml.Serialization;
 using System.Windows;
-using TelreZa.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.UnitTests.Common;
 
-namespace TelreZa.Preprocessor.UnitTests.Serialization
+namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
    [TestClass()]
    public partial class DeserializeAmConditions

@@ -1,15 +1,15 @@
 using System.Linq;
 using System.Text;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UnitTests.Common;
 using CALMENO.GeometryLibrary;
-using TelreZa.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 
-namespace TelreZa.Preprocessor.UnitTests.Serialization
+namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
     /// <summary>
     /// Tests deserialization of project settings.

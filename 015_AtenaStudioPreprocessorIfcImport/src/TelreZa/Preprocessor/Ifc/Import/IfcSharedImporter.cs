@@ -3,9 +3,9 @@ using System.Diagnostics;
 using System.Linq;
 using CALMENO.GeometryLibrary;
 using System;
-using TelreZa.Preprocessor.Data.GeometricModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Settings;
 using Xbim.Common;
 using Xbim.Common.Geometry;
 using Xbim.Ifc4.GeometricConstraintResource;
@@ -14,7 +14,7 @@ using Xbim.Ifc4.GeometryResource;
 using Xbim.Ifc4.Interfaces;
 using Xbim.Ifc4.TopologyResource;
 
-namespace TelreZa.Preprocessor.Ifc.Import;
+namespace AtenaStudio.Preprocessor.Ifc.Import;
 
 public sealed partial class IfcSharedImporter : IfcMainImporter
 {

@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 
-namespace TelreZa.Preprocessor.Data.ElementTypes
+namespace AtenaStudio.Preprocessor.Data.ElementTypes
 {
     /// <summary>
     /// The display names come from the ElementTypes resource class rather than literal strings, so
@@ -10,13 +10,13 @@ namespace TelreZa.Preprocessor.Data.ElementTypes
     /// </summary>
     public enum ElementMainType
     {
-        [Display(Name = nameof(TelreZa.Localization.ElementTypes.BETypeE), ResourceType = typeof(TelreZa.Localization.ElementTypes))]
+        [Display(Name = nameof(AtenaStudio.Localization.ElementTypes.BETypeE), ResourceType = typeof(AtenaStudio.Localization.ElementTypes))]
         BEType = 0,
-        [Display(Name = nameof(TelreZa.Localization.ElementTypes.RETypeE), ResourceType = typeof(TelreZa.Localization.ElementTypes))]
+        [Display(Name = nameof(AtenaStudio.Localization.ElementTypes.RETypeE), ResourceType = typeof(AtenaStudio.Localization.ElementTypes))]
         REType = 1,
-        [Display(Name = nameof(TelreZa.Localization.ElementTypes.SpringTypeE), ResourceType = typeof(TelreZa.Localization.ElementTypes))]
+        [Display(Name = nameof(AtenaStudio.Localization.ElementTypes.SpringTypeE), ResourceType = typeof(AtenaStudio.Localization.ElementTypes))]
         SpringType = 2,
-        [Display(Name = nameof(TelreZa.Localization.ElementTypes.InterfaceTypeE), ResourceType = typeof(TelreZa.Localization.ElementTypes))]
+        [Display(Name = nameof(AtenaStudio.Localization.ElementTypes.InterfaceTypeE), ResourceType = typeof(AtenaStudio.Localization.ElementTypes))]
         InterfaceType = 3
     }
 

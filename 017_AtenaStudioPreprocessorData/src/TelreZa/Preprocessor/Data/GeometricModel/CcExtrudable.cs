@@ -1,6 +1,6 @@
 using CALMENO.GeometryLibrary;
 
-namespace TelreZa.Preprocessor.Data.GeometricModel
+namespace AtenaStudio.Preprocessor.Data.GeometricModel
 {
     public class CcExtrudable3dItem
     {

@@ -2,17 +2,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
-using TelreZa.Preprocessor.Attributes;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Logging;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Logging;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 
-namespace TelreZa.Preprocessor.Data.GeometricModel
+namespace AtenaStudio.Preprocessor.Data.GeometricModel
 {
   /// <summary>
   /// Spiral curve whose geometry is a CcSpiral built from a plane, radius, pitch and turn count.

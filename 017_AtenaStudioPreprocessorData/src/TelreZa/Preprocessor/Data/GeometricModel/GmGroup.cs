@@ -5,19 +5,19 @@ using System.Windows;
 using System.Windows.Media;
 using System.Xml;
 using System.Xml.Linq;
-using TelreZa.Preprocessor.Attributes;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Graphic;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Graphic;
 
-namespace TelreZa.Preprocessor.Data.GeometricModel
+namespace AtenaStudio.Preprocessor.Data.GeometricModel
 {
     [SerializeName("Group")]
     [ClassDisplayString("Geometry group")]

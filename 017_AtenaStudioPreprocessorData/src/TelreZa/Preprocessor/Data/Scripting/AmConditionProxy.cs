@@ -1,16 +1,16 @@
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Templating;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Templating;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Settings;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Reflection;
 
-namespace TelreZa.Preprocessor.Data.Scripting
+namespace AtenaStudio.Preprocessor.Data.Scripting
 {
 	/// <summary>
 	/// Script-facing dynamic wrapper over the AmCondition held in ActiveState.TemplatedObject; a

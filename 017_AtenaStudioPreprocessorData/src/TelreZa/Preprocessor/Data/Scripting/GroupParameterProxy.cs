@@ -1,9 +1,9 @@
-using TelreZa.Preprocessor.Data.Scripting;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.Templating;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Utils;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.Templating;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.Data.Scripting
+namespace AtenaStudio.Preprocessor.Data.Scripting
 {
 	/// <summary>
 	/// Script-facing dynamic wrapper over ActiveState.GroupTemplateParameter; function and

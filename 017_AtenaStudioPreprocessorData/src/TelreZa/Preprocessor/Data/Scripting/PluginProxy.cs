@@ -1,11 +1,11 @@
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Data.Templating;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Settings;
-using TelreZa.Utils;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.Templating;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,7 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 
-namespace TelreZa.Preprocessor.Data.Scripting
+namespace AtenaStudio.Preprocessor.Data.Scripting
 {
 	/// <summary>
 	/// Script-facing dynamic wrapper over ActiveState.PluginObject, covering its parameters,

@@ -1,7 +1,7 @@
-using TelreZa.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using System.Text;
 
-namespace TelreZa.Preprocessor.Data.Scripting
+namespace AtenaStudio.Preprocessor.Data.Scripting
 {
 	/// <summary>
 	/// Script view of an AmRegression that exposes its task wrapped for scripts.

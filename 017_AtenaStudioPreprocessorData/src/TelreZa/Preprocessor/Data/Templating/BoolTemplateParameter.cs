@@ -1,14 +1,14 @@
-using TelreZa.Preprocessor.Attributes;
-using TelreZa.Preprocessor.Data.Materials;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Data.Materials;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Settings;
 using System;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 
-namespace TelreZa.Preprocessor.Data.Templating
+namespace AtenaStudio.Preprocessor.Data.Templating
 {
     [SerializeName("BoolParameter")]
     public sealed class BoolTemplateParameter<T> : TemplateParameter<T> where T : IProjectEntity, ITemplated<T>

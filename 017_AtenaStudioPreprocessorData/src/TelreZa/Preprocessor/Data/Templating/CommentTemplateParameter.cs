@@ -1,12 +1,12 @@
-using TelreZa.Preprocessor.Attributes;
-using TelreZa.Preprocessor.Data.Collections;
-using TelreZa.Preprocessor.Data.Dependencies;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Data.Collections;
+using AtenaStudio.Preprocessor.Data.Dependencies;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
 using System.Xml;
 using System.Xml.Linq;
 
-namespace TelreZa.Preprocessor.Data.Templating
+namespace AtenaStudio.Preprocessor.Data.Templating
 {
     /// <summary>
     /// Template parameter holding free text; its value is the comment string itself, and the same

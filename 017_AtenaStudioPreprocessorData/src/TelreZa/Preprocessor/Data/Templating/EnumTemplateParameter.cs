@@ -1,15 +1,15 @@
-using TelreZa.Preprocessor.Attributes;
-using TelreZa.Preprocessor.Data.ElementTypes;
-using TelreZa.Preprocessor.Data.Materials;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.Materials;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 
-namespace TelreZa.Preprocessor.Data.Templating
+namespace AtenaStudio.Preprocessor.Data.Templating
 {
     [SerializeName("EnumParameter")]
     public sealed class EnumTemplateParameter<T> : TemplateParameter<T> where T : IProjectEntity, ITemplated<T>

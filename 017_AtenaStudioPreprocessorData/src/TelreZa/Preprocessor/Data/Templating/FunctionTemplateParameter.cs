@@ -1,23 +1,23 @@
-using TelreZa.Preprocessor.Attributes;
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Commands;
-using TelreZa.Preprocessor.Common;
-using TelreZa.Preprocessor.Data.AnalyticModel;
-using TelreZa.Preprocessor.Data.Dependencies;
-using TelreZa.Preprocessor.Data.ElementTypes;
-using TelreZa.Preprocessor.Data.Materials;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Dependencies;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.Materials;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 
-namespace TelreZa.Preprocessor.Data.Templating
+namespace AtenaStudio.Preprocessor.Data.Templating
 {
     /// <summary>
     /// Parameter whose value is a tabular function, with unit conversion, script helpers and a link

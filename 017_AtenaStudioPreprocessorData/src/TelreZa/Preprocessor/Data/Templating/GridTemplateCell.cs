@@ -1,12 +1,12 @@
-using TelreZa.Preprocessor.Base;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
 using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
-namespace TelreZa.Preprocessor.Data.Templating
+namespace AtenaStudio.Preprocessor.Data.Templating
 {
     /// <summary>
     /// One cell of a grid column. Its row is its position in the parent column's list, so it is not
@@ -98,7 +98,7 @@ namespace TelreZa.Preprocessor.Data.Templating
                     // either failure shows the same message.
                     if (!ParentColumnParameter.IsValidAt(RowIndex) || !ParentColumnParameter.IsStandardValidAt(RowIndex))
                     {
-                        return TelreZa.Common.Validation.Validator.ErrorMessageExt;
+                        return AtenaStudio.Common.Validation.Validator.ErrorMessageExt;
                     }
                     return null;
                 }

@@ -1,18 +1,18 @@
-using TelreZa.Common.Fonts;
-using TelreZa.Preprocessor.Attributes;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Resources.Fonts;
-using TelreZa.Preprocessor.Serialization;
+using AtenaStudio.Common.Fonts;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Resources.Fonts;
+using AtenaStudio.Preprocessor.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 
-namespace TelreZa.Preprocessor.Data.Templating
+namespace AtenaStudio.Preprocessor.Data.Templating
 {
     [SerializeName("Grid")]
     public sealed class GridViewParameter<T> : TemplateParameter<T>

@@ -1,14 +1,14 @@
-using TelreZa.Common.Validation;
-using TelreZa.Preprocessor.Attributes;
-using TelreZa.Preprocessor.Collections;
-using TelreZa.Preprocessor.Data.Common;
-using TelreZa.Preprocessor.Data.Storage;
-using TelreZa.Preprocessor.Extensions;
-using TelreZa.Preprocessor.Helpers;
-using TelreZa.Preprocessor.Interfaces;
-using TelreZa.Preprocessor.Messaging;
-using TelreZa.Preprocessor.Serialization;
-using TelreZa.Localization;
+using AtenaStudio.Common.Validation;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Data.Common;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Serialization;
+using AtenaStudio.Localization;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,7 +16,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 
-namespace TelreZa.Preprocessor.Data.Templating
+namespace AtenaStudio.Preprocessor.Data.Templating
 {
     [SerializeName("IntegerParameter")]
     public sealed class IntegerTemplateParameter<T> : TemplateParameter<T>

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace TelreZa.Preprocessor.UserInterface.UserControls.ElementsLogic.ElementTypes
+namespace AtenaStudio.Preprocessor.UserInterface.UserControls.ElementsLogic.ElementTypes
 {
     //! [CalculatorShellDialog]
     /// <summary>
