@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace AtenaStudio
+{
+	public partial class App : Application
+	{
+	}
+}
