@@ -122,6 +122,12 @@ namespace AtenaStudio.Localization {
             }
         }
         
+        public static string EnabledUnchecked {
+            get {
+                return ResourceManager.GetString("EnabledUnchecked", resourceCulture);
+            }
+        }
+        
         public static string ExistsFileFmt {
             get {
                 return ResourceManager.GetString("ExistsFileFmt", resourceCulture);

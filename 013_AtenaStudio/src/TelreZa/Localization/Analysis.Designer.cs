@@ -4029,6 +4029,12 @@ namespace AtenaStudio.Localization {
             }
         }
         
+        public static string SurfaceE {
+            get {
+                return ResourceManager.GetString("SurfaceE", resourceCulture);
+            }
+        }
+        
         public static string SurfaceMonitorCreate {
             get {
                 return ResourceManager.GetString("SurfaceMonitorCreate", resourceCulture);
