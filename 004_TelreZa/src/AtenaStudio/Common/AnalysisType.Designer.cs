@@ -11,6 +11,9 @@ namespace AtenaStudio.Common
 		[Display(Name = "Transport", ResourceType = typeof(Localization.Analysis))]
 		Transport = 4,
 		[Display(Name = "Creep", ResourceType = typeof(Localization.Analysis))]
-		Creep = 8
+		Creep = 8,
+		// Project type of G-code (3D printing) trajectories; the G-code import menu needs it.
+		[Display(Name = "GCode", ResourceType = typeof(Localization.Analysis))]
+		GCode = 16
 	}
 }

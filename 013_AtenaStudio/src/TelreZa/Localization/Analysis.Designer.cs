@@ -1713,6 +1713,12 @@ namespace AtenaStudio.Localization {
             }
         }
         
+        public static string GCode {
+            get {
+                return ResourceManager.GetString("GCode", resourceCulture);
+            }
+        }
+        
         public static string GeneralE {
             get {
                 return ResourceManager.GetString("GeneralE", resourceCulture);
