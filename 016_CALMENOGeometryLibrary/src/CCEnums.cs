@@ -222,7 +222,7 @@ namespace CALMENO.GeometryLibrary
     /// <summary>
     /// The name contains a non-ASCII letter, so it has to be typed exactly as it stands.
     /// </summary>
-    public enum CcGeometrÿToPlaneRelation
+    public enum CcGeometryToPlaneRelation
     {
         Unknown,
         Contained,

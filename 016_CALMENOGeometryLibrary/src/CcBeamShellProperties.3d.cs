@@ -1,13 +1,13 @@
-using CALMENO.GeometryLibrary.Enumerators;
-using CALMENO.GeometryLibrary.Factories;
-using CALMENO.GeometryLibrary.Utilities;
-using CALMENO.Support.Utilities;
-using static CALMENO.Support.Globals.FormatHelper;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
 using System.Collections.Generic;
-using static CALMENO.Support.Utilities.DiagnosticHelper;
-using CALMENO.Support.Globals;
-using CALMENO.Support.Utilities.Linq;
-using CALMENO.Support.Utilities.Mathematics;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
 
 namespace CALMENO.GeometryLibrary
 {

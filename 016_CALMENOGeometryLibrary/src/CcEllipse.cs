@@ -38,7 +38,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
         if (!IsValid)
             return null;
         List<Vector3h> normals = new();
-        double angleDiff = CcConstants.Tau / numSegments;
+        double angleDiff = CcAngle.DoublePI / numSegments;
 
         var normal = NormalAt(0);
         if (!normal.IsValid)
@@ -109,7 +109,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
         if (!IsValid || numSegments <= 0)
             return null;
         List<CcPoint3d> approx = new(numSegments + 1);
-        double angleDiff = CcConstants.Tau / numSegments;
+        double angleDiff = CcAngle.DoublePI / numSegments;
 
         CcPoint3d point = _plane.PointAt(_semiaxisX, 0);
         if (!point.IsValid)
@@ -139,7 +139,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
             return null;
         bool res = true;
         CcEllipse curve = this;
-        double angleDiff = CcConstants.Tau / numSegments;
+        double angleDiff = CcAngle.DoublePI / numSegments;
         // Keys are the parameter values i * angleDiff, so sorting by key restores curve order
         // after the unordered parallel writes. Index numSegments gives t = Tau, which lands on the
         // start point again and closes the loop.
@@ -400,7 +400,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
             return _plane.Is2d;
         }
     }
-    public CcInterval Domain => new(0, CcConstants.Tau);
+    public CcInterval Domain => new(0, CcAngle.DoublePI);
     public static CcEllipse Unset => new(CcPlane.Unset, InvalidValue, InvalidValue);
     public bool ClosestParameter(CcPoint3d testPoint, out double t)
     {
@@ -574,7 +574,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
     /// This maps length to parameter linearly, which is exact only for a circle. With the NoLength
     /// fast mode, Length is NaN and so is the result.
     /// </summary>
-    public double ParameterAtLength(double length) => length / Length * CcConstants.Tau;
+    public double ParameterAtLength(double length) => length / Length * CcAngle.DoublePI;
     public CcVector3d NormalAt(double t)
     {
         // The curvature vector points toward the inside of the curve, so negating it gives a unit

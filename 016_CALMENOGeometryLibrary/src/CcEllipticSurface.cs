@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
-using OpenTK.Mathematics;
+using OpenTK;
 
 namespace CALMENO.GeometryLibrary
 {
@@ -116,7 +116,7 @@ namespace CALMENO.GeometryLibrary
             if (CcMessageLog.Active)
             {
                 // Nested calls pass false so the log started by the caller is kept.
-                if (initLog) CcMessageLog.Init(CcMessageType.CreateGeometry, CcSurfaceType.Elliptic, nameof(Create));
+                if (initLog) CcMessageLog.Init(0, CcSurfaceType.Elliptic, nameof(Create));
                 CcMessageLog.ValidateCcEllipse(nameof(ellipse), ellipse);
                 if (CcMessageLog.HasErrors) { return null; }
             }
@@ -157,7 +157,7 @@ namespace CALMENO.GeometryLibrary
             if (CcMessageLog.Active)
             {
                 // Each public factory resets the log before validating.
-                CcMessageLog.Init(CcMessageType.CreateGeometry, CcSurfaceType.Elliptic, nameof(Create));
+                CcMessageLog.Init(0, CcSurfaceType.Elliptic, nameof(Create));
                 CcMessageLog.ValidateOtherObject(nameof(ellipseCurve), ellipseCurve);
                 if (CcMessageLog.HasErrors) { return null; }
             }
@@ -187,7 +187,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (CcMessageLog.Active)
             {
-                CcMessageLog.Init(CcMessageType.CreateGeometry, CcSurfaceType.Elliptic, nameof(Create));
+                CcMessageLog.Init(0, CcSurfaceType.Elliptic, nameof(Create));
                 CcMessageLog.ValidateOtherObject(nameof(ellipticSurface), ellipticSurface);
                 if (CcMessageLog.HasErrors) { return null; }
             }

@@ -127,9 +127,9 @@ namespace CALMENO.GeometryLibrary
 
         #region GeometryRelation
 
-        public virtual CcGeometrÿToPlaneRelation PlaneRelation(CcPlane plane)
+        public virtual CcGeometryToPlaneRelation PlaneRelation(CcPlane plane)
         {
-            return CcGeometrÿToPlaneRelation.Unknown;
+            return CcGeometryToPlaneRelation.Unknown;
         }
 
         #endregion GeometryRelation

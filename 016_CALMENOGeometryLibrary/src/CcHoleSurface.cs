@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using CALMENO.GeometryLibrary.Exceptions;
-using CALMENO.GeometryLibrary.Messages;
+using CALMENO.GeometryLibrary.Localization;
 
 namespace CALMENO.GeometryLibrary
 {
@@ -161,6 +161,12 @@ namespace CALMENO.GeometryLibrary
         /// Local coordinate systems and V1 validation are left empty for hole surfaces.
         /// </summary>
         internal override void CreateLCSs(CcShell2dProperties shellProperties) { }
+
+        /// <summary>
+        /// A hole surface gets its brep when it is created from its trim surface; that brep is
+        /// the one returned.
+        /// </summary>
+        internal override CcBrep CreateBrep() => SurfaceBrep;
 
         internal override void ValidateVectorV1(CcShell2dProperties shellProperties) { }
 

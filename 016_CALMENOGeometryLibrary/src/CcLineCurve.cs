@@ -31,7 +31,7 @@ namespace CALMENO.GeometryLibrary
         /// Only the two end vertices are returned, since a straight bar needs no subdivision; the
         /// length and angle limits are not used, and orientation false lists the end vertex first.
         /// </summary>
-        public override List<(int id, CcPoint3d point)> ApproximateReinforcement(bool orientation, double minSegmentLength, double? maxSegmentLength, double? maxSegmentsAngle)
+        public override List<(int, CcPoint3d)> ApproximateReinforcement(bool orientation, double minSegmentLength, double? maxSegmentLength, double? maxSegmentsAngle)
         {
             List<(int id, CcPoint3d point)> list = new List<(int id, CcPoint3d point)>(2);
             if (orientation)
@@ -272,24 +272,24 @@ namespace CALMENO.GeometryLibrary
 
         // Methods //
         public override CcCurve Offset(double offset) => Create(LineSegment.Offset(offset));
-        public override CcGeometrÿToPlaneRelation PlaneRelation(CcPlane plane)
+        public override CcGeometryToPlaneRelation PlaneRelation(CcPlane plane)
         {
             if (!plane.IsValid)
-                return CcGeometrÿToPlaneRelation.Unknown;
+                return CcGeometryToPlaneRelation.Unknown;
             // The relation is built from the two end points only, which is enough for a straight
             // line; mixed cases such as one end contained and one above give Unknown.
             var startRel = PointAtStart.PlaneRelation(plane);
             var endRel = PointAtEnd.PlaneRelation(plane);
-            if (startRel == CcGeometrÿToPlaneRelation.Contained && endRel == CcGeometrÿToPlaneRelation.Contained)
-                return CcGeometrÿToPlaneRelation.Contained;
-            if (startRel == CcGeometrÿToPlaneRelation.Above && endRel == CcGeometrÿToPlaneRelation.Above)
-                return CcGeometrÿToPlaneRelation.Above;
-            if (startRel == CcGeometrÿToPlaneRelation.Below && endRel == CcGeometrÿToPlaneRelation.Below)
-                return CcGeometrÿToPlaneRelation.Below;
-            if ((startRel == CcGeometrÿToPlaneRelation.Below && endRel == CcGeometrÿToPlaneRelation.Above) || 
-                (startRel == CcGeometrÿToPlaneRelation.Above && endRel == CcGeometrÿToPlaneRelation.Below))
-                return CcGeometrÿToPlaneRelation.Intersected;
-            return CcGeometrÿToPlaneRelation.Unknown;
+            if (startRel == CcGeometryToPlaneRelation.Contained && endRel == CcGeometryToPlaneRelation.Contained)
+                return CcGeometryToPlaneRelation.Contained;
+            if (startRel == CcGeometryToPlaneRelation.Above && endRel == CcGeometryToPlaneRelation.Above)
+                return CcGeometryToPlaneRelation.Above;
+            if (startRel == CcGeometryToPlaneRelation.Below && endRel == CcGeometryToPlaneRelation.Below)
+                return CcGeometryToPlaneRelation.Below;
+            if ((startRel == CcGeometryToPlaneRelation.Below && endRel == CcGeometryToPlaneRelation.Above) || 
+                (startRel == CcGeometryToPlaneRelation.Above && endRel == CcGeometryToPlaneRelation.Below))
+                return CcGeometryToPlaneRelation.Intersected;
+            return CcGeometryToPlaneRelation.Unknown;
         }
         public override bool Cut(CcPlane cuttingPlane, out IEnumerable<CcCurve> lowerCurves,
             out IEnumerable<CcCurve> upperCurves, out IEnumerable<CcPoint3d> cutPoints)
@@ -319,7 +319,7 @@ namespace CALMENO.GeometryLibrary
             // Only a line whose ends lie strictly on opposite sides is split; a contained line, a
             // line touching the plane at one end, or a line wholly on one side returns false with
             // all outputs unset.
-            if (PlaneRelation(cuttingPlane) != CcGeometrÿToPlaneRelation.Intersected)
+            if (PlaneRelation(cuttingPlane) != CcGeometryToPlaneRelation.Intersected)
                 return false;
             if (!CcIntersection.LinePlane(this, cuttingPlane, true, out CcCurveIntersection intersection))
                 return false;

@@ -241,12 +241,12 @@ namespace CALMENO.GeometryLibrary
                     BatchErrorRecords.Add(Record);
                     BatchErrorsCount += Record.Errors.Count;
                 }
-                if (LogMode == CcLogMode.ErrorsAndWarnings && Record.HasWarnings)
+                if (LogMode == CcLogMode.Full && Record.HasWarnings)
                 {
                     BatchWarningRecords.Add(Record);
                     BatchWarningsCount += Record.Warnings.Count;
                 }
-                if (LogMode == CcLogMode.ErrorsAndWarnings && Record.HasInformations)
+                if (LogMode == CcLogMode.Full && Record.HasInformations)
                 {
                     BatchInformationRecords.Add(Record);
                     BatchInformationsCount += Record.Informations.Count;
@@ -295,12 +295,12 @@ namespace CALMENO.GeometryLibrary
                     BatchErrorRecords.Add(Record);
                     BatchErrorsCount += Record.Errors.Count;
                 }
-                if (LogMode == CcLogMode.ErrorsAndWarnings && Record.HasWarnings)
+                if (LogMode == CcLogMode.Full && Record.HasWarnings)
                 {
                     BatchWarningRecords.Add(Record);
                     BatchWarningsCount += Record.Warnings.Count;
                 }
-                if (LogMode == CcLogMode.ErrorsAndWarnings && Record.HasInformations)
+                if (LogMode == CcLogMode.Full && Record.HasInformations)
                 {
                     BatchInformationRecords.Add(Record);
                     BatchInformationsCount += Record.Informations.Count;
@@ -345,12 +345,12 @@ namespace CALMENO.GeometryLibrary
                     BatchErrorRecords.Add(Record);
                     BatchErrorsCount += Record.Errors.Count;
                 }
-                if (LogMode == CcLogMode.ErrorsAndWarnings && Record.HasWarnings)
+                if (LogMode == CcLogMode.Full && Record.HasWarnings)
                 {
                     BatchWarningRecords.Add(Record);
                     BatchWarningsCount += Record.Warnings.Count;
                 }
-                if (LogMode == CcLogMode.ErrorsAndWarnings && Record.HasInformations)
+                if (LogMode == CcLogMode.Full && Record.HasInformations)
                 {
                     BatchInformationRecords.Add(Record);
                     BatchInformationsCount += Record.Informations.Count;
@@ -380,12 +380,12 @@ namespace CALMENO.GeometryLibrary
                     BatchErrorRecords.Add(Record);
                     BatchErrorsCount += Record.Errors.Count;
                 }
-                if (LogMode == CcLogMode.ErrorsAndWarnings && Record.HasWarnings)
+                if (LogMode == CcLogMode.Full && Record.HasWarnings)
                 {
                     BatchWarningRecords.Add(Record);
                     BatchWarningsCount += Record.Warnings.Count;
                 }
-                if (LogMode == CcLogMode.ErrorsAndWarnings && Record.HasInformations)
+                if (LogMode == CcLogMode.Full && Record.HasInformations)
                 {
                     BatchInformationRecords.Add(Record);
                     BatchInformationsCount += Record.Informations.Count;
@@ -977,7 +977,7 @@ namespace CALMENO.GeometryLibrary
         {
             // The vector is checked with the point routine, so its messages carry the suffixes .X,
             // .Y and .Z after the given name.
-            ValidateCcPoint3d(valueName, value);
+            ValidateCcPoint3d(valueName, new CcPoint3d(value.X, value.Y, value.Z));
         }
 
         /// <summary>
@@ -985,7 +985,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         internal static void ValidateCcVector3dLength(string valueName, CcVector3d value)
         {
-            ValidateCcPoint3d(valueName, value);
+            ValidateCcPoint3d(valueName, new CcPoint3d(value.X, value.Y, value.Z));
 
             // HasErrors looks at the whole current record, not just this vector. Any earlier error
             // in the same record, even for another value, skips the length check.

@@ -971,6 +971,28 @@ namespace CALMENO.GeometryLibrary
             return true;
         }
 
+        /// <summary>
+        /// Copy of this curve moved by <paramref name="vec"/>; null when this curve is not valid.
+        /// </summary>
+        public override CcCurve CopyParallel(CcVector3d vec)
+        {
+            var copy = DuplicateCurve();
+            if (copy == null || !copy.Translate(vec))
+            {
+                return null;
+            }
+            return copy;
+        }
+
+        /// <summary>
+        /// An offset in the curve's plane is not available for this curve type, as for
+        /// <see cref="CcPolylineCurve"/>.
+        /// </summary>
+        public override CcCurve Offset(double offset)
+        {
+            throw new NotImplementedException();
+        }
+
         public override CcCurve DuplicateCurve()
         {
             if (!IsValid)

@@ -1,4 +1,4 @@
-using CALMENO.Common;
+using CALMENO.GeometryLibrary;
 using CALMENO.GeometryLibrary.Interfaces;
 using System;
 using System.Collections.Generic;

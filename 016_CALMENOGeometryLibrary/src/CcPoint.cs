@@ -234,10 +234,10 @@ namespace CALMENO.GeometryLibrary
                     CcSurface patchSurface = FixedGeometry as CcSurface;
                     // A non-NURBS surface is converted first so the closest-parameter search can
                     // run on a NURBS form.
-                    if (!(patchSurface is CcNurbsSurface)) patchSurface = (patchSurface as IToCcNurbsSurface<CcSurface>).ToNurbsSurface();
+                    if (!(patchSurface is CcNurbsSurface)) patchSurface = (patchSurface as IToCcNurbsSurface<CcSurface>).ToNurbsSurface(true);
                     (patchSurface as CcNurbsSurface).GetClosestParameter((GShark.Geometry.NurbsSurface)(patchSurface as CcNurbsSurface), Location, out var uv, out var tolerance);
 
-                    sb.AppendFormat(" uv {0:" + frmt + "} {1:" + frmt + "}", uv.u, uv.v);
+                    sb.AppendFormat(" uv {0:" + frmt + "} {1:" + frmt + "}", uv.U, uv.V);
                 }
                 else
                 {

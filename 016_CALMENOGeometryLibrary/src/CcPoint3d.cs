@@ -1013,7 +1013,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         /// <param name="plane">The plane to test the relation with.</param>
         /// <returns></returns>
-        public CcGeometrÿToPlaneRelation PlaneRelation(CcPlane plane)
+        public CcGeometryToPlaneRelation PlaneRelation(CcPlane plane)
         {
             return PlaneRelation(plane, CcSettings.ZeroTolerance);
         }
@@ -1024,18 +1024,18 @@ namespace CALMENO.GeometryLibrary
         /// <param name="plane">The plane to test the relation with.</param>
         /// <param name="tolerance"></param>
         /// <returns></returns>
-        public CcGeometrÿToPlaneRelation PlaneRelation(CcPlane plane, double tolerance)
+        public CcGeometryToPlaneRelation PlaneRelation(CcPlane plane, double tolerance)
         {
             double d = plane.DistanceTo(this);
 
             // The tolerance test runs before the sign checks, so a point slightly above or below
             // the plane within tolerance counts as Contained. Unknown is only reached when the
             // distance is NaN.
-            if (Math.Abs(d) <= tolerance) return CcGeometrÿToPlaneRelation.Contained;
-            if (d > 0) return CcGeometrÿToPlaneRelation.Above;
-            if (d < 0) return CcGeometrÿToPlaneRelation.Below;
+            if (Math.Abs(d) <= tolerance) return CcGeometryToPlaneRelation.Contained;
+            if (d > 0) return CcGeometryToPlaneRelation.Above;
+            if (d < 0) return CcGeometryToPlaneRelation.Below;
 
-            return CcGeometrÿToPlaneRelation.Unknown;
+            return CcGeometryToPlaneRelation.Unknown;
         }
 
 

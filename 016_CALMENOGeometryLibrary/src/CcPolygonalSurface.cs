@@ -277,7 +277,7 @@ namespace CALMENO.GeometryLibrary
       return new CcPolygonalSurface(this, copyHoles);
     }
 
-    public override CcGeometrÿToPlaneRelation PlaneRelation(CcPlane plane)
+    public override CcGeometryToPlaneRelation PlaneRelation(CcPlane plane)
     {
       bool contained = false;
       bool above = false;
@@ -301,22 +301,22 @@ namespace CALMENO.GeometryLibrary
 
       if (contained && !above && !below)
       {
-        return CcGeometrÿToPlaneRelation.Contained;
+        return CcGeometryToPlaneRelation.Contained;
       }
       if (!contained && above && !below)
       {
-        return CcGeometrÿToPlaneRelation.Above;
+        return CcGeometryToPlaneRelation.Above;
       }
       if (!contained && !above && below)
       {
-        return CcGeometrÿToPlaneRelation.Below;
+        return CcGeometryToPlaneRelation.Below;
       }
       if (above && below)
       {
-        return CcGeometrÿToPlaneRelation.Intersected;
+        return CcGeometryToPlaneRelation.Intersected;
       }
 
-      return CcGeometrÿToPlaneRelation.Unknown;
+      return CcGeometryToPlaneRelation.Unknown;
     }
 
     public override bool Cut(CcPlane cuttingPlane, out IEnumerable<CcSurface> lowerSurfaces, out IEnumerable<CcSurface> upperSurfaces)

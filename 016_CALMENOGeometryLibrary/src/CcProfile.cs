@@ -92,6 +92,18 @@ namespace CALMENO.GeometryLibrary
 
         internal abstract CcProfile CreateDerived(CcPlane plane, double scale);
 
+        /// <summary>
+        /// Curve form of the profile placed by <paramref name="placement"/>. Only open profiles
+        /// (a centre line) have one; the others give null.
+        /// </summary>
+        public virtual CcCurve CreateCurve(CcLocalPlacement placement) => null;
+
+        /// <summary>
+        /// Curve form of the profile transformed by <paramref name="tMatrix"/>. Only open
+        /// profiles (a centre line) have one; the others give null.
+        /// </summary>
+        public virtual CcCurve CreateCurve(ref CcTMatrix tMatrix) => null;
+
         public abstract CcSurface CreateSurface(CcLocalPlacement placement, out string errors);
 
         public abstract CcSurface CreateSurface(ref CcTMatrix tMatrix, out string errors);

@@ -2,6 +2,7 @@ using CALMENO.GeometryLibrary.Interfaces;
 using CALMENO.GeometryLibrary.Rendering;
 using System;
 using System.ComponentModel;
+using System.Text.Json.Serialization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Text.Json.Serialization;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 

@@ -1,5 +1,5 @@
-using CALMENO.GeometryLibrary.Actions;
-using CALMENO.GeometryLibrary.Errors;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary.Localization;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

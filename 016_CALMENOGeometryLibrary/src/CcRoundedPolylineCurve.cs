@@ -51,6 +51,21 @@ namespace CALMENO.GeometryLibrary
 
         #region Methods
 
+        internal override CcBrep CreateBrep()
+        {
+            if (!GetIsValid())
+                return null;
+            var brep = new CcCurveBrep(this);
+            if (!UpdateBrep(brep))
+                return null;
+            return brep;
+        }
+
+        protected override void ValidateObject()
+        {
+            // Nothing to validate apart from the segments, which GetIsValid already checks.
+        }
+
         /// <summary>
         /// Only the bounding box and length are set; the centroid, tangent and plane of the brep
         /// are left as they were.
@@ -61,6 +76,28 @@ namespace CALMENO.GeometryLibrary
             ((CcCurveBrep)brep).Length = GetLength();
 
             return true;
+        }
+
+        /// <summary>
+        /// Copy of this curve moved by <paramref name="vec"/>; null when this curve is not valid.
+        /// </summary>
+        public override CcCurve CopyParallel(CcVector3d vec)
+        {
+            var copy = DuplicateCurve();
+            if (copy == null || !copy.Translate(vec))
+            {
+                return null;
+            }
+            return copy;
+        }
+
+        /// <summary>
+        /// An offset in the curve's plane is not available for this curve type, as for
+        /// <see cref="CcPolylineCurve"/>.
+        /// </summary>
+        public override CcCurve Offset(double offset)
+        {
+            throw new System.NotImplementedException();
         }
 
         public override CcCurve DuplicateCurve()

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using CALMENO.GeometryLibrary.AuxiliaryGeometry.Matrix;
-using CALMENO.GeometryLibrary.AuxiliaryGeometry.Point;
-using CALMENO.GeometryLibrary.AuxiliaryGeometry.Vector3D;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
 
 namespace CALMENO.GeometryLibrary
 {

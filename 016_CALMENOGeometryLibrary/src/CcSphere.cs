@@ -152,9 +152,9 @@ namespace CALMENO.GeometryLibrary
 
         }
 
-        public CcPoint3d NorthPole => PointAt(0, DoubleMath.HalfPI);
+        public CcPoint3d NorthPole => PointAt(0, CcAngle.Deg90);
 
-        public CcPoint3d SouthPole => PointAt(0, -DoubleMath.HalfPI);
+        public CcPoint3d SouthPole => PointAt(0, -CcAngle.Deg90);
 
         public bool IsUnset => _placement.IsUnset && Radius == CcSettings.UnsetDouble;
 
@@ -205,8 +205,8 @@ namespace CALMENO.GeometryLibrary
         public CcCircle CircleAtLatitudeRadians(double radians)
         {
             var p0 = PointAt(0, radians);
-            var p1 = PointAt(DoubleMath.HalfPI, radians);
-            var p2 = PointAt(DoubleMath.PI, radians);
+            var p1 = PointAt(CcAngle.Deg90, radians);
+            var p2 = PointAt(CcAngle.PI, radians);
             return new CcCircle(p0, p1, p2);
         }
 
@@ -227,7 +227,7 @@ namespace CALMENO.GeometryLibrary
         public CcCircle CircleAtLongitudeRadians(double radians)
         {
             var p0 = PointAt(radians, 0);
-            var p1 = PointAt(radians + DoubleMath.PI, 0);
+            var p1 = PointAt(radians + CcAngle.PI, 0);
             return new CcCircle(p0, NorthPole, p1);
         }
 
@@ -306,10 +306,10 @@ namespace CALMENO.GeometryLibrary
             if (Math.Abs(x_para) < 1e-64 && Math.Abs(y_para) < 1e-64)
             {
                 if (z_para >= 0)
-                    latitudeRadians = DoubleMath.HalfPI;
+                    latitudeRadians = CcAngle.Deg90;
 
                 else // p0 == south-pole 
-                    latitudeRadians = -DoubleMath.HalfPI;
+                    latitudeRadians = -CcAngle.Deg90;
                 return true;
             }
 
@@ -317,15 +317,15 @@ namespace CALMENO.GeometryLibrary
             longitudeRadians = Math.Atan2(y_para, x_para);
             // Normalize angle range
             if (longitudeRadians < 0)
-                longitudeRadians = DoubleMath.TwoPI + longitudeRadians;
+                longitudeRadians = CcAngle.DoublePI + longitudeRadians;
 
 
             // Get angle deviation from polar axis. 
             // x_para and y1_para are equal to, no deviation in latitude
             if (z_para > 1e-64)
-                latitudeRadians = DoubleMath.HalfPI - CcVector3d.Angle(_placement._zAxis, (testPoint - _placement._origin));
+                latitudeRadians = CcAngle.Deg90 - CcVector3d.Angle(_placement._zAxis, (testPoint - _placement._origin));
             else if (z_para < -1e-64)
-                latitudeRadians = -DoubleMath.HalfPI + CcVector3d.Angle(-_placement._zAxis, (testPoint - _placement._origin));
+                latitudeRadians = -CcAngle.Deg90 + CcVector3d.Angle(-_placement._zAxis, (testPoint - _placement._origin));
 
             return true;
         }

@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using Rhino;
-using Rhino.Commands;
+using Rhino.Geometry;
 using Rhino.Geometry;
 
 namespace CALMENO.GeometryLibrary

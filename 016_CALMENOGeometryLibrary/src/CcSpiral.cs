@@ -541,7 +541,7 @@ namespace CALMENO.GeometryLibrary
             // Maps Atan2's range (-π, π] onto [0, 2π).
             if (t < 0)
             {
-                t = t + CcDeltas.CircleInRadians;
+                t = t + CcAngle.DoublePI;
             }
 
             return true;
@@ -880,12 +880,12 @@ namespace CALMENO.GeometryLibrary
 
         public double Length
         {
-            get { return _radius * CcDeltas.CircleInRadians; }
+            get { return _radius * CcAngle.DoublePI; }
         }
 
         public CcInterval Domain
         {
-            get { return new CcInterval(0, CcDeltas.CircleInRadians); }
+            get { return new CcInterval(0, CcAngle.DoublePI); }
         }
 
         #endregion

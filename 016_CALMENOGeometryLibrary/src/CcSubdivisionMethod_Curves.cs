@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using Rhino;
-using Rhino.Commands;
+using Rhino.Geometry;
 using Rhino.Geometry;
 
 namespace CALMENO.GeometryLibrary

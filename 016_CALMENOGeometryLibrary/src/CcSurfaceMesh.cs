@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using CALMENO.GeometryLibrary.IO.BinaryOutput;
+using CALMENO.GeometryLibrary;
 using static CALMENO.GeometryLibrary.CcSettings;
 using static CALMENO.GeometryLibrary.SmoothingFactor;
 

@@ -1,6 +1,6 @@
 using GShark.Core;
 using GShark.Geometry;
-using OpenTK.Mathematics;
+using OpenTK;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
 using CALMENO.GeometryLibrary.Interfaces;
 using System;
 using System.ComponentModel;
+using System.Text.Json.Serialization;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 

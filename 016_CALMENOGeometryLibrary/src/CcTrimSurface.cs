@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using CALMENO.GeometryLibrary.Exceptions;
 using CALMENO.GeometryLibrary.Interfaces;
-using CALMENO.GeometryLibrary.Messages;
+using CALMENO.GeometryLibrary.Localization;
 
 namespace CALMENO.GeometryLibrary
 {
@@ -265,6 +265,20 @@ namespace CALMENO.GeometryLibrary
         protected override void ValidateObject()
         {
             IsValid = GetIsValid();
+        }
+
+        /// <summary>
+        /// A trim surface gets its brep when it is created from its background surface; that
+        /// brep is the one returned.
+        /// </summary>
+        internal override CcBrep CreateBrep() => SurfaceBrep;
+
+        /// <summary>
+        /// V1 is checked against the background surface the trim lies on.
+        /// </summary>
+        internal override void ValidateVectorV1(CcShell2dProperties shellProperties)
+        {
+            BackgroundSurface.ValidateVectorV1(shellProperties);
         }
 
         /// <summary>

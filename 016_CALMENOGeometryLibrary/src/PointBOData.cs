@@ -1,5 +1,5 @@
 using System.Linq;
-using CALMENO.GeometryLibrary.Snapping;
+using CALMENO.GeometryLibrary;
 using OpenTK;
 
 namespace CALMENO.GeometryLibrary

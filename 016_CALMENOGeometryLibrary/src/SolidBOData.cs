@@ -1,4 +1,4 @@
-using CALMENO.Systems;
+using CALMENO.GeometryLibrary;
 using OpenTK;
 using System.Collections.Generic;
 using System.Linq;

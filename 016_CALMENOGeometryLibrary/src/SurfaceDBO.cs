@@ -1,4 +1,4 @@
-using CALMENO.RRLibrary;
+using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,6 +4,7 @@ using System.Linq;
 
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
+using Boolean = System.Boolean;
 
 namespace CALMENO.GeometryLibrary
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CALMENO.GeometryLibrary.Base;
+using CALMENO.GeometryLibrary;
 using Rhino.Collections;
 using Rhino.Geometry;
 

@@ -1,7 +1,7 @@
 using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary.ConstantsNS;
-using CALMENO.GeometryLibrary.SolidNS;
-using CALMENO.GeometryLibrary.SurfaceNS;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary;
 using OpenTK;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using Rhino.Collections;
 using Rhino.Geometry;
 using OpenTK;
+using Vector3d = Rhino.Geometry.Vector3d;
 using System.Collections.Generic;
 using System;
 using CALMENO.GeometryLibrary.RhinoExtensions;
@@ -249,7 +250,7 @@ namespace CALMENO.GeometryLibrary.RhinoExtensions {
       var plane = new Plane(p, p - torus.Plane.Origin, torus.Plane.ZAxis);
       // The normal is the direction from the tube center to the surface point, which is radial for
       // a circular cross-section.
-      return Base.Geom.NormalVector(plane.PointAt(torus.MinorRadius * Math.Cos(v), torus.MinorRadius * Math.Sin(v)) - p);
+      return CcGeom.NormalVector(plane.PointAt(torus.MinorRadius * Math.Cos(v), torus.MinorRadius * Math.Sin(v)) - p);
     }
   }
 

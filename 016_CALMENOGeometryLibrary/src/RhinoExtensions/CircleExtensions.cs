@@ -3,6 +3,7 @@ namespace CALMENO.GeometryLibrary.RhinoExtensions
     using Rhino.Collections;
     using Rhino.Geometry;
     using OpenTK;
+    using Vector3d = Rhino.Geometry.Vector3d;
     using System;
     using System.Collections.Generic;
 

@@ -1,5 +1,6 @@
-using CALMENO.GeometryLibrary.Base;
+using CALMENO.GeometryLibrary;
 using OpenTK;
+using Vector3d = Rhino.Geometry.Vector3d;
 using Rhino;
 using Rhino.Collections;
 using Rhino.Geometry;
@@ -77,7 +78,7 @@ namespace CALMENO.GeometryLibrary.RhinoExtensions
       var v2 = F2 - point;
 
 
-      double angle = Geom.Angle(v1, v2);
+      double angle = Rhino.Geometry.Vector3d.VectorAngle(v1, v2);
 
       // The turning sense depends on which plane axis carries the foci, so that v1 turns toward v2
       // rather than away from it.

@@ -1,4 +1,5 @@
 using OpenTK;
+using Vector3d = Rhino.Geometry.Vector3d;
 using Rhino.Collections;
 using Rhino.Geometry;
 using System.Linq;
