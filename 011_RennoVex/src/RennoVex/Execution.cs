@@ -49,7 +49,7 @@ namespace RennoVex
         {
             // Private constructor to enforce the Singleton pattern.
             this.state = ExecutionState.Init;
-            this.stopMethod = StopExecutionMethod.NoStop;
+            this.stopMethod = StopExecutionMethod.None;
             this.parameters = parameters;
             this.workingThread = null;
             this.currentFEModel = null;

@@ -27,7 +27,7 @@ namespace RennoVex
 		public ExecutionStatusArgs()
 		{
 			TaskID = TaskID.UNKNOWN_TASK;
-			TaskStatus = TaskStatus.Start;
+			TaskStatus = TaskStatus.Started;
 			Error = string.Empty;
 			Message = string.Empty;
 			Output = string.Empty;

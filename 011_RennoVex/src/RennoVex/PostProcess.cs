@@ -208,17 +208,17 @@ namespace RennoVex
         {
             // Stores the iso-area flag and scale type in the fields for the matching result type;
             // any other result type only reaches the native call.
-            if (colorScale.ResultsType == ResultType.SCALARS)
+            if (colorScale.ResultsType == ResultType.Scalar)
             {
                 ScalarDrawIsoAreas = colorScale.DrawIsoAreas;
                 ScalarColorScaleType = colorScale.ColorScaleType;
             }
-            else if (colorScale.ResultsType == ResultType.VECTORS)
+            else if (colorScale.ResultsType == ResultType.Vector)
             {
                 VectorDrawIsoAreas = colorScale.DrawIsoAreas;
                 VectorColorScaleType = colorScale.ColorScaleType;
             }
-            else if (colorScale.ResultsType == ResultType.TENSORS)
+            else if (colorScale.ResultsType == ResultType.Tensor)
             {
                 TensorDrawIsoAreas = colorScale.DrawIsoAreas;
                 TensorColorScaleType = colorScale.ColorScaleType;
@@ -312,22 +312,22 @@ namespace RennoVex
 
         /// <summary>
         /// Writes the "future" string only; the matching "current" string is left alone here.
-        /// EVOLUTION_1D and types not listed are handled as shown, others are ignored.
+        /// Evolution and types not listed are handled as shown, others are ignored.
         /// </summary>
         public void SetResultLegendValueString(ResultType resultType, string legendString)
         {
             switch (resultType)
             {
-                case ResultType.SCALARS:
+                case ResultType.Scalar:
                     futureScalarLegendValueString = legendString;
                     break;
-                case ResultType.EVOLUTION_1D:
+                case ResultType.Evolution:
                     futureEvolution1DLegendValueString = legendString;
                     break;
-                case ResultType.VECTORS:
+                case ResultType.Vector:
                     futureVectorLegendValueString = legendString;
                     break;
-                case ResultType.TENSORS:
+                case ResultType.Tensor:
                     futureTensorLegendValueString = legendString;
                     break;
             }
@@ -337,18 +337,18 @@ namespace RennoVex
         {
             switch (resultType)
             {
-                case ResultType.SCALARS:
+                case ResultType.Scalar:
                     // The saved int is cast straight to DataLocation, so it must keep the enum's
                     // numeric values.
                     return (DataLocation)saved_output_loc_type;
 
-                case ResultType.EVOLUTION_1D:
+                case ResultType.Evolution:
                     return (DataLocation)saved_evolution_1D_output_loc_type;
 
-                case ResultType.VECTORS:
+                case ResultType.Vector:
                     return (DataLocation)saved_vector_output_loc_type;
 
-                case ResultType.TENSORS:
+                case ResultType.Tensor:
                     return (DataLocation)saved_tensor_output_loc_type;
             }
             // Result types not listed report NONE.
@@ -359,17 +359,17 @@ namespace RennoVex
         {
             switch (resultType)
             {
-                case ResultType.SCALARS:
+                case ResultType.Scalar:
                     // The saved item id is 1-based and the returned index 0-based, e.g. saved id 3
                     // gives index 2; a saved id of 0 gives -1.
                     return saved_item_id - 1;
 
-                case ResultType.EVOLUTION_1D:
+                case ResultType.Evolution:
                     return saved_evolution_1D_item_id - 1;
 
                 // Vector and tensor results have no saved item id, so they always report -1.
-                case ResultType.VECTORS:
-                case ResultType.TENSORS:
+                case ResultType.Vector:
+                case ResultType.Tensor:
                     return -1;
             }
             return -1;
