@@ -284,3 +284,16 @@ namespace RennoVex
         FitNurbsCurveFlag = 1
     }
 }
+
+namespace RennoVex
+{
+    /// <summary>Kind of a selection stored in the kernel's results.</summary>
+    public enum SelectionTypes
+    {
+        slcNodes,
+        slcNodesInRegion,
+        slcLine,
+        slcSurface,
+        slcVolume
+    }
+}

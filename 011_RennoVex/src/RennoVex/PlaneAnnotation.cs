@@ -42,5 +42,19 @@ namespace RennoVex
         public double MomentX { get; set; }
         public double MomentY { get; set; }
         public double MomentZ { get; set; }
+
+        public double GetValue(IntegratedQuantitiesOnCutPlane quantity)
+        {
+            switch (quantity)
+            {
+                case IntegratedQuantitiesOnCutPlane.NormalForce: return NormalForce;
+                case IntegratedQuantitiesOnCutPlane.ShearForceY: return ShearForceY;
+                case IntegratedQuantitiesOnCutPlane.ShearForceZ: return ShearForceZ;
+                case IntegratedQuantitiesOnCutPlane.MomentX: return MomentX;
+                case IntegratedQuantitiesOnCutPlane.MomentY: return MomentY;
+                case IntegratedQuantitiesOnCutPlane.MomentZ: return MomentZ;
+            }
+            throw new System.ArgumentOutOfRangeException(nameof(quantity));
+        }
     }
 }

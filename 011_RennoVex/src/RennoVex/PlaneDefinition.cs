@@ -16,6 +16,7 @@ namespace RennoVex
             IsShown = true;
             WasDefinitionChanged = true;
             UpdateNeeded = true;
+            IsValid = true;
             PlaneDefinitionType = PlaneDefinitionTypes.ByOriginAndNormal;
         }
 
@@ -27,6 +28,7 @@ namespace RennoVex
             IsShown = plane.IsShown;
             WasDefinitionChanged = true;
             UpdateNeeded = true;
+            IsValid = plane.IsValid;
             PlaneDefinitionType = plane.PlaneDefinitionType;
             PointOnPlaneX = plane.PointOnPlaneX; PointOnPlaneY = plane.PointOnPlaneY; PointOnPlaneZ = plane.PointOnPlaneZ;
             NormalOriginX = plane.NormalOriginX; NormalOriginY = plane.NormalOriginY; NormalOriginZ = plane.NormalOriginZ;
@@ -44,6 +46,8 @@ namespace RennoVex
         public bool IsEnabled { get; set; }
         public bool IsShown { get; set; }
         public bool WasDefinitionChanged { get; set; }
+        public bool WasVisibilityChanged { get; set; }
+        public bool IsValid { get; set; }
         public bool UpdateNeeded { get; set; }
         public PlaneDefinitionTypes PlaneDefinitionType { get; set; }
 
