@@ -350,7 +350,7 @@ namespace AtenaStudio.Preprocessor.ColorSystem
          Add(new Color3(0x0099CC, "#0099CC"));
          Add(new Color3(0x0099FF, "#0099FF"));
          Add(new Color3(0x00CC00, "#00CC00"));
-         Add(new Color3(0x00JALBERA3, "#00JALBERA3"));
+         Add(new Color3(0x00CC33, "#00CC33"));
          Add(new Color3(0x00CC66, "#00CC66"));
          Add(new Color3(0x00CC99, "#00CC99"));
          Add(new Color3(0x00CCCC, "#00CCCC"));
@@ -390,7 +390,7 @@ namespace AtenaStudio.Preprocessor.ColorSystem
          Add(new Color3(0x3399CC, "#3399CC"));
          Add(new Color3(0x3399FF, "#3399FF"));
          Add(new Color3(0x33CC00, "#33CC00"));
-         Add(new Color3(0x33JALBERA3, "#33JALBERA3"));
+         Add(new Color3(0x33CC33, "#33CC33"));
          Add(new Color3(0x33CC66, "#33CC66"));
          Add(new Color3(0x33CC99, "#33CC99"));
          Add(new Color3(0x33CCCC, "#33CCCC"));
@@ -429,7 +429,7 @@ namespace AtenaStudio.Preprocessor.ColorSystem
          Add(new Color3(0x6699CC, "#6699CC"));
          Add(new Color3(0x6699FF, "#6699FF"));
          Add(new Color3(0x66CC00, "#66CC00"));
-         Add(new Color3(0x66JALBERA3, "#66JALBERA3"));
+         Add(new Color3(0x66CC33, "#66CC33"));
          Add(new Color3(0x66CC66, "#66CC66"));
          Add(new Color3(0x66CC99, "#66CC99"));
          Add(new Color3(0x66CCCC, "#66CCCC"));
@@ -468,7 +468,7 @@ namespace AtenaStudio.Preprocessor.ColorSystem
          Add(new Color3(0x9999CC, "#9999CC"));
          Add(new Color3(0x9999FF, "#9999FF"));
          Add(new Color3(0x99CC00, "#99CC00"));
-         Add(new Color3(0x99JALBERA3, "#99JALBERA3"));
+         Add(new Color3(0x99CC33, "#99CC33"));
          Add(new Color3(0x99CC66, "#99CC66"));
          Add(new Color3(0x99CC99, "#99CC99"));
          Add(new Color3(0x99CCCC, "#99CCCC"));
@@ -487,12 +487,12 @@ namespace AtenaStudio.Preprocessor.ColorSystem
          Add(new Color3(0xCC0099, "#CC0099"));
          Add(new Color3(0xCC00CC, "#CC00CC"));
          Add(new Color3(0xCC00FF, "#CC00FF"));
-         Add(new Color3(0xJALBERA300, "#JALBERA300"));
-         Add(new Color3(0xJALBERA333, "#JALBERA333"));
-         Add(new Color3(0xJALBERA366, "#JALBERA366"));
-         Add(new Color3(0xJALBERA399, "#JALBERA399"));
-         Add(new Color3(0xJALBERA3CC, "#JALBERA3CC"));
-         Add(new Color3(0xJALBERA3FF, "#JALBERA3FF"));
+         Add(new Color3(0xCC3300, "#CC3300"));
+         Add(new Color3(0xCC3333, "#CC3333"));
+         Add(new Color3(0xCC3366, "#CC3366"));
+         Add(new Color3(0xCC3399, "#CC3399"));
+         Add(new Color3(0xCC33CC, "#CC33CC"));
+         Add(new Color3(0xCC33FF, "#CC33FF"));
          Add(new Color3(0xCC6600, "#CC6600"));
          Add(new Color3(0xCC6633, "#CC6633"));
          Add(new Color3(0xCC6666, "#CC6666"));
