@@ -88,6 +88,16 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			}
 		}
 
+		/// <summary>
+		/// Whether the values come from the factory set of the fire type or from the user.
+		/// </summary>
+		public ValueDefaultType ValueDefault { get; private set; }
+
+		private void SetUserDefault(ValueDefaultType valueDefault)
+		{
+			ValueDefault = valueDefault;
+		}
+
 		public FireType FireType
 		{
 			get => _fireType;

@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
         public static readonly Dictionary<string, object> DefaultValuesBeam1D = new Dictionary<string, object>()
         {
-            { nameof( Geometry1D.Idealisation ), IdealisationType.BEAM_3D },
+            { nameof( ElementGeometry.Idealisation ), IdealisationType.BEAM_3D },
         };
 
         public static readonly Dictionary<string, object> DefaultValuesBeam3D = new Dictionary<string, object>()
@@ -114,25 +114,25 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
         public static readonly Dictionary<string, object> DefaultValuesCable_Bar = new Dictionary<string, object>()
         {
-            { nameof( Geometry1D.Idealisation ), IdealisationType.ONE_D },
+            { nameof( ElementGeometry.Idealisation ), IdealisationType.ONE_D },
             { nameof( GeometryCable.ReinforcementPerimeter ), 0.03769911184307752 },
         };
 
         public static readonly Dictionary<string, object> DefaultValuesCable_Tendon = new Dictionary<string, object>()
         {
-            { nameof( Geometry1D.Idealisation ), IdealisationType.ONE_D },
+            { nameof( ElementGeometry.Idealisation ), IdealisationType.ONE_D },
             { nameof( GeometryCable.ReinforcementPerimeter ), 0.04806636759992383 },
         };
 
         public static readonly Dictionary<string, object> DefaultValuesCable_Mesh = new Dictionary<string, object>()
         {
-            { nameof( Geometry1D.Idealisation ), IdealisationType.ONE_D },
+            { nameof( ElementGeometry.Idealisation ), IdealisationType.ONE_D },
             { nameof( GeometryCable.ReinforcementPerimeter ), 0.025132741228718346 },
         };
 
         public static readonly Dictionary<string, object> DefaultValuesTruss = new Dictionary<string, object>()
         {
-            { nameof( Geometry1D.Idealisation ), IdealisationType.ONE_D },
+            { nameof( ElementGeometry.Idealisation ), IdealisationType.ONE_D },
             { nameof( GeometryTruss.CrossSectionArea ), 1.0 },
             { nameof( GeometryTruss.CrossSectionAreaUnit ), AreaUnit.MilliMeterSquaredName },
         };
@@ -559,17 +559,17 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                     
                 }
             },
-            { nameof( BeamSolidCell.CoordS ), new HashSet<RuleRecord>()
+            { nameof( BeamCell.CoordS ), new HashSet<RuleRecord>()
                 {
                     Rule.Record( ErrorType.Error, Rule.MethodCall( validateBeamSolidCoordS ) ),
                 }
             },   
-            { nameof( BeamSolidCell.CoordT ), new HashSet<RuleRecord>()
+            { nameof( BeamCell.CoordT ), new HashSet<RuleRecord>()
                 {
                     Rule.Record( ErrorType.Error, Rule.MethodCall( validateBeamSolidCoordT ) ),
                 }
             },        
-            { nameof( BeamSolidCell.Material ), new HashSet<RuleRecord>()
+            { nameof( BeamCell.Material ), new HashSet<RuleRecord>()
                 {
                     Rule.Record( ErrorType.Error, Rule.MethodCall( validateBeamSolidMaterial ) ),
                 }
@@ -585,17 +585,17 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                     Rule.Record( ErrorType.Warning, Rule<double>.ClosedInterval( 0.01, 0.1 ) ),
                 }
             },
-            { nameof( BeamRebarCell.CoordS ), new HashSet<RuleRecord>()
+            { nameof( BeamCell.CoordS ), new HashSet<RuleRecord>()
                 {
                     Rule.Record( ErrorType.Error, Rule.MethodCall( validateBeamRebarCoordS ) ),
                 }
             },
-            { nameof( BeamRebarCell.CoordT ), new HashSet<RuleRecord>()
+            { nameof( BeamCell.CoordT ), new HashSet<RuleRecord>()
                 {
                     Rule.Record( ErrorType.Error, Rule.MethodCall( validateBeamRebarCoordT ) ),
                 }
             },
-            { nameof( BeamRebarCell.Material ), new HashSet<RuleRecord>()
+            { nameof( BeamCell.Material ), new HashSet<RuleRecord>()
                 {
                     Rule.Record( ErrorType.Error, Rule.MethodCall( validateBeamRebarMaterial ) ),
                 }

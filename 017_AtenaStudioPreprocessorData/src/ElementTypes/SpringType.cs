@@ -38,6 +38,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
         public SpringMainType SpringMainType => _springMainType;
 
+        /// <summary>
+        /// Force of the spring; the default-value and rule tables name its parts by path.
+        /// </summary>
+        public SpringForce Force { get; set; }
+
         public override string SubtypeString => "";
 
         public override int SubtypeInt => 0;

@@ -2049,8 +2049,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// </summary>
         private static bool swapInterface3dSurfacesIfNeeded(GmInterface3d interface3d, CommandStamp stamp)
         {
-            CcFaceType firstFaceType = interface3d.FirstSurface.CcSurface.T3dFaceType;
-            CcFaceType secondFaceType = interface3d.SecondSurface.CcSurface.T3dFaceType;
+            T3dFaceType firstFaceType = interface3d.FirstSurface.CcSurface.T3dFaceType;
+            T3dFaceType secondFaceType = interface3d.SecondSurface.CcSurface.T3dFaceType;
 
             CcSurface child = null;
             bool? faceOrientation;

@@ -1065,7 +1065,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 		{
 			// Only parameters that are always visible and sit on a visible tab take part.
 			// TabSections must hold a key for every parameter's TabSection, or the indexer throws.
-			var invalidParams = Parameters.Values.Where(p => p.Visibility == DataVisibilityType.ALWAYS && TabSections[p.TabSection].Visibility == Visibility.Visible);
+			var invalidParams = Parameters.Values.Where(p => p.Visibility == Visibility.Visible && TabSections[p.TabSection].Visibility == Visibility.Visible);
 
 			if (errorType == ErrorType.WARNING)
 			{
@@ -1081,7 +1081,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 
 		private IEnumerable<TemplateParameter<Material>> getInvalidGeneratorParameters(ErrorType errorType)
 		{
-			var invalidGenParams = Generator.Parameters.Values.Where(p => p.Visibility == DataVisibilityType.ALWAYS && Generator.TabSections[p.TabSection].Visibility == Visibility.Visible);
+			var invalidGenParams = Generator.Parameters.Values.Where(p => p.Visibility == Visibility.Visible && Generator.TabSections[p.TabSection].Visibility == Visibility.Visible);
 
 			if (errorType == ErrorType.WARNING)
 			{
@@ -1103,7 +1103,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 			var resultDictionary = new Dictionary<TemplateGenerator<Material>, IEnumerable<TemplateParameter<Material>>>();
 			foreach (var subGenerator in SubGenerators.Values)
 			{
-				var invalidParams = subGenerator.Parameters.Values.Where(p => p.Visibility == DataVisibilityType.ALWAYS && subGenerator.TabSections[p.TabSection].Visibility == Visibility.Visible);
+				var invalidParams = subGenerator.Parameters.Values.Where(p => p.Visibility == Visibility.Visible && subGenerator.TabSections[p.TabSection].Visibility == Visibility.Visible);
 
 				IEnumerable<TemplateParameter<Material>> resultParams;
 				if (errorType == ErrorType.WARNING)

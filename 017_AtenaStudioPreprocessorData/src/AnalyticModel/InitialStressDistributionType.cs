@@ -1,0 +1,10 @@
+namespace AtenaStudio.Preprocessor.Data.AnalyticModel
+{
+	/// <summary>
+	/// When an initial stress is distributed into the model.
+	/// </summary>
+	public enum InitialStressDistributionType
+	{
+		BeforeLoading
+	}
+}
