@@ -1,7 +1,7 @@
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.ViewModel;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.UserInterface.UserControls;

@@ -9,11 +9,11 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Properties;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using System.Linq;
-using AtenaStudio.Preprocessor.ViewModel.Condition;
+using AtenaStudio.Preprocessor.ViewModel;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

@@ -7,7 +7,7 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.SystemParameters;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Tools;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Graphics;
@@ -24,10 +24,10 @@ using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Drawing;
-using AtenaStudio.Preprocessor.Messaging.StatusMessage;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.GlobalParameters;
-using AtenaStudio.Preprocessor.Data.ElementsModel;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

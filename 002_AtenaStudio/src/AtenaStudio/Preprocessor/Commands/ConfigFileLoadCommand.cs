@@ -4,7 +4,7 @@ using Microsoft.Win32;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Logging;
-using AtenaStudio.Preprocessor.Properties;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;

@@ -4,7 +4,7 @@ using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.ViewModels;
+using AtenaStudio.Preprocessor;
 using System;
 using System.Collections.Generic;
 using System.Linq;

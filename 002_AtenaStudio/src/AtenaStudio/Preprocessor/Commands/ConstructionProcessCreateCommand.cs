@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.Results;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;

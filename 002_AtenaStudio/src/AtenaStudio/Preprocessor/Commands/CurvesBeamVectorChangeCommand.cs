@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AtenaStudio.Preprocessor.Handling.Enums;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Messaging;
@@ -13,17 +13,17 @@ using AtenaStudio.Localization;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.ControlDialogs;
-using AtenaStudio.Preprocessor.Handling.Commands;
-using AtenaStudio.Preprocessor.Handling.CommandStacks;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Tools.CurveTool;
-using AtenaStudio.Preprocessor.Data.FileSystem;
-using AtenaStudio.Preprocessor.Data.GmModelChecking;
-using AtenaStudio.Preprocessor.Controls.BaseControls;
-using AtenaStudio.Preprocessor.Data.ProjectFolders;
+using AtenaStudio.Preprocessor.Tools;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

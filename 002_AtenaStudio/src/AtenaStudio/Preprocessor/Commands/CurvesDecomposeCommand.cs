@@ -1,4 +1,4 @@
-using AtenaStudio.Common.Collections;
+using AtenaStudio.Common;
 using AtenaStudio.Localization;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.Collections;
@@ -6,7 +6,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Graphics;
-using AtenaStudio.Preprocessor.Graphics.Rendering.ModelRendering;
+using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;

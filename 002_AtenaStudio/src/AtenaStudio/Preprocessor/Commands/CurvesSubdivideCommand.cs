@@ -1,7 +1,7 @@
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Controllers;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -12,7 +12,7 @@ using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.UserInterface.ViewModels;
+using AtenaStudio.Preprocessor.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Infrastructure;
+using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

@@ -1,11 +1,11 @@
 using System;
-using AtenaStudio.Common.Extensions;
+using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
-using AtenaStudio.Preprocessor.Fibers;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;

@@ -8,10 +8,10 @@ namespace AtenaStudio.Preprocessor.Commands
     using AtenaStudio.Preprocessor.Data.Scripting;
     using AtenaStudio.Preprocessor.Data.Storage;
     using AtenaStudio.Preprocessor.Extensions;
-    using AtenaStudio.Preprocessor.Filters;
+    using AtenaStudio.Preprocessor;
     using AtenaStudio.Preprocessor.Helpers;
     using AtenaStudio.Preprocessor.Messaging;
-    using AtenaStudio.Preprocessor.Operators;
+    using AtenaStudio.Preprocessor;
     using AtenaStudio.Preprocessor.Settings;
     using AtenaStudio.Preprocessor.UserInterface;
     using AtenaStudio.Preprocessor.ViewModel;

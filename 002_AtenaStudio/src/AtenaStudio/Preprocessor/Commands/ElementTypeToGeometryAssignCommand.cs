@@ -1,6 +1,6 @@
 using AtenaStudio.Graphics;
 using AtenaStudio.Localization;
-using AtenaStudio.Preprocessor.Communicating;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;

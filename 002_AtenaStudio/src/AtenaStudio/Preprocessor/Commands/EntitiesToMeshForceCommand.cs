@@ -14,7 +14,7 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Data.Storage.Selections;
+using AtenaStudio.Preprocessor.Data.Storage;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

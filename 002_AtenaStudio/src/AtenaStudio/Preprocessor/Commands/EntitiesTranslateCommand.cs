@@ -13,7 +13,7 @@ using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Preprocessing;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Utils;

@@ -11,7 +11,7 @@ using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Ribbon;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using System;
 using System.Collections.Generic;

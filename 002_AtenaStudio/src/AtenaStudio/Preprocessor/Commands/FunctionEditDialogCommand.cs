@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.Commands
     using Data.Scripting;
     using UserInterface;
     using ViewModel;
-    using Messaging.Messages;
+    using AtenaStudio.Preprocessor;
 
     /// <summary>
     /// Opens the edit dialog for a function and keeps the model consistent on both outcomes: on OK

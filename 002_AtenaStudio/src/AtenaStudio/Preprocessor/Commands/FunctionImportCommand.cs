@@ -2,12 +2,12 @@ using System;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Messaging.Messages;
+using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Data.Scripting;
-using AtenaStudio.Preprocessor.Data.Serializing;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Messaging;
 
 namespace AtenaStudio.Preprocessor.Commands

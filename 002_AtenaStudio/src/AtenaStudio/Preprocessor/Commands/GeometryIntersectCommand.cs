@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio.Common.Common;
+using AtenaStudio.Common;
 using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;

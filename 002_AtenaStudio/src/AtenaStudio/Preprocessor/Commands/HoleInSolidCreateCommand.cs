@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Data.Automation;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.ProjectSettings;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Enums;
@@ -15,13 +15,13 @@ using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Protocols;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Utils;
 using CALMENO.GeometryLibrary;
 using IronPython.Runtime;
-using AtenaStudio.Preprocessor.Data.GeometricModel.Independent;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

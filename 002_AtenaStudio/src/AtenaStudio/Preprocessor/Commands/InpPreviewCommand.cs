@@ -1,5 +1,5 @@
 using AtenaStudio.Graphics;
-using AtenaStudio.Preprocessor.Data.Analysis;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;

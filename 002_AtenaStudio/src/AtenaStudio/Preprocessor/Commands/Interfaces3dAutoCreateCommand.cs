@@ -15,7 +15,7 @@ using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.UserInterface.RibbonCommands;
+using AtenaStudio.Preprocessor.UserInterface;
 
 using CALMENO.GeometryLibrary;
 
@@ -23,7 +23,7 @@ using Newtonsoft.Json.Linq;
 
 using OpenTK;
 using AtenaStudio.Preprocessor.Data.Scripting;
-using AtenaStudio.Preprocessor.UserInterface.CommandSettings;
+using AtenaStudio.Preprocessor.UserInterface;
 using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 
 namespace AtenaStudio.Preprocessor.Commands

@@ -5,7 +5,7 @@ using System;
 using AtenaStudio.Preprocessor.Data.Templating;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Undoing;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;

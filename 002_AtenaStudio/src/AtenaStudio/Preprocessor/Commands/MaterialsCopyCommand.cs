@@ -1,7 +1,7 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Interfaces.Menu;
+using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;

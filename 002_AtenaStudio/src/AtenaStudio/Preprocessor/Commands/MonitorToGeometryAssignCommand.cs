@@ -1,4 +1,4 @@
-using AtenaStudio.Commands;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;

@@ -8,10 +8,10 @@ using AtenaStudio.Preprocessor.Interfaces;
 using OpenTK;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Data.BaseObject;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.ResultModel;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

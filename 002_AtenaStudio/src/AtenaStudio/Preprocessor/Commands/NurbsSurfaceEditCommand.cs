@@ -16,7 +16,7 @@ using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.UserInterface.ViewModels.CommandSettings;
+using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.Commands

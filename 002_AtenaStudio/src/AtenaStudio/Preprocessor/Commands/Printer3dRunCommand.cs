@@ -8,7 +8,7 @@ using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Printer3d;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.T3d;
 using AtenaStudio.Preprocessor.UserInterface;

@@ -1,11 +1,11 @@
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.Elements;
-using AtenaStudio.Preprocessor.Data.FeModel.GmComponents;
-using AtenaStudio.Preprocessor.Data.FeModel.Loads;
-using AtenaStudio.Preprocessor.Data.FeModel.Supports;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.IsosPackages;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-using AtenaStudio.Preprocessor.Bases;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;

@@ -4,13 +4,13 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 
-using AtenaStudio.Preprocessor.Bases;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Translations;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.UserInterface;
 
 using Microsoft.Win32;

@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.Preprocessor.Windowing;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.UserInterface;
 
 namespace AtenaStudio.Preprocessor.Commands

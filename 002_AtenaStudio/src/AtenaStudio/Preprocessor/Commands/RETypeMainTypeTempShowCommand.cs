@@ -5,10 +5,10 @@ using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.Preprocessor.ViewModels.UserInterface.DataCenter.EditorControls;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.Resources;
-using CCGeometry;
+using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Bases;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;

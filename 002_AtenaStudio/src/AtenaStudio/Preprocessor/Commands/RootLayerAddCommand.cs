@@ -8,7 +8,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.UserInterface.ViewModels;
+using AtenaStudio.Preprocessor.UserInterface;
 
 using MessageDisplayType = AtenaStudio.Preprocessor.Messaging.MessageDisplayType;
 using AtenaStudio.Preprocessor.UserInterface;

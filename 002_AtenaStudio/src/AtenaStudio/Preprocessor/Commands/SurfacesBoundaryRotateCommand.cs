@@ -1,9 +1,9 @@
-using AtenaStudio.Core.DataCommunication;
-using AtenaStudio.Core.Units;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.GeometricModel.GeometryOperations;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Enums;

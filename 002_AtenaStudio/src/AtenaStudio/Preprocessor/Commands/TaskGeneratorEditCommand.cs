@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Command.WindowsControl;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;

@@ -1,5 +1,5 @@
 using System;
-using AtenaStudio.Functional.Core;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;

@@ -1,5 +1,5 @@
 using System;
-using AtenaStudio.Functional.Core;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Scripting;

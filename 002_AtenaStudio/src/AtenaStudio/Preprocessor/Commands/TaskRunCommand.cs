@@ -1,24 +1,24 @@
 using System;
 
 using AtenaStudio.Common;
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.AnalyticModel.SetupConfigurations;
-using AtenaStudio.Preprocessor.Data.AnalyticModel.SetupConfigurations.JobTypes;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Storage.Operations;
-using AtenaStudio.Preprocessor.Dialogs;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Localization;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.Preprocessor.Visuals;
+using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

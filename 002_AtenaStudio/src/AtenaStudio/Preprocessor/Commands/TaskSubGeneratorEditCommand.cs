@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using AtenaStudio.Functional.Core;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Scripting;

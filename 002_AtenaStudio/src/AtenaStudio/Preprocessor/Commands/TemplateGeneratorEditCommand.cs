@@ -1,6 +1,6 @@
 using System;
 
-using AtenaStudio.Preprocessor.Bases;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Materials;

@@ -2,26 +2,26 @@
 
 using System;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.Animables;
-using AtenaStudio.Preprocessor.Data.Dynamic;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.Entities;
-using AtenaStudio.Preprocessor.Data.Enums;
-using AtenaStudio.Preprocessor.Data.Geometric;
-using AtenaStudio.Preprocessor.Data.Helpers;
-using AtenaStudio.Preprocessor.Data.Logger;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Preferences;
-using AtenaStudio.Preprocessor.Data.Sections;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Templating;
-using AtenaStudio.Preprocessor.Dialogs;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Interfaces.Menu;
+using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.UI.Controls;
+using AtenaStudio.Preprocessor;
 
 #endregion
 

@@ -1,24 +1,24 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.Light;
-using AtenaStudio.Preprocessor.Data.Temperature;
-using AtenaStudio.Preprocessor.Data.Columns;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.Displacements;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Templating;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Interfaces.Menu;
+using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using System;
-using AtenaStudio.Preprocessor.Data.DesignSoil;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.Resistances;
-using AtenaStudio.Preprocessor.Data.Enums;
-using AtenaStudio.Preprocessor.Data.LoadCombinations;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

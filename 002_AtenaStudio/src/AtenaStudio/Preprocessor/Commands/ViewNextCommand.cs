@@ -1,4 +1,4 @@
-using AtenaStudio.Base.Extensions;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.UserInterface;
 
 namespace AtenaStudio.Preprocessor.Commands

@@ -1,12 +1,12 @@
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.NasModel;
-using AtenaStudio.Preprocessor.Data.NodesHandling;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Forms.ObservingForms;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary.ElementPropertiesHandling.Concept;
+using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +18,7 @@ using WPF = System.Windows.Media;
 using SD = System.Drawing;
 using OpenTK.Graphics;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Graphics.Data;
+using AtenaStudio.Preprocessor.Graphics;
 
 namespace AtenaStudio.Preprocessor.Graphics
 {

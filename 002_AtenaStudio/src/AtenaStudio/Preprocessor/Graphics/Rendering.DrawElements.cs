@@ -8,7 +8,7 @@ using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Rendering;
+using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;

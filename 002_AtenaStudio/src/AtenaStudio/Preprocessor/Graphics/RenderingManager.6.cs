@@ -8,10 +8,10 @@ using System.Collections.Generic;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Graphics.Original;
+using AtenaStudio.Preprocessor.Graphics;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Settings;
+using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Graphics
 {

@@ -12,12 +12,12 @@ using OpenTK.Graphics;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Interfaces;
-using CC.Math.Vectors;
+using CALMENO.GeometryLibrary;
 using System.Drawing;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GraphicsSymbols;
-using CC.Math.Objects;
-using AtenaStudio.Helpers;
+using CALMENO.GeometryLibrary;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
 using PreSettings = AtenaStudio.Preprocessor.Settings;
 

@@ -1,7 +1,7 @@
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Data.MathExpressions;
-using AtenaStudio.Preprocessor.Data.ObjectsStorage;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Settings;
 using System.Collections.Generic;
 using System.Linq;

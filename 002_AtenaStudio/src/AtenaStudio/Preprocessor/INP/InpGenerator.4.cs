@@ -13,11 +13,11 @@ using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
-using AtenaStudio.Preprocessor.Global;
-using AtenaStudio.Preprocessor.Core.Jma.Convert.Geometry;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Data.Reinforcing;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.INP
 {

@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Powering.Commons;
+using AtenaStudio.Preprocessor;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,9 +14,9 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Tools;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.T3d;
-using AtenaStudio.Preprocessor.Data.LoadingsAndBoundaries;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.Results;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.INP
 {

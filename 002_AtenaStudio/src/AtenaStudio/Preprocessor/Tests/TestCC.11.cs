@@ -4,14 +4,14 @@ namespace AtenaStudio.Preprocessor.Tests
     using System.Windows;
     using Preprocessor.Collections;
     using Preprocessor.Commands;
-    using Preprocessor.PointCloud;
-    using Preprocessor.ViewModelGeometricModel;
+    using AtenaStudio.Preprocessor;
+    using AtenaStudio.Preprocessor;
     using Preprocessor.Data.GeometricModel;
-    using Preprocessor.Data.Rendering;
+    using AtenaStudio.Preprocessor.Data;
     using Preprocessor.Data.Storage;
-    using Preprocessor.Math;
-    using Preprocessor.PlatformServices;
-    using Preprocessor.Rendering;
+    using AtenaStudio.Preprocessor;
+    using AtenaStudio.Preprocessor;
+    using AtenaStudio.Preprocessor;
     using CALMENO.GeometryLibrary;
 
     public static partial class TestCC

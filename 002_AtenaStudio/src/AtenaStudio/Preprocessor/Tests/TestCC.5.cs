@@ -5,8 +5,8 @@ using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.GUI;
-using AtenaStudioCore.GUI;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
 
 using Point = CALMENO.GeometryLibrary.CcPoint;
@@ -15,12 +15,12 @@ using SimpleCurve = CALMENO.GeometryLibrary.CcSimpleCurve;
 using LineCurve = CALMENO.GeometryLibrary.CcLineCurve;
 using Surface = CALMENO.GeometryLibrary.CcSurface;
 
-using AtenaStudio.Preprocessor.Compute_Engines;
+using AtenaStudio.Preprocessor;
 using AtenaStudio;
 using System.IO;
-using AtenaStudio.GUI;
-using AtenaStudio.Preprocessor.Data.MeshModel;
-using AtenaStudio.Preprocessor.Data.BoundaryModel;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Tests
 {

@@ -5,28 +5,28 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 
-using GersOpenTK;
+using OpenTK;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Data.GificModel;
-using AtenaStudio.Preprocessor.Data.CaeModel;
-using AtenaStudio.Preprocessor.Data.CaeModel.Properties;
-using AtenaStudio.Preprocessor.Data.CaeModel.Contours;
-using AtenaStudio.Preprocessor.HS.Analysis;
-using AtenaStudio.Preprocessor.HS.Analysis.Solver;
-using AtenaStudio.Preprocessor.Commands.HiddenCommands;
-using AtenaStudio.Preprocessor.Commands.ViewCommands;
-using AtenaStudio.Preprocessor.Data.IO;
-using AtenaStudio.Preprocessor.Rendering;
-using AtenaStudio.Preprocessor.UserInteraction;
-using AtenaStudio.Preprocessor.ObjectModel;
-using AtenaStudio.Preprocessor.Commands.Settings;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.Commands;
 using QuickFont;
 using Xceed.Wpf.Toolkit;
-using GersOpenTK.ViewportEvent;
+using OpenTK.Graphics;
 
 namespace  AtenaStudio.Preprocessor.Tests
 {

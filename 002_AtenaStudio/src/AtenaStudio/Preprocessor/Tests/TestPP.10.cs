@@ -4,7 +4,7 @@ using CALMENO.GeometryLibrary;
 using System.Collections.Generic;
 using System.Windows;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor._ComputationalGeometrySource;
+using AtenaStudio.Preprocessor;
 using System.Diagnostics;
 
 namespace AtenaStudio.Preprocessor.Tests

@@ -11,7 +11,7 @@ namespace AtenaStudio.Preprocessor.Tests
 	using System.Windows.Threading;
 	using AtenaStudio.Common;
 	using AtenaStudio.ObjectModel;
-	using AtenaStudio.ObjectModel.Interfaces;
+	using AtenaStudio.ObjectModel;
 	using AtenaStudio.Preprocessor.Collections;
 	using AtenaStudio.Preprocessor.Commands;
 	using AtenaStudio.Preprocessor.Data;
@@ -20,11 +20,11 @@ namespace AtenaStudio.Preprocessor.Tests
 	using AtenaStudio.Preprocessor.Data.GeometricModel;
 	using AtenaStudio.Preprocessor.Data.Storage;
 	using AtenaStudio.Preprocessor.Data.Scripting;
-	using AtenaStudio.Preprocessor.Helper;
+	using AtenaStudio.Preprocessor;
 	using AtenaStudio.Preprocessor.Interfaces;
 	using AtenaStudio.Preprocessor.Settings;
 	using AtenaStudio.Preprocessor.UserInterface;
-	using AtenaStudio.Preprocessor.UserInterface.Views;
+	using AtenaStudio.Preprocessor.UserInterface;
 	using AtenaStudio.Preprocessor.ViewModel;
 
 	public static partial class TestTA

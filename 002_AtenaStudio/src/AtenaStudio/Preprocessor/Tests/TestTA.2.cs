@@ -5,11 +5,11 @@ using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.UndoRedo;
+using AtenaStudio.Preprocessor;
 
-using AtenaStudio.Common.PythonAPI.Growlers;
+using AtenaStudio.Common;
 using System.Text;
-using AtenaStudio.Preprocessor.Data.ModelTree;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Collections;
 using System.Runtime.Serialization.Json;
 using System.IO;

@@ -10,12 +10,12 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using System.Linq;
-using AtenaStudio.Preprocessor.Data.Material;
-using AtenaStudio.Preprocessor.Data.Section;
-using AtenaStudio.Preprocessor.Data.Element;
-using AtenaStudio.Preprocessor.Structs;
-using AtenaStudio.Preprocessor.UserInterface.PreWindowChildren;
-using AtenaStudio.Preprocessor.Data.Result;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Data;
 using System.IO;
 using System.IO.Compression;
 

@@ -6,9 +6,9 @@ namespace AtenaStudio.Preprocessor.Tests
     using System.Windows.Media.Media3D;
     using AtenaStudio.Preprocessor.Commands;
     using AtenaStudio.Preprocessor.Data;
-    using AtenaStudio.Preprocessor.Data.AnalysisModel;
+    using AtenaStudio.Preprocessor.Data;
     using AtenaStudio.Preprocessor.Data.GeometricModel;
-    using AtenaStudio.Preprocessor.Data.Relations;
+    using AtenaStudio.Preprocessor.Data;
     using AtenaStudio.Preprocessor.Data.Storage;
     using CALMENO.GeometryLibrary;
 

@@ -11,7 +11,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using AtenaStudio.Preprocessor.Data.Extensions;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.ViewModel
 {

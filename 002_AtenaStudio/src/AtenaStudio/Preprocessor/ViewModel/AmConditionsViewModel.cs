@@ -12,7 +12,7 @@ using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Localization;
-using AtenaStudio.Preprocessor.Data.AnalyticModel.Representation;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using System.Windows.Controls;
 
 namespace AtenaStudio.Preprocessor.ViewModel

@@ -3,9 +3,9 @@ using System.Windows;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
-using AtenaStudio.Preprocessor.MessageFramework;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
-using CC.Windows.Controls;
+using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.ViewModel
 {

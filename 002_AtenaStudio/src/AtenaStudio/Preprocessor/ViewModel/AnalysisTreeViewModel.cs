@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Data.Analysis;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Collections;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;

@@ -5,7 +5,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.Strings;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.ViewModel;
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Data.Interactivity;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Helpers;

@@ -1,5 +1,5 @@
 using AtenaStudio.Localization;
-using AtenaStudio.Preprocessor.Service;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Utils;
 using CALMENO.GeometryLibrary;

@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Graphics;
-using AtenaStudio.Preprocessor.GuiTools;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Resources;
 using AtenaStudio.Preprocessor.ViewModel;
 using System;

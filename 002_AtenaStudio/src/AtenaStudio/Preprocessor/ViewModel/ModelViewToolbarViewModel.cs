@@ -1,9 +1,9 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Constants;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.Selection;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;

@@ -1,5 +1,5 @@
 using AtenaStudio.Graphics;
-using AtenaStudio.Math;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Graphics;

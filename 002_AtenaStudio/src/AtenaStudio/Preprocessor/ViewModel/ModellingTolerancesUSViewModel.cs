@@ -1,7 +1,7 @@
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Strings;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.UserInterface;
 using System;
 using System.Windows;

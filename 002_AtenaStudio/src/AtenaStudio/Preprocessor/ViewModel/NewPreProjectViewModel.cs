@@ -1,7 +1,7 @@
 using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Communication;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;

@@ -1,13 +1,13 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.Interactivity;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Tools;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.UserInterface.Controls.Units;
+using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.UserInterface;
 using System;
 using System.Collections.ObjectModel;

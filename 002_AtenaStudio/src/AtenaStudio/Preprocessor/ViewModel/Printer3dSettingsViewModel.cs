@@ -4,7 +4,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Localization;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;

@@ -1,8 +1,8 @@
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.Interfaces;
-using AtenaStudio.Preprocessor.Service;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Utils;
 using System;

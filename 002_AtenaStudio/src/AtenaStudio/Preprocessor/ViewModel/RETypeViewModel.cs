@@ -18,7 +18,7 @@ using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using Messages = AtenaStudio.Localization.Messages;
-using AtenaStudio.Preprocessor.Styling;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using ElementsPropertyIds = AtenaStudio.Localization.ElementTypes;
 

@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.GuiTools;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Resources;
 using AtenaStudio.Preprocessor.ViewModel;
 using System;

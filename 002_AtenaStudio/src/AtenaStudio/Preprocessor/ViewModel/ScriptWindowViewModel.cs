@@ -14,7 +14,7 @@ using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Utils;
 using System.Linq.Expressions;
 using System.Collections.Generic;
-using AtenaStudio.Preprocessor.CommandRunner;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Collections;

@@ -1,9 +1,9 @@
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Visualization;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Localization;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 using System;

@@ -2,7 +2,7 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.Collections;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Models;
+using AtenaStudio.Preprocessor.Data;
 using System;
 using System.Collections.Specialized;
 using System.Linq;

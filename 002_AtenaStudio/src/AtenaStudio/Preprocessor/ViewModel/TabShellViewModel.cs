@@ -7,7 +7,7 @@ using AtenaStudio.Preprocessor.Data.ElementGeometries;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Scripting;
-using AtenaStudio.Preprocessor.Global.PreprocessorStates;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.UserInterface.UserControls.ElementsLogic.ElementTypes;
 using Newtonsoft.Json;
@@ -16,10 +16,10 @@ using System.ComponentModel;
 using System.Windows;
 using System.Collections.ObjectModel;
 using AtenaStudio.Utils;
-using AtenaStudio.Preprocessor.Data.ElementLoading;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.UserInterface.UserControls.ElementsLogic.Materials;
+using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel.ElementTypes;
 
 namespace AtenaStudio.Preprocessor.ViewModel

@@ -1,17 +1,17 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.Interactivity;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Templating;
 using AtenaStudio.Preprocessor.Data.Tools;
-using AtenaStudio.Preprocessor.Data.Units;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.ToolWindows.SubPages.Parameters;
-using AtenaStudio.Preprocessor.UserInterface.Controls.Units;
-using AtenaStudio.Preprocessor.UserInterface.Markdown;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,9 +31,9 @@ using UserControl = System.Windows.Controls.UserControl;
 using CheckBoxesControl = AtenaStudio.Preprocessor.UserInterface.Controls.CheckBoxesControl;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.UserInterface.Commands.MenuCommands;
-using AtenaStudio.Preprocessor.UserInterface.Commands;
-using AtenaStudio.Preprocessor.Data.Templating.Materially;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.Data.Templating;
 
 namespace AtenaStudio.Preprocessor.ViewModel
 {

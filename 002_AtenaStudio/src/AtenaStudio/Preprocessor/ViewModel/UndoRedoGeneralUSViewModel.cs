@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Localization;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.ViewModel;
 
 namespace AtenaStudio.Preprocessor.ViewModel

@@ -1,7 +1,7 @@
 using System;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.CommandsManagement;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;

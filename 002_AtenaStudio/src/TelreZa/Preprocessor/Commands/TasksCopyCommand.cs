@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Corelibrary;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Helpers;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Helpers.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
 
 namespace AtenaStudio.Preprocessor.Commands 
 {

@@ -11,7 +11,7 @@ using AtenaStudio.Preprocessor.WorkingPlane;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Labels;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.ObjectModel;
 using CALMENO.GeometryLibrary;

@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Core.ViewModels;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using System;

@@ -3,7 +3,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Core;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using System;
 using System.Collections.Generic;

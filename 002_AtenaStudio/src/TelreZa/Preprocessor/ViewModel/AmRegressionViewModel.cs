@@ -4,7 +4,7 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Commands;
 using System.ComponentModel;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.GUI;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.Scripting;
 namespace AtenaStudio.Preprocessor.ViewModel
 {

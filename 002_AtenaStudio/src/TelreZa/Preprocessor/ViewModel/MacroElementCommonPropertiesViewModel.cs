@@ -5,7 +5,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Properties;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using System;

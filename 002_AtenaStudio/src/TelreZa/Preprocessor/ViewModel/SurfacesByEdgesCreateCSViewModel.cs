@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.Commands;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.PreprocessorModel;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.UserInterface;
