@@ -30,6 +30,11 @@ namespace AtenaStudio.ObjectModel
         AnalysedAndSaved,
 
         /// <summary>
+        /// Step is being analysed (the free value 4, so no stored value shifts).
+        /// </summary>
+        Analysing = 4,
+
+        /// <summary>
         /// Analysis was interrupted in current step, but is stored as currentStep.tmp
         /// </summary>
         InterruptedAndSaved = 5
