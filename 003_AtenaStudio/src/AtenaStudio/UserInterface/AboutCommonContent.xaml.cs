@@ -37,7 +37,7 @@ namespace AtenaStudio.UserInterface
             int day = default(int);
             int month = default(int);
             int year = default(int);
-            bool isMaintenanceSet = PostProcess.GetEndOfMaintenance(ref day, ref month, ref year, ref isTrialVersion);
+            bool isMaintenanceSet = PostProcess.GetEndOfMaintenance(out day, out month, out year, out isTrialVersion);
             this.isValidEndOfMaintenance = isMaintenanceSet;
             if (this.isValidEndOfMaintenance)
             {
@@ -56,7 +56,7 @@ namespace AtenaStudio.UserInterface
             }
 
             bool pythonPreprocessor = default(bool), pythonPostprocessor = default(bool);
-            if (!PostProcess.GetLicenceFeatures(ref pythonPreprocessor, ref pythonPostprocessor, ref availableAnalysisTypes, ref availableSpaceTypes))
+            if (!PostProcess.GetLicenceFeatures(out pythonPreprocessor, out pythonPostprocessor, out availableAnalysisTypes, out availableSpaceTypes))
             {
                 EnabledPreprocessor = "Unknown";
                 return;

@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

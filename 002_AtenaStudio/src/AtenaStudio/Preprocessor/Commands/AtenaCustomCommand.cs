@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Scripting;
 

@@ -1,4 +1,4 @@
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.Localization;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.Collections;

@@ -1,7 +1,7 @@
 using System;
 
 using AtenaStudio.Common;
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.AnalyticModel.SetupConfigurations;

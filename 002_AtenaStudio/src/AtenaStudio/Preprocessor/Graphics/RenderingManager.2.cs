@@ -11,7 +11,7 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Tools;
 using CALMENO.GeometryLibrary;
 using CALMENO.GeometryLibrary.Transformations;
-using CoreInterface.Utils;
+using RennoVex;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
 using System;

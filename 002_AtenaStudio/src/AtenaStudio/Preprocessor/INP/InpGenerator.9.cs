@@ -1,4 +1,4 @@
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.ElementGeometries;

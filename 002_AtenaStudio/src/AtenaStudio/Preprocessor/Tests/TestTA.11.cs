@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;

@@ -1,4 +1,4 @@
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;

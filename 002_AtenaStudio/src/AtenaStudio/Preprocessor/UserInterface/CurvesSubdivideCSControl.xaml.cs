@@ -1,4 +1,4 @@
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using System;
 using System.Windows;
 using System.Windows.Controls;

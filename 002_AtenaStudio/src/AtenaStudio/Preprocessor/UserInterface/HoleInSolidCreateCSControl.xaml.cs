@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.Localization;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.ViewModel;

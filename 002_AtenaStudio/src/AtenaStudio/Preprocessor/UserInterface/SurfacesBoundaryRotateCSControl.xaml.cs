@@ -1,5 +1,5 @@
 using System;
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.Localization;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.ViewModel;

@@ -2,7 +2,7 @@ using System;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Enums;
 using System.Windows;
-using AtenaStudio.CoreInterface;
+using RennoVex;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
