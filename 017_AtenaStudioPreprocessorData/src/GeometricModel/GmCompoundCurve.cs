@@ -7,7 +7,7 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Serialization;
+using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using System;

@@ -3,7 +3,7 @@ using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Constants;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Serialization;
+using AtenaStudio.Preprocessor.Common;
 using CALMENO.GeometryLibrary;
 using System.Xml;
 using System.Xml.Linq;

@@ -4,7 +4,7 @@ using AtenaStudio.Preprocessor.Constants;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Serialization;
+using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 

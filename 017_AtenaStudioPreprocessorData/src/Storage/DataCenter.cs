@@ -14,7 +14,7 @@ using AtenaStudio.Preprocessor.Data.Profiles;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Serialization;
+using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Helpers;
 using CALMENO.GeometryLibrary;

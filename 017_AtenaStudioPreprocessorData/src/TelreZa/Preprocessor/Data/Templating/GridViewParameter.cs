@@ -5,7 +5,7 @@ using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Resources.Fonts;
-using AtenaStudio.Preprocessor.Serialization;
+using AtenaStudio.Preprocessor.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,7 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Serialization;
+using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Localization;
 using System;
 using System.Collections;
