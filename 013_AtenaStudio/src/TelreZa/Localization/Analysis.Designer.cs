@@ -1713,6 +1713,12 @@ namespace AtenaStudio.Localization {
             }
         }
         
+        public static string GCode {
+            get {
+                return ResourceManager.GetString("GCode", resourceCulture);
+            }
+        }
+        
         public static string GeneralE {
             get {
                 return ResourceManager.GetString("GeneralE", resourceCulture);
@@ -4026,6 +4032,12 @@ namespace AtenaStudio.Localization {
         public static string SurfaceConditionCreate {
             get {
                 return ResourceManager.GetString("SurfaceConditionCreate", resourceCulture);
+            }
+        }
+        
+        public static string SurfaceE {
+            get {
+                return ResourceManager.GetString("SurfaceE", resourceCulture);
             }
         }
         
