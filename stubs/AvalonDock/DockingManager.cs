@@ -1,0 +1,383 @@
+// Stand-in for AvalonDock's DockingManager: one control carrying the 4.x layout API (Layout, AnchorablesSource,
+// LayoutUpdateStrategy, item template/style selectors) and the 1.3 content API (Documents, DockableContents,
+// MainDocumentPane, ActiveDocument, SaveLayout/RestoreLayout). It shows its panes as tab controls side by side.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Xml.Linq;
+using AvalonDock.Layout;
+
+namespace AvalonDock
+{
+    public class DockingManager : ContentControl
+    {
+        #region 4.x layout API
+
+        public static readonly DependencyProperty AnchorablesSourceProperty = DependencyProperty.Register("AnchorablesSource", typeof(IEnumerable), typeof(DockingManager),
+            new PropertyMetadata(null, (d, e) => ((DockingManager)d).OnSourceChanged(e.OldValue as IEnumerable, e.NewValue as IEnumerable, false)));
+        public static readonly DependencyProperty DocumentsSourceProperty = DependencyProperty.Register("DocumentsSource", typeof(IEnumerable), typeof(DockingManager),
+            new PropertyMetadata(null, (d, e) => ((DockingManager)d).OnSourceChanged(e.OldValue as IEnumerable, e.NewValue as IEnumerable, true)));
+        public static readonly DependencyProperty ActiveContentProperty = DependencyProperty.Register("ActiveContent", typeof(object), typeof(DockingManager),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DockingManager)d).OnActiveContentChanged()));
+        public static readonly DependencyProperty LayoutItemTemplateSelectorProperty = DependencyProperty.Register("LayoutItemTemplateSelector", typeof(DataTemplateSelector), typeof(DockingManager),
+            new PropertyMetadata(null, (d, e) => ((DockingManager)d).RefreshLayout()));
+        public static readonly DependencyProperty LayoutItemTemplateProperty = DependencyProperty.Register("LayoutItemTemplate", typeof(DataTemplate), typeof(DockingManager),
+            new PropertyMetadata(null, (d, e) => ((DockingManager)d).RefreshLayout()));
+        public static readonly DependencyProperty LayoutItemContainerStyleSelectorProperty = DependencyProperty.Register("LayoutItemContainerStyleSelector", typeof(StyleSelector), typeof(DockingManager));
+        public static readonly DependencyProperty LayoutItemContainerStyleProperty = DependencyProperty.Register("LayoutItemContainerStyle", typeof(Style), typeof(DockingManager));
+        public static readonly DependencyProperty LayoutUpdateStrategyProperty = DependencyProperty.Register("LayoutUpdateStrategy", typeof(ILayoutUpdateStrategy), typeof(DockingManager));
+
+        private LayoutRoot layout;
+        private bool refreshing;
+
+        public DockingManager()
+        {
+            MainDocumentPane = new DocumentPane();
+            dockablePane = new DockablePane { Manager = this };
+            Layout = new LayoutRoot();
+        }
+
+        public LayoutRoot Layout
+        {
+            get => layout;
+            set
+            {
+                if (layout != null) layout.Updated -= Layout_Updated;
+                layout = value ?? new LayoutRoot();
+                layout.Updated += Layout_Updated;
+                RefreshLayout();
+            }
+        }
+
+        public IEnumerable AnchorablesSource { get => (IEnumerable)GetValue(AnchorablesSourceProperty); set => SetValue(AnchorablesSourceProperty, value); }
+
+        public IEnumerable DocumentsSource { get => (IEnumerable)GetValue(DocumentsSourceProperty); set => SetValue(DocumentsSourceProperty, value); }
+
+        public object ActiveContent { get => GetValue(ActiveContentProperty); set => SetValue(ActiveContentProperty, value); }
+
+        public DataTemplateSelector LayoutItemTemplateSelector { get => (DataTemplateSelector)GetValue(LayoutItemTemplateSelectorProperty); set => SetValue(LayoutItemTemplateSelectorProperty, value); }
+
+        public DataTemplate LayoutItemTemplate { get => (DataTemplate)GetValue(LayoutItemTemplateProperty); set => SetValue(LayoutItemTemplateProperty, value); }
+
+        public StyleSelector LayoutItemContainerStyleSelector { get => (StyleSelector)GetValue(LayoutItemContainerStyleSelectorProperty); set => SetValue(LayoutItemContainerStyleSelectorProperty, value); }
+
+        public Style LayoutItemContainerStyle { get => (Style)GetValue(LayoutItemContainerStyleProperty); set => SetValue(LayoutItemContainerStyleProperty, value); }
+
+        public ILayoutUpdateStrategy LayoutUpdateStrategy { get => (ILayoutUpdateStrategy)GetValue(LayoutUpdateStrategyProperty); set => SetValue(LayoutUpdateStrategyProperty, value); }
+
+        private void OnSourceChanged(IEnumerable oldSource, IEnumerable newSource, bool documents)
+        {
+            if (oldSource is INotifyCollectionChanged oldNotify) oldNotify.CollectionChanged -= Source_CollectionChanged;
+            if (oldSource != null) foreach (var item in oldSource) RemoveItem(item);
+            if (newSource is INotifyCollectionChanged newNotify) newNotify.CollectionChanged += Source_CollectionChanged;
+            if (newSource != null) foreach (var item in newSource) AddItem(item, documents);
+        }
+
+        private void Source_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            bool documents = sender == DocumentsSource;
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                foreach (var content in layout.Descendents().OfType<LayoutContent>().ToList())
+                    if (content.Content != null) content.Close();
+                foreach (var item in (IEnumerable)sender) AddItem(item, documents);
+                return;
+            }
+            if (e.OldItems != null) foreach (var item in e.OldItems) RemoveItem(item);
+            if (e.NewItems != null) foreach (var item in e.NewItems) AddItem(item, documents);
+        }
+
+        private LayoutContent FindModel(object item) =>
+            item == null ? null : layout.Descendents().OfType<LayoutContent>().FirstOrDefault(c => c.Content == item);
+
+        /// <summary>Wraps a source item in a layout model and places it through the update strategy.</summary>
+        private void AddItem(object item, bool document)
+        {
+            // Items already placed (e.g. by the layout serializer's callback) are not added twice.
+            if (item == null || FindModel(item) != null) return;
+
+            LayoutContent model = document ? new LayoutDocument() : (LayoutContent)new LayoutAnchorable();
+            model.Content = item;
+            BindingOperations.SetBinding(model, LayoutContent.TitleProperty, new Binding("Title") { Source = item });
+            BindingOperations.SetBinding(model, LayoutContent.ContentIdProperty, new Binding("ContentId") { Source = item });
+
+            var strategy = LayoutUpdateStrategy;
+            var defaultPane = document
+                ? (LayoutPane)layout.Descendents().OfType<LayoutDocumentPane>().FirstOrDefault()
+                : layout.Descendents().OfType<LayoutAnchorablePane>().FirstOrDefault();
+            if (defaultPane == null)
+            {
+                defaultPane = document ? new LayoutDocumentPane() : (LayoutPane)new LayoutAnchorablePane();
+                layout.RootPanel.Children.Add(defaultPane);
+            }
+
+            bool placed = false;
+            if (strategy != null)
+            {
+                placed = model is LayoutAnchorable anchorable
+                    ? strategy.BeforeInsertAnchorable(layout, anchorable, defaultPane)
+                    : strategy.BeforeInsertDocument(layout, (LayoutDocument)model, defaultPane);
+            }
+            if (!placed) defaultPane.Children.Add(model);
+
+            if (strategy != null)
+            {
+                if (model is LayoutAnchorable anchorable) strategy.AfterInsertAnchorable(layout, anchorable);
+                else strategy.AfterInsertDocument(layout, (LayoutDocument)model);
+            }
+        }
+
+        private void RemoveItem(object item) => FindModel(item)?.Close();
+
+        private void Layout_Updated(object sender, EventArgs e) => RefreshLayout();
+
+        private void OnActiveContentChanged()
+        {
+            var model = FindModel(ActiveContent);
+            if (model != null && model.Parent is LayoutPane pane && paneViews.TryGetValue(pane, out var tabs))
+            {
+                foreach (TabItem tab in tabs.Items)
+                    if (tab.Tag == model) tabs.SelectedItem = tab;
+            }
+        }
+
+        private readonly Dictionary<LayoutPane, TabControl> paneViews = new Dictionary<LayoutPane, TabControl>();
+
+        /// <summary>Rebuilds the visual tree from the layout: panels become grids, panes tab controls.</summary>
+        public void RefreshLayout()
+        {
+            if (refreshing || layout == null) return;
+            refreshing = true;
+            try
+            {
+                paneViews.Clear();
+                bool hasLayoutContent = layout.Descendents().OfType<LayoutContent>().Any();
+                var root = new DockPanel();
+                DetachFromParent(dockablePane);
+                DockPanel.SetDock(dockablePane, Dock.Left);
+                dockablePane.Visibility = dockablePane.Items.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+                root.Children.Add(dockablePane);
+                if (hasLayoutContent || MainDocumentPane == null)
+                {
+                    root.Children.Add(BuildView(layout.RootPanel));
+                }
+                else
+                {
+                    DetachFromParent(MainDocumentPane);
+                    root.Children.Add(MainDocumentPane);
+                }
+                Content = root;
+            }
+            finally
+            {
+                refreshing = false;
+            }
+        }
+
+        private static void DetachFromParent(FrameworkElement element)
+        {
+            if (element.Parent is Panel panel) panel.Children.Remove(element);
+        }
+
+        private UIElement BuildView(ILayoutElement element)
+        {
+            if (element is LayoutPanel panel)
+            {
+                var grid = new Grid();
+                bool horizontal = panel.Orientation == Orientation.Horizontal;
+                int index = 0;
+                foreach (var child in panel.Children)
+                {
+                    var pane = child as LayoutPane;
+                    var length = pane == null ? new GridLength(1, GridUnitType.Star) : (horizontal ? pane.DockWidth : pane.DockHeight);
+                    if (index > 0)
+                    {
+                        // a splitter between neighbours
+                        var splitter = new GridSplitter { HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Stretch };
+                        AddCell(grid, splitter, horizontal, index++, GridLength.Auto);
+                        if (horizontal) splitter.Width = 4; else splitter.Height = 4;
+                    }
+                    AddCell(grid, BuildView(child), horizontal, index++, length);
+                }
+                return grid;
+            }
+            if (element is LayoutPane layoutPane)
+            {
+                var tabs = new TabControl();
+                paneViews[layoutPane] = tabs;
+                foreach (var content in layoutPane.Children)
+                {
+                    var tab = new TabItem
+                    {
+                        Tag = content,
+                        Content = content.Content,
+                        ContentTemplate = LayoutItemTemplate,
+                        ContentTemplateSelector = LayoutItemTemplate == null ? LayoutItemTemplateSelector : null,
+                        IsSelected = content.IsSelected
+                    };
+                    tab.SetBinding(HeaderedContentControl.HeaderProperty, new Binding("Title") { Source = content });
+                    tabs.Items.Add(tab);
+                }
+                tabs.SelectionChanged += (s, e) =>
+                {
+                    if (e.OriginalSource != tabs) return;
+                    if (tabs.SelectedItem is TabItem selected && selected.Tag is LayoutContent model)
+                    {
+                        foreach (var c in layoutPane.Children) c.IsSelected = c == model;
+                        ActiveContent = model.Content;
+                    }
+                };
+                return tabs;
+            }
+            return new Grid();
+        }
+
+        private static void AddCell(Grid grid, UIElement child, bool horizontal, int index, GridLength length)
+        {
+            if (horizontal)
+            {
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = length });
+                Grid.SetColumn(child, index);
+            }
+            else
+            {
+                grid.RowDefinitions.Add(new RowDefinition { Height = length });
+                Grid.SetRow(child, index);
+            }
+            grid.Children.Add(child);
+        }
+
+        #endregion
+
+        #region 1.3 content API
+
+        private readonly DockablePane dockablePane;
+        private DocumentPane mainDocumentPane;
+        private ManagedContent activeDocument;
+
+        internal readonly ObservableCollection<FloatingWindow> floatingWindows = new ObservableCollection<FloatingWindow>();
+
+        /// <summary>The pane new documents are shown in.</summary>
+        public DocumentPane MainDocumentPane
+        {
+            get => mainDocumentPane;
+            set
+            {
+                mainDocumentPane = value;
+                if (mainDocumentPane != null) mainDocumentPane.Manager = this;
+                if (dockablePane != null) RefreshLayout();
+            }
+        }
+
+        /// <summary>Every document shown, docked or floating.</summary>
+        public ReadOnlyCollection<DocumentContent> Documents => AllContents().OfType<DocumentContent>().ToList().AsReadOnly();
+
+        /// <summary>Every dockable content shown.</summary>
+        public ReadOnlyCollection<DockableContent> DockableContents => AllContents().OfType<DockableContent>().ToList().AsReadOnly();
+
+        public FloatingWindow[] FloatingWindows => floatingWindows.ToArray();
+
+        public ManagedContent ActiveDocument
+        {
+            get => activeDocument;
+            set
+            {
+                if (activeDocument == value) return;
+                var previous = activeDocument;
+                activeDocument = value;
+                if (previous != null) previous.IsActiveContent = false;
+                if (activeDocument != null)
+                {
+                    activeDocument.IsActiveContent = true;
+                    if (activeDocument.ContainerPane != null) activeDocument.ContainerPane.SelectedItem = activeDocument;
+                }
+                ActiveDocumentChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler ActiveDocumentChanged;
+
+        public event EventHandler<DeserializationCallbackEventArgs> DeserializationCallback;
+
+        private IEnumerable<ManagedContent> AllContents()
+        {
+            var panes = new List<Pane> { dockablePane };
+            if (mainDocumentPane != null) panes.Add(mainDocumentPane);
+            panes.AddRange(floatingWindows.Select(w => w.HostedPane));
+            return panes.Where(p => p != null).SelectMany(p => p.Items.OfType<ManagedContent>()).Distinct();
+        }
+
+        internal void Show(ManagedContent content, bool floating)
+        {
+            if (content.ContainerPane != null) content.ContainerPane.Items.Remove(content);
+            if (floating)
+            {
+                var window = new DocumentFloatingWindow(this);
+                window.HostedPane.Items.Add(content);
+                floatingWindows.Add(window);
+                window.Closed += (s, e) => floatingWindows.Remove(window);
+                window.Show();
+            }
+            else if (content is DockableContent dockable && (dockable.DockableStyle & DockableStyle.Document) == 0)
+            {
+                dockablePane.Items.Add(content);
+                dockable.State = DockableContentState.Docked;
+            }
+            else
+            {
+                MainDocumentPane.Items.Add(content);
+                if (content is DockableContent dockableDocument) dockableDocument.State = DockableContentState.Document;
+            }
+            RefreshLayout();
+            content.Activate();
+        }
+
+        internal void OnContentClosed(ManagedContent content)
+        {
+            if (ActiveDocument == content)
+                ActiveDocument = MainDocumentPane?.Items.OfType<ManagedContent>().FirstOrDefault();
+            RefreshLayout();
+        }
+
+        /// <summary>Writes the names of the contents shown.</summary>
+        public void SaveLayout(string filename)
+        {
+            new XElement("DockingManager",
+                new XElement("Documents", Documents.Select(d => new XElement("Document", new XAttribute("Name", d.Name ?? string.Empty)))),
+                new XElement("Dockables", DockableContents.Select(d => new XElement("Dockable", new XAttribute("Name", d.Name ?? string.Empty)))))
+                .Save(filename);
+        }
+
+        /// <summary>Shows the contents named in a layout file, each created by the DeserializationCallback.</summary>
+        public void RestoreLayout(string filename)
+        {
+            var root = XElement.Load(filename);
+            foreach (var element in root.Descendants().Where(e => e.Name == "Document" || e.Name == "Dockable"))
+            {
+                var args = new DeserializationCallbackEventArgs((string)element.Attribute("Name"));
+                DeserializationCallback?.Invoke(this, args);
+                args.Content?.Show(this);
+            }
+        }
+
+        #endregion
+    }
+
+    public class DeserializationCallbackEventArgs : EventArgs
+    {
+        public DeserializationCallbackEventArgs(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+
+        public ManagedContent Content { get; set; }
+    }
+}
