@@ -1,4 +1,5 @@
 using AtenaStudio.Graphics;
+using OpenGLControl = AtenaStudio.UserInterface.OpenGLControl;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;

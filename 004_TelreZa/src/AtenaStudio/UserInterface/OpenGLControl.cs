@@ -1,0 +1,68 @@
+using System.Drawing;
+using OpenTK;
+using OpenTK.Graphics;
+using OpenTK.Graphics.OpenGL;
+
+namespace AtenaStudio.UserInterface
+{
+    /// <summary>
+    /// Base of the OpenGL views of both programs (the pre-processor's viewports and the studio's scenes): a
+    /// WinForms GL control with a depth and stencil buffer that derived controls draw in <see cref="Draw"/>.
+    /// </summary>
+    public abstract class OpenGLControl : GLControl
+    {
+        protected OpenGLControl()
+            : base(new GraphicsMode(new ColorFormat(32), 24, 8, 4), 2, 1, GraphicsContextFlags.Default)
+        {
+        }
+
+        /// <summary>
+        /// Draws the scene; the buffers are swapped only when swapBuffers is set.
+        /// </summary>
+        protected abstract void Draw(bool swapBuffers = true);
+
+        /// <summary>
+        /// Draws a translucent rectangle (in control pixels, origin top left) over the scene, with an outline
+        /// of the same colour made opaque.
+        /// </summary>
+        public static void DrawSelectionRectangle(Rectangle rectangle, Color4 color, int width, int height)
+        {
+            GL.PushAttrib(AttribMask.AllAttribBits);
+            GL.MatrixMode(MatrixMode.Projection);
+            GL.PushMatrix();
+            GL.LoadIdentity();
+            GL.Ortho(0, width, height, 0, -1, 1);
+            GL.MatrixMode(MatrixMode.Modelview);
+            GL.PushMatrix();
+            GL.LoadIdentity();
+
+            GL.Disable(EnableCap.DepthTest);
+            GL.Disable(EnableCap.Lighting);
+            GL.Enable(EnableCap.Blend);
+            GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
+
+            GL.Color4(color);
+            GL.Begin(PrimitiveType.Quads);
+            GL.Vertex2(rectangle.Left, rectangle.Top);
+            GL.Vertex2(rectangle.Right, rectangle.Top);
+            GL.Vertex2(rectangle.Right, rectangle.Bottom);
+            GL.Vertex2(rectangle.Left, rectangle.Bottom);
+            GL.End();
+
+            GL.Color4(color.R, color.G, color.B, 1f);
+            GL.Begin(PrimitiveType.LineLoop);
+            GL.Vertex2(rectangle.Left, rectangle.Top);
+            GL.Vertex2(rectangle.Right, rectangle.Top);
+            GL.Vertex2(rectangle.Right, rectangle.Bottom);
+            GL.Vertex2(rectangle.Left, rectangle.Bottom);
+            GL.End();
+
+            GL.MatrixMode(MatrixMode.Modelview);
+            GL.PopMatrix();
+            GL.MatrixMode(MatrixMode.Projection);
+            GL.PopMatrix();
+            GL.MatrixMode(MatrixMode.Modelview);
+            GL.PopAttrib();
+        }
+    }
+}
