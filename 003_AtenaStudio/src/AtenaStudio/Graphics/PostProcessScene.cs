@@ -128,7 +128,7 @@ namespace AtenaStudio.Graphics
             }
         }
 
-        public Activity CurrentActivity { get; set; }
+        public AtenaStudio.ObjectModel.Activity CurrentActivity { get; set; }
 
         public Selection CurrentSelection { get; set; }
 

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using AtenaStudio.ObjectModel;
-using AtenaStudio.UserControls;
+using AtenaStudio.UserInterface;
 using RennoVex;
 
 namespace AtenaStudio.UserInterface

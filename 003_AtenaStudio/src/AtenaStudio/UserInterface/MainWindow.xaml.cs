@@ -1,19 +1,19 @@
 using AvalonDock;
-using AtenaStudio.CommandManagement;
+using RennoVex;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Utils;
 using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel.CommandBindings.Commands;
-using AtenaStudio.ViewModel.CommandBindings.CommonCommands;
-using AtenaStudio.ViewModel.CommandBindings.CRACKCommands;
-using AtenaStudio.ViewModel.CommandBindings.GamplastCommands;
-using AtenaStudio.ViewModel.CommandBindings.JSquareCommands;
-using AtenaStudio.ViewModel.CommandBindings.MeforgeCommands;
-using AtenaStudio.ViewModel.CommandBindings.NFlowCommands;
-using AtenaStudio.ViewModel.CommandBindings.PcfdCommands;
-using AtenaStudio.ViewModel.CommandBindings.ProjectCommands;
-using AtenaStudio.ViewModel.CommandBindings.WindowCommands;
-using AtenaStudio.ViewModel.WindowsViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ViewModel;
+using AtenaStudio.ObjectModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -26,9 +26,9 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shell;
 using ICSharpCode.AvalonEdit;
-using AtenaStudio.UserInterface.Widgets;
-using AtenaStudio.UserInterface.ToolWindows;
-using AtenaStudio.ObjectModel.CRACK;
+using AtenaStudio.Utils;
+using AtenaStudio.UserInterface;
+using AtenaStudio.ObjectModel;
 
 namespace AtenaStudio.UserInterface
 {

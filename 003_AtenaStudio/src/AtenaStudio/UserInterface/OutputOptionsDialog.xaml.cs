@@ -1,5 +1,5 @@
-using AtenaStudio.UserInterface.ToolWindows;
-using AtenaStudio.UserInterface.Utils;
+using AtenaStudio.UserInterface;
+using AtenaStudio.UserInterface;
 using AtenaStudio.Utils;
 using AtenaStudio.ViewModel;
 using RennoVex;

@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.IO;
 using System.Windows.Media;
-using AtenaStudio.Base.VM;
+using AtenaStudio.ViewModel;
 
 namespace AtenaStudio.ViewModel
 {

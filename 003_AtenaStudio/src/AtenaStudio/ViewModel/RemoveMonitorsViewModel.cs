@@ -5,7 +5,7 @@ using AtenaStudio.UserInterface;
 using Microsoft.Win32;
 using System.Linq;
 using System.Windows;
-using AtenaStudio.Base.VM;
+using AtenaStudio.ViewModel;
 
 namespace AtenaStudio.ViewModel
 {

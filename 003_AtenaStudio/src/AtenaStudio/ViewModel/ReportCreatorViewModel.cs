@@ -15,7 +15,7 @@ using System.Xml.Linq;
 using AtenaStudio.Graphics;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.UserInterface;
-using AtenaStudio.UserInterface.Commands;
+using AtenaStudio.ViewModel;
 using AtenaStudio.Utils;
 using Elistia.DotNetRtfWriter;
 using Microsoft.Win32;

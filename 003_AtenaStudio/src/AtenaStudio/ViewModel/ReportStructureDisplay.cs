@@ -4,7 +4,7 @@ using AtenaStudio.ObjectModel;
 using AvalonDock;
 using CALMENO.GeometryLibrary;
 using System.Drawing;
-using RLO = Result_Layer_Scenes_DotNetComm;
+using RLO = RennoVex;
 
 namespace AtenaStudio.ViewModel
 {

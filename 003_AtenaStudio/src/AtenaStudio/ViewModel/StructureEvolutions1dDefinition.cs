@@ -3,7 +3,7 @@ using AtenaStudio.UserInterface;
 using AtenaStudio.ObjectModel;
 using RennoVex;
 using AvalonDock;
-using Result_Layer_Scenes_DotNetComm;
+using RennoVex;
 
 namespace AtenaStudio.ViewModel
 {

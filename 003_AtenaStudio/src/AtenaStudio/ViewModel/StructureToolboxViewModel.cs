@@ -6,7 +6,7 @@ using AtenaStudio.Graphics;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.UserInterface;
 using AtenaStudio.Utils;
-using AtenaStudio.Charts;
+using RennoVex;
 
 using RennoVex;
 using Xceed.Wpf.Toolkit;

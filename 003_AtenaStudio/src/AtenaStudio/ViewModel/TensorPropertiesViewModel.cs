@@ -1,6 +1,6 @@
 using AtenaStudio.Graphics;
 using AtenaStudio.ObjectModel;
-using AtenaStudio.Services;
+using AtenaStudio.ViewModel;
 using AtenaStudio.UserInterface;
 using AtenaStudio.Utils;
 using RennoVex;

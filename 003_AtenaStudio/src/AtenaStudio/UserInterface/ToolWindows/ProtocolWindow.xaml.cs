@@ -1,5 +1,5 @@
 using AvalonDock;
-using AtenaStudio.ViewModel.WindowsViewModel;
+using AtenaStudio.UserInterface;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -8,9 +8,9 @@ using System.Windows.Media.Animation;
 using AtenaStudio.Utils;
 using System.IO;
 using System.Windows.Threading;
-using AtenaStudio.ViewModel.CommandBindings.WindowCommands;
+using AtenaStudio.ObjectModel;
 
-namespace AtenaStudio.UserInterface.ToolWindows
+namespace AtenaStudio.UserInterface
 {
 	/// <summary>
 	/// Interaction logic for ProtocolWindow.xaml
