@@ -55,7 +55,9 @@ namespace RennoVex
     {
         Absolute_values_only,
         Negative_to_positive,
-        User_defined
+        User_defined,
+        Standard,
+        AllSteps
     }
 
     public enum ValueFormatTypes

@@ -362,11 +362,11 @@ namespace AtenaStudio.Graphics
                         waitCursor = new WaitCursor();
                         if (postProcessObject.Is3D)
                         {
-                            this.SetPredefinedProjection(CcPredefinedProjection.z);
+                            this.SetPredefinedProjection(CcPredefinedProjection.Front);
                         }
                         else
                         {
-                            this.SetPredefinedProjection(CcPredefinedProjection.xy);
+                            this.SetPredefinedProjection(CcPredefinedProjection.Top);
                         }
 
                         // No redraw is requested here because this already runs inside Draw.
@@ -794,9 +794,9 @@ namespace AtenaStudio.Graphics
                 {
                     writer.WriteAttributeString("Results", sceneView.CheckedGroups.Has(SceneViewGroups.Results).ToString());
                 }
-                if (sceneView.CheckedGroups.Has(SceneViewGroups.ColorScale))
+                if (sceneView.CheckedGroups.Has(SceneViewGroups.ColorScales))
                 {
-                    writer.WriteAttributeString("ColorScale", sceneView.CheckedGroups.Has(SceneViewGroups.ColorScale).ToString());
+                    writer.WriteAttributeString("ColorScale", sceneView.CheckedGroups.Has(SceneViewGroups.ColorScales).ToString());
                 }
                 if (sceneView.CheckedGroups.Has(SceneViewGroups.Activities))
                 {
@@ -859,11 +859,11 @@ namespace AtenaStudio.Graphics
             writer.WriteEndElement();
 
             writer.WriteStartElement("Evolution1DData");
-            writer.WriteAttributeString("Show", this.SavedShowData[ResultType.Evolution1D].ToString());
-            writer.WriteAttributeString("Location", this.SavedDataLocation[ResultType.Evolution1D].ToString());
+            writer.WriteAttributeString("Show", this.SavedShowData[ResultType.Evolution].ToString());
+            writer.WriteAttributeString("Location", this.SavedDataLocation[ResultType.Evolution].ToString());
 
-            writer.WriteAttributeString("DataType", this.SavedDataType[ResultType.Evolution1D]);
-            writer.WriteAttributeString("DataItemIndex", this.SavedDataItemIndex[ResultType.Evolution1D].ToString());
+            writer.WriteAttributeString("DataType", this.SavedDataType[ResultType.Evolution]);
+            writer.WriteAttributeString("DataItemIndex", this.SavedDataItemIndex[ResultType.Evolution].ToString());
             writer.WriteEndElement();
 
             writer.WriteStartElement("VectorData");
@@ -1478,7 +1478,7 @@ namespace AtenaStudio.Graphics
                         attribute = groupsElement.Attribute("ColorScale");
                         if (attribute != null && (bool)attribute)
                         {
-                            sceneView.CheckedGroups |= SceneViewGroups.ColorScale;
+                            sceneView.CheckedGroups |= SceneViewGroups.ColorScales;
                         }
                         attribute = groupsElement.Attribute("Activities");
                         if (attribute != null && (bool)attribute)
@@ -1672,37 +1672,37 @@ namespace AtenaStudio.Graphics
                     attribute = evolution1DDataElement.Attribute("Show");
                     if (attribute != null)
                     {
-                        this.SavedShowData[ResultType.Evolution1D] = (bool)attribute;
+                        this.SavedShowData[ResultType.Evolution] = (bool)attribute;
                     }
                     else
                     {
-                        this.SavedShowData[ResultType.Evolution1D] = true;
+                        this.SavedShowData[ResultType.Evolution] = true;
                     }
 
                     attribute = evolution1DDataElement.Attribute("Location");
                     DataLocation location;
                     if (attribute != null && Enum.TryParse<DataLocation>((string)attribute, true, out location))
                     {
-                        SavedDataLocation[ResultType.Evolution1D] = location;
+                        SavedDataLocation[ResultType.Evolution] = location;
                     }
 
                     attribute = evolution1DDataElement.Attribute("DataType");
                     if (attribute != null)
                     {
-                        this.SavedDataType[ResultType.Evolution1D] = (string)attribute;
+                        this.SavedDataType[ResultType.Evolution] = (string)attribute;
                     }
 
                     attribute = evolution1DDataElement.Attribute("DataItemIndex");
                     if (attribute != null)
                     {
-                        this.SavedDataItemIndex[ResultType.Evolution1D] = (int)attribute;
+                        this.SavedDataItemIndex[ResultType.Evolution] = (int)attribute;
                     }
 
-                    if (this.SavedShowData[ResultType.Evolution1D])
+                    if (this.SavedShowData[ResultType.Evolution])
                     {
-                        postProcessObject.DisplayResultData(ResultType.Evolution1D, this.SavedDataType[ResultType.Evolution1D], this.SavedDataItemIndex[ResultType.Evolution1D], this.SavedDataLocation[ResultType.Evolution1D]);
-                        string legend = AtenaStudio.UserInterface.StringToNicerStringConverter.Instance.Convert(this.SavedDataType[ResultType.Evolution1D]);
-                        postProcessObject.SetResultLegendValueString(ResultType.Evolution1D, legend);
+                        postProcessObject.DisplayResultData(ResultType.Evolution, this.SavedDataType[ResultType.Evolution], this.SavedDataItemIndex[ResultType.Evolution], this.SavedDataLocation[ResultType.Evolution]);
+                        string legend = AtenaStudio.UserInterface.StringToNicerStringConverter.Instance.Convert(this.SavedDataType[ResultType.Evolution]);
+                        postProcessObject.SetResultLegendValueString(ResultType.Evolution, legend);
                     }
                 }
 

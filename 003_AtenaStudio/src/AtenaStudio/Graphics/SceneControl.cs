@@ -357,7 +357,7 @@ namespace AtenaStudio.Graphics
                         if (scene.PostProcessObject != null &&
                             mouseDownPosition != e.Location)
                         {
-                            scene.PostProcessObject.SelectArea(RennoVex.SelectionMode.CELL_SELECTION, false,
+                            scene.PostProcessObject.SelectArea(RennoVex.SelectionMode.SelectElement, false,
                                 mouseDownPosition.X, mouseDownPosition.Y, previousMousePosition.X, previousMousePosition.Y);
                             scene.InvokeRedraw();
                             // Cut-plane label sizes depend on the zoom, so they are flagged for
@@ -483,7 +483,7 @@ namespace AtenaStudio.Graphics
                 scene.PostProcessObject.ScrollView(deltaX, deltaY, Width, Height);
                 // Zoom reuses the area call with a window centred in the control, like the
                 // ZoomWindow drag.
-                scene.PostProcessObject.SelectArea(RennoVex.SelectionMode.CELL_SELECTION, false, left, bottom, right, top);
+                scene.PostProcessObject.SelectArea(RennoVex.SelectionMode.SelectElement, false, left, bottom, right, top);
                 scene.PostProcessObject.UpdateCutPlanesFontSizeNeeded = true;
                 fastRedrawAndWaitForForcedRedraw();
             }

@@ -32,8 +32,8 @@ namespace AtenaStudio.UserInterface
 
             licenceString = PostProcess.GetLicenceString();
 
-            availableAnalysisTypes = (int)AtenaStudio.Common.AnalysisType.None;
-            availableSpaceTypes = (int) AboutSpaceType.None;
+            availableAnalysisTypes = 0;
+            availableSpaceTypes = 0;
             int day = default(int);
             int month = default(int);
             int year = default(int);

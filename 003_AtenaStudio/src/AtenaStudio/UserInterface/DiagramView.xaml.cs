@@ -542,8 +542,8 @@ namespace AtenaStudio.UserInterface
                         // Values per step are used only in StepPerStep mode for a component that
                         // is monitored on each iteration. The axis and the data decide this
                         // separately.
-                        bool useDataStepPerStepValues = Diagram.MonitorType == TrackingOptions.StepPerStep && verticalValue.MonitorEachIteration;
-                        bool useAxisStepPerStepValues = Diagram.MonitorType == TrackingOptions.StepPerStep && horizontalValue.MonitorEachIteration;
+                        bool useDataStepPerStepValues = Diagram.MonitorType == TrackingOptions.EachStep && verticalValue.MonitorEachIteration;
+                        bool useAxisStepPerStepValues = Diagram.MonitorType == TrackingOptions.EachStep && horizontalValue.MonitorEachIteration;
 
                         var verticalValues = useDataStepPerStepValues ? verticalValue.GetValuesPerStep() : verticalValue.GetValues();
                         var horizontalValues = useAxisStepPerStepValues ? horizontalValue.GetValuesPerStep() : horizontalValue.GetValues();
@@ -575,8 +575,8 @@ namespace AtenaStudio.UserInterface
                         continue;
                     
                     var line = setupChartLine(series.Title, series.Color);
-                    bool useDataStepPerStepValues = Diagram.MonitorType == TrackingOptions.StepPerStep && series.IncludedSeries.Any(s => s.Data != null && s.Data.MonitorEachIteration);
-                    bool useAxisStepPerStepValues = Diagram.MonitorType == TrackingOptions.StepPerStep && horizontalValue.MonitorEachIteration;
+                    bool useDataStepPerStepValues = Diagram.MonitorType == TrackingOptions.EachStep && series.IncludedSeries.Any(s => s.Data != null && s.Data.MonitorEachIteration);
+                    bool useAxisStepPerStepValues = Diagram.MonitorType == TrackingOptions.EachStep && horizontalValue.MonitorEachIteration;
 
                     if (useDataStepPerStepValues && series.ValuesPerSteps == null)
                         continue;

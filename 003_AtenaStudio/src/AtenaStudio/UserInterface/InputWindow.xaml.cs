@@ -78,7 +78,7 @@ namespace AtenaStudio.UserInterface
         {
             // Saving is blocked only while the current execution is Executing or Paused; with no
             // execution it is always allowed.
-            get { return Execution.Current == null || !(Execution.Current.State == ExecutionState.Executing || Execution.Current.State == ExecutionState.Paused); }
+            get { return Execution.Current == null || !(Execution.Current.State == ExecutionState.Running || Execution.Current.State == ExecutionState.Paused); }
         }
 
         #endregion

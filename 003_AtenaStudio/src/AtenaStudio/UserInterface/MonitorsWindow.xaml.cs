@@ -10,7 +10,7 @@ namespace AtenaStudio.UserInterface
 			this.InitializeComponent();
 			// Starts with a Monitors-mode view model, so the panel has a DataContext before
 			// ClearContent is ever called.
-			this.DataContext = new ViewModel.MonitorsViewModel(ObjectModel.ProgramMode.Monitors);
+			this.DataContext = new ViewModel.MonitorsViewModel(ObjectModel.ProgramMode.None);
 		}
 
 		public void ClearContent()
@@ -19,7 +19,7 @@ namespace AtenaStudio.UserInterface
 			// so the window never has no DataContext.
 			if (this.DataContext is System.IDisposable d)
 				d.Dispose();
-			this.DataContext = new ViewModel.MonitorsViewModel(ObjectModel.ProgramMode.Monitors);
+			this.DataContext = new ViewModel.MonitorsViewModel(ObjectModel.ProgramMode.None);
 		}
 	}
 }

@@ -175,13 +175,13 @@ namespace AtenaStudio.UserInterface
             // A null or non-enum value throws on the cast; unknown members give null.
             switch ((ObjectModel.AtenaModule)value)
             {
-                case ObjectModel.AtenaModule.Atena:
+                case ObjectModel.AtenaModule.Statics:
                     return new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/AtenaStudio.ico", UriKind.Absolute));
-                case ObjectModel.AtenaModule.AtenaD:
+                case ObjectModel.AtenaModule.Dynamics:
                     return new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/AtenaStudioD.ico", UriKind.Absolute));
-                case ObjectModel.AtenaModule.AtenaT:
+                case ObjectModel.AtenaModule.Transport:
                     return new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/AtenaStudioT.ico", UriKind.Absolute));
-                case ObjectModel.AtenaModule.AtenaC:
+                case ObjectModel.AtenaModule.Creep:
                     return new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/AtenaStudioC.ico", UriKind.Absolute));
                 default:
                     return null;
@@ -211,16 +211,16 @@ namespace AtenaStudio.UserInterface
             System.Windows.Media.ImageSource imgSrc = null;
             switch (mod)
             {
-                case ObjectModel.AtenaModule.Atena:
+                case ObjectModel.AtenaModule.Statics:
                     imgSrc = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/AtenaStudio.ico", UriKind.Absolute));
                     break;
-                case ObjectModel.AtenaModule.AtenaD:
+                case ObjectModel.AtenaModule.Dynamics:
                     imgSrc = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/AtenaStudioD.ico", UriKind.Absolute));
                     break;
-                case ObjectModel.AtenaModule.AtenaT:
+                case ObjectModel.AtenaModule.Transport:
                     imgSrc = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/AtenaStudioT.ico", UriKind.Absolute));
                     break;
-                case ObjectModel.AtenaModule.AtenaC:
+                case ObjectModel.AtenaModule.Creep:
                     imgSrc = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Resources/AtenaStudioC.ico", UriKind.Absolute));
                     break;
             }

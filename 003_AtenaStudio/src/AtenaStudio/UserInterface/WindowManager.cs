@@ -630,7 +630,7 @@ namespace AtenaStudio.UserInterface
                     currentProject.ClearResultFiles();
                 }
 
-                ProgramMode = ProgramMode.Default;
+                ProgramMode = ProgramMode.None;
                 setCurrentProject(currentProject);
             }
 
@@ -895,8 +895,8 @@ namespace AtenaStudio.UserInterface
             // set the last project layout
             if (showProjectLayout && currentProject != null && currentProject.HasLayoutFile)
             {
-                if ((ProgramMode == ProgramMode.PreProcessor && currentProject.ActiveProgramMode == ProgramMode.PreProcessor) ||
-                    (ProgramMode != ProgramMode.PreProcessor && (currentProject.ActiveProgramMode == ProgramMode.RunTime || currentProject.ActiveProgramMode == ProgramMode.PostProcessor)))
+                if ((ProgramMode == ProgramMode.Preprocessor && currentProject.ActiveProgramMode == ProgramMode.Preprocessor) ||
+                    (ProgramMode != ProgramMode.Preprocessor && (currentProject.ActiveProgramMode == ProgramMode.Runtime || currentProject.ActiveProgramMode == ProgramMode.Postprocessor)))
                 {
                     // The assignment inside the call records which file was tried, so the error
                     // message can show it.
@@ -909,20 +909,20 @@ namespace AtenaStudio.UserInterface
             {
                 switch (ProgramMode)
                 {
-                    case ProgramMode.Default:
+                    case ProgramMode.None:
                         dockingManager.CloseAll();
                         if (ShowStartPage)
                         {
                             ShowWindow("Start");
                         }
                         break;
-                    case ProgramMode.PreProcessor:
+                    case ProgramMode.Preprocessor:
                         succeeded = LoadLayout(filePath = PreprocessorLayoutFileName);
                         break;
-                    case ProgramMode.RunTime:
+                    case ProgramMode.Runtime:
                         succeeded = LoadLayout(filePath = RuntimeLayoutFileName);
                         break;
-                    case ProgramMode.PostProcessor:
+                    case ProgramMode.Postprocessor:
                         succeeded = LoadLayout(filePath = PostprocessorLayoutFileName);
                         break;
                 }
@@ -965,15 +965,15 @@ namespace AtenaStudio.UserInterface
         {
             switch (ProgramMode)
             {
-                case ProgramMode.Default:
+                case ProgramMode.None:
                     return;
-                case ProgramMode.PreProcessor:
+                case ProgramMode.Preprocessor:
                     dockingManager.SaveLayout(PreprocessorLayoutFileName);
                     break;
-                case ProgramMode.RunTime:
+                case ProgramMode.Runtime:
                     dockingManager.SaveLayout(RuntimeLayoutFileName);
                     break;
-                case ProgramMode.PostProcessor:
+                case ProgramMode.Postprocessor:
                     dockingManager.SaveLayout(PostprocessorLayoutFileName);
                     break;
                 default:
@@ -985,13 +985,13 @@ namespace AtenaStudio.UserInterface
         {
             switch (ProgramMode)
             {
-                case ProgramMode.PreProcessor:
+                case ProgramMode.Preprocessor:
                     WindowManager.WriteTextToFile(Properties.Resources.PreprocessorLayout, PreprocessorLayoutFileName);
                     break;
-                case ProgramMode.RunTime:
+                case ProgramMode.Runtime:
                     WindowManager.WriteTextToFile(Properties.Resources.RuntimeLayout, RuntimeLayoutFileName);
                     break;
-                case ProgramMode.PostProcessor:
+                case ProgramMode.Postprocessor:
                     WindowManager.WriteTextToFile(Properties.Resources.PostprocessorLayout, PostprocessorLayoutFileName);
                     break;
             }
@@ -1430,9 +1430,9 @@ namespace AtenaStudio.UserInterface
 
                 // An opened project is never left in run-time mode. It goes to postprocessor to
                 // show any stored results.
-                if (ProgramMode == ProgramMode.RunTime)
+                if (ProgramMode == ProgramMode.Runtime)
                 {
-                    ProgramMode = ProgramMode.PostProcessor;
+                    ProgramMode = ProgramMode.Postprocessor;
                 }
             }
             else
@@ -1582,7 +1582,7 @@ namespace AtenaStudio.UserInterface
                                     {
                                         //try to write the correspoding file names
                                         string outputFile = Path.GetFileNameWithoutExtension(fileName)
-                                            + "_(1-" + (pp.GetColorScaleSettings(ResultType.Stress).NumberOfThresholds - 1) + ")." + Project.Printer3dFileExtension;
+                                            + "_(1-" + (pp.GetColorScaleSettings(ResultType.Scalar).NumberOfThresholds - 1) + ")." + Project.Printer3dFileExtension;
 
                                         if (pp.CracksStyle != CracksDrawingStyle.Invisible)
                                         {
@@ -1922,7 +1922,7 @@ namespace AtenaStudio.UserInterface
                         tempWaitCursor = null;
                     }
                     
-                    if (ProgramMode == ProgramMode.PostProcessor)
+                    if (ProgramMode == ProgramMode.Postprocessor)
                     {
                         RefreshDefaultActivities();
 
@@ -1956,7 +1956,7 @@ namespace AtenaStudio.UserInterface
                 CurrentOperationStatus = note;
                 // -1 marks a task that has just begun with no known progress yet. 0 means it has
                 // ended.
-                CurrentOperationLocation = status == TaskStatus.Begin ? -1 : 0;
+                CurrentOperationLocation = status == TaskStatus.Started ? -1 : 0;
             };
 
             analysis.TaskProgressChanged += (task, location, text1, text2) =>
@@ -2200,7 +2200,7 @@ namespace AtenaStudio.UserInterface
             ClearToolWindows();
             ClearProtocolWindows();
             dockingManager.CloseAll();
-            ProgramMode = ProgramMode.Default;
+            ProgramMode = ProgramMode.None;
         }
 
         private void setCurrentProject(Project project, bool dontUpdateProgramMode = false)
@@ -2238,7 +2238,7 @@ namespace AtenaStudio.UserInterface
                 }
                 else
                 {
-                    Analysis.AtenaModule = AtenaModule.None;
+                    Analysis.AtenaModule = AtenaModule.Statics;
                 }
 
                 Application.Current.MainWindow.Icon = AtenaModuleToImageSourceConverter.Instance.Convert(Analysis.AtenaModule,
@@ -2281,7 +2281,7 @@ namespace AtenaStudio.UserInterface
                 currentProject.Dispose();
                 currentProject = null;
 
-                Analysis.AtenaModule = AtenaModule.None;
+                Analysis.AtenaModule = AtenaModule.Statics;
                 if (Application.Current.MainWindow != null)
                 {
                     Application.Current.MainWindow.Icon = AtenaModuleToImageSourceConverter.Instance.Convert(Analysis.AtenaModule,
@@ -2326,21 +2326,21 @@ namespace AtenaStudio.UserInterface
             // The mode is forced to Default first, so setting the project's mode below always
             // counts as a change and reloads the layout and data. Projects without a stored mode
             // open in postprocessor if results exist, otherwise in preprocessor.
-            ProgramMode = ProgramMode.Default;
+            ProgramMode = ProgramMode.None;
             
             if (currentProject != null)
             {
-                if (currentProject.ActiveProgramMode != ProgramMode.Default)
+                if (currentProject.ActiveProgramMode != ProgramMode.None)
                 {
                     ProgramMode = currentProject.ActiveProgramMode;
                 }
                 else if(currentProject.HasResultFiles)
                 {
-                    ProgramMode = ProgramMode.PostProcessor;
+                    ProgramMode = ProgramMode.Postprocessor;
                 }
                 else
                 {
-                    ProgramMode = ProgramMode.PreProcessor; 
+                    ProgramMode = ProgramMode.Preprocessor; 
                 }
                 ReloadProtocolWindows();
             }
@@ -2399,7 +2399,7 @@ namespace AtenaStudio.UserInterface
             Execution.DeleteFEModels();
 
             ProgramMode oldProgramMode = ProgramMode;
-            ProgramMode = ProgramMode.RunTime;
+            ProgramMode = ProgramMode.Runtime;
             // An empty property name tells bindings that every property has changed.
             OnPropertyChanged(string.Empty);
 
@@ -2562,9 +2562,9 @@ namespace AtenaStudio.UserInterface
         {
             switch (ProgramMode)
             {
-                case ProgramMode.Default:
-                case ProgramMode.RunTime:
-                case ProgramMode.PreProcessor:
+                case ProgramMode.None:
+                case ProgramMode.Runtime:
+                case ProgramMode.Preprocessor:
                     if (Analysis.Current != null)
                     {
                         Analysis.Current.ClearAllSteps();
@@ -2572,7 +2572,7 @@ namespace AtenaStudio.UserInterface
                     }
                     Execution.DeleteFEModels();
                     break;
-                case ProgramMode.PostProcessor:
+                case ProgramMode.Postprocessor:
                     if (Analysis.Current != null)
                     {
                         Analysis.Current.PrepareToPostprocess();
@@ -2599,13 +2599,13 @@ namespace AtenaStudio.UserInterface
 
             Diagram diagram = diagramWindow.Diagram;
             diagram.IsDefaultDiagram = true;
-            if (diagramType == TrackingOptions.EveryIteration)
+            if (diagramType == TrackingOptions.EachIteration)
             {
                 diagram.Title = "Iteration convergence";
-                diagram.MonitorType = TrackingOptions.EveryIteration;
+                diagram.MonitorType = TrackingOptions.EachIteration;
                 // The horizontal label reads "Step / Iteration" when no module is set, otherwise
                 // "Time / Iteration".
-                diagram.MonitorName = Analysis.AtenaModule == AtenaModule.None ? "Step / Iteration" : "Time / Iteration";
+                diagram.MonitorName = Analysis.AtenaModule == AtenaModule.Statics ? "Step / Iteration" : "Time / Iteration";
                 diagram.ComponentIndex = 0;
                 diagram.HorizontalAxisLabel = diagram.MonitorName;
                 diagram.CreateDiagramSeriesFrom(Analysis.ConvergenceMonitorName, new int[] { 0, 1, 2, 3 });
@@ -2613,7 +2613,7 @@ namespace AtenaStudio.UserInterface
             else //Step convergence
             {
                 diagram.Title = "Step convergence";
-                diagram.MonitorType = TrackingOptions.EveryStep;
+                diagram.MonitorType = TrackingOptions.EachStep;
                 diagram.MonitorName = "Step";
                 diagram.ComponentIndex = 0;
                 diagram.HorizontalAxisLabel = "Step";
@@ -2645,7 +2645,7 @@ namespace AtenaStudio.UserInterface
             Diagram diagram = diagramWindow.Diagram;
             diagram.IsDefaultDiagram = true;
             diagram.Title = "Convergence summary";
-            diagram.MonitorType = TrackingOptions.EveryStep;
+            diagram.MonitorType = TrackingOptions.EachStep;
             diagram.MonitorName = "Step";
             diagram.ComponentIndex = 0;
             diagram.HorizontalAxisLabel = "Step";
@@ -2695,7 +2695,7 @@ namespace AtenaStudio.UserInterface
                 return;
             }
 
-            diagram.MonitorType = loadComponent.MonitorEachIteration ? TrackingOptions.EveryIteration : TrackingOptions.EveryStep;
+            diagram.MonitorType = loadComponent.MonitorEachIteration ? TrackingOptions.EachIteration : TrackingOptions.EachStep;
             diagram.MonitorName = loadComponent.ParentMonitor.Name;
             diagram.ComponentIndex = loadComponent.Index;
             diagram.HorizontalAxisLabel = "Load [MN]";
@@ -2858,11 +2858,11 @@ namespace AtenaStudio.UserInterface
 
             switch (ProgramMode)
             {
-                case ProgramMode.PreProcessor:
+                case ProgramMode.Preprocessor:
                     toActivate = inputWindow;
                     break;
-                case ProgramMode.RunTime:
-                case ProgramMode.PostProcessor:
+                case ProgramMode.Runtime:
+                case ProgramMode.Postprocessor:
                     if (structureWindows.Count > 0)
                     {
                         toActivate = structureWindows[0];
@@ -2961,7 +2961,7 @@ namespace AtenaStudio.UserInterface
                 case DocumentWindows.IterationConvergenceDiagram:
                     {
                         DiagramWindow diagram = new DiagramWindow();
-                        setupConvergenceDiagram(diagram, TrackingOptions.EveryIteration);
+                        setupConvergenceDiagram(diagram, TrackingOptions.EachIteration);
                         diagramWindows.Add(diagram);
                         doc = diagram;
                         // Default diagrams keep a fixed name with no guid, so a restored layout
@@ -2974,7 +2974,7 @@ namespace AtenaStudio.UserInterface
                 case DocumentWindows.StepConvergenceDiagram:
                     {
                         DiagramWindow diagram = new DiagramWindow();
-                        setupConvergenceDiagram(diagram, TrackingOptions.EveryStep);
+                        setupConvergenceDiagram(diagram, TrackingOptions.EachStep);
                         diagramWindows.Add(diagram);
                         doc = diagram;
                         doc.Name = DocumentWindows.StepConvergenceDiagram.ToString();
@@ -3053,7 +3053,7 @@ namespace AtenaStudio.UserInterface
             };
             currentProject.LoadSceneFromProjectFile(sceneAction, scene.GetGuidString());
             // Results that exist only in the postprocessor are switched off in the other modes.
-            if (ProgramMode != ProgramMode.PostProcessor && scene.PostProcessObject != null)
+            if (ProgramMode != ProgramMode.Postprocessor && scene.PostProcessObject != null)
             {
                 scene.PostProcessObject.TurnOffResultsComputedOnlyInPostProcessor();
             }
@@ -3061,11 +3061,11 @@ namespace AtenaStudio.UserInterface
 
             // Scenes saved with optimized-strand data need their flags initialised and all
             // elements selected before drawing.
-            if (scene.PostProcessObject != null && (scene.SavedDataLocation[ResultType.Stress] == DataLocation.OptimizedStrand ||
-                scene.SavedDataLocation[ResultType.Deformation] == DataLocation.OptimizedStrand))
+            if (scene.PostProcessObject != null && (scene.SavedDataLocation[ResultType.Scalar] == DataLocation.OptimizedStrand ||
+                scene.SavedDataLocation[ResultType.Vector] == DataLocation.OptimizedStrand))
             {
                 scene.PostProcessObject.InitNodalAndElementsOpFlags();
-                scene.PostProcessObject.SelectAll(RennoVex.SelectionMode.Element);
+                scene.PostProcessObject.SelectAll(RennoVex.SelectionMode.SelectElement);
             }
 
             scene.InvokeRedraw();

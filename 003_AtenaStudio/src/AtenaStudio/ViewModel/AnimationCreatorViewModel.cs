@@ -2365,7 +2365,7 @@ namespace AtenaStudio.ViewModel
         {
             int pointIndex = -1;
 
-            if (monitorType == TrackingOptions.ActualIteration)
+            if (monitorType == TrackingOptions.EachIteration)
             {
                 //actualIterations are in all previous steps + total number of preceding iterations in previous steps
                 pointIndex = Analysis.Current.GetNumberOfPreviousIterations(step);
@@ -2377,8 +2377,8 @@ namespace AtenaStudio.ViewModel
             }
 
             //If the step is not converged yet, we don't need the last point for comparison, because the pointIndex is already for the next point
-            if (step.State == AnalysisStepState.DivergedIteration ||
-                step.State == AnalysisStepState.ConvergedIteration)
+            if (step.State == AnalysisStepState.Interrupted ||
+                step.State == AnalysisStepState.Analysing)
             {
                 pointIndex--;
             }

@@ -79,9 +79,9 @@ namespace AtenaStudio.ViewModel
                 string units = string.Empty;
                 switch (quantity.Quantity)
                 {
-                    case IntegratedQuantitiesOnCutPlane.ForceX:
-                    case IntegratedQuantitiesOnCutPlane.ForceY:
-                    case IntegratedQuantitiesOnCutPlane.ForceZ:
+                    case IntegratedQuantitiesOnCutPlane.NormalForce:
+                    case IntegratedQuantitiesOnCutPlane.ShearForceY:
+                    case IntegratedQuantitiesOnCutPlane.ShearForceZ:
                         units = forceUnits;
                         break;
 
@@ -1782,7 +1782,7 @@ namespace AtenaStudio.ViewModel
         /// <summary>
         /// Determines if current project is Post Processor.
         /// </summary>
-        public bool IsPostProcessor => WindowManager.CurrentInstance.ProgramMode == ProgramMode.PostProcessor;
+        public bool IsPostProcessor => WindowManager.CurrentInstance.ProgramMode == ProgramMode.Postprocessor;
 
         /// <summary>
         /// Determines if current project is not Transport.
@@ -2569,7 +2569,7 @@ namespace AtenaStudio.ViewModel
         /// <summary>
         /// Visibility of switch to outline option, hidden for wire frame view style.
         /// </summary>
-        public Visibility SwitchToOutlineVisibility => postProcess.GetModelViewStyle() == ModelViewStyle.WireFrame ? Visibility.Collapsed : Visibility.Visible;
+        public Visibility SwitchToOutlineVisibility => postProcess.GetModelViewStyle() == ModelViewStyle.Wireframe ? Visibility.Collapsed : Visibility.Visible;
 
         /// <summary>
         /// Command of "Select first node" button.

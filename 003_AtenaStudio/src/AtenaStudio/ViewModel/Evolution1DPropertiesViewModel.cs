@@ -482,12 +482,12 @@ namespace AtenaStudio.ViewModel
             // A fresh collection is built on every call, with no change notification for
             // AvailableQuantities. It is only assigned during construction.
             AvailableQuantities = new ObservableCollection<QuantityScale>();
-            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Nx, RennoVex.IntegratedQuantitiesOnCutPlane.Nx));
-            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Vy, RennoVex.IntegratedQuantitiesOnCutPlane.Vy));
-            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Vz, RennoVex.IntegratedQuantitiesOnCutPlane.Vz));
-            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Mx, RennoVex.IntegratedQuantitiesOnCutPlane.Mx));
-            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_My, RennoVex.IntegratedQuantitiesOnCutPlane.My));
-            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Mz, RennoVex.IntegratedQuantitiesOnCutPlane.Mz));
+            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Nx, RennoVex.IntegratedQuantitiesOnCutPlane.NormalForce));
+            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Vy, RennoVex.IntegratedQuantitiesOnCutPlane.ShearForceY));
+            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Vz, RennoVex.IntegratedQuantitiesOnCutPlane.ShearForceZ));
+            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Mx, RennoVex.IntegratedQuantitiesOnCutPlane.MomentX));
+            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_My, RennoVex.IntegratedQuantitiesOnCutPlane.MomentY));
+            this.AvailableQuantities.Add(new QuantityScale(postProcess.Evolutions1DScale_Mz, RennoVex.IntegratedQuantitiesOnCutPlane.MomentZ));
 
             SameEvolution1DDisplacementForForces = postProcess.SameEvolution1DDisplacementForForces;
             SameEvolution1DDisplacementForMoments = postProcess.SameEvolution1DDisplacementForMoments;

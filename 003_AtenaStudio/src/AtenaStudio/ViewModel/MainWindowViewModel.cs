@@ -299,7 +299,7 @@ namespace AtenaStudio.ViewModel
         {
             // Output commands need postprocessing mode and an execution that is neither running
             // nor paused.
-            return windowManager.ProgramMode == ProgramMode.Postprocessing && executionIsNotRunningOrPaused(param);
+            return windowManager.ProgramMode == ProgramMode.Postprocessor && executionIsNotRunningOrPaused(param);
         }
 
         private void exitExecute(object param)
@@ -322,7 +322,7 @@ namespace AtenaStudio.ViewModel
         {
             // The selection window can only be shown in postprocessing. Every other window name,
             // and a non-string parameter, is always allowed.
-            return param as string != "SelectionWindow" || windowManager.ProgramMode == ProgramMode.Postprocessing;//cant select a selection when preprocessing (resp. runtime)
+            return param as string != "SelectionWindow" || windowManager.ProgramMode == ProgramMode.Postprocessor;//cant select a selection when preprocessing (resp. runtime)
         }
 
         private void showStructureToolboxPanelExecute(object param)
@@ -627,7 +627,7 @@ namespace AtenaStudio.ViewModel
 
         private void gotoPreprocessorExecute(object param)
         {
-            windowManager.ProgramMode = ProgramMode.Preprocessing;
+            windowManager.ProgramMode = ProgramMode.Preprocessor;
         }
 
         private bool gotoPreprocessorCanExecute(object param)
@@ -647,7 +647,7 @@ namespace AtenaStudio.ViewModel
 
         private void gotoPostprocessorExecute(object param)
         {
-            windowManager.ProgramMode = ProgramMode.Postprocessing;
+            windowManager.ProgramMode = ProgramMode.Postprocessor;
         }
 
         private bool gotoPostprocessorCanExecute(object param)
@@ -754,7 +754,7 @@ namespace AtenaStudio.ViewModel
 
         private bool showAnalysisStepsManagerCanExecute(object param)
         {
-            return windowManager.ProgramMode == ProgramMode.Postprocessing;
+            return windowManager.ProgramMode == ProgramMode.Postprocessor;
         }
 
         private void emailNotificationsExecute(object param)
@@ -859,7 +859,7 @@ namespace AtenaStudio.ViewModel
                 bool mainIsStopped = executionIsNotRunningOrPaused(null);
                 // Switching mode requires a known program mode and an execution that is neither
                 // running nor paused.
-                return windowManager.ProgramMode != ProgramMode.Unknown && mainIsStopped;
+                return windowManager.ProgramMode != ProgramMode.None && mainIsStopped;
             }
         }
 
@@ -912,7 +912,7 @@ namespace AtenaStudio.ViewModel
                     analysisControlViewVisibility = value;
                     // The time column depends on the analysis module. It is recomputed only when
                     // this visibility actually changes, not when the module changes.
-                    TimeColumnVisibility = Analysis.AtenaModule == AtenaModule.None ? Visibility.Collapsed : Visibility.Visible;
+                    TimeColumnVisibility = Analysis.AtenaModule == AtenaModule.Statics ? Visibility.Collapsed : Visibility.Visible;
                     OnPropertyChanged("AnalysisControlViewVisibility");
                 }
             }
@@ -1147,7 +1147,7 @@ namespace AtenaStudio.ViewModel
                 projectPart += "*";
 
             // The mode suffix is omitted in unknown mode. Example: "Beam - <app title> [Runtime]".
-            string programModePart = windowManager.ProgramMode != ProgramMode.Unknown ?
+            string programModePart = windowManager.ProgramMode != ProgramMode.None ?
                 " [" + EnumToStringConverter.ConvertValue(windowManager.ProgramMode) + "]" : String.Empty;
             Title = projectPart + " - " + Resources.MainWindow_Title + programModePart;
         }
@@ -1160,12 +1160,12 @@ namespace AtenaStudio.ViewModel
         {
             switch (windowManager.ProgramMode)
             {
-                case ProgramMode.Preprocessing:
+                case ProgramMode.Preprocessor:
                     PreprocessorCommandVisibility = Visibility.Collapsed;
                     RuntimeCommandVisibility = PostprocessorCommandVisibility = Visibility.Visible;
                     AnalysisControlViewVisibility = Visibility.Collapsed;
                     break;
-                case ProgramMode.Postprocessing:
+                case ProgramMode.Postprocessor:
                     PostprocessorCommandVisibility = PreprocessorCommandVisibility = Visibility.Collapsed;
                     RuntimeCommandVisibility = Visibility.Visible;
                     AnalysisControlViewVisibility = Visibility.Collapsed;
@@ -1304,7 +1304,7 @@ namespace AtenaStudio.ViewModel
         {
             // Choosing the mode that is already active switches it back to Zoom, so each scene
             // tool button works as a toggle. Zoom is the fallback mode, not the previous one.
-            Graphics.Scene.ControlMode = Graphics.Scene.ControlMode != toSwitch ? toSwitch : Graphics.SceneControlMode.Zoom;
+            Graphics.Scene.ControlMode = Graphics.Scene.ControlMode != toSwitch ? toSwitch : Graphics.SceneControlMode.None;
         }
 
         private void setCheckStatesOfInterruptAnalysisCommands()

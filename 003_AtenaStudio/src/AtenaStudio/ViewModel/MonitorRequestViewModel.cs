@@ -38,8 +38,8 @@ namespace AtenaStudio.ViewModel
         {
             AvailableMonitorTypes = HelperFunctions.GetValuesOfEnum<MonitorType>(default(MonitorType));
 
-            SelectedMonitorType = MonitorType.MONITOR;
-            SelectedTrackingOption = TrackingOptions.ELEMENT_MONITOR;
+            SelectedMonitorType = MonitorType.MonitorTimeDependent;
+            SelectedTrackingOption = TrackingOptions.EachStep;
             MonitorName = String.Empty;
             ImportDataFromPreviousSteps = true;
         }
@@ -166,9 +166,9 @@ namespace AtenaStudio.ViewModel
 
           switch(SelectedTrackingOption)
           {
-          case TrackingOptions.SUM_MONITOR:
+          case TrackingOptions.EachIteration:
 
-              if (SelectedMonitorType == MonitorType.HISTORY)
+              if (SelectedMonitorType == MonitorType.PlotTimeIndependent)
               {
                   text.Append("PLOT_1");
               }
@@ -183,10 +183,10 @@ namespace AtenaStudio.ViewModel
 
           // Any tracking option other than SUM_MONITOR falls through to the element form with EACH
           // STEP.
-          case TrackingOptions.ELEMENT_MONITOR:
+          case TrackingOptions.EachStep:
           default:
 
-              if (SelectedMonitorType == MonitorType.HISTORY)
+              if (SelectedMonitorType == MonitorType.PlotTimeIndependent)
               {
                   text.Append("PLOT_2");
               }

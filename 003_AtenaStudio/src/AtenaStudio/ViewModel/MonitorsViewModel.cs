@@ -105,7 +105,7 @@ namespace AtenaStudio.ViewModel
         }
         private Boolean addMonitorCanExecute(Object param)
         {
-            return programMode == ProgramMode.ResultAnalysis;
+            return programMode == ProgramMode.Postprocessor;
         }
 
         private void removeMonitorExecute(Object param)
@@ -116,7 +116,7 @@ namespace AtenaStudio.ViewModel
         private Boolean removeMonitorCanExecute(Object param)
         {
             // Removing needs result analysis mode and at least one listed row.
-            return programMode == ProgramMode.ResultAnalysis && MonitorComponents.Count > 0;
+            return programMode == ProgramMode.Postprocessor && MonitorComponents.Count > 0;
         }
 
 

@@ -32,7 +32,7 @@ namespace AtenaStudio.ViewModel
             CanNotChangeProjectDirectory = false;
 
             AvailableProjectTypes = HelperFunctions.GetValuesOfEnum<AtenaModule>();
-            SelectedProjectType = AtenaModule.Undefined;
+            SelectedProjectType = AtenaModule.Statics;
             Location = Project.GetProjectsDefaultLocation();
             ProjectName = "MyProject";
             CreateDirectoryForProject = true;

@@ -452,7 +452,7 @@ namespace AtenaStudio.ViewModel
             {
                 // Both Executing and Interrupted block edits, because an interrupted analysis can
                 // still be resumed against the same files.
-                return Analysis.Current != null && (Analysis.Current.ExecutionState == ExecutionState.Executing || Analysis.Current.ExecutionState == ExecutionState.Interrupted) ? true : false;
+                return Analysis.Current != null && (Analysis.Current.ExecutionState == ExecutionState.Running || Analysis.Current.ExecutionState == ExecutionState.Interrupted) ? true : false;
             }
         }
 

@@ -1108,16 +1108,16 @@ namespace AtenaStudio.ViewModel
                     var csS = new ColorScaleSettings(csPrevS);
                     // AllStepsMinMax keeps one color range across every step, so step images stay
                     // comparable.
-                    csS.ColorScaleType = ColorScaleTypes.AllStepsMinMax;
+                    csS.ColorScaleType = ColorScaleTypes.AllSteps;
                     csS.CheckAllValues(true);
                     pp.SetColorScaleSettings(csS);
                 }
                 var csV = new ColorScaleSettings(csPrevV);
-                csV.ColorScaleType = ColorScaleTypes.AllStepsMinMax;
+                csV.ColorScaleType = ColorScaleTypes.AllSteps;
                 csV.CheckAllValues(true);
                 pp.SetColorScaleSettings(csV);
                 var csT = new ColorScaleSettings(csPrevT);
-                csT.ColorScaleType = ColorScaleTypes.AllStepsMinMax;
+                csT.ColorScaleType = ColorScaleTypes.AllSteps;
                 csT.CheckAllValues(true);
                 pp.SetColorScaleSettings(csT);
                 // Freezing the view center keeps the camera from moving between step screenshots.
@@ -2743,7 +2743,7 @@ namespace AtenaStudio.ViewModel
         public static int GetIndexOfHighlightedPoint(AnalysisStep step, TrackingOptions monitorType)
         {
             int numberOfPreviousIterations = -1;
-            if (monitorType == TrackingOptions.AllIterations)
+            if (monitorType == TrackingOptions.EachIteration)
             {
                 numberOfPreviousIterations = Analysis.Current.GetNumberOfPreviousIterations(step);
             }
@@ -2751,7 +2751,7 @@ namespace AtenaStudio.ViewModel
             {
                 numberOfPreviousIterations = step.Number;
             }
-            if (step.State == AnalysisStepState.NotConverged || step.State == AnalysisStepState.Ambivalent)
+            if (step.State == AnalysisStepState.Interrupted || step.State == AnalysisStepState.Analysing)
                 numberOfPreviousIterations--;
             return numberOfPreviousIterations;
         }

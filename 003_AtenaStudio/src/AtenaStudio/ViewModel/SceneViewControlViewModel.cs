@@ -306,7 +306,7 @@ namespace AtenaStudio.ViewModel
                                                                       | SceneViewGroups.ViewStyle | SceneViewGroups.Deformations | SceneViewGroups.Cracks
                                                                       | SceneViewGroups.Results | SceneViewGroups.ColorScales | SceneViewGroups.Activities
                                                                       | SceneViewGroups.Cuts | SceneViewGroups.ValueLimit | SceneViewGroups.Clipping
-                                                                      | SceneViewGroups.Selection);
+                                                                      | SceneViewGroups.Selections);
 
             WindowManager.CurrentInstance.CurrentProject.NeedToSave = true;
         }
@@ -360,7 +360,7 @@ namespace AtenaStudio.ViewModel
                 sceneViewGroup |= SceneViewGroups.General | SceneViewGroups.Camera | SceneViewGroups.ViewStyle | SceneViewGroups.Deformations | SceneViewGroups.Cracks
                                   | SceneViewGroups.Results | SceneViewGroups.ColorScales | SceneViewGroups.Cuts | SceneViewGroups.ValueLimit | SceneViewGroups.Clipping;
             if (CanImportSelections)
-                sceneViewGroup |= SceneViewGroups.Selection;
+                sceneViewGroup |= SceneViewGroups.Selections;
             if (CanImportActivities)
                 sceneViewGroup |= SceneViewGroups.Activities;
 

@@ -738,7 +738,7 @@ namespace AtenaStudio.ViewModel
 					// points at a file that was not written.
 					step.ResultFile = sfd.FileName;
 					if (step.SaveModel()) //if file save is successful change step state
-						step.State = AnalysisStepState.Loaded;
+						step.State = AnalysisStepState.AnalysedAndSaved;
 					else //return previous result file name in case of file save error
 					{
 						step.ResultFile = resultFileOld;

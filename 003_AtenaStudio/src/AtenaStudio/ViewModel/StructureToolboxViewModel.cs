@@ -1549,7 +1549,7 @@ namespace AtenaStudio.ViewModel
 		{
 			// A user-defined colour scale is flagged for rebuild when the iso-area mode changes.
 			// This check must come before the new mode is written to postProcess.
-			if (postProcess.ScalarDrawIsoAreas != scalarDrawIsoAreas && scalarColorScaleType == ColorScaleTypes.UserDefined) {
+			if (postProcess.ScalarDrawIsoAreas != scalarDrawIsoAreas && scalarColorScaleType == ColorScaleTypes.User_defined) {
 				postProcess.NeedToUpdateScalarColorScale_UserDefined = true;
 			}
 
@@ -1648,7 +1648,7 @@ namespace AtenaStudio.ViewModel
 		{
 			// A colour scale rebuild is needed only when vectors are coloured by value and not
 			// with one colour.
-			if (!vectorUseOnlyOneColor && postProcess.VectorDrawIsoAreas != vectorDrawIsoAreas && vectorColorScaleType == ColorScaleTypes.UserDefined) {
+			if (!vectorUseOnlyOneColor && postProcess.VectorDrawIsoAreas != vectorDrawIsoAreas && vectorColorScaleType == ColorScaleTypes.User_defined) {
 				postProcess.NeedToUpdateVectorColorScale_UserDefined = true;
 			}
 
@@ -1700,7 +1700,7 @@ namespace AtenaStudio.ViewModel
 		private void applyTensors()
 		{
 			// The same rule applies to tensors, skipped when only two colours are used.
-			if (!tensorUseOnlyTwoColors && postProcess.TensorDrawIsoAreas != tensorDrawIsoAreas && tensorColorScaleType == ColorScaleTypes.UserDefined) {
+			if (!tensorUseOnlyTwoColors && postProcess.TensorDrawIsoAreas != tensorDrawIsoAreas && tensorColorScaleType == ColorScaleTypes.User_defined) {
 				postProcess.NeedToUpdateTensorColorScale_UserDefined = true;
 			}
 

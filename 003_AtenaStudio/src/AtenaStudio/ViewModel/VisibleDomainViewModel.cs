@@ -87,7 +87,7 @@ namespace AtenaStudio.ViewModel
             this.ValueLimitsOptionInverse = this.postProcess.ValueLimitsOption == ValueLimitsOptions.Inverse;
             this.LimitValueMin = this.postProcess.LimitValueMin;
             this.LimitValueMax = this.postProcess.LimitValueMax;
-            var currentValueInfo = this.postProcess.GetCurrentResultDataType(ResultType.Point);
+            var currentValueInfo = this.postProcess.GetCurrentResultDataType(ResultType.Scalar);
             // An empty or null result type is shown as "None" rather than as an empty label.
             this.CurrentValueText = String.IsNullOrEmpty(currentValueInfo) ? "None" : StringToNicerStringConverter.Instance.Convert(currentValueInfo);
 
@@ -726,7 +726,7 @@ namespace AtenaStudio.ViewModel
         {
             PostProcessScene.SelectionEnabled = true;
             Scene.ControlMode = SceneControlMode.SelectPost;
-            scene.SelectionMode = SelectionMode.Node;
+            scene.SelectionMode = SelectionMode.SelectNode;
         }
         private void recoverFromSelect()
         {
@@ -775,7 +775,7 @@ namespace AtenaStudio.ViewModel
                 ClippingPlane6
             };
             postProcess.SetClippingPlanes(planes);
-            postProcess.ClearSelection(SelectionMode.Node);
+            postProcess.ClearSelection(SelectionMode.SelectNode);
             uncheckAllSelectCommands();
             recoverFromSelect();
             scene.InvokeRedraw(true, false);

@@ -39,7 +39,7 @@ namespace AtenaStudio.Graphics
             this.previousTotalActivities = previousTotalActivities;
             // Activities can only be imported when the group mask includes Activity, and the flag
             // is kept for later use by the scene.
-            this.canImportActivities = groups.HasFlag(SceneViewGroups.Activity);
+            this.canImportActivities = groups.HasFlag(SceneViewGroups.Activities);
             this.scene = new PostProcessScene(null, false)
             {
                 PostProcessObject = PostProcess.CreateNew(false)

@@ -34,17 +34,17 @@ namespace AtenaStudio.UserInterface
         // Set stopMethod to the method that was selected.
         private void radioInterruptAfterStep_Checked(object sender, RoutedEventArgs e)
         {
-            StopMethod = StopExecutionMethod.InterruptAfterStep;
+            StopMethod = StopExecutionMethod.AfterStep;
         }
 
         private void radioInterruptAfterIteration_Checked(object sender, RoutedEventArgs e)
         {
-            StopMethod = StopExecutionMethod.InterruptAfterIteration;
+            StopMethod = StopExecutionMethod.AfterIteration;
         }
 
         private void radioInterruptAfterASAP_Checked(object sender, RoutedEventArgs e)
         {
-            StopMethod = StopExecutionMethod.InterruptASAP;
+            StopMethod = StopExecutionMethod.ASAP;
         }
     }
 }

@@ -117,10 +117,10 @@ namespace AtenaStudio.UserInterface
             if(xmlDefaultActivities != null) defaultActivities = (int)xmlDefaultActivities;
 
             // NOTE: parseSelections muss vor parseActivities passieren!!!
-            if (groups.HasFlag(SceneViewGroups.Selection))
+            if (groups.HasFlag(SceneViewGroups.Selections))
                 parseSelections(xmlViews.Element("Selections"));
                         
-            if (groups.HasFlag(SceneViewGroups.Activity))
+            if (groups.HasFlag(SceneViewGroups.Activities))
                 parseActivities(xmlViews.Element("Activities"));            
 
             foreach (var xView in xViews.Elements("View"))

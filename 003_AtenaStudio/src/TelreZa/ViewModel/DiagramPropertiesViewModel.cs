@@ -58,9 +58,9 @@ namespace AtenaStudio.ViewModel
 
 		private static OutputMonitor getTimeMonitor(TrackingOptions monitorType)
 		{
-			if (monitorType == TrackingOptions.PerSteps)
+			if (monitorType == TrackingOptions.EachStep)
 				return Analysis.Current.TimeMonitorSteps;
-			else if (monitorType == TrackingOptions.PerIteration)
+			else if (monitorType == TrackingOptions.EachIteration)
 				return Analysis.Current.TimeMonitorIterations;
 			return null;
 		}
@@ -1278,7 +1278,7 @@ namespace AtenaStudio.ViewModel
 				// Fill the available monitors according the selected monitor type
 				switch (SelectedMonitorType) 
                 {
-					case TrackingOptions.PerIteration:
+					case TrackingOptions.EachIteration:
 						foreach (var monitor in Analysis.Current.Monitors.Values.Where((m) => m.MonitorEachIteration))
 						{
 							AvailableMonitors.Add(monitor);
@@ -1288,7 +1288,7 @@ namespace AtenaStudio.ViewModel
 							}
 						}
 						break;
-					case TrackingOptions.PerSteps:
+					case TrackingOptions.EachStep:
 						foreach (var monitor in Analysis.Current.Monitors.Values.Where((m) => !m.MonitorEachIteration)) 
 						{
 							AvailableMonitors.Add(monitor);

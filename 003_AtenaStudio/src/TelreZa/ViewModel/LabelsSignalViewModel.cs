@@ -68,7 +68,7 @@ namespace AtenaStudio.ViewModel
 
             // Solids are offered only when displacement data is saved, is located on elements and
             // has a non-empty data type. Otherwise the list is the same without Solids.
-            if (scene.SavedShowData[ResultType.DispXYZ] == true && scene.SavedDataLocation[ResultType.DispXYZ] == DataLocation.Element && !String.IsNullOrEmpty(scene.SavedDataType[ResultType.DispXYZ]))
+            if (scene.SavedShowData[ResultType.Vector] == true && scene.SavedDataLocation[ResultType.Vector] == DataLocation.Elements && !String.IsNullOrEmpty(scene.SavedDataType[ResultType.Vector]))
                 AvailableItemsToShow = new SelectionMode[] { SelectionMode.Shells, SelectionMode.Solids, SelectionMode.Elements, SelectionMode.Posts, SelectionMode.BeamCrossSections, SelectionMode.ZeroLengthElements, SelectionMode.RigidLinks,
                                                             SelectionMode.ShellCrossSections, SelectionMode.SolidCrossSections, SelectionMode.ConstraintLines, SelectionMode.Brackets };
             else AvailableItemsToShow = new SelectionMode[] { SelectionMode.Shells, SelectionMode.Elements, SelectionMode.Posts, SelectionMode.BeamCrossSections, SelectionMode.ZeroLengthElements, SelectionMode.RigidLinks,

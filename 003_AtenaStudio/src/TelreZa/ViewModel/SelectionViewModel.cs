@@ -50,7 +50,7 @@ namespace AtenaStudio.ViewModel
 
             //Parent project must be present
             var p = Analysis.Current.ParentProject;
-            var userSelections = p.Selections.Where(s => s.Origin == SelectionOrigins.User);
+            var userSelections = p.Selections.Where(s => s.Origin == SelectionOrigins.AtenaStudio);
             AvailableUserSelections = new ObservableCollection<Selection>(userSelections);
             // The EmptySelection stands for "no selection" and sits at index 0, so FirstOrDefault
             // on this list returns it while it is present.
@@ -168,7 +168,7 @@ namespace AtenaStudio.ViewModel
                 {
                     //From selection of ElementIPs to another one without clear selection mode: save the element ips selections in a dictionary, clear the ips selection and make selected again the element ips saved in the dictionary 
                     //I create a selection within this explorer (in an indipendent way) because, for not lose previous selection, you must work with three different ElementIP modes at the same time
-                    if (currentEntitiesToSelect == EntitiesToSelect.ElementIPs)
+                    if (currentEntitiesToSelect == EntitiesToSelect.ElementIps)
                     {
                         // The picked IPs must be read before the two clears below, which would
                         // otherwise discard them.
@@ -180,7 +180,7 @@ namespace AtenaStudio.ViewModel
                         postProcess.SelectElementIPs(selectedIps);
                         scene.InvokeRedraw(redrawStencil: false); //Make entire scene visible while only ElementIPs are visible
                     }
-                    else if (value == EntitiesToSelect.ElementIPs)
+                    else if (value == EntitiesToSelect.ElementIps)
                     {
                         // Entering ElementIPs mode selects every internal IP, which makes the IPs
                         // visible and hides the rest of the model.
@@ -193,7 +193,7 @@ namespace AtenaStudio.ViewModel
                         scene.SelectionMode = SelectionMode.SelectNode;
                     else if (currentEntitiesToSelect == EntitiesToSelect.Elements)
                         scene.SelectionMode = SelectionMode.SelectElement;
-                    else if (currentEntitiesToSelect == EntitiesToSelect.ElementIPs)
+                    else if (currentEntitiesToSelect == EntitiesToSelect.ElementIps)
                         scene.SelectionMode = SelectionMode.SelectElementIP;
                     else
                         scene.SelectionMode = SelectionMode.None; //Mode not covered
@@ -338,7 +338,7 @@ namespace AtenaStudio.ViewModel
                 postProcess.ClearSelection(SelectionMode.SelectElementIP);
 
                 //I check the ElementIP selection mode because this mode turn not visible all the ElementIPInternal instances
-                if (CurrentEntitiesToSelect != EntitiesToSelect.ElementIPs)
+                if (CurrentEntitiesToSelect != EntitiesToSelect.ElementIps)
                     postProcess.ClearSelection(SelectionMode.SelectElementIPInternal);
                 postProcess.SelectNodes(model.GetSelectedNodes());
                 postProcess.SelectElements(model.GetSelectedElements());
@@ -390,7 +390,7 @@ namespace AtenaStudio.ViewModel
             // other commands see the edit mode.
             EditingSelection = true;
             //Elements and ElementIP are mutual exclusive in visibility, Element needed due to possibility that has been ElementIPInternal
-            if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIPs)
+            if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIps)
             {
                 // Every internal IP is selected so that only ElementIPs stay visible while editing
                 // in that mode.
@@ -415,7 +415,7 @@ namespace AtenaStudio.ViewModel
             // example, IDs 1, 2 and 5 give 6.
             if (Analysis.Current.ParentProject.Selections.Count > 0)
                 newID = Analysis.Current.ParentProject.Selections.Max(sel => sel.ID) + 1; 
-            var newSelection = new Selection(newID, SelectionOrigins.User);
+            var newSelection = new Selection(newID, SelectionOrigins.AtenaStudio);
             // The number comes from the names already in the list, independent of the ID.
             newSelection.Name = "Selection " + HelperFunctions.GetNextNumberFromListOfNumberedTitles(AvailableUserSelections.Select(s => s.Name)).ToString();
             // Assigning the group runs the setter, which highlights its empty entity lists and so
@@ -456,7 +456,7 @@ namespace AtenaStudio.ViewModel
             CurrentSelection.SelectedElementIps = postProcess.GetSelectedElementIPs();
             // The internal IPs selected for editing are cleared and only the saved IPs are
             // reselected.
-            if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIPs)
+            if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIps)
             {
                 postProcess.ClearSelection(SelectionMode.SelectElementIPInternal);
                 postProcess.SelectElementIPs(CurrentSelection.SelectedElementIps);
@@ -484,7 +484,7 @@ namespace AtenaStudio.ViewModel
                 IsCheckedSelectInternalEntities = savedIsCheckedSelectInternalEntities;
                 // The ElementIP clearing above still needs a redraw, whether or not the property
                 // changed.
-                if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIPs)
+                if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIps)
                     scene.InvokeRedraw(redrawStencil: false);
             }
             divideSelectionsIntoGroups();

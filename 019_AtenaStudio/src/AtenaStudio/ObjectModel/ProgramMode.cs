@@ -28,6 +28,7 @@ namespace AtenaStudio.ObjectModel
         /// Postprocessor analysis phase.
         /// </summary>
         [DisplayStringAttribute(ResourceKey = "AnalysisPhase_Postprocessor")]
-        Postprocessor
+        Postprocessor,
+        ParametricCalculation
     }
 }

@@ -112,7 +112,7 @@ namespace AtenaStudio.Graphics.ColorScale
             setupDefaultColors();
 
             // A legend loaded as a user colour scale counts as changed from the start.
-            WasChanged = settings.ColorScaleType == ColorScaleTypes.UserColor;
+            WasChanged = settings.ColorScaleType == ColorScaleTypes.User_defined;
 
             thresholdNumber = settings.NumberOfThresholds;
 
@@ -180,7 +180,7 @@ namespace AtenaStudio.Graphics.ColorScale
                 {
                     settings.DrawIsoAreas = value;
 
-                    if (ColorScaleType == ColorScaleTypes.UserColor)
+                    if (ColorScaleType == ColorScaleTypes.User_defined)
                     {
                         if (value)
                         {
@@ -418,7 +418,7 @@ namespace AtenaStudio.Graphics.ColorScale
 
             // Items are written only for user colour scales, top item first. Values are written as
             // their formatted text, so only the displayed precision is stored.
-            if (ColorScaleType == ColorScaleTypes.UserColor)
+            if (ColorScaleType == ColorScaleTypes.User_defined)
             {
                 foreach (var colorItem in ColorScaleItems)
                 {
@@ -922,7 +922,7 @@ namespace AtenaStudio.Graphics.ColorScale
 
                 // User colour files below version 3 stored their colours in linear layout, so they
                 // are converted to match the current iso-area handling.
-                if (cs.DrawIsoAreas && cs.ColorScaleType == ColorScaleTypes.UserColor && versionId < 3)
+                if (cs.DrawIsoAreas && cs.ColorScaleType == ColorScaleTypes.User_defined && versionId < 3)
                 {
                     cs.toLinearMode(true);
                 }
@@ -1286,7 +1286,7 @@ namespace AtenaStudio.Graphics.ColorScale
             // current item count.
             settings.NumberOfThresholds = thresholdNumber;
 
-            if (ColorScaleType == ColorScaleTypes.UserColor)
+            if (ColorScaleType == ColorScaleTypes.User_defined)
             {
                 settings.AllocateArrays();
 
