@@ -156,6 +156,7 @@ namespace RennoVex
         public int MaxCachedOutputItemsCount
         {
             get { return this.maxCachedOutputItemsCount; }
+            set { this.maxCachedOutputItemsCount = value; }
         }
 
         public bool UseRelativePlanesDelta
@@ -281,17 +282,20 @@ namespace RennoVex
         {
             [return: MarshalAs(UnmanagedType.U1)]
             get { return this.lightsOn; }
+            set { this.lightsOn = value; }
         }
 
         public double CutPlanesFontSize
         {
             get { return this.cutPlanesFontSize; }
+            set { this.cutPlanesFontSize = value; }
         }
 
         public bool DrawDeformedModel
         {
             [return: MarshalAs(UnmanagedType.U1)]
             get { return this.drawDeformedModel; }
+            set { this.drawDeformedModel = value; }
         }
 
         public ModelViewStyle GetUndeformedModelStyle()

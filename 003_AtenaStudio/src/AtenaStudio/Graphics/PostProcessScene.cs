@@ -18,6 +18,7 @@ using System.Drawing;
 using System.Xml.Linq;
 using AtenaStudio.ViewModel;
 using AtenaStudio.Graphics.ColorScale;
+using Activity = AtenaStudio.ObjectModel.Activity;
 
 namespace AtenaStudio.Graphics
 {
@@ -128,7 +129,7 @@ namespace AtenaStudio.Graphics
             }
         }
 
-        public AtenaStudio.ObjectModel.Activity CurrentActivity { get; set; }
+        public Activity CurrentActivity { get; set; }
 
         public Selection CurrentSelection { get; set; }
 

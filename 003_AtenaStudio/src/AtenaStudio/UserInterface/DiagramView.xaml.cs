@@ -252,9 +252,9 @@ namespace AtenaStudio.UserInterface
                 case nameof(Diagram.LineThickness):
                 case nameof(Diagram.DiagramSeries):
                 case nameof(Diagram.DiagramComplexSeries):
-                case nameof(Diagram.VerticalAxisValues):
+                case "VerticalAxisValues":
                 case nameof(Diagram.AddZeroPoint):
-                case nameof(Diagram.HorizontalAxisGridLineSpaceMultiplier):
+                case "HorizontalAxisGridLineSpaceMultiplier":
                     UpdateLines();
                     UpdateUnitDistances();
                     UpdateMinMaxValue();
@@ -468,7 +468,7 @@ namespace AtenaStudio.UserInterface
             string error = null;
             foreach (var cs in diagram.DiagramComplexSeries)
             {
-                cs.UpdateValues(ref error);
+                cs.UpdateValues(out error);
             }
         }
 
