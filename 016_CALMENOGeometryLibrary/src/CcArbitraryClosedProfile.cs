@@ -240,6 +240,28 @@ namespace CALMENO.GeometryLibrary
         }
         #endregion
 
+        /// <summary>
+        /// The copy holds the outer boundary scaled about the local origin and placed on the
+        /// derived plane; an invalid profile gives null.
+        /// </summary>
+        internal override CcProfile CreateDerived(CcPlane plane, double scale)
+        {
+            if (!IsValid)
+                return null;
+            CcPlane newPlane = GetDerivedPlane(plane);
+            var tMatrix = CcTMatrix.CreateOrthonormalFromXY(newPlane.Origin, newPlane.XAxis, newPlane.YAxis) * CcTMatrix.CreateScale(scale);
+            if (IsPolygonal)
+            {
+                var points = OuterPoints.Duplicate();
+                points.Transform(ref tMatrix);
+                return Create(ResultingType, points, Name);
+            }
+            var curves = OuterCurves.Select(c => (CcSimpleCurve)c.DuplicateCurve()).ToList();
+            foreach (var c in curves)
+                c.Transform(ref tMatrix);
+            return Create(ResultingType, curves, Name);
+        }
+
         #region Methods - Mesh
 
         public override CcSurface CreateSurface(CcLocalPlacement placement, out string errors)

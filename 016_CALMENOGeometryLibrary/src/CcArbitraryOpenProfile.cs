@@ -82,6 +82,16 @@ namespace CALMENO.GeometryLibrary
 
         #endregion
 
+        /// <summary>
+        /// The copy holds the curve scaled about the local origin and placed on the derived plane.
+        /// </summary>
+        internal override CcProfile CreateDerived(CcPlane plane, double scale)
+        {
+            CcPlane newPlane = GetDerivedPlane(plane);
+            var tMatrix = CcTMatrix.CreateOrthonormalFromXY(newPlane.Origin, newPlane.XAxis, newPlane.YAxis) * CcTMatrix.CreateScale(scale);
+            return new CcArbitraryOpenProfile(ResultingType, Name) { Curve = IsValid ? CreateCurve(ref tMatrix) : null };
+        }
+
         #region Methods - Suface
 
         public override CcSurface CreateSurface(CcLocalPlacement placement, out string errors)

@@ -31,11 +31,11 @@ namespace CALMENO.GeometryLibrary
 			// definitions must stay Unset.
 			if (this.TopSurface != null && this.FrontSurface != null)
 			{
-				if (this.VectorV1 != CcVector3d.Unset || this.VectorV1Def != CcVectorVxDef.Unset)
+				if (this.VectorV1 != CcVector3d.Unset || this.VectorV1Def != CcVectorVxDef.None)
 				{
 					return false;
 				}
-				if (this.VectorV3 != CcVector3d.Unset || this.VectorV3Def != CcVectorVxDef.Unset)
+				if (this.VectorV3 != CcVector3d.Unset || this.VectorV3Def != CcVectorVxDef.None)
 				{
 					return false;
 				}

@@ -113,7 +113,7 @@ namespace CALMENO.GeometryLibrary
 			// itself is valid.
 			if (
 				(!this.VectorV1.IsValid) ||
-				this.VectorV1Def == CcVectorVxDef.Unset ||
+				this.VectorV1Def == CcVectorVxDef.None ||
 				this.VectorV1Def == CcVectorVxDef.AtenaDefault)
 			{
 				return false;
@@ -121,7 +121,7 @@ namespace CALMENO.GeometryLibrary
 
 			if (
 				(!this.VectorV3.IsValid) ||
-				this.VectorV3Def == CcVectorVxDef.Unset ||
+				this.VectorV3Def == CcVectorVxDef.None ||
 				this.VectorV3Def == CcVectorVxDef.AtenaDefault)
 			{
 				return false;

@@ -264,9 +264,9 @@ namespace CALMENO.GeometryLibrary
         /// True only when every field holds the unset marker.
         /// </summary>
         public bool IsUnset => _placement.IsUnset
-                               && _lengthX == CcSettings.UnsetDouble
-                               && _lengthY == CcSettings.UnsetDouble
-                               && _lengthZ == CcSettings.UnsetDouble;
+                               && _lengthX == CcMath.UnsetDouble
+                               && _lengthY == CcMath.UnsetDouble
+                               && _lengthZ == CcMath.UnsetDouble;
 
         public bool IsValid
         {
@@ -288,7 +288,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Uses the single-length constructor, so all three lengths take the unset value.
         /// </summary>
-        public static CcBlock Unset => new CcBlock(CcLocalPlacement.Unset, CcSettings.UnsetDouble);
+        public static CcBlock Unset => new CcBlock(CcLocalPlacement.Unset, CcMath.UnsetDouble);
 
         /// <summary>
         /// Returns null when invalid. Order is base 0 to 3 counter-clockwise seen from local +Z,

@@ -979,7 +979,7 @@ namespace CALMENO.GeometryLibrary
         {
             // Built with an unset plane and an unset radius. IsValid is therefore left to
             // GetIsValid, which rejects an unset plane.
-            get => new CcCircularArc(CcPlane.Unset, CcGlobals.Unset, 0);
+            get => new CcCircularArc(CcPlane.Unset, CcMath.UnsetDouble, 0);
         }
 
         #endregion Getters and Setters
@@ -1053,7 +1053,7 @@ namespace CALMENO.GeometryLibrary
         /// <returns>True if a parameter is found, false otherwise.</returns>
         public bool ClosestParameter(CcPoint3d testPoint, out double t)
         {
-            t = CcGlobals.Unset;
+            t = CcMath.UnsetDouble;
 
             if (!testPoint.IsValid)
             {

@@ -120,6 +120,15 @@ namespace CALMENO.GeometryLibrary
         }
 
         /// <summary>
+        /// Creates the arc through three points, ending at the given vertices so that it shares
+        /// them with its neighbours.
+        /// </summary>
+        public static CcCircularArcCurve Create(CcPoint startVertex, CcPoint3d pointOnInterior, CcPoint endVertex)
+        {
+            return Create(new CcCircularArc(startVertex.Location, pointOnInterior, endVertex.Location), true, startVertex, endVertex);
+        }
+
+        /// <summary>
         /// Creates the arc in a plane, centred at the plane origin, from angle 0 to the given angle.
         /// </summary>
         public static CcCircularArcCurve Create(CcPlane plane, double radius, double angleRadians)

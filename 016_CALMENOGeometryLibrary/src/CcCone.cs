@@ -181,8 +181,8 @@ namespace CALMENO.GeometryLibrary
         /// True only when every field holds the unset marker, not when just one does.
         /// </summary>
         public bool IsUnset => _placement.IsUnset
-                               && _radius == CcSettings.UnsetDouble
-                               && _height == CcSettings.UnsetDouble;
+                               && _radius == CcMath.UnsetDouble
+                               && _height == CcMath.UnsetDouble;
 
         public bool IsValid
         {
@@ -202,7 +202,7 @@ namespace CALMENO.GeometryLibrary
 
         public bool NeedToValidate { get; private set; }
         
-        public static CcCone Unset => new CcCone(CcPlane.Unset, CcSettings.UnsetDouble, CcSettings.UnsetDouble);
+        public static CcCone Unset => new CcCone(CcPlane.Unset, CcMath.UnsetDouble, CcMath.UnsetDouble);
 
         /// <summary>
         /// Radius shrinks linearly from the base to zero at the apex. With normalized set, the
@@ -211,7 +211,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         public double RadiusAt(double parameter, bool normalized)
         {
-            if (!IsValid) { return CcSettings.UnsetDouble;}
+            if (!IsValid) { return CcMath.UnsetDouble;}
             double heightParameter = normalized ? _height * parameter : parameter;
             // Heights outside 0..height are not clamped and give a negative or larger-than-base
             // radius.

@@ -75,13 +75,13 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Unset means all three coordinates equal the unset value and the weight is exactly 1.
         /// </summary>
-        public bool IsUnset => _vertex._x == CcSettings.UnsetValue && _vertex._y == CcSettings.UnsetValue && _vertex._z == CcSettings.UnsetValue && _vertex._w == 1.0;
+        public bool IsUnset => _vertex._x == CcMath.UnsetDouble && _vertex._y == CcMath.UnsetDouble && _vertex._z == CcMath.UnsetDouble && _vertex._w == 1.0;
         public bool IsValid { get { if (NeedToValidate) { _isValid = GetIsValid(); NeedToValidate = false; } return _isValid; } }
         public bool NeedToValidate { get; private set; }
         public bool Is2d => _vertex._z == 0.0;
 
         #region Operators
-        public static CcControlPoint Unset { get { var a = new CcControlPoint(); a._vertex._x = a._vertex._y = a._vertex._z = CcSettings.UnsetValue; a._vertex._w = 1.0; a.NeedToValidate = true; return a; } }
+        public static CcControlPoint Unset { get { var a = new CcControlPoint(); a._vertex._x = a._vertex._y = a._vertex._z = CcMath.UnsetDouble; a._vertex._w = 1.0; a.NeedToValidate = true; return a; } }
         #endregion Operators
         public void Translate(double x, double y, double z)
         {

@@ -207,8 +207,8 @@ namespace CALMENO.GeometryLibrary
         }
 
         // STRUCT PROPS 
-        public bool IsUnset => _placement.IsUnset && _radius == CcSettings.UnsetDouble
-                               && _height == CcSettings.UnsetDouble;
+        public bool IsUnset => _placement.IsUnset && _radius == CcMath.UnsetDouble
+                               && _height == CcMath.UnsetDouble;
 
         public bool IsValid
         {
@@ -224,7 +224,7 @@ namespace CALMENO.GeometryLibrary
         }
         public bool NeedToValidate { get; private set; }
 
-        public static CcCylinder Unset => new CcCylinder(CcPlane.Unset, CcSettings.UnsetDouble, CcSettings.UnsetDouble);
+        public static CcCylinder Unset => new CcCylinder(CcPlane.Unset, CcMath.UnsetDouble, CcMath.UnsetDouble);
 
         #endregion Public Properties 
 

@@ -85,7 +85,7 @@ namespace CALMENO.GeometryLibrary
                 return 0;
 
             double fac = SmoothingFactor.ConstantCurvature(smoothingQuality);
-            return (int)Math.Ceiling(fac * this.Angle / CcSettings.Tau);
+            return (int)Math.Ceiling(fac * this.Angle / CcAngle.DoublePI);
         }
 
         public CcPoint3d[] Approximate(SmoothingQuality smoothingQuality, bool reversed = false)
@@ -511,7 +511,7 @@ namespace CALMENO.GeometryLibrary
             {
                 // True when the sweep equals a full turn within ZeroTolerance, in either
                 // direction.
-                return ((Math.Abs(Math.Abs(Angle) - CcSettings.Tau) <= CcSettings.ZeroTolerance));
+                return ((Math.Abs(Math.Abs(Angle) - CcAngle.DoublePI) <= CcSettings.ZeroTolerance));
             }
         }
 
@@ -549,7 +549,7 @@ namespace CALMENO.GeometryLibrary
             // The sample count is a full-turn count scaled by the arc's sweep, so short arcs are
             // sampled as densely as long ones.
             int numSegments = accurate ? CcSettings.AccurateNumSegments : CcSettings.InaccurateNumSegments;
-            return new CcBoundingBox(Approximate((int)Math.Ceiling(numSegments * Angle / CcSettings.Tau)).ToList());
+            return new CcBoundingBox(Approximate((int)Math.Ceiling(numSegments * Angle / CcAngle.DoublePI)).ToList());
         }
 
         public double GetLength(bool accurate)
@@ -567,7 +567,7 @@ namespace CALMENO.GeometryLibrary
                 return BaseCurve.GetCircumference();
 
             int numSegments = accurate ? CcSettings.AccurateNumSegments : CcSettings.InaccurateNumSegments;
-            return new CcPolyline(Approximate((int)Math.Ceiling(numSegments * Angle / CcSettings.Tau)).ToList()).Length;
+            return new CcPolyline(Approximate((int)Math.Ceiling(numSegments * Angle / CcAngle.DoublePI)).ToList()).Length;
         }
 
         /// <summary>
@@ -722,7 +722,7 @@ namespace CALMENO.GeometryLibrary
                 !CcSettings.IsValidPositiveDouble(_semiaxisX) ||
                 !CcSettings.IsValidPositiveDouble(_semiaxisY) ||
                 _angleDomain.T0 < 0 ||
-                _angleDomain.T1 > CcSettings.Tau)
+                _angleDomain.T1 > CcAngle.DoublePI)
                 return false;
 
             return true;

@@ -40,22 +40,22 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         public double StartAngleDegrees
         {
-            get => _startAngle * CcSettings.RadiansToDegrees;
-            set => _startAngle = value * CcSettings.DegreesToRadians;
+            get => _startAngle * CcAngle.RadiansToDegreesFactor;
+            set => _startAngle = value * CcAngle.DegreesToRadiansFactor;
         }
 
         public double EndAngleDegrees
         {
-            get => _endAngle * CcSettings.RadiansToDegrees;
-            set => _endAngle = value * CcSettings.DegreesToRadians;
+            get => _endAngle * CcAngle.RadiansToDegreesFactor;
+            set => _endAngle = value * CcAngle.DegreesToRadiansFactor;
         }
 
         /// <summary>
         /// True only when the ellipse and both angles are all unset.
         /// </summary>
         public bool IsUnset => _ellipse.IsUnset
-                               && _startAngle == CcSettings.UnsetDouble
-                               && _endAngle == CcSettings.UnsetDouble;
+                               && _startAngle == CcMath.UnsetDouble
+                               && _endAngle == CcMath.UnsetDouble;
 
         /// <summary>
         /// Angles need only be finite; any order or magnitude is accepted.
@@ -65,6 +65,6 @@ namespace CALMENO.GeometryLibrary
                                && _endAngle.IsValidDouble();
 
         public static CcEllipticArcOld Unset =>
-            new CcEllipticArcOld(CcEllipse.Unset, CcSettings.UnsetDouble, CcSettings.UnsetDouble);
+            new CcEllipticArcOld(CcEllipse.Unset, CcMath.UnsetDouble, CcMath.UnsetDouble);
     }
 }

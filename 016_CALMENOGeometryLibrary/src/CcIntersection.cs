@@ -1000,11 +1000,11 @@ namespace CALMENO.GeometryLibrary
             {
                 while (t < 0.0)
                 {
-                    t += CcMath.TWOPI;
+                    t += CcAngle.DoublePI;
                 }
-                while (t >= CcMath.TWOPI)
+                while (t >= CcAngle.DoublePI)
                 {
-                    t -= CcMath.TWOPI;
+                    t -= CcAngle.DoublePI;
                 }
                 return arcDomain.IncludesParameter(t);
             }
@@ -1068,8 +1068,8 @@ namespace CALMENO.GeometryLibrary
         /// <returns></returns>
         public static CcPlaneCircleIntersection PlaneCircle(CcPlane plane, CcCircle circle, out double firstCircleParameter, out double secondCircleParameter)
         {
-            firstCircleParameter = CcMath.UnsetValue;
-            secondCircleParameter = CcMath.UnsetValue;
+            firstCircleParameter = CcMath.UnsetDouble;
+            secondCircleParameter = CcMath.UnsetDouble;
 
             // Parallel normals mean the circle's plane is parallel to or in the given plane; the
             // angle tolerance is scaled by π.
@@ -2020,8 +2020,8 @@ namespace CALMENO.GeometryLibrary
         public static Boolean LineLine(CcLineSegment segment1, CcLineSegment segment2,
             out double t1, out double t2, double tolerance, bool finiteSegments)
         {
-            t1 = CcMath.UnsetValue;
-            t2 = CcMath.UnsetValue;
+            t1 = CcMath.UnsetDouble;
+            t2 = CcMath.UnsetDouble;
 
             // Calculate the two vectors
             CcVector3d vec0 = segment1.EndPoint - segment1.StartPoint;
@@ -2470,7 +2470,7 @@ namespace CALMENO.GeometryLibrary
                 var projectedAngle = Math.Atan2((circle.Plane.YAxis * vectorTest), (circle.Plane.XAxis * vectorTest));
                 if (projectedAngle < 0)
                 {
-                    projectedAngle += CcMath.TWOPI;
+                    projectedAngle += CcAngle.DoublePI;
                 }
                 return arcDomain.IncludesParameter(projectedAngle);
             }
@@ -2486,7 +2486,7 @@ namespace CALMENO.GeometryLibrary
                         double arcParameter = Math.Atan2((circle.Plane.YAxis * (linePoint1 - circle.Plane.Origin)), (circle.Plane.XAxis * (linePoint1 - circle.Plane.Origin)));
                         if (arcParameter < 0)
                         {
-                            arcParameter += CcMath.TWOPI;
+                            arcParameter += CcAngle.DoublePI;
                         }
                         if (line.PointAt(lineParameter1).DistanceTo(arc.PointAt(arcParameter)) > tolerance)
                         {
@@ -2507,7 +2507,7 @@ namespace CALMENO.GeometryLibrary
                         double arcParameter = Math.Atan2((circle.Plane.YAxis * (linePoint2 - circle.Plane.Origin)), (circle.Plane.XAxis * (linePoint2 - circle.Plane.Origin)));
                         if (arcParameter < 0)
                         {
-                            arcParameter += CcMath.TWOPI;
+                            arcParameter += CcAngle.DoublePI;
                         }
                         if (line.PointAt(lineParameter2).DistanceTo(arc.PointAt(arcParameter)) > tolerance)
                         {
@@ -2673,7 +2673,7 @@ namespace CALMENO.GeometryLibrary
                 // The angle is measured in each arc's own plane axes, so each angle matches that
                 // arc's own domain.
                 double projectedAngleA = Math.Atan2(curveA.Plane.YAxis * vecAtoPt, curveA.Plane.XAxis * vecAtoPt);
-                if (projectedAngleA < 0) projectedAngleA += CcMath.TWOPI;
+                if (projectedAngleA < 0) projectedAngleA += CcAngle.DoublePI;
                 if (!arcA.AngleDomain.IncludesParameter(projectedAngleA))
                 {
                     // Ignore Point — Not in domain.
@@ -2683,7 +2683,7 @@ namespace CALMENO.GeometryLibrary
                 // Project param onto Circle B
                 CcVector3d vecBtoPt = pt - centerB;
                 double projectedAngleB = Math.Atan2(curveB.Plane.YAxis * vecBtoPt, curveB.Plane.XAxis * vecBtoPt);
-                if (projectedAngleB < 0) projectedAngleB += CcMath.TWOPI;
+                if (projectedAngleB < 0) projectedAngleB += CcAngle.DoublePI;
                 if (!arcB.AngleDomain.IncludesParameter(projectedAngleB))
                 {
                     // Ignore Point — Not in domain.

@@ -28,7 +28,7 @@ namespace CALMENO.GeometryLibrary
             if (CcMessageLog.Active)
             {
                 // Verify 'surfaces'... 
-                CcMessageLog.Init(0, CcSolidType.MacroElement);
+                CcMessageLog.Init(0, CcSolidType.MacroElement, nameof(Create));
                 // When logging is on, the log performs validation and logs the errors, so the
                 // plain null and IsValid check is skipped.
                 CcMessageLog.ValidateSolidBrep("brep", brep);
@@ -57,7 +57,7 @@ namespace CALMENO.GeometryLibrary
 
             // Create mesh and BO data:
             // ------------------------
-            if(!CreateMeshAndBOData(solid, CcSolidType.MacroElement, CcMessageLog.MethodName()))
+            if(!CreateMeshAndBOData(solid, CcSolidType.MacroElement, nameof(Create)))
                 return null;
 
             // This is reached only after mesh and BO data have been built, because a failure there

@@ -54,7 +54,7 @@ namespace CALMENO.GeometryLibrary
 
             // Create mesh and BO data:
             // ------------------------
-            if (!CreateMeshAndBOData(macroElementSurface, CcSurfaceType.MacroElement, CcMessageLog.MethodName()))
+            if (!CreateMeshAndBOData(macroElementSurface, CcSurfaceType.MacroElement, nameof(Create)))
                 return null;
 
             // IsValid is assigned directly, since GetIsValid throws for this type.

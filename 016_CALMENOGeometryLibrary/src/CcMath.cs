@@ -65,7 +65,7 @@ namespace CALMENO.GeometryLibrary
         /// NaN never compares equal, even to NaN. An infinity is equal only to an infinity of the
         /// same sign.
         /// </summary>
-        public static bool EpsilonEquals(double x, double y, double epsilon)
+        public static bool EpsilonEquals(this double x, double y, double epsilon)
         {
             if (double.IsNaN(x) || double.IsNaN(y))
                 return false;
@@ -83,7 +83,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// This is the single-precision counterpart of the double overload, with the same rules.
         /// </summary>
-        public static bool EpsilonEquals(Single x, Single y, Single epsilon)
+        public static bool EpsilonEquals(this Single x, Single y, Single epsilon)
         {
             if (Single.IsNaN(x) || Single.IsNaN(y))
                 return false;
@@ -111,7 +111,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         /// <returns>true if the value of parameter amount is different from the UnsetDouble value and is finite, 
         /// false otherwise.</returns>
-        public static bool IsValidDouble(double value)
+        public static bool IsValidDouble(this double value)
         {
             // Treats the UnsetDouble sentinel, NaN and both infinities as invalid.
             return (value != UnsetDouble) && !double.IsInfinity(value) && !double.IsNaN(value);
@@ -125,7 +125,7 @@ namespace CALMENO.GeometryLibrary
         /// true if the value of the double is a non-negative value other than UnsetDouble,
         /// false otherwise.
         /// </returns>
-        public static bool IsValidNonNegativeDouble(double value)
+        public static bool IsValidNonNegativeDouble(this double value)
         {
             if ((value == UnsetDouble) || double.IsInfinity(value) || double.IsNaN(value))
             {
@@ -142,7 +142,7 @@ namespace CALMENO.GeometryLibrary
         /// true if the value of the double is a positive value other than UnsetDouble and different,
         /// false otherwise.
         /// </returns>
-        public static bool IsValidPositiveDouble(double value)
+        public static bool IsValidPositiveDouble(this double value)
         {
             if ((value == UnsetDouble) || double.IsInfinity(value) || double.IsNaN(value))
             {

@@ -21,10 +21,18 @@ namespace CALMENO.GeometryLibrary
             IsValid = position.IsValid;
         }
 
-        protected abstract CcPolygon CreatePolygon();
-        protected abstract CcPoint3d[] CreateVertices();
-        protected abstract CcPoint3d[] CreateArcsMidpoints();
-        protected abstract List<CcSimpleCurve> CreateCurves(CcPoint[] vertices, CcPoint3d[] mPoints);
+        // Polygonal profiles give the polygon, the others the vertices; each defaults to the other.
+        protected virtual CcPolygon CreatePolygon() { return new CcPolygon(CreateVertices()); }
+        protected virtual CcPoint3d[] CreateVertices() { return CreatePolygon().ToArray(); }
+        // Profiles without radiuses have no arc midpoints, and their edges are straight lines.
+        protected virtual CcPoint3d[] CreateArcsMidpoints() { return new CcPoint3d[0]; }
+        protected virtual List<CcSimpleCurve> CreateCurves(CcPoint[] vertices, CcPoint3d[] mPoints)
+        {
+            var curves = new List<CcSimpleCurve>();
+            for (int i = 0; i < vertices.Length; i++)
+                curves.Add(new CcLine(vertices[i], vertices[(i + 1) % vertices.Length]));
+            return curves;
+        }
 
         protected virtual CcSurface CreatePolygonalSurface(ref CcTMatrix tMatrix, out string errors)
         {

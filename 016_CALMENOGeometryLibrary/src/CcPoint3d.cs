@@ -66,10 +66,10 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         /// <param name="point"></param>
         /// <returns></returns>
-        public static explicit operator Vector3(CcPoint3d point)
+        public static implicit operator Vector3(CcPoint3d point)
         {
-            // Narrowing to float loses precision beyond about 7 significant digits. That loss is
-            // why this conversion and ToVector3 need an explicit call.
+            // Narrowing to float loses precision beyond about 7 significant digits; the graphics
+            // callers take that loss.
             return new Vector3((float)point._x, (float)point._y, (float)point._z);
         }
 

@@ -82,7 +82,7 @@ namespace CALMENO.GeometryLibrary
         public bool Is2d => _z == 0.0;
 
         #region Operators
-        public static CcPoint4d Unset => new CcPoint4d(CcSettings.UnsetValue, CcSettings.UnsetValue, CcSettings.UnsetValue, CcSettings.UnsetValue);
+        public static CcPoint4d Unset => new CcPoint4d(CcMath.UnsetDouble, CcMath.UnsetDouble, CcMath.UnsetDouble, CcMath.UnsetDouble);
 
         /// <summary>
         /// Both points are scaled to unit length before comparing, so proportional points are

@@ -224,11 +224,11 @@ namespace CALMENO.GeometryLibrary
                     // range.
                     if (cross.Z < 0)
                     {
-                        angle = CcAngle.TwoPi - angle;
+                        angle = CcAngle.DoublePI - angle;
                     }
 
                     // An angle within tolerance of a full turn is folded to 0.
-                    if (angle > CcAngle.TwoPi - CcSettings.AngleTolerance)
+                    if (angle > CcAngle.DoublePI - CcSettings.AngleTolerance)
                     {
                         angle = 0;
                     }
@@ -254,8 +254,8 @@ namespace CALMENO.GeometryLibrary
             {
                 // With eliminateFullRevolution, a difference close to any whole multiple of 2π is
                 // also accepted, for example an error of 2π ± tolerance.
-                var divisionReminder = difference % CcAngle.TwoPi;
-                return divisionReminder <= translationTolerance || divisionReminder >= CcAngle.TwoPi - translationTolerance;
+                var divisionReminder = difference % CcAngle.DoublePI;
+                return divisionReminder <= translationTolerance || divisionReminder >= CcAngle.DoublePI - translationTolerance;
             }
             return difference <= translationTolerance;
         }

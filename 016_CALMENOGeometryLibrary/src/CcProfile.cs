@@ -60,6 +60,18 @@ namespace CALMENO.GeometryLibrary
         public override CcObjectType ObjectType { get { return CcObjectType.Profile; } }
         public override IReadOnlyCollection<CcGeometryBase> Parents { get { return null; } }
 
+        // A profile is a definition only: it has no brep or bounding box of its own, and its
+        // validity is the IsValid flag its constructor or properties give.
+        public override CcBoundingBox GetBoundingBox(bool accurate) { return CcBoundingBox.Unset; }
+        internal override CcBrep CreateBrep() { return null; }
+        public override bool UpdateBrep(CcBrep brep) { return false; }
+        protected override bool GetIsValid() { return IsValid; }
+        protected override void ValidateObject()
+        {
+            if (!IsValid)
+                CcMessageLog.AddError("Profile " + ProfileType + " is not valid");
+        }
+
         #endregion Public Properties / Overrides
 
         // Profile internal methods

@@ -227,9 +227,9 @@ namespace CALMENO.GeometryLibrary
         }
 
         public bool IsUnset => _placement.IsUnset
-                               && _lengthX == CcSettings.UnsetDouble
-                               && _lengthY == CcSettings.UnsetDouble
-                               && _height == CcSettings.UnsetDouble; 
+                               && _lengthX == CcMath.UnsetDouble
+                               && _lengthY == CcMath.UnsetDouble
+                               && _height == CcMath.UnsetDouble; 
 
         public bool IsValid
         {
@@ -246,7 +246,7 @@ namespace CALMENO.GeometryLibrary
 
         public bool NeedToValidate { get; private set; }
         
-        public static CcPyramid Unset => new CcPyramid(CcLocalPlacement.Unset, CcSettings.UnsetDouble, CcSettings.UnsetDouble);
+        public static CcPyramid Unset => new CcPyramid(CcLocalPlacement.Unset, CcMath.UnsetDouble, CcMath.UnsetDouble);
 
         /// <summary>
         /// Returns null when invalid. GetEdges relies on base corners 0 to 3 in order with the apex

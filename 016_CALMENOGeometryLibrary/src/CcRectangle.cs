@@ -190,7 +190,7 @@ namespace CALMENO.GeometryLibrary
         {
             get
             {
-                if (!IsValid) return CcSettings.UnsetDouble;
+                if (!IsValid) return CcMath.UnsetDouble;
                 return _width * _height;
             }
         }
@@ -270,7 +270,7 @@ namespace CALMENO.GeometryLibrary
         {
             get
             {
-                if (!IsValid) return CcSettings.UnsetDouble;
+                if (!IsValid) return CcMath.UnsetDouble;
                 return 2 * _width + 2 * _height;
             }
         }
@@ -290,7 +290,7 @@ namespace CALMENO.GeometryLibrary
 
 
         public bool IsUnset
-            => _plane.IsUnset && _width == CcSettings.UnsetDouble && _height == CcSettings.UnsetDouble;
+            => _plane.IsUnset && _width == CcMath.UnsetDouble && _height == CcMath.UnsetDouble;
 
         public bool IsValid
         {
@@ -313,7 +313,7 @@ namespace CALMENO.GeometryLibrary
         public bool Is2d => _plane.Is2d;
 
         public static CcRectangle Unset
-            => new CcRectangle(CcPlane.Unset, CcSettings.UnsetDouble, CcSettings.UnsetDouble);
+            => new CcRectangle(CcPlane.Unset, CcMath.UnsetDouble, CcMath.UnsetDouble);
 
         /// <summary>
         /// Projects a point to this rectangle, all out of rect points will be projected to its rectangles frame.

@@ -57,7 +57,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (CcMessageLog.Active)
             {
-                CcMessageLog.Init(CcGlobals.NextMessageId, CcSurfaceType.Revolved, nameof(Create));
+                CcMessageLog.Init(0, CcSurfaceType.Revolved, nameof(Create));
                 CcMessageLog.ValidateOtherObject(nameof(baseCurve), baseCurve);
                 CcMessageLog.ValidateCcLine(nameof(axisOfRevolution), axisOfRevolution);
                 if (CcMessageLog.HasErrors)
@@ -70,7 +70,7 @@ namespace CALMENO.GeometryLibrary
                     return null;
             }
 
-            return CreateSurface(baseCurve, axisOfRevolution, CcAngle.FullCircle);
+            return CreateSurface(baseCurve, axisOfRevolution, CcAngle.DoublePI);
         }
 
         /// <summary>Creates a revolved surface from a base curve, an axis of revolution and a rotation angle.</summary>
@@ -81,7 +81,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (CcMessageLog.Active)
             {
-                CcMessageLog.Init(CcGlobals.NextMessageId, CcSurfaceType.Revolved, nameof(Create));
+                CcMessageLog.Init(0, CcSurfaceType.Revolved, nameof(Create));
                 CcMessageLog.ValidateOtherObject(nameof(baseCurve), baseCurve);
                 CcMessageLog.ValidateCcLine(nameof(axisOfRevolution), axisOfRevolution);
                 CcMessageLog.ValidateAngle(nameof(angleRadians), angleRadians);
@@ -107,7 +107,7 @@ namespace CALMENO.GeometryLibrary
             double angleRadians)
         {
             if (CcMessageLog.Active)
-                CcMessageLog.Init(CcGlobals.NextMessageId, CcSurfaceType.Revolved, nameof(Create));
+                CcMessageLog.Init(0, CcSurfaceType.Revolved, nameof(Create));
 
             if (outerCurves.Any(c => c is null))
             {
@@ -354,7 +354,7 @@ namespace CALMENO.GeometryLibrary
 
             // A sweep beyond a full turn overlaps itself regardless of profile shape, so every
             // sampled profile point is reported.
-            if (Math.Abs(Angle) > CcAngle.FullCircle + CcSettings.AngleTolerance)
+            if (Math.Abs(Angle) > CcAngle.DoublePI + CcSettings.AngleTolerance)
             {
                 CcHighlightMesh x = new()
                 {
@@ -525,7 +525,7 @@ namespace CALMENO.GeometryLibrary
 
             // A target that lands back on the base curve for anything but a full turn collapses
             // the surface, so creation fails.
-            if (CcAngle.FullCircle != Angle && targetCurve.IsGeometricallySameAs(BaseCurve, false))
+            if (CcAngle.DoublePI != Angle && targetCurve.IsGeometricallySameAs(BaseCurve, false))
             {
                 return null;
             }
@@ -733,7 +733,7 @@ namespace CALMENO.GeometryLibrary
 
             if (CcMessageLog.Active)
             {
-                CcMessageLog.Init(CcGlobals.NextMessageId, CcObjectType.Surface, nameof(UpdateBrep));
+                CcMessageLog.Init(0, CcObjectType.Surface, nameof(UpdateBrep));
                 CcMessageLog.ValidatePolylineSelfIntersecting(poly, true);
                 if (CcMessageLog.HasErrors)
                     return false;

@@ -68,10 +68,10 @@ namespace CALMENO.GeometryLibrary
 		/// <value>The start angle in degrees.</value>
 		public double StartAngleDegrees
 		{
-			get { return _t0 * CcAngle.RadiansToDegreesMult; }
+			get { return _t0 * CcAngle.RadiansToDegreesFactor; }
 			internal set
 			{
-				_t0 = value * CcAngle.DegreesToRadiansMult;
+				_t0 = value * CcAngle.DegreesToRadiansFactor;
 				MakeValid();
 			}
 		}
@@ -110,10 +110,10 @@ namespace CALMENO.GeometryLibrary
 		/// <value>The end angle in degrees.</value>
 		public double EndAngleDegrees
 		{
-			get { return _t1 * CcAngle.RadiansToDegreesMult; }
+			get { return _t1 * CcAngle.RadiansToDegreesFactor; }
 			internal set
 			{
-				_t1 = value * CcAngle.DegreesToRadiansMult;
+				_t1 = value * CcAngle.DegreesToRadiansFactor;
 				MakeValid();
 			}
 		}
@@ -146,7 +146,7 @@ namespace CALMENO.GeometryLibrary
 		/// Gets the angle in degrees of the interval.
 		/// </summary>
 		/// <value>The angle in degrees.</value>
-		public double AngleDegrees => (_t1 - _t0) * CcAngle.RadiansToDegreesMult;
+		public double AngleDegrees => (_t1 - _t0) * CcAngle.RadiansToDegreesFactor;
 
 		/// <summary>
 		/// Gets a value indicating whether this instance is unset.
@@ -191,15 +191,15 @@ namespace CALMENO.GeometryLibrary
 			this._t0 = CcAngle.Correct(_t0);
 			this._t1 = CcAngle.Correct(_t1);
 			// A value equal to 2*PI also wraps, so an end at 2*PI is stored as 0.
-			if (_t0 >= CcMath.TwoPI)
-				_t0 -= CcMath.TwoPI;
-			if (_t1 >= CcMath.TwoPI)
-				_t1 -= CcMath.TwoPI;
+			if (_t0 >= CcAngle.DoublePI)
+				_t0 -= CcAngle.DoublePI;
+			if (_t1 >= CcAngle.DoublePI)
+				_t1 -= CcAngle.DoublePI;
 			// The domain always runs from start to end counter-clockwise, so a start past the end
 			// is moved one turn back and T0 may become negative. For example, start 5.0 and end
 			// 1.0 give T0 = 5.0 - 2*PI (about -1.283) and T1 = 1.0.
 			if (_t0 > _t1)
-				_t0 -= CcMath.TwoPI;
+				_t0 -= CcAngle.DoublePI;
 		}
 
 		/// <summary>

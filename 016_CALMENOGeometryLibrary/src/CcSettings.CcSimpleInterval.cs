@@ -90,7 +90,7 @@ namespace CALMENO.GeometryLibrary
 		/// <value>The circular domain.</value>
 		public static CcSimpleInterval CircularDomain
 		{
-			get { return new CcSimpleInterval(0.0, CcMath.TwoPI); }
+			get { return new CcSimpleInterval(0.0, CcAngle.DoublePI); }
 		}
 
 		#endregion properties

@@ -303,7 +303,7 @@ namespace CALMENO.GeometryLibrary
         #region Other
 
         /// <summary>Minimal angle in radians, determines which angles are visualized.</summary>
-        public static double MinimalAngle => MinimalAngleDegrees * CcAngle.DegreesToRadiansMult;
+        public static double MinimalAngle => MinimalAngleDegrees * CcAngle.DegreesToRadiansFactor;
 
         /// <summary>
         /// Value is positive AND greater than <see cref="CcSettings.ZeroTolerance"/>.

@@ -156,7 +156,7 @@ namespace CALMENO.GeometryLibrary
 
         public CcPoint3d SouthPole => PointAt(0, -CcAngle.Deg90);
 
-        public bool IsUnset => _placement.IsUnset && Radius == CcSettings.UnsetDouble;
+        public bool IsUnset => _placement.IsUnset && Radius == CcMath.UnsetDouble;
 
         public bool IsValid
         {
@@ -189,7 +189,7 @@ namespace CALMENO.GeometryLibrary
         }
 
         // STRUCT PROPERTIES 
-        public static CcSphere Unset => new CcSphere(CcLocalPlacement.Unset, CcSettings.UnsetDouble);
+        public static CcSphere Unset => new CcSphere(CcLocalPlacement.Unset, CcMath.UnsetDouble);
 
         #endregion Public Properties
 

@@ -311,7 +311,7 @@ namespace CALMENO.GeometryLibrary
             // Succeeded stays false.
             if (BrepType == CcSurfaceBrepType.Unresolved) return;
             if (BrepType == CcSurfaceBrepType.Invalid) return;
-            if (BrepType == CcSurfaceBrepType.None) return;
+            if (BrepType == CcSurfaceBrepType.Unknown) return;
 
             Succeeded = true;
         }
@@ -330,25 +330,25 @@ namespace CALMENO.GeometryLibrary
             {
                 AnalyzePolygonal();
 
-                if (BrepType != CcSurfaceBrepType.None) return;
+                if (BrepType != CcSurfaceBrepType.Unknown) return;
             }
 
             if (SortedCurves.Count == 3)
             {
                 Analyze3Edges();
 
-                if (BrepType != CcSurfaceBrepType.None) return;
+                if (BrepType != CcSurfaceBrepType.Unknown) return;
             }
 
             if (SortedCurves.Count == 4)
             {
                 AnalyzeRuled4Edges();
 
-                if (BrepType != CcSurfaceBrepType.None) return;
+                if (BrepType != CcSurfaceBrepType.Unknown) return;
 
                 AnalyzeNurbs4Edges();
 
-                if (BrepType != CcSurfaceBrepType.None) return;
+                if (BrepType != CcSurfaceBrepType.Unknown) return;
             }
 
             // Any boundary of three or more edges that is still unclassified falls back to the

@@ -139,7 +139,7 @@ namespace CALMENO.GeometryLibrary
         /// Is ’None‘ if this is not a flat shape.
         /// </summary>
         public CcSurfaceBrepType SurfaceBrepType { get; internal set; } =
-            CcSurfaceBrepType.None;
+            CcSurfaceBrepType.Unknown;
 
         /// <summary>
         /// If this surface is valid.
@@ -152,7 +152,7 @@ namespace CALMENO.GeometryLibrary
                 // Hole boundaries count only when present; a surface with no holes passes that
                 // part of the check.
                 return
-                SurfaceBrepType > CcSurfaceBrepType.None &&
+                SurfaceBrepType > CcSurfaceBrepType.Unknown &&
                 OuterBoundary.IsValid &&
                     HoleBoundariesAreValid();
             }
