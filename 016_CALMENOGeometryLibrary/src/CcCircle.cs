@@ -83,7 +83,7 @@ namespace CALMENO.GeometryLibrary
             // The x axis points from the center to point1, so t = 0 lands on point1. The y axis is
             // a quarter turn about the original plane normal, keeping its orientation.
             var xAxis = point1 - center;
-            var yAxis = xAxis.Rotated(0.5d * Math.PI, plane.ZAxis);
+            var yAxis = xAxis; yAxis.Rotate(0.5d * Math.PI, plane.ZAxis);
             plane._origin = center;
             plane._xAxis = xAxis.ToUnitVector();
             plane._yAxis = yAxis.ToUnitVector();

@@ -59,7 +59,7 @@ namespace CALMENO.GeometryLibrary
                 // Called with false from Create(CcCircularSurface), which has already opened the
                 // log under its own name.
                 if (initLog)
-                    CcMessageLog.Init(CcSurfaceType.Circular, "Create");
+                    CcMessageLog.Init(0, CcSurfaceType.Circular, "Create");
                 CcMessageLog.ValidateCcCircle("circle", circle);
                 if (CcMessageLog.HasErrors)
                     return null;
@@ -96,7 +96,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (CcMessageLog.Active)
             {
-                CcMessageLog.Init(CcSurfaceType.Circular, "Create");
+                CcMessageLog.Init(0, CcSurfaceType.Circular, "Create");
                 CcMessageLog.ValidateOtherObject("circleCurve", circleCurve);
                 if (CcMessageLog.HasErrors)
                     return null;
@@ -123,7 +123,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (CcMessageLog.Active)
             {
-                CcMessageLog.Init(CcSurfaceType.Circular, "Create");
+                CcMessageLog.Init(0, CcSurfaceType.Circular, "Create");
                 CcMessageLog.ValidateOtherObject("circularSurface", circularSurface);
                 if (CcMessageLog.HasErrors)
                     return null;

@@ -538,6 +538,19 @@ namespace CALMENO.GeometryLibrary
         #endregion
 
         #region Methods
+        /// <summary>
+        /// Exact NURBS form: the arc of the same angles on the unit circle of the plane, stretched
+        /// by the two semiaxes.
+        /// </summary>
+        public Rhino.Geometry.NurbsCurve ToNurbsCurve()
+        {
+            Rhino.Geometry.Plane plane = Plane;
+            var arc = new Rhino.Geometry.Arc(new Rhino.Geometry.Circle(plane, 1.0), new Rhino.Geometry.Interval(StartAngle, EndAngle));
+            var nurbsCurve = arc.ToNurbsCurve();
+            nurbsCurve.Transform(Rhino.Geometry.Transform.Scale(plane, SemiaxisX, SemiaxisY, 1.0));
+            return nurbsCurve;
+        }
+
         public CcBoundingBox GetBoundingBox(bool accurate)
         {
             if (!IsValid || CcGlobals.FastMode.HasFlag(CcFastMode.NoBoundingBox))

@@ -193,11 +193,11 @@ namespace CALMENO.GeometryLibrary
         private static bool EdgesCountsMatch(CcSurface surface1, CcSurface surface2)
         {
             HashSet<CcSimpleCurve> allCurves1 = surface1.SurfaceBrep.GetAllCurves();
-            HashSet<CcSimpleCurve> outerBoundaryCurves1 = surface1.SurfaceBrep.GetAllCurves(boundaryType: CcBoundaryType.OuterBoundary);
+            HashSet<CcSimpleCurve> outerBoundaryCurves1 = surface1.SurfaceBrep.GetAllCurves(type: CcBoundaryType.OuterBoundary);
             // A null hole list counts as zero holes.
             int holesCount1 = surface1.SurfaceBrep.HoleBoundaries?.Count() ?? 0;
 
-            HashSet<CcSimpleCurve> outerBoundaryCurves2 = surface2.SurfaceBrep.GetAllCurves(boundaryType: CcBoundaryType.OuterBoundary);
+            HashSet<CcSimpleCurve> outerBoundaryCurves2 = surface2.SurfaceBrep.GetAllCurves(type: CcBoundaryType.OuterBoundary);
             if (outerBoundaryCurves1.Count != outerBoundaryCurves2.Count)
             {
                 return false;
@@ -297,8 +297,8 @@ namespace CALMENO.GeometryLibrary
 
         private static bool EdgesTopologyMatch(CcSurface surface1, CcSurface surface2)
         {
-            HashSet<CcSimpleCurve> outerBoundaryCurves1 = surface1.SurfaceBrep.GetAllCurves(boundaryType: CcBoundaryType.OuterBoundary);
-            HashSet<CcSimpleCurve> outerBoundaryCurves2 = surface2.SurfaceBrep.GetAllCurves(boundaryType: CcBoundaryType.OuterBoundary);
+            HashSet<CcSimpleCurve> outerBoundaryCurves1 = surface1.SurfaceBrep.GetAllCurves(type: CcBoundaryType.OuterBoundary);
+            HashSet<CcSimpleCurve> outerBoundaryCurves2 = surface2.SurfaceBrep.GetAllCurves(type: CcBoundaryType.OuterBoundary);
 
             Dictionary<CcCurveType, int> outerCurvesTypes1 = SetupCurveTypes(outerBoundaryCurves1);
             Dictionary<CcCurveType, int> outerCurvesTypes2 = SetupCurveTypes(outerBoundaryCurves2);

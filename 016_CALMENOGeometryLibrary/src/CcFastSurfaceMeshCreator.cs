@@ -155,7 +155,7 @@ namespace CALMENO.GeometryLibrary
             d = c1.DistanceTo(axisOfRevolution.ClosestPoint(c1));
 
             double theta;
-            if (CcSettings.OutlineMode == CcOutlineMode.Distance)
+            if (CcSettings.OutlineMode == CcOutlineMode.Offset)
                 theta = CcSettings.OutlineOffset / d;
             else
             {

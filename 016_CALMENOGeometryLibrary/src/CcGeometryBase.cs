@@ -334,6 +334,12 @@ namespace CALMENO.GeometryLibrary
         /// <param name="ignoreOrientation">Ignore the orientation?</param>
         /// <returns>True if this geometry is the same as other, taking into number of entities
         /// and coordinate tolerance if not enough precision is given in the values.</returns>
+        public bool IsGeometricallySameAs(CcGeometryBase other)
+        {
+            // Duplicates are the same geometry whichever way they run.
+            return IsGeometricallySameAs(other, true, CcSettings.CoordinateTolerance);
+        }
+
         public bool IsGeometricallySameAs(CcGeometryBase other, bool ignoreOrientation)
         {
             return IsGeometricallySameAs(other, ignoreOrientation, CcSettings.CoordinateTolerance);

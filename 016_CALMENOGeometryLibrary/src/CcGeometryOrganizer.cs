@@ -51,7 +51,7 @@ public static class CcGeometryOrganizer
         if (duplicatedGeometrySets.Count() == 0) { return false; }
 
         //Duplicate the unchanged geometry
-        _ = CcGeometryDuplicater.Duplicate(duplicatedGeometrySets, out duplicated);
+        CcGeometryDuplicater.Duplicate(duplicatedGeometrySets, out duplicated);
 
         //Detach the shared geometry from the changed parents
         foreach (CcGeometryBase geometryKeep in duplicatedGeometrySets.Where(p => p.Parents != null))

@@ -478,7 +478,7 @@ namespace CALMENO.GeometryLibrary
                 if (intersectionRelation == RayIntersectionRelation.Boundary)
                     return -1;
 
-                if (intersectionRelation == RayIntersectionRelation.None)
+                if (intersectionRelation == RayIntersectionRelation.Unknown)
                     return -1;
 
                 // Only clean interior hits are counted toward the parity.

@@ -9,7 +9,7 @@ namespace CALMENO.GeometryLibrary
         public static bool IsSpace2dMode
         {
             // Any mode other than Space3d counts as 2D.
-            get { return  SpaceMode != CcSpaceMode.Space3d; }
+            get { return  SpaceMode != CcSpaceMode.Space3D; }
         }
 
         public static CcFastMode FastMode { get; set; }

@@ -594,7 +594,7 @@ namespace CALMENO.GeometryLibrary
 
             if (surface.Plane != CcPlane.Unset && surface.SurfaceMesh != null)
             {
-                CcLineSegment ls = r;
+                CcLineSegment ls = (CcLineSegment)r;
 
                 if (!CcIntersection.LinePlane(ls, surface.Plane, false, out double t)) return RayIntersectionRelation.Outside;
 
@@ -613,7 +613,7 @@ namespace CALMENO.GeometryLibrary
             // This path is reached when there is no plane or when the mesh is null; in the
             // null-mesh case the call dereferences null.
             surface.SurfaceMesh.IntersectsRay(r, CcSettings.ZeroTolerance, false, out List<RayIntersectionRelation> intersectionRelation,
-                                            out List<double> rayParameters, out List<double> triangleParameterAs, out List<double> triangleParameterBs);
+                                            out List<double> rayParameters, out List<double> triangleParameterAs, out List<double> triangleParameterBs, null);
 
             if (intersectionRelation.Any(relation => relation == RayIntersectionRelation.Inside || relation == RayIntersectionRelation.Boundary))
             {
@@ -637,7 +637,7 @@ namespace CALMENO.GeometryLibrary
 
             RayIntersectionRelation rayIntersectionRelation = intersectsSurfaceWithMesh(s2.Centroid, v, s1);
 
-            if (rayIntersectionRelation == RayIntersectionRelation.NoIntersection) return rayIntersectionRelation;
+            if (rayIntersectionRelation == RayIntersectionRelation.Unknown) return rayIntersectionRelation;
             
             if (rayIntersectionRelation == RayIntersectionRelation.Inside)
             {
@@ -649,7 +649,7 @@ namespace CALMENO.GeometryLibrary
 
             rayIntersectionRelation = intersectsSurfaceWithMesh(s1.Centroid, v, s2);
 
-            if (rayIntersectionRelation == RayIntersectionRelation.NoIntersection) return rayIntersectionRelation;
+            if (rayIntersectionRelation == RayIntersectionRelation.Unknown) return rayIntersectionRelation;
 
             if (rayIntersectionRelation == RayIntersectionRelation.Inside)
             {

@@ -482,7 +482,7 @@ namespace CALMENO.GeometryLibrary
             var res = new Rhino.Geometry.Circle();
             var sphereSphereRes = Rhino.Geometry.Intersect.Intersection.SphereSphere(sphereA, sphereB, out res);
             intersectionCircle = res;
-            return sphereSphereRes;
+            return (CcSphereSphereIntersection)sphereSphereRes;
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace CALMENO.GeometryLibrary
             var result = Rhino.Geometry.Intersect.Intersection.LineCylinder(line, cylinder, out intPoint1, out intPoint2);
             intersectionPoint1 = intPoint1;
             intersectionPoint2 = intPoint2;
-            return result;
+            return (CcLineCylinderIntersection)result;
         }
 
         /// <summary>
@@ -644,7 +644,7 @@ namespace CALMENO.GeometryLibrary
             var result = Rhino.Geometry.Intersect.Intersection.LineSphere(line, sphere, out intPoint1, out intPoint2);
             intersectionPoint1 = intPoint1;
             intersectionPoint2 = intPoint2;
-            return result;
+            return (CcLineSphereIntersection)result;
         }
 
         /// <summary>
@@ -2290,7 +2290,7 @@ namespace CALMENO.GeometryLibrary
             var resRes = Rhino.Geometry.Intersect.Intersection.LineCircle(line, circle, out t1, out res, out t2, out res1);
             point1 = res;
             point2 = res1;
-            return resRes;
+            return (CcLineCircleIntersection)resRes;
         }
 
         /// <summary>

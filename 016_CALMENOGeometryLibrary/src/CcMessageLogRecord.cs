@@ -53,17 +53,17 @@ namespace CALMENO.GeometryLibrary
             {
                 stringBuilder.AppendLine("Tool: " + ToolName);
             }
-            if (ObjectType != CcObjectType.Undefined)
+            if (ObjectType != CcObjectType.Unknown)
             {
                 stringBuilder.AppendLine("Object: " + ObjectType);
             }
-            if (CurveType != CcCurveType.Undefined)
+            if (CurveType != CcCurveType.Unknown)
             {
                 // Curve and surface types both print under the label "Type:". If both are set, two
                 // lines appear.
                 stringBuilder.AppendLine("Type: " + CurveType);
             }
-            if (SurfaceType != CcSurfaceType.Undefined)
+            if (SurfaceType != CcSurfaceType.Unknown)
             {
                 stringBuilder.AppendLine("Type: " + SurfaceType);
             }

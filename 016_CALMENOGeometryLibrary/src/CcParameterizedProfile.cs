@@ -30,7 +30,7 @@ namespace CALMENO.GeometryLibrary
         {
             var curves = new List<CcSimpleCurve>();
             for (int i = 0; i < vertices.Length; i++)
-                curves.Add(new CcLine(vertices[i], vertices[(i + 1) % vertices.Length]));
+                curves.Add(new CcLineCurve(vertices[i], vertices[(i + 1) % vertices.Length]));
             return curves;
         }
 

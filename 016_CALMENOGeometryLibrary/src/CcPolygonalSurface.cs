@@ -247,7 +247,7 @@ namespace CALMENO.GeometryLibrary
     {
       CcSurfaceBrep sBrep = brep as CcSurfaceBrep;
 
-      List<CcPoint3d> boundaryVertices = CcPoint3d.CullDuplicates(CcSurfaceAnalyzer.CreateOutlinePolyline(sBrep.OuterBoundary.Edges, sBrep.OuterBoundary.EdgesOrientations));
+      List<CcPoint3d> boundaryVertices = CcPoint3d.CullDuplicates(CcSurfaceAnalyzer.CreateOutlinePolyline(sBrep.OuterBoundary.Edges, sBrep.OuterBoundary.EdgesOrientations)).ToList();
       CcPolygon polygon = new CcPolygon(boundaryVertices, true);
       if (!polygon.IsValid)
       {

@@ -26,6 +26,10 @@ namespace CALMENO.GeometryLibrary
         {
         }
 
+        public CcPolyline(IEnumerable<CcPoint> vertices) : base(vertices.Select(v => v.Location))
+        {
+        }
+
         /// <summary>
         /// Segments shorter than this are removed by <see cref="DeleteShortSegments()"/>.
         /// </summary>
@@ -122,6 +126,116 @@ namespace CALMENO.GeometryLibrary
                 previous = curve.VertexAtEnd;
             }
             return curves;
+        }
+
+        /// <summary>
+        /// Segment curves; with convertToArcs, runs of segments on one circle become arcs (see
+        /// <see cref="GetSegmentCurvesWithArcs"/>).
+        /// </summary>
+        public IEnumerable<CcSimpleCurve> GetSegmentCurves(bool shareVertices = true, bool convertToArcs = false)
+        {
+            return convertToArcs ? GetSegmentCurvesWithArcs() : GetSegmentCurves(shareVertices);
+        }
+
+        /// <summary>
+        /// Segment curves where every run of at least three equally long segments whose vertices
+        /// lie on one circle becomes one circular arc; the other segments stay lines. Neighbours
+        /// share their end vertices.
+        /// </summary>
+        private List<CcSimpleCurve> GetSegmentCurvesWithArcs()
+        {
+            var curves = new List<CcSimpleCurve>();
+            double tolerance = CcSettings.CoordinateTolerance;
+            CcPoint start = new CcPoint(this[0]);
+            CcPoint first = start;
+            int i = 0;
+            while (i < SegmentCount)
+            {
+                int end = i + 1;
+                if (i + 3 <= SegmentCount)
+                {
+                    var arc = new CcCircularArc(this[i], this[i + 1], this[i + 2]);
+                    double chord = this[i].DistanceTo(this[i + 1]);
+                    if (arc.IsValid)
+                    {
+                        int j = i + 2;
+                        while (j + 1 <= SegmentCount
+                               && Math.Abs(this[j + 1].DistanceTo(arc.Center) - arc.Radius) < tolerance
+                               && Math.Abs(this[j].DistanceTo(this[j + 1]) - chord) < tolerance
+                               && Math.Abs((this[j + 1] - arc.Center) * arc.Plane.ZAxis) < tolerance)
+                        {
+                            j++;
+                        }
+                        if (j - i >= 3)
+                        {
+                            end = j;
+                        }
+                    }
+                }
+                bool closing = IsClosed && end == SegmentCount;
+                CcPoint endVertex = closing ? first : new CcPoint(this[end]);
+                CcSimpleCurve curve = end - i >= 3
+                    ? CcCircularArcCurve.Create(start, this[i + 1], endVertex)
+                    : CcLineCurve.Create(start, endVertex);
+                if (curve != null)
+                {
+                    curves.Add(curve);
+                    start = endVertex;
+                }
+                i = end;
+            }
+            return curves;
+        }
+
+        /// <summary>
+        /// Closes the polyline by repeating its first point at the end, unless it is closed already.
+        /// </summary>
+        public void Close()
+        {
+            if (Count > 2 && !this[0].EpsilonEquals(this[Count - 1]))
+            {
+                Add(this[0]);
+            }
+        }
+
+        /// <summary>
+        /// Parameter (segment index plus fraction) of the point of the polyline closest to
+        /// <paramref name="testPoint"/>.
+        /// </summary>
+        public double ClosestParameter(CcPoint3d testPoint)
+        {
+            double best = 0.0;
+            double bestDistance = double.MaxValue;
+            for (int i = 0; i < SegmentCount; i++)
+            {
+                var segment = SegmentAt(i);
+                double t = segment.ClosestParameter(testPoint, true);
+                double distance = segment.PointAt(t).DistanceToSquared(testPoint);
+                if (distance < bestDistance)
+                {
+                    bestDistance = distance;
+                    best = i + t;
+                }
+            }
+            return best;
+        }
+
+        /// <summary>
+        /// The part of the polyline between parameters t0 and t1 (segment index plus fraction),
+        /// keeping the vertices in between.
+        /// </summary>
+        public CcPolyline GetTrimmed(double t0, double t1)
+        {
+            var trimmed = new CcPolyline { PointAt(t0) };
+            for (int i = (int)Math.Floor(t0) + 1; i < t1 && i < Count; i++)
+            {
+                if (i > t0)
+                {
+                    trimmed.Add(this[i]);
+                }
+            }
+            trimmed.Add(PointAt(t1));
+            return trimmed;
         }
 
         /// <summary>

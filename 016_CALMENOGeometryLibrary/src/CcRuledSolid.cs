@@ -402,7 +402,7 @@ namespace CALMENO.GeometryLibrary
       {
          if (CcMessageLog.Active)
          {
-            CcMessageLog.Init(CcSurfaceType.Ruled, "Create");
+            CcMessageLog.Init(0, CcSurfaceType.Ruled, "Create");
             CcMessageLog.ValidateOtherObject("baseSurface", baseSurface);
             CcMessageLog.ValidateOtherObject("secondSurface", secondSurface);
             CcMessageLog.ValidateEqualityOfSurfacesEdgesCount(baseSurface, secondSurface);
@@ -430,7 +430,7 @@ namespace CALMENO.GeometryLibrary
       {
          if (CcMessageLog.Active)
          {
-            CcMessageLog.Init(CcSurfaceType.Ruled, "Create");
+            CcMessageLog.Init(0, CcSurfaceType.Ruled, "Create");
             CcMessageLog.ValidateOtherObject("baseSurface", baseSurface);
             CcMessageLog.ValidateOtherObject("secondSurface", secondSurface);
             CcMessageLog.ValidateEqualityOfSurfacesEdgesCount(baseSurface, secondSurface);
@@ -478,7 +478,7 @@ namespace CALMENO.GeometryLibrary
          {
             if (CcMessageLog.Active)
             {
-               CcMessageLog.Init(CcSurfaceType.Ruled, "CreateBrep");
+               CcMessageLog.Init(0, CcSurfaceType.Ruled, "CreateBrep");
                CcMessageLog.AddError("Mesh of a ruled solid couldn't be created.");
             }
             return null;
@@ -493,7 +493,7 @@ namespace CALMENO.GeometryLibrary
       {
          if (CcMessageLog.Active)
          {
-            CcMessageLog.Init(CcSurfaceType.Ruled, "Create");
+            CcMessageLog.Init(0, CcSurfaceType.Ruled, "Create");
             CcMessageLog.ValidateSolidBrep("brep", brep);
             if (CcMessageLog.HasErrors)
                return null;
@@ -518,13 +518,13 @@ namespace CALMENO.GeometryLibrary
          ruledSolid.SolidMesh = ruledSolid.CreateSolidMesh(CcSolidMeshLevel.All);
          // A failed mesh leaves SolidBOData null, and that null is the single failure signal
          // checked below.
-         ruledSolid.SolidBOData = ruledSolid.SolidMesh?.CreateBOData();
+         ruledSolid.SolidBOData = ruledSolid.SolidMesh?.CreateBOData() as SolidBOData;
          if (ruledSolid.SolidBOData == null)
          {
             // An error already logged by the mesh step is not overwritten by this generic one.
             if (CcMessageLog.Active && !CcMessageLog.HasErrors)
             {
-               CcMessageLog.Init(CcSurfaceType.Ruled, "Create");
+               CcMessageLog.Init(0, CcSurfaceType.Ruled, "Create");
                CcMessageLog.AddError("Graphic data (BOData) wasn't created.");
             }
             return null;
@@ -578,7 +578,7 @@ namespace CALMENO.GeometryLibrary
          {
             if (CcMessageLog.Active)
             {
-               CcMessageLog.Init(CcSurfaceType.Ruled, "CreateBrep");
+               CcMessageLog.Init(0, CcSurfaceType.Ruled, "CreateBrep");
                CcMessageLog.AddError("Bottom and top surfaces must have same count of edges.");
             }
             return null;

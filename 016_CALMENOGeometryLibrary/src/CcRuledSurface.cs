@@ -81,7 +81,7 @@ namespace CALMENO.GeometryLibrary
 
 		internal static CcRuledSurface Create(CcSurfaceBrep brep)
 		{
-			if (!ValidateBrep(brep, CcSurfaceType.Ruled)) return null;
+			if (!ValidateBrep(brep, CcSurfaceType.Ruled, nameof(Create))) return null;
 
 			CcRuledSurface surface = new CcRuledSurface();
 
@@ -190,7 +190,7 @@ namespace CALMENO.GeometryLibrary
 				return null;
 			}
 
-			if (!CreateMeshAndBOData(surface, CcSurfaceType.Ruled))
+			if (!CreateMeshAndBOData(surface, CcSurfaceType.Ruled, nameof(Create)))
 				return null;
 
 			FinishCreatingGeometryFromBrep(surface, brep);
@@ -786,8 +786,8 @@ namespace CALMENO.GeometryLibrary
 				nurbsCurve2.SetKnot(i, fixedKnots[i]);
 			nurbsCurve2.NormalizeKnotVector();
 
-			NurbsCurve nc1 = nurbsCurve0;
-			NurbsCurve nc2 = nurbsCurve2;
+			NurbsCurve nc1 = (NurbsCurve)nurbsCurve0;
+			NurbsCurve nc2 = (NurbsCurve)nurbsCurve2;
 
 			bool orientation1 = SurfaceBrep.OuterBoundary.EdgesOrientations[index0];
 			bool orientation2 = SurfaceBrep.OuterBoundary.EdgesOrientations[index2];

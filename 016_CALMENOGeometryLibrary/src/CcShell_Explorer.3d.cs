@@ -201,7 +201,7 @@ namespace CALMENO.GeometryLibrary
             // Invalid solid is never checked again.
             if (shellProperties.SolidTopologyStatus == CcSolidTopologyStatus.Invalid)
                 return;
-            if (shellProperties.SolidTopologyStatus == CcSolidTopologyStatus.NotChecked)
+            if (shellProperties.SolidTopologyStatus == CcSolidTopologyStatus.NotTested)
             {
                 if (!IsShell(solid))
                 {

@@ -49,7 +49,7 @@ namespace CALMENO.GeometryLibrary
             {
                 // Type must be set beyond Undefined, and outer and every hole boundary must be
                 // valid.
-                return SolidBrepType > CcSolidBrepType.Undefined
+                return SolidBrepType > CcSolidBrepType.Unknown
                     && OuterBoundary.IsValid
                     && HoleBoundariesAreValid();
             }
@@ -110,7 +110,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Returns null for None, otherwise a set, possibly empty.
         /// </summary>
-        public HashSet<CcPoint> GetAllPoints(CcBoundaryType type)
+        public HashSet<CcPoint> GetAllPoints(CcBoundaryType type = CcBoundaryType.All)
         {
             if (type == CcBoundaryType.None)
             {
@@ -147,7 +147,7 @@ namespace CALMENO.GeometryLibrary
             return points;
         }
 
-        public HashSet<CcSimpleCurve> GetAllCurves(CcBoundaryType type)
+        public HashSet<CcSimpleCurve> GetAllCurves(CcBoundaryType type = CcBoundaryType.All)
         {
             if (type == CcBoundaryType.None)
             {
@@ -188,7 +188,7 @@ namespace CALMENO.GeometryLibrary
             return OuterBoundary.Faces.Where(s => !s.IsHoleSurface
                 && !s.SurfaceBrep.OuterBoundary.Edges.Any(e => e.Parents.FirstOrDefault(p => (p as CcSurface).IsHoleSurface) != null));
         }
-        public HashSet<CcSurface> GetAllSurfaces(CcBoundaryType type)
+        public HashSet<CcSurface> GetAllSurfaces(CcBoundaryType type = CcBoundaryType.All)
         {
             if (type == CcBoundaryType.None)
             {

@@ -52,7 +52,7 @@ namespace CALMENO.GeometryLibrary
             var brepSurfaces = brep.GetAllSurfaces(boundaryType);
             var offsetDistance = 0d;
 
-            if (CcSettings.OutlineMode == CcOutlinePositioningMode.FixedOffset)
+            if (CcSettings.OutlineMode == CcOutlineMode.Offset)
                 offsetDistance = 3 * CcSettings.OutlineOffset;
             else
             {

@@ -17,7 +17,7 @@ namespace CALMENO.GeometryLibrary
             => new Rhino.Geometry.Sphere(other._placement, other._radius);
 
         public static implicit operator CcSphere(Rhino.Geometry.Sphere other)
-            => new CcSphere(other.EquatorialPlane, other.Radius);
+            => new CcSphere((CcPlane)other.EquatorialPlane, other.Radius);
 
         #region Factory methods ------------------------           
         /// <summary>

@@ -448,6 +448,18 @@ namespace CALMENO.GeometryLibrary
                     };
             }
         }
+        /// <summary>
+        /// A helix has no exact NURBS form: the cubic curve interpolates its points at the finest
+        /// smoothing quality.
+        /// </summary>
+        public GShark.Geometry.NurbsCurve ToNurbsCurve()
+        {
+            var points = new List<GShark.Geometry.Point3>();
+            foreach (var p in Approximate(SmoothingQuality.Finest))
+                points.Add(new GShark.Geometry.Point3(p.X, p.Y, p.Z));
+            return GShark.Fitting.Curve.Interpolated(points, 3);
+        }
+
         public CcBoundingBox BoundingBox
         {
             get

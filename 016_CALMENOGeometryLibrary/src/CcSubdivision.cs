@@ -589,7 +589,7 @@ namespace CALMENO.GeometryLibrary
                     {
                         foreach (var l2 in subCurve.CurveMesh.LineSegments)
                         {
-                            if (CcIntersection.LineLine(l1, l2, out double p1, out double p2, CcSettings.CoordinateTolerance) && p1 != 0 && p2 != 0 && p1 != 1 && p2 != 1) // Important: do not include end points - intersections on end points are acceptable
+                            if (CcIntersection.LineLine(l1, l2, out double p1, out double p2, CcSettings.CoordinateTolerance, true) && p1 != 0 && p2 != 0 && p1 != 1 && p2 != 1) // Important: do not include end points - intersections on end points are acceptable
                             {
                                 if (CcMessageLog.Active)
                                     CcMessageLog.AddError("Subdivision curves don't lie completely inside of surface.");

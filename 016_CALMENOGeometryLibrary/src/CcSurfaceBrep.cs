@@ -190,7 +190,7 @@ namespace CALMENO.GeometryLibrary
         /// Returns null if the boundary type is None.
         /// </summary>
         public HashSet<CcPoint>
-            GetAllPoints(CcBoundaryType type)
+            GetAllPoints(CcBoundaryType type = CcBoundaryType.All)
         {
             // None means no boundary was selected. The method returns null rather than an empty
             // set, which lets callers tell "nothing asked" apart from "nothing found".
@@ -225,7 +225,7 @@ namespace CALMENO.GeometryLibrary
             return result;
         }
 
-        public HashSet<CcSimpleCurve> GetAllCurves(CcBoundaryType type)
+        public HashSet<CcSimpleCurve> GetAllCurves(CcBoundaryType type = CcBoundaryType.All)
         {
             // Same convention as GetAllPoints: None gives null, and every other value gives a set
             // that may be empty.

@@ -974,7 +974,7 @@ public sealed class CcSurfaceMesh : CcMesh
         pointsCounterClockwise.Add(new(1, 1, 0));
         pointsCounterClockwise.Add(new(0, 1, 0));
 
-        CompleteNurbsCell = new(new(pointsCounterClockwise, false));
+        CompleteNurbsCell = new(new CcPolygon(pointsCounterClockwise, false));
     }
 
     public void SetCompleteNurbsCellFrom(CcSurfaceMesh mesh)

@@ -160,7 +160,7 @@ namespace CALMENO.GeometryLibrary
                     // segment would give only one quad. The strip is subdivided by a count taken
                     // from the constant-curvature factor instead. At any quality above VeryLow,
                     // half the factor of the next lower quality is used.
-                    segmentsNumber = quality == SmoothingQuality.VeryLow
+                    segmentsNumber = quality == SmoothingQuality.Rawest
                         ? SmoothingFactor.ConstantCurvature(quality)
                         : SmoothingFactor.ConstantCurvature(quality - 1) / 2;
                 }
@@ -1411,7 +1411,7 @@ namespace CALMENO.GeometryLibrary
             {
                 // A detected intersection is logged as an error. The highlight mesh replaces any
                 // earlier error display data.
-                CcMessageLog.Init(MessageType.Error, CcObjectType.Surface, "checkSelfIntersection", null);
+                CcMessageLog.Init(0, CcObjectType.Surface, "checkSelfIntersection", null);
                 CcMessageLog.AddError("The surface self-intersects. See highlighted intersections.");
                 if (highlightMesh != null)
                 {

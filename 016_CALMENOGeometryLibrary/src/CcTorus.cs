@@ -41,7 +41,7 @@ namespace CALMENO.GeometryLibrary
         /// <returns>A new instance of a <see cref="CcTorus"/>.</returns>
         public static implicit operator CcTorus(Rhino.Geometry.Torus other)
         {
-            return new CcTorus(other.Plane, other.MajorRadius, other.MinorRadius);
+            return new CcTorus((CcPlane)other.Plane, other.MajorRadius, other.MinorRadius);
         }
 
         /// <summary>

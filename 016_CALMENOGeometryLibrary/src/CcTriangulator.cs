@@ -266,13 +266,13 @@ namespace CALMENO.GeometryLibrary
             if (verifyAngle) 
             {
                 if (CcVector3d.Angle(_polygonPoints[nextIdx] - _polygonPoints[currIdx],
-                                     _polygonPoints[prevIdx] - _polygonPoints[currIdx], _polygon.Plane) >= Math.PI - CcSettings.ZeroTolerance)
+                                     _polygonPoints[prevIdx] - _polygonPoints[currIdx], _polygon.Plane, true) >= Math.PI - CcSettings.ZeroTolerance)
                     return false;
             }
             //evaluates if an ear has a self intersection
             else 
             {
-                var tri = new CcPolygon(_polygonPoints[prevIdx], _polygonPoints[currIdx], _polygonPoints[nextIdx]);
+                var tri = new CcPolygon(false, _polygonPoints[prevIdx], _polygonPoints[currIdx], _polygonPoints[nextIdx]);
 
                 var maxSqrLength = Math.Max((_polygonPoints[prevIdx] - _polygonPoints[currIdx]).SquareLength,
                                             (_polygonPoints[nextIdx] - _polygonPoints[currIdx]).SquareLength);
@@ -349,7 +349,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         bool IsConvex()
         {
-            for (int i = 0; i < _polygon.Angles.Count; i++)
+            for (int i = 0; i < _polygon.Angles.Length; i++)
                 if (_polygon.Angles[i] > Math.PI + CcSettings.ZeroTolerance)
                     return false;
 
@@ -391,7 +391,7 @@ namespace CALMENO.GeometryLibrary
         double GetAngle(int prevIdx, int currIdx, int nextIdx)
         {
             return CcVector3d.Angle(_polygonPoints[nextIdx] - _polygonPoints[currIdx],
-                                    _polygonPoints[prevIdx] - _polygonPoints[currIdx], _polygon.Plane);
+                                    _polygonPoints[prevIdx] - _polygonPoints[currIdx], _polygon.Plane, true);
         }
         double GetAngle(int currIdx)
         {

@@ -253,7 +253,7 @@ namespace CALMENO.GeometryLibrary
                     : polyProps.Centroid;
 
                 CcNurbsSurface nurbsSurface = surface as CcNurbsSurface
-                                              ?? ( surface as IToCcNurbsSurface<CcSurface> ).ToNurbsSurface();
+                                              ?? ( surface as IToCcNurbsSurface<CcSurface> ).ToNurbsSurface(true);
 
                 currSurface.SurfaceBrep.Centroid = nurbsSurface.PointAt( centroidUv.X, centroidUv.Y );
                 currSurface.SurfaceBrep.NormalAtCentroid = nurbsSurface.NormalAt( centroidUv.X, centroidUv.Y );

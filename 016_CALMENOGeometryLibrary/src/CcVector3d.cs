@@ -931,7 +931,7 @@ namespace CALMENO.GeometryLibrary
 
             // In 2D space mode Z is omitted from the text even if it is non-zero. Invariant
             // culture keeps the decimal point fixed.
-            return CcGlobals.SpaceMode == SpaceMode.World3d
+            return CcGlobals.SpaceMode == CcSpaceMode.Space3D
                 ? $"{_x.ToString(System.Globalization.CultureInfo.InvariantCulture)}, {_y.ToString(System.Globalization.CultureInfo.InvariantCulture)}, {_z.ToString(System.Globalization.CultureInfo.InvariantCulture)}"
                 : $"{_x.ToString(System.Globalization.CultureInfo.InvariantCulture)}, {_y.ToString(System.Globalization.CultureInfo.InvariantCulture)}";
         }

@@ -66,7 +66,7 @@ namespace CALMENO.GeometryLibrary
         {
             List<int> bufferIds = new List<int>();
             GetBufferIds(ref bufferIds);
-            BufferManager.DeleteBuffers(bufferIds.ToArray());
+            GL.DeleteBuffers(bufferIds.Count, bufferIds.ToArray());
         }
         
         /// <summary>

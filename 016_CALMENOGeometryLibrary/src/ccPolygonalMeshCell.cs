@@ -88,17 +88,17 @@ namespace CALMENO.GeometryLibrary
 		{
 			if (ResultPolygon != null)
 			{
-				ResultPolygon.Translate(transVector);
+				ResultPolygon.Translate(ref transVector);
 			}
 			if (OuterPolygon != null)
 			{
-				OuterPolygon.Translate(transVector);
+				OuterPolygon.Translate(ref transVector);
 			}
 			if (HolePolygons != null)
 			{
 				foreach (var hole in HolePolygons)
 				{
-					hole.Translate(transVector);
+					hole.Translate(ref transVector);
 				}
 			}
 		}

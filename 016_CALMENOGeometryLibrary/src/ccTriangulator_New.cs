@@ -267,7 +267,7 @@ namespace CALMENO.GeometryLibrary
 			// computing the angle only needed in the second step, so it requires a boolean
 			// angle < 180?
 			if (verifyAngle && CcVector3d.Angle(_polygon[nextIdx] - _polygon[currIdx], 
-				_polygon[prevIdx] - _polygon[currIdx], _polygon.Plane) >= Math.PI)
+				_polygon[prevIdx] - _polygon[currIdx], _polygon.Plane, true) >= Math.PI)
 			{
 				return false;
 			}
@@ -295,7 +295,7 @@ namespace CALMENO.GeometryLibrary
 						var check = new CcLineSegment(_polygon[nextIdx], _polygon[prevIdx]);
 						var ls = new CcLineSegment(_polygon[currIdx], _polygon[i]);
 						// result between [0,1] -> intersection inside the segment
-						if (CcIntersection.LineLine(check, ls, out T, out U) && U >= 1 && T >= 0 && T <= 1)
+						if (CcIntersection.LineLine(check, ls, out T, out U, -1, false) && U >= 1 && T >= 0 && T <= 1)
 						{
 							return false;
 						}

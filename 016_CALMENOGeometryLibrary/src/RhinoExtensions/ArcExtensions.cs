@@ -3,6 +3,7 @@ using Rhino.Geometry;
 namespace CALMENO.GeometryLibrary.RhinoExtensions
 {
     using OpenTK;
+    using Vector3d = Rhino.Geometry.Vector3d;
     using System;
     using System.Collections.Generic;
 
