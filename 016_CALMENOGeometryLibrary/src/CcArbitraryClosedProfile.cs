@@ -249,7 +249,7 @@ namespace CALMENO.GeometryLibrary
             if (!IsValid)
                 return null;
             CcPlane newPlane = GetDerivedPlane(plane);
-            var tMatrix = CcTMatrix.CreateOrthonormalFromXY(newPlane.Origin, newPlane.XAxis, newPlane.YAxis) * CcTMatrix.CreateScale(scale);
+            var tMatrix = CcTMatrix.CreateScale(scale) * CcTMatrix.CreateOrthonormalFromXY(newPlane.Origin, newPlane.XAxis, newPlane.YAxis);
             if (IsPolygonal)
             {
                 var points = OuterPoints.Duplicate();

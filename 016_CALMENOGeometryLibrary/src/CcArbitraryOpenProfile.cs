@@ -88,7 +88,7 @@ namespace CALMENO.GeometryLibrary
         internal override CcProfile CreateDerived(CcPlane plane, double scale)
         {
             CcPlane newPlane = GetDerivedPlane(plane);
-            var tMatrix = CcTMatrix.CreateOrthonormalFromXY(newPlane.Origin, newPlane.XAxis, newPlane.YAxis) * CcTMatrix.CreateScale(scale);
+            var tMatrix = CcTMatrix.CreateScale(scale) * CcTMatrix.CreateOrthonormalFromXY(newPlane.Origin, newPlane.XAxis, newPlane.YAxis);
             return new CcArbitraryOpenProfile(ResultingType, Name) { Curve = IsValid ? CreateCurve(ref tMatrix) : null };
         }
 

@@ -23,7 +23,8 @@ namespace CALMENO.GeometryLibrary
 
         // Polygonal profiles give the polygon, the others the vertices; each defaults to the other.
         protected virtual CcPolygon CreatePolygon() { return new CcPolygon(CreateVertices()); }
-        protected virtual CcPoint3d[] CreateVertices() { return CreatePolygon().ToArray(); }
+        // The polygon repeats its first point at the end; the vertices do not.
+        protected virtual CcPoint3d[] CreateVertices() { var polygon = CreatePolygon(); return polygon.Take(polygon.Count - 1).ToArray(); }
         // Profiles without radiuses have no arc midpoints, and their edges are straight lines.
         protected virtual CcPoint3d[] CreateArcsMidpoints() { return new CcPoint3d[0]; }
         protected virtual List<CcSimpleCurve> CreateCurves(CcPoint[] vertices, CcPoint3d[] mPoints)

@@ -295,7 +295,7 @@ namespace CALMENO.GeometryLibrary
                             var ls1 = new CcLineSegment(_polygonPoints[nextIdx], _polygonPoints[prevIdx]);
                             var ls2 = new CcLineSegment(_polygonPoints[currIdx], _polygonPoints[i]);
                             if (CcIntersection.LineLine(ls1, ls2, out double rhino1stValOut, out double rhino2ndValOut, 
-                                                        tolerance: CcSettings.CoordinateTolerance, true))
+                                                        tolerance: CcSettings.CoordinateTolerance, false))
                             {
                                 // The vertex blocks the ear when the segment from the tip to it
                                 // reaches the opposite diagonal within that diagonal's span.
@@ -328,13 +328,14 @@ namespace CALMENO.GeometryLibrary
             _polygonIndices[prevIdx].Next = nextIdx;
             _polygonIndices[nextIdx].Prev = prevIdx;
 
-            // Neighbours are rechecked only by angle, not by intersection.
-            if (IsEar(prevIdx, true))
+            // Neighbours are rechecked by angle and by intersection, as at the start: an ear
+            // that holds another vertex would cut outside the polygon.
+            if (IsEar(prevIdx, true) && IsEar(prevIdx, false))
                 _ears[prevIdx] = cTrue;
             else
                 _ears[prevIdx] = cFalse;
 
-            if (IsEar(nextIdx, true))
+            if (IsEar(nextIdx, true) && IsEar(nextIdx, false))
                 _ears[nextIdx] = cTrue;
             else
                 _ears[nextIdx] = cFalse;

@@ -1,0 +1,179 @@
+using CALMENO.GeometryLibrary;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace CALMENO.GeometryLibrary.UnitTests
+{
+    /// <summary>
+    /// One test per job the library does for the pre-processor, through paths that do not call
+    /// Rhino3dm's native part (it does not load here), then the error paths callers rely on.
+    /// </summary>
+    [TestClass]
+    public class GeometryLibraryTest
+    {
+        const double Tol = 1e-9;
+
+        static CcPolygon Square(double size) => new CcPolygon(false,
+            new CcPoint3d(0, 0, 0), new CcPoint3d(size, 0, 0), new CcPoint3d(size, size, 0), new CcPoint3d(0, size, 0));
+
+        [TestMethod]
+        public void PointsVectorsAndPlanes()
+        {
+            var a = new CcPoint3d(1, 2, 3);
+            Assert.AreEqual(5.0, a.DistanceTo(new CcPoint3d(1, 6, 6)), Tol);
+
+            var z = CcVector3d.CrossProduct(CcVector3d.XAxis, CcVector3d.YAxis);
+            Assert.IsTrue(z.EpsilonEquals(CcVector3d.ZAxis, Tol));
+            Assert.AreEqual(Math.PI / 2, CcVector3d.Angle(CcVector3d.XAxis, CcVector3d.YAxis), Tol);
+
+            var plane = new CcPlane(new CcPoint3d(0, 0, 5), CcVector3d.ZAxis);
+            Assert.AreEqual(2.0, plane.DistanceTo(new CcPoint3d(3, 4, 7)), Tol);
+            Assert.IsTrue(plane.ClosestPoint(new CcPoint3d(3, 4, 7)).EpsilonEquals(new CcPoint3d(3, 4, 5), Tol));
+        }
+
+        [TestMethod]
+        public void LineAndArcEvaluationAndLength()
+        {
+            var line = new CcLineSegment(new CcPoint3d(0, 0, 0), new CcPoint3d(3, 4, 0));
+            Assert.AreEqual(5.0, line.Length, Tol);
+            Assert.IsTrue(line.PointAt(0.5).EpsilonEquals(new CcPoint3d(1.5, 2, 0), Tol));
+
+            // Half circle of radius 1 through three points.
+            var arc = new CcCircularArc(new CcPoint3d(1, 0, 0), new CcPoint3d(0, 1, 0), new CcPoint3d(-1, 0, 0));
+            Assert.IsTrue(arc.IsValid);
+            Assert.AreEqual(1.0, arc.Radius, Tol);
+            Assert.AreEqual(Math.PI, arc.Length, 1e-6);
+            Assert.IsTrue(arc.Center.EpsilonEquals(CcPoint3d.Zero, 1e-9));
+        }
+
+        [TestMethod]
+        public void PolylineEvaluationLengthAndTrim()
+        {
+            var polyline = new CcPolyline(new CcPoint3d(0, 0, 0), new CcPoint3d(4, 0, 0), new CcPoint3d(4, 3, 0));
+            Assert.AreEqual(7.0, polyline.Length, Tol);
+            Assert.AreEqual(1.5, polyline.ParameterAtLength(5.5), Tol);
+            Assert.IsTrue(polyline.PointAt(1.5).EpsilonEquals(new CcPoint3d(4, 1.5, 0), Tol));
+            Assert.AreEqual(1.0, polyline.ClosestParameter(new CcPoint3d(5, -1, 0)), Tol);
+
+            var trimmed = polyline.GetTrimmed(0.5, 1.5);
+            Assert.AreEqual(3, trimmed.Count);
+            Assert.AreEqual(3.5, trimmed.Length, Tol);
+
+            polyline.Close();
+            Assert.IsTrue(polyline.IsClosed);
+            Assert.AreEqual(12.0, polyline.Length, Tol);
+        }
+
+        [TestMethod]
+        public void PolylineRunOnCircleBecomesArc()
+        {
+            // Eight equal chords of a quarter circle, then a straight tail.
+            var points = Enumerable.Range(0, 9).Select(i => i * Math.PI / 16)
+                .Select(t => new CcPoint3d(Math.Cos(t), Math.Sin(t), 0)).ToList();
+            points.Add(new CcPoint3d(-1, 2, 0));
+            var curves = new CcPolyline(points).GetSegmentCurves(convertToArcs: true).ToList();
+            Assert.AreEqual(2, curves.Count);
+            Assert.IsInstanceOfType(curves[0], typeof(CcCircularArcCurve));
+            Assert.IsInstanceOfType(curves[1], typeof(CcLineCurve));
+            Assert.AreSame(curves[0].VertexAtEnd, curves[1].VertexAtStart);
+        }
+
+        [TestMethod]
+        public void LineIntersections()
+        {
+            var s1 = new CcLineSegment(new CcPoint3d(0, 0, 0), new CcPoint3d(2, 2, 0));
+            var s2 = new CcLineSegment(new CcPoint3d(0, 2, 0), new CcPoint3d(2, 0, 0));
+            Assert.IsTrue(CcIntersection.LineLine(s1, s2, out double t1, out double t2, CcSettings.CoordinateTolerance, true));
+            Assert.AreEqual(0.5, t1, 1e-9);
+            Assert.AreEqual(0.5, t2, 1e-9);
+
+            // Segments that would meet only when extended.
+            var s3 = new CcLineSegment(new CcPoint3d(3, 0, 0), new CcPoint3d(4, -1, 0));
+            Assert.IsFalse(CcIntersection.LineLine(s1, s3, out _, out _, CcSettings.CoordinateTolerance, true));
+
+            Assert.IsTrue(CcIntersection.LinePlane(new CcPoint3d(0, 0, -1), new CcPoint3d(0, 0, 3), CcPlane.WorldXY, true, out double t));
+            Assert.AreEqual(0.25, t, 1e-9);
+        }
+
+        [TestMethod]
+        public void PolygonClippingMakesHole()
+        {
+            var outer = Square(10);
+            var inner = new CcPolygon(false, new CcPoint3d(4, 4, 0), new CcPoint3d(6, 4, 0), new CcPoint3d(6, 6, 0), new CcPoint3d(4, 6, 0));
+            CcTrimHoleTool.TrimOrHole(true, outer, inner, true, out _, out CcPolygon outerPolygon, out List<CcPolygon> holes);
+            Assert.IsNotNull(outerPolygon);
+            Assert.AreEqual(1, holes.Count);
+            Assert.AreEqual(4, new CcBoundingBox(holes[0]).Diagonal.X + new CcBoundingBox(holes[0]).Diagonal.Y, 1e-3);
+
+            // Intersection keeps only the overlap.
+            CcTrimHoleTool.TrimOrHole(true, outer, inner, false, out _, out CcPolygon overlap, out List<CcPolygon> none);
+            Assert.IsNull(none);
+            Assert.AreEqual(2.0, new CcBoundingBox(overlap).Diagonal.X, 1e-3);
+        }
+
+        [TestMethod]
+        public void TriangulationOfConcavePolygon()
+        {
+            // L shape of area 3.
+            var polygon = new CcPolygon(false, new CcPoint3d(0, 0, 0), new CcPoint3d(2, 0, 0), new CcPoint3d(2, 1, 0),
+                new CcPoint3d(1, 1, 0), new CcPoint3d(1, 2, 0), new CcPoint3d(0, 2, 0));
+            var triangles = new CcTriangulator(polygon).GetTriangles();
+            Assert.AreEqual(4, triangles.Count);
+            double area = triangles.Sum(t => 0.5 * CcVector3d.CrossProduct(polygon[t[1]] - polygon[t[0]], polygon[t[2]] - polygon[t[0]]).Length);
+            Assert.AreEqual(3.0, area, 1e-9);
+        }
+
+        [TestMethod]
+        public void Transformations()
+        {
+            var rotation = CcTMatrix.CreateRotation(CcVector3d.ZAxis, Math.PI / 2);
+            Assert.IsTrue((rotation * new CcPoint3d(1, 0, 0)).EpsilonEquals(new CcPoint3d(0, 1, 0), 1e-12));
+
+            // The left matrix applies first: scale, then move.
+            var moved = CcTMatrix.CreateScale(2.0) * CcTMatrix.CreateTranslation(1, 2, 3);
+            Assert.IsTrue((moved * new CcPoint3d(1, 1, 1)).EpsilonEquals(new CcPoint3d(3, 4, 5), 1e-12));
+
+            var polyline = new CcPolyline(new CcPoint3d(0, 0, 0), new CcPoint3d(1, 0, 0));
+            Assert.IsTrue(polyline.Transform(ref rotation));
+            Assert.IsTrue(polyline[1].EpsilonEquals(new CcPoint3d(0, 1, 0), 1e-12));
+        }
+
+        [TestMethod]
+        public void BoundingBoxes()
+        {
+            var box = new CcBoundingBox(new[] { new CcPoint3d(1, 5, -1), new CcPoint3d(-2, 0, 4), new CcPoint3d(0, 2, 0) });
+            Assert.IsTrue(box.Min.EpsilonEquals(new CcPoint3d(-2, 0, -1), Tol));
+            Assert.IsTrue(box.Center.EpsilonEquals(new CcPoint3d(-0.5, 2.5, 1.5), Tol));
+            Assert.IsTrue(box.Contains(new CcPoint3d(0, 1, 1)));
+            Assert.IsFalse(box.Contains(new CcPoint3d(0, 6, 1)));
+        }
+
+        [TestMethod]
+        public void ParameterizedProfileSurfaceIsPlacedAtItsCentre()
+        {
+            var profile = new CcRectangleProfile(CcProfileResultingType.Area, 4, 2);
+            var tMatrix = CcTMatrix.Identity;
+            var edges = profile.CreateEdges(ref tMatrix, out _);
+            Assert.AreEqual(4, edges.Count);
+            var box = new CcBoundingBox(edges.Select(e => e.PointAtStart));
+            Assert.IsTrue(box.Min.EpsilonEquals(new CcPoint3d(-2, -1, 0), Tol));
+        }
+
+        [TestMethod]
+        public void InvalidInputGivesNullAndLogsError()
+        {
+            CcMessageLog.Active = true;
+            Assert.IsNull(CcCircularArcCurve.Create(new CcPoint3d(0, 0, 0), new CcPoint3d(1, 0, 0), new CcPoint3d(2, 0, 0)));
+            Assert.IsNull(CcCircularArcCurve.Create(new CcPoint3d(double.NaN, 0, 0), new CcPoint3d(1, 1, 0), new CcPoint3d(2, 0, 0)));
+            Assert.IsTrue(CcMessageLog.HasErrors);
+
+            // A profile with a zero side is built but invalid, so it makes no surface.
+            var profile = new CcRectangleProfile(CcProfileResultingType.Area, 0, 2);
+            Assert.IsFalse(profile.IsValid);
+            var tMatrix = CcTMatrix.Identity;
+            Assert.IsNull(profile.CreateSurface(ref tMatrix, out _));
+        }
+    }
+}
