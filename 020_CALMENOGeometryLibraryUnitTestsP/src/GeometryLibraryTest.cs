@@ -175,5 +175,25 @@ namespace CALMENO.GeometryLibrary.UnitTests
             var tMatrix = CcTMatrix.Identity;
             Assert.IsNull(profile.CreateSurface(ref tMatrix, out _));
         }
+
+        [TestMethod]
+        public void BatchCollectsErrorsAndRestoresLogging()
+        {
+            CcMessageLog.Active = false;
+            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
+            Assert.IsNull(CcCircularArcCurve.Create(new CcPoint3d(double.NaN, 0, 0), new CcPoint3d(1, 1, 0), new CcPoint3d(2, 0, 0)));
+            CcMessageLog.EndBatch();
+            Assert.IsTrue(CcMessageLog.BatchHasErrors);
+            StringAssert.Contains(CcMessageLog.BatchErrorDetails(), "startPoint.X");
+            Assert.IsFalse(CcMessageLog.Active);
+        }
+
+        [TestMethod]
+        public void CoordinateIndexOutOfRangeThrows()
+        {
+            var point = new CcPoint3d(1, 2, 3);
+            Assert.AreEqual(3.0, point[2]);
+            Assert.ThrowsException<Exceptions.CcIndexOutOfRangeException>(() => point[3]);
+        }
     }
 }
