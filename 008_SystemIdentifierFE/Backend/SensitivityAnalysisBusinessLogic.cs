@@ -89,12 +89,18 @@ namespace SystemIdentifier.Impl
                 : Enumerable.Empty<string>();
         }
 
-        /// <summary>The sample results of each input of the model (in the model's order).</summary>
+        /// <summary>
+        /// The sample results of each input of the model (in the model's order), up to the last input with
+        /// results: empty before the analysis has results, which the views read as "not run".
+        /// </summary>
         public static Tuple<string, FSharpList<ModelResults>>[] GetSaState(ProjectConfiguration config, SaConfiguration sa)
         {
             var measured = TargetData.Read(config.extPath);
-            return InpFile.ReadParameters(config.inpPath).Select(p => Tuple.Create(p.Item1,
-                ListModule.OfSeq(SampleFolders(config, p.Item1).Select(f => Results(config, sa, measured, f))))).ToArray();
+            var state = InpFile.ReadParameters(config.inpPath).Select(p => Tuple.Create(p.Item1,
+                ListModule.OfSeq(SampleFolders(config, p.Item1).Select(f => Results(config, sa, measured, f))))).ToList();
+            while (state.Count > 0 && state[state.Count - 1].Item2.IsEmpty)
+                state.RemoveAt(state.Count - 1);
+            return state.ToArray();
         }
 
         /// <summary>The number of sample runs that have written monitors.</summary>

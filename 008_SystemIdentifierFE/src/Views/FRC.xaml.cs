@@ -357,7 +357,7 @@ namespace SystemIdentifier.FE.Views
                 Refresh();
                 // Further runs are offered only while iterations remain and the last error is
                 // still above target.
-                if (Project.ModelIterations.Length < Project.MaxIter && Project.ModelIterations.Last().errorEval.Value > Project.TargetError)
+                if (Project.ModelIterations.Length < Project.MaxIter && Project.ModelIterations.LastOrDefault()?.errorEval.Value > Project.TargetError)
                 {
                     EnableRunOptions();
                 }

@@ -312,14 +312,21 @@ namespace SystemIdentifier.FE.Views
             var saConfig = SaConfig();
             // If Suggest is still enabled, no suggested row was added, so the business logic picks
             // the inputs itself. Otherwise the last, possibly edited, table row is run.
-            if (suggestButton.IsEnabled)
+            try
             {
-                suggestButton.IsEnabled = false;
-                await Task.Run(() => SensitivityAnalysisBusinessLogic.RunSaIterations(ProjectModel.Configuration(Project), saConfig));
+                if (suggestButton.IsEnabled)
+                {
+                    suggestButton.IsEnabled = false;
+                    await Task.Run(() => SensitivityAnalysisBusinessLogic.RunSaIterations(ProjectModel.Configuration(Project), saConfig));
+                }
+                else
+                {
+                    await Task.Run(() => SensitivityAnalysisBusinessLogic.RunNextSaIterations(ProjectModel.Configuration(Project), saConfig, LastTableRowToInputs()));
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await Task.Run(() => SensitivityAnalysisBusinessLogic.RunNextSaIterations(ProjectModel.Configuration(Project), saConfig, LastTableRowToInputs()));
+                MessageBox.Show($"Encountered error while running: {ex.Message}", "APIS SA", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
             await OnFinishedIterations(path).ConfigureAwait(false);
         }
@@ -387,7 +394,7 @@ namespace SystemIdentifier.FE.Views
                 await TaskRefresh();
                 EnableRunOptions();
                 var count = Project.ModelIterations.Length;
-                var lastErr = Project.ModelIterations.Last().errorEval.Value;
+                var lastErr = Project.ModelIterations.LastOrDefault()?.errorEval.Value;
                 // Run options stay available only while iterations remain and the last error is
                 // above the target.
                 if (count < Project.MaxIter && lastErr > Project.TargetError)
