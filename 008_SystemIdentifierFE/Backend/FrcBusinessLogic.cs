@@ -38,7 +38,7 @@ namespace SystemIdentifier.Impl
         public static ModelResults[] GetProjectState(ProjectConfiguration config, FrcConfiguration frc, int startIdx)
         {
             var measured = TargetData.Read(config.extPath);
-            return Iteration.RunsWithMonitors(Iteration.SortedIterationPaths(config.inpPath).Skip(startIdx))
+            return Iteration.RunsWithMonitors(Iteration.SortedIterationPaths(config.inpPath)).Skip(startIdx)
                 .Select(f => Results(config, frc, measured, f)).ToArray();
         }
 

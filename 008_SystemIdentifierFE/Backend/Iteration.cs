@@ -24,7 +24,7 @@ namespace SystemIdentifier.Impl
 
         public static string ModelIn(string folder, string inpPath) => Path.Combine(folder, Path.GetFileName(inpPath));
 
-        /// <summary>The runs from index startIdx on whose solver has written monitors (a running one included).</summary>
+        /// <summary>The runs whose solver has written monitors (a running one included; failed runs left out).</summary>
         public static IEnumerable<string> RunsWithMonitors(IEnumerable<string> folders) =>
             folders.Where(f => File.Exists(Path.Combine(f, MonitorsFile)));
 

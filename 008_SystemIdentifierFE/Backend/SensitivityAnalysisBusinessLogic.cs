@@ -113,7 +113,7 @@ namespace SystemIdentifier.Impl
         public static ModelResults[] GetProjectState(ProjectConfiguration config, SaConfiguration sa, int startIdx)
         {
             var measured = TargetData.Read(config.extPath);
-            return Iteration.RunsWithMonitors(Iteration.SortedIterationPaths(config.inpPath).Skip(startIdx))
+            return Iteration.RunsWithMonitors(Iteration.SortedIterationPaths(config.inpPath)).Skip(startIdx)
                 .Select(f => Results(config, sa, measured, f)).ToArray();
         }
 

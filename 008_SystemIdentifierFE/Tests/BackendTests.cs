@@ -88,7 +88,9 @@ namespace SystemIdentifier.Tests
             var written = InpFile.ReadFrcFunction(Path.Combine(dir, "Iteration1", "beam.inp"));
             CollectionAssert.AreEqual(law.y, written.y);
             Assert.AreEqual(0.1, InpFile.ReadCharSize(inp));
-            Assert.AreEqual(config.extPath, Configuration.CheckPrevContent(inp).Value.extPath);
+            var saved = Configuration.CheckPrevContent(inp).Value;
+            Assert.AreEqual(config.extPath, saved.extPath);
+            Assert.AreEqual(0.06, saved.targetError[0].Item2);
             Assert.AreEqual(0, FrcBusinessLogic.GetProjectState(config, new FrcConfiguration(0.1, 0, 1, 2), 0).Length);
         }
     }
