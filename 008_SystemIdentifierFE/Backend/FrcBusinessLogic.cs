@@ -38,8 +38,8 @@ namespace SystemIdentifier.Impl
         public static ModelResults[] GetProjectState(ProjectConfiguration config, FrcConfiguration frc, int startIdx)
         {
             var measured = TargetData.Read(config.extPath);
-            return Iteration.RunsWithMonitors(Iteration.SortedIterationPaths(config.inpPath)).Skip(startIdx)
-                .Select(f => Results(config, frc, measured, f)).ToArray();
+            return Iteration.ReadRuns(Iteration.RunsWithMonitors(Iteration.SortedIterationPaths(config.inpPath)).Skip(startIdx),
+                f => Results(config, frc, measured, f));
         }
 
         /// <summary>

@@ -29,6 +29,21 @@ namespace SystemIdentifier.Impl
             folders.Where(f => File.Exists(Path.Combine(f, MonitorsFile)));
 
         /// <summary>
+        /// The results read from the runs in order, up to the first whose monitors cannot be read yet (its
+        /// solver is writing them).
+        /// </summary>
+        public static T[] ReadRuns<T>(IEnumerable<string> folders, Func<string, T> read)
+        {
+            var results = new List<T>();
+            foreach (var folder in folders)
+            {
+                try { results.Add(read(folder)); }
+                catch (Exception e) when (e is IOException || e is IndexOutOfRangeException) { break; }
+            }
+            return results.ToArray();
+        }
+
+        /// <summary>
         /// Writes the model with the given text into the given folder and runs the solver on it; throws when
         /// the run wrote no monitors (solver missing or failed).
         /// </summary>

@@ -97,7 +97,7 @@ namespace SystemIdentifier.Impl
         {
             var measured = TargetData.Read(config.extPath);
             var state = InpFile.ReadParameters(config.inpPath).Select(p => Tuple.Create(p.Item1,
-                ListModule.OfSeq(SampleFolders(config, p.Item1).Select(f => Results(config, sa, measured, f))))).ToList();
+                ListModule.OfSeq(Iteration.ReadRuns(SampleFolders(config, p.Item1), f => Results(config, sa, measured, f))))).ToList();
             while (state.Count > 0 && state[state.Count - 1].Item2.IsEmpty)
                 state.RemoveAt(state.Count - 1);
             return state.ToArray();
@@ -113,8 +113,8 @@ namespace SystemIdentifier.Impl
         public static ModelResults[] GetProjectState(ProjectConfiguration config, SaConfiguration sa, int startIdx)
         {
             var measured = TargetData.Read(config.extPath);
-            return Iteration.RunsWithMonitors(Iteration.SortedIterationPaths(config.inpPath)).Skip(startIdx)
-                .Select(f => Results(config, sa, measured, f)).ToArray();
+            return Iteration.ReadRuns(Iteration.RunsWithMonitors(Iteration.SortedIterationPaths(config.inpPath)).Skip(startIdx),
+                f => Results(config, sa, measured, f));
         }
 
         /// <summary>
