@@ -8,7 +8,7 @@ using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Mementos;
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudioCommon = AtenaStudio.Common;

@@ -1,8 +1,8 @@
 using CALMENO.GeometryLibrary;
-using AtenaStudio.Common.Binding;
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.ObjectModel;
-using AtenaStudio.Preprocessor.Settings.Nodes;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Base;
 
 namespace AtenaStudio.Preprocessor.Base
 {

@@ -3,7 +3,7 @@
 using System;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.ColorSystem;
-using AtenaStudio.Preprocessor.Data.GeneralSafety;
+using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Interfaces;
 using OpenTK;
 using CALMENO.GeometryLibrary;

@@ -2,7 +2,7 @@ using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.UserInterface;
+using AtenaStudio.Preprocessor.Helpers;
 using System;
 using System.Diagnostics;
 using System.IO;

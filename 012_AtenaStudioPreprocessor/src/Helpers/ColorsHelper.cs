@@ -1,4 +1,4 @@
-using AtenaStudio.Graphics.ColorScale;
+using AtenaStudio.Preprocessor.Helpers;
 using OpenTK.Graphics;
 using System.Collections.Generic;
 using System.Windows.Media;

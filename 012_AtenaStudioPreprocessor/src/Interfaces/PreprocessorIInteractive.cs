@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.GeneralSafety;
+using AtenaStudio.Preprocessor.Interfaces;
 using CALMENO.GeometryLibrary;
 
 #endregion

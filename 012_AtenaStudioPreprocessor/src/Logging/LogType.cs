@@ -2,7 +2,7 @@
 
 using System;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.GeneralSafety;
+using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Base;

@@ -7,9 +7,9 @@ using AtenaStudio.Preprocessor.Settings;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using MessageLoggingCenter = AtenaStudio.MessageCenter;
-using MessageCenter = AtenaStudio.ObjectModel.MessageCenter;
-using MessageBoxExt = AtenaStudio.ObjectModel.MessageBox;
+using MessageLoggingCenter = AtenaStudio.Preprocessor.Messaging.MessageLoggingCenter;
+using MessageCenter = AtenaStudio.Preprocessor.Messaging.MessageCenter;
+using MessageBoxExt = AtenaStudio.Preprocessor.Messaging.MessageBoxExt;
 
 namespace AtenaStudio.Preprocessor.Messaging
 {

@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Analytics;
-using AtenaStudio.Preprocessor.Settings.Validation;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Settings
 {

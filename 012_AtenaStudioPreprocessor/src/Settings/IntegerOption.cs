@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Settings.Validation;
+using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Settings
 {

@@ -7,11 +7,11 @@ using AtenaStudio.Common.Validation;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Context;
+using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Resources;
+using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Settings

@@ -10,12 +10,12 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Scripting;
-using AtenaStudio.Preprocessor.Serialization;
-using AtenaStudio.Preprocessor.UI.Selectors;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Settings;
 
 using CsllInterface = CALMENO.GeometryLibrary.CcGlobals;
 using Common = AtenaStudio.Common;
-using Units = CALMENO.GeometryLibrary.Units;
+using Units = AtenaStudio.Preprocessor.Settings.UnitType;
 
 namespace AtenaStudio.Preprocessor.Settings
 {

@@ -1,3 +1,5 @@
+using AtenaStudio.Preprocessor.UColor;
+
 namespace AtenaStudio.Preprocessor.ColorSystem
 {
     /// <summary>
