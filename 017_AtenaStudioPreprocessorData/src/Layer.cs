@@ -1104,42 +1104,42 @@ namespace AtenaStudio.Preprocessor.Data
             }
             else
             {
-                if (FindHelper.TryFindEntities(_pointLinkIds, DataCenter.Instance.GmPoints, out var pointItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_pointLinkIds, DataCenter.Instance.GmPoints, out var pointItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in pointItems)
                     {
                         _points[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_curveLinkIds, DataCenter.Instance.GmCurves, out var curveItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_curveLinkIds, DataCenter.Instance.GmCurves, out var curveItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in curveItems)
                     {
                         _curves[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_surfaceLinkIds, DataCenter.Instance.GmSurfaces, out var surfaceItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_surfaceLinkIds, DataCenter.Instance.GmSurfaces, out var surfaceItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in surfaceItems)
                     {
                         _surfaces[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_solidLinkIds, DataCenter.Instance.GmSolids, out var solidItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_solidLinkIds, DataCenter.Instance.GmSolids, out var solidItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in solidItems)
                     {
                         _solids[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_interfaces2dLinkIds, DataCenter.Instance.GmInterfaces2d, out var interface2dItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_interfaces2dLinkIds, DataCenter.Instance.GmInterfaces2d, out var interface2dItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in interface2dItems)
                     {
                         _interfaces2d[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_interfaces3dLinkIds, DataCenter.Instance.GmInterfaces3d, out var interface3dItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_interfaces3dLinkIds, DataCenter.Instance.GmInterfaces3d, out var interface3dItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in interface3dItems)
                     {
@@ -1151,7 +1151,7 @@ namespace AtenaStudio.Preprocessor.Data
             // A parent link id of 0 is written when there is no parent, so a failed lookup here
             // leaves _parentNode as it was rather than clearing it; a root layer keeps a null
             // parent only because nothing assigns one.
-            if (FindHelper.TryFindEntity(_parentNodeLinkId, DataCenter.Instance.Layers, out var parentNodeItem, MessageDisplayType.Console))
+            if (FindHelper.TryFindEntity(_parentNodeLinkId, DataCenter.Instance.Layers, out var parentNodeItem, MessageDisplayType.MLCenter))
             {
                 _parentNode = parentNodeItem;
             }
@@ -1159,7 +1159,7 @@ namespace AtenaStudio.Preprocessor.Data
             // Child nodes are rebuilt from the stored ids on every link, so after this call the
             // tree reflects _childNodeLinkIds, not whatever children were attached before.
             _childNodes.Clear();
-            if (FindHelper.TryFindEntities(_childNodeLinkIds, DataCenter.Instance.Layers, out var childNodeItems, MessageDisplayType.Console))
+            if (FindHelper.TryFindEntities(_childNodeLinkIds, DataCenter.Instance.Layers, out var childNodeItems, MessageDisplayType.MLCenter))
             {
                 _childNodes = new HashSet<Layer>(childNodeItems);
             }

@@ -784,7 +784,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 attribute = element.Attribute("UC");
                 double value;
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     UC = UnitsConverter.ConvertToDefaultUnits(UCUnit, value);
                 }
@@ -795,7 +795,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     ULUnit = attribute.Value;
                 }
                 attribute = element.Attribute("UL");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     UL = UnitsConverter.ConvertToDefaultUnits(ULUnit, value);
                 }
@@ -806,7 +806,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     TauC0Unit = attribute.Value;
                 }
                 attribute = element.Attribute("TauC0");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     TauC0 = UnitsConverter.ConvertToDefaultUnits(TauC0Unit, value);
                 }
@@ -817,7 +817,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     TauL0Unit = attribute.Value;
                 }
                 attribute = element.Attribute("TauL0");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     TauL0 = UnitsConverter.ConvertToDefaultUnits(TauL0Unit, value);
                 }
@@ -828,7 +828,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     Theta0Unit = attribute.Value;
                 }
                 attribute = element.Attribute("Theta0");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     Theta0 = UnitsConverter.ConvertToDefaultUnits(Theta0Unit, value);
                 }
@@ -836,13 +836,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             attribute = element.Attribute("ActivateFunction");
             bool boolValue;
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
             {
                 ActivateFunction1 = boolValue;
             }
             attribute = element.Attribute("Function");
             int intValue;
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out intValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out intValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
             {
                 // Only the id is stored here since functions may not be loaded yet; Link resolves
                 // it.
@@ -857,25 +857,25 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 attribute = element.Attribute("SandMass");
                 double value;
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     SandMass = UnitsConverter.ConvertToDefaultUnits(SandMassUnit, value);
                 }
 
                 attribute = element.Attribute("ReqAlkaliPerReactiveSilica");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     ReqAlkaliPerReactiveSilica = value;
                 }
 
                 attribute = element.Attribute("ProportionReactiveSilica");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     ProportionReactiveSilica = value;
                 }
 
                 attribute = element.Attribute("ProportionReactiveParticlesInSand");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     ProportionReactiveParticlesInSand = value;
                 }
@@ -886,7 +886,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     ASRMeassuredASRStrainUnit = attribute.Value;
                 }
                 attribute = element.Attribute("ASRMeassuredASRStrain");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     ASRMeassuredASRStrain = UnitsConverter.ConvertToDefaultUnits(ASRMeassuredASRStrainUnit, value);
                 }
@@ -897,7 +897,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     TresholdAlkaliInConcreteUnit = attribute.Value;
                 }
                 attribute = element.Attribute("TresholdAlkaliInConcrete");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     TresholdAlkaliInConcrete = UnitsConverter.ConvertToDefaultUnits(TresholdAlkaliInConcreteUnit, value);
                 }
@@ -908,7 +908,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     TotalAlkaliInMortarUnit = attribute.Value;
                 }
                 attribute = element.Attribute("TotalAlkaliInMortar");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     TotalAlkaliInMortar = UnitsConverter.ConvertToDefaultUnits(TotalAlkaliInMortarUnit, value);
                 }
@@ -919,19 +919,19 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     StepTimeINCRUnit = attribute.Value;
                 }
                 attribute = element.Attribute("StepTimeINCR");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     StepTimeINCR = UnitsConverter.ConvertToDefaultUnits(StepTimeINCRUnit, value);
                 }
 
                 attribute = element.Attribute("MaxNumberOfIters");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     MaxNumberOfIters = value;
                 }
 
                 attribute = element.Attribute("BetaShapeFactor");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     BetaShapeFactor = value;
                 }
@@ -940,47 +940,47 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 attribute = element.Attribute("ASRMode");
                 ASRMode asrMode;
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out asrMode, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out asrMode, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     ASRMode = asrMode;
                 }
                 attribute = element.Attribute("InitStrains");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     InitStrains = boolValue;
                 }
                 attribute = element.Attribute("InitStresses");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     InitStresses = boolValue;
                 }
                 attribute = element.Attribute("InitStressesDirect");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     InitStressesDirect = boolValue;
                 }
                 attribute = element.Attribute("InitStressesIndirect");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     InitStressesIndirect = boolValue;
                 }
                 attribute = element.Attribute("ReductionE");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     ReductionE = boolValue;
                 }
                 attribute = element.Attribute("ReductionFT");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     ReductionFT = boolValue;
                 }
                 attribute = element.Attribute("ReductionGF");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     ReductionGF = boolValue;
                 }
                 attribute = element.Attribute("ReductionAll");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out boolValue, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     ReductionAll = boolValue;
                 }
@@ -994,7 +994,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 attribute = element.Attribute("SL");
                 double value;
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     SL = UnitsConverter.ConvertToDefaultUnits(SLUnit, value);
                 }
@@ -1005,22 +1005,22 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     SUUnit = attribute.Value;
                 }
                 attribute = element.Attribute("SU");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     SU = UnitsConverter.ConvertToDefaultUnits(SUUnit, value);
                 }
                 attribute = element.Attribute("BetaE");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     BetaE = value;
                 }
                 attribute = element.Attribute("BetaFT");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     BetaFT = value;
                 }
                 attribute = element.Attribute("BetaGF");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     BetaGF = value;
                 }
@@ -1034,17 +1034,17 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 attribute = element.Attribute("TAverOffset");
                 double value;
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     TAverOffset = UnitsConverter.ConvertToDefaultUnits(TAverOffsetUnit, value);
                 }
                 attribute = element.Attribute("HMin");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     HMin = value;
                 }
                 attribute = element.Attribute("HAver");
-                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Status))
+                if (attribute != null && ParserHelper.TryParse(attribute.Value, out value, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.MLCenter))
                 {
                     HAver = value;
                 }

@@ -398,7 +398,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       XAttribute attribute;
 
       if ((attribute = element.Attribute("ActivateX")) != null &&
-         ParserHelper.TryParse(attribute.Value, out bool actX, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out bool actX, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         ActivateAccelerationX = actX;
       }
@@ -411,7 +411,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       }
 
       if ((attribute = element.Attribute("X")) != null &&
-         ParserHelper.TryParse(attribute.Value, out double accX, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out double accX, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         // A missing UnitX attribute leaves the unit from construction or an earlier load in place
         // for this conversion.
@@ -419,13 +419,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       }
 
       if ((attribute = element.Attribute("ActivateFunctionX")) != null &&
-         ParserHelper.TryParse(attribute.Value, out bool activateFunctionX, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out bool activateFunctionX, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         ActivateFunction1 = activateFunctionX;
       }
 
       if ((attribute = element.Attribute("FunctionX")) != null &&
-         ParserHelper.TryParse(attribute.Value, out int functionIdX, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out int functionIdX, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         // Only the id is kept here; the function object is resolved later in Link, once all
         // functions have been loaded.
@@ -433,7 +433,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       }
 
       if ((attribute = element.Attribute("ActivateY")) != null &&
-         ParserHelper.TryParse(attribute.Value, out bool actY, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out bool actY, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         ActivateAccelerationY = actY;
       }
@@ -444,25 +444,25 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       }
 
       if ((attribute = element.Attribute("Y")) != null &&
-         ParserHelper.TryParse(attribute.Value, out double accY, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out double accY, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         AccelerationY = UnitsConverter.ConvertToDefaultUnits(AccelerationYUnit, accY);
       }
 
       if ((attribute = element.Attribute("ActivateFunctionY")) != null &&
-         ParserHelper.TryParse(attribute.Value, out bool activateFunctionY, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out bool activateFunctionY, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         ActivateFunction2 = activateFunctionY;
       }
 
       if ((attribute = element.Attribute("FunctionY")) != null &&
-         ParserHelper.TryParse(attribute.Value, out int functionIdY, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out int functionIdY, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         _function2LinkId = functionIdY;
       }
 
       if ((attribute = element.Attribute("ActivateZ")) != null &&
-         ParserHelper.TryParse(attribute.Value, out bool actZ, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out bool actZ, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         ActivateAccelerationZ = actZ;
       }
@@ -473,19 +473,19 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       }
 
       if ((attribute = element.Attribute("Z")) != null &&
-         ParserHelper.TryParse(attribute.Value, out double accZ, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out double accZ, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         AccelerationZ = UnitsConverter.ConvertToDefaultUnits(AccelerationZUnit, accZ);
       }
 
       if ((attribute = element.Attribute("ActivateFunctionZ")) != null &&
-         ParserHelper.TryParse(attribute.Value, out bool activateFunctionZ, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out bool activateFunctionZ, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         ActivateFunction3 = activateFunctionZ;
       }
 
       if ((attribute = element.Attribute("FunctionZ")) != null &&
-         ParserHelper.TryParse(attribute.Value, out int functionIdZ, MessageDisplayType.MessageAndLogFile, true))
+         ParserHelper.TryParse(attribute.Value, out int functionIdZ, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
       {
         _function3LinkId = functionIdZ;
       }
@@ -496,7 +496,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       base.Link();
 
       if (FindHelper.TryFindEntity(
-        _function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.MessageAndLogFile, false))
+        _function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
       {
         Function1 = function;
       }
@@ -508,7 +508,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         SetupFunction1();
       }
       if (FindHelper.TryFindEntity(
-        _function2LinkId, DataCenter.Instance.AmFunctions, out function, MessageDisplayType.MessageAndLogFile, false))
+        _function2LinkId, DataCenter.Instance.AmFunctions, out function, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
       {
         Function2 = function;
       }
@@ -517,7 +517,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         SetupFunction2();
       }
       if (FindHelper.TryFindEntity(
-        _function3LinkId, DataCenter.Instance.AmFunctions, out function, MessageDisplayType.MessageAndLogFile, false))
+        _function3LinkId, DataCenter.Instance.AmFunctions, out function, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
       {
         Function3 = function;
       }

@@ -590,7 +590,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             attr = element.Attribute("WaterMass");
             // A missing or unparsable value leaves the value from the constructor defaults in
             // place. A parse failure also shows a message.
-            if (attr != null && attr.Value.TryParse(out double waterMass, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double waterMass, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 WaterMass = UnitsConverter.ConvertToDefaultUnits(WaterMassUnit, waterMass);
             }
 
@@ -600,7 +600,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("CementMass");
-            if (attr != null && attr.Value.TryParse(out double cementMass, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double cementMass, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 CementMass = UnitsConverter.ConvertToDefaultUnits(CementMassUnit, cementMass);
             }
 
@@ -610,22 +610,22 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("SCMMass");
-            if (attr != null && attr.Value.TryParse(out double scmMass, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double scmMass, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 SCMMass = UnitsConverter.ConvertToDefaultUnits(SCMMassUnit, scmMass);
             }
 
             attr = element.Attribute("KCO2");
-            if (attr != null && attr.Value.TryParse(out double kco2, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double kco2, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 KCO2 = kco2;
             }
 
             attr = element.Attribute("CO2");
-            if (attr != null && attr.Value.TryParse(out double co2, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double co2, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 CO2 = co2;
             }
 
             attr = element.Attribute("RH");
-            if (attr != null && attr.Value.TryParse(out double rh, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double rh, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 RH = rh;
             }
 
@@ -635,7 +635,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("ConcreteCover");
-            if (attr != null && attr.Value.TryParse(out double concreteCover, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double concreteCover, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 ConcreteCover = UnitsConverter.ConvertToDefaultUnits(ConcreteCoverUnit, concreteCover);
             }
 
@@ -645,25 +645,25 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("MaxReinfDepth");
-            if (attr != null && attr.Value.TryParse(out double maxReinfDepth, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double maxReinfDepth, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 MaxReinfDepth = UnitsConverter.ConvertToDefaultUnits(MaxReinfDepthUnit, maxReinfDepth);
             }
 
             // The saved flag is read as a boolean. A missing attribute keeps the default.
             attr = element.Attribute("ActivateFunction");
-            if (attr != null && attr.Value.TryParse(out bool activateFunction, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out bool activateFunction, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 ActivateFunction1 = activateFunction;
             }
 
             // Only the id is kept here. Link turns it into the function object once all functions
             // are loaded.
             attr = element.Attribute("Function");
-            if (attr != null && attr.Value.TryParse(out int function1Id, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out int function1Id, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 _function1LinkId = function1Id;
             }
 
             attr = element.Attribute("RHAver");
-            if (attr != null && attr.Value.TryParse(out double rhAver, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double rhAver, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 RHAver = rhAver;
             }
 
@@ -673,7 +673,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("FTCh");
-            if (attr != null && attr.Value.TryParse(out double ftCh, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double ftCh, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 FTCh = UnitsConverter.ConvertToDefaultUnits(FTChUnit, ftCh);
             }
 
@@ -683,17 +683,17 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("DxCorrDtSpalling");
-            if (attr != null && attr.Value.TryParse(out double dxCorrDtSpalling, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double dxCorrDtSpalling, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 DxCorrDtSpalling = UnitsConverter.ConvertToDefaultUnits(DxCorrDtSpallingUnit, dxCorrDtSpalling);
             }
 
             attr = element.Attribute("RCorr");
-            if (attr != null && attr.Value.TryParse(out double rCorr, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double rCorr, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 RCorr = rCorr;
             }
 
             attr = element.Attribute("ActivateAdvancedParameters");
-            if (attr != null && attr.Value.TryParse(out bool activateAdvancedParameters, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out bool activateAdvancedParameters, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 ActivateAdvancedParameters = activateAdvancedParameters;
             }
 
@@ -703,7 +703,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("ParameterA1");
-            if (attr != null && attr.Value.TryParse(out double parameterA1, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double parameterA1, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 ParameterA1 = UnitsConverter.ConvertToDefaultUnits(ParameterA1Unit, parameterA1);
             }
 
@@ -713,7 +713,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("ParameterA2");
-            if (attr != null && attr.Value.TryParse(out double parameterA2, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double parameterA2, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 ParameterA2 = UnitsConverter.ConvertToDefaultUnits(ParameterA2Unit, parameterA2);
             }
 
@@ -723,7 +723,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("ParameterA3");
-            if (attr != null && attr.Value.TryParse(out double parameterA3, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double parameterA3, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 ParameterA3 = UnitsConverter.ConvertToDefaultUnits(ParameterA3Unit, parameterA3);
             }
 
@@ -733,12 +733,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("WD");
-            if (attr != null && attr.Value.TryParse(out double wD, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double wD, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 WD = UnitsConverter.ConvertToDefaultUnits(WDUnit, wD);
             }
 
             attr = element.Attribute("ParameterB");
-            if (attr != null && attr.Value.TryParse(out double parameterB, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double parameterB, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 ParameterB = parameterB;
             }
 
@@ -748,12 +748,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             }
 
             attr = element.Attribute("MaxCorrDt");
-            if (attr != null && attr.Value.TryParse(out double maxCorrDt, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double maxCorrDt, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 MaxCorrDt = UnitsConverter.ConvertToDefaultUnits(MaxCorrDtUnit, maxCorrDt);
             }
 
             attr = element.Attribute("Psi");
-            if (attr != null && attr.Value.TryParse(out double psi, MessageDisplayType.All)) {
+            if (attr != null && attr.Value.TryParse(out double psi, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 Psi = psi;
             }
 
@@ -784,7 +784,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
 
             // If the stored id does not resolve, a new default mapping function is created. As a
             // result, Function1 is not null after Link.
-            if (FindHelper.TryFindEntity(_function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function1, MessageDisplayType.All, false)) {
+            if (FindHelper.TryFindEntity(_function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function1, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false)) {
                 Function1 = function1;
             } else {
                 SetupFunction1();

@@ -829,7 +829,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             base.Link();
             AmFunction function1;
-            if (FindHelper.TryFindEntity<AmFunction>(_function1LinkId, DataCenter.Instance.AmFunctions, out function1, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity<AmFunction>(_function1LinkId, DataCenter.Instance.AmFunctions, out function1, MessageDisplayType.MLCenter))
                 Function1 = function1;
             else
                 SetupFunction1();

@@ -678,7 +678,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             BcCoordinateSystem coordinateSystem;
             // Missing or unparsable attributes leave the current value in place. After
             // DeserializeFromProject, these are the constructor defaults.
-            if (attribute != null && attribute.Value.TryParse(out coordinateSystem, MessageDisplayType.AllNotifications, true))
+            if (attribute != null && attribute.Value.TryParse(out coordinateSystem, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
             {
                 CoordinateSystem = coordinateSystem;
             }
@@ -686,7 +686,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // Definition by vector
             attribute = element.Attribute("DefinitionByVector");
             bool definitionByVector;
-            if (attribute != null && attribute.Value.TryParse(out definitionByVector, MessageDisplayType.AllNotifications, true))
+            if (attribute != null && attribute.Value.TryParse(out definitionByVector, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
             {
                 DefinitionByVector = definitionByVector;
             }
@@ -694,13 +694,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // Vector
             attribute = element.Attribute("Vector");
             double[] vectorValues;
-            if (attribute != null && attribute.Value.TryParseArraySeparatedByComma(out vectorValues, MessageDisplayType.AllNotifications))
+            if (attribute != null && attribute.Value.TryParseArraySeparatedByComma(out vectorValues, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
             {
                 // An array that does not hold exactly three values is reported and skipped, so the
                 // vector keeps its current value.
                 if (vectorValues.Length != 3)
                 {
-                    RegularMessages.ErrorWrongNumberOfValues(vectorValues.Length, 3, MessageDisplayType.AllNotifications);
+                    RegularMessages.ErrorWrongNumberOfValues(vectorValues.Length, 3, (MessageDisplayType.MLCenter | MessageDisplayType.Box));
                 }
                 else
                 {
@@ -714,7 +714,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // F1 coefficient
             attribute = element.Attribute("F1Coefficient");
             double f1Coefficient;
-            if (attribute != null && attribute.Value.TryParse(out f1Coefficient, MessageDisplayType.AllNotifications, true))
+            if (attribute != null && attribute.Value.TryParse(out f1Coefficient, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
             {
                 F1Coefficient = f1Coefficient;
             }
@@ -722,7 +722,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // F2 coefficient
             attribute = element.Attribute("F2Coefficient");
             double f2Coefficient;
-            if (attribute != null && attribute.Value.TryParse(out f2Coefficient, MessageDisplayType.AllNotifications, true))
+            if (attribute != null && attribute.Value.TryParse(out f2Coefficient, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
             {
                 F2Coefficient = f2Coefficient;
             }
@@ -730,7 +730,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // F3 coefficient
             attribute = element.Attribute("F3Coefficient");
             double f3Coefficient;
-            if (attribute != null && attribute.Value.TryParse(out f3Coefficient, MessageDisplayType.AllNotifications, true))
+            if (attribute != null && attribute.Value.TryParse(out f3Coefficient, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
             {
                 F3Coefficient = f3Coefficient;
             }
@@ -738,7 +738,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // Activate in X
             attribute = element.Attribute("ActivateX");
             bool activateX;
-            if (attribute != null && attribute.Value.TryParse(out activateX, MessageDisplayType.AllNotifications, true))
+            if (attribute != null && attribute.Value.TryParse(out activateX, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
             {
                 ActivateConstraintX = activateX;
             }
@@ -746,7 +746,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // Activate in Y
             attribute = element.Attribute("ActivateY");
             bool activateY;
-            if (attribute != null && attribute.Value.TryParse(out activateY, MessageDisplayType.AllNotifications, true))
+            if (attribute != null && attribute.Value.TryParse(out activateY, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
             {
                 ActivateConstraintY = activateY;
             }
@@ -754,7 +754,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // Activate in Z
             attribute = element.Attribute("ActivateZ");
             bool activateZ;
-            if (attribute != null && attribute.Value.TryParse(out activateZ, MessageDisplayType.AllNotifications, true))
+            if (attribute != null && attribute.Value.TryParse(out activateZ, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
             {
                 ActivateConstraintZ = activateZ;
             }

@@ -231,17 +231,17 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 DirichletHumidityUnit = attribute.Value;
 
             attribute = element.Attribute(nameof(DirichletHumidity));
-            if ((attribute is not null) && ParserHelper.TryParse(attribute.Value, out double dirichletHumidityUser, MessageDisplayType.Log))
+            if ((attribute is not null) && ParserHelper.TryParse(attribute.Value, out double dirichletHumidityUser, MessageDisplayType.MLCenter))
                 DirichletHumidity = UnitsConverter.ConvertToDefaultUnits(DirichletHumidityUnit, dirichletHumidityUser);
 
             attribute = element.Attribute("ActivateFunction");
-            if ((attribute is not null) && ParserHelper.TryParse(attribute.Value, out bool activateFunction1, MessageDisplayType.Log))
+            if ((attribute is not null) && ParserHelper.TryParse(attribute.Value, out bool activateFunction1, MessageDisplayType.MLCenter))
                 ActivateFunction1 = activateFunction1;
 
             // Only the id is kept here; the AmFunction is resolved in Link once all functions have
             // been loaded.
             attribute = element.Attribute("Function");
-            if ((attribute is not null) && ParserHelper.TryParse(attribute.Value, out int id, MessageDisplayType.Log))
+            if ((attribute is not null) && ParserHelper.TryParse(attribute.Value, out int id, MessageDisplayType.MLCenter))
                 _function1LinkId = id;
         }
 
@@ -251,7 +251,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // If the saved function id cannot be found, the failure is logged and a new default
             // function replaces it, so Function1 stays non-null.
-            if (FindHelper.TryFindEntity(_function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity(_function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.MLCenter))
                 Function1 = function;
             else
                 SetupFunction1();

@@ -308,7 +308,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             attr = element.Attribute(nameof(DirichletTemperature));
             Double doubleValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out doubleValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out doubleValue, MessageDisplayType.MLCenter))
             {
                 // Converted from the unit just loaded, which is why the unit must be read first.
                 DirichletTemperature = UnitsConverter.ConvertToDefaultUnits(DirichletTemperatureUnit, doubleValue, "DELTA_UNIT_TEMPERATURE");
@@ -316,14 +316,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             attr = element.Attribute("ActivateFunction");
             Boolean boolValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out boolValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out boolValue, MessageDisplayType.MLCenter))
             {
                 ActivateFunction1 = boolValue;
             }
 
             attr = element.Attribute("Function");
             Int32 intValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out intValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out intValue, MessageDisplayType.MLCenter))
             {
                 // Only the id is kept here; Link resolves it after all functions are loaded.
                 _function1LinkId = intValue;

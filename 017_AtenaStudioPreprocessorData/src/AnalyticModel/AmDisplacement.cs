@@ -743,7 +743,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public override void Link()
         {
             base.Link();
-            if (FindHelper.TryFindEntity(_function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity(_function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.MLCenter))
             {
                 Function1 = function;
             }
@@ -752,7 +752,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 SetupFunction1();
             }
 
-            if (FindHelper.TryFindEntity(_function2LinkId, DataCenter.Instance.AmFunctions, out AmFunction function2, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity(_function2LinkId, DataCenter.Instance.AmFunctions, out AmFunction function2, MessageDisplayType.MLCenter))
             {
                 Function2 = function2;
             }
@@ -761,7 +761,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 SetupFunction2();
             }
 
-            if (FindHelper.TryFindEntity(_function3LinkId, DataCenter.Instance.AmFunctions, out AmFunction function3, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity(_function3LinkId, DataCenter.Instance.AmFunctions, out AmFunction function3, MessageDisplayType.MLCenter))
             {
                 Function3 = function3;
             }

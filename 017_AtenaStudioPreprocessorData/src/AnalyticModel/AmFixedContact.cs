@@ -212,7 +212,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             base.DeserializeFrom(element);
 
             var attribute = element.Attribute(nameof(TypeOfCondition));
-            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out BcMasterSlave typeOfCondition, MessageDisplayType.Log))
+            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out BcMasterSlave typeOfCondition, MessageDisplayType.MLCenter))
                 TypeOfCondition = typeOfCondition;
 
             attribute = element.Attribute(nameof(ContactName));
@@ -222,27 +222,27 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 ContactName = attribute.Value;
 
             attribute = element.Attribute(nameof(ConnectX));
-            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool connectX, MessageDisplayType.Log))
+            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool connectX, MessageDisplayType.MLCenter))
                 ConnectX = connectX;
 
             attribute = element.Attribute(nameof(ConnectY));
-            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool connectY, MessageDisplayType.Log))
+            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool connectY, MessageDisplayType.MLCenter))
                 ConnectY = connectY;
 
             attribute = element.Attribute(nameof(ConnectZ));
-            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool connectZ, MessageDisplayType.Log))
+            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool connectZ, MessageDisplayType.MLCenter))
                 ConnectZ = connectZ;
 
             attribute = element.Attribute(nameof(ActivateAdvancedParameters));
-            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool activateAdvancedParameters, MessageDisplayType.Log))
+            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool activateAdvancedParameters, MessageDisplayType.MLCenter))
                 ActivateAdvancedParameters = activateAdvancedParameters;
 
             attribute = element.Attribute(nameof(UseCurrentCoordinates));
-            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool useCurrentCoordinates, MessageDisplayType.Log))
+            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out bool useCurrentCoordinates, MessageDisplayType.MLCenter))
                 UseCurrentCoordinates = useCurrentCoordinates;
 
             attribute = element.Attribute(nameof(CopyDeformation));
-            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out CopyDeformation copyDeformation, MessageDisplayType.Log))
+            if ((attribute != null) && ParserHelper.TryParse(attribute.Value, out CopyDeformation copyDeformation, MessageDisplayType.MLCenter))
                 CopyDeformation = copyDeformation;
         }
 

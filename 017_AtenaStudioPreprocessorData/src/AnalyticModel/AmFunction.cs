@@ -1273,11 +1273,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			AmFunction function = new AmFunction(att.Value);
 
 			att = element.Attribute("FunctionType");
-			if (att != null && ParserHelper.TryParse(att.Value, out AmFunctionType funcType, MessageDisplayType.ReportToLog))
+			if (att != null && ParserHelper.TryParse(att.Value, out AmFunctionType funcType, MessageDisplayType.MLCenter))
 				function.FunctionType = funcType;
 
 			att = element.Attribute("IsMultipliedByConstant");
-			if (att != null && ParserHelper.TryParse(att.Value, out bool tmpIsInRelative, MessageDisplayType.ReportToLog))
+			if (att != null && ParserHelper.TryParse(att.Value, out bool tmpIsInRelative, MessageDisplayType.MLCenter))
 				function.IsMultipliedByConstant = tmpIsInRelative;
 
 			// The unit is read before the constant so that the constant can be converted from the
@@ -1289,7 +1289,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			// Any readable constant turns IsMultipliedByConstant on, whatever the
 			// IsMultipliedByConstant attribute said.
 			att = element.Attribute("FunctionConstant") ?? element.Attribute("FunctionMultiplier"); // "FunctionMultiplier" is backwards compatibility
-			if (att != null && ParserHelper.TryParse(att.Value, out double constant, MessageDisplayType.ReportToLog))
+			if (att != null && ParserHelper.TryParse(att.Value, out double constant, MessageDisplayType.MLCenter))
 			{
 				if (function.FunctionConstantUnit != null)
 				{
@@ -1303,15 +1303,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			}
 
 			att = element.Attribute("IsDrawnMultipliedByConstant");
-			if (att != null && ParserHelper.TryParse(att.Value, out bool tmpIsDrawInRelative, MessageDisplayType.ReportToLog))
+			if (att != null && ParserHelper.TryParse(att.Value, out bool tmpIsDrawInRelative, MessageDisplayType.MLCenter))
 				function.IsDrawnMultipliedByConstant = tmpIsDrawInRelative;
 
 			att = element.Attribute("CanChangeFunctionType");
-			if (att != null && ParserHelper.TryParse(att.Value, out bool tmpTypeSelectionEnabled, MessageDisplayType.ReportToLog))
+			if (att != null && ParserHelper.TryParse(att.Value, out bool tmpTypeSelectionEnabled, MessageDisplayType.MLCenter))
 				function.CanChangeFunctionType = tmpTypeSelectionEnabled;
 
 			att = element.Attribute("IsDefinedByListOfCoords");
-			if (att != null && ParserHelper.TryParse(att.Value, out bool tmpIsSingleValue, MessageDisplayType.ReportToLog))
+			if (att != null && ParserHelper.TryParse(att.Value, out bool tmpIsSingleValue, MessageDisplayType.MLCenter))
 				function.IsDefinedByListOfCoords = tmpIsSingleValue;
 
 			att = element.Attribute("Equation");
@@ -1319,7 +1319,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				function.Equation = att.Value;
 
 			att = element.Attribute("EquationSamplesCount");
-			if (att != null && ParserHelper.TryParse(att.Value, out int equationSamplesCount, MessageDisplayType.ReportToLog))
+			if (att != null && ParserHelper.TryParse(att.Value, out int equationSamplesCount, MessageDisplayType.MLCenter))
 				function.EquationSamplesCount = equationSamplesCount;
 
 			att = element.Attribute("EquationFrom");
@@ -1354,15 +1354,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					if (isVert)
 					{
 						att = el.Attribute("IsShown");
-						if (att != null && ParserHelper.TryParse(att.Value, out bool show, MessageDisplayType.ReportToLog))
+						if (att != null && ParserHelper.TryParse(att.Value, out bool show, MessageDisplayType.MLCenter))
 							(fser as AmFunctionVerticalSeries).IsShown = show;
 						att = el.Attribute("Color");
-						if (att != null && ParserHelper.TryParse(att.Value, out Color c, MessageDisplayType.ReportToLog))
+						if (att != null && ParserHelper.TryParse(att.Value, out Color c, MessageDisplayType.MLCenter))
 							(fser as AmFunctionVerticalSeries).Color = c;
 					}
 
 					att = el.Attribute("MustBeMonotone");
-					if (att != null && ParserHelper.TryParse(att.Value, out bool monotone, MessageDisplayType.ReportToLog))
+					if (att != null && ParserHelper.TryParse(att.Value, out bool monotone, MessageDisplayType.MLCenter))
 						fser.MustBeMonotone = monotone;
 
 					att = el.Attribute("Quantity");
@@ -1402,7 +1402,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					{
 						// Entries that cannot be parsed are logged and skipped, so the series can
 						// end up shorter than the others.
-						if (ParserHelper.TryParse(sval, out double val, MessageDisplayType.ReportToLog))
+						if (ParserHelper.TryParse(sval, out double val, MessageDisplayType.MLCenter))
 							fser.Values.Add(val);
 					}
 

@@ -366,7 +366,7 @@ public sealed class AmInitialAcceleration : AmCondition
         // A missing or unparsable attribute keeps the current value, and parse errors only go to
         // the log.
         var attribute = element.Attribute("ActivateX");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveX, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveX, MessageDisplayType.MLCenter, true))
             ActivateInitialAccelerationX = bActiveX;
         // The unit must be read before its value; the conversion below uses whatever unit is
         // current at that moment.
@@ -374,27 +374,27 @@ public sealed class AmInitialAcceleration : AmCondition
         if (attribute != null)
             InitialAccelerationXUnit = attribute.Value;
         attribute = element.Attribute("X");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double aX, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double aX, MessageDisplayType.MLCenter, true))
             InitialAccelerationX = UnitsConverter.ConvertToDefaultUnits(InitialAccelerationXUnit, aX);
 
         attribute = element.Attribute("ActivateY");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveY, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveY, MessageDisplayType.MLCenter, true))
             ActivateInitialAccelerationY = bActiveY;
         attribute = element.Attribute("UnitY");
         if (attribute != null)
             InitialAccelerationYUnit = attribute.Value;
         attribute = element.Attribute("Y");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double aY, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double aY, MessageDisplayType.MLCenter, true))
             InitialAccelerationY = UnitsConverter.ConvertToDefaultUnits(InitialAccelerationYUnit, aY);
 
         attribute = element.Attribute("ActivateZ");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveZ, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveZ, MessageDisplayType.MLCenter, true))
             ActivateInitialAccelerationZ = bActiveZ;
         attribute = element.Attribute("UnitZ");
         if (attribute != null)
             InitialAccelerationZUnit = attribute.Value;
         attribute = element.Attribute("Z");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double aZ, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double aZ, MessageDisplayType.MLCenter, true))
             InitialAccelerationZ = UnitsConverter.ConvertToDefaultUnits(InitialAccelerationZUnit, aZ);
     }
 }

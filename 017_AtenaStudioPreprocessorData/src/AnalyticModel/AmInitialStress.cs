@@ -618,7 +618,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (attribute != null)
             {
                 bool resA;
-                if (ParserHelper.TryParse(attribute.Value, out resA, MessageDisplayType.Log, true)) ActivateInitialStressX = resA;
+                if (ParserHelper.TryParse(attribute.Value, out resA, MessageDisplayType.MLCenter, true)) ActivateInitialStressX = resA;
             }
 
             attribute = element.Attribute("UnitX");
@@ -630,7 +630,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (attribute != null)
             {
                 double resI;
-                if (ParserHelper.TryParse(attribute.Value, out resI, MessageDisplayType.Log, true))
+                if (ParserHelper.TryParse(attribute.Value, out resI, MessageDisplayType.MLCenter, true))
                     InitialStressX = UnitsConverter.ConvertToDefaultUnits(InitialStressXUnit, resI);
             }
 
@@ -640,42 +640,42 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (attribute != null)
             {
                 bool resALA;
-                if (ParserHelper.TryParse(attribute.Value, out resALA, MessageDisplayType.Log, true)) ActivateLinearArrayX = resALA;
+                if (ParserHelper.TryParse(attribute.Value, out resALA, MessageDisplayType.MLCenter, true)) ActivateLinearArrayX = resALA;
             }
 
             attribute = element.Attribute("KXConstant");
             if (attribute != null)
             {
                 double resKXConst;
-                if (ParserHelper.TryParse(attribute.Value, out resKXConst, MessageDisplayType.Log, true)) KXConstant = resKXConst;
+                if (ParserHelper.TryParse(attribute.Value, out resKXConst, MessageDisplayType.MLCenter, true)) KXConstant = resKXConst;
             }
 
             attribute = element.Attribute("AXCoefficient");
             if (attribute != null)
             {
                 double resAXCoef;
-                if (ParserHelper.TryParse(attribute.Value, out resAXCoef, MessageDisplayType.Log, true)) AXCoefficient = resAXCoef;
+                if (ParserHelper.TryParse(attribute.Value, out resAXCoef, MessageDisplayType.MLCenter, true)) AXCoefficient = resAXCoef;
             }
 
             attribute = element.Attribute("BXCoefficient");
             if (attribute != null)
             {
                 double resBXCoef;
-                if (ParserHelper.TryParse(attribute.Value, out resBXCoef, MessageDisplayType.Log, true)) BXCoefficient = resBXCoef;
+                if (ParserHelper.TryParse(attribute.Value, out resBXCoef, MessageDisplayType.MLCenter, true)) BXCoefficient = resBXCoef;
             }
 
             attribute = element.Attribute("CXCoefficient");
             if (attribute != null)
             {
                 double resCXCoef;
-                if (ParserHelper.TryParse(attribute.Value, out resCXCoef, MessageDisplayType.Log, true)) CXCoefficient = resCXCoef;
+                if (ParserHelper.TryParse(attribute.Value, out resCXCoef, MessageDisplayType.MLCenter, true)) CXCoefficient = resCXCoef;
             }
 
             attribute = element.Attribute("ActivateY");
             if (attribute != null)
             {
                 bool resA;
-                if (ParserHelper.TryParse(attribute.Value, out resA, MessageDisplayType.Log, true)) ActivateInitialStressY = resA;
+                if (ParserHelper.TryParse(attribute.Value, out resA, MessageDisplayType.MLCenter, true)) ActivateInitialStressY = resA;
             }
 
             attribute = element.Attribute("UnitY");
@@ -684,7 +684,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (attribute != null)
             {
                 double resI;
-                if (ParserHelper.TryParse(attribute.Value, out resI, MessageDisplayType.Log, true))
+                if (ParserHelper.TryParse(attribute.Value, out resI, MessageDisplayType.MLCenter, true))
                     InitialStressY = UnitsConverter.ConvertToDefaultUnits(InitialStressYUnit, resI);
             }
 
@@ -692,42 +692,42 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (attribute != null)
             {
                 bool resALA;
-                if (ParserHelper.TryParse(attribute.Value, out resALA, MessageDisplayType.Log, true)) ActivateLinearArrayY = resALA;
+                if (ParserHelper.TryParse(attribute.Value, out resALA, MessageDisplayType.MLCenter, true)) ActivateLinearArrayY = resALA;
             }
 
             attribute = element.Attribute("KYConstant");
             if (attribute != null)
             {
                 double resKYConst;
-                if (ParserHelper.TryParse(attribute.Value, out resKYConst, MessageDisplayType.Log, true)) KYConstant = resKYConst;
+                if (ParserHelper.TryParse(attribute.Value, out resKYConst, MessageDisplayType.MLCenter, true)) KYConstant = resKYConst;
             }
 
             attribute = element.Attribute("AYCoefficient");
             if (attribute != null)
             {
                 double resAYCoef;
-                if (ParserHelper.TryParse(attribute.Value, out resAYCoef, MessageDisplayType.Log, true)) AYCoefficient = resAYCoef;
+                if (ParserHelper.TryParse(attribute.Value, out resAYCoef, MessageDisplayType.MLCenter, true)) AYCoefficient = resAYCoef;
             }
 
             attribute = element.Attribute("BYCoefficient");
             if (attribute != null)
             {
                 double resBYCoef;
-                if (ParserHelper.TryParse(attribute.Value, out resBYCoef, MessageDisplayType.Log, true)) BYCoefficient = resBYCoef;
+                if (ParserHelper.TryParse(attribute.Value, out resBYCoef, MessageDisplayType.MLCenter, true)) BYCoefficient = resBYCoef;
             }
 
             attribute = element.Attribute("CYCoefficient");
             if (attribute != null)
             {
                 double resCYCoef;
-                if (ParserHelper.TryParse(attribute.Value, out resCYCoef, MessageDisplayType.Log, true)) CYCoefficient = resCYCoef;
+                if (ParserHelper.TryParse(attribute.Value, out resCYCoef, MessageDisplayType.MLCenter, true)) CYCoefficient = resCYCoef;
             }
 
             attribute = element.Attribute("ActivateZ");
             if (attribute != null)
             {
                 bool resA;
-                if (ParserHelper.TryParse(attribute.Value, out resA, MessageDisplayType.Log, true)) ActivateInitialStressZ = resA;
+                if (ParserHelper.TryParse(attribute.Value, out resA, MessageDisplayType.MLCenter, true)) ActivateInitialStressZ = resA;
             }
 
             attribute = element.Attribute("UnitZ");
@@ -736,7 +736,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (attribute != null)
             {
                 double resI;
-                if (ParserHelper.TryParse(attribute.Value, out resI, MessageDisplayType.Log, true))
+                if (ParserHelper.TryParse(attribute.Value, out resI, MessageDisplayType.MLCenter, true))
                     InitialStressZ = UnitsConverter.ConvertToDefaultUnits(InitialStressZUnit, resI);
             }
 
@@ -744,35 +744,35 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (attribute != null)
             {
                 bool resALA;
-                if (ParserHelper.TryParse(attribute.Value, out resALA, MessageDisplayType.Log, true)) ActivateLinearArrayZ = resALA;
+                if (ParserHelper.TryParse(attribute.Value, out resALA, MessageDisplayType.MLCenter, true)) ActivateLinearArrayZ = resALA;
             }
 
             attribute = element.Attribute("KZConstant");
             if (attribute != null)
             {
                 double resKZConst;
-                if (ParserHelper.TryParse(attribute.Value, out resKZConst, MessageDisplayType.Log, true)) KZConstant = resKZConst;
+                if (ParserHelper.TryParse(attribute.Value, out resKZConst, MessageDisplayType.MLCenter, true)) KZConstant = resKZConst;
             }
 
             attribute = element.Attribute("AZCoefficient");
             if (attribute != null)
             {
                 double resAZCoef;
-                if (ParserHelper.TryParse(attribute.Value, out resAZCoef, MessageDisplayType.Log, true)) AZCoefficient = resAZCoef;
+                if (ParserHelper.TryParse(attribute.Value, out resAZCoef, MessageDisplayType.MLCenter, true)) AZCoefficient = resAZCoef;
             }
 
             attribute = element.Attribute("BZCoefficient");
             if (attribute != null)
             {
                 double resBZCoef;
-                if (ParserHelper.TryParse(attribute.Value, out resBZCoef, MessageDisplayType.Log, true)) BZCoefficient = resBZCoef;
+                if (ParserHelper.TryParse(attribute.Value, out resBZCoef, MessageDisplayType.MLCenter, true)) BZCoefficient = resBZCoef;
             }
 
             attribute = element.Attribute("CZCoefficient");
             if (attribute != null)
             {
                 double resCZCoef;
-                if (ParserHelper.TryParse(attribute.Value, out resCZCoef, MessageDisplayType.Log, true)) CZCoefficient = resCZCoef;
+                if (ParserHelper.TryParse(attribute.Value, out resCZCoef, MessageDisplayType.MLCenter, true)) CZCoefficient = resCZCoef;
             }
 
             // CoordinateUnits is restored last. It is only used at export time, so its position in

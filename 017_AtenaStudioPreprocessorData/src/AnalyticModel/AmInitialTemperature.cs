@@ -393,7 +393,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("InitialTemperature");
             // A missing attribute, or one that fails to parse, leaves the default value. Parse
             // failures are only logged.
-            if (attr != null && attr.Value.TryParse(out double valInitTemp, MessageDisplayType.Log, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valInitTemp, MessageDisplayType.MLCenter, useCulture: true))
             {
                 // The stored value is in user units and is converted back to default units here.
                 InitialTemperature = UnitsConverter.ConvertToDefaultUnits(this.InitialTemperatureUnit, valInitTemp);
@@ -401,14 +401,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             //Deserialize LinearArray flag
             attr = element.Attribute("ActivateLinearArray");
-            if (attr != null && attr.Value.TryParse(out bool flagLA, MessageDisplayType.Log, true))
+            if (attr != null && attr.Value.TryParse(out bool flagLA, MessageDisplayType.MLCenter, true))
             {
                 ActivateLinearArray = flagLA;
             }
 
             //DeserializeConstant
             attr = element.Attribute("Constant");
-            if (attr != null && attr.Value.TryParse(out double valConst, MessageDisplayType.Log, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valConst, MessageDisplayType.MLCenter, useCulture: true))
             {
                 // Constant and all three coefficients are converted through the temperature unit,
                 // matching how Serialize wrote them.
@@ -417,21 +417,21 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             //Deserialize CoefX
             attr = element.Attribute("CoefficientX");
-            if (attr != null && attr.Value.TryParse(out double valCoefX, MessageDisplayType.Log, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valCoefX, MessageDisplayType.MLCenter, useCulture: true))
             {
                 CoefficientX = UnitsConverter.ConvertToDefaultUnits(this.InitialTemperatureUnit, valCoefX);
             }
 
             //Deserialize CoefY
             attr = element.Attribute("CoefficientY");
-            if (attr != null && attr.Value.TryParse(out double valCoefY, MessageDisplayType.Log, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valCoefY, MessageDisplayType.MLCenter, useCulture: true))
             {
                 CoefficientY = UnitsConverter.ConvertToDefaultUnits(this.InitialTemperatureUnit, valCoefY);
             }
 
             //Deserialize CoefZ
             attr = element.Attribute("CoefficientZ");
-            if (attr != null && attr.Value.TryParse(out double valCoefZ, MessageDisplayType.Log, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valCoefZ, MessageDisplayType.MLCenter, useCulture: true))
             {
                 CoefficientZ = UnitsConverter.ConvertToDefaultUnits(this.InitialTemperatureUnit, valCoefZ);
             }

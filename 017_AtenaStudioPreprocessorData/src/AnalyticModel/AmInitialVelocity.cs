@@ -332,7 +332,7 @@ public sealed class AmInitialVelocity : AmCondition
         // Each attribute is optional; a missing or unparsable one leaves the current value
         // unchanged, and parse failures are only logged.
         var attribute = element.Attribute("ActivateX");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveX, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveX, MessageDisplayType.MLCenter, true))
             ActivateInitialVelocityX = bActiveX;
         // The unit is read before the value because converting the value depends on it; swapping
         // these would convert with the old or default unit.
@@ -340,27 +340,27 @@ public sealed class AmInitialVelocity : AmCondition
         if (attribute != null)
             InitialVelocityXUnit = attribute.Value;
         attribute = element.Attribute("X");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double vX, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double vX, MessageDisplayType.MLCenter, true))
             InitialVelocityX = UnitsConverter.ConvertToDefaultUnits(InitialVelocityXUnit, vX);
 
         attribute = element.Attribute("ActivateY");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveY, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveY, MessageDisplayType.MLCenter, true))
             ActivateInitialVelocityY = bActiveY;
         attribute = element.Attribute("UnitY");
         if (attribute != null)
             InitialVelocityYUnit = attribute.Value;
         attribute = element.Attribute("Y");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double vY, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double vY, MessageDisplayType.MLCenter, true))
             InitialVelocityY = UnitsConverter.ConvertToDefaultUnits(InitialVelocityYUnit, vY);
 
         attribute = element.Attribute("ActivateZ");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveZ, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool bActiveZ, MessageDisplayType.MLCenter, true))
             ActivateInitialVelocityZ = bActiveZ;
         attribute = element.Attribute("UnitZ");
         if (attribute != null)
             InitialVelocityZUnit = attribute.Value;
         attribute = element.Attribute("Z");
-        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double vZ, MessageDisplayType.Log, true))
+        if (attribute != null && ParserHelper.TryParse(attribute.Value, out double vZ, MessageDisplayType.MLCenter, true))
             InitialVelocityZ = UnitsConverter.ConvertToDefaultUnits(InitialVelocityZUnit, vZ);
     }
 

@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		public void DeserializeFrom(XElement element)
 		{
 			var attribute = element.Attribute("SplitLists");
-			if (attribute != null && ParserHelper.TryParse<bool>(attribute.Value, out var splitListsValue, MessageDisplayType.ApplicationMessage, true))
+			if (attribute != null && ParserHelper.TryParse<bool>(attribute.Value, out var splitListsValue, MessageDisplayType.MLCenter, true))
 			{
 				SplitLists = splitListsValue;
 			}
@@ -236,7 +236,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			if (attribute != null)
 				MinimalLevelUnit = attribute.Value;
 			attribute = element.Attribute("MinimalLevel");
-            if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var minimalLevelValue, MessageDisplayType.ApplicationMessage, true))
+            if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var minimalLevelValue, MessageDisplayType.MLCenter, true))
 			{
 				MinimalLevel = UnitsConverter.ConvertToDefaultUnits(MinimalLevelUnit, minimalLevelValue);
 			}
@@ -245,13 +245,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			if (attribute != null)
 				MaximalLevelUnit = attribute.Value;
 			attribute = element.Attribute("MaximalLevel");
-			if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var maximalLevelValue, MessageDisplayType.ApplicationMessage, true))
+			if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var maximalLevelValue, MessageDisplayType.MLCenter, true))
 			{
 				MaximalLevel = UnitsConverter.ConvertToDefaultUnits(MaximalLevelUnit, maximalLevelValue);
 			}
 
             attribute = element.Attribute("NumberOfLevels");
-			if (attribute != null && ParserHelper.TryParse<int>(attribute.Value, out var numberOfLevels, MessageDisplayType.ApplicationMessage, true))
+			if (attribute != null && ParserHelper.TryParse<int>(attribute.Value, out var numberOfLevels, MessageDisplayType.MLCenter, true))
 			{
 				NumberOfLevels = numberOfLevels;
 			}
@@ -260,7 +260,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			if (attribute != null)
 				DistanceUnit = attribute.Value;
 			attribute = element.Attribute("Distance");
-			if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var distanceValue, MessageDisplayType.ApplicationMessage, true))
+			if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var distanceValue, MessageDisplayType.MLCenter, true))
 			{
 				Distance = UnitsConverter.ConvertToDefaultUnits(DistanceUnit, distanceValue);
 			}
@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			if (attribute != null)
 				SearchRadiusUnit = attribute.Value;
 			attribute = element.Attribute("SearchRadius");
-			if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var searchRadiusValue, MessageDisplayType.ApplicationMessage, true))
+			if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var searchRadiusValue, MessageDisplayType.MLCenter, true))
 			{
 				SearchRadius = UnitsConverter.ConvertToDefaultUnits(SearchRadiusUnit, searchRadiusValue);
 			}
@@ -278,7 +278,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			if (attribute != null)
 				AcceptOutsideElementUnit = attribute.Value;
 			attribute = element.Attribute("AcceptOutsideElement");
-			if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var acceptOutsideElementValue, MessageDisplayType.ApplicationMessage, true))
+			if (attribute != null && ParserHelper.TryParse<double>(attribute.Value, out var acceptOutsideElementValue, MessageDisplayType.MLCenter, true))
 			{
 				AcceptOutsideElement = UnitsConverter.ConvertToDefaultUnits(AcceptOutsideElementUnit, acceptOutsideElementValue);
 			}

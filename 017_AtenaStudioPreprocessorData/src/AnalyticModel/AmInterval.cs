@@ -2050,7 +2050,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       {
          AmParameters parameters;
          if (FindHelper.TryFindEntity<AmParameters>(_parametersLinkId, DataCenter.Instance.AmParameters, out parameters,
-            Messaging.MessageDisplayType.NoMessageBut, false))
+            Messaging.MessageDisplayType.MLCenter, false))
          {
             _parameters = parameters;
          }
@@ -2061,7 +2061,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
          AmFunction function;
          if (FindHelper.TryFindEntity<AmFunction>(_functionForTimeLinkId, DataCenter.Instance.AmFunctions, out function,
-            Messaging.MessageDisplayType.NoMessageBut, false))
+            Messaging.MessageDisplayType.MLCenter, false))
          {
             FunctionForTime = function;
          }
@@ -2072,7 +2072,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
          AmFunction functionM;
          if (FindHelper.TryFindEntity<AmFunction>(_functionForMultiplierLinkId, DataCenter.Instance.AmFunctions, out functionM,
-            Messaging.MessageDisplayType.NoMessageBut, false))
+            Messaging.MessageDisplayType.MLCenter, false))
          {
             FunctionForMultiplier = functionM;
          }
@@ -2083,7 +2083,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
          AmFunction functionC;
          if (FindHelper.TryFindEntity<AmFunction>(_functionForCyclesLinkId, DataCenter.Instance.AmFunctions, out functionC,
-            Messaging.MessageDisplayType.NoMessageBut, false))
+            Messaging.MessageDisplayType.MLCenter, false))
          {
             FunctionForCycles = functionC;
          }

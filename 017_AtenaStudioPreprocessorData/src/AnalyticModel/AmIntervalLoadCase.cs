@@ -19,7 +19,7 @@ using AtenaStudio.Preprocessor.Settings;
 namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 {
     [ClassDisplayString("Interval load case")]
-    [SerializeName(nameof(DisplayClasses.IntervalLoadCase))]
+    [SerializeName("IntervalLoadCase")]
     public sealed class AmIntervalLoadCase: AmObject, ISerializableObject, ILinked, ICreateClone<AmIntervalLoadCase>
     {
         private AmInterval _interval;
@@ -346,17 +346,17 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             (AsIProjectEntity).DeserializeFrom(element);
 
             XAttribute xAttribute = element.Attribute(nameof(IsActive));
-            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out bool value, MessageDisplayType.Log, displayErrorMessage: true))
+            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out bool value, MessageDisplayType.MLCenter, displayErrorMessage: true))
             {
                 IsActive = value;
             }
             xAttribute = element.Attribute(nameof(Multiplier));
-            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out double result, MessageDisplayType.Log, displayErrorMessage: true))
+            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out double result, MessageDisplayType.MLCenter, displayErrorMessage: true))
             {
                 Multiplier = result;
             }
             xAttribute = element.Attribute(nameof(Function));
-            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out int value2, MessageDisplayType.Log, displayErrorMessage: true))
+            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out int value2, MessageDisplayType.MLCenter, displayErrorMessage: true))
             {
                 _functionLinkId = value2;
             }
@@ -376,10 +376,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             XAttribute xAttribute = element.Attribute(nameof(LoadCase));
             if (xAttribute == null)
             {
-                RegularMessages.ErrorNotFoundSerializeAttribName(nameof(LoadCase), element.Name.LocalName, MessageDisplayType.Log);
+                RegularMessages.ErrorNotFoundSerializeAttribName(nameof(LoadCase), element.Name.LocalName, MessageDisplayType.MLCenter);
                 return null;
             }
-            if (!ParserHelper.TryParse(xAttribute.Value, out int value, MessageDisplayType.Log, displayErrorMessage: true))
+            if (!ParserHelper.TryParse(xAttribute.Value, out int value, MessageDisplayType.MLCenter, displayErrorMessage: true))
             {
                 return null;
             }
@@ -394,7 +394,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         public void Link()
         {
-            if (FindHelper.TryFindEntity(_loadCaseLinkId, DataCenter.Instance.AmLoadCases, out AmLoadCase lc, MessageDisplayType.Log, displayErrorMessage: false))
+            if (FindHelper.TryFindEntity(_loadCaseLinkId, DataCenter.Instance.AmLoadCases, out AmLoadCase lc, MessageDisplayType.MLCenter, displayErrorMessage: false))
             {
                 _loadCase = lc;
             }
@@ -402,7 +402,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 _loadCase = null;
             }
-            if (FindHelper.TryFindEntity(_functionLinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.Log, displayErrorMessage: false))
+            if (FindHelper.TryFindEntity(_functionLinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.MLCenter, displayErrorMessage: false))
             {
                 _function = function;
             }

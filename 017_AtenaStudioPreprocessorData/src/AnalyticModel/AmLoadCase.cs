@@ -868,7 +868,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     // about once for every contact name and selection role.
                     if (contact.AssignedGeometry.Count == 0)
                     {
-                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.Log);
+                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.MLCenter);
                     }
                     else if (contact.ContactName == contactName && contact.TypeOfCondition == BcMasterSlave.Master)
                     {
@@ -883,7 +883,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 if (isEmpty)
                 {
-                    RegularMessages.WarnEmptySelectionFixed(string.Format("Master_{0}", contactName), MessageDisplayType.Log);
+                    RegularMessages.WarnEmptySelectionFixed(string.Format("Master_{0}", contactName), MessageDisplayType.MLCenter);
                 }
 
                 sb.FormatAppendLine("SELECTION \"Slave_{0}\"", contactName);
@@ -892,7 +892,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     if (contact.AssignedGeometry.Count == 0)
                     {
-                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.Log);
+                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.MLCenter);
                     }
                     else if (contact.ContactName == contactName && contact.TypeOfCondition == BcMasterSlave.Slave)
                     {
@@ -910,7 +910,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 sb.AppendLine("");
                 if (isEmpty)
                 {
-                    RegularMessages.WarnEmptySelectionFixed(string.Format("Slave_{0}", contactName), MessageDisplayType.Log);
+                    RegularMessages.WarnEmptySelectionFixed(string.Format("Slave_{0}", contactName), MessageDisplayType.MLCenter);
                 }
             }
 
@@ -929,7 +929,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     if (contact.AssignedGeometry.Count == 0)
                     {
-                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.Log);
+                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.MLCenter);
                     }
                     else if (contact.ContactName == contactName && contact.SolidCondition)
                     {
@@ -944,7 +944,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 if (isEmpty)
                 {
-                    RegularMessages.WarnEmptySelection1D(string.Format("{0}_Solid", contactName), MessageDisplayType.Log);
+                    RegularMessages.WarnEmptySelection1D(string.Format("{0}_Solid", contactName), MessageDisplayType.MLCenter);
                 }
 
                 sb.FormatAppendLine("SELECTION \"{0}_Beam\"", contactName);
@@ -953,7 +953,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     if (contact.AssignedGeometry.Count == 0)
                     {
-                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.Log);
+                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.MLCenter);
                     }
                     else if (contact.ContactName == contactName && !contact.SolidCondition)
                     {
@@ -968,7 +968,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 if (isEmpty)
                 {
-                    RegularMessages.WarnEmptySelection1D(string.Format("{0}_Beam", contactName), MessageDisplayType.Log);
+                    RegularMessages.WarnEmptySelection1D(string.Format("{0}_Beam", contactName), MessageDisplayType.MLCenter);
                 }
             }
 
@@ -987,7 +987,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     if (contact.AssignedGeometry.Count == 0)
                     {
-                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.Log);
+                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.MLCenter);
                     }
                     else if (contact.ContactName == contactName && contact.SolidCondition)
                     {
@@ -1002,7 +1002,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 if (isEmpty)
                 {
-                    RegularMessages.WarnEmptySelection2D(string.Format("{0}_Solid", contactName), MessageDisplayType.Log);
+                    RegularMessages.WarnEmptySelection2D(string.Format("{0}_Solid", contactName), MessageDisplayType.MLCenter);
                 }
 
                 sb.FormatAppendLine("SELECTION \"{0}_Shell\"", contactName);
@@ -1011,7 +1011,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     if (contact.AssignedGeometry.Count == 0)
                     {
-                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.Log);
+                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.MLCenter);
                     }
                     else if (contact.ContactName == contactName && !contact.SolidCondition)
                     {
@@ -1026,7 +1026,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 if (isEmpty)
                 {
-                    RegularMessages.WarnEmptySelection2D(string.Format("{0}_Shell", contactName), MessageDisplayType.Log);
+                    RegularMessages.WarnEmptySelection2D(string.Format("{0}_Shell", contactName), MessageDisplayType.MLCenter);
                 }
             }
 
@@ -1044,7 +1044,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     if (contact.AssignedGeometry.Count == 0)
                     {
-                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.Log);
+                        RegularMessages.WarnNotAssignedEntity(contact, "geometry", MessageDisplayType.MLCenter);
                     }
                     else if (contact.SurfaceNameIdentifier == surfaceName)
                     {
@@ -1063,7 +1063,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     RegularMessages.WarnInputWrite(
                         string.Format("Selection {0} ShellSolidContacts has zero size", surfaceName),
-                        MessageDisplayType.Log);
+                        MessageDisplayType.MLCenter);
                 }
             }
 
@@ -1447,7 +1447,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                         if (condition.AssignedGeometry == null)
                         {
-                            RegularMessages.WarnNotAssignedEntity(condition, "geometry", MessageDisplayType.Log);
+                            RegularMessages.WarnNotAssignedEntity(condition, "geometry", MessageDisplayType.MLCenter);
                         }
                         else
                         {
@@ -1470,12 +1470,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     if (condition.AssignedGeometry == null)
                     {
-                        RegularMessages.WarnNotAssignedEntity(condition, "geometry", MessageDisplayType.Log);
+                        RegularMessages.WarnNotAssignedEntity(condition, "geometry", MessageDisplayType.MLCenter);
                     }
                     else if ((condition as AmImportTemperature)?.ApplyTemperatureToAllGeometry == false
                              && condition.AssignedGeometry.Count == 0)
                     {
-                        RegularMessages.WarnNotAssignedEntity(condition, "geometry", MessageDisplayType.Log);
+                        RegularMessages.WarnNotAssignedEntity(condition, "geometry", MessageDisplayType.MLCenter);
                     }
                     else
                     {
@@ -1757,7 +1757,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // An id of 0, meaning no connection, is expected to fail lookup and leaves the
             // connection null. The false argument passed in is a flag of the find helper.
             _connectedLoadCase = null;
-            if (FindHelper.TryFindEntity(_connectedLoadCaseId, DataCenter.Instance.AmLoadCases, out AmLoadCase lc, MessageDisplayType.Log, false))
+            if (FindHelper.TryFindEntity(_connectedLoadCaseId, DataCenter.Instance.AmLoadCases, out AmLoadCase lc, MessageDisplayType.MLCenter, false))
             {
                 _connectedLoadCase = lc;
             }

@@ -363,19 +363,19 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("ActivateX");
             // A missing attribute, or one that fails to parse, leaves the current (default) value.
             // Parse failures are only logged.
-            if (attr != null && attr.Value.TryParse(out bool activateFF, MessageDisplayType.Log, true))
+            if (attr != null && attr.Value.TryParse(out bool activateFF, MessageDisplayType.MLCenter, true))
             {
                 ActivateForceX = activateFF;
             }
 
             attr = element.Attribute("ActivateY");
-            if (attr != null && attr.Value.TryParse(out bool activateYY, MessageDisplayType.Log, true))
+            if (attr != null && attr.Value.TryParse(out bool activateYY, MessageDisplayType.MLCenter, true))
             {
                 ActivateForceY = activateYY;
             }
 
             attr = element.Attribute("ActivateZ");
-            if (attr != null && attr.Value.TryParse(out bool activateZZ, MessageDisplayType.Log, true))
+            if (attr != null && attr.Value.TryParse(out bool activateZZ, MessageDisplayType.MLCenter, true))
             {
                 ActivateForceZ = activateZZ;
             }
@@ -397,7 +397,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // Deserialize force. This data is stored only in user units and later re-calculates on load to default units:
             attr = element.Attribute("Force");
-            if (attr != null && attr.Value.TryParse(out double forceVal, MessageDisplayType.Log, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double forceVal, MessageDisplayType.MLCenter, useCulture: true))
             {
                 // The stored number is in user units. It becomes default units here, so Force
                 // keeps the same units as in memory.
@@ -411,14 +411,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // Deserialize ADivision.
             attr = element.Attribute("ADivision");
             // The division counts are read as plain integers, with no unit conversion.
-            if (attr != null && attr.Value.TryParse(out int aDivision, MessageDisplayType.Log, true))
+            if (attr != null && attr.Value.TryParse(out int aDivision, MessageDisplayType.MLCenter, true))
             {
                 this.ADivision = aDivision;
             }
 
             // Deserialize BDivision.
             attr = element.Attribute("BDivision");
-            if (attr != null && attr.Value.TryParse(out int bDivision, MessageDisplayType.Log, true))
+            if (attr != null && attr.Value.TryParse(out int bDivision, MessageDisplayType.MLCenter, true))
             {
                 this.BDivision = bDivision;
             }
@@ -437,7 +437,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             }
             // Deserialize distance. This data is stored only in user units and later re-calculates on load to default units:
             attr = element.Attribute("Distance");
-            if (attr != null && attr.Value.TryParse(out double distanceVal, MessageDisplayType.Log, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double distanceVal, MessageDisplayType.MLCenter, useCulture: true))
             {
                 // If DistanceUnit is missing from the XML, the conversion uses whatever
                 // DistanceUnit the instance already holds.

@@ -406,7 +406,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             var att = element.Attribute("ActivateX");
             // When the flag is missing or cannot be parsed, the current flag is kept and any parse
             // failure is logged.
-            if (att != null && ParserHelper.TryParse(att.Value, out bool ActivateX, MessageDisplayType.Log))
+            if (att != null && ParserHelper.TryParse(att.Value, out bool ActivateX, MessageDisplayType.MLCenter))
             {
                 ActivateLumpedMassX = ActivateX;
             }
@@ -424,7 +424,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
 
                 att = element.Attribute("X");
-                if (att != null && ParserHelper.TryParse(att.Value, out double lumpedMassX, MessageDisplayType.Log))
+                if (att != null && ParserHelper.TryParse(att.Value, out double lumpedMassX, MessageDisplayType.MLCenter))
                 {
                     // This is the reverse of the conversion in Serialize. For example, a value
                     // written as 2 in the user's unit is stored back as the equivalent amount in
@@ -434,7 +434,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             }
 
             att = element.Attribute("ActivateY");
-            if (att != null && ParserHelper.TryParse(att.Value, out bool ActivateY, MessageDisplayType.Log))
+            if (att != null && ParserHelper.TryParse(att.Value, out bool ActivateY, MessageDisplayType.MLCenter))
             {
                 ActivateLumpedMassY = ActivateY;
             }
@@ -449,14 +449,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
 
                 att = element.Attribute("Y");
-                if (att != null && ParserHelper.TryParse(att.Value, out double lumpedMassY, MessageDisplayType.Log))
+                if (att != null && ParserHelper.TryParse(att.Value, out double lumpedMassY, MessageDisplayType.MLCenter))
                 {
                     LumpedMassY = UnitsConverter.ConvertToDefaultUnits(LumpedMassYUnit, lumpedMassY);
                 }
             }
 
             att = element.Attribute("ActivateZ");
-            if (att != null && ParserHelper.TryParse(att.Value, out bool ActivateZ, MessageDisplayType.Log))
+            if (att != null && ParserHelper.TryParse(att.Value, out bool ActivateZ, MessageDisplayType.MLCenter))
             {
                 ActivateLumpedMassZ = ActivateZ;
             }
@@ -471,7 +471,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
 
                 att = element.Attribute("Z");
-                if (att != null && ParserHelper.TryParse(att.Value, out double lumpedMassZ, MessageDisplayType.Log))
+                if (att != null && ParserHelper.TryParse(att.Value, out double lumpedMassZ, MessageDisplayType.MLCenter))
                 {
                     LumpedMassZ = UnitsConverter.ConvertToDefaultUnits(LumpedMassZUnit, lumpedMassZ);
                 }

@@ -1181,9 +1181,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             // can not be empty
             XAttribute attribute = element.Attribute("SubjectType");
-            if (attribute == null || !ParserHelper.TryParse(attribute.Value, out MonitorSubject subject, MessageDisplayType.Log, true))
+            if (attribute == null || !ParserHelper.TryParse(attribute.Value, out MonitorSubject subject, MessageDisplayType.MLCenter, true))
             {
-                RegularMessages.ErrorNotFoundSerializeAttribName("SubjectType", element.Name.LocalName, MessageDisplayType.Log);
+                RegularMessages.ErrorNotFoundSerializeAttribName("SubjectType", element.Name.LocalName, MessageDisplayType.MLCenter);
                 return null;
             }
 
@@ -1194,79 +1194,79 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                        
             // parsing subjects
             attribute = element.Attribute("GeometryIds");
-            if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] ids, MessageDisplayType.Log))
+            if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] ids, MessageDisplayType.MLCenter))
             {
                 monitor._geometryLinkId = ids;
             }
 
             attribute = element.Attribute("CanAssignOnlyToSelection");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool canAssignOnlyToSelection, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool canAssignOnlyToSelection, MessageDisplayType.MLCenter, true))
             {
                 monitor.CanAssignOnlyToSelection = canAssignOnlyToSelection;
             }
 
             attribute = element.Attribute("NearestElement");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out NearestElement nearestElement, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out NearestElement nearestElement, MessageDisplayType.MLCenter, true))
             {
                 monitor.NearestElement = nearestElement;
             }
 
             attribute = element.Attribute("NearestElementType");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out NearestElementType nearestElementType, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out NearestElementType nearestElementType, MessageDisplayType.MLCenter, true))
             {
                 monitor.NearestElementType = nearestElementType;
             }
 
             attribute = element.Attribute("OutputDataType");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out OutputDataType outputDataType, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out OutputDataType outputDataType, MessageDisplayType.MLCenter, true))
             {
                 monitor.OutputDataType = outputDataType;
             }
 
             attribute = element.Attribute("DrawEachIteration");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool drawEachIteration, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool drawEachIteration, MessageDisplayType.MLCenter, true))
             {
                 monitor.DrawEachIteration = drawEachIteration;
             }
 
             attribute = element.Attribute("Component1");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component1, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component1, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component1 = component1;
             }
 
             attribute = element.Attribute("Component2");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component2, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component2, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component2 = component2;
             }
 
             attribute = element.Attribute("Component3");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component3, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component3, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component3 = component3;
             }
 
             attribute = element.Attribute("Component4");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component4, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component4, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component4 = component4;
             }
 
             attribute = element.Attribute("Component5");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component5, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component5, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component5 = component5;
             }
 
             attribute = element.Attribute("Component6");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component6, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component6, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component6 = component6;
             }
 
             attribute = element.Attribute("MathOperation");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out MathOperation mathOperation, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out MathOperation mathOperation, MessageDisplayType.MLCenter, true))
             {
                 monitor.MathOperation = mathOperation;
             }

@@ -257,7 +257,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     {
                         // The flux goes to the first parent solid that has an element type, so the
                         // user is warned when a surface has more than one parent solid.
-                        RegularMessages.MessageToMLCenterOrShowBox("Surface shared by two solids", "Moisture flux boundary load applied on internal surface shared by two solids. Moisture flux will be applied to only one.", MessageDisplayType.MessageLoggingCenter, MessageType.Warning);
+                        RegularMessages.MessageToMLCenterOrShowBox("Surface shared by two solids", "Moisture flux boundary load applied on internal surface shared by two solids. Moisture flux will be applied to only one.", MessageDisplayType.MLCenter, MessageType.Warning);
                     }
                     GmSolid parentSolid = solids.FirstOrDefault(g => g.ElementType != null);
                     if (parentSolid != null)
@@ -276,7 +276,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     IEnumerable<GmSurface> surfaces = (assignedGeomety as GmSimpleCurve).ParentSurfaces;
                     if (surfaces.Count() > 1)
                     {
-                        RegularMessages.MessageToMLCenterOrShowBox("Curve shared by multiple surfaces", "Moisture flux boundary load applied on internal curve shared by multiple surfaces. Moisture flux will be applied to only one.", MessageDisplayType.MessageLoggingCenter, MessageType.Warning);
+                        RegularMessages.MessageToMLCenterOrShowBox("Curve shared by multiple surfaces", "Moisture flux boundary load applied on internal curve shared by multiple surfaces. Moisture flux will be applied to only one.", MessageDisplayType.MLCenter, MessageType.Warning);
                     }
                     GmSurface parentSurface = surfaces.FirstOrDefault(g => g.ElementType != null);
                     if (parentSurface != null)
@@ -351,21 +351,21 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // defaults is kept.
             attr = element.Attribute(nameof(HumidityFlux));
             Double doubleValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out doubleValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out doubleValue, MessageDisplayType.MLCenter))
             {
                 HumidityFlux = UnitsConverter.ConvertToDefaultUnits(HumidityFluxUnit, doubleValue);
             }
 
             attr = element.Attribute("ActivateFunction");
             Boolean boolValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out boolValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out boolValue, MessageDisplayType.MLCenter))
             {
                 ActivateFunction1 = boolValue;
             }
 
             attr = element.Attribute("Function");
             Int32 intValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out intValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out intValue, MessageDisplayType.MLCenter))
             {
                 // Only the id is stored here. The function is resolved in Link once all functions
                 // have been loaded.

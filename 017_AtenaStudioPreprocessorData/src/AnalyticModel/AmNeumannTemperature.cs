@@ -209,7 +209,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
                     // export, and only the first solid that has an element type receives the flux.
                     if (solids.Count() > 1)
                     {
-                        RegularMessages.MessageToMLCenterOrShowBox("Surface shared by two solids", "Heat flux boundary load applied on internal surface shared by two solids. Heat flux will be applied to only one.", MessageDisplayType.ShowBox, MessageType.Warning);
+                        RegularMessages.MessageToMLCenterOrShowBox("Surface shared by two solids", "Heat flux boundary load applied on internal surface shared by two solids. Heat flux will be applied to only one.", MessageDisplayType.Box, MessageType.Warning);
                     }
                     // Only a solid with an element type has an element group to reference; without
                     // one, the missing element type is reported instead of a LOAD line.
@@ -238,7 +238,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
                     // receives the flux.
                     if (surfaces.Count() > 1)
                     {
-                        RegularMessages.MessageToMLCenterOrShowBox("Curve shared by multiple surfaces", "Heat flux boundary load applied on internal curve shared by multiple surfaces. Heat flux will be applied to only one.", MessageDisplayType.ShowBox, MessageType.Warning);
+                        RegularMessages.MessageToMLCenterOrShowBox("Curve shared by multiple surfaces", "Heat flux boundary load applied on internal curve shared by multiple surfaces. Heat flux will be applied to only one.", MessageDisplayType.Box, MessageType.Warning);
                     }
                     GmSurface surface = surfaces.FirstOrDefault(g => g.ElementType != null);
                     if (surface != null)

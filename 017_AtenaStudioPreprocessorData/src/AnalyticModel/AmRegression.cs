@@ -176,20 +176,20 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // A missing or unparsable attribute leaves the field unchanged; parse failures are
             // written to the log, not thrown.
             XAttribute attr = element.Attribute("AngularVelocity");
-            if (attr != null && ParserHelper.TryParse(attr.Value, out double angularVelocity, MessageDisplayType.WriteInLog, true))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out double angularVelocity, MessageDisplayType.MLCenter, true))
             {
                 // Fields are set directly, so loading raises no property-change notifications.
                 _angularVelocity = angularVelocity;
             }
 
             attr = element.Attribute("Damping");
-            if (attr != null && ParserHelper.TryParse(attr.Value, out double damping, MessageDisplayType.WriteInLog, true))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out double damping, MessageDisplayType.MLCenter, true))
             {
                 _damping = damping;
             }
 
             attr = element.Attribute("Weight");
-            if (attr != null && ParserHelper.TryParse(attr.Value, out double weight, MessageDisplayType.WriteInLog, true))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out double weight, MessageDisplayType.MLCenter, true))
             {
                 _weight = weight;
             }

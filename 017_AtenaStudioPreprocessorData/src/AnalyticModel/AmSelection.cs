@@ -805,7 +805,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             }
             else
             {
-                RegularMessages.ErrorNotFoundSerializeAttribName("SelectionType", element.Name.LocalName, MessageDisplayType.MessageBoxDisplay);
+                RegularMessages.ErrorNotFoundSerializeAttribName("SelectionType", element.Name.LocalName, MessageDisplayType.Box);
                 return false;
             }
         }

@@ -1592,7 +1592,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
 		#region ILinked METHODS
 		public virtual void Link() {
-			if (FindHelper.TryFindEntity(_materialLinkId, DataCenter.Instance.Materials, out Material material, MessageDisplayType.OnProcessConsole, false))
+			if (FindHelper.TryFindEntity(_materialLinkId, DataCenter.Instance.Materials, out Material material, MessageDisplayType.MLCenter, false))
 				Material = material;
 			else
 				Material = null;

@@ -477,7 +477,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 			XAttribute widthsAttrib = solidWidthElement.Attribute("Value");
 			// A missing attribute or an unparsable list returns before anything is cleared, so the
 			// existing widths stay. Heights and material ids are then not read at all.
-			if (widthsAttrib == null || !ParserHelper.TryParseArraySeparatedByComma(widthsAttrib.Value, out string[] data, MessageDisplayType.LOG))
+			if (widthsAttrib == null || !ParserHelper.TryParseArraySeparatedByComma(widthsAttrib.Value, out string[] data, MessageDisplayType.MLCenter))
 				return;
 
 			SolidWidths.Clear();
@@ -492,8 +492,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 				string subWidth = data[i].Substring(0, data[i].Length - 2);
 				string subWidthUserEdited = data[i].Substring(data[i].Length - 1);
 
-				if (ParserHelper.TryParse(subWidth, out tempDouble, MessageDisplayType.LOG, true) &&
-					ParserHelper.TryParse(subWidthUserEdited, out tempBool, MessageDisplayType.LOG, true))
+				if (ParserHelper.TryParse(subWidth, out tempDouble, MessageDisplayType.MLCenter, true) &&
+					ParserHelper.TryParse(subWidthUserEdited, out tempBool, MessageDisplayType.MLCenter, true))
 				{
 					SolidWidths.Add(UnitsConverter.ConvertToDefaultUnits(ReferenceUnit, tempDouble));
 					SolidWidthsUserEdited.Add(tempBool);
@@ -511,7 +511,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
 			XAttribute heightAttrib = solidHeightsElement.Attribute("Value");
 			// Returning here keeps the old heights but leaves the widths already replaced above.
-			if (heightAttrib == null || !ParserHelper.TryParseArraySeparatedByComma(heightAttrib.Value, out string[] data2, MessageDisplayType.LOG))
+			if (heightAttrib == null || !ParserHelper.TryParseArraySeparatedByComma(heightAttrib.Value, out string[] data2, MessageDisplayType.MLCenter))
 				return;
 
 			SolidHeights.Clear();
@@ -524,8 +524,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 				// read.
 				string[] subItem = item.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
 
-				if (ParserHelper.TryParse(subItem[0], out tempDouble, MessageDisplayType.LOG, true) &&
-					ParserHelper.TryParse(subItem[1], out tempBool, MessageDisplayType.LOG, true))
+				if (ParserHelper.TryParse(subItem[0], out tempDouble, MessageDisplayType.MLCenter, true) &&
+					ParserHelper.TryParse(subItem[1], out tempBool, MessageDisplayType.MLCenter, true))
 				{
 					SolidHeights.Add(UnitsConverter.ConvertToDefaultUnits(ReferenceUnit, tempDouble));
 					SolidHeightsUserEdited.Add(tempBool);
@@ -948,7 +948,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 					SolidMaterialIds.Where(id => id > 0).Distinct().ToArray(),
 					DataCenter.Instance.Materials,
 					out var solidEnumMaterials,
-					MessageDisplayType.LOG))
+					MessageDisplayType.MLCenter))
 				{
 					materials.AddRange(solidEnumMaterials);
 				}
@@ -959,7 +959,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 					SolidCell.Where(c => c.Material != null).Select(c => c.Material.Id).Distinct().ToArray(),
 					DataCenter.Instance.Materials,
 					out var materialsFibers,
-					MessageDisplayType.LOG))
+					MessageDisplayType.MLCenter))
 				{
 					materials.AddRange(materialsFibers);
 				}
@@ -969,7 +969,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 				ReinforcementBars.Where(r => r.Material != null).Select(r => r.Material.Id).Distinct().ToArray(),
 				DataCenter.Instance.Materials,
 				out var reinforcementMaterials,
-				MessageDisplayType.LOG))
+				MessageDisplayType.MLCenter))
 			{
 				materials.AddRange(reinforcementMaterials);
 			}

@@ -1319,7 +1319,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             if (
                 FindHelper
                     .TryFindEntity(this._functionForBondStrengthLinkId, DataCenter.Instance.AmFunctions,
-                        out AmFunction function, MessageDisplayType.Window, false)
+                        out AmFunction function, MessageDisplayType.Box, false)
             ) {
                 this.FunctionForBondStrength = function;
                 // A linked function with no constant unit takes its constant and unit from this
@@ -1336,7 +1336,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             if (
                 FindHelper
                     .TryFindEntity(this._functionForTemperatureLinkId, DataCenter.Instance.AmFunctions,
-                        out AmFunction functionForTemperature, MessageDisplayType.Window, false)
+                        out AmFunction functionForTemperature, MessageDisplayType.Box, false)
             ) {
                 this.FunctionForTemperature = functionForTemperature;
             }
@@ -1347,7 +1347,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             if (
                 FindHelper
                     .TryFindEntity(this._functionForCorrosionLinkId, DataCenter.Instance.AmFunctions,
-                        out AmFunction functionForCorrosion, MessageDisplayType.Window, false)
+                        out AmFunction functionForCorrosion, MessageDisplayType.Box, false)
             ) {
                 this.FunctionForCorrosion = functionForCorrosion;
             }
@@ -1358,7 +1358,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             if (
                 FindHelper
                     .TryFindEntity(this._functionForLocationLinkId, DataCenter.Instance.AmFunctions,
-                        out AmFunction functionForLocation, MessageDisplayType.Window, false)
+                        out AmFunction functionForLocation, MessageDisplayType.Box, false)
             ) {
                 this.FunctionForLocation = functionForLocation;
             }
@@ -1369,7 +1369,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             if (
                 FindHelper
                     .TryFindEntity(this._functionForAgingLinkId, DataCenter.Instance.AmFunctions,
-                        out AmFunction functionForAging, MessageDisplayType.Window, false)
+                        out AmFunction functionForAging, MessageDisplayType.Box, false)
             ) {
                 this.FunctionForAging = functionForAging;
             }
@@ -1380,7 +1380,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             if (
                 FindHelper
                     .TryFindEntity(this._functionForRadiationTimeLinkId, DataCenter.Instance.AmFunctions,
-                        out AmFunction functionForRadiationTime, MessageDisplayType.Window, false)
+                        out AmFunction functionForRadiationTime, MessageDisplayType.Box, false)
             ) {
                 this.FunctionForRadiationTime = functionForRadiationTime;
             }
@@ -1391,7 +1391,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             if (
                 FindHelper
                     .TryFindEntity(this._functionForRadiationBondLinkId, DataCenter.Instance.AmFunctions,
-                        out AmFunction functionForRadiationBond, MessageDisplayType.Window, false)
+                        out AmFunction functionForRadiationBond, MessageDisplayType.Box, false)
             ) {
                 this.FunctionForRadiationBond = functionForRadiationBond;
             }
@@ -1402,7 +1402,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             if (
                 FindHelper
                     .TryFindEntity(this._functionForRadiationSlipLinkId, DataCenter.Instance.AmFunctions,
-                        out AmFunction functionForRadiationSlip, MessageDisplayType.Window, false)
+                        out AmFunction functionForRadiationSlip, MessageDisplayType.Box, false)
             ) {
                 this.FunctionForRadiationSlip = functionForRadiationSlip;
             }

@@ -321,7 +321,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 return;
 
             XAttribute valueAttrib = solidThickness.Attribute("Value");
-            if (valueAttrib == null || !ParserHelper.TryParseArraySeparatedByComma(valueAttrib.Value, out string[] stringArray, MessageDisplayType.LOG))
+            if (valueAttrib == null || !ParserHelper.TryParseArraySeparatedByComma(valueAttrib.Value, out string[] stringArray, MessageDisplayType.MLCenter))
             {
                 RegularMessages.ErrorNotFoundSerializeAttribName("Value", solidThickness.Name.LocalName);
                 return;
@@ -595,11 +595,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             List<Material> materials = new List<Material>();
             // Ids of 0 or below are skipped because they mark solid layers with no material
             // assigned.
-            if (FindHelper.TryFindEntities<Material>(SolidMaterialIds.Where(id => id > 0).Distinct().ToArray(), DataCenter.Instance.Materials, out List<Material> materials1, MessageDisplayType.LOG))
+            if (FindHelper.TryFindEntities<Material>(SolidMaterialIds.Where(id => id > 0).Distinct().ToArray(), DataCenter.Instance.Materials, out List<Material> materials1, MessageDisplayType.MLCenter))
             {
                 materials.AddRange(materials1);
             }
-            if (FindHelper.TryFindEntities<Material>(ReinforcementLayers.Select(r => r.Material.Id).Distinct().ToArray(), DataCenter.Instance.Materials, out List<Material> materials2, MessageDisplayType.LOG))
+            if (FindHelper.TryFindEntities<Material>(ReinforcementLayers.Select(r => r.Material.Id).Distinct().ToArray(), DataCenter.Instance.Materials, out List<Material> materials2, MessageDisplayType.MLCenter))
             {
                 materials.AddRange(materials2);
             }

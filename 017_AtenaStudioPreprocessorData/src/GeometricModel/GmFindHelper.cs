@@ -13,7 +13,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// <summary>
         ///  Выполняет поиск объекта геометрии по id.
         /// </summary>
-        public static bool TryFindEntity(int id, GmObjectType gmObjectType, out GmObject entity, MessageDisplayType errorDisplay = MessageDisplayType.MessageBox, bool checkZeroId = false)
+        public static bool TryFindEntity(int id, GmObjectType gmObjectType, out GmObject entity, MessageDisplayType errorDisplay = MessageDisplayType.Box, bool checkZeroId = false)
 		{
             // Stays null when the kind is unlisted or the lookup fails, so the return value
             // reflects both cases.

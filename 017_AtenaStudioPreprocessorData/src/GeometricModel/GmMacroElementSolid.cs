@@ -727,7 +727,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             XAttribute interfaceType = element.Attribute("InterfaceType");
             int id;
             // A value that does not parse is only logged and leaves the link id unchanged.
-            if (interfaceType != null && ParserHelper.TryParse<int>(interfaceType.Value, out id, MessageDisplayType.OnlyLog))
+            if (interfaceType != null && ParserHelper.TryParse<int>(interfaceType.Value, out id, MessageDisplayType.MLCenter))
             {
                 _interfaceTypeLinkId = id;
             }
@@ -769,7 +769,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             ElementType interfaceType;
             // An id of 0 means no interface type. A found type that is not an Interface3DType
             // becomes null.
-            if (_interfaceTypeLinkId > 0 && FindHelper.TryFindEntity(_interfaceTypeLinkId, DataCenter.Instance.ElementTypes, out interfaceType, MessageDisplayType.OnlyLog))
+            if (_interfaceTypeLinkId > 0 && FindHelper.TryFindEntity(_interfaceTypeLinkId, DataCenter.Instance.ElementTypes, out interfaceType, MessageDisplayType.MLCenter))
             {
                 _interfaceType = interfaceType as Interface3DType;
             }
@@ -783,7 +783,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 List<GmSurface> linkedSurfaces;
                 // If any linked surface cannot be found, this returns early and UpdateProperties
                 // is skipped.
-                if (!FindHelper.TryFindEntities(_outerSurfacesLinkIds, DataCenter.Instance.GmSurfaces, out linkedSurfaces, MessageDisplayType.OnlyLog))
+                if (!FindHelper.TryFindEntities(_outerSurfacesLinkIds, DataCenter.Instance.GmSurfaces, out linkedSurfaces, MessageDisplayType.MLCenter))
                 {
                     return;
                 }

@@ -737,7 +737,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {
                 foreach (var parent in CcPoint.Parents.Where(p => p.Id >= 0))
                 {
-                    if (FindHelper.TryFindEntity(parent.Id, DataCenter.Instance.GmCurves, out GmCurve gmCurve, MessageDisplayType.Log))
+                    if (FindHelper.TryFindEntity(parent.Id, DataCenter.Instance.GmCurves, out GmCurve gmCurve, MessageDisplayType.MLCenter))
                         _parentCurves.Add(gmCurve);
                 }
             }
@@ -1219,18 +1219,18 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             XAttribute attr = element.Attribute("XYZ") ?? element.Attribute("XY");
 
-            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out string[] coords, MessageDisplayType.Log))
+            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out string[] coords, MessageDisplayType.MLCenter))
             {
                 x.DeserializeFrom(element, coords[0]);
                 if (!x.IsValid)
                 {
-                    RegularMessages.ErrorInvalidCoordinate("X", coords[0], MessageDisplayType.Log);
+                    RegularMessages.ErrorInvalidCoordinate("X", coords[0], MessageDisplayType.MLCenter);
                     return null;
                 }
                 y.DeserializeFrom(element, coords[1]);
                 if (!y.IsValid)
                 {
-                    RegularMessages.ErrorInvalidCoordinate("Y", coords[1], MessageDisplayType.Log);
+                    RegularMessages.ErrorInvalidCoordinate("Y", coords[1], MessageDisplayType.MLCenter);
                     return null;
                 }
                 if (coords.Length == 3 && PreProject.Instance.SpaceType == SpaceType.Spatial)
@@ -1238,7 +1238,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     z.DeserializeFrom(element, coords[2]);
                     if (!z.IsValid)
                     {
-                        RegularMessages.ErrorInvalidCoordinate("Z", coords[2], MessageDisplayType.Log);
+                        RegularMessages.ErrorInvalidCoordinate("Z", coords[2], MessageDisplayType.MLCenter);
                         return null;
                     }
                 }
@@ -1264,13 +1264,13 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             base.DeserializeFrom(element);
 
             XAttribute attr = element.Attribute("Curves");
-            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out int[] curveIds, MessageDisplayType.Log))
+            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out int[] curveIds, MessageDisplayType.MLCenter))
             {
                 _parentCurveLinkIds = curveIds;
             }
 
             attr = element.Attribute("SpringType");
-            if (attr != null && ParserHelper.TryParse(attr.Value, out int springTypeId, MessageDisplayType.Log))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out int springTypeId, MessageDisplayType.MLCenter))
             {
                 _springTypeLinkId = springTypeId;
             }
@@ -1285,7 +1285,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             base.Link();
             List<GmCurve> curves;
-            if (FindHelper.TryFindEntities(_parentCurveLinkIds, DataCenter.Instance.GmCurves, out curves, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntities(_parentCurveLinkIds, DataCenter.Instance.GmCurves, out curves, MessageDisplayType.MLCenter))
             {
                 _parentCurves = new HashSet<GmCurve>(curves);
             }
@@ -1295,11 +1295,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
 
             ElementType spType;
-            if (FindHelper.TryFindEntity(_springTypeLinkId, DataCenter.Instance.ElementTypes, out spType, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity(_springTypeLinkId, DataCenter.Instance.ElementTypes, out spType, MessageDisplayType.MLCenter))
             {
                 if (!(spType is SpringPointType))
                 {
-                    RegularMessages.ErrorNotTypeOf(spType.Name, "SpringPointType", MessageDisplayType.Log);
+                    RegularMessages.ErrorNotTypeOf(spType.Name, "SpringPointType", MessageDisplayType.MLCenter);
                 }
                 else
                 {
@@ -1360,15 +1360,15 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             if (ValueOrExpressionX.IsDefinedExpression)
             {
-                ValueOrExpressionX.ExpressionObject.TryComputeExpression(MessageDisplayType.Log);
+                ValueOrExpressionX.ExpressionObject.TryComputeExpression(MessageDisplayType.MLCenter);
             }
             if (ValueOrExpressionY.IsDefinedExpression)
             {
-                ValueOrExpressionY.ExpressionObject.TryComputeExpression(MessageDisplayType.Log);
+                ValueOrExpressionY.ExpressionObject.TryComputeExpression(MessageDisplayType.MLCenter);
             }
             if (ValueOrExpressionZ.IsDefinedExpression)
             {
-                ValueOrExpressionZ.ExpressionObject.TryComputeExpression(MessageDisplayType.Log);
+                ValueOrExpressionZ.ExpressionObject.TryComputeExpression(MessageDisplayType.MLCenter);
             }
 
             if (CcPoint != null)

@@ -125,7 +125,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (planeElem is null)
             {
                 RegularMessages.ErrorNotFoundSerializeElementName(element.Name.LocalName, "Plane",
-                    MessageDisplayType.Logging);
+                    MessageDisplayType.MLCenter);
                 return;
             }
             // Each plane attribute must hold exactly three numbers before they are indexed.
@@ -139,7 +139,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // An invalid plane is logged and not stored, so Link builds from an Unset plane.
             if (!plane.IsValid)
             {
-                RegularMessages.ErrorInvalidObject("plane", plane.ToString(), MessageDisplayType.Logging);
+                RegularMessages.ErrorInvalidObject("plane", plane.ToString(), MessageDisplayType.MLCenter);
                 return;
             }
             _dPlane = plane;

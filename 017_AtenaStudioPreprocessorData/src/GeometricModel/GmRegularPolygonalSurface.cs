@@ -125,7 +125,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (planeElem is null)
             {
                 RegularMessages.ErrorNotFoundSerializeElementName(element.Name.LocalName, "Plane", 
-                    MessageDisplayType.Logging);
+                    MessageDisplayType.MLCenter);
                 return;
             }
             // Each plane attribute must hold exactly three numbers, so the index accesses below
@@ -140,7 +140,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // An invalid plane is logged and dropped, so _dPlane stays Unset.
             if (!plane.IsValid)
             {
-                RegularMessages.ErrorInvalidObject("plane", plane.ToString(), MessageDisplayType.Logging);
+                RegularMessages.ErrorInvalidObject("plane", plane.ToString(), MessageDisplayType.MLCenter);
                 return;
             }
             _dPlane = plane;

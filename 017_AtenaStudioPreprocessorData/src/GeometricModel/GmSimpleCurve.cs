@@ -552,7 +552,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             base.CopyAllNonGeometryLinks(geometryToRecieve, stamp, assignItems);
 
-            if (assignItems.HasFlag(AssignItemsEnum.FEMeshParameters))
+            if (assignItems.HasFlag(AssignItemsEnum.FEMesh))
             {
                 if (SpringType != null)
                 {

@@ -163,11 +163,11 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     double arg;
                     // Values go through invariant text so script numbers parse the same under any
                     // culture; a parse failure shows a message box and returns false.
-                    if (!ParserHelper.TryParse(args[1].ToInvariantString(), out arg, MessageDisplayType.MessageBox, true))
+                    if (!ParserHelper.TryParse(args[1].ToInvariantString(), out arg, MessageDisplayType.Box, true))
                         return false;
 
                     double res;
-                    if (!ParserHelper.TryParse(args[2].ToInvariantString(), out res, MessageDisplayType.MessageBox, true))
+                    if (!ParserHelper.TryParse(args[2].ToInvariantString(), out res, MessageDisplayType.Box, true))
                         return false;
 
                     // Each record stores one result value for the given argument.

@@ -43,7 +43,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         /// <param name="point">GmPoint (new created or founded)</param>
         /// <param name="errorDisplay">Message display type for errors that can occurs.</param>
         /// <returns></returns>
-        public static bool TryCreateOrFindPointFromIronPythonList(object list, bool crossLink, out GmPoint point, MessageDisplayType errorDisplay = MessageDisplayType.LogAndDisplay)
+        public static bool TryCreateOrFindPointFromIronPythonList(object list, bool crossLink, out GmPoint point, MessageDisplayType errorDisplay = (MessageDisplayType.MLCenter | MessageDisplayType.Box))
         {
             point = null;
 
@@ -66,7 +66,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                 double value;
                 ExpressionObject expressionObject;
                 string parsingError;
-                if (EntityParserHelper.TryParseValueOrExpression(coords[0].ToInvariantString(), out value, out expressionObject, out parsingError, MessageDisplayType.LogAndDisplay))
+                if (EntityParserHelper.TryParseValueOrExpression(coords[0].ToInvariantString(), out value, out expressionObject, out parsingError, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     int pointId;
                     if (expressionObject != null)
@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     }
                     // Lookup errors are always logged and displayed here, whatever errorDisplay
                     // asks for.
-                    return FindHelper.TryFindEntity(pointId, DataCenter.Instance.GmPoints, out point, MessageDisplayType.LogAndDisplay);
+                    return FindHelper.TryFindEntity(pointId, DataCenter.Instance.GmPoints, out point, (MessageDisplayType.MLCenter | MessageDisplayType.Box));
                 }
             }
             else
@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         /// <param name="points">List if GmPoints</param>
         /// <param name="errorDisplay">Message display type for errors that can occurs</param>
         /// <returns></returns>
-        public static bool TryCreateOrFindPointsFromIronPythonList(object list, bool crossLink, out List<GmPoint> points, MessageDisplayType errorDisplay = MessageDisplayType.LogAndDisplay)
+        public static bool TryCreateOrFindPointsFromIronPythonList(object list, bool crossLink, out List<GmPoint> points, MessageDisplayType errorDisplay = (MessageDisplayType.MLCenter | MessageDisplayType.Box))
         {
             points = null;
             // The all-items keyword returns every stored point, without going through crossLink.
@@ -569,7 +569,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             {
                 parameters = null;
                 TemplateParameter<Plugin> parameter;
-                if (!FindHelper.TryFindEntity(groupParameterName, inputParameters, out parameter, MessageDisplayType.LogAndDisplay))
+                if (!FindHelper.TryFindEntity(groupParameterName, inputParameters, out parameter, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }
@@ -583,7 +583,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                 }
                 else
                 {
-                    RegularMessages.ErrorNotTypeOf(groupParameterName, typeof(GroupTemplateParameter<Plugin>).ToString(), MessageDisplayType.LogAndDisplay);
+                    RegularMessages.ErrorNotTypeOf(groupParameterName, typeof(GroupTemplateParameter<Plugin>).ToString(), (MessageDisplayType.MLCenter | MessageDisplayType.Box));
                     return false;
                 }
             }
@@ -693,12 +693,12 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                 int[] ids;
                 // A non-string value must be a list of IDs. If the conversion or the lookup fails,
                 // geometry stays null and the method returns false.
-                if (ConvertHelper.TryIronPythonListToStandardArray(value, out ids, MessageDisplayType.LogAndDisplay))
+                if (ConvertHelper.TryIronPythonListToStandardArray(value, out ids, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     if (typeof(GmPoint).IsAssignableFrom(typeof(T)))
                     {
                         List<GmPoint> points;
-                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmPoints, out points, MessageDisplayType.LogAndDisplay))
+                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmPoints, out points, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                         {
                             geometry = points.OfType<T>().ToList();
                         }
@@ -706,7 +706,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     else if (typeof(GmCurve).IsAssignableFrom(typeof(T)))
                     {
                         List<GmCurve> curves;
-                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmCurves, out curves, MessageDisplayType.LogAndDisplay))
+                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmCurves, out curves, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                         {
                             geometry = curves.OfType<T>().ToList();
                         }
@@ -714,7 +714,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     else if (typeof(GmSurface).IsAssignableFrom(typeof(T)))
                     {
                         List<GmSurface> surfaces;
-                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out surfaces, MessageDisplayType.LogAndDisplay))
+                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out surfaces, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                         {
                             geometry = surfaces.OfType<T>().ToList();
                         }
@@ -722,7 +722,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     else if (typeof(GmSolid).IsAssignableFrom(typeof(T)))
                     {
                         List<GmSolid> solids;
-                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSolids, out solids, MessageDisplayType.LogAndDisplay))
+                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSolids, out solids, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                         {
                             geometry = solids.OfType<T>().ToList();
                         }
@@ -730,7 +730,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     else if (typeof(GmInterface2d).IsAssignableFrom(typeof(T)))
                     {
                         List<GmInterface2d> interfaces;
-                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmInterfaces2d, out interfaces, MessageDisplayType.LogAndDisplay))
+                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmInterfaces2d, out interfaces, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                         {
                             geometry = interfaces.OfType<T>().ToList();
                         }
@@ -738,7 +738,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     else if (typeof(GmInterface3d).IsAssignableFrom(typeof(T)))
                     {
                         List<GmInterface3d> interfaces3d;
-                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmInterfaces3d, out interfaces3d, MessageDisplayType.LogAndDisplay))
+                        if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmInterfaces3d, out interfaces3d, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                         {
                             geometry = interfaces3d.OfType<T>().ToList();
                         }

@@ -897,7 +897,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             // Automatic name
             var attribute = element.Attribute("AutomaticName");
             if (attribute != null
-                && ParserHelper.TryParse(attribute.Value, out bool automaticName, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParse(attribute.Value, out bool automaticName, MessageDisplayType.Box))
             {
                 _automaticName = automaticName;
             }
@@ -905,35 +905,35 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             // Color
             attribute = element.Attribute("Color");
             if (attribute != null
-                && ParserHelper.TryParse(attribute.Value, out Color color, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParse(attribute.Value, out Color color, MessageDisplayType.Box))
             {
                 _color = color;
             }
 
             attribute = element.Attribute("Points");
             if (attribute != null
-                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] pointIds, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] pointIds, MessageDisplayType.Box))
             {
                 _pointLinkIds = pointIds;
             }
 
             attribute = element.Attribute("Curves");
             if (attribute != null
-                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] curveIds, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] curveIds, MessageDisplayType.Box))
             {
                 _curveLinkIds = curveIds;
             }
 
             attribute = element.Attribute("Surfaces");
             if (attribute != null
-                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] surfaceIds, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] surfaceIds, MessageDisplayType.Box))
             {
                 _surfaceLinkIds = surfaceIds;
             }
 
             attribute = element.Attribute("Solids");
             if (attribute != null
-                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] solidIds, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] solidIds, MessageDisplayType.Box))
             {
                 _solidLinkIds = solidIds;
             }
@@ -953,7 +953,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         {
             ActiveState.FEMeshParams = this;
 
-            if (FindHelper.TryFindEntities(_pointLinkIds, Data.Storage.DataCenter.Instance.GmPoints, out var pointList, MessageDisplayType.MessageBox))
+            if (FindHelper.TryFindEntities(_pointLinkIds, Data.Storage.DataCenter.Instance.GmPoints, out var pointList, MessageDisplayType.Box))
             {
                 // A new set is assigned instead of filling the old one. Any earlier Points
                 // enumerator from GeometryEntities is then left reading the old set.
@@ -964,7 +964,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                 _points.Clear();
             }
 
-            if (FindHelper.TryFindEntities(_curveLinkIds, Data.Storage.DataCenter.Instance.GmCurves, out var curveList, MessageDisplayType.MessageBox))
+            if (FindHelper.TryFindEntities(_curveLinkIds, Data.Storage.DataCenter.Instance.GmCurves, out var curveList, MessageDisplayType.Box))
             {
                 _curves = new HashSet<AtenaStudio.Preprocessor.Data.GeometricModel.GmCurve>(curveList.Where(c => FEMeshParamsConstants.GeometryAssignPredicate(c)));
             }
@@ -973,7 +973,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                 _curves.Clear();
             }
 
-            if (FindHelper.TryFindEntities(_surfaceLinkIds, Data.Storage.DataCenter.Instance.GmSurfaces, out var surfaceList, MessageDisplayType.MessageBox))
+            if (FindHelper.TryFindEntities(_surfaceLinkIds, Data.Storage.DataCenter.Instance.GmSurfaces, out var surfaceList, MessageDisplayType.Box))
             {
                 _surfaces = new HashSet<AtenaStudio.Preprocessor.Data.GeometricModel.GmSurface>(surfaceList.Where(s => FEMeshParamsConstants.GeometryAssignPredicate(s)));
             }
@@ -982,7 +982,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                 _surfaces.Clear();
             }
 
-            if (FindHelper.TryFindEntities(_solidLinkIds, Data.Storage.DataCenter.Instance.GmSolids, out var solidList, MessageDisplayType.MessageBox))
+            if (FindHelper.TryFindEntities(_solidLinkIds, Data.Storage.DataCenter.Instance.GmSolids, out var solidList, MessageDisplayType.Box))
             {
                 _solids = new HashSet<AtenaStudio.Preprocessor.Data.GeometricModel.GmSolid>(solidList.Where(s => FEMeshParamsConstants.GeometryAssignPredicate(s)));
             }

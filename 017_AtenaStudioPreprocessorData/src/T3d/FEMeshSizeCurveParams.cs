@@ -157,7 +157,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 			var xAttribute = element.Attribute("Density");
 			// A missing or unparsable attribute leaves the current value in place; parse failures
 			// go to the log only.
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double density, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double density, MessageDisplayType.MLCenter, true))
 			{
 				// This goes through the property setter, unlike the surface and solid sets that
 				// assign the fields directly.
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 			}
 
 			xAttribute = element.Attribute("Count");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out int count, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out int count, MessageDisplayType.MLCenter, true))
 			{
 				Count = count;
 			}

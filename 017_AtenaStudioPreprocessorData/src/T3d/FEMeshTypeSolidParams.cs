@@ -198,49 +198,49 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 			base.DeserializeFrom(element);
 
 			var xAttribute = element.Attribute("SelectedGeometryType");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out ElementGeometryType geometryType, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out ElementGeometryType geometryType, MessageDisplayType.MLCenter, true))
 			{
 				_selectedGeometryType = geometryType;
 			}
 
 			xAttribute = element.Attribute("Hexa");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out bool hexa, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out bool hexa, MessageDisplayType.MLCenter, true))
 			{
 				_hexa = hexa;
 			}
 
 			xAttribute = element.Attribute("IsoDir1X");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir1X, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir1X, MessageDisplayType.MLCenter, true))
 			{
 				_isoDir1X = isoDir1X;
 			}
 
 			xAttribute = element.Attribute("IsoDir1Y");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir1Y, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir1Y, MessageDisplayType.MLCenter, true))
 			{
 				_isoDir1Y = isoDir1Y;
 			}
 
 			xAttribute = element.Attribute("IsoDir1Z");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir1Z, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir1Z, MessageDisplayType.MLCenter, true))
 			{
 				_isoDir1Z = isoDir1Z;
 			}
 
 			xAttribute = element.Attribute("IsoDir2X");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir2X, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir2X, MessageDisplayType.MLCenter, true))
 			{
 				_isoDir2X = isoDir2X;
 			}
 
 			xAttribute = element.Attribute("IsoDir2Y");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir2Y, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir2Y, MessageDisplayType.MLCenter, true))
 			{
 				_isoDir2Y = isoDir2Y;
 			}
 
 			xAttribute = element.Attribute("IsoDir2Z");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir2Z, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDir2Z, MessageDisplayType.MLCenter, true))
 			{
 				_isoDir2Z = isoDir2Z;
 			}

@@ -259,61 +259,61 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 			base.DeserializeFrom(element);
 
 			var xAttribute = element.Attribute("Quad");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out bool quad, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out bool quad, MessageDisplayType.MLCenter, true))
 			{
 				_quad = quad;
 			}
 
 			xAttribute = element.Attribute("IsUsedDiagonal");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out bool isUsedDiagonal, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out bool isUsedDiagonal, MessageDisplayType.MLCenter, true))
 			{
 				_isUsedDiagonal = isUsedDiagonal;
 			}
 
 			xAttribute = element.Attribute("DiagonalDefinition");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out FEMeshDiagonalDefinition diagonalDefinition, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out FEMeshDiagonalDefinition diagonalDefinition, MessageDisplayType.MLCenter, true))
 			{
 				_diagonalDefinition = diagonalDefinition;
 			}
 
 			xAttribute = element.Attribute("DiagonalPointX");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double diagonalPointX, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double diagonalPointX, MessageDisplayType.MLCenter, true))
 			{
 				_diagonalPointX = diagonalPointX;
 			}
 
 			xAttribute = element.Attribute("DiagonalPointY");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double diagonalPointY, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double diagonalPointY, MessageDisplayType.MLCenter, true))
 			{
 				_diagonalPointY = diagonalPointY;
 			}
 
 			xAttribute = element.Attribute("DiagonalPointZ");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double diagonalPointZ, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double diagonalPointZ, MessageDisplayType.MLCenter, true))
 			{
 				_diagonalPointZ = diagonalPointZ;
 			}
 
 			xAttribute = element.Attribute("IsoTriaQuad");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out FEMeshTriaQuadDefinition isoTriaQuad, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out FEMeshTriaQuadDefinition isoTriaQuad, MessageDisplayType.MLCenter, true))
 			{
 				_isoTriaQuad = isoTriaQuad;
 			}
 
 			xAttribute = element.Attribute("IsoDirX");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDirX, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDirX, MessageDisplayType.MLCenter, true))
 			{
 				_isoDirX = isoDirX;
 			}
 
 			xAttribute = element.Attribute("IsoDirY");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDirY, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDirY, MessageDisplayType.MLCenter, true))
 			{
 				_isoDirY = isoDirY;
 			}
 
 			xAttribute = element.Attribute("IsoDirZ");
-			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDirZ, MessageDisplayType.Log, true))
+			if (xAttribute is not null && ParserHelper.TryParse(xAttribute.Value, out double isoDirZ, MessageDisplayType.MLCenter, true))
 			{
 				_isoDirZ = isoDirZ;
 			}

@@ -250,57 +250,57 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             bool parsedBoolean;
             // A value that fails to parse is passed on with SaveMessage handling and leaves the
             // default from SetDefault unchanged.
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.SilentMode.Value = parsedBoolean;
 
             attribute = element.Attribute("SuppressWarnings");
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.SuppressWarnings.Value = parsedBoolean;
 
             attribute = element.Attribute("IncludeVirtualEntities");
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.IncludeVirtualEntities.Value = parsedBoolean;
 
             attribute = element.Attribute("EnableCurvatureViolation");
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.EnableCurvatureViolation.Value = parsedBoolean;
 
             attribute = element.Attribute("BoundaryConforming");
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.BoundaryConforming.Value = parsedBoolean;
 
             attribute = element.Attribute("DisableDefaultDesignation");
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.DisableDefaultDesignation.Value = parsedBoolean;
 
             attribute = element.Attribute("DisableNodalSmoothing");
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.DisableNodalSmoothing.Value = parsedBoolean;
 
             attribute = element.Attribute("DisableQuadAndHexa");
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.DisableQuadAndHexa.Value = parsedBoolean;
 
             attribute = element.Attribute("IncludeReinforcements");
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.IncludeReinforcements.Value = parsedBoolean;
 
             attribute = element.Attribute("EnableConvexityCheck");
-            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<bool>(attribute.Value, out parsedBoolean, MessageDisplayType.MLCenter, true)))
                 this.EnableConvexityCheck.Value = parsedBoolean;
 
             attribute = element.Attribute("ElementDegree");
             int parsedInteger;
             // Reading a value from the file also enables the option, even when it was disabled by
             // default.
-            if ((attribute != null) && (ParserHelper.TryParse<int>(attribute.Value, out parsedInteger, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<int>(attribute.Value, out parsedInteger, MessageDisplayType.MLCenter, true)))
             {
                 this.ElementDegree.Value = parsedInteger;
                 this.ElementDegree.IsEnabled = true;
             }
 
             attribute = element.Attribute("MidNodesConflict");
-            if ((attribute != null) && (ParserHelper.TryParse<int>(attribute.Value, out parsedInteger, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<int>(attribute.Value, out parsedInteger, MessageDisplayType.MLCenter, true)))
             {
                 this.MidNodesConflict.Value = parsedInteger;
                 this.MidNodesConflict.IsEnabled = true;
@@ -308,49 +308,49 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 
             attribute = element.Attribute("DefaultMeshSize");
             double parsedDouble;
-            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.MLCenter, true)))
             {
                 this.DefaultMeshSize.Value = parsedDouble;
                 this.DefaultMeshSize.IsEnabled = true;
             }
 
             attribute = element.Attribute("UniformMeshSize");
-            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.MLCenter, true)))
             {
                 this.UniformMeshSize.Value = parsedDouble;
                 this.UniformMeshSize.IsEnabled = true;
             }
 
             attribute = element.Attribute("DefaultCurvatureRate");
-            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.MLCenter, true)))
             {
                 this.DefaultCurvatureRate.Value = parsedDouble;
                 this.DefaultCurvatureRate.IsEnabled = true;
             }
 
             attribute = element.Attribute("CurvatureRateMultFactor");
-            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.MLCenter, true)))
             {
                 this.CurvatureRateMultFactor.Value = parsedDouble;
                 this.CurvatureRateMultFactor.IsEnabled = true;
             }
 
             attribute = element.Attribute("DefaultCurveDensity");
-            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.MLCenter, true)))
             {
                 this.DefaultCurveDensity.Value = parsedDouble;
                 this.DefaultCurveDensity.IsEnabled = true;
             }
 
             attribute = element.Attribute("MeshSizeMultFactor");
-            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.MLCenter, true)))
             {
                 this.MeshSizeMultFactor.Value = parsedDouble;
                 this.MeshSizeMultFactor.IsEnabled = true;
             }
 
             attribute = element.Attribute("UserDefinedEpsilon");
-            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<double>(attribute.Value, out parsedDouble, MessageDisplayType.MLCenter, true)))
             {
                 this.UserDefinedEpsilon.Value = parsedDouble;
                 this.UserDefinedEpsilon.IsEnabled = true;
@@ -365,16 +365,16 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             attribute = element.Attribute("Weighting");
             // Any integer that parses is taken as the flag value, with no check here against the
             // defined flags.
-            if ((attribute != null) && (ParserHelper.TryParse<int>(attribute.Value, out parsedInteger, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<int>(attribute.Value, out parsedInteger, MessageDisplayType.MLCenter, true)))
                 this.Weighting.IntValue = parsedInteger;
 
             attribute = element.Attribute("MeshQualityReport");
-            if ((attribute != null) && (ParserHelper.TryParse<int>(attribute.Value, out parsedInteger, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<int>(attribute.Value, out parsedInteger, MessageDisplayType.MLCenter, true)))
                 this.MeshQualityReport.IntValue = parsedInteger;
 
             attribute = element.Attribute("GeometryFilter");
             T3dGeometryFilter t3dFilter;
-            if ((attribute != null) && (ParserHelper.TryParse<T3dGeometryFilter>(attribute.Value, out t3dFilter, MessageDisplayType.SaveMessage, true)))
+            if ((attribute != null) && (ParserHelper.TryParse<T3dGeometryFilter>(attribute.Value, out t3dFilter, MessageDisplayType.MLCenter, true)))
                 GeometryFilter = t3dFilter;
 
             // End deserializing

@@ -249,7 +249,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             TemplateParameter<T> parameter;
 
             // TryFindEntity reports the failure through a message before this method returns null.
-            return !FindHelper.TryFindEntity(parameterName, linkedItemItems.Parameters, out parameter, Messaging.MessageDisplayType.Message) ? null : parameter;
+            return !FindHelper.TryFindEntity(parameterName, linkedItemItems.Parameters, out parameter, Messaging.MessageDisplayType.MLCenter) ? null : parameter;
         }
 
         public override string GetValueToInp()
@@ -497,7 +497,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             // ValuesCount only sets up placeholder cells, each filled with the first available
             // entity. Available items depend on Prototypes, so deserializeCommon has to run before
             // this step.
-            if (attribute != null && attribute.Value.TryParse(out int count, Messaging.MessageDisplayType.Message, true))
+            if (attribute != null && attribute.Value.TryParse(out int count, Messaging.MessageDisplayType.MLCenter, true))
             {
                 parameter.GridValues = new List<GridTemplateCell<T>>();
                 IProjectEntity sampleValue = parameter.AvailableLinkedItems.FirstOrDefault();
@@ -535,7 +535,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             deserializeCommon(element, parameter);
 
             XAttribute attribute = element.Attribute("LinkedItem"); // in case this was a parameter
-            if (attribute != null && attribute.Value.TryParse(out int linkId, Messaging.MessageDisplayType.Message, true))
+            if (attribute != null && attribute.Value.TryParse(out int linkId, Messaging.MessageDisplayType.MLCenter, true))
             {
                 // link the parameter later, it requires all parameters and project items loaded to be able find linking components
                 parameter.linkedItemLinkId = linkId;
@@ -569,7 +569,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 {
                     if (linkedItemLinkName != null)
                     {
-                        if (FindHelper.TryFindEntity(linkedItemLinkName, DataCenter.Instance.Materials, out Material item, Messaging.MessageDisplayType.Message))
+                        if (FindHelper.TryFindEntity(linkedItemLinkName, DataCenter.Instance.Materials, out Material item, Messaging.MessageDisplayType.MLCenter))
                             linkedItem = item;
                     }
                 }

@@ -488,7 +488,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 		public double CreateGlobalValue()
         {
             string realValue = Value.ToInvariantString();
-            ExpressionObject expressionObject = new ExpressionObject(realValue, MessageDisplayType.Warning);
+            ExpressionObject expressionObject = new ExpressionObject(realValue, MessageDisplayType.MLCenter);
             GlobalParameter globalParameter = new GlobalParameter(Name, expressionObject, Unit);
             // Avoid overwriting
             if(!DataCenter.Instance.GlobalParameters.ExistsParameterName(Name))

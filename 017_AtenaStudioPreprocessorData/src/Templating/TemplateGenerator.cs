@@ -283,7 +283,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             TemplateGenerator<T> templateGenerator = template.Clone(parentObject);
             xAttribute = element.Attribute((XName) "IsModified");
             bool isModified;
-            if (xAttribute != null && ParserHelper.TryParse<bool>(xAttribute.Value, out isModified, MessageDisplayType.NoDisplay, true))
+            if (xAttribute != null && ParserHelper.TryParse<bool>(xAttribute.Value, out isModified, MessageDisplayType.None, true))
               templateGenerator.IsModified = isModified;
             templateGenerator.SubName = subName;
             foreach (XElement current in element.Elements())
@@ -323,21 +323,21 @@ namespace AtenaStudio.Preprocessor.Data.Templating
               templateGenerator.SubName = xAttribute.Value;
             xAttribute = element.Attribute((XName) "DialogWidth");
             int dialogWidth;
-            if (xAttribute != null && ParserHelper.TryParse<int>(xAttribute.Value, out dialogWidth, MessageDisplayType.NoDisplay, true))
+            if (xAttribute != null && ParserHelper.TryParse<int>(xAttribute.Value, out dialogWidth, MessageDisplayType.None, true))
               templateGenerator.DialogWidth = new int?(dialogWidth);
             xAttribute = element.Attribute((XName) "DialogHeight");
             int dialogHeight;
-            if (xAttribute != null && ParserHelper.TryParse<int>(xAttribute.Value, out dialogHeight, MessageDisplayType.NoDisplay, true))
+            if (xAttribute != null && ParserHelper.TryParse<int>(xAttribute.Value, out dialogHeight, MessageDisplayType.None, true))
               templateGenerator.DialogHeight = new int?(dialogHeight);
             xAttribute = element.Attribute((XName) "DisplayPriority");
             int displayPriority;
             // DisplayOrder is read after DisplayPriority, so if both attributes are present,
             // DisplayOrder wins.
-            if (xAttribute != null && ParserHelper.TryParse<int>(xAttribute.Value, out displayPriority, MessageDisplayType.NoDisplay, true))
+            if (xAttribute != null && ParserHelper.TryParse<int>(xAttribute.Value, out displayPriority, MessageDisplayType.None, true))
               templateGenerator.DisplayPriority = displayPriority;
             xAttribute = element.Attribute((XName) "DisplayOrder");
             int displayOrder;
-            if (xAttribute != null && ParserHelper.TryParse<int>(xAttribute.Value, out displayOrder, MessageDisplayType.NoDisplay, true))
+            if (xAttribute != null && ParserHelper.TryParse<int>(xAttribute.Value, out displayOrder, MessageDisplayType.None, true))
               templateGenerator.DisplayOrder = displayOrder;
             XElement generateElement = element.Element((XName) "GeneratePython");
             // Leading whitespace is trimmed, presumably so the Python still parses after XML

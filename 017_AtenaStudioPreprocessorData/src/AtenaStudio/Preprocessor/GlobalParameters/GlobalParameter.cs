@@ -132,7 +132,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
             _isValid = parameter.IsValid;
 
             // others...
-            _expressionObject = new ExpressionObject(parameter.ExpressionObject.Expression, MessageDisplayType.PopupWindow);
+            _expressionObject = new ExpressionObject(parameter.ExpressionObject.Expression, MessageDisplayType.Box);
             _expressionObject.ResultWasSet += Expression_ResultWasSet;
             this.Unit = parameter.Unit;
             
@@ -640,7 +640,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
         public void UpdateExpressionResults()
         {
             // Recomputing fires ResultWasSet, which in turn updates the registered entities.
-            IsValid = ExpressionObject.TryComputeExpression(MessageDisplayType.PopupWindow ,false);
+            IsValid = ExpressionObject.TryComputeExpression(MessageDisplayType.Box ,false);
         }
         #endregion
     }

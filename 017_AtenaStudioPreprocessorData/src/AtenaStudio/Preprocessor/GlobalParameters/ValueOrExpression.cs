@@ -226,7 +226,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
         {
             // A coordinate that parses as a number is a plain value; anything else is read as a
             // formula.
-            if(ParserHelper.TryParse(coordinate, out double value, MessageDisplayType.PopupWindow, false))
+            if(ParserHelper.TryParse(coordinate, out double value, MessageDisplayType.Box, false))
             {
                 _value = value;
                 _expressionObject = null;
@@ -289,7 +289,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
                     exp += exp2.Value.ToInvariantString();
                 }
 
-                return new ValueOrExpression( 0, new ExpressionObject(exp, MessageDisplayType.PopupWindow));
+                return new ValueOrExpression( 0, new ExpressionObject(exp, MessageDisplayType.Box));
             }
         }
         /// <summary>
@@ -306,9 +306,9 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
             {
                 string exp = exp1.ExpressionObject.Expression;
                 
-                ValueOrExpression X = new ValueOrExpression(0, direction.X == 0 ? null : new ExpressionObject("(" + exp + ")*(" + direction.X.ToInvariantString() + ")",MessageDisplayType.PopupWindow));
-                ValueOrExpression Y = new ValueOrExpression(0, direction.Y == 0 ? null : new ExpressionObject("(" + exp + ")*(" + direction.Y.ToInvariantString() + ")", MessageDisplayType.PopupWindow));
-                ValueOrExpression Z = new ValueOrExpression(0, direction.Z == 0 ? null : new ExpressionObject("(" + exp + ")*(" + direction.Z.ToInvariantString() + ")", MessageDisplayType.PopupWindow));
+                ValueOrExpression X = new ValueOrExpression(0, direction.X == 0 ? null : new ExpressionObject("(" + exp + ")*(" + direction.X.ToInvariantString() + ")",MessageDisplayType.Box));
+                ValueOrExpression Y = new ValueOrExpression(0, direction.Y == 0 ? null : new ExpressionObject("(" + exp + ")*(" + direction.Y.ToInvariantString() + ")", MessageDisplayType.Box));
+                ValueOrExpression Z = new ValueOrExpression(0, direction.Z == 0 ? null : new ExpressionObject("(" + exp + ")*(" + direction.Z.ToInvariantString() + ")", MessageDisplayType.Box));
 
                 return new LocationValuesOrExpressions(X, Y, Z);
             }

@@ -324,12 +324,12 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
         /// </summary>
         public static ExpressionObject DeserializeFromProject(XElement element, string expression)
         {
-            if (!CheckExpressionValidity(expression, MessageDisplayType.LogAndBalloon))
+            if (!CheckExpressionValidity(expression, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
             {
                 return null;
             }
 
-            if (!TryFindParameterNamesInExpression(expression, out var includedParameterNames, MessageDisplayType.LogAndBalloon))
+            if (!TryFindParameterNamesInExpression(expression, out var includedParameterNames, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
             {
                 return null;
             }
@@ -338,7 +338,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
             expressionObject._includedParametersLinkNames = includedParameterNames.ToArray();
             expressionObject._expression = expression;
             // A failed computation does not return null. It gives an object with IsValid false.
-            expressionObject.IsValid = expressionObject.TryComputeExpression(MessageDisplayType.LogAndBalloon);
+            expressionObject.IsValid = expressionObject.TryComputeExpression((MessageDisplayType.MLCenter | MessageDisplayType.Box));
             return expressionObject;
         }
 
@@ -362,7 +362,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
             {
                 // If any name cannot be resolved, the object is marked invalid.
                 if (!FindHelper.TryFindEntities(_includedParametersLinkNames,
-                    DataCenter.Instance.GlobalParameters, out _includedParameters, MessageDisplayType.LogAndBalloon))
+                    DataCenter.Instance.GlobalParameters, out _includedParameters, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     IsValid = false;
                     return;

@@ -195,7 +195,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         public void AddRecord(double horiz, IronPython.Runtime.PythonList vertValues)
         {
             if (ConvertHelper.TryIronPythonListToStandardArray(vertValues, out double[] verts, 
-                MessageDisplayType.AlertMessage))
+                MessageDisplayType.Box))
             {
                 function.AddRecord(horiz, verts);
             }
@@ -210,9 +210,9 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             IronPython.Runtime.PythonList vertUnits)
         {
             bool success1 = ConvertHelper.TryIronPythonListToStandardArray(vertValues, out double[] valuesArray,
-                MessageDisplayType.AlertMessage);
+                MessageDisplayType.Box);
             bool success3 = ConvertHelper.TryIronPythonListToStandardArray(vertUnits, out string[] unitsArray,
-                MessageDisplayType.AlertMessage);
+                MessageDisplayType.Box);
             // The record is added only when both the values and the units convert; if either
             // fails, nothing changes.
             if (success1 && success3)
@@ -408,7 +408,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             DeserializeCommon(element, parameter);
             XAttribute enabled = element.Attribute("OnlyEditable");
             if ((enabled != null) && ParserHelper.TryParse(enabled.Value, out bool value,
-                MessageDisplayType.AlertMessage, true))
+                MessageDisplayType.Box, true))
             {
                 parameter._onlyEditable = value;
             }
@@ -442,7 +442,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             // Deserialize function
             XAttribute attribute = element.Attribute("Function");
             if ((attribute != null) &&
-                ParserHelper.TryParse(attribute.Value, out int functionId, MessageDisplayType.AlertMessage, true))
+                ParserHelper.TryParse(attribute.Value, out int functionId, MessageDisplayType.Box, true))
             {
                 parameter.functionLinkId = functionId;
             }
@@ -456,7 +456,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         public void Link()
         {
             if (FindHelper.TryFindEntity(functionLinkId, DataCenter.Instance.AmFunctions, out AmFunction function,
-                MessageDisplayType.AlertMessage))
+                MessageDisplayType.Box))
             {
                 this.function = function;
                 if (function.IsMultipliedByConstant && (ParentObject is Material))

@@ -93,15 +93,15 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         private static void deserializeCommon(XElement element, GridViewParameter<T> parameter)
         {
             var attr = element.Attribute("ColumnsCount");
-            if (attr != null && ParserHelper.TryParse(attr.Value, out int columnsCount, MessageDisplayType.NoMessage))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out int columnsCount, MessageDisplayType.None))
                 parameter.ColumnsCount = columnsCount;
 
             attr = element.Attribute("RowsCount");
-            if (attr != null && ParserHelper.TryParse(attr.Value, out int rowsCount, MessageDisplayType.NoMessage))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out int rowsCount, MessageDisplayType.None))
                 parameter.RowsCount = rowsCount;
 
             attr = element.Attribute("ColumnsHeaders");
-            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out string[] columnsHeaders, MessageDisplayType.NoMessage))
+            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out string[] columnsHeaders, MessageDisplayType.None))
             {
                 parameter.ColumnsHeaders = columnsHeaders;
                 // A header list overrides any ColumnsCount read above, so the count always equals
@@ -110,7 +110,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             }
 
             attr = element.Attribute("RowsHeaders");
-            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out string[] rowsHeaders, MessageDisplayType.NoMessage))
+            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out string[] rowsHeaders, MessageDisplayType.None))
             {
                 parameter.RowsHeaders = rowsHeaders;
                 // Same rule for rows: RowsHeaders wins over RowsCount, so the row count matches
@@ -119,7 +119,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             }
 
             attr = element.Attribute("ShowGridLines");
-            if (attr != null && ParserHelper.TryParse(attr.Value, out bool showGridLines, MessageDisplayType.NoMessage))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out bool showGridLines, MessageDisplayType.None))
                 parameter.ShowGridLines = showGridLines;
         }
 

@@ -168,7 +168,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             // Anything whose invariant text does not parse as an int is ignored and Value stays as
             // it was.
-            if (ParserHelper.TryParse(value.ToInvariantString(), out int val, MessageDisplayType.NoMessage))
+            if (ParserHelper.TryParse(value.ToInvariantString(), out int val, MessageDisplayType.None))
             {
                 Value = val;
                 RaisePropertyChanged(() => Value);
@@ -184,7 +184,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             {
                 GridValues[rowIndex].SetValue((int)value);
             }
-            else if (ParserHelper.TryParse(value.ToInvariantString(), out int val, MessageDisplayType.NoMessage))
+            else if (ParserHelper.TryParse(value.ToInvariantString(), out int val, MessageDisplayType.None))
             {
                 GridValues[rowIndex].SetValue(val);
             }
@@ -202,7 +202,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             // int there.
             int val = DefaultValue != null ? (int)DefaultValue : 0;
 
-            if (value != null && ParserHelper.TryParse(value.ToString(), out int val2, MessageDisplayType.NoMessage))
+            if (value != null && ParserHelper.TryParse(value.ToString(), out int val2, MessageDisplayType.None))
                 val = val2;
 
             GridValues.Insert(index, new GridTemplateCell<T>(this, val));
@@ -333,7 +333,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             // A parsable Values list replaces any existing grid cells and is then the only source
             // read; Value is read only when Values is absent or fails to parse.
             var attr = element.Attribute("Values");
-            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out int[] intVal, MessageDisplayType.NoMessage))
+            if (attr != null && ParserHelper.TryParseArraySeparatedByComma(attr.Value, out int[] intVal, MessageDisplayType.None))
             {
                 // A fresh list is built, so cells from an existing parameter are not kept.
                 parameter.GridValues = new List<GridTemplateCell<T>>(); 
@@ -344,7 +344,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             else
             {
                 attr = element.Attribute("Value");
-                if (attr != null && ParserHelper.TryParse(attr.Value, out int intVal1, MessageDisplayType.NoMessage))
+                if (attr != null && ParserHelper.TryParse(attr.Value, out int intVal1, MessageDisplayType.None))
                     parameter.Value = intVal1;
             }
 
@@ -354,7 +354,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 parameter.CollectionText = attr.Value;
 
             attr = element.Attribute("DefaultValue");
-            if (attr != null && ParserHelper.TryParse(attr.Value, out int v, MessageDisplayType.NoMessage))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out int v, MessageDisplayType.None))
                 parameter.DefaultValue = v;
         }
 
