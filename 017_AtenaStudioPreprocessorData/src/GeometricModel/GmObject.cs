@@ -595,7 +595,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		/// Every target gets the links through cross-linking setters, so the shared objects record
 		/// each target as well; conditions and monitors are added without a duplicate check.
 		/// </summary>
-		public virtual void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.ElementTypes | AssignItemsEnum.FEMesh | AssignItemsEnum.AnalyticalModel)
+		public virtual void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.ElementTypes | AssignItemsEnum.FEMeshParams | AssignItemsEnum.Analysis)
 		{
 			// Set links.
 			foreach (GmObject geometry in geometryToRecieve)
@@ -611,7 +611,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 				}
 
 				// Set analytical model.
-				if (assignItems.HasFlag(AssignItemsEnum.AnalyticalModel))
+				if (assignItems.HasFlag(AssignItemsEnum.Analysis))
 				{
 					// Set boundary conditions.
 					foreach (AmCondition condition in AmConditions)
@@ -639,7 +639,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 				}
 
 				// Set FE mesh.
-				if (assignItems.HasFlag(AssignItemsEnum.FEMesh))
+				if (assignItems.HasFlag(AssignItemsEnum.FEMeshParams))
 				{
 					// Set FE size parameters.
 					if (FEMeshSizeParams != null)

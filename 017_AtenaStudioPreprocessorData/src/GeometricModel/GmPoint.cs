@@ -778,14 +778,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
         }
         /// <summary>
-        /// The spring type is copied only when Selections is among the assigned items. Every
+        /// The spring type is copied only when Analysis is among the assigned items. Every
         /// receiving point gets the same spring type object.
         /// </summary>
-        public override void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.Selections | AssignItemsEnum.Loads | AssignItemsEnum.Sets)
+        public override void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.All)
         {
             base.CopyAllNonGeometryLinks(geometryToRecieve, stamp, assignItems);
 
-            if (assignItems.HasFlag(AssignItemsEnum.Selections))
+            if (assignItems.HasFlag(AssignItemsEnum.Analysis))
             {
                 if (SpringType != null)
                 {

@@ -552,7 +552,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             base.CopyAllNonGeometryLinks(geometryToRecieve, stamp, assignItems);
 
-            if (assignItems.HasFlag(AssignItemsEnum.FEMesh))
+            if (assignItems.HasFlag(AssignItemsEnum.FEMeshParams))
             {
                 if (SpringType != null)
                 {

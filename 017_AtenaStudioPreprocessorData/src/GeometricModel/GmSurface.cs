@@ -1099,11 +1099,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
         }
 
-        public override void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.ElementSetupAndSpringType | AssignItemsEnum.Property)
+        public override void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.All)
         {
             base.CopyAllNonGeometryLinks(geometryToRecieve, stamp, assignItems);
 
-            if (assignItems.HasFlag(AssignItemsEnum.ElementSetupAndSpringType) && SpringType != null)
+            if (assignItems.HasFlag(AssignItemsEnum.ElementTypes) && SpringType != null)
             {
                 foreach (var item in geometryToRecieve.OfType<GmSurface>())
                 {

@@ -1474,7 +1474,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                     // The settings are copied to the patches without geometry links, then cleared
                     // from the source before the source is removed.
-                    ruledSurface.CopyAllNonGeometryLinks(newSubSurfaces.OfType<GmObject>().ToList(), stamp, AssignItemsEnum.All ^ AssignItemsEnum.GeometryLinks);
+                    ruledSurface.CopyAllNonGeometryLinks(newSubSurfaces.OfType<GmObject>().ToList(), stamp, AssignItemsEnum.All);
                     ruledSurface.ClearAllNonGeometryLinks(stamp);
                 }
             }
@@ -1523,7 +1523,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                     ResolveLinksAfterSubdivision(interface2d, newInterfaces1d, null);
                     subdividedInterfaces2d.Add(interface2d);
-                    interface2d.CopyAllNonGeometryLinks(newInterfaces1d.OfType<GmObject>().ToList(), stamp, AssignItemsEnum.All ^ AssignItemsEnum.GeometryLinks);
+                    interface2d.CopyAllNonGeometryLinks(newInterfaces1d.OfType<GmObject>().ToList(), stamp, AssignItemsEnum.All);
                     interface2d.ClearAllNonGeometryLinks(stamp);
                 }
             }
