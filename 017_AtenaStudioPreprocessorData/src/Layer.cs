@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Data
         }
         /// <summary>
         /// Copy constructor used by CreateClone. Shallow shares the same geometry objects and tree
-        /// neighbours in new containers; ContentCopy keeps only the ids, so the clone has empty
+        /// neighbours in new containers; WithLinkIds keeps only the ids, so the clone has empty
         /// collections until Link resolves them; Ghost copies scalar state with no tree links and
         /// no geometry.
         /// </summary>
@@ -146,7 +146,7 @@ namespace AtenaStudio.Preprocessor.Data
 
             switch (cloneType)
             {
-                case CloneTypes.Shallow:
+                case CloneTypes.WithLinks:
                     _points = new Dictionary<int, GmPoint>(layer._points);
                     _curves = new Dictionary<int, GmCurve>(layer._curves);
                     _surfaces = new Dictionary<int, GmSurface>(layer._surfaces);
@@ -157,7 +157,7 @@ namespace AtenaStudio.Preprocessor.Data
                     _childNodes = new HashSet<Layer>(layer.ChildNodes);
                     return;
 
-                case CloneTypes.ContentCopy:
+                case CloneTypes.WithLinkIds:
                     _pointLinkIds = layer.Points.Keys.ToArray();
                     _curveLinkIds = layer.Curves.Keys.ToArray();
                     _surfaceLinkIds = layer.Surfaces.Keys.ToArray();
@@ -169,7 +169,7 @@ namespace AtenaStudio.Preprocessor.Data
                     _childNodeLinkIds = layer.ChildNodes.Select(c => c.Id).ToArray();
                     return;
 
-                case CloneTypes.Ghost:
+                case CloneTypes.WithoutLinks:
                     _parentNode = null;
                     _childNodes = new HashSet<Layer>();
                     return;
@@ -1097,7 +1097,7 @@ namespace AtenaStudio.Preprocessor.Data
             // While deserializing, membership is rebuilt by scanning each object's own Layer
             // reference, because the layer element written by Serialize carries no object id
             // lists; the stored link ids are used only outside deserialization, for example after
-            // a ContentCopy clone.
+            // a WithLinkIds clone.
             if (ActiveState.Deserializing)
             {
                 LoadGeometryCollectionsFromDatabase(false);

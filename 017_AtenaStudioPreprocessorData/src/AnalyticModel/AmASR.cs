@@ -167,11 +167,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // function).
             switch (cloneType)
             {
-                case CloneTypes.AllowUndoRedo:
-                case CloneTypes.DeepCopy:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     this.Function1 = asr.Function1;
                     break;
-                case CloneTypes.StoreAsLinkId:
+                case CloneTypes.WithLinkIds:
                     // A zero id will not match any function in Link, which then builds a fresh
                     // default time-mapping function.
                     _function1LinkId = (asr.Function1 != null) ? asr.Function1.Id : 0;

@@ -80,10 +80,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
       switch (cloneType)
       {
-        // Normal and WithIds share the same AmFunction instances with the source, so editing a
+        // WithLinks and WithoutLinks share the same AmFunction instances with the source, so editing a
         // function through the clone also changes it for the original.
-        case CloneTypes.Normal:
-        case CloneTypes.WithIds:
+        case CloneTypes.WithLinks:
+        case CloneTypes.WithoutLinks:
           Function1 = acceleration.Function1;
           Function2 = acceleration.Function2;
           Function3 = acceleration.Function3;

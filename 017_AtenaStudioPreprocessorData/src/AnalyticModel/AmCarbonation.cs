@@ -118,14 +118,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             // refers to the new condition and not to the source.
             GenerateCarbonationParameter = carbonation.GenerateCarbonationParameter.Clone(carbonation.GenerateCarbonationParameter.Name, this, null) as GeneratorTemplateParameter<AmCondition>;
 
-            // Only the All and All_WithNewId clone types share the source's function object. Any
+            // Only the WithLinks and WithoutLinks clone types share the source's function object. Any
             // other clone type keeps the function this constructor left in place.
             switch (cloneType) {
-                case CloneTypes.All:
-                case CloneTypes.All_WithNewId:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = carbonation.Function1;
                     break;
-                case CloneTypes.ReferenceClone:
+                case CloneTypes.WithLinkIds:
                     // A reference clone keeps only the function id, and Link resolves it later.
                     // The id is 0 when the source has no function.
                     _function1LinkId = carbonation.Function1 != null ? carbonation.Function1.Id : 0;

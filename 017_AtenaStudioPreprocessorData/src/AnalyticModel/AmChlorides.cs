@@ -101,15 +101,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch(cloneType)
             {
-                // ByReference and ShallowCopy share the same AmFunction instance, so editing the
+                // WithLinks and WithoutLinks share the same AmFunction instance, so editing the
                 // mapping function on one condition changes it on the other too.
-                case CloneTypes.ByReference:
-                case CloneTypes.ShallowCopy:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = chlorides.Function1;
                     break;
-                // ByValue stores only the function id and leaves Function1 to Link. An id of 0
+                // WithLinkIds stores only the function id and leaves Function1 to Link. An id of 0
                 // stands for no function, so Link then builds a fresh default mapping.
-                case CloneTypes.ByValue:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = (chlorides.Function1 != null) ? chlorides.Function1.Id : 0;
                     break;
             }

@@ -85,7 +85,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             SymbolType = condition.SymbolType;
             SubjectType = condition.SubjectType;
             ConditionType = condition.ConditionType;
-            // Every clone starts with no geometry. Only FullClone below copies the assignments.
+            // Every clone starts with no geometry. Only WithLinks below copies the assignments.
             _assignedGeometry = new List<GmObject>();
             CanAssignOnlyToSelection = condition.CanAssignOnlyToSelection;
 
@@ -100,14 +100,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
             {
-                case CloneTypes.FullClone:
+                case CloneTypes.WithLinks:
                     // ToList makes a separate list, so changing the clone's assignments leaves the
                     // source unchanged.
                     _assignedGeometry = condition.AssignedGeometry.ToList();
                     _loadCase = condition.LoadCase;
                     UpdateLinkIds();
                     break;
-                case CloneTypes.SerializatingClone:
+                case CloneTypes.WithLinkIds:
                     // A serializing clone keeps only ids, not references. An empty assignment
                     // gives null, which matches UpdateLinkIds and lets Serialize omit the
                     // attribute.
@@ -116,7 +116,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     // Load case id 0 stands for "no load case"; Link then resolves it to null.
                     _loadCaseLinkId = condition.LoadCase != null ? condition.LoadCase.Id : 0;
                     break;
-                case CloneTypes.ExportingClone:
+                case CloneTypes.WithoutLinks:
                     // An exporting clone keeps the load case but has no geometry, so its geometry
                     // link ids end up null.
                     _loadCase = condition.LoadCase;

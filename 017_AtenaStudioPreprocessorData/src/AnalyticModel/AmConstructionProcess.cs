@@ -309,7 +309,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
             {
-                case CloneTypes.Hard:
+                case CloneTypes.WithLinks:
                     // A hard clone shares the same macro element and geometry objects, but the
                     // geometry list itself is a new copy.
                     _macroElement = process.MacroElement;
@@ -317,8 +317,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     break;
 
-                case CloneTypes.SoftLink:
-                    // A SoftLink clone keeps only ids. It holds no macro element or geometry until
+                case CloneTypes.WithLinkIds:
+                    // A WithLinkIds clone keeps only ids. It holds no macro element or geometry until
                     // Link resolves them.
                     _macroElementSolidLinkId = (process.MacroElement != null) ? process.MacroElement.Id : 0;
                     _geometryLinkIds = (process.Geometry.Count() > 0) ? process.Geometry.Select(s => new Tuple<GmObjectType, int>(s.GmObjectType, s.Id)).ToArray() : null;
@@ -751,7 +751,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         public void UpdateLinkIds()
         {
-            // The ids are refreshed after every link change so that a SoftLink clone or a later
+            // The ids are refreshed after every link change so that a WithLinkIds clone or a later
             // Link call sees the current state. Empty geometry is stored as null, not as an empty
             // array.
             _macroElementSolidLinkId = (MacroElement != null) ? MacroElement.Id : 0;

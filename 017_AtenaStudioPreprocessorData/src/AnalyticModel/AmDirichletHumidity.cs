@@ -52,13 +52,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
             {
-                case CloneTypes.Uncontrolled:
-                case CloneTypes.Complete:
-                    // Uncontrolled and complete clones share the same AmFunction instance rather
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
+                    // WithLinks and WithoutLinks clones share the same AmFunction instance rather
                     // than copying it.
                     Function1 = humidity.Function1;
                     break;
-                case CloneTypes.Reference:
+                case CloneTypes.WithLinkIds:
                     // A reference clone keeps only the function id; Link must run later to resolve
                     // it to an AmFunction. An absent function stores 0.
                     _function1LinkId = humidity.Function1 is not null ? humidity.Function1.Id : 0;

@@ -55,15 +55,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             _dirichletTemperature = temperature.DirichletTemperature;
             DirichletTemperatureUnit = temperature.DirichletTemperatureUnit;
             _activateFunction1 = temperature.ActivateFunction1;
-            // Deep and CadImport clones share the source's function object. A Linked clone keeps
+            // WithLinks and WithoutLinks clones share the source's function object. A WithLinkIds clone keeps
             // only the id until Link runs.
             switch (cloneType)
             {
-                case CloneTypes.Deep:
-                case CloneTypes.CadImport:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = temperature.Function1;
                     break;
-                case CloneTypes.Linked:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = temperature.Function1 != null ? temperature.Function1.Id : 0;
                     break;
             }

@@ -82,10 +82,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
             {
-                case CloneTypes.CopyPaste:
-                // CopyPaste and BasicCopy share the source's function objects, so editing a
+                case CloneTypes.WithLinks:
+                // WithLinks and WithoutLinks share the source's function objects, so editing a
                 // function through either condition changes both.
-                case CloneTypes.BasicCopy:
+                case CloneTypes.WithoutLinks:
                     Function1 = displacement.Function1;
                     Function2 = displacement.Function2;
                     Function3 = displacement.Function3;
@@ -93,7 +93,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // A Project clone keeps only the function ids; the references stay null until
                 // Link() resolves them against DataCenter.Instance.AmFunctions. A missing source
                 // function is stored as id 0.
-                case CloneTypes.Project:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = displacement.Function1?.Id ?? 0;
                     _function2LinkId = displacement.Function2?.Id ?? 0;
                     _function3LinkId = displacement.Function3?.Id ?? 0;

@@ -66,11 +66,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 			switch (cloneType)
 			{
-				case CloneTypes.DeepCopy:
-				case CloneTypes.Backup:
+				case CloneTypes.WithLinks:
+				case CloneTypes.WithoutLinks:
 					Function1 = fireBoundary.Function1;
 					break;
-				case CloneTypes.Link:
+				case CloneTypes.WithLinkIds:
 					// A linked clone stores only the function id and picks up the object again in
 					// Link; deep copies and backups share the same function instance.
 					_function1LinkId = fireBoundary.Function1?.Id ?? 0;

@@ -42,7 +42,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         }
 
         /// <summary>
-        /// Copy constructor used by CreateClone. Under SaveIds the function is not shared but kept
+        /// Copy constructor used by CreateClone. Under WithLinkIds the function is not shared but kept
         /// as an id, so Link must run later to resolve it; other clone types share the same
         /// AmFunction instance.
         /// </summary>
@@ -56,11 +56,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
             {
-                case CloneTypes.AllValues:
-                case CloneTypes.OnlyGeometry: Function1 = internalTemperatureSource.Function1; break;
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks: Function1 = internalTemperatureSource.Function1; break;
                 // A missing function is stored as id 0; Link then finds no match and builds a
                 // fresh default function.
-                case CloneTypes.SaveIds: _function1LinkId = internalTemperatureSource.Function1 != null ? internalTemperatureSource.Function1.Id : 0; break;
+                case CloneTypes.WithLinkIds: _function1LinkId = internalTemperatureSource.Function1 != null ? internalTemperatureSource.Function1.Id : 0; break;
             }
 
         }
@@ -297,7 +297,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
         /// <summary>
         /// Refreshes the stored id from the current function, for example before cloning with
-        /// SaveIds or saving.
+        /// WithLinkIds or saving.
         /// </summary>
         public override void UpdateLinkIds()
         {

@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       #region Copy constructor
 
       /// <summary>
-      /// CloneType2All and CloneType0Msp share the source's parameters and functions. CloneType1Gui
+      /// WithLinks and WithoutLinks share the source's parameters and functions. WithLinkIds
       /// keeps only their ids, leaving the references null until Link resolves them; any other
       /// clone type copies neither. Child items are cloned and re-parented to this interval.
       /// </summary>
@@ -196,15 +196,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
          switch (cloneType)
          {
-            case CloneTypes.CloneType2All:
-            case CloneTypes.CloneType0Msp:
+            case CloneTypes.WithLinks:
+            case CloneTypes.WithoutLinks:
                _parameters = interval.Parameters;
                _functionForTime = interval.FunctionForTime;
                _functionForMultiplier = interval.FunctionForMultiplier;
                _functionForCycles = interval.FunctionForCycles;
                UpdateLinkIds();
                break;
-            case CloneTypes.CloneType1Gui:
+            case CloneTypes.WithLinkIds:
                // A null reference is stored as id 0.
                _parametersLinkId = interval.Parameters != null ? interval.Parameters.Id : 0;
                _functionForTimeLinkId = interval.FunctionForTime != null ? interval.FunctionForTime.Id : 0;

@@ -94,12 +94,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // id and needs Link to resolve it.
             switch (cloneType)
             {
-                case CloneTypes.Base:
-                case CloneTypes.Deep:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     _baseConstructionProcess = constructionProcess.BaseConstructionProcess;
                     break;
 
-                case CloneTypes.Reference:
+                case CloneTypes.WithLinkIds:
                     // A missing process is stored as link id 0.
                     _baseConstructionProcessLinkId = constructionProcess.BaseConstructionProcess != null ? constructionProcess.BaseConstructionProcess.Id : 0;
                     break;

@@ -92,13 +92,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // their ids for Link.
             switch (cloneType)
             {
-                case CloneTypes.Base:
-                case CloneTypes.Deep:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     _baseElementType = constructionProcess.BaseElementType;
                     _anotherElementType = constructionProcess.AnotherElementType;
                     break;
 
-                case CloneTypes.Reference:
+                case CloneTypes.WithLinkIds:
                     _baseElementTypeLinkId = constructionProcess.BaseElementType != null ? constructionProcess.BaseElementType.Id : 0;
                     _anotherElementTypeLinkId = constructionProcess.AnotherElementType != null ? constructionProcess.AnotherElementType.Id : 0;
                     break;

@@ -69,15 +69,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             _interval = loadCase.Interval;
             switch (cloneType)
             {
-                case CloneTypes.Full:
-                case CloneTypes.ForUndo:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     _loadCase = loadCase.LoadCase;
                     _function = loadCase.Function;
                     UpdateLinkIds();
                     return;
                 // Undo clones of this kind keep only link ids; the load case and function stay
                 // null until Link runs.
-                case CloneTypes.ForUndoLinkedOnly:
+                case CloneTypes.WithLinkIds:
                     _functionLinkId = loadCase.Function == null ? 0 : loadCase.Function.Id;
                     _loadCaseLinkId = loadCase.LoadCase == null ? 0 : loadCase.LoadCase.Id;
                     return;

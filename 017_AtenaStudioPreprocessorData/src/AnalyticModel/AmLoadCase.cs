@@ -157,14 +157,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 default:
                     break;
-                case CloneTypes.Normal:
+                case CloneTypes.WithLinks:
                     // A normal clone copies the list but shares the condition objects and the
                     // connected load case. The conditions themselves are not cloned.
                     _allConditions = loadCase.AllConditions.ToList();
                     _connectedLoadCase = loadCase.ConnectedLoadCase;
                     UpdateLinkIds();
                     break;
-                case CloneTypes.Template:
+                case CloneTypes.WithLinkIds:
                     // A template clone keeps only the ids. Link must run later to turn them back
                     // into objects.
                     _conditionLinkIds = loadCase.AllConditions.Select(c => c.Id).ToArray();
@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     break;
                 // With a new id, the clone has no conditions and no connection, so this clears the
                 // link ids to empty and 0.
-                case CloneTypes.NewId:
+                case CloneTypes.WithoutLinks:
                     UpdateLinkIds();
                     break;
             }

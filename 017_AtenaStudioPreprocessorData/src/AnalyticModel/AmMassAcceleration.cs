@@ -83,15 +83,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 // Real and file copies share the same AmFunction instances as the source rather
                 // than building new ones.
-                case CloneTypes.RealCopy:
-                case CloneTypes.FileCopy:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = massAcceleration.Function1;
                     Function2 = massAcceleration.Function2;
                     Function3 = massAcceleration.Function3;
                     break;
                 // A Link clone copies only the function ids, not the references; Function1..3 stay
                 // null until Link() resolves them against DataCenter.Instance.AmFunctions.
-                case CloneTypes.Link:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = ((massAcceleration.Function1 != null) ? massAcceleration.Function1.Id : 0);
                     _function2LinkId = ((massAcceleration.Function2 != null) ? massAcceleration.Function2.Id : 0);
                     _function3LinkId = ((massAcceleration.Function3 != null) ? massAcceleration.Function3.Id : 0);

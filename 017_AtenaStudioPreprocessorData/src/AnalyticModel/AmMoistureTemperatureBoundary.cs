@@ -151,18 +151,18 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // not point back at the source boundary.
             GenerateMoistureTemperatureParameter = moistureBoundary.GenerateMoistureTemperatureParameter.Clone(moistureBoundary.GenerateMoistureTemperatureParameter.Name, this) as GeneratorTemplateParameter<AmCondition>;
 
-            // Normal and DeepCopy make the copy share the same function instances as the source.
+            // WithLinks and WithoutLinks make the copy share the same function instances as the source.
             // DbFlat stores only their ids, with 0 for null, and the references stay unset until
             // Link resolves them.
             switch (cloneType)
             {
-                case CloneTypes.Normal:
-                case CloneTypes.DeepCopy:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = moistureBoundary.Function1;
                     Function2 = moistureBoundary.Function2;
                     Function3 = moistureBoundary.Function3;
                     break;
-                case CloneTypes.DbFlat:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = (moistureBoundary.Function1 != null) ? moistureBoundary.Function1.Id : 0;
                     _function2LinkId = (moistureBoundary.Function2 != null) ? moistureBoundary.Function2.Id : 0;
                     _function3LinkId = (moistureBoundary.Function3 != null) ? moistureBoundary.Function3.Id : 0;

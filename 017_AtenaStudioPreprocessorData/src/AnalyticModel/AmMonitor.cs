@@ -487,7 +487,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
                     {
-                        case CloneTypes.Exact:
+                        case CloneTypes.WithLinks:
                             // A new list holding the same geometry instances, so later adds or
                             // removes on the clone do not change the source list. The geometry
                             // objects do not get this clone registered on them.
@@ -495,13 +495,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             this.UpdateLinkIds();
                             break;
 
-                        case CloneTypes.AlmostExact:
+                        case CloneTypes.WithLinkIds:
                             // Only ids are kept here; the geometry list stays empty until Link
                             // runs. No ids gives null, which matches UpdateLinkIds.
                             _geometryLinkId = monitor.AssignedGeometry.Count > 0 ? monitor.AssignedGeometry.Select(g => g.Id).ToArray() : null;
                             break;
 
-                case CloneTypes.Cross:
+                case CloneTypes.WithoutLinks:
                     // The geometry list is still empty at this point, so this sets the link ids to
                     // null.
                     this.UpdateLinkIds();

@@ -58,16 +58,16 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             _humidityFlux = humidity.HumidityFlux;
             HumidityFluxUnit = humidity.HumidityFluxUnit;
             _activateFunction1 = humidity.ActivateFunction1;
-            // Deep and CadImport clones share the source's function object. A Linked clone stores
+            // WithLinks and WithoutLinks clones share the source's function object. A WithLinkIds clone stores
             // only its id and needs Link to resolve it. Any other clone type leaves Function1
             // empty.
             switch (cloneType)
             {
-                case CloneTypes.Deep:
-                case CloneTypes.CadImport:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = humidity.Function1;
                     break;
-                case CloneTypes.Linked:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = humidity.Function1 != null ? humidity.Function1.Id : 0;
                     break;
             }

@@ -51,13 +51,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
 
             switch (cloneType)
             {
-                case CloneTypes.Normal:
-                case CloneTypes.ChangeId:
-                    // Normal and ChangeId clones share the source's function object rather than
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
+                    // WithLinks and WithoutLinks clones share the source's function object rather than
                     // copying it.
                     Function1 = temperature.Function1;
                     break;
-                case CloneTypes.References:
+                case CloneTypes.WithLinkIds:
                     // Reference clones keep only the id of the source's function and resolve it
                     // later in Link; an absent function is stored as 0.
                     _function1LinkId = temperature.Function1 != null ? temperature.Function1.Id : 0;

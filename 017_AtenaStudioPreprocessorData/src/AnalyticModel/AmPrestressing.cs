@@ -42,7 +42,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 
         /// <summary>
-        /// Copy constructor used by CreateClone. Under SaveIds the function is kept only as an id,
+        /// Copy constructor used by CreateClone. Under WithLinkIds the function is kept only as an id,
         /// so Link must run later; the other clone types share the same AmFunction instance.
         /// </summary>
         public AmPrestressing(AmPrestressing prestressing, CloneTypes cloneType) : base(prestressing, cloneType)
@@ -56,11 +56,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
             {
-                case CloneTypes.AllValues:
-                case CloneTypes.OnlyGeometry: Function1 = prestressing.Function1; break;
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks: Function1 = prestressing.Function1; break;
                 // A missing function becomes id 0, which Link replaces with a new default
                 // function.
-                case CloneTypes.SaveIds: _function1LinkId = prestressing.Function1 != null ? prestressing.Function1.Id : 0; break;
+                case CloneTypes.WithLinkIds: _function1LinkId = prestressing.Function1 != null ? prestressing.Function1.Id : 0; break;
             }
         }
 
@@ -334,7 +334,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
         /// <summary>
         /// Refreshes the stored id from the current function, for example before cloning with
-        /// SaveIds or saving.
+        /// WithLinkIds or saving.
         /// </summary>
         public override void UpdateLinkIds()
         {

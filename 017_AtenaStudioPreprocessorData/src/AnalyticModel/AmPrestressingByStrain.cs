@@ -50,12 +50,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       _activateFunction1 = reinfStrain.ActivateFunction1;
       switch (cloneType)
       {
-        case CloneTypes.FromGUI:
-        case CloneTypes.DoNotUse:
+        case CloneTypes.WithLinks:
+        case CloneTypes.WithoutLinks:
           // GUI clones share the same AmFunction instance as the source rather than copying it.
           Function1 = reinfStrain.Function1;
           break;
-        case CloneTypes.SerializationOrUndoRedo:
+        case CloneTypes.WithLinkIds:
           // Undo/redo and serialization clones keep only the function id, which Link resolves
           // later; a missing function gives id 0.
           _function1LinkId = reinfStrain.Function1 != null ? reinfStrain.Function1.Id : 0;

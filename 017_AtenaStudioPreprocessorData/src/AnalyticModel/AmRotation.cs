@@ -74,8 +74,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
             {
-                case CloneTypes.DeepCopyInsideProject:
-                case CloneTypes.Export:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     // Deep copies and exports share the same AmFunction instances as the source,
                     // not copies of them. A later edit to a function through either condition
                     // shows up in both.
@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     Function2 = rotation.Function2;
                     Function3 = rotation.Function3;
                     break;
-                case CloneTypes.Copy:
+                case CloneTypes.WithLinkIds:
                     // A plain Copy keeps only the function ids, not the objects. The clone has no
                     // functions until Link resolves these ids, and an id of 0 stands for a missing
                     // function.

@@ -120,21 +120,21 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 // Cross copies the list but shares the same GmObject instances, so the link ids
                 // can be refreshed right away.
-                case CloneTypes.Cross:
+                case CloneTypes.WithLinks:
                     _assignedGeometry = selection.AssignedGeometry.ToList();
                     SelectedElementTypes = new ObservableCollection<ElementType>(selection.SelectedElementTypes);
                     UpdateLinkIds();
                     break;
-                // NoCross keeps ids only and leaves AssignedGeometry empty until Link resolves the
+                // WithLinkIds keeps ids only and leaves AssignedGeometry empty until Link resolves the
                 // ids against the current data. An empty source gives null ids, which is the value
                 // Link treats as "nothing to link".
-                case CloneTypes.NoCross:
+                case CloneTypes.WithLinkIds:
                     _geometryLinkIds = selection.AssignedGeometry.Count > 0 ? selection.AssignedGeometry.Select(g => g.Id).ToArray() : null;
                     _selectedElementTypesLinkIds = selection.SelectedElementTypes.Count > 0 ? selection.SelectedElementTypes.Select(g => g.Id).ToArray() : null;
                     break;
-                // With TmpFile the geometry list is still empty, so UpdateLinkIds sets the
+                // With WithoutLinks the geometry list is still empty, so UpdateLinkIds sets the
                 // geometry ids to null. Only the element type ids survive.
-                case CloneTypes.TmpFile:
+                case CloneTypes.WithoutLinks:
                     UpdateLinkIds();
                     break;
             }

@@ -116,8 +116,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // ids copied from the source.
             switch (cloneType)
             {
-                case CloneTypes.New:
-                case CloneTypes.NewWithLinks:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     UpdateLinkIds();
                     break;
             }

@@ -77,19 +77,19 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             _activateFunction2 = velocity.ActivateFunction2;
             _activateFunction3 = velocity.ActivateFunction3;
 
-            // Copy and deep copy share the same function instances with the source. SaveLinks
+            // Copy and deep copy share the same function instances with the source. WithLinkIds
             // keeps only their ids, with 0 meaning "no function", and leaves the function fields
             // as null until Link resolves them. Any other clone type copies neither.
             switch (cloneType)
             {
-                case CloneTypes.CopyLinkedObjects:
-                case CloneTypes.DeepCopy:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = velocity.Function1;
                     Function2 = velocity.Function2;
                     Function3 = velocity.Function3;
                     break;
 
-                case CloneTypes.SaveLinks:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = velocity.Function1?.Id ?? 0;
                     _function2LinkId = velocity.Function2?.Id ?? 0;
                     _function3LinkId = velocity.Function3?.Id ?? 0;
@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
         /// <summary>
         /// This always yields exactly three entries in X, Y, Z order, and any of them can be null,
-        /// for example after a SaveLinks clone before Link runs.
+        /// for example after a WithLinkIds clone before Link runs.
         /// </summary>
         public override IEnumerable<AmFunction> AllFunctions
         {

@@ -288,7 +288,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			}
 
 			switch (cloneType) {
-			case CloneTypes.Deep:
+			case CloneTypes.WithLinks:
 				_material = elType.Material;
 				_points = new HashSet<GmPoint>(elType.Points);
 				_curves = new HashSet<GmCurve>(elType.Curves);
@@ -298,7 +298,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 				_interfaces3d = new HashSet<GmInterface3d>(elType.Interfaces3d);
 				UpdateLinkIds();
 				break;
-			case CloneTypes.Shallow:
+			case CloneTypes.WithLinkIds:
 				_materialLinkId = elType.Material != null ? elType.Material.Id : 0;
 				_pointLinkIds = elType.Points.Select(s => s.Id).ToArray();
 				_curveLinkIds = elType.Curves.Select(s => s.Id).ToArray();
@@ -307,7 +307,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 				_interface2dLinkIds = elType.Interfaces2d.Select(s => s.Id).ToArray();
 				_interface3dLinkIds = elType.Interfaces3d.Select(s => s.Id).ToArray();
 				break;
-			case CloneTypes.ShallowWithMaterial:
+			case CloneTypes.WithoutLinks:
 				_material = elType.Material;
 				UpdateLinkIds();
 				break;

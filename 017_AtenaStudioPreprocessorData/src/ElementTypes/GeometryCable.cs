@@ -97,8 +97,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         }
 
         /// <summary>
-        /// A CloneObject copy shares the same function instances as the source;
-        /// ClonePropertiesAndLinks stores only their ids, and Link must run later to resolve them.
+        /// A WithLinks copy shares the same function instances as the source;
+        /// WithLinkIds stores only their ids, and Link must run later to resolve them.
         /// A missing function is stored as id 0.
         /// </summary>
         public GeometryCable(GeometryCable cable, CloneTypes cloneType) : base(cable, cloneType) {
@@ -135,7 +135,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
             // Any other clone type leaves all function references and link ids empty.
             switch (cloneType) {
-                case CloneTypes.CloneObject:
+                case CloneTypes.WithLinks:
                     this.FunctionForBondStrength = cable.FunctionForBondStrength;
                     this.FunctionForTemperature = cable.FunctionForTemperature;
                     this.FunctionForCorrosion = cable.FunctionForCorrosion;
@@ -145,7 +145,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
                     this.FunctionForRadiationBond = cable.FunctionForRadiationBond;
                     this.FunctionForRadiationSlip = cable.FunctionForRadiationSlip;
                     break;
-                case CloneTypes.ClonePropertiesAndLinks:
+                case CloneTypes.WithLinkIds:
                     this._functionForBondStrengthLinkId = cable.FunctionForBondStrength != null ? cable.FunctionForBondStrength.Id : 0;
                     this._functionForTemperatureLinkId = cable.FunctionForTemperature != null ? cable.FunctionForTemperature.Id : 0;
                     this._functionForCorrosionLinkId = cable.FunctionForCorrosion != null ? cable.FunctionForCorrosion.Id : 0;

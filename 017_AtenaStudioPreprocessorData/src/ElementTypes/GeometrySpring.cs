@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         }
 
         /// <summary>
-        /// With a Linked or DeepLinked clone, the Material objects are shared. With a NotLinked
+        /// With a Linked or WithoutLinks clone, the Material objects are shared. With a WithLinkIds
         /// clone, only their ids are kept (0 when there is no material), and Link must run later to
         /// resolve them.
         /// </summary>
@@ -81,13 +81,13 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             VectorLengthUnit = geometry.VectorLengthUnit;
             switch (cloneType)
             {
-                case CloneTypes.Linked:
-                case CloneTypes.DeepLinked:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     _material1 = geometry.Material1;
                     _material2 = geometry.Material2;
                     _material3 = geometry.Material3;
                     break;
-                case CloneTypes.NotLinked:
+                case CloneTypes.WithLinkIds:
                     _material1LinkId = geometry.Material1 != null ? geometry.Material1.Id : 0;
                     _material2LinkId = geometry.Material2 != null ? geometry.Material2.Id : 0;
                     _material3LinkId = geometry.Material3 != null ? geometry.Material3.Id : 0;

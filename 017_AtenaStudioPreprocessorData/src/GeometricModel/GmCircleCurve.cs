@@ -53,9 +53,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		/// <param name="cloneType"></param>
 		public GmCircleCurve(GmCircleCurve curve, CloneTypes cloneType) : base(curve, cloneType)
         {
-			// Only Normal and Segment clones register with the end points and refresh; other clone
+			// Only WithLinks and WithoutLinks clones register with the end points and refresh; other clone
 			// types leave this to the caller.
-			if (cloneType == CloneTypes.Normal || cloneType == CloneTypes.Segment)
+			if (cloneType == CloneTypes.WithLinks || cloneType == CloneTypes.WithoutLinks)
 			{
 				StartPoint.AddParentCurve(this);
 				EndPoint.AddParentCurve(this);

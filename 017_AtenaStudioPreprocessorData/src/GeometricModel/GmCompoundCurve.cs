@@ -62,7 +62,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             // Only a batch clone copies the segment curve ids; other clone types leave them null
             // until UpdateLinkIds runs.
-            if (cloneType == CloneTypes.Batch)
+            if (cloneType == CloneTypes.WithLinkIds)
                 _dSegmentCurveLinkIds =
                     compoundCurve.SegmentCurves.Select(c => c.Id).ToArray();
         }

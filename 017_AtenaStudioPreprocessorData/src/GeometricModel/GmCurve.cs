@@ -78,14 +78,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			RBO = curve.RBO != null ? new CurveRBO(curve.RBO) : null;
 			AxiRBO = curve.AxiRBO != null ? new SurfaceRBO(curve.AxiRBO) : null;
 
-			// KeepIds copies only the endpoint Ids, so Link must later resolve them. The extent
+			// WithLinkIds copies only the endpoint Ids, so Link must later resolve them. The extent
 			// modes either share the original points or clone them.
-			if(cloneType == CloneTypes.KeepIds)
+			if(cloneType == CloneTypes.WithLinkIds)
 			{
 				_startPointLinkId = curve.StartPoint.Id;
 				_endPointLinkId = curve.EndPoint.Id;
 			}
-			else if(cloneType == CloneTypes.ExtentNewAndKeepOriginalEntityData)
+			else if(cloneType == CloneTypes.WithLinks)
 			{
 				_startPoint = curve.StartPoint;
 				_endPoint = curve.EndPoint;
@@ -96,10 +96,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 				// Link ids follow the endpoint references assigned just above.
 				UpdateLinkIds();
 			}
-			else if(cloneType == CloneTypes.ExtentNewAndUpdateEntityData)
+			else if(cloneType == CloneTypes.WithoutLinks)
 			{
-				_startPoint = curve.StartPoint.CreateClone(CloneTypes.ExtentNewAndUpdateEntityData);
-				_endPoint = curve.EndPoint.CreateClone(CloneTypes.ExtentNewAndUpdateEntityData);
+				_startPoint = curve.StartPoint.CreateClone(CloneTypes.WithoutLinks);
+				_endPoint = curve.EndPoint.CreateClone(CloneTypes.WithoutLinks);
 
 				UpdateLinkIds();
 			}

@@ -69,9 +69,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// <param name="cloneType">Type of the cloneing.</param>
         public GmExtrudedSolid(GmExtrudedSolid solid, CloneTypes cloneType) : base(solid, cloneType)
         {
-            // Only the Deserialize clone is supported; any other clone type throws. The source's
+            // Only the WithLinkIds clone is supported; any other clone type throws. The source's
             // BaseSurface must be set.
-            if (cloneType == CloneTypes.Deserialize)
+            if (cloneType == CloneTypes.WithLinkIds)
             {
                 _baseSurfaceLinkId = solid.BaseSurface.Id;
             }

@@ -72,7 +72,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             // Only a project clone keeps the base curve link ID, so it can be relinked to the same
             // curve; other clone types leave it at 0.
-            if (cloneType == CloneTypes.Project)
+            if (cloneType == CloneTypes.WithLinkIds)
                 _baseCurveLinkId = surface.BaseCurve.Id;
         }
         #endregion // Constructors

@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			{
 				// A child clone only records the curve ids; the curve references are resolved
 				// later by Link().
-				case CloneTypes.Child:
+				case CloneTypes.WithLinkIds:
 					{
 						_firstCurveLinkId = interface2d.FirstCurve != null
 												? interface2d.FirstCurve.Id
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 					}
 
 					break;
-				case CloneTypes.ObjectCopy:
+				case CloneTypes.WithLinks:
 					{
 						FirstCurve = interface2d.FirstCurve;
 						SecondCurve = interface2d.SecondCurve;
@@ -141,12 +141,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 					}
 
 					break;
-				case CloneTypes.Deepcopy:
+				case CloneTypes.WithoutLinks:
 					{
 						// A deep copy clones both curves, which throws if either source curve is
 						// null.
-						FirstCurve = interface2d.FirstCurve.CreateClone(CloneTypes.Deepcopy) as GmSimpleCurve;
-						SecondCurve = interface2d.SecondCurve.CreateClone(CloneTypes.Deepcopy) as GmSimpleCurve;
+						FirstCurve = interface2d.FirstCurve.CreateClone(CloneTypes.WithoutLinks) as GmSimpleCurve;
+						SecondCurve = interface2d.SecondCurve.CreateClone(CloneTypes.WithoutLinks) as GmSimpleCurve;
 						UpdateLinkIds();
 					}
 

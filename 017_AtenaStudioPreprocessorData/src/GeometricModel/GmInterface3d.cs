@@ -161,14 +161,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {
                 // A copy stores only the source's surface ids. The surface properties stay null
                 // until Link resolves those ids.
-                case CloneTypes.Copy:
+                case CloneTypes.WithLinkIds:
                     {
                         _firstSurfaceLinkId = interface3d.FirstSurface != null ? interface3d.FirstSurface.Id : 0;
                         _secondSurfaceLinkId = interface3d.SecondSurface != null ? interface3d.SecondSurface.Id : 0;
                         break;
                     }
 
-                case CloneTypes.Shallow:
+                case CloneTypes.WithLinks:
                     {
                         // A shallow clone shares the same surface instances as the source.
                         FirstSurface = interface3d.FirstSurface;
@@ -178,11 +178,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         break;
                     }
 
-                case CloneTypes.Deep:
+                case CloneTypes.WithoutLinks:
                     {
                         // A deep clone needs both source surfaces to be set; a missing one throws.
-                        FirstSurface = interface3d.FirstSurface.CreateClone(CloneTypes.Deep);
-                        SecondSurface = interface3d.SecondSurface.CreateClone(CloneTypes.Deep);
+                        FirstSurface = interface3d.FirstSurface.CreateClone(CloneTypes.WithoutLinks);
+                        SecondSurface = interface3d.SecondSurface.CreateClone(CloneTypes.WithoutLinks);
                         UpdateLinkIds();
 
                         break;

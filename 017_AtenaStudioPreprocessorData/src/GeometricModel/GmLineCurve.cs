@@ -26,7 +26,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // Only copy and transfer clones register this curve as a parent on its end points and
             // refresh link ids and properties; other clone types leave the end points' parent
             // lists untouched.
-            if (cloneType == CloneTypes.Copy || cloneType == CloneTypes.TransferCloning)
+            if (cloneType == CloneTypes.WithLinks || cloneType == CloneTypes.WithoutLinks)
             {
                 StartPoint.AddParentCurve(this, null);
                 EndPoint.AddParentCurve(this, null);

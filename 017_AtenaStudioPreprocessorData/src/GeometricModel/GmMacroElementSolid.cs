@@ -83,11 +83,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // A brief clone shares the same interface type instance. A deserialization clone keeps
             // only its id so that Link can resolve it later. Any other clone type leaves both the
             // interface type and its id unset.
-            if (cloneType == CloneTypes.Brief)
+            if (cloneType == CloneTypes.WithLinks)
             {
                 _interfaceType = solid.InterfaceType;
             }
-            else if (cloneType == CloneTypes.Deserialization)
+            else if (cloneType == CloneTypes.WithLinkIds)
             {
                 _interfaceTypeLinkId = solid.InterfaceType != null ? solid.InterfaceType.Id : 0;
             }

@@ -70,7 +70,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
 			// Project clones skip registering with the end points and refreshing properties; the
 			// end points are expected to be wired up later.
-			if (cloneType != CloneTypes.Project)
+			if (cloneType != CloneTypes.WithLinkIds)
 			{
 				StartPoint.AddParentCurve(this);
 				EndPoint.AddParentCurve(this);

@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		}
 
 		/// <summary>
-		/// SoftDuplicate copies only link ids, to be resolved later by Link; HardTemplate shares
+		/// WithLinkIds copies only link ids, to be resolved later by Link; WithLinks shares
 		/// the same linked objects without registering cross links; any other clone type keeps only
 		/// the layer.
 		/// </summary>
@@ -164,7 +164,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
 			switch (cloneType)
 			{
-				case CloneTypes.SoftDuplicate:
+				case CloneTypes.WithLinkIds:
 					_elementTypeLinkId = gmObject.ElementType != null ? gmObject.ElementType.Id : 0;
 					_conditionLinkIds = gmObject.AmConditions.Select(c => c.Id).ToArray();
 					_monitorLinkIds = gmObject.AmMonitors.Select(m => m.Id).ToArray();
@@ -178,7 +178,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 					_gmGroupLinkId = gmObject.GmGroup != null ? gmObject.GmGroup.Id : 0;
 					_constructionProcessLinkId = gmObject.ConstructionProcess != null ? gmObject.ConstructionProcess.Id : 0;
 					break;
-				case CloneTypes.HardTemplate:
+				case CloneTypes.WithLinks:
 					_elementType = gmObject.ElementType;
 					// New lists are made so the clone and the source can add or remove links
 					// without affecting each other, while the linked objects themselves are

@@ -134,8 +134,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         }
 
         /// <summary>
-        /// The clone type decides how links are copied. FullClone keeps only the ids and returns
-        /// before UpdateLinkIds, so Link() has to resolve them later. IdenticalProperties shares
+        /// The clone type decides how links are copied. WithLinkIds keeps only the ids and returns
+        /// before UpdateLinkIds, so Link() has to resolve them later. WithLinks shares
         /// the same curve and spring-type objects. Any other type starts with no parents and no
         /// spring type.
         /// </summary>
@@ -152,13 +152,13 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             RBO = point.RBO != null ? new PointRBO(point.RBO) : null;
             AxiRBO = point.AxiRBO != null ? new CurveRBO(point.AxiRBO) : null;
 
-            if(cloneType == CloneTypes.FullClone)
+            if(cloneType == CloneTypes.WithLinkIds)
             {
                 _springTypeLinkId = point.SpringType != null ? point.SpringType.Id : 0;
                 _parentCurveLinkIds = point.ParentCurves.Select(c => c.Id).ToArray();
                 return;
             }
-            else if (cloneType == CloneTypes.IdenticalProperties)
+            else if (cloneType == CloneTypes.WithLinks)
             {
                 // This makes a new set holding the same curves, so later parent changes on the
                 // clone do not change the source's set.

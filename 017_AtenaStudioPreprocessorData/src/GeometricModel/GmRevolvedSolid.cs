@@ -72,9 +72,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// <param name="cloneType">Type of the cloneing.</param>
         public GmRevolvedSolid(GmRevolvedSolid solid, CloneTypes cloneType) : base(solid, cloneType)
         {
-            // Only the Deserialize clone is supported; any other clone type throws. The source
+            // Only the WithLinkIds clone is supported; any other clone type throws. The source
             // must already have a BaseSurface, since its Id is read directly.
-            if (cloneType == CloneTypes.Deserialize)
+            if (cloneType == CloneTypes.WithLinkIds)
             {
                 _baseSurfaceLinkId = solid.BaseSurface.Id;
             }

@@ -59,7 +59,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             // Only a serialize clone keeps the base curve id, so Link can resolve the curve in the
             // restored model.
-            if (cloneType == CloneTypes.SerializeClone)
+            if (cloneType == CloneTypes.WithLinkIds)
             {
                 _baseCurveLinkId = surface.BaseCurve != null ? surface.BaseCurve.Id : 0;
             }

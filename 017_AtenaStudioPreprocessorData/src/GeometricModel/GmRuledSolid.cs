@@ -81,17 +81,17 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// <param name="cloneType">Type of the cloneing.</param>
         public GmRuledSolid(GmRuledSolid solid, CloneTypes cloneType) : base(solid, cloneType)
         {
-            // Reference-keeping clones share the same GmSurface objects. A Deserialize clone
+            // Reference-keeping clones share the same GmSurface objects. A WithLinkIds clone
             // copies only the ids, and its surfaces stay null until Link resolves them. Any other
             // clone type copies neither.
             switch (cloneType)
             {
-                case CloneTypes.CopyReferences:
-                case CloneTypes.ClearReferences:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     FirstSurface = solid.FirstSurface;
                     SecondSurface = solid.SecondSurface;
                     break;
-                case CloneTypes.Deserialize:
+                case CloneTypes.WithLinkIds:
                     if (solid.FirstSurface != null)
                     {
                         _firstSurfaceLinkId = solid.FirstSurface.Id;

@@ -46,12 +46,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {
                 // Plain and export clones share the same curve objects, while a serialize clone
                 // keeps only their ids.
-                case CloneTypes.SimpleClone:
-                case CloneTypes.ExportClone:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     this.FirstCurve = surface.FirstCurve;
                     this.SecondCurve = surface.SecondCurve;
                     break;
-                case CloneTypes.SerializeClone:
+                case CloneTypes.WithLinkIds:
                     if (surface.FirstCurve != null)
                         _firstCurveLinkId = surface.FirstCurve.Id;
                     if (surface.SecondCurve != null)

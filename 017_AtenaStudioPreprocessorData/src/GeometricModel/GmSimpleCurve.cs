@@ -93,9 +93,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // the source curve.
             BeamRBOs = curve.BeamRBOs != null ? new Dictionary<Materials.Material, SurfaceRBO>(curve.BeamRBOs) : null;
 
-            // CopyWithLinks keeps only the ids, which Link() resolves later. DeepCopy shares the
+            // WithLinkIds keeps only the ids, which Link() resolves later. WithLinks shares the
             // same parent objects directly.
-            if (cloneType == CloneTypes.CopyWithLinks)
+            if (cloneType == CloneTypes.WithLinkIds)
             {
                 _parentSurfaceLinkIds = curve.ParentSurfaces.Select(s => s.Id).ToArray();
 
@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 _parentInterfaceLinkId = curve.ParentInterface != null ? curve.ParentInterface.Id : 0;
                 _parentCompoundCurveLinkId = curve.ParentCompoundCurve != null ? curve.ParentCompoundCurve.Id : 0;
             }
-            else if (cloneType == CloneTypes.DeepCopy)
+            else if (cloneType == CloneTypes.WithLinks)
             {
                 _parentSurfaces = new HashSet<GmSurface>(curve.ParentSurfaces);
 

@@ -90,9 +90,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // source has one.
             CcGeometry = solid.CcSolid.DuplicateSolid(false);
             RBO = (solid.RBO != null) ? new SolidRBO(solid.RBO) : null;
-            // Link ids are captured only for DuplicateWithNewId, so that Link can rebuild
+            // Link ids are captured only for WithLinkIds, so that Link can rebuild
             // references for the new object.
-            if (cloneType == CloneTypes.DuplicateWithNewId)
+            if (cloneType == CloneTypes.WithLinkIds)
             {
                 _outerSurfacesLinkIds = solid.OuterBoundary.Faces.Select(s => s.Id).ToArray();
                 _holeSolidsLinkIds = solid.HasHoleSolids ? solid.HoleSolids.Select(h => h.Id).ToArray() : null;

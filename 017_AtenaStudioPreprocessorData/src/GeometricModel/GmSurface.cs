@@ -116,7 +116,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             RBO = surface.RBO != null ? new SurfaceRBO(surface.RBO) : null;
             AxiRBO = surface.AxiRBO != null ? new SolidRBO(surface.AxiRBO) : null;
             
-            if (cloneType == CloneTypes.Full)
+            if (cloneType == CloneTypes.WithLinkIds)
             {
                 _parentSolidLinkIds = surface.ParentSolids.Select(ss => ss.Id).ToArray();
                 _parentInterfaceLinkId = surface.ParentInterface != null ? surface.ParentInterface.Id : 0;

@@ -42,7 +42,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public GmTrimSurface(GmTrimSurface surface, CloneTypes cloneType)
             : base(surface, cloneType)
         {
-            if (cloneType == CloneTypes.SerializeClone)
+            if (cloneType == CloneTypes.WithLinkIds)
             {
                 _backgroundSurfaceLinkId = surface.BackgroundSurface != null ? surface.BackgroundSurface.Id : 0;
             }

@@ -65,7 +65,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         /// <summary>
         /// Clone constructor. The cloneType decides how geometry links are carried over. Linked
         /// copies only the source's ids and leaves the geometry sets empty until Link runs.
-        /// Independent copies the four sets and rebuilds the ids from them. Copy starts with empty
+        /// WithLinks copies the four sets and rebuilds the ids from them. Copy starts with empty
         /// sets, so UpdateLinkIds leaves all four id arrays empty.
         /// </summary>
         protected FEMeshParams(FEMeshParams feMeshParams, CloneTypes cloneType) : base(feMeshParams)
@@ -88,7 +88,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 
             switch (cloneType)
             {
-                case CloneTypes.Linked:
+                case CloneTypes.WithLinkIds:
                     // Only ids are taken here. The four HashSets keep their empty initialisers, so
                     // Points, Curves, Surfaces and Solids stay empty until Link resolves these ids
                     // against the data center.
@@ -98,7 +98,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                     _solidLinkIds = feMeshParams.Solids.Select(s => s.Id).ToArray();
 
                     break;
-                case CloneTypes.Independent:
+                case CloneTypes.WithLinks:
                     // These are new sets that hold the same geometry objects. Adding to or
                     // removing from the clone's sets leaves the source's sets unchanged.
                     _points = new HashSet<AtenaStudio.Preprocessor.Data.GeometricModel.GmPoint>(feMeshParams.Points);
@@ -110,7 +110,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                     // later Link see the same geometry.
                     UpdateLinkIds();
                     break;
-                case CloneTypes.Copy:
+                case CloneTypes.WithoutLinks:
                     // No geometry is copied for this clone type. This call sets every id array to
                     // an empty array rather than leaving it null.
                     UpdateLinkIds();

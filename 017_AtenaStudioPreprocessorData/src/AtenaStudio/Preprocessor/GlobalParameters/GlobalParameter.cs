@@ -136,17 +136,17 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
             _expressionObject.ResultWasSet += Expression_ResultWasSet;
             this.Unit = parameter.Unit;
             
-            // FullClone shares the live entity and parameter references in new containers;
-            // SerializeClone holds ids only and leaves the live dictionary empty; BasicClone drops
+            // WithLinks shares the live entity and parameter references in new containers;
+            // WithLinkIds holds ids only and leaves the live dictionary empty; WithoutLinks drops
             // every link.
             switch (cloneType)
             {
-                case CloneTypes.FullClone:
+                case CloneTypes.WithLinks:
                     _registredEntities = new Dictionary<IProjectEntity, int>(parameter.RegisteredEntities);
                     _dependentParameters = new List<GlobalParameter>(parameter.DependentParameters);
                     break;
 
-                case CloneTypes.SerializeClone:
+                case CloneTypes.WithLinkIds:
                     // For presention update of serializng data when entity is registred
                     int regCount = parameter.RegisteredEntities.Count();
                     if (regCount > 0)
@@ -171,7 +171,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
                     _dependentParameterLinkIds = parameter.DependentParameters.Select(p => p.Id).ToArray();
                     break;
 
-                case CloneTypes.BasicClone:
+                case CloneTypes.WithoutLinks:
                     _registredEntities = new Dictionary<IProjectEntity, int>();
                     _dependentParameters = new List<GlobalParameter>();
                     break;

@@ -252,14 +252,14 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
             switch (cloneType)
             {
                 // The copy gets its own list but shares the same parameter instances.
-                case CloneTypes.Simple:
+                case CloneTypes.WithLinks:
                     if (_expressionObject.IncludedParameters != null)
                     {
                         _includedParameters = new List<GlobalParameter>(_expressionObject.IncludedParameters);
                     }
                     break;
                 // Only the parameter names are kept, to be resolved by name later through Link.
-                case CloneTypes.PartialForProject:
+                case CloneTypes.WithLinkIds:
                     if (_expressionObject.IncludedParameters != null)
                     {
                         _includedParametersLinkNames = (from p in _expressionObject.IncludedParameters select p.Name).ToArray();

@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
     {
       // Only Parent and Partial clones register themselves with their end points and refresh link
       // ids. Other clone types leave the points' parent lists untouched.
-      if (cloneType == CloneTypes.Parent || cloneType == CloneTypes.Partial)
+      if (cloneType == CloneTypes.WithLinks || cloneType == CloneTypes.WithoutLinks)
       {
         StartPoint.AddParentCurve(this);
         EndPoint.AddParentCurve(this);
@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
     public GmCircularArcCurve(GmCircularArcCurve curve, CloneTypes cloneType) : base(curve, cloneType)
     {
-      if (cloneType == CloneTypes.Parent || cloneType == CloneTypes.Partial)
+      if (cloneType == CloneTypes.WithLinks || cloneType == CloneTypes.WithoutLinks)
       {
         StartPoint.AddParentCurve(this);
         EndPoint.AddParentCurve(this);

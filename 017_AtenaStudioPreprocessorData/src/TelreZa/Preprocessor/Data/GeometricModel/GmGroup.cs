@@ -69,7 +69,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         /// <summary>
         /// Copies identity, name and lock state. Members are handled by cloneType: Reference keeps
-        /// only member ids, and Link must run before the lists are usable. ExplicitWithContent
+        /// only member ids, and Link must run before the lists are usable. WithLinks
         /// copies the lists, but the members themselves stay shared with the source group.
         /// </summary>
         public GmGroup(GmGroup gmGroup, CloneTypes cloneType)
@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             _isFrozen = gmGroup.IsFrozen;
             switch (cloneType)
             {
-                case CloneTypes.Reference:
+                case CloneTypes.WithLinkIds:
                     // Only ids are captured here. The member lists are not built, so this clone
                     // holds no objects until Link resolves the ids against the DataCenter
                     // collections.
@@ -93,7 +93,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     _interfaces2dLinkIds = gmGroup.Interfaces2d.Select(s => s.Id).ToArray();
                     _interfaces3dLinkIds = gmGroup.Interfaces3d.Select(s => s.Id).ToArray();
                     break;
-                case CloneTypes.ExplicitWithContent:
+                case CloneTypes.WithLinks:
                     // ToList makes new lists, so adding or removing on the clone leaves the source
                     // group's lists untouched. The GmPoint and other member objects are the same
                     // instances as in the source.
@@ -107,7 +107,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     // Link see the same members.
                     UpdateLinkIds();
                     break;
-                case CloneTypes.Explicit:
+                case CloneTypes.WithoutLinks:
                     UpdateLinkIds();
                     break;
             }

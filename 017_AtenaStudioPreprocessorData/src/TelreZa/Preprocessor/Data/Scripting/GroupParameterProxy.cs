@@ -162,7 +162,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
 						var newPlugin = TemplatesManager.Plugins.FirstOrDefault((p) => p.Name == plugin.Name);
 						if (newPlugin != null && newPlugin.Parameters.TryGetValue(param.Name, out var newparam) && newparam is FunctionTemplateParameter<Plugin>)
 						{
-							var newfunc = func.CreateClone(Base.CloneTypes.FullObject);
+							var newfunc = func.CreateClone(Base.CloneTypes.WithLinks);
 							newfunc.Name = functionName;
 
 							DataCenter.Instance.AmFunctions.Add(newfunc);

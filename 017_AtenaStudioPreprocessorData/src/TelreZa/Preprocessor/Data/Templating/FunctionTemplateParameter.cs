@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             }
             else
             {
-                function = parameter.Function.CreateClone(CloneTypes.NetClone);
+                function = parameter.Function.CreateClone(CloneTypes.WithLinks);
             }
 
             _onlyEditable = parameter.OnlyEditable;
