@@ -2248,10 +2248,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			// Axisymmetric and 2D share the same subject set, which has no solids. Any other space
 			// type throws.
 			switch (spaceType) {
-				case SpaceType.Space3D:
+				case SpaceType.Atena3D:
 					return ConditionSubjects_3d;
 				case SpaceType.Axisymmetric:
-				case SpaceType.Space2D:
+				case SpaceType.Atena2D:
 					return ConditionSubjects_2d_Axisymmetric;
 				default:
 					throw new NotImplementedException();
@@ -3193,7 +3193,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			// In 3D only LoadMoment is removed, and only for curves. In 2D and axisymmetric space
 			// the contact, beam-to-solid, shell-to-solid, NormalStiffness and LoadMoment types are
 			// removed for every subject, and Weight is removed as well for surfaces.
-			if (PreProject.Instance.SpaceType == SpaceType.Space3D) {
+			if (PreProject.Instance.SpaceType == SpaceType.Atena3D) {
 				if (subject == ConditionSubject.GmCurves) {
 					listOfCondTypes = listOfCondTypes.Except(ConditionTypesCurveFilter_3d).ToList();
 				}

@@ -423,7 +423,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         }
                         // The Z dof is written only for 3D (Space) projects. In other space types
                         // a set Z flag is ignored in the output.
-                        if ((ActivateConstraintZ) && (PreProject.Instance.SpaceType == SpaceType.Space))
+                        if ((ActivateConstraintZ) && (PreProject.Instance.SpaceType == SpaceType.Atena3D))
                         {
                             stringBuilder.FormatInvariantAppendLine(
                                 "   SUPPORT SIMPLE SELECTION \"{0}{1}\" dof 3 const 0.00",

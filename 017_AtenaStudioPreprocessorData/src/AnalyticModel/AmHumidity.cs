@@ -192,7 +192,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         double coefy = coefConversion * UnitsConverter.ConvertToInp("PERCENT", CoefficientY);
                         gm.FormatInvariantAppend($"const {{0:{loadHumidityFormat}}} coeff_x {{1:{loadHumidityFormat}}} coeff_y {{2:{loadHumidityFormat}}} ", con, coefx, coefy);
 
-                        if (PreProject.Instance.SpaceType == SpaceType._3D)
+                        if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                         {
                             double coefz = coefConversion * UnitsConverter.ConvertToInp("PERCENT", CoefficientZ);
                             // In 2D, coeff_z is left out and CoefficientZ is ignored. Append is

@@ -296,7 +296,7 @@ public sealed class AmInitialAcceleration : AmCondition
 
             // The Z component is written only in three-dimensional models; two-dimensional lines
             // end after Y.
-            if (PreProject.Instance.SpaceType == SpaceType.ThreeD)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 stringBuilder.FormatInvariantAppend($"{{0:{format}}}", UnitsConverter.ConvertToInp("ACCELERATION", InitialAccelerationZ));
             stringBuilder.AppendLine();
         }

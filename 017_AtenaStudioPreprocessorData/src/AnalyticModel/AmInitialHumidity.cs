@@ -217,7 +217,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                         // coeff_z is written only for 3D models, and CoefficientZ is ignored
                         // otherwise.
-                        if (PreProject.Instance.SpaceType == SpaceType._3D)
+                        if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                         {
                             double coefz = coefConversion * iniHum * UnitsConverter.ConvertToInp("PERCENT", CoefficientZ);
                             gm.FormatInvariantAppendLine($"coeff_z {{0:{nodalHumidityFormat}}}", coefz);

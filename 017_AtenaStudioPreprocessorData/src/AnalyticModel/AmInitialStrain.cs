@@ -492,7 +492,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             sb.FormatInvariantAppend("const {0:" + pf + "} coeff_x {1:" + pf + "} coeff_y {2:" + pf + "} ", constantCoeff, xCoeff, yCoeff);
                             // coeff_z is written only for 3D projects, so in 2D CXCoefficient has
                             // no effect on the output.
-                            if (PreProject.Instance.SpaceType == SpaceType.Space3d)
+                            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                             {
                                 double zCoeff = linearArrayCoeff * UnitsConverter.ConvertToInp("PERCENT", CXCoefficient);
                                 sb.FormatInvariantAppend("coeff_z {0:" + pf + "} ", zCoeff);
@@ -518,7 +518,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             double yCoeff = linearArrayCoeff * UnitsConverter.ConvertToInp("PERCENT", BYCoefficient);
                             sb.FormatInvariantAppend("const {0:" + pf + "} coeff_x {1:" + pf + "} coeff_y {2:" + pf + "} ", constantCoeff, xCoeff, yCoeff);
                             // Only 3D writes coeff_z here, as with X.
-                            if (PreProject.Instance.SpaceType == SpaceType.Space3d)
+                            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                             {
                                 double zCoeff = linearArrayCoeff * UnitsConverter.ConvertToInp("PERCENT", CYCoefficient);
                                 sb.FormatInvariantAppend("coeff_z {0:" + pf + "} ", zCoeff);
@@ -539,7 +539,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             double yCoeff = linearArrayCoeff * UnitsConverter.ConvertToInp("PERCENT", BZCoefficient);
                             sb.FormatInvariantAppend("const {0:" + pf + "} coeff_x {1:" + pf + "} coeff_y {2:" + pf + "} ", constantCoeff, xCoeff, yCoeff);
                             // Only 3D writes coeff_z here, as with X.
-                            if (PreProject.Instance.SpaceType == SpaceType.Space3d)
+                            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                             {
                                 double zCoeff = linearArrayCoeff * UnitsConverter.ConvertToInp("PERCENT", CZCoefficient);
                                 sb.FormatInvariantAppend("coeff_z {0:" + pf + "} ", zCoeff);

@@ -466,7 +466,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                             // A z coefficient only exists in solid (3D) space. In other space
                             // types the line ends after coeff_y, and CXCoefficient is ignored.
-                            if (PreProject.Instance.SpaceType == SpaceType.SOLID)
+                            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                             {
                                 var cCoefficient = conversionFactor * UnitsConverter.ConvertToInp(nameof(UnitType.STRESS), CXCoefficient);
                                 sb.FormatInvariantAppend("coeff_z {0:" + format + "} ", cCoefficient);
@@ -492,7 +492,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             sb.FormatInvariantAppend("const {0:" + format + "} coeff_x {1:" + format + "} coeff_y {2:" + format + "} ",
                                 kConstant, aCoefficient, bCoefficient);
 
-                            if (PreProject.Instance.SpaceType == SpaceType.SOLID)
+                            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                             {
                                 var cCoefficient = conversionFactor * UnitsConverter.ConvertToInp(nameof(UnitType.STRESS), CYCoefficient);
                                 sb.FormatInvariantAppend("coeff_z {0:" + format + "} ", cCoefficient);
@@ -517,7 +517,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             sb.FormatInvariantAppend("const {0:" + format + "} coeff_x {1:" + format + "} coeff_y {2:" + format + "} ",
                                 kConstant, aCoefficient, bCoefficient);
 
-                            if (PreProject.Instance.SpaceType == SpaceType.SOLID)
+                            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                             {
                                 var cCoefficient = conversionFactor * UnitsConverter.ConvertToInp(nameof(UnitType.STRESS), CZCoefficient);
                                 sb.FormatInvariantAppend("coeff_z {0:" + format + "} ", cCoefficient);

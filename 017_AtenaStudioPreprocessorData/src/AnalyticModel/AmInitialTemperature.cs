@@ -268,7 +268,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             dCoefY);
 
                         // coeff_z is written only in 3D, and that is where the line is terminated.
-                        if (PreProject.Instance.SpaceType == SpaceType._3D)
+                        if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                         {
                             double dCoefZ = (units * initTemp) * UnitsConverter.ConvertToInp("UNIT_TEMPERATURE", CoefficientZ);
                             sb.FormatInvariantAppendLine("coeff_z {0:" + format + "}",

@@ -257,7 +257,7 @@ public sealed class AmInitialVelocity : AmCondition
 
             // Z is written only for three-dimensional models; a two-dimensional model gets only X
             // and Y, with a trailing space before the line break.
-            if (PreProject.Instance.SpaceType == SpaceType.ThreeD)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 stringBuilder.FormatInvariantAppend($"{{0:{format}}}", UnitsConverter.ConvertToInp("VELOCITY", InitialVelocityZ));
             // Every selection gets its own line, including two-dimensional ones without a Z value.
             stringBuilder.AppendLine();

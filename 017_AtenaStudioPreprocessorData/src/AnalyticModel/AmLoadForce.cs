@@ -896,7 +896,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "EDGE_NO_DUPLICATES" : "";
             // In any space type other than full 3D, the solver is asked for 3D-compatible
             // handling.
-            string compatible3D = (PreProject.Instance.SpaceType != SpaceType.Space) ?
+            string compatible3D = (PreProject.Instance.SpaceType != SpaceType.Atena3D) ?
                 " COMPATIBLE_3D" : "";
             // Vector coordinate systems need a separate command per axis, because each axis
             // carries its own linear field with a constant and coefficients. VALUE X 1.0 then
@@ -933,7 +933,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     // The z coefficient exists only in full 3D. In a 2D space it is omitted, and
                     // F3 is ignored.
-                    if (PreProject.Instance.SpaceType == SpaceType.Space)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                     {
                         double zCoefficient = coordinateFactor *
                             UnitsConverter.ConvertToInp(dependencyValue, F3XCoefficient);
@@ -949,7 +949,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                      topologicObjectType, edgeNoDuplicates);
 
                     // The reference vector is written only for VectorProjection in full 3D.
-                    if (PreProject.Instance.SpaceType == SpaceType.Space &&
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
                         CoordinateSystem == BcCoordinateSystem.VectorProjection)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
@@ -971,7 +971,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         CoordinateSystem.GetInpName(),
                         compatible3D, forceY, xCoefficient, yCoefficient);
 
-                    if (PreProject.Instance.SpaceType == SpaceType.Space)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                     {
                         double zCoefficient = coordinateFactor *
                             UnitsConverter.ConvertToInp(dependencyValue, F3YCoefficient);
@@ -985,7 +985,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     builder.FormatInvariantAppendLine("      {0} NO_ELEM_OUTPUT MULTIPLE YES {1}",
                      topologicObjectType, edgeNoDuplicates);
 
-                    if (PreProject.Instance.SpaceType == SpaceType.Space &&
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
                         CoordinateSystem == BcCoordinateSystem.VectorProjection)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
@@ -1007,7 +1007,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         CoordinateSystem.GetInpName(),
                         compatible3D, forceZ, xCoefficient, yCoefficient);
 
-                    if (PreProject.Instance.SpaceType == SpaceType.Space)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                     {
                         double zCoefficient = coordinateFactor *
                             UnitsConverter.ConvertToInp(dependencyValue, F3ZCoefficient);
@@ -1021,7 +1021,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     builder.FormatInvariantAppendLine("      {0} NO_ELEM_OUTPUT MULTIPLE YES {1}",
                      topologicObjectType, edgeNoDuplicates);
 
-                    if (PreProject.Instance.SpaceType == SpaceType.Space &&
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
                         CoordinateSystem == BcCoordinateSystem.VectorProjection)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
@@ -1060,7 +1060,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 // Here the reference vector follows the Projection system rather than
                 // VectorProjection, and this line is indented, unlike the vector branch.
-                if (PreProject.Instance.SpaceType == SpaceType.Space &&
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
                     CoordinateSystem == BcCoordinateSystem.Projection)
                 {
                     builder.FormatInvariantAppendLine("      REF_V1_VECTOR {0} {1} {2}"

@@ -877,7 +877,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // In 3D a surface needs a parent solid with an element type, and a curve needs a
                 // parent surface with one, unless CanAssignOnlyToSelection allows assigning to the
                 // selection alone. The first such parent found supplies the selection name.
-                if (PreProject.Instance.SpaceType == SpaceType.ThreeDimensional && geom is GmSurface)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D && geom is GmSurface)
                 {
                     GmSurface attachedSurface = geom as GmSurface;
 
@@ -907,7 +907,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 if (CanAssignOnlyToSelection || attachedSolid != null)
                 {
                     // 3D geometry is addressed as SURFACE nodes and 2D as EDGE nodes.
-                    var nodeType = PreProject.Instance.SpaceType == SpaceType.ThreeDimensional ? "SURFACE" : "EDGE";
+                    var nodeType = PreProject.Instance.SpaceType == SpaceType.Atena3D ? "SURFACE" : "EDGE";
 
                     result.FormatInvariantAppendLine("   LOAD MOIST_TEMP_BOUNDARY GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" NODES \"$N${1}_&T\" {2} ", attachedSolid.T3dSelectionName(), geom.T3dPrefixWithId, nodeType);
 

@@ -227,17 +227,17 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// </summary>
 		public static MonitorSubject[] GetAvailableMonitorSubjects(SpaceType spaceType)
 		{
-			if (spaceType == SpaceType.Space_3d)
+			if (spaceType == SpaceType.Atena3D)
 			{
 				return MonitorSubjects_3d;
 			}
 
-			if (spaceType == SpaceType.Space_2d)
+			if (spaceType == SpaceType.Atena2D)
 			{
 				return MonitorSubjects_2d;
 			}
 
-			if (spaceType == SpaceType.Space_2d_AS)
+			if (spaceType == SpaceType.Axisymmetric)
 			{
 				return MonitorSubjects_Axisymmetric;
 			}

@@ -248,7 +248,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     // case Function1 must not be null.
                     builder.FormatInvariantAppend("{0} FUNCTION {1} ", Function1.FunctionType.GetInpName(), Function1.Id);
                 }
-                if (PreProject.Instance.SpaceType == SpaceType.Space3Dim)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     // In 3D every assigned item must be a surface. Any other type makes the cast
                     // return null and the next line throw.

@@ -202,7 +202,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
                 }
                 // In 3D the condition is assigned to surfaces and the flux acts on an adjacent
                 // solid; in 2D it is assigned to curves and acts on an adjacent surface.
-                if (PreProject.Instance.SpaceType == SpaceType.Space3D)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     IEnumerable<GmSolid> solids = ((geometry as GmSurface)).ParentSolids;
                     // A surface between two solids is internal; the warning is shown on every

@@ -66,11 +66,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             switch (spaceType)
             {
-                // Plane spaces receive the full SelectionSubjects_3d list.
-                case SpaceType.Plane:
+                // 3D spaces receive the full SelectionSubjects_3d list.
+                case SpaceType.Atena3D:
                     return SelectionSubjects_3d;
+                case SpaceType.Atena2D:
                 case SpaceType.Axisymmetric:
-                case SpaceType.Axisymmetric_OpenFOAM:
                     return SelectionSubjects_2d_Axisymmetric;
                 default: throw new NotImplementedException();
             }

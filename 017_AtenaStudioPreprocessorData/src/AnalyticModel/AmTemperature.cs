@@ -363,7 +363,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     // The Z coefficient is written only for 3D projects; in 2D it stays stored but
                     // is left out of the output.
-                    if (PreProject.Instance.SpaceType == SpaceType.Space3D)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                     {
                         double coefficientZ = coordinateUnitsFactor * UnitsConverter.ConvertToInp("DELTA_UNIT_TEMPERATURE", this.CoefficientZ);
                         sb.FormatInvariantAppend($"coeff_z {{0:{inpFormat}}}", coefficientZ);

@@ -445,7 +445,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 // The Z component is written only for 3D projects; in 2D an active Z weight is
                 // dropped from the output.
-                if (this.ActivateWeightZ && PreProject.Instance.SpaceType == SpaceType.Space3D)
+                if (this.ActivateWeightZ && PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     if (go is GmMacroElementSolid && go.AmSelection == null)
                     {

@@ -98,11 +98,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         /// type later does not convert existing types.
         /// </summary>
         protected BEType(BEMainType mainType, string name = null)
-            : base(ElementMainType.BEType, PreProject.Instance.SpaceType == SpaceType.Frame ? ElementGeometryType.GeometryBeam1D : ElementGeometryType.GeometryShell2D)
+            : base(ElementMainType.BEType, PreProject.Instance.SpaceType == SpaceType.Atena3D ? ElementGeometryType.GeometryBeam1D : ElementGeometryType.GeometryShell2D)
         {
             _beMainType = mainType;
             _name = name;
-            TargetGmType = PreProject.Instance.SpaceType == SpaceType.Frame ? GmObjectType.BeBeam : GmObjectType.BeShell;
+            TargetGmType = PreProject.Instance.SpaceType == SpaceType.Atena3D ? GmObjectType.BeBeam : GmObjectType.BeShell;
             // Order matters: SetDefault must assign Geometry before the sub-generators are cloned,
             // and setupGenerateParameters looks up the clones that setupSubGenerators has just
             // stored.
@@ -175,7 +175,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
             this.SetDefaultValues(BETypeConstants.DefaultValues);
             
-            if (PreProject.Instance.SpaceType == SpaceType.Frame)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
             {
                 Geometry = new Geometry3D(this);
             }

@@ -53,13 +53,13 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return BETypes_2d_3d_Axisymmetric;
 
-                case SpaceType.Space2dXy:
+                case SpaceType.Atena2D:
                     return BETypes_2d_3d_Axisymmetric;
 
-                case SpaceType.SpaceAxisymmetric:
+                case SpaceType.Axisymmetric:
                     return BETypes_2d_3d_Axisymmetric;
             }
             // Any space type other than the three listed throws, so a new SpaceType value needs a
@@ -74,13 +74,13 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return ElementGeometryTypes_3d;
 
-                case SpaceType.Space2dXy:
+                case SpaceType.Atena2D:
                     return ElementGeometryTypes_2d;
 
-                case SpaceType.SpaceAxisymmetric:
+                case SpaceType.Axisymmetric:
                     return ElementGeometryTypes_Axisymmetric;
             }
 
@@ -91,14 +91,14 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return GeometryTargetTypes_3d;
 
-                case SpaceType.Space2dXy:
+                case SpaceType.Atena2D:
                     return GeometryTargetTypes_2d;
 
                 // Axisymmetric models reuse the 2D target list.
-                case SpaceType.SpaceAxisymmetric:
+                case SpaceType.Axisymmetric:
                     return GeometryTargetTypes_2d;
             }
 

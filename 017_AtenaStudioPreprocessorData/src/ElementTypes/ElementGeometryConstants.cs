@@ -1541,7 +1541,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             // Thickness is checked only outside Space3D. In 3D the thickness rule is skipped
             // entirely.
-            return PreProject.Instance.SpaceType != Settings.SpaceType.Space3D;
+            return PreProject.Instance.SpaceType != Settings.SpaceType.Atena3D;
         }        
 
         private static bool validateDirectionVector( ErrorType errorType, object param )

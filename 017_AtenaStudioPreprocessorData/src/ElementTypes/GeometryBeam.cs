@@ -255,7 +255,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 		{
 			this.SetDefaultValues(ElementGeometryConstants.DefaultValuesBeam);
 
-			if (PreProject.Instance.SpaceType == SpaceType.S2DAXISM)
+			if (PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
 				this.SetDefaultValues(ElementGeometryConstants.DefaultValuesBeam_Axisymmetric);
 			else
 				this.SetDefaultValues(ElementGeometryConstants.DefaultValues2D_Space2D3D);

@@ -427,7 +427,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             var vec = direction * UnitsConverter.ConvertToInp("LENGTH", vectorLength);
             var sb = new StringBuilder();
             sb.FormatInvariantAppend("DIRECTION {0:" + inpValuesFormat + "} {1:" + inpValuesFormat + "}", vec.X, vec.Y);
-            if (Settings.PreProject.Instance.SpaceType == SpaceType.Solid)
+            if (Settings.PreProject.Instance.SpaceType == SpaceType.Atena3D)
             {
                 sb.FormatInvariantAppend(" {0:" + inpValuesFormat + "}", vec.Z);
             }

@@ -89,10 +89,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// </summary>
         public static GmObjectType[] GetAvailableGmTargetTypes(SpaceType spaceType) {
             switch (spaceType) {
-                case SpaceType.Space3D:
+                case SpaceType.Atena3D:
                     return GmTargetTypes_3d;
-                case SpaceType.Space2D:
-                case SpaceType.Axissymetric:
+                case SpaceType.Atena2D:
+                case SpaceType.Axisymmetric:
                     return GmTargetTypes_2d_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();
@@ -100,10 +100,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         }
         public static ElementGeometryType[] GetAvailableElementGeometryTypes(SpaceType spaceType) {
             switch (spaceType) {
-                case SpaceType.Space3D:
+                case SpaceType.Atena3D:
                     return ElementGeometryTypes_3d;
-                case SpaceType.Space2D:
-                case SpaceType.Axissymetric:
+                case SpaceType.Atena2D:
+                case SpaceType.Axisymmetric:
                     return ElementGeometryTypes_2d_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();
@@ -116,10 +116,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// </summary>
         public static InterfaceMainType[] GetAvailableInterfaceMainTypes(SpaceType spaceType) {
             switch (spaceType) {
-                case SpaceType.Space3D:
+                case SpaceType.Atena3D:
                     return InterfaceMainTypes_3d;
-                case SpaceType.Space2D:
-                case SpaceType.Axissymetric:
+                case SpaceType.Atena2D:
+                case SpaceType.Axisymmetric:
                     return InterfaceMainTypes_2d_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();
@@ -127,10 +127,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         }
         public static EntityDataTypes[] GetAvailableInterfaceTypes(SpaceType spaceType) {
             switch (spaceType) {
-                case SpaceType.Space3D:
+                case SpaceType.Atena3D:
                     return InterfaceTypes_3d;
-                case SpaceType.Space2D:
-                case SpaceType.Axissymetric:
+                case SpaceType.Atena2D:
+                case SpaceType.Axisymmetric:
                     return InterfaceTypes_2d_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();

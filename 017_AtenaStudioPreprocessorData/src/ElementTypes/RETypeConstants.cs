@@ -170,10 +170,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             }
 
             switch (spaceType) {
-                case SpaceType.Space3D:
-                case SpaceType.Space2D:
+                case SpaceType.Atena3D:
+                case SpaceType.Atena2D:
                     return REType_2d_3d;
-                case SpaceType.Axissymetric:
+                case SpaceType.Axisymmetric:
                     return REType_Axisymetric;
                 default:
                     throw new NotImplementedException();
@@ -182,11 +182,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
         public static GmObjectType[] GetAvailableGmTargetTypes(SpaceType spaceType) {
             switch (spaceType) {
-                case SpaceType.Space3D:
+                case SpaceType.Atena3D:
                     return GmTargetTypes_3d;
-                case SpaceType.Space2D:
+                case SpaceType.Atena2D:
                     return GmTargetTypes_2d;
-                case SpaceType.Axissymetric:
+                case SpaceType.Axisymmetric:
                     return GmTargetTypes_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();
@@ -195,9 +195,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
         public static ElementGeometryType[] GetAvailableElementGeometryTypes(SpaceType spaceType) {
             switch (spaceType) {
-                case SpaceType.Space3D:
-                case SpaceType.Space2D:
-                case SpaceType.Axissymetric:
+                case SpaceType.Atena3D:
+                case SpaceType.Atena2D:
+                case SpaceType.Axisymmetric:
                     return ElementGeometryTypes_2d_3d_Axisymmetric;
                 default:
                     throw new NotImplementedException();

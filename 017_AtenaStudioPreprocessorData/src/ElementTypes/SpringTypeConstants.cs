@@ -201,10 +201,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return SpringTypeConstants.SpringTypes_3d;
-                case SpaceType.SpaceAxisymmetric:
-                case SpaceType.SpaceWithRstMesh:
+                case SpaceType.Axisymmetric:
+                case SpaceType.Atena2D:
                     return SpringTypeConstants.SpringTypes_2d_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();
@@ -217,10 +217,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return SpringTypeConstants.SpringMainTypes_3d;
-                case SpaceType.SpaceAxisymmetric:
-                case SpaceType.SpaceWithRstMesh:
+                case SpaceType.Axisymmetric:
+                case SpaceType.Atena2D:
                     return SpringTypeConstants.SpringMainTypes_2d_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();
@@ -233,10 +233,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return SpringTypeConstants.GmTargetTypes_3d;
-                case SpaceType.SpaceAxisymmetric:
-                case SpaceType.SpaceWithRstMesh:
+                case SpaceType.Axisymmetric:
+                case SpaceType.Atena2D:
                     return SpringTypeConstants.GmTargetTypes_2d_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();
@@ -249,10 +249,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return SpringTypeConstants.ElementGeometryTypes_3d;
-                case SpaceType.SpaceAxisymmetric:
-                case SpaceType.SpaceWithRstMesh:
+                case SpaceType.Axisymmetric:
+                case SpaceType.Atena2D:
                     return SpringTypeConstants.ElementGeometryTypes_2d_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();

@@ -329,7 +329,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			#endregion
 
 			// not axi mode
-			if(ProjectSettings.Instance.SpaceType != SpaceType.Axi)
+			if(ProjectSettings.Instance.SpaceType != SpaceType.Axisymmetric)
 			{
 				return;
 			}

@@ -1728,7 +1728,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		/// </summary>
 		public bool CanTranslate(TranslationParameters parameters)
 		{
-			if (PreProject.Instance.SpaceType == SpaceType.Model)
+			if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
 			{
 				return true;
 			}
@@ -1741,7 +1741,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		public abstract void Translate(TranslationParameters parameters);
 		public bool CanScale(ScalingParameters parameters)
 		{
-			if (PreProject.Instance.SpaceType == SpaceType.Model)
+			if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
 			{
 				return true;
 			}
@@ -1754,7 +1754,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		public abstract void Scale(ScalingParameters parameters);
 		public bool CanRotate(RotationParameters parameters)
 		{
-			if (PreProject.Instance.SpaceType == SpaceType.Model)
+			if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
 			{
 				return true;
 			}

@@ -89,10 +89,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return GmObjectTypes_3d;
-                case SpaceType.Space2d_Axisymmetric:
-                case SpaceType.Space2d:
+                case SpaceType.Axisymmetric:
+                case SpaceType.Atena2D:
                     return GmObjectTypes_2d_Axisymmetric;
                 default:
                     throw new NotImplementedException();
@@ -105,9 +105,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // the project's space type at the moment of the call.
             SpaceType spaceType = PreProject.Instance.SpaceType;
 
-            if (spaceType == SpaceType.Space3d ||
-                spaceType == SpaceType.Space2d ||
-                spaceType == SpaceType.Space2d_Axisymmetric)
+            if (spaceType == SpaceType.Atena3D ||
+                spaceType == SpaceType.Atena2D ||
+                spaceType == SpaceType.Axisymmetric)
             {
                 return GmPointTypes_2d_3d_Axisymmetric;
             }
@@ -119,9 +119,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             SpaceType spaceType = PreProject.Instance.SpaceType;
 
-            if (spaceType == SpaceType.Space3d ||
-                spaceType == SpaceType.Space2d ||
-                spaceType == SpaceType.Space2d_Axisymmetric)
+            if (spaceType == SpaceType.Atena3D ||
+                spaceType == SpaceType.Atena2D ||
+                spaceType == SpaceType.Axisymmetric)
             {
                 return GmCurveTypes_2d_3d_Axisymmetric;
             }
@@ -134,10 +134,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             SpaceType spaceType = PreProject.Instance.SpaceType;
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return GmSurfaceTypes_3d;
-                case SpaceType.Space2d:
-                case SpaceType.Space2d_Axisymmetric:
+                case SpaceType.Atena2D:
+                case SpaceType.Axisymmetric:
                     return GmSurfaceTypes_2d_Axisymmetric;
                 default:
                     throw new NotImplementedException();
@@ -149,10 +149,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             SpaceType spaceType = PreProject.Instance.SpaceType;
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return GmSolidTypes_3d;
-                case SpaceType.Space2d:
-                case SpaceType.Space2d_Axisymmetric:
+                case SpaceType.Atena2D:
+                case SpaceType.Axisymmetric:
                     // Null, not an empty array, means no solid types exist in 2D spaces. Callers
                     // must check for null before iterating.
                     return null;
@@ -166,9 +166,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             SpaceType spaceType = PreProject.Instance.SpaceType;
 
-            if (spaceType == SpaceType.Space3d ||
-                spaceType == SpaceType.Space2d ||
-                spaceType == SpaceType.Space2d_Axisymmetric)
+            if (spaceType == SpaceType.Atena3D ||
+                spaceType == SpaceType.Atena2D ||
+                spaceType == SpaceType.Axisymmetric)
             {
                 return GmInterface2dTypes_2d_3d_Axisymmetric;
             }
@@ -181,10 +181,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             SpaceType spaceType = PreProject.Instance.SpaceType;
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return GmInterface3dTypes_3d;
-                case SpaceType.Space2d:
-                case SpaceType.Space2d_Axisymmetric:
+                case SpaceType.Atena2D:
+                case SpaceType.Axisymmetric:
                     // Interface 3D types return null in 2D spaces, the same way solid types do.
                     return null;
                 default:
@@ -203,7 +203,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public static bool CanAcceptOnlyNotNegativeCoordinates()
         {
             SpaceType spaceType = PreProject.Instance.SpaceType;
-            if (spaceType == SpaceType.Space2d_Axisymmetric)
+            if (spaceType == SpaceType.Axisymmetric)
             {
                 return true;
             }
@@ -220,11 +220,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
 
             // Every mesh is accepted in 3D, so its bounding box is never read in that case.
-            if (spaceType == SpaceType.Space3d)
+            if (spaceType == SpaceType.Atena3D)
             {
                 return true;
             }
-            else if (spaceType == SpaceType.Space2d || spaceType == SpaceType.Space2d_Axisymmetric)
+            else if (spaceType == SpaceType.Atena2D || spaceType == SpaceType.Axisymmetric)
             {
                 CcBoundingBox bb = mesh.BoundingBox;
 
@@ -239,7 +239,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     inSpace = false;
                 }
 
-                if (spaceType == SpaceType.Space2d_Axisymmetric)
+                if (spaceType == SpaceType.Axisymmetric)
                 {
                     // In an axisymmetric space X acts as a radius, so it must not be negative. A
                     // small negative value within the zero tolerance is still accepted for meshes.
@@ -274,11 +274,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public static bool IsPointInSpace(CcPoint3d point)
         {
             SpaceType spaceType = PreProject.Instance.SpaceType;
-            if (spaceType == SpaceType.Space3d)
+            if (spaceType == SpaceType.Atena3D)
             {
                 return true;
             }
-            else if (spaceType == SpaceType.Space2d || spaceType == SpaceType.Space2d_Axisymmetric)
+            else if (spaceType == SpaceType.Atena2D || spaceType == SpaceType.Axisymmetric)
             {
                 bool inSpace = true;
 
@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     inSpace = false;
                 }
 
-                if (spaceType == SpaceType.Space2d_Axisymmetric)
+                if (spaceType == SpaceType.Axisymmetric)
                 {
                     // Unlike the mesh check, points get no tolerance here, so any negative X
                     // fails.

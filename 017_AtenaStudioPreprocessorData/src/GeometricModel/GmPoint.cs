@@ -1169,7 +1169,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             base.Serialize(writer);
 
-            if (PreProject.Instance.SpaceType == SpaceType.Spatial)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
             {
                 writer.WriteAttributeString("XYZ", string.Format("{0}, {1}, {2}", ValueOrExpressionX.GetAttributeString(),
                     ValueOrExpressionY.GetAttributeString(), ValueOrExpressionZ.GetAttributeString()));
@@ -1233,7 +1233,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     RegularMessages.ErrorInvalidCoordinate("Y", coords[1], MessageDisplayType.MLCenter);
                     return null;
                 }
-                if (coords.Length == 3 && PreProject.Instance.SpaceType == SpaceType.Spatial)
+                if (coords.Length == 3 && PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     z.DeserializeFrom(element, coords[2]);
                     if (!z.IsValid)

@@ -1935,7 +1935,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 AxiRBO.Clear();
             }
 
-            if (ProjectSettings.Instance.SpaceType != SpaceType.Ax)
+            if (ProjectSettings.Instance.SpaceType != SpaceType.Axisymmetric)
             {
                 return;
             }

@@ -63,7 +63,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             builder.Append(base.ToString());
             // Z is shown only when the project space type is Space, for example "Location: 1, 2,
             // 3"; otherwise the line is "Location: 1, 2".
-            builder.FormatAppendLine("Location: {0}, {1}{2}", this.X, this.Y, ProjectSettings.Instance.SpaceType == SpaceType.Space ? string.Format(", {0}", this.Z) : string.Empty);
+            builder.FormatAppendLine("Location: {0}, {1}{2}", this.X, this.Y, ProjectSettings.Instance.SpaceType == SpaceType.Atena3D ? string.Format(", {0}", this.Z) : string.Empty);
             // Parents is rebuilt on each access, so this line builds it twice. The curve Ids are
             // printed separated by commas.
             builder.FormatAppendLine("Parents ({0}): {1}", this.Parents.Count, this.Parents.OfType<ScriptGmObject>().Select(s => s.Id).ToArray().ToStringSeparatedByComma());

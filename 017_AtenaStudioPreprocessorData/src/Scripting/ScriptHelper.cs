@@ -117,7 +117,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     string zCoordinate;
                     // In the 2D space types any given third coordinate is ignored and Z is forced
                     // to 0.
-                    if (PreProject.Instance.SpaceType == SpaceType.Plane2d || PreProject.Instance.SpaceType == SpaceType.Axisymmetric2d)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
                     {
                         zCoordinate = "0";
                     }
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             {
                 ValueOrExpression[] coordinates;
                 // Only 3D space writes Z; the 2D space types write X and Y only.
-                if (PreProject.Instance.SpaceType == SpaceType.Space3d)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     coordinates = new ValueOrExpression[] { point.ValueOrExpressionX, point.ValueOrExpressionY, point.ValueOrExpressionZ };
                 }

@@ -236,7 +236,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             // set.
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return FEMeshSizeParamsTypes_3d;
 
                 default:
@@ -253,7 +253,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return FEMeshTypeParamsTypes_3d;
 
                 default:
@@ -270,7 +270,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return FEMeshAdvancedParamsTypes_3d;
 
                 default:
@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         {
             switch (spaceType)
             {
-                case SpaceType.Space3d:
+                case SpaceType.Atena3D:
                     return FEMeshExtrusionParamsTypes_3d;
 
                 default:

@@ -1050,9 +1050,9 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 foreach (var type in text)
                 {
                     if (type.ToLower() == "2d" || type.ToLower() == "atena2d")
-                    { spaceTypes.Add(SpaceType.Plane); }
+                    { spaceTypes.Add(SpaceType.Atena2D); }
                     else if (type.ToLower() == "3d" || type.ToLower() == "atena3d")
-                    { spaceTypes.Add(SpaceType.Space); }
+                    { spaceTypes.Add(SpaceType.Atena3D); }
                     else if (type.ToLower() == "axisymmetric")
                     { spaceTypes.Add(SpaceType.Axisymmetric); }
                     else

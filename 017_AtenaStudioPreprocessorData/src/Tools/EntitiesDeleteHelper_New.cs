@@ -616,7 +616,7 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                 .ToList();
             // When switching to DoubleDimension or TripleDimension, every solid and every 2D and
             // 3D interface is marked, whatever its own mesh.
-            if (targetSpaceType == SpaceType.DoubleDimension || targetSpaceType == SpaceType.TripleDimension)
+            if (targetSpaceType == SpaceType.Atena2D || targetSpaceType == SpaceType.Atena3D)
             {
                 group.Solids = DataCenter.Instance.GmSolids.Values.ToList();
                 group.Interfaces2d = DataCenter.Instance.GmInterfaces2d.Values.ToList();
