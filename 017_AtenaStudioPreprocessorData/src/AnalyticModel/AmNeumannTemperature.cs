@@ -51,13 +51,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
 
             switch (cloneType)
             {
-                case CloneTypes.Normal:
-                case CloneTypes.ChangeId:
-                    // Normal and ChangeId clones share the source's function object rather than
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
+                    // WithLinks and WithoutLinks clones share the source's function object rather than
                     // copying it.
                     Function1 = temperature.Function1;
                     break;
-                case CloneTypes.References:
+                case CloneTypes.WithLinkIds:
                     // Reference clones keep only the id of the source's function and resolve it
                     // later in Link; an absent function is stored as 0.
                     _function1LinkId = temperature.Function1 != null ? temperature.Function1.Id : 0;
@@ -202,14 +202,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
                 }
                 // In 3D the condition is assigned to surfaces and the flux acts on an adjacent
                 // solid; in 2D it is assigned to curves and acts on an adjacent surface.
-                if (PreProject.Instance.SpaceType == SpaceType.Space3D)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     IEnumerable<GmSolid> solids = ((geometry as GmSurface)).ParentSolids;
                     // A surface between two solids is internal; the warning is shown on every
                     // export, and only the first solid that has an element type receives the flux.
                     if (solids.Count() > 1)
                     {
-                        RegularMessages.MessageToMLCenterOrShowBox("Surface shared by two solids", "Heat flux boundary load applied on internal surface shared by two solids. Heat flux will be applied to only one.", MessageDisplayType.ShowBox, MessageType.Warning);
+                        RegularMessages.MessageToMLCenterOrShowBox("Surface shared by two solids", "Heat flux boundary load applied on internal surface shared by two solids. Heat flux will be applied to only one.", MessageDisplayType.Box, MessageType.Warning);
                     }
                     // Only a solid with an element type has an element group to reference; without
                     // one, the missing element type is reported instead of a LOAD line.
@@ -238,7 +238,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
                     // receives the flux.
                     if (surfaces.Count() > 1)
                     {
-                        RegularMessages.MessageToMLCenterOrShowBox("Curve shared by multiple surfaces", "Heat flux boundary load applied on internal curve shared by multiple surfaces. Heat flux will be applied to only one.", MessageDisplayType.ShowBox, MessageType.Warning);
+                        RegularMessages.MessageToMLCenterOrShowBox("Curve shared by multiple surfaces", "Heat flux boundary load applied on internal curve shared by multiple surfaces. Heat flux will be applied to only one.", MessageDisplayType.Box, MessageType.Warning);
                     }
                     GmSurface surface = surfaces.FirstOrDefault(g => g.ElementType != null);
                     if (surface != null)
