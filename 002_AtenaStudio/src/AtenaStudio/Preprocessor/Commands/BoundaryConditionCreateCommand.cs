@@ -262,7 +262,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             AmLoadCase lc;
             // If the load case is not found, no batch is opened and no dialog is shown.
-            if (FindHelper.TryFindEntity<AmLoadCase>(parameter.LoadCaseId, DataCenter.Instance.AmLoadCases, out lc, MessageDisplayType.Standard))
+            if (FindHelper.TryFindEntity<AmLoadCase>(parameter.LoadCaseId, DataCenter.Instance.AmLoadCases, out lc, MessageDisplayType.MLCenter))
             {
                 ScriptManager.Instance.ScriptHistory.BeginBatchScript();
 

@@ -90,13 +90,13 @@ namespace AtenaStudio.Preprocessor.Commands
                 int layerId;
                 // The final true argument is passed on to ParserHelper; a failed parse rejects the
                 // whole script line.
-                if (!ParserHelper.TryParse(args[1].ToString(), out layerId, MessageDisplayType.Log, true))
+                if (!ParserHelper.TryParse(args[1].ToString(), out layerId, MessageDisplayType.MLCenter, true))
                     return false;
 
                 InsulatingLayer layer = mtBoundary.InsulatingLayers.FirstOrDefault(l => l.Id == layerId);
                 if (layer == null)
                 {
-                    RegularMessages.ErrorNotFoundEntity("Insulating layer of \"" + amCondition.Name + "\"", layerId, MessageDisplayType.Log);
+                    RegularMessages.ErrorNotFoundEntity("Insulating layer of \"" + amCondition.Name + "\"", layerId, MessageDisplayType.MLCenter);
                     return false;
                 }
 

@@ -96,10 +96,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 return;
             }
             int newId;
-            bool newIsParsed = ParserHelper.TryParse(newPointIdString, out newId, MessageDisplayType.StatusBar, true);
+            bool newIsParsed = ParserHelper.TryParse(newPointIdString, out newId, MessageDisplayType.MLCenter, true);
             if (!newIsParsed) return;
 
-            if (!FindHelper.TryFindEntity(newId, DataCenter.Instance.GmPoints, out GmPoint newGmPoint, MessageDisplayType.MessageBox, false)) return;
+            if (!FindHelper.TryFindEntity(newId, DataCenter.Instance.GmPoints, out GmPoint newGmPoint, MessageDisplayType.Box, false)) return;
 
             // Choosing an existing point copies its values and expressions into the three inputs
             // and locks them, so the coordinates follow that point.
@@ -236,7 +236,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         distanceData.Value = distanceValue;
                     }
                     else if (EntityParserHelper.TryParseExpression(sizeText, out ExpressionObject expressionObject,
-                        MessageDisplayType.MessageBox))
+                        MessageDisplayType.Box))
                     {
                         distanceData.ExpressionObject = expressionObject;
                     }
@@ -1502,7 +1502,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 else
                 {
                     GmSurface helperObject;
-                    if (FindHelper.TryFindEntity(ccTrimSurface.Id, DataCenter.Instance.GmSurfaces, out helperObject, MessageDisplayType.StatusBar, false)) result = helperObject as GmTrimSurface;
+                    if (FindHelper.TryFindEntity(ccTrimSurface.Id, DataCenter.Instance.GmSurfaces, out helperObject, MessageDisplayType.MLCenter, false)) result = helperObject as GmTrimSurface;
                 }
                 if (result != null)
                 {
@@ -1530,17 +1530,17 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (analysisType)
             {
-                case AnalysisType.Structure:
-                    return AtenaModule.Structure;
-                case AnalysisType.Flow:
-                    return AtenaModule.Flow;
-                case AnalysisType.Heat:
-                    return AtenaModule.Heat;
-                case AnalysisType.Combustion:
-                    return AtenaModule.Combustion;
-                // Unknown analysis types map to the structure module.
+                case AnalysisType.Static:
+                    return AtenaModule.Statics;
+                case AnalysisType.Dynamic:
+                    return AtenaModule.Dynamics;
+                case AnalysisType.Transport:
+                    return AtenaModule.Transport;
+                case AnalysisType.Creep:
+                    return AtenaModule.Creep;
+                // Unknown analysis types map to the static module.
                 default:
-                    return AtenaModule.Structure;
+                    return AtenaModule.Statics;
             }
         }
 

@@ -126,7 +126,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     valueAttribute = languageElement.Attribute("Value");
                     LanguageType type;
-                    if (valueAttribute != null && ParserHelper.TryParse(valueAttribute.Value, out type, MessageDisplayType.Critical))
+                    if (valueAttribute != null && ParserHelper.TryParse(valueAttribute.Value, out type, MessageDisplayType.Box))
                     {
                         ProjectSettings.Instance.LanguageType = type;
                         // Language is stored in project settings and also applied to the running
@@ -140,7 +140,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     valueAttribute = spaceTypeElement.Attribute("Value");
                     SpaceType type;
-                    if (valueAttribute != null && ParserHelper.TryParse(valueAttribute.Value, out type, MessageDisplayType.Critical))
+                    if (valueAttribute != null && ParserHelper.TryParse(valueAttribute.Value, out type, MessageDisplayType.Box))
                     {
                         ProjectSettings.Instance.SpaceType = type;
                     }
@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     valueAttribute = analysisTypeElement.Attribute("Value");
                     AtenaStudio.Common.AnalysisType type;
-                    if (valueAttribute != null && ParserHelper.TryParse(valueAttribute.Value, out type, MessageDisplayType.Critical))
+                    if (valueAttribute != null && ParserHelper.TryParse(valueAttribute.Value, out type, MessageDisplayType.Box))
                     {
                         ProjectSettings.Instance.AnalysisType = type;
                     }

@@ -135,7 +135,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 string name = args[0].ToString();
                 AmConstructionProcess constructionProcess;
 
-                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmConstructionProcesses, out constructionProcess, Messaging.MessageDisplayType.MessageCenter))
+                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmConstructionProcesses, out constructionProcess, Messaging.MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     if (constructionProcessExists != null)
                     {
-                        Messaging.RegularMessages.ErrorNameAlreadyExists(newName, constructionProcessExists.Id, Messaging.MessageDisplayType.MessageCenter);
+                        Messaging.RegularMessages.ErrorNameAlreadyExists(newName, constructionProcessExists.Id, Messaging.MessageDisplayType.MLCenter);
                         return false;
                     }
                 }

@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.Commands
         private void editExistingCP(int id)
         {
             AmConstructionProcess constructionProcess;
-            if (FindHelper.TryFindEntity<AmConstructionProcess>(id, DataCenter.Instance.AmConstructionProcesses, out constructionProcess, MessageDisplayType.Log, false))
+            if (FindHelper.TryFindEntity<AmConstructionProcess>(id, DataCenter.Instance.AmConstructionProcesses, out constructionProcess, MessageDisplayType.MLCenter, false))
             {
                 // The process is saved under this command's stamp before the dialog opens;
                 // UndoAfterCancel restores from that save.

@@ -167,14 +167,14 @@ namespace AtenaStudio.Preprocessor.Commands
                 int index = 0;
                 string name;
 
-                if (!ParserHelper.TryParse(args[index].ToString(), out name, Messaging.MessageDisplayType.MessageCenter, true))
+                if (!ParserHelper.TryParse(args[index].ToString(), out name, Messaging.MessageDisplayType.MLCenter, true))
                 {
                     return false;
                 }
 
                 AmConstructionProcess constructionProcess;
 
-                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmConstructionProcesses, out constructionProcess, Messaging.MessageDisplayType.MessageCenter))
+                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmConstructionProcesses, out constructionProcess, Messaging.MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
@@ -295,14 +295,14 @@ namespace AtenaStudio.Preprocessor.Commands
 
             int id;
 
-            if (!ParserHelper.TryParse(text, out id, Messaging.MessageDisplayType.MessageCenter, true))
+            if (!ParserHelper.TryParse(text, out id, Messaging.MessageDisplayType.MLCenter, true))
             {
                 return;
             }
 
             GmSolid solid;
 
-            if (!FindHelper.TryFindEntity(id, DataCenter.Instance.GmSolids, out solid, Messaging.MessageDisplayType.MessageCenter, false))
+            if (!FindHelper.TryFindEntity(id, DataCenter.Instance.GmSolids, out solid, Messaging.MessageDisplayType.MLCenter, false))
             {
                 return;
             }

@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.Commands
             foreach (var idStr in idStrs)
             {
                 GmCurve c;
-                if (ParserHelper.TryParseEntityFromId<GmCurve>(idStr, DataCenter.Instance.GmCurves, out c, MessageDisplayType.FNT4002MB))
+                if (ParserHelper.TryParseEntityFromId<GmCurve>(idStr, DataCenter.Instance.GmCurves, out c, MessageDisplayType.Box))
                 {
                     if (GmObjectConstants.Curve_ComposePredicate(c))
                     {

@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                 if (ParserHelper.TryParseEntityFromId(id,
                     DataCenter.Instance.GmCurves,
                     out var gmCurve,
-                    showErrorMessage: MessageDisplayType.PopupMessage)) {
+                    showErrorMessage: MessageDisplayType.Box)) {
                     // Ids of curves that fail the decompose predicate are skipped without a
                     // message; ids that cannot be parsed show a popup.
                     if (GmObjectConstants.Curve_DecomposePredicate(gmCurve)) {

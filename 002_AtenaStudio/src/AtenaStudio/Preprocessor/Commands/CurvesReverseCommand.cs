@@ -234,7 +234,7 @@ namespace AtenaStudio.Preprocessor.Commands {
             var unstrippedRecordsIds = text.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach(var unstrippedRecordId in unstrippedRecordsIds) {
-               if(Helpers.ParserHelper.TryParseEntityFromId(unstrippedRecordId, DataCenter.Instance.GmCurves, out GmCurve curve, Messaging.MessageDisplayType.Always)) {
+               if(Helpers.ParserHelper.TryParseEntityFromId(unstrippedRecordId, DataCenter.Instance.GmCurves, out GmCurve curve, (Messaging.MessageDisplayType.MLCenter | Messaging.MessageDisplayType.Box))) {
                   curve.Select();
                }
             }

@@ -89,7 +89,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 4)
             {
                 ElementType elType;
-                if (FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out elType, MessageDisplayType.DETAILED) == false)
+                if (FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out elType, MessageDisplayType.MLCenter) == false)
                     return false;
 
                 // An element type whose geometry is not a beam is rejected with no message of its
@@ -99,15 +99,15 @@ namespace AtenaStudio.Preprocessor.Commands
                     return false;
 
                 bool value;
-                if (ParserHelper.TryParse<bool>(args[1].ToString(), out value, MessageDisplayType.DETAILED) == false)
+                if (ParserHelper.TryParse<bool>(args[1].ToString(), out value, MessageDisplayType.MLCenter) == false)
                     return false;
 
                 Material solidMaterial;
-                if (FindHelper.TryFindEntity(args[2].ToString(), DataCenter.Instance.Materials, out solidMaterial, MessageDisplayType.DETAILED) == false)
+                if (FindHelper.TryFindEntity(args[2].ToString(), DataCenter.Instance.Materials, out solidMaterial, MessageDisplayType.MLCenter) == false)
                     return false;
 
                 Material reinfMaterial = null;
-                if (args[3] != null && FindHelper.TryFindEntity(args[3].ToString(), DataCenter.Instance.Materials, out reinfMaterial, MessageDisplayType.DETAILED) == false)
+                if (args[3] != null && FindHelper.TryFindEntity(args[3].ToString(), DataCenter.Instance.Materials, out reinfMaterial, MessageDisplayType.MLCenter) == false)
                     return false;
 
                 result = Tuple.Create(beamGeometry, value, solidMaterial, reinfMaterial);

@@ -75,7 +75,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 Material newMaterial;
                 // The material is looked up only after the element type is found, so a missing
                 // element type stops before any message about the material.
-                if (FindHelper.TryFindEntity(elementName, DataCenter.Instance.ElementTypes, out newElement, MessageDisplayType.DETAILED) && FindHelper.TryFindEntity(materialName, DataCenter.Instance.Materials, out newMaterial, MessageDisplayType.DETAILED))
+                if (FindHelper.TryFindEntity(elementName, DataCenter.Instance.ElementTypes, out newElement, MessageDisplayType.MLCenter) && FindHelper.TryFindEntity(materialName, DataCenter.Instance.Materials, out newMaterial, MessageDisplayType.MLCenter))
                 {
                     result = Tuple.Create(newElement, parameterName, newMaterial);
                     return true;
@@ -91,7 +91,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PropertyInfo propertyInfo = elType.Geometry.GetType().GetProperty(parameter);
             if (propertyInfo == null)
             {
-                RegularMessages.ErrorNotFoundProperty(elType.Name, "Geometry", parameter, MessageDisplayType.DETAILED);
+                RegularMessages.ErrorNotFoundProperty(elType.Name, "Geometry", parameter, MessageDisplayType.MLCenter);
                 return;
             }
 

@@ -101,7 +101,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 2)
             {
                 if (!Helpers.FindHelper.TryFindEntity(args[0].ToString(),
-                    DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.Regular)) return false;
+                    DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.MLCenter)) return false;
 
                 var elementGeometryB = elementType.Geometry as GeometryBeam;
                 var elementGeometryS = elementType.Geometry as GeometryShell;
@@ -113,12 +113,12 @@ namespace AtenaStudio.Preprocessor.Commands
                     RegularMessages.ErrorNotTypesOf(
                         elementType.Name + "-geometry",
                         new[] { "beam", "shell" },
-                        MessageDisplayType.Regular);
+                        MessageDisplayType.MLCenter);
                     return false;
                 }
 
                 if (!Helpers.FindHelper.TryFindEntity(
-                    args[1].ToString(), DataCenter.Instance.Materials, out Material material, MessageDisplayType.Regular)) return false;
+                    args[1].ToString(), DataCenter.Instance.Materials, out Material material, MessageDisplayType.MLCenter)) return false;
 
                 // The result tuple type must match one that DoExecute accepts.
                 if (elementGeometryB != null)

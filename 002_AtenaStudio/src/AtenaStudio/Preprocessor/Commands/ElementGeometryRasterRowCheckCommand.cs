@@ -114,18 +114,18 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 ElementType elementType;
                 if (!FindHelper.TryFindEntity<ElementType>(args[0].ToString(), DataCenter.Instance.ElementTypes,
-                        out elementType, MessageDisplayType.MessageBox))
+                        out elementType, MessageDisplayType.Box))
                     return false;
 
                 var geometryShell = elementType.Geometry as GeometryShell;
                 if (geometryShell == null)
                 {
-                    RegularMessages.ErrorNotTypeOf(elementType.Name + "-geometry", "shell", MessageDisplayType.MessageBox);
+                    RegularMessages.ErrorNotTypeOf(elementType.Name + "-geometry", "shell", MessageDisplayType.Box);
                     return false;
                 }
 
                 int index;
-                if (!ParserHelper.TryParse(args[1].ToString(), out index, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[1].ToString(), out index, MessageDisplayType.Box))
                     return false;
 
                 // Valid indices run from 0 to Count - 1; with three layers, index 3 is rejected
@@ -133,12 +133,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (index < 0 || index >= geometryShell.SolidThicknessUserEdited.Count)
                 {
                     RegularMessages.ErrorIndexIsOutOfRange(elementType.Name, index, 0,
-                        geometryShell.SolidThicknessUserEdited.Count - 1, MessageDisplayType.MessageBox);
+                        geometryShell.SolidThicknessUserEdited.Count - 1, MessageDisplayType.Box);
                     return false;
                 }
 
                 bool isChecked;
-                if (!ParserHelper.TryParse(args[2].ToString(), out isChecked, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[2].ToString(), out isChecked, MessageDisplayType.Box))
                     return false;
 
                 result = new Tuple<GeometryShell, int, bool>(geometryShell, index, isChecked);

@@ -115,22 +115,22 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 ElementType elementType;
                 if (!FindHelper.TryFindEntity<ElementType>(args[0].ToString(), DataCenter.Instance.ElementTypes,
-                        out elementType, MessageDisplayType.MessageBox))
+                        out elementType, MessageDisplayType.Box))
                     return false;
 
                 var geometryBeam = elementType.Geometry as GeometryBeam;
                 if (geometryBeam == null)
                 {
-                    RegularMessages.ErrorNotTypeOf(elementType.Name + "-geometry", "beam", MessageDisplayType.MessageBox);
+                    RegularMessages.ErrorNotTypeOf(elementType.Name + "-geometry", "beam", MessageDisplayType.Box);
                     return false;
                 }
 
                 bool isRow;
-                if (!ParserHelper.TryParse(args[1].ToString(), out isRow, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[1].ToString(), out isRow, MessageDisplayType.Box))
                     return false;
 
                 int index;
-                if (!ParserHelper.TryParse(args[2].ToString(), out index, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[2].ToString(), out index, MessageDisplayType.Box))
                     return false;
 
                 // Rows are range-checked against SolidHeights and columns against SolidWidths.
@@ -140,21 +140,21 @@ namespace AtenaStudio.Preprocessor.Commands
                     if (index < 0 || index >= geometryBeam.SolidHeights.Count)
                     {
                         RegularMessages.ErrorIndexIsOutOfRange(elementType.Name, index, 0,
-                            geometryBeam.SolidHeights.Count - 1, MessageDisplayType.MessageBox);
+                            geometryBeam.SolidHeights.Count - 1, MessageDisplayType.Box);
                         return false;
                     }
                 if (!isRow)
                     if (index < 0 || index >= geometryBeam.SolidWidths.Count)
                     {
                         RegularMessages.ErrorIndexIsOutOfRange(elementType.Name, index, 0,
-                            geometryBeam.SolidWidths.Count - 1, MessageDisplayType.MessageBox);
+                            geometryBeam.SolidWidths.Count - 1, MessageDisplayType.Box);
                         return false;
                     }
 
                 // The flag is parsed last, so an index error is shown first when both arguments
                 // are bad.
                 bool isChecked;
-                if (!ParserHelper.TryParse(args[3].ToString(), out isChecked, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[3].ToString(), out isChecked, MessageDisplayType.Box))
                     return false;
 
                 result = new Tuple<GeometryBeam, bool, int, bool>(geometryBeam, isRow, index, isChecked);

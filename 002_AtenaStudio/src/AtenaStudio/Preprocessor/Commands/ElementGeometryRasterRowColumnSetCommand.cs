@@ -113,22 +113,22 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 ElementType elementType;
                 if(!FindHelper.TryFindEntity<ElementType>(args[0].ToString(), DataCenter.Instance.ElementTypes,
-                                                        out elementType, MessageDisplayType.MessageBox))
+                                                        out elementType, MessageDisplayType.Box))
                     return false;
 
                 var geometryBeam = elementType.Geometry as GeometryBeam;
                 if (geometryBeam == null)
                 {
-                    RegularMessages.ErrorNotTypeOf(elementType.Name + "-geometry", "beam", MessageDisplayType.MessageBox);
+                    RegularMessages.ErrorNotTypeOf(elementType.Name + "-geometry", "beam", MessageDisplayType.Box);
                     return false;
                 }
 
                 bool isRow;
-                if (!ParserHelper.TryParse(args[1].ToString(), out isRow, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[1].ToString(), out isRow, MessageDisplayType.Box))
                     return false;
 
                 int index;
-                if (!ParserHelper.TryParse(args[2].ToString(), out index, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[2].ToString(), out index, MessageDisplayType.Box))
                     return false;
 
                 // isRow picks which list bounds the index: SolidHeights for rows and SolidWidths
@@ -137,20 +137,20 @@ namespace AtenaStudio.Preprocessor.Commands
                 if(isRow)
                     if (index < 0 || index >= geometryBeam.SolidHeights.Count)
                     {
-                        RegularMessages.ErrorIndexIsOutOfRange(elementType.Name, index, 0, geometryBeam.SolidHeights.Count-1, MessageDisplayType.MessageBox);
+                        RegularMessages.ErrorIndexIsOutOfRange(elementType.Name, index, 0, geometryBeam.SolidHeights.Count-1, MessageDisplayType.Box);
                         return false;
                     }
                 if(!isRow)
                     if (index < 0 || index >= geometryBeam.SolidWidths.Count)
                     {
-                        RegularMessages.ErrorIndexIsOutOfRange(elementType.Name, index, 0, geometryBeam.SolidWidths.Count-1, MessageDisplayType.MessageBox);
+                        RegularMessages.ErrorIndexIsOutOfRange(elementType.Name, index, 0, geometryBeam.SolidWidths.Count-1, MessageDisplayType.Box);
                         return false;
                     }
 
                 double value;
                 // The value is read back in invariant culture, matching how ToScript writes it.
                 // Its sign and size are not checked.
-                if (!ParserHelper.TryParse(args[3].ToInvariantString(), out value, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[3].ToInvariantString(), out value, MessageDisplayType.Box))
                     return false;
 
                 result = new Tuple<GeometryBeam, bool, int, double>(geometryBeam, isRow, index, value);

@@ -113,31 +113,31 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 ElementType elementType;
                 if(!FindHelper.TryFindEntity<ElementType>(args[0].ToString(), DataCenter.Instance.ElementTypes,
-                                                        out elementType, MessageDisplayType.MessageBox))
+                                                        out elementType, MessageDisplayType.Box))
                     return false;
 
                 var geometryShell = elementType.Geometry as GeometryShell;
                 if (geometryShell == null)
                 {
-                    RegularMessages.ErrorNotTypeOf(elementType.Name + "-geometry", "shell", MessageDisplayType.MessageBox);
+                    RegularMessages.ErrorNotTypeOf(elementType.Name + "-geometry", "shell", MessageDisplayType.Box);
                     return false;
                 }
 
                 int index;
-                if (!ParserHelper.TryParse(args[1].ToString(), out index, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[1].ToString(), out index, MessageDisplayType.Box))
                     return false;
 
                 // The bound is SolidThickness.Count, while the message reports its upper limit
                 // from SolidThicknessUserEdited.Count.
                 if (index < 0 || index >= geometryShell.SolidThickness.Count)
                 {
-                    RegularMessages.ErrorIndexIsOutOfRange(elementType.Name, index, 0, geometryShell.SolidThicknessUserEdited.Count-1, MessageDisplayType.MessageBox);
+                    RegularMessages.ErrorIndexIsOutOfRange(elementType.Name, index, 0, geometryShell.SolidThicknessUserEdited.Count-1, MessageDisplayType.Box);
                     return false;
                 }
 
                 double value;
                 // The value is read back in invariant culture, matching how ToScript writes it.
-                if (!ParserHelper.TryParse(args[2].ToInvariantString(), out value, MessageDisplayType.MessageBox))
+                if (!ParserHelper.TryParse(args[2].ToInvariantString(), out value, MessageDisplayType.Box))
                     return false;
 
                 result = new Tuple<GeometryShell, int, double>(geometryShell, index, value);

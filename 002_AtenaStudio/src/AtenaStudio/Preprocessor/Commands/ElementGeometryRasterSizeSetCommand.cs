@@ -95,8 +95,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     return false;
                 string materialNameOrId = args[3].ToString();
 
-                if (FindHelper.TryFindEntity(elementTypeNameOrId, DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.Console)
-                    && FindHelper.TryFindEntity(materialNameOrId, DataCenter.Instance.Materials, out Material material, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntity(elementTypeNameOrId, DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.MLCenter)
+                    && FindHelper.TryFindEntity(materialNameOrId, DataCenter.Instance.Materials, out Material material, MessageDisplayType.MLCenter))
                 {
                     if (!(elementType.Geometry is GeometryBeam geometryBeam))
                     {

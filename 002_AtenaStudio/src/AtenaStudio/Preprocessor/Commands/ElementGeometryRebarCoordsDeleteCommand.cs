@@ -86,7 +86,7 @@ namespace AtenaStudio.Preprocessor.Commands
             result = null;
             if (args.Length == 2)
             {
-                if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.Console))
+                if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.MLCenter))
                     return false;
 
                 if (!(elementType.Geometry is GeometryBeam geometryBeam))

@@ -72,7 +72,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 5)
             {
                 ElementType elType;
-                if (FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out elType, MessageDisplayType.DETAILED) == false)
+                if (FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out elType, MessageDisplayType.MLCenter) == false)
                     return false;
 
                 int layerId;
@@ -81,18 +81,18 @@ namespace AtenaStudio.Preprocessor.Commands
                 GeometryShell geometryShell = elType.Geometry as GeometryShell;
                 if (geometryShell == null)
                 {
-                    RegularMessages.ErrorNotTypeOf(elType.Name + "-geometry", "shell", MessageDisplayType.DETAILED);
+                    RegularMessages.ErrorNotTypeOf(elType.Name + "-geometry", "shell", MessageDisplayType.MLCenter);
                     return false;
                 }
 
-                if (ParserHelper.TryParse<int>(args[1].ToString(), out layerId, MessageDisplayType.DETAILED) == false)
+                if (ParserHelper.TryParse<int>(args[1].ToString(), out layerId, MessageDisplayType.MLCenter) == false)
                     return false;
 
                 // Layers are matched by Id; with duplicate ids the first one wins.
                 ShellReinfLayer layer = geometryShell.ReinforcementLayers.FirstOrDefault(l => l.Id == layerId);
                 if (layer == null)
                 {
-                    RegularMessages.ErrorNotFoundEntity("Reinforcement layer of \"" + elType.Name + "\"", layerId, MessageDisplayType.DETAILED);
+                    RegularMessages.ErrorNotFoundEntity("Reinforcement layer of \"" + elType.Name + "\"", layerId, MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -100,12 +100,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 PropertyInfo propertyInfo = layer.GetType().GetProperty(propertyName);
                 if (propertyInfo == null)
                 {
-                    RegularMessages.ErrorNotFoundProperty("reinforcement layer", propertyName, MessageDisplayType.DETAILED);
+                    RegularMessages.ErrorNotFoundProperty("reinforcement layer", propertyName, MessageDisplayType.MLCenter);
                     return false;
                 }
                 else if (!(propertyInfo.GetValue(layer) is CcVector3d))
                 {
-                    RegularMessages.ErrorNotTypeOf(propertyName, "vector3d", MessageDisplayType.DETAILED);
+                    RegularMessages.ErrorNotTypeOf(propertyName, "vector3d", MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -114,14 +114,14 @@ namespace AtenaStudio.Preprocessor.Commands
                 string coord = args[3].ToString().ToLower();
                 if (!(coord == "x" || coord == "y" || coord == "z"))
                 {
-                    RegularMessages.ErrorNotValues(elType.Name, propertyName, new string[] { "x", "y", "z" }, MessageDisplayType.DETAILED);
+                    RegularMessages.ErrorNotValues(elType.Name, propertyName, new string[] { "x", "y", "z" }, MessageDisplayType.MLCenter);
                     return false;
                 }
 
                 double value;
                 // ToInvariantString keeps the decimal separator independent of the UI culture when
                 // the script is replayed.
-                if (ParserHelper.TryParse<double>(args[4].ToInvariantString(), out value, MessageDisplayType.DETAILED) == false)
+                if (ParserHelper.TryParse<double>(args[4].ToInvariantString(), out value, MessageDisplayType.MLCenter) == false)
                     return false;
 
                 result = Tuple.Create(elType, layer, propertyName, coord, value);

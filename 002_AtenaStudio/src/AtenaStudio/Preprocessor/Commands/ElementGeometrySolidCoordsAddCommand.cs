@@ -89,7 +89,7 @@ namespace AtenaStudio.Preprocessor.Commands
             result = null;
             if (args.Length == 6)
             {
-                if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.Console))
+                if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.MLCenter))
                     return false;
 
                 if (!(elementType.Geometry is GeometryBeam geometryBeam))
@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 Material material;
-                if (!FindHelper.TryFindEntity(args[1].ToString(), DataCenter.Instance.Materials, out material, MessageDisplayType.Console))
+                if (!FindHelper.TryFindEntity(args[1].ToString(), DataCenter.Instance.Materials, out material, MessageDisplayType.MLCenter))
                     return false;
 
 

@@ -70,7 +70,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 4)
             {
                 ElementType elType;
-                if (FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out elType, MessageDisplayType.DETAILED) == false)
+                if (FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.ElementTypes, out elType, MessageDisplayType.MLCenter) == false)
                     return false;
 
                 string propertyName = args[1].ToString();
@@ -79,12 +79,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 PropertyInfo propertyInfo = elType.Geometry.GetType().GetProperty(propertyName);
                 if (propertyInfo == null)
                 {
-                    RegularMessages.ErrorNotFoundProperty(elType.Name, propertyName, MessageDisplayType.DETAILED);
+                    RegularMessages.ErrorNotFoundProperty(elType.Name, propertyName, MessageDisplayType.MLCenter);
                     return false;
                 }
                 else if (!(propertyInfo.GetValue(elType.Geometry) is CcVector3d))
                 {
-                    RegularMessages.ErrorNotTypeOf(propertyName, "vector3d", MessageDisplayType.DETAILED);
+                    RegularMessages.ErrorNotTypeOf(propertyName, "vector3d", MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -93,13 +93,13 @@ namespace AtenaStudio.Preprocessor.Commands
                 string coord = args[2].ToString().ToLower();
                 if (!(coord == "x" || coord == "y" || coord == "z"))
                 {
-                    RegularMessages.ErrorNotValues(elType.Name + "-geometry", propertyName, new string[] { "x", "y", "z" }, MessageDisplayType.DETAILED);
+                    RegularMessages.ErrorNotValues(elType.Name + "-geometry", propertyName, new string[] { "x", "y", "z" }, MessageDisplayType.MLCenter);
                     return false;
                 }
 
                 double value;
                 // Invariant text keeps decimal points stable across cultures.
-                if (ParserHelper.TryParse<double>(args[3].ToInvariantString(), out value, MessageDisplayType.DETAILED) == false)
+                if (ParserHelper.TryParse<double>(args[3].ToInvariantString(), out value, MessageDisplayType.MLCenter) == false)
                     return false;
 
                 result = Tuple.Create(elType, propertyName, coord, value);

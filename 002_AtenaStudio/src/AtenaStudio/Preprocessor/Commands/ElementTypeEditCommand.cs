@@ -169,7 +169,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 int i = 0;
                 if (!FindHelper.TryFindEntity(args[i].ToString(), DataCenter.Instance.ElementTypes,
-                                              out ElementType elType, MessageDisplayType.Message))
+                                              out ElementType elType, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
@@ -179,7 +179,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PropertyInfo paramInfo = elType.GetType().GetProperty(paramName);
                 if (paramInfo == null)
                 {
-                    RegularMessages.ErrorNotFoundProperty(elType.Name, paramName, MessageDisplayType.Message);
+                    RegularMessages.ErrorNotFoundProperty(elType.Name, paramName, MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -187,7 +187,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // The value is parsed to the property's declared type, so the later SetValue
                 // receives a value of the correct type.
                 if (!ParserHelper.TryParse(args[i].ToInvariantString(), paramInfo.PropertyType,
-                                           out object value, MessageDisplayType.Message))
+                                           out object value, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
@@ -525,7 +525,7 @@ namespace AtenaStudio.Preprocessor.Commands
         private void editElementType(int id)
         {
             if (!FindHelper.TryFindEntity(id, DataCenter.Instance.ElementTypes,
-                                          out ElementType elType, MessageDisplayType.Message))
+                                          out ElementType elType, MessageDisplayType.MLCenter))
             {
                 return;
             }

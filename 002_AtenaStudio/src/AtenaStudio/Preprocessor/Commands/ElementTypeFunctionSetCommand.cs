@@ -93,7 +93,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 var elementTypeName = args[0].ToString();
 
-                if (!FindHelper.TryFindEntity<ElementType>(elementTypeName, DataCenter.Instance.ElementTypes, out var elementType, MessageDisplayType.Both))
+                if (!FindHelper.TryFindEntity<ElementType>(elementTypeName, DataCenter.Instance.ElementTypes, out var elementType, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }
@@ -113,7 +113,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 var functionName = args[2].ToString();
                 // The function is looked up among all model functions. The one found by parameter
                 // name served only to check that the parameter exists.
-                if (!FindHelper.TryFindEntity<AmFunction>(functionName, DataCenter.Instance.AmFunctions, out var function2, MessageDisplayType.Both))
+                if (!FindHelper.TryFindEntity<AmFunction>(functionName, DataCenter.Instance.AmFunctions, out var function2, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }

@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 var elementTypeName = args[0].ToString();
 
-                if (!FindHelper.TryFindEntity(elementTypeName, DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.Both))
+                if (!FindHelper.TryFindEntity(elementTypeName, DataCenter.Instance.ElementTypes, out ElementType elementType, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }

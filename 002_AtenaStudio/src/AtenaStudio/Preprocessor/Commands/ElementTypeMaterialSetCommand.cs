@@ -86,8 +86,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // The material lookup runs only if the element type was found, so a bad element
                 // type name reports just that one error.
-                if (FindHelper.TryFindEntity<ElementType>(elementTypeName, DataCenter.Instance.ElementTypes, out var elementType, MessageDisplayType.Both) &&
-                    FindHelper.TryFindEntity<Material>(materialName , DataCenter.Instance.Materials, out var material, MessageDisplayType.Both))
+                if (FindHelper.TryFindEntity<ElementType>(elementTypeName, DataCenter.Instance.ElementTypes, out var elementType, (MessageDisplayType.MLCenter | MessageDisplayType.Box)) &&
+                    FindHelper.TryFindEntity<Material>(materialName , DataCenter.Instance.Materials, out var material, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     result = new Tuple<ElementType, Material>(elementType, material);
                     return true;

@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // parsing without a message.
             if (args.Length == 7)
             {
-                if (!args[0].ToString().TryParse(out string name, MessageDisplayType.Error, true))
+                if (!args[0].ToString().TryParse(out string name, MessageDisplayType.MLCenter, true))
                 {
                     return false;
                 }

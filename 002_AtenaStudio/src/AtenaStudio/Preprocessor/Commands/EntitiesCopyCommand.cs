@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Commands {
          if(args.Length == 7) {            
             int i = 0;
             bool respectLayers = true;
-            if(args[i] != null && (!ParserHelper.TryParse<bool>(args[i].ToString(), out respectLayers, Messaging.MessageDisplayType.Always, quietly: true))) {
+            if(args[i] != null && (!ParserHelper.TryParse<bool>(args[i].ToString(), out respectLayers, (Messaging.MessageDisplayType.MLCenter | Messaging.MessageDisplayType.Box), quietly: true))) {
                return false;
             }
             i++;

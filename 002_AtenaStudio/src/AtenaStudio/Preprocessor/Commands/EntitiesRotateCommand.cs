@@ -615,7 +615,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // Solids cannot exist in 2D or axisymmetric spaces, so revolving surfaces into solids
             // is disabled there.
-            if (PreProject.Instance.SpaceType == SpaceType.D2 || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
                 CanCreateSolidsAfterRevolve = false;
 
             // The DBO map is created before it is registered with the renderer, because
@@ -715,7 +715,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     // createSolids is written only for 3D projects, matching the parser, which
                     // ignores that slot when the space has no solids.
-                    if (PreProject.Instance.SpaceType == SpaceType.D3)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                         args = $"{args}, {ConvertHelper.ToStringSeparatedByComma(new object[] { createSolids }, new string[] { "createSolids" }, null)}";
                 }
 

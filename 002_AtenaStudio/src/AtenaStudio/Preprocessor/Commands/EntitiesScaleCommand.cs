@@ -743,7 +743,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Check if the scale factor is zero
             if (scaleFactor.Location.X == 0 || scaleFactor.Location.Y == 0
             || (scaleFactor.Location.Z == 0
-            && Settings.ProjectSettings.Instance.SpaceType == Settings.SpaceType.Space3d))
+            && Settings.ProjectSettings.Instance.SpaceType == Settings.SpaceType.Atena3D))
             {
                 // We cannot see changes which it causes.
                 ((CALMENO.GeometryLibrary.PointDBO)_currentDBOMap[Data.GeometricModel.GmObjectType.Point]).Clear();

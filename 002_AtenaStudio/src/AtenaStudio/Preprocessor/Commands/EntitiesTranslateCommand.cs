@@ -670,7 +670,7 @@ namespace AtenaStudio.Preprocessor.Commands
             setDefaultStartPoint();
             setDefaultEndPoint();
 
-            if (PreProject.Instance.SpaceType == SpaceType.SpaceType2d || PreProject.Instance.SpaceType == SpaceType.SpaceTypeAxisymmetric)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
             {
                 IsCreatingSolidsAfterExtruding = false;
             }
@@ -836,7 +836,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (isExtruding)
                 {
                     translateOptionsScript = $"{translateOptionsScript}, {ConvertHelper.ToStringSeparatedByComma(new object[] { isExtruding, isKeepingParametric, isCreatingSurfaceAfterExtruding }, new string[] { "extrude", "keepParametric", "createSurfaces" }, new bool[3])}";
-                    if (PreProject.Instance.SpaceType == SpaceType.SpaceType3d)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                     {
                         translateOptionsScript = $"{translateOptionsScript}, {ConvertHelper.ToStringSeparatedByComma(new object[] { isCreatingSolidsAfterExtruding }, new string[] { "createSolids" })}";
                     }

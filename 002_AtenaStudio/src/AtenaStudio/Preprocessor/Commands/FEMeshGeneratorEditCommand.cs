@@ -90,7 +90,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 //Find option
                 if (prop == null)
                 {
-                    RegularMessages.ErrorNotFoundProperty("FE mesh generator", optionName, MessageDisplayType.LogAndShow);
+                    RegularMessages.ErrorNotFoundProperty("FE mesh generator", optionName, (MessageDisplayType.MLCenter | MessageDisplayType.Box));
                     return false;
                 }
 

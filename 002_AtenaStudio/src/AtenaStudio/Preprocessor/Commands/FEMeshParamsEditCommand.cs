@@ -150,21 +150,21 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 3)
             {
                 int i = 0;
-                if (!FindHelper.TryFindEntity(args[i].ToString(), DataCenter.Instance.FEMeshParams, out var param, MessageDisplayType.OnlyInCommandPane)) return false;
+                if (!FindHelper.TryFindEntity(args[i].ToString(), DataCenter.Instance.FEMeshParams, out var param, MessageDisplayType.MLCenter)) return false;
                 i++;
 
                 string propInfoName = args[i].ToString();
                 var propInfo = param.GetType().GetProperty(propInfoName);
                 if (propInfo == null)
                 {
-                    RegularMessages.ErrorNotFoundProperty(param.Name, propInfoName, MessageDisplayType.OnlyInCommandPane);
+                    RegularMessages.ErrorNotFoundProperty(param.Name, propInfoName, MessageDisplayType.MLCenter);
                     return false;
                 }
                 i++;
 
                 // The value is parsed invariantly as the property's own type, so a script written
                 // in one locale replays in another.
-                if (!(ParserHelper.TryParse(args[i].ToInvariantString(), propInfo.PropertyType, out object value, MessageDisplayType.OnlyInCommandPane, true))) return false;
+                if (!(ParserHelper.TryParse(args[i].ToInvariantString(), propInfo.PropertyType, out object value, MessageDisplayType.MLCenter, true))) return false;
                 result = new Tuple<FEMeshParams, PropertyInfo, object>(param, propInfo, value);
 
                 return true;
@@ -190,21 +190,21 @@ namespace AtenaStudio.Preprocessor.Commands
             // Each lookup runs only when the type matches, so a set with the right id but another
             // type is never found.
             FEMeshParams feMeshParams = null;
-            if (_feMeshParamsType == FEMeshParamsType.FEMeshSizeParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshSizeParams, out feMeshParams, MessageDisplayType.OnlyInCommandPane, false))
+            if (_feMeshParamsType == FEMeshParamsType.FEMeshSizeParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshSizeParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
                 // The current state is saved under the command stamp before the dialog edits it,
                 // so cancel can roll back to it.
                 DataCenter.Instance.FEMeshSizeParams.Save(feMeshParams as FEMeshSizeParams, Stamp, silent: false);
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshTypeParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshTypeParams, out feMeshParams, MessageDisplayType.OnlyInCommandPane, false))
+            else if (_feMeshParamsType == FEMeshParamsType.FEMeshTypeParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshTypeParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
                 DataCenter.Instance.FEMeshTypeParams.Save(feMeshParams as FEMeshTypeParams, Stamp, silent: false);
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshAdvancedParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshAdvancedParams, out feMeshParams, MessageDisplayType.OnlyInCommandPane, false))
+            else if (_feMeshParamsType == FEMeshParamsType.FEMeshAdvancedParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshAdvancedParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
                 DataCenter.Instance.FEMeshAdvancedParams.Save(feMeshParams as FEMeshAdvancedParams, Stamp, silent: false);
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshExtrusionParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshExtrusionParams, out feMeshParams, MessageDisplayType.OnlyInCommandPane, false))
+            else if (_feMeshParamsType == FEMeshParamsType.FEMeshExtrusionParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshExtrusionParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
                 DataCenter.Instance.FEMeshExtrusionParams.Save(feMeshParams as FEMeshExtrusionParams, Stamp, silent: false);
             }

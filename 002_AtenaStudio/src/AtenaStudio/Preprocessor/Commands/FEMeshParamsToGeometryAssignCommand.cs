@@ -148,11 +148,11 @@ namespace AtenaStudio.Preprocessor.Commands
             // solids; a null list means none of that kind is selected.
             if (args.Length == 5)
             {
-                if (!ParserHelper.TryParse<string>(args[0].ToString(), out string name, MessageDisplayType.Error))
+                if (!ParserHelper.TryParse<string>(args[0].ToString(), out string name, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
-                if (!FindHelper.TryFindEntity<FEMeshParams>(name, DataCenter.Instance.FEMeshParams, out FEMeshParams feMeshParams, MessageDisplayType.Error))
+                if (!FindHelper.TryFindEntity<FEMeshParams>(name, DataCenter.Instance.FEMeshParams, out FEMeshParams feMeshParams, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }

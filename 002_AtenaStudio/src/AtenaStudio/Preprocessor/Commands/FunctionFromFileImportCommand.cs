@@ -85,7 +85,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // written across one or several lines.
             string[] array = text.Split(new char[] { ' ', ';', '\n', '\r', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 
-            if (!ParserHelper.TryParseArray(array, out double[] values, - 1, MessageDisplayType.Error))
+            if (!ParserHelper.TryParseArray(array, out double[] values, - 1, MessageDisplayType.MLCenter))
             {
                 return;
             }

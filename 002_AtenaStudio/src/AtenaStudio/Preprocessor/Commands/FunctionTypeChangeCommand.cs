@@ -145,12 +145,12 @@ namespace AtenaStudio.Preprocessor.Commands
                     return false;
                 }
 
-                if (!ParserHelper.TryParse(args[1].ToString(), out AmFunctionType type, MessageDisplayType.Error, true))
+                if (!ParserHelper.TryParse(args[1].ToString(), out AmFunctionType type, MessageDisplayType.MLCenter, true))
                 {
                     return false;
                 }
 
-                if (!ParserHelper.TryParse(args[2].ToString(), out bool recalculateCoords, MessageDisplayType.Error, true))
+                if (!ParserHelper.TryParse(args[2].ToString(), out bool recalculateCoords, MessageDisplayType.MLCenter, true))
                 {
                     return false;
                 }

@@ -118,7 +118,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     return false;
                 }
 
-                if (!ParserHelper.TryParse(args[1].ToString(), out int index, MessageDisplayType.Error, true))
+                if (!ParserHelper.TryParse(args[1].ToString(), out int index, MessageDisplayType.MLCenter, true))
                 {
                     return false;
                 }
@@ -126,7 +126,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // The upper bound is inclusive because index 0 refers to the horizontal series.
                 if (index < 0 || index > function.VerticalSeries.Count)
                 {
-                    RegularMessages.ErrorIndexIsOutOfRange("unit switch index", index, 0, function.VerticalSeries.Count, MessageDisplayType.Error);
+                    RegularMessages.ErrorIndexIsOutOfRange("unit switch index", index, 0, function.VerticalSeries.Count, MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -145,7 +145,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     if (foundQuantity != function.HorizontalSeries.Quantity)
                     {
-                        RegularMessages.ErrorNotFoundUnitInQuantity(unit, function.HorizontalSeries.Quantity, MessageDisplayType.Error);
+                        RegularMessages.ErrorNotFoundUnitInQuantity(unit, function.HorizontalSeries.Quantity, MessageDisplayType.MLCenter);
                         return false;
                     }
                 }
@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     if (foundQuantity != function.VerticalSeries[index - 1].Quantity)
                     {
-                        RegularMessages.ErrorNotFoundUnitInQuantity(unit, function.VerticalSeries[index - 1].Quantity, MessageDisplayType.Error);
+                        RegularMessages.ErrorNotFoundUnitInQuantity(unit, function.VerticalSeries[index - 1].Quantity, MessageDisplayType.MLCenter);
                         return false;
                     }
                 }

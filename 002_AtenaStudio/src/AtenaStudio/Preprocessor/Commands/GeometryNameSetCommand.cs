@@ -97,10 +97,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 GmObjectType type;
                 // Type and id are parsed before any lookup, so a bad type never reaches the
                 // switch.
-                if (!ParserHelper.TryParse(args[0].ToString(), out type, MessageDisplayType.NotSet, true))
+                if (!ParserHelper.TryParse(args[0].ToString(), out type, MessageDisplayType.None, true))
                     return false;
                 int id;
-                if (!ParserHelper.TryParse(args[1].ToString(), out id, MessageDisplayType.NotSet, true))
+                if (!ParserHelper.TryParse(args[1].ToString(), out id, MessageDisplayType.None, true))
                     return false;
                 GmObject found;
                 switch (type)
@@ -108,10 +108,10 @@ namespace AtenaStudio.Preprocessor.Commands
                     case GmObjectType.Point:
                         {
                             GmPoint foundPoint;
-                            // Lookups report through MessageDisplayType.NotSet, so a missing id
+                            // Lookups report through MessageDisplayType.None, so a missing id
                             // just returns false.
                             if (!FindHelper.TryFindEntity(id, Data.Storage.DataCenter.Instance.GmPoints, out foundPoint,
-                                    MessageDisplayType.NotSet, false))
+                                    MessageDisplayType.None, false))
                                 return false;
                             found = foundPoint;
                             break;
@@ -120,7 +120,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         {
                             GmCurve foundCurve;
                             if (!FindHelper.TryFindEntity(id, Data.Storage.DataCenter.Instance.GmCurves, out foundCurve,
-                                    MessageDisplayType.NotSet, false))
+                                    MessageDisplayType.None, false))
                                 return false;
                             found = foundCurve;
                             break;
@@ -130,7 +130,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         {
                             GmSurface foundSurface;
                             if (!FindHelper.TryFindEntity(id, Data.Storage.DataCenter.Instance.GmSurfaces,
-                                    out foundSurface, MessageDisplayType.NotSet, false))
+                                    out foundSurface, MessageDisplayType.None, false))
                                 return false;
                             found = foundSurface;
                             break;
@@ -139,7 +139,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         {
                             GmSolid foundSolid;
                             if (!FindHelper.TryFindEntity(id, Data.Storage.DataCenter.Instance.GmSolids, out foundSolid,
-                                    MessageDisplayType.NotSet, false))
+                                    MessageDisplayType.None, false))
                                 return false;
                             found = foundSolid;
                             break;
@@ -148,7 +148,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         {
                             GmInterface2d foundInterface;
                             if (!FindHelper.TryFindEntity(id, Data.Storage.DataCenter.Instance.GmInterfaces2d,
-                                    out foundInterface, MessageDisplayType.NotSet, false))
+                                    out foundInterface, MessageDisplayType.None, false))
                                 return false;
                             found = foundInterface;
                             break;
@@ -157,7 +157,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         {
                             GmInterface3d foundInterface;
                             if (!FindHelper.TryFindEntity(id, Data.Storage.DataCenter.Instance.GmInterfaces3d,
-                                    out foundInterface, MessageDisplayType.NotSet, false))
+                                    out foundInterface, MessageDisplayType.None, false))
                                 return false;
                             found = foundInterface;
                             break;

@@ -143,7 +143,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 Layer layer;
                 // A layer name that cannot be found is reported in a message box and parsing
                 // fails.
-                if (!FindHelper.TryFindEntity(layerArg.ToString(), DataCenter.Instance.Layers, out layer, MessageDisplayType.MessageBox)) return false;
+                if (!FindHelper.TryFindEntity(layerArg.ToString(), DataCenter.Instance.Layers, out layer, MessageDisplayType.Box)) return false;
 
                 List<GmPoint> points = new List<GmPoint>();
                 List<GmCurve> curves = new List<GmCurve>();

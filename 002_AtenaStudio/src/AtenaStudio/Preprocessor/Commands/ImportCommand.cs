@@ -338,7 +338,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			{
 				RegularMessages.ErrorFileNotFound(
 					new List<string>() { filePath },
-					ActiveState.ImportSilentMode ? MessageDisplayType.StatusBar : MessageDisplayType.MessageCenter);
+					ActiveState.ImportSilentMode ? MessageDisplayType.MLCenter : MessageDisplayType.MLCenter);
 				return null;
 			}
 
@@ -463,7 +463,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					// some geometry/condition/material/problem data files are missing after importing .gid
 					AtenaStudio.Preprocessor.Messaging.RegularMessages.ErrorFileNotFound(missingFiles,
-						ActiveState.ImportSilentMode ? MessageDisplayType.StatusBar : MessageDisplayType.MessageCenter);
+						ActiveState.ImportSilentMode ? MessageDisplayType.MLCenter : MessageDisplayType.MLCenter);
 					return false;
 				}
 			}
@@ -547,7 +547,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					null);
 				UndoRedo.Instance.ClearAll();
 
-				importer.SpaceType = SpaceType.D2;
+				importer.SpaceType = SpaceType.Atena2D;
 				return true;
 			}
 

@@ -162,8 +162,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // Curves given by id on the command line are deselected, which drops their pairs
             // through ProcessCurves. The parse must succeed and every id must be found before any
             // curve is deselected.
-            if (ParserHelper.TryParseArraySeparatedByComma(text, out int[] ids, Messaging.MessageDisplayType.Todo)
-                && FindHelper.TryFindEntities(ids, Data.Storage.DataCenter.Instance.GmCurves, out List<Data.GeometricModel.GmCurve> curves, Messaging.MessageDisplayType.Todo))
+            if (ParserHelper.TryParseArraySeparatedByComma(text, out int[] ids, Messaging.MessageDisplayType.MLCenter)
+                && FindHelper.TryFindEntities(ids, Data.Storage.DataCenter.Instance.GmCurves, out List<Data.GeometricModel.GmCurve> curves, Messaging.MessageDisplayType.MLCenter))
             {
                 foreach (var curve in curves)
                 {
@@ -225,7 +225,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // argument is looked at.
             if (!Data.GeometricModel.GmObjectConstants.GetAvailableGmObjectTypes(Settings.PreProject.Instance.SpaceType).Contains(Data.GeometricModel.GmObjectType.Interface2d))
             {
-                Messaging.RegularMessages.ErrorNotSupportedTypeInSpace(Data.GeometricModel.GmObjectType.Interface2d, Messaging.MessageDisplayType.Todo);
+                Messaging.RegularMessages.ErrorNotSupportedTypeInSpace(Data.GeometricModel.GmObjectType.Interface2d, Messaging.MessageDisplayType.MLCenter);
                 return false;
             }
 
@@ -233,7 +233,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // without a message.
             if (args.Length == 1 && args[0] != null)
             {
-                if (!ConvertHelper.TryCompositeIronPythonListToSimpleLists(args[0], out List<PythonList> curvePairArrays, Messaging.MessageDisplayType.Todo))
+                if (!ConvertHelper.TryCompositeIronPythonListToSimpleLists(args[0], out List<PythonList> curvePairArrays, Messaging.MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
@@ -242,24 +242,24 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 foreach (var curvePairArray in curvePairArrays)
                 {
-                    if (!ConvertHelper.TryIronPythonListToStandardArray(curvePairArray, out object[] curvePairArr, Messaging.MessageDisplayType.Todo))
+                    if (!ConvertHelper.TryIronPythonListToStandardArray(curvePairArray, out object[] curvePairArr, Messaging.MessageDisplayType.MLCenter))
                     {
                         return false;
                     }
                     else if (curvePairArr.Length != 2)
                     {
-                        Messaging.RegularMessages.ErrorWrongNumberOfParameters("curvePairs", curvePairArr.Length, 2, Messaging.MessageDisplayType.Todo);
+                        Messaging.RegularMessages.ErrorWrongNumberOfParameters("curvePairs", curvePairArr.Length, 2, Messaging.MessageDisplayType.MLCenter);
                         return false;
                     }
 
-                    if (!ParserHelper.TryParse(curvePairArr[0].ToString(), out int curve1Id, Messaging.MessageDisplayType.Todo, true)
-                        || !ParserHelper.TryParse(curvePairArr[1].ToString(), out int curve2Id, Messaging.MessageDisplayType.Todo, true))
+                    if (!ParserHelper.TryParse(curvePairArr[0].ToString(), out int curve1Id, Messaging.MessageDisplayType.MLCenter, true)
+                        || !ParserHelper.TryParse(curvePairArr[1].ToString(), out int curve2Id, Messaging.MessageDisplayType.MLCenter, true))
                     {
                         return false;
                     }
 
-                    if (!FindHelper.TryFindEntity(curve1Id, Data.Storage.DataCenter.Instance.GmCurves, out Data.GeometricModel.GmCurve curve1, Messaging.MessageDisplayType.Todo, false)
-                        || !FindHelper.TryFindEntity(curve2Id, Data.Storage.DataCenter.Instance.GmCurves, out Data.GeometricModel.GmCurve curve2, Messaging.MessageDisplayType.Todo, false))
+                    if (!FindHelper.TryFindEntity(curve1Id, Data.Storage.DataCenter.Instance.GmCurves, out Data.GeometricModel.GmCurve curve1, Messaging.MessageDisplayType.MLCenter, false)
+                        || !FindHelper.TryFindEntity(curve2Id, Data.Storage.DataCenter.Instance.GmCurves, out Data.GeometricModel.GmCurve curve2, Messaging.MessageDisplayType.MLCenter, false))
                     {
                         return false;
                     }

@@ -147,9 +147,9 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 int sharedCurveId;
 
-                if (ParserHelper.TryParse(SharedCurveId, out sharedCurveId, MessageDisplayType.MessageLog, true) &&
+                if (ParserHelper.TryParse(SharedCurveId, out sharedCurveId, MessageDisplayType.MLCenter, true) &&
                     FindHelper.TryFindEntity(sharedCurveId, DataCenter.Instance.GmCurves, out var sharedCurve, 
-                    MessageDisplayType.MessageLog, false))
+                    MessageDisplayType.MLCenter, false))
                 {
                     curve1 = sharedCurve;
                     curve2 = null;
@@ -165,13 +165,13 @@ namespace AtenaStudio.Preprocessor.Commands
                 int curve1Id, curve2Id;
 
                 if (ParserHelper.TryParse(Curve1Id, out curve1Id, 
-                        MessageDisplayType.MessageLog, true) &&
+                        MessageDisplayType.MLCenter, true) &&
                     ParserHelper.TryParse(Curve2Id, out curve2Id, 
-                        MessageDisplayType.MessageLog, true) &&
+                        MessageDisplayType.MLCenter, true) &&
                     FindHelper.TryFindEntity(curve1Id, DataCenter.Instance.GmCurves, out var c1, 
-                        MessageDisplayType.MessageLog, false) &&
+                        MessageDisplayType.MLCenter, false) &&
                     FindHelper.TryFindEntity(curve2Id, DataCenter.Instance.GmCurves, out var c2,
-                        MessageDisplayType.MessageLog, false))
+                        MessageDisplayType.MLCenter, false))
                 {
                     curve1 = c1;
                     curve2 = c2;
@@ -234,7 +234,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ShowPrompt(_selectCurvesPrompt);
 
-            PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindowTypes.ActiveCommandSettings);
+            PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.Interfaces2dCreate);
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Interfaces2d);
 
@@ -248,9 +248,9 @@ namespace AtenaStudio.Preprocessor.Commands
         protected override void processCommandLine(string text)
         {
             //Ids of curves
-            if (ParserHelper.TryParseArraySeparatedByComma(text, out int[] ids, MessageDisplayType.MessageLog) &&
+            if (ParserHelper.TryParseArraySeparatedByComma(text, out int[] ids, MessageDisplayType.MLCenter) &&
                 FindHelper.TryFindEntities(ids, DataCenter.Instance.GmCurves, out List<GmCurve> curves,
-                MessageDisplayType.MessageLog))
+                MessageDisplayType.MLCenter))
             {
                 processCurves(curves);
             }
@@ -313,12 +313,12 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 2)
             {
                 if (!ConvertHelper.TryIronPythonListToStandardArray(args[0], out int[] curveIds,
-                    MessageDisplayType.MessageLog))
+                    MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
                 if (!FindHelper.TryFindEntities(curveIds, DataCenter.Instance.GmCurves,
-                    out List<GmCurve> curves, MessageDisplayType.MessageLog))
+                    out List<GmCurve> curves, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
@@ -327,7 +327,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (curves.Count < 1 || curves.Count > 2)
                 {
                     RegularMessages.ErrorWrongNumberOfParameters("curves", curves.Count, 1, 2,
-                        MessageDisplayType.MessageLog);
+                        MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -380,18 +380,18 @@ namespace AtenaStudio.Preprocessor.Commands
                 // kept, so the fields change only for the newly picked curve instead of following
                 // the selection order.
                 if(!string.IsNullOrWhiteSpace(Curve1Id) && 
-                    ParserHelper.TryParse(Curve1Id, out int id1, MessageDisplayType.MessageLog, true) &&
+                    ParserHelper.TryParse(Curve1Id, out int id1, MessageDisplayType.MLCenter, true) &&
                     FindHelper.TryFindEntity(id1, DataCenter.Instance.GmCurves, out var gmCurve1,
-                    MessageDisplayType.MessageLog, false) &&
+                    MessageDisplayType.MLCenter, false) &&
                     gmCurve1.IsSelected)
                 {
                     selectedCurve1 = gmCurve1;
                 }
 
                 if (!string.IsNullOrWhiteSpace(Curve2Id) &&
-                    ParserHelper.TryParse(Curve2Id, out int id2, MessageDisplayType.MessageLog, true) &&
+                    ParserHelper.TryParse(Curve2Id, out int id2, MessageDisplayType.MLCenter, true) &&
                     FindHelper.TryFindEntity(id2, DataCenter.Instance.GmCurves, out var gmCurve2,
-                    MessageDisplayType.MessageLog, false) &&
+                    MessageDisplayType.MLCenter, false) &&
                     gmCurve2.IsSelected)
                 {
                     selectedCurve2 = gmCurve2;

@@ -151,8 +151,8 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         protected override void processCommandLine(string text)
         {
-            if (ParserHelper.TryParseArraySeparatedByComma(text, out int[] ids, MessageDisplayType.Error) &&
-                FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out List<GmSurface> gmSurfaces, MessageDisplayType.Error))
+            if (ParserHelper.TryParseArraySeparatedByComma(text, out int[] ids, MessageDisplayType.MLCenter) &&
+                FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out List<GmSurface> gmSurfaces, MessageDisplayType.MLCenter))
             {
                 foreach (var surface in gmSurfaces)
                 {
@@ -214,39 +214,39 @@ namespace AtenaStudio.Preprocessor.Commands
             // Rejected before parsing when the project's space type does not allow 3d interfaces.
             if (!GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Interface3d))
             {
-                RegularMessages.ErrorNotSupportedTypeInSpace(GmObjectType.Interface3d, MessageDisplayType.Error);
+                RegularMessages.ErrorNotSupportedTypeInSpace(GmObjectType.Interface3d, MessageDisplayType.MLCenter);
                 return false;
             }
 
             // Expects exactly one argument, a list of two-element id lists. Any bad entry rejects
             // the whole script, so no pairs are created at all.
             if (args.Length == 1 && args[0] != null &&
-                ConvertHelper.TryCompositeIronPythonListToSimpleLists(args[0], out var originalSet, MessageDisplayType.Error))
+                ConvertHelper.TryCompositeIronPythonListToSimpleLists(args[0], out var originalSet, MessageDisplayType.MLCenter))
             {
                 var pairs = new List<Tuple<GmSurface, GmSurface>>();
                 foreach (var pair in originalSet)
                 {
-                    if (!ConvertHelper.TryIronPythonListToStandardArray(pair, out var planeSet, MessageDisplayType.Error))
+                    if (!ConvertHelper.TryIronPythonListToStandardArray(pair, out var planeSet, MessageDisplayType.MLCenter))
                     {
                         return false;
                     }
 
                     if (planeSet.Length != 2)
                     {
-                        RegularMessages.ErrorWrongNumberOfParameters("surfacePairs", planeSet.Length, 2, MessageDisplayType.Error);
+                        RegularMessages.ErrorWrongNumberOfParameters("surfacePairs", planeSet.Length, 2, MessageDisplayType.MLCenter);
                         return false;
                     }
 
-                    if (!ParserHelper.TryParse(planeSet[0].ToString(), out int id1, MessageDisplayType.Error) ||
-                        !ParserHelper.TryParse(planeSet[1].ToString(), out int id2, MessageDisplayType.Error))
+                    if (!ParserHelper.TryParse(planeSet[0].ToString(), out int id1, MessageDisplayType.MLCenter) ||
+                        !ParserHelper.TryParse(planeSet[1].ToString(), out int id2, MessageDisplayType.MLCenter))
                     {
                         return false;
                     }
 
                     // Both ids must name existing surfaces. The two surfaces are not checked
                     // against each other here.
-                    if (!FindHelper.TryFindEntity(id1, DataCenter.Instance.GmSurfaces, out GmSurface surface1, MessageDisplayType.Error, false) ||
-                        !FindHelper.TryFindEntity(id2, DataCenter.Instance.GmSurfaces, out GmSurface surface2, MessageDisplayType.Error, false))
+                    if (!FindHelper.TryFindEntity(id1, DataCenter.Instance.GmSurfaces, out GmSurface surface1, MessageDisplayType.MLCenter, false) ||
+                        !FindHelper.TryFindEntity(id2, DataCenter.Instance.GmSurfaces, out GmSurface surface2, MessageDisplayType.MLCenter, false))
                     {
                         return false;
                     }

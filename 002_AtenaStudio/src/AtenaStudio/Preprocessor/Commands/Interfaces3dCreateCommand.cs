@@ -373,8 +373,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // Ids are resolved to existing surfaces first; unknown or malformed ids are reported
             // and nothing changes.
-            if(ParserHelper.TryParseArraySeparatedByComma(text, out Int32[] surfaceIds, MessageDisplayType.ErrAndConsole) &&
-               FindHelper.TryFindEntities(surfaceIds, DataCenter.Instance.GmSurfaces, out List<GmSurface> surfaces, MessageDisplayType.ErrAndConsole))
+            if(ParserHelper.TryParseArraySeparatedByComma(text, out Int32[] surfaceIds, (MessageDisplayType.MLCenter | MessageDisplayType.Box)) &&
+               FindHelper.TryFindEntities(surfaceIds, DataCenter.Instance.GmSurfaces, out List<GmSurface> surfaces, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
             {
                 processSurfaces(surfaces);
             }
@@ -438,23 +438,23 @@ namespace AtenaStudio.Preprocessor.Commands
             // constraint for GmObjectType
             if (!GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Interface3d))
             {
-                RegularMessages.ErrorNotSupportedTypeInSpace(GmObjectType.Interface3d, MessageDisplayType.ErrAndConsole);
+                RegularMessages.ErrorNotSupportedTypeInSpace(GmObjectType.Interface3d, (MessageDisplayType.MLCenter | MessageDisplayType.Box));
                 return false;
             }
 
             // createInterface3d(IronPython.Runtime.List surfaceIds, String name)
             if (args.Length == 2)
             {
-                if (!ConvertHelper.TryIronPythonListToStandardArray(args[0], out int[] surfaceIds, MessageDisplayType.ErrAndConsole))
+                if (!ConvertHelper.TryIronPythonListToStandardArray(args[0], out int[] surfaceIds, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                     return false;
-                if (!FindHelper.TryFindEntities(surfaceIds, DataCenter.Instance.GmSurfaces, out List<GmSurface> surfaces, MessageDisplayType.ErrAndConsole))
+                if (!FindHelper.TryFindEntities(surfaceIds, DataCenter.Instance.GmSurfaces, out List<GmSurface> surfaces, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                     return false;
 
                 // Surface count is checked after resolving, so a one-element list selects the
                 // shared-surface form and longer lists are refused.
                 if (surfaces.Count < 1 || surfaces.Count > 2)
                 {
-                    RegularMessages.ErrorWrongNumberOfParameters(nameof(surfaces), surfaces.Count, 1, 2, MessageDisplayType.ErrAndConsole);
+                    RegularMessages.ErrorWrongNumberOfParameters(nameof(surfaces), surfaces.Count, 1, 2, (MessageDisplayType.MLCenter | MessageDisplayType.Box));
                     return false;
                 }
 

@@ -97,23 +97,23 @@ namespace AtenaStudio.Preprocessor.Commands
                 var taskName = args[cursor].ToString();
                 // Each lookup reports its failure to the console and stops parsing at the first
                 // entity that cannot be found.
-                if (!taskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.Consoled))
+                if (!taskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.MLCenter))
                     return false;
                 cursor++;
 
                 // Interval
                 var intervalName = args[cursor].ToString();
-                if (!intervalName.TryFindEntity(task.Intervals, out AmInterval interval, MessageDisplayType.Consoled))
+                if (!intervalName.TryFindEntity(task.Intervals, out AmInterval interval, MessageDisplayType.MLCenter))
                     return false;
                 cursor++;
 
                 // IntervalConstructionProcess
-                if (!args[cursor].ToString().TryParse(out int constructionProcessId, MessageDisplayType.Consoled))
+                if (!args[cursor].ToString().TryParse(out int constructionProcessId, MessageDisplayType.MLCenter))
                     return false;
                 // The construction process is found by its numeric Id within the interval, not by
                 // name.
                 if (!constructionProcessId.TryFindEntity(interval.ConstructionProcesses, out AmIntervalConstructionProcess constructionProcess, 
-                                                         MessageDisplayType.Consoled, false))
+                                                         MessageDisplayType.MLCenter, false))
                     return false;
                 cursor++;
 
@@ -136,12 +136,12 @@ namespace AtenaStudio.Preprocessor.Commands
                     propertyName == nameof(AmIntervalConstructionProcess.AnotherElementType))
                 {
                     // Элементный тип обработки должен быть определён в коллекции типов элементов.
-                    if (!args[cursor].ToString().TryFindEntity(DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.Consoled))
+                    if (!args[cursor].ToString().TryFindEntity(DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.MLCenter))
                         return false;
                     paramValue = elementType;
                 }
                 else
-                    if (!ParserHelper.TryParse(args[cursor].ToInvariantString(), propertyInfo.PropertyType, out paramValue, MessageDisplayType.Consoled, throwExcIfFailToFindInCollection: true))
+                    if (!ParserHelper.TryParse(args[cursor].ToInvariantString(), propertyInfo.PropertyType, out paramValue, MessageDisplayType.MLCenter, throwExcIfFailToFindInCollection: true))
                         return false;
                 cursor++;
 

@@ -81,21 +81,21 @@ namespace AtenaStudio.Preprocessor.Commands
                 int iArg = 0;
                 //AmTask task:
                 if (!FindHelper.TryFindEntity(args[iArg].ToString(), DataCenter.Instance.AmTasks,
-                    out AmTask task, MessageDisplayType.WithWindow))
+                    out AmTask task, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }
                 iArg++;
                 //AmInterval interval:
                 if (!FindHelper.TryFindEntity(args[iArg].ToString(), task.Intervals,
-                    out AmInterval interval, MessageDisplayType.WithWindow))
+                    out AmInterval interval, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }
                 iArg++;
                 //AmParameters parameters:
                 if (!FindHelper.TryFindEntity(args[iArg].ToString(), DataCenter.Instance.AmParameters,
-                    out AmParameters parameters, MessageDisplayType.WithWindow))
+                    out AmParameters parameters, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }

@@ -84,13 +84,13 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 //AmTask task:
                 if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.AmTasks,
-                    out AmTask task, MessageDisplayType.WithWindow))
+                    out AmTask task, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }
                 //AmInterval interval:
                 if (!FindHelper.TryFindEntity(args[1].ToString(), task.Intervals,
-                    out AmInterval interval, MessageDisplayType.WithWindow))
+                    out AmInterval interval, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }

@@ -172,11 +172,11 @@ namespace AtenaStudio.Preprocessor.Commands
                 string[] names;
                 // The single argument must be an IronPython list of layer names. A conversion
                 // failure reports an error and rejects the call.
-                if (!ConvertHelper.TryIronPythonListToStandardArray(args[0], out names, MessageDisplayType.Error)) return false;
+                if (!ConvertHelper.TryIronPythonListToStandardArray(args[0], out names, MessageDisplayType.MLCenter)) return false;
 
                 // レイヤーの取得
                 List<Layer> layers;
-                if (!FindHelper.TryFindEntities(names, DataCenter.Instance.Layers, out layers, MessageDisplayType.Error)) return false;
+                if (!FindHelper.TryFindEntities(names, DataCenter.Instance.Layers, out layers, MessageDisplayType.MLCenter)) return false;
 
                 // The true item marks script origin so DoExecute takes the scripting branch. Only
                 // Item2 is read there.

@@ -442,7 +442,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // summed number (start + vector), so the resulting text is start + (start +
                 // vector) rather than start + vector.
                 var e2 = vectorExpression.IsDefinedExpression ? vectorExpression.ExpressionObject.Expression : (startExpression.Value + vectorExpression.Value).ToInvariantString();
-                return new ValueOrExpression(0.0, new ExpressionObject(string.Format("{0} + {1}", e1, e2), MessageDisplayType.MessageBox));
+                return new ValueOrExpression(0.0, new ExpressionObject(string.Format("{0} + {1}", e1, e2), MessageDisplayType.Box));
             }
             else
             {
@@ -464,11 +464,11 @@ namespace AtenaStudio.Preprocessor.Commands
                 // gives 1 + (2) * ((3) / 5) = 2.2.
                 if(directionLength == 1.0)
                 {
-                    return new ValueOrExpression(0.0, new ExpressionObject(string.Format("{0} + ({1}) * ({2})", e1, e3, e2), MessageDisplayType.MessageBox));
+                    return new ValueOrExpression(0.0, new ExpressionObject(string.Format("{0} + ({1}) * ({2})", e1, e3, e2), MessageDisplayType.Box));
                 }
                 else
                 {
-                    return new ValueOrExpression(0.0, new ExpressionObject(string.Format("{0} + ({1}) * (({2}) / {3})", e1, e3, e2, directionLength.ToInvariantString()), MessageDisplayType.MessageBox));
+                    return new ValueOrExpression(0.0, new ExpressionObject(string.Format("{0} + ({1}) * (({2}) / {3})", e1, e3, e2, directionLength.ToInvariantString()), MessageDisplayType.Box));
                 }              
             }
             else

@@ -96,19 +96,19 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 int iArg = 0;
                 //Name:
-                if (!ParserHelper.TryParse(args[iArg].ToString(), out string name, MessageDisplayType.WithWindow))
+                if (!ParserHelper.TryParse(args[iArg].ToString(), out string name, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }
                 iArg++;
                 //LoadType:
-                if (!ParserHelper.TryParse(args[iArg].ToString(), out LoadType loadType, MessageDisplayType.WithWindow))
+                if (!ParserHelper.TryParse(args[iArg].ToString(), out LoadType loadType, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }
                 iArg++;
                 //LoadCategory:
-                if (!ParserHelper.TryParse(args[iArg].ToString(), out LoadCategory loadCategory, MessageDisplayType.WithWindow))
+                if (!ParserHelper.TryParse(args[iArg].ToString(), out LoadCategory loadCategory, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     return false;
                 }

@@ -140,7 +140,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 2)
             {
                 string name = args[0].ToString();
-                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmLoadCases, out AmLoadCase sourceLoadCase, MessageDisplayType.Popup))
+                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmLoadCases, out AmLoadCase sourceLoadCase, MessageDisplayType.Box))
                     return false;
 
                 string newName;
@@ -154,7 +154,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     AmLoadCase checkingLoadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(m => m.Name == newName);
                     if (checkingLoadCase != null)
                     {
-                        RegularMessages.ErrorNameAlreadyExists(newName, checkingLoadCase.Id, MessageDisplayType.Popup);
+                        RegularMessages.ErrorNameAlreadyExists(newName, checkingLoadCase.Id, MessageDisplayType.Box);
                         return false;
                     }
                 }

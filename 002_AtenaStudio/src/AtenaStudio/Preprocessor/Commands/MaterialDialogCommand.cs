@@ -290,7 +290,7 @@ namespace AtenaStudio.Preprocessor.Commands
 		private void editSavedMaterial(int materialId)
 		{
 			Material parentObject;
-			if (!FindHelper.TryFindEntity(materialId, DataCenter.Instance.Materials, out parentObject, MessageDisplayType.MessageBox, false))
+			if (!FindHelper.TryFindEntity(materialId, DataCenter.Instance.Materials, out parentObject, MessageDisplayType.Box, false))
 			{
 				return;
 			}

@@ -93,7 +93,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if(tempPar is GridTemplateParameter<Material>)
                 {
                     // Whether the index falls within the grid's row range is not checked here.
-                    if(!ParserHelper.TryParse(args[2].ToString(), out int index, MessageDisplayType.ShowMessage, true)) { return false; }
+                    if(!ParserHelper.TryParse(args[2].ToString(), out int index, MessageDisplayType.Box, true)) { return false; }
 
                     result = new Tuple<GridTemplateParameter<Material>, int>(tempPar as GridTemplateParameter<Material>, index);
                     return true;

@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         return false;
                     }
 
-                    if(!ParserHelper.TryParse(indexString, out int index, MessageDisplayType.ShowMessage, true)) { return false; }
+                    if(!ParserHelper.TryParse(indexString, out int index, MessageDisplayType.Box, true)) { return false; }
                     // The result tuple holds the column, not the grid, and matches the shape
                     // DoExecute expects.
                     result = new Tuple<TemplateParameter<Material>, int, string, string>(column, index, val, unit);

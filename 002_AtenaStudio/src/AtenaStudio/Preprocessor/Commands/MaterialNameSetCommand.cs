@@ -45,7 +45,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // a clash.
                 if (DataCenter.Instance.Materials.ExistsSameNameAs(newName, out identicalEntity, item.Id))
                 {
-                    RegularMessages.ErrorNameAlreadyExists(newName, identicalEntity.Id, MessageDisplayType.AllViews);
+                    RegularMessages.ErrorNameAlreadyExists(newName, identicalEntity.Id, (MessageDisplayType.MLCenter | MessageDisplayType.Box));
                     return;
                 }
 
@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 Material material;
                 // An unknown material name is reported in all views and the parse fails.
-                if (!FindHelper.TryFindEntity<Material>(materialName, DataCenter.Instance.Materials, out material, MessageDisplayType.AllViews)) return false;
+                if (!FindHelper.TryFindEntity<Material>(materialName, DataCenter.Instance.Materials, out material, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) return false;
                 result = new Tuple<Material, string>(material, newName);
 
                 return true;

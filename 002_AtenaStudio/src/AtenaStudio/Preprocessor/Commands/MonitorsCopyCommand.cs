@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 2)
             {
                 string name = args[0].ToString();
-                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmMonitors, out AmMonitor sourceMonitor, MessageDisplayType.Popup))
+                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmMonitors, out AmMonitor sourceMonitor, MessageDisplayType.Box))
                     return false;
 
                 string newName;
@@ -149,7 +149,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     AmMonitor checkingMonitor = DataCenter.Instance.AmMonitors.FirstOrDefault(m => m.Name == newName);
                     if (checkingMonitor != null)
                     {
-                        RegularMessages.ErrorNameAlreadyExists(newName, checkingMonitor.Id, MessageDisplayType.Popup);
+                        RegularMessages.ErrorNameAlreadyExists(newName, checkingMonitor.Id, MessageDisplayType.Box);
                         return false;
                     }
                 }

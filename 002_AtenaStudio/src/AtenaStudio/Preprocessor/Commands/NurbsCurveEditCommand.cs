@@ -472,7 +472,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 int i = 0;
 
                 if (ParserHelper.TryParse(args[i].ToString(), out int curveId)
-                        && FindHelper.TryFindEntity(curveId, DataCenter.Instance.GmCurves, out GmCurve gmCurve, MessageDisplayType.All, false))
+                        && FindHelper.TryFindEntity(curveId, DataCenter.Instance.GmCurves, out GmCurve gmCurve, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
                 {
                     if (!(gmCurve is GmNurbsCurve))
                     {
@@ -483,7 +483,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     var curve = (gmCurve as GmNurbsCurve);
                     i++;
 
-                    if (ConvertHelper.TryIronPythonListToStandardArray(args[i], out int[] cpsIds, MessageDisplayType.All))
+                    if (ConvertHelper.TryIronPythonListToStandardArray(args[i], out int[] cpsIds, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                     {
                         List<GmControlPoint> cps = new List<GmControlPoint>();
 

@@ -323,7 +323,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     else
                     {
                         var place = item.Location;
-                        if (PreProject.Instance.SpaceType == SpaceType._3D)
+                        if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                         {
                             sb.Append(ConvertHelper.ToStringSeparatedByComma(
                             new double[] { place.X, place.Y, place.Z }, null, null, true));

@@ -151,11 +151,11 @@ namespace AtenaStudio.Preprocessor.Commands
 				index++;
 
 				// startPoint
-				if (!ScriptHelper.TryCreateOrFindPointFromIronPythonList(args[index], true, out GmPoint startPoint, MessageDisplayType.Cli)) return false;
+				if (!ScriptHelper.TryCreateOrFindPointFromIronPythonList(args[index], true, out GmPoint startPoint, MessageDisplayType.MLCenter)) return false;
 				index++;
 
 				// endPoint
-				if (!ScriptHelper.TryCreateOrFindPointFromIronPythonList(args[index], true, out GmPoint endPoint, MessageDisplayType.Cli)) return false;
+				if (!ScriptHelper.TryCreateOrFindPointFromIronPythonList(args[index], true, out GmPoint endPoint, MessageDisplayType.MLCenter)) return false;
 				index++;
 
 				// innerControlPoints

@@ -512,24 +512,24 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 int index = 0;
 
-                if (!ParserHelper.TryParse<int>(args[index].ToString(), out int surfaceId, MessageDisplayType.ErrorBox, convertNegativeToDefault: true))
+                if (!ParserHelper.TryParse<int>(args[index].ToString(), out int surfaceId, MessageDisplayType.Box, convertNegativeToDefault: true))
                 {
                     return false;
                 }
 
-                if (!FindHelper.TryFindEntity(surfaceId, DataCenter.Instance.GmSurfaces, out GmSurface foundSurface, MessageDisplayType.ErrorBox, issueErrorMessage: false))
+                if (!FindHelper.TryFindEntity(surfaceId, DataCenter.Instance.GmSurfaces, out GmSurface foundSurface, MessageDisplayType.Box, issueErrorMessage: false))
                 {
                     return false;
                 }
                 if (!(foundSurface is GmNurbsSurface))
                 {
-                    RegularMessages.ErrorNotTypeOf("Surface", "NurbsSurface", MessageDisplayType.ErrorBox);
+                    RegularMessages.ErrorNotTypeOf("Surface", "NurbsSurface", MessageDisplayType.Box);
                     return false;
                 }
                 var surface = foundSurface as GmNurbsSurface;
 
                 index++;
-                if (!ConvertHelper.TryIronPythonListToStandardArray(args[index], out int[] controlPointsIds, MessageDisplayType.ErrorBox))
+                if (!ConvertHelper.TryIronPythonListToStandardArray(args[index], out int[] controlPointsIds, MessageDisplayType.Box))
                 {
                     return false;
                 }
@@ -541,7 +541,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     var found = surface.ControlPoints.FirstOrDefault(c => c.Id == cpId);
                     if (found == null)
                     {
-                        RegularMessages.ErrorNotFoundEntity("Control point", cpId, MessageDisplayType.ErrorBox);
+                        RegularMessages.ErrorNotFoundEntity("Control point", cpId, MessageDisplayType.Box);
                         continue;
                     }
                     controlPointsToTranslate.Add(found);
@@ -550,14 +550,14 @@ namespace AtenaStudio.Preprocessor.Commands
                 index++;
                 if (args[index] != null && args[index + 1] != null)
                 {
-                    if (!ScriptHelper.TryCreateOrFindPointFromIronPythonList(args[index], false, out GmPoint startPoint, MessageDisplayType.ErrorBox))
+                    if (!ScriptHelper.TryCreateOrFindPointFromIronPythonList(args[index], false, out GmPoint startPoint, MessageDisplayType.Box))
                     {
                         return false;
                     }
                     var startPointExperession = new PointExpressionsCmdData(startPoint);
 
                     index++;
-                    if (!ScriptHelper.TryCreateOrFindPointFromIronPythonList(args[index], false, out GmPoint endPoint, MessageDisplayType.ErrorBox))
+                    if (!ScriptHelper.TryCreateOrFindPointFromIronPythonList(args[index], false, out GmPoint endPoint, MessageDisplayType.Box))
                     {
                         return false;
                     }
@@ -574,7 +574,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     // convertNegativeToDefault is passed for the weight as it is for the surface
                     // id.
-                    if (!ParserHelper.TryParse<double>(args[index].ToInvariantString(), out double newWeight, MessageDisplayType.ErrorBox, convertNegativeToDefault: true))
+                    if (!ParserHelper.TryParse<double>(args[index].ToInvariantString(), out double newWeight, MessageDisplayType.Box, convertNegativeToDefault: true))
                     {
                         return false;
                     }

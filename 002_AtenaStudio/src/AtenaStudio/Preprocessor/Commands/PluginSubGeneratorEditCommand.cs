@@ -107,13 +107,13 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					// This call exists only to report the missing plugin; its result is ignored
 					// and parsing fails.
-					FindHelper.TryFindEntity(pluginName, DataCenter.Instance.Plugins, out plugin, MessageDisplayType.Critical);
+					FindHelper.TryFindEntity(pluginName, DataCenter.Instance.Plugins, out plugin, MessageDisplayType.Box);
 					return false;
 				}
 
 				var actionSubGeneratorName = args[1].ToString();
 				TemplateGenerator<Plugin> counterMeasureGenerator;
-				if (FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, actionSubGeneratorName), plugin.SubGenerators, out counterMeasureGenerator, MessageDisplayType.Critical))
+				if (FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, actionSubGeneratorName), plugin.SubGenerators, out counterMeasureGenerator, MessageDisplayType.Box))
 				{
 					var counterMeasureParameterName = args[2].ToString();
 					TemplateParameter<Plugin> counterMeasureParameter = null;
@@ -142,7 +142,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 					if (counterMeasureParameter == null)
 					{
-						if (!FindHelper.TryFindEntity(counterMeasureParameterName, parameters, out counterMeasureParameter, MessageDisplayType.Critical))
+						if (!FindHelper.TryFindEntity(counterMeasureParameterName, parameters, out counterMeasureParameter, MessageDisplayType.Box))
 						{
 							return false;
 						}

@@ -107,12 +107,12 @@ namespace AtenaStudio.Preprocessor.Commands
 				Plugin plugin;
 				// Unlike the edit command, an unknown plugin does not fall back to the active
 				// templated object.
-				if (!FindHelper.TryFindEntity(pluginName, DataCenter.Instance.Plugins, out plugin, MessageDisplayType.Critical))
+				if (!FindHelper.TryFindEntity(pluginName, DataCenter.Instance.Plugins, out plugin, MessageDisplayType.Box))
 				{
 					return false;
 				}
 				TemplateGenerator<Plugin> actionSubGenerator;
-				if (!FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, actionSubGeneratorName), plugin.SubGenerators, out actionSubGenerator, MessageDisplayType.Critical))
+				if (!FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, actionSubGeneratorName), plugin.SubGenerators, out actionSubGenerator, MessageDisplayType.Box))
 				{
 					return false;
 				}
@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					return false;
 				}
 				TemplateParameter<Plugin> actionParameter;
-				if (!FindHelper.TryFindEntity(actionParameterName, parameters, out actionParameter, MessageDisplayType.Critical))
+				if (!FindHelper.TryFindEntity(actionParameterName, parameters, out actionParameter, MessageDisplayType.Box))
 				{
 					return false;
 				}
@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				// parsing fails instead of adding a row.
 				if (!(actionParameter is GridTemplateParameter<Plugin>))
 				{
-					RegularMessages.ErrorNotTypeOf(actionParameter.Name, "GridTemplateParameter", MessageDisplayType.Critical);
+					RegularMessages.ErrorNotTypeOf(actionParameter.Name, "GridTemplateParameter", MessageDisplayType.Box);
 					return false;
 				}
 				

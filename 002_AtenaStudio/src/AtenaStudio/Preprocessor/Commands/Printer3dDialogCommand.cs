@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			{
 				Int32 gmSolidId = (Int32)parameter;
 				GmSolid gmSolid;
-				var gmSolidFound = FindHelper.TryFindEntity(gmSolidId, DataCenter.Instance.GmSolids, out gmSolid, MessageDisplayType.Critical);
+				var gmSolidFound = FindHelper.TryFindEntity(gmSolidId, DataCenter.Instance.GmSolids, out gmSolid, MessageDisplayType.Box);
 				// An id that is not found, or a solid that is not a macro element, ends with no
 				// dialog and no message beyond the lookup's own.
 				if (gmSolidFound)

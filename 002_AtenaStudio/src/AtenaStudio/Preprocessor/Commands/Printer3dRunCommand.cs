@@ -500,7 +500,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (settings == null)
                 {
                     RegularMessages.ErrorNotFoundEntity(
-                                    "Printer3dSettings", name, MessageDisplayType.Messager);
+                                    "Printer3dSettings", name, MessageDisplayType.MLCenter);
                     // An unknown name reports an error and yields no parameter.
                     return false;
                 }

@@ -512,7 +512,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// <param name="id"></param>
         private void editExistingSelection(int id)
         {
-            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmSelections, out AmSelection selection, MessageDisplayType.Cli, false))
+            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmSelections, out AmSelection selection, MessageDisplayType.MLCenter, false))
             {
                 // The memento is saved before the dialog opens so that a cancel can restore the
                 // selection through UndoAfterCancel, and an accept can be recorded through

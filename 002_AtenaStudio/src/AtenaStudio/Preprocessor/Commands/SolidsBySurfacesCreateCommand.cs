@@ -523,7 +523,7 @@ namespace AtenaStudio.Preprocessor.Commands
             foreach (var id in text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 if (ParserHelper.TryParseEntityFromId(
-                        id, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.Logging)
+                        id, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.MLCenter)
                     && GmObjectConstants.Surface_BrepSolidCreatePredicate(surface))
                 {
                     surface.Select();
@@ -637,7 +637,7 @@ namespace AtenaStudio.Preprocessor.Commands
             var availableTypes = GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType);
             if (!availableTypes.Contains(GmObjectType.Solid))
             {
-                RegularMessages.ErrorNotSupportedTypeInSpace(GmObjectType.Solid, MessageDisplayType.Logging);
+                RegularMessages.ErrorNotSupportedTypeInSpace(GmObjectType.Solid, MessageDisplayType.MLCenter);
                 return false;
             }
 
@@ -665,7 +665,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // A null argument keeps the default; a non-null value that fails to parse rejects
                 // the whole script line.
                 if (args[2] != null &&
-                    !ParserHelper.TryParse(args[2].ToString(), out moreSolidsAtOnce, MessageDisplayType.Logging))
+                    !ParserHelper.TryParse(args[2].ToString(), out moreSolidsAtOnce, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
@@ -673,7 +673,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Obtain maxFaces
                 var maxFaces = 8;
                 if (args[3] != null &&
-                    !ParserHelper.TryParse(args[3].ToString(), out maxFaces, MessageDisplayType.Logging))
+                    !ParserHelper.TryParse(args[3].ToString(), out maxFaces, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }

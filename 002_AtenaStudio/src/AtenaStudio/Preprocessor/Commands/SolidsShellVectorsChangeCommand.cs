@@ -180,10 +180,10 @@ namespace AtenaStudio.Preprocessor.Commands
         protected override void processCommandLine(string text)
         {
             bool success = ParserHelper.TryParseArraySeparatedByComma(
-                text, out int[] intIDs, MessageDisplayType.Cmd);
+                text, out int[] intIDs, MessageDisplayType.MLCenter);
             if (!success) return;
             success = FindHelper.TryFindEntities(intIDs, DataCenter.Instance.GmSolids,
-                out List<GmSolid> solids, MessageDisplayType.Cmd);
+                out List<GmSolid> solids, MessageDisplayType.MLCenter);
             if (!success) return;
             // Only solids that pass the predicate are selected. The rest are skipped without a
             // message from this method.
@@ -464,33 +464,33 @@ namespace AtenaStudio.Preprocessor.Commands
                     return false;
                 pos++;
                 CcVectorVxDef modeV1 = CcVectorVxDef.Predefined;
-                if (args[pos] != null && !ParserHelper.TryParse(args[pos].ToString(), out modeV1, MessageDisplayType.Cmd, true))
+                if (args[pos] != null && !ParserHelper.TryParse(args[pos].ToString(), out modeV1, MessageDisplayType.MLCenter, true))
                     return false;
                 pos++;
                 CcVector3d? manualV1 = null;
                 double[] doubleValues = null;
                 if (args[pos] != null && !ConvertHelper.TryIronPythonListToStandardArray(args[pos],
-                    out doubleValues, MessageDisplayType.Cmd)) return false;
+                    out doubleValues, MessageDisplayType.MLCenter)) return false;
                 // A vector must have exactly three components, for example [0, 0, 1]. Any other
                 // count is reported and rejected.
                 if (doubleValues != null && doubleValues.Length != 3)
                 {
-                    RegularMessages.ErrorWrongNumberOfValues(doubleValues.Length, 3, MessageDisplayType.Cmd);
+                    RegularMessages.ErrorWrongNumberOfValues(doubleValues.Length, 3, MessageDisplayType.MLCenter);
                     return false;
                 }
                 if (doubleValues != null)
                     manualV1 = new CcVector3d(doubleValues[0], doubleValues[1], doubleValues[2]);
                 pos++;
                 CcVectorVxDef modeV3 = CcVectorVxDef.Predefined;
-                if (args[pos] != null && !ParserHelper.TryParse(args[pos].ToString(), out modeV3, MessageDisplayType.Cmd, true))
+                if (args[pos] != null && !ParserHelper.TryParse(args[pos].ToString(), out modeV3, MessageDisplayType.MLCenter, true))
                     return false;
                 pos++;
                 double[] doubleValues2 = null;
                 if (args[pos] != null && !ConvertHelper.TryIronPythonListToStandardArray(args[pos],
-                    out doubleValues2, MessageDisplayType.Cmd)) return false;
+                    out doubleValues2, MessageDisplayType.MLCenter)) return false;
                 if (doubleValues2 != null && doubleValues2.Length != 3)
                 {
-                    RegularMessages.ErrorWrongNumberOfValues(doubleValues2.Length, 3, MessageDisplayType.Cmd);
+                    RegularMessages.ErrorWrongNumberOfValues(doubleValues2.Length, 3, MessageDisplayType.MLCenter);
                     return false;
                 }
                 CcVector3d? manualV3 = doubleValues2 != null ?

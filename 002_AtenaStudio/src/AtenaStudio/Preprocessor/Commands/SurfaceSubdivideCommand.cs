@@ -343,46 +343,46 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (args.Length == 4)
             {
-                if (!ParserHelper.TryParse(args[0].ToString(), out int surfNum, MessageDisplayType.Default))
+                if (!ParserHelper.TryParse(args[0].ToString(), out int surfNum, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
-                if (!FindHelper.TryFindEntity(surfNum, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.Default, false))
+                if (!FindHelper.TryFindEntity(surfNum, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.MLCenter, false))
                 {
                     return false;
                 }
 
-                if (!ParserHelper.TryParse(args[1].ToString(), out int firstCurveNum, MessageDisplayType.Default))
+                if (!ParserHelper.TryParse(args[1].ToString(), out int firstCurveNum, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
-                if (!FindHelper.TryFindEntity(firstCurveNum, DataCenter.Instance.GmCurves, out GmCurve firstRawCurve, MessageDisplayType.Default, false))
+                if (!FindHelper.TryFindEntity(firstCurveNum, DataCenter.Instance.GmCurves, out GmCurve firstRawCurve, MessageDisplayType.MLCenter, false))
                 {
                     return false;
                 }
                 if (!(firstRawCurve is GmSimpleCurve firstCurve))
                 {
-                    RegularMessages.ErrorNotTypeOf(firstRawCurve.ToString(), typeof(GmSimpleCurve).ToString(), MessageDisplayType.Default);
+                    RegularMessages.ErrorNotTypeOf(firstRawCurve.ToString(), typeof(GmSimpleCurve).ToString(), MessageDisplayType.MLCenter);
                     return false;
                 }
 
-                if (!ParserHelper.TryParse(args[2].ToString(), out int secondCurveNum, MessageDisplayType.Default))
+                if (!ParserHelper.TryParse(args[2].ToString(), out int secondCurveNum, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
-                if (!FindHelper.TryFindEntity(secondCurveNum, DataCenter.Instance.GmCurves, out GmCurve secondRawCurve, MessageDisplayType.Default, false))
+                if (!FindHelper.TryFindEntity(secondCurveNum, DataCenter.Instance.GmCurves, out GmCurve secondRawCurve, MessageDisplayType.MLCenter, false))
                 {
                     return false;
                 }
                 if (!(secondRawCurve is GmSimpleCurve secondCurve))
                 {
-                    RegularMessages.ErrorNotTypeOf(secondRawCurve.ToString(), typeof(GmSimpleCurve).ToString(), MessageDisplayType.Default);
+                    RegularMessages.ErrorNotTypeOf(secondRawCurve.ToString(), typeof(GmSimpleCurve).ToString(), MessageDisplayType.MLCenter);
                     return false;
                 }
 
                 // The division count is only parsed here; its range is left to the demo limit and
                 // the library's Subdivide.
-                if (!ParserHelper.TryParse(args[3].ToString(), out int divisions, MessageDisplayType.Default))
+                if (!ParserHelper.TryParse(args[3].ToString(), out int divisions, MessageDisplayType.MLCenter))
                 {
                     return false;
                 }
@@ -511,14 +511,14 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         private void processCmdLine(string parameter)
         {
-            if (!ParserHelper.TryParse(parameter, out int id, MessageDisplayType.Default))
+            if (!ParserHelper.TryParse(parameter, out int id, MessageDisplayType.MLCenter))
             {
                 return;
             }
 
             if (Phase == SurfaceSubdividePhases.SelectingSurface)
             {
-                if (!FindHelper.TryFindEntity(id, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.Default, false))
+                if (!FindHelper.TryFindEntity(id, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.MLCenter, false))
                 {
                     return;
                 }
@@ -533,7 +533,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else
             {
-                if (!FindHelper.TryFindEntity(id, DataCenter.Instance.GmCurves, out GmCurve rawCurve, MessageDisplayType.Default, false))
+                if (!FindHelper.TryFindEntity(id, DataCenter.Instance.GmCurves, out GmCurve rawCurve, MessageDisplayType.MLCenter, false))
                 {
                     return;
                 }

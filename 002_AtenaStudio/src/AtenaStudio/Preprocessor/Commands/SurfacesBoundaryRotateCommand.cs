@@ -159,11 +159,11 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnselectAll();
             int[] ids;
 
-            if (ParserHelper.TryParseArraySeparatedByComma(text, out ids, MessageDisplayType.Both))
+            if (ParserHelper.TryParseArraySeparatedByComma(text, out ids, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
             {
                 List<GmSurface> surfaces;
 
-                if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out surfaces, MessageDisplayType.Both))
+                if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out surfaces, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     foreach (GmSurface item in surfaces)
                     {
@@ -250,7 +250,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 int rotationShift;
                 // A non-integer shift fails the parse before the surfaces are converted.
-                if (!ParserHelper.TryParse(args[0].ToString(), out rotationShift, MessageDisplayType.Both, true))
+                if (!ParserHelper.TryParse(args[0].ToString(), out rotationShift, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
                 {
                     return false;
                 }

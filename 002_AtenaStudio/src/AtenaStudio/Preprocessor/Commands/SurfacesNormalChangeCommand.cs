@@ -148,11 +148,11 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnselectAll();
             int[] ids;
 
-            if (ParserHelper.TryParseArraySeparatedByComma(text, out ids, MessageDisplayType.Both))
+            if (ParserHelper.TryParseArraySeparatedByComma(text, out ids, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
             {
                 List<GmSurface> surfaces;
 
-                if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out surfaces, MessageDisplayType.Both))
+                if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out surfaces, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                 {
                     foreach (GmSurface item in surfaces)
                     {

@@ -237,10 +237,10 @@ namespace AtenaStudio.Preprocessor.Commands
 		{
 			if (Phase == SurfacesTrimPhases.SelectingSubjectSurface)
 			{
-				if (!ParserHelper.TryParse<int>(text, out int id, MessageDisplayType.CommandPromptAndHistory))
+				if (!ParserHelper.TryParse<int>(text, out int id, MessageDisplayType.MLCenter))
 					return;
 
-				if (!FindHelper.TryFindEntity<GmSurface>(id, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.CommandPromptAndHistory))
+				if (!FindHelper.TryFindEntity<GmSurface>(id, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.MLCenter))
 					return;
 
 				// The predicate is expected to leave its reason in CursorMessage; that message is
@@ -258,10 +258,10 @@ namespace AtenaStudio.Preprocessor.Commands
 			}
 			else
 			{
-				if (!ParserHelper.TryParseArraySeparatedByComma<int>(text, out int[] ids, MessageDisplayType.CommandPromptAndHistory))
+				if (!ParserHelper.TryParseArraySeparatedByComma<int>(text, out int[] ids, MessageDisplayType.MLCenter))
 					return;
 
-				if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmCurves, out List<GmCurve> curves, MessageDisplayType.CommandPromptAndHistory))
+				if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmCurves, out List<GmCurve> curves, MessageDisplayType.MLCenter))
 					return;
 
 				// Selection events are muted while the typed curves are selected one by one, so

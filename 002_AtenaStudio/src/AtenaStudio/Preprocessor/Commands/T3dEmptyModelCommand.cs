@@ -5,7 +5,7 @@ using AtenaStudio.ObjectModel;
 namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
-    /// Builds an empty INP, creates a Design project from it and runs it.
+    /// Builds an empty INP, creates a static project from it and runs it.
     /// </summary>
     public sealed class T3dEmptyModelCommand : BaseCommand
     {
@@ -34,7 +34,7 @@ namespace AtenaStudio.Preprocessor.Commands
             string fileT3d = InpGenerator.Instance.T3dFileName;
 
             T3dManager.Instance.DebugEvents = false;
-            T3dManager.Instance.CreateAtenaProjectFromINP(fileT3d, AtenaModule.Design, null);
+            T3dManager.Instance.CreateAtenaProjectFromINP(fileT3d, AtenaModule.Statics, null);
             // Mesh generation is not requested for the empty model.
             T3dManager.Instance.RunExecution(false, false, null);
         }

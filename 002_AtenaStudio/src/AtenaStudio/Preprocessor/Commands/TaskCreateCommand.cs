@@ -287,10 +287,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 case AnalysisType.Dynamic:
                     control = new TaskDynamicUserControl();
                     break;
-                case AnalysisType.HeatTransport:
+                case AnalysisType.Transport:
                     control = new TaskTransportUserControl();
-                    break;
-                case AnalysisType.Electromagnetic:
                     break;
             }
 

@@ -159,23 +159,23 @@ namespace AtenaStudio.Preprocessor.Commands
 			// Linear and imperfections analyses show no extra settings control and get null.
 			switch (analysisType)
 			{
-				case AnalysisType.LinearAnalysis:
+				case AnalysisType.Static:
 					userControl = null;
 					break;
 
-				case AnalysisType.CreepAnalysis:
+				case AnalysisType.Creep:
 					userControl = new TaskCreepUserControl();
 					break;
 
-				case AnalysisType.DynamicsAnalysis:
+				case AnalysisType.Dynamic:
 					userControl = new TaskDynamicUserControl();
 					break;
 
-				case AnalysisType.Fatigue:
+				case AnalysisType.Static:
 					userControl = new TaskTransportUserControl();
 					break;
 
-				case AnalysisType.ImperfectionsAnalysis:
+				case AnalysisType.Static:
 					break;
 
 			}
@@ -186,7 +186,7 @@ namespace AtenaStudio.Preprocessor.Commands
 		{
 			// Only a task already in the collection is edited; an unknown id returns silently with
 			// no dialog, stamp or batch script.
-			if (FindHelper.TryFindEntity(taskId, DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.NoDisplay, false))
+			if (FindHelper.TryFindEntity(taskId, DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.None, false))
 			{
 				// not use save functions because we don't want remove stamp from undo object
 				DataCenter.Instance.AmTasks.Save(task, Stamp, false);

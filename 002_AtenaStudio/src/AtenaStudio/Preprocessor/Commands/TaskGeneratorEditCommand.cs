@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // This call is made only to print the standard not-found message; its result
                     // is ignored.
-                    amtaskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.Consoled);
+                    amtaskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -107,7 +107,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         break;
                 }
                 if (parameter == null)
-                    if (!parameterName.TryFindEntity(amTask.Generator.Parameters, out parameter, MessageDisplayType.Consoled))
+                    if (!parameterName.TryFindEntity(amTask.Generator.Parameters, out parameter, MessageDisplayType.MLCenter))
                         return false;
 
                 // The unit may be null; it is passed as null instead of failing.

@@ -87,9 +87,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 var amTaskName = args[0].ToString();
                 var gridParameterName = args[1].ToString();
 
-                if (!amTaskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask amTask, MessageDisplayType.Consoled))
+                if (!amTaskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask amTask, MessageDisplayType.MLCenter))
                     return false;
-                if (!gridParameterName.TryFindEntity(amTask.Generator.Parameters, out TemplateParameter<AmTask> gridParameter, MessageDisplayType.Consoled))
+                if (!gridParameterName.TryFindEntity(amTask.Generator.Parameters, out TemplateParameter<AmTask> gridParameter, MessageDisplayType.MLCenter))
                     return false;
                 // The named parameter must be a grid; other parameter kinds are rejected with a
                 // type error.

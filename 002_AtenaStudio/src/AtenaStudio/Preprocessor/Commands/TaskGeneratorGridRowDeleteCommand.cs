@@ -84,9 +84,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 var amTaskName = args[0].ToString();
                 var gridParameterName = args[1].ToString();
 
-                if (!amTaskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask amTask, MessageDisplayType.Consoled))
+                if (!amTaskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask amTask, MessageDisplayType.MLCenter))
                     return false;
-                if (!gridParameterName.TryFindEntity(amTask.Generator.Parameters, out TemplateParameter<AmTask> gridParameter, MessageDisplayType.Consoled))
+                if (!gridParameterName.TryFindEntity(amTask.Generator.Parameters, out TemplateParameter<AmTask> gridParameter, MessageDisplayType.MLCenter))
                     return false;
                 if (!(gridParameter is GridTemplateParameter<AmTask>))
                 {
@@ -94,7 +94,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     return false;
                 }
                 // paramValue
-                if (!args[2].ToString().TryParse(out int index, MessageDisplayType.Consoled))
+                if (!args[2].ToString().TryParse(out int index, MessageDisplayType.MLCenter))
                     return false;
 
                 result = new Tuple<GridTemplateParameter<AmTask>, int>(gridParameter as GridTemplateParameter<AmTask>, index);

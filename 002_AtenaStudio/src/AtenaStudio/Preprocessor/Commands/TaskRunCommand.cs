@@ -69,7 +69,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // Cloud runs open a non-modal dialog and return early, so no script line is
                 // recorded for them.
-                if (task.CalculationSettings.Calculator == CalculatorEnum.Cloud)
+                if (task.CalculationSettings.Calculator == CalculatorEnum.AtenaCloud)
                 {
                     runOnCloud(task);
                     return;
@@ -87,7 +87,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 AmTask task = parameter as AmTask;
 
-                if (task.CalculationSettings.Calculator == CalculatorEnum.Cloud)
+                if (task.CalculationSettings.Calculator == CalculatorEnum.AtenaCloud)
                 {
                     runOnCloud(task);
                     return;

@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // before the value so ConvertedValue applies in that unit.
                     if(templateParameter is RealTemplateParameter<T> && !String.IsNullOrEmpty(unitString))
                     {
-                        if(!ParserHelper.TryParse<Double>(textFromControl, out Double valueInDefaultUnit, MessageDisplayType.MSG_BOX, true))
+                        if(!ParserHelper.TryParse<Double>(textFromControl, out Double valueInDefaultUnit, MessageDisplayType.Box, true))
                         {
                             return;
                         }

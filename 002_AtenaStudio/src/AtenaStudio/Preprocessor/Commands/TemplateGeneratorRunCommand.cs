@@ -165,9 +165,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
                             // If a function with the same name is not found, add the template function to the functions
                             AmFunction dummyFunc;
-                            // The check passes MessageDisplayType.NONE because a miss is the
+                            // The check passes MessageDisplayType.None because a miss is the
                             // expected case here and should not show a message.
-                            if (!FindHelper.TryFindEntity(templateFunctionName, DataCenter.Instance.AmFunctions, out dummyFunc, MessageDisplayType.NONE))
+                            if (!FindHelper.TryFindEntity(templateFunctionName, DataCenter.Instance.AmFunctions, out dummyFunc, MessageDisplayType.None))
                             {
 
                                 // Rename the function with the generated name

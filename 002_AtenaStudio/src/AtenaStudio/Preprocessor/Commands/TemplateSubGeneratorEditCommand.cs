@@ -130,7 +130,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     // Convert the value to double
                     double parameterValue;
-                    var isParsed = ParserHelper.TryParse(newValue, out parameterValue, MessageDisplayType.MESSAGE_BOX);
+                    var isParsed = ParserHelper.TryParse(newValue, out parameterValue, MessageDisplayType.Box);
 
                     // A parse failure is shown in a message box and leaves both unit and value
                     // unchanged.

@@ -913,7 +913,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     // Planar and axisymmetric models lie in the XY plane, so Z is dropped.
                     // Axisymmetric models also clamp X to 0 or more, because the model lives on
                     // one side of the axis.
-                    if (ProjectSettings.Instance.SpaceType == SpaceType.Planar)
+                    if (ProjectSettings.Instance.SpaceType == SpaceType.Atena2D)
                     {
                         pointUnderCursorFinal.Z = 0;
                     }

@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 PostScene = postScene;
 
                 Settings = new ViewportSettings(UserPreferences.Instance.ViewportSettings);
-                if (PreProject.Instance.SpaceType == SpaceType.PlaneStrain)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena2D)
                     Settings.Projection = CcPredefinedProjection.ParallelNOZ;
                 else
                     Settings.Projection = CcPredefinedProjection.Perspective;
@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 if (Settings.ShowFEOrT3dModel && Settings.CanShowFEOrT3dModel)
                 {
 
-                    if (ProjectSettings.Instance.SpaceType != SpaceType.PlaneStrain)
+                    if (ProjectSettings.Instance.SpaceType != SpaceType.Atena2D)
                     {
                         // The post model is lit from the negated light position. The position is
                         // restored right after, so the pre model drawn next uses the original
@@ -233,7 +233,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                     PostScene.Draw();
 
-                    if (ProjectSettings.Instance.SpaceType != SpaceType.PlaneStrain)
+                    if (ProjectSettings.Instance.SpaceType != SpaceType.Atena2D)
                     {
                         GL.Light(LightName.Light0, LightParameter.Position, Settings.LightPosition);
                     }

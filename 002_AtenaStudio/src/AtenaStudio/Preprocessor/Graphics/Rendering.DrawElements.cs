@@ -447,7 +447,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             // A rotation between parallel vectors has no unique axis, so those cases are handled
             // directly: identity for +Y, and a rotation by 180 degrees about Z, negating X and Y,
             // for -Y.
-            if (v0.IsParallelTo(v1) != EParallelType.NotParallel)
+            if (v0.IsParallelTo(v1) != 0)
             {
 
                 if (v1.Y < 0)

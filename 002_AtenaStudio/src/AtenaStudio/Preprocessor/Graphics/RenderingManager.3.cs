@@ -162,7 +162,7 @@ namespace AtenaStudio.Preprocessor.Graphics {
                                 // A condition with a local coordinate system is drawn reversed
                                 // whenever the project space is not three-dimensional. In 3D it is
                                 // never reversed on this path.
-                                if(amCond is Interfaces.IBcHasLocalLCS && ProjectSettings.Instance.SpaceType != SpaceType.Three)
+                                if(amCond is Interfaces.IBcHasLocalLCS && ProjectSettings.Instance.SpaceType != SpaceType.Atena3D)
                                     isReverses.Add(true);
                                 else
                                     isReverses.Add(false);

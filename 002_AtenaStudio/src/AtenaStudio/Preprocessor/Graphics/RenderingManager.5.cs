@@ -629,7 +629,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     {
                         rotMat = getRotationMatrixFromDirection(lcsAtPos.ZAxis);
                     }
-                    else if (ProjectSettings.Instance.SpaceType != SpaceType.SolidBeam)
+                    else if (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D)
                     {
                         //twisted beam
                         var vec = lcsAtPos.XAxis + lcsAtPos.YAxis;

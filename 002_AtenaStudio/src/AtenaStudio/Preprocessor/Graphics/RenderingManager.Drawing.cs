@@ -537,7 +537,7 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             // The preview exists only in 2D projects; AxiRBO is built only for some entities,
             // hence the null checks below.
-            if (PreSettings.PreProject.Instance.SpaceType != SpaceType.SPACE_2D || !Settings.ShowAxisymmetricPreview)
+            if (PreSettings.PreProject.Instance.SpaceType != SpaceType.Atena2D || !Settings.ShowAxisymmetricPreview)
                 return;
 
             GL.Color4(this.Settings.FrozenColor);

@@ -29,7 +29,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         // The outer name tags the kind of entity and the inner name the control
                         // point id. Both must be popped per point so the name stack stays
                         // balanced.
-                        GL.PushName((int)SelectionColorId.ControlPoint);
+                        GL.PushName((int)SelectionEntityType.NurbsCurveControlPoints);
                         GL.PushName(control.Id);
                         GL.Begin(PrimitiveType.Points);
                         GL.Vertex3(control.ControlPoint.Location.ToVector3());
@@ -422,37 +422,37 @@ namespace AtenaStudio.Preprocessor.Graphics
                         var condition = projectObject as AmCondition;
                         if (canSelectLoadCase())
                         {
-                            GL.PushName((int)SelectionColorId.LoadCases);
+                            GL.PushName((int)SelectionEntityType.LoadCases);
                             GL.PushName(condition.LoadCase.Id);
                         }
                         else if (canSelectBoundaryCondition())
                         {
-                            GL.PushName((int)SelectionColorId.BoundaryConditions);
+                            GL.PushName((int)SelectionEntityType.BoundaryConditions);
                             GL.PushName(condition.Id);
                         }
                     }
                     else if (projectObject is AmMonitor)
                     {
                         var monitor = projectObject as AmMonitor;
-                        GL.PushName((int)SelectionColorId.Monitors);
+                        GL.PushName((int)SelectionEntityType.Monitors);
                         GL.PushName(monitor.Id);
                     }
                     else if (projectObject is ElementType)
                     {
                         var elementType = projectObject as ElementType;
-                        GL.PushName((int)SelectionColorId.Springs);
+                        GL.PushName((int)SelectionEntityType.ElementTypes);
                         GL.PushName(elementType.Id);
                     }
                     else if (projectObject is GmCurve)
                     {
                         var curve = projectObject as GmCurve;
-                        GL.PushName((int)SelectionColorId.LCSCurve);
+                        GL.PushName((int)(SelectionEntityType.Curves | SelectionEntityType.LCS));
                         GL.PushName(curve.Id);
                     }
                     else if (projectObject is GmSurface)
                     {
                         var surface = projectObject as GmSurface;
-                        GL.PushName((int)SelectionColorId.LCSSurface);
+                        GL.PushName((int)(SelectionEntityType.Surfaces | SelectionEntityType.LCS));
                         GL.PushName(surface.Id);
                     }
 

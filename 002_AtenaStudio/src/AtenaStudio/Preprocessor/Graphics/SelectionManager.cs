@@ -648,7 +648,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 // focused, and only for simple curves.
                 if (entityType.HasFlag(SelectionEntityType.Curves) && selectOrFocusEntity(DataCenter.Instance.GmCurves, id, isFocusing))
                 {
-                    if (entityType.HasFlag(SelectionEntityType.LCS) && FindHelper.TryFindEntity(id, DataCenter.Instance.GmCurves, out GmCurve gmCurve, MessageDisplayType.Warning, false))
+                    if (entityType.HasFlag(SelectionEntityType.LCS) && FindHelper.TryFindEntity(id, DataCenter.Instance.GmCurves, out GmCurve gmCurve, MessageDisplayType.MLCenter, false))
                     {
                         if (gmCurve is GmSimpleCurve)
                         {

@@ -519,7 +519,7 @@ namespace AtenaStudio.Preprocessor.INP
                 sb.FormatInvariantAppendLine("SET TRANSIENT TIME INCREMENT {0}", interval.StepDurationInpUnits);
             }
 
-            string type = PreProject.Instance.AnalysisType == AnalysisType.Statics
+            string type = PreProject.Instance.AnalysisType == AnalysisType.Static
                 ? "STATIC"
                 : "TRANSIENT";
 

@@ -36,7 +36,7 @@ public sealed partial class InpGenerator : ObservableObject
     {
         // Axisymmetric spaces use surfaces as hosts even in DIM3A; every other space type uses
         // solids.
-        if (ProjectSettings.Instance.SpaceType == SpaceType.DIM2A || ProjectSettings.Instance.SpaceType == SpaceType.DIM3A)
+        if (ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric || ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric)
         {
             var surfacesCount = DataCenter.Instance.GmSurfaces.Count;
             if (surfacesCount != 0)
@@ -100,7 +100,7 @@ public sealed partial class InpGenerator : ObservableObject
             }
         }
 
-        if (ProjectSettings.Instance.SpaceType == SpaceType.DIM3A)
+        if (ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric)
         {
             // Point reinforcements
             var gmPoints = DataCenter.Instance.GmPoints
@@ -202,7 +202,7 @@ public sealed partial class InpGenerator : ObservableObject
         worker?.ReportProgress(0, msg);
         sb.AppendLine("MACRO_JOINT COORDINATES");
         // Only DIM3 writes a Z coordinate; every other space type writes X and Y, including DIM3A.
-        if (ProjectSettings.Instance.SpaceType == SpaceType.DIM3)
+        if (ProjectSettings.Instance.SpaceType == SpaceType.Atena3D)
         {
             foreach (var c in reinfMacroJoints)
             {
@@ -263,7 +263,7 @@ public sealed partial class InpGenerator : ObservableObject
                     reinf.GeometryInpId);
 
 
-                if (ProjectSettings.Instance.SpaceType == SpaceType.DIM3A && reinf is RECircumferentialBarType)
+                if (ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric && reinf is RECircumferentialBarType)
                 {
                     // All circumferential bar segments of every such type are listed under this
                     // one group. The local index is shared across types, so it keeps growing from
@@ -297,7 +297,7 @@ public sealed partial class InpGenerator : ObservableObject
                 sb.FormatAppendLine("MACRO_ELEMENT {0} GENERATE TYPE \"CCDiscreteReinforcementME\" THROUGH NODES{1} ",
                     gmElID, elementsString);
                 var addToSolid = new HashSet<string>();
-                if (ProjectSettings.Instance.SpaceType != SpaceType.DIM3)
+                if (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D)
                 {
                     // The indexer throws if the curve is missing from the map, so the map must
                     // hold every reinforcement curve.

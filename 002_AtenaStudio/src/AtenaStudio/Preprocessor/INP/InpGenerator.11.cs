@@ -25,7 +25,7 @@ namespace AtenaStudio.Preprocessor.INP
             {
                 RegularMessages.ErrorNotFoundGeometryToElType(elType.Name,
                                                               elType.Geometry.GeometryType.GetDisplayName(),
-                                                              MessageDisplayType.BubbleAndMessageBox);
+                                                              (MessageDisplayType.MLCenter | MessageDisplayType.Box));
                 sb.FormatInvariantAppendLine("// Warning!: Missing geometries for element type {0}\n",
                                              elType.Name);
                 return;
@@ -143,7 +143,7 @@ namespace AtenaStudio.Preprocessor.INP
             {
                 RegularMessages.ErrorNotFoundGeometryToElType(elType.Name,
                                                               elType.Geometry.GeometryType.GetDisplayName(),
-                                                              MessageDisplayType.BubbleAndMessageBox);
+                                                              (MessageDisplayType.MLCenter | MessageDisplayType.Box));
                 sb.FormatInvariantAppendLine("// Warning!: Missing geometries for element type {0}\n",
                                              elType.Name);
                 return;

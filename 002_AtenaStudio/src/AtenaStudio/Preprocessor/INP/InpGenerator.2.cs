@@ -162,11 +162,11 @@ namespace AtenaStudio.Preprocessor.INP
         sb.AppendLine("// -- Restore from --");
         sb.AppendLine(InsertTitle("This is a " + PreProject.Instance.AnalysisType.ToString() + " task"));
         string moduleType = null;
-        // Linear and any unlisted analysis type leave moduleType null. The MODULE TYPE line is
+        // Any unlisted analysis type leaves moduleType null. The MODULE TYPE line is
         // still written, but with an empty name between the quotes.
         switch (PreProject.Instance.AnalysisType)
         {
-          case AnalysisType.Nonlinear:            
+          case AnalysisType.Static:            
             moduleType = "CCStructures";            
             break;
           case AnalysisType.Dynamic:
@@ -178,7 +178,6 @@ namespace AtenaStudio.Preprocessor.INP
           case AnalysisType.Creep:
             moduleType = "CCStructuresCreep";
             break;
-          case AnalysisType.Linear:
           default:
             break;
         }
@@ -197,10 +196,10 @@ namespace AtenaStudio.Preprocessor.INP
       // value after it.
       switch (PreProject.Instance.SpaceType)
       {
-        case SpaceType.Space2d:
+        case SpaceType.Atena2D:
           space = "2D";
           break;
-        case SpaceType.Space3d:
+        case SpaceType.Atena3D:
           space = "3D";
           break;
         case SpaceType.Axisymmetric:

@@ -51,7 +51,7 @@ namespace AtenaStudio.Preprocessor.INP
             {
                 // In 3D every material gets exactly one block: Reinforcement for composites,
                 // Solid3d otherwise.
-                if (PreProject.Instance.SpaceType == SpaceType.ThreeD)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     if (material.Type == MaterialType.Composite)
                     {
@@ -422,7 +422,7 @@ namespace AtenaStudio.Preprocessor.INP
                     T3dGlobalOptions.Instance.MidNodesConflict.IsEnabled = true;
                     RegularMessages.MessageToMLCenterOrShowBox("Incorrect degree of finite elements",
                         "The degree element has been changed to quadratic since the model contains BE types with quadratic elements.",
-                        MessageDisplayType.ModalWindow, MessageType.Information);
+                        MessageDisplayType.Box, MessageType.Information);
                     // The view model is notified by property name so the mesh options bound in the
                     // window reflect the new degree and enabled states.
                     PreWindowManager.Instance.T3dGlobalOptionsVM?.RaisePropertyChanged("ElementDegree");

@@ -126,7 +126,7 @@ namespace AtenaStudio.Preprocessor.INP {
                         sb.AppendLine("// Interval solution parameters are the same like for the previous one\n");
                     }
 
-                    if (PreProject.Instance.AnalysisType == AnalysisType.Temperature) {
+                    if (PreProject.Instance.AnalysisType == AnalysisType.Transport) {
                         sb.FormatInvariantAppendLine("SET LAST_TIME {0:E};", interval.EndTimeInpUnits);
                         sb.FormatInvariantAppendLine("SET TRANSIENT TIME INCREMENT {0:E};", interval.IntegrationTimeInpUnits);
                     }
@@ -199,7 +199,7 @@ namespace AtenaStudio.Preprocessor.INP {
                     // For temperature and dynamics analyses the execute commands are written in a
                     // second pass after all step definitions, using the saved start step so the
                     // numbering matches the first pass.
-                    if (PreProject.Instance.AnalysisType == AnalysisType.Temperature || PreProject.Instance.AnalysisType == AnalysisType.Dynamics) {
+                    if (PreProject.Instance.AnalysisType == AnalysisType.Transport || PreProject.Instance.AnalysisType == AnalysisType.Dynamic) {
                         for (int i = 1; i <= interval.NumberOfSteps; i++) {
                             sb.AppendLine(WriteStepDynamicExecute(outPutSetsCount, interval, i));
                             outPutSetsCount++;
@@ -234,13 +234,13 @@ namespace AtenaStudio.Preprocessor.INP {
         private void WriteLoadStep(AmInterval interval, int intervalStepId, int stepId, string stepName, StringBuilder sb, bool fatActive,
             double fatMultip) {
             var loadStep = new StringBuilder();
-            if (PreProject.Instance.AnalysisType == AnalysisType.Temperature) {
+            if (PreProject.Instance.AnalysisType == AnalysisType.Transport) {
                 var sDynamic = new StringBuilder();
                 WriteLoadStepCreepDynamicCoeffNew(interval, intervalStepId, loadStep, sDynamic);
 
                 sb.AppendLine(WriteStepDynamic(stepId, stepName, loadStep, sDynamic, interval, intervalStepId));
             }
-            else if (PreProject.Instance.AnalysisType != AnalysisType.Dynamics) {
+            else if (PreProject.Instance.AnalysisType != AnalysisType.Dynamic) {
                 WriteLoadStepCoeff(interval, intervalStepId, loadStep, fatActive, fatMultip);
                 sb.AppendLine(WriteStep(stepId, stepName, loadStep, interval, intervalStepId));
             }
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.INP {
             }
 
             object[] textSplitObj = textSplit;
-            if (!ParserHelper.TryParseArray(textSplitObj, out double[] values, displayMessage: MessageDisplayType.Console)) {
+            if (!ParserHelper.TryParseArray(textSplitObj, out double[] values, displayMessage: MessageDisplayType.MLCenter)) {
                 MessageLoggingCenter.Instance.ErrorMessage("CSV file doesn't contain only coordinates.");
                 return false;
             }
@@ -292,7 +292,7 @@ namespace AtenaStudio.Preprocessor.INP {
             //writing trackpoints
             sb.AppendLine("MACRO_JOINT COORDINATES");
 
-            if (ProjectSettings.Instance.SpaceType == SpaceType.SpaceXYZ) {
+            if (ProjectSettings.Instance.SpaceType == SpaceType.Atena3D) {
                 // In 3D the values are taken in triples. A trailing incomplete group is dropped:
                 // for example, 7 values give 2 points.
                 for (int i = 0; i < values.Length - 2; i += 3) {

@@ -171,7 +171,7 @@ public sealed partial class InpGenerator : ObservableObject
 			{
 				// Solids are valid only in spatial projects. In any other space every solid is
 				// logged as an error and skipped.
-				if (ProjectSettings.Instance.SpaceType != SpaceType.Spatial)
+				if (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D)
 				{
 					ActiveState.Log.Error($"Solid id={solid.Id} found in 2D space.", $" ****************** ");
 					continue;
@@ -275,8 +275,8 @@ public sealed partial class InpGenerator : ObservableObject
                 // In planar spaces the surface is itself the element, so it needs its own element
                 // type and a material. A surface that only belongs to a region is still skipped
                 // here.
-                if (ProjectSettings.Instance.SpaceType == SpaceType.XYSpace
-                    || ProjectSettings.Instance.SpaceType == SpaceType.CylindricalXYSpace)
+                if (ProjectSettings.Instance.SpaceType == SpaceType.Atena2D
+                    || ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric)
                 {
                     if (surface.ElementType == null)
                     {

@@ -163,7 +163,7 @@ namespace AtenaStudio.Preprocessor.INP
                 RegularMessages.ErrorNotFoundGeometryToElType(
                     elType.Name,
                     elType.Geometry.GeometryType.GetDisplayName(),
-                    MessageDisplayType.ShowLog);
+                    MessageDisplayType.MLCenter);
 
                 sb.FormatInvariantAppendLine("// Warning!: Missing geometries for element type {0}\n", elType.Name);
                 return;
@@ -296,7 +296,7 @@ namespace AtenaStudio.Preprocessor.INP
                 RegularMessages.ErrorNotFoundGeometryToElType(
                     elType.Name,
                     elType.Geometry.GeometryType.GetDisplayName(),
-                    MessageDisplayType.ShowLog);
+                    MessageDisplayType.MLCenter);
 
                 sb.FormatInvariantAppendLine("// Warning!: Missing geometries for element type {0}\n", elType.Name);
 
@@ -452,7 +452,7 @@ namespace AtenaStudio.Preprocessor.INP
                     // In 2D XZ and axisymmetric space a curve reinforces surfaces, otherwise
                     // solids; each curve gets an empty set that AddReinforcedSolids fills
                     // afterwards.
-                    if (ProjectSettings.Instance.SpaceType == SpaceType.Dim2XZ || ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric)
+                    if (ProjectSettings.Instance.SpaceType == SpaceType.Atena2D || ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric)
                         _reinforcedSurfaces.Add(curve.Id, new HashSet<int>());
                     else _reinforcedSolids.Add(curve.Id, new HashSet<int>());
 

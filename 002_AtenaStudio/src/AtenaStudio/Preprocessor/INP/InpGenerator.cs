@@ -432,7 +432,7 @@ namespace AtenaStudio.Preprocessor.INP
 
 				// This flag is set for the whole generation and reset to false in
 				// RunWorkerCompleted. In the unit-testing branch it is not reset here.
-				ActiveState.CalculatingOnATENACloud = task.CalculationSettings.Calculator == CalculatorEnum.Kelling;
+				ActiveState.CalculatingOnATENACloud = task.CalculationSettings.Calculator == CalculatorEnum.AtenaCloud;
 
 				// During unit testing, generation runs synchronously on the calling thread with no
 				// worker, so exceptions propagate to the caller.

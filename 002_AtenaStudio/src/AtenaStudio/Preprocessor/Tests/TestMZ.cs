@@ -105,7 +105,7 @@ namespace AtenaStudio.Preprocessor.Tests
         {
             initClear();
             // The analysis type is set before the element types are created.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Project3D;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // CUBE GEOMETRY
 
@@ -378,7 +378,7 @@ namespace AtenaStudio.Preprocessor.Tests
         public static void CubeWithBeam1D_Click(object sender, RoutedEventArgs e)
         {
             initClear();
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Project3D;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // CUBE GEOMETRY
 
@@ -519,7 +519,7 @@ namespace AtenaStudio.Preprocessor.Tests
         public static void CubeWithShell2D_Click(object sender, RoutedEventArgs e)
         {
             initClear();
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Project3D;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // CUBE GEOMETRY
 

@@ -178,7 +178,7 @@ namespace AtenaStudio.Preprocessor.Tests
         {
             initClear();
             // Sets the analysis type before any geometry is added to the model.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.SimplifiedSectionDeformation;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             var plane = CcPlane.CreateFromXY(new CcPoint3d(0, 0, 0), new CcVector3d(1, 0, 0), new CcVector3d(0, 1, 0));
             // Semi-axes 1.0 and 2.0 over the angle range 0 to 3π/2, which is three quarters of the
             // ellipse.
@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.Tests
         private static void CircularArcsItem_Click(object sender, RoutedEventArgs e)
         {
             initClear();
-            ProjectSettings.Instance.AnalysisType = AnalysisType.SimplifiedSectionDeformation;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // point2 is only a CcPoint3d. It fixes the arc's shape but is not added to the model
             // as a point. The arc runs from (1,0,0) through (0,1,0) to (-1,0,0), the upper half of
             // the unit circle.

@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.Tests
          // load cases and geometry by list position, so those lists must already be filled in this
          // exact sequence.
          initClear();
-         ProjectSettings.Instance.AnalysisType = AnalysisType.StaticAnalysis;
+         ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
          ShearBeam_Geometry();
          ShearBeam_Static_Materials();
          ShearBeam_Static_addZJ();

@@ -698,7 +698,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // sub-generator in the dialog. This lookup uses the parent object's prototype,
                     // not the wrapper's.
                     key = TemplatesManager.GetGenOrSubGenKey(subGeneratorWrapper.ParentObject.Prototype, subGeneratorWrapper.SelectedSubGenerator);
-                    if (!FindHelper.TryFindEntity(key, subGeneratorWrapper.ParentObjectWithSubGenerators.SubGenerators, out generator, MessageDisplayType.CONVERSION_LOG))
+                    if (!FindHelper.TryFindEntity(key, subGeneratorWrapper.ParentObjectWithSubGenerators.SubGenerators, out generator, MessageDisplayType.MLCenter))
                     {
                         // If no generator matches the key, the method returns here without running
                         // a generator, closing the batch or clearing the templated object.

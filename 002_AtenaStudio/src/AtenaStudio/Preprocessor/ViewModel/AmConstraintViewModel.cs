@@ -283,7 +283,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if (((PreProject.Instance.AnalysisType != AnalysisType.FieldHeat) && (PreProject.Instance.AnalysisType != AnalysisType.FieldMoisture))
+			if (((PreProject.Instance.AnalysisType != AnalysisType.Transport) && (PreProject.Instance.AnalysisType != AnalysisType.Transport))
 				)
 			{
 				return Visibility.Collapsed;
@@ -326,7 +326,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 		{
 			// The uz variants also need 3D space, since in 2D uz is left out of
 			// AvailableDisplacement.
-			if ((PreProject.Instance.SpaceType != SpaceType.Space3D) || (SelectedCoordinateSystem != BcCoordinateSystem.Slave) || (SelectedDisplacement != DisplacementDirection.uz))
+			if ((PreProject.Instance.SpaceType != SpaceType.Atena3D) || (SelectedCoordinateSystem != BcCoordinateSystem.Slave) || (SelectedDisplacement != DisplacementDirection.uz))
 			{
 				return Visibility.Collapsed;
 			}
@@ -362,7 +362,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if ((PreProject.Instance.SpaceType != SpaceType.Space3D) || (SelectedCoordinateSystem != BcCoordinateSystem.Master) || (SelectedDisplacement != DisplacementDirection.uz))
+			if ((PreProject.Instance.SpaceType != SpaceType.Atena3D) || (SelectedCoordinateSystem != BcCoordinateSystem.Master) || (SelectedDisplacement != DisplacementDirection.uz))
 			{
 				return Visibility.Collapsed;
 			}
@@ -406,7 +406,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 		get
 		{
 			if ((SelectedCoordinateSystem != BcCoordinateSystem.Local) ||
-					(PreProject.Instance.SpaceType != SpaceType.Space3D))
+					(PreProject.Instance.SpaceType != SpaceType.Atena3D))
 			{
 				return Visibility.Collapsed;
 			}
@@ -502,7 +502,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	/// </summary>
 	private void PrepareEnums()
 	{
-		if (PreProject.Instance.SpaceType == SpaceType.Space3D)
+		if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
 		{
 			CoordinateSystems = typeof(BcCoordinateSystem).GetLocalized<int>(AmConditionConstants.CoordinateSystemFilterConstraint3D).ToList();
 			AvailableDisplacement = HelperFunctions.GetValuesOfEnum<DisplacementDirection>();

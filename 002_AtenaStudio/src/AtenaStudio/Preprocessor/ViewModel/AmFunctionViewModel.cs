@@ -1375,7 +1375,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             if(String.IsNullOrEmpty(NewFunctionName))
             {
-                RegularMessages.ErrorNameCannotBeEmpty(Function.Name, MessageDisplayType.Dialog);
+                RegularMessages.ErrorNameCannotBeEmpty(Function.Name, MessageDisplayType.Box);
                 return;
             }
             // HorizotalSeries changes are saved in one command

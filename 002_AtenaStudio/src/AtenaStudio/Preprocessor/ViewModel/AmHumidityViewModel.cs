@@ -163,7 +163,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Read from the project on every get and never raised here, so a space type change
                 // is seen only when the binding re-reads this property.
-                if (PreProject.Instance.SpaceType != SpaceType.Planar)
+                if (PreProject.Instance.SpaceType != SpaceType.Atena2D)
                 {
                     return GridLength.Auto;
                 }
@@ -181,7 +181,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (PreProject.Instance.SpaceType != SpaceType.Planar)
+                if (PreProject.Instance.SpaceType != SpaceType.Atena2D)
                 {
                     return Visibility.Collapsed;
                 }

@@ -162,7 +162,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // The space type is read from the project singleton on each get and never
                 // announced, so bindings must re-read it after a space type change.
-                if (PreProject.Instance.SpaceType != SpaceType.Planar)
+                if (PreProject.Instance.SpaceType != SpaceType.Atena2D)
                 {
                     return GridLength.Auto;
                 }
@@ -180,7 +180,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (PreProject.Instance.SpaceType != SpaceType.Planar)
+                if (PreProject.Instance.SpaceType != SpaceType.Atena2D)
                 {
                     return Visibility.Collapsed;
                 }

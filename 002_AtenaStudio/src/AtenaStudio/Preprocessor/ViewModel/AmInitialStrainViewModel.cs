@@ -532,7 +532,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // In 3D the column takes star-sized space shared with the Z column; otherwise it
                 // sizes to its content.
-                if (PreProject.Instance.SpaceType == SpaceType.ThreeDim)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     return new GridLength(1, GridUnitType.Star);
                 }
@@ -549,7 +549,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Z-axis fields are collapsed in any space type other than ThreeDim. The Z values
                 // stay in the model and in the script history while hidden.
-                if (PreProject.Instance.SpaceType == SpaceType.ThreeDim)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     return Visibility.Visible;
                 }

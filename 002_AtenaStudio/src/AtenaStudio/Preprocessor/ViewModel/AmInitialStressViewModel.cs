@@ -492,7 +492,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // This is read from the project each time the getter runs. Nothing in this class
             // raises a change notification for it, so the view picks up a new space type only when
             // it binds again.
-            get { return PreProject.Instance.SpaceType != SpaceType.Space3D ? GridLength.Auto : new GridLength(1, GridUnitType.Star); }
+            get { return PreProject.Instance.SpaceType != SpaceType.Atena3D ? GridLength.Auto : new GridLength(1, GridUnitType.Star); }
         }
 
         /// <summary>
@@ -500,7 +500,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         public Visibility Visibility3D
         {
-            get { return PreProject.Instance.SpaceType != SpaceType.Space3D ? Visibility.Collapsed : Visibility.Visible; }
+            get { return PreProject.Instance.SpaceType != SpaceType.Atena3D ? Visibility.Collapsed : Visibility.Visible; }
         }
 
         /// <summary>

@@ -163,7 +163,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Not raised on a space type change; a view opened before that change keeps its
                 // old width until rebound.
-                if (PreProject.Instance.SpaceType != SpaceType.Planar)
+                if (PreProject.Instance.SpaceType != SpaceType.Atena2D)
                 {
                     return GridLength.Auto;
                 }
@@ -180,7 +180,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (PreProject.Instance.SpaceType != SpaceType.Planar)
+                if (PreProject.Instance.SpaceType != SpaceType.Atena2D)
                 {
                     return Visibility.Collapsed;
                 }

@@ -85,7 +85,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // system change, whatever system was chosen. Assigning the field directly
                     // keeps its script step out of the history, so only the coordinate system
                     // change is recorded for it.
-                    if (PreProject.Instance.SpaceType != SpaceType.Volumetric)
+                    if (PreProject.Instance.SpaceType != SpaceType.Atena3D)
                     {
                         this.ActivateForceZ = false;
                         // The Z checkbox needs this notification because the assignment above does
@@ -1253,7 +1253,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if ((SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs) || PreProject.Instance.SpaceType != SpaceType.Volumetric)
+                if ((SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs) || PreProject.Instance.SpaceType != SpaceType.Atena3D)
                 {
                     return GridLength.Auto;
                 }
@@ -1369,7 +1369,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // The direction vector is shown only in volumetric space and only for ParX or
                 // ParSs. This differs from the ParCs/ParSs pair used by the other layout
                 // properties.
-                if (PreProject.Instance.SpaceType != SpaceType.Volumetric || (SelectedCoordinateSystem != BcCoordinateSystem.ParX && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.ParX && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
                 {
                     return Visibility.Collapsed;
                 }
@@ -1383,7 +1383,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // These three properties share one rule: they are visible only for ParCs or ParSs
                 // in volumetric space.
-                if (PreProject.Instance.SpaceType != SpaceType.Volumetric || (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
                 {
                     return Visibility.Collapsed;
                 }
@@ -1395,7 +1395,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (PreProject.Instance.SpaceType != SpaceType.Volumetric || (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
                 {
                     return Visibility.Collapsed;
                 }
@@ -1407,7 +1407,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (PreProject.Instance.SpaceType != SpaceType.Volumetric || (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
                 {
                     return Visibility.Collapsed;
                 }
@@ -1476,12 +1476,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 CoordinateSystems = typeof(BcCoordinateSystem).GetLocalized<int>(AmConditionConstants.CoordinateSystemFilterGlobalOnly).ToList();
             }
 
-            else if (Model.SubjectType == ConditionSubject.Curve2D && PreProject.Instance.SpaceType != SpaceType.Volumetric)
+            else if (Model.SubjectType == ConditionSubject.Curve2D && PreProject.Instance.SpaceType != SpaceType.Atena3D)
             {
                 CoordinateSystems = typeof(BcCoordinateSystem).GetLocalized<int>(AmConditionConstants.CoordinateSystemFilterCurve2D).ToList();
             }
 
-            else if (Model.SubjectType == ConditionSubject.Surface3D && PreProject.Instance.SpaceType == SpaceType.Volumetric)
+            else if (Model.SubjectType == ConditionSubject.Surface3D && PreProject.Instance.SpaceType == SpaceType.Atena3D)
             {
                 CoordinateSystems = typeof(BcCoordinateSystem).GetLocalized<int>(AmConditionConstants.CoordinateSystemFilterSurface3D).ToList();
             }

@@ -997,7 +997,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // Get the actually selected sub template
                     subGenKey = TemplatesManager.GetGenOrSubGenKey(subGenViewModel.ParentObject.Prototype, subGenViewModel.SelectedSubGenerator);
                     if(!FindHelper.TryFindEntity(subGenKey, subGenViewModel.ParentObjectWithSubGenerators.SubGenerators,
-                       out subGenerator, MessageDisplayType.Status))
+                       out subGenerator, MessageDisplayType.MLCenter))
                     {
                         return;
                     }

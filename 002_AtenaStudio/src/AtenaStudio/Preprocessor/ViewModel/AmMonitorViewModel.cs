@@ -674,7 +674,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                         // Outside 3D space the Z direction is disabled and cleared but stays
                         // visible.
-                        if (spaceType != SpaceType.Space3D)
+                        if (spaceType != SpaceType.Atena3D)
                         {
                             // The chained assignment sets the Component3 setter first, then
                             // Component3Enabled, which both end up false.
@@ -712,7 +712,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                         // In 2D only the X and Y components are kept. Z and the three rotations
                         // are hidden and cleared.
-                        if (spaceType != SpaceType.Space3D)
+                        if (spaceType != SpaceType.Atena3D)
                         {
                             Component3 = Component4 = Component5 = Component6 = false;
 
@@ -731,7 +731,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         Labels[5] = Analysis.MomentY;
                         Labels[6] = Analysis.MomentZ;
 
-                        if (spaceType != SpaceType.Space3D)
+                        if (spaceType != SpaceType.Atena3D)
                         {
                             Component3 = Component4 = Component5 = Component6 = false;
 
@@ -791,7 +791,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // but keep their stored values, unlike the other cases.
                     case OutputDataType.NonprestressingAndPrestressingSteelStress:
                     case OutputDataType.ForceSharpAndTopAndSideAndBottom:
-                        if (spaceType != SpaceType.Space3D)
+                        if (spaceType != SpaceType.Atena3D)
                         {
                             Component3Enabled = Component3 = false;
                         }

@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public bool SolutionMethodIsEnabled
         {
             // Solution method choice is only editable for load-controlled analyses.
-            get { return PreProject.Instance.AnalysisType == AnalysisType.LoadControlled; }
+            get { return PreProject.Instance.AnalysisType == AnalysisType.Static; }
         }
 
         public Visibility SolverIterationLimitVisibility
@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Line search is hidden for nonlinear static analyses. This depends on the
                 // project, not the model, so no setter here raises it.
-                return PreProject.Instance.AnalysisType == AnalysisType.NonlinearStatic
+                return PreProject.Instance.AnalysisType == AnalysisType.Static
                     ? Visibility.Collapsed
                     : Visibility.Visible;
             }
@@ -251,7 +251,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public bool RepeatNoConvergedStepIsEnabled
         {
             // Repeating an unconverged step is unavailable for nonlinear static analyses.
-            get { return PreProject.Instance.AnalysisType != AnalysisType.NonlinearStatic; }
+            get { return PreProject.Instance.AnalysisType != AnalysisType.Static; }
         }
 
         #endregion
@@ -589,7 +589,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // other type uses the CDS set.
                     if (value == false)
                     {
-                        if (PreProject.Instance.AnalysisType == AnalysisType.NonlinearStatic)
+                        if (PreProject.Instance.AnalysisType == AnalysisType.Static)
                         {
                             this.SetDefaultValues(AmParametersConstants.DefaultBreakCriteriaT);
                         }

@@ -499,7 +499,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // The Z row needs both a 3D project and the XY system. In 2D only the XY row can
                 // appear.
-                if (PreProject.Instance.SpaceType != SpaceType.SPACE_3D ||
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D ||
                     this.SelectedCoordinateSystem != BcCoordinateSystem.XY)
                 {
                     return Visibility.Collapsed;
@@ -602,7 +602,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         private void PrepareEnums()
         {
-            if (PreProject.Instance.SpaceType == SpaceType.SPACE_3D)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
             {
                 // The 3D filter and the 2D filter give different sets of coordinate systems. The
                 // set is fixed for the life of this view model.

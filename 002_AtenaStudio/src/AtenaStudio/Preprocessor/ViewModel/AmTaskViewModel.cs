@@ -77,7 +77,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       get
       {
-        if (PreProject.Instance.AnalysisType != AnalysisType.CreepAnalysis)
+        if (PreProject.Instance.AnalysisType != AnalysisType.Creep)
           return Visibility.Collapsed;
         return Visibility.Visible;
       }
@@ -87,7 +87,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       get
       {
-        if (PreProject.Instance.AnalysisType != AnalysisType.CreepAnalysis || !ActivateCreepMaterials)
+        if (PreProject.Instance.AnalysisType != AnalysisType.Creep || !ActivateCreepMaterials)
           return Visibility.Collapsed;
         return Visibility.Visible;
       }
@@ -109,13 +109,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
       {
         switch (PreProject.Instance.AnalysisType)
         {
-          case AnalysisType.DynamicAnalysis:
+          case AnalysisType.Dynamic:
           return "Dynamic Settings";
 
-          case AnalysisType.TransportAnalysis:
+          case AnalysisType.Transport:
           return "Transport Settings";
 
-          case AnalysisType.CreepAnalysis:
+          case AnalysisType.Creep:
           return "Creep Settings";
 
           default:
@@ -199,7 +199,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       get
       {
-        if (PreProject.Instance.AnalysisType != AnalysisType.CreepAnalysis)
+        if (PreProject.Instance.AnalysisType != AnalysisType.Creep)
           return Visibility.Collapsed;
         return Visibility.Visible;
       }
@@ -501,7 +501,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
     public Visibility CalculateInSettingsVisibility
     {
-      get { return Calculator != CalculatorEnum.ExternalAtena ? Visibility.Visible : Visibility.Collapsed; }
+      get { return Calculator != CalculatorEnum.AtenaCloud ? Visibility.Visible : Visibility.Collapsed; }
     }
 
     // + THREADS
@@ -719,7 +719,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
     public Visibility ManualCalculateInPathVisibility
     {
-      get { return Calculator != CalculatorEnum.ExternalAtena ? Visibility.Visible : Visibility.Collapsed; }
+      get { return Calculator != CalculatorEnum.AtenaCloud ? Visibility.Visible : Visibility.Collapsed; }
     }
 
     public string ManualCalculateInPath
@@ -729,7 +729,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         // The external calculator has no calculate-in path.
         switch (Calculator)
         {
-          case CalculatorEnum.ExternalAtena:
+          case CalculatorEnum.AtenaCloud:
           return string.Empty;
         }
 
@@ -748,10 +748,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
           case CalculatorEnum.AtenaStudio:
           name = "AtenaStudio";
           break;
-          case CalculatorEnum.Portable:
+          case CalculatorEnum.AtenaWin:
           name = "AtenaWin64";
           break;
-          case CalculatorEnum.Console:
+          case CalculatorEnum.AtenaConsole:
           name = "AtenaConsole64";
           break;
         }
@@ -1587,7 +1587,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         else
           this.CreateFirstInterval();
 
-        if (PreProject.Instance.AnalysisType == AnalysisType.DynamicAnalysis)
+        if (PreProject.Instance.AnalysisType == AnalysisType.Dynamic)
         {
           if (task.Regressions.Count > 0)
             this.LoadRegressions();
@@ -1604,14 +1604,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
       {
         this.DialogTitle = string.Format(Analysis.EditTaskHdrFmt, task.Id);
         this.LoadIntervals();
-        if (PreProject.Instance.AnalysisType == AnalysisType.DynamicAnalysis)
+        if (PreProject.Instance.AnalysisType == AnalysisType.Dynamic)
           this.LoadRegressions();
 
         this.UpdateAllIntervalConstructionDefinitionVMs();
       }
 
       // The calculator list is built from the Portable value's enum type.
-      this.AvailableCalculatorEnums = HelperFunctions.GetValuesOfEnum(CalculatorEnum.Portable);
+      this.AvailableCalculatorEnums = HelperFunctions.GetValuesOfEnum(CalculatorEnum.AtenaWin);
       this.AvailableNumberOfThreads = HelperFunctions.GetValuesOfEnum<NumberOfThreadsEnum>();
 
       this.SetCommands();
@@ -1773,7 +1773,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
           double time;
 
           // for step, (preStepIncrement == 1 && HasHorizontalAxisStepUnit) => ignored
-          if (!(HasHorizontalAxisStepUnit && PreProject.Instance.AnalysisType == AnalysisType.StaticAnalysis))
+          if (!(HasHorizontalAxisStepUnit && PreProject.Instance.AnalysisType == AnalysisType.Static))
           {
             preStepIncrement = UnitsConverter.ConvertToUserUnits(
               Function.HorizontalSeries.Unit, (intervalVM.EndTime - intervalVM.StartTime) / intervalVM.NumberOfSteps);
@@ -1926,7 +1926,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
       // Regression commands exist only for dynamic runs. Elsewhere they are null, and calling
       // RaiseCanExecuteChanged on them would fail.
-      if (PreProject.Instance.AnalysisType == AnalysisType.DynamicAnalysis)
+      if (PreProject.Instance.AnalysisType == AnalysisType.Dynamic)
       {
         this.RegressionAddCommand = new RelayCommand(RegressionAddExecute);
         this.RegressionInsertCommand = new RelayCommand(RegressionInsertExecute);
@@ -1953,10 +1953,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
         case CalculatorEnum.AtenaStudio:
         name = "ATENA Studio";
         break;
-        case CalculatorEnum.Portable:
+        case CalculatorEnum.AtenaWin:
         name = "AtenaWin";
         break;
-        case CalculatorEnum.Console:
+        case CalculatorEnum.AtenaConsole:
         name = "ATENA Console";
         break;
       }

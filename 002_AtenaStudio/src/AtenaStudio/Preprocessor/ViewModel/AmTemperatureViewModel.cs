@@ -197,7 +197,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Only a 3D space gives the column star width. Other space types size it to its
                 // content.
-                return PreProject.Instance.SpaceType == SpaceType.Spatial3D ? new GridLength(1, GridUnitType.Star) : GridLength.Auto;
+                return PreProject.Instance.SpaceType == SpaceType.Atena3D ? new GridLength(1, GridUnitType.Star) : GridLength.Auto;
             }
         }
 
@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // The Z related controls are shown only for a 3D space. The space type is read on
                 // each get, but no change notice is raised here when it changes.
-                return PreProject.Instance.SpaceType == SpaceType.Spatial3D ? Visibility.Visible : Visibility.Collapsed;
+                return PreProject.Instance.SpaceType == SpaceType.Atena3D ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

@@ -595,7 +595,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public Visibility CurveButtonVisibility
         {
-            get { return PreProject.Instance.SpaceType != SpaceType.Space2D || PreProject.Instance.AnalysisType == Common.AnalysisType.BlockFall ? Visibility.Collapsed : Visibility.Visible; }
+            get { return PreProject.Instance.SpaceType != SpaceType.Atena2D || PreProject.Instance.AnalysisType == Common.AnalysisType.BlockFall ? Visibility.Collapsed : Visibility.Visible; }
         }
 
         public Visibility SolidButtonVisibility
@@ -607,7 +607,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return _elementType.Geometry is Geometry2D && (PreProject.Instance.SpaceType != SpaceType.Space3D
+                return _elementType.Geometry is Geometry2D && (PreProject.Instance.SpaceType != SpaceType.Atena3D
                     && PreProject.Instance.AnalysisType != Common.AnalysisType.BlockFall) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
@@ -759,7 +759,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             else
             {
                 CurveButtonEnabled = SurfaceButtonEnabled = true;
-                SolidButtonEnabled = PreProject.Instance.SpaceType == SpaceType.Space2D;
+                SolidButtonEnabled = PreProject.Instance.SpaceType == SpaceType.Atena2D;
             }
         }
 

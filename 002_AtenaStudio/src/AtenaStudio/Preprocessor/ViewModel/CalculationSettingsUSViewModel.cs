@@ -210,7 +210,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Silent and turbo run options are shown only for the copalmS calculator; every
                 // other calculator collapses them.
-                if (Calculator != CalculatorEnum.copalmS)
+                if (Calculator != CalculatorEnum.AtenaStudio)
                 {
                     return Visibility.Collapsed;
                 }
@@ -225,7 +225,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (Calculator != CalculatorEnum.copalmS)
+                if (Calculator != CalculatorEnum.AtenaStudio)
                 {
                     return Visibility.Collapsed;
                 }

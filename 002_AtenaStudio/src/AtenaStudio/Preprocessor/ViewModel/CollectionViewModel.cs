@@ -1151,7 +1151,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (Settings.PreProject.Instance.AnalysisType == AnalysisType.ConstructionProcess)
+                if (Settings.PreProject.Instance.AnalysisType == AnalysisType.Static)
                 {
                     return Visibility.Collapsed;
                 }
@@ -1198,8 +1198,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 switch (Settings.PreProject.Instance.AnalysisType)
                 {
-                    case AnalysisType.HeatConduction:
-                    case AnalysisType.HeatFluxMass:
+                    case AnalysisType.Transport:
                         return Visibility.Visible;
 
                     default:

@@ -140,7 +140,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// <summary>
         /// Transport-related controls are shown only for coupled analyses.
         /// </summary>
-        public Visibility TransportVisibility => PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.COUPLED ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility TransportVisibility => PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Transport ? Visibility.Visible : Visibility.Collapsed;
 
         protected bool ValidateName<T>(string value, PreprocessorCollection<T> collection) where T : IProjectEntity, ISerializableObject, ICreateClone<T>
         {

@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // SpaceType. DIM1 selects INTERFACE2D, and any other space type selects
                 // INTERFACE3D.
                 case EntityDataTypes.InterfaceCollection:
-                    if (PreProject.Instance.SpaceType == SpaceType.DIM1)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena2D)
                         ElementTypeCreateCommand.Instance.Execute(ElementTypes.InterfaceMainType.INTERFACE2D);
                     else
                         ElementTypeCreateCommand.Instance.Execute(ElementTypes.InterfaceMainType.INTERFACE3D);
@@ -146,7 +146,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // The spring branch also chooses by SpaceType. DIM1 selects Spring3d, and any
                     // other space type selects Spring2d. This pairing is the opposite of the
                     // interface branch above, so keep the two branches in step only on purpose.
-                    if (PreProject.Instance.SpaceType == SpaceType.DIM1)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena2D)
                         ElementTypeCreateCommand.Instance.Execute(ElementTypes.SpringMainType.Spring3d);
                     else
                         ElementTypeCreateCommand.Instance.Execute(ElementTypes.SpringMainType.Spring2d);

@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             _geometrySelectTemplateViewModel = new GeometrySelectTemplateViewModel(_cadCommand);
             // In the planar space types, solid and 3D interface selection is hidden.
-            if (PreProject.Instance.SpaceType == SpaceType.Plane3d || PreProject.Instance.SpaceType == SpaceType.Plane3dSymColumn)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
             {
                 _geometrySelectTemplateViewModel.SelectSolidsVisibility = Visibility.Collapsed;
                 _geometrySelectTemplateViewModel.SelectInterfaces3dVisibility = Visibility.Collapsed;

@@ -23,7 +23,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             // 2D and axisymmetric projects have no solids or 3D interfaces, so those selectors are
             // hidden.
-            if (PreProject.Instance.SpaceType == SpaceType.Space2d || PreProject.Instance.SpaceType == SpaceType.AxiSym)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
             {
                 _geometrySelectTemplateViewModel.SelectSolidsVisibility
                     = _geometrySelectTemplateViewModel.SelectInterfaces3dVisibility = Visibility.Collapsed;

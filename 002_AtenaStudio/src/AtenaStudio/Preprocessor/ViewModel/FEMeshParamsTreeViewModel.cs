@@ -76,7 +76,7 @@ namespace AtenaStudio.Preprocessor.ViewModel {
         /// </summary>
         public Visibility ExtrusionVisibility {
             get {
-                if(PreProject.Instance.SpaceType != SpaceType.Space3d) {
+                if(PreProject.Instance.SpaceType != SpaceType.Atena3D) {
                     return Visibility.Collapsed;
                 }
                 return Visibility.Visible;

@@ -63,7 +63,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // In 3D the 2D interface button is hidden. In other space types the 3D interface and
             // solid buttons are hidden. All other buttons keep the default value of the Visibility
             // field, which is Visible.
-            if (ProjectSettings.Instance.SpaceType == SpaceType.Space3D)
+            if (ProjectSettings.Instance.SpaceType == SpaceType.Atena3D)
             {
                 SelectInterfaces2dVisibility = Visibility.Collapsed;
             }

@@ -203,7 +203,7 @@ namespace AtenaStudio.Preprocessor.ViewModel {
 
         public Visibility SolidsVisibility {
             get {
-                if(PreProject.Instance.SpaceType != SpaceType.Space3d) {
+                if(PreProject.Instance.SpaceType != SpaceType.Atena3D) {
                     return Visibility.Collapsed;
                 }
                 return Visibility.Visible;
@@ -215,7 +215,7 @@ namespace AtenaStudio.Preprocessor.ViewModel {
         /// </summary>
         public Visibility Interfaces2dVisibility {
             get {
-                if(PreProject.Instance.SpaceType == SpaceType.Space3d || PreProject.Instance.AnalysisType == AnalysisType.Heat) {
+                if(PreProject.Instance.SpaceType == SpaceType.Atena3D || PreProject.Instance.AnalysisType == AnalysisType.Transport) {
                     return Visibility.Collapsed;
                 }
                 return Visibility.Visible;
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.ViewModel {
         /// </summary>
         public Visibility Interfaces3dVisibility {
             get {
-                if(PreProject.Instance.SpaceType != SpaceType.Space3d || PreProject.Instance.AnalysisType == AnalysisType.Heat) {
+                if(PreProject.Instance.SpaceType != SpaceType.Atena3D || PreProject.Instance.AnalysisType == AnalysisType.Transport) {
                     return Visibility.Collapsed;
                 }
                 return Visibility.Visible;

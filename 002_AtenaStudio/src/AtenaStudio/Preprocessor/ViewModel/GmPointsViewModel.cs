@@ -21,7 +21,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				return PreProject.Instance.SpaceType == SpaceType.SPACE_3D ? Visibility.Visible : Visibility.Collapsed;
+				return PreProject.Instance.SpaceType == SpaceType.Atena3D ? Visibility.Visible : Visibility.Collapsed;
 			}
 		}
 

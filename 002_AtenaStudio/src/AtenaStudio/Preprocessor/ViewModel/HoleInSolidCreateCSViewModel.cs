@@ -161,12 +161,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // selection; each early return clears the flag again so viewport picking keeps
                 // working after bad input.
                 _cadCommand.DontReactOnSelectionChange = true;
-                if (!ParserHelper.TryParse(value, out int idToSelect, MessageDisplayType.MessageBox, true)) {
+                if (!ParserHelper.TryParse(value, out int idToSelect, MessageDisplayType.Box, true)) {
                     _cadCommand.DontReactOnSelectionChange = false;
                     return;
                 }
 
-                if (!FindHelper.TryFindEntity(idToSelect, DataCenter.Instance.GmSolids, out GmSolid solidToSelect, MessageDisplayType.StatusBar, false)) {
+                if (!FindHelper.TryFindEntity(idToSelect, DataCenter.Instance.GmSolids, out GmSolid solidToSelect, MessageDisplayType.MLCenter, false)) {
                     _cadCommand.DontReactOnSelectionChange = false;
                     return;
                 }
@@ -192,12 +192,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
             set
             {
                 _cadCommand.DontReactOnSelectionChange = true;
-                if (!ParserHelper.TryParseArraySeparatedByComma(value, out int[] idsToSelect, MessageDisplayType.MessageBox)) {
+                if (!ParserHelper.TryParseArraySeparatedByComma(value, out int[] idsToSelect, MessageDisplayType.Box)) {
                     _cadCommand.DontReactOnSelectionChange = false;
                     return;
                 }
 
-                if (!FindHelper.TryFindEntities(idsToSelect, DataCenter.Instance.GmSolids, out List<GmSolid> solidsToSelect, MessageDisplayType.StatusBar)) {
+                if (!FindHelper.TryFindEntities(idsToSelect, DataCenter.Instance.GmSolids, out List<GmSolid> solidsToSelect, MessageDisplayType.MLCenter)) {
                     _cadCommand.DontReactOnSelectionChange = false;
                     return;
                 }

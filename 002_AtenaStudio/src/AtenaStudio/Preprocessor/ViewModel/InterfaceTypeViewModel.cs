@@ -433,7 +433,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             else
             {
                 SurfaceButtonEnabled = true;
-                SolidButtonEnabled = PreProject.Instance.SpaceType == SpaceType.ThreeD;
+                SolidButtonEnabled = PreProject.Instance.SpaceType == SpaceType.Atena3D;
             }
         }
 
@@ -463,7 +463,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // Transport analysis offers transport materials, all other analysis types offer
             // interface materials. Either way the list starts with a new placeholder material,
             // which is why the default skips index 0.
-            if (ProjectSettings.Instance.AnalysisType != AnalysisType.TransportAnalysis)
+            if (ProjectSettings.Instance.AnalysisType != AnalysisType.Transport)
             {
                 list.Add(new InterfaceMaterial("__/Interface/__", false));
                 list.AddRange(DataCenter.Instance.Materials.OfType<InterfaceMaterial>().ToList());

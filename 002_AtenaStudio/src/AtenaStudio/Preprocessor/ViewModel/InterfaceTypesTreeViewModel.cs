@@ -37,7 +37,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (ProjectSettings.Instance.AnalysisType == AnalysisType.GeotechnicalAnalysisFEM)
+                if (ProjectSettings.Instance.AnalysisType == AnalysisType.Static)
                 {
                     return Visibility.Collapsed;
                 }

@@ -84,7 +84,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // Reads the space type from PreProject while the axisymmetric check below reads
                 // ProjectSettings; both are refreshed by the same SpaceTypeChanged event, so they
                 // must report the same space type for the menu to stay consistent.
-                return (PreProject.Instance.SpaceType == SpaceType._3D) ? Visibility.Visible : Visibility.Collapsed;
+                return (PreProject.Instance.SpaceType == SpaceType.Atena3D) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
         public Visibility OnlyInAxisymmetricVisibility

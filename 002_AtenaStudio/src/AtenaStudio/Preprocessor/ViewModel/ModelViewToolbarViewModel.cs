@@ -822,7 +822,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.SpaceType != SpaceType.Planar && PreProject.Instance.SpaceType != SpaceType.Axisymmetric)
+				if (PreProject.Instance.SpaceType != SpaceType.Atena2D && PreProject.Instance.SpaceType != SpaceType.Axisymmetric)
 				{
 					return Visibility.Collapsed;
 				}
@@ -833,7 +833,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.SpaceType != SpaceType.Spatial)
+				if (PreProject.Instance.SpaceType != SpaceType.Atena3D)
 				{
 					return Visibility.Collapsed;
 				}
@@ -930,7 +930,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			RaisePropertyChanged(() => ShowAxisymmetricPreviewVisibility);
 			// These assignments go through the Projection setter, so they record a camera undo and
 			// redraw unless an import or deserialization is in progress.
-			if (PreProject.Instance.SpaceType == SpaceType.Spatial)
+			if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
 			{
 				Projection = CcPredefinedProjection.Isometric;
 			}

@@ -329,17 +329,17 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         /// <summary>
         /// The switch reads the AnalysisType property rather than the parameter; analysis types not
-        /// listed get the Rockmass colours.
+        /// listed get the static colours.
         /// </summary>
         private AtenaModule AnalysisTypeToAtenaModule(AnalysisType analysisType)
         {
             switch (AnalysisType)
             {
-                case AnalysisType.RockmassAnalysis2D:   return AtenaModule.Rockmass;
-                case AnalysisType.StructuralAnalysis2D: return AtenaModule.Structures;
-                case AnalysisType.GeotechnicalAnalysisFEM: return AtenaModule.Soil;
-                case AnalysisType.GeotechnicalAnalysisLEM3D: return AtenaModule.Stability;
-                default: return AtenaModule.Rockmass;
+                case AnalysisType.Static:   return AtenaModule.Statics;
+                case AnalysisType.Dynamic: return AtenaModule.Dynamics;
+                case AnalysisType.Transport: return AtenaModule.Transport;
+                case AnalysisType.Creep: return AtenaModule.Creep;
+                default: return AtenaModule.Statics;
             }
         }
     }

@@ -192,7 +192,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 foreach (PointExpressionsCmdData point in _cadCommand.SamplePoints)
                 {
                     // In 2D only X and Y are listed, so Z values never appear.
-                    if (PreProject.Instance.SpaceType == SpaceType.Space3D)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                     {
                         sb.AppendFormat("[{0}, {1}, {2}]", point.ValueOrExpressionX.Result.ToInvariantString(gFormat),
                             point.ValueOrExpressionY.Result.ToInvariantString(gFormat),
@@ -234,7 +234,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     StringBuilder sb = new StringBuilder();
                     foreach (CALMENO.GeometryLibrary.CcControlPoint controlPoint in curve.ControlPoints)
                     {
-                        if (PreProject.Instance.SpaceType == SpaceType.Space3D)
+                        if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                         {
                             sb.AppendFormat("[{0}, {1}, {2}]", controlPoint.X.ToInvariantString(gFormat), controlPoint.Y.ToInvariantString(gFormat),
                                 controlPoint.Z.ToInvariantString(gFormat));

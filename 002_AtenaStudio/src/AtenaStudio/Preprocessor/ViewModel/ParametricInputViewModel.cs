@@ -80,7 +80,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                     // parameterName is set when the text defines a new parameter. In that case the
                     // field is bound to that parameter by name.
-                    var isValue = EntityParserHelper.TryParseValueOrExpression(value, out valueResult, out expressionObject, out parameterName, MessageDisplayType.Status);
+                    var isValue = EntityParserHelper.TryParseValueOrExpression(value, out valueResult, out expressionObject, out parameterName, MessageDisplayType.MLCenter);
                     if (isValue)
                     {
                         if (this._acceptOnlyNotNegativeValues)
@@ -89,7 +89,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                             // one, and on the plain number otherwise.
                             if ((expressionObject != null && expressionObject.Result < 0) || (expressionObject == null && valueResult < 0))
                             {
-                                RegularMessages.ErrorCannotBeNegativeValue(valueResult, MessageDisplayType.Status);
+                                RegularMessages.ErrorCannotBeNegativeValue(valueResult, MessageDisplayType.MLCenter);
                                 return;
                             }
                         }
@@ -105,11 +105,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
                                 this._valueOrExpressionData.Value = valueResult;
                                 // The field stores an expression that is only the new parameter's
                                 // name, so it follows later changes to that parameter.
-                                this._valueOrExpressionData.ExpressionObject = new ExpressionObject(parameterName, MessageDisplayType.Status);
+                                this._valueOrExpressionData.ExpressionObject = new ExpressionObject(parameterName, MessageDisplayType.MLCenter);
                             }
                             else
                             {
-                                RegularMessages.ErrorNameAlreadyExists(parameterName, theSameExistingParameter.Id, MessageDisplayType.Status);
+                                RegularMessages.ErrorNameAlreadyExists(parameterName, theSameExistingParameter.Id, MessageDisplayType.MLCenter);
                                 return;
                             }
                         }

@@ -340,7 +340,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // next, set the projection according to the space
                 if (projectGeneralVM.SpaceType != PreProject.Instance.SpaceType)
                 {
-                    if (projectGeneralVM.SpaceType == SpaceType._3D)
+                    if (projectGeneralVM.SpaceType == SpaceType.Atena3D)
                     {
                         this.ViewportsGeneralUSViewModel.Projection = CcPredefinedProjection.Axonometric;
                     }

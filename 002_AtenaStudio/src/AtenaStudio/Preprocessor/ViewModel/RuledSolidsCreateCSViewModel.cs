@@ -150,9 +150,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			int intId;
 			Data.GeometricModel.GmSurface surfaceToSelect;
 
-			if (Helpers.ParserHelper.TryParse(text, out intId, Messaging.MessageDisplayType.MessageBox, true) &&
+			if (Helpers.ParserHelper.TryParse(text, out intId, Messaging.MessageDisplayType.Box, true) &&
 				Helpers.FindHelper.TryFindEntity(intId, Data.Storage.DataCenter.Instance.GmSurfaces,
-					out surfaceToSelect, Messaging.MessageDisplayType.MessageBox, silentMode: false))
+					out surfaceToSelect, Messaging.MessageDisplayType.Box, silentMode: false))
 			{
 				if (Data.GeometricModel.GmObjectConstants.Surface_RuledSolidCreatePredicate(surfaceToSelect))
 				{

@@ -150,9 +150,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			int                       intId;
 			Data.GeometricModel.GmCurve curveToSelect;
 
-			if (Helpers.ParserHelper.TryParse(text, out intId, Messaging.MessageDisplayType.MessageBox, true) &&
+			if (Helpers.ParserHelper.TryParse(text, out intId, Messaging.MessageDisplayType.Box, true) &&
 				Helpers.FindHelper.TryFindEntity(intId, Data.Storage.DataCenter.Instance.GmCurves,
-					out curveToSelect, Messaging.MessageDisplayType.MessageBox, silentMode: false))
+					out curveToSelect, Messaging.MessageDisplayType.Box, silentMode: false))
 			{
 				if (Data.GeometricModel.GmObjectConstants.Curve_RuledSurfaceCreatePredicate(curveToSelect))
 				{

@@ -28,9 +28,9 @@ public class SolidSurfacePair : ObservableObject
         set
         {
             // Non-numeric input aborts here and leaves the current surface unchanged.
-            if (!ParserHelper.TryParse<int>(value, out int id, MessageDisplayType.MessageBox, true)) return;
+            if (!ParserHelper.TryParse<int>(value, out int id, MessageDisplayType.Box, true)) return;
             if (!FindHelper.TryFindEntity<GmSurface>(id, DataCenter.Instance.GmSurfaces, out GmSurface newSurface,
-                    MessageDisplayType.MessageBox, false)) return;
+                    MessageDisplayType.Box, false)) return;
             // Only faces of the solid's outer boundary are accepted, so inner-boundary faces are
             // rejected.
             if (!Solid.OuterBoundary.Faces.Contains(newSurface))

@@ -36,11 +36,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 int itemId;
                 // Text that does not parse as an id is reported by TryParse itself, and the
                 // current surface stays unchanged.
-                if (!value.TryParse(out itemId, MessageDisplayType.StatusBarAndMessageWindow))
+                if (!value.TryParse(out itemId, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                     return;
 
                 GmSurface foundObject;
-                if (!FindHelper.TryFindEntity(itemId, DataCenter.Instance.GmSurfaces, out foundObject, messagesToDisplay: MessageDisplayType.StatusBarAndMessageWindow))
+                if (!FindHelper.TryFindEntity(itemId, DataCenter.Instance.GmSurfaces, out foundObject, messagesToDisplay: (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                     return;
 
                 // A surface already marked as a beam top cannot also be a front. The check reads
@@ -64,11 +64,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
             set
             {
                 int itemId;
-                if (!value.TryParse(out itemId, MessageDisplayType.StatusBarAndMessageWindow))
+                if (!value.TryParse(out itemId, (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                     return;
 
                 GmSurface foundObject;
-                if (!FindHelper.TryFindEntity(itemId, DataCenter.Instance.GmSurfaces, out foundObject, messagesToDisplay: MessageDisplayType.StatusBarAndMessageWindow))
+                if (!FindHelper.TryFindEntity(itemId, DataCenter.Instance.GmSurfaces, out foundObject, messagesToDisplay: (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                     return;
 
                 // The same rule in reverse: a surface already marked as a beam front cannot become

@@ -452,10 +452,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Invalid text, or IDs that match no solid, leave the current selection untouched;
                 // the parse and find helpers report the problem to the output pane.
-                if (!ParserHelper.TryParseArraySeparatedByComma<int>(value, out int[] selectedIdsString, MessageDisplayType.Output))
+                if (!ParserHelper.TryParseArraySeparatedByComma<int>(value, out int[] selectedIdsString, MessageDisplayType.MLCenter))
                     return;
 
-                if (!FindHelper.TryFindEntities<GmSolid>(selectedIdsString, DataCenter.Instance.GmSolids, out List<GmSolid> foundSolids, MessageDisplayType.Output))
+                if (!FindHelper.TryFindEntities<GmSolid>(selectedIdsString, DataCenter.Instance.GmSolids, out List<GmSolid> foundSolids, MessageDisplayType.MLCenter))
                     return;
 
                 // Set before the selection is rewritten so the command does not treat each

@@ -341,7 +341,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (!ParserHelper.TryParseArraySeparatedByComma(
                         value,
                         out int[] ids,
-                        messageDisplayType: Messaging.MessageDisplayType.MsgBox))
+                        messageDisplayType: Messaging.MessageDisplayType.Box))
                 {
                     return;
                 }
@@ -352,7 +352,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         ids,
                         DataCenter.Instance.GmSolids,
                         out List<GmSolid> solids,
-                        messageDisplayType: Messaging.MessageDisplayType.MsgBox))
+                        messageDisplayType: Messaging.MessageDisplayType.Box))
                 {
                     return;
                 }

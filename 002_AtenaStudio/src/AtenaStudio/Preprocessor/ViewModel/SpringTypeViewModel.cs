@@ -273,7 +273,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (PreProject.Instance.SpaceType != SpaceType.Space)
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D)
                 {
                     return Visibility.Collapsed;
                 }
@@ -314,7 +314,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // The third spring can appear only in 3D space and only while it is active.
                 // Springs 1 and 2 depend on their activation flag alone.
-                if (PreProject.Instance.SpaceType != SpaceType.Space || !Spring.ActivateSpring3)
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || !Spring.ActivateSpring3)
                 {
                     return Visibility.Collapsed;
                 }
@@ -1209,7 +1209,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // the project defines no materials. Two-dimensional section analysis uses transport
             // materials, and every other analysis type uses spring materials.
             List<Material> materials = new List<Material>();
-            if (ProjectSettings.Instance.AnalysisType != AnalysisType.SectionAnalysis2D)
+            if (ProjectSettings.Instance.AnalysisType != AnalysisType.Static)
             {
                 materials.Add(new SpringMaterial("__/Spring/__", false));
                 materials.AddRange(DataCenter.Instance.Materials.OfType<SpringMaterial>().ToList());

@@ -203,13 +203,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 
                 int idNumber;
-                if (!AtenaStudio.Preprocessor.Helpers.ParserHelper.TryParse(value, out idNumber, MessageDisplayType.DisplayMessage))
+                if (!AtenaStudio.Preprocessor.Helpers.ParserHelper.TryParse(value, out idNumber, MessageDisplayType.MLCenter))
                 {
                     return;
                 }
 
                 GmSurface gmSurface;
-                if (!FindHelper.TryFindEntity(idNumber, DataCenter.Instance.GmSurfaces, out gmSurface, MessageDisplayType.DisplayMessage))
+                if (!FindHelper.TryFindEntity(idNumber, DataCenter.Instance.GmSurfaces, out gmSurface, MessageDisplayType.MLCenter))
                 {
                     return;
                 }
@@ -242,12 +242,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
             set
             {
                 int idNumber;
-                if (!AtenaStudio.Preprocessor.Helpers.ParserHelper.TryParse(value, out idNumber, MessageDisplayType.DisplayMessage))
+                if (!AtenaStudio.Preprocessor.Helpers.ParserHelper.TryParse(value, out idNumber, MessageDisplayType.MLCenter))
                 {
                     return;
                 }
                 GmCurve gmCurve;
-                if (!FindHelper.TryFindEntity(idNumber, DataCenter.Instance.GmCurves, out gmCurve, MessageDisplayType.DisplayMessage))
+                if (!FindHelper.TryFindEntity(idNumber, DataCenter.Instance.GmCurves, out gmCurve, MessageDisplayType.MLCenter))
                 {
                     return;
                 }
@@ -285,12 +285,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
             set
             {
                 int idNumber;
-                if (!AtenaStudio.Preprocessor.Helpers.ParserHelper.TryParse(value, out idNumber, MessageDisplayType.DisplayMessage))
+                if (!AtenaStudio.Preprocessor.Helpers.ParserHelper.TryParse(value, out idNumber, MessageDisplayType.MLCenter))
                 {
                     return;
                 }
                 GmCurve gmCurve;
-                if (!FindHelper.TryFindEntity(idNumber, DataCenter.Instance.GmCurves, out gmCurve, MessageDisplayType.DisplayMessage))
+                if (!FindHelper.TryFindEntity(idNumber, DataCenter.Instance.GmCurves, out gmCurve, MessageDisplayType.MLCenter))
                 {
                     return;
                 }

@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (!ParserHelper.TryParseArraySeparatedByComma(value, out int[] ids))
                     return;
 
-                if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out System.Collections.Generic.List<GmSurface> holeSurfaces, MessageDisplayType.DialogWindow))
+                if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out System.Collections.Generic.List<GmSurface> holeSurfaces, MessageDisplayType.Box))
                     return;
 
                 // The flag stays set while selection is rewritten so the command does not treat

@@ -147,10 +147,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get { return DataCenter.Instance.SelectedGmSurfaces.FirstOrDefault()?.Id.ToString(); }
             set
             {
-                if (!ParserHelper.TryParse(value, out int idToSelect, MessageDisplayType.MessageBox, true))
+                if (!ParserHelper.TryParse(value, out int idToSelect, MessageDisplayType.Box, true))
                     return;
 
-                if (!FindHelper.TryFindEntity(idToSelect, DataCenter.Instance.GmSurfaces, out GmSurface surfaceToSelect, MessageDisplayType.MessageBox, false))
+                if (!FindHelper.TryFindEntity(idToSelect, DataCenter.Instance.GmSurfaces, out GmSurface surfaceToSelect, MessageDisplayType.Box, false))
                     return;
 
                 // Every surface is unselected, not just the selected ones, so exactly one subject

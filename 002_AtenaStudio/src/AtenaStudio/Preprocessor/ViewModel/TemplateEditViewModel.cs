@@ -101,7 +101,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     {
                         if (string.IsNullOrEmpty(value))
                         {
-                            RegularMessages.ErrorNameCannotBeEmpty(ParentObject.Name, MessageDisplayType.StatusInformation);
+                            RegularMessages.ErrorNameCannotBeEmpty(ParentObject.Name, MessageDisplayType.MLCenter);
                             // Raising the change with the old name resets the bound text box,
                             // which has already shown the rejected text.
                             RaisePropertyChanged(() => Name);
@@ -113,7 +113,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         // itself is not seen as a duplicate.
                         if (DataCenter.Instance.Materials.ExistsSameNameAs(value, out actingMaterial, ParentObject.Id))
                         {
-                            RegularMessages.ErrorNameAlreadyExists(value, actingMaterial.Id, MessageDisplayType.StatusInformation);
+                            RegularMessages.ErrorNameAlreadyExists(value, actingMaterial.Id, MessageDisplayType.MLCenter);
                             RaisePropertyChanged(() => Name);
                             return;
                         }
@@ -246,7 +246,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // rename was accepted.
                 if (DataCenter.Instance.Materials.ExistsSameNameAs(ParentObject.Name, out actingMaterial, ParentObject.Id))
                 {
-                    RegularMessages.ErrorNameAlreadyExists(ParentObject.Name, actingMaterial.Id, MessageDisplayType.StatusInformation);
+                    RegularMessages.ErrorNameAlreadyExists(ParentObject.Name, actingMaterial.Id, MessageDisplayType.MLCenter);
                     return false;
                 }
             }

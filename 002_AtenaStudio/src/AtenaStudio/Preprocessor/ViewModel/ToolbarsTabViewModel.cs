@@ -197,7 +197,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if(PreProject.Instance.SpaceType != SpaceType.TwoDimensional && PreProject.Instance.SpaceType != SpaceType.Axisymetric)
+                if(PreProject.Instance.SpaceType != SpaceType.Atena2D && PreProject.Instance.SpaceType != SpaceType.Axisymmetric)
                 {
                     return Visibility.Collapsed;
                 }
@@ -216,7 +216,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (PreProject.Instance.SpaceType != SpaceType.ThreeDimensional)
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D)
                 {
                     return Visibility.Collapsed;
                 }

@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // is passed as given.
                 if (!PostProcess.EvaluateExpression(from.ToLower(), 0, out double fromX, out string msg))
                 {
-                    RegularMessages.ErrorCannotEvaluateExpressionOfFunction(amFunc.Name, from, msg, MessageDisplayType.Window);
+                    RegularMessages.ErrorCannotEvaluateExpressionOfFunction(amFunc.Name, from, msg, MessageDisplayType.MLCenter);
                     return;
                 }
 
@@ -65,7 +65,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 if (!PostProcess.EvaluateExpression(to.ToLower(), 0, out double toX, out msg))
                 {
-                    RegularMessages.ErrorCannotEvaluateExpressionOfFunction(amFunc.Name, to, msg, MessageDisplayType.Window);
+                    RegularMessages.ErrorCannotEvaluateExpressionOfFunction(amFunc.Name, to, msg, MessageDisplayType.MLCenter);
                     return;
                 }
 
@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // stored value.
                     if (!PostProcess.EvaluateExpression(equation, x, out double y, out msg))
                     {
-                        RegularMessages.ErrorCannotEvaluateExpressionOfFunction(amFunc.Name, equation, msg, MessageDisplayType.Window);
+                        RegularMessages.ErrorCannotEvaluateExpressionOfFunction(amFunc.Name, equation, msg, MessageDisplayType.MLCenter);
                         // Points already added stay in the function, and the equation settings are
                         // not updated.
                         return;
@@ -147,8 +147,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // Fails when the name matches no stored function or the count is not an integer;
                 // the helpers report the error in a window.
-                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmFunctions, out AmFunction amFunc, MessageDisplayType.Window) ||
-                    !ParserHelper.TryParse(samples, out int smpCount, MessageDisplayType.Window))
+                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmFunctions, out AmFunction amFunc, MessageDisplayType.MLCenter) ||
+                    !ParserHelper.TryParse(samples, out int smpCount, MessageDisplayType.MLCenter))
                     return false;
 
                 result = new Tuple<AmFunction, string, string, string, int>(amFunc, equation, from, to, smpCount);

@@ -75,8 +75,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 string name = args[0].ToString();
                 string isCoordsDefinition = args[1].ToString();
 
-                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmFunctions, out AmFunction amFunc, MessageDisplayType.Window) ||
-                    !ParserHelper.TryParse(isCoordsDefinition, out bool isCoords, MessageDisplayType.Window))
+                if (!FindHelper.TryFindEntity(name, DataCenter.Instance.AmFunctions, out AmFunction amFunc, MessageDisplayType.MLCenter) ||
+                    !ParserHelper.TryParse(isCoordsDefinition, out bool isCoords, MessageDisplayType.MLCenter))
                     return false;
 
                 result = new Tuple<AmFunction, bool>(amFunc, isCoords);

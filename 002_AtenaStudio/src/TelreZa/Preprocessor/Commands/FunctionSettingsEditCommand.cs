@@ -88,7 +88,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // clash.
                     if(DataCenter.Instance.AmFunctions.ExistsSameNameAs(newFunctionName, out existingFunction, function.Id))
                     {
-                        RegularMessages.ErrorNameAlreadyExists(newFunctionName, existingFunction.Id, showBoxes ? MessageDisplayType.ErrorBox : MessageDisplayType.LogWindow);
+                        RegularMessages.ErrorNameAlreadyExists(newFunctionName, existingFunction.Id, showBoxes ? MessageDisplayType.Box : MessageDisplayType.MLCenter);
                         return output;
                     }
                     function.Name = newFunctionName;
@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             int series;
             // Without a valid series number, nothing after the rename can be applied.
-            if(parameters[paramIndex - 1] == null || !ParserHelper.TryParse(parameters[paramIndex - 1].ToString(), out series, MessageDisplayType.LogWindow)) //if column is not defined -> return
+            if(parameters[paramIndex - 1] == null || !ParserHelper.TryParse(parameters[paramIndex - 1].ToString(), out series, MessageDisplayType.MLCenter)) //if column is not defined -> return
             {
                 return output;
             }
@@ -166,7 +166,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if(parameters[paramIndex-1] != null)
             {
                 bool isSimple;
-                if(ParserHelper.TryParse(parameters[paramIndex - 1].ToString(), out isSimple, MessageDisplayType.LogWindow))
+                if(ParserHelper.TryParse(parameters[paramIndex - 1].ToString(), out isSimple, MessageDisplayType.MLCenter))
                 {
                     if(seriesToSet.MustBeMonotone != isSimple)
                     {
@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             catch(Exception ex)
             {
-                RegularMessages.ErrorExceptionWasThrownWhileParsingInterval(function.Name, ex.Message, showBoxes ? MessageDisplayType.ErrorBox : MessageDisplayType.LogWindow);
+                RegularMessages.ErrorExceptionWasThrownWhileParsingInterval(function.Name, ex.Message, showBoxes ? MessageDisplayType.Box : MessageDisplayType.MLCenter);
                 return null;
             }
 

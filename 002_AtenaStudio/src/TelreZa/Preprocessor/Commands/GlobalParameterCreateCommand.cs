@@ -44,7 +44,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 string parameterString = parameter.ToString();
 
-                if (EntityParserHelper.TryParseGlobalParameter(parameterString, true, Stamp, out GlobalParameter parameterResult, MessageDisplayType.ToolPanel))
+                if (EntityParserHelper.TryParseGlobalParameter(parameterString, true, Stamp, out GlobalParameter parameterResult, MessageDisplayType.MLCenter))
                 {
                     if (DataCenter.Instance.GlobalParameters.ExistsParameterName(parameterResult.Name))
                     {
@@ -69,7 +69,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Script replay path: uses the stamp of the running script command and reports to
                 // Output, and unlike the other paths it neither sends an undo entry nor reports
                 // success.
-                if (EntityParserHelper.TryParseGlobalParameter((parameter as Tuple<bool, string>).Item2.ToString(), true, ActiveState.StampOfScriptExecuteCommand, out GlobalParameter parameterResult, MessageDisplayType.Output))
+                if (EntityParserHelper.TryParseGlobalParameter((parameter as Tuple<bool, string>).Item2.ToString(), true, ActiveState.StampOfScriptExecuteCommand, out GlobalParameter parameterResult, MessageDisplayType.MLCenter))
                 {
                     // Checks for a duplicate by exact name match over the collection, so the error
                     // can name the id of the parameter already holding it.
@@ -77,7 +77,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     if (parameterExists != null)
                     {
-                        RegularMessages.ErrorNameAlreadyExists(parameterResult.Name, parameterExists.Id, MessageDisplayType.Output);
+                        RegularMessages.ErrorNameAlreadyExists(parameterResult.Name, parameterExists.Id, MessageDisplayType.MLCenter);
                     }
                     else
                     {

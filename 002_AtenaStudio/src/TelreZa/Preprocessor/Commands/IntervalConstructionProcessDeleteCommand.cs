@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                 if (!ParserHelper.TryParse(args[i].ToString(),out id)){ return false; };
                 AmIntervalConstructionProcess constructionProcess;
                 // The missing-id case is reported as a toast error.
-                if (!FindHelper.TryFindEntity(id, interval.ConstructionProcesses, out constructionProcess, MessageDisplayType.ToastError, false)) { return false; }
+                if (!FindHelper.TryFindEntity(id, interval.ConstructionProcesses, out constructionProcess, MessageDisplayType.MLCenter, false)) { return false; }
                 
                 result = constructionProcess;
                 return true;

@@ -125,7 +125,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // The value is parsed as invariant-culture text into the property's own type, so
                 // the culture does not change how numbers are read. If parsing fails, a message
                 // goes to the journal.
-                if (!ParserHelper.TryParse(args[argIndex].ToInvariantString(), propertyInfo.PropertyType, out value, Messaging.MessageDisplayType.Journal, true))
+                if (!ParserHelper.TryParse(args[argIndex].ToInvariantString(), propertyInfo.PropertyType, out value, Messaging.MessageDisplayType.MLCenter, true))
                     return false;
                 argIndex++;
 

@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (!ConvertHelper.TryIronPythonListToStandardArray<string>(
                     args[0],
                     out layerNames,
-                    MessageDisplayType.NoMessage
+                    MessageDisplayType.None
                 ))
                 {
                     return false;
@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     layerNames,
                     DataCenter.Instance.Layers,
                     out layers,
-                    MessageDisplayType.NoMessage
+                    MessageDisplayType.None
                 ))
                 {
                     return false;

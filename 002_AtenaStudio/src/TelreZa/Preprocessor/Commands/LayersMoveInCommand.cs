@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (!ConvertHelper.TryIronPythonListToStandardArray<string>(
                     args[0],
                     out layerNames,
-                    MessageDisplayType.NoMessage
+                    MessageDisplayType.None
                 ))
                 {
                     return false;
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     layerNames,
                     DataCenter.Instance.Layers,
                     out layers,
-                    MessageDisplayType.NoMessage
+                    MessageDisplayType.None
                 ))
                 {
                     return false;
@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     args[1].ToString(),
                     DataCenter.Instance.Layers,
                     out parentLayer,
-                    MessageDisplayType.NoMessage
+                    MessageDisplayType.None
                 ))
                 {
                     return false;

@@ -110,7 +110,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (!ParserHelper.TryParse(
                     args[0].ToString(),
                     out ascending,
-                    MessageDisplayType.NoMessage
+                    MessageDisplayType.None
                 ))
                 {
                     return false;

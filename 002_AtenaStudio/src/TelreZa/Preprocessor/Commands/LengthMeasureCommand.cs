@@ -323,7 +323,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 if (id > 0)
                 {
-                    FindHelper.TryFindEntity(id, DataCenter.Instance.GmPoints, out point, MessageDisplayType.Toast);
+                    FindHelper.TryFindEntity(id, DataCenter.Instance.GmPoints, out point, MessageDisplayType.MLCenter);
                 }
                 else
                 {

@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 string unit = args[3] == null ? null : args[3].ToString();
 
                 Material material;
-                if (!FindHelper.TryFindEntity(materialName, DataCenter.Instance.Materials, out material, Messaging.MessageDisplayType.Window))
+                if (!FindHelper.TryFindEntity(materialName, DataCenter.Instance.Materials, out material, Messaging.MessageDisplayType.MLCenter))
                     return false;
 
                 TemplateParameter<Material> param = null;
@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         break;
                 }
                 if (param == null)
-                    if (!FindHelper.TryFindEntity(parameterName, material.Parameters, out param, Messaging.MessageDisplayType.Window))
+                    if (!FindHelper.TryFindEntity(parameterName, material.Parameters, out param, Messaging.MessageDisplayType.MLCenter))
                         return false;
 
                 result = new Tuple<TemplateParameter<Material>, string, string>(param, value, unit);

@@ -84,30 +84,30 @@ namespace AtenaStudio.Preprocessor.Commands
                 string newFunctionName = args[3].ToString();
 
                 Material mat;
-                if (!FindHelper.TryFindEntity(matName, DataCenter.Instance.Materials, out mat, Messaging.MessageDisplayType.Window))
+                if (!FindHelper.TryFindEntity(matName, DataCenter.Instance.Materials, out mat, Messaging.MessageDisplayType.MLCenter))
                     return false;
 
                 TemplateParameter<Material> param;
                 // Only top level parameters are searched here, not grid columns.
-                if (!FindHelper.TryFindEntity(parameterName, mat.Parameters, out param, Messaging.MessageDisplayType.Window))
+                if (!FindHelper.TryFindEntity(parameterName, mat.Parameters, out param, Messaging.MessageDisplayType.MLCenter))
                     return false;
 
                 FunctionTemplateParameter<Material> funcParam = param as FunctionTemplateParameter<Material>;
                 // A parameter that exists but holds no function is reported and the parse fails.
                 if (funcParam == null)
                 {
-                    Messaging.RegularMessages.ErrorNotTypeOf(param.Name, "FunctionTemplateParameter", Messaging.MessageDisplayType.Window);
+                    Messaging.RegularMessages.ErrorNotTypeOf(param.Name, "FunctionTemplateParameter", Messaging.MessageDisplayType.MLCenter);
                     return false;
                 }
 
                 AmFunction previousFunction;
                 // Each function name must resolve in the function library, or the parse stops at
                 // the first one missing.
-                if (!FindHelper.TryFindEntity(previousFunctionName, DataCenter.Instance.AmFunctions, out previousFunction, Messaging.MessageDisplayType.Window))
+                if (!FindHelper.TryFindEntity(previousFunctionName, DataCenter.Instance.AmFunctions, out previousFunction, Messaging.MessageDisplayType.MLCenter))
                     return false;
 
                 AmFunction newFunction;
-                if (!FindHelper.TryFindEntity(newFunctionName, DataCenter.Instance.AmFunctions, out newFunction, Messaging.MessageDisplayType.Window))
+                if (!FindHelper.TryFindEntity(newFunctionName, DataCenter.Instance.AmFunctions, out newFunction, Messaging.MessageDisplayType.MLCenter))
                     return false;
 
                 result = new Tuple<FunctionTemplateParameter<Material>, AmFunction, AmFunction>(funcParam, previousFunction, newFunction);

@@ -90,7 +90,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // This lookup only reports the missing name; the parse fails whatever it
                     // returns.
-                    FindHelper.TryFindEntity(materialName, DataCenter.Instance.Materials, out material, Messaging.MessageDisplayType.Window);
+                    FindHelper.TryFindEntity(materialName, DataCenter.Instance.Materials, out material, Messaging.MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -112,7 +112,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         break;
                 }
                 if (param == null)
-                    if (!FindHelper.TryFindEntity(parameterName, material.Generator.Parameters, out param, Messaging.MessageDisplayType.Window))
+                    if (!FindHelper.TryFindEntity(parameterName, material.Generator.Parameters, out param, Messaging.MessageDisplayType.MLCenter))
                         return false;
 
                 result = new Tuple<TemplateParameter<Material>, string, string>(param,

@@ -63,7 +63,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 Material material;
                 // A script passes only a name, so the material is looked up again to build the
                 // recorded line.
-                if (!FindHelper.TryFindEntity(parameter.ToString(), DataCenter.Instance.Materials, out material, Messaging.MessageDisplayType.Window))
+                if (!FindHelper.TryFindEntity(parameter.ToString(), DataCenter.Instance.Materials, out material, Messaging.MessageDisplayType.MLCenter))
                     return;
                 string script = ToScript(material);
                 ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);

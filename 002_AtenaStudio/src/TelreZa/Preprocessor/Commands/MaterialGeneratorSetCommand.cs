@@ -85,7 +85,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // With no templated material, the name is looked up instead; replay reports
                     // failures in a window, interactive use in the console.
                     if (mat == null)
-                        if (!FindHelper.TryFindEntity(pr.Item1, DataCenter.Instance.Materials, out mat, isScript ? MessageDisplayType.Window : MessageDisplayType.Console))
+                        if (!FindHelper.TryFindEntity(pr.Item1, DataCenter.Instance.Materials, out mat, isScript ? MessageDisplayType.MLCenter : MessageDisplayType.MLCenter))
                             return;
                     Material curMat = ActiveState.TemplatedObject as Material;
                     curMat.Name = mat.Name;

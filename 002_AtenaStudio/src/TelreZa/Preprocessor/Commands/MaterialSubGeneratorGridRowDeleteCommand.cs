@@ -139,7 +139,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 int index;
                 // The index is only checked to be an integer here; its range is left to the
                 // delegated grid command.
-                if(!ParserHelper.TryParse(args[3].ToString(), out index, MessageDisplayType.Log, true))
+                if(!ParserHelper.TryParse(args[3].ToString(), out index, MessageDisplayType.MLCenter, true))
                 {
                     return false;
                 }

@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 int i = 0;
                 AmMonitor monitor;
-                const MessageDisplayType displayType = MessageDisplayType.Message;
+                const MessageDisplayType displayType = MessageDisplayType.MLCenter;
                 if(!FindHelper.TryFindEntity(args[i].ToString(), DataCenter.Instance.AmMonitors, out monitor, displayType))
                 {
                     return false;
@@ -167,7 +167,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             AmMonitor monitor;
 
-            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmMonitors, out monitor, MessageDisplayType.Message))
+            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmMonitors, out monitor, MessageDisplayType.MLCenter))
             {
                 // Saves the monitor under this command's stamp before the dialog changes it, so
                 // Cancel and Undo can restore it.

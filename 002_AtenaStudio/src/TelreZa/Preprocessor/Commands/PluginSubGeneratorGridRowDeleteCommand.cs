@@ -109,12 +109,12 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 5)
             {
                 string pluginName = args[0].ToString();
-                if (!FindHelper.TryFindEntity<Plugin>(pluginName, DataCenter.Instance.Plugins, out var plugin, MessageDisplayType.MessageBox)) return false;
+                if (!FindHelper.TryFindEntity<Plugin>(pluginName, DataCenter.Instance.Plugins, out var plugin, MessageDisplayType.Box)) return false;
 
                 string subGenName = args[1].ToString();
                 // Sub-generators are keyed by prototype plus name, not by the bare name written in
                 // the script.
-                if (!FindHelper.TryFindEntity<TemplateGenerator<Plugin>>(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, subGenName), plugin.SubGenerators, out var subGenerator, MessageDisplayType.MessageBox)) return false;
+                if (!FindHelper.TryFindEntity<TemplateGenerator<Plugin>>(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, subGenName), plugin.SubGenerators, out var subGenerator, MessageDisplayType.Box)) return false;
 
                 // A null group parameter name means the parameter sits directly on the
                 // sub-generator.
@@ -122,17 +122,17 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (!ScriptHelper.TryGetPluginParameters(subGenerator.Parameters, groupParameterName, out var pluginSubgenParametersDictionary)) return false;
 
                 var parameterName = args[2].ToString();
-                if (!FindHelper.TryFindEntity<TemplateParameter<Plugin>>(parameterName, pluginSubgenParametersDictionary, out var pluginSubgenGridParam, MessageDisplayType.MessageBox)) return false;
+                if (!FindHelper.TryFindEntity<TemplateParameter<Plugin>>(parameterName, pluginSubgenParametersDictionary, out var pluginSubgenGridParam, MessageDisplayType.Box)) return false;
 
                 // The name may resolve to a non-grid parameter; rows can only be deleted from
                 // grids, so this is reported and rejected.
                 if (!(pluginSubgenGridParam is GridTemplateParameter<Plugin>))
                 {
-                    RegularMessages.ErrorNotTypeOf(pluginSubgenGridParam.Name, nameof(GridTemplateParameter<Plugin>), MessageDisplayType.MessageBox);
+                    RegularMessages.ErrorNotTypeOf(pluginSubgenGridParam.Name, nameof(GridTemplateParameter<Plugin>), MessageDisplayType.Box);
                     return false;
                 }
 
-                if (!ParserHelper.TryParse(args[3].ToString(), out int rowIndex, MessageDisplayType.MessageBox)) return false;
+                if (!ParserHelper.TryParse(args[3].ToString(), out int rowIndex, MessageDisplayType.Box)) return false;
 
                 result = new Tuple<TemplateGenerator<Plugin>, GridTemplateParameter<Plugin>, int>
                     (subGenerator, pluginSubgenGridParam as GridTemplateParameter<Plugin>, rowIndex);

@@ -105,12 +105,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // Called only to show the not-found message; its result is ignored and parsing
                     // fails.
-                    FindHelper.TryFindEntity<Plugin>(pluginName, DataCenter.Instance.Plugins, out plugin, MessageDisplayType.MessageBox);
+                    FindHelper.TryFindEntity<Plugin>(pluginName, DataCenter.Instance.Plugins, out plugin, MessageDisplayType.Box);
                     return false;
                 }
 
                 string subGenName = args[1].ToString();
-                if (!FindHelper.TryFindEntity<TemplateGenerator<Plugin>>(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, subGenName), plugin.SubGenerators, out var subGenerator, MessageDisplayType.MessageBox)) return false;
+                if (!FindHelper.TryFindEntity<TemplateGenerator<Plugin>>(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, subGenName), plugin.SubGenerators, out var subGenerator, MessageDisplayType.Box)) return false;
 
                 if (!ScriptHelper.TryGetPluginParameters(subGenerator.Parameters, groupParameterName, out var pluginSubgenParametersDictionary)) return false;
 
@@ -134,12 +134,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 // When no column matches, the name is looked up as an ordinary parameter in the
                 // same dictionary.
-                if (pluginSubgenGridParam == null && !FindHelper.TryFindEntity<TemplateParameter<Plugin>>(parameterName, pluginSubgenParametersDictionary, out pluginSubgenGridParam, MessageDisplayType.MessageBox))
+                if (pluginSubgenGridParam == null && !FindHelper.TryFindEntity<TemplateParameter<Plugin>>(parameterName, pluginSubgenParametersDictionary, out pluginSubgenGridParam, MessageDisplayType.Box))
                 {
                     return false;
                 }
 
-                if (!ParserHelper.TryParse(args[3].ToString(), out int rowIndex, MessageDisplayType.MessageBox)) return false;
+                if (!ParserHelper.TryParse(args[3].ToString(), out int rowIndex, MessageDisplayType.Box)) return false;
 
                 // Invariant formatting keeps numeric values such as 1.5 independent of the current
                 // culture's decimal separator.

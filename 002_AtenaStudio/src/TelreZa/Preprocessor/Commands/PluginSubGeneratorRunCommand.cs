@@ -75,12 +75,12 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args.Length == 2)
             {
                 string pluginName = args[0].ToString();
-                if (!FindHelper.TryFindEntity<Plugin>(pluginName, DataCenter.Instance.Plugins, out var plugin, MessageDisplayType.MessageBox)) return false;
+                if (!FindHelper.TryFindEntity<Plugin>(pluginName, DataCenter.Instance.Plugins, out var plugin, MessageDisplayType.Box)) return false;
 
                 string subGenName = args[1].ToString();
                 // Sub-generators are looked up by the key built from the plugin prototype and the
                 // name, as in the other sub-generator commands.
-                if (!FindHelper.TryFindEntity<TemplateGenerator<Plugin>>(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, subGenName), plugin.SubGenerators, out var subGenerator, MessageDisplayType.MessageBox)) return false;
+                if (!FindHelper.TryFindEntity<TemplateGenerator<Plugin>>(TemplatesManager.GetGenOrSubGenKey(plugin.Prototype, subGenName), plugin.SubGenerators, out var subGenerator, MessageDisplayType.Box)) return false;
 
                 result = new Tuple<Plugin, TemplateGenerator<Plugin>>(plugin, subGenerator);
                 return result != null;

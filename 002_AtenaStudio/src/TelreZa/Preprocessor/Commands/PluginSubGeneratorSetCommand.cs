@@ -91,18 +91,18 @@ namespace AtenaStudio.Preprocessor.Commands
                 string subGeneratorName = args[2].ToString();
                 var groupParameterName = args[3] != null ? args[3].ToString() : null;
 
-                if (!FindHelper.TryFindEntity<Plugin>(pluginName, DataCenter.Instance.Plugins, out var plugin, MessageDisplayType.MessageBox)) return false;
+                if (!FindHelper.TryFindEntity<Plugin>(pluginName, DataCenter.Instance.Plugins, out var plugin, MessageDisplayType.Box)) return false;
                 // Parameters are taken from the plugin itself, optionally narrowed to a group, not
                 // from any sub-generator.
                 if (!ScriptHelper.TryGetPluginParameters(plugin, groupParameterName, out var parameters)) return false;
-                if (!FindHelper.TryFindEntity<TemplateParameter<Plugin>>(parameterName, parameters, out var templateParameter, MessageDisplayType.MessageBox)) return false;
+                if (!FindHelper.TryFindEntity<TemplateParameter<Plugin>>(parameterName, parameters, out var templateParameter, MessageDisplayType.Box)) return false;
 
                 // Only generator parameters can take a sub-generator; any other kind is reported
                 // and rejected.
                 var gpt = templateParameter as GeneratorTemplateParameter<Plugin>;
                 if (gpt == null)
                 {
-                    RegularMessages.ErrorNotTypeOf(templateParameter.Name, "Generator template parameter", MessageDisplayType.MessageBox);
+                    RegularMessages.ErrorNotTypeOf(templateParameter.Name, "Generator template parameter", MessageDisplayType.Box);
                     return false;
                 }
 

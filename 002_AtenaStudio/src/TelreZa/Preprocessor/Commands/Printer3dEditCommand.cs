@@ -197,7 +197,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                         paramValueString,
                         paramProperty.PropertyType,
                         out paramValue,
-                        MessageDisplayType.Console,
+                        MessageDisplayType.MLCenter,
                         true )
                     == false ) {
                     return false;

@@ -163,7 +163,7 @@ namespace AtenaStudio.Preprocessor.Commands
         private void editExistingParameters(int id)
         {
             AmParameters parameters;
-            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmParameters, out parameters, falseMsgType: MessageDisplayType.Undefined))
+            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmParameters, out parameters, falseMsgType: MessageDisplayType.None))
             {
                 // A snapshot is saved under this command's stamp before the dialog changes
                 // anything, so a cancel can restore it; no undo entry is added yet.

@@ -97,25 +97,25 @@ namespace AtenaStudio.Preprocessor.Commands
                 string subGeneratorName = args[1].ToString();
                 string parameterName = args[2].ToString();
 
-                if (!FindHelper.TryFindEntity(taskName, DataCenter.Instance.AmTasks, out AmTask ta, MessageDisplayType.Concise))
+                if (!FindHelper.TryFindEntity(taskName, DataCenter.Instance.AmTasks, out AmTask ta, MessageDisplayType.MLCenter))
                     return false;
                 // Sub-generators are keyed by a combination of the task prototype and the name, so
                 // the plain name from the script is turned into that key before lookup.
-                if (!FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(ta.Prototype, subGeneratorName), ta.SubGenerators, out TemplateGenerator<AmTask> templateSubGenerator, MessageDisplayType.Concise))
+                if (!FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(ta.Prototype, subGeneratorName), ta.SubGenerators, out TemplateGenerator<AmTask> templateSubGenerator, MessageDisplayType.MLCenter))
                     return false;
                 TemplateParameter<AmTask> g;
-                if (!FindHelper.TryFindEntity<TemplateParameter<AmTask>>(parameterName, templateSubGenerator.Parameters, out g, MessageDisplayType.Concise))
+                if (!FindHelper.TryFindEntity<TemplateParameter<AmTask>>(parameterName, templateSubGenerator.Parameters, out g, MessageDisplayType.MLCenter))
                     return false;
                 // The parameter lookup succeeds for any template parameter, so the type is checked
                 // separately and a non-grid parameter is reported and rejected.
                 if (!(g is GridTemplateParameter<AmTask>))
                 {
-                    RegularMessages.ErrorNotTypeOf(g.Name, "GridTemplateParameter", MessageDisplayType.Concise);
+                    RegularMessages.ErrorNotTypeOf(g.Name, "GridTemplateParameter", MessageDisplayType.MLCenter);
                     return false;
                 }
 
                 // The index is only parsed, not range-checked against the grid rows here.
-                if (!ParserHelper.TryParse(args[3].ToString(), out int index, MessageDisplayType.Concise))
+                if (!ParserHelper.TryParse(args[3].ToString(), out int index, MessageDisplayType.MLCenter))
                     return false;
                 result = new Tuple<TemplateGenerator<AmTask>, GridTemplateParameter<AmTask>, int>(templateSubGenerator, g as GridTemplateParameter<AmTask>, index);
                 return true;
@@ -203,19 +203,19 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // Called only to report the missing task in the usual format; its result is
                     // ignored and parsing fails.
-                    FindHelper.TryFindEntity(amtaskName, DataCenter.Instance.AmTasks, out amtask, MessageDisplayType.Concise);
+                    FindHelper.TryFindEntity(amtaskName, DataCenter.Instance.AmTasks, out amtask, MessageDisplayType.MLCenter);
                     return false;
                 }
                 TemplateGenerator<AmTask> subGenerator;
                 string subGeneratorName = args[1].ToString();
-                if (!FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(amtask.Prototype, subGeneratorName), amtask.SubGenerators, out subGenerator, MessageDisplayType.Concise))
+                if (!FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(amtask.Prototype, subGeneratorName), amtask.SubGenerators, out subGenerator, MessageDisplayType.MLCenter))
                     return false;
                 TemplateParameter<AmTask> templateParam;
-                if (!FindHelper.TryFindEntity(args[2].ToString(), subGenerator.Parameters, out templateParam, MessageDisplayType.Concise))
+                if (!FindHelper.TryFindEntity(args[2].ToString(), subGenerator.Parameters, out templateParam, MessageDisplayType.MLCenter))
                     return false;
                 if (!(templateParam is GridTemplateParameter<AmTask>))
                 {
-                    RegularMessages.ErrorNotTypeOf(templateParam.Name, typeof(GridTemplateParameter<AmTask>).ToString(), MessageDisplayType.Concise);
+                    RegularMessages.ErrorNotTypeOf(templateParam.Name, typeof(GridTemplateParameter<AmTask>).ToString(), MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -232,11 +232,11 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                 if (templateParam2 == null)
                 {
-                    RegularMessages.ErrorNotFoundEntity("AmTask subgenerator column", param, MessageDisplayType.Concise);
+                    RegularMessages.ErrorNotFoundEntity("AmTask subgenerator column", param, MessageDisplayType.MLCenter);
                     return false;
                 }
 
-                if (!ParserHelper.TryParse(args[4].ToString(), out int index, MessageDisplayType.Concise))
+                if (!ParserHelper.TryParse(args[4].ToString(), out int index, MessageDisplayType.MLCenter))
                     return false;
                 // The value is converted with the invariant culture so decimals written into a
                 // script read back the same under any locale.
@@ -306,11 +306,11 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 string taskName = args[0].ToString();
 
-                if (!FindHelper.TryFindEntity(taskName, DataCenter.Instance.AmTasks, out AmTask ta, MessageDisplayType.Concise))
+                if (!FindHelper.TryFindEntity(taskName, DataCenter.Instance.AmTasks, out AmTask ta, MessageDisplayType.MLCenter))
                     return false;
 
                 string subGeneratorName = args[1].ToString();
-                if (!FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(ta.Prototype, subGeneratorName), ta.SubGenerators, out TemplateGenerator<AmTask> templateSubGenerator, MessageDisplayType.Concise))
+                if (!FindHelper.TryFindEntity(TemplatesManager.GetGenOrSubGenKey(ta.Prototype, subGeneratorName), ta.SubGenerators, out TemplateGenerator<AmTask> templateSubGenerator, MessageDisplayType.MLCenter))
                     return false;
 
                 result = new Tuple<AmTask, TemplateGenerator<AmTask>>(ta, templateSubGenerator);
@@ -378,14 +378,14 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 string taskName = args[0].ToString();
 
-                if (!FindHelper.TryFindEntity(taskName, DataCenter.Instance.AmTasks, out AmTask ta, MessageDisplayType.Concise))
+                if (!FindHelper.TryFindEntity(taskName, DataCenter.Instance.AmTasks, out AmTask ta, MessageDisplayType.MLCenter))
                     return false;
                 var parameterName = args[1].ToString();
                 // A task without generator parameters, or one lacking the named parameter, is
                 // reported as not found before any lookup result is used.
                 if (ta.GeneratorParameters == null || ta.GeneratorParameters.FirstOrDefault(g => g.Name == parameterName) == null)
                 {
-                    RegularMessages.ErrorNotFoundEntity("GeneratorTemplateParameter<AmTask>", parameterName, MessageDisplayType.Concise);
+                    RegularMessages.ErrorNotFoundEntity("GeneratorTemplateParameter<AmTask>", parameterName, MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -443,7 +443,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 AmTask ta;
                 if (TemplateGeneratorRunCommand<AmTask>.Instance.ExecuteSuccess == false)
                     return;
-                if (!FindHelper.TryFindEntity(parameter.ToString(), DataCenter.Instance.AmTasks, out ta, MessageDisplayType.Concise))
+                if (!FindHelper.TryFindEntity(parameter.ToString(), DataCenter.Instance.AmTasks, out ta, MessageDisplayType.MLCenter))
                     return;
                 var script = this.ToScript(ta);
                 ScriptManager.Instance.ScriptHistory.AddScript(script);

@@ -24,7 +24,7 @@ namespace AtenaStudio.Preprocessor.ViewModel {
     public string StringFormat => ProjectSettings.Instance.ViewValuesFormat;
 
     public Visibility SpaceTypeVisibility =>
-        PreProject.Instance.SpaceType != SpaceType.ThreeD ? Visibility.Collapsed : Visibility.Visible;
+        PreProject.Instance.SpaceType != SpaceType.Atena3D ? Visibility.Collapsed : Visibility.Visible;
 
     public virtual bool CanAssignToGeometry => true;
     protected virtual void SetupAvailableFunctions(int order) { }

@@ -402,7 +402,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 				if (string.IsNullOrEmpty(value))
 				{
-					RegularMessages.ErrorNameCannotBeEmpty(Interval.Name, MessageDisplayType.MessageBox);
+					RegularMessages.ErrorNameCannotBeEmpty(Interval.Name, MessageDisplayType.Box);
 					RaisePropertyChanged(() => Name);
 					return;
 				}
@@ -412,7 +412,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 				var intv = Interval.Task.Intervals.FirstOrDefault(i => i.Name == value && (i != this.Interval));
 				if (intv != null)
 				{
-					RegularMessages.ErrorNameAlreadyExists(value, intv.Id, MessageDisplayType.MessageBox);
+					RegularMessages.ErrorNameAlreadyExists(value, intv.Id, MessageDisplayType.Box);
 					RaisePropertyChanged(() => Name);
 					return;
 				}
@@ -1972,7 +1972,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			}
 			else
 			{
-				RegularMessages.ErrorNotFoundMaterialOrElementType(true, MessageDisplayType.MessageBox);
+				RegularMessages.ErrorNotFoundMaterialOrElementType(true, MessageDisplayType.Box);
 			}
 		}
 
@@ -2033,7 +2033,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			{
 				string message = "There is no construction process.";
 				string details = "There is no construction process in project. Create at least one construction process and retry.";
-				RegularMessages.MessageToMLCenterOrShowBox(message, details, MessageDisplayType.MessageBox, MessageType.Error);
+				RegularMessages.MessageToMLCenterOrShowBox(message, details, MessageDisplayType.Box, MessageType.Error);
 
 			}
 		}

@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Z inputs are shown only for a three-dimensional project space, read from the
                 // global project settings rather than from this condition.
-                if (Settings.PreProject.Instance.SpaceType != Settings.SpaceType.Space)
+                if (Settings.PreProject.Instance.SpaceType != Settings.SpaceType.Atena3D)
                     return System.Windows.Visibility.Collapsed;
                 else
                     return System.Windows.Visibility.Visible;

@@ -215,7 +215,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 int id;
                 // Text that does not parse leaves the current geometry unchanged; the helper
                 // reports the error itself.
-                if (!ParserHelper.TryParse(value, out id, MessageDisplayType.MessageAndSound, true))
+                if (!ParserHelper.TryParse(value, out id, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
                 {
                     return;
                 }
@@ -229,7 +229,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     {
                         // An id that is not found among the expected entity kind also leaves
                         // FirstGeometry unchanged.
-                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmCurves, out GmCurve curve, MessageDisplayType.MessageAndSound, false))
+                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmCurves, out GmCurve curve, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
                         {
                             selectedGeometry = curve;
                         }
@@ -239,7 +239,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     case GeometryByGeometrySubdividePairs.SurfaceVsSurface:
                     case GeometryByGeometrySubdividePairs.SurfaceVsSolid:
                     {
-                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.MessageAndSound, false))
+                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmSurfaces, out GmSurface surface, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
                         {
                             selectedGeometry = surface;
                         }
@@ -248,7 +248,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                     case GeometryByGeometrySubdividePairs.SolidVsSolid:
                     {
-                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmSolids, out GmSolid solid, MessageDisplayType.MessageAndSound, false))
+                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmSolids, out GmSolid solid, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
                         {
                                 selectedGeometry = solid;
                         }
@@ -283,7 +283,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 int id;
                 // Same rules as FirstGeometryId: bad text or an unknown id keeps the previous
                 // geometry.
-                if (!ParserHelper.TryParse(value, out id, MessageDisplayType.MessageAndSound, true))
+                if (!ParserHelper.TryParse(value, out id, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
                 {
                     return;
                 }
@@ -293,7 +293,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     case GeometryByGeometrySubdividePairs.CurveVsCurve:
                     {
-                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmCurves, out GmCurve curve, MessageDisplayType.MessageAndSound, false))
+                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmCurves, out GmCurve curve, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
                         {
                             selectedGeometry = curve;
                         }
@@ -303,7 +303,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     case GeometryByGeometrySubdividePairs.CurveVsSurface:
                     case GeometryByGeometrySubdividePairs.SurfaceVsSurface:
                     {
-                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmSurfaces, out GmSurface surface, MessageDisplayType.MessageAndSound, false))
+                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmSurfaces, out GmSurface surface, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
                         {
                             selectedGeometry = surface;
                         }
@@ -314,7 +314,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     case GeometryByGeometrySubdividePairs.SurfaceVsSolid:
                     case GeometryByGeometrySubdividePairs.SolidVsSolid:
                     {
-                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmSolids, out GmSolid solid, MessageDisplayType.MessageAndSound, false))
+                        if (FindHelper.TryFindEntity(id, DataCenter.Instance.GmSolids, out GmSolid solid, (MessageDisplayType.MLCenter | MessageDisplayType.Box), false))
                         {
                             selectedGeometry = solid;
                         }

@@ -100,7 +100,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			{
 				// Solid centres only make sense in 3D, so the option is collapsed for every other
 				// space type.
-				if (ProjectSettings.Instance.SpaceType != SpaceType.ThreeD)
+				if (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D)
 					return System.Windows.Visibility.Collapsed;
 				else
 					return System.Windows.Visibility.Visible;

@@ -257,7 +257,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return PreProject.Instance.SpaceType == SpaceType._3D ? Visibility.Visible : Visibility.Collapsed;
+                return PreProject.Instance.SpaceType == SpaceType.Atena3D ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
@@ -265,7 +265,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return PreProject.Instance.SpaceType == SpaceType._3D;
+                return PreProject.Instance.SpaceType == SpaceType.Atena3D;
             }
         }
 
@@ -1056,7 +1056,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                 // The parallel test runs only when neither vector got a zero-length error, so that
                 // message is not overwritten.
-                if (this.XAxisDirectionErrorToolTip == null && this.YAxisDirectionErrorToolTip == null && nd.IsParallelTo(yad) != AngularRelationsBetweenVectors.None)
+                if (this.XAxisDirectionErrorToolTip == null && this.YAxisDirectionErrorToolTip == null && nd.IsParallelTo(yad) != 0)
                 {
                     this.XAxisDirectionErrorToolTip = this.ParallelVectorsErrorText;
                     this.YAxisDirectionErrorToolTip = this.ParallelVectorsErrorText;
@@ -1083,7 +1083,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (yad == CcVector3d.Zero)
                     this.YAxisDirectionErrorToolTip = this.ZeroVectorLengthErrorText;
 
-                if (this.NormalDirectionErrorToolTip == null && this.YAxisDirectionErrorToolTip == null && nd.IsParallelTo(yad) != AngularRelationsBetweenVectors.None)
+                if (this.NormalDirectionErrorToolTip == null && this.YAxisDirectionErrorToolTip == null && nd.IsParallelTo(yad) != 0)
                 {
                     this.NormalDirectionErrorToolTip = this.ParallelVectorsErrorText;
                     this.YAxisDirectionErrorToolTip = this.ParallelVectorsErrorText;
@@ -1111,7 +1111,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (xad == CcVector3d.Zero)
                     this.XAxisDirectionErrorToolTip = this.ZeroVectorLengthErrorText;
 
-                if (this.NormalDirectionErrorToolTip == null && this.XAxisDirectionErrorToolTip == null && nd.IsParallelTo(xad) != AngularRelationsBetweenVectors.None)
+                if (this.NormalDirectionErrorToolTip == null && this.XAxisDirectionErrorToolTip == null && nd.IsParallelTo(xad) != 0)
                 {
                     this.NormalDirectionErrorToolTip = this.ParallelVectorsErrorText;
                     this.XAxisDirectionErrorToolTip = this.ParallelVectorsErrorText;
