@@ -202,8 +202,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             TemplateGenerator<T> subGenerator = ParentObjectWithSubGenerators.SubGenerators[templateGenKey];
             // Only parameters the user can see, in a visible tab section, count as errors; hidden
             // ones are ignored.
-            parameters = subGenerator.Parameters.Values.Where(parameter => parameter.Visibility == TemplateParameterVisibility.Visible &&
-                subGenerator.TabSections[parameter.TabSection].Visibility == TemplateTabSectionVisibility.Visible && parameter.IsValid == false);
+            parameters = subGenerator.Parameters.Values.Where(parameter => parameter.Visibility == Visibility.Visible &&
+                subGenerator.TabSections[parameter.TabSection].Visibility == Visibility.Visible && parameter.IsValid == false);
             return parameters != null && parameters.Count() > 0;
         }
 
@@ -213,8 +213,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             TemplateGenerator<T> subGenerator = ParentObjectWithSubGenerators.SubGenerators[templateGenKey];
             // Warnings use IsStandardValid rather than IsValid, but the same visibility filter as
             // errors.
-            parameters = subGenerator.Parameters.Values.Where(parameter => parameter.Visibility == TemplateParameterVisibility.Visible &&
-                subGenerator.TabSections[parameter.TabSection].Visibility == TemplateTabSectionVisibility.Visible && parameter.IsStandardValid == false);
+            parameters = subGenerator.Parameters.Values.Where(parameter => parameter.Visibility == Visibility.Visible &&
+                subGenerator.TabSections[parameter.TabSection].Visibility == Visibility.Visible && parameter.IsStandardValid == false);
             return parameters != null && parameters.Count() > 0;
         }
 

@@ -1,0 +1,118 @@
+using System;
+using CALMENO.GeometryLibrary;
+using AtenaStudio.Preprocessor.Data.Profiles;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.ViewModel;
+
+namespace AtenaStudio.Preprocessor.Commands
+{
+    /// <summary>
+    /// Singleton command that opens the profile dialog for an existing profile, given as the profile
+    /// or its id ("profileEdit" in scripts, by name).
+    /// </summary>
+    public sealed class ProfileEditCommand : UndoableCommand, IScriptable
+    {
+        private static readonly ProfileEditCommand _instance;
+
+        private ParametrizedProfileViewModel _viewModel;
+
+        private ProfilePreviewGLControl _previewControl;
+
+        static ProfileEditCommand()
+        {
+            _instance = new ProfileEditCommand();
+        }
+
+        public static ProfileEditCommand Instance
+        {
+            get
+            {
+                return _instance;
+            }
+        }
+
+        private ProfileEditCommand()
+            : base(String.Empty)
+        {
+        }
+
+        protected override void DoExecute(object parameter)
+        {
+            if (parameter is int id)
+            {
+                if (!FindHelper.TryFindEntity(id, DataCenter.Instance.Profiles, out Profile found))
+                    return;
+                parameter = found;
+            }
+
+            if (parameter is ParametrizedProfile profile)
+                EditProfile(profile);
+            else
+                throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Drops the view model so the next execution starts with a fresh one.
+        /// </summary>
+        protected override void EndCommand()
+        {
+            base.EndCommand();
+
+            _viewModel = null;
+        }
+
+        public override void Undo(CommandStamp stamp)
+        {
+            this.UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
+                DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Profiles);
+            RaiseForceToRedraw();
+        }
+
+        public override void Redo(CommandStamp stamp)
+        {
+            this.RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
+                DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Profiles);
+            RaiseForceToRedraw();
+        }
+
+        public String ToScript(Object parameter)
+        {
+            if (parameter is Profile profile)
+            {
+                string parameters = ConvertHelper.ToStringSeparatedByComma(new object[] { profile.Name }, new string[] { "name" });
+                return ScriptManager.CreateScript(this.GetType().Name, parameters);
+            }
+            throw new ArgumentException("Unsupported parameter type.", "parameter");
+        }
+
+        /// <summary>
+        /// One argument, the profile name.
+        /// </summary>
+        public Boolean TryParseScript(Object[] args, out Object result)
+        {
+            result = null;
+            if (args.Length != 1)
+                return false;
+            if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.Profiles, out Profile profile))
+                return false;
+            result = profile;
+            return true;
+        }
+
+        private void EditProfile(ParametrizedProfile profile)
+        {
+            // As in ProfileCreateCommand, only circle profiles have a view model and preview.
+            if (profile.ProfileType == CcProfileType.Circle)
+            {
+                _viewModel = new CircleProfileViewModel(profile);
+                _previewControl = new ProfilePreviewGLControl(CcProfileType.Circle, _viewModel);
+            }
+
+            PreWindowManager.Instance.ShowDialog(DialogTypes.Profile, true, _viewModel, _previewControl, null);
+        }
+    }
+}
