@@ -156,7 +156,7 @@ namespace AtenaStudio.Preprocessor.Commands
 		private UserControl getTaskSettingsControl(AnalysisType analysisType)
 		{
 			UserControl userControl = null;
-			// Linear and imperfections analyses show no extra settings control and get null.
+			// Static analyses show no extra settings control and get null.
 			switch (analysisType)
 			{
 				case AnalysisType.Static:
@@ -171,11 +171,8 @@ namespace AtenaStudio.Preprocessor.Commands
 					userControl = new TaskDynamicUserControl();
 					break;
 
-				case AnalysisType.Static:
+				case AnalysisType.Transport:
 					userControl = new TaskTransportUserControl();
-					break;
-
-				case AnalysisType.Static:
 					break;
 
 			}

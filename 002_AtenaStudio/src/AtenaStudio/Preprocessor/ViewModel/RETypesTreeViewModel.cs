@@ -46,7 +46,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return ((SharedSettingsObject)ProjectSettings.Instance).AnalysisType == AnalysisType.Unknown ?
+                return ((SharedSettingsObject)ProjectSettings.Instance).AnalysisType == AnalysisType.GCode ?
                       Visibility.Collapsed : Visibility.Visible;
             }
         }

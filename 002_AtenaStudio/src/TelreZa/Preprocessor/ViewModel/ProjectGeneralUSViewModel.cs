@@ -21,9 +21,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public ProjectGeneralUSViewModel( bool isUserPreferences )
             : base( isUserPreferences )
         {
-            // CfdAnalysis is passed to the enum helper and so is kept out of the choices offered
+            // GCode is passed to the enum helper and so is kept out of the choices offered
             // here.
-            AvailableAnalysisTypes = HelperFunctions.GetValuesOfEnum<AnalysisType>( AnalysisType.CfdAnalysis );
+            AvailableAnalysisTypes = HelperFunctions.GetValuesOfEnum<AnalysisType>( AnalysisType.GCode );
             AvailableSpaceTypes = ActiveState.AvailableSpaceTypes;
 
             // Properties are loaded before the unit list is built, so the list matches the stored
