@@ -343,51 +343,51 @@ public static class CommandGestures
             gestureDictionary.Add("Ctrl+Shift+Y, V", (InterfaceTypeMainTypeTempShowCommand.Instance, InterfaceMainType.Volume));
 
             // FEMesh2dParams Point Create
-            gestureDictionary.Add("Ctrl+E, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Points, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.T2D)));
             // Curve FEMesh2dParams Create
-            gestureDictionary.Add("Ctrl+E, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curves, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.T2D)));
             // Surface FEMesh2dParams Create
-            gestureDictionary.Add("Ctrl+E, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surfaces, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.T2D)));
             // Solid FEMesh2dParams Create
-            gestureDictionary.Add("Ctrl+E, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solids, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.T2D)));
             // All T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.AnyGmObject, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.T2D)));
             // Point T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Points, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.T2D)));
             // Curve T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curves, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.T2D)));
             // Surface T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surfaces, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.T2D)));
             // Solid T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solids, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.T2D)));
             // Surface FEMesh3dParams Long Create
-            gestureDictionary.Add("Ctrl+G, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surfaces, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+G, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.L3D)));
             // Solid FEMesh3dParams Long Create
-            gestureDictionary.Add("Ctrl+G, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solids, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+G, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.L3D)));
             // All L3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+G, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.AnyGmObject, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+Shift+G, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.L3D)));
             // Surface L3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+G, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surfaces, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+Shift+G, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.L3D)));
             // Solid L3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+G, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solids, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+Shift+G, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.L3D)));
             // Point H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Points, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+H, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.H3D)));
             // Curve H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curves, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+H, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.H3D)));
             // Surface H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surfaces, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+H, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.H3D)));
             // Solid H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solids, FEMeshParamsType.H3DSolid)));
+            gestureDictionary.Add("Ctrl+H, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.H3DSolid)));
             // All H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.AnyGmObject, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.H3D)));
             // Point H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Points, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.H3D)));
             // Curve H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curves, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.H3D)));
             // Surface H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surfaces, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.H3D)));
             // Solid H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solids, FEMeshParamsType.H3DSolid)));
+            gestureDictionary.Add("Ctrl+Shift+H, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.H3DSolid)));
             // This begins the loads and conditions group under Ctrl+L. Plain "Ctrl+L" is a
             // separate entry further down and does not clash with these two-key chords.
             gestureDictionary.Add("Ctrl+L, N", LoadCaseCreateCommand.Instance);

@@ -86,13 +86,13 @@ namespace AtenaStudio.Preprocessor.Commands
                 // prompt, and processCommandLine ignores typed ids for them too.
                 switch (_elType.TargetGmType)
                 {
-                    case GmObjectType.Points:
+                    case GmObjectType.Point:
                         return Commands.PointsSeparatedByComma;
-                    case GmObjectType.Curves:
+                    case GmObjectType.Curve:
                         return Commands.CurvesSeparatedByComma;
-                    case GmObjectType.Surfaces:
+                    case GmObjectType.Surface:
                         return Commands.SurfacesSeparatedByComma;
-                    case GmObjectType.Solids:
+                    case GmObjectType.Solid:
                         return Commands.SolidsSeparatedByComma;
                     default:
                         return string.Empty;
@@ -371,15 +371,15 @@ namespace AtenaStudio.Preprocessor.Commands
             List<GmObject> entitiesToMark = null;
             switch (_elType.TargetGmType)
             {
-                case GmObjectType.Points:
+                case GmObjectType.Point:
                     // Typed ids only add to the selection; entities already selected stay
                     // selected.
                     if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmPoints, out entitiesToMark)) markEntities(entitiesToMark); break;
-                case GmObjectType.Curves:
+                case GmObjectType.Curve:
                     if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmCurves, out entitiesToMark)) markEntities(entitiesToMark); break;
-                case GmObjectType.Surfaces:
+                case GmObjectType.Surface:
                     if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out entitiesToMark)) markEntities(entitiesToMark); break;
-                case GmObjectType.Solids:
+                case GmObjectType.Solid:
                     if (FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSolids, out entitiesToMark)) markEntities(entitiesToMark); break;
                 default:
                     break;
@@ -439,7 +439,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // assign previous geometry
             SelectionManager.Instance.SelectNoEntityType();
-            if (_elType.TargetGmType.HasFlag(GmObjectType.Points))
+            if (_elType.TargetGmType.HasFlag(GmObjectType.Point))
             {
                 SelectionManager.Instance.SelectionEntityType |= SelectionEntityType.Points;
                 foreach (var p in _elType.Points)
@@ -447,7 +447,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     p.Select();
                 }
             }
-            if (_elType.TargetGmType.HasFlag(GmObjectType.Curves))
+            if (_elType.TargetGmType.HasFlag(GmObjectType.Curve))
             {
                 SelectionManager.Instance.SelectionEntityType |= SelectionEntityType.Curves;
                 foreach (var c in _elType.Curves)
@@ -455,7 +455,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     c.Select();
                 }
             }
-            if (_elType.TargetGmType.HasFlag(GmObjectType.Surfaces))
+            if (_elType.TargetGmType.HasFlag(GmObjectType.Surface))
             {
                 SelectionManager.Instance.SelectionEntityType |= SelectionEntityType.Surfaces;
                 foreach (var s in _elType.Surfaces)
@@ -463,7 +463,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     s.Select();
                 }
             }
-            if (_elType.TargetGmType.HasFlag(GmObjectType.Solids))
+            if (_elType.TargetGmType.HasFlag(GmObjectType.Solid))
             {
                 SelectionManager.Instance.SelectionEntityType |= SelectionEntityType.Solids;
                 foreach (var s in _elType.Solids)
@@ -471,7 +471,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     s.Select();
                 }
             }
-            if (_elType.TargetGmType.HasFlag(GmObjectType.Interfaces2d))
+            if (_elType.TargetGmType.HasFlag(GmObjectType.Interface2d))
             {
                 SelectionManager.Instance.SelectionEntityType |= SelectionEntityType.Interfaces2d;
                 foreach (var s in _elType.Interfaces2d)
@@ -479,7 +479,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     s.Select();
                 }
             }
-            if (_elType.TargetGmType.HasFlag(GmObjectType.Interfaces3d))
+            if (_elType.TargetGmType.HasFlag(GmObjectType.Interface3d))
             {
                 SelectionManager.Instance.SelectionEntityType |= SelectionEntityType.Interfaces3d;
                 foreach (var s in _elType.Interfaces3d)

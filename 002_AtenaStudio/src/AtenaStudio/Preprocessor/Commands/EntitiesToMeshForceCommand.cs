@@ -344,9 +344,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     {
                         // Solids are rejected when the project space type does not offer them, and
                         // the user sees an error.
-                        if (!Data.GeometricModel.GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(Data.GeometricModel.GmObjectType.Solids))
+                        if (!Data.GeometricModel.GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(Data.GeometricModel.GmObjectType.Solid))
                         {
-                            RegularMessages.ErrorNotSupportedTypeInSpace(Data.GeometricModel.GmObjectType.Solids);
+                            RegularMessages.ErrorNotSupportedTypeInSpace(Data.GeometricModel.GmObjectType.Solid);
                             return false;
                         }
 

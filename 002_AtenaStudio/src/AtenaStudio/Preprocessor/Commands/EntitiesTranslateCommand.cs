@@ -509,19 +509,19 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                 }
 
-                (_currentDBOMap[GmObjectType.GmPoint] as PointDBO).UpdateBuffers(tempPointBos);
-                (_currentDBOMap[GmObjectType.GmCurve] as CurveDBO).UpdateBuffers(tempCurveBos);
-                (_currentDBOMap[GmObjectType.GmSurface] as SurfaceDBO).UpdateBuffers(tempSurfaceBos);
-                (_currentDBOMap[GmObjectType.GmSolid] as SolidDBO).UpdateBuffers(tempSolidBos);
+                (_currentDBOMap[GmObjectType.Point] as PointDBO).UpdateBuffers(tempPointBos);
+                (_currentDBOMap[GmObjectType.Curve] as CurveDBO).UpdateBuffers(tempCurveBos);
+                (_currentDBOMap[GmObjectType.Surface] as SurfaceDBO).UpdateBuffers(tempSurfaceBos);
+                (_currentDBOMap[GmObjectType.Solid] as SolidDBO).UpdateBuffers(tempSolidBos);
 
                 CcGlobals.DisableFastMode();
             }
             else
             {
-                _currentDBOMap[GmObjectType.GmPoint].Clear();
-                _currentDBOMap[GmObjectType.GmCurve].Clear();
-                _currentDBOMap[GmObjectType.GmSurface].Clear();
-                _currentDBOMap[GmObjectType.GmSolid].Clear();
+                _currentDBOMap[GmObjectType.Point].Clear();
+                _currentDBOMap[GmObjectType.Curve].Clear();
+                _currentDBOMap[GmObjectType.Surface].Clear();
+                _currentDBOMap[GmObjectType.Solid].Clear();
             }
 
             setupTemporaryDBOData();
@@ -984,7 +984,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 
                 bool createSolid = true;
-                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.GmSolid) &&
+                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid) &&
                     args[nextArgumentIndex] != null && !ParserHelper.TryParse(args[nextArgumentIndex].ToString(), out createSolid))
                 {
                     return false;
@@ -1463,10 +1463,10 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             if (_currentDBOMap.Count > 0)
             {
-                _currentDBOMap[GmObjectType.GmPoint].Clear();
-                _currentDBOMap[GmObjectType.GmCurve].Clear();
-                _currentDBOMap[GmObjectType.GmSurface].Clear();
-                _currentDBOMap[GmObjectType.GmSolid].Clear();
+                _currentDBOMap[GmObjectType.Point].Clear();
+                _currentDBOMap[GmObjectType.Curve].Clear();
+                _currentDBOMap[GmObjectType.Surface].Clear();
+                _currentDBOMap[GmObjectType.Solid].Clear();
             }
             _tempPointDBO.Clear();
             _tempCurveDBO.Clear();
@@ -1501,21 +1501,21 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         private void initializeDBOsIfNeeded()
         {
-            if (!_currentDBOMap.ContainsKey(GmObjectType.GmPoint))
+            if (!_currentDBOMap.ContainsKey(GmObjectType.Point))
             {
-                _currentDBOMap[GmObjectType.GmPoint] = new PointDBO();
+                _currentDBOMap[GmObjectType.Point] = new PointDBO();
             }
-            if (!_currentDBOMap.ContainsKey(GmObjectType.GmCurve))
+            if (!_currentDBOMap.ContainsKey(GmObjectType.Curve))
             {
-                _currentDBOMap[GmObjectType.GmCurve] = new CurveDBO();
+                _currentDBOMap[GmObjectType.Curve] = new CurveDBO();
             }
-            if (!_currentDBOMap.ContainsKey(GmObjectType.GmSurface))
+            if (!_currentDBOMap.ContainsKey(GmObjectType.Surface))
             {
-                _currentDBOMap[GmObjectType.GmSurface] = new SurfaceDBO();
+                _currentDBOMap[GmObjectType.Surface] = new SurfaceDBO();
             }
-            if (!_currentDBOMap.ContainsKey(GmObjectType.GmSolid))
+            if (!_currentDBOMap.ContainsKey(GmObjectType.Solid))
             {
-                _currentDBOMap[GmObjectType.GmSolid] = new SolidDBO();
+                _currentDBOMap[GmObjectType.Solid] = new SolidDBO();
             }
         }
 

@@ -257,7 +257,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             switch (feMeshParams.TargetGmType)
             {
-                case GmObjectType.GmPoint:
+                case GmObjectType.Point:
                     SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
                     foreach (var item in feMeshParams.Points)
                     {
@@ -265,7 +265,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                     break;
 
-                case GmObjectType.GmCurve:
+                case GmObjectType.Curve:
                     SelectionManager.Instance.SelectOnly(SelectionEntityType.Curves);
                     foreach (var item in feMeshParams.Curves)
                     {
@@ -273,7 +273,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                     break;
 
-                case GmObjectType.GmSurface:
+                case GmObjectType.Surface:
                     SelectionManager.Instance.SelectOnly(SelectionEntityType.Surfaces);
                     foreach (var item in feMeshParams.Surfaces)
                     {
@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                     break;
 
-                case GmObjectType.GmSolid:
+                case GmObjectType.Solid:
                     SelectionManager.Instance.SelectOnly(SelectionEntityType.Solids);
                     foreach (var item in feMeshParams.Solids)
                     {
@@ -428,13 +428,13 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (feMeshParams.TargetGmType)
             {
-                case GmObjectType.GmPoint:
+                case GmObjectType.Point:
                     return AttributeHelper.GetClassDisplayString(typeof(GmPoint));
-                case GmObjectType.GmCurve:
+                case GmObjectType.Curve:
                     return AttributeHelper.GetClassDisplayString(typeof(GmCurve));
-                case GmObjectType.GmSurface:
+                case GmObjectType.Surface:
                     return AttributeHelper.GetClassDisplayString(typeof(GmSurface));
-                case GmObjectType.GmSolid:
+                case GmObjectType.Solid:
                     return AttributeHelper.GetClassDisplayString(typeof(GmSolid));
                 default:
                     return string.Empty;

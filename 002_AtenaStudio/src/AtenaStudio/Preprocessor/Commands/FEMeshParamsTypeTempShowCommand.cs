@@ -207,10 +207,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 // The drawable state is saved only when exactly one basic kind is chosen. With
                 // combined flags the earlier saved state is kept, so restore returns to the state
                 // from before the first show.
-                if(_gmObjectType == GmObjectType.GmPoint ||
-                    _gmObjectType == GmObjectType.GmCurve ||
-                    _gmObjectType == GmObjectType.GmSurface ||
-                    _gmObjectType == GmObjectType.GmSolid)
+                if(_gmObjectType == GmObjectType.Point ||
+                    _gmObjectType == GmObjectType.Curve ||
+                    _gmObjectType == GmObjectType.Surface ||
+                    _gmObjectType == GmObjectType.Solid)
                 { 
                     foreach (var feMeshParam in DataCenter.Instance.FEMeshParams)
                     {//Make all meshes invisible: basic geometric objects

@@ -783,7 +783,7 @@ namespace AtenaStudio.Preprocessor.Commands
             _currentDBOMap[GmObjectType.Point].Clear();
             _currentDBOMap[GmObjectType.Curve].Clear();
             _currentDBOMap[GmObjectType.Surface].Clear();
-            _currentDBOMap[GmObjectType.Volume].Clear();
+            _currentDBOMap[GmObjectType.Solid].Clear();
             _tempPointDBO.Clear();
             _tempCurveDBO.Clear();
         }
@@ -805,9 +805,9 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 _currentDBOMap[GmObjectType.Surface] = new SurfaceDBO();
             }
-            if (!_currentDBOMap.ContainsKey(GmObjectType.Volume))
+            if (!_currentDBOMap.ContainsKey(GmObjectType.Solid))
             {
-                _currentDBOMap[GmObjectType.Volume] = new SolidDBO();
+                _currentDBOMap[GmObjectType.Solid] = new SolidDBO();
             }
         }
 

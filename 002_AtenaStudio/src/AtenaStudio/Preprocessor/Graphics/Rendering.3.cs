@@ -134,8 +134,8 @@ namespace AtenaStudio.Preprocessor.Graphics
 						case GmObjectType.Solid:
 							labelPosition = geom.CenterPoint;
 							break;
-						case GmObjectType.Vertex:
-						case GmObjectType.Face:
+						case GmObjectType.Point:
+						case GmObjectType.Surface:
 						// Only points, curves, surfaces and solids have a label anchor; any other
 						// geometry type throws.
 						default:

@@ -190,27 +190,27 @@ namespace AtenaStudio.Preprocessor.Graphics
                 float coeff = 1.0f;
                 switch (gmObject.GmObjectType)
                 {
-                    case GmObjectType.GmPoint:
+                    case GmObjectType.Point:
                         coeff = Settings.PointColorAlpha;
                         break;
 
-                    case GmObjectType.GmCurve:
+                    case GmObjectType.Curve:
                         coeff = Settings.CurveColorAlpha;
                         break;
 
-                    case GmObjectType.GmSurface:
+                    case GmObjectType.Surface:
                         coeff = Settings.SurfaceColorAlpha;
                         break;
 
-                    case GmObjectType.GmSolid:
+                    case GmObjectType.Solid:
                         coeff = Settings.SolidColorAlpha;
                         break;
 
-                    case GmObjectType.GmInterface2d:
+                    case GmObjectType.Interface2d:
                         coeff = Settings.Interface2dColorAlpha;
                         break;
 
-                    case GmObjectType.GmInterface3d:
+                    case GmObjectType.Interface3d:
                         coeff = Settings.Interface3dColorAlpha;
                         break;
                 }
@@ -263,27 +263,27 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             switch (gmObject.GmObjectType)
             {
-                case GmObjectType.GmPoint:
+                case GmObjectType.Point:
                     {
                         return Settings.PointColorAlpha;
                     }
-                case GmObjectType.GmCurve:
+                case GmObjectType.Curve:
                     {
                         return Settings.CurveColorAlpha;
                     }
-                case GmObjectType.GmSurface:
+                case GmObjectType.Surface:
                     {
                         return Settings.SurfaceColorAlpha;
                     }
-                case GmObjectType.GmSolid:
+                case GmObjectType.Solid:
                     {
                         return Settings.SolidColorAlpha;
                     }
-                case GmObjectType.GmInterface2d:
+                case GmObjectType.Interface2d:
                     {
                         return Settings.Interface2dColorAlpha;
                     }
-                case GmObjectType.GmInterface3d:
+                case GmObjectType.Interface3d:
                     {
                         return Settings.Interface3dColorAlpha;
                     }

@@ -398,7 +398,6 @@ namespace AtenaStudio.Preprocessor.Graphics
                     if (Solids.ContainsKey(geometry as Data.GeometricModel.GmSolid))
                         return Solids[geometry as Data.GeometricModel.GmSolid].IsVisible;
                     break;
-                case Data.GeometricModel.GmObjectType.SuperSolid:
                 default:
                     throw new NotImplementedException();
             }

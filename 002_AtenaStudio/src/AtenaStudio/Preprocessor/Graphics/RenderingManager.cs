@@ -123,26 +123,26 @@ namespace AtenaStudio.Preprocessor.Graphics {
                 var isVisible = currentLayer.IsVisible;
                 foreach (var geom in currentLayer.AllGeometry) {
                     switch (geom.GmObjectType) {
-                        case GmObjectType.GmPoint:
+                        case GmObjectType.Point:
                             // Only IsLayerVisible is touched, which leaves the entity's own
                             // IsItemVisible intact; turning the layer back on restores exactly the
                             // entities that were visible before. Every geometry object of the
                             // layer must already have an entry, or the indexer throws.
                             Points[geom as GmPoint].IsLayerVisible = isVisible;
                             break;
-                        case GmObjectType.GmCurve:
+                        case GmObjectType.Curve:
                             Curves[geom as GmCurve].IsLayerVisible = isVisible;
                             break;
-                        case GmObjectType.GmSurface:
+                        case GmObjectType.Surface:
                             Surfaces[geom as GmSurface].IsLayerVisible = isVisible;
                             break;
-                        case GmObjectType.GmSolid:
+                        case GmObjectType.Solid:
                             Solids[geom as GmSolid].IsLayerVisible = isVisible;
                             break;
-                        case GmObjectType.GmInterface2d:
+                        case GmObjectType.Interface2d:
                             Interfaces2d[geom as GmInterface2d].IsLayerVisible = isVisible;
                             break;
-                        case GmObjectType.GmInterface3d:
+                        case GmObjectType.Interface3d:
                             Interfaces3d[geom as GmInterface3d].IsLayerVisible = isVisible;
                             break;
                         default:
@@ -545,22 +545,22 @@ namespace AtenaStudio.Preprocessor.Graphics {
         /// </summary>
         private void updateGmObjectProperties(GmObject geometry) {
             switch (geometry.GmObjectType) {
-                case GmObjectType.GmPoint:
+                case GmObjectType.Point:
                     Points[geometry as GmPoint] = getPointProperties(geometry as GmPoint);
                     break;
-                case GmObjectType.GmCurve:
+                case GmObjectType.Curve:
                     Curves[geometry as GmCurve] = getCurveProperties(geometry as GmCurve);
                     break;
-                case GmObjectType.GmSurface:
+                case GmObjectType.Surface:
                     Surfaces[geometry as GmSurface] = getSurfaceProperties(geometry as GmSurface);
                     break;
-                case GmObjectType.GmSolid:
+                case GmObjectType.Solid:
                     Solids[geometry as GmSolid] = getSolidProperties(geometry as GmSolid);
                     break;
-                case GmObjectType.GmInterface2d:
+                case GmObjectType.Interface2d:
                     Interfaces2d[geometry as GmInterface2d] = getInterface2dProperties(geometry as GmInterface2d);
                     break;
-                case GmObjectType.GmInterface3d:
+                case GmObjectType.Interface3d:
                     Interfaces3d[geometry as GmInterface3d] = getInterface3dProperties(geometry as GmInterface3d);
                     break;
                 default:

@@ -514,11 +514,11 @@ public sealed partial class InpGenerator : ObservableObject
                 // ignored.
                 switch (curve.FixedToGeometryMesh.GmObjectType)
                 {
-                    case GmObjectType.Edge:
+                    case GmObjectType.Curve:
                         if (_curvesIds.Contains(fixedMeshId))
                             _curvesFixedOnCurvesIds.Add(curve.Id);
                         break;
-                    case GmObjectType.Face:
+                    case GmObjectType.Surface:
                         if (_facesIds.Contains(fixedMeshId) ||
                             _facesFixedIds.Contains(fixedMeshId) ||
                             _facesHoleIds.Contains(fixedMeshId) ||
@@ -667,18 +667,18 @@ public sealed partial class InpGenerator : ObservableObject
                 {
                     // Attached points are kept only when their target was accepted in an earlier
                     // pass, so this pass must run last.
-                    case GmObjectType.Vertex:
+                    case GmObjectType.Point:
                         if (_verticesIds.Contains(fixedMeshId) || _verticesVirtualIds.Contains(fixedMeshId))
                             _verticesFixedOnVerticesIds.Add(point.Id);
                         break;
-                    case GmObjectType.Edge:
+                    case GmObjectType.Curve:
                         if (_curvesIds.Contains(fixedMeshId)
                             || _curvesVirtualIds.Contains(fixedMeshId)
                             || _curvesFixedOnCurvesIds.Contains(fixedMeshId)
                             || _curvesFixedOnSurfacesIds.Contains(fixedMeshId))
                             _verticesFixedOnCurvesIds.Add(point.Id);
                         break;
-                    case GmObjectType.Face:
+                    case GmObjectType.Surface:
                         // Face targets of any other face type are dropped before the membership
                         // test.
                         T3dFaceType t3dFaceType = ((point.FixedToGeometryMesh.CcGeometry as CcSurface).T3dFaceType);
@@ -702,12 +702,9 @@ public sealed partial class InpGenerator : ObservableObject
                             }
                         }
                         break;
-                    case GmObjectType.Region:
+                    case GmObjectType.Solid:
                         if (_regionsIds.Contains(fixedMeshId) || _regionsHoleIds.Contains(fixedMeshId))
                             _verticesFixedOnRegionsIds.Add(point.Id);
-                        break;
-                    // Points attached to a simple curve are explicitly ignored.
-                    case GmObjectType.SimpleCurve:
                         break;
                 }
 

@@ -1121,7 +1121,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.MacroElementSolid))
+                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid))
                 {
                     return Visibility.Visible;
                 }
@@ -1136,7 +1136,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.MacroElementSolid))
+                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid))
                 {
                     return Visibility.Visible;
                 }
@@ -1166,7 +1166,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.MacroElementSolid))
+                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid))
                 {
                     return Visibility.Visible;
                 }
@@ -1181,7 +1181,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.MacroElementSolid))
+                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid))
                 {
                     return Visibility.Visible;
                 }

@@ -453,7 +453,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				return ActiveCommandSettingsViewModel.GetIdsFromSelectedEntitiesAsText(GmObjectType.GmCurve);
+				return ActiveCommandSettingsViewModel.GetIdsFromSelectedEntitiesAsText(GmObjectType.Curve);
 			}
 			set
 			{
@@ -468,7 +468,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 				foreach (var gmCurve in gmCurvesToUnselect)
 					gmCurve.Unselect();
 
-				ActiveCommandSettingsViewModel.SelectEntitiesUsingIds(GmObjectType.GmCurve, value);
+				ActiveCommandSettingsViewModel.SelectEntitiesUsingIds(GmObjectType.Curve, value);
 
 				_cadCommand.DontReactOnSelectionChange = false;
 
@@ -565,7 +565,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				return ActiveCommandSettingsViewModel.GetIdsFromHighlightedEntitiesAsText(GmObjectType.GmCurve);
+				return ActiveCommandSettingsViewModel.GetIdsFromHighlightedEntitiesAsText(GmObjectType.Curve);
 			}
 		}
 

@@ -971,7 +971,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (_targetGmType != GmObjectType.Volume)
+                if (_targetGmType != GmObjectType.Solid)
                     return Visibility.Collapsed;
 
                 return Visibility.Visible;
@@ -1015,7 +1015,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (_targetGmType != GmObjectType.Volume || !IsUsedIso)
+                if (_targetGmType != GmObjectType.Solid || !IsUsedIso)
                     return Visibility.Collapsed;
 
                 return Visibility.Visible;
