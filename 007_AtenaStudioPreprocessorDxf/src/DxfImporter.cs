@@ -28,7 +28,7 @@ namespace AtenaStudio.Preprocessor.Dxf
     /// Layers before BackgroundWorker_DoWork runs. Every coordinate and radius is multiplied by
     /// Scale, so Scale must be set first; left at zero, all geometry collapses to the origin.
     /// </summary>
-    public sealed class DxfImporter : Importer
+    public sealed class DxfImporter : Importer, ILayersImporter
     {
         private DxfDocument dxf;
         private long _lastEntity;

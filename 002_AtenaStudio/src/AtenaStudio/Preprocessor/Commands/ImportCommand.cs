@@ -6,7 +6,7 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Tools;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Dxf;
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
@@ -386,10 +386,10 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 
 				// only for .dxf file types to choose layers before loading an .dxf file
-				if (importer is DxfImporter)
+				if (importer is ILayersImporter)
 				{
 					importer.SetPath(fileName);
-					DxfImporter dxfImporter = importer as DxfImporter;
+					ILayersImporter dxfImporter = importer as ILayersImporter;
 					if (dxfImporter.CheckVersion())
 					{
 						ImportDialogViewModel importDialogViewModel = new ImportDialogViewModel(dxfImporter.LoadLayers());

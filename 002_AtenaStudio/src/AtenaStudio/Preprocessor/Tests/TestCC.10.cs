@@ -21,7 +21,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Dxf;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor;
