@@ -44,8 +44,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // The window manager is reinitialized first so that the redraw below works on the
             // windows of the new layout.
             PreWindowManager.Instance.Initialize();
-            // All viewports are redrawn, and the redraw waits for their initialization.
-            PreWindowManager.Instance.RedrawAllViewports(onOneViewportOnly: false, waitForInitialization: true);
+            // All viewports are redrawn, without the wait cursor.
+            PreWindowManager.Instance.RedrawAllViewports(false, true);
         }
     }
 }

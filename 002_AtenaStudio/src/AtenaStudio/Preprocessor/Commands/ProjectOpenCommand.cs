@@ -286,7 +286,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     PreWindowManager.Instance.CollectionVM.UpdateAllSwitches();
                 }
-                PreWindowManager.Instance.RedrawAllViewports(triggerEvent: false, reappendUVG: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                 if(!import)
                 {

@@ -158,7 +158,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // The preview is rebuilt before the visibility notifications so the viewport
                     // and the visible fields change together.
                     _cadCommand.UpdateDBO();
-                    PreWindowManager.Instance.RedrawAllViewports(redrawEntities: true);
+                    PreWindowManager.Instance.RedrawAllViewports();
 
                     RaisePropertyChanged(() => NearPointVisibility);
                     RaisePropertyChanged(() => DivisionsVisibility);

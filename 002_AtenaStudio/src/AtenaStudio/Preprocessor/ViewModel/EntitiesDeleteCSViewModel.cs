@@ -981,7 +981,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             ActiveState.CanRedrawViewports = false;
             DataCenter.Instance.ShowOnlySelectedEntities();
             ActiveState.CanRedrawViewports = true;
-            PreWindowManager.Instance.RedrawAllViewports(showErrorMessage:false);
+            PreWindowManager.Instance.RedrawAllViewports();
         }
 
         /// <summary>
@@ -1018,7 +1018,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             Group.FEMeshExtrusionParameters?.ForEach(fp => fp.SetVisible(true));
             ActiveState.CanRedrawViewports = true;
 
-            PreWindowManager.Instance.RedrawAllViewports(showErrorMessage:false);
+            PreWindowManager.Instance.RedrawAllViewports();
         }
 
         /// <summary>
@@ -1050,7 +1050,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             Group.FEMeshExtrusionParameters?.ForEach(fp => fp.SetVisible(false));
             ActiveState.CanRedrawViewports = true;
 
-            PreWindowManager.Instance.RedrawAllViewports(showErrorMessage:false);
+            PreWindowManager.Instance.RedrawAllViewports();
         }
 
         /// <summary>
@@ -1230,7 +1230,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             ActiveState.CanRedrawViewports = true;
             // Skipped when redrawViewports is false, so the caller is then responsible for
             // refreshing the views.
-            if (redrawViewports) PreWindowManager.Instance.RedrawAllViewports(showErrorMessage:false);
+            if (redrawViewports) PreWindowManager.Instance.RedrawAllViewports();
         }
 
         /// <summary>

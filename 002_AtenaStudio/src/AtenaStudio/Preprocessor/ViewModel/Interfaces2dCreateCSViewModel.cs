@@ -197,7 +197,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 			_cadCommand.DontReactOnSelectionChange = false;
 
-			UserInterface.PreWindowManager.Instance.RedrawAllViewports(selectionOnly: true);
+			UserInterface.PreWindowManager.Instance.RedrawAllViewports();
 		}
 
 		/// <summary>

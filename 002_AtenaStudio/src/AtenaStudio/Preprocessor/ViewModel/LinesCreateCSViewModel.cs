@@ -298,7 +298,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     _cadCommand.StartPlacingStartPoint();
                     // The viewports are redrawn with the command updated so the preview reflects
                     // the new phase.
-                    PreWindowManager.Instance.RedrawAllViewports(restartRendering:false, updateCommand:true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
                     RaisePropertyChanged(() => IsPlacingStartPoint);
                     RaisePropertyChanged(() => IsPlacingEndPoint);
                 }
@@ -313,7 +313,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (value == true)
                 {
                     _cadCommand.StartPlacingEndPoint();
-                    PreWindowManager.Instance.RedrawAllViewports(restartRendering:false, updateCommand:true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
                     RaisePropertyChanged(() => IsPlacingStartPoint);
                     RaisePropertyChanged(() => IsPlacingEndPoint);
                 }
@@ -332,7 +332,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (_cadCommand.CreateClosedPolygon != value)
                 {
                     _cadCommand.CreateClosedPolygon = value;
-                    PreWindowManager.Instance.RedrawAllViewports(restartRendering: false, updateCommand: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
                     RaisePropertyChanged(() => CreateClosedPolygon);
                 }
             }
@@ -346,7 +346,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (_cadCommand.CreateSurface != value)
                 {
                     _cadCommand.CreateSurface = value;
-                    PreWindowManager.Instance.RedrawAllViewports(restartRendering: false, updateCommand: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
                     RaisePropertyChanged(() => CreateSurface);
                 }
             }

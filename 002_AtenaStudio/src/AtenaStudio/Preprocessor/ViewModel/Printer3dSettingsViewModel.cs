@@ -459,7 +459,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 			PreWindowManager.Instance.UpdateModelViewToolbars();
 			PreWindowManager.Instance.UpdateSnapSettings();
-			PreWindowManager.Instance.RedrawAllViewports(forceRedraw: false, forceRecreateRBO: true);
+			PreWindowManager.Instance.RedrawAllViewports(false, true);
 
 			return true;
 		}

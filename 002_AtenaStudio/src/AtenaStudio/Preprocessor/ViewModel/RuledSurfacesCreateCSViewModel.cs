@@ -166,7 +166,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 						newCurve = curveToSelect as GmSimpleCurve;
 						newCurve.Select();
 
-						UserInterface.PreWindowManager.Instance.RedrawAllViewports(selectionOnly: true);
+						UserInterface.PreWindowManager.Instance.RedrawAllViewports();
 
 						return true;
 					}

@@ -85,7 +85,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // Each change of state is followed by a preview rebuild and then a redraw with
                     // the static VBOs refreshed, so the viewport shows the new local axes.
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.ChangeVectorV1Visibility);
                     RaisePropertyChanged(() => this.IsChangingV1);
@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _cadCommand.ModeV1 = value;
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.ElementTypesVectorsV1Visibility);
                     RaisePropertyChanged(() => this.UserDefinedVectorV1Visibility);
@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // normalised here, so any values, including all zeros, are passed on.
                     _cadCommand.ManualV1 = new CcVector3d(value, _cadCommand.ManualV1.Y, _cadCommand.ManualV1.Z);
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView:false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.V1X);
                 }
@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _cadCommand.ManualV1 = new CcVector3d(_cadCommand.ManualV1.X, value, _cadCommand.ManualV1.Z);
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.V1Y);
                 }
@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _cadCommand.ManualV1 = new CcVector3d(_cadCommand.ManualV1.X, _cadCommand.ManualV1.Y, value);
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.V1Z);
                 }
@@ -179,7 +179,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 _cadCommand.SwitchToSelectingTopSurfacesOrNone();
                 setupSurfaceSolidPairs();
                 _cadCommand.UpdatePreviewLCSs();
-                PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                 RaisePropertyChanged(() => this.UserDefinedVectorV3Visibility);
                 RaisePropertyChanged(() => this.TopSurfacesVisibility);
@@ -202,7 +202,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _cadCommand.IsChangingV3OrTopSurface = value;
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.ElementTypesVectorsV3Visibility);
                     RaisePropertyChanged(() => this.UserDefinedVectorV3Visibility);
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _cadCommand.ModeV3 = value;
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.ElementTypesVectorsV3Visibility);
                     RaisePropertyChanged(() => this.UserDefinedVectorV3Visibility);
@@ -252,7 +252,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _cadCommand.ManualV3 = new CcVector3d(value, _cadCommand.ManualV3.Y, _cadCommand.ManualV3.Z);
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.V3X);
                 }
@@ -267,7 +267,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _cadCommand.ManualV3 = new CcVector3d(_cadCommand.ManualV3.X, value, _cadCommand.ManualV3.Z);
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.V3Y);
                 }
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _cadCommand.ManualV3 = new CcVector3d(_cadCommand.ManualV3.X, _cadCommand.ManualV3.Y, value);
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.V3Z);
                 }
@@ -312,7 +312,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     }
 
                     _cadCommand.UpdatePreviewLCSs();
-                    PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                    PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                     RaisePropertyChanged(() => this.IsChangingVectors);
                 }
@@ -383,7 +383,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 _cadCommand.DontReactOnSelectionChange = false;
 
                 _cadCommand.UpdatePreviewLCSs();
-                PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                 RaisePropertyChanged(() => this.SelectedSolidIds);
                 RaisePropertyChanged(() => this.SelectedSolidsLabel);
@@ -450,7 +450,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 RaisePropertyChanged(() => this.V1X);
                 RaisePropertyChanged(() => this.V1Y);
                 RaisePropertyChanged(() => this.V1Z);
-                PreWindowManager.Instance.RedrawAllViewports(resetView:false, redrawStaticVBOs: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
             }
         }
         private void setVectorV1YExecute(object param)
@@ -464,7 +464,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 RaisePropertyChanged(() => this.V1X);
                 RaisePropertyChanged(() => this.V1Y);
                 RaisePropertyChanged(() => this.V1Z);
-                PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
             }
         }
         private void setVectorV1ZExecute(object param)
@@ -478,7 +478,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 RaisePropertyChanged(() => this.V1X);
                 RaisePropertyChanged(() => this.V1Y);
                 RaisePropertyChanged(() => this.V1Z);
-                PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
             }
         }
         private void setVectorV3XExecute(object param)
@@ -492,7 +492,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 RaisePropertyChanged(() => this.V3X);
                 RaisePropertyChanged(() => this.V3Y);
                 RaisePropertyChanged(() => this.V3Z);
-                PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
             }
         }
         private void setVectorV3YExecute(object param)
@@ -506,7 +506,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 RaisePropertyChanged(() => this.V3X);
                 RaisePropertyChanged(() => this.V3Y);
                 RaisePropertyChanged(() => this.V3Z);
-                PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
             }
         }
         private void setVectorV3ZExecute(object param)
@@ -520,7 +520,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 RaisePropertyChanged(() => this.V3X);
                 RaisePropertyChanged(() => this.V3Y);
                 RaisePropertyChanged(() => this.V3Z);
-                PreWindowManager.Instance.RedrawAllViewports(resetView: false, redrawStaticVBOs: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
             }
         }
 

@@ -256,7 +256,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // works from the current selection to highlight the curves that close the loop.
                 TopologySelector.SelectAndHighlightCurvesLoop();
 
-                PreWindowManager.Instance.RedrawAllViewports(redrawElementTrees: false, redrawIcons: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                 // The complemented lists depend on the loop highlighting just computed, so they
                 // are raised after it.
