@@ -6,7 +6,7 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Tools;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Dxf;
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
@@ -338,7 +338,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			{
 				RegularMessages.ErrorFileNotFound(
 					new List<string>() { filePath },
-					ActiveState.ImportSilentMode ? MessageDisplayType.StatusBar : MessageDisplayType.MessageCenter);
+					ActiveState.ImportSilentMode ? MessageDisplayType.MLCenter : MessageDisplayType.MLCenter);
 				return null;
 			}
 
@@ -386,10 +386,10 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 
 				// only for .dxf file types to choose layers before loading an .dxf file
-				if (importer is DxfImporter)
+				if (importer is ILayersImporter)
 				{
 					importer.SetPath(fileName);
-					DxfImporter dxfImporter = importer as DxfImporter;
+					ILayersImporter dxfImporter = importer as ILayersImporter;
 					if (dxfImporter.CheckVersion())
 					{
 						ImportDialogViewModel importDialogViewModel = new ImportDialogViewModel(dxfImporter.LoadLayers());
@@ -463,7 +463,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					// some geometry/condition/material/problem data files are missing after importing .gid
 					AtenaStudio.Preprocessor.Messaging.RegularMessages.ErrorFileNotFound(missingFiles,
-						ActiveState.ImportSilentMode ? MessageDisplayType.StatusBar : MessageDisplayType.MessageCenter);
+						ActiveState.ImportSilentMode ? MessageDisplayType.MLCenter : MessageDisplayType.MLCenter);
 					return false;
 				}
 			}
@@ -547,7 +547,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					null);
 				UndoRedo.Instance.ClearAll();
 
-				importer.SpaceType = SpaceType.D2;
+				importer.SpaceType = SpaceType.Atena2D;
 				return true;
 			}
 
