@@ -87,13 +87,13 @@ namespace AtenaStudio.Preprocessor.Gid
                 {"Temperature_for_Volume",
                     Tuple.Create(ConditionType.Temperature, ConditionSubject.Volume)},
                 {"Initial_Strain_for_Reinf_Line",
-                    Tuple.Create(ConditionType.InitialStrainBar, ConditionSubject.Bar)},
+                    Tuple.Create(ConditionType.PrestressingByStrain, ConditionSubject.Bar)},
                 {"Initial_Strain_for_2DElem_Surface",
                     Tuple.Create(ConditionType.InitialStrain, ConditionSubject.Surface)},
                 {"Initial_Strain_for_Volume",
                     Tuple.Create(ConditionType.InitialStrain, ConditionSubject.Volume)},
                 {"Prestressing_for_Reinf_Line",
-                    Tuple.Create(ConditionType.PrestressingBar, ConditionSubject.Bar)},
+                    Tuple.Create(ConditionType.Prestressing, ConditionSubject.Bar)},
                 {"Initial_Gap_Load_for_Volume",
                     Tuple.Create(ConditionType.InitialGapLoad, ConditionSubject.Volume)},
                 {"Fixed_Contact_for_Point",
@@ -674,15 +674,15 @@ namespace AtenaStudio.Preprocessor.Gid
             new Dictionary<string, Tuple<string, string, Type>>
             {
                 {"X-Value",
-                    Tuple.Create(nameof(AmInitialStrainBar.InitialStrain),
-                        nameof(AmInitialStrainBar.InitialStrainUnit), typeof(double))},
+                    Tuple.Create(nameof(AmPrestressingByStrain.InitialStrain),
+                        nameof(AmPrestressingByStrain.InitialStrainUnit), typeof(double))},
                 {"Definition_by_function",
-                    Tuple.Create(nameof(AmInitialStrainBar.ActivateFunction1), default(string), typeof(bool))},
+                    Tuple.Create(nameof(AmPrestressingByStrain.ActivateFunction1), default(string), typeof(bool))},
                 {"FUNCTION_for_prestrain",
-                    Tuple.Create(nameof(AmInitialStrainBar.Function1), nameof(AmInitialStrainBar.ActivateFunction1),
+                    Tuple.Create(nameof(AmPrestressingByStrain.Function1), nameof(AmPrestressingByStrain.ActivateFunction1),
                         typeof(AmFunction))},
                 {"DIRECTION",
-                    Tuple.Create(nameof(AmInitialStrainBar.Direction), default(string),
+                    Tuple.Create(nameof(AmPrestressingByStrain.Direction), default(string),
                         typeof(StressStrainDirection))},
             };
 
@@ -690,10 +690,10 @@ namespace AtenaStudio.Preprocessor.Gid
             new Dictionary<string, Tuple<string, string, Type>>
             {
                 {"X-Value",
-                    Tuple.Create(nameof(AmPrestressingBar.Prestressing),
-                        nameof(AmPrestressingBar.PrestressingUnit), typeof(double))},
+                    Tuple.Create(nameof(AmPrestressing.Prestressing),
+                        nameof(AmPrestressing.PrestressingUnit), typeof(double))},
                 {"DIRECTION",
-                    Tuple.Create(nameof(AmPrestressingBar.Direction), default(string),
+                    Tuple.Create(nameof(AmPrestressing.PrestressingDirection), default(string),
                         typeof(PrestressingDirection))},
             };
 
@@ -1541,9 +1541,9 @@ namespace AtenaStudio.Preprocessor.Gid
                     return AmShellSolidContactPropertyMap;
                 case ConditionType.InitialStrain:
                     return AmInitialStrainPropertyMap;
-                case ConditionType.InitialStrainBar:
+                case ConditionType.PrestressingByStrain:
                     return AmInitialStrainReinfPropertyMap;
-                case ConditionType.PrestressingBar:
+                case ConditionType.Prestressing:
                     return PrestressingReinfPropertyMap;
                 case ConditionType.InitialStress:
                     return AmInitialStressPropertyMap;

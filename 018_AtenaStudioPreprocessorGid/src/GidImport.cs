@@ -347,22 +347,6 @@ namespace AtenaStudio.Preprocessor.Gid
         }
     }
 
-    public enum GidGeometryType
-    {
-        Undefined,
-        Mesh,
-        Point,
-        StraightLine,
-        Arc,
-        Polyline,
-        PlanarSurface,
-        CoonsSurface,
-        Volume,
-        NURBSCurve,
-        ContactVolume,
-        NURBSSurface
-    }
-
     //For singular load each coordinates is on the new line so for each coordinate 
     //we need to create new load step for othe consitional forces we put data in one line
     public enum LoadDataType

@@ -1,7 +1,6 @@
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Settings;
-using CC;
 using CALMENO.GeometryLibrary;
 using System;
 using System.IO;

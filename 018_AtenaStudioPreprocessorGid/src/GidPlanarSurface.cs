@@ -2,7 +2,6 @@ using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
-using CC;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
