@@ -151,18 +151,18 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // not point back at the source boundary.
             GenerateMoistureTemperatureParameter = moistureBoundary.GenerateMoistureTemperatureParameter.Clone(moistureBoundary.GenerateMoistureTemperatureParameter.Name, this) as GeneratorTemplateParameter<AmCondition>;
 
-            // Normal and DeepCopy make the copy share the same function instances as the source.
+            // WithLinks and WithoutLinks make the copy share the same function instances as the source.
             // DbFlat stores only their ids, with 0 for null, and the references stay unset until
             // Link resolves them.
             switch (cloneType)
             {
-                case CloneTypes.Normal:
-                case CloneTypes.DeepCopy:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = moistureBoundary.Function1;
                     Function2 = moistureBoundary.Function2;
                     Function3 = moistureBoundary.Function3;
                     break;
-                case CloneTypes.DbFlat:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = (moistureBoundary.Function1 != null) ? moistureBoundary.Function1.Id : 0;
                     _function2LinkId = (moistureBoundary.Function2 != null) ? moistureBoundary.Function2.Id : 0;
                     _function3LinkId = (moistureBoundary.Function3 != null) ? moistureBoundary.Function3.Id : 0;
@@ -877,7 +877,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // In 3D a surface needs a parent solid with an element type, and a curve needs a
                 // parent surface with one, unless CanAssignOnlyToSelection allows assigning to the
                 // selection alone. The first such parent found supplies the selection name.
-                if (PreProject.Instance.SpaceType == SpaceType.ThreeDimensional && geom is GmSurface)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D && geom is GmSurface)
                 {
                     GmSurface attachedSurface = geom as GmSurface;
 
@@ -907,7 +907,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 if (CanAssignOnlyToSelection || attachedSolid != null)
                 {
                     // 3D geometry is addressed as SURFACE nodes and 2D as EDGE nodes.
-                    var nodeType = PreProject.Instance.SpaceType == SpaceType.ThreeDimensional ? "SURFACE" : "EDGE";
+                    var nodeType = PreProject.Instance.SpaceType == SpaceType.Atena3D ? "SURFACE" : "EDGE";
 
                     result.FormatInvariantAppendLine("   LOAD MOIST_TEMP_BOUNDARY GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" NODES \"$N${1}_&T\" {2} ", attachedSolid.T3dSelectionName(), geom.T3dPrefixWithId, nodeType);
 
