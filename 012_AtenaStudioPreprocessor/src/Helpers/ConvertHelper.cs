@@ -266,10 +266,10 @@ namespace AtenaStudio.Preprocessor.Helpers
         public static System.Windows.Media.Imaging.BitmapImage AnalysisTypeToBitmapImage(AtenaStudio.Common.AnalysisType analysisType) =>
             analysisType switch
             {
-                AtenaStudio.Common.AnalysisType.Deformation => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio.Preprocessor;component/Resources/AtenaPre.ico", UriKind.Absolute)),
+                AtenaStudio.Common.AnalysisType.Static => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio.Preprocessor;component/Resources/AtenaPre.ico", UriKind.Absolute)),
                 AtenaStudio.Common.AnalysisType.Dynamic => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio.Preprocessor;component/Resources/AtenaPreD.ico", UriKind.Absolute)),
-                AtenaStudio.Common.AnalysisType.Stability => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio.Preprocessor;component/Resources/AtenaPreT.ico", UriKind.Absolute)),
-                AtenaStudio.Common.AnalysisType.Cutting => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio.Preprocessor;component/Resources/AtenaPreC.ico", UriKind.Absolute)),
+                AtenaStudio.Common.AnalysisType.Transport => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio.Preprocessor;component/Resources/AtenaPreT.ico", UriKind.Absolute)),
+                AtenaStudio.Common.AnalysisType.Creep => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio.Preprocessor;component/Resources/AtenaPreC.ico", UriKind.Absolute)),
                 _ => null,
             };
         /// <summary>
@@ -279,10 +279,10 @@ namespace AtenaStudio.Preprocessor.Helpers
         public static System.Windows.Media.Imaging.BitmapImage AnalysisTypeToAtenaStudioBitmapImage(AtenaStudio.Common.AnalysisType analysisType) =>
             analysisType switch
             {
-                AtenaStudio.Common.AnalysisType.Deformation => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio;component/Resources/AtenaStudio.ico", UriKind.Absolute)),
+                AtenaStudio.Common.AnalysisType.Static => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio;component/Resources/AtenaStudio.ico", UriKind.Absolute)),
                 AtenaStudio.Common.AnalysisType.Dynamic => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio;component/Resources/AtenaStudioD.ico", UriKind.Absolute)),
-                AtenaStudio.Common.AnalysisType.Stability => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio;component/Resources/AtenaStudioT.ico", UriKind.Absolute)),
-                AtenaStudio.Common.AnalysisType.Cutting => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio;component/Resources/AtenaStudioC.ico", UriKind.Absolute)),
+                AtenaStudio.Common.AnalysisType.Transport => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio;component/Resources/AtenaStudioT.ico", UriKind.Absolute)),
+                AtenaStudio.Common.AnalysisType.Creep => new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/AtenaStudio;component/Resources/AtenaStudioC.ico", UriKind.Absolute)),
                 _ => null,
             };
     }

@@ -23,13 +23,13 @@ namespace AtenaStudio.Preprocessor.Helpers
     } = AtenaMode.Demo;
 
     /// <summary>
-    /// Defaults to linear analysis only, which is what Demo mode allows.
+    /// Defaults to static analysis only, which is what Demo mode allows.
     /// </summary>
     public static AnalysisType[] AvailableAnalysisTypes
     {
       get;
       private set;
-    } = new AnalysisType[] { AnalysisType.Linear };
+    } = new AnalysisType[] { AnalysisType.Static };
 
     public static SpaceType[] AvailableSpaceTypes
     {
@@ -122,19 +122,19 @@ namespace AtenaStudio.Preprocessor.Helpers
       if (isEndMaintenance && isLicenceOk && sourceAmountLockAnec3D)
       {
         List<AnalysisType> analysisTypes = new List<AnalysisType>();
-        // Each licence value is a bit mask: bit 1 is Linear, bit 2 is DynamicImplicit and bit 4 is
-        // Modal. For example, 5 grants Linear and Modal.
+        // Each licence value is a bit mask: bit 1 is Static, bit 2 is Dynamic and bit 4 is
+        // Transport. For example, 5 grants Static and Transport.
         if ((licAnalysisType & 1) == 1)
         {
-          analysisTypes.Add(AnalysisType.Linear);
+          analysisTypes.Add(AnalysisType.Static);
         }
         if ((licAnalysisType & 2) == 2)
         {
-          analysisTypes.Add(AnalysisType.DynamicImplicit);
+          analysisTypes.Add(AnalysisType.Dynamic);
         }
         if ((licAnalysisType & 4) == 4)
         {
-          analysisTypes.Add(AnalysisType.Modal);
+          analysisTypes.Add(AnalysisType.Transport);
         }
 
         List<SpaceType> spaceTypes = new List<SpaceType>();

@@ -80,7 +80,7 @@ namespace AtenaStudio.Preprocessor.Settings
             this.ApplicationStartMode = ApplicationStartMode.DefaultEmptyProject;
             this.ProjectName = "Project";
             this.ProjectDirectoryPath = AppFoldersHelper.PreprocessorMyProjectsRoamingDataFolder;
-            this.AnalysisType = Common.AnalysisType.Piecemeal;                      // AM - Piecemeal Analysis is set as default
+            this.AnalysisType = Common.AnalysisType.Static;                         // AM - Static Analysis is set as default
             this.SpaceType = SpaceType.Atena3D;
             // This global is set here but SetUserSettings does not touch it, so only a reset to
             // defaults changes it.
