@@ -1121,7 +1121,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.MacroElementSolid))
+                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid))
                 {
                     return Visibility.Visible;
                 }
@@ -1136,7 +1136,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.MacroElementSolid))
+                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid))
                 {
                     return Visibility.Visible;
                 }
@@ -1151,7 +1151,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (Settings.PreProject.Instance.AnalysisType == AnalysisType.ConstructionProcess)
+                if (Settings.PreProject.Instance.AnalysisType == AnalysisType.Static)
                 {
                     return Visibility.Collapsed;
                 }
@@ -1166,7 +1166,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.MacroElementSolid))
+                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid))
                 {
                     return Visibility.Visible;
                 }
@@ -1181,7 +1181,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.MacroElementSolid))
+                if (GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid))
                 {
                     return Visibility.Visible;
                 }
@@ -1198,8 +1198,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 switch (Settings.PreProject.Instance.AnalysisType)
                 {
-                    case AnalysisType.HeatConduction:
-                    case AnalysisType.HeatFluxMass:
+                    case AnalysisType.Transport:
                         return Visibility.Visible;
 
                     default:
