@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Data
                 addDefaultSolutionParameters(CreateAmParameters6());
 
                 //load cases
-                if (ProjectSettings.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.FractureDCZM)
+                if (ProjectSettings.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Transport)
                 {
                     DataCenter.Instance.AmLoadCases.UpdateNextId();
                     addDefaultLoadCase(CreateLoadCase1());

@@ -2271,7 +2271,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					return ConditionTypes_Static;
 				case AnalysisType.Dynamic:
 					return ConditionTypes_Dynamic;
-				case AnalysisType.TransportOnly:
+				case AnalysisType.Transport:
 					return ConditionTypes_Transport;
 				case AnalysisType.Creep:
 					return ConditionTypes_Creep;
@@ -2983,7 +2983,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			Validator.ClearMessages();
 
 			// The file check is skipped entirely for TransportOnly analyses.
-			if (PreProject.Instance.AnalysisType != AnalysisType.TransportOnly) {
+			if (PreProject.Instance.AnalysisType != AnalysisType.Transport) {
 				string filePath;
 				// A path beginning with "..\" is resolved by dropping those three characters and
 				// joining the rest to the project directory. For example, "..\t.out" becomes
@@ -3164,7 +3164,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 						listOfCondTypes = ConditionTypeFilterReinforcementCDS;
 					}
 					break;
-				case AnalysisType.TransportOnly:
+				case AnalysisType.Transport:
 					if (subject == ConditionSubject.GmPoints) {
 						listOfCondTypes = ConditionTypeFilterPointTransport;
 					} else if (subject == ConditionSubject.GmCurves) {

@@ -230,7 +230,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     // The generate keyword depends on the analysis type, so this choice must
                     // follow the current project's AnalysisType.
-                    if (PreProject.Instance.AnalysisType == AnalysisType.ThermalHygral)
+                    if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
                         gm.AppendLine("GENERATE_H ; ");
                     else
                         gm.AppendLine("GENERATE_HUMIDITY ; ");

@@ -283,7 +283,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     }
                     // The generate command keyword depends on the analysis type: coupled thermal
                     // sequence analysis uses GENERATE_TEMP.
-                    if (PreProject.Instance.AnalysisType == AnalysisType.ThermalSequenceCoupled)
+                    if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
                     {
                         sb.AppendLine("GENERATE_TEMP ; ");
                     }

@@ -433,9 +433,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             switch (PreProject.Instance.AnalysisType)
             {
-                case AnalysisType.NonlinearIncrementalStatic:
-                case AnalysisType.NonlinearIncrementalDynamic:
-                case AnalysisType.ConstructionSimulationNatm:
+                case AnalysisType.Static:
+                case AnalysisType.Dynamic:
+                case AnalysisType.Creep:
                     this.SetDefaultValues(AmLoadCaseConstants.DefaultValuesCDS);
                     break;
                 case AnalysisType.Transport:

@@ -866,7 +866,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // overrides any shared keys.
             this.SetDefaultValues(AmMonitorConstants.DefaultValues);
 
-            if (PreProject.Instance.AnalysisType == AnalysisType.StructuralThermal)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
             {
                 this.SetDefaultValues(AmMonitorConstants.DefaultValuesT);
             }

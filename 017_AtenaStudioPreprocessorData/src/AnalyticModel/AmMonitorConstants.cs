@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		public static readonly Dictionary<string, object> DefaultValues = new Dictionary<string, object>
 		{
 			{ "AmObjectsById", new List<int>() },
-			{ "ComputationSubject", AnalysisType.Matrix_analysis },
+			{ "ComputationSubject", AnalysisType.Static },
 			{ "DegreeOfFreedom", NodalDegreeOfFreedom.Deformation_stage },
 			{ "DisplacementType", DisplacementType.UxUyUz},
 			{ "ECovariantComponentType", EcovariantComponentType.None },
@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			{ "OutputDataTypeReinf", OutputDataType.ResultantForce },
 			{ "DisplacementTypeReinf", DisplacementType.UxUyUz },
 			{ "DisplacementTypeLTC", DisplacementTypeLTC.UxUyUz },
-            { "ComputationSubjectReinf", AnalysisType.LinearFactor_analysis },
+            { "ComputationSubjectReinf", AnalysisType.Static },
 			{ "GeometryTypeReinf", SubjectGeometryReinf.Curve },
 			{ "ProjectionTypeReinf", ProjectionType.Default_projection },
 			{ "PositioningTypeReinf", AxisPositionType.Points },

@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public AmParameters() : base(true) { }
         /// <summary>
         /// Copy constructor used by CreateClone. Each field is copied through its public getter, so
-        /// UseLineSearch is copied as false in a TEMPER project even if the stored flag is true.
+        /// UseLineSearch is copied as false in a Transport project even if the stored flag is true.
         /// </summary>
         public AmParameters(AmParameters parameters, CloneTypes cloneType) :
             base(parameters, cloneType)
@@ -516,12 +516,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         #region LineSearch
 
         /// <summary>
-        /// Heat-and-moisture (TEMPER) analysis has no line search. The getter reports false there,
+        /// Heat-and-moisture (Transport) analysis has no line search. The getter reports false there,
         /// but the stored flag is kept in case the analysis type changes.
         /// </summary>
         public bool UseLineSearch
         {
-            get => PreProject.Instance.AnalysisType == AnalysisType.TEMPER ? false : _useLineSearch;
+            get => PreProject.Instance.AnalysisType == AnalysisType.Transport ? false : _useLineSearch;
             set => SetProperty(ref _useLineSearch, value);
         }
 
@@ -629,7 +629,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         #region Methods
         /// <summary>
         /// Display labels for the property grid. They depend on the current analysis type, so the
-        /// criteria labels change meaning between TEMPER and the other types.
+        /// criteria labels change meaning between Transport and the other types.
         /// </summary>
         protected override void SetLabels()
         {
@@ -672,7 +672,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 
             _propertyLabels["UseCustomBreakCriteria"] = Localization.Analysis.UseCustomBreakCriteria;
-            if (PreProject.Instance.AnalysisType == AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
             {
                 _propertyLabels["ConvergenceMainCriteria_1"] = Localization.Analysis.TemperatureError;
                 _propertyLabels["ConvergenceMainCriteria_2"] = Localization.Analysis.TemperatureErrorAbsolute;
@@ -717,18 +717,18 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         }
 
         /// <summary>
-        /// Validation rules build up in layers: the common set first, then a BUCKLING-only set,
-        /// then a set for every type except TEMPER.
+        /// Validation rules build up in layers: the common set first, then a Static-only set,
+        /// then a set for every type except Transport.
         /// </summary>
         protected override void SetRules()
         {
             base.SetRules();
             _rules.Append(AmParametersConstants.Rules);
-            if (PreProject.Instance.AnalysisType == AnalysisType.BUCKLING)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Static)
             {
                 _rules.Append(AmParametersConstants.RulesS);
             }
-            if (PreProject.Instance.AnalysisType != AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType != AnalysisType.Transport)
             {
                 _rules.Append(AmParametersConstants.RulesCDS);
             }
@@ -755,7 +755,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             this.SetDefaultValues(AmParametersConstants.DefaultValues);
 
-            if (PreProject.Instance.AnalysisType == AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
             {
                 this.SetDefaultValues(AmParametersConstants.DefaultMainCriteriaT);
                 this.SetDefaultValues(AmParametersConstants.DefaultBreakCriteriaT);
@@ -769,7 +769,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
         /// <summary>
         /// Writes one element holding the flag attributes and the child groups General, ArcLength,
-        /// LineSearch (skipped for TEMPER), ConditionalBreakCriteria and Others. Doubles go through
+        /// LineSearch (skipped for Transport), ConditionalBreakCriteria and Others. Doubles go through
         /// ToInvariantString so that files load the same way under any culture.
         /// </summary>
         public override void Serialize(XmlWriter writer)
@@ -779,9 +779,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             base.Serialize(writer);
 
 
-            // UseLineSearch is left out for TEMPER because the getter would always write false
+            // UseLineSearch is left out for Transport because the getter would always write false
             // there.
-            if (PreProject.Instance.AnalysisType != AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType != AnalysisType.Transport)
                 writer.WriteAttributeString("UseLineSearch", UseLineSearch.ToString());
             writer.WriteAttributeString("UseCustomBreakCriteria", UseCustomBreakCriteria.ToString());
             writer.WriteAttributeString("UseIterationWithLowestError", UseIterationWithLowestError.ToString());
@@ -825,7 +825,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             writer.WriteEndElement();
 
-            if (PreProject.Instance.AnalysisType != AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType != AnalysisType.Transport)
             {
                 writer.WriteStartElement("LineSearch");
                 writer.WriteAttributeString("LineSearchIteration", LineSearchIteration.ToString());
@@ -1007,8 +1007,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     p.StepLengthOnceMultiplier = d;
             }
 
-            // LineSearch is read only outside TEMPER, which matches the way Serialize writes it.
-            if (PreProject.Instance.AnalysisType != AnalysisType.TEMPER)
+            // LineSearch is read only outside Transport, which matches the way Serialize writes it.
+            if (PreProject.Instance.AnalysisType != AnalysisType.Transport)
             {
                 element1 = element.Element("LineSearch");
                 if (element1 != null)
@@ -1251,7 +1251,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // Criteria 1 to 4 map to different solver quantities depending on the analysis type.
             // Any change to the label order in SetLabels has to follow this mapping.
-            if (PreProject.Instance.AnalysisType == AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
             {
                 str.FormatInvariantAppendLine("SET relative TEMPERATURE Error {0:E}", ConvergenceMainCriteria_1);
                 str.FormatInvariantAppendLine("SET relative HUMIDITY Error {0:E}", ConvergenceMainCriteria_2);

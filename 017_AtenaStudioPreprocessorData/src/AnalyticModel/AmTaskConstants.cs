@@ -136,13 +136,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             switch (analysisType)
             {
-                case AnalysisType.S:
+                case AnalysisType.Static:
                     return TaskTypes_Static;
-                case AnalysisType.D:
+                case AnalysisType.Dynamic:
                     return TaskTypes_Dynamic;
-                case AnalysisType.T:
+                case AnalysisType.Transport:
                     return TaskTypes_Transport;
-                case AnalysisType.C:
+                case AnalysisType.Creep:
                     return TaskTypes_Creep;
                 default:
                     // Any AnalysisType without a case here throws, so a new analysis kind must be

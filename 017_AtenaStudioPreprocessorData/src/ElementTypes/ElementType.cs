@@ -1408,7 +1408,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 				tetraType = FeType.CCIsoTetra10x;
 			}
 			else if (this.Geometry is Geometry3D) {
-				bool gauss = PreProject.Instance.AnalysisType == AnalysisType.IncrementalPackage && this.IntegrationMethod == IntegrationMethod.Gaussian;
+				bool gauss = PreProject.Instance.AnalysisType == AnalysisType.Transport && this.IntegrationMethod == IntegrationMethod.Gaussian;
 				if (FEMeshQuadratic) {
 					hexaType = gauss ? FeType.CCIsoBrickGauss20x : FeType.CCIsoBrick20x;
 					wedgeType = gauss ? FeType.CCIsoWedgeGauss15x : FeType.CCIsoWedge15x;
@@ -1483,7 +1483,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			if (this.Material != null)
 				writer.WriteAttributeString("Material", Material.Id.ToString());
 			writer.WriteAttributeString("Linearity", Linearity.ToString());
-			if (PreProject.Instance.AnalysisType == AnalysisType.IncrementalPackage) {
+			if (PreProject.Instance.AnalysisType == AnalysisType.Transport) {
 				writer.WriteAttributeString("IntegrationMethod", this.IntegrationMethod.ToString());
 			}
 			writer.WriteAttributeString("IgnoreNegativeJacobian", IgnoreNegativeJacobian.ToString());
@@ -1694,7 +1694,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 					else
 						return new FeType[] { FeType.CCIsoGap8x };
 				}
-				else if (PreProject.Instance.AnalysisType == AnalysisType.IncrementalPackage && this.IntegrationMethod == IntegrationMethod.Gaussian) {
+				else if (PreProject.Instance.AnalysisType == AnalysisType.Transport && this.IntegrationMethod == IntegrationMethod.Gaussian) {
 					if (feMeshQuadratic)
 						return new FeType[] { FeType.CCIsoBrickGauss20x, FeType.CCIsoWedgeGauss15x, FeType.CCIsoTetraGauss10x };
 					else
@@ -1753,7 +1753,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 		public static List<Material> GetAvailableBeMaterials(out Material firstAvailableMaterial) {
 			List<Material> materials = new List<Material>();
 			firstAvailableMaterial = null;
-			if (ProjectSettings.Instance.AnalysisType != AnalysisType.IncrementalPackage) {
+			if (ProjectSettings.Instance.AnalysisType != AnalysisType.Transport) {
 				materials.Add(new ConcreteMaterial("__/Concrete/__", false));
 				materials.AddRange(DataCenter.Instance.Materials.Concretes);
 				materials.Add(new SoilRockMaterial("__/SoilRock/__", false));
@@ -1762,7 +1762,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 				materials.AddRange(DataCenter.Instance.Materials.Steels);
 				materials.Add(new ElasticMaterial("__/Elastic/__", false));
 				materials.AddRange(DataCenter.Instance.Materials.Elastics);
-				if (ProjectSettings.Instance.AnalysisType == AnalysisType.CreepAndSpecifiedDate) {
+				if (ProjectSettings.Instance.AnalysisType == AnalysisType.Creep) {
 					materials.Add(new CreepMaterial("__/Creep/__", false));
 					materials.AddRange(DataCenter.Instance.Materials.Creeps);
 				}

@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// space.
         /// </summary>
         public static EntityDataTypes[] GetAvailableREType(AnalysisType analysisType, SpaceType spaceType) {
-            if (analysisType == AnalysisType.Thermal) {
+            if (analysisType == AnalysisType.Transport) {
                 return new EntityDataTypes[0];
             }
 
