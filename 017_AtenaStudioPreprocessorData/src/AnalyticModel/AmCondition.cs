@@ -1240,7 +1240,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 switch (SubjectType)
                 {
                     // Temperature subjects never get geometry here, even when ids were stored.
-                    case ConditionSubject.Temperature:
+                    case ConditionSubject.None:
                         break;
 
                     case ConditionSubject.Point:
@@ -1252,7 +1252,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     case ConditionSubject.Curve:
                     // Gap loads are attached to curves, like curve conditions.
-                    case ConditionSubject.GapLoad:
+                    case ConditionSubject.Reinforcement:
                         if (FindHelper.TryFindEntities(_geometryLinkIds, DataCenter.Instance.GmCurves, out List<GmCurve> curves))
                         {
                             _assignedGeometry = curves.Where(c => AmConditionConstants.GeometryAssignPredicate(c)).OfType<GmObject>().ToList();

@@ -1635,18 +1635,18 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// The 2D and axisymmetric subjects omit GmSolids.
 		/// </summary>
 		public static readonly ConditionSubject[] ConditionSubjects_2d_Axisymmetric = {
-			ConditionSubject.GmPoints,
-			ConditionSubject.GmCurves,
-			ConditionSubject.GmSurfaces,
-			ConditionSubject.GmREType
+			ConditionSubject.Point,
+			ConditionSubject.Curve,
+			ConditionSubject.Surface,
+			ConditionSubject.Reinforcement
 		};
 
 		public static readonly ConditionSubject[] ConditionSubjects_3d = {
-			ConditionSubject.GmPoints,
-			ConditionSubject.GmCurves,
-			ConditionSubject.GmSurfaces,
-			ConditionSubject.GmSolids,
-			ConditionSubject.GmREType
+			ConditionSubject.Point,
+			ConditionSubject.Curve,
+			ConditionSubject.Surface,
+			ConditionSubject.Solid,
+			ConditionSubject.Reinforcement
 		};
 
 		public static readonly EntityDataTypes[] ConditionTypes_Static = {
@@ -2312,7 +2312,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					}
 					// GmREType subjects accept only curves whose element type has main type
 					// REType. Other geometry never reaches the later checks.
-					if (cond.SubjectType == ConditionSubject.GmREType) {
+					if (cond.SubjectType == ConditionSubject.Reinforcement) {
 						var gmCurve = gmObject as GmCurve;
 						if (gmCurve == null || gmCurve.ElementType == null || gmCurve.ElementType.ElementMainType != ElementMainType.REType) {
 							string message = string.Format(Analysis.CanAssignToREType, cond.ConditionType.GetName());
@@ -2332,14 +2332,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 							return false;
 						}
 					}
-					if (cond.SubjectType == ConditionSubject.GmPoints && gmObject.GmObjectType != GmObjectType.Point) {
+					if (cond.SubjectType == ConditionSubject.Point && gmObject.GmObjectType != GmObjectType.Point) {
 						string message = string.Format(Analysis.CanAssignOnlyToSelection, cond.ConditionType, gmObject.GmObjectType.ToString().ToLower());
 						MessageLoggingCenter.Instance.ErrorMessage(message);
 						return false;
 					}
 					// A curve subject also requires a GmSimpleCurve. Success returns here, so the
 					// surface and solid checks do not apply to curves.
-					if (cond.SubjectType == ConditionSubject.GmCurves) {
+					if (cond.SubjectType == ConditionSubject.Curve) {
 						if (gmObject.GmObjectType != GmObjectType.Curve) {
 							string message = string.Format(Analysis.CanAssignOnlyToSelection, cond.ConditionType, gmObject.GmObjectType.ToString().ToLower());
 							MessageLoggingCenter.Instance.ErrorMessage(message);
@@ -2353,12 +2353,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 						}
 						return true;
 					}
-					if (cond.SubjectType == ConditionSubject.GmSurfaces && gmObject.GmObjectType != GmObjectType.Surface) {
+					if (cond.SubjectType == ConditionSubject.Surface && gmObject.GmObjectType != GmObjectType.Surface) {
 						string message = string.Format(Analysis.CanAssignOnlyToSelection, cond.ConditionType, gmObject.GmObjectType.ToString().ToLower());
 						MessageLoggingCenter.Instance.ErrorMessage(message);
 						return false;
 					}
-					if (cond.SubjectType == ConditionSubject.GmSolids && gmObject.GmObjectType != GmObjectType.Solid) {
+					if (cond.SubjectType == ConditionSubject.Solid && gmObject.GmObjectType != GmObjectType.Solid) {
 						string message = string.Format(Analysis.CanAssignOnlyToSelection, cond.ConditionType, gmObject.GmObjectType.ToString().ToLower());
 						MessageLoggingCenter.Instance.ErrorMessage(message);
 						return false;
@@ -3022,7 +3022,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				if (temperature.TemperatureDifferentEndTime < temperature.TemperatureDifferentStartTime) {
 					// The severity is always Hard, whatever errorType was passed in. The start and
 					// end rules test the same inequality, so both fields are flagged together.
-					Validator.BuildMessages(ErrorType.Hard, string.Format(Validation.MustBeGreaterOrEqualFmt, Analysis.DifferentEndTime, Analysis.DifferentStartTime));
+					Validator.BuildMessages(ErrorType.Error, string.Format(Validation.MustBeGreaterOrEqualFmt, Analysis.DifferentEndTime, Analysis.DifferentStartTime));
 					return false;
 				}
 			}
@@ -3036,7 +3036,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				var temperature = cond as AmImportTemperature;
 				if (temperature.TemperatureDifferentEndTime < temperature.TemperatureDifferentStartTime) {
 					// Equal start and end times are accepted, since only End < Start fails.
-					Validator.BuildMessages(ErrorType.Hard, string.Format(Validation.MustBeGreaterOrEqualFmt, Analysis.DifferentEndTime, Analysis.DifferentStartTime));
+					Validator.BuildMessages(ErrorType.Error, string.Format(Validation.MustBeGreaterOrEqualFmt, Analysis.DifferentEndTime, Analysis.DifferentStartTime));
 					return false;
 				}
 			}
@@ -3139,52 +3139,52 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			var analysisType = PreProject.Instance.AnalysisType;
 			switch (analysisType) {
 				case AnalysisType.Static:
-					if (subject == ConditionSubject.GmPoints) {
+					if (subject == ConditionSubject.Point) {
 						listOfCondTypes = ConditionTypeFilterPointStatic;
-					} else if (subject == ConditionSubject.GmCurves) {
+					} else if (subject == ConditionSubject.Curve) {
 						listOfCondTypes = ConditionTypeFilterCurveStatic;
-					} else if (subject == ConditionSubject.GmSurfaces) {
+					} else if (subject == ConditionSubject.Surface) {
 						listOfCondTypes = ConditionTypeFilterSurfaceStatic;
-					} else if (subject == ConditionSubject.GmSolids) {
+					} else if (subject == ConditionSubject.Solid) {
 						listOfCondTypes = ConditionTypeFilterSolidStatic;
-					} else if (subject == ConditionSubject.GmREType) {
+					} else if (subject == ConditionSubject.Reinforcement) {
 						listOfCondTypes = ConditionTypeFilterReinforcementCDS;
 					}
 					break;
 				case AnalysisType.Dynamic:
-					if (subject == ConditionSubject.GmPoints) {
+					if (subject == ConditionSubject.Point) {
 						listOfCondTypes = ConditionTypeFilterPointDynamic;
-					} else if (subject == ConditionSubject.GmCurves) {
+					} else if (subject == ConditionSubject.Curve) {
 						listOfCondTypes = ConditionTypeFilterCurveDynamic;
-					} else if (subject == ConditionSubject.GmSurfaces) {
+					} else if (subject == ConditionSubject.Surface) {
 						listOfCondTypes = ConditionTypeFilterSurfaceDynamic;
-					} else if (subject == ConditionSubject.GmSolids) {
+					} else if (subject == ConditionSubject.Solid) {
 						listOfCondTypes = ConditionTypeFilterSolidDynamic;
-					} else if (subject == ConditionSubject.GmREType) {
+					} else if (subject == ConditionSubject.Reinforcement) {
 						listOfCondTypes = ConditionTypeFilterReinforcementCDS;
 					}
 					break;
 				case AnalysisType.Transport:
-					if (subject == ConditionSubject.GmPoints) {
+					if (subject == ConditionSubject.Point) {
 						listOfCondTypes = ConditionTypeFilterPointTransport;
-					} else if (subject == ConditionSubject.GmCurves) {
+					} else if (subject == ConditionSubject.Curve) {
 						listOfCondTypes = ConditionTypeFilterCurveTransport;
-					} else if (subject == ConditionSubject.GmSurfaces) {
+					} else if (subject == ConditionSubject.Surface) {
 						listOfCondTypes = ConditionTypeFilterSurfaceTransport;
-					} else if (subject == ConditionSubject.GmSolids) {
+					} else if (subject == ConditionSubject.Solid) {
 						listOfCondTypes = ConditionTypeFilterSolidTransport;
 					}
 					break;
 				case AnalysisType.Creep:
-					if (subject == ConditionSubject.GmPoints) {
+					if (subject == ConditionSubject.Point) {
 						listOfCondTypes = ConditionTypeFilterPointCreep;
-					} else if (subject == ConditionSubject.GmCurves) {
+					} else if (subject == ConditionSubject.Curve) {
 						listOfCondTypes = ConditionTypeFilterCurveCreep;
-					} else if (subject == ConditionSubject.GmSurfaces) {
+					} else if (subject == ConditionSubject.Surface) {
 						listOfCondTypes = ConditionTypeFilterSurfaceCreep;
-					} else if (subject == ConditionSubject.GmSolids) {
+					} else if (subject == ConditionSubject.Solid) {
 						listOfCondTypes = ConditionTypeFilterSolidCreep;
-					} else if (subject == ConditionSubject.GmREType) {
+					} else if (subject == ConditionSubject.Reinforcement) {
 						listOfCondTypes = ConditionTypeFilterReinforcementCDS;
 					}
 					break;
@@ -3194,12 +3194,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			// the contact, beam-to-solid, shell-to-solid, NormalStiffness and LoadMoment types are
 			// removed for every subject, and Weight is removed as well for surfaces.
 			if (PreProject.Instance.SpaceType == SpaceType.Atena3D) {
-				if (subject == ConditionSubject.GmCurves) {
+				if (subject == ConditionSubject.Curve) {
 					listOfCondTypes = listOfCondTypes.Except(ConditionTypesCurveFilter_3d).ToList();
 				}
 			} else {
 				listOfCondTypes = listOfCondTypes.Except(ConditionTypesFilter_2d_Axisymmetric).ToList();
-				if (subject == ConditionSubject.GmSurfaces) {
+				if (subject == ConditionSubject.Surface) {
 					listOfCondTypes = listOfCondTypes.Except(ConditionTypesSurfaceFilter_2d_Axisymmetric).ToList();
 				}
 			}

@@ -179,7 +179,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     sb.FormatInvariantAppend("{0} FUNCTION {1} ", Function1.FunctionType.GetInpName(), Function1.Id);
                 // User-defined subjects use the selection name as is; other subjects refer to the
                 // "_&T" variant of the selection.
-                var suffix = SubjectType == ConditionSubject.User ? "" : "_&T";
+                var suffix = SubjectType == ConditionSubject.Point ? "" : "_&T";
                 // The humidity is converted from default units as a PERCENT quantity for the
                 // solver. It is always constrained on dof 1.
                 sb.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}{1}\" dof 1 VALUE {2:" + pattern + "}", gmObject.SelectionName(CanAssignOnlyToSelection, true, false), suffix, UnitsConverter.ConvertToInp("PERCENT", DirichletHumidity));

@@ -239,7 +239,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 // Non-mechanical conditions use the selection name with "_&T" appended. Mechanical
                 // conditions use the plain name.
-                String selT = SubjectType == ConditionSubject.Mechanical ? "" : "_&T";
+                String selT = SubjectType == ConditionSubject.Point ? "" : "_&T";
                 // Degree of freedom 2 is fixed to the temperature change, converted as a
                 // temperature difference rather than an absolute temperature.
                 builder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}{1}\" dof 2 VALUE {2:" + valuesFormat + "}", assignedGeomety.SelectionName(CanAssignOnlyToSelection), selT, UnitsConverter.ConvertToInp("DELTA_UNIT_TEMPERATURE", DirichletTemperature));

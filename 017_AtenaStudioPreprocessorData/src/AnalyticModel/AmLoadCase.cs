@@ -767,7 +767,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         Name = "Spring LC",
                         IsLocked = true,
                         LoadType = LoadType.Spring,
-                        LoadCategory = LoadCategory.Other
+                        LoadCategory = LoadCategory.Undefined
                     };
                     DataCenter.Instance.AmLoadCases.Add(springLoadCase, enableUndo, commandStamp);
                 }
@@ -804,7 +804,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     Name = "Transport LC",
                     IsLocked = true,
                     LoadType = LoadType.Transport,
-                    LoadCategory = LoadCategory.Other
+                    LoadCategory = LoadCategory.Undefined
                 };
                 DataCenter.Instance.AmLoadCases.Add(newLoadCase, false, null);
                 // Only one direction of the change can apply per call: add when the analysis is

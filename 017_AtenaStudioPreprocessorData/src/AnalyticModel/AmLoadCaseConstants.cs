@@ -18,14 +18,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public static readonly Dictionary<string, object> DefaultValuesCDS = new Dictionary<string, object>()
         {
             { nameof(AmLoadCase.LoadType), LoadType.Temporary},
-            { nameof(AmLoadCase.LoadCategory), LoadCategory.Load},
+            { nameof(AmLoadCase.LoadCategory), LoadCategory.DeadLoad},
             { nameof(AmLoadCase.Multiplier), 1.0 }
         };
 
         public static readonly Dictionary<string, object> DefaultValuesT = new Dictionary<string, object>()
         {
             { nameof(AmLoadCase.LoadType), LoadType.Driving},
-            { nameof(AmLoadCase.LoadCategory), LoadCategory.Traffic},
+            { nameof(AmLoadCase.LoadCategory), LoadCategory.LiveLoad},
             { nameof(AmLoadCase.Multiplier), 1.0 }
         };
 
@@ -146,22 +146,22 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         private readonly static List<int> LoadCategoriesFilterCDS = new List<int>()
         {
-            (int)LoadCategory.Load,
+            (int)LoadCategory.DeadLoad,
             (int)LoadCategory.Wind,
             (int)LoadCategory.Snow,
-            (int)LoadCategory.Temp,
-            (int)LoadCategory.Sheild,
-            (int)LoadCategory.Acc,
-            (int)LoadCategory.Seism,
-            (int)LoadCategory.Traffic,
-            (int)LoadCategory.Prestress,
-            (int)LoadCategory.Other,
+            (int)LoadCategory.Temperature,
+            (int)LoadCategory.Undefined,
+            (int)LoadCategory.Settlement,
+            (int)LoadCategory.Earthquake,
+            (int)LoadCategory.LiveLoad,
+            (int)LoadCategory.Prestressing,
+            (int)LoadCategory.Undefined,
         };
 
         private readonly static List<int> LoadCategoriesFilterT = new List<int>()
         {
-            (int)LoadCategory.Traffic,
-            (int)LoadCategory.Other
+            (int)LoadCategory.LiveLoad,
+            (int)LoadCategory.Undefined
         };
 
         public static List<int> LoadCategoriesFilterCreep =>
@@ -197,27 +197,27 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         public static readonly Dictionary<LoadType, LoadCategory> TypeToCategory = new Dictionary<LoadType, LoadCategory>()
         {
-            {LoadType.Temporary, LoadCategory.Load },
-            {LoadType.Permanent, LoadCategory.Load },
-            {LoadType.Forced, LoadCategory.Other },
+            {LoadType.Temporary, LoadCategory.DeadLoad },
+            {LoadType.Permanent, LoadCategory.DeadLoad },
+            {LoadType.Forced, LoadCategory.Undefined },
             {LoadType.Additional, LoadCategory.Wind },
-            {LoadType.Longitudinal, LoadCategory.Other },
-            {LoadType.Driving, LoadCategory.Traffic },
-            {LoadType.Braking, LoadCategory.Other },
-            {LoadType.Dynamic, LoadCategory.Temp },
-            {LoadType.Temperature, LoadCategory.Other },
-            {LoadType.Gust, LoadCategory.Other },
-            {LoadType.Flow, LoadCategory.Traffic },
-            {LoadType.Differential, LoadCategory.Acc },
-            {LoadType.TimeDepFunction, LoadCategory.Seism },
-            {LoadType.Creep, LoadCategory.Other }
+            {LoadType.Longitudinal, LoadCategory.Undefined },
+            {LoadType.Driving, LoadCategory.LiveLoad },
+            {LoadType.Braking, LoadCategory.Undefined },
+            {LoadType.Dynamic, LoadCategory.Temperature },
+            {LoadType.Temperature, LoadCategory.Undefined },
+            {LoadType.Gust, LoadCategory.Undefined },
+            {LoadType.Flow, LoadCategory.LiveLoad },
+            {LoadType.Differential, LoadCategory.Settlement },
+            {LoadType.TimeDepFunction, LoadCategory.Earthquake },
+            {LoadType.Creep, LoadCategory.Undefined }
         };
 
         public static LoadCategory SuggestedCategory(LoadType type)
         {
             if (TypeToCategory.ContainsKey(type))
                 return TypeToCategory[type];
-            return LoadCategory.Other;
+            return LoadCategory.Undefined;
         }
 
         /// <summary>

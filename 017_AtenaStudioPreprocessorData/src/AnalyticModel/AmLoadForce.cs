@@ -548,11 +548,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 string unitBase = FXUnit.Split('^')[0];
-                if (SubjectType == ConditionSubject.Line)
+                if (SubjectType == ConditionSubject.Curve)
                 {
                     return unitBase + "^2";
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     return unitBase + "^3";
                 }
@@ -568,11 +568,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 string unitBase = FYUnit.Split('^')[0];
-                if (SubjectType == ConditionSubject.Line)
+                if (SubjectType == ConditionSubject.Curve)
                 {
                     return unitBase + "^2";
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     return unitBase + "^3";
                 }
@@ -588,11 +588,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 string unitBase = FZUnit.Split('^')[0];
-                if (SubjectType == ConditionSubject.Line)
+                if (SubjectType == ConditionSubject.Curve)
                 {
                     return unitBase + "^2";
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     return unitBase + "^3";
                 }
@@ -630,7 +630,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     return "FORCE";
                 }
-                else if (SubjectType == ConditionSubject.Line)
+                else if (SubjectType == ConditionSubject.Curve)
                 {
                     return "LINEFORCE";
                 }
@@ -758,12 +758,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 this.SetDefaultValues(
                     AmConditionConstants.DefaultValuesLoadForcePoint);
             }
-            else if (SubjectType == ConditionSubject.Line)
+            else if (SubjectType == ConditionSubject.Curve)
             {
                 this.SetDefaultValues(
                     AmConditionConstants.DefaultValuesLoadForceCurve);
             }
-            else if (SubjectType == ConditionSubject.Face)
+            else if (SubjectType == ConditionSubject.Surface)
             {
                 this.SetDefaultValues(
                     AmConditionConstants.DefaultValuesLoadForceSurface);
@@ -815,7 +815,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             UnitsConverter.ConvertToInp("FORCE", ForceZ));
                     }
                 }
-                else if (SubjectType == ConditionSubject.Line)
+                else if (SubjectType == ConditionSubject.Curve)
                 {
                     // A line load is attached to the first element type found, searching first the
                     // solids of the parent surfaces, then the parent surfaces, and then the curve
@@ -849,7 +849,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         }
                     }
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     // Face loads are written only for surface geometry. Any other assigned object
                     // type produces no output.
@@ -913,7 +913,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 // Vector-based loads are written for line and face subjects only. Any subject
                 // other than Line is treated as a surface force.
-                string dependencyValue = (SubjectType == ConditionSubject.Line) ?
+                string dependencyValue = (SubjectType == ConditionSubject.Curve) ?
                     "LINEFORCE" : "SURFACEFORCE";
                 if (ActivateForceX)
                 {

@@ -220,7 +220,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // The general defaults are applied first. When the subject is Element, the surface
             // defaults are applied next and override any values both sets share.
             this.SetDefaultValues(AmConditionConstants.DefaultValuesLoadForceUniversally);
-            if(SubjectType == ConditionSubject.Element)
+            if(SubjectType == ConditionSubject.Surface)
             {
                 this.SetDefaultValues(AmConditionConstants.DefaultValuesLoadForceUniversallySurface);
 

@@ -314,7 +314,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 // Lines are produced only for vertex subjects. Any other subject type contributes
                 // only the header.
-                if (SubjectType == ConditionSubject.Vertex)
+                if (SubjectType == ConditionSubject.Point)
                 {
                     // A zero value writes no line. dof 1, 2 and 3 correspond to X, Y and Z.
                     if (LumpedMassX != default)

@@ -210,7 +210,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // selection name uses that group value plus one. For example, a curve mapped to 4
             // gives "$N$BR5". When the curve has no mapping, an error is logged and the rest of
             // the command is still written.
-            if (this.SubjectType == MonitorSubject.EmbeddedPoint)
+            if (this.SubjectType == MonitorSubject.Reinforcement)
             {
                 if (ElementType.ElementGroupCurveDictionary.TryGetValue(geometry.Id, out int bar))
                 {
@@ -304,7 +304,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // For each object, the selection name is chosen by the same rules as in
                 // WriteInpString. Nearest IP/node handling is not applied here, so no macro joints
                 // are generated for multi-object monitors.
-                if (this.SubjectType == MonitorSubject.EmbeddedPoint)
+                if (this.SubjectType == MonitorSubject.Reinforcement)
                 {
                     if (ElementType.ElementGroupCurveDictionary.TryGetValue(geometry.Id, out int bar))
                     {
@@ -1302,7 +1302,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 case MonitorSubject.Curve:
                 // An embedded point is stored on a curve, so it is resolved against the curves.
-                case MonitorSubject.EmbeddedPoint:
+                case MonitorSubject.Reinforcement:
                         if (FindHelper.TryFindEntities(this._geometryLinkId, DataCenter.Instance.GmCurves, out List<GmCurve> curves))
                                 {
                             this._assignedGeometry = curves.Where(p => AmMonitorConstants.GeometryAssignPredicate(p)).OfType<GmObject>().ToList();
@@ -1327,7 +1327,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             break;
 
                         // Selection subjects have no geometry to resolve; the list stays empty.
-                        case MonitorSubject.Selection:
+                        case MonitorSubject.None:
                             break;
                     }
 

@@ -216,9 +216,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// <summary>
 		/// 2D and axisymmetric offer the same subjects; only 3D adds Solid.
 		/// </summary>
-		public static readonly MonitorSubject[] MonitorSubjects_2d = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Element_edge, MonitorSubject.Surface, MonitorSubject.Reinf_element };
-		public static readonly MonitorSubject[] MonitorSubjects_Axisymmetric = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Element_edge, MonitorSubject.Surface, MonitorSubject.Reinf_element };
-		public static readonly MonitorSubject[] MonitorSubjects_3d = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Element_edge, MonitorSubject.Surface, MonitorSubject.Solid, MonitorSubject.Reinf_element };
+		public static readonly MonitorSubject[] MonitorSubjects_2d = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Curve, MonitorSubject.Surface, MonitorSubject.Reinforcement };
+		public static readonly MonitorSubject[] MonitorSubjects_Axisymmetric = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Curve, MonitorSubject.Surface, MonitorSubject.Reinforcement };
+		public static readonly MonitorSubject[] MonitorSubjects_3d = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Curve, MonitorSubject.Surface, MonitorSubject.Solid, MonitorSubject.Reinforcement };
 
 
 		/// <summary>
@@ -303,7 +303,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 					// Each subject is checked on its own; a subject with no branch here accepts
 					// any geometry that passed the selection check.
-					if (monitor.SubjectType == MonitorSubject.Element_edge)
+					if (monitor.SubjectType == MonitorSubject.Curve)
 					{
 						if (!(geometryObject is GmSimpleCurve))
 						{
@@ -351,7 +351,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 						}
 					}
 
-					if (monitor.SubjectType == MonitorSubject.Reinf_element)
+					if (monitor.SubjectType == MonitorSubject.Reinforcement)
 					{
 						// Only curves are checked here: a curve must carry an REType, while
 						// points, surfaces and solids pass this branch unchecked.

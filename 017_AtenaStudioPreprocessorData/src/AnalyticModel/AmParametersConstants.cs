@@ -213,7 +213,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         private static readonly HashSet<RuleRecord> MainCriteriaCommon = new HashSet<RuleRecord>
         {
-            Rule.Record(ErrorType.Recommendation, Rule<double>.LeftOpenInterval(0, RealMax)),
+            Rule.Record(ErrorType.Warning, Rule<double>.LeftOpenInterval(0, RealMax)),
             Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(0.001, 0.01))
         };
 
@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         private static readonly HashSet<RuleRecord> StepCriteriaCommon = new HashSet<RuleRecord>
         {
-            Rule.Record(ErrorType.Recommendation, Rule<double>.ClosedInterval(0.001, RealMax, isUseCustomBreakCriteria)),
+            Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(0.001, RealMax, isUseCustomBreakCriteria)),
             Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(1, 10000, isUseCustomBreakCriteria))
         };
 
@@ -233,7 +233,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         private static readonly HashSet<RuleRecord> IterCriteriaCommon = new HashSet<RuleRecord>
         {
-            Rule.Record(ErrorType.Recommendation, Rule<double>.ClosedInterval(0.001, RealMax, isUseCustomBreakCriteria)),
+            Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(0.001, RealMax, isUseCustomBreakCriteria)),
             Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(1, 100000, isUseCustomBreakCriteria))
         };
 
@@ -248,7 +248,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "ExtendAccuracyFactor",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.ClosedInterval(1, 10000)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(1, 10000)),
                     Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(1, 10))
                 }
             },
@@ -256,7 +256,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "PardisoRequiredAccuracy", 
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.ClosedInterval(0, 1)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(0, 1)),
                     Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(0, 1e-3))
                 }
             },
@@ -264,7 +264,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "IterationLimit",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<int>.ClosedInterval(1, 100000)),
+                    Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(1, 100000)),
                     Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(10, 300))
                 }
             },
@@ -272,7 +272,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "SolverIterationLimit",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<int>.ClosedInterval(1, 100000000)),
+                    Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(1, 100000000)),
                     Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(10, 1000000))
                 }
             },
@@ -280,7 +280,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "NegligibleSizeRelative", 
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.OpenInterval(0, 1, isNegligibleSizeRelative)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.OpenInterval(0, 1, isNegligibleSizeRelative)),
                     Rule.Record(ErrorType.Warning, Rule<double>.OpenInterval(0, 0.01, isNegligibleSizeRelative))
                 }
             },
@@ -288,7 +288,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "NegligibleSizeAbsolute", 
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.OpenInterval(0, 1000, isNegligibleSizeAbsolute)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.OpenInterval(0, 1000, isNegligibleSizeAbsolute)),
                     Rule.Record(ErrorType.Warning, Rule<double>.OpenInterval(0, 1, isNegligibleSizeAbsolute))
                 }
             },
@@ -299,7 +299,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "LineSearchIterationLimit",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<int>.ClosedInterval(1, 10000, isUseLineSearch)),
+                    Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(1, 10000, isUseLineSearch)),
                     Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(2, 10, isUseLineSearch))
                 }
             },
@@ -307,7 +307,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "UnbalancedEnergyLimit",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.OpenInterval(0, 1, isUseLineSearch)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.OpenInterval(0, 1, isUseLineSearch)),
                     Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(0.5, 0.9, isUseLineSearch))
                 }
             },
@@ -315,7 +315,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "MinimumEta", 
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.ClosedInterval(0, 1000, isUseLineSearch)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(0, 1000, isUseLineSearch)),
                     Rule.Record(ErrorType.Warning, Rule<double>.LeftOpenInterval(0, 5, isUseLineSearch))
                 } 
             },
@@ -323,7 +323,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "MaximumEta",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.LeftOpenInterval(0, 100000, isUseLineSearch)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.LeftOpenInterval(0, 100000, isUseLineSearch)),
                     Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(0.5, 20, isUseLineSearch))
                 }
             },
@@ -331,7 +331,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "BestIterationSearchRange",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<int>.ClosedInterval(0, 10000, isUseIterationWithLowestError)),
+                    Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(0, 10000, isUseIterationWithLowestError)),
                     Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(5, 20, isUseIterationWithLowestError))
                 }
             },
@@ -355,7 +355,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "ConvergenceMainCriteria_4",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.LeftOpenInterval(0, RealMax)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.LeftOpenInterval(0, RealMax)),
                     Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(1e-6, 1e-4))
                 }
             },
@@ -363,7 +363,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "StepLoadReductionAllowance",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<int>.ClosedInterval(0, 100, isRepeatNoConvergedStep)),
+                    Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(0, 100, isRepeatNoConvergedStep)),
                     Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(0, 10, isRepeatNoConvergedStep))
                 }
             },
@@ -371,7 +371,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "ReduceStepLoadCoeff",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.OpenInterval(0, 1, isRepeatNoConvergedStep))
+                    Rule.Record(ErrorType.Warning, Rule<double>.OpenInterval(0, 1, isRepeatNoConvergedStep))
                 }
             }
         };
@@ -386,14 +386,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "LoadDisplacementRatio",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.OpenInterval(0, 1, isArcLengthMethod))
+                    Rule.Record(ErrorType.Warning, Rule<double>.OpenInterval(0, 1, isArcLengthMethod))
                 }
             },
             {
                 "ReferenceNumberOfIterations",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<int>.ClosedInterval(1, 10000, isArcLengthMethod)),
+                    Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(1, 10000, isArcLengthMethod)),
                     Rule.Record(ErrorType.Warning, Rule<int>.ClosedInterval(2, 100, isArcLengthMethod))
                 }
             },
@@ -401,21 +401,21 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "StepLength",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<double>.OpenInterval(0, RealMax, isArcLengthMethod))
+                    Rule.Record(ErrorType.Warning, Rule<double>.OpenInterval(0, RealMax, isArcLengthMethod))
                 }
             },
             {
                 "StepLengthOnceNode",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, Rule<int>.LeftOpenInterval(0, IntMax))
+                    Rule.Record(ErrorType.Warning, Rule<int>.LeftOpenInterval(0, IntMax))
                 }
             },
             {
                 "StepLengthOnceMultiplier",
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Recommendation, 
+                    Rule.Record(ErrorType.Warning, 
                     Rule<double>.DistinctIntervals(Interval<double>.RightOpen(Double.MinValue, 0), Interval<double>.LeftOpen(0, Double.MaxValue)))
                 }
             }

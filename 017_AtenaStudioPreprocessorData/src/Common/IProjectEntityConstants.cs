@@ -29,10 +29,10 @@ namespace AtenaStudio.Preprocessor.Data.Common {
             {nameof(IProjectEntity.Name),
                 new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Blocking, Rule.Required()),
-                    Rule.Record(ErrorType.Blocking, Rule.MethodCall(UniqueName)),
-                    Rule.Record(ErrorType.Blocking, Rule.LengthMax(NameLengthMax)),
-                    Rule.Record(ErrorType.NonBlocking, Rule.LengthRange(NameLengthMinSuggested, NameLengthMaxSuggested))
+                    Rule.Record(ErrorType.Error, Rule.Required()),
+                    Rule.Record(ErrorType.Error, Rule.MethodCall(UniqueName)),
+                    Rule.Record(ErrorType.Error, Rule.LengthMax(NameLengthMax)),
+                    Rule.Record(ErrorType.Warning, Rule.LengthRange(NameLengthMinSuggested, NameLengthMaxSuggested))
                 }
             }
         };

@@ -396,7 +396,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
             // Conditions whose subject is a parent curve are the kind meant for reinforcement, so
             // a curve carrying one cannot become a surface edge.
-            if (curve.AmConditions.Any(ac => ac.SubjectType == ConditionSubject.AmGmParentCurve))
+            if (curve.AmConditions.Any(ac => ac.SubjectType == ConditionSubject.Curve))
             {
                 string msg = string.Format("Curve {0} cannot be used as a surface edge, because it has assigned a boundary condition assignable only on reinforcements.", e.Id);
                 MessageLoggingCenter.Instance.ErrorMessage(msg);

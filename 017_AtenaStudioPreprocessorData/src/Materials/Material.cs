@@ -379,12 +379,12 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 
 		public override IEnumerable<string> Warnings
 		{
-			get { return getAllWarningsOrErrors(ErrorType.WARNING); }
+			get { return getAllWarningsOrErrors(ErrorType.Warning); }
 		}
 
 		public override IEnumerable<string> Errors
 		{
-			get { return getAllWarningsOrErrors(ErrorType.ERROR); }
+			get { return getAllWarningsOrErrors(ErrorType.Error); }
 		}
 
 		public MaterialType Type
@@ -1030,7 +1030,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 		{
 			// all errors of this object plus all invalid link objects
 			var all = new List<string>();
-			if (errorType == ErrorType.WARNING)
+			if (errorType == ErrorType.Warning)
 			{
 				all.AddRange(base.Warnings);
 			}
@@ -1043,19 +1043,19 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 			{
 				// Both warnings and errors are passed on as WARNING responses. The errorType
 				// argument only selects which parameters are collected.
-				all.AddRange(TemplateParameter<Material>.GetErrorResponse(invalidGenParams, ErrorType.WARNING));
+				all.AddRange(TemplateParameter<Material>.GetErrorResponse(invalidGenParams, ErrorType.Warning));
 			}
 			var invalidParams = GetInvalidParameters(errorType);
 			if (invalidParams.Count() > 0)
 			{
-				all.AddRange(TemplateParameter<Material>.GetErrorResponse(invalidParams, ErrorType.WARNING));
+				all.AddRange(TemplateParameter<Material>.GetErrorResponse(invalidParams, ErrorType.Warning));
 			}
 			var invalidSubGeneratorParameters = getInvalidSubGeneratorParameters(errorType);
 			if (invalidSubGeneratorParameters.Count > 0)
 			{
 				foreach (var subGenParamsInfo in invalidSubGeneratorParameters)
 				{
-					all.AddRange(TemplateParameter<Material>.GetErrorResponse(subGenParamsInfo.Value, ErrorType.WARNING));
+					all.AddRange(TemplateParameter<Material>.GetErrorResponse(subGenParamsInfo.Value, ErrorType.Warning));
 				}
 			}
 			return all;
@@ -1067,7 +1067,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 			// TabSections must hold a key for every parameter's TabSection, or the indexer throws.
 			var invalidParams = Parameters.Values.Where(p => p.Visibility == Visibility.Visible && TabSections[p.TabSection].Visibility == Visibility.Visible);
 
-			if (errorType == ErrorType.WARNING)
+			if (errorType == ErrorType.Warning)
 			{
 				// Warnings are parameters that are valid but break their standard range. Errors
 				// are parameters that are invalid outright, so no parameter is counted as both.
@@ -1083,7 +1083,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 		{
 			var invalidGenParams = Generator.Parameters.Values.Where(p => p.Visibility == Visibility.Visible && Generator.TabSections[p.TabSection].Visibility == Visibility.Visible);
 
-			if (errorType == ErrorType.WARNING)
+			if (errorType == ErrorType.Warning)
 			{
 				return invalidGenParams.Where(p => !p.IsStandardValid && p.IsValid);
 			}
@@ -1106,7 +1106,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 				var invalidParams = subGenerator.Parameters.Values.Where(p => p.Visibility == Visibility.Visible && subGenerator.TabSections[p.TabSection].Visibility == Visibility.Visible);
 
 				IEnumerable<TemplateParameter<Material>> resultParams;
-				if (errorType == ErrorType.WARNING)
+				if (errorType == ErrorType.Warning)
 				{
 					resultParams = invalidParams.Where(p => !p.IsStandardValid && p.IsValid);
 				}
@@ -1133,9 +1133,9 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 			ActiveState.ValidatedObject = null;
 			// The base result counts only when no visible parameter of the material, its generator
 			// or any subgenerator has an error. Otherwise the whole material is invalid.
-			if (GetInvalidParameters(ErrorType.ERROR).Count() == 0 &&
-				getInvalidSubGeneratorParameters(ErrorType.ERROR).Count == 0 &&
-				getInvalidGeneratorParameters(ErrorType.ERROR).Count() == 0
+			if (GetInvalidParameters(ErrorType.Error).Count() == 0 &&
+				getInvalidSubGeneratorParameters(ErrorType.Error).Count == 0 &&
+				getInvalidGeneratorParameters(ErrorType.Error).Count() == 0
 			)
 				return isValid;
 			return false;

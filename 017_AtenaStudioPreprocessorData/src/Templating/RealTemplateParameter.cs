@@ -399,7 +399,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 				// valid.
 				if (GridValues == null)
 				{
-					return Validator.IsContained(limitRangesRule, ConvertedValue, ErrorType.Limit, 1, Unit);
+					return Validator.IsContained(limitRangesRule, ConvertedValue, ErrorType.Error, 1, Unit);
 				}
 
 				bool result = true;
@@ -409,7 +409,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 					{
 						// The && short-circuits, so checking stops at the first value outside the
 						// ranges.
-						result = result && Validator.IsContained(limitRangesRule, val, ErrorType.Limit, 1, Unit);
+						result = result && Validator.IsContained(limitRangesRule, val, ErrorType.Error, 1, Unit);
 					}
 				}
 
@@ -436,7 +436,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
 				if (GridValues == null)
 				{
-					return Validator.IsContained(standardRangesRule, ConvertedValue, ErrorType.Standard, 1, Unit);
+					return Validator.IsContained(standardRangesRule, ConvertedValue, ErrorType.Warning, 1, Unit);
 				}
 
 				bool result = true;
@@ -444,7 +444,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 				{
 					foreach (double val in ConvertedValues)
 					{
-						result = result && Validator.IsContained(standardRangesRule, val, ErrorType.Standard, 1, Unit);
+						result = result && Validator.IsContained(standardRangesRule, val, ErrorType.Warning, 1, Unit);
 					}
 				}
 
@@ -561,7 +561,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 			// The whole converted array is rebuilt for each index checked.
 			double tmpValue = ConvertedValues[index];
 
-			return Validator.IsContained(limitRangesRule, tmpValue, ErrorType.Limit, 1, Unit);
+			return Validator.IsContained(limitRangesRule, tmpValue, ErrorType.Error, 1, Unit);
 		}
 
 		/// <summary>
@@ -580,7 +580,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
 			double tmpValue = ConvertedValues[index];
 
-			return Validator.IsContained(standardRangesRule, tmpValue, ErrorType.Standard, 1, Unit);
+			return Validator.IsContained(standardRangesRule, tmpValue, ErrorType.Warning, 1, Unit);
 		}
 
 		/// <summary>

@@ -150,7 +150,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 if (Rule == null)
                     return true;
 
-                return Rule.Call(ErrorType.StandardError, this);
+                return Rule.Call(ErrorType.Warning, this);
             }
         }
 
