@@ -1577,35 +1577,35 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 		public static readonly List<int> CoordinateSystemFilterCurve2D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedIn2D
+			(int)BcCoordinateSystem.GlobalLinear
 		};
 
 		public static readonly List<int> CoordinateSystemFilterSurface3D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedInFunction,
-			(int)BcCoordinateSystem.ReferencedIn3D
+			(int)BcCoordinateSystem.GlobalConstant,
+			(int)BcCoordinateSystem.LocalLinear
 		};
 
 		public static readonly List<int> CoordinateSystemFilterConstraint3D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedInFunction,
-			(int)BcCoordinateSystem.ReferencedIn1D,
-			(int)BcCoordinateSystem.ReferencedIn2D,
-			(int)BcCoordinateSystem.ReferencedIn3D
+			(int)BcCoordinateSystem.GlobalConstant,
+			(int)BcCoordinateSystem.Local,
+			(int)BcCoordinateSystem.GlobalLinear,
+			(int)BcCoordinateSystem.LocalLinear
 		};
 
 		public static readonly List<int> CoordinateSystemFilterConstraint2D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedInFunction,
-			(int)BcCoordinateSystem.ReferencedIn1D,
-			(int)BcCoordinateSystem.ReferencedIn2D
+			(int)BcCoordinateSystem.GlobalConstant,
+			(int)BcCoordinateSystem.Local,
+			(int)BcCoordinateSystem.GlobalLinear
 		};
 
 		public static readonly List<int> CoordinateSystemFilterLoadForce = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedIn1D,
-			(int)BcCoordinateSystem.ReferencedIn2D,
-			(int)BcCoordinateSystem.ReferencedIn3D
+			(int)BcCoordinateSystem.Local,
+			(int)BcCoordinateSystem.GlobalLinear,
+			(int)BcCoordinateSystem.LocalLinear
 		};
 
 		// Filtr for available types
@@ -2828,7 +2828,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
 			// The object is cast to AmLoadForce. The RulesForcesForNATM entries reuse this rule,
 			// so it depends on what ActiveState.ValidatedObject holds at that time.
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn2D || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn3D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.GlobalLinear || loadForce.CoordinateSystem == BcCoordinateSystem.LocalLinear) {
 				if (loadForce.ActivateForceX && loadForce.F1XCoefficient == 0 && loadForce.F2XCoefficient == 0 && loadForce.F3XCoefficient == 0 &&
 				    loadForce.ForceX == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
@@ -2839,15 +2839,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		}
 
 		/// <summary>
-		/// In the Global, function and 1D referenced systems only ForceX is checked. In the
+		/// In the Global, GlobalConstant and Local systems only ForceX is checked. In the
 		/// remaining systems ForceX fails only when the F1 to F3 coefficients are zero as well. For
-		/// example, ForceX = 0 with F2XCoefficient = 3 passes in ReferencedIn3D but would fail in
+		/// example, ForceX = 0 with F2XCoefficient = 3 passes in LocalLinear but would fail in
 		/// Global.
 		/// </summary>
 		private static bool validateLoadForceX(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedInFunction || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn1D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.GlobalConstant || loadForce.CoordinateSystem == BcCoordinateSystem.Local) {
 				if (loadForce.ActivateForceX && loadForce.ForceX == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
 					return false;
@@ -2868,7 +2868,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		private static bool validateLoadForceYCoeff(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn2D || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn3D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.GlobalLinear || loadForce.CoordinateSystem == BcCoordinateSystem.LocalLinear) {
 				if (loadForce.ActivateForceY && loadForce.F1YCoefficient == 0 && loadForce.F2YCoefficient == 0 && loadForce.F3YCoefficient == 0 &&
 				    loadForce.ForceY == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
@@ -2884,7 +2884,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		private static bool validateLoadForceY(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedInFunction || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn1D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.GlobalConstant || loadForce.CoordinateSystem == BcCoordinateSystem.Local) {
 				if (loadForce.ActivateForceY && loadForce.ForceY == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
 					return false;
@@ -2905,7 +2905,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		private static bool validateLoadForceZCoeff(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn2D || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn3D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.GlobalLinear || loadForce.CoordinateSystem == BcCoordinateSystem.LocalLinear) {
 				if (loadForce.ActivateForceZ && loadForce.F1ZCoefficient == 0 && loadForce.F2ZCoefficient == 0 && loadForce.F3ZCoefficient == 0 &&
 				    loadForce.ForceZ == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
@@ -2921,7 +2921,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		private static bool validateLoadForceZ(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedInFunction || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn1D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.GlobalConstant || loadForce.CoordinateSystem == BcCoordinateSystem.Local) {
 				if (loadForce.ActivateForceZ && loadForce.ForceZ == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
 					return false;

@@ -301,7 +301,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 // Separate direction symbols are shown only for the Cartesian system.
-                return CoordinateSystem == BcCoordinateSystem.Cartesian;
+                return CoordinateSystem == BcCoordinateSystem.Global;
             }
         }
 
@@ -312,7 +312,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             get
             {
-                if (CoordinateSystem == BcCoordinateSystem.Cartesian)
+                if (CoordinateSystem == BcCoordinateSystem.Global)
                 {
                     // Example: X and Z active gives "Cartesian: X, Z". When Z is off, the trailing
                     // ", " is removed by Trim followed by TrimEnd.
@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         ((assignedGeometryElement.AmSelection == null) || !CanAssignOnlyToSelection))
                         extraTdataString = "_&T";
 
-                    if (CoordinateSystem == BcCoordinateSystem.Cartesian)
+                    if (CoordinateSystem == BcCoordinateSystem.Global)
                     {
                         // Selection operation __SELECTION__ is allowed only when selecting points
                         // in any other selection, the operations "FROMPOINTS" and "TOPOINTS" are allowed
@@ -431,7 +431,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 extraTdataString);
                         }
                     }
-                    else if (CoordinateSystem == BcCoordinateSystem.InclinedPlaneBC)
+                    else if (CoordinateSystem == BcCoordinateSystem.InclinedPlane)
                     {
                         // Selection operation __SELECTION__ is allowed only when selecting points
                         // in any other selection, the operations "FROMPOINTS" and "TOPOINTS" are allowed
@@ -503,7 +503,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 extraTdataString);
                         }
                     }
-                    else if (CoordinateSystem == BcCoordinateSystem.InclinedLineBC)
+                    else if (CoordinateSystem == BcCoordinateSystem.InclinedLine)
                     {
                         // Selection operation __SELECTION__ is allowed only when selecting points
                         // in any other selection, the operations "FROMPOINTS" and "TOPOINTS" are allowed

@@ -701,7 +701,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     " " + ConvertHelper.ReplacePowerOfBySpecialChar(FZUnit);
 
                 if (CoordinateSystem == BcCoordinateSystem.Global ||
-                    CoordinateSystem == BcCoordinateSystem.Structure ||
+                    CoordinateSystem == BcCoordinateSystem.Global ||
                     CoordinateSystem == BcCoordinateSystem.Local ||
                     CoordinateSystem == BcCoordinateSystem.Projection)
                 {
@@ -713,8 +713,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         (ActivateForceZ ? "Z=" + parameterZ : string.Empty)).Trim().
                         TrimEnd(',');
                 }
-                else if (CoordinateSystem == BcCoordinateSystem.Vector ||
-                    CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                else if (CoordinateSystem == BcCoordinateSystem.GlobalLinear ||
+                    CoordinateSystem == BcCoordinateSystem.LocalLinear)
                 {
                     // Vector systems list only the active axes, because their values vary over the
                     // geometry.
@@ -901,8 +901,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // Vector coordinate systems need a separate command per axis, because each axis
             // carries its own linear field with a constant and coefficients. VALUE X 1.0 then
             // selects the direction with a unit factor.
-            if (CoordinateSystem == BcCoordinateSystem.VectorProjection ||
-                CoordinateSystem == BcCoordinateSystem.Vector)
+            if (CoordinateSystem == BcCoordinateSystem.LocalLinear ||
+                CoordinateSystem == BcCoordinateSystem.GlobalLinear)
             {
                 // The factor is the conversion of 1 per CoordinateUnits into the base system. It
                 // rescales the coefficients, which are per unit length of coordinate, to solver
@@ -950,7 +950,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     // The reference vector is written only for VectorProjection in full 3D.
                     if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
-                        CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                        CoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
                             , VectorV1.X, VectorV1.Y, VectorV1.Z);
@@ -986,7 +986,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                      topologicObjectType, edgeNoDuplicates);
 
                     if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
-                        CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                        CoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
                             , VectorV1.X, VectorV1.Y, VectorV1.Z);
@@ -1022,7 +1022,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                      topologicObjectType, edgeNoDuplicates);
 
                     if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
-                        CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                        CoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
                             , VectorV1.X, VectorV1.Y, VectorV1.Z);

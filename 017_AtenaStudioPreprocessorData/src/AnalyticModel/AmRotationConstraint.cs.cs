@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             // Only global axes draw one symbol per active axis. The inclined modes are not tied to
             // those axes.
-            get { return CoordinateSystem == BcCoordinateSystem.GCS; }
+            get { return CoordinateSystem == BcCoordinateSystem.Global; }
         }
 
         #endregion Properties
@@ -240,7 +240,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 // Example: with X and Z active the summary reads "GCS: X, Z". The trailing comma
                 // and space are trimmed. With none active it reads "GCS:".
-                if (CoordinateSystem == BcCoordinateSystem.GCS)
+                if (CoordinateSystem == BcCoordinateSystem.Global)
                     return $"{CoordinateSystem}: {(ActivateRotationConstraintX ? "X, " : string.Empty)}{(ActivateRotationConstraintY ? "Y, " : string.Empty)}{(ActivateRotationConstraintZ ? "Z," : string.Empty)}".Trim().TrimEnd(',');
                 else
                     return CoordinateSystem.ToString();
@@ -305,7 +305,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         }
                     }
 
-                    if (CoordinateSystem == BcCoordinateSystem.GCS)
+                    if (CoordinateSystem == BcCoordinateSystem.Global)
                     {
                         #region GCS,
 
