@@ -41,7 +41,7 @@ namespace AtenaStudio.Preprocessor.Data
                 case ConditionType.Weight:
                     return new AmWeight(subject);
 
-                case ConditionType.Fixed:
+                case ConditionType.FixedContact:
                     return new AmFixedContact(subject);
 
                 case ConditionType.Fixed1dBeamToSolid:

@@ -750,14 +750,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 return NamesHelper.GetSuitableName(contactNameMaster + contactType,
                 DataCenter.Instance.AmConditions.Where(c => c != this).Select(c => c.Name));
             }
-            else if (ConditionType == ConditionType.FixedContact1dBeamToSolid)
+            else if (ConditionType == ConditionType.Fixed1dBeamToSolid)
             {
                 string contactName = (this as AmFixed1dBeamToSolid).ContactName != null ? (this as AmFixed1dBeamToSolid).ContactName : "Contact#";
                 string contactType = (this as AmFixed1dBeamToSolid).SolidCondition ? " M" : "   / S"; //in CalcServer: slave(isSolidCondition=false) | master (isSolidCondition=true)
                 return NamesHelper.GetSuitableName(contactName + contactType,
                 DataCenter.Instance.AmConditions.Where(c => c != this).Select(c => c.Name));
             }
-            else if (ConditionType == ConditionType.FixedContact2dShellToSolid)
+            else if (ConditionType == ConditionType.Fixed2dShellToSolid)
             {
                 string contactName = (this as AmFixed2dShellToSolid).ContactName != null ? (this as AmFixed2dShellToSolid).ContactName : "Contact#";
                 string contactType = (this as AmFixed2dShellToSolid).SolidCondition ? " M" : "   / S"; //in CalcServer: slave(isSolidCondition=false) | master (isSolidCondition=true)
@@ -1322,17 +1322,17 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             switch (conditionType)
             {
-                case ConditionType.ConstraintsCondition:    return new AmConstraint(subjectType);
-                case ConditionType.RotationConstraints:     return new AmRotationConstraint(subjectType);
-                case ConditionType.ForceCondition:          return new AmLoadForce(subjectType);
-                case ConditionType.ForceConditionUniversal: return new AmLoadForceUniversally(subjectType);
-                case ConditionType.MomentCondition:         return new AmLoadMoment(subjectType);
+                case ConditionType.Constraint:    return new AmConstraint(subjectType);
+                case ConditionType.RotationConstraint:     return new AmRotationConstraint(subjectType);
+                case ConditionType.LoadForce:          return new AmLoadForce(subjectType);
+                case ConditionType.LoadForceUniversally: return new AmLoadForceUniversally(subjectType);
+                case ConditionType.LoadMoment:         return new AmLoadMoment(subjectType);
                 case ConditionType.Displacement:            return new AmDisplacement(subjectType);
                 case ConditionType.Rotation:                return new AmRotation(subjectType);
                 case ConditionType.Weight:                  return new AmWeight(subjectType);
                 case ConditionType.FixedContact:            return new AmFixedContact(subjectType);
-                case ConditionType.FixedContact1dBeamToSolid:           return new AmFixed1dBeamToSolid(subjectType);
-                case ConditionType.FixedContact2dShellToSolid:           return new AmFixed2dShellToSolid(subjectType);
+                case ConditionType.Fixed1dBeamToSolid:           return new AmFixed1dBeamToSolid(subjectType);
+                case ConditionType.Fixed2dShellToSolid:           return new AmFixed2dShellToSolid(subjectType);
                 case ConditionType.Temperature:              return new AmTemperature(subjectType);
                 case ConditionType.Humidity:              return new AmHumidity(subjectType);
                 case ConditionType.InitialTemperature:      return new AmInitialTemperature(subjectType);
@@ -1345,11 +1345,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 case ConditionType.ASR:                     return new AmASR(subjectType);
                 case ConditionType.Prestressing:            return new AmPrestressing(subjectType);
                 case ConditionType.PrestressingByStrain:    return new AmPrestressingByStrain(subjectType);
-                case ConditionType.ForceOnNATM:             return new AmForcesForNATM(subjectType);
-                case ConditionType.MomentOnNATM:            return new AmMomentsForNATM(subjectType);
+                case ConditionType.ForcesForNATM:             return new AmForcesForNATM(subjectType);
+                case ConditionType.MomentsForNATM:            return new AmMomentsForNATM(subjectType);
                 case ConditionType.LumpedMass:              return new AmLumpedMass(subjectType);
-                case ConditionType.Accelaration:            return new AmAcceleration(subjectType);
-                case ConditionType.MassAccelaration:        return new AmMassAcceleration(subjectType);
+                case ConditionType.Acceleration:            return new AmAcceleration(subjectType);
+                case ConditionType.MassAcceleration:        return new AmMassAcceleration(subjectType);
                 case ConditionType.Velocity:                return new AmVelocity(subjectType);
                 case ConditionType.InitialAcceleration:     return new AmInitialAcceleration(subjectType);
                 case ConditionType.InitialVelocity:         return new AmInitialVelocity(subjectType);

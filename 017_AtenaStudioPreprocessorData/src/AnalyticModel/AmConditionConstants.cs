@@ -898,7 +898,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.RotationConstraint,
 			(int)ConditionType.Fixed1dBeamToSolid,
 			(int)ConditionType.Fixed2dShellToSolid,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForce,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.Weight,
@@ -916,7 +916,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.RotationConstraint,
 			(int)ConditionType.Fixed1dBeamToSolid,
 			(int)ConditionType.Fixed2dShellToSolid,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForce,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.Weight,
@@ -937,7 +937,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -954,7 +954,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannTemperature,
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForcePoint
+			(int)ConditionType.LoadForce
 		};
 
 		/// <summary>
@@ -970,7 +970,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -987,7 +987,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannTemperature,
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForcePoint,
+			(int)ConditionType.LoadForce,
 			(int)ConditionType.LumpedMass,
 			(int)ConditionType.Acceleration,
 			(int)ConditionType.MassAcceleration,
@@ -1008,7 +1008,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.LoadForce,
 			(int)ConditionType.Temperature,
 			(int)ConditionType.Humidity,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.InitialTemperature,
 			(int)ConditionType.InitialHumidity,
@@ -1021,7 +1021,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannTemperature,
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForcePoint
+			(int)ConditionType.LoadForce
 		};
 
 		public static readonly List<int> ConditionTypeFilterPointTransport = new List<int> {
@@ -1030,7 +1030,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.InitialTemperature,
 			(int)ConditionType.InitialHumidity,
 			(int)ConditionType.DirichletTemperature,
@@ -1052,7 +1052,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1071,7 +1071,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceCurve
+			(int)ConditionType.LoadForce
 		};
 
 		/// <summary>
@@ -1087,7 +1087,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1105,7 +1105,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceCurve,
+			(int)ConditionType.LoadForce,
 			(int)ConditionType.LumpedMass,
 			(int)ConditionType.Acceleration,
 			(int)ConditionType.MassAcceleration,
@@ -1138,7 +1138,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceCurve
+			(int)ConditionType.LoadForce
 		};
 
 		public static readonly List<int> ConditionTypeFilterCurveTransport = new List<int> {
@@ -1165,7 +1165,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1183,7 +1183,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceSurface
+			(int)ConditionType.LoadForce
 		};
 
 		/// <summary>
@@ -1202,7 +1202,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1220,7 +1220,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceSurface,
+			(int)ConditionType.LoadForce,
 			(int)ConditionType.LumpedMass,
 			(int)ConditionType.Acceleration,
 			(int)ConditionType.MassAcceleration,
@@ -1257,7 +1257,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceSurface
+			(int)ConditionType.LoadForce
 		};
 
 		public static readonly List<int> ConditionTypeFilterSurfaceTransport = new List<int> {
@@ -1284,7 +1284,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1313,7 +1313,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1346,7 +1346,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.LoadMoment,
 			(int)ConditionType.Temperature,
 			(int)ConditionType.Humidity,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1622,7 +1622,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				(int)ConditionType.ShellSolidContact,
 				(int)ConditionType.Fixed1dBeamToSolid,
 				(int)ConditionType.Fixed2dShellToSolid,
-				(int)ConditionType.NormalStiffness,
+				(int)ConditionType.FixedContact,
 				(int)ConditionType.LoadMoment
 			};
 

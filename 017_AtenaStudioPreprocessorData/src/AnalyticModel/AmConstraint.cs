@@ -32,7 +32,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         /// <param name="subjectType">Condition subject type</param>
         public AmConstraint(ConditionSubject subjectType) :
-            base(subjectType, ConditionType.Support)
+            base(subjectType, ConditionType.Constraint)
         {
             SymbolType = GraphicsSymbols.GraphicsSymbolType.Badge;
         }

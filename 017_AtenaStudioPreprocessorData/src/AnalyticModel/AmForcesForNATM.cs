@@ -76,7 +76,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// <summary>
 		/// Initializes a new instance of the <see cref="AmForcesForNATM"/> class.
 		/// </summary>
-		public AmForcesForNATM(ConditionSubject subjectType) : base(subjectType, ConditionType.NatmForces) { }
+		public AmForcesForNATM(ConditionSubject subjectType) : base(subjectType, ConditionType.ForcesForNATM) { }
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="AmForcesForNATM"/> class.

@@ -23,7 +23,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel;
 [ClassDisplayString("Initial gap load condition")]
 public sealed class AmInitialGapLoad : AmCondition
 {
-    public AmInitialGapLoad(AtenaStudio.Preprocessor.Settings.ConditionSubject subjectType) : base(subjectType, ConditionType.InitialGapLoadCondition)
+    public AmInitialGapLoad(AtenaStudio.Preprocessor.Settings.ConditionSubject subjectType) : base(subjectType, ConditionType.InitialGapLoad)
     {
     }
 

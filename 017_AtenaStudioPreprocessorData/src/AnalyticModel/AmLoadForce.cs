@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         //**** CONSTRUCTORS & CLEANUP
         //***********************************************************
         public AmLoadForce(ConditionSubject subjectType)
-            : base(subjectType, ConditionType.Force)
+            : base(subjectType, ConditionType.LoadForce)
         {
             // The opposite-arrow symbol is used when a component is negative.
             SymbolType = GraphicsSymbolType.LoadForce;

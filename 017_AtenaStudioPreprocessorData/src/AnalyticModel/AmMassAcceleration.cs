@@ -50,7 +50,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
         #region Construction
 
-        public AmMassAcceleration(ConditionSubject subjectType) : base(subjectType, ConditionType.AM_MASSACCELERATION_REGION)
+        public AmMassAcceleration(ConditionSubject subjectType) : base(subjectType, ConditionType.MassAcceleration)
         {
             SymbolType = Data.GraphicsSymbols.GraphicsSymbolType.MassAcceleration;
 

@@ -77,7 +77,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// <summary>
 		/// Initializes a new instance of the <see cref="AmMomentsForNATM"/> class.
 		/// </summary>
-		public AmMomentsForNATM(ConditionSubject subjectType) : base(subjectType, ConditionType.NatmMoments) { }
+		public AmMomentsForNATM(ConditionSubject subjectType) : base(subjectType, ConditionType.MomentsForNATM) { }
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="AmMomentsForNATM"/> class.

@@ -20,7 +20,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel;
 [ClassDisplayString("Shell solid contact condition")]
 public sealed class AmShellSolidContact : AmCondition
 {
-    public AmShellSolidContact(AtenaStudio.Preprocessor.Settings.ConditionSubject subjectType) : base(subjectType, ConditionType.ShellSolidContactCondition)
+    public AmShellSolidContact(AtenaStudio.Preprocessor.Settings.ConditionSubject subjectType) : base(subjectType, ConditionType.ShellSolidContact)
     {
     }
 
