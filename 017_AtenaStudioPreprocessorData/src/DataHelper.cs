@@ -192,10 +192,10 @@ namespace AtenaStudio.Preprocessor.Data
         /// </summary>
         public static AmLoadCase CreateLoadCase1()
         {
-            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains(LoadType.Dead))
+            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains(LoadType.BodyForce))
                 return null;
 
-            var lc = new AmLoadCase(LoadType.Dead, null);
+            var lc = new AmLoadCase(LoadType.BodyForce, null);
             lc.Name = lc.LoadType.GetName();
             return lc;
         }
@@ -205,10 +205,10 @@ namespace AtenaStudio.Preprocessor.Data
         /// </summary>
         public static AmLoadCase CreateLoadCase2()
         {
-            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains(LoadType.Live))
+            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains(LoadType.Forces))
                 return null;
 
-            var lc = new AmLoadCase(LoadType.Live, null);
+            var lc = new AmLoadCase(LoadType.Forces, null);
             lc.Name = lc.LoadType.GetName();
             return lc;
         }

@@ -3264,10 +3264,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					case LoadType.InitialCondition:
 						returnFilter = listOfCondTypes.Intersect(ConditionTypeFilterInitialCondition).ToList();
 						break;
-					case LoadType.NATM:
+					case LoadType.NATMSupport:
 						returnFilter = listOfCondTypes.Intersect(ConditionTypeFilterNATM).ToList();
 						break;
-					case LoadType.GeneralIncremental:
+					case LoadType.General:
 						if (loadCase.ApplicationMethod == ApplicationMethod.Incremental) {
 							// The incremental general load case uses Except rather than Intersect:
 							// it keeps everything except the seven listed types. The total variant

@@ -1067,7 +1067,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
       public void SetSpringLoadCase()
       {
-         var loadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(s => s.LoadType == LoadType.SpringLoad);
+         var loadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(s => s.LoadType == LoadType.Spring);
          if (loadCase != null)
          {
             var ilc = new AmIntervalLoadCase(this, loadCase);
@@ -1082,7 +1082,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       /// </summary>
       public void SetTransportLoadCase()
       {
-         var loadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(s => s.LoadType == LoadType.TransportLoad);
+         var loadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(s => s.LoadType == LoadType.Transport);
          if (loadCase != null)
          {
             var ilc = new AmIntervalLoadCase(this, loadCase);

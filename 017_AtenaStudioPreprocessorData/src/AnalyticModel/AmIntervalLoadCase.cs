@@ -314,7 +314,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         public override void Serialize(XmlWriter writer)
         {
-            if (LoadCase.LoadType == LoadType.AdditionalFunction || LoadCase.LoadType == LoadType.DriftFunction)
+            if (LoadCase.LoadType == LoadType.NATMSupportForces || LoadCase.LoadType == LoadType.NATMSupport)
                 return;
 
             var attrib = AttributeHelper.GetAttribute<SerializeNameAttribute>(GetType(), true);

@@ -49,8 +49,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             new Tuple<LoadType, string>(LoadType.PrescribedDeformation, "CcPrescribedDeformation"),
             new Tuple<LoadType, string>(LoadType.Temperature, "CcTemperature"),
             new Tuple<LoadType, string>(LoadType.Shrinkage, "CcShrinkage"),
-            new Tuple<LoadType, string>(LoadType.Prestress, "CcPrestressing"),
-            new Tuple<LoadType, string>(LoadType.Moisture, "CcHumidity"),
+            new Tuple<LoadType, string>(LoadType.Prestressing, "CcPrestressing"),
+            new Tuple<LoadType, string>(LoadType.Humidity, "CcHumidity"),
             new Tuple<LoadType, string>(LoadType.ASR, "CcASR"),
             new Tuple<LoadType, string>(LoadType.Corrosion, "CcCorrosion"),
             new Tuple<LoadType, string>(LoadType.Fire, "CcFire"),
@@ -58,8 +58,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             new Tuple<LoadType, string>(LoadType.Snow, "CcSnow"),
             new Tuple<LoadType, string>(LoadType.Wind, "CcWind"),
             new Tuple<LoadType, string>(LoadType.InitialCondition, "CcInitialCondition"),
-            new Tuple<LoadType, string>(LoadType.NATM, "CcNATM"),
-            new Tuple<LoadType, string>(LoadType.NATMChild, "CcNATM"),
+            new Tuple<LoadType, string>(LoadType.NATMSupport, "CcNATM"),
+            new Tuple<LoadType, string>(LoadType.NATMSupportForces, "CcNATM"),
             new Tuple<LoadType, string>(LoadType.Spring, "CcSpring"),
             new Tuple<LoadType, string>(LoadType.Transport, "CcTransport"),
             new Tuple<LoadType, string>(LoadType.General, "CcGeneral")
@@ -422,7 +422,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             if (_parentNATMLoadCase != null)
             {
-                return NamesHelper.GetSuitableName(LoadType.NATMChild.GetName(),
+                return NamesHelper.GetSuitableName(LoadType.NATMSupportForces.GetName(),
                     DataCenter.Instance.AmLoadCases.Where(c => c != this).Select(lc => lc.Name));
             }
             return NamesHelper.GetSuitableName(_loadType.GetName(),
@@ -537,11 +537,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     _color = Colors.GreenYellow;
                     break;
 
-                case LoadType.Prestress:
+                case LoadType.Prestressing:
                     _color = Colors.MediumVioletRed;
                     break;
 
-                case LoadType.Moisture:
+                case LoadType.Humidity:
                     _color = Colors.Lime;
                     break;
 
@@ -567,8 +567,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     _color = Colors.Pink;
                     break;
 
-                case LoadType.NATM:
-                case LoadType.NATMChild:
+                case LoadType.NATMSupport:
+                case LoadType.NATMSupportForces:
                     _color = Colors.LightGray;
                     break;
                 case LoadType.Spring:
@@ -592,13 +592,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 case LoadType.PrescribedDeformation:
                 case LoadType.Temperature:
                 case LoadType.Shrinkage:
-                case LoadType.Prestress:
-                case LoadType.Moisture:
+                case LoadType.Prestressing:
+                case LoadType.Humidity:
                 case LoadType.Snow:
                 case LoadType.Wind:
                 case LoadType.InitialCondition:
-                case LoadType.NATM:
-                case LoadType.NATMChild:
+                case LoadType.NATMSupport:
+                case LoadType.NATMSupportForces:
                 case LoadType.Spring:
                 case LoadType.Transport:
                     // Going through the property raises change notifications. For General the
@@ -1434,7 +1434,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // A NATMChild load case writes no conditions of its own. It writes only the NATM
                 // force and moment conditions of load cases whose serialized connected id equals
                 // this Id, and then skips the normal branch for every condition.
-                if (LoadType == LoadType.NATMChild)
+                if (LoadType == LoadType.NATMSupportForces)
                 {
                     // This matches on _connectedLoadCaseId, not on ConnectedLoadCase. It therefore
                     // depends on UpdateLinkIds or deserialization having filled the id.

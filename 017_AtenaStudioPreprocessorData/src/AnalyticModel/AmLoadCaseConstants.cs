@@ -17,14 +17,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         public static readonly Dictionary<string, object> DefaultValuesCDS = new Dictionary<string, object>()
         {
-            { nameof(AmLoadCase.LoadType), LoadType.Temporary},
+            { nameof(AmLoadCase.LoadType), LoadType.BodyForce},
             { nameof(AmLoadCase.LoadCategory), LoadCategory.DeadLoad},
             { nameof(AmLoadCase.Multiplier), 1.0 }
         };
 
         public static readonly Dictionary<string, object> DefaultValuesT = new Dictionary<string, object>()
         {
-            { nameof(AmLoadCase.LoadType), LoadType.Driving},
+            { nameof(AmLoadCase.LoadType), LoadType.Transport},
             { nameof(AmLoadCase.LoadCategory), LoadCategory.LiveLoad},
             { nameof(AmLoadCase.Multiplier), 1.0 }
         };
@@ -35,27 +35,27 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         public static readonly Dictionary<LoadType, bool> DefaultValuesSubsteps = new Dictionary<LoadType, bool>()
         {
-            {LoadType.Temporary, false },
-            {LoadType.Permanent, true },
-             {LoadType.Forced, true },
-            {LoadType.Additional, false },
-            {LoadType.Longitudinal, false },
-            {LoadType.Driving, false },
-            {LoadType.Braking, false},
-            {LoadType.Dynamic, true },
+            {LoadType.BodyForce, false },
+            {LoadType.LumpedMass, true },
+             {LoadType.Supports, true },
+            {LoadType.Wind, false },
+            {LoadType.Forces, false },
+            {LoadType.Transport, false },
+            {LoadType.Snow, false},
+            {LoadType.Shrinkage, true },
             {LoadType.Temperature, false },
-            {LoadType.Impacts, true },
-            {LoadType.Wave, true },
-            {LoadType.Gust, true },
-            {LoadType.Flow, true },
-            {LoadType.DriftFunction, false },
-            {LoadType.AdditionalFunction, false },
-            {LoadType.Differential, false },
-            {LoadType.TimeDepFunction, false },
-            {LoadType.Sediment, false },
-            {LoadType.Earthquake, true },
-            {LoadType.Traffic, false },
-            {LoadType.Creep, true }
+            {LoadType.InitialCondition, true },
+            {LoadType.Spring, true },
+            {LoadType.Humidity, true },
+            {LoadType.TemperatureBoundary, true },
+            {LoadType.NATMSupport, false },
+            {LoadType.NATMSupportForces, false },
+            {LoadType.PrescribedDeformation, false },
+            {LoadType.General, false },
+            {LoadType.Fire, false },
+            {LoadType.Prestressing, true },
+            {LoadType.ASR, false },
+            {LoadType.Corrosion, true }
         };
 
         /// <summary>
@@ -63,47 +63,47 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         private readonly static List<int> LoadTypesFilterCS = new List<int>()
         {
-            (int)LoadType.Temporary,
-            (int)LoadType.Forced,
-            (int)LoadType.Additional,
-            (int)LoadType.Longitudinal,
-            (int)LoadType.Driving,
-            (int)LoadType.Braking,
-            (int)LoadType.Dynamic,
-            (int)LoadType.Impacts,
-            (int)LoadType.Wave,
-            (int)LoadType.Differential,
-            (int)LoadType.TimeDepFunction,
-            (int)LoadType.Sediment,
-            (int)LoadType.Earthquake,
-            (int)LoadType.Creep
+            (int)LoadType.BodyForce,
+            (int)LoadType.Supports,
+            (int)LoadType.Wind,
+            (int)LoadType.Forces,
+            (int)LoadType.Transport,
+            (int)LoadType.Snow,
+            (int)LoadType.Shrinkage,
+            (int)LoadType.InitialCondition,
+            (int)LoadType.Spring,
+            (int)LoadType.PrescribedDeformation,
+            (int)LoadType.General,
+            (int)LoadType.Fire,
+            (int)LoadType.Prestressing,
+            (int)LoadType.Corrosion
         };
 
         private readonly static List<int> LoadTypesFilterD = new List<int>()
         {
-            (int)LoadType.Temporary,
-            (int)LoadType.Permanent,
-            (int)LoadType.Forced,
-            (int)LoadType.Additional,
-            (int)LoadType.Longitudinal,
-            (int)LoadType.Driving,
-            (int)LoadType.Braking,
-            (int)LoadType.Dynamic,
-            (int)LoadType.Differential,
-            (int)LoadType.TimeDepFunction,
-            (int)LoadType.Sediment,
-            (int)LoadType.Creep,
+            (int)LoadType.BodyForce,
+            (int)LoadType.LumpedMass,
+            (int)LoadType.Supports,
+            (int)LoadType.Wind,
+            (int)LoadType.Forces,
+            (int)LoadType.Transport,
+            (int)LoadType.Snow,
+            (int)LoadType.Shrinkage,
+            (int)LoadType.PrescribedDeformation,
+            (int)LoadType.General,
+            (int)LoadType.Fire,
+            (int)LoadType.Corrosion,
         };
 
         private readonly static List<int> LoadTypesFilterT = new List<int>()
         {
-            (int)LoadType.Forced,
-            (int)LoadType.Driving,
+            (int)LoadType.Supports,
+            (int)LoadType.Transport,
             (int)LoadType.Temperature,
-            (int)LoadType.Gust,
-            (int)LoadType.Flow,
-            (int)LoadType.Sediment,
-            (int)LoadType.Creep
+            (int)LoadType.Humidity,
+            (int)LoadType.TemperatureBoundary,
+            (int)LoadType.Fire,
+            (int)LoadType.Corrosion
         };
 
         /// <summary>
@@ -197,20 +197,20 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         public static readonly Dictionary<LoadType, LoadCategory> TypeToCategory = new Dictionary<LoadType, LoadCategory>()
         {
-            {LoadType.Temporary, LoadCategory.DeadLoad },
-            {LoadType.Permanent, LoadCategory.DeadLoad },
-            {LoadType.Forced, LoadCategory.Undefined },
-            {LoadType.Additional, LoadCategory.Wind },
-            {LoadType.Longitudinal, LoadCategory.Undefined },
-            {LoadType.Driving, LoadCategory.LiveLoad },
-            {LoadType.Braking, LoadCategory.Undefined },
-            {LoadType.Dynamic, LoadCategory.Temperature },
+            {LoadType.BodyForce, LoadCategory.DeadLoad },
+            {LoadType.LumpedMass, LoadCategory.DeadLoad },
+            {LoadType.Supports, LoadCategory.Undefined },
+            {LoadType.Wind, LoadCategory.Wind },
+            {LoadType.Forces, LoadCategory.Undefined },
+            {LoadType.Transport, LoadCategory.LiveLoad },
+            {LoadType.Snow, LoadCategory.Undefined },
+            {LoadType.Shrinkage, LoadCategory.Temperature },
             {LoadType.Temperature, LoadCategory.Undefined },
-            {LoadType.Gust, LoadCategory.Undefined },
-            {LoadType.Flow, LoadCategory.LiveLoad },
-            {LoadType.Differential, LoadCategory.Settlement },
-            {LoadType.TimeDepFunction, LoadCategory.Earthquake },
-            {LoadType.Creep, LoadCategory.Undefined }
+            {LoadType.Humidity, LoadCategory.Undefined },
+            {LoadType.TemperatureBoundary, LoadCategory.LiveLoad },
+            {LoadType.PrescribedDeformation, LoadCategory.Settlement },
+            {LoadType.General, LoadCategory.Earthquake },
+            {LoadType.Corrosion, LoadCategory.Undefined }
         };
 
         public static LoadCategory SuggestedCategory(LoadType type)
@@ -241,7 +241,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         private static bool isVisibleMultiplier(ErrorType errorType, object param)
         {
             Validator.ClearMessages();
-            return !((ActiveState.ValidatedObject as AmLoadCase).LoadType == LoadType.Forced);
+            return !((ActiveState.ValidatedObject as AmLoadCase).LoadType == LoadType.Supports);
         }
     }
 }

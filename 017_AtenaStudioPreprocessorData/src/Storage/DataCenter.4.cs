@@ -46,13 +46,13 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 var unusedEntities = new EntitiesGroup()
                 {
                     ElementTypes = Instance.ElementTypes.Where(e => !e.IsUsed).ToList(),
-                    LoadCases = Instance.AmLoadCases.Where(lc => lc.AllConditions.Count() == 0 && lc.LoadType != LoadType.connectionforce).ToList(),
+                    LoadCases = Instance.AmLoadCases.Where(lc => lc.AllConditions.Count() == 0 && lc.LoadType != LoadType.Spring).ToList(),
                 };
                 // Iterates a snapshot because the loop appends to LoadCases; each unused interval
                 // load case also takes its connected load case with it.
                 foreach (var loadCase in unusedEntities.LoadCases.ToArray())
                 {
-                    if (loadCase.LoadType == LoadType.intervals)
+                    if (loadCase.LoadType == LoadType.NATMSupportForces)
                     {
                         unusedEntities.LoadCases.Add(loadCase.ConnectedLoadCase);
                     }

@@ -871,7 +871,7 @@ namespace AtenaStudio.Preprocessor.Data.Tools
             List<int> allowedLoadCategories = AmLoadCaseConstants.GetAvailableLoadCategories(targetAnalysisType);
             foreach (AmLoadCase loadCase in DataCenter.Instance.AmLoadCases)
             {
-                if (targetAnalysisType == AnalysisType.Dynamic && loadCase.LoadType == LoadType.NonlinearStatic) { continue; }
+                if (targetAnalysisType == AnalysisType.Dynamic && loadCase.LoadType == LoadType.BodyForce) { continue; }
 
                 if (!allowedLoadTypes.Contains((int)loadCase.LoadType) || !allowedLoadCategories.Contains((int)loadCase.LoadCategory))
                 {
