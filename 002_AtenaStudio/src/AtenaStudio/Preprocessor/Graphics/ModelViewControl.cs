@@ -1,4 +1,5 @@
 using AtenaStudio.Graphics;
+using OpenGLControl = AtenaStudio.UserInterface.OpenGLControl;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -913,7 +914,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     // Planar and axisymmetric models lie in the XY plane, so Z is dropped.
                     // Axisymmetric models also clamp X to 0 or more, because the model lives on
                     // one side of the axis.
-                    if (ProjectSettings.Instance.SpaceType == SpaceType.Planar)
+                    if (ProjectSettings.Instance.SpaceType == SpaceType.Atena2D)
                     {
                         pointUnderCursorFinal.Z = 0;
                     }
