@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio.Common.Localization;
+using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;

@@ -14,7 +14,7 @@ using System.Xml.Linq;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Data.AnalyticModel.Resources;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Common;
 
 namespace AtenaStudio.Preprocessor.Data.AnalyticModel

@@ -13,7 +13,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.GraphicsSymbols;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.IoHandlers;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;

@@ -3,7 +3,7 @@ using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Data.AnalyticModel.Constants;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.GraphicsSymbols;
 using AtenaStudio.Preprocessor.Data.Storage;

@@ -17,18 +17,18 @@ using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Commands.Base;
+using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.DevelopmentTools;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Templates;
-using AtenaStudio.Preprocessor.Templates.Settings;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
 
 #endregion
 

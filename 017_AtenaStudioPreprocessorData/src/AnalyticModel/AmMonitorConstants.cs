@@ -4,7 +4,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Utilities;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using System;

@@ -9,7 +9,7 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Xml;
+using AtenaStudio.Preprocessor;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio.Preprocessor.AnalyticModel.SolutionStrategy;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.GeometricModel;

@@ -1,8 +1,8 @@
-using AtenaStudio.Base.Interfaces;
+using AtenaStudio;
 using AtenaStudio.Localization;
-using AtenaStudio.Preprocessor.AnalyticModel;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Attributes;
-using AtenaStudio.Preprocessor.Data.Base;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;

@@ -1,7 +1,7 @@
-using AtenaStudio.Base.Interfaces;
+using AtenaStudio;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
-using AtenaStudio.Preprocessor.Data.Base;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;

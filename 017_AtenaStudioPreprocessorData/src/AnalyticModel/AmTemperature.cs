@@ -14,11 +14,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
     using AtenaStudio.Preprocessor.Data.ElementTypes;
     using AtenaStudio.Preprocessor.Data.GeometricModel;
     using AtenaStudio.Preprocessor.Data.GraphicsSymbols;
-    using AtenaStudio.Preprocessor.Data.Selections;
+    using AtenaStudio.Preprocessor.Data;
     using AtenaStudio.Preprocessor.Extensions;
     using AtenaStudio.Preprocessor.Helpers;
     using AtenaStudio.Preprocessor.Settings;
-    using AtenaStudio.Preprocessor.Validation.Analytic;
+    using AtenaStudio.Preprocessor;
     using CALMENO.GeometryLibrary;
 
     /// <summary>

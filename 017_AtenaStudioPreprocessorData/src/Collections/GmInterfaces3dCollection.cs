@@ -11,12 +11,12 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     using AtenaStudio.Preprocessor.Data.Storage;
     using AtenaStudio.Preprocessor.Interfaces;
     using AtenaStudio.Preprocessor.Attributes;
-    using AtenaStudio.Preprocessor.Data.GlobalParameters;
-    using AtenaStudio.Preprocessor.Exceptions;
+    using AtenaStudio.Preprocessor.Data;
+    using AtenaStudio.Preprocessor;
     using AtenaStudio.Preprocessor.Messaging;
-    using AtenaStudio.Preprocessor.Protocol;
+    using AtenaStudio.Preprocessor;
     using AtenaStudio.Preprocessor.Settings;
-    using AtenaStudio.Preprocessor.Utils;
+    using AtenaStudio.Preprocessor;
     using CALMENO.GeometryLibrary;
     using AtenaStudio.Localization;
 

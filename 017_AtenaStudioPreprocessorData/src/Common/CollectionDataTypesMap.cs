@@ -4,9 +4,9 @@ using System.Linq;
 using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Sets;
-using AtenaStudio.Preprocessor.Data.TimeDependentFunctions.Decomposed;
-using AtenaStudio.Preprocessor.Data.TimeDependentFunctions.Formulated;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 
 using CALMENO.GeometryLibrary;
 

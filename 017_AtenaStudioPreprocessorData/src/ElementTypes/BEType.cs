@@ -6,7 +6,7 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.Geometry;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Templating;

@@ -8,7 +8,7 @@ using AtenaStudio.Preprocessor.Data.ElementGeometries;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
-using IdealisationType = AtenaStudio.Preprocessor.Settings.IdealisationType;
+using IdealisationType = AtenaStudio.Preprocessor.Data.ElementTypes.IdealisationType;
 
 namespace AtenaStudio.Preprocessor.Data.ElementTypes
 {

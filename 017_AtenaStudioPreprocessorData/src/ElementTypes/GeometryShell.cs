@@ -20,7 +20,7 @@ using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Data.ElementGeometries;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.SelectionSets;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Templating;
 
 using AtenaStudio.Common;

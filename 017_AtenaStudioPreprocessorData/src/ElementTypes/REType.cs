@@ -3,7 +3,7 @@ using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.Helpers;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using System.Linq;

@@ -1,5 +1,5 @@
-using AtenaStudio.Common.DataTypes;
-using AtenaStudio.Localization.Resources;
+using AtenaStudio.Common;
+using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;

@@ -7,7 +7,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
     using AtenaStudio.Preprocessor.Data.Storage;
     using AtenaStudio.Preprocessor.Helpers;
     using AtenaStudio.Preprocessor.Interfaces;
-    using AtenaStudio.Preprocessor.LinkStatus;
+    using AtenaStudio.Preprocessor;
     using AtenaStudio.Preprocessor.Messaging;
     using AtenaStudio.Preprocessor.Settings;
     using CALMENO.GeometryLibrary;

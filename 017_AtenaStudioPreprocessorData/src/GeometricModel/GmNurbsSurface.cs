@@ -11,16 +11,16 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.HostCom;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.LibraryHelpers;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Resources;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Validation;
+using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
-using AtenaStudio.Preprocessor.Data.Manager;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel
 {

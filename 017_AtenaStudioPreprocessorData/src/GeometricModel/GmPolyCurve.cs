@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Constants;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Common;

@@ -7,13 +7,13 @@ using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.LibraryHelpers;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Validation;
+using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
-using AtenaStudio.Preprocessor.Data.Manager;
+using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel
 {

@@ -20,8 +20,8 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Messaging.LocalizedExceptions;
-using AtenaStudio.Preprocessor.Protocols;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel

@@ -12,15 +12,15 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Data.Tools;
-using AtenaStudio.Preprocessor.Data.VisualModel;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Pages;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Trace;
-using AtenaStudio.Preprocessor.UserInterface.UCInteractiveCommand;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel

@@ -2,7 +2,7 @@ using System.Xml;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Localization;
+using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Data.Materials
 {

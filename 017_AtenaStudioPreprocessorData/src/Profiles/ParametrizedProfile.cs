@@ -1,7 +1,7 @@
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Exceptions;
+using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Data.Profiles
 {

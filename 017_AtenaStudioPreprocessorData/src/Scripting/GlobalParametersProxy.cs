@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Editors.Math;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using System.Dynamic;
 

@@ -1,8 +1,8 @@
 using System.Text;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Extensions;
-using AtenaStudio.Preprocessor.UnitConversion;
-using AtenaStudio.Preprocessor.Utilities;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Data.Scripting
 {

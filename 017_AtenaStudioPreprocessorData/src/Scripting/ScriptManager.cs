@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Commands.Loads;
-using AtenaStudio.Preprocessor.Data.Loads;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Scripting;
@@ -11,8 +11,8 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using Python.Runtime;
-using AtenaStudio.Preprocessor.Commands.PassiveDamage;
-using AtenaStudio.Preprocessor.Commands.IdealPlasticity;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Commands;
 
 namespace AtenaStudio.Preprocessor.Data.Scripting
 {

@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Data.AnalysisModel;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Common;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;

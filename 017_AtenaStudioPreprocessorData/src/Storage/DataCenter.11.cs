@@ -13,13 +13,13 @@ using AtenaStudio.Preprocessor.Data.Collections;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Meshes;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Profiles;
 using AtenaStudio.Preprocessor.Data.T3d;
-using AtenaStudio.Preprocessor.Exceptions;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Utils;
+using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Data.Storage
 {

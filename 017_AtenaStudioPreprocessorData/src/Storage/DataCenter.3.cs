@@ -5,7 +5,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.Collections;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Templating;
-using AtenaStudio.Preprocessor.Exceptions;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Settings;
@@ -13,7 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using CALMENO.GeometryLibrary.Contracts;
+using CALMENO.GeometryLibrary;
 using OpenTK.Graphics.OpenGL;
 
 namespace AtenaStudio.Preprocessor.Data.Storage

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using AtenaStudio.Preprocessor.Context;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Interfaces;
 using CALMENO.GeometryLibrary;

@@ -20,9 +20,9 @@ using System.Linq;
 using System.Windows.Media;
 using System.Xml;
 using System.Xml.Linq;
-using AtenaStudio.Preprocessor.Data.Constants;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.T3d.Section;
+using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Bases;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;

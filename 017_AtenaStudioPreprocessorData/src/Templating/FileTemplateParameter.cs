@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.Exceptions;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Logging;

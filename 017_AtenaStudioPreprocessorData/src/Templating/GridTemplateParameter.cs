@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Attributes;
-using AtenaStudio.Preprocessor.Data.Exceptions;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Logging;

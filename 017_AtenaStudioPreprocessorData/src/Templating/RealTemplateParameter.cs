@@ -1,12 +1,12 @@
 using CALMENO.GeometryLibrary;
 using CC.Mathematics;
 using AtenaStudio.Common.Validation;
-using AtenaStudio.Preprocessor.Data.FileSystem;
-using AtenaStudio.Preprocessor.Data.Templating.Generators;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data.Templating;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Localization;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using System;
@@ -24,10 +24,10 @@ using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Validation;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.Materials;
 using Xceed.Wpf.Toolkit.Panels;
-using AtenaStudio.Preprocessor.ScriptEngine;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Common;
 
 namespace AtenaStudio.Preprocessor.Data.Templating

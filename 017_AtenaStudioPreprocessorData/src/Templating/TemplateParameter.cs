@@ -1,7 +1,7 @@
 using AtenaStudio.Common;
 using AtenaStudio.Common.Validation;
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Data.Texts;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Logging;

@@ -15,7 +15,7 @@ using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Graphic;
+using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel
 {

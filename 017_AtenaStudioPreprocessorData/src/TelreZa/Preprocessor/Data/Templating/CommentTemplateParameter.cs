@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Data.Collections;
-using AtenaStudio.Preprocessor.Data.Dependencies;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using System.Xml;

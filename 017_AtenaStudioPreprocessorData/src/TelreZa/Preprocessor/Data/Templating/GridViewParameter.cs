@@ -1,10 +1,10 @@
-using AtenaStudio.Common.Fonts;
+using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Resources.Fonts;
+using AtenaStudio.Preprocessor.Resources;
 using AtenaStudio.Preprocessor.Common;
 using System;
 using System.Collections.Generic;
