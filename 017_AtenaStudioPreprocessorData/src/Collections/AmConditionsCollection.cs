@@ -14,7 +14,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     [ClassDisplayString("AmConditions", ResourceType = typeof(Collections))]
     public sealed class AmConditionsCollection : PreprocessorCollection<AmCondition>
     {
-        public AmConditionsCollection() : base(CollectionDataTypes.Conditions)
+        public AmConditionsCollection() : base(CollectionDataTypes.AmCondition)
         {
         }
 

@@ -14,7 +14,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections {
         /// <summary>
         /// Konstruktor
         /// </summary>
-		public AmConstructionProcessesCollection() : base(CollectionDataTypes.AmConstructionProcesses) {
+		public AmConstructionProcessesCollection() : base(CollectionDataTypes.AmConstructionProcess) {
 		}
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     public sealed class AmLoadCasesCollection : PreprocessorCollection<AnalyticModel.AmLoadCase>
     {
         public AmLoadCasesCollection()
-            : base(CollectionDataTypes.SolutionLoadCasesCollection)
+            : base(CollectionDataTypes.AmLoadCase)
         {
         }
 

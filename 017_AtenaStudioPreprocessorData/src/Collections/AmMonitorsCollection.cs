@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     public sealed class AmMonitorsCollection : PreprocessorCollection<AnalyticModel.AmMonitor>
     {
         public AmMonitorsCollection()
-            : base(CollectionDataTypes.SolutionMonitorsCollection)
+            : base(CollectionDataTypes.AmMonitor)
         {
         }
 

@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     public sealed class AmParametersCollection : PreprocessorCollection<AnalyticModel.AmParameters>
     {
         public AmParametersCollection()
-            : base(CollectionDataTypes.SolutionParametersCollection)
+            : base(CollectionDataTypes.AmParameters)
         {
         }
 

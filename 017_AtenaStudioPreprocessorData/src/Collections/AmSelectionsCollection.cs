@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections {
         /// <summary>
         /// Konstruktor
         /// </summary>
-        public AmSelectionsCollection() : base(CollectionDataTypes.AmSelections) {
+        public AmSelectionsCollection() : base(CollectionDataTypes.AmSelection) {
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     [ClassDisplayString("AmTasks", ResourceType = typeof(Collections))]
     public sealed class AmTasksCollection : PreprocessorCollection<AmTask>
     {
-        public AmTasksCollection() : base(CollectionDataTypes.Tasks)
+        public AmTasksCollection() : base(CollectionDataTypes.AmTask)
         {
         }
 

@@ -75,7 +75,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         ///<summary>
         ///생성자
         ///</summary>
-        public ElementTypesCollection() : base(CollectionDataTypes.ElementTypes) { }
+        public ElementTypesCollection() : base(CollectionDataTypes.ElementType) { }
 
         ///<summary>
         ///BE유형 컬렉션

@@ -28,7 +28,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections {
         /// <summary>
         /// Konstruktor
         /// </summary>
-        public FEMeshAdvancedParamsCollection() : base(CollectionDataTypes.FEMeshAdvancedParamsCollection) {
+        public FEMeshAdvancedParamsCollection() : base(CollectionDataTypes.FEMeshAdvancedParams) {
         }
 
         /// <summary>

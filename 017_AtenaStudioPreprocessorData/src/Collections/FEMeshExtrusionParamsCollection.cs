@@ -23,7 +23,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections {
         /// <summary>
         /// Konstruktor
         /// </summary>
-        public FEMeshExtrusionParamsCollection() : base(CollectionDataTypes.FEMeshExtrusionParamsCollection) {
+        public FEMeshExtrusionParamsCollection() : base(CollectionDataTypes.FEMeshExtrusionParams) {
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections {
         /// <summary>
         /// Konstruktor
         /// </summary>
-        public FEMeshTypeParamsCollection() : base(CollectionDataTypes.FEMeshTypeParamsCollection) {
+        public FEMeshTypeParamsCollection() : base(CollectionDataTypes.FEMeshTypeParams) {
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         /// The name index starts empty and is filled only by the Add overloads that succeed, so
         /// items that reach the base collection by other paths are not in it.
         /// </summary>
-        public GlobalParametersCollection() : base(CollectionDataTypes.GlobalParameters)
+        public GlobalParametersCollection() : base(CollectionDataTypes.GlobalParameter)
         {
         }
 

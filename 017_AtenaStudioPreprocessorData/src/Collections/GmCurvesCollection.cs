@@ -21,7 +21,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     public sealed class GmCurvesCollection : PreprocessorCollection<GmCurve>
     {
         public GmCurvesCollection()
-            : base(CollectionDataTypes.GmCurvesCollection)
+            : base(CollectionDataTypes.GmCurve)
         {
         }
 

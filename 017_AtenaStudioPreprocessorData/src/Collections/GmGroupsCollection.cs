@@ -13,7 +13,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections {
         /// <summary>
         /// Konstruktor
         /// </summary>
-		public GmGroupsCollection() : base(CollectionDataTypes.GmGroupsCollection) {
+		public GmGroupsCollection() : base(CollectionDataTypes.GmGroup) {
 		}
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     [ClassDisplayString("GmInterfaces2d", ResourceType = typeof(Collections))]
     public sealed class GmInterfaces2dCollection : PreprocessorCollection<GmInterface2d>
     {
-        public GmInterfaces2dCollection() : base(CollectionDataTypes.Interfaces2d)
+        public GmInterfaces2dCollection() : base(CollectionDataTypes.GmInterface2d)
         {
         }
 

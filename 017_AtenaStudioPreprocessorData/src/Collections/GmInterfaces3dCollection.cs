@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     [ClassDisplayString("GmInterfaces3d", ResourceType = typeof(Collections))]
     public sealed class GmInterfaces3dCollection : PreprocessorCollection<GmInterface3d>
     {
-        public GmInterfaces3dCollection() : base(CollectionDataTypes.Interfaces3d)
+        public GmInterfaces3dCollection() : base(CollectionDataTypes.GmInterface3d)
         {
         }
 

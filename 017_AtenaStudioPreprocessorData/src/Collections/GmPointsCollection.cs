@@ -33,7 +33,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         /// </summary>
         private SortedDictionary<CcPoint3d, HashSet<int>> _coordinates = new SortedDictionary<CcPoint3d, HashSet<int>>();
 
-        public GmPointsCollection() : base(CollectionDataTypes.Points)
+        public GmPointsCollection() : base(CollectionDataTypes.GmPoint)
         {
         }
 

@@ -21,7 +21,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     public sealed class GmSolidsCollection : PreprocessorCollection<GmSolid>
     {
         public GmSolidsCollection()
-            : base(CollectionDataTypes.GmSolidsCollection)
+            : base(CollectionDataTypes.GmSolid)
         {
         }
 

@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
   [ClassDisplayString("GmSurfaces", ResourceType = typeof(AtenaStudio.Localization.Collections))]
   public sealed class GmSurfacesCollection : PreprocessorCollection<GmSurface> {
     public GmSurfacesCollection()
-      : base(CollectionDataTypes.Unique) {
+      : base(CollectionDataTypes.GmSurface) {
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     public sealed class LayersCollection : PreprocessorCollection<Layer>
     {
         public LayersCollection()
-            : base(CollectionDataTypes.LayersCollection)
+            : base(CollectionDataTypes.Layer)
         {
         }
 

@@ -33,7 +33,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         private ObservableCollection<CreepMaterial> _creeps = new ObservableCollection<CreepMaterial>();
         private ObservableCollection<TransportMaterial> _transports = new ObservableCollection<TransportMaterial>();
              public MaterialsCollection()
-            : base(CollectionDataTypes.MaterialsCollection)
+            : base(CollectionDataTypes.Material)
         {
         }
 

@@ -10,7 +10,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections {
     [SerializeName("Plugins")]
     [ClassDisplayString(nameof(Localization.Collections.Plugins), ResourceType = typeof(Localization.Collections))]
     public sealed class PluginsCollection : PreprocessorCollection<Plugin> {
-        public PluginsCollection() : base(CollectionDataTypes.Plugins) {
+        public PluginsCollection() : base(CollectionDataTypes.Plugin) {
         }
 
         /// <summary>

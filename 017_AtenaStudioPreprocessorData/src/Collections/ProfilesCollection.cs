@@ -21,7 +21,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         private ObservableCollection<RectangleHollowProfile> _rectangleHollowProfiles = new ObservableCollection<RectangleHollowProfile>();
 
         public ProfilesCollection()
-            : base(CollectionDataTypes.ProfilesCollection)
+            : base(CollectionDataTypes.Profile)
         {
         }
 

@@ -14,7 +14,7 @@ namespace AtenaStudio.Preprocessor.Data.Common;
 
 public static class CollectionDataTypesMap {
     public static Dictionary<EntityDataTypes, IEnumerable<CollectionDataTypes>> Dictionary = new Dictionary<EntityDataTypes, IEnumerable<CollectionDataTypes>>() {
-        { EntityDataTypes.Void, new CollectionDataTypes[]{ CollectionDataTypes.Undefined} }
+        { EntityDataTypes.Void, new CollectionDataTypes[]{ CollectionDataTypes.None} }
     };
 
     /// <summary>
@@ -37,7 +37,7 @@ public static class CollectionDataTypesMap {
     public static IEnumerable<CollectionDataTypes> Convert(object obj) {
         // A null object maps to Undefined instead of being resolved through EntityDataTypesMap.
         if(obj == null) {
-            return new CollectionDataTypes[]{ CollectionDataTypes.Undefined };
+            return new CollectionDataTypes[]{ CollectionDataTypes.None };
         }
         return Dictionary[EntityDataTypesMap.Convert(obj)];
     }
@@ -79,23 +79,23 @@ public static class CollectionDataTypesMap {
     public static CollectionDataTypes Convert(string collectionText) {
         switch(collectionText.ToLower()) {
             case "globalparameters":
-                return CollectionDataTypes.GlobalParameters;
+                return CollectionDataTypes.GlobalParameter;
             case "points":
-                return CollectionDataTypes.Points;
+                return CollectionDataTypes.GmPoint;
             case "curves":
-                return CollectionDataTypes.Curves;
+                return CollectionDataTypes.GmCurve;
             case "surfaces":
-                return CollectionDataTypes.Surfaces;
+                return CollectionDataTypes.GmSurface;
             case "solids":
-                return CollectionDataTypes.Solids;
+                return CollectionDataTypes.GmSolid;
             case "interfaces2d":
-                return CollectionDataTypes.Interfaces2D;
+                return CollectionDataTypes.GmInterface2d;
             case "interfaces3d":
-                return CollectionDataTypes.Interfaces3D;
+                return CollectionDataTypes.GmInterface3d;
             case "gmgroups":
-                return CollectionDataTypes.GMGroups;
+                return CollectionDataTypes.GmGroup;
             case "materials":
-                return CollectionDataTypes.Materials;
+                return CollectionDataTypes.Material;
             // All element-type family names share the single ElementTypes collection, so
             // converting back cannot recover which name was used.
             case "betypes":
@@ -103,23 +103,23 @@ public static class CollectionDataTypesMap {
             case "springtypes":
             case "interfacetypes":
             case "elementtypes":
-                return CollectionDataTypes.ElementTypes;
+                return CollectionDataTypes.ElementType;
             case "boundaryconditions":
-                return CollectionDataTypes.BoundaryConditions;
+                return CollectionDataTypes.AmCondition;
             case "loadcases":
-                return CollectionDataTypes.LoadCases;
+                return CollectionDataTypes.AmLoadCase;
             case "selections":
-                return CollectionDataTypes.Selections;
+                return CollectionDataTypes.AmSelection;
             case "solutionparameters":
-                return CollectionDataTypes.SolutionParameters;
+                return CollectionDataTypes.AmParameters;
             case "tasks":
-                return CollectionDataTypes.Tasks;
+                return CollectionDataTypes.AmTask;
             case "functions":
-                return CollectionDataTypes.Functions;
+                return CollectionDataTypes.AmFunction;
             case "constructionprocesses":
-                return CollectionDataTypes.ConstructionProcesses;
+                return CollectionDataTypes.AmConstructionProcess;
         }
 
-        return CollectionDataTypes.Undefined;
+        return CollectionDataTypes.None;
     }
 }

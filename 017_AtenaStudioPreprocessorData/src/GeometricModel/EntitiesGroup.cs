@@ -906,7 +906,7 @@ public class EntitiesGroup
         {
             switch (collectionDataTypes)
             {
-                case CollectionDataTypes.Point:
+                case CollectionDataTypes.GmPoint:
                     if (Points != null)
                     {
                         // Contains uses the list's equality for the entity, so the result depends
@@ -914,121 +914,121 @@ public class EntitiesGroup
                         return Points.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Curve:
+                case CollectionDataTypes.GmCurve:
                     if (Curves != null)
                     {
                         return Curves.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Surface:
+                case CollectionDataTypes.GmSurface:
                     if (Surfaces != null)
                     {
                         return Surfaces.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Solid:
+                case CollectionDataTypes.GmSolid:
                     if (Solids != null)
                     {
                         return Solids.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Interface2D:
+                case CollectionDataTypes.GmInterface2d:
                     if (Interfaces2d != null)
                     {
                         return Interfaces2d.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Interface3D:
+                case CollectionDataTypes.GmInterface3d:
                     if (Interfaces3d != null)
                     {
                         return Interfaces3d.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.FEMeshSizeParameter:
+                case CollectionDataTypes.FEMeshSizeParams:
                     if (FEMeshSizeParameters != null)
                     {
                         return FEMeshSizeParameters.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.FEMeshTypeParameter:
+                case CollectionDataTypes.FEMeshTypeParams:
                     if (FEMeshTypeParameters != null)
                     {
                         return FEMeshTypeParameters.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.FEMeshAdvancedParameter:
+                case CollectionDataTypes.FEMeshAdvancedParams:
                     if (FEMeshAdvancedParameters != null)
                     {
                         return FEMeshAdvancedParameters.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.FEMeshExtrusionParameter:
+                case CollectionDataTypes.FEMeshExtrusionParams:
                     if (FEMeshExtrusionParameters != null)
                     {
                         return FEMeshExtrusionParameters.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Profiles:
+                case CollectionDataTypes.Profile:
                     if (Profiles != null)
                     {
                         return Profiles.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.ElementTypes:
+                case CollectionDataTypes.ElementType:
                     if (ElementTypes != null)
                     {
                         return ElementTypes.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Materials:
+                case CollectionDataTypes.Material:
                     if (Materials != null)
                     {
                         return Materials.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.BoundaryCondition:
+                case CollectionDataTypes.AmCondition:
                     if (BoundaryConditions != null)
                     {
                         return BoundaryConditions.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.LoadCase:
+                case CollectionDataTypes.AmLoadCase:
                     if (LoadCases != null)
                     {
                         return LoadCases.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Monitor:
+                case CollectionDataTypes.AmMonitor:
                     if (Monitors != null)
                     {
                         return Monitors.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Selection:
+                case CollectionDataTypes.AmSelection:
                     if (Selections != null)
                     {
                         return Selections.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.SolutionParameter:
+                case CollectionDataTypes.AmParameters:
                     if (SolutionParameters != null)
                     {
                         return SolutionParameters.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Task:
+                case CollectionDataTypes.AmTask:
                     if (Tasks != null)
                     {
                         return Tasks.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.Function:
+                case CollectionDataTypes.AmFunction:
                     if (Functions != null)
                     {
                         return Functions.Contains(entity);
                     }
                     break;
-                case CollectionDataTypes.ConstructionProcess:
+                case CollectionDataTypes.AmConstructionProcess:
                     if (ConstructionProcesses != null)
                     {
                         return ConstructionProcesses.Contains(entity);
@@ -1042,7 +1042,7 @@ public class EntitiesGroup
                     break;
                 // The All kind has no single list to search, so it throws rather than returning a
                 // result.
-                case CollectionDataTypes.All:
+                case CollectionDataTypes.None:
                     throw new NotImplementedException();
             }
         }

@@ -56,10 +56,10 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     return new ScriptGmInterface2d(entity as GmInterface2d);
                 case CollectionDataTypes.GmInterface3d:
                     return new ScriptGmInterface3d(entity as GmInterface3d);
-                case CollectionDataTypes.MeshParamsPointGlobal:
-                case CollectionDataTypes.MeshParamsCurveGlobal:
-                case CollectionDataTypes.MeshParamsSurfaceGlobal:
-                case CollectionDataTypes.MeshParamsSolidGlobal:
+                case CollectionDataTypes.FEMeshSizeParams:
+                case CollectionDataTypes.FEMeshTypeParams:
+                case CollectionDataTypes.FEMeshAdvancedParams:
+                case CollectionDataTypes.FEMeshExtrusionParams:
                     return new ScriptFEMeshParams(entity as FEMeshParams);
                 case CollectionDataTypes.ElementType:
                     return new ScriptElementType(entity as ElementType);

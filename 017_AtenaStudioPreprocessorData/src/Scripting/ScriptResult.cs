@@ -63,27 +63,27 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             }
         }
 
-        public PythonList Points => getCollection(CollectionDataTypes.Points);
-        public PythonList Curves => getCollection(CollectionDataTypes.Lines);
-        public PythonList Surfaces => getCollection(CollectionDataTypes.Surfaces);
-        public PythonList Solids => getCollection(CollectionDataTypes.Solids);
-        public PythonList Interfaces2d => getCollection(CollectionDataTypes.Interfaces2d);
-        public PythonList Interfaces3d => getCollection(CollectionDataTypes.Interfaces3d);
-        public PythonList GlobalParameters => getCollection(CollectionDataTypes.GlobalParameters);
-        public PythonList Materials => getCollection(CollectionDataTypes.Materials);
-        public PythonList ElementTypes => getCollection(CollectionDataTypes.ElementTypes);
+        public PythonList Points => getCollection(CollectionDataTypes.GmPoint);
+        public PythonList Curves => getCollection(CollectionDataTypes.GmCurve);
+        public PythonList Surfaces => getCollection(CollectionDataTypes.GmSurface);
+        public PythonList Solids => getCollection(CollectionDataTypes.GmSolid);
+        public PythonList Interfaces2d => getCollection(CollectionDataTypes.GmInterface2d);
+        public PythonList Interfaces3d => getCollection(CollectionDataTypes.GmInterface3d);
+        public PythonList GlobalParameters => getCollection(CollectionDataTypes.GlobalParameter);
+        public PythonList Materials => getCollection(CollectionDataTypes.Material);
+        public PythonList ElementTypes => getCollection(CollectionDataTypes.ElementType);
         public PythonList FEMeshSizeParams => getCollection(CollectionDataTypes.FEMeshSizeParams);
         public PythonList FEMeshTypeParams => getCollection(CollectionDataTypes.FEMeshTypeParams);
         public PythonList FEMeshExtrusionParams => getCollection(CollectionDataTypes.FEMeshExtrusionParams);
         public PythonList FEMeshAdvancedParams => getCollection(CollectionDataTypes.FEMeshAdvancedParams);
-        public PythonList LoadCases => getCollection(CollectionDataTypes.LoadCases);
-        public PythonList BoundaryConditions => getCollection(CollectionDataTypes.Conditions);
-        public PythonList Monitors => getCollection(CollectionDataTypes.Monitors);
-        public PythonList Selections => getCollection(CollectionDataTypes.Selections);
-        public PythonList ConstructionProcesses => getCollection(CollectionDataTypes.ConstructionProcesses);
-        public PythonList Functions => getCollection(CollectionDataTypes.Functions);
-        public PythonList SolutionParameters => getCollection(CollectionDataTypes.Solutions);
-        public PythonList Tasks => getCollection(CollectionDataTypes.Tasks);
+        public PythonList LoadCases => getCollection(CollectionDataTypes.AmLoadCase);
+        public PythonList BoundaryConditions => getCollection(CollectionDataTypes.AmCondition);
+        public PythonList Monitors => getCollection(CollectionDataTypes.AmMonitor);
+        public PythonList Selections => getCollection(CollectionDataTypes.AmSelection);
+        public PythonList ConstructionProcesses => getCollection(CollectionDataTypes.AmConstructionProcess);
+        public PythonList Functions => getCollection(CollectionDataTypes.AmFunction);
+        public PythonList SolutionParameters => getCollection(CollectionDataTypes.AmParameters);
+        public PythonList Tasks => getCollection(CollectionDataTypes.AmTask);
 
         /// <summary>
         /// Id of the first object in the highest collection kind that has any. Returns -1 and logs

@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             switch ( entityType )
             {
                 case EntityDataTypes.GmPoint:
-                    return CollectionDataTypes.PointCollection;
+                    return CollectionDataTypes.GmPoint;
                 case EntityDataTypes.GmCurve:
                 case EntityDataTypes.GmSurface:
                 case EntityDataTypes.GmSolid:
@@ -304,7 +304,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 case EntityDataTypes.AmTemperatureCondition:
                 case EntityDataTypes.AmShrinkageCondition:
                 case EntityDataTypes.AmPrestressingCondition:
-                    return CollectionDataTypes.ConditionCollection;
+                    return CollectionDataTypes.AmCondition;
                 case EntityDataTypes.AmInterval:
                 case EntityDataTypes.AmStep:
                 case EntityDataTypes.AmLoadHistory:
@@ -314,11 +314,11 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 case EntityDataTypes.AmLoadCombination:
                     return CollectionDataTypes.AnalysisStepCollection;
                 case EntityDataTypes.AmSelection:
-                    return CollectionDataTypes.SelectionCollection;
+                    return CollectionDataTypes.AmSelection;
                 case EntityDataTypes.AmMonitor:
-                    return CollectionDataTypes.MonitorCollection;
+                    return CollectionDataTypes.AmMonitor;
                 case EntityDataTypes.AmLoadCase:
-                    return CollectionDataTypes.LoadCaseCollection;
+                    return CollectionDataTypes.AmLoadCase;
                 case EntityDataTypes.AmSpring:
                 case EntityDataTypes.AmSpringLine:
                 case EntityDataTypes.AmSpringSurface:
@@ -334,7 +334,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 case EntityDataTypes.SolutionParams:
                 case EntityDataTypes.SolverParams:
                 case EntityDataTypes.IterationParams:
-                    return CollectionDataTypes.SolutionParamsCollection;
+                    return CollectionDataTypes.AmParameters;
                 case EntityDataTypes.ReinforcementBar:
                 case EntityDataTypes.ReinforcementCable:
                 case EntityDataTypes.SmearedReinforcement:
@@ -375,7 +375,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 case EntityDataTypes.UserMaterial:
                 case EntityDataTypes.ShellMaterial:
                 case EntityDataTypes.BeamMaterial:
-                    return CollectionDataTypes.MaterialCollection;
+                    return CollectionDataTypes.Material;
                 case EntityDataTypes.SolidElementType:
                 case EntityDataTypes.ShellElementType:
                 case EntityDataTypes.BeamElementType:
@@ -386,7 +386,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 case EntityDataTypes.AxisymmetricElementType:
                 case EntityDataTypes.ReinforcementElementType:
                 case EntityDataTypes.ContactElementType:
-                    return CollectionDataTypes.ElementTypeCollection;
+                    return CollectionDataTypes.ElementType;
                 case EntityDataTypes.ResultDisplacements:
                 case EntityDataTypes.ResultReactions:
                 case EntityDataTypes.ResultStresses:
@@ -452,7 +452,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
 
                 // FlatList is the fallback for every kind not listed above.
                 default:
-                    return CollectionDataTypes.FlatList;
+                    return CollectionDataTypes.None;
             }
         }
 

@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                     foundEntity = res ? (IProjectEntity)foundGmGroup : null;
 
                     break;
-                case CollectionDataTypes.Profiles:
+                case CollectionDataTypes.Profile:
                     res = FindHelper.TryFindEntity<Profile>(id, Profiles, out var foundProfile, MessageDisplayType.None, false);
                     foundEntity = res ? (IProjectEntity)foundProfile : null;
 
@@ -100,12 +100,12 @@ namespace AtenaStudio.Preprocessor.Data.Storage
 
                     break;
 
-                case CollectionDataTypes.ElementTypes:
+                case CollectionDataTypes.ElementType:
                     res = FindHelper.TryFindEntity<ElementType>(id, ElementTypes, out var foundElementTypes, MessageDisplayType.None, false);
                     foundEntity = res ? (IProjectEntity)foundElementTypes : null;
 
                     break;
-                case CollectionDataTypes.Materials:
+                case CollectionDataTypes.Material:
                     res = FindHelper.TryFindEntity<Material>(id, Materials, out var foundMaterial, MessageDisplayType.None, false);
                     foundEntity = res ? (IProjectEntity)foundMaterial : null;
 
@@ -130,7 +130,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                     foundEntity = res ? (IProjectEntity)foundAmParameters : null;
 
                     break;
-                case CollectionDataTypes.Plugins:
+                case CollectionDataTypes.Plugin:
                     res = FindHelper.TryFindEntity<Plugin>(id, Plugins, out var foundPlugins, MessageDisplayType.None, false);
                     foundEntity = res ? (IProjectEntity)foundPlugins : null;
 
@@ -150,7 +150,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                     foundEntity = res ? (IProjectEntity)foundGlobalParameter : null;
 
                     break;
-                case CollectionDataTypes.Layers:
+                case CollectionDataTypes.Layer:
                     res = FindHelper.TryFindEntity<Layer>(id, Layers, out var foundLayer, MessageDisplayType.None, false);
                     foundEntity = res ? (IProjectEntity)foundLayer : null;
 

@@ -32,21 +32,21 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             // enumerated, if an item is not an IProjectEntity.
             switch (type)
             {
-                case CollectionDataTypes.Gm_Points:
+                case CollectionDataTypes.GmPoint:
                     return GmPoints.Cast<IProjectEntity>();
-                case CollectionDataTypes.Gm_Curves:
+                case CollectionDataTypes.GmCurve:
                     return GmCurves.Cast<IProjectEntity>();
-                case CollectionDataTypes.Gm_Surfaces:
+                case CollectionDataTypes.GmSurface:
                     return GmSurfaces.Cast<IProjectEntity>();
-                case CollectionDataTypes.Gm_Solids:
+                case CollectionDataTypes.GmSolid:
                     return GmSolids.Cast<IProjectEntity>();
-                case CollectionDataTypes.Gm_Interfaces2d:
+                case CollectionDataTypes.GmInterface2d:
                     return GmInterfaces2d.Cast<IProjectEntity>();
-                case CollectionDataTypes.Gm_Interfaces3d:
+                case CollectionDataTypes.GmInterface3d:
                     return GmInterfaces3d.Cast<IProjectEntity>();
-                case CollectionDataTypes.Gm_Groups:
+                case CollectionDataTypes.GmGroup:
                     return GmGroups.Cast<IProjectEntity>();
-                case CollectionDataTypes.Profiles:
+                case CollectionDataTypes.Profile:
                     return Profiles.Cast<IProjectEntity>();
                 case CollectionDataTypes.FEMeshSizeParams:
                     return FEMeshSizeParams.Cast<IProjectEntity>();
@@ -56,31 +56,31 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                     return FEMeshAdvancedParams.Cast<IProjectEntity>();
                 case CollectionDataTypes.FEMeshExtrusionParams:
                     return FEMeshExtrusionParams.Cast<IProjectEntity>();
-                case CollectionDataTypes.ElementTypes:
+                case CollectionDataTypes.ElementType:
                     return ElementTypes.Cast<IProjectEntity>();
-                case CollectionDataTypes.Materials:
+                case CollectionDataTypes.Material:
                     return Materials.Cast<IProjectEntity>();
-                case CollectionDataTypes.AmConditions:
+                case CollectionDataTypes.AmCondition:
                     return AmConditions.Cast<IProjectEntity>();
-                case CollectionDataTypes.AmLoadCases:
+                case CollectionDataTypes.AmLoadCase:
                     return AmLoadCases.Cast<IProjectEntity>();
-                case CollectionDataTypes.AmMonitors:
+                case CollectionDataTypes.AmMonitor:
                     return AmMonitors.Cast<IProjectEntity>();
                 case CollectionDataTypes.AmParameters:
                     return AmParameters.Cast<IProjectEntity>();
-                case CollectionDataTypes.AmTasks:
+                case CollectionDataTypes.AmTask:
                     return AmTasks.Cast<IProjectEntity>();
-                case CollectionDataTypes.AmFunctions:
+                case CollectionDataTypes.AmFunction:
                     return AmFunctions.Cast<IProjectEntity>();
-                case CollectionDataTypes.AmConstructionProcesses:
+                case CollectionDataTypes.AmConstructionProcess:
                     return AmConstructionProcesses.Cast<IProjectEntity>();
-                case CollectionDataTypes.AmSelections:
+                case CollectionDataTypes.AmSelection:
                     return AmSelections.Cast<IProjectEntity>();
-                case CollectionDataTypes.GlobalParameters:
+                case CollectionDataTypes.GlobalParameter:
                     return GlobalParameters.Cast<IProjectEntity>();
-                case CollectionDataTypes.Layers:
+                case CollectionDataTypes.Layer:
                     return Layers.Cast<IProjectEntity>();
-                case CollectionDataTypes.Plugins:
+                case CollectionDataTypes.Plugin:
                     // Plugin items are cast to Plugin rather than IProjectEntity. This compiles
                     // only because IEnumerable<T> is covariant and Plugin is an IProjectEntity.
                     return Plugins.Cast<Plugin>();

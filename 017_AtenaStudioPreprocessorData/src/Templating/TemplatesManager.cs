@@ -92,27 +92,27 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         #region Public static directory path getters
         public static string GetMaterialDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.MatPrototypeCollection, isMine, PathType.General);
+            return GetPath(CollectionDataTypes.Material, isMine, PathType.General);
         }
         public static string GetMaterialGeneratorDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.MatPrototypeCollection, isMine, PathType.Generators);
+            return GetPath(CollectionDataTypes.Material, isMine, PathType.Generators);
         }
         public static string GetMaterialImageDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.MatPrototypeCollection, isMine, PathType.Images);
+            return GetPath(CollectionDataTypes.Material, isMine, PathType.Images);
         }
         public static string GetMaterialEquationDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.MatPrototypeCollection, isMine, PathType.Equations);
+            return GetPath(CollectionDataTypes.Material, isMine, PathType.Equations);
         }
         public static string GetMaterialFileDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.MatPrototypeCollection, isMine, PathType.Files);
+            return GetPath(CollectionDataTypes.Material, isMine, PathType.Files);
         }
         public static string GetMaterialScriptDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.MatPrototypeCollection, isMine, PathType.Scripts);
+            return GetPath(CollectionDataTypes.Material, isMine, PathType.Scripts);
         }
 
         public static string GetElementTypeDirectoryPath(bool isMine)
@@ -142,102 +142,102 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
         public static string GetAmConditionDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmConditionType, isMine, PathType.General);
+            return GetPath(CollectionDataTypes.AmCondition, isMine, PathType.General);
         }
         public static string GetAmConditionGeneratorDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmConditionType, isMine, PathType.Generators);
+            return GetPath(CollectionDataTypes.AmCondition, isMine, PathType.Generators);
         }
         public static string GetAmConditionImageDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmConditionType, isMine, PathType.Images);
+            return GetPath(CollectionDataTypes.AmCondition, isMine, PathType.Images);
         }
         public static string GetAmConditionFileDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmConditionType, isMine, PathType.Files);
+            return GetPath(CollectionDataTypes.AmCondition, isMine, PathType.Files);
         }
         public static string GetAmConditionScriptDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmConditionType, isMine, PathType.Scripts);
+            return GetPath(CollectionDataTypes.AmCondition, isMine, PathType.Scripts);
         }
         public static string GetAmConditionEquationDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmConditionType, isMine, PathType.Equations);
+            return GetPath(CollectionDataTypes.AmCondition, isMine, PathType.Equations);
         }
         
         public static string GetAmTaskDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.General);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.General);
         }
         public static string GetAmTaskGeneratorDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Generators);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Generators);
         }
         public static string GetAmTaskImageDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Images);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Images);
         }
         public static string GetAmTaskFileDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Files);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Files);
         }
         public static string GetAmTaskScriptDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Scripts);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Scripts);
         }
         public static string GetAmTaskEquationDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Equations);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Equations);
         }
 
         public static string GetAmIntervalDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.General, true);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.General, true);
         }
         public static string GetAmIntervalGeneratorDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Generators, true);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Generators, true);
         }
         public static string GetAmIntervalImageDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Images, true);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Images, true);
         }
         public static string GetAmIntervalFileDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Files, true);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Files, true);
         }
         public static string GetAmIntervalScriptDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Scripts, true);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Scripts, true);
         }
         public static string GetAmIntervalEquationDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.AmTaskType, isMine, PathType.Equations, true);
+            return GetPath(CollectionDataTypes.AmTask, isMine, PathType.Equations, true);
         }
 
         public static string GetPluginDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.PluginType, isMine, PathType.General);
+            return GetPath(CollectionDataTypes.Plugin, isMine, PathType.General);
         }
         public static string GetPluginGeneratorDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.PluginType, isMine, PathType.Generators);
+            return GetPath(CollectionDataTypes.Plugin, isMine, PathType.Generators);
         }
         public static string GetPluginImageDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.PluginType, isMine, PathType.Images);
+            return GetPath(CollectionDataTypes.Plugin, isMine, PathType.Images);
         }
         public static string GetPluginEquationDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.PluginType, isMine, PathType.Equations);
+            return GetPath(CollectionDataTypes.Plugin, isMine, PathType.Equations);
         }
         public static string GetPluginFileDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.PluginType, isMine, PathType.Files);
+            return GetPath(CollectionDataTypes.Plugin, isMine, PathType.Files);
         }
         public static string GetPluginScriptDirectoryPath(bool isMine)
         {
-            return GetPath(CollectionDataTypes.PluginType, isMine, PathType.Scripts);
+            return GetPath(CollectionDataTypes.Plugin, isMine, PathType.Scripts);
         }
 
         /// <summary>
@@ -724,21 +724,21 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 case CollectionDataTypes.ElementType:
                     path += @"ElementTypes\";
                     break;
-                case CollectionDataTypes.MatPrototypeCollection:
+                case CollectionDataTypes.Material:
                     path += @"Materials\";
                     break;
-                case CollectionDataTypes.AmConditionType:
+                case CollectionDataTypes.AmCondition:
                     path += @"Conditions\";
                     break;
-                case CollectionDataTypes.AmTaskType:
-                    // Intervals share CollectionDataTypes.AmTaskType with tasks. The isAmInterval
+                case CollectionDataTypes.AmTask:
+                    // Intervals share CollectionDataTypes.AmTask with tasks. The isAmInterval
                     // flag is the only thing that sends them to "Intervals\" instead of "Tasks\".
                     if (isAmInterval)
                         path += @"Intervals\";
                     else
                         path += @"Tasks\";
                     break;
-                case CollectionDataTypes.PluginType:
+                case CollectionDataTypes.Plugin:
                     path += @"Plugins\";
                     break;
                 default:
