@@ -246,5 +246,7 @@ namespace AtenaStudio.Preprocessor.Collections
 
 		Layer,
 		Plugin,
+		AmShellSolidContact,
+		AmInitialGapLoad,
 	}
 }

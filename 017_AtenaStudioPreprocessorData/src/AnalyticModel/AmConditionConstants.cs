@@ -1657,7 +1657,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmCarbonation,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmWeight,
-			EntityDataTypes.AmNormalStiffness,
+			EntityDataTypes.AmFixedContact,
 			EntityDataTypes.AmConstraint,
 			EntityDataTypes.AmLoadForceUniversally,
 			EntityDataTypes.AmASR,
@@ -1681,9 +1681,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmNeumannTemperature,
 			EntityDataTypes.AmNeumannHumidity,
 			EntityDataTypes.AmInternalTemperatureSource,
-			EntityDataTypes.AmLoadForcePoint,
-			EntityDataTypes.AmLoadForceCurve,
-			EntityDataTypes.AmLoadForceSurface
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce
 		};
 
 		public static readonly EntityDataTypes[] ConditionTypes_Dynamic = {
@@ -1694,7 +1694,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmCarbonation,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmWeight,
-			EntityDataTypes.AmNormalStiffness,
+			EntityDataTypes.AmFixedContact,
 			EntityDataTypes.AmConstraint,
 			EntityDataTypes.AmLoadForceUniversally,
 			EntityDataTypes.AmASR,
@@ -1718,12 +1718,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmNeumannTemperature,
 			EntityDataTypes.AmNeumannHumidity,
 			EntityDataTypes.AmInternalTemperatureSource,
-			EntityDataTypes.AmLoadForcePoint,
-			EntityDataTypes.AmLoadForceCurve,
-			EntityDataTypes.AmLoadForceSurface,
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmLumpedMass,
-			EntityDataTypes.AmAcceleration,
-			EntityDataTypes.AmMassAcceleration,
+			EntityDataTypes.AmAccelaration,
+			EntityDataTypes.AmMassAccelaration,
 			EntityDataTypes.AmVelocity,
 			EntityDataTypes.AmInitialVelocity,
 			EntityDataTypes.AmInitialAcceleration
@@ -1735,7 +1735,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmHumidity,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmWeight,
-			EntityDataTypes.AmNormalStiffness,
+			EntityDataTypes.AmFixedContact,
 			EntityDataTypes.AmConstraint,
 			EntityDataTypes.AmLoadForceUniversally,
 			EntityDataTypes.AmRotationConstraint,
@@ -1755,9 +1755,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmNeumannTemperature,
 			EntityDataTypes.AmNeumannHumidity,
 			EntityDataTypes.AmInternalTemperatureSource,
-			EntityDataTypes.AmLoadForcePoint,
-			EntityDataTypes.AmLoadForceCurve,
-			EntityDataTypes.AmLoadForceSurface
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce
 		};
 
 		public static readonly EntityDataTypes[] ConditionTypes_Transport = {
@@ -1766,7 +1766,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmChlorides,
 			EntityDataTypes.AmCarbonation,
 			EntityDataTypes.AmWeight,
-			EntityDataTypes.AmNormalStiffness,
+			EntityDataTypes.AmFixedContact,
 			EntityDataTypes.AmConstraint,
 			EntityDataTypes.AmInitialTemperature,
 			EntityDataTypes.AmInitialHumidity,

@@ -118,15 +118,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// These arrays are public and mutable and are returned directly by GetAvailableTaskTypes,
         /// so changing an element affects every caller.
         /// </summary>
-        public static EntityDataTypes[] TaskTypes_Static = { EntityDataTypes.StaticTask };
-        public static EntityDataTypes[] TaskTypes_Dynamic = { EntityDataTypes.DynamicExplTask };
+        public static EntityDataTypes[] TaskTypes_Static = { EntityDataTypes.AmTaskStatic };
+        public static EntityDataTypes[] TaskTypes_Dynamic = { EntityDataTypes.AmTaskDynamic };
         public static EntityDataTypes[] TaskTypes_Creep =
         {
-            EntityDataTypes.CreepTask
+            EntityDataTypes.AmTaskCreep
         };
         public static EntityDataTypes[] TaskTypes_Transport =
         {
-            EntityDataTypes.TransportThermalTask
+            EntityDataTypes.AmTaskTransport
         };
         /// <summary>
         /// Maps each analysis kind to the task types it may contain; every kind currently has

@@ -23,7 +23,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         {
             // Cleared first so repeated calls never register the same item type twice.
             this.SerializableItemTypes.Clear();
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.SolutionMonitorEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.AmMonitor));
         }
     }
 }

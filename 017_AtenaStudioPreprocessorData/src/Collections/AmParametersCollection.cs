@@ -24,7 +24,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         {
             // Cleared first so repeated calls never register the same item type twice.
             this.SerializableItemTypes.Clear();
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.SolutionParametersEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.AmParameters));
         }
     }
 }

@@ -25,7 +25,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections {
             this.SerializableItemTypes.Clear();
             // Only point selections are saved, even though the collection holds AmSelection items.
             this.AddSerializableItemTypes(new[]{
-                EntityDataTypesMap.Convert(EntityDataTypes.AmPointsSelection),
+                EntityDataTypesMap.Convert(EntityDataTypes.AmSelection),
             });
         }
     }

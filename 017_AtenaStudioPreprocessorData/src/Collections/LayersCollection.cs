@@ -23,7 +23,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         protected override void AddAllSerializableItemTypes()
         {
             this.SerializableItemTypes.Clear();
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.LayerEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.Layer));
         }
 
         public override bool UndoCommand(CommandStamp commandStamp)

@@ -96,10 +96,10 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         protected override void AddAllSerializableItemTypes()
         {
             this.SerializableItemTypes.Clear();
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.RectangleProfileEntity));
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.RectangleHollowProfileEntity));
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.CircleHollowProfileEntity));
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.CircleProfileEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.RectangleProfile));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.RectangleHollowProfile));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.CircleProfile));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.CircleProfile));
         }
     }
 }

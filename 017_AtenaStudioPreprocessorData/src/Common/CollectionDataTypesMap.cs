@@ -14,7 +14,7 @@ namespace AtenaStudio.Preprocessor.Data.Common;
 
 public static class CollectionDataTypesMap {
     public static Dictionary<EntityDataTypes, IEnumerable<CollectionDataTypes>> Dictionary = new Dictionary<EntityDataTypes, IEnumerable<CollectionDataTypes>>() {
-        { EntityDataTypes.Void, new CollectionDataTypes[]{ CollectionDataTypes.None} }
+        { EntityDataTypes.None, new CollectionDataTypes[]{ CollectionDataTypes.None} }
     };
 
     /// <summary>

@@ -86,22 +86,22 @@ namespace AtenaStudio.Preprocessor.Data.Common
 
 
             // T3d
-            Dictionary.Add(EntityDataTypes.T3dParams, typeof(FEMeshParams));
-            Dictionary.Add(EntityDataTypes.T3dSizeParams, typeof(FEMeshSizeParams));
-            Dictionary.Add(EntityDataTypes.T3dSizePointParams, typeof(FEMeshSizePointParams));
-            Dictionary.Add(EntityDataTypes.T3dSizeCurveParams, typeof(FEMeshSizeCurveParams));
-            Dictionary.Add(EntityDataTypes.T3dSizeSurfaceParams, typeof(FEMeshSizeSurfaceParams));
-            Dictionary.Add(EntityDataTypes.T3dSizeSolidParams, typeof(FEMeshSizeSolidParams));
-            Dictionary.Add(EntityDataTypes.T3dTypeParams, typeof(FEMeshTypeParams));
-            Dictionary.Add(EntityDataTypes.T3dTypeSurfaceParams, typeof(FEMeshTypeSurfaceParams));
-            Dictionary.Add(EntityDataTypes.T3dTypeSolidParams, typeof(FEMeshTypeSolidParams));
-            Dictionary.Add(EntityDataTypes.T3dAdvancedParams, typeof(FEMeshAdvancedParams));
-            Dictionary.Add(EntityDataTypes.T3dAdvancedPointParams, typeof(FEMeshAdvancedPointParams));
-            Dictionary.Add(EntityDataTypes.T3dAdvancedCurveParams, typeof(FEMeshAdvancedCurveParams));
-            Dictionary.Add(EntityDataTypes.T3dAdvancedSurfaceParams, typeof(FEMeshAdvancedSurfaceParams));
-            Dictionary.Add(EntityDataTypes.T3dAdvancedSolidParams, typeof(FEMeshAdvancedSolidParams));
-            Dictionary.Add(EntityDataTypes.T3dExtrusionParams, typeof(FEMeshExtrusionParams));
-            Dictionary.Add(EntityDataTypes.T3dExtrusionSolidParams, typeof(FEMeshExtrusionSolidParams));
+            Dictionary.Add(EntityDataTypes.FEMeshParams, typeof(FEMeshParams));
+            Dictionary.Add(EntityDataTypes.FEMeshSizeParams, typeof(FEMeshSizeParams));
+            Dictionary.Add(EntityDataTypes.FEMeshSizePointParams, typeof(FEMeshSizePointParams));
+            Dictionary.Add(EntityDataTypes.FEMeshSizeCurveParams, typeof(FEMeshSizeCurveParams));
+            Dictionary.Add(EntityDataTypes.FEMeshSizeSurfaceParams, typeof(FEMeshSizeSurfaceParams));
+            Dictionary.Add(EntityDataTypes.FEMeshSizeSolidParams, typeof(FEMeshSizeSolidParams));
+            Dictionary.Add(EntityDataTypes.FEMeshTypeParams, typeof(FEMeshTypeParams));
+            Dictionary.Add(EntityDataTypes.FEMeshTypeSurfaceParams, typeof(FEMeshTypeSurfaceParams));
+            Dictionary.Add(EntityDataTypes.FEMeshTypeSolidParams, typeof(FEMeshTypeSolidParams));
+            Dictionary.Add(EntityDataTypes.FEMeshAdvancedParams, typeof(FEMeshAdvancedParams));
+            Dictionary.Add(EntityDataTypes.FEMeshAdvancedPointParams, typeof(FEMeshAdvancedPointParams));
+            Dictionary.Add(EntityDataTypes.FEMeshAdvancedCurveParams, typeof(FEMeshAdvancedCurveParams));
+            Dictionary.Add(EntityDataTypes.FEMeshAdvancedSurfaceParams, typeof(FEMeshAdvancedSurfaceParams));
+            Dictionary.Add(EntityDataTypes.FEMeshAdvancedSolidParams, typeof(FEMeshAdvancedSolidParams));
+            Dictionary.Add(EntityDataTypes.FEMeshExtrusionParams, typeof(FEMeshExtrusionParams));
+            Dictionary.Add(EntityDataTypes.FEMeshExtrusionSolidParams, typeof(FEMeshExtrusionSolidParams));
 
 
             // Profiles
@@ -178,6 +178,8 @@ namespace AtenaStudio.Preprocessor.Data.Common
             Dictionary.Add(EntityDataTypes.AmFixedContact, typeof(AmFixedContact));
             Dictionary.Add(EntityDataTypes.AmFixed1dBeamToSolid, typeof(AmFixed1dBeamToSolid));
             Dictionary.Add(EntityDataTypes.AmFixed2dShellToSolid, typeof(AmFixed2dShellToSolid));
+            Dictionary.Add(EntityDataTypes.AmShellSolidContact, typeof(AmShellSolidContact));
+            Dictionary.Add(EntityDataTypes.AmInitialGapLoad, typeof(AmInitialGapLoad));
             Dictionary.Add(EntityDataTypes.AmTemperature, typeof(AmTemperature));
             Dictionary.Add(EntityDataTypes.AmHumidity, typeof(AmHumidity));
             Dictionary.Add(EntityDataTypes.AmInitialTemperature, typeof(AmInitialTemperature));
@@ -192,8 +194,8 @@ namespace AtenaStudio.Preprocessor.Data.Common
             Dictionary.Add(EntityDataTypes.AmForcesForNATM, typeof(AmForcesForNATM));
             Dictionary.Add(EntityDataTypes.AmMomentsForNATM, typeof(AmMomentsForNATM));
             Dictionary.Add(EntityDataTypes.AmLumpedMass, typeof(AmLumpedMass));
-            Dictionary.Add(EntityDataTypes.AmAcceleration, typeof(AmAcceleration));
-            Dictionary.Add(EntityDataTypes.AmMassAcceleration, typeof(AmMassAcceleration));
+            Dictionary.Add(EntityDataTypes.AmAccelaration, typeof(AmAcceleration));
+            Dictionary.Add(EntityDataTypes.AmMassAccelaration, typeof(AmMassAcceleration));
             Dictionary.Add(EntityDataTypes.AmVelocity, typeof(AmVelocity));
             Dictionary.Add(EntityDataTypes.AmInitialAcceleration, typeof(AmInitialAcceleration));
             Dictionary.Add(EntityDataTypes.AmInitialVelocity, typeof(AmInitialVelocity));
@@ -205,7 +207,7 @@ namespace AtenaStudio.Preprocessor.Data.Common
             Dictionary.Add(EntityDataTypes.AmFireBoundary, typeof(AmFireBoundary));
             Dictionary.Add(EntityDataTypes.AmInternalTemperatureSource, typeof(AmInternalTemperatureSource));
             Dictionary.Add(EntityDataTypes.AmGlobalShellNodes, typeof(AmGlobalShellNodes));
-            Dictionary.Add(EntityDataTypes.AmImportTemperature, typeof(AmImportTemperature));
+            Dictionary.Add(EntityDataTypes.AmImport, typeof(AmImportTemperature));
 
             Dictionary.Add(EntityDataTypes.AmFunction, typeof(AmFunction));
             Dictionary.Add(EntityDataTypes.AmConstructionProcess, typeof(AmConstructionProcess));

@@ -32,12 +32,12 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
             };
 
         public static EntityDataTypes[] InterfaceTypes_2d_Axisymmetric = {
-            EntityDataTypes.DT_ELE_INTERFACE_LIN_2D,
+            EntityDataTypes.Interface2DType,
         };
 
         public static EntityDataTypes[] InterfaceTypes_3d = {
-            EntityDataTypes.DT_ELE_INTERFACE_LIN_2D,
-            EntityDataTypes.DT_ELE_INTERFACE_LIN_3D,
+            EntityDataTypes.Interface2DType,
+            EntityDataTypes.Interface3DType,
         };
 
         public static ElementGeometryType[] ElementGeometryTypes_2d_Axisymmetric = {

@@ -46,9 +46,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
         #region Element types
         public static EntityDataTypes[] REType_2d_3d = {
-            EntityDataTypes.DT_ELE_TENDON,
-            EntityDataTypes.DT_ELE_TRUSS,
-            EntityDataTypes.DT_ELE_MEMBRANE,
+            EntityDataTypes.RETendonType,
+            EntityDataTypes.REBarType,
+            EntityDataTypes.REMeshType,
         };
 
         /// <summary>
@@ -56,8 +56,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// there.
         /// </summary>
         public static EntityDataTypes[] REType_Axisymetric = {
-            EntityDataTypes.DT_ELE_TRUSS,
-            EntityDataTypes.DT_ELE_MEMBRANE,
+            EntityDataTypes.REBarType,
+            EntityDataTypes.REMeshType,
         };
 
         #endregion // Element types

@@ -48,7 +48,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public static readonly EntityDataTypes[] GmCurveTypes_2d_3d_Axisymmetric = new EntityDataTypes[]
         {
-            EntityDataTypes.GmSimpleCurve,
+            EntityDataTypes.GmCurve,
         };
 
         /// <summary>
@@ -72,12 +72,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public static readonly EntityDataTypes[] GmInterface2dTypes_2d_3d_Axisymmetric = new EntityDataTypes[]
         {
-            EntityDataTypes.GmInterface2D,
+            EntityDataTypes.GmInterface2d,
         };
 
         public static readonly EntityDataTypes[] GmInterface3dTypes_3d = new EntityDataTypes[]
         {
-            EntityDataTypes.GmInterface3D,
+            EntityDataTypes.GmInterface3d,
         };
 
         #region Available GmObject types

@@ -101,48 +101,48 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             switch (type)
             {
                 //główne typy
-                case EntityDataTypes.SelectedGmObjects: return SelectedGmObjects;
+                case EntityDataTypes.GmObject: return SelectedGmObjects;
                 // Geometria - punkty
-                case EntityDataTypes.SelectedGmPoints: return SelectedGmPoints;
+                case EntityDataTypes.GmPoint: return SelectedGmPoints;
                 // Geometria - krzywe
-                case EntityDataTypes.SelectedGmCurves: return SelectedGmCurves;
+                case EntityDataTypes.GmCurve: return SelectedGmCurves;
                 // OfType is deferred. It is evaluated on each enumeration against the selection as
                 // it is at that moment, and it silently drops null items and items of other
                 // classes. Instances of classes derived from the requested one also pass the
                 // filter.
-                case EntityDataTypes.SelectedGmCircleCurves: return SelectedGmCurves.OfType<GmCircleCurve>();
-                case EntityDataTypes.SelectedGmEllipseCurves: return SelectedGmCurves.OfType<GmEllipseCurve>();
-                case EntityDataTypes.SelectedGmLineCurves: return SelectedGmCurves.OfType<GmLineCurve>();
-                case EntityDataTypes.SelectedGmNurbsCurves: return SelectedGmCurves.OfType<GmNurbsCurve>();
+                case EntityDataTypes.GmCircleCurve: return SelectedGmCurves.OfType<GmCircleCurve>();
+                case EntityDataTypes.GmEllipseCurve: return SelectedGmCurves.OfType<GmEllipseCurve>();
+                case EntityDataTypes.GmLineCurve: return SelectedGmCurves.OfType<GmLineCurve>();
+                case EntityDataTypes.GmNurbsCurve: return SelectedGmCurves.OfType<GmNurbsCurve>();
                 //Geometria - powierzchnie
-                case EntityDataTypes.SelectedGmSurfaces: return SelectedGmSurfaces;
-                case EntityDataTypes.SelectedGmPlanarSurfaces: return SelectedGmSurfaces;
-                case EntityDataTypes.SelectedGmPolygonalSurfaces: return SelectedGmSurfaces.OfType<GmPolygonalSurface>();
-                case EntityDataTypes.SelectedGmTrimmedSurfaces: return SelectedGmSurfaces;
-                case EntityDataTypes.SelectedGmRuledSurfaces: return SelectedGmSurfaces.OfType<GmRuledSurface>();
+                case EntityDataTypes.GmSurface: return SelectedGmSurfaces;
+                case EntityDataTypes.GmPlanarSurface: return SelectedGmSurfaces;
+                case EntityDataTypes.GmPolygonalSurface: return SelectedGmSurfaces.OfType<GmPolygonalSurface>();
+                case EntityDataTypes.GmTrimSurface: return SelectedGmSurfaces;
+                case EntityDataTypes.GmRuledSurface: return SelectedGmSurfaces.OfType<GmRuledSurface>();
                 // Geometria - bryły
-                case EntityDataTypes.SelectedGmSolids: return SelectedGmSolids;
+                case EntityDataTypes.GmSolid: return SelectedGmSolids;
                 // Solid subtypes are matched by runtime class. A solid whose class is none of
                 // these is reachable only through SelectedGmSolids.
-                case EntityDataTypes.SelectedGmFacetedBrepSolids: return SelectedGmSolids.OfType<GmFacetedBrepSolid>();
-                case EntityDataTypes.SelectedGmRuledSolids: return SelectedGmSolids.OfType<GmRuledSolid>();
-                case EntityDataTypes.SelectedGmGeneralBrepSolids: return SelectedGmSolids.OfType<GmGeneralBrepSolid>();
-                case EntityDataTypes.SelectedGmExtrudedSolids: return SelectedGmSolids.OfType<GmExtrudedSolid>();
-                case EntityDataTypes.SelectedGmRevolvedSolids: return SelectedGmSolids.OfType<GmRevolvedSolid>();
-                case EntityDataTypes.SelectedGmMacroElementSolids: return SelectedGmSolids.OfType<GmMacroElementSolid>();
+                case EntityDataTypes.GmFacetedBrepSolid: return SelectedGmSolids.OfType<GmFacetedBrepSolid>();
+                case EntityDataTypes.GmRuledSolid: return SelectedGmSolids.OfType<GmRuledSolid>();
+                case EntityDataTypes.GmGeneralBrepSolid: return SelectedGmSolids.OfType<GmGeneralBrepSolid>();
+                case EntityDataTypes.GmExtrudedSolid: return SelectedGmSolids.OfType<GmExtrudedSolid>();
+                case EntityDataTypes.GmRevolvedSolid: return SelectedGmSolids.OfType<GmRevolvedSolid>();
+                case EntityDataTypes.GmMacroElementSolid: return SelectedGmSolids.OfType<GmMacroElementSolid>();
                 //Geometria - interfejsy 2D
-                case EntityDataTypes.SelectedGmInterfaces2d: return SelectedGmInterfaces2d;
+                case EntityDataTypes.GmInterface2d: return SelectedGmInterfaces2d;
                 //Geometria - interfejsy 3D
-                case EntityDataTypes.SelectedGmInterfaces3d: return SelectedGmInterfaces3d;
+                case EntityDataTypes.GmInterface3d: return SelectedGmInterfaces3d;
                 //Profile
-                case EntityDataTypes.SelectedProfiles: return SelectedProfiles;
+                case EntityDataTypes.Profile: return SelectedProfiles;
                 // Profile sub-kinds filter the profile selection by class in the same way as the
                 // geometry kinds.
-                case EntityDataTypes.SelectedCircleProfiles: return SelectedProfiles.OfType<CircleProfile>();
-                case EntityDataTypes.SelectedRectangleProfiles: return SelectedProfiles.OfType<RectangleProfile>();
-                case EntityDataTypes.SelectedRectangleHollowProfiles: return SelectedProfiles.OfType<RectangleHollowProfile>();
+                case EntityDataTypes.CircleProfile: return SelectedProfiles.OfType<CircleProfile>();
+                case EntityDataTypes.RectangleProfile: return SelectedProfiles.OfType<RectangleProfile>();
+                case EntityDataTypes.RectangleHollowProfile: return SelectedProfiles.OfType<RectangleHollowProfile>();
                 //Parametry siatki elementów skończonych
-                case EntityDataTypes.SelectedFEMeshParams:
+                case EntityDataTypes.FEMeshParams:
                     // A new list is built on every call, so this result is a snapshot. Unlike the
                     // lazy branches, it does not follow later selection changes, and adding to it
                     // does not touch any selection. The order is size, type, advanced, then
@@ -158,98 +158,98 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                     // type implementing IProjectEntity.
                     return selectedFeMeshParams;
                 //FEMeshSize
-                case EntityDataTypes.SelectedFEMeshSizeParams: return SelectedFEMeshSizeParams;
+                case EntityDataTypes.FEMeshSizeParams: return SelectedFEMeshSizeParams;
                 // Each sub-kind filters only the size-parameter selection, so parameters from the
                 // other mesh groups never appear here even if their class matches.
-                case EntityDataTypes.SelectedFEMeshSizePointParams: return SelectedFEMeshSizeParams.OfType<FEMeshSizePointParams>();
-                case EntityDataTypes.SelectedFEMeshSizeCurveParams: return SelectedFEMeshSizeParams.OfType<FEMeshSizeCurveParams>();
-                case EntityDataTypes.SelectedFEMeshSizeSurfaceParams: return SelectedFEMeshSizeParams.OfType<FEMeshSizeSurfaceParams>();
-                case EntityDataTypes.SelectedFEMeshSizeSolidParams: return SelectedFEMeshSizeParams.OfType<FEMeshSizeSolidParams>();
+                case EntityDataTypes.FEMeshSizePointParams: return SelectedFEMeshSizeParams.OfType<FEMeshSizePointParams>();
+                case EntityDataTypes.FEMeshSizeCurveParams: return SelectedFEMeshSizeParams.OfType<FEMeshSizeCurveParams>();
+                case EntityDataTypes.FEMeshSizeSurfaceParams: return SelectedFEMeshSizeParams.OfType<FEMeshSizeSurfaceParams>();
+                case EntityDataTypes.FEMeshSizeSolidParams: return SelectedFEMeshSizeParams.OfType<FEMeshSizeSolidParams>();
                 //FEMeshType
-                case EntityDataTypes.SelectedFEMeshTypeParams: return SelectedFEMeshTypeParams;
+                case EntityDataTypes.FEMeshTypeParams: return SelectedFEMeshTypeParams;
                 // Only the surface and solid variants are filtered for mesh type parameters.
-                case EntityDataTypes.SelectedFEMeshTypeSurfaceParams: return SelectedFEMeshTypeParams.OfType<FEMeshTypeSurfaceParams>();
-                case EntityDataTypes.SelectedFEMeshTypeSolidParams: return SelectedFEMeshTypeParams.OfType<FEMeshTypeSolidParams>();
+                case EntityDataTypes.FEMeshTypeSurfaceParams: return SelectedFEMeshTypeParams.OfType<FEMeshTypeSurfaceParams>();
+                case EntityDataTypes.FEMeshTypeSolidParams: return SelectedFEMeshTypeParams.OfType<FEMeshTypeSolidParams>();
                 //FEMeshAdvanced
-                case EntityDataTypes.SelectedFEMeshAdvancedParams: return SelectedFEMeshAdvancedParams;
-                case EntityDataTypes.SelectedFEMeshAdvancedPointParams: return SelectedFEMeshAdvancedParams.OfType<FEMeshAdvancedPointParams>();
-                case EntityDataTypes.SelectedFEMeshAdvancedCurveParams: return SelectedFEMeshAdvancedParams.OfType<FEMeshAdvancedCurveParams>();
-                case EntityDataTypes.SelectedFEMeshAdvancedSurfaceParams: return SelectedFEMeshAdvancedParams.OfType<FEMeshAdvancedSurfaceParams>();
-                case EntityDataTypes.SelectedFEMeshAdvancedSolidParams: return SelectedFEMeshAdvancedParams.OfType<FEMeshAdvancedSolidParams>();
+                case EntityDataTypes.FEMeshAdvancedParams: return SelectedFEMeshAdvancedParams;
+                case EntityDataTypes.FEMeshAdvancedPointParams: return SelectedFEMeshAdvancedParams.OfType<FEMeshAdvancedPointParams>();
+                case EntityDataTypes.FEMeshAdvancedCurveParams: return SelectedFEMeshAdvancedParams.OfType<FEMeshAdvancedCurveParams>();
+                case EntityDataTypes.FEMeshAdvancedSurfaceParams: return SelectedFEMeshAdvancedParams.OfType<FEMeshAdvancedSurfaceParams>();
+                case EntityDataTypes.FEMeshAdvancedSolidParams: return SelectedFEMeshAdvancedParams.OfType<FEMeshAdvancedSolidParams>();
                 //FEMeshExtrusion
-                case EntityDataTypes.SelectedFEMeshExtrusionParams: return SelectedFEMeshExtrusionParams;
+                case EntityDataTypes.FEMeshExtrusionParams: return SelectedFEMeshExtrusionParams;
                 // The extrusion selection is filtered only to its solid variant.
-                case EntityDataTypes.SelectedFEMeshExtrusionSolidParams: return SelectedFEMeshExtrusionParams.OfType<FEMeshExtrusionSolidParams>();
+                case EntityDataTypes.FEMeshExtrusionSolidParams: return SelectedFEMeshExtrusionParams.OfType<FEMeshExtrusionSolidParams>();
                 //Typy obiektów via element modeler
-                case EntityDataTypes.SelectedElementTypes: return SelectedElementTypes;
+                case EntityDataTypes.ElementType: return SelectedElementTypes;
                 //BE
-                case EntityDataTypes.SelectedBETypes: return SelectedElementTypes.OfType<BEType>();
+                case EntityDataTypes.BEType: return SelectedElementTypes.OfType<BEType>();
                 // Every element-type kind below, including springs, interfaces and reinforcement,
                 // filters the same SelectedElementTypes collection. One selected item can
                 // therefore appear under several kinds when its class derives from several
                 // requested types.
-                case EntityDataTypes.SelectedBEBeamTypes: return SelectedElementTypes.OfType<BEBeamType>();
-                case EntityDataTypes.SelectedBEChimneyTypes: return SelectedElementTypes.OfType<BEChimneyType>();
-                case EntityDataTypes.SelectedBEColumnTypes: return SelectedElementTypes.OfType<BEColumnType>();
-                case EntityDataTypes.SelectedBECoveringTypes: return SelectedElementTypes.OfType<BECoveringType>();
-                case EntityDataTypes.SelectedBECurtainWallTypes: return SelectedElementTypes.OfType<BECurtainWallType>();
-                case EntityDataTypes.SelectedBEFootingTypes: return SelectedElementTypes.OfType<BEFootingType>();
-                case EntityDataTypes.SelectedBEMemberTypes: return SelectedElementTypes.OfType<BEMemberType>();
-                case EntityDataTypes.SelectedBEPileTypes: return SelectedElementTypes.OfType<BEPileType>();
-                case EntityDataTypes.SelectedBEPlateTypes: return SelectedElementTypes.OfType<BEPlateType>();
-                case EntityDataTypes.SelectedBEProxyTypes: return SelectedElementTypes.OfType<BEProxyType>();
-                case EntityDataTypes.SelectedBERailingTypes: return SelectedElementTypes.OfType<BERailingType>();
-                case EntityDataTypes.SelectedBERampFlightTypes: return SelectedElementTypes.OfType<BERampFlightType>();
-                case EntityDataTypes.SelectedBESlabTypes: return SelectedElementTypes.OfType<BESlabType>();
-                case EntityDataTypes.SelectedBEStairFlightTypes: return SelectedElementTypes.OfType<BEStairFlightType>();
-                case EntityDataTypes.SelectedBEWallTypes: return SelectedElementTypes.OfType<BEWallType>();
+                case EntityDataTypes.BEBeamType: return SelectedElementTypes.OfType<BEBeamType>();
+                case EntityDataTypes.BEChimneyType: return SelectedElementTypes.OfType<BEChimneyType>();
+                case EntityDataTypes.BEColumnType: return SelectedElementTypes.OfType<BEColumnType>();
+                case EntityDataTypes.BECoveringType: return SelectedElementTypes.OfType<BECoveringType>();
+                case EntityDataTypes.BECurtainWallType: return SelectedElementTypes.OfType<BECurtainWallType>();
+                case EntityDataTypes.BEFootingType: return SelectedElementTypes.OfType<BEFootingType>();
+                case EntityDataTypes.BEMemberType: return SelectedElementTypes.OfType<BEMemberType>();
+                case EntityDataTypes.BEPileType: return SelectedElementTypes.OfType<BEPileType>();
+                case EntityDataTypes.BEPlateType: return SelectedElementTypes.OfType<BEPlateType>();
+                case EntityDataTypes.BEProxyType: return SelectedElementTypes.OfType<BEProxyType>();
+                case EntityDataTypes.BERailingType: return SelectedElementTypes.OfType<BERailingType>();
+                case EntityDataTypes.BERampFlightType: return SelectedElementTypes.OfType<BERampFlightType>();
+                case EntityDataTypes.BESlabType: return SelectedElementTypes.OfType<BESlabType>();
+                case EntityDataTypes.BEStairFlightType: return SelectedElementTypes.OfType<BEStairFlightType>();
+                case EntityDataTypes.BEWallType: return SelectedElementTypes.OfType<BEWallType>();
                 //Spring
-                case EntityDataTypes.SpringTypes: return SelectedElementTypes.OfType<SpringType>();
+                case EntityDataTypes.SpringType: return SelectedElementTypes.OfType<SpringType>();
                 // The spring, interface and reinforcement kinds have no "Selected" prefix, but
                 // they still return filtered selections, not whole project collections.
-                case EntityDataTypes.PointSpringTypes: return SelectedElementTypes.OfType<SpringPointType>();
-                case EntityDataTypes.CurveSpringTypes: return SelectedElementTypes.OfType<SpringCurveType>();
-                case EntityDataTypes.SurfaceSpringTypes: return SelectedElementTypes.OfType<SpringSurfaceType>();
+                case EntityDataTypes.SpringPointType: return SelectedElementTypes.OfType<SpringPointType>();
+                case EntityDataTypes.SpringCurveType: return SelectedElementTypes.OfType<SpringCurveType>();
+                case EntityDataTypes.SpringSurfaceType: return SelectedElementTypes.OfType<SpringSurfaceType>();
                 //Interfaces
-                case EntityDataTypes.InterfaceTypes: return SelectedElementTypes.OfType<InterfaceType>();
-                case EntityDataTypes.Interface2DTypes: return SelectedElementTypes.OfType<Interface2DType>();
-                case EntityDataTypes.Interface3DTypes: return SelectedElementTypes.OfType<Interface3DType>();
+                case EntityDataTypes.InterfaceType: return SelectedElementTypes.OfType<InterfaceType>();
+                case EntityDataTypes.Interface2DType: return SelectedElementTypes.OfType<Interface2DType>();
+                case EntityDataTypes.Interface3DType: return SelectedElementTypes.OfType<Interface3DType>();
                 //RE
-                case EntityDataTypes.RETypes: return SelectedElementTypes.OfType<REType>();
-                case EntityDataTypes.REBarTypes: return SelectedElementTypes.OfType<REBarType>();
-                case EntityDataTypes.REMeshTypes: return SelectedElementTypes.OfType<REMeshType>();
-                case EntityDataTypes.RETendonTypes: return SelectedElementTypes.OfType<RETendonType>();
-                case EntityDataTypes.RECircumferentialBarTypes: return SelectedElementTypes.OfType<RECircumferentialBarType>();
-                case EntityDataTypes.RECircumferentialMembraneTypes: return SelectedElementTypes.OfType<RECircumferentialMembraneType>();
-                case EntityDataTypes.RERadialMembraneTypes: return SelectedElementTypes.OfType<RERadialMembraneType>();
+                case EntityDataTypes.REType: return SelectedElementTypes.OfType<REType>();
+                case EntityDataTypes.REBarType: return SelectedElementTypes.OfType<REBarType>();
+                case EntityDataTypes.REMeshType: return SelectedElementTypes.OfType<REMeshType>();
+                case EntityDataTypes.RETendonType: return SelectedElementTypes.OfType<RETendonType>();
+                case EntityDataTypes.RECircumferentialBarType: return SelectedElementTypes.OfType<RECircumferentialBarType>();
+                case EntityDataTypes.RECircumferentialMembraneType: return SelectedElementTypes.OfType<RECircumferentialMembraneType>();
+                case EntityDataTypes.RERadialMembraneType: return SelectedElementTypes.OfType<RERadialMembraneType>();
                 //Materiały
-                case EntityDataTypes.SelectedMaterials: return SelectedMaterials;
+                case EntityDataTypes.Material: return SelectedMaterials;
                 // Material kinds filter SelectedMaterials by class. A material appears here only
                 // if its runtime type is, or derives from, the requested class.
-                case EntityDataTypes.ConcreteMaterials: return SelectedMaterials.OfType<ConcreteMaterial>();
-                case EntityDataTypes.CreepMaterials: return SelectedMaterials.OfType<CreepMaterial>();
-                case EntityDataTypes.ElasticMaterials: return SelectedMaterials.OfType<ElasticMaterial>();
-                case EntityDataTypes.InterfaceMaterials: return SelectedMaterials.OfType<InterfaceMaterial>();
-                case EntityDataTypes.ReinforcementMaterials: return SelectedMaterials.OfType<ReinforcementMaterial>();
-                case EntityDataTypes.SoilRockMaterials: return SelectedMaterials.OfType<SoilRockMaterial>();
-                case EntityDataTypes.SpringMaterials: return SelectedMaterials.OfType<SpringMaterial>();
-                case EntityDataTypes.SteelMaterials: return SelectedMaterials.OfType<SteelMaterial>();
-                case EntityDataTypes.TransportMaterials: return SelectedMaterials.OfType<TransportMaterial>();
+                case EntityDataTypes.ConcreteMaterial: return SelectedMaterials.OfType<ConcreteMaterial>();
+                case EntityDataTypes.CreepMaterial: return SelectedMaterials.OfType<CreepMaterial>();
+                case EntityDataTypes.ElasticMaterial: return SelectedMaterials.OfType<ElasticMaterial>();
+                case EntityDataTypes.InterfaceMaterial: return SelectedMaterials.OfType<InterfaceMaterial>();
+                case EntityDataTypes.ReinforcementMaterial: return SelectedMaterials.OfType<ReinforcementMaterial>();
+                case EntityDataTypes.SoilRockMaterial: return SelectedMaterials.OfType<SoilRockMaterial>();
+                case EntityDataTypes.SpringMaterial: return SelectedMaterials.OfType<SpringMaterial>();
+                case EntityDataTypes.SteelMaterial: return SelectedMaterials.OfType<SteelMaterial>();
+                case EntityDataTypes.TransportMaterial: return SelectedMaterials.OfType<TransportMaterial>();
                 //Analysis Model
-                case EntityDataTypes.SelectedAmObjects: return SelectedAmObjects;
+                case EntityDataTypes.AmObject: return SelectedAmObjects;
                 // The analysis-model kinds return their selection collections unfiltered. No
                 // sub-kinds exist for them here.
-                case EntityDataTypes.SelectedAmConditions: return SelectedAmConditions;
-                case EntityDataTypes.SelectedAmFunctions: return SelectedAmFunctions;
-                case EntityDataTypes.SelectedAmLoadCases: return SelectedAmLoadCases;
-                case EntityDataTypes.SelectedAmMonitors: return SelectedAmMonitors;
-                case EntityDataTypes.SelectedAmParameters: return SelectedAmParameters;
-                case EntityDataTypes.SelectedAmTasks: return SelectedAmTasks;
-                case EntityDataTypes.SelectedAmSelections: return SelectedAmSelections;
-                case EntityDataTypes.SelectedAmConstructionProcesses: return SelectedAmConstructionProcesses;
-                case EntityDataTypes.SelectedGlobalParameters: return SelectedGlobalParameters;
-                case EntityDataTypes.SelectedLayers: return SelectedLayers;
-                case EntityDataTypes.SelectedPlugins: return SelectedPlugins;
+                case EntityDataTypes.AmCondition: return SelectedAmConditions;
+                case EntityDataTypes.AmFunction: return SelectedAmFunctions;
+                case EntityDataTypes.AmLoadCase: return SelectedAmLoadCases;
+                case EntityDataTypes.AmMonitor: return SelectedAmMonitors;
+                case EntityDataTypes.AmParameters: return SelectedAmParameters;
+                case EntityDataTypes.AmTask: return SelectedAmTasks;
+                case EntityDataTypes.AmSelection: return SelectedAmSelections;
+                case EntityDataTypes.AmConstructionProcess: return SelectedAmConstructionProcesses;
+                case EntityDataTypes.GlobalParameter: return SelectedGlobalParameters;
+                case EntityDataTypes.Layer: return SelectedLayers;
+                case EntityDataTypes.Plugin: return SelectedPlugins;
             }
             // A kind with no case here gives null, not an empty sequence, so callers must check
             // for null before enumerating.

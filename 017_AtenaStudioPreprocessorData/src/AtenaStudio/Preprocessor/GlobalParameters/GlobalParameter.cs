@@ -545,7 +545,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
                         string entityMinorName = str.Substring(0, indexSep);
 
                         var entityType = DataCenter.Instance.GetEntityTypeFromSerializeShortName(entityMinorName);
-                        if (entityType == EntityDataTypes.Undefined)
+                        if (entityType == EntityDataTypes.None)
                         {
                             RegularMessages.ErrorNotSupportedSerializeShortName(entityMinorName, att.Name.LocalName);
                             continue;
