@@ -31,8 +31,8 @@ namespace AtenaStudio.Preprocessor.Data
                 Name = "Arc-Length - Optimal",
                 SolutionMethod = SolutionMethod.ArcLength,
                 Description = "Standard Arc-Length for load control near or after the peak/failure",
-                ArcLengthOptimization = ArcLengthOptimization.MemoryConsumption,
-                LoadingDisplacement = ArcLengthLoadingDisplacement.NewStepLoadingDisplacement
+                ArcLengthOptimization = ArcLengthOptimization.Constant,
+                LoadingDisplacement = ArcLengthLoadingDisplacement.RatioConstant
                 //all other parameters have their default value
             };
             return param;
@@ -59,12 +59,12 @@ namespace AtenaStudio.Preprocessor.Data
                 SolutionMethod = SolutionMethod.ArcLength,
                 Description = "Arc-Length for minor convergence problems",
                 IterationLimit = 60,
-                ArcLengthType = ArcLengthType.AdaptiveDirection,
-                ArcLengthOptimization = ArcLengthOptimization.CalculationTime,
+                ArcLengthType = ArcLengthType.ConsistentlyLinearised,
+                ArcLengthOptimization = ArcLengthOptimization.Constant,
                 UseCustomBreakCriteria = true,
                 ConvergenceStepCriteria_2 = 100,
                 ConvergenceStepCriteria_3 = 100,
-                LoadingDisplacement = ArcLengthLoadingDisplacement.NewStepLoadingDisplacement,
+                LoadingDisplacement = ArcLengthLoadingDisplacement.RatioConstant,
                 RepeatNoConvergedStep = true,
                 StepLoadReductionAllowance = 2,
                 ReduceStepLoadCoeff = 0.5
@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.Data
                 UseCustomBreakCriteria = true,
                 ConvergenceStepCriteria_2 = 100,
                 ConvergenceStepCriteria_3 = 100,
-                SolutionMethodSubtype = SolutionMethodSubtype.ConjugateGradients
+                SolutionMethodSubtype = SolutionMethodSubtype.ModifiedNR
             };
             return param;
         }
@@ -95,14 +95,14 @@ namespace AtenaStudio.Preprocessor.Data
                 SolutionMethod = SolutionMethod.ArcLength,
                 Description = "Arc-Length for severe convergence problems\nwithout interface elements in the model",
                 IterationLimit = 100,
-                ArcLengthType = ArcLengthType.AdaptiveDirection,
-                ArcLengthOptimization = ArcLengthOptimization.CalculationTime,
+                ArcLengthType = ArcLengthType.ConsistentlyLinearised,
+                ArcLengthOptimization = ArcLengthOptimization.Constant,
                 UseLineSearch = false,
                 UseCustomBreakCriteria = true,
                 ConvergenceStepCriteria_2 = 100,
                 ConvergenceStepCriteria_3 = 100,
-                SolutionMethodSubtype = SolutionMethodSubtype.ConjugateGradients,
-                LoadingDisplacement = ArcLengthLoadingDisplacement.NewStepLoadingDisplacement,
+                SolutionMethodSubtype = SolutionMethodSubtype.ModifiedNR,
+                LoadingDisplacement = ArcLengthLoadingDisplacement.RatioConstant,
                 RepeatNoConvergedStep = true,
                 StepLoadReductionAllowance = 4,
                 ReduceStepLoadCoeff = 0.5

@@ -206,9 +206,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     || LoadType == LoadType.Corrosion
                     || LoadType == LoadType.Fire
                     || LoadType == LoadType.TemperatureBoundary
-                    || LoadType == LoadType.Forces && ApplicationMethod == ApplicationMethod.Resultant
-                    || LoadType == LoadType.Temperature && ApplicationMethod == ApplicationMethod.Resultant
-                    || LoadType == LoadType.General && ApplicationMethod == ApplicationMethod.Resultant
+                    || LoadType == LoadType.Forces && ApplicationMethod == ApplicationMethod.Total
+                    || LoadType == LoadType.Temperature && ApplicationMethod == ApplicationMethod.Total
+                    || LoadType == LoadType.General && ApplicationMethod == ApplicationMethod.Total
                 )
                     return true;
 
@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     // to 1. The other types reach this only through SetApplicationMethod.
                     if (LoadType == LoadType.General)
                     {
-                        if (value == ApplicationMethod.Resultant)
+                        if (value == ApplicationMethod.Total)
                         {
                             Multiplier = 1d;
                         }
@@ -603,7 +603,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 case LoadType.Transport:
                     // Going through the property raises change notifications. For General the
                     // current method is kept, and only a Resultant method resets the multiplier.
-                    ApplicationMethod = ApplicationMethod.Smeared;
+                    ApplicationMethod = ApplicationMethod.Incremental;
                     break;
 
                 case LoadType.Supports:
@@ -613,12 +613,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 case LoadType.TemperatureBoundary:
                     // Resultant types always use a multiplier of 1, which is restored every time
                     // the type is set.
-                    ApplicationMethod = ApplicationMethod.Resultant;
+                    ApplicationMethod = ApplicationMethod.Total;
                     Multiplier = 1;
                     break;
 
                 case LoadType.General:
-                    if (ApplicationMethod == ApplicationMethod.Resultant)
+                    if (ApplicationMethod == ApplicationMethod.Total)
                     {
                         Multiplier = 1;
                     }

@@ -287,15 +287,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     // These two setters run before the subtype field changes. Anything listening
                     // for their change notices will still see the old subtype.
-                    if (value == SolutionMethodSubtype.ModifiedNr)
+                    if (value == SolutionMethodSubtype.ModifiedNR)
                     {
-                        UpdateStrategy = UpdateStrategy.ElasticPredictor;
-                        PredictorType = PredictorType.ElasticPredictor;
+                        UpdateStrategy = UpdateStrategy.EachStep;
+                        PredictorType = PredictorType.Elastic;
                     }
-                    else if (value == SolutionMethodSubtype.FullNr)
+                    else if (value == SolutionMethodSubtype.FullNR)
                     {
-                        UpdateStrategy = UpdateStrategy.TangentPredictor;
-                        PredictorType = PredictorType.TangentPredictor;
+                        UpdateStrategy = UpdateStrategy.EachIteration;
+                        PredictorType = PredictorType.Tangential;
                     }
                     SetProperty(ref _solutionMethodSubtype, value);
                 }
@@ -1121,7 +1121,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public string InpStringbeforeStep()
         {
             var str = new StringBuilder();
-            if (BaseStepLength == ArcLengthBaseStepLength.resetAlwaysLoad)
+            if (BaseStepLength == ArcLengthBaseStepLength.First)
             {
                 str.AppendLine("SET ARC-LENGTH ARC_LENGTH_RESET_STEP_LENGTH");
             }           
@@ -1147,7 +1147,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 str.AppendLine("SET ARC-LENGTH");
 
-                if (ArcLengthType == ArcLengthType.Normal)
+                if (ArcLengthType == ArcLengthType.NormalUpdate)
                 {
                     str.AppendLine("SET ARC-LENGTH NORMAL_UPDATE");
                 }
@@ -1155,11 +1155,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     str.AppendLine("SET ARC-LENGTH CRISFIELD");
                 }
-                else if (ArcLengthType == ArcLengthType.Consistently)
+                else if (ArcLengthType == ArcLengthType.ConsistentlyLinearised)
                 {
                     str.AppendLine("SET ARC-LENGTH CONSISTENTLY_LINEARISED");
                 }
-                else if (ArcLengthType == ArcLengthType.Orthogonal)
+                else if (ArcLengthType == ArcLengthType.ExplicitOrthogonal)
                 {
                     str.AppendLine("SET ARC-LENGTH EXPLICIT_ORTHOGONAL");
                 }
@@ -1173,13 +1173,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_CONSTANT");
                 }
-                else if (ArcLengthOptimization == ArcLengthOptimization.VariableConservative1)
+                else if (ArcLengthOptimization == ArcLengthOptimization.VariableConservativeHalf)
                 {
                     // The 1/2 and 1/4 in these keywords are literal parts of the solver command,
                     // not divisions.
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_VARIABLE_CONSERVATIVE_1/2");
                 }
-                else if (ArcLengthOptimization == ArcLengthOptimization.VariableConservative2)
+                else if (ArcLengthOptimization == ArcLengthOptimization.VariableConservativeQuarter)
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_VARIABLE_CONSERVATIVE_1/4");
                 }
@@ -1196,15 +1196,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // point, for example 1.000000E-003.
                 str.FormatInvariantAppendLine("SET ARC-LENGTH LOAD_DISPLACEMENT_RATIO {0:E}", LoadDisplacementRatio);
 
-                if (LoadingDisplacement == ArcLengthLoadingDisplacement.Constant)
+                if (LoadingDisplacement == ArcLengthLoadingDisplacement.RatioConstant)
                 {
                     str.AppendLine("SET ARC-LENGTH LOADING_DISPLACEMENT_RATIO_CONSTANT");
                 }
-                else if (LoadingDisplacement == ArcLengthLoadingDisplacement.Scale)
+                else if (LoadingDisplacement == ArcLengthLoadingDisplacement.ScaleConstant)
                 {
                     str.AppendLine("SET ARC-LENGTH LOADING_DISPLACEMENT_SCALE_CONSTANT");
                 }
-                else if (LoadingDisplacement == ArcLengthLoadingDisplacement.ExternalLoadIncrement)
+                else if (LoadingDisplacement == ArcLengthLoadingDisplacement.BerganConstant)
                 {
                     str.AppendLine("SET ARC-LENGTH LOADING_DISPLACEMENT_BERGAN_CONSTANT");
                 }
@@ -1217,19 +1217,19 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 str.FormatInvariantAppendLine("SET ARC-LENGTH REFERENCE_NUMBER_OF_ITERATIONS {0}", ReferenceNumberOfIterations);
  
                 // resetAlwaysLoad appears here and is also written by InpStringbeforeStep.
-                if (BaseStepLength == ArcLengthBaseStepLength.previousStepNotReset)
+                if (BaseStepLength == ArcLengthBaseStepLength.Previous)
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_PREVIOUS_STEP_LENGTH");
                 }
-                else if (BaseStepLength == ArcLengthBaseStepLength.resetNoLoadOnly)
+                else if (BaseStepLength == ArcLengthBaseStepLength.Current)
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_RESET_STEP_LENGTH_ONCE");
                 }
-                else if (BaseStepLength == ArcLengthBaseStepLength.resetAlwaysLoad)
+                else if (BaseStepLength == ArcLengthBaseStepLength.First)
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_RESET_STEP_LENGTH");
                 }
-                else if (BaseStepLength == ArcLengthBaseStepLength.basesSpecific)
+                else if (BaseStepLength == ArcLengthBaseStepLength.Specify)
                 {
                     str.FormatInvariantAppendLine("SET ARC-LENGTH STEP_LENGTH {0:E}", StepLength);
                 }
@@ -1310,7 +1310,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // Only FullNr gets the tangent predictor. Every other subtype is written as Modified
             // NR, whatever UpdateStrategy or PredictorType hold.
-            if (SolutionMethodSubtype == SolutionMethodSubtype.FullNr)
+            if (SolutionMethodSubtype == SolutionMethodSubtype.FullNR)
             {
                 str.AppendLine("SET Tangent_Predictor");
                 str.AppendLine("SET Full_NR");
@@ -1326,7 +1326,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 str.AppendLine();
                 str.AppendLine("SET Line-Search");
-                if (LineSearchIteration == LineSearchIterationsUsage.UseIterations)
+                if (LineSearchIteration == LineSearchIterationsUsage.WithIterations)
                 {
                     str.AppendLine("SET Line_Search_With_Iterations");
                     str.FormatInvariantAppendLine("SET Line_Search_Iteration_Limit {0}", LineSearchIterationLimit);
@@ -1347,19 +1347,19 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             str.FormatInvariantAppendLine("SET SOLVER {0}", LinearSolver.ToString());
 
-            if (LinearSolver == LinearSolverType.Pardiso)
+            if (LinearSolver == LinearSolverType.PARDISO)
             {
                 str.FormatInvariantAppendLine("SET PARDISO_REQUIRED_ACCURACY {0:E}", PardisoRequiredAccuracy);
             }
 
             // EXTEND_ACCURACY_FACTOR is written for every solver except Direct, including Pardiso.
-            if (LinearSolver != LinearSolverType.Direct)
+            if (LinearSolver != LinearSolverType.LU)
             {
                 str.FormatInvariantAppendLine("SET EXTEND_ACCURACY_FACTOR {0:E}", ExtendAccuracyFactor);
             }
 
-            if (LinearSolver == LinearSolverType.SsorCg || LinearSolver == LinearSolverType.SsorOrtho
-                || LinearSolver == LinearSolverType.SsorBicg || LinearSolver == LinearSolverType.SsorGmres)
+            if (LinearSolver == LinearSolverType.DCG || LinearSolver == LinearSolverType.ICCG
+                || LinearSolver == LinearSolverType.DCGN || LinearSolver == LinearSolverType.LUCN)
             {
                 str.FormatInvariantAppendLine("SET SLAP_ITERATION LIMIT {0:E}", SolverIterationLimit);
             }

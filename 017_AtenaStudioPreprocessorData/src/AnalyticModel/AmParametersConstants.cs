@@ -96,24 +96,24 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         public readonly static Dictionary<string, object> DefaultValues = new Dictionary<string, object>
         {
-            {"SolutionMethod", SolutionMethod.Newton},
+            {"SolutionMethod", SolutionMethod.NewtonRaphson},
             {"OptimizationAlgorithm", OptimizationAlgorithm.FR_CG},
-            {"SolutionMethodSubtype", SolutionMethodSubtype.Classic},
-            {"UpdateStrategy", UpdateStrategy.MaterialStiffnessMatrix },
-            {"PredictorType", PredictorType.Constant },
+            {"SolutionMethodSubtype", SolutionMethodSubtype.ModifiedNR},
+            {"UpdateStrategy", UpdateStrategy.EachStep },
+            {"PredictorType", PredictorType.Elastic },
             {"IterationLimit", 40},
-            {"LinearSolver", LinearSolverType.Pardiso_DirectMethod},
+            {"LinearSolver", LinearSolverType.PARDISO},
             {"SolverIterationLimit", 10000},
             {"ExtendAccuracyFactor", 2.0},
             {"PardisoRequiredAccuracy", 1e-8},
             {"NegligibleSizeType", NegligibleSizeType.None},
             #region arc-length method
             {"ArcLengthType", AtenaStudio.Preprocessor.Settings.ArcLengthType.SteepestPath},
-            {"ArcLengthOptimization", ArcLengthOptimization.OptimalConvergence},
+            {"ArcLengthOptimization", ArcLengthOptimization.Constant},
             {"LoadDisplacementRatio", 0.2},
-            {"LoadingDisplacement", ArcLengthLoadingDisplacement.Loading},
+            {"LoadingDisplacement", ArcLengthLoadingDisplacement.RatioConstant},
             {"ReferenceNumberOfIterations", 10},
-            {"BaseStepLength", ArcLengthBaseStepLength.LoadStep},
+            {"BaseStepLength", ArcLengthBaseStepLength.First},
             {"StepLength", 0.0001},
             {"StepLengthAtNode", false},
             {"StepLengthOnceNode", 10},
@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             #endregion
             #region line search
             {"UseLineSearch", true},
-            {"LineSearchIteration", LineSearchIterationsUsage.Always},
+            {"LineSearchIteration", LineSearchIterationsUsage.WithIterations},
             {"LineSearchIterationLimit", 3},
             {"UnbalancedEnergyLimit", 0.8},
             {"MinimumEta", 0.1},
