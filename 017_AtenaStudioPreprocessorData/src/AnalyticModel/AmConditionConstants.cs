@@ -898,7 +898,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.RotationConstraint,
 			(int)ConditionType.Fixed1dBeamToSolid,
 			(int)ConditionType.Fixed2dShellToSolid,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForce,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.Weight,
@@ -916,7 +916,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.RotationConstraint,
 			(int)ConditionType.Fixed1dBeamToSolid,
 			(int)ConditionType.Fixed2dShellToSolid,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForce,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.Weight,
@@ -937,7 +937,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -954,7 +954,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannTemperature,
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForcePoint
+			(int)ConditionType.LoadForce
 		};
 
 		/// <summary>
@@ -970,7 +970,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -987,7 +987,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannTemperature,
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForcePoint,
+			(int)ConditionType.LoadForce,
 			(int)ConditionType.LumpedMass,
 			(int)ConditionType.Acceleration,
 			(int)ConditionType.MassAcceleration,
@@ -1008,7 +1008,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.LoadForce,
 			(int)ConditionType.Temperature,
 			(int)ConditionType.Humidity,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.LoadForceUniversally,
 			(int)ConditionType.InitialTemperature,
 			(int)ConditionType.InitialHumidity,
@@ -1021,7 +1021,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannTemperature,
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForcePoint
+			(int)ConditionType.LoadForce
 		};
 
 		public static readonly List<int> ConditionTypeFilterPointTransport = new List<int> {
@@ -1030,7 +1030,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.InitialTemperature,
 			(int)ConditionType.InitialHumidity,
 			(int)ConditionType.DirichletTemperature,
@@ -1052,7 +1052,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1071,7 +1071,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceCurve
+			(int)ConditionType.LoadForce
 		};
 
 		/// <summary>
@@ -1087,7 +1087,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1105,7 +1105,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceCurve,
+			(int)ConditionType.LoadForce,
 			(int)ConditionType.LumpedMass,
 			(int)ConditionType.Acceleration,
 			(int)ConditionType.MassAcceleration,
@@ -1138,7 +1138,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceCurve
+			(int)ConditionType.LoadForce
 		};
 
 		public static readonly List<int> ConditionTypeFilterCurveTransport = new List<int> {
@@ -1165,7 +1165,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1183,7 +1183,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceSurface
+			(int)ConditionType.LoadForce
 		};
 
 		/// <summary>
@@ -1202,7 +1202,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1220,7 +1220,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceSurface,
+			(int)ConditionType.LoadForce,
 			(int)ConditionType.LumpedMass,
 			(int)ConditionType.Acceleration,
 			(int)ConditionType.MassAcceleration,
@@ -1257,7 +1257,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.NeumannHumidity,
 			(int)ConditionType.MoistureTemperatureBoundary,
 			(int)ConditionType.InternalTemperatureSource,
-			(int)ConditionType.LoadForceSurface
+			(int)ConditionType.LoadForce
 		};
 
 		public static readonly List<int> ConditionTypeFilterSurfaceTransport = new List<int> {
@@ -1284,7 +1284,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1313,7 +1313,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.Humidity,
 			(int)ConditionType.Chlorides,
 			(int)ConditionType.Carbonation,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1346,7 +1346,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)ConditionType.LoadMoment,
 			(int)ConditionType.Temperature,
 			(int)ConditionType.Humidity,
-			(int)ConditionType.NormalStiffness,
+			(int)ConditionType.FixedContact,
 			(int)ConditionType.Weight,
 			(int)ConditionType.ASR,
 			(int)ConditionType.InitialTemperature,
@@ -1577,35 +1577,35 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 		public static readonly List<int> CoordinateSystemFilterCurve2D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedIn2D
+			(int)BcCoordinateSystem.GlobalLinear
 		};
 
 		public static readonly List<int> CoordinateSystemFilterSurface3D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedInFunction,
-			(int)BcCoordinateSystem.ReferencedIn3D
+			(int)BcCoordinateSystem.GlobalConstant,
+			(int)BcCoordinateSystem.LocalLinear
 		};
 
 		public static readonly List<int> CoordinateSystemFilterConstraint3D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedInFunction,
-			(int)BcCoordinateSystem.ReferencedIn1D,
-			(int)BcCoordinateSystem.ReferencedIn2D,
-			(int)BcCoordinateSystem.ReferencedIn3D
+			(int)BcCoordinateSystem.GlobalConstant,
+			(int)BcCoordinateSystem.Local,
+			(int)BcCoordinateSystem.GlobalLinear,
+			(int)BcCoordinateSystem.LocalLinear
 		};
 
 		public static readonly List<int> CoordinateSystemFilterConstraint2D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedInFunction,
-			(int)BcCoordinateSystem.ReferencedIn1D,
-			(int)BcCoordinateSystem.ReferencedIn2D
+			(int)BcCoordinateSystem.GlobalConstant,
+			(int)BcCoordinateSystem.Local,
+			(int)BcCoordinateSystem.GlobalLinear
 		};
 
 		public static readonly List<int> CoordinateSystemFilterLoadForce = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.ReferencedIn1D,
-			(int)BcCoordinateSystem.ReferencedIn2D,
-			(int)BcCoordinateSystem.ReferencedIn3D
+			(int)BcCoordinateSystem.Local,
+			(int)BcCoordinateSystem.GlobalLinear,
+			(int)BcCoordinateSystem.LocalLinear
 		};
 
 		// Filtr for available types
@@ -1622,7 +1622,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				(int)ConditionType.ShellSolidContact,
 				(int)ConditionType.Fixed1dBeamToSolid,
 				(int)ConditionType.Fixed2dShellToSolid,
-				(int)ConditionType.NormalStiffness,
+				(int)ConditionType.FixedContact,
 				(int)ConditionType.LoadMoment
 			};
 
@@ -1635,18 +1635,18 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// The 2D and axisymmetric subjects omit GmSolids.
 		/// </summary>
 		public static readonly ConditionSubject[] ConditionSubjects_2d_Axisymmetric = {
-			ConditionSubject.GmPoints,
-			ConditionSubject.GmCurves,
-			ConditionSubject.GmSurfaces,
-			ConditionSubject.GmREType
+			ConditionSubject.Point,
+			ConditionSubject.Curve,
+			ConditionSubject.Surface,
+			ConditionSubject.Reinforcement
 		};
 
 		public static readonly ConditionSubject[] ConditionSubjects_3d = {
-			ConditionSubject.GmPoints,
-			ConditionSubject.GmCurves,
-			ConditionSubject.GmSurfaces,
-			ConditionSubject.GmSolids,
-			ConditionSubject.GmREType
+			ConditionSubject.Point,
+			ConditionSubject.Curve,
+			ConditionSubject.Surface,
+			ConditionSubject.Solid,
+			ConditionSubject.Reinforcement
 		};
 
 		public static readonly EntityDataTypes[] ConditionTypes_Static = {
@@ -1657,7 +1657,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmCarbonation,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmWeight,
-			EntityDataTypes.AmNormalStiffness,
+			EntityDataTypes.AmFixedContact,
 			EntityDataTypes.AmConstraint,
 			EntityDataTypes.AmLoadForceUniversally,
 			EntityDataTypes.AmASR,
@@ -1681,9 +1681,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmNeumannTemperature,
 			EntityDataTypes.AmNeumannHumidity,
 			EntityDataTypes.AmInternalTemperatureSource,
-			EntityDataTypes.AmLoadForcePoint,
-			EntityDataTypes.AmLoadForceCurve,
-			EntityDataTypes.AmLoadForceSurface
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce
 		};
 
 		public static readonly EntityDataTypes[] ConditionTypes_Dynamic = {
@@ -1694,7 +1694,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmCarbonation,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmWeight,
-			EntityDataTypes.AmNormalStiffness,
+			EntityDataTypes.AmFixedContact,
 			EntityDataTypes.AmConstraint,
 			EntityDataTypes.AmLoadForceUniversally,
 			EntityDataTypes.AmASR,
@@ -1718,12 +1718,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmNeumannTemperature,
 			EntityDataTypes.AmNeumannHumidity,
 			EntityDataTypes.AmInternalTemperatureSource,
-			EntityDataTypes.AmLoadForcePoint,
-			EntityDataTypes.AmLoadForceCurve,
-			EntityDataTypes.AmLoadForceSurface,
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmLumpedMass,
-			EntityDataTypes.AmAcceleration,
-			EntityDataTypes.AmMassAcceleration,
+			EntityDataTypes.AmAccelaration,
+			EntityDataTypes.AmMassAccelaration,
 			EntityDataTypes.AmVelocity,
 			EntityDataTypes.AmInitialVelocity,
 			EntityDataTypes.AmInitialAcceleration
@@ -1735,7 +1735,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmHumidity,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmWeight,
-			EntityDataTypes.AmNormalStiffness,
+			EntityDataTypes.AmFixedContact,
 			EntityDataTypes.AmConstraint,
 			EntityDataTypes.AmLoadForceUniversally,
 			EntityDataTypes.AmRotationConstraint,
@@ -1755,9 +1755,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmNeumannTemperature,
 			EntityDataTypes.AmNeumannHumidity,
 			EntityDataTypes.AmInternalTemperatureSource,
-			EntityDataTypes.AmLoadForcePoint,
-			EntityDataTypes.AmLoadForceCurve,
-			EntityDataTypes.AmLoadForceSurface
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce,
+			EntityDataTypes.AmLoadForce
 		};
 
 		public static readonly EntityDataTypes[] ConditionTypes_Transport = {
@@ -1766,7 +1766,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmChlorides,
 			EntityDataTypes.AmCarbonation,
 			EntityDataTypes.AmWeight,
-			EntityDataTypes.AmNormalStiffness,
+			EntityDataTypes.AmFixedContact,
 			EntityDataTypes.AmConstraint,
 			EntityDataTypes.AmInitialTemperature,
 			EntityDataTypes.AmInitialHumidity,
@@ -2271,7 +2271,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					return ConditionTypes_Static;
 				case AnalysisType.Dynamic:
 					return ConditionTypes_Dynamic;
-				case AnalysisType.TransportOnly:
+				case AnalysisType.Transport:
 					return ConditionTypes_Transport;
 				case AnalysisType.Creep:
 					return ConditionTypes_Creep;
@@ -2312,7 +2312,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					}
 					// GmREType subjects accept only curves whose element type has main type
 					// REType. Other geometry never reaches the later checks.
-					if (cond.SubjectType == ConditionSubject.GmREType) {
+					if (cond.SubjectType == ConditionSubject.Reinforcement) {
 						var gmCurve = gmObject as GmCurve;
 						if (gmCurve == null || gmCurve.ElementType == null || gmCurve.ElementType.ElementMainType != ElementMainType.REType) {
 							string message = string.Format(Analysis.CanAssignToREType, cond.ConditionType.GetName());
@@ -2332,14 +2332,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 							return false;
 						}
 					}
-					if (cond.SubjectType == ConditionSubject.GmPoints && gmObject.GmObjectType != GmObjectType.Point) {
+					if (cond.SubjectType == ConditionSubject.Point && gmObject.GmObjectType != GmObjectType.Point) {
 						string message = string.Format(Analysis.CanAssignOnlyToSelection, cond.ConditionType, gmObject.GmObjectType.ToString().ToLower());
 						MessageLoggingCenter.Instance.ErrorMessage(message);
 						return false;
 					}
 					// A curve subject also requires a GmSimpleCurve. Success returns here, so the
 					// surface and solid checks do not apply to curves.
-					if (cond.SubjectType == ConditionSubject.GmCurves) {
+					if (cond.SubjectType == ConditionSubject.Curve) {
 						if (gmObject.GmObjectType != GmObjectType.Curve) {
 							string message = string.Format(Analysis.CanAssignOnlyToSelection, cond.ConditionType, gmObject.GmObjectType.ToString().ToLower());
 							MessageLoggingCenter.Instance.ErrorMessage(message);
@@ -2353,12 +2353,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 						}
 						return true;
 					}
-					if (cond.SubjectType == ConditionSubject.GmSurfaces && gmObject.GmObjectType != GmObjectType.Surface) {
+					if (cond.SubjectType == ConditionSubject.Surface && gmObject.GmObjectType != GmObjectType.Surface) {
 						string message = string.Format(Analysis.CanAssignOnlyToSelection, cond.ConditionType, gmObject.GmObjectType.ToString().ToLower());
 						MessageLoggingCenter.Instance.ErrorMessage(message);
 						return false;
 					}
-					if (cond.SubjectType == ConditionSubject.GmSolids && gmObject.GmObjectType != GmObjectType.Solid) {
+					if (cond.SubjectType == ConditionSubject.Solid && gmObject.GmObjectType != GmObjectType.Solid) {
 						string message = string.Format(Analysis.CanAssignOnlyToSelection, cond.ConditionType, gmObject.GmObjectType.ToString().ToLower());
 						MessageLoggingCenter.Instance.ErrorMessage(message);
 						return false;
@@ -2828,7 +2828,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
 			// The object is cast to AmLoadForce. The RulesForcesForNATM entries reuse this rule,
 			// so it depends on what ActiveState.ValidatedObject holds at that time.
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn2D || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn3D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.GlobalLinear || loadForce.CoordinateSystem == BcCoordinateSystem.LocalLinear) {
 				if (loadForce.ActivateForceX && loadForce.F1XCoefficient == 0 && loadForce.F2XCoefficient == 0 && loadForce.F3XCoefficient == 0 &&
 				    loadForce.ForceX == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
@@ -2839,15 +2839,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		}
 
 		/// <summary>
-		/// In the Global, function and 1D referenced systems only ForceX is checked. In the
+		/// In the Global, GlobalConstant and Local systems only ForceX is checked. In the
 		/// remaining systems ForceX fails only when the F1 to F3 coefficients are zero as well. For
-		/// example, ForceX = 0 with F2XCoefficient = 3 passes in ReferencedIn3D but would fail in
+		/// example, ForceX = 0 with F2XCoefficient = 3 passes in LocalLinear but would fail in
 		/// Global.
 		/// </summary>
 		private static bool validateLoadForceX(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedInFunction || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn1D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.GlobalConstant || loadForce.CoordinateSystem == BcCoordinateSystem.Local) {
 				if (loadForce.ActivateForceX && loadForce.ForceX == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
 					return false;
@@ -2868,7 +2868,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		private static bool validateLoadForceYCoeff(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn2D || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn3D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.GlobalLinear || loadForce.CoordinateSystem == BcCoordinateSystem.LocalLinear) {
 				if (loadForce.ActivateForceY && loadForce.F1YCoefficient == 0 && loadForce.F2YCoefficient == 0 && loadForce.F3YCoefficient == 0 &&
 				    loadForce.ForceY == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
@@ -2884,7 +2884,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		private static bool validateLoadForceY(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedInFunction || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn1D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.GlobalConstant || loadForce.CoordinateSystem == BcCoordinateSystem.Local) {
 				if (loadForce.ActivateForceY && loadForce.ForceY == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
 					return false;
@@ -2905,7 +2905,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		private static bool validateLoadForceZCoeff(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn2D || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn3D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.GlobalLinear || loadForce.CoordinateSystem == BcCoordinateSystem.LocalLinear) {
 				if (loadForce.ActivateForceZ && loadForce.F1ZCoefficient == 0 && loadForce.F2ZCoefficient == 0 && loadForce.F3ZCoefficient == 0 &&
 				    loadForce.ForceZ == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
@@ -2921,7 +2921,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		private static bool validateLoadForceZ(ErrorType errorType, object param) {
 			Validator.ClearMessages();
 			var loadForce = ActiveState.ValidatedObject as AmLoadForce;
-			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedInFunction || loadForce.CoordinateSystem == BcCoordinateSystem.ReferencedIn1D) {
+			if (loadForce.CoordinateSystem == BcCoordinateSystem.Global || loadForce.CoordinateSystem == BcCoordinateSystem.GlobalConstant || loadForce.CoordinateSystem == BcCoordinateSystem.Local) {
 				if (loadForce.ActivateForceZ && loadForce.ForceZ == 0) {
 					Validator.BuildMessages(errorType, Validation.NoZeroCoefficients);
 					return false;
@@ -2983,7 +2983,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			Validator.ClearMessages();
 
 			// The file check is skipped entirely for TransportOnly analyses.
-			if (PreProject.Instance.AnalysisType != AnalysisType.TransportOnly) {
+			if (PreProject.Instance.AnalysisType != AnalysisType.Transport) {
 				string filePath;
 				// A path beginning with "..\" is resolved by dropping those three characters and
 				// joining the rest to the project directory. For example, "..\t.out" becomes
@@ -3022,7 +3022,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				if (temperature.TemperatureDifferentEndTime < temperature.TemperatureDifferentStartTime) {
 					// The severity is always Hard, whatever errorType was passed in. The start and
 					// end rules test the same inequality, so both fields are flagged together.
-					Validator.BuildMessages(ErrorType.Hard, string.Format(Validation.MustBeGreaterOrEqualFmt, Analysis.DifferentEndTime, Analysis.DifferentStartTime));
+					Validator.BuildMessages(ErrorType.Error, string.Format(Validation.MustBeGreaterOrEqualFmt, Analysis.DifferentEndTime, Analysis.DifferentStartTime));
 					return false;
 				}
 			}
@@ -3036,7 +3036,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				var temperature = cond as AmImportTemperature;
 				if (temperature.TemperatureDifferentEndTime < temperature.TemperatureDifferentStartTime) {
 					// Equal start and end times are accepted, since only End < Start fails.
-					Validator.BuildMessages(ErrorType.Hard, string.Format(Validation.MustBeGreaterOrEqualFmt, Analysis.DifferentEndTime, Analysis.DifferentStartTime));
+					Validator.BuildMessages(ErrorType.Error, string.Format(Validation.MustBeGreaterOrEqualFmt, Analysis.DifferentEndTime, Analysis.DifferentStartTime));
 					return false;
 				}
 			}
@@ -3139,52 +3139,52 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			var analysisType = PreProject.Instance.AnalysisType;
 			switch (analysisType) {
 				case AnalysisType.Static:
-					if (subject == ConditionSubject.GmPoints) {
+					if (subject == ConditionSubject.Point) {
 						listOfCondTypes = ConditionTypeFilterPointStatic;
-					} else if (subject == ConditionSubject.GmCurves) {
+					} else if (subject == ConditionSubject.Curve) {
 						listOfCondTypes = ConditionTypeFilterCurveStatic;
-					} else if (subject == ConditionSubject.GmSurfaces) {
+					} else if (subject == ConditionSubject.Surface) {
 						listOfCondTypes = ConditionTypeFilterSurfaceStatic;
-					} else if (subject == ConditionSubject.GmSolids) {
+					} else if (subject == ConditionSubject.Solid) {
 						listOfCondTypes = ConditionTypeFilterSolidStatic;
-					} else if (subject == ConditionSubject.GmREType) {
+					} else if (subject == ConditionSubject.Reinforcement) {
 						listOfCondTypes = ConditionTypeFilterReinforcementCDS;
 					}
 					break;
 				case AnalysisType.Dynamic:
-					if (subject == ConditionSubject.GmPoints) {
+					if (subject == ConditionSubject.Point) {
 						listOfCondTypes = ConditionTypeFilterPointDynamic;
-					} else if (subject == ConditionSubject.GmCurves) {
+					} else if (subject == ConditionSubject.Curve) {
 						listOfCondTypes = ConditionTypeFilterCurveDynamic;
-					} else if (subject == ConditionSubject.GmSurfaces) {
+					} else if (subject == ConditionSubject.Surface) {
 						listOfCondTypes = ConditionTypeFilterSurfaceDynamic;
-					} else if (subject == ConditionSubject.GmSolids) {
+					} else if (subject == ConditionSubject.Solid) {
 						listOfCondTypes = ConditionTypeFilterSolidDynamic;
-					} else if (subject == ConditionSubject.GmREType) {
+					} else if (subject == ConditionSubject.Reinforcement) {
 						listOfCondTypes = ConditionTypeFilterReinforcementCDS;
 					}
 					break;
-				case AnalysisType.TransportOnly:
-					if (subject == ConditionSubject.GmPoints) {
+				case AnalysisType.Transport:
+					if (subject == ConditionSubject.Point) {
 						listOfCondTypes = ConditionTypeFilterPointTransport;
-					} else if (subject == ConditionSubject.GmCurves) {
+					} else if (subject == ConditionSubject.Curve) {
 						listOfCondTypes = ConditionTypeFilterCurveTransport;
-					} else if (subject == ConditionSubject.GmSurfaces) {
+					} else if (subject == ConditionSubject.Surface) {
 						listOfCondTypes = ConditionTypeFilterSurfaceTransport;
-					} else if (subject == ConditionSubject.GmSolids) {
+					} else if (subject == ConditionSubject.Solid) {
 						listOfCondTypes = ConditionTypeFilterSolidTransport;
 					}
 					break;
 				case AnalysisType.Creep:
-					if (subject == ConditionSubject.GmPoints) {
+					if (subject == ConditionSubject.Point) {
 						listOfCondTypes = ConditionTypeFilterPointCreep;
-					} else if (subject == ConditionSubject.GmCurves) {
+					} else if (subject == ConditionSubject.Curve) {
 						listOfCondTypes = ConditionTypeFilterCurveCreep;
-					} else if (subject == ConditionSubject.GmSurfaces) {
+					} else if (subject == ConditionSubject.Surface) {
 						listOfCondTypes = ConditionTypeFilterSurfaceCreep;
-					} else if (subject == ConditionSubject.GmSolids) {
+					} else if (subject == ConditionSubject.Solid) {
 						listOfCondTypes = ConditionTypeFilterSolidCreep;
-					} else if (subject == ConditionSubject.GmREType) {
+					} else if (subject == ConditionSubject.Reinforcement) {
 						listOfCondTypes = ConditionTypeFilterReinforcementCDS;
 					}
 					break;
@@ -3194,12 +3194,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			// the contact, beam-to-solid, shell-to-solid, NormalStiffness and LoadMoment types are
 			// removed for every subject, and Weight is removed as well for surfaces.
 			if (PreProject.Instance.SpaceType == SpaceType.Atena3D) {
-				if (subject == ConditionSubject.GmCurves) {
+				if (subject == ConditionSubject.Curve) {
 					listOfCondTypes = listOfCondTypes.Except(ConditionTypesCurveFilter_3d).ToList();
 				}
 			} else {
 				listOfCondTypes = listOfCondTypes.Except(ConditionTypesFilter_2d_Axisymmetric).ToList();
-				if (subject == ConditionSubject.GmSurfaces) {
+				if (subject == ConditionSubject.Surface) {
 					listOfCondTypes = listOfCondTypes.Except(ConditionTypesSurfaceFilter_2d_Axisymmetric).ToList();
 				}
 			}
@@ -3264,10 +3264,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					case LoadType.InitialCondition:
 						returnFilter = listOfCondTypes.Intersect(ConditionTypeFilterInitialCondition).ToList();
 						break;
-					case LoadType.NATM:
+					case LoadType.NATMSupport:
 						returnFilter = listOfCondTypes.Intersect(ConditionTypeFilterNATM).ToList();
 						break;
-					case LoadType.GeneralIncremental:
+					case LoadType.General:
 						if (loadCase.ApplicationMethod == ApplicationMethod.Incremental) {
 							// The incremental general load case uses Except rather than Intersect:
 							// it keeps everything except the seven listed types. The total variant
