@@ -750,7 +750,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             if (renderingMode == RenderingMode.Select || renderingMode == RenderingMode.Focus)
             {
                 SelectionMethod selectionMethod = SelectionManager.Instance.SelectionMethod;
-                if (selectionMethod == SelectionMethod.All || selectionMethod == SelectionMethod.Visible || selectionMethod == SelectionMethod.Edit)
+                if (selectionMethod == SelectionMethod.ColorPicking || selectionMethod == SelectionMethod.ColorPicking || selectionMethod == SelectionMethod.ColorPicking)
                 {
                     swapBuffer = false;
                 }

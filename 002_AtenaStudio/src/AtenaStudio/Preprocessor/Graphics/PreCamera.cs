@@ -131,9 +131,9 @@ namespace AtenaStudio.Preprocessor.Graphics
             double viewport_height = Viewport[3];
 
             // Frame handling applies when zooming into a framed area, in post selection, and in
-            // Select or Focus with a rubber band; a plain click in Select or Focus falls through
-            // to the stored zoom-in-frame matrix.
-            if (is_zoom_in_frame || rendering.Mode == RenderingMode.SelectPost || (rendering.Mode == RenderingMode.Select || rendering.Mode == RenderingMode.Focus) && SelectionManager.Instance.SelectionMethod != SelectionMethod.Click)
+            // Select or Focus with a drawn pick pass; frustum culling draws nothing and falls
+            // through to the stored zoom-in-frame matrix.
+            if (is_zoom_in_frame || rendering.Mode == RenderingMode.SelectPost || (rendering.Mode == RenderingMode.Select || rendering.Mode == RenderingMode.Focus) && SelectionManager.Instance.SelectionMethod != SelectionMethod.FrustumCulling)
             {
                 double mid_x = (SelectionManager.Instance.PointClick1.X + SelectionManager.Instance.PointClick2.X) / 2;
                 // Window Y grows downward while OpenGL viewport Y grows upward, so the frame

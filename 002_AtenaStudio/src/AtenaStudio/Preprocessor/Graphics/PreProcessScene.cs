@@ -176,9 +176,9 @@ namespace AtenaStudio.Preprocessor.Graphics
                 // The full color clear happens only in normal mode or while a selection rectangle
                 // or polygon is drawn. The other modes clear only depth, so the color buffer from
                 // the previous pass stays underneath.
-                if (RenderingObject.Mode == RenderingMode.Normal ||
-                    SelectionManager.Instance.SelectionMethod == SelectionMethod.DrawRectangle ||
-                    SelectionManager.Instance.SelectionMethod == SelectionMethod.DrawPolygon)
+                if (RenderingObject.Mode == RenderingMode.Render ||
+                    SelectionManager.Instance.SelectionMethod == SelectionMethod.FrustumCulling ||
+                    SelectionManager.Instance.SelectionMethod == SelectionMethod.FrustumCulling)
                 {
                     GL.ClearColor(Settings.BackgroundColor4);
                     GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);

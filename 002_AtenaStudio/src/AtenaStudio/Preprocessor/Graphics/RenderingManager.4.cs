@@ -200,7 +200,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         // picked, though they are still drawn in the normal pass.
                         if (isFrozen(curve)) continue;
 
-                        if (SelectionManager.Instance.SelectionMethod == SelectionMethod.AllIntoStack)
+                        if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                         {
                             // Two names are pushed, the value 4 first and the curve id on top, so
                             // a hit record identifies both the entity kind and the curve. Both
@@ -214,7 +214,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                             GL.PopName();
                             GL.PopName();
                         }
-                        else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorCoded)
+                        else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                         {
                             // In colour-coded picking the curve is drawn in a colour encoding its
                             // id and entity type, so the pixel under the cursor maps back to this

@@ -712,20 +712,20 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             switch (SelectionManager.Instance.SelectionMethod)
             {
-                case SelectionMethod.SELECTION_BUFFER:
+                case SelectionMethod.OpenGL:
                     fillArrayWithZero(selectBuffer); //don't know if necessary, but precautional in sense of clear state
                     GL.SelectBuffer(selectBuffer.Length, selectBuffer);
                     GL.RenderMode(OpenTK.Graphics.OpenGL.RenderingMode.Select);
                     GL.InitNames();
                     break;
-                case SelectionMethod.RENDER_NORGB:
+                case SelectionMethod.ColorPicking:
                     // Picking by colour needs exact, unblended, unlit colours. processSelection
                     // turns these back on.
                     GL.ShadeModel(ShadingModel.Flat);
                     GL.Disable(EnableCap.Blend);
                     GL.Disable(EnableCap.Lighting);
                     break;
-                case SelectionMethod.FRUSTUM_BOX:
+                case SelectionMethod.FrustumCulling:
                     break;
                 default:
                     throw new NotImplementedException();
@@ -734,8 +734,8 @@ namespace AtenaStudio.Preprocessor.Graphics
 
         private void processSelection()
         {
-            if (SelectionManager.Instance.SelectionMethod == SelectionMethod.SELECTION_BUFFER
-                || SelectionManager.Instance.SelectionMethod == SelectionMethod.RENDER_NORGB)
+            if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL
+                || SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
             {
                 // Pending drawing must finish before hit records or pixels are read.
                 GL.Flush();
@@ -747,7 +747,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
             switch (SelectionManager.Instance.SelectionMethod)
             {
-                case SelectionMethod.SELECTION_BUFFER:
+                case SelectionMethod.OpenGL:
                     int hits = GL.RenderMode(OpenTK.Graphics.OpenGL.RenderingMode.Render);
                     // A negative count means the select buffer overflowed. The buffer is doubled
                     // and the model redrawn, and no hits are processed this pass.
@@ -762,14 +762,14 @@ namespace AtenaStudio.Preprocessor.Graphics
                         SelectionManager.Instance.ProcessRecordsInSelectionBuffer(hits, ref selectBuffer, collectToFocusList);
                     }
                     break;
-                case SelectionMethod.RENDER_NORGB:
+                case SelectionMethod.ColorPicking:
                     SelectionManager.Instance.ProcessColorsInRenderBuffer(Settings.BackgroundColor, collectToFocusList);
                     if (Settings.LightsOn)
                         GL.Enable(EnableCap.Lighting);
                     GL.Enable(EnableCap.Blend);
                     GL.ShadeModel(ShadingModel.Smooth);
                     break;
-                case SelectionMethod.FRUSTUM_BOX:
+                case SelectionMethod.FrustumCulling:
                     SelectionManager.Instance.CullByFrustumBox(collectToFocusList, PreScene);
                     break;
             }

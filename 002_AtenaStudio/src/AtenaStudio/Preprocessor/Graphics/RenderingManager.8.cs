@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     if (isFrozen(p))
                         continue;
 
-                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Edge)
+                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                     {
                         // In edge selection the name stack holds two entries, the entity type and
                         // then the id. The two PopName calls must match the two PushName calls, or
@@ -43,7 +43,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                         GL.PopName();
                     }
-                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Pixel)
+                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                     {
                         // Pixel selection encodes the entity type and id as an RGBA color, so the
                         // color must be set just before drawing. Blending or lighting that changes
@@ -143,7 +143,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             {
                 if ((SelectionManager.Instance.SelectionEntityType).HasFlag(SelectionEntityType.Solids))
                 {
-                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Edge)
+                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                     {
                         GL.PushName((int)SelectionEntityType.Solids);
                         GL.PushName(solidProperties.Key.Id);
@@ -154,7 +154,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                         GL.PopName();
                     }
-                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Pixel)
+                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                     {
                         SelectionManager.GetColorFromId(solidProperties.Key.Id, SelectionEntityType.Solids, out float r, out float g, out float b, out float a);
                         GL.Color4(r, g, b, a);
@@ -249,7 +249,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     if (isFrozen(s))
                         continue;
 
-                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Edge)
+                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                     {
                         GL.PushName((int)SelectionEntityType.Solids);
                         GL.PushName(ps.Key.Id);
@@ -258,7 +258,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                         GL.PopName();
                     }
-                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Pixel)
+                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                     {
                         SelectionManager.GetColorFromId(ps.Key.Id, SelectionEntityType.Solids, out float r, out float g, out float b, out float a);
                         GL.Color4(r, g, b, a);
@@ -507,7 +507,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     if (isFrozen(s))
                         continue;
 
-                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Edge)
+                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                     {
                         int surfaceId = s.Id;
 
@@ -527,7 +527,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName(); // surfaceId
                         GL.PopName(); // SelectionEntityType.Surfaces
                     }
-                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Pixel)
+                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                     {
                         // In pixel picking, surfaces are left out of the id buffer when surfaces
                         // are not a requested entity type and the display style is Original,

@@ -36,7 +36,7 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             if (IsSelectionMode)
             {
-                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.SelectionBuffer)
+                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                 {
                     foreach (var cp in nurbsSurface.InnerControlPoints)
                     {
@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                     }
                 }
-                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Conventional)
+                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                 {
                     foreach (var cp in nurbsSurface.InnerControlPoints)
                     {

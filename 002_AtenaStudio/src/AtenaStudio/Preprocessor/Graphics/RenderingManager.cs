@@ -317,7 +317,7 @@ namespace AtenaStudio.Preprocessor.Graphics {
 
             // BVH selection picks from the prebuilt hierarchy and needs no drawing pass, so the
             // frame stops after processing the selection.
-            bool isSelectingBvh = IsSelectionMode && SelectionManager.Instance.SelectionMethod == SelectionMethod.StaticBvh;
+            bool isSelectingBvh = IsSelectionMode && SelectionManager.Instance.SelectionMethod == SelectionMethod.FrustumCulling;
             if (isSelectingBvh) {
                 processSelection();
                 return;

@@ -67,7 +67,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                     // The type is pushed before the ID, so the picker reads the pair in that
                     // order; the two PopName calls must always match the two pushes.
-                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.PushName)
+                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                     {
                         int id = intLn.Id;
                         GL.PushName((int)SelectionEntityType.Interfaces2d);
@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                         GL.PopName();
                     }
-                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.UnsignedByte4)
+                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                     {
                         // Colour picking covers interfaces that are the active selection type, and
                         // also covers them in filled display styles so that they hide the entities

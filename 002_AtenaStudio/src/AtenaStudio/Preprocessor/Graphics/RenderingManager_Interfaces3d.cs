@@ -70,7 +70,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     // The name stack holds the entity type and then the ID, so a hit record reads
                     // back as a (type, id) pair; both pushes must be matched by the two pops
                     // below.
-                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.PushName)
+                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                     {
                         int id = intPt.Id;
                         GL.PushName((int)SelectionEntityType.Interfaces3d);
@@ -85,7 +85,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                         GL.PopName();
                     }
-                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.UnsignedByte4)
+                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                     {
                         // In colour picking, interfaces are pickable when they are the active
                         // selection type, or when the display style shows filled faces. In the

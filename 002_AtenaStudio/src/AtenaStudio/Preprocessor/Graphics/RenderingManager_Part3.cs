@@ -22,7 +22,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             // because only the id matters for a pick.
             if (IsSelectionMode)
             {
-                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ImmediateModeRendering)
+                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                 {
                     foreach (var control in nurbsCurve.InnerControlPoints)
                     {
@@ -38,7 +38,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                     }
                 }
-                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OffscreenOutputBuffer)
+                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                 {
                     foreach (var control in nurbsCurve.InnerControlPoints)
                     {
@@ -415,7 +415,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 // Without an entity there is no id to encode, so nothing is drawn for picking.
                 if (projectObject == null) return;
 
-                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ImmediateModeRendering)
+                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                 {
                     if (projectObject is AmCondition)
                     {
@@ -480,7 +480,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                     }
                 }
-                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OffscreenOutputBuffer)
+                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                 {
                     SelectionEntityType selectionEntityType;
                     int id;

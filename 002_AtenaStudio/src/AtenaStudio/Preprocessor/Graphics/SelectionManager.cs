@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 }
                 else
                 {
-                    return SelectionMethod.OnlyFirst;
+                    return SelectionMethod.ColorPicking;
                 }
             }
             set { selectionMethod = value; }
