@@ -399,7 +399,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                 // Transparent and Shaded styles draw the surface mesh lines; other styles draw
                 // selection outlines with their own widths and colour.
-                if (Settings.DisplayStyle == ViewportDisplayStyle.Transparent || Settings.DisplayStyle == ViewportDisplayStyle.Shaded)
+                if (Settings.DisplayStyle == ViewportDisplayStyle.Transparent || Settings.DisplayStyle == ViewportDisplayStyle.Solid)
                 {
                     if (surface.IsFocused || surface.IsSelected || surface.IsHighlighted || surface.IsSelectedBeamFrontSurface || surface.IsSelectedBeamTopSurface)
                     {

@@ -39,8 +39,8 @@ namespace AtenaStudio.Preprocessor.Graphics
             if (!Settings.TestMode) return;
             if ((Settings.DisplayStyle == ViewportDisplayStyle.Wireframe)
                 || (Settings.DisplayStyle == ViewportDisplayStyle.Solid)
-                || (Settings.DisplayStyle == ViewportDisplayStyle.WireframeSolid)
-                || (Settings.DisplayStyle == ViewportDisplayStyle.TransparentWireframeSolid))
+                || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid)
+                || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent))
             {
                 GL.LineWidth(1.0f);
                 GL.Color4(Settings.BlackOrWhiteColor4);
@@ -85,11 +85,11 @@ namespace AtenaStudio.Preprocessor.Graphics
                 {
                     GL.Color4(Settings.BackgroundColor4);
                 }
-                if ((Settings.DisplayStyle == ViewportDisplayStyle.SolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.WireframeSolid))
+                if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid))
                 {
                     GL.Color4(Color4.Gold);
                 }
-                else if ((Settings.DisplayStyle == ViewportDisplayStyle.TransparentSolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.TransparentWireframeSolid))
+                else if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent))
                 {
                     GL.Color4(Color4.Gold.R, Color4.Gold.G, Color4.Gold.B, 0.5f);
                 }
@@ -101,11 +101,11 @@ namespace AtenaStudio.Preprocessor.Graphics
                 GL.End();
 
                 //pravy bok
-                if ((Settings.DisplayStyle == ViewportDisplayStyle.SolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.WireframeSolid))
+                if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid))
                 {
                     GL.Color4(Color4.Blue);
                 }
-                else if ((Settings.DisplayStyle == ViewportDisplayStyle.TransparentSolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.TransparentWireframeSolid))
+                else if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent))
                 {
                     GL.Color4(Color4.Blue.R, Color4.Blue.G, Color4.Blue.B, 0.5f);
                 }
@@ -117,11 +117,11 @@ namespace AtenaStudio.Preprocessor.Graphics
                 GL.End();
 
                 //predok
-                if ((Settings.DisplayStyle == ViewportDisplayStyle.SolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.WireframeSolid))
+                if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid))
                 {
                     GL.Color4(Color4.Magenta);
                 }
-                else if ((Settings.DisplayStyle == ViewportDisplayStyle.TransparentSolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.TransparentWireframeSolid))
+                else if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent))
                 {
                     GL.Color4(Color4.Magenta.R, Color4.Magenta.G, Color4.Magenta.B, 0.5f);
                 }
@@ -133,11 +133,11 @@ namespace AtenaStudio.Preprocessor.Graphics
                 GL.End();
 
                 //spodok se heve proti smeru hodinovych rucicek (jsi pod kvadrom), zadat se musi smerem hodinovych rucicek (ak sa rozhoduje o tom ci je vertex na FRONT alebo BACK strane)
-                if ((Settings.DisplayStyle == ViewportDisplayStyle.SolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.WireframeSolid))
+                if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid))
                 {
                     GL.Color4(Color4.Red);
                 }
-                else if ((Settings.DisplayStyle == ViewportDisplayStyle.TransparentSolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.TransparentWireframeSolid))
+                else if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent))
                 {
                     GL.Color4(Color4.Red.R, Color4.Red.G, Color4.Red.B, 0.5f);
                 }
@@ -149,11 +149,11 @@ namespace AtenaStudio.Preprocessor.Graphics
                 GL.End();
 
                 //strop
-                if ((Settings.DisplayStyle == ViewportDisplayStyle.SolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.WireframeSolid))
+                if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid))
                 {
                     GL.Color4(Color4.Green);
                 }
-                else if ((Settings.DisplayStyle == ViewportDisplayStyle.TransparentSolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.TransparentWireframeSolid))
+                else if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent))
                 {
                     GL.Color4(Color4.Green.R, Color4.Green.G, Color4.Green.B, 0.5f);
                 }
@@ -165,11 +165,11 @@ namespace AtenaStudio.Preprocessor.Graphics
                 GL.End();
 
                 //lavy bok
-                if ((Settings.DisplayStyle == ViewportDisplayStyle.SolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.WireframeSolid))
+                if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedSolid))
                 {
                     GL.Color4(Color4.DarkCyan);
                 }
-                else if ((Settings.DisplayStyle == ViewportDisplayStyle.TransparentSolidWireframe) || (Settings.DisplayStyle == ViewportDisplayStyle.TransparentWireframeSolid))
+                else if ((Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent) || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent))
                 {
                     GL.Color4(Color4.DarkCyan.R, Color4.DarkCyan.G, Color4.DarkCyan.B, 0.5f);
                 }
@@ -249,8 +249,8 @@ namespace AtenaStudio.Preprocessor.Graphics
                                     if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe)
                                     {
                                         //tu meni farbu
-                                        if (Settings.DisplayStyle == ViewportDisplayStyle.TransparentWireframeSolid ||
-                                            Settings.DisplayStyle == ViewportDisplayStyle.TransparentSolidWireframe ||
+                                        if (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent ||
+                                            Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent ||
                                             curve.Layer.IsTransparent)
                                         {
                                             // Transparent display styles and transparent layers
@@ -266,8 +266,8 @@ namespace AtenaStudio.Preprocessor.Graphics
                                         // Contour lines over the faces are added only in styles
                                         // that show a wireframe over the solid, not in Solid or
                                         // the two SolidWireframe styles.
-                                        if (Settings.DisplayStyle != ViewportDisplayStyle.SolidWireframe &&
-                                            Settings.DisplayStyle != ViewportDisplayStyle.TransparentSolidWireframe &&
+                                        if (Settings.DisplayStyle != ViewportDisplayStyle.OutlinedSolid &&
+                                            Settings.DisplayStyle != ViewportDisplayStyle.OutlinedTransparent &&
                                             Settings.DisplayStyle != ViewportDisplayStyle.Solid)
                                         {
                                             // The outline is drawn at half the fill brightness

@@ -190,7 +190,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
         private void drawSolidsContourLines()
         {
-            if (cannotDrawEntityType(SelectionEntityType.Solids) || Settings.DisplayStyle != ViewportDisplayStyle.Original || !Settings.ShowSolids)
+            if (cannotDrawEntityType(SelectionEntityType.Solids) || Settings.DisplayStyle != ViewportDisplayStyle.Wireframe || !Settings.ShowSolids)
                 return;
 
             GL.LineWidth(Settings.SolidSelectionLineWidth);
@@ -206,7 +206,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
         private void drawSolidsSurfaceLines()
         {
-            if (cannotDrawEntityType(SelectionEntityType.Solids) || Settings.DisplayStyle != ViewportDisplayStyle.Original || !Settings.ShowSolids)
+            if (cannotDrawEntityType(SelectionEntityType.Solids) || Settings.DisplayStyle != ViewportDisplayStyle.Wireframe || !Settings.ShowSolids)
                 return;
 
             GL.LineWidth(Settings.SolidSelectionLineWidth);
@@ -231,7 +231,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
         private void drawSolidsSelectionLines()
         {
-            if (cannotDrawEntityType(SelectionEntityType.Solids) || Settings.DisplayStyle != ViewportDisplayStyle.Original || !Settings.ShowSolids)
+            if (cannotDrawEntityType(SelectionEntityType.Solids) || Settings.DisplayStyle != ViewportDisplayStyle.Wireframe || !Settings.ShowSolids)
                 return;
 
             foreach (KeyValuePair<GmSolid, RenderingProperties> ps in Solids)
@@ -530,10 +530,10 @@ namespace AtenaStudio.Preprocessor.Graphics
                     else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                     {
                         // In pixel picking, surfaces are left out of the id buffer when surfaces
-                        // are not a requested entity type and the display style is Original,
-                        // Normal or Wireframe. In other styles they are still drawn, so they can
+                        // are not a requested entity type and the display style is Wireframe or
+                        // WireframeSurfaceMesh. In other styles they are still drawn, so they can
                         // hide the entities behind them.
-                        if (!SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Surfaces) && (Settings.DisplayStyle == ViewportDisplayStyle.Original || Settings.DisplayStyle == ViewportDisplayStyle.Normal || Settings.DisplayStyle == ViewportDisplayStyle.Wireframe))
+                        if (!SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Surfaces) && (Settings.DisplayStyle == ViewportDisplayStyle.Wireframe || Settings.DisplayStyle == ViewportDisplayStyle.WireframeSurfaceMesh || Settings.DisplayStyle == ViewportDisplayStyle.Wireframe))
                         {
                             continue;
                         }
@@ -573,7 +573,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
         private void drawSurfacesSelectionLines()
         {
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Original
+            if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe
                 || !Settings.ShowSurfaces
                 || cannotDrawEntityType(SelectionEntityType.Surfaces))
             {
@@ -585,8 +585,8 @@ namespace AtenaStudio.Preprocessor.Graphics
 
         private void drawSurfacesMesh()
         {
-            // Mesh lines appear only in Mesh and MeshHidden styles, and never in the pick buffer.
-            if (IsSelectionMode || (Settings.DisplayStyle != ViewportDisplayStyle.Mesh && Settings.DisplayStyle != ViewportDisplayStyle.MeshHidden))
+            // Mesh lines appear only in the surface mesh styles, and never in the pick buffer.
+            if (IsSelectionMode || (Settings.DisplayStyle != ViewportDisplayStyle.SurfaceMesh && Settings.DisplayStyle != ViewportDisplayStyle.WireframeSurfaceMesh))
                 return;
 
             foreach (KeyValuePair<GmSurface, RenderingProperties> ps in Surfaces)

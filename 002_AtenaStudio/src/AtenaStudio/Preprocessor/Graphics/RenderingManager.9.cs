@@ -359,7 +359,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 return;
             }
 
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Surfaces || !Settings.ShowSurfaces)
+            if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe || !Settings.ShowSurfaces)
             {
                 return;
             }
@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 return;
             }
 
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Surfaces || !Settings.ShowSurfaces)
+            if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe || !Settings.ShowSurfaces)
             {
                 return;
             }

@@ -145,11 +145,11 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             get
             {
-                // Wireframe2 is treated as a transparent style together with Transparent and
-                // WireframeTransparent.
+                // The outlined transparent style is treated as transparent together with
+                // Transparent.
                 return (Settings.DisplayStyle == ViewportDisplayStyle.Transparent)
-                    || (Settings.DisplayStyle == ViewportDisplayStyle.WireframeTransparent)
-                    || (Settings.DisplayStyle == ViewportDisplayStyle.Wireframe2);
+                    || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent)
+                    || (Settings.DisplayStyle == ViewportDisplayStyle.OutlinedTransparent);
             }
         }
         

@@ -364,7 +364,7 @@ namespace AtenaStudio.Preprocessor.Graphics {
             drawCurves();
 
             //DrawModel - preview - Axisymmetric entity
-            if (Settings.DisplayStyle == ViewportDisplayStyle.Geometry) {
+            if (Settings.DisplayStyle == ViewportDisplayStyle.Wireframe) {
                 drawAxisymmetricPreview();
             }
 
@@ -402,7 +402,7 @@ namespace AtenaStudio.Preprocessor.Graphics {
                 enableLighting();
             }
 
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Geometry && Settings.DisplayStyle != ViewportDisplayStyle.Mesh) {
+            if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe && Settings.DisplayStyle != ViewportDisplayStyle.WireframeSurfaceMesh) {
                 //Draw objects with different order
                 if (IsSelectionMode && !SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Solids)) {
                     drawSolidsInterior();
@@ -421,9 +421,9 @@ namespace AtenaStudio.Preprocessor.Graphics {
                 enableLighting();
             }
 
-            // Complements the Geometry-only preview earlier: in every other display style the
+            // Complements the Wireframe-only preview earlier: in every other display style the
             // preview is drawn after the interiors.
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Geometry) {
+            if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe) {
                 drawAxisymmetricPreview();
             }
 

@@ -89,8 +89,8 @@ namespace AtenaStudio.Preprocessor.Graphics
                         // behind them.
                         if (SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Interfaces2d)
                             || (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe
-                            && Settings.DisplayStyle != ViewportDisplayStyle.Interiorline
-                            && Settings.DisplayStyle != ViewportDisplayStyle.Empty))
+                            && Settings.DisplayStyle != ViewportDisplayStyle.WireframeSurfaceMesh
+                            && Settings.DisplayStyle != ViewportDisplayStyle.Wireframe))
                         {
                             // The ID is encoded in the RGBA colour, so this colour must reach the
                             // buffer unchanged for the ID to decode back.
@@ -185,7 +185,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             }
 
             //表示モード
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Mesh && Settings.DisplayStyle != ViewportDisplayStyle.TransparentMesh)
+            if (Settings.DisplayStyle != ViewportDisplayStyle.SurfaceMesh && Settings.DisplayStyle != ViewportDisplayStyle.WireframeSurfaceMesh)
             {
                 return;
             }

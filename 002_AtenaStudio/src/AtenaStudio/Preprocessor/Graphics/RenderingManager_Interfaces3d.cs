@@ -92,8 +92,8 @@ namespace AtenaStudio.Preprocessor.Graphics
                         // latter case they still occlude the entities behind them.
                         if (SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Interfaces3d)
                             || (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe
-                            && Settings.DisplayStyle != ViewportDisplayStyle.Interiorline
-                            && Settings.DisplayStyle != ViewportDisplayStyle.Empty))
+                            && Settings.DisplayStyle != ViewportDisplayStyle.WireframeSurfaceMesh
+                            && Settings.DisplayStyle != ViewportDisplayStyle.Wireframe))
                         {
                             // The ID and entity type are encoded into an RGBA colour, so the exact
                             // colour written must not be altered by blending or lighting during

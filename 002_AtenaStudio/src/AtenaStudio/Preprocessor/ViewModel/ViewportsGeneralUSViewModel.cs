@@ -1382,7 +1382,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return DisplayStyle == ViewportDisplayStyle.Transparent || DisplayStyle == ViewportDisplayStyle.HiddenLine;
+                return DisplayStyle == ViewportDisplayStyle.Transparent || DisplayStyle == ViewportDisplayStyle.HiddenLines;
             }
         }
 
