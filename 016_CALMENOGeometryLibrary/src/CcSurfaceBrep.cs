@@ -139,7 +139,7 @@ namespace CALMENO.GeometryLibrary
         /// Is ’None‘ if this is not a flat shape.
         /// </summary>
         public CcSurfaceBrepType SurfaceBrepType { get; internal set; } =
-            CcSurfaceBrepType.None;
+            CcSurfaceBrepType.Unknown;
 
         /// <summary>
         /// If this surface is valid.
@@ -152,7 +152,7 @@ namespace CALMENO.GeometryLibrary
                 // Hole boundaries count only when present; a surface with no holes passes that
                 // part of the check.
                 return
-                SurfaceBrepType > CcSurfaceBrepType.None &&
+                SurfaceBrepType > CcSurfaceBrepType.Unknown &&
                 OuterBoundary.IsValid &&
                     HoleBoundariesAreValid();
             }
@@ -190,7 +190,7 @@ namespace CALMENO.GeometryLibrary
         /// Returns null if the boundary type is None.
         /// </summary>
         public HashSet<CcPoint>
-            GetAllPoints(CcBoundaryType type)
+            GetAllPoints(CcBoundaryType type = CcBoundaryType.All)
         {
             // None means no boundary was selected. The method returns null rather than an empty
             // set, which lets callers tell "nothing asked" apart from "nothing found".
@@ -225,7 +225,7 @@ namespace CALMENO.GeometryLibrary
             return result;
         }
 
-        public HashSet<CcSimpleCurve> GetAllCurves(CcBoundaryType type)
+        public HashSet<CcSimpleCurve> GetAllCurves(CcBoundaryType type = CcBoundaryType.All)
         {
             // Same convention as GetAllPoints: None gives null, and every other value gives a set
             // that may be empty.
