@@ -1,4 +1,4 @@
-using AtenaStudio.Graphics;
+using AtenaStudio;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;

@@ -1,5 +1,5 @@
 using CALMENO.GeometryLibrary;
-using AtenaStudio.Graphics;
+using AtenaStudio;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.GeometricModel;

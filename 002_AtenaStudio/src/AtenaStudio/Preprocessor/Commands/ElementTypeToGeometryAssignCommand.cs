@@ -1,4 +1,4 @@
-using AtenaStudio.Graphics;
+using AtenaStudio;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.ElementTypes;

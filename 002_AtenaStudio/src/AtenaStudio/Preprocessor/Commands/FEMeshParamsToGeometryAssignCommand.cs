@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio.Graphics;
+using AtenaStudio;
 using AtenaStudio.Localization;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.Data.Common;

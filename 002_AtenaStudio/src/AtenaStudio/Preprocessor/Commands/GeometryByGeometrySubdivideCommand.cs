@@ -1,4 +1,4 @@
-using AtenaStudio.Graphics;
+using AtenaStudio;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;

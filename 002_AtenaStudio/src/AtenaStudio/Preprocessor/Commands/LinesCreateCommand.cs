@@ -19,7 +19,7 @@ using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Data.Tools;
 using System.Diagnostics;
-using AtenaStudio.Graphics;
+using AtenaStudio;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
-using AtenaStudio.Graphics;
+using AtenaStudio;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

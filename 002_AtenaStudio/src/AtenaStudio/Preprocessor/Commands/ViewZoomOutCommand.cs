@@ -1,4 +1,4 @@
-using AtenaStudio.Graphics;
+using AtenaStudio;
 using AtenaStudio.Preprocessor.Messaging;
 
 namespace AtenaStudio.Preprocessor.Commands

@@ -1,4 +1,4 @@
-using AtenaStudio.Graphics;
+using AtenaStudio;
 using OpenGLControl = AtenaStudio.UserInterface.OpenGLControl;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;

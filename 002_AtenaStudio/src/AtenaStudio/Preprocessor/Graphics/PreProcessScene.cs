@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using System.Xml.Linq;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Graphics;
+using AtenaStudio;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Utils;

@@ -1,7 +1,7 @@
-using AtenaStudio.Graphics;
+using AtenaStudio;
 using AtenaStudio.Preprocessor.Graphics;
 using RennoVex;
-using AtenaStudio.ViewModel;
+using AtenaStudio;
 using System.Windows;
 using Settings = AtenaStudio.Preprocessor.Settings;
 
