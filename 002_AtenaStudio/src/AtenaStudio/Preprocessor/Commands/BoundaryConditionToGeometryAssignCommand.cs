@@ -1,4 +1,4 @@
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;

@@ -17,7 +17,7 @@ using AtenaStudio.UserInterface;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Localization;

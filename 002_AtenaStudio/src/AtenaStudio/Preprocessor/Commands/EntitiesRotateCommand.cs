@@ -14,7 +14,7 @@ using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Utils;
 using CALMENO.GeometryLibrary;
 using OpenTK;

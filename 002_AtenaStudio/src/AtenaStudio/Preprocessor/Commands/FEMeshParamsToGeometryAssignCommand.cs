@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Localization;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.Data.Common;

@@ -1,4 +1,4 @@
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Messaging;
 
 namespace AtenaStudio.Preprocessor.Commands

@@ -19,7 +19,7 @@ using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Data.Tools;
 using System.Diagnostics;
-using AtenaStudio;
+using AtenaStudio.Graphics;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

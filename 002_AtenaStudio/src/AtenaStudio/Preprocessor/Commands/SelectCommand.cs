@@ -1,4 +1,4 @@
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.UserInterface;

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Serialization;
 using Newtonsoft.Json;
 using System;
 using System.Linq;
-using AtenaStudio;
+using AtenaStudio.Graphics;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

@@ -1,4 +1,4 @@
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using OpenGLControl = AtenaStudio.UserInterface.OpenGLControl;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;

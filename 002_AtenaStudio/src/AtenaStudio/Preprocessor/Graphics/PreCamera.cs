@@ -1,5 +1,5 @@
-using AtenaStudio;
-using AtenaStudio;
+using AtenaStudio.Graphics;
+using AtenaStudio.Graphics.ArcBallRotation;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;

@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using System.Xml.Linq;
 using AtenaStudio.Preprocessor;
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Utils;

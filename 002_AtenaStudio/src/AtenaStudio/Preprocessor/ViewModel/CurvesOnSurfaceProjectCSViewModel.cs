@@ -9,7 +9,7 @@ using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Utils;
-using AtenaStudio;
+using AtenaStudio.ViewModel;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Linq;

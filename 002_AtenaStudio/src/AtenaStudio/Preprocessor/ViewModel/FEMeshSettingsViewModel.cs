@@ -1,7 +1,7 @@
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Graphics;
 using RennoVex;
-using AtenaStudio;
+using AtenaStudio.ViewModel;
 using System.Windows;
 using Settings = AtenaStudio.Preprocessor.Settings;
 

@@ -6,7 +6,7 @@ using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor;
-using AtenaStudio;
+using AtenaStudio.ViewModel;
 using System;
 using System.Collections;
 using System.Collections.Generic;

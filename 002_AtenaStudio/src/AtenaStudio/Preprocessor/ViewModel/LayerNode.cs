@@ -1,6 +1,6 @@
 namespace AtenaStudio.Preprocessor.ViewModel
 {
-    using AtenaStudio;
+    using AtenaStudio.Graphics.ColorScale;
     using AtenaStudio.Preprocessor.Collections;
     using AtenaStudio.Preprocessor.Commands;
     using AtenaStudio.Preprocessor.Data;

@@ -1,4 +1,4 @@
-using AtenaStudio;
+using AtenaStudio.Graphics.ColorScale;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;

@@ -1,4 +1,4 @@
-using AtenaStudio;
+using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
