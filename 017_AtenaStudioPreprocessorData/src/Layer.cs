@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Data
         }
         /// <summary>
         /// Copy constructor used by CreateClone. Shallow shares the same geometry objects and tree
-        /// neighbours in new containers; ContentCopy keeps only the ids, so the clone has empty
+        /// neighbours in new containers; WithLinkIds keeps only the ids, so the clone has empty
         /// collections until Link resolves them; Ghost copies scalar state with no tree links and
         /// no geometry.
         /// </summary>
@@ -146,7 +146,7 @@ namespace AtenaStudio.Preprocessor.Data
 
             switch (cloneType)
             {
-                case CloneTypes.Shallow:
+                case CloneTypes.WithLinks:
                     _points = new Dictionary<int, GmPoint>(layer._points);
                     _curves = new Dictionary<int, GmCurve>(layer._curves);
                     _surfaces = new Dictionary<int, GmSurface>(layer._surfaces);
@@ -157,7 +157,7 @@ namespace AtenaStudio.Preprocessor.Data
                     _childNodes = new HashSet<Layer>(layer.ChildNodes);
                     return;
 
-                case CloneTypes.ContentCopy:
+                case CloneTypes.WithLinkIds:
                     _pointLinkIds = layer.Points.Keys.ToArray();
                     _curveLinkIds = layer.Curves.Keys.ToArray();
                     _surfaceLinkIds = layer.Surfaces.Keys.ToArray();
@@ -169,7 +169,7 @@ namespace AtenaStudio.Preprocessor.Data
                     _childNodeLinkIds = layer.ChildNodes.Select(c => c.Id).ToArray();
                     return;
 
-                case CloneTypes.Ghost:
+                case CloneTypes.WithoutLinks:
                     _parentNode = null;
                     _childNodes = new HashSet<Layer>();
                     return;
@@ -1097,49 +1097,49 @@ namespace AtenaStudio.Preprocessor.Data
             // While deserializing, membership is rebuilt by scanning each object's own Layer
             // reference, because the layer element written by Serialize carries no object id
             // lists; the stored link ids are used only outside deserialization, for example after
-            // a ContentCopy clone.
+            // a WithLinkIds clone.
             if (ActiveState.Deserializing)
             {
                 LoadGeometryCollectionsFromDatabase(false);
             }
             else
             {
-                if (FindHelper.TryFindEntities(_pointLinkIds, DataCenter.Instance.GmPoints, out var pointItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_pointLinkIds, DataCenter.Instance.GmPoints, out var pointItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in pointItems)
                     {
                         _points[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_curveLinkIds, DataCenter.Instance.GmCurves, out var curveItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_curveLinkIds, DataCenter.Instance.GmCurves, out var curveItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in curveItems)
                     {
                         _curves[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_surfaceLinkIds, DataCenter.Instance.GmSurfaces, out var surfaceItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_surfaceLinkIds, DataCenter.Instance.GmSurfaces, out var surfaceItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in surfaceItems)
                     {
                         _surfaces[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_solidLinkIds, DataCenter.Instance.GmSolids, out var solidItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_solidLinkIds, DataCenter.Instance.GmSolids, out var solidItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in solidItems)
                     {
                         _solids[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_interfaces2dLinkIds, DataCenter.Instance.GmInterfaces2d, out var interface2dItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_interfaces2dLinkIds, DataCenter.Instance.GmInterfaces2d, out var interface2dItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in interface2dItems)
                     {
                         _interfaces2d[item.Id] = item;
                     }
                 }
-                if (FindHelper.TryFindEntities(_interfaces3dLinkIds, DataCenter.Instance.GmInterfaces3d, out var interface3dItems, MessageDisplayType.Console))
+                if (FindHelper.TryFindEntities(_interfaces3dLinkIds, DataCenter.Instance.GmInterfaces3d, out var interface3dItems, MessageDisplayType.MLCenter))
                 {
                     foreach (var item in interface3dItems)
                     {
@@ -1151,7 +1151,7 @@ namespace AtenaStudio.Preprocessor.Data
             // A parent link id of 0 is written when there is no parent, so a failed lookup here
             // leaves _parentNode as it was rather than clearing it; a root layer keeps a null
             // parent only because nothing assigns one.
-            if (FindHelper.TryFindEntity(_parentNodeLinkId, DataCenter.Instance.Layers, out var parentNodeItem, MessageDisplayType.Console))
+            if (FindHelper.TryFindEntity(_parentNodeLinkId, DataCenter.Instance.Layers, out var parentNodeItem, MessageDisplayType.MLCenter))
             {
                 _parentNode = parentNodeItem;
             }
@@ -1159,7 +1159,7 @@ namespace AtenaStudio.Preprocessor.Data
             // Child nodes are rebuilt from the stored ids on every link, so after this call the
             // tree reflects _childNodeLinkIds, not whatever children were attached before.
             _childNodes.Clear();
-            if (FindHelper.TryFindEntities(_childNodeLinkIds, DataCenter.Instance.Layers, out var childNodeItems, MessageDisplayType.Console))
+            if (FindHelper.TryFindEntities(_childNodeLinkIds, DataCenter.Instance.Layers, out var childNodeItems, MessageDisplayType.MLCenter))
             {
                 _childNodes = new HashSet<Layer>(childNodeItems);
             }

@@ -4,7 +4,7 @@ using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Data.Castability;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Templating;
@@ -101,15 +101,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch(cloneType)
             {
-                // ByReference and ShallowCopy share the same AmFunction instance, so editing the
+                // WithLinks and WithoutLinks share the same AmFunction instance, so editing the
                 // mapping function on one condition changes it on the other too.
-                case CloneTypes.ByReference:
-                case CloneTypes.ShallowCopy:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = chlorides.Function1;
                     break;
-                // ByValue stores only the function id and leaves Function1 to Link. An id of 0
+                // WithLinkIds stores only the function id and leaves Function1 to Link. An id of 0
                 // stands for no function, so Link then builds a fresh default mapping.
-                case CloneTypes.ByValue:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = (chlorides.Function1 != null) ? chlorides.Function1.Id : 0;
                     break;
             }
@@ -829,7 +829,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             base.Link();
             AmFunction function1;
-            if (FindHelper.TryFindEntity<AmFunction>(_function1LinkId, DataCenter.Instance.AmFunctions, out function1, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity<AmFunction>(_function1LinkId, DataCenter.Instance.AmFunctions, out function1, MessageDisplayType.MLCenter))
                 Function1 = function1;
             else
                 SetupFunction1();

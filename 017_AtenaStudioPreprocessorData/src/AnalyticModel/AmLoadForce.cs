@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         //**** CONSTRUCTORS & CLEANUP
         //***********************************************************
         public AmLoadForce(ConditionSubject subjectType)
-            : base(subjectType, ConditionType.Force)
+            : base(subjectType, ConditionType.LoadForce)
         {
             // The opposite-arrow symbol is used when a component is negative.
             SymbolType = GraphicsSymbolType.LoadForce;
@@ -548,11 +548,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 string unitBase = FXUnit.Split('^')[0];
-                if (SubjectType == ConditionSubject.Line)
+                if (SubjectType == ConditionSubject.Curve)
                 {
                     return unitBase + "^2";
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     return unitBase + "^3";
                 }
@@ -568,11 +568,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 string unitBase = FYUnit.Split('^')[0];
-                if (SubjectType == ConditionSubject.Line)
+                if (SubjectType == ConditionSubject.Curve)
                 {
                     return unitBase + "^2";
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     return unitBase + "^3";
                 }
@@ -588,11 +588,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 string unitBase = FZUnit.Split('^')[0];
-                if (SubjectType == ConditionSubject.Line)
+                if (SubjectType == ConditionSubject.Curve)
                 {
                     return unitBase + "^2";
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     return unitBase + "^3";
                 }
@@ -630,7 +630,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     return "FORCE";
                 }
-                else if (SubjectType == ConditionSubject.Line)
+                else if (SubjectType == ConditionSubject.Curve)
                 {
                     return "LINEFORCE";
                 }
@@ -701,7 +701,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     " " + ConvertHelper.ReplacePowerOfBySpecialChar(FZUnit);
 
                 if (CoordinateSystem == BcCoordinateSystem.Global ||
-                    CoordinateSystem == BcCoordinateSystem.Structure ||
+                    CoordinateSystem == BcCoordinateSystem.Global ||
                     CoordinateSystem == BcCoordinateSystem.Local ||
                     CoordinateSystem == BcCoordinateSystem.Projection)
                 {
@@ -713,8 +713,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         (ActivateForceZ ? "Z=" + parameterZ : string.Empty)).Trim().
                         TrimEnd(',');
                 }
-                else if (CoordinateSystem == BcCoordinateSystem.Vector ||
-                    CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                else if (CoordinateSystem == BcCoordinateSystem.GlobalLinear ||
+                    CoordinateSystem == BcCoordinateSystem.LocalLinear)
                 {
                     // Vector systems list only the active axes, because their values vary over the
                     // geometry.
@@ -758,12 +758,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 this.SetDefaultValues(
                     AmConditionConstants.DefaultValuesLoadForcePoint);
             }
-            else if (SubjectType == ConditionSubject.Line)
+            else if (SubjectType == ConditionSubject.Curve)
             {
                 this.SetDefaultValues(
                     AmConditionConstants.DefaultValuesLoadForceCurve);
             }
-            else if (SubjectType == ConditionSubject.Face)
+            else if (SubjectType == ConditionSubject.Surface)
             {
                 this.SetDefaultValues(
                     AmConditionConstants.DefaultValuesLoadForceSurface);
@@ -815,7 +815,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             UnitsConverter.ConvertToInp("FORCE", ForceZ));
                     }
                 }
-                else if (SubjectType == ConditionSubject.Line)
+                else if (SubjectType == ConditionSubject.Curve)
                 {
                     // A line load is attached to the first element type found, searching first the
                     // solids of the parent surfaces, then the parent surfaces, and then the curve
@@ -849,7 +849,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         }
                     }
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     // Face loads are written only for surface geometry. Any other assigned object
                     // type produces no output.
@@ -896,13 +896,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 "EDGE_NO_DUPLICATES" : "";
             // In any space type other than full 3D, the solver is asked for 3D-compatible
             // handling.
-            string compatible3D = (PreProject.Instance.SpaceType != SpaceType.Space) ?
+            string compatible3D = (PreProject.Instance.SpaceType != SpaceType.Atena3D) ?
                 " COMPATIBLE_3D" : "";
             // Vector coordinate systems need a separate command per axis, because each axis
             // carries its own linear field with a constant and coefficients. VALUE X 1.0 then
             // selects the direction with a unit factor.
-            if (CoordinateSystem == BcCoordinateSystem.VectorProjection ||
-                CoordinateSystem == BcCoordinateSystem.Vector)
+            if (CoordinateSystem == BcCoordinateSystem.LocalLinear ||
+                CoordinateSystem == BcCoordinateSystem.GlobalLinear)
             {
                 // The factor is the conversion of 1 per CoordinateUnits into the base system. It
                 // rescales the coefficients, which are per unit length of coordinate, to solver
@@ -913,7 +913,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 // Vector-based loads are written for line and face subjects only. Any subject
                 // other than Line is treated as a surface force.
-                string dependencyValue = (SubjectType == ConditionSubject.Line) ?
+                string dependencyValue = (SubjectType == ConditionSubject.Curve) ?
                     "LINEFORCE" : "SURFACEFORCE";
                 if (ActivateForceX)
                 {
@@ -933,7 +933,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     // The z coefficient exists only in full 3D. In a 2D space it is omitted, and
                     // F3 is ignored.
-                    if (PreProject.Instance.SpaceType == SpaceType.Space)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                     {
                         double zCoefficient = coordinateFactor *
                             UnitsConverter.ConvertToInp(dependencyValue, F3XCoefficient);
@@ -949,8 +949,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                      topologicObjectType, edgeNoDuplicates);
 
                     // The reference vector is written only for VectorProjection in full 3D.
-                    if (PreProject.Instance.SpaceType == SpaceType.Space &&
-                        CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
+                        CoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
                             , VectorV1.X, VectorV1.Y, VectorV1.Z);
@@ -971,7 +971,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         CoordinateSystem.GetInpName(),
                         compatible3D, forceY, xCoefficient, yCoefficient);
 
-                    if (PreProject.Instance.SpaceType == SpaceType.Space)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                     {
                         double zCoefficient = coordinateFactor *
                             UnitsConverter.ConvertToInp(dependencyValue, F3YCoefficient);
@@ -985,8 +985,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     builder.FormatInvariantAppendLine("      {0} NO_ELEM_OUTPUT MULTIPLE YES {1}",
                      topologicObjectType, edgeNoDuplicates);
 
-                    if (PreProject.Instance.SpaceType == SpaceType.Space &&
-                        CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
+                        CoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
                             , VectorV1.X, VectorV1.Y, VectorV1.Z);
@@ -1007,7 +1007,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         CoordinateSystem.GetInpName(),
                         compatible3D, forceZ, xCoefficient, yCoefficient);
 
-                    if (PreProject.Instance.SpaceType == SpaceType.Space)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                     {
                         double zCoefficient = coordinateFactor *
                             UnitsConverter.ConvertToInp(dependencyValue, F3ZCoefficient);
@@ -1021,8 +1021,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     builder.FormatInvariantAppendLine("      {0} NO_ELEM_OUTPUT MULTIPLE YES {1}",
                      topologicObjectType, edgeNoDuplicates);
 
-                    if (PreProject.Instance.SpaceType == SpaceType.Space &&
-                        CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
+                        CoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
                             , VectorV1.X, VectorV1.Y, VectorV1.Z);
@@ -1060,7 +1060,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 // Here the reference vector follows the Projection system rather than
                 // VectorProjection, and this line is indented, unlike the vector branch.
-                if (PreProject.Instance.SpaceType == SpaceType.Space &&
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
                     CoordinateSystem == BcCoordinateSystem.Projection)
                 {
                     builder.FormatInvariantAppendLine("      REF_V1_VECTOR {0} {1} {2}"

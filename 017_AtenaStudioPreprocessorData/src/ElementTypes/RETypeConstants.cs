@@ -46,9 +46,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
         #region Element types
         public static EntityDataTypes[] REType_2d_3d = {
-            EntityDataTypes.DT_ELE_TENDON,
-            EntityDataTypes.DT_ELE_TRUSS,
-            EntityDataTypes.DT_ELE_MEMBRANE,
+            EntityDataTypes.RETendonType,
+            EntityDataTypes.REBarType,
+            EntityDataTypes.REMeshType,
         };
 
         /// <summary>
@@ -56,8 +56,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// there.
         /// </summary>
         public static EntityDataTypes[] REType_Axisymetric = {
-            EntityDataTypes.DT_ELE_TRUSS,
-            EntityDataTypes.DT_ELE_MEMBRANE,
+            EntityDataTypes.REBarType,
+            EntityDataTypes.REMeshType,
         };
 
         #endregion // Element types
@@ -165,15 +165,15 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// space.
         /// </summary>
         public static EntityDataTypes[] GetAvailableREType(AnalysisType analysisType, SpaceType spaceType) {
-            if (analysisType == AnalysisType.Thermal) {
+            if (analysisType == AnalysisType.Transport) {
                 return new EntityDataTypes[0];
             }
 
             switch (spaceType) {
-                case SpaceType.Space3D:
-                case SpaceType.Space2D:
+                case SpaceType.Atena3D:
+                case SpaceType.Atena2D:
                     return REType_2d_3d;
-                case SpaceType.Axissymetric:
+                case SpaceType.Axisymmetric:
                     return REType_Axisymetric;
                 default:
                     throw new NotImplementedException();
@@ -182,11 +182,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
         public static GmObjectType[] GetAvailableGmTargetTypes(SpaceType spaceType) {
             switch (spaceType) {
-                case SpaceType.Space3D:
+                case SpaceType.Atena3D:
                     return GmTargetTypes_3d;
-                case SpaceType.Space2D:
+                case SpaceType.Atena2D:
                     return GmTargetTypes_2d;
-                case SpaceType.Axissymetric:
+                case SpaceType.Axisymmetric:
                     return GmTargetTypes_Axisymmetric;
                 default:
                     throw new System.NotImplementedException();
@@ -195,9 +195,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
         public static ElementGeometryType[] GetAvailableElementGeometryTypes(SpaceType spaceType) {
             switch (spaceType) {
-                case SpaceType.Space3D:
-                case SpaceType.Space2D:
-                case SpaceType.Axissymetric:
+                case SpaceType.Atena3D:
+                case SpaceType.Atena2D:
+                case SpaceType.Axisymmetric:
                     return ElementGeometryTypes_2d_3d_Axisymmetric;
                 default:
                     throw new NotImplementedException();

@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		}
 
 		/// <summary>
-		/// SoftDuplicate copies only link ids, to be resolved later by Link; HardTemplate shares
+		/// WithLinkIds copies only link ids, to be resolved later by Link; WithLinks shares
 		/// the same linked objects without registering cross links; any other clone type keeps only
 		/// the layer.
 		/// </summary>
@@ -164,7 +164,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
 			switch (cloneType)
 			{
-				case CloneTypes.SoftDuplicate:
+				case CloneTypes.WithLinkIds:
 					_elementTypeLinkId = gmObject.ElementType != null ? gmObject.ElementType.Id : 0;
 					_conditionLinkIds = gmObject.AmConditions.Select(c => c.Id).ToArray();
 					_monitorLinkIds = gmObject.AmMonitors.Select(m => m.Id).ToArray();
@@ -178,7 +178,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 					_gmGroupLinkId = gmObject.GmGroup != null ? gmObject.GmGroup.Id : 0;
 					_constructionProcessLinkId = gmObject.ConstructionProcess != null ? gmObject.ConstructionProcess.Id : 0;
 					break;
-				case CloneTypes.HardTemplate:
+				case CloneTypes.WithLinks:
 					_elementType = gmObject.ElementType;
 					// New lists are made so the clone and the source can add or remove links
 					// without affecting each other, while the linked objects themselves are
@@ -595,7 +595,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		/// Every target gets the links through cross-linking setters, so the shared objects record
 		/// each target as well; conditions and monitors are added without a duplicate check.
 		/// </summary>
-		public virtual void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.ElementTypes | AssignItemsEnum.FEMesh | AssignItemsEnum.AnalyticalModel)
+		public virtual void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.ElementTypes | AssignItemsEnum.FEMeshParams | AssignItemsEnum.Analysis)
 		{
 			// Set links.
 			foreach (GmObject geometry in geometryToRecieve)
@@ -611,7 +611,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 				}
 
 				// Set analytical model.
-				if (assignItems.HasFlag(AssignItemsEnum.AnalyticalModel))
+				if (assignItems.HasFlag(AssignItemsEnum.Analysis))
 				{
 					// Set boundary conditions.
 					foreach (AmCondition condition in AmConditions)
@@ -639,7 +639,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 				}
 
 				// Set FE mesh.
-				if (assignItems.HasFlag(AssignItemsEnum.FEMesh))
+				if (assignItems.HasFlag(AssignItemsEnum.FEMeshParams))
 				{
 					// Set FE size parameters.
 					if (FEMeshSizeParams != null)
@@ -1728,7 +1728,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		/// </summary>
 		public bool CanTranslate(TranslationParameters parameters)
 		{
-			if (PreProject.Instance.SpaceType == SpaceType.Model)
+			if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
 			{
 				return true;
 			}
@@ -1741,7 +1741,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		public abstract void Translate(TranslationParameters parameters);
 		public bool CanScale(ScalingParameters parameters)
 		{
-			if (PreProject.Instance.SpaceType == SpaceType.Model)
+			if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
 			{
 				return true;
 			}
@@ -1754,7 +1754,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		public abstract void Scale(ScalingParameters parameters);
 		public bool CanRotate(RotationParameters parameters)
 		{
-			if (PreProject.Instance.SpaceType == SpaceType.Model)
+			if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
 			{
 				return true;
 			}

@@ -20,8 +20,8 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Messaging.LocalizedExceptions;
-using AtenaStudio.Preprocessor.Protocols;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel
@@ -116,7 +116,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             RBO = surface.RBO != null ? new SurfaceRBO(surface.RBO) : null;
             AxiRBO = surface.AxiRBO != null ? new SolidRBO(surface.AxiRBO) : null;
             
-            if (cloneType == CloneTypes.Full)
+            if (cloneType == CloneTypes.WithLinkIds)
             {
                 _parentSolidLinkIds = surface.ParentSolids.Select(ss => ss.Id).ToArray();
                 _parentInterfaceLinkId = surface.ParentInterface != null ? surface.ParentInterface.Id : 0;
@@ -1099,11 +1099,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
         }
 
-        public override void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.ElementSetupAndSpringType | AssignItemsEnum.Property)
+        public override void CopyAllNonGeometryLinks(List<GmObject> geometryToRecieve, CommandStamp stamp, AssignItemsEnum assignItems = AssignItemsEnum.All)
         {
             base.CopyAllNonGeometryLinks(geometryToRecieve, stamp, assignItems);
 
-            if (assignItems.HasFlag(AssignItemsEnum.ElementSetupAndSpringType) && SpringType != null)
+            if (assignItems.HasFlag(AssignItemsEnum.ElementTypes) && SpringType != null)
             {
                 foreach (var item in geometryToRecieve.OfType<GmSurface>())
                 {
@@ -1935,7 +1935,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 AxiRBO.Clear();
             }
 
-            if (ProjectSettings.Instance.SpaceType != SpaceType.Ax)
+            if (ProjectSettings.Instance.SpaceType != SpaceType.Axisymmetric)
             {
                 return;
             }

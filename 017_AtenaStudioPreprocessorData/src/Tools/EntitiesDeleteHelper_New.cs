@@ -616,7 +616,7 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                 .ToList();
             // When switching to DoubleDimension or TripleDimension, every solid and every 2D and
             // 3D interface is marked, whatever its own mesh.
-            if (targetSpaceType == SpaceType.DoubleDimension || targetSpaceType == SpaceType.TripleDimension)
+            if (targetSpaceType == SpaceType.Atena2D || targetSpaceType == SpaceType.Atena3D)
             {
                 group.Solids = DataCenter.Instance.GmSolids.Values.ToList();
                 group.Interfaces2d = DataCenter.Instance.GmInterfaces2d.Values.ToList();
@@ -871,7 +871,7 @@ namespace AtenaStudio.Preprocessor.Data.Tools
             List<int> allowedLoadCategories = AmLoadCaseConstants.GetAvailableLoadCategories(targetAnalysisType);
             foreach (AmLoadCase loadCase in DataCenter.Instance.AmLoadCases)
             {
-                if (targetAnalysisType == AnalysisType.Explicit && loadCase.LoadType == LoadType.NonlinearStatic) { continue; }
+                if (targetAnalysisType == AnalysisType.Dynamic && loadCase.LoadType == LoadType.BodyForce) { continue; }
 
                 if (!allowedLoadTypes.Contains((int)loadCase.LoadType) || !allowedLoadCategories.Contains((int)loadCase.LoadCategory))
                 {

@@ -22,14 +22,14 @@ namespace AtenaStudio.Preprocessor.Graphics
             // because only the id matters for a pick.
             if (IsSelectionMode)
             {
-                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ImmediateModeRendering)
+                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                 {
                     foreach (var control in nurbsCurve.InnerControlPoints)
                     {
                         // The outer name tags the kind of entity and the inner name the control
                         // point id. Both must be popped per point so the name stack stays
                         // balanced.
-                        GL.PushName((int)SelectionColorId.ControlPoint);
+                        GL.PushName((int)SelectionEntityType.NurbsCurveControlPoints);
                         GL.PushName(control.Id);
                         GL.Begin(PrimitiveType.Points);
                         GL.Vertex3(control.ControlPoint.Location.ToVector3());
@@ -38,7 +38,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                     }
                 }
-                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OffscreenOutputBuffer)
+                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                 {
                     foreach (var control in nurbsCurve.InnerControlPoints)
                     {
@@ -415,44 +415,44 @@ namespace AtenaStudio.Preprocessor.Graphics
                 // Without an entity there is no id to encode, so nothing is drawn for picking.
                 if (projectObject == null) return;
 
-                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ImmediateModeRendering)
+                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                 {
                     if (projectObject is AmCondition)
                     {
                         var condition = projectObject as AmCondition;
                         if (canSelectLoadCase())
                         {
-                            GL.PushName((int)SelectionColorId.LoadCases);
+                            GL.PushName((int)SelectionEntityType.LoadCases);
                             GL.PushName(condition.LoadCase.Id);
                         }
                         else if (canSelectBoundaryCondition())
                         {
-                            GL.PushName((int)SelectionColorId.BoundaryConditions);
+                            GL.PushName((int)SelectionEntityType.BoundaryConditions);
                             GL.PushName(condition.Id);
                         }
                     }
                     else if (projectObject is AmMonitor)
                     {
                         var monitor = projectObject as AmMonitor;
-                        GL.PushName((int)SelectionColorId.Monitors);
+                        GL.PushName((int)SelectionEntityType.Monitors);
                         GL.PushName(monitor.Id);
                     }
                     else if (projectObject is ElementType)
                     {
                         var elementType = projectObject as ElementType;
-                        GL.PushName((int)SelectionColorId.Springs);
+                        GL.PushName((int)SelectionEntityType.ElementTypes);
                         GL.PushName(elementType.Id);
                     }
                     else if (projectObject is GmCurve)
                     {
                         var curve = projectObject as GmCurve;
-                        GL.PushName((int)SelectionColorId.LCSCurve);
+                        GL.PushName((int)(SelectionEntityType.Curves | SelectionEntityType.LCS));
                         GL.PushName(curve.Id);
                     }
                     else if (projectObject is GmSurface)
                     {
                         var surface = projectObject as GmSurface;
-                        GL.PushName((int)SelectionColorId.LCSSurface);
+                        GL.PushName((int)(SelectionEntityType.Surfaces | SelectionEntityType.LCS));
                         GL.PushName(surface.Id);
                     }
 
@@ -480,7 +480,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                     }
                 }
-                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OffscreenOutputBuffer)
+                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                 {
                     SelectionEntityType selectionEntityType;
                     int id;

@@ -171,7 +171,7 @@ public sealed partial class InpGenerator : ObservableObject
 			{
 				// Solids are valid only in spatial projects. In any other space every solid is
 				// logged as an error and skipped.
-				if (ProjectSettings.Instance.SpaceType != SpaceType.Spatial)
+				if (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D)
 				{
 					ActiveState.Log.Error($"Solid id={solid.Id} found in 2D space.", $" ****************** ");
 					continue;
@@ -275,8 +275,8 @@ public sealed partial class InpGenerator : ObservableObject
                 // In planar spaces the surface is itself the element, so it needs its own element
                 // type and a material. A surface that only belongs to a region is still skipped
                 // here.
-                if (ProjectSettings.Instance.SpaceType == SpaceType.XYSpace
-                    || ProjectSettings.Instance.SpaceType == SpaceType.CylindricalXYSpace)
+                if (ProjectSettings.Instance.SpaceType == SpaceType.Atena2D
+                    || ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric)
                 {
                     if (surface.ElementType == null)
                     {
@@ -514,11 +514,11 @@ public sealed partial class InpGenerator : ObservableObject
                 // ignored.
                 switch (curve.FixedToGeometryMesh.GmObjectType)
                 {
-                    case GmObjectType.Edge:
+                    case GmObjectType.Curve:
                         if (_curvesIds.Contains(fixedMeshId))
                             _curvesFixedOnCurvesIds.Add(curve.Id);
                         break;
-                    case GmObjectType.Face:
+                    case GmObjectType.Surface:
                         if (_facesIds.Contains(fixedMeshId) ||
                             _facesFixedIds.Contains(fixedMeshId) ||
                             _facesHoleIds.Contains(fixedMeshId) ||
@@ -667,18 +667,18 @@ public sealed partial class InpGenerator : ObservableObject
                 {
                     // Attached points are kept only when their target was accepted in an earlier
                     // pass, so this pass must run last.
-                    case GmObjectType.Vertex:
+                    case GmObjectType.Point:
                         if (_verticesIds.Contains(fixedMeshId) || _verticesVirtualIds.Contains(fixedMeshId))
                             _verticesFixedOnVerticesIds.Add(point.Id);
                         break;
-                    case GmObjectType.Edge:
+                    case GmObjectType.Curve:
                         if (_curvesIds.Contains(fixedMeshId)
                             || _curvesVirtualIds.Contains(fixedMeshId)
                             || _curvesFixedOnCurvesIds.Contains(fixedMeshId)
                             || _curvesFixedOnSurfacesIds.Contains(fixedMeshId))
                             _verticesFixedOnCurvesIds.Add(point.Id);
                         break;
-                    case GmObjectType.Face:
+                    case GmObjectType.Surface:
                         // Face targets of any other face type are dropped before the membership
                         // test.
                         T3dFaceType t3dFaceType = ((point.FixedToGeometryMesh.CcGeometry as CcSurface).T3dFaceType);
@@ -702,12 +702,9 @@ public sealed partial class InpGenerator : ObservableObject
                             }
                         }
                         break;
-                    case GmObjectType.Region:
+                    case GmObjectType.Solid:
                         if (_regionsIds.Contains(fixedMeshId) || _regionsHoleIds.Contains(fixedMeshId))
                             _verticesFixedOnRegionsIds.Add(point.Id);
-                        break;
-                    // Points attached to a simple curve are explicitly ignored.
-                    case GmObjectType.SimpleCurve:
                         break;
                 }
 
