@@ -3268,7 +3268,7 @@ namespace AtenaStudio.Graphics
             }
             // Alpha blending lets the transparency baked into the loaded texture show the cleared
             // background colour through the image.
-            GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+            GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
             GL.Color4(1f, 1f, 1f, 1f);
             GL.MatrixMode(MatrixMode.Projection);
             GL.PushMatrix();

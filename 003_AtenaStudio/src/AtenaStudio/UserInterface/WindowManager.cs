@@ -558,7 +558,7 @@ namespace AtenaStudio.UserInterface
 
                     if (hasLoadedModel(referencedStructureWindow))
                     {
-                        structureToolboxViewModel = new StructureToolboxViewModel(referencedStructureWindow);
+                        structureToolboxViewModel = new StructureToolboxViewModel(referencedStructureWindow, referencedStructureWindow.Scene.PostProcessObject);
                     }
                     else
                     {
@@ -579,7 +579,7 @@ namespace AtenaStudio.UserInterface
                 // A manual redraw temporarily forces redraw on every scene and then restores each
                 // scene's own setting. Otherwise a scene redraws only when its mode matches the
                 // reason or a forced redraw is pending.
-                bool forced = redrawReason == Graphics.StructureWindowRedrawMode.Manual;
+                bool forced = redrawReason == StructureWindowRedrawMode.Manual;
                 if (forced || win.Scene.ForcedRedrawPending || redrawReason == win.Scene.RedrawMode)
                 {
                     bool enabledRedraw = win.Scene.IsEnabledForceRedraw;
@@ -1849,7 +1849,7 @@ namespace AtenaStudio.UserInterface
 
             analysis.CommandExecutionFinished += (success) =>
             {
-                RefreshAllStructureWindows(redrawReason: Graphics.StructureWindowRedrawMode.Manual);
+                RefreshAllStructureWindows(redrawReason: StructureWindowRedrawMode.Manual);
             };
 
             analysis.FinishedThroughError += () =>
@@ -2033,7 +2033,7 @@ namespace AtenaStudio.UserInterface
                 RefreshDefaultActivities();
             }
             UpdateCutPlaneAnnotations();
-            RefreshAllStructureWindows(redrawReason: Graphics.StructureWindowRedrawMode.Manual);
+            RefreshAllStructureWindows(redrawReason: StructureWindowRedrawMode.Manual);
             updateStructureToolboxWindow();
             CommandManager.InvalidateRequerySuggested();
             if (EmailNotificationsEnabled)
@@ -2774,7 +2774,7 @@ namespace AtenaStudio.UserInterface
 
                     if (hasLoadedModel)
                     {
-                        structureToolboxViewModel = new StructureToolboxViewModel(referencedStructureWindow);
+                        structureToolboxViewModel = new StructureToolboxViewModel(referencedStructureWindow, referencedStructureWindow.Scene.PostProcessObject);
                         viewModelForPanel = structureToolboxViewModel;
                     }
                     else
@@ -3049,7 +3049,7 @@ namespace AtenaStudio.UserInterface
 
             Action<XElement> sceneAction = (sceneElement) =>
             {
-                scene.DeserializeFrom(sceneElement);
+                scene.DeserializeFrom(sceneElement, null);
             };
             currentProject.LoadSceneFromProjectFile(sceneAction, scene.GetGuidString());
             // Results that exist only in the postprocessor are switched off in the other modes.

@@ -1211,7 +1211,7 @@ namespace AtenaStudio.ViewModel
 
             StructureWindow swin = windowManager.ActiveDocument as StructureWindow;
             if (swin != null && swin.Scene != null && swin.Scene.PostProcessObject != null && Analysis.Current != null)
-                StructureToolboxViewModel = new StructureToolboxViewModel(swin);
+                StructureToolboxViewModel = new StructureToolboxViewModel(swin, swin.Scene.PostProcessObject);
             else
                 StructureToolboxViewModel = new EmptyViewModel<StructureToolboxViewModel>();
 

@@ -19,7 +19,7 @@ namespace AtenaStudio.ViewModel
 		public StructureToolboxViewModel(StructureWindow structureWindow, PostProcess postProcess)
 		{
 			initializing = true;
-			windowManager = WindowManager.Instance;
+			windowManager = WindowManager.CurrentInstance;
 			this.structureWindow = structureWindow;
 			scene = structureWindow.Scene;
 			scene.RedrawNeeded += scene_RedrawNeeded;

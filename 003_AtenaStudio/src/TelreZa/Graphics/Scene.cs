@@ -296,7 +296,7 @@ namespace AtenaStudio.Graphics
 
             if (!wasBlendEnabled)
                 GL.Enable(EnableCap.Blend);
-            GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+            GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
 
             GL.MatrixMode(MatrixMode.Projection);
             GL.PushMatrix();

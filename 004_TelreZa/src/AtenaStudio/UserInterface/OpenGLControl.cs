@@ -22,6 +22,29 @@ namespace AtenaStudio.UserInterface
         protected abstract void Draw(bool swapBuffers = true);
 
         /// <summary>
+        /// Draws the scene into the back buffer and returns it as a picture of width x height pixels
+        /// (the control's own size when either is not positive).
+        /// </summary>
+        public Bitmap TakeScreenshot(int width, int height)
+        {
+            MakeCurrent();
+            Draw(false);
+            int w = ClientSize.Width, h = ClientSize.Height;
+            var bitmap = new Bitmap(w, h, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            var data = bitmap.LockBits(new Rectangle(0, 0, w, h), System.Drawing.Imaging.ImageLockMode.WriteOnly, bitmap.PixelFormat);
+            GL.ReadBuffer(ReadBufferMode.Back);
+            GL.ReadPixels(0, 0, w, h, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, data.Scan0);
+            bitmap.UnlockBits(data);
+            // OpenGL counts rows from the bottom.
+            bitmap.RotateFlip(RotateFlipType.RotateNoneFlipY);
+            if (width <= 0 || height <= 0 || (width == w && height == h))
+                return bitmap;
+            var scaled = new Bitmap(bitmap, width, height);
+            bitmap.Dispose();
+            return scaled;
+        }
+
+        /// <summary>
         /// Draws a translucent rectangle (in control pixels, origin top left) over the scene, with an outline
         /// of the same colour made opaque.
         /// </summary>

@@ -487,6 +487,28 @@ namespace AtenaStudio.ObjectModel
             exe.Finished += (s, e) => RaiseEventOnUIThread(finished, !exe.FinishedThroughError);
         }
 
+        /// <summary>
+        /// Runs one output command on the kernel, on the given step's model when one is given; the
+        /// end comes through CommandExecutionFinished. saveToDB asks the kernel to keep the
+        /// command's results (replacing earlier ones); the execution parameters carry no such
+        /// field, so it is not passed on.
+        /// </summary>
+        public void ExecuteOutputCommand(string outputCommand, bool catchFPInstructs, bool saveToDB = false, FEModelCache feModelCache = null)
+        {
+            var parameters = new ExecutionCommandParameters()
+            {
+                OutputCommand = outputCommand,
+                CurrentStepFEModel = feModelCache,
+                CatchFPInstructs = catchFPInstructs
+            };
+            Execution exe = Execution.CreateNew(parameters);
+            if (exe != null)
+            {
+                registerEventHandlersForCommandExecution(exe);
+                exe.Start(true);
+            }
+        }
+
         private Execution execution;
 
         #endregion
