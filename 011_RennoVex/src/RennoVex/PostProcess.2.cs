@@ -667,15 +667,15 @@ namespace RennoVex
         {
         }
 
-        public void SignalElement(int groupId, int elementId, bool signal)
+        public void SignalElement(int elementId, int groupId, bool insertToSignalData)
         {
         }
 
-        public void SignalMacroNode(int id, bool signal)
+        public void SignalMacroNode(int id, bool insertToSignalData)
         {
         }
 
-        public void SignalNode(int id, bool signal)
+        public void SignalNode(int id, bool insertToSignalData)
         {
         }
 

@@ -213,8 +213,8 @@ namespace AtenaStudio.UserInterface
             private set;
         }
 
-        public static MessageBoxResult ReportMessage(string messageBoxText, string caption, MessageBoxButton button,
-            MessageBoxImage icon, MessageBoxResult defaultResult = MessageBoxResult.OK)
+        public static MessageBoxResult ReportMessage(string messageBoxText, string caption, MessageBoxButton button = MessageBoxButton.OK,
+            MessageBoxImage icon = MessageBoxImage.Error, MessageBoxResult defaultResult = MessageBoxResult.OK)
         {
             // In silent mode nothing is shown. The message goes to the log when a project is open,
             // and the default result is returned as if chosen.

@@ -699,7 +699,7 @@ namespace AtenaStudio.ViewModel
 
         private void updateAvailableDataTypes()
         {
-            List<string> dataTypes = PostProcess.GetDataTypesForLocation(this.selectedDataLocation, DataFormat.Native);
+            List<string> dataTypes = PostProcess.GetDataTypesForLocation(this.selectedDataLocation, RennoVex.DataFormat.Native);
             // "ALL" is always the first entry, even when the location has no types of its own.
             dataTypes.Insert(0, ALL_DATA_TYPE_STRING);
             this.AvailableDataTypes = dataTypes.ToArray();

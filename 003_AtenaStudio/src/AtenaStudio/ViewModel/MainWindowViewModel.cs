@@ -522,7 +522,7 @@ namespace AtenaStudio.ViewModel
 
         private void addNewDiagramExecute(object param)
         {
-            windowManager.AddNewDiagramWindow(DocumentWindows.GeneralDiagram);
+            windowManager.AddNewDiagramWindow(DocumentWindows.GeneralDiagram, true);
         }
 
         private void addNewConvergenceDiagramWindowExecute(object param)

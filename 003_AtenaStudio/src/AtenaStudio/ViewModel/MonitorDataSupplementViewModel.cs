@@ -101,7 +101,7 @@ namespace AtenaStudio.ViewModel
             }
 
             currentInstance = new MonitorDataSupplementViewModel();
-            currentInstance.ApplyOutputCommand(ignoreCurrentAnalysis: true);
+            currentInstance.ApplyOutputCommand(canCancel: true);
         }
 
         /// <summary>

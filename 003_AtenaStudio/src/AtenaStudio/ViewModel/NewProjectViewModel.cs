@@ -382,8 +382,8 @@ namespace AtenaStudio.ViewModel
         }
         private void updateDialogColor()
         {
-            DialogTopColor = HelperFunctions.GetDialogTopColorFromProjectType(SelectedProjectType);
-            DialogBottomColor = HelperFunctions.GetDialogBottomColorFromProjectType(SelectedProjectType);
+            DialogTopColor = ProjectTypeColors.GetDialogTopColorFromProjectType(SelectedProjectType);
+            DialogBottomColor = ProjectTypeColors.GetDialogBottomColorFromProjectType(SelectedProjectType);
 
             updateBackgroundBrush();
         }

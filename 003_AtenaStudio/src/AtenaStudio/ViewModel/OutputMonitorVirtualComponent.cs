@@ -14,7 +14,7 @@ namespace AtenaStudio.ViewModel
         /// Name of the monitor component.
         /// </param>
         public OutputMonitorVirtualComponent(string name)
-            : base(name, "[-]")
+            : base(name, "[-]", null)
         {
         }
     }

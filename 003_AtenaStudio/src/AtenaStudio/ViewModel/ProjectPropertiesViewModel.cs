@@ -418,8 +418,8 @@ namespace AtenaStudio.ViewModel
         /// </summary>
         private void updateDialogColor()
         {
-            this.DialogTopColor = HelperFunctions.GetDialogTopColorFromProjectType(this.SelectedProjectType);
-            this.DialogBottomColor = HelperFunctions.GetDialogBottomColorFromProjectType(this.SelectedProjectType);
+            this.DialogTopColor = ProjectTypeColors.GetDialogTopColorFromProjectType(this.SelectedProjectType);
+            this.DialogBottomColor = ProjectTypeColors.GetDialogBottomColorFromProjectType(this.SelectedProjectType);
             updateBackgroundBrush();
         }
 

@@ -1199,7 +1199,7 @@ namespace AtenaStudio.ViewModel
                 // The initially active step is deactivated before the per-step loop so that each
                 // reported step can be activated in turn. ActivateInitialStep restores it when the
                 // run completes.
-                this.initialActiveStep.Deactivate(updateMonitors: true);
+                this.initialActiveStep.Deactivate();
 
                 // A pending cancel sets Cancel here without returning. The loop below checks again
                 // before doing any work.
@@ -1657,7 +1657,7 @@ namespace AtenaStudio.ViewModel
 
             cell = table.cell(0, 1);
             cell.Width += diff;
-            var abpage = new AboutBox();
+            var abpage = new AboutBox(null);
             p = cell.addParagraph();
             p.Alignment = Align.Left;
             p.setText($"ATENA {abpage.contentName.Version}\n{abpage.contentName.CoreVersion}");

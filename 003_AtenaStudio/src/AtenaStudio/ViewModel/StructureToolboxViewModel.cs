@@ -1281,6 +1281,21 @@ namespace AtenaStudio.ViewModel
 		/// one result type. It reads the current state through the properties and then writes
 		/// everything back through the setters, so each change raises its own notification.
 		/// </summary>
+		/// <summary>
+		/// Builds the kernel's item database of every result type once the results are at rest
+		/// (no analysis running); while one runs, the lists show "Loading items..." until the
+		/// results task stops (analysis_TaskChanged).
+		/// </summary>
+		private void CreateUpdateDatabases()
+		{
+			if (Execution.Current != null && Execution.Current.State == ExecutionState.Running)
+				return;
+			postProcess.CreateDatabaseForResultData(ResultType.Scalar);
+			postProcess.CreateDatabaseForResultData(ResultType.Evolution);
+			postProcess.CreateDatabaseForResultData(ResultType.Vector);
+			postProcess.CreateDatabaseForResultData(ResultType.Tensor);
+		}
+
 		private void updateDataItems(ResultType resultType)
 		{
 			string[] dataItems;

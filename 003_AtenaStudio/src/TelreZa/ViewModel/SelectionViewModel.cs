@@ -59,10 +59,10 @@ namespace AtenaStudio.ViewModel
             // A null scene selection is shown as the empty entry, the reverse of the mapping in
             // the CurrentSelection setter.
             currentSelection = scene.CurrentSelection ?? noSelection;
-            AvailableSelectionsDividedIntoGroups = p.GetSelectionsDividedIntoGroups();
-            AvailableLayers = p.GetNonEmptyLayers();
-            SelectionToAdd = p.GetFirstValidSelection();
-            LayerToAdd = p.GetFirstValidLayer();
+            AvailableSelectionsDividedIntoGroups = p.GetSelectionsDividedIntoGroups(true, true);
+            AvailableLayers = p.GetNonEmptyLayers(true, true);
+            SelectionToAdd = p.GetFirstValidSelection(true, true);
+            LayerToAdd = p.GetFirstValidLayer(true, true);
             AvailableEntitiesToSelect = HelperFunctions.GetValuesOfEnum<EntitiesToSelect>(EntitiesToSelect.None);
             // Setting the property, not the field, also sets scene.SelectionMode to SelectNode and
             // clears the add/remove flags.
@@ -178,14 +178,14 @@ namespace AtenaStudio.ViewModel
                         // Only the picked IPs are reselected, so the internal IPs selected on
                         // entering ElementIPs mode no longer limit what is visible.
                         postProcess.SelectElementIPs(selectedIps);
-                        scene.InvokeRedraw(redrawStencil: false); //Make entire scene visible while only ElementIPs are visible
+                        scene.InvokeRedraw(); //Make entire scene visible while only ElementIPs are visible
                     }
                     else if (value == EntitiesToSelect.ElementIps)
                     {
                         // Entering ElementIPs mode selects every internal IP, which makes the IPs
                         // visible and hides the rest of the model.
                         postProcess.SelectAll(SelectionMode.SelectElementIPInternal);
-                        scene.InvokeRedraw(redrawStencil: false); //Make ElementIPs visible and the rest of the entities not visible
+                        scene.InvokeRedraw(); //Make ElementIPs visible and the rest of the entities not visible
                     }
 
                     currentEntitiesToSelect = value;
@@ -316,7 +316,7 @@ namespace AtenaStudio.ViewModel
                 if (postProcess.ShowHiddenFaces != value)
                 {
                     postProcess.ShowHiddenFaces = value;
-                    scene.InvokeRedraw(redrawStencil: false);
+                    scene.InvokeRedraw();
                     OnPropertyChanged(nameof(IsCheckedSelectInternalEntities));
                 }
             }
@@ -343,7 +343,7 @@ namespace AtenaStudio.ViewModel
                 postProcess.SelectNodes(model.GetSelectedNodes());
                 postProcess.SelectElements(model.GetSelectedElements());
                 postProcess.SelectElementIPs(model.GetSelectedElementIps());
-                scene.InvokeRedraw(redrawStencil: false); 
+                scene.InvokeRedraw(); 
             }
         }
 
@@ -395,7 +395,7 @@ namespace AtenaStudio.ViewModel
                 // Every internal IP is selected so that only ElementIPs stay visible while editing
                 // in that mode.
                 postProcess.SelectAll(SelectionMode.SelectElementIPInternal);
-                scene.InvokeRedraw(redrawStencil: false); //Only ElementIP will be visible
+                scene.InvokeRedraw(); //Only ElementIP will be visible
             }
             prepareToEditCurrentSelection();
         }
@@ -475,7 +475,7 @@ namespace AtenaStudio.ViewModel
                 //Visible the current activity, so shading and elevation can be shown when enable/disable these property
                 postProcess.ShowHiddenFaces = savedIsCheckedSelectInternalEntities;
                 ActivityControlViewModel.SetVisibleActivity(scene.CurrentActivity, postProcess, scene);
-                scene.InvokeRedraw(redrawStencil: false);
+                scene.InvokeRedraw();
             }
             else
             {
@@ -485,7 +485,7 @@ namespace AtenaStudio.ViewModel
                 // The ElementIP clearing above still needs a redraw, whether or not the property
                 // changed.
                 if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIps)
-                    scene.InvokeRedraw(redrawStencil: false);
+                    scene.InvokeRedraw();
             }
             divideSelectionsIntoGroups();
         }
@@ -493,7 +493,7 @@ namespace AtenaStudio.ViewModel
         {
             // The grouped list is rebuilt, not updated in place, so the whole property is raised
             // as changed.
-            AvailableSelectionsDividedIntoGroups = Analysis.Current.ParentProject.GetSelectionsDividedIntoGroups();
+            AvailableSelectionsDividedIntoGroups = Analysis.Current.ParentProject.GetSelectionsDividedIntoGroups(true, true);
             OnPropertyChanged(() => AvailableSelectionsDividedIntoGroups);
         }
         private void cancelEditingSelectionExecute(object param)
@@ -534,7 +534,7 @@ namespace AtenaStudio.ViewModel
                 postProcess.SelectNodes(currentSelection.SelectedNodes);
                 postProcess.SelectElements(currentSelection.SelectedElements);
                 postProcess.SelectElementIPs(currentSelection.SelectedElementIps);
-                scene.InvokeRedraw(redrawStencil: false);
+                scene.InvokeRedraw();
             }
         }
         private void addSelectionExecute(object param)
@@ -543,14 +543,14 @@ namespace AtenaStudio.ViewModel
             postProcess.SelectNodes(SelectionToAdd.SelectedNodes);
             postProcess.SelectElements(SelectionToAdd.SelectedElements);
             postProcess.SelectElementIPs(SelectionToAdd.SelectedElementIps);
-            scene.InvokeRedraw(redrawStencil: false);
+            scene.InvokeRedraw();
         }
         private void addLayerExecute(object param)
         {
             postProcess.SelectNodes(LayerToAdd.SelectedNodes);
             postProcess.SelectElements(LayerToAdd.SelectedElements);
             postProcess.SelectElementIPs(LayerToAdd.SelectedElementIps);
-            scene.InvokeRedraw(redrawStencil: false);
+            scene.InvokeRedraw();
         }
         /// <summary>
         /// Only the empty entry disables adding a group.

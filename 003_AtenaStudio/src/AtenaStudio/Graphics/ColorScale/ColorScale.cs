@@ -951,7 +951,7 @@ namespace AtenaStudio.Graphics.ColorScale
             RichColorScaleItems.Clear();
 
             // add max absolute value
-            RichColorScaleItems.Add(new ColorScaleItem(">" + ColorScaleItems.First().ScaleValueString, AbsMaxColor, this));
+            RichColorScaleItems.Add(new ColorScaleItem(">" + ColorScaleItems.First().ScaleValueString, AbsMaxColor, this, false));
 
             foreach (var colorItem in ColorScaleItems)
             {
