@@ -8,7 +8,7 @@ namespace AtenaStudio.Preprocessor.Helpers
   public static class AttributeHelper
   {
     #region Public Methods
-    public static T GetAttribute<T>(this Type type, bool inherit)
+    public static T GetAttribute<T>(this Type type, bool inherit = true)
     {
       // Returns the first matching attribute, or default(T) when there is none.
       return (T)type.GetCustomAttributes(typeof(T), inherit).FirstOrDefault();

@@ -11,7 +11,7 @@ namespace AtenaStudio.Preprocessor.Helpers
         /// <summary>
         /// Return one string with all variables separated by ','
         /// </summary>
-        public static string ToStringSeparatedByComma<T>(T[] values, string[] names = null, bool[] isArrays = null, bool encaseByQuotesIfNotArray = true, int maxValuesLength = -1, string format = null) =>
+        public static string ToStringSeparatedByComma<T>(this T[] values, string[] names = null, bool[] isArrays = null, bool encaseByQuotesIfNotArray = true, int maxValuesLength = -1, string format = null) =>
             ToString(values, ',', names, isArrays, encaseByQuotesIfNotArray, maxValuesLength, format);
 
 

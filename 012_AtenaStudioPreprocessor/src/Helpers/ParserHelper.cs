@@ -66,7 +66,7 @@ namespace AtenaStudio.Preprocessor.Helpers
         /// <summary>
         /// Try parse value of type T
         /// </summary>
-        public static bool TryParse<T>(string text, out T value, MessageDisplayType errorDisplay = MessageDisplayType.MLCenter, bool showErrorMessage = true)
+        public static bool TryParse<T>(this string text, out T value, MessageDisplayType errorDisplay = MessageDisplayType.MLCenter, bool showErrorMessage = true)
         {
             object objectValue;
 
@@ -290,7 +290,7 @@ namespace AtenaStudio.Preprocessor.Helpers
         /// <summary>
         /// Try parse array from string with data separated by ',' 
         /// </summary>
-        public static bool TryParseArraySeparatedByComma<T>(string text, out T[] result, MessageDisplayType errorDisplay = MessageDisplayType.MLCenter) =>
+        public static bool TryParseArraySeparatedByComma<T>(this string text, out T[] result, MessageDisplayType errorDisplay = MessageDisplayType.MLCenter) =>
             TryParseArray<T>(text, ',', out result, errorDisplay);
 
         /// <summary>

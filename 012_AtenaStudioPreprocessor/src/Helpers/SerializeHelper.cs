@@ -13,7 +13,7 @@ namespace AtenaStudio.Preprocessor.Helpers
     /// type="..."/&gt;. Returns false with value at its default when either is missing or parsing
     /// fails, and logs no message.
     /// </summary>
-    public static bool TryLoadProperty<T>(XElement element, string name, string type, out T value)
+    public static bool TryLoadProperty<T>(this XElement element, string name, string type, out T value)
     {
       value = default(T);
 

@@ -361,7 +361,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 				temp.Add(string.Format("{0}-{1}", convertedValue, SolidWidthsUserEdited[i] ? "1" : "0"));
 			}
 
-			writer.WriteAttributeString("Value", temp.ToArray().ToStringSeparatedByComma(false));
+			writer.WriteAttributeString("Value", temp.ToArray().ToStringSeparatedByComma(encaseByQuotesIfNotArray: false));
 			writer.WriteEndElement();
 			temp.Clear();
 			#endregion SolidWidths
@@ -374,7 +374,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 				temp.Add(string.Format("{0}-{1}", convertedValue, SolidHeightsUserEdited[i] ? "1" : "0"));
 			}
 
-			writer.WriteAttributeString("Value", temp.ToArray().ToStringSeparatedByComma(false));
+			writer.WriteAttributeString("Value", temp.ToArray().ToStringSeparatedByComma(encaseByQuotesIfNotArray: false));
 			writer.WriteEndElement();
 			#endregion SolidHeights
 

@@ -702,7 +702,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
                 this.FunctionForLocation.HorizontalSeries.Name = "Length from start";
                 this.FunctionForLocation.HorizontalSeries.Quantity = "LENGTH";
                 // The unit of the length axis follows the project's unit system and is not fixed.
-                this.FunctionForLocation.HorizontalSeries.Unit = Common.UnitsConverter.GetDefaultUnitsFor(this.FunctionForLocation.HorizontalSeries.Quantity, ProjectSettings.Instance.UnitsBaseSystem);
+                this.FunctionForLocation.HorizontalSeries.Unit = UnitsConverter.GetDefaultUnitsFor(this.FunctionForLocation.HorizontalSeries.Quantity, ProjectSettings.Instance.UnitsBaseSystem);
                 this.FunctionForLocation.HorizontalSeries.MustBeMonotone = true;
                 this.FunctionForLocation.HorizontalSeries.IsMonotone = true;
 
@@ -737,7 +737,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
                 this.FunctionForAging.HorizontalSeries.Name = "Time";
                 this.FunctionForAging.HorizontalSeries.Quantity = "TIME";
-                this.FunctionForAging.HorizontalSeries.Unit = Common.UnitsConverter.GetDefaultUnitsFor(this.FunctionForAging.HorizontalSeries.Quantity, ProjectSettings.Instance.UnitsBaseSystem);
+                this.FunctionForAging.HorizontalSeries.Unit = UnitsConverter.GetDefaultUnitsFor(this.FunctionForAging.HorizontalSeries.Quantity, ProjectSettings.Instance.UnitsBaseSystem);
                 this.FunctionForAging.HorizontalSeries.MustBeMonotone = true;
                 this.FunctionForAging.HorizontalSeries.IsMonotone = true;
 

@@ -262,7 +262,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                   // A wrong component count reports an error and keeps the previous vector.
                   if (values.Length != 3)
                   {
-                     RegularMessages.ErrorWrongNumberOfValues(values.Length, 3);
+                     RegularMessages.ErrorWrongNumberOfValues(values.Length, 3, MessageDisplayType.MLCenter);
                   }
                   else
                   {

@@ -248,7 +248,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                     ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out double[] direction))
                 {
                     if (direction.Length != 3) 
-                        RegularMessages.ErrorWrongNumberOfValues(direction.Length, 3);
+                        RegularMessages.ErrorWrongNumberOfValues(direction.Length, 3, MessageDisplayType.MLCenter);
                     else
                         directionVector = new CALMENO.GeometryLibrary.CcVector3d(direction[0], direction[1], direction[2]);
                 }

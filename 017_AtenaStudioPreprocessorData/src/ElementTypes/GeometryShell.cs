@@ -285,7 +285,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 }
                 else
                 {
-                    RegularMessages.ErrorWrongNumberOfValues(doubleArray.Length, 3);
+                    RegularMessages.ErrorWrongNumberOfValues(doubleArray.Length, 3, MessageDisplayType.MLCenter);
                 }
             }
             AxisDefinition tempAxisDef;
@@ -301,7 +301,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 }
                 else
                 {
-                    RegularMessages.ErrorWrongNumberOfValues(doubleArray.Length, 3);
+                    RegularMessages.ErrorWrongNumberOfValues(doubleArray.Length, 3, MessageDisplayType.MLCenter);
                 }
             }
 
@@ -323,7 +323,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             XAttribute valueAttrib = solidThickness.Attribute("Value");
             if (valueAttrib == null || !ParserHelper.TryParseArraySeparatedByComma(valueAttrib.Value, out string[] stringArray, MessageDisplayType.MLCenter))
             {
-                RegularMessages.ErrorNotFoundSerializeAttribName("Value", solidThickness.Name.LocalName);
+                RegularMessages.ErrorNotFoundSerializeAttribName("Value", solidThickness.Name.LocalName, MessageDisplayType.MLCenter);
                 return;
             }
 

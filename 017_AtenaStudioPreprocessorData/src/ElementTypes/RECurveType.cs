@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             setupSubGenerators();
             // The parameter is cloned with this instance as its owner rather than shared, so
             // changing the copy's selection leaves the source untouched.
-            GenerateBondLawParameter = reCurveType.GenerateBondLawParameter.Clone(reCurveType.GenerateBondLawParameter.Name, this) as GeneratorTemplateParameter<ElementType>;
+            GenerateBondLawParameter = reCurveType.GenerateBondLawParameter.Clone(reCurveType.GenerateBondLawParameter.Name, this, null) as GeneratorTemplateParameter<ElementType>;
         }
         #endregion
 
@@ -263,7 +263,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 reCurveType.IsEmbedShortBars = this.IsEmbedShortBars;
                 // The bond-law parameter is cloned for the target so the two types do not share
                 // one parameter object.
-                reCurveType.GenerateBondLawParameter = GenerateBondLawParameter.Clone(GenerateBondLawParameter.Name, reCurveType) as GeneratorTemplateParameter<ElementType>;
+                reCurveType.GenerateBondLawParameter = GenerateBondLawParameter.Clone(GenerateBondLawParameter.Name, reCurveType, null) as GeneratorTemplateParameter<ElementType>;
             }
             base.CopyPropertiesTo(elType, stamp);
         }

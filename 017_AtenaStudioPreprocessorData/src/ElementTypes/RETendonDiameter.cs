@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Resources;
+using AtenaStudio.Preprocessor.Properties;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,31 +33,31 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
                         foreach (var element in document.Root.Elements("Diameter")) {
                             attribute = element.Attribute("Name");
                             if (attribute == null) {
-                                ErrorNotFoundSerializeAttribName("Name", element.Name.LocalName);
+                                ErrorNotFoundSerializeAttribName("Name", element.Name.LocalName, MessageDisplayType.MLCenter);
                                 continue;
                             }
                             var name = attribute.Value;
                             attribute = element.Attribute("Area");
                             if (attribute == null) {
-                                ErrorNotFoundSerializeAttribName("Area", element.Name.LocalName);
+                                ErrorNotFoundSerializeAttribName("Area", element.Name.LocalName, MessageDisplayType.MLCenter);
                                 continue;
                             }
-                            if (TryParse(attribute.Value, out double area)) {
+                            if (attribute.Value.TryParse(out double area)) {
                                 attribute = element.Attribute("AreaUnit");
                                 if (attribute == null) {
-                                    ErrorNotFoundSerializeAttribName("AreaUnit", element.Name.LocalName);
+                                    ErrorNotFoundSerializeAttribName("AreaUnit", element.Name.LocalName, MessageDisplayType.MLCenter);
                                     continue;
                                 }
                                 var areaUnit = attribute.Value;
                                 attribute = element.Attribute("Perimeter");
                                 if (attribute == null) {
-                                    ErrorNotFoundSerializeAttribName("Perimeter", element.Name.LocalName);
+                                    ErrorNotFoundSerializeAttribName("Perimeter", element.Name.LocalName, MessageDisplayType.MLCenter);
                                     continue;
                                 }
-                                if (TryParse(attribute.Value, out double perimeter)) {
+                                if (attribute.Value.TryParse(out double perimeter)) {
                                     attribute = element.Attribute("PerimeterUnit");
                                     if (attribute == null) {
-                                        ErrorNotFoundSerializeAttribName("PerimeterUnit", element.Name.LocalName);
+                                        ErrorNotFoundSerializeAttribName("PerimeterUnit", element.Name.LocalName, MessageDisplayType.MLCenter);
                                         continue;
                                     }
                                     var perimeterUnit = attribute.Value;
@@ -119,7 +119,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// Converted area to user defined unit.
         /// </summary>
         public double ConvertedArea {
-            get { return Common.UnitsConverter.ConvertToUserUnits(AreaUnit, Area); }
+            get { return ConvertToUserUnits(AreaUnit, Area); }
         }
 
         public double Perimeter { get; private set; }
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// Converted perimeter to user defined unit.
         /// </summary>
         public double ConvertedPerimeter {
-            get { return Common.UnitsConverter.ConvertToUserUnits(PerimeterUnit, Perimeter); }
+            get { return ConvertToUserUnits(PerimeterUnit, Perimeter); }
         }
 
         /// <summary>
@@ -148,7 +148,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// Diameter converted to user defined unit.
         /// </summary>
         public double ConvertedDiameter {
-            get { return Common.UnitsConverter.ConvertToUserUnits(PerimeterUnit, this.Diameter); }
+            get { return ConvertToUserUnits(PerimeterUnit, this.Diameter); }
         }
 
         /// <summary>

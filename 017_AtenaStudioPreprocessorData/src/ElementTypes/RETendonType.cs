@@ -218,7 +218,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 // stale index in a file does not throw.
                 if (value < 0 || value >= ProfileDiameters.Count)
                 {
-                    RegularMessages.ErrorIndexIsOutOfRange(Name, value, 0, ProfileDiameters.Count - 1);
+                    RegularMessages.ErrorIndexIsOutOfRange(Name, value, 0, ProfileDiameters.Count - 1, MessageDisplayType.MLCenter);
                     return;
                 }
                 SelectedProfileDiameter = ProfileDiameters[value];

@@ -8,7 +8,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Resources;
+using AtenaStudio.Preprocessor.Properties;
 using AtenaStudio.Preprocessor.Settings;
 using System;
 using System.Collections.Generic;
@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         static bool validateMaterial(ErrorType errorType, object param) {
             Validator.ClearMessages();
 
-            var material = param as Material;
+            var material = param as Materials.Material;
             if (material == null) {
                 Validator.BuildMessages(errorType, Validation.NotNullRequired);
                 return false;

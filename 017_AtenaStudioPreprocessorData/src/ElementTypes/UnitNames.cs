@@ -23,6 +23,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 	public static class AreaUnit
 	{
 		public const string MilliMeterSquaredName = "mm^2";
+		public const string MeterSquaredName = "m^2";
 	}
 
 	/// <summary>

@@ -213,7 +213,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 			Parameters = new Dictionary<string, TemplateParameter<Material>>();
 			foreach (var param in material.Parameters)
 			{
-				Parameters[param.Key] = param.Value.Clone(param.Value.Name, this);
+				Parameters[param.Key] = param.Value.Clone(param.Value.Name, this, null);
 			}
             
 
@@ -1283,7 +1283,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 				Parameters = new Dictionary<string, TemplateParameter<Material>>();
 				foreach (var param in material.Parameters)
 				{
-					Parameters[param.Key] = param.Value.Clone(param.Value.Name, this);
+					Parameters[param.Key] = param.Value.Clone(param.Value.Name, this, null);
 				}
 			}
 		}
@@ -1585,7 +1585,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 					}
 					else
 					{
-						RegularMessages.ErrorNotFoundEntity("Material parameter", parameterNameAttr.Value);
+						RegularMessages.ErrorNotFoundEntity("Material parameter", parameterNameAttr.Value, MessageDisplayType.MLCenter);
 					}
 				}
 			} // param loop
@@ -1617,7 +1617,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 				// A single unknown analysis type rejects the whole element and returns null.
 				if (!Enum.TryParse(type, out analysisType))
 				{
-					RegularMessages.ErrorNotTypeOf(type, nameof(AnalysisType));
+					RegularMessages.ErrorNotTypeOf(type, nameof(AnalysisType), MessageDisplayType.MLCenter);
 					return null;
 				}
 				analysisTypes.Add(analysisType);
@@ -1687,7 +1687,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 					// Every material gets its own parameter instance from the same XML. Each
 					// parameter's tab is registered as visible, so GetInvalidParameters can look
 					// it up.
-					var param = TemplateParameter<Material>.DeserializeAbstractFromTemplate(paramXml, material);
+					var param = TemplateParameter<Material>.DeserializeAbstractFromTemplate(paramXml, material, null);
 
 					material.TabSections[param.TabSection] = new RichVisibility(param.TabSection, Visibility.Visible, true);
 

@@ -1,4 +1,5 @@
 using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
 using CALMENO.GeometryLibrary;
 
@@ -15,6 +16,15 @@ namespace AtenaStudio.Preprocessor.Data.Profiles
         public CircleProfile(CcCircleProfile profileDef, CcProfileResultingType resultingType, string name = null, CommandStamp stamp = null) : base(profileDef, resultingType, name)
         {
         }
+
+        protected CircleProfile(CircleProfile profile, CloneTypes cloneType) : base(profile, cloneType)
+        {
+        }
         #endregion
+
+        public override Profile CreateClone(CloneTypes type)
+        {
+            return new CircleProfile(this, type);
+        }
     }
 }

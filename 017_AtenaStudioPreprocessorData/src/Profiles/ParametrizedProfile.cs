@@ -1,5 +1,6 @@
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor;
 
@@ -17,5 +18,8 @@ namespace AtenaStudio.Preprocessor.Data.Profiles
         /// </summary>
         protected ParametrizedProfile(CcProfile profileDef, CcProfileResultingType resultingType, string name)
             : base(profileDef, resultingType, name) { }
+
+        protected ParametrizedProfile(ParametrizedProfile profile, CloneTypes cloneType)
+            : base(profile, cloneType) { }
     }
 }
