@@ -446,7 +446,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                            extraTdataString);
 
                         // definition dof of master node:
-                        if (this.DisplacementDirection == DisplacementDirection.DispX)
+                        if (this.DisplacementDirection == DisplacementDirection.ux)
                         {
                             // Zero coefficients are left out, so only the non-zero terms of the
                             // plane equation appear on the master line. The dof matching
@@ -468,7 +468,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 assignedGeometryElement.SelectionName(CanAssignOnlyToSelection),
                                 extraTdataString);
                         }
-                        else if (this.DisplacementDirection == DisplacementDirection.DispY)
+                        else if (this.DisplacementDirection == DisplacementDirection.uy)
                         {
                             if (F1Coefficient != 0)
                             {
@@ -485,7 +485,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 assignedGeometryElement.SelectionName(CanAssignOnlyToSelection),
                                 extraTdataString);
                         }
-                        else if (this.DisplacementDirection == DisplacementDirection.DispZ)
+                        else if (this.DisplacementDirection == DisplacementDirection.uz)
                         {
                             if (F1Coefficient != 0)
                             {
@@ -511,7 +511,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         // definition dof of master node:
                         stringBuilder.FormatInvariantAppendLine(
                             "   SUPPORT COMPLEX          // inclined line");
-                        if (this.DisplacementDirection == DisplacementDirection.DispX)
+                        if (this.DisplacementDirection == DisplacementDirection.ux)
                         {
                             // The inclined line is written as two complex supports that share the
                             // master dof. Each one ties one of the other dofs to it by the ratio
@@ -543,7 +543,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 assignedGeometryElement.SelectionName(CanAssignOnlyToSelection),
                                 extraTdataString);
                         }
-                        else if (this.DisplacementDirection == DisplacementDirection.DispY)
+                        else if (this.DisplacementDirection == DisplacementDirection.uy)
                         {
                             // This mirrors the X case with dof 2 as the master, so both factors
                             // are divided by F2Coefficient.
@@ -573,7 +573,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 assignedGeometryElement.SelectionName(CanAssignOnlyToSelection),
                                 extraTdataString);
                         }
-                        else if (this.DisplacementDirection == DisplacementDirection.DispZ)
+                        else if (this.DisplacementDirection == DisplacementDirection.uz)
                         {
                             // This mirrors the X case with dof 3 as the master, so both factors
                             // are divided by F3Coefficient.

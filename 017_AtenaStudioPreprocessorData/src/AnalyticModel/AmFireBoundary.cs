@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 						SetUserDefault(ValueDefaultType.Factory);
 					}
-					else if (_fireType == FireType.ETKCurve)
+					else if (_fireType == FireType.FireCurveETK)
 					{
 						// The ETK curve only loads its default values; unlike the other types it
 						// does not call SetUserDefault.
@@ -192,7 +192,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		{
 			// The editable time function is offered only for the user fire curve; ETKCurve uses
 			// its built-in curve instead.
-			get => _fireType == FireType.FireCurve;
+			get => _fireType == FireType.UserCurve;
 		}
 
 		public AmFunction Function1
@@ -331,7 +331,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		{
 			StringBuilder stringBuilder = new StringBuilder();
 
-			if (FireType == FireType.ETKCurve)
+			if (FireType == FireType.FireCurveETK)
 			{
 				// Emits the fixed ETK temperature curve only when FireType is ETKCurve; for any
 				// other type the result is an empty string. The id must match the TIME_FUNCTION
@@ -368,13 +368,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					// Header (every geometry has separate header)
 					stringBuilder.FormatInvariantAppendLine("   LOAD FIRE_BOUNDARY GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" ", geometry.T3dSelectionName(false));
 
-					if (FireType == FireType.FireCurve)
+					if (FireType == FireType.UserCurve)
 					{
 						// Fire curve
 						stringBuilder.FormatInvariantAppendLine("      FIRE TYPE USER_CURVE ");
 						stringBuilder.FormatInvariantAppendLine("      TIME_FUNCTION {0} ", Function1.Id);
 					}
-					else if (FireType == FireType.ETKCurve)
+					else if (FireType == FireType.FireCurveETK)
 					{
 						// Fire curve
 						stringBuilder.FormatInvariantAppendLine("      FIRE TYPE USER_CURVE ");
@@ -398,7 +398,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 					// For a user fire curve the maximum is written as 1, so the curve values
 					// themselves carry the gas temperature; every other type exports
 					// TemperatureMax in solver units.
-					stringBuilder.FormatInvariantAppendLine("      TEMPERATURE_MAX {0:" + format + "} ", FireType == FireType.FireCurve ? 1 : UnitsConverter.ConvertToInp("UNIT_TEMPERATURE", TemperatureMax));
+					stringBuilder.FormatInvariantAppendLine("      TEMPERATURE_MAX {0:" + format + "} ", FireType == FireType.UserCurve ? 1 : UnitsConverter.ConvertToInp("UNIT_TEMPERATURE", TemperatureMax));
 					stringBuilder.FormatInvariantAppendLine("      TEMPERATURE_MIN {0:" + format + "} ", UnitsConverter.ConvertToInp("UNIT_TEMPERATURE", TemperatureMin));
 
 					// Nodes

@@ -182,7 +182,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // point's coordinates, plus a selection that collects the nearest nodes in the
                 // element group range. The location line further down refers to that selection by
                 // the same "NODE_NEAREST_{id}" name, so both places must use the same id.
-                if (NearestElement == NearestElement.NearestIp || NearestElement == NearestElement.NearestNode)
+                if (NearestElement == NearestElement.IP || NearestElement == NearestElement.Node)
                     {
                     // The point is looked up by the geometry id, so the geometry must be present
                     // in GmPoints under that id. Coordinates are written with invariant culture so
@@ -222,7 +222,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     ActiveState.Log.Error("Error writing monitor to INP file", $"Writing monitor ended with an error due to unknown GROUP ID for curve (id={geometry.Id}).");
                 }
             }
-                else if (NearestElement == NearestElement.NearestIp || NearestElement == NearestElement.NearestNode)
+                else if (NearestElement == NearestElement.IP || NearestElement == NearestElement.Node)
                 {
                 // This refers to the "NODE_NEAREST_{id}" selection that was generated at the top
                 // of this method for the same point.

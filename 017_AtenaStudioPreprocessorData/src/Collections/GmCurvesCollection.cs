@@ -118,8 +118,8 @@ namespace AtenaStudio.Preprocessor.Data.Collections
                 CALMENO.GeometryLibrary.PointRelation pointRelation = item.GetPointRelation(point, tolerance);
                 // Only these two relations count as "on" the curve; the others mean the point lies
                 // off it.
-                if (pointRelation == CALMENO.GeometryLibrary.PointRelation.OnRightOrUp
-                    || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnLeftOrDown)
+                if (pointRelation == CALMENO.GeometryLibrary.PointRelation.OnEdge
+                    || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnVertex)
                 {
                     result.Add(item);
                 }

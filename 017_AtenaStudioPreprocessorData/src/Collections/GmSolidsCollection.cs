@@ -118,10 +118,10 @@ namespace AtenaStudio.Preprocessor.Data.Collections
                 CALMENO.GeometryLibrary.PointRelation pointRelation = item.GetPointRelation(point, tolerance);
                 // Solids use the combined two-direction relations, unlike curves, which use the
                 // single "or" relations.
-                if (pointRelation == CALMENO.GeometryLibrary.PointRelation.OnRightAndUp
-                    || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnRightAndDown
-                        || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnLeftAndUp
-                          || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnLeftAndDown)
+                if (pointRelation == CALMENO.GeometryLibrary.PointRelation.Inside
+                    || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnSurface
+                        || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnEdge
+                          || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnVertex)
                 {
                     result.Add(item);
                 }

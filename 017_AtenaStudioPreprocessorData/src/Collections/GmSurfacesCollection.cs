@@ -76,9 +76,9 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         // Points on the boundary (vertex or edge) count as surrounded, as well as interior points;
         // other relations are left out.
         switch (item.GetPointRelation(point, tolerance)) {
-          case PointRelation.Interior:
-          case PointRelation.Vertex:
-          case PointRelation.Edge:
+          case PointRelation.Inside:
+          case PointRelation.OnVertex:
+          case PointRelation.OnEdge:
             surfaces.Add(item);
             break;
         }
@@ -91,7 +91,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
       foreach (GmSurface item in this) {
         // Only full containment counts; a curve that merely touches or crosses a surface is left
         // out.
-        if (item.GetCurveRelation(curve, tolerance) == CurveRelation.Contained)
+        if (item.GetCurveRelation(curve, tolerance) == CurveRelation.Inside)
           surfaces.Add(item);
       }
       return surfaces;

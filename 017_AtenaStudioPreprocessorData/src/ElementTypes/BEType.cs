@@ -102,7 +102,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             _beMainType = mainType;
             _name = name;
-            TargetGmType = PreProject.Instance.SpaceType == SpaceType.Atena3D ? GmObjectType.BeBeam : GmObjectType.BeShell;
+            TargetGmType = PreProject.Instance.SpaceType == SpaceType.Atena3D ? GmObjectType.Solid : GmObjectType.Surface;
             // Order matters: SetDefault must assign Geometry before the sub-generators are cloned,
             // and setupGenerateParameters looks up the clones that setupSubGenerators has just
             // stored.

@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
       {
          // pro 2D Geometrii u plosneho prvku ulozim typ idealizace do XML
          if (GeometryType == ElementGeometryType.Geometry2D &&
-            ElementType.ElementMainType == ElementMainType.Solid)
+            ElementType.ElementMainType == ElementMainType.BEType)
          {
             writer.WriteAttributeString("IdealisationType", Idealisation.ToString());
          }
@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
       {
          // pro 2D Geometrii u plosneho prvku ziskame typ idealizace
          if (this.GeometryType == ElementGeometryType.Geometry2D &&
-             this.ElementType.ElementMainType == ElementMainType.Solid)
+             this.ElementType.ElementMainType == ElementMainType.BEType)
          {
             XAttribute att = element.Attribute("IdealisationType");
             IdealisationType idealType;

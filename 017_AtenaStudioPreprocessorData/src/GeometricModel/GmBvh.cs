@@ -162,7 +162,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 // we have at the moment of the best position to split at and as such gives us
                 // a good tree structure at all times. SAH has also proven most efficient in
                 // terms of real-time raytracing performance.
-                case CcBvhSplitType.Sah:
+                case CcBvhSplitType.SAH:
                     double posSah = SelectPlaneSah(leaf, out axis, out _);
                     if (posSah != Double.MaxValue)
                     {
@@ -334,7 +334,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 case CcBvhSplitType.ObjectMedian:
                     split = SortTrianglesObjectMedian(node, axis);
                     break;
-                case CcBvhSplitType.Sah:
+                case CcBvhSplitType.SAH:
                     pos = SelectPlaneSah(node, out axis, out _);
 
                     if (pos != Double.MaxValue)
@@ -663,7 +663,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                         // The first leaf that reports any of these three relations decides the
                         // answer; all other results are ignored and the search goes on.
-                        if (relation == PointRelation.Onto || relation == PointRelation.Outside || relation == PointRelation.Within)
+                        if (relation == PointRelation.OnSurface || relation == PointRelation.Outside || relation == PointRelation.Inside)
                         {
                             return relation;
                         }
@@ -673,7 +673,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             // OutFar is returned when no leaf box contains the point or no leaf gave a decisive
             // relation.
-            return PointRelation.OutFar;
+            return PointRelation.Unknown;
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {           
                 // Vertices are rebuilt on every call, so callers that read them in a loop pay for
                 // a full vertex collection each time.
-                CcGeometryOrganizer.GetAllVertices(new[] { ParentCcGeometry }, CcBoundaryType.LogicalPhysical, out var ptList);
+                CcGeometryOrganizer.GetAllVertices(new[] { ParentCcGeometry }, CcBoundaryType.All, out var ptList);
                 return ptList.Select(v => v.Location).ToArray();
             }
         }
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         // Both a proper crossing and a coplanar match count as a hit; t is the ray
                         // parameter for that triangle.
                         var relation = CcIntersection.TriangleRay(triangle, ray, false, CcSettings.CoordinateTolerance, ref t, ref u, ref v);
-                        if (relation == RayIntersectionRelation.Intersection || relation == RayIntersectionRelation.Matching)
+                        if (relation == RayIntersectionRelation.Inside || relation == RayIntersectionRelation.Boundary)
                         {
                             rayParameters = new[] { t };
                             intersectsRay = true;
@@ -271,7 +271,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         foreach (var triangle in surfaceMesh.Triangles)
                         {
                             var relation = CcIntersection.TriangleRay(triangle, ray, false, CcSettings.CoordinateTolerance, ref t, ref u, ref v);
-                            if (relation == RayIntersectionRelation.Intersection || relation == RayIntersectionRelation.Matching)
+                            if (relation == RayIntersectionRelation.Inside || relation == RayIntersectionRelation.Boundary)
                             {
                                 rayParameters = new[] { t };
                                 intersectsRay = true;

@@ -225,7 +225,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
 			if (linked)
 			{
-				CcMessageLog.Init(this.Id, CcCurveType.CircleCurve, nameof(Link));
+				CcMessageLog.Init(this.Id, CcCurveType.Circle, nameof(Link));
 				// The arc runs between the existing end points on the stored circle, so the end
 				// points decide which part of the circle is used.
 				var ccCurve = new CcCircleCurve(new CcCircle(_dPlane, _dRadius), StartPoint.CcPoint, EndPoint.CcPoint, this.Id);

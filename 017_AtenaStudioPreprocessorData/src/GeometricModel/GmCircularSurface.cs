@@ -76,7 +76,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// </summary>
         public GmCircleCurve BaseCurve { get; private set; }
         public override bool IsValid => base.IsValid && BaseCurve is not null
-            && CcSurfaceType == CcSurfaceType.CircularSurface;
+            && CcSurfaceType == CcSurfaceType.Circular;
         #endregion // Properties and Indexers
 
         #region // Public Methods

@@ -38,11 +38,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             switch (curve.CurveType)
             {
-                case CcCurveType.PolylineCurve:
+                case CcCurveType.Polyline:
                     return new GmPolylineCurve(curve as CcPolylineCurve, name, stamp, convertBrep);
-                case CcCurveType.PolyCurve:
+                case CcCurveType.Polycurve:
                     return new GmPolyCurve(curve as CcPolyCurve, name, stamp, convertBrep);
-                case CcCurveType.RoundedPolylineCurve:
+                case CcCurveType.RoundedPolyline:
                     return new GmRoundedPolylineCurve(curve as CcRoundedPolylineCurve, name, stamp, convertBrep);
                 default:
                     return null;
@@ -464,7 +464,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 SegmentVertices.Add(EndPoint);
 
                 // Create cc geometry. Rounded curve is also created within the procedure.
-                CcMessageLog.Init(Id, CcCurveType.PolyCurve, "Link");
+                CcMessageLog.Init(Id, CcCurveType.Polycurve, "Link");
                 CcCompoundCurve newCcCompoundCurve =
                     CcCompoundCurveCreator.Create(SegmentCurves.Select(c => c.CcSimpleCurve));
 

@@ -202,7 +202,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
 			if (linked)
 			{
-				CcMessageLog.Init(this.Id, CcCurveType.EllipseCurve, nameof(Link));
+				CcMessageLog.Init(this.Id, CcCurveType.Ellipse, nameof(Link));
 				var ellipse = new CcEllipse(_dPlane, _dSemiaxisX, _dSemiaxisY);
 				// No mesh-in-space check is applied here, so the geometry is kept even when it has
 				// errors; these are only logged.

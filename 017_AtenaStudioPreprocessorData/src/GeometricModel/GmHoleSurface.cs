@@ -94,10 +94,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // Requires ParentHoleSurface to be set and its geometry to be a trim surface.
             if (CanDeserializeLink() && FindHelper.TryFindEntities(_outerBoundaryEdgeLinkIds, DataCenter.Instance.GmCurves, out var curveList))
             {
-                CcMessageLog.Init(this.Id, CcSurfaceType.HoleSurface, nameof(this.Link));
+                CcMessageLog.Init(this.Id, CcSurfaceType.Hole, nameof(this.Link));
                 // Hole adds the new hole to the parent's geometry, so the parent's last hole
                 // surface is this one.
-                bool ok = CcTrimHoleTool.Hole(ParentHoleSurface.CcSurface as CcTrimSurface, curveList.Select(e => e.CcSimpleCurve).ToList(), CcSurfaceMeshLevel.LowQuality, out CcTrimSurface newTrimSurface);
+                bool ok = CcTrimHoleTool.Hole(ParentHoleSurface.CcSurface as CcTrimSurface, curveList.Select(e => e.CcSimpleCurve).ToList(), CcSurfaceMeshLevel.Triangles, out CcTrimSurface newTrimSurface);
                 if (CcMessageLog.HasErrors)
                     MessageLoggingCenter.Instance.ErrorMessage($"Failed creating the hole surface {Id}.", CcMessageLog.ErrorDetails(), false, null);
                 if (ok)

@@ -444,7 +444,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			{
 				DBOData = null;
 				DynamicMesh = null;
-				CcSurfaceMesh mesh = CcInterface2d.CreateSurfaceMesh(CcSurfaceMeshLevel.RedrawCuDyLevel);
+				CcSurfaceMesh mesh = CcInterface2d.CreateSurfaceMesh(CcSurfaceMeshLevel.Triangles);
 				if (mesh != null)
 				{
 					mesh.Translate(parameters.PositionDelta, parameters.TranslationDelta);
@@ -483,7 +483,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			{
 				DBOData = null;
 				DynamicMesh = null;
-				CcSurfaceMesh mesh = CcInterface2d.CreateSurfaceMesh(CcSurfaceMeshLevel.RedrawCuDyLevel);
+				CcSurfaceMesh mesh = CcInterface2d.CreateSurfaceMesh(CcSurfaceMeshLevel.Triangles);
 				if (mesh != null)
 				{
 					mesh.Scale(parameters.ScaleCenter, parameters.ScaleFactor);
@@ -516,7 +516,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			{
 				DBOData = null;
 				DynamicMesh = null;
-				CcSurfaceMesh mesh = CcInterface2d.CreateSurfaceMesh(CcSurfaceMeshLevel.RedrawCuDyLevel);
+				CcSurfaceMesh mesh = CcInterface2d.CreateSurfaceMesh(CcSurfaceMeshLevel.Triangles);
 				if (mesh != null)
 				{
 					mesh.Rotate(parameters.Arc.Angle, parameters.Arc.Axis.Direction, parameters.Arc.Center);
@@ -572,7 +572,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			// in CcMessageLog and reported once.
 			if (ActiveState.Deserializing && (FirstCurve != null) && (SecondCurve != null))
 			{
-				CcMessageLog.Init(Id, CcInterfaceType.Interface2D, "Link");
+				CcMessageLog.Init(Id, CcInterfaceType.Interface2d, "Link");
 				CcGeometry = CcInterface2d.Create(FirstCurve.CcCurve as CcSimpleCurve, SecondCurve.CcCurve as CcSimpleCurve);
 				if (CcGeometry != null)
 				{

@@ -194,7 +194,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public override GmObjectType GmObjectType => GmObjectType.Interface3d;
 
         /// <inheritdoc/>
-        public override bool IsValid => base.IsValid && FirstSurface != null && SecondSurface != null && (CcExtrudabilityHelper.GetExtrudability(FirstSurface.CcSurface, SecondSurface.CcSurface, out string _) == CcExtrudability.Yes);
+        public override bool IsValid => base.IsValid && FirstSurface != null && SecondSurface != null && (CcExtrudabilityHelper.GetExtrudability(FirstSurface.CcSurface, SecondSurface.CcSurface, out string _) == CcExtrudability.Direct);
 
         /// <summary>
         /// Gets the first surface.
@@ -933,15 +933,15 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             string interfaceType = "";
             // Both surfaces must share one T3d face type; a mixed pair logs an error and still
             // writes the command, with an empty type after "type".
-            if (FirstSurface.CcSurface.T3dFaceType == T3dFaceType.T3dPatch && SecondSurface.CcSurface.T3dFaceType == T3dFaceType.T3dPatch)
+            if (FirstSurface.CcSurface.T3dFaceType == T3dFaceType.Patch && SecondSurface.CcSurface.T3dFaceType == T3dFaceType.Patch)
             {
                 interfaceType = "patch";
             }
-            else if (FirstSurface.CcSurface.T3dFaceType == T3dFaceType.T3dShell && SecondSurface.CcSurface.T3dFaceType == T3dFaceType.T3dShell)
+            else if (FirstSurface.CcSurface.T3dFaceType == T3dFaceType.Shell && SecondSurface.CcSurface.T3dFaceType == T3dFaceType.Shell)
             {
                 interfaceType = "shell";
             }
-            else if (FirstSurface.CcSurface.T3dFaceType == T3dFaceType.T3dSurface && SecondSurface.CcSurface.T3dFaceType == T3dFaceType.T3dSurface)
+            else if (FirstSurface.CcSurface.T3dFaceType == T3dFaceType.Surface && SecondSurface.CcSurface.T3dFaceType == T3dFaceType.Surface)
             {
                 interfaceType = "surface";
             }

@@ -790,7 +790,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                 // The log is initialized before Create, so that HasErrors reflects only this
                 // creation.
-                CcMessageLog.Init(this.Id, CcSolidType.MacroElementSolid, "Link", null);
+                CcMessageLog.Init(this.Id, CcSolidType.MacroElement, "Link", null);
 
                 CcMacroElementSolid ccSolid = CcMacroElementSolid.Create(linkedSurfaces.Select(s => s.CcSurface));
                 // Errors are reported, but a non-null solid whose mesh is in space is still

@@ -585,7 +585,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 {
                     // This sets a cursor message instead of logging an error, so the refusal shows
                     // up as feedback while the user is hovering or picking.
-                    ActiveState.CursorMessage = new Tuple<MessageType, string>(MessageType.Info, string.Format("Curve {0} cannot be used to trim or create hole, because is already part of a selected surface.", simpleCurve.Id));
+                    ActiveState.CursorMessage = new Tuple<MessageType, string>(MessageType.Information, string.Format("Curve {0} cannot be used to trim or create hole, because is already part of a selected surface.", simpleCurve.Id));
                     return false;
                 }
             }

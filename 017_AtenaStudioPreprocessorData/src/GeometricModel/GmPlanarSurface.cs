@@ -59,7 +59,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// <see cref="GmPlanarSurface"/> geometrical planar surface property.
         /// </summary>
         public CcPlanarSurface CcPlanarSurface => CcGeometry as CcPlanarSurface;
-        public override bool IsValid => base.IsValid && CcSurfaceType == CcSurfaceType.PlanarSurface;
+        public override bool IsValid => base.IsValid && CcSurfaceType == CcSurfaceType.Planar;
         #endregion // Properties and Indexers
 
         #region // Public Methods
@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {
                 var failedMessageStart = "Failed creating geometry of the planar surface " + Id + ".";
                 // The log is reset with this surface's id so reported errors belong to this build.
-                CcMessageLog.Init(Id, CcSurfaceType.PlanarSurface, nameof(Link));
+                CcMessageLog.Init(Id, CcSurfaceType.Planar, nameof(Link));
                 var geometry = CcPlanarSurface.Create(edges.Select(e => e.CcCurve as CcSimpleCurve));
                 if (CcMessageLog.HasErrors)
                 {

@@ -531,7 +531,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (!circle.IsValid)
                 return;
 
-            CcCurveMesh mesh = circle.CreateCurveMesh(CcCurveMeshLevel.Simple);
+            CcCurveMesh mesh = circle.CreateCurveMesh(CcCurveMeshLevel.Lines);
 
             if (mesh == null)
                 return;
@@ -995,7 +995,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         // curves are made, and the saved flags are restored right after. The
                         // preview meshes are built below from the plain arcs.
                         var catlog = CcGlobals.FastMode;
-                        CcGlobals.FastMode &= ~CcFastMode.CreateMeshAndBOData;
+                        CcGlobals.FastMode &= ~CcFastMode.NoArea;
                         CcCircularArcCurve ccArc1 = CcCircularArcCurve.Create(arc1, true, thisstartapp.CcPoint, tcPoint);
                         CcCircularArcCurve ccArc2 = CcCircularArcCurve.Create(arc2, false, tcPoint, thisstartapp.CcPoint);
 
@@ -1004,8 +1004,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         if (ccArc1 is not null && ccArc2 is not null)
                         {
 
-                            CcCurveMesh curveMesh1 = ccArc1.CircularArc.CreateCurveMesh(CcCurveMeshLevel.Simple);
-                            CcCurveMesh curveMesh2 = ccArc2.CircularArc.CreateCurveMesh(CcCurveMeshLevel.Simple);
+                            CcCurveMesh curveMesh1 = ccArc1.CircularArc.CreateCurveMesh(CcCurveMeshLevel.Lines);
+                            CcCurveMesh curveMesh2 = ccArc2.CircularArc.CreateCurveMesh(CcCurveMeshLevel.Lines);
                             CcCurveMesh joinedCurveMesh = new CcCurveMesh();
                             joinedCurveMesh.Join(curveMesh1);
                             joinedCurveMesh.Join(curveMesh2);
@@ -1018,7 +1018,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                             if (parameters.CanCreateSurfacesAfterRevolve)
                             {
                                 CcPlanarSurface plsf = CcPlanarSurface.Create(new CcSimpleCurve[] { ccArc1, ccArc2 });
-                                SurfaceDynamicMesh = plsf.CreateSurfaceMesh(CcSurfaceMeshLevel.Simple | CcSurfaceMeshLevel.TriangleListOnly);
+                                SurfaceDynamicMesh = plsf.CreateSurfaceMesh(CcSurfaceMeshLevel.Triangles | CcSurfaceMeshLevel.Triangles);
 
                                 if (SurfaceDynamicMesh is not null) SurfaceDBOData = SurfaceDynamicMesh.CreateBOData() as SurfaceBOData;
 
@@ -1036,7 +1036,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         arc.Translate(ref diff);
                         if (arc.IsValid)
                         {
-                            CurveDynamicMesh = arc.CreateCurveMesh(CcCurveMeshLevel.Simple);
+                            CurveDynamicMesh = arc.CreateCurveMesh(CcCurveMeshLevel.Lines);
                             if (CurveDynamicMesh is not null) CurveDBOData = CurveDynamicMesh.CreateBOData() as CurveBOData;
                         }
                     }

@@ -75,7 +75,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// <summary>
         /// <see cref="GmRectangularSurface"/> validation property.
         /// </summary>
-        public override bool IsValid => base.IsValid && CcSurfaceType == CcSurfaceType.RegularPolygonalSurface;
+        public override bool IsValid => base.IsValid && CcSurfaceType == CcSurfaceType.Rectangular;
         #endregion // Properties and Indexers
 
         #region // Public Methods

@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// <see cref="GmRegularPolygonalSurface"/> geometrical plane property.
         /// </summary>
         public CcPlane Plane => CcRegularPolygonalSurface?.BasePlane ?? CcPlane.Unset;
-        public override bool IsValid => base.IsValid && CcSurfaceType == CcSurfaceType.RegularPolygonalSurface;
+        public override bool IsValid => base.IsValid && CcSurfaceType == CcSurfaceType.RegularPolygonal;
         #endregion // Properties and Indexers
 
         #region // Public Methods

@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (CanDeserializeLink() &&
             FindHelper.TryFindEntities(_outerBoundaryEdgeLinkIds, DataCenter.Instance.GmCurves, out var curveList))
             {
-                CcMessageLog.Init(this.Id, CcSurfaceType.RevolvedSurface, nameof(this.Link));
+                CcMessageLog.Init(this.Id, CcSurfaceType.Revolved, nameof(this.Link));
                 // The geometry is rebuilt from the stored axis and angle, not from BaseCurve.
                 var geometry = CcRevolvedSurface.Create(curveList.Select(e => e.CcCurve as CcSimpleCurve).ToArray(), _dAxisOfRevolution, _dAngle);
                 if (CcMessageLog.HasErrors)

@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             if (this.CanDeserializeLink())
             {
-                CcMessageLog.Init(this.Id, CcSurfaceType.RuledSurface, nameof(this.Link));
+                CcMessageLog.Init(this.Id, CcSurfaceType.Ruled, nameof(this.Link));
                 // Stored boundary curves take priority; the two directrices are used only when the
                 // boundary cannot be found.
                 if (FindHelper.TryFindEntities(_outerBoundaryEdgeLinkIds, DataCenter.Instance.GmCurves, out var outerCurves))

@@ -58,19 +58,19 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             switch (curve.CurveType)
             {
-                case CcCurveType.LineCurve:
+                case CcCurveType.Line:
                     return new GmLineCurve(curve as CcLineCurve, name, stamp, convertBrep);
-                case CcCurveType.CircleCurve:
+                case CcCurveType.Circle:
                     return new GmCircleCurve(curve as CcCircleCurve, name, stamp, convertBrep);
-                case CcCurveType.CircularArcCurve:
+                case CcCurveType.CircularArc:
                     return new GmCircularArcCurve(curve as CcCircularArcCurve, name, stamp, convertBrep);
-                case CcCurveType.EllipticCurve:
+                case CcCurveType.Ellipse:
                     return new GmEllipseCurve(curve as CcEllipseCurve, name, stamp, convertBrep);
-                case CcCurveType.EllipticArcCurve:
+                case CcCurveType.EllipticArc:
                     return new GmEllipticArcCurve(curve as CcEllipticArcCurve, name, stamp, convertBrep);
                 case CcCurveType.NurbsCurve:
                     return new GmNurbsCurve(curve as CcNurbsCurve, name, stamp, convertBrep);
-                case CcCurveType.NotDefined:
+                case CcCurveType.Unknown:
                 default:
                     return null;
             }
@@ -161,7 +161,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public CcVector3d BeamVectorV3 => HasBeamProperties ? CcSimpleCurve.BeamProperties.VectorV3 : CcVector3d.Unset;
 
-        public CcVectorVxDef BeamVectorV3Def => HasBeamProperties ? CcSimpleCurve.BeamProperties.VectorV3Def : CcVectorVxDef.Unset;
+        public CcVectorVxDef BeamVectorV3Def => HasBeamProperties ? CcSimpleCurve.BeamProperties.VectorV3Def : CcVectorVxDef.None;
 
         public string BeamVectorV3Text => BeamVectorV3 != CcVector3d.Unset ? ConvertHelper.ToStringSeparatedByComma(BeamVectorV3[0], BeamVectorV3[1], BeamVectorV3[2]) : string.Empty;
 
@@ -186,7 +186,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                (previousElementType != null && elementType != null && previousElementType.Geometry != elementType.Geometry))
             {
                 if (elementType != null && elementType.Geometry is GeometryBeam1D)
-                    SetBeam(CcVectorVxDef.EndPoint1, (elementType.Geometry as GeometryBeam1D).LocalAxisZ);
+                    SetBeam(CcVectorVxDef.ElementType, (elementType.Geometry as GeometryBeam1D).LocalAxisZ);
                 else
                     DeleteBeam();
             }
@@ -609,7 +609,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                 cbp.OrientationReversed = _dOrientationReversed;
 
-                if (_dBeamV3.HasValue && _dBeamV3Def != CcVectorVxDef.Unset)
+                if (_dBeamV3.HasValue && _dBeamV3Def != CcVectorVxDef.None)
                 {
                     cbp.VectorV3 = _dBeamV3.Value;
                     cbp.VectorV3Def = _dBeamV3Def;
@@ -718,11 +718,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // A preview is built only for lines, circles and circular arcs. Lines are extruded
             // along their length and the other two are revolved about their plane axis. Ellipses
             // and NURBS get no preview.
-            if (CcCurveType != CcCurveType.CircularArcCurve && CcCurveType != CcCurveType.LineCurve && CcCurveType != CcCurveType.CircleCurve) return;
+            if (CcCurveType != CcCurveType.CircularArc && CcCurveType != CcCurveType.Line && CcCurveType != CcCurveType.Circle) return;
 
             // Fast mode is switched off only at the end of this method. Every early return must
             // stay above this line, or fast mode stays on for later geometry work.
-            CcGlobals.EnableFastMode(CcFastMode.FastRBO | CcFastMode.FastBrepOverlaps | CcFastMode.FastBrepClosedPolysurface | CcFastMode.ModelIsValidBrep | CcFastMode.BrepIsValidTopologicalCheck);
+            CcGlobals.EnableFastMode(CcFastMode.NoBoundingBox | CcFastMode.NoCheckSelfIntersection | CcFastMode.NoCheckPlaneDeviation | CcFastMode.NoValidity | CcFastMode.NoValidity);
 
             BeamBOData = new Dictionary<Materials.Material, List<SurfaceBOData>>();
 
@@ -774,14 +774,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                         if (beamBaseSrf != null)
                         {
-                            if (CcCurveType == CcCurveType.LineCurve)
+                            if (CcCurveType == CcCurveType.Line)
                                 beamBaseSld = CcExtrudedSolid.Create(beamBaseSrf, Length * extrusionPath);
-                            else if (CcCurveType == CcCurveType.CircularArcCurve)
+                            else if (CcCurveType == CcCurveType.CircularArc)
                             {
                                 CcCircularArcCurve curve = CcCurve as CcCircularArcCurve;
                                 beamBaseSld = CcRevolvedSolid.Create(beamBaseSrf, new CcLine(curve.Plane.Origin, curve.Plane.ZAxis), curve.AngleRadians);
                             }
-                            else if (CcCurveType == CcCurveType.CircleCurve)
+                            else if (CcCurveType == CcCurveType.Circle)
                             {
                                 CcCircleCurve curve = CcCurve as CcCircleCurve;
                                 beamBaseSld = CcRevolvedSolid.Create(beamBaseSrf, new CcLine(curve.Plane.Origin, curve.Plane.ZAxis));
@@ -831,14 +831,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         CcSolid circularSolid = null;
                         if (circularSurface != null)
                         {
-                            if (CcCurveType == CcCurveType.LineCurve)
+                            if (CcCurveType == CcCurveType.Line)
                                 circularSolid = CcExtrudedSolid.Create(circularSurface, Length * extrusionPath);
-                            else if (CcCurveType == CcCurveType.CircularArcCurve)
+                            else if (CcCurveType == CcCurveType.CircularArc)
                             {
                                 CcCircularArcCurve curve = CcCurve as CcCircularArcCurve;
                                 circularSolid = CcRevolvedSolid.Create(circularSurface, new CcLine(curve.Plane.Origin, curve.Plane.ZAxis), curve.AngleRadians);
                             }
-                            else if (CcCurveType == CcCurveType.CircleCurve)
+                            else if (CcCurveType == CcCurveType.Circle)
                             {
                                 CcCircleCurve curve = CcCurve as CcCircleCurve;
                                 circularSolid = CcRevolvedSolid.Create(circularSurface, new CcLine(curve.Plane.Origin, curve.Plane.ZAxis));
@@ -878,14 +878,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         CcSolid circularSolid = null;
                         if (circularSurface != null)
                         {
-                            if (CcCurveType == CcCurveType.LineCurve)
+                            if (CcCurveType == CcCurveType.Line)
                                 circularSolid = CcExtrudedSolid.Create(circularSurface, Length * extrusionPath);
-                            else if (CcCurveType == CcCurveType.CircularArcCurve)
+                            else if (CcCurveType == CcCurveType.CircularArc)
                             {
                                 CcCircularArcCurve curve = CcCurve as CcCircularArcCurve;
                                 circularSolid = CcRevolvedSolid.Create(circularSurface, new CcLine(curve.Plane.Origin, curve.Plane.ZAxis), curve.AngleRadians);
                             }
-                            else if (CcCurveType == CcCurveType.CircleCurve)
+                            else if (CcCurveType == CcCurveType.Circle)
                             {
                                 CcCircleCurve curve = CcCurve as CcCircleCurve;
                                 circularSolid = CcRevolvedSolid.Create(circularSurface, new CcLine(curve.Plane.Origin, curve.Plane.ZAxis));

@@ -189,7 +189,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         //Native
         public CcSolid CcSolid => CcGeometry as CcSolid;
 
-        public CcSolidType CcSolidType => (CcSolid != null) ? CcSolid.SolidType : CcSolidType.Unset;
+        public CcSolidType CcSolidType => (CcSolid != null) ? CcSolid.SolidType : CcSolidType.Unknown;
 
         public GmSolid ParentHoleSolid => _parentHoleSolid;
 
@@ -267,10 +267,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         }
 
         public CcVectorVxDef VectorV1Def =>
-            CcSolid.ShellBeamProperties != null ? CcSolid.ShellBeamProperties.VectorV1Def : CcVectorVxDef.Unset;
+            CcSolid.ShellBeamProperties != null ? CcSolid.ShellBeamProperties.VectorV1Def : CcVectorVxDef.None;
 
         public CcVectorVxDef VectorV3Def =>
-            CcSolid.ShellBeamProperties != null ? CcSolid.ShellBeamProperties.VectorV3Def : CcVectorVxDef.Unset;
+            CcSolid.ShellBeamProperties != null ? CcSolid.ShellBeamProperties.VectorV3Def : CcVectorVxDef.None;
 
         public HighlightedRBO InvalidRBO { get; protected set; }
 
@@ -521,14 +521,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     // vectors from the type's local axes.
                     if (elementTypeOrg != null && elementTypeOrg.Geometry is GeometryBeam) DeleteBeam(stamp);
                     var geometry = elementType.Geometry as GeometryShell3D;
-                    SetShellVectors(CcVectorVxDef.UseVector, geometry.LocalAxisX, CcVectorVxDef.UseVector, geometry.LocalAxisZ, stamp);
+                    SetShellVectors(CcVectorVxDef.UserDefined, geometry.LocalAxisX, CcVectorVxDef.UserDefined, geometry.LocalAxisZ, stamp);
                     return;
                 }
                 else if (elementType != null && elementType.Geometry is GeometryBeam3D)
                 {
                     if (elementTypeOrg != null && elementTypeOrg.Geometry is GeometryShell) DeleteShell(stamp);
                     var geometry = elementType.Geometry as GeometryBeam3D;
-                    SetBeamVectors(CcVectorVxDef.UseVector, geometry.LocalAxisX, CcVectorVxDef.UseVector, geometry.LocalAxisZ, stamp);
+                    SetBeamVectors(CcVectorVxDef.UserDefined, geometry.LocalAxisX, CcVectorVxDef.UserDefined, geometry.LocalAxisZ, stamp);
                     return;
                 }
                 else
@@ -579,10 +579,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public HashSet<GmPoint> GetAllPoints(CcBoundaryType type)
         {
             // Unset yields null rather than an empty set.
-            if (type == CcBoundaryType.Unset) return null;
+            if (type == CcBoundaryType.None) return null;
             HashSet<GmPoint> pnts = new HashSet<GmPoint>();
 
-            if (type.HasFlag(CcBoundaryType.Outer))
+            if (type.HasFlag(CcBoundaryType.OuterBoundary))
             {
                 foreach (var face in OuterBoundary.Faces)
                 {
@@ -592,7 +592,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     }
                 }
             }
-            if (type.HasFlag(CcBoundaryType.Hole) && HasHoleSolids)
+            if (type.HasFlag(CcBoundaryType.Holes) && HasHoleSolids)
             {
                 foreach (GmSolid solid in HoleSolids)
                 {
@@ -612,10 +612,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public HashSet<GmSimpleCurve> GetAllCurves(CcBoundaryType type)
         {
-            if (type == CcBoundaryType.Unset) return null;
+            if (type == CcBoundaryType.None) return null;
             HashSet<GmSimpleCurve> crvs = new HashSet<GmSimpleCurve>();
 
-            if (type.HasFlag(CcBoundaryType.Outer))
+            if (type.HasFlag(CcBoundaryType.OuterBoundary))
             {
                 foreach (var face in OuterBoundary.Faces)
                 {
@@ -625,7 +625,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     }
                 }
             }
-            if (type.HasFlag(CcBoundaryType.Hole) && HasHoleSolids)
+            if (type.HasFlag(CcBoundaryType.Holes) && HasHoleSolids)
             {
                 foreach (GmSolid solid in HoleSolids)
                 {
@@ -1009,7 +1009,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (CcSolid.HasShellProperties)
             {
                 CcShell3dProperties shell = CcSolid.ShellProperties;
-                shell.VectorV3Def = CcVectorVxDef.Unset;
+                shell.VectorV3Def = CcVectorVxDef.None;
                 shell.VectorV3 = CcVector3d.Unset;
                 shell.TopSurface = surface?.CcSurface;
                 CcSolid.SetShell(shell);
@@ -1661,12 +1661,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             // A vector is written only with a definition mode and a value, because DeserializeFrom
             // drops a vector whose mode is missing.
-            if (VectorV1Def != CcVectorVxDef.Unset && VectorV1.HasValue)
+            if (VectorV1Def != CcVectorVxDef.None && VectorV1.HasValue)
             {
                 writer.WriteAttributeString("BeamShellV1", ConvertHelper.ToStringSeparatedByComma(new double[] { VectorV1.Value[0], VectorV1.Value[1], VectorV1.Value[2] }));
                 writer.WriteAttributeString("BeamShellV1Def", VectorV1Def.ToString());
             }
-            if (VectorV3Def != CcVectorVxDef.Unset && VectorV3.HasValue)
+            if (VectorV3Def != CcVectorVxDef.None && VectorV3.HasValue)
             {
                 writer.WriteAttributeString("BeamShellV3", ConvertHelper.ToStringSeparatedByComma(new double[] { VectorV3.Value[0], VectorV3.Value[1], VectorV3.Value[2] }));
                 writer.WriteAttributeString("BeamShellV3Def", VectorV3Def.ToString());
@@ -1900,7 +1900,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             switch (surface.T3dFaceType)
             {
-                case T3dFaceType.Body:
+                case T3dFaceType.Surface:
                     return " extrude surface " + surface.Id.ToString();
                 case T3dFaceType.Patch:
                     return " extrude patch " + surface.Id.ToString();

@@ -178,7 +178,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     return new GmPlanarSurface(surface as CcPlanarSurface, name, stamp, convertBrep);
                 case CcSurfaceType.Polygonal:
                     return new GmPolygonalSurface(surface as CcPolygonalSurface, name, stamp, convertBrep);
-                case CcSurfaceType.Punctual:
+                case CcSurfaceType.Profile:
                     throw new NotImplementedException();
                 case CcSurfaceType.Rectangular:
                     return new GmRectangularSurface(surface as CcRectangularSurface, name, stamp, convertBrep);
@@ -323,7 +323,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             get
             {
-                return CcSurface == null ? CcSurfaceType.None : CcSurface.SurfaceType;
+                return CcSurface == null ? CcSurfaceType.Unknown : CcSurface.SurfaceType;
             }
         }
 
@@ -858,14 +858,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 return null;
             }
             var points = new HashSet<GmPoint>();
-            if (type.HasFlag(CcBoundaryType.Outer))
+            if (type.HasFlag(CcBoundaryType.OuterBoundary))
             {
                 foreach (var item in OuterBoundary.Vertices)
                 {
                     points.Add(item);
                 }
             }
-            if (type.HasFlag(CcBoundaryType.Hole) && HasHoleSurfaces)
+            if (type.HasFlag(CcBoundaryType.Holes) && HasHoleSurfaces)
             {
                 foreach (var surface in HoleSurfaces)
                 {
@@ -885,14 +885,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 return null;
             }
             var curves = new HashSet<GmSimpleCurve>();
-            if (type.HasFlag(CcBoundaryType.Outer))
+            if (type.HasFlag(CcBoundaryType.OuterBoundary))
             {
                 foreach (var item in OuterBoundary.Edges)
                 {
                     curves.Add(item);
                 }
             }
-            if (type.HasFlag(CcBoundaryType.Hole) && HasHoleSurfaces)
+            if (type.HasFlag(CcBoundaryType.Holes) && HasHoleSurfaces)
             {
                 foreach (var surface in HoleSurfaces)
                 {
@@ -920,7 +920,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {
                 // The Cc surface rebuilds its mesh but not BOData; render data is refreshed
                 // separately.
-                CcSurface.AddHoleSurfaceAndUpdateMesh(surface.CcSurface, CcSurfaceMeshLevel.All ^ CcSurfaceMeshLevel.BOData);
+                CcSurface.AddHoleSurfaceAndUpdateMesh(surface.CcSurface, CcSurfaceMeshLevel.All ^ CcSurfaceMeshLevel.ControlLines);
             }
 
             // A hole surface stays locked while a parent owns it. RemoveHoleSurface unlocks it
@@ -938,7 +938,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             if (removeFromCcSurface && CcSurface != null)
             {
-                CcSurface.RemoveHoleSurfaceAndUpdateMesh(surface.CcSurface, CcSurfaceMeshLevel.All ^ CcSurfaceMeshLevel.BOData);
+                CcSurface.RemoveHoleSurfaceAndUpdateMesh(surface.CcSurface, CcSurfaceMeshLevel.All ^ CcSurfaceMeshLevel.ControlLines);
             }
 
             surface.IsLocked = false;
@@ -974,7 +974,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             if (removeFromCcSurface && CcSurface != null)
             {
-                CcSurface.RemoveTrimSurfaceAndUpdateMesh(surface.CcSurface as CcTrimSurface, CcSurfaceMeshLevel.All ^ CcSurfaceMeshLevel.BOData);
+                CcSurface.RemoveTrimSurfaceAndUpdateMesh(surface.CcSurface as CcTrimSurface, CcSurfaceMeshLevel.All ^ CcSurfaceMeshLevel.ControlLines);
             }
 
             surface.IsLocked = false;
@@ -1128,7 +1128,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {
                 if (elementType != null && elementType.Geometry is GeometryShell2D)
                 {
-                    SetShellVectorV1(CcVectorVxDef.V1DirectionZ, (elementType.Geometry as GeometryShell2D).LocalAxisX);
+                    SetShellVectorV1(CcVectorVxDef.ElementType, (elementType.Geometry as GeometryShell2D).LocalAxisX);
                 }
                 else
                 {
@@ -1729,12 +1729,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             vertices = new List<GmPoint>();
             edges = new List<GmCurve>();
 
-            if (type.HasFlag(CcBoundaryType.Outer))
+            if (type.HasFlag(CcBoundaryType.OuterBoundary))
             {
                 vertices.AddRange(OuterBoundary.Vertices);
                 edges.AddRange(OuterBoundary.Edges);
             }
-            if (type.HasFlag(CcBoundaryType.Hole) && HasHoleSurfaces)
+            if (type.HasFlag(CcBoundaryType.Holes) && HasHoleSurfaces)
             {
                 foreach (var item in HoleSurfaces)
                 {
@@ -2078,7 +2078,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     {
                         CcTrimSurface trimSurface;
                         Dictionary<CcSurface, CcHoleSurface> holeSurfaces;
-                        CcSurface.Hole(HoleSurfaces.Select(s => s.CcSurface).ToList(), CcSurfaceMeshLevel.All ^ CcSurfaceMeshLevel.BOData, out trimSurface, out holeSurfaces);
+                        CcSurface.Hole(HoleSurfaces.Select(s => s.CcSurface).ToList(), CcSurfaceMeshLevel.All ^ CcSurfaceMeshLevel.ControlLines, out trimSurface, out holeSurfaces);
                     }
                 }
 
@@ -2185,11 +2185,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         // are marked non-collapsible, so they survive later merging.
                         if (CcSurface is CcCircularSurface)
                         {
-                            foreach (var item in extrudedSolid.SolidBrep.GetAllPoints(CcBoundaryType.Inner))
+                            foreach (var item in extrudedSolid.SolidBrep.GetAllPoints(CcBoundaryType.Holes))
                             {
                                 item.Brep.IsCollapsible = false;
                             }
-                            foreach (var item in extrudedSolid.SolidBrep.GetAllCurves(CcBoundaryType.Inner))
+                            foreach (var item in extrudedSolid.SolidBrep.GetAllCurves(CcBoundaryType.Holes))
                             {
                                 item.Brep.IsCollapsible = false;
                             }
@@ -2364,15 +2364,15 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                             CcGeometryOrganizer.Collapse(new CcSolid[] { firstRevolvedSolid }, new CcSolid[] { secondRevolvedSolid }, out collapsedGeometriesFromFirstIds, out collapsedGeometriesFromSecondIds);
                                                        
-                            foreach (var item in firstRevolvedSolid.SolidBrep.GetAllPoints(CcBoundaryType.Inner))
+                            foreach (var item in firstRevolvedSolid.SolidBrep.GetAllPoints(CcBoundaryType.Holes))
                             {
                                 item.Brep.IsCollapsible = false;
                             }
-                            foreach (var item in firstRevolvedSolid.SolidBrep.GetAllCurves(CcBoundaryType.Inner))
+                            foreach (var item in firstRevolvedSolid.SolidBrep.GetAllCurves(CcBoundaryType.Holes))
                             {
                                 item.Brep.IsCollapsible = false;
                             }
-                            foreach (var item in firstRevolvedSolid.SolidBrep.GetAllSurfaces(CcBoundaryType.Inner))
+                            foreach (var item in firstRevolvedSolid.SolidBrep.GetAllSurfaces(CcBoundaryType.Holes))
                             {
                                 item.Brep.IsCollapsible = false;
                             }
@@ -2464,15 +2464,15 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                                 if (CcSurface is CcCircularSurface)
                                 {
-                                    foreach (var item in revolvedSolid.SolidBrep.GetAllPoints(CcBoundaryType.Inner))
+                                    foreach (var item in revolvedSolid.SolidBrep.GetAllPoints(CcBoundaryType.Holes))
                                     {
                                         item.Brep.IsCollapsible = false;
                                     }
-                                    foreach (var item in revolvedSolid.SolidBrep.GetAllCurves(CcBoundaryType.Inner))
+                                    foreach (var item in revolvedSolid.SolidBrep.GetAllCurves(CcBoundaryType.Holes))
                                     {
                                         item.Brep.IsCollapsible = false;
                                     }
-                                    foreach (var item in revolvedSolid.SolidBrep.GetAllSurfaces(CcBoundaryType.Inner))
+                                    foreach (var item in revolvedSolid.SolidBrep.GetAllSurfaces(CcBoundaryType.Holes))
                                     {
                                         item.Brep.IsCollapsible = false;
                                     }
@@ -3047,7 +3047,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             T3dStringCommon(sb);
 
-            if (CcSurface.T3dFaceType == T3dFaceType.Planar || CcSurface.T3dFaceType == T3dFaceType.Hole)
+            if (CcSurface.T3dFaceType == T3dFaceType.Patch || CcSurface.T3dFaceType == T3dFaceType.Surface)
             {
                 // Fixed curves and vertices are written only for planar and hole faces.
                 var fixedCurves = DataCenter.Instance.GmCurves.Where(c => c.FixedToGeometryMesh == this).ToArray();
@@ -3089,7 +3089,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 sb.Append(polyString);
             }
 
-            if (CcSurface.T3dFaceType == T3dFaceType.Planar || CcSurface.T3dFaceType == T3dFaceType.Hole)
+            if (CcSurface.T3dFaceType == T3dFaceType.Patch || CcSurface.T3dFaceType == T3dFaceType.Surface)
             {
                 // A vertex counts only when it is fixed to a surface-type geometry whose Id
                 // matches this one.
@@ -3112,7 +3112,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {
                 // The prefix follows the face type: "P" for planar and "S" for shell. Id 12 gives
                 // "P12"; other face types get an empty prefix.
-                if (this.CcSurface.T3dFaceType == T3dFaceType.Planar)
+                if (this.CcSurface.T3dFaceType == T3dFaceType.Patch)
                 {
                     return "P" + Id.ToString();
                 }
@@ -3132,7 +3132,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 return MacroElementSelectionName;
             }
 
-            if (CcSurface.T3dFaceType == T3dFaceType.Planar)
+            if (CcSurface.T3dFaceType == T3dFaceType.Patch)
             {
                 // Generated names combine a node or element marker with the face letter, for
                 // example "$N$P12" or "$E$S12". Unknown face types give an empty string.
@@ -3150,7 +3150,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 }
                 return "$E$S" + _id.ToString();
             }
-            else if (CcSurface.T3dFaceType == T3dFaceType.Hole)
+            else if (CcSurface.T3dFaceType == T3dFaceType.Surface)
             {
                 if (isNode)
                 {

@@ -112,9 +112,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 this.BackgroundSurface != null &&
                 FindHelper.TryFindEntities(_outerBoundaryEdgeLinkIds, DataCenter.Instance.GmCurves, out var curveList))
             {
-                CcMessageLog.Init(this.Id, CcSurfaceType.TrimSurface, nameof(this.Link));
+                CcMessageLog.Init(this.Id, CcSurfaceType.Trim, nameof(this.Link));
                 // The boundary curves keep the order of the stored link ids.
-                CcGeometry = CcTrimHoleTool.Trim(curveList.Select(e => e.CcSimpleCurve).ToList(), this.BackgroundSurface.CcSurface, CcSurfaceMeshLevel.LowQuality);
+                CcGeometry = CcTrimHoleTool.Trim(curveList.Select(e => e.CcSimpleCurve).ToList(), this.BackgroundSurface.CcSurface, CcSurfaceMeshLevel.Triangles);
                 if (CcMessageLog.HasErrors)
                     MessageLoggingCenter.Instance.ErrorMessage($"Failed creating the trim surface {Id}.", CcMessageLog.ErrorDetails(), false, null);
                 // With a single boundary curve, null is passed.

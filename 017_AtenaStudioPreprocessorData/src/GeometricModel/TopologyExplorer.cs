@@ -185,7 +185,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             // Fast mode stays on for the whole search and is switched off only after all start
             // curves are done.
-            CcGlobals.EnableFastMode(CcFastMode.allExcIndexSearch);
+            CcGlobals.EnableFastMode(CcFastMode.All);
             List<IEnumerable<GmSimpleCurve>> result = new List<IEnumerable<GmSimpleCurve>>();
 
             // Each repetition for the same start curve sees the loops already added to result.
@@ -322,7 +322,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// </summary>
         public static IEnumerable<GmCurve> FindShortestLoop<T>(GmPoint startPoint, GmPoint endPoint, IEnumerable<T> curves, int? maxPathSize, bool onlyPlanarPath) where T : GmCurve
         {
-            CcGlobals.EnableFastMode(CcFastMode.allExcIndexSearch);
+            CcGlobals.EnableFastMode(CcFastMode.All);
 
             const int MAX_ITERATIONS = 10000;
 
@@ -932,9 +932,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                 List<GmPoint> cornerVertices;
                 List<GmCurve> curvesBelongingToSurface;
-                // CcBoundaryType.Any includes the curves and corner vertices of hole boundaries as
+                // CcBoundaryType.All includes the curves and corner vertices of hole boundaries as
                 // well as the outer one.
-                s.GetAllVerticesAndEdges(CcBoundaryType.Any, out cornerVertices, out curvesBelongingToSurface);
+                s.GetAllVerticesAndEdges(CcBoundaryType.All, out cornerVertices, out curvesBelongingToSurface);
                 foreach (GmCurve c in curvesBelongingToSurface)
                     allCurves.Add(c);
 

@@ -451,7 +451,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                             {
                                 // A NURBS surface needs NURBS edges. If the user declines the
                                 // conversion, this loop is skipped and no surface is made from it.
-                                if (surfaceCurves.FirstOrDefault(c => c.CcCurveType != CcCurveType.CcNurbsCurve) != null && MessageBoxStd.Show(MessageType.Question, Text.ConvertingToNurbsCurves, Text.SelectedCurvesMustBeConvertedToNurbsCurves, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+                                if (surfaceCurves.FirstOrDefault(c => c.CcCurveType != CcCurveType.NurbsCurve) != null && MessageBoxStd.Show(MessageType.Question, Text.ConvertingToNurbsCurves, Text.SelectedCurvesMustBeConvertedToNurbsCurves, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                                 {
                                     continue;
                                 }
@@ -884,7 +884,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                             subdividedCurve.Rotate(subdividedAngle / 2, axisOfRevolution.Direction, axisOfRevolution.Position);
 
                             //constructing arc
-                            CcSubdivisionParameters_Curves subdivisionParams = new CcSubdivisionParameters_Curves { Method = CcSubdivisionMethod_Curves.EqualParts, Divisions = divisions };
+                            CcSubdivisionParameters_Curves subdivisionParams = new CcSubdivisionParameters_Curves { Method = CcSubdivisionMethod_Curves.Divisions, Divisions = divisions };
                             // The mid point of the arc is the division location with the same
                             // index on the rotated profile. This assumes the profile is divided
                             // into the same number of parts as the boundary curves.
@@ -1099,14 +1099,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             var subCurvesSecond = new List<GmCurve>();
 
             if (!firstCurve.Subdivide(
-                      new CcSubdivisionParameters_Curves { Divisions = divisions, Method = CcSubdivisionMethod_Curves.EqualParts },
+                      new CcSubdivisionParameters_Curves { Divisions = divisions, Method = CcSubdivisionMethod_Curves.Divisions },
                       showBox, stamp, out subCurvesFirst))
             {
                 return false;
             }
 
             if (!secondCurve.Subdivide(
-                      new CcSubdivisionParameters_Curves { Divisions = divisions, Method = CcSubdivisionMethod_Curves.EqualParts },
+                      new CcSubdivisionParameters_Curves { Divisions = divisions, Method = CcSubdivisionMethod_Curves.Divisions },
                       showBox, stamp, out subCurvesSecond))
             {
                 return false;
@@ -1278,7 +1278,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 {
                     CcSurfaceBoundary newOuterBoundary = CcTrimHoleTool.SetupSurfaceBoundary(
                               surfaceBoundaryEdges.Select(l => l.CcSimpleCurve).ToList());
-                    var newCcSurface = CcTrimSurface.Create((surface as GmTrimSurface).BackgroundSurface.CcSurface, newOuterBoundary, CcSurfaceMeshLevel.PostProcessingSurface);
+                    var newCcSurface = CcTrimSurface.Create((surface as GmTrimSurface).BackgroundSurface.CcSurface, newOuterBoundary, CcSurfaceMeshLevel.All);
                     if (newCcSurface != null)
                     {
                         CcTrimHoleTool.FixEdgeOrientationsBetweenTrimAndBgSurfaces(newCcSurface);
@@ -1367,7 +1367,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             var subdivisionParameters = new CcSubdivisionParameters_Curves
             {
                 Divisions = 2,
-                Method = CcSubdivisionMethod_Curves.EqualParts
+                Method = CcSubdivisionMethod_Curves.Divisions
             };
 
             Dictionary<GmSimpleCurve, List<GmSimpleCurve>> dictionaryCurveToSubCurves = new Dictionary<GmSimpleCurve, List<GmSimpleCurve>>();
@@ -1629,7 +1629,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         writeToOutput(string.Format("Directly extrudable solid Id={0} with FE mesh params Id={1}.",
                                             ccObject.Id, ccObject.FEMeshExtrusionParams.Id));
                     }
-                    else if (extrudable3dItem.Extrudability == CcExtrudability.Reversed)
+                    else if (extrudable3dItem.Extrudability == CcExtrudability.ReorderNeeded)
                     {
                         if (!gmSurfacesAdded.Contains(extrudable3dItem.TargetSurface))
                         {
@@ -1663,7 +1663,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                     {
                                         var type = getType(other3dItems.Key);
                                         writeToOutput(string.Format("Touched {0} Id={1} where its extrudibility is needed to be recalculated", type, other3dItems.Key.Id));
-                                        item.Extrudability = CcExtrudability.Nonextrudable;
+                                        item.Extrudability = CcExtrudability.None;
                                     }
                                 }
                             }
@@ -1719,7 +1719,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     orderOfProcessedCandidates.Add(toBeProccesedCandidate);
                     writeToOutput(string.Format("Next candidate is {0} ID={1}", getType(toBeProccesedCandidate), toBeProccesedCandidate.Id));
 
-                    if (surface2d.Extrudability == CcExtrudability.Nonextrudable)
+                    if (surface2d.Extrudability == CcExtrudability.None)
                     {
                         //recompute extrudability
                         surface2d.Extrudability = CcExtrudabilityHelper.GetExtrudability(surface2d.BaseSurface.CcSurface, surface2d.TargetSurface.CcSurface, out recalculationError);
@@ -1738,10 +1738,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     }
                     else
                     {
-                        if (surface2d.Extrudability == CcExtrudability.Direct || surface2d.Extrudability == CcExtrudability.Reversed)
+                        if (surface2d.Extrudability == CcExtrudability.Direct || surface2d.Extrudability == CcExtrudability.ReorderNeeded)
                         {
                             //reorder opposite surface if needed
-                            if (surface2d.Extrudability == CcExtrudability.Reversed)
+                            if (surface2d.Extrudability == CcExtrudability.ReorderNeeded)
                             {
                                 setSurfacesExtrudable(oppositeSurface, nextSurface, stamp);
                                 writeToOutput(string.Format("Reordered surface Id={0} of next candidate. Opposite surface is Id={1}.", oppositeSurface.Id, nextSurface.Id));
@@ -1756,7 +1756,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                         {
                                             if (item.BaseSurface == surface2d.TargetSurface || item.TargetSurface == surface2d.TargetSurface)
                                             {
-                                                item.Extrudability = CcExtrudability.Nonextrudable;
+                                                item.Extrudability = CcExtrudability.None;
                                                 var type = getType(iterValues.Key);
                                                 writeToOutput(string.Format("Touched {0} Id={1} where its extrudibility is needed to be recalculated", type, iterValues.Key.Id));
                                             }
@@ -1842,11 +1842,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         {
                             orderOfProcessedCandidates.Add(candidate);
 
-                            if (item.Extrudability == CcExtrudability.Nonextrudable)
+                            if (item.Extrudability == CcExtrudability.None)
                             {
                                 item.Extrudability = CcExtrudabilityHelper.GetExtrudability(item.BaseSurface.CcSurface, item.TargetSurface.CcSurface, out recalculationError);
                             }
-                            if (item.Extrudability == CcExtrudability.Direct || item.Extrudability == CcExtrudability.Reversed)
+                            if (item.Extrudability == CcExtrudability.Direct || item.Extrudability == CcExtrudability.ReorderNeeded)
                             {
                                 GmSurface oppositeSurface = item.BaseSurface != surface ? item.BaseSurface : item.TargetSurface;
 
@@ -1891,7 +1891,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                     continue;
                                 }
 
-                                if (item.Extrudability == CcExtrudability.Reversed)
+                                if (item.Extrudability == CcExtrudability.ReorderNeeded)
                                 {
                                     setSurfacesExtrudable(oppositeSurface, surface, stamp);
                                     item.Extrudability = CcExtrudability.Direct;
@@ -1904,7 +1904,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                             {
                                                 if (item2.BaseSurface == item.TargetSurface || item2.TargetSurface == item.TargetSurface)
                                                 {
-                                                    item2.Extrudability = CcExtrudability.Nonextrudable;
+                                                    item2.Extrudability = CcExtrudability.None;
                                                 }
                                             }
                                         }
@@ -2276,7 +2276,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                     if (surface != baseSurface)
                                     {
                                         extrudability = CcExtrudabilityHelper.GetExtrudability(solid.CcSolid, baseSurface.CcSurface, surface.CcSurface, true);
-                                        if (extrudability == CcExtrudability.Direct || extrudability == CcExtrudability.Reversed)
+                                        if (extrudability == CcExtrudability.Direct || extrudability == CcExtrudability.ReorderNeeded)
                                         {
                                             oppositeSurface = surface;
                                             break;
@@ -2319,7 +2319,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                             GmSurface surface2 = solid.OuterBoundary.Faces[j];
 
                             CcExtrudability extrudability = CcExtrudabilityHelper.GetExtrudability(solid.CcSolid, surface1.CcSurface, surface2.CcSurface, true);
-                            if (extrudability == CcExtrudability.Direct || extrudability == CcExtrudability.Reversed)
+                            if (extrudability == CcExtrudability.Direct || extrudability == CcExtrudability.ReorderNeeded)
                             {
                                 if (!ccObjectToSurfaces.ContainsKey(solid))
                                 {
@@ -2342,7 +2342,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                     // error is overwritten for every interface, so only the last message is kept.
                     CcExtrudability extrudability = CcExtrudabilityHelper.GetExtrudability(surface1.CcSurface, surface2.CcSurface, out error);
-                    if (extrudability == CcExtrudability.Direct || extrudability == CcExtrudability.Reversed)
+                    if (extrudability == CcExtrudability.Direct || extrudability == CcExtrudability.ReorderNeeded)
                     {
                         if (!ccObjectToSurfaces.ContainsKey(interface3d))
                         {
@@ -2404,10 +2404,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 var surfacesItem = iterValues.Value;//guaranteed no more than 2 surfaces
                 foreach (var item in surfacesItem)
                 {
-                    if (item.Extrudability == CcExtrudability.Direct || item.Extrudability == CcExtrudability.Reversed)
+                    if (item.Extrudability == CcExtrudability.Direct || item.Extrudability == CcExtrudability.ReorderNeeded)
                     {
                         GmSimpleCurve curveToRepair = item.TargetCurve;
-                        if (item.Extrudability == CcExtrudability.Reversed)
+                        if (item.Extrudability == CcExtrudability.ReorderNeeded)
                         {
                             setCurveExtrudable(curveToRepair, stamp);
                             fixedInterfaces2d.Add(iterValues.Key);
@@ -2461,7 +2461,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     GmSimpleCurve surface2 = item.SecondCurve;
 
                     CcExtrudability extrudability = CcExtrudabilityHelper.GetExtrudability(surface1.CcSimpleCurve, surface2.CcSimpleCurve);
-                    if (extrudability == CcExtrudability.Direct || extrudability == CcExtrudability.Reversed)
+                    if (extrudability == CcExtrudability.Direct || extrudability == CcExtrudability.ReorderNeeded)
                     {
                         if (!ccObjectToCurves.ContainsKey(item))
                         {

@@ -707,7 +707,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                 string message = args[0].ToString();
                 string caption = args[1].ToString();
                 MessageBoxButton _messageBoxButton = MessageBoxButton.OK;
-                _ = MessageBoxStd.Show(MessageType.Info, message, caption, _messageBoxButton);
+                _ = MessageBoxStd.Show(MessageType.Information, message, caption, _messageBoxButton);
                 return true;
             }
             else if (_memberName == "Include")

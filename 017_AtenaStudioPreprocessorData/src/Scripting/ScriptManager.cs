@@ -144,22 +144,22 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         { 
             if (!File.Exists(this.pythonCommandMethodsPath))
             {
-                MessageBoxExt.Show(MessageType.Critical, "Python file was not found.", $"Python file:\n\"{this.pythonCommandMethodsPath}\nwas not found.");
+                MessageBoxExt.Show(MessageType.FatalError, "Python file was not found.", $"Python file:\n\"{this.pythonCommandMethodsPath}\nwas not found.");
                 return;
             }
             if (!File.Exists(this.pythonMaterialToInpPath))
             {
-                MessageBoxExt.Show(MessageType.Critical, "Python file was not found.", $"Python file:\n\"{this.pythonMaterialToInpPath}\nwas not found.");
+                MessageBoxExt.Show(MessageType.FatalError, "Python file was not found.", $"Python file:\n\"{this.pythonMaterialToInpPath}\nwas not found.");
                 return;
             }
             if (!File.Exists(this.pythonMaterialGlobalsPath))
             {
-                MessageBoxExt.Show(MessageType.Critical, "Python file was not found.", $"Python file:\n\"{this.pythonMaterialGlobalsPath}\nwas not found.");
+                MessageBoxExt.Show(MessageType.FatalError, "Python file was not found.", $"Python file:\n\"{this.pythonMaterialGlobalsPath}\nwas not found.");
                 return;
             }
             if (!File.Exists(this.pythonHelpMathPath))
             {
-                MessageBoxExt.Show(MessageType.Critical, "Python file was not found.", $"Python file:\n\"{this.pythonHelpMathPath}\nwas not found.");
+                MessageBoxExt.Show(MessageType.FatalError, "Python file was not found.", $"Python file:\n\"{this.pythonHelpMathPath}\nwas not found.");
                 return;
             }
 

@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                         }
                         break;
 
-                    case CcObjectType.Face:
+                    case CcObjectType.Surface:
                         if ( FindHelper.TryFindEntity( geometry.Id, GmSurfaces, out GmSurface gmSurface ) )
                         {
                             GmSurfaces.Save( gmSurface, stamp, true );
@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                         }
                         break;
 
-                    case CcObjectType.PairOfFaces:
+                    case CcObjectType.Interface:
                         // PairOfFaces covers both interface kinds. The split depends on the kind
                         // of the first geometry: a curve means a 2D interface and anything else a
                         // 3D one. The cast assumes that every PairOfFaces object is a CcInterface;
@@ -488,11 +488,11 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                     return FindHelper.TryFindEntity( id, DataCenter.Instance.GmPoints, out foundGmObject );
                 case CcObjectType.Curve:
                     return FindHelper.TryFindEntity( id, DataCenter.Instance.GmCurves, out foundGmObject );
-                case CcObjectType.Face:
+                case CcObjectType.Surface:
                     return FindHelper.TryFindEntity( id, DataCenter.Instance.GmSurfaces, out foundGmObject );
                 case CcObjectType.Solid:
                     return FindHelper.TryFindEntity( id, DataCenter.Instance.GmSolids, out foundGmObject );
-                case CcObjectType.PairOfFaces:
+                case CcObjectType.Interface:
                     // This overload chooses between 2D and 3D by the runtime type CcInterface2d.
                     // SaveCcGeometryObjects decides by the type of FirstGeometry instead, so the
                     // two methods agree only while a CcInterface2d is exactly the interface whose

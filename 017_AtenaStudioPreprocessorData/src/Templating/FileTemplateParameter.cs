@@ -216,7 +216,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 // An existing file is replaced only after the user confirms.
                 if (File.Exists(path))
                 {
-                    if (MessageBoxStd.Show(MessageType.QUESTION, "Overwrite existing file",
+                    if (MessageBoxStd.Show(MessageType.Question, "Overwrite existing file",
                                            "Do you want to overwrite an existing file by a default content?",
                                            MessageBoxButton.OKCancel) != MessageBoxResult.OK)
                     return;
