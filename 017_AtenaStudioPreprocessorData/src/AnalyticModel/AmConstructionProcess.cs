@@ -104,10 +104,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     if (CommonProperties != null)
                     {
                         if (!value)
-                            CommonProperties.TrajectoryDefinition = TrajectoryDefinition.ManualMacroElement;
+                            CommonProperties.TrajectoryDefinition = TrajectoryDefinition.CSV;
                         else
                         {
-                            CommonProperties.TrajectoryDefinition = TrajectoryDefinition.AutomaticISO;
+                            CommonProperties.TrajectoryDefinition = TrajectoryDefinition.GCode;
                         }
                     }
                 }
@@ -899,7 +899,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // A defined trajectory tracks every macro node (TRACK_MNODES_ALL). Any other
             // trajectory type uses TRACK_MNODES.
-            string tckSelection = (CommonProperties.TrajectoryType == TrajectoryType.Defined) ? "TRACK_MNODES_ALL" : "TRACK_MNODES";
+            string tckSelection = (CommonProperties.TrajectoryType == TrajectoryType.AllLayers) ? "TRACK_MNODES_ALL" : "TRACK_MNODES";
 
             sb.FormatAppendLine("   {0} \"{1}\"", tckSelection, trackSelectionName);
             GmMacroElementSolid.WriteIsoMacroElementCommonParameters(sb, CommonProperties, false); // no des sets
@@ -908,26 +908,26 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             sb.FormatAppendLine("   START_TIME {0}", startTime);
             sb.FormatAppendLine("   TIME_BETWEEN_LAYERS {0}", UnitsConverter.ConvertToInp("TIME", TimeBetweenLayers));
 
-            if (CommonProperties.TrajectoryType == TrajectoryType.Automatic)
+            if (CommonProperties.TrajectoryType == TrajectoryType.FirstLayerOnly)
             {
                 if (CommonProperties.OptimizeTrack)
                 {
                     string tracktType = string.Empty;
                     switch (CommonProperties.OptimizeTrackType)
                     {
-                        case OptimizeTrackType.type1:
+                        case OptimizeTrackType.Level1:
                             tracktType = "USE_1_OPT";
                             break;
-                        case OptimizeTrackType.type2:
+                        case OptimizeTrackType.Level2:
                             tracktType = "USE_2_OPT";
                             break;
-                        case OptimizeTrackType.type3:
+                        case OptimizeTrackType.Level3:
                             tracktType = "USE_3_OPT";
                             break;
-                        case OptimizeTrackType.type4:
+                        case OptimizeTrackType.Level4:
                             tracktType = "USE_4_OPT";
                             break;
-                        case OptimizeTrackType.type5:
+                        case OptimizeTrackType.Level5:
                             tracktType = "USE_5_OPT";
                             break;
 

@@ -405,12 +405,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // For any other TransportImport value, both times stay 0 and the TIME line is written
             // as reference 0 and target 0.
-            if (this.TransportImport == TransportImport.WholeResults)
+            if (this.TransportImport == TransportImport.IntervalBeginning)
             {
                 startTime = UnitsConverter.ConvertToUserUnits(this.TimeUnit, this.UseIntervalTime ? interval.StartTime : this.TemperatureDifferentStartTime);
                 endTime = UnitsConverter.ConvertToUserUnits(this.TimeUnit, this.UseIntervalTime ? interval.EndTime : this.TemperatureDifferentEndTime);
             }
-            else if (this.TransportImport == TransportImport.SelectedTimeSteps)
+            else if (this.TransportImport == TransportImport.EachStep)
             {
                 double step;
 

@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public readonly static Dictionary<string, object> DefaultValues = new Dictionary<string, object>
         {
             {"SolutionMethod", SolutionMethod.NewtonRaphson},
-            {"OptimizationAlgorithm", OptimizationAlgorithm.FR_CG},
+            {"OptimizationAlgorithm", OptimizationAlgorithm.Sloan},
             {"SolutionMethodSubtype", SolutionMethodSubtype.ModifiedNR},
             {"UpdateStrategy", UpdateStrategy.EachStep },
             {"PredictorType", PredictorType.Elastic },
@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {"SolverIterationLimit", 10000},
             {"ExtendAccuracyFactor", 2.0},
             {"PardisoRequiredAccuracy", 1e-8},
-            {"NegligibleSizeType", NegligibleSizeType.None},
+            {"NegligibleSizeType", NegligibleSizeType.Default},
             #region arc-length method
             {"ArcLengthType", AtenaStudio.Preprocessor.Settings.ArcLengthType.SteepestPath},
             {"ArcLengthOptimization", ArcLengthOptimization.Constant},
@@ -117,7 +117,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {"StepLength", 0.0001},
             {"StepLengthAtNode", false},
             {"StepLengthOnceNode", 10},
-            {"StepLengthOnceDirection", StepLengthDirection.Increasing},
+            {"StepLengthOnceDirection", StepLengthDirection.x},
             {"StepLengthOnceMultiplier", 1.0},
             #endregion
             #region line search

@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             {"RestartAnalysis", false }, // "Activate restart analysis "
             {"StoredStepForRestart", 1 }, // StoredStepForRestart
-            {"OldResultDeletion", OldResultsDeletion.ResultsOfAllTasksAreDeleted}, // OldResultsDeletion
+            {"OldResultDeletion", OldResultsDeletion.Delete}, // OldResultsDeletion
 
             // Static and Dynamic
             {"ActivateCreepMaterials", false }, // "Activate Creep Materials", visible only for creep materials in tasks
@@ -81,7 +81,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             { "StartTime", 0.0 },
             { "StartTimeUnit", "sec"},
-            { "DynamicAnalysisMethod", DynamicAnalysisMethod.ModalAnalysis},
+            { "DynamicAnalysisMethod", DynamicAnalysisMethod.Newmark},
             { "ParameterAlpha", -0.05 },
             { "ParameterBeta",0.25 },
             { "ParameterGamma", 0.5 },
@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             { "StartTime", 0.0 },
             { "StartTimeUnit", "day" },
-            { "TransientTimeIntegration", TransientTimeIntegration.CrankNicholsonMethodWithParameter},
+            { "TransientTimeIntegration", TransientTimeIntegration.CrankNicholson},
             { "CrankNicholsonTheta",0.7},
             { "ExportTransportResults", false },
             { "ExportResultsTo", @"..\Thermal_Results.thw" },

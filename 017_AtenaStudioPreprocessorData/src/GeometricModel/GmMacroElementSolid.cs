@@ -515,12 +515,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             writer.FormatAppendLine("   LAYER WIDTH {0}", properties.LayerWidth);
 
             // Regular trajectories write the relative height bounds and the G-code track import.
-            if (properties.TrajectoryDefinition == TrajectoryDefinition.Regular)
+            if (properties.TrajectoryDefinition == TrajectoryDefinition.GCode)
             {
                 writer.FormatAppendLine("   MIN_REL_HEIGHT {0}", properties.MinRelativeHeight);
                 writer.FormatAppendLine("   MAX_REL_HEIGHT {0}", properties.MaxRelativeHeight);
 
-                if (forceWriteGCodePath || properties.TrajectoryDefinition == TrajectoryDefinition.Regular)
+                if (forceWriteGCodePath || properties.TrajectoryDefinition == TrajectoryDefinition.GCode)
                 {
                     // On ATENA cloud only the file name is written, so the file must be supplied
                     // alongside the input. Locally the absolute path is used.
@@ -572,7 +572,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             writer.FormatAppendLine("MACRO_ELEMENT {0} GENERATE TYPE \"CCEnhancedIsoMacroElement3\"", macroElementId);
             
             // A full trajectory type tracks all macro nodes; any other type uses TRACK_MNODES.
-            string trackMNodes = settings.CommonProperties.TrajectoryType == TrajectoryType.Full ? "TRACK_MNODES_ALL" : "TRACK_MNODES";
+            string trackMNodes = settings.CommonProperties.TrajectoryType == TrajectoryType.AllLayers ? "TRACK_MNODES_ALL" : "TRACK_MNODES";
             writer.FormatAppendLine("   {0} \"{1}\"", trackMNodes, GmMacroElementSolid.GetTrackMNodesIdsName(macroElementId));
 
             // Passes true so that the G-code path is requested for every export from this method.

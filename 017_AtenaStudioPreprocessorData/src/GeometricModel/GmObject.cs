@@ -1803,7 +1803,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 				// The type-params filter depends on the text already in the builder, so the size,
 				// advanced and extrusion strings must be appended first; moving this block earlier
 				// means "quad" is never seen and the filter stays None.
-				FeMeshFilter filter = sb.ToString().Contains("quad") ? FeMeshFilter.QuadOnly : FeMeshFilter.None;
+				FeMeshFilter filter = sb.ToString().Contains("quad") ? FeMeshFilter.QuadOverwrite : FeMeshFilter.None;
 				sb.Append(_feMeshTypeParams.T3dString(filter));
 			}
 		}

@@ -740,7 +740,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // built and restored further down. Any early return added between here and the restore
             // would leave it changed.
             var oldSq = CcSettings.SmoothingQuality;
-            CcSettings.SmoothingQuality = SmoothingQuality.Discrete;
+            CcSettings.SmoothingQuality = SmoothingQuality.Rawest;
 
             if (geomBeam1D.IsFiberRaster)
             {

@@ -274,7 +274,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                         else
                                         {
                                             // Evaluating all points is too time consuming for B-Spline curves.
-                                            CcPoint3d[] points = ccCurve.Approximate(SmoothingQuality.BelowNormal, false);
+                                            CcPoint3d[] points = ccCurve.Approximate(SmoothingQuality.Raw, false);
 
                                             if (points != null)
                                                 vertices.AddRange(points);
@@ -388,7 +388,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                 else
                                 {
                                     // Evaluating all points is too time consuming for B-Spline curves.
-                                    CcPoint3d[] points = ccCurve.Approximate(SmoothingQuality.BelowNormal, false);
+                                    CcPoint3d[] points = ccCurve.Approximate(SmoothingQuality.Raw, false);
 
                                     if (points != null)
                                         vertices.AddRange(points);

@@ -380,7 +380,7 @@ namespace AtenaStudio.Preprocessor.Data.GraphicsSymbols
         /// </summary>
         public GraphicsSymbol GetSymbol(GraphicsSymbolType type)
         {
-            if (type == GraphicsSymbolType.NONE)
+            if (type == GraphicsSymbolType.None)
             {
                 return null;
             }

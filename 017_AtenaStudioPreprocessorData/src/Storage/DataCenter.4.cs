@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             EntitiesDeleteHelper_New.DeleteInvalidGeometry();
 
             // delete unused entities after importing
-            if (ActiveState.Log != null && ActiveState.Log.LogType != LogType.verification && ActiveState.Log.LogType != LogType.generalOutput && ActiveState.Importing)
+            if (ActiveState.Log != null && ActiveState.Log.LogType != LogType.GeometryControl && ActiveState.Log.LogType != LogType.GeometryRepair && ActiveState.Importing)
             {
                 // The unused-entity cleanup below runs only while importing and only when the log
                 // type is neither verification nor general output.

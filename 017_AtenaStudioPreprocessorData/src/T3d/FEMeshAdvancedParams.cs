@@ -116,7 +116,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         /// </summary>
         protected string T3dSlaveMasterString()
         {
-            if (SlaveMasterDef == FEMeshSlaveMasterDefinition.None)
+            if (SlaveMasterDef == FEMeshSlaveMasterDefinition.NotUsed)
             {
                 return string.Empty;
             }

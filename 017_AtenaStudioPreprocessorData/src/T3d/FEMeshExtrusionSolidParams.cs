@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             // Unknown leaves out the octree keyword altogether. Any other value writes " octree",
             // followed by " yes" or " no" only for those two values, so a third non-Unknown value
             // writes the bare keyword.
-            if (ExtrudeOctree != FEMeshYesNoNotUsedDefinition.Unknown)
+            if (ExtrudeOctree != FEMeshYesNoNotUsedDefinition.NotUsed)
             {
                 sb.Append(" octree");
                 if (ExtrudeOctree == FEMeshYesNoNotUsedDefinition.Yes) { sb.Append(" yes"); }

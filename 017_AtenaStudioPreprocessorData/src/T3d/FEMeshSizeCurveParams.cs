@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 			}
 			else if (_feMeshDefinition == FEMeshDefinition.Density)
 			{
-				if (DensityDefinition == FEMeshDensityDefinition.Definition)
+				if (DensityDefinition == FEMeshDensityDefinition.Default)
 				{
 					// "density def" is written only when the global default curve density is
 					// non-zero; with a zero default, Definition mode adds nothing at all.

@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             StringBuilder builder = new StringBuilder();
 
             // Size definition
-            if (FEMeshDefinition == FEMeshDefinition.Length && SizeDefinition != FEMeshSizeDefinition.DefaultLocal)
+            if (FEMeshDefinition == FEMeshDefinition.Size && SizeDefinition != FEMeshSizeDefinition.Default)
             {
                 if (SizeDefinition == FEMeshSizeDefinition.Uniform)
                 {
@@ -277,7 +277,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             {
                 _size = UnitsConverter.ConvertToDefaultUnits(SizeUnit, size);
             }
-            else if (_sizeDefinition == FEMeshSizeDefinition.DefaultLocal)
+            else if (_sizeDefinition == FEMeshSizeDefinition.Default)
             {
                 _size = T3dGlobalOptions.Instance.DefaultMeshSize.Value;
             }

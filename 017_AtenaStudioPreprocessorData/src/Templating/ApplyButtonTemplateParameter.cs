@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             {
                 switch (Stage)
                 {
-                    case TemplateStage.Commit:
+                    case TemplateStage.None:
                         break;
                     case TemplateStage.Edit:
                         // In the edit stage only a plugin parent can supply an apply script; any

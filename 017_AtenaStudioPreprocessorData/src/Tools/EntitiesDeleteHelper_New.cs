@@ -1372,7 +1372,7 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                     question += Messages.AssignedBCMessageQuestion;
                     // The default button is Button2, so closing or pressing Enter without thinking
                     // does not give the destructive answer.
-                    if (MessageBoxStd.Show(MessageType.Question, Messages.AssignedBCCaption, question, MessageBoxButton.YesNo, MessageBoxDefaultButton.Button2) == MessageBoxResult.No)
+                    if (MessageBoxStd.Show(MessageType.Question, Messages.AssignedBCCaption, question, MessageBoxButton.YesNo, MessageBoxDefaultButton.No) == MessageBoxResult.No)
                     {
                         // The outer loop does not use elementType, so the same removal is repeated
                         // once for each element type in the group. After the first pass, there is
