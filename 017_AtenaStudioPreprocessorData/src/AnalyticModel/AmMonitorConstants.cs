@@ -4,7 +4,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.Utilities;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using System;
@@ -44,14 +44,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			{ "LssDivisionsCount", 1 },
 			{ "LssNumberOfDivisionsType", DivisionsNumberType.DivIn },
 			{ "LssType", LssMonitorType.Default_LSS },
-			{ "MathOperation", MathOperationType.Max },
+			{ "MathOperation", MathOperation.Maximum },
 			{ "MonitorName", "New_monitor" },
 			{ "MonitorName2", "New_monitor" },
 			{ "MonitorName3", "New_monitor" },
 			{ "MonitorNameR", "New_monitor" },
 			{ "NumberOfElementMattersForSpecificPoint", false },
 			{ "NumberOfElementToMonitor", 1 },
-			{ "OutputDataType", OutputDataType.LSS },
+			{ "OutputDataType", OutputDataType.Displacements },
 			{ "OutputDataTypeLTC", OutputDataTypeLTC.LSS },
 			{ "PositioningType", AxisPositionType.Points },
 			{ "Points3D", new List<GmPoint> { new GmPoint(0, 0, 0) } },
@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			{ "DltNumberOfLayers", 3 },
 			{ "DltLayerWidth", 0 },
 			
-			{ "OutputDataTypeReinf", OutputDataType.ResultantForce },
+			{ "OutputDataTypeReinf", OutputDataType.Reinforcement },
 			{ "DisplacementTypeReinf", DisplacementType.UxUyUz },
 			{ "DisplacementTypeLTC", DisplacementTypeLTC.UxUyUz },
             { "ComputationSubjectReinf", AnalysisType.Static },
@@ -179,40 +179,39 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// </summary>
 		public static List<int> MathOperationFilterCommon => MathOperationFilterLSS;
 
-		private static readonly List<int> OutputDataTypesFilterCS = new List<int> { OutputDataType.CrackWidth.Id, OutputDataType.ManufacturingStress.Id,
-			OutputDataType.MinAvgMaxPSide.Id, OutputDataType.MinAvgMaxMSide.Id, OutputDataType.Spalling.Id, OutputDataType.PrincipalDirections.Id,
-			OutputDataType.LSSGroup.Id, OutputDataType.DiagramData.Id, OutputDataType.ClaCovDisReinforcement.Id, OutputDataType.MoneDevDisReinforcement.Id,
-			OutputDataType.PrinCurDirForInternalForces.Id, OutputDataType.FittingBinding.Id, OutputDataType.Mesh.Id, OutputDataType.Shear.Id, OutputDataType.Frames.Id };
+		private static readonly List<int> OutputDataTypesFilterCS = new List<int> { (int)OutputDataType.CrackWidth, (int)OutputDataType.Stress,
+			(int)OutputDataType.PrincipalStress, (int)OutputDataType.PrincipalStrain, (int)OutputDataType.CrackWidth, (int)OutputDataType.PrincipalStress,
+			(int)OutputDataType.Displacements, (int)OutputDataType.Displacements, (int)OutputDataType.Reinforcement, (int)OutputDataType.Reinforcement,
+			(int)OutputDataType.InternalForces, (int)OutputDataType.InterfaceDisplacement, (int)OutputDataType.Displacements, (int)OutputDataType.InterfaceStress, (int)OutputDataType.Displacements };
 		/// <summary>
 		/// Starts as a copy of the CS filter and appends point-only kinds, so every CS entry is
 		/// also in this list; a kind added to the CS list appears here too.
 		/// </summary>
-		private static readonly List<int> OutputDataTypesFilterCSPointNearestIP = new List<int>(OutputDataTypesFilterCS) { OutputDataType.CollectionOfData.Id,
-			OutputDataType.Deformation.Id, OutputDataType.DltCompression.Id, OutputDataType.DltPunching.Id, OutputDataType.Internal_forces.Id, OutputDataType.Stress.Id,
-            OutputDataType.ElementStiffness.Id, OutputDataType.PrincipalValues.Id, OutputDataType.SpotDHF.Id, OutputDataType.ResultantForce.Id};
-		private static readonly List<int> OutputDataTypesFilterD = new List<int> { OutputDataType.Mesh.Id, OutputDataType.LSSGroup.Id, OutputDataType.DiagramData.Id, OutputDataType.CollectionOfData.Id,
-			OutputDataType.Frames.Id, OutputDataType.DltCompression.Id, OutputDataType.DltPunching.Id, OutputDataType.Shear.Id };
-		private static readonly List<int> OutputDataTypesFilterDPointNearestIP = new List<int>() { OutputDataType.Deformation.Id, OutputDataType.Internal_forces.Id,
-			OutputDataType.Stress.Id, OutputDataType.Acceleration.Id, OutputDataType.Velocity.Id, OutputDataType.Stiffness.Id};
+		private static readonly List<int> OutputDataTypesFilterCSPointNearestIP = new List<int>(OutputDataTypesFilterCS) { (int)OutputDataType.Displacements,
+			(int)OutputDataType.Displacements, (int)OutputDataType.Strain, (int)OutputDataType.Strain, (int)OutputDataType.InternalForces, (int)OutputDataType.Stress,
+            (int)OutputDataType.SpringStress, (int)OutputDataType.PrincipalStrain, (int)OutputDataType.PrincipalPlasticStrain, (int)OutputDataType.Reactions};
+		private static readonly List<int> OutputDataTypesFilterD = new List<int> { (int)OutputDataType.Displacements, (int)OutputDataType.Displacements, (int)OutputDataType.Displacements, (int)OutputDataType.Displacements,
+			(int)OutputDataType.Displacements, (int)OutputDataType.Strain, (int)OutputDataType.Strain, (int)OutputDataType.InterfaceStress };
+		private static readonly List<int> OutputDataTypesFilterDPointNearestIP = new List<int>() { (int)OutputDataType.Displacements, (int)OutputDataType.InternalForces,
+			(int)OutputDataType.Stress, (int)OutputDataType.Accelerations, (int)OutputDataType.Velocities, (int)OutputDataType.SpringStrain};
 		/// <summary>
-		/// Transport filter uses OutputDataTypeLTC ids, not OutputDataType ids, so it must only be
-		/// compared against LTC kinds.
+		/// Transport filter offers the temperature and flux kinds.
 		/// </summary>
-		private static readonly List<int> OutputDataTypesFilterT = new List<int> { OutputDataTypeLTC.LSS.Id, OutputDataTypeLTC.Frame.Id, OutputDataTypeLTC.Mesh.Id };
-		private static readonly List<int> OutputDataTypesFilterReinf = new List<int> { OutputDataType.ForceEquilibrium.Id, OutputDataType.LSSGroup.Id,
-			OutputDataType.DiagramData.Id, OutputDataType.ResultantForce.Id, OutputDataType.Mesh.Id, OutputDataType.Frames.Id, OutputDataType.BasicResultants.Id };
+		private static readonly List<int> OutputDataTypesFilterT = new List<int> { (int)OutputDataType.ElemTotalTemperature, (int)OutputDataType.HeatFlux, (int)OutputDataType.WaterFlux };
+		private static readonly List<int> OutputDataTypesFilterReinf = new List<int> { (int)OutputDataType.ExternalForces, (int)OutputDataType.Displacements,
+			(int)OutputDataType.Displacements, (int)OutputDataType.Reactions, (int)OutputDataType.Displacements, (int)OutputDataType.Displacements, (int)OutputDataType.Reinforcement };
 
 		/// <summary>
 		/// Kinds hidden when the nearest-integration-point option is used; this must agree with the
 		/// extra entries of OutputDataTypesFilterCSPointNearestIP and the CS list, which it also
 		/// names.
 		/// </summary>
-		public static readonly List<OutputDataType> OutputDataTypesExcludedPointNearestIP = new List<OutputDataType>() { OutputDataType.CollectionOfData, OutputDataType.Deformation, OutputDataType.DltCompression,
-		OutputDataType.DltPunching, OutputDataType.Internal_forces, OutputDataType.Stress, OutputDataType.LSSGroup, OutputDataType.Mesh, OutputDataType.DiagramData, OutputDataType.CrackWidth, OutputDataType.ManufacturingStress,
-		OutputDataType.MinAvgMaxPSide, OutputDataType.MinAvgMaxMSide, OutputDataType.Spalling, OutputDataType.ElementStiffness, OutputDataType.PrincipalDirections, OutputDataType.PrincipalValues, OutputDataType.ResultantForce,
-		OutputDataType.PrinCurDirForInternalForces, OutputDataType.FittingBinding, OutputDataType.SpotDHF, OutputDataType.ClaCovDisReinforcement, OutputDataType.MoneDevDisReinforcement, OutputDataType.Shear};
+		public static readonly List<OutputDataType> OutputDataTypesExcludedPointNearestIP = new List<OutputDataType>() { OutputDataType.Displacements, OutputDataType.Displacements, OutputDataType.Strain,
+		OutputDataType.Strain, OutputDataType.InternalForces, OutputDataType.Stress, OutputDataType.Displacements, OutputDataType.Displacements, OutputDataType.Displacements, OutputDataType.CrackWidth, OutputDataType.Stress,
+		OutputDataType.PrincipalStress, OutputDataType.PrincipalStrain, OutputDataType.CrackWidth, OutputDataType.SpringStress, OutputDataType.PrincipalStress, OutputDataType.PrincipalStrain, OutputDataType.Reactions,
+		OutputDataType.InternalForces, OutputDataType.InterfaceDisplacement, OutputDataType.PrincipalPlasticStrain, OutputDataType.Reinforcement, OutputDataType.Reinforcement, OutputDataType.InterfaceStress};
 
-		private static readonly List<int> MathOperationFilterLSS = new List<int> { MathOperationType.Max.Id, MathOperationType.Max_For_Each_Load_Factor.Id, MathOperationType.Min.Id, MathOperationType.Min_For_Each_Load_Factor.Id };
+		private static readonly List<int> MathOperationFilterLSS = new List<int> { (int)MathOperation.Maximum, (int)MathOperation.Maximum, (int)MathOperation.Minimum, (int)MathOperation.Minimum };
 		/// <summary>
 		/// 2D and axisymmetric offer the same subjects; only 3D adds Solid.
 		/// </summary>
