@@ -85,12 +85,12 @@ namespace AtenaStudio.Preprocessor.Commands
 			}
 		}
 
-		public override void Undo(Undoing.CommandStamp stamp)
+		public override void Undo(CommandStamp stamp)
 		{
 			throw new System.NotImplementedException();
 		}
 
-		public override void Redo(Undoing.CommandStamp stamp)
+		public override void Redo(CommandStamp stamp)
 		{
 			throw new System.NotImplementedException();
 		}

@@ -1,3 +1,4 @@
+using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
@@ -68,6 +69,11 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         // Scripting
+        public string ToScript(object parameter)
+        {
+            return ScriptManager.CreateScript(this.GetType().Name, string.Empty);
+        }
+
         public bool TryParseScript(object[] args, out object result)
         {
             result = null;

@@ -1,7 +1,9 @@
+using AtenaStudio.Preprocessor.UserInterface;
+
 namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
-    /// Singleton command that uses only the base behaviour for a new viewports tab.
+    /// Singleton command that opens a new viewport tab and focuses it.
     /// </summary>
     public sealed class ViewportsTabNewCommand : BaseCommand
     {
@@ -20,6 +22,12 @@ namespace AtenaStudio.Preprocessor.Commands
         private ViewportsTabNewCommand()
             : base()
         {
+        }
+
+        protected override void DoExecute(object parameter)
+        {
+            var viewport = PreWindowManager.Instance.CreateModelViewVM();
+            PreWindowManager.Instance.FocusAnchorableWindow(viewport);
         }
     }
 }

@@ -1,7 +1,9 @@
+using AtenaStudio.Preprocessor.UserInterface;
+
 namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
-    /// Singleton command that uses only the base behaviour for toggling the viewports tab.
+    /// Singleton command that shows or hides the viewport tab whose Id is the parameter.
     /// </summary>
     public sealed class ViewportsTabToggleCommand : BaseCommand
     {
@@ -20,6 +22,12 @@ namespace AtenaStudio.Preprocessor.Commands
         private ViewportsTabToggleCommand()
             : base()
         {
+        }
+
+        protected override void DoExecute(object parameter)
+        {
+            if (parameter is int id)
+                PreWindowManager.Instance.SwitchModelViewVisibility(id);
         }
     }
 }

@@ -4,7 +4,8 @@ using AtenaStudio.Preprocessor.UserInterface;
 namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
-    /// Singleton view command for clearing viewport undo and redo; it uses only the base behaviour.
+    /// Singleton view command that clears the view undo and redo history (previous/next view) of
+    /// every viewport.
     /// </summary>
     public sealed class ViewportsUndoRedoClearCommand : ViewCommand
     {
@@ -23,6 +24,14 @@ namespace AtenaStudio.Preprocessor.Commands
         private ViewportsUndoRedoClearCommand()
             : base()
         {
+        }
+
+        protected override void DoExecute(object parameter)
+        {
+            foreach (var viewport in PreWindowManager.Instance.AllViewports)
+                viewport.PreScene.Camera.ClearUndoRedo();
+
+            Exit();
         }
     }
 }

@@ -492,6 +492,11 @@ namespace AtenaStudio.Preprocessor.Graphics
             return undoRedoStack.CanRedo();
         }
 
+        public void ClearUndoRedo()
+        {
+            undoRedoStack.Clear();
+        }
+
         public void SendUndo()
         {
             ModelViewUndoRedoRecord record = createUndoRedoRecord();

@@ -36,7 +36,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
-using static AtenaStudio.Preprocessor.Data.Results.GpUserResult;
+using AtenaStudio.Preprocessor.Data;
 using Vector3 = GShark.Geometry.Vector3;
 
 namespace AtenaStudio.Preprocessor.Graphics {

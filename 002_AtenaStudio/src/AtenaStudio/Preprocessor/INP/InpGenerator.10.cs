@@ -18,7 +18,7 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
-using MaterialType = AtenaStudio.Preprocessor.Data.ElementTypes.MaterialType;
+using MaterialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType;
 
 namespace AtenaStudio.Preprocessor.INP;
 

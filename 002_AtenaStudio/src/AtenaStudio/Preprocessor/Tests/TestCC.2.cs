@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using RennoVex;
 using ObjModel = AtenaStudio.ObjectModel;
-using PlugInObjModel = AtenaStudio.Preprocessor.ObjectModel;
+using PlugInObjModel = AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;

@@ -53,8 +53,8 @@ using Xceed.Wpf.Toolkit;
 using Menu = System.Windows.Controls.Menu;
 using MenuItem = System.Windows.Controls.MenuItem;
 using Timer = System.Windows.Forms.Timer;
-using Utils = AtenaStudio.Preprocessor.Tests.Utils;
-using Vector = CALMENO.GeometryLibrary.Basics.Vector;
+using Utils = AtenaStudio.Utils;
+using Vector = System.Windows.Vector;
 
 namespace AtenaStudio.Preprocessor.Tests
 {

@@ -28,7 +28,7 @@ using TextBox = System.Windows.Controls.TextBox;
 using ComboBox = System.Windows.Controls.ComboBox;
 using Button = System.Windows.Controls.Button;
 using UserControl = System.Windows.Controls.UserControl;
-using CheckBoxesControl = AtenaStudio.Preprocessor.UserInterface.Controls.CheckBoxesControl;
+using CheckBoxesControl = System.Windows.Controls.CheckBox;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.UserInterface;

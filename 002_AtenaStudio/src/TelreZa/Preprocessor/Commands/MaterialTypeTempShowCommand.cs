@@ -92,6 +92,16 @@ namespace AtenaStudio.Preprocessor.Commands
             }
         }
 
+        public override void Undo(CommandStamp stamp)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void Redo(CommandStamp stamp)
+        {
+            throw new NotImplementedException();
+        }
+
         public override void Escape()
         {
             Exit();
