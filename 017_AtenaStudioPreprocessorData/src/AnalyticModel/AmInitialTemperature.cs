@@ -4,12 +4,12 @@ using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.Sections;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Validations;
+using AtenaStudio.Preprocessor;
 using System;
 using System.Linq;
 using System.Text;
@@ -283,7 +283,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     }
                     // The generate command keyword depends on the analysis type: coupled thermal
                     // sequence analysis uses GENERATE_TEMP.
-                    if (PreProject.Instance.AnalysisType == AnalysisType.ThermalSequenceCoupled)
+                    if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
                     {
                         sb.AppendLine("GENERATE_TEMP ; ");
                     }

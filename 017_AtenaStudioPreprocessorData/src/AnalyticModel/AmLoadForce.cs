@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         //**** CONSTRUCTORS & CLEANUP
         //***********************************************************
         public AmLoadForce(ConditionSubject subjectType)
-            : base(subjectType, ConditionType.Force)
+            : base(subjectType, ConditionType.LoadForce)
         {
             // The opposite-arrow symbol is used when a component is negative.
             SymbolType = GraphicsSymbolType.LoadForce;
@@ -548,11 +548,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 string unitBase = FXUnit.Split('^')[0];
-                if (SubjectType == ConditionSubject.Line)
+                if (SubjectType == ConditionSubject.Curve)
                 {
                     return unitBase + "^2";
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     return unitBase + "^3";
                 }
@@ -568,11 +568,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 string unitBase = FYUnit.Split('^')[0];
-                if (SubjectType == ConditionSubject.Line)
+                if (SubjectType == ConditionSubject.Curve)
                 {
                     return unitBase + "^2";
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     return unitBase + "^3";
                 }
@@ -588,11 +588,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 string unitBase = FZUnit.Split('^')[0];
-                if (SubjectType == ConditionSubject.Line)
+                if (SubjectType == ConditionSubject.Curve)
                 {
                     return unitBase + "^2";
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     return unitBase + "^3";
                 }
@@ -630,7 +630,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     return "FORCE";
                 }
-                else if (SubjectType == ConditionSubject.Line)
+                else if (SubjectType == ConditionSubject.Curve)
                 {
                     return "LINEFORCE";
                 }
@@ -701,7 +701,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     " " + ConvertHelper.ReplacePowerOfBySpecialChar(FZUnit);
 
                 if (CoordinateSystem == BcCoordinateSystem.Global ||
-                    CoordinateSystem == BcCoordinateSystem.Structure ||
+                    CoordinateSystem == BcCoordinateSystem.Global ||
                     CoordinateSystem == BcCoordinateSystem.Local ||
                     CoordinateSystem == BcCoordinateSystem.Projection)
                 {
@@ -713,8 +713,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         (ActivateForceZ ? "Z=" + parameterZ : string.Empty)).Trim().
                         TrimEnd(',');
                 }
-                else if (CoordinateSystem == BcCoordinateSystem.Vector ||
-                    CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                else if (CoordinateSystem == BcCoordinateSystem.GlobalLinear ||
+                    CoordinateSystem == BcCoordinateSystem.LocalLinear)
                 {
                     // Vector systems list only the active axes, because their values vary over the
                     // geometry.
@@ -758,12 +758,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 this.SetDefaultValues(
                     AmConditionConstants.DefaultValuesLoadForcePoint);
             }
-            else if (SubjectType == ConditionSubject.Line)
+            else if (SubjectType == ConditionSubject.Curve)
             {
                 this.SetDefaultValues(
                     AmConditionConstants.DefaultValuesLoadForceCurve);
             }
-            else if (SubjectType == ConditionSubject.Face)
+            else if (SubjectType == ConditionSubject.Surface)
             {
                 this.SetDefaultValues(
                     AmConditionConstants.DefaultValuesLoadForceSurface);
@@ -815,7 +815,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             UnitsConverter.ConvertToInp("FORCE", ForceZ));
                     }
                 }
-                else if (SubjectType == ConditionSubject.Line)
+                else if (SubjectType == ConditionSubject.Curve)
                 {
                     // A line load is attached to the first element type found, searching first the
                     // solids of the parent surfaces, then the parent surfaces, and then the curve
@@ -849,7 +849,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         }
                     }
                 }
-                else if (SubjectType == ConditionSubject.Face)
+                else if (SubjectType == ConditionSubject.Surface)
                 {
                     // Face loads are written only for surface geometry. Any other assigned object
                     // type produces no output.
@@ -901,8 +901,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // Vector coordinate systems need a separate command per axis, because each axis
             // carries its own linear field with a constant and coefficients. VALUE X 1.0 then
             // selects the direction with a unit factor.
-            if (CoordinateSystem == BcCoordinateSystem.VectorProjection ||
-                CoordinateSystem == BcCoordinateSystem.Vector)
+            if (CoordinateSystem == BcCoordinateSystem.LocalLinear ||
+                CoordinateSystem == BcCoordinateSystem.GlobalLinear)
             {
                 // The factor is the conversion of 1 per CoordinateUnits into the base system. It
                 // rescales the coefficients, which are per unit length of coordinate, to solver
@@ -913,7 +913,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 // Vector-based loads are written for line and face subjects only. Any subject
                 // other than Line is treated as a surface force.
-                string dependencyValue = (SubjectType == ConditionSubject.Line) ?
+                string dependencyValue = (SubjectType == ConditionSubject.Curve) ?
                     "LINEFORCE" : "SURFACEFORCE";
                 if (ActivateForceX)
                 {
@@ -950,7 +950,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     // The reference vector is written only for VectorProjection in full 3D.
                     if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
-                        CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                        CoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
                             , VectorV1.X, VectorV1.Y, VectorV1.Z);
@@ -986,7 +986,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                      topologicObjectType, edgeNoDuplicates);
 
                     if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
-                        CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                        CoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
                             , VectorV1.X, VectorV1.Y, VectorV1.Z);
@@ -1022,7 +1022,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                      topologicObjectType, edgeNoDuplicates);
 
                     if (PreProject.Instance.SpaceType == SpaceType.Atena3D &&
-                        CoordinateSystem == BcCoordinateSystem.VectorProjection)
+                        CoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         builder.FormatInvariantAppendLine("REF_V1_VECTOR {0} {1} {2}"
                             , VectorV1.X, VectorV1.Y, VectorV1.Z);

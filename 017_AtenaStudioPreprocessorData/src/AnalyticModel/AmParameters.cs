@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public AmParameters() : base(true) { }
         /// <summary>
         /// Copy constructor used by CreateClone. Each field is copied through its public getter, so
-        /// UseLineSearch is copied as false in a TEMPER project even if the stored flag is true.
+        /// UseLineSearch is copied as false in a Transport project even if the stored flag is true.
         /// </summary>
         public AmParameters(AmParameters parameters, CloneTypes cloneType) :
             base(parameters, cloneType)
@@ -287,15 +287,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     // These two setters run before the subtype field changes. Anything listening
                     // for their change notices will still see the old subtype.
-                    if (value == SolutionMethodSubtype.ModifiedNr)
+                    if (value == SolutionMethodSubtype.ModifiedNR)
                     {
-                        UpdateStrategy = UpdateStrategy.ElasticPredictor;
-                        PredictorType = PredictorType.ElasticPredictor;
+                        UpdateStrategy = UpdateStrategy.EachStep;
+                        PredictorType = PredictorType.Elastic;
                     }
-                    else if (value == SolutionMethodSubtype.FullNr)
+                    else if (value == SolutionMethodSubtype.FullNR)
                     {
-                        UpdateStrategy = UpdateStrategy.TangentPredictor;
-                        PredictorType = PredictorType.TangentPredictor;
+                        UpdateStrategy = UpdateStrategy.EachIteration;
+                        PredictorType = PredictorType.Tangential;
                     }
                     SetProperty(ref _solutionMethodSubtype, value);
                 }
@@ -516,12 +516,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         #region LineSearch
 
         /// <summary>
-        /// Heat-and-moisture (TEMPER) analysis has no line search. The getter reports false there,
+        /// Heat-and-moisture (Transport) analysis has no line search. The getter reports false there,
         /// but the stored flag is kept in case the analysis type changes.
         /// </summary>
         public bool UseLineSearch
         {
-            get => PreProject.Instance.AnalysisType == AnalysisType.TEMPER ? false : _useLineSearch;
+            get => PreProject.Instance.AnalysisType == AnalysisType.Transport ? false : _useLineSearch;
             set => SetProperty(ref _useLineSearch, value);
         }
 
@@ -629,7 +629,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         #region Methods
         /// <summary>
         /// Display labels for the property grid. They depend on the current analysis type, so the
-        /// criteria labels change meaning between TEMPER and the other types.
+        /// criteria labels change meaning between Transport and the other types.
         /// </summary>
         protected override void SetLabels()
         {
@@ -672,7 +672,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 
             _propertyLabels["UseCustomBreakCriteria"] = Localization.Analysis.UseCustomBreakCriteria;
-            if (PreProject.Instance.AnalysisType == AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
             {
                 _propertyLabels["ConvergenceMainCriteria_1"] = Localization.Analysis.TemperatureError;
                 _propertyLabels["ConvergenceMainCriteria_2"] = Localization.Analysis.TemperatureErrorAbsolute;
@@ -717,18 +717,18 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         }
 
         /// <summary>
-        /// Validation rules build up in layers: the common set first, then a BUCKLING-only set,
-        /// then a set for every type except TEMPER.
+        /// Validation rules build up in layers: the common set first, then a Static-only set,
+        /// then a set for every type except Transport.
         /// </summary>
         protected override void SetRules()
         {
             base.SetRules();
             _rules.Append(AmParametersConstants.Rules);
-            if (PreProject.Instance.AnalysisType == AnalysisType.BUCKLING)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Static)
             {
                 _rules.Append(AmParametersConstants.RulesS);
             }
-            if (PreProject.Instance.AnalysisType != AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType != AnalysisType.Transport)
             {
                 _rules.Append(AmParametersConstants.RulesCDS);
             }
@@ -755,7 +755,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             this.SetDefaultValues(AmParametersConstants.DefaultValues);
 
-            if (PreProject.Instance.AnalysisType == AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
             {
                 this.SetDefaultValues(AmParametersConstants.DefaultMainCriteriaT);
                 this.SetDefaultValues(AmParametersConstants.DefaultBreakCriteriaT);
@@ -769,7 +769,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
         /// <summary>
         /// Writes one element holding the flag attributes and the child groups General, ArcLength,
-        /// LineSearch (skipped for TEMPER), ConditionalBreakCriteria and Others. Doubles go through
+        /// LineSearch (skipped for Transport), ConditionalBreakCriteria and Others. Doubles go through
         /// ToInvariantString so that files load the same way under any culture.
         /// </summary>
         public override void Serialize(XmlWriter writer)
@@ -779,9 +779,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             base.Serialize(writer);
 
 
-            // UseLineSearch is left out for TEMPER because the getter would always write false
+            // UseLineSearch is left out for Transport because the getter would always write false
             // there.
-            if (PreProject.Instance.AnalysisType != AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType != AnalysisType.Transport)
                 writer.WriteAttributeString("UseLineSearch", UseLineSearch.ToString());
             writer.WriteAttributeString("UseCustomBreakCriteria", UseCustomBreakCriteria.ToString());
             writer.WriteAttributeString("UseIterationWithLowestError", UseIterationWithLowestError.ToString());
@@ -825,7 +825,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             writer.WriteEndElement();
 
-            if (PreProject.Instance.AnalysisType != AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType != AnalysisType.Transport)
             {
                 writer.WriteStartElement("LineSearch");
                 writer.WriteAttributeString("LineSearchIteration", LineSearchIteration.ToString());
@@ -1007,8 +1007,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     p.StepLengthOnceMultiplier = d;
             }
 
-            // LineSearch is read only outside TEMPER, which matches the way Serialize writes it.
-            if (PreProject.Instance.AnalysisType != AnalysisType.TEMPER)
+            // LineSearch is read only outside Transport, which matches the way Serialize writes it.
+            if (PreProject.Instance.AnalysisType != AnalysisType.Transport)
             {
                 element1 = element.Element("LineSearch");
                 if (element1 != null)
@@ -1121,7 +1121,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public string InpStringbeforeStep()
         {
             var str = new StringBuilder();
-            if (BaseStepLength == ArcLengthBaseStepLength.resetAlwaysLoad)
+            if (BaseStepLength == ArcLengthBaseStepLength.First)
             {
                 str.AppendLine("SET ARC-LENGTH ARC_LENGTH_RESET_STEP_LENGTH");
             }           
@@ -1147,7 +1147,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 str.AppendLine("SET ARC-LENGTH");
 
-                if (ArcLengthType == ArcLengthType.Normal)
+                if (ArcLengthType == ArcLengthType.NormalUpdate)
                 {
                     str.AppendLine("SET ARC-LENGTH NORMAL_UPDATE");
                 }
@@ -1155,11 +1155,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     str.AppendLine("SET ARC-LENGTH CRISFIELD");
                 }
-                else if (ArcLengthType == ArcLengthType.Consistently)
+                else if (ArcLengthType == ArcLengthType.ConsistentlyLinearised)
                 {
                     str.AppendLine("SET ARC-LENGTH CONSISTENTLY_LINEARISED");
                 }
-                else if (ArcLengthType == ArcLengthType.Orthogonal)
+                else if (ArcLengthType == ArcLengthType.ExplicitOrthogonal)
                 {
                     str.AppendLine("SET ARC-LENGTH EXPLICIT_ORTHOGONAL");
                 }
@@ -1173,13 +1173,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_CONSTANT");
                 }
-                else if (ArcLengthOptimization == ArcLengthOptimization.VariableConservative1)
+                else if (ArcLengthOptimization == ArcLengthOptimization.VariableConservativeHalf)
                 {
                     // The 1/2 and 1/4 in these keywords are literal parts of the solver command,
                     // not divisions.
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_VARIABLE_CONSERVATIVE_1/2");
                 }
-                else if (ArcLengthOptimization == ArcLengthOptimization.VariableConservative2)
+                else if (ArcLengthOptimization == ArcLengthOptimization.VariableConservativeQuarter)
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_VARIABLE_CONSERVATIVE_1/4");
                 }
@@ -1196,15 +1196,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // point, for example 1.000000E-003.
                 str.FormatInvariantAppendLine("SET ARC-LENGTH LOAD_DISPLACEMENT_RATIO {0:E}", LoadDisplacementRatio);
 
-                if (LoadingDisplacement == ArcLengthLoadingDisplacement.Constant)
+                if (LoadingDisplacement == ArcLengthLoadingDisplacement.RatioConstant)
                 {
                     str.AppendLine("SET ARC-LENGTH LOADING_DISPLACEMENT_RATIO_CONSTANT");
                 }
-                else if (LoadingDisplacement == ArcLengthLoadingDisplacement.Scale)
+                else if (LoadingDisplacement == ArcLengthLoadingDisplacement.ScaleConstant)
                 {
                     str.AppendLine("SET ARC-LENGTH LOADING_DISPLACEMENT_SCALE_CONSTANT");
                 }
-                else if (LoadingDisplacement == ArcLengthLoadingDisplacement.ExternalLoadIncrement)
+                else if (LoadingDisplacement == ArcLengthLoadingDisplacement.BerganConstant)
                 {
                     str.AppendLine("SET ARC-LENGTH LOADING_DISPLACEMENT_BERGAN_CONSTANT");
                 }
@@ -1217,19 +1217,19 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 str.FormatInvariantAppendLine("SET ARC-LENGTH REFERENCE_NUMBER_OF_ITERATIONS {0}", ReferenceNumberOfIterations);
  
                 // resetAlwaysLoad appears here and is also written by InpStringbeforeStep.
-                if (BaseStepLength == ArcLengthBaseStepLength.previousStepNotReset)
+                if (BaseStepLength == ArcLengthBaseStepLength.Previous)
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_PREVIOUS_STEP_LENGTH");
                 }
-                else if (BaseStepLength == ArcLengthBaseStepLength.resetNoLoadOnly)
+                else if (BaseStepLength == ArcLengthBaseStepLength.Current)
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_RESET_STEP_LENGTH_ONCE");
                 }
-                else if (BaseStepLength == ArcLengthBaseStepLength.resetAlwaysLoad)
+                else if (BaseStepLength == ArcLengthBaseStepLength.First)
                 {
                     str.AppendLine("SET ARC-LENGTH ARC_LENGTH_RESET_STEP_LENGTH");
                 }
-                else if (BaseStepLength == ArcLengthBaseStepLength.basesSpecific)
+                else if (BaseStepLength == ArcLengthBaseStepLength.Specify)
                 {
                     str.FormatInvariantAppendLine("SET ARC-LENGTH STEP_LENGTH {0:E}", StepLength);
                 }
@@ -1251,7 +1251,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // Criteria 1 to 4 map to different solver quantities depending on the analysis type.
             // Any change to the label order in SetLabels has to follow this mapping.
-            if (PreProject.Instance.AnalysisType == AnalysisType.TEMPER)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
             {
                 str.FormatInvariantAppendLine("SET relative TEMPERATURE Error {0:E}", ConvergenceMainCriteria_1);
                 str.FormatInvariantAppendLine("SET relative HUMIDITY Error {0:E}", ConvergenceMainCriteria_2);
@@ -1310,7 +1310,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // Only FullNr gets the tangent predictor. Every other subtype is written as Modified
             // NR, whatever UpdateStrategy or PredictorType hold.
-            if (SolutionMethodSubtype == SolutionMethodSubtype.FullNr)
+            if (SolutionMethodSubtype == SolutionMethodSubtype.FullNR)
             {
                 str.AppendLine("SET Tangent_Predictor");
                 str.AppendLine("SET Full_NR");
@@ -1326,7 +1326,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 str.AppendLine();
                 str.AppendLine("SET Line-Search");
-                if (LineSearchIteration == LineSearchIterationsUsage.UseIterations)
+                if (LineSearchIteration == LineSearchIterationsUsage.WithIterations)
                 {
                     str.AppendLine("SET Line_Search_With_Iterations");
                     str.FormatInvariantAppendLine("SET Line_Search_Iteration_Limit {0}", LineSearchIterationLimit);
@@ -1347,19 +1347,19 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             str.FormatInvariantAppendLine("SET SOLVER {0}", LinearSolver.ToString());
 
-            if (LinearSolver == LinearSolverType.Pardiso)
+            if (LinearSolver == LinearSolverType.PARDISO)
             {
                 str.FormatInvariantAppendLine("SET PARDISO_REQUIRED_ACCURACY {0:E}", PardisoRequiredAccuracy);
             }
 
             // EXTEND_ACCURACY_FACTOR is written for every solver except Direct, including Pardiso.
-            if (LinearSolver != LinearSolverType.Direct)
+            if (LinearSolver != LinearSolverType.LU)
             {
                 str.FormatInvariantAppendLine("SET EXTEND_ACCURACY_FACTOR {0:E}", ExtendAccuracyFactor);
             }
 
-            if (LinearSolver == LinearSolverType.SsorCg || LinearSolver == LinearSolverType.SsorOrtho
-                || LinearSolver == LinearSolverType.SsorBicg || LinearSolver == LinearSolverType.SsorGmres)
+            if (LinearSolver == LinearSolverType.DCG || LinearSolver == LinearSolverType.ICCG
+                || LinearSolver == LinearSolverType.DCGN || LinearSolver == LinearSolverType.LUCN)
             {
                 str.FormatInvariantAppendLine("SET SLAP_ITERATION LIMIT {0:E}", SolverIterationLimit);
             }

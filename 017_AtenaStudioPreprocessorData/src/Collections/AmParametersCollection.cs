@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     public sealed class AmParametersCollection : PreprocessorCollection<AnalyticModel.AmParameters>
     {
         public AmParametersCollection()
-            : base(CollectionDataTypes.SolutionParametersCollection)
+            : base(CollectionDataTypes.AmParameters)
         {
         }
 
@@ -24,7 +24,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         {
             // Cleared first so repeated calls never register the same item type twice.
             this.SerializableItemTypes.Clear();
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.SolutionParametersEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.AmParameters));
         }
     }
 }
