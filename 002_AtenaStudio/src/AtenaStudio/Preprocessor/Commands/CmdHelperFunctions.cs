@@ -458,7 +458,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         localizedMessage = Localization.Commands.NoGeometryCollapsed;
                     }
                     else throw new NotImplementedException();
-                    messageType = MessageType.Info;
+                    messageType = MessageType.Information;
                     sendMessage(messageType, localizedMessage);
                 }
                 else
@@ -1204,7 +1204,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         localizedMessage = Localization.Commands.NoGeometryScaled;
                     }
                     else throw new NotImplementedException();
-                    messageType = MessageType.Info;
+                    messageType = MessageType.Information;
                     sendMessage(messageType, localizedMessage);
                 }
                 else

@@ -183,11 +183,11 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 // The inner exception message is shown when present, as it usually carries the
                 // actual cause.
-                MessageBoxStd.Show(MessageType.Critical, "Xml load exception", $"Error: {(xmlException.InnerException ?? xmlException).Message}", MessageBoxButton.OK);
+                MessageBoxStd.Show(MessageType.FatalError, "Xml load exception", $"Error: {(xmlException.InnerException ?? xmlException).Message}", MessageBoxButton.OK);
             }
             catch (Exception exp)
             {
-                MessageBoxStd.Show(MessageType.Critical, "Load exception", $"Error: {(exp.InnerException ?? exp).Message}", MessageBoxButton.OK);
+                MessageBoxStd.Show(MessageType.FatalError, "Load exception", $"Error: {(exp.InnerException ?? exp).Message}", MessageBoxButton.OK);
             }
         }
     }

@@ -65,7 +65,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         private void validateGeometry()
         {
-            Log log = LoggingCenter.Instance.CreateLog(LogType.DataValidation);
+            Log log = LoggingCenter.Instance.CreateLog(LogType.GeometryControl);
             // The validator reports through ActiveState.Log, so the log must be set before the
             // check starts and is cleared once the event is closed.
             ActiveState.Log = log;

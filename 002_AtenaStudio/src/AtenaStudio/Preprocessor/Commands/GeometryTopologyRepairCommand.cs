@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         private void repairGeometry()
         {
-            Log log = LoggingCenter.Instance.CreateLog(LogType.DataRepair);
+            Log log = LoggingCenter.Instance.CreateLog(LogType.GeometryRepair);
             // The log is made active before any message is written so that everything during the
             // run lands in this one log.
             ActiveState.Log = log;

@@ -196,52 +196,52 @@ namespace AtenaStudio.Preprocessor.Commands
 			{
 				case "ATENA 2D":
 					Properties.Settings.Default.LastAtena2dDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.Atena, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.Atena3dImport, logHeader);
 					break;
 
 				case "ATENA 3D":
 					Properties.Settings.Default.LastAtena3dDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.Atena, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.Atena3dImport, logHeader);
 					break;
 
 				case "IFC":
 					Properties.Settings.Default.LastIfcDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.Ifc, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.IfcImport, logHeader);
 					break;
 
 				case "IGES":
 					Properties.Settings.Default.LastIgesDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.Iges, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.IgesImport, logHeader);
 					break;
 
 				case "DXF":
 					Properties.Settings.Default.LastDxfDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.Dxf, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.DxfImport, logHeader);
 					break;
 
 				case "GIDproject":
 					Properties.Settings.Default.LastGidDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.GidProject, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.GIDprojectImport, logHeader);
 					break;
 
 				case "GIDmaterials":
 					Properties.Settings.Default.LastGidDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.GidMaterials, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.GIDmaterialsImport, logHeader);
 					break;
 
 				case "GIDproblemData":
 					Properties.Settings.Default.LastGidDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.GidProblemData, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.GIDproblemDataImport, logHeader);
 					break;
 
 				case "GIDgeometry":
 					Properties.Settings.Default.LastGidDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.GidGeometry, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.GIDgeometryImport, logHeader);
 					break;
 
 				case "GIDcondition":
 					Properties.Settings.Default.LastGidDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.GidCondition, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.GIDconditionImport, logHeader);
 					break;
 
 				case "GIDfile":
@@ -250,15 +250,15 @@ namespace AtenaStudio.Preprocessor.Commands
 					string extension = Path.GetExtension(fileName);
 					if (extension == ".mat")
 					{
-						log = LoggingCenter.Instance.CreateLog(LogType.GidMaterials, logHeader);
+						log = LoggingCenter.Instance.CreateLog(LogType.GIDmaterialsImport, logHeader);
 					}
 					else if (extension == ".geo")
 					{
-						log = LoggingCenter.Instance.CreateLog(LogType.GidGeometry, logHeader);
+						log = LoggingCenter.Instance.CreateLog(LogType.GIDgeometryImport, logHeader);
 					}
 					else if (extension == ".prb")
 					{
-						log = LoggingCenter.Instance.CreateLog(LogType.GidProblemData, logHeader);
+						log = LoggingCenter.Instance.CreateLog(LogType.GIDproblemDataImport, logHeader);
 					}
 					else
 					{
@@ -268,7 +268,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 				case "GCode":
 					Properties.Settings.Default.LastTrajectoryDirectory = Path.GetDirectoryName(fileName);
-					log = LoggingCenter.Instance.CreateLog(LogType.GCode, logHeader);
+					log = LoggingCenter.Instance.CreateLog(LogType.GCodeImport, logHeader);
 					break;
 
 				default:
@@ -651,8 +651,8 @@ namespace AtenaStudio.Preprocessor.Commands
 			{
 				// canceled import
 				string msg = "Import was canceled.";
-				MessageCenter.Instance.EndEventMessage(msg, null, false, 1, null, MessageType.Cancel);
-				log.EndEvent(msg, null, 1, MessageType.Cancel);
+				MessageCenter.Instance.EndEventMessage(msg, null, false, 1, null, MessageType.Warning);
+				log.EndEvent(msg, null, 1, MessageType.Warning);
 			}
 
 			// Reset here so the cancel flag cannot carry over into the next import or

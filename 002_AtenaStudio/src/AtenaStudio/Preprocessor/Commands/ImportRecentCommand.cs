@@ -107,7 +107,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 				else
 				{
-					MessageBoxStd.Show(MessageType.Critical, "Import loading error", "Import path does not exist.", MessageBoxButton.OK);
+					MessageBoxStd.Show(MessageType.FatalError, "Import loading error", "Import path does not exist.", MessageBoxButton.OK);
 					// A stale entry is dropped from the list after the error, so it is not offered
 					// again.
 					DataCenter.Instance.RecentImports.Remove(recentImport.FullPath);

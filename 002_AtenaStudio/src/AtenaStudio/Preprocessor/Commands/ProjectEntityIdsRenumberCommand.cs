@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // Confirmation dialog
             if (!silentMode &&
-                MessageBoxStd.ShowBox(MessageType.AlignEntityRenumber, "Align entity IDs ",
+                MessageBoxStd.ShowBox(MessageType.Question, "Align entity IDs ",
                 "All data entity IDs will be rewritten to increase continously starting by ID = 1." + '\n' +
                 "Undo/redo history will be lost.\n\n" +
                 " Do you want to confirm this operation?",

@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             Boolean openingOrImporting = import;
             String projectFileNameToOpenOrImport = projectFile;
-            Log operationLog = LoggingCenter.Instance.CreateLog(LogType.NONE, string.Format("Project {0} log\nFile: {1} ", openingOrImporting ? "importing" : "opening", projectFileNameToOpenOrImport));
+            Log operationLog = LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing, string.Format("Project {0} log\nFile: {1} ", openingOrImporting ? "importing" : "opening", projectFileNameToOpenOrImport));
             ActiveState.Log = operationLog;
 
             String startEventMessage = String.Format("Project \"{0}\" {1} started...", projectFileNameToOpenOrImport, openingOrImporting ? "importing" : "opening");

@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         protected override void DoExecute(object parameter)
         {
-            var result = MessageBoxStd.Show(MessageType.Confirm, "Undo/Redo Cleanup",
+            var result = MessageBoxStd.Show(MessageType.Question, "Undo/Redo Cleanup",
                             "Are you sure you want to permanently delete all Undo/Redo records?",
                             MessageBoxButton.YesNo, MessageBoxDefaultButton.Button2);
 

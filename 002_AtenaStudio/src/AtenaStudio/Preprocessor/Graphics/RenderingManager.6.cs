@@ -605,7 +605,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             System.Drawing.SizeF messageSize = this.Settings.Font.Measure(messageText);
 
 
-            if (messageType == MessageType.Info)
+            if (messageType == MessageType.Information)
             {
                 GL.Color4(Color4.White);
             }
@@ -627,7 +627,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             GL.Vertex3(-borderSize, -messageSize.Height - borderSize, 0);
             GL.End();
 
-            if (messageType == MessageType.Info)
+            if (messageType == MessageType.Information)
             {
                 GL.Color4(Color4.Black);
             }

@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.INP
 			// called back.
 			if (DataCenter.CheckDemoModeLimits(0))
 			{
-				var log = LoggingCenter.Instance.CreateLog(LogType.Export, null);
+				var log = LoggingCenter.Instance.CreateLog(LogType.InpExport, null);
 				ActiveState.Log = log;
 				MessageCenter.Instance.StartEventMessage(StartText, null);
 				log.StartEvent(StartText, $"Creating INP file for {meshMode}");
@@ -322,7 +322,7 @@ namespace AtenaStudio.Preprocessor.INP
 						// during the run. Only a non-Done result points the user to the log.
 						string ReadErrorsString = log.GetResultMessage("INP file creation");
 						log.Record(log.ResultMessageType, ReadErrorsString);
-						if (log.ResultMessageType == MessageType.Done)
+						if (log.ResultMessageType == MessageType.Success)
 						{
 							MessageCenter.Instance.NewMessage(log.ResultMessageType, ReadErrorsString, null);
 						}
@@ -425,7 +425,7 @@ namespace AtenaStudio.Preprocessor.INP
 
 				Task = task;
 
-				var log = LoggingCenter.Instance.CreateLog(LogType.Export, $"INP file writing\nFile: {task.InpFilePath}");
+				var log = LoggingCenter.Instance.CreateLog(LogType.InpExport, $"INP file writing\nFile: {task.InpFilePath}");
 				ActiveState.Log = log;
 				MessageCenter.Instance.StartEventMessage(StartText, null);
 				log.StartEvent(StartText, null);
@@ -475,11 +475,11 @@ namespace AtenaStudio.Preprocessor.INP
 						{
 							string ReadErrorsString = log.GetResultMessage("INP file writting");
 							log.Record(log.ResultMessageType, ReadErrorsString);
-							if (log.ResultMessageType != MessageType.Done && !ActiveState.BatchImporting)
+							if (log.ResultMessageType != MessageType.Success && !ActiveState.BatchImporting)
 							{
 								MessageCenter.Instance.NewMessage(log.ResultMessageType, ReadErrorsString + " See log for more information.", null, true, log);
 							}
-							if (log.ResultMessageType == MessageType.Done)
+							if (log.ResultMessageType == MessageType.Success)
 							{
 								MessageCenter.Instance.NewMessage(log.ResultMessageType, ReadErrorsString, null);
 							}

@@ -201,7 +201,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // attached. Both are reset afterwards so that later edits in the editor run in normal
             // mode without this log.
             ActiveState.Deserializing = true;
-            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Formatting, null);
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing, null);
             DataCenter.Instance.Deserialize(doc.Element("Data"), null);
             ActiveState.Log = null;
             ActiveState.Deserializing = false;

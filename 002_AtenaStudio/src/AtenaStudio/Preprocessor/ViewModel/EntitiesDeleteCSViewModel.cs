@@ -1354,7 +1354,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // without any list.
             if (Group.EntitiesCount == 0 && EntitiesDeleteHelper_New.UndeletableSelectedEntities.Count == 0)
             {
-                MessageBoxStd.Show(MessageType.Info, "No entity to delete", "There is no selected entity going to be deleted.", MessageBoxButton.OK);
+                MessageBoxStd.Show(MessageType.Information, "No entity to delete", "There is no selected entity going to be deleted.", MessageBoxButton.OK);
                 return MessageBoxResult.Cancel;
             }
             string title = "Deleting entities";
@@ -1530,7 +1530,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             }
             else
             {
-                MessageBoxStd.Show(MessageType.Info, title, message, MessageBoxButton.OK);
+                MessageBoxStd.Show(MessageType.Information, title, message, MessageBoxButton.OK);
                 return MessageBoxResult.Cancel;
             }
         }

@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         // Set all user settings (as viewport settings too)
         private void setAsDefaultExecute(object param)
         {
-            var result = MessageBoxStd.Show(MessageType.Confirmation, "Loss of user preferences changes", "User preferences values will be replaced by project settings values.\nDo you want it?", MessageBoxButton.OKCancel);
+            var result = MessageBoxStd.Show(MessageType.Question, "Loss of user preferences changes", "User preferences values will be replaced by project settings values.\nDo you want it?", MessageBoxButton.OKCancel);
             if (result == MessageBoxResult.OK)
             {
                 // The project settings are applied first, so the user preferences are copied from
@@ -260,7 +260,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         // Reset all project settings (as viewport settings too)
         private void loadFromUserPreferencesExecute(object param)
         {
-            var result = MessageBoxStd.Show(MessageType.Confirmation, 
+            var result = MessageBoxStd.Show(MessageType.Question, 
                 "Loss of project settings changes", "Project settings values will be replaced by user preferences values.\nDo you want it?", MessageBoxButton.OKCancel);
             
             if (result == MessageBoxResult.OK)
@@ -292,7 +292,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             group.ToStringAppend(sb, 100);
             sb.AppendLine("\nDo you really want to delete these entities to convert a project?");
             // Button3 is given as the default button for this OK/Cancel box.
-            var msgResult = MessageBoxStd.ShowBox(MessageType.Confirmation, title, sb.ToString(), MessageBoxButton.OKCancel, MessageBoxDefaultButton.Button3, null);
+            var msgResult = MessageBoxStd.ShowBox(MessageType.Question, title, sb.ToString(), MessageBoxButton.OKCancel, MessageBoxDefaultButton.Button3, null);
 
             return msgResult == MessageBoxResult.OK;
         }

@@ -197,7 +197,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 else
                 {
                     MessageBoxStd.Show(
-                        MessageType.Informative,
+                        MessageType.Information,
                         "Cannot move layer",
                         "Cannot move layer to its self or to child layers.",
                         MessageBoxButton.OK

@@ -147,7 +147,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 CcVector3d diff = StartPoint.Location - EndPoint.Location;
                 string message = string.Format("Diff vector = ({0:" + ProjectSettings.Instance.ViewCoordinatesFormat + "}, {1:" + ProjectSettings.Instance.ViewCoordinatesFormat + "}, {2:" + ProjectSettings.Instance.ViewCoordinatesFormat + "})", diff.X, diff.Y, diff.Z);
                 message += $"\n\nLength = {(StartPoint.Location - EndPoint.Location).Length.ToInvariantString(ProjectSettings.Instance.ViewCoordinatesFormat)} ";
-                ActiveState.CursorMessage = new Tuple<MessageType, string>(MessageType.Details, message);
+                ActiveState.CursorMessage = new Tuple<MessageType, string>(MessageType.Information, message);
             }
             // Runs in both phases: while picking the start only its marker is drawn, and
             // afterwards the segment from start to end is drawn.
