@@ -514,7 +514,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = true;
             ActiveState.SelectPredicate = null;
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.InteractiveCommand;
+            Scene.ControlMode = SceneControlMode.Place;
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
             // Only one point may be selected as the near point. Curve selection below lifts the
@@ -537,7 +537,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = false;
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Curves);
-            Scene.ControlMode = SceneControlMode.FramingSelectionBegin;
+            Scene.ControlMode = SceneControlMode.SelectPre;
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
             // The predicate restricts scene picking to curves that can be subdivided.

@@ -431,7 +431,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // scene
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
-            Scene.ControlMode = SceneControlMode.Selection;
+            Scene.ControlMode = SceneControlMode.SelectPre;
 
             // owning
             ActiveState.TemplatedObject = _elType;

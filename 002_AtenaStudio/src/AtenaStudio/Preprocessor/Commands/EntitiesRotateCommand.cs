@@ -1069,7 +1069,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = false;
             SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
             this.SelectAccordingToSavedSelectionType();
-            startLocatingOrSelecting(SceneControlMode.Selection, false);
+            startLocatingOrSelecting(SceneControlMode.SelectPre, false);
             this.RaiseGeometrySelectingWasStarted();
         }
         public void StartLocatingFirstPoint()
@@ -1082,7 +1082,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 this.SaveSelectionType();
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            startLocatingOrSelecting(SceneControlMode.PointPlaceCreationAndSelection, true);
+            startLocatingOrSelecting(SceneControlMode.Place, true);
             FirstPointLocatingWasStarted?.Invoke(this, null);
         }
         public void StartLocatingSecondPoint()
@@ -1095,7 +1095,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 this.SaveSelectionType();
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            startLocatingOrSelecting(SceneControlMode.PointPlaceCreationAndSelection, true);
+            startLocatingOrSelecting(SceneControlMode.Place, true);
             SecondPointLocatingWasStarted?.Invoke(this, null);
         }
         public void StartLocatingThirdPoint()
@@ -1111,7 +1111,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DataCenter.Instance.SaveSelectedOnlyTheHighestGeometry();
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            startLocatingOrSelecting(SceneControlMode.PointPlaceCreationAndSelection, true);
+            startLocatingOrSelecting(SceneControlMode.Place, true);
             ThirdPointLocatingWasStarted?.Invoke(this, null);
         }
         #endregion

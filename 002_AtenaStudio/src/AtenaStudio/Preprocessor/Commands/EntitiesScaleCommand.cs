@@ -476,7 +476,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectGeometryPrompt);
 
             Graphics.SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
-            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.ModifyGeometryWithControl;
+            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
             this.SelectAccordingToSavedSelectionType();
             RaiseUnfocusAll();
             RaiseForceToRedraw();
@@ -500,7 +500,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             Graphics.SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             Graphics.SelectionManager.Instance.SelectOnly(Graphics.SelectionEntityType.Points, true);
-            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.RotateOn3dAxis;
+            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Rotate;
             RaiseUnfocusAll();
             RaiseForceToRedraw();
             ScaleCenterLocatingWasStarted?.Invoke(this, null);

@@ -1186,7 +1186,7 @@ namespace AtenaStudio.Preprocessor.Commands
             
             ShowPrompt(_selectGeometryPrompt);
             SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
-            Scene.ControlMode = SceneControlMode.Select;
+            Scene.ControlMode = SceneControlMode.SelectPre;
 
             this.SelectAccordingToSavedSelectionType();
             RaiseUnfocusAll();
@@ -1214,7 +1214,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.Move;
+            Scene.ControlMode = SceneControlMode.Drag;
 
             if (_method != EntitiesTranslateMethods.StartAndEndPoint)
             {
@@ -1248,7 +1248,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.Move;
+            Scene.ControlMode = SceneControlMode.Drag;
 
             DataCenter.Instance.SaveSelectedOnlyTheHighestGeometry();
 

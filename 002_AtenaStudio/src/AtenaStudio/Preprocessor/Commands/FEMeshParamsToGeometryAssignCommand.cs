@@ -249,7 +249,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // The user cannot switch entity kind during picking, which keeps the selection to
             // TargetGmType.
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
-            Scene.ControlMode = SceneControlMode.UserInteraction;
+            Scene.ControlMode = SceneControlMode.Place;
             ActiveState.FEMeshParams = feMeshParams;
             _isAssigning = true;
             // The returned display text is not used here.

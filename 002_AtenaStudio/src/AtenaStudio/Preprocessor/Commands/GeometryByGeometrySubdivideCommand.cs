@@ -135,7 +135,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Clearing the predicate removes any filter that a previous command left, so only the
             // entity-type limits from UpdateSelectionMode apply.
             AtenaStudio.Preprocessor.Settings.ActiveState.SelectPredicate = null;
-            Scene.ControlMode = SceneControlMode.Edit;
+            Scene.ControlMode = SceneControlMode.Place;
             // The selection mode must be set before updatePrompt and the redraw, so the prompt
             // matches what can be picked.
             UpdateSelectionMode();

@@ -147,7 +147,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Any select predicate left by an earlier command is removed, so only the type filter
             // set below applies.
             AtenaStudio.Preprocessor.Settings.ActiveState.SelectPredicate = null;
-            Scene.ControlMode = SceneControlMode.SelectingCommands;
+            Scene.ControlMode = SceneControlMode.SelectPre;
             // The selection filter must be set before the prompt is shown. The filter allows both
             // types of the pair, and the sides are told apart later by type.
             UpdateSelectionMode();

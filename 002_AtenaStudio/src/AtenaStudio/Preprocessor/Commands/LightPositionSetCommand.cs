@@ -29,9 +29,9 @@ namespace AtenaStudio.Preprocessor.Commands
             // Only a null parameter toggles the mode; any other value is ignored.
             if (parameter == null)
             {
-                if (Scene.ControlMode != SceneControlMode.SetLightPosition)
+                if (Scene.ControlMode != SceneControlMode.LightPosition)
                 {
-                    Scene.ControlMode = SceneControlMode.SetLightPosition;
+                    Scene.ControlMode = SceneControlMode.LightPosition;
                     ShowPrompt();
                 }
                 else

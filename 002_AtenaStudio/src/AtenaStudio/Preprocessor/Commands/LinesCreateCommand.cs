@@ -714,7 +714,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             _linesCreatePhase = LinesCreatePhases.PlacingStartPoint;
             ShowPrompt(_locateStartPointPrompt);
-            Scene.ControlMode = SceneControlMode.Measure;
+            Scene.ControlMode = SceneControlMode.Place;
             RaiseForceToRedraw();
             StartPointPlacingWasStarted?.Invoke(this, null);
         }
@@ -723,7 +723,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             _linesCreatePhase = LinesCreatePhases.PlacingEndPoint;
             showPromptIfPlacingEndPoint();
-            Scene.ControlMode = SceneControlMode.Measure;
+            Scene.ControlMode = SceneControlMode.Place;
             RaiseForceToRedraw();
             EndPointPlacingWasStarted?.Invoke(this, null);
         }

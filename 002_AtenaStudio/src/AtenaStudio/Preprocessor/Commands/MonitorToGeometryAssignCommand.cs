@@ -252,7 +252,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SelectOnly(selectionEntity, true);
             // Selection kind switching is locked here; this command does not unlock it again.
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
-            Scene.ControlMode = SceneControlMode.Select;
+            Scene.ControlMode = SceneControlMode.SelectPre;
             _isAssigning = true;
             // Snapshot of the assignment before any picks, taken as a copy so later changes to
             // AssignedGeometry leave it intact. Exit compares against it to count added and

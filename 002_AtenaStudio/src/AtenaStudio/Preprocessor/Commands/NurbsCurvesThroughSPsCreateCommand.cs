@@ -419,7 +419,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             _nurbsCurveCreatePhase = NurbsCurveThroughSPsCreatePhases.PlacingSP;
             ShowPrompt(_placeSPPrompt);
-            Graphics.Scene.ControlMode = Graphics.SceneControlMode.Selector_Pan_Zoom_Orbit;
+            Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
             RaiseForceToRedraw();
         }
         public void AddSamplePoint()

@@ -765,7 +765,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_locateStartPointPrompt);
 
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points, true);
-            Scene.ControlMode = SceneControlMode.IntelligPicking;
+            Scene.ControlMode = SceneControlMode.Place;
 
             RaiseUnfocusAll(null);
             RaiseForceToRedraw(null);
@@ -782,7 +782,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_locateEndPointPrompt);
 
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points, true);
-            Scene.ControlMode = SceneControlMode.IntelligPicking;
+            Scene.ControlMode = SceneControlMode.Place;
 
             RaiseUnfocusAll(null);
             RaiseForceToRedraw(null);

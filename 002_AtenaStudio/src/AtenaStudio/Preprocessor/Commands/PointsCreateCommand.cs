@@ -336,7 +336,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			ShowPrompt(_pointPrompt);
 
 			//data center
-			AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.PointsCreate;
+			AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
 
 			UserInterface.PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Points);
 			RaiseUnmarkedAll();

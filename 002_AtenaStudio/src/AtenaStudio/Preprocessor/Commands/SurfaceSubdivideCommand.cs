@@ -400,7 +400,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Surfaces);
 
-            Scene.ControlMode = SceneControlMode.SelectMode;
+            Scene.ControlMode = SceneControlMode.SelectPre;
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
             ActiveState.SelectPredicate =
@@ -430,7 +430,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Curves);
 
-            Scene.ControlMode = SceneControlMode.SelectMode;
+            Scene.ControlMode = SceneControlMode.SelectPre;
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
             ActiveState.SelectPredicate =

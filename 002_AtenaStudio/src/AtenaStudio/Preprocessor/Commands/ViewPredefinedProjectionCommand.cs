@@ -55,7 +55,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     mw.PreScene.FastRedraw();
                 }
                 // The scene is set back to selection mode before the command exits.
-                Scene.ControlMode = SceneControlMode.Select;
+                Scene.ControlMode = SceneControlMode.SelectPre;
 				Exit();
             }
             else

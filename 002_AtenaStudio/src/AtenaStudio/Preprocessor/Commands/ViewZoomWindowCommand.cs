@@ -29,9 +29,9 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter == null)
             {
                 // A second run while the mode is active leaves it, the same as Escape.
-                if (Scene.ControlMode != SceneControlMode.ViewZoomWindow)
+                if (Scene.ControlMode != SceneControlMode.ZoomWindow)
                 {
-                    Scene.ControlMode = SceneControlMode.ViewZoomWindow;
+                    Scene.ControlMode = SceneControlMode.ZoomWindow;
                     ShowPrompt();
                 }
                 else

@@ -191,7 +191,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     }
                 case System.Windows.Forms.Keys.Left:
                     {
-                        if (Scene.ControlMode == SceneControlMode.SelectGeometry)
+                        if (Scene.ControlMode == SceneControlMode.SelectPre)
                         {
                             DataCenter.Instance.UnfocusAll();
                             SelectionManager.Instance.FocusPreviousEntity(true);
@@ -203,7 +203,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     }
                 case System.Windows.Forms.Keys.Right:
                     {
-                        if (Scene.ControlMode == SceneControlMode.SelectGeometry)
+                        if (Scene.ControlMode == SceneControlMode.SelectPre)
                         {
                             DataCenter.Instance.UnfocusAll();
                             SelectionManager.Instance.FocusNextEntity(true);
@@ -257,9 +257,9 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                 // Holding Shift turns a left drag into a rotation whatever the current mode.
                 // OnMouseUp restores the mode saved in previousSceneControlMode.
-                if (MainWindow.ShiftDown) Scene.ControlMode = SceneControlMode.RotateByDrag;
+                if (MainWindow.ShiftDown) Scene.ControlMode = SceneControlMode.Rotate;
 
-                isRotating = Scene.ControlMode == SceneControlMode.RotateByDrag;
+                isRotating = Scene.ControlMode == SceneControlMode.Rotate;
                 isPanning = Scene.ControlMode == SceneControlMode.Pan;
 
                 if (needToSendUndo && (isRotating || isPanning))
@@ -336,13 +336,13 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                 switch (Scene.ControlMode)
                 {
-                    case SceneControlMode.PlaneMove:
+                    case SceneControlMode.Drag:
                         break;
-                    case SceneControlMode.RotateByDrag:
+                    case SceneControlMode.Rotate:
                         if (preScene.DrawTrackBall)
                             FastRedrawActiveViewport();
                         break;
-                    case SceneControlMode.SelectGeometry:
+                    case SceneControlMode.SelectPre:
                         if (SelectionManager.Instance.SelectionEntityType == SelectionEntityType.None)
                             break;
 
@@ -405,7 +405,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         }
                         break;
 
-                    case SceneControlMode.PostProcess:
+                    case SceneControlMode.SelectPost:
                         if (PreScene.PostScene == null || PreScene.PostScene.PostProcessObject == null)
                             break;
 
@@ -439,14 +439,14 @@ namespace AtenaStudio.Preprocessor.Graphics
                         }
                         break;
 
-                    case SceneControlMode.CADOperation:
+                    case SceneControlMode.Place:
                         BaseCommand command = (BaseCommand)ActiveState.ActiveCADCommand;
                         if (command == null)
                             break;
                         command.Execute(ActiveState.PointUnderCursor);
                         break;
 
-                    case SceneControlMode.ZoomRectangle:
+                    case SceneControlMode.ZoomWindow:
                         // A click without a drag is ignored, so a zero-size rectangle is never
                         // framed.
                         if (mouseDownPosition != e.Location)
@@ -462,11 +462,11 @@ namespace AtenaStudio.Preprocessor.Graphics
                             FastRedrawActiveViewport();
                         }
                         break;
-                    case SceneControlMode.SelectLightDirection:
+                    case SceneControlMode.LightPosition:
                         // The saved mode is forced to Neutral so the restore at the end of
                         // OnMouseUp does not return to the light-direction mode after the command
                         // exits.
-                        previousSceneControlMode = SceneControlMode.Neutral;
+                        previousSceneControlMode = SceneControlMode.None;
                         LightPositionSetCommand.Instance.Exit();
                         break;
                 }
@@ -475,7 +475,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             if (rightMouseButtonDown)
             {
                 rightMouseButtonDown = false;
-                if (Scene.ControlMode == SceneControlMode.SelectGeometry)
+                if (Scene.ControlMode == SceneControlMode.SelectPre)
                 {
                     DataCenter.Instance.UnfocusAll();
 
@@ -560,13 +560,13 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                 switch (Scene.ControlMode)
                 {
-                    case SceneControlMode.RotateByDrag:
+                    case SceneControlMode.Rotate:
                         preScene.ArcBall.Drag(e.Location);
                         break;
                     case SceneControlMode.Pan:
                         camera.ScrollView(deltaPosition.X, deltaPosition.Y, this.Width, this.Height);
                         break;
-                    case SceneControlMode.SelectGeometry:
+                    case SceneControlMode.SelectPre:
                         if (!fixedMouseFocusing)
                         {
                             // The drag rectangle only focuses entities as a preview. The actual
@@ -580,8 +580,8 @@ namespace AtenaStudio.Preprocessor.Graphics
                             drawSelectionRectangleFlag = true;
                         }
                         break;
-                    case SceneControlMode.PostProcess:
-                    case SceneControlMode.ZoomRectangle:
+                    case SceneControlMode.SelectPost:
+                    case SceneControlMode.ZoomWindow:
                         drawSelectionRectangleFlag = true;
                         break;
                 }
@@ -600,7 +600,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             // entity is pinned by cycling.
             if (!leftMouseButtonDown && !fixedMouseFocusing)
             {
-                if (Scene.ControlMode == SceneControlMode.SelectGeometry || (ActiveState.AutoSwitchBetweenPlaceAndSelectPoint && Scene.ControlMode == SceneControlMode.CADOperation))
+                if (Scene.ControlMode == SceneControlMode.SelectPre || (ActiveState.AutoSwitchBetweenPlaceAndSelectPoint && Scene.ControlMode == SceneControlMode.Place))
                 {
                     DataCenter.Instance.UnfocusAll();
                     Point winCoordsP1 = new Point(e.X - ProjectSettings.Instance.SelectionSizeUnderCursor / 2, e.Y - ProjectSettings.Instance.SelectionSizeUnderCursor / 2);
@@ -621,12 +621,12 @@ namespace AtenaStudio.Preprocessor.Graphics
                         if (DataCenter.Instance.FocusedGmPoints.Count() == 0)
                         {
                             ActiveState.DrawPointUnderCursor = true;
-                            Scene.ControlMode = SceneControlMode.CADOperation;
+                            Scene.ControlMode = SceneControlMode.Place;
                         }
                         else
                         {
                             ActiveState.DrawPointUnderCursor = false;
-                            Scene.ControlMode = SceneControlMode.SelectGeometry;
+                            Scene.ControlMode = SceneControlMode.SelectPre;
                         }
                     }
 
@@ -634,7 +634,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 }
             }
 
-            if (Scene.ControlMode == SceneControlMode.SelectLightDirection)
+            if (Scene.ControlMode == SceneControlMode.LightPosition)
             {
                 // Integer halves are used, so for a width of 800 a cursor x of 0 gives -1, 400
                 // gives 0, and 800 gives 1. Window y grows downward, so y is inverted relative to
@@ -776,11 +776,11 @@ namespace AtenaStudio.Preprocessor.Graphics
             if (drawSelectionRectangleFlag)
             {
                 Color4 color;
-                if (Scene.ControlMode == SceneControlMode.SelectGeometry)
+                if (Scene.ControlMode == SceneControlMode.SelectPre)
                 {
                     color = Scene.SelectionRectangleColor;
                 }
-                else if (Scene.ControlMode == SceneControlMode.ZoomRectangle)
+                else if (Scene.ControlMode == SceneControlMode.ZoomWindow)
                 {
                     color = Scene.ZoomRectangleColor;
                 }
@@ -821,7 +821,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             if (newType != SelectionEntityType.None)
             {
                 previousSceneControlMode = Scene.ControlMode;
-                Scene.ControlMode = SceneControlMode.SelectGeometry;
+                Scene.ControlMode = SceneControlMode.SelectPre;
             }
         }
 
@@ -836,22 +836,22 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             switch (Scene.ControlMode)
             {
-                case SceneControlMode.RotateByDrag:
+                case SceneControlMode.Rotate:
                     this.Cursor = rotateCursor;
                     break;
                 case SceneControlMode.Pan:
                     this.Cursor = Cursors.SizeAll;
                     break;
-                case SceneControlMode.PostProcess:
+                case SceneControlMode.SelectPost:
                     this.Cursor = Cursors.Hand;
                     break;
-                case SceneControlMode.SelectGeometry:
+                case SceneControlMode.SelectPre:
                     this.Cursor = selectCursor;
                     break;
-                case SceneControlMode.CADOperation:
+                case SceneControlMode.Place:
                     this.Cursor = locateCursor;
                     break;
-                case SceneControlMode.SelectLightDirection:
+                case SceneControlMode.LightPosition:
                     this.Cursor = Cursors.Cross;
                     break;
                 case SceneControlMode.ZoomIn:
@@ -860,10 +860,10 @@ namespace AtenaStudio.Preprocessor.Graphics
                 case SceneControlMode.ZoomOut:
                     this.Cursor = zoomOutCursor;
                     break;
-                case SceneControlMode.ZoomRectangle:
+                case SceneControlMode.ZoomWindow:
                     this.Cursor = zoomCursor;
                     break;
-                case SceneControlMode.PlaneMove:
+                case SceneControlMode.Drag:
                     this.Cursor = System.Windows.Forms.Cursors.SizeAll;
                     break;
                 case SceneControlMode.ZoomWheel:

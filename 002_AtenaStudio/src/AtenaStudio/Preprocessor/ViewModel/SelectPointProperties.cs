@@ -21,7 +21,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			SelectionEntityType = SelectionEntityType.None;
 			// -1 is the value used before a limit is set.
 			MaxNumberOfSelectedEntities = -1;
-			ControlMode = AtenaStudio.Graphics.SceneControlMode.SelectOrPerformAssignedAction;
+			ControlMode = AtenaStudio.Graphics.SceneControlMode.SelectPre;
 			AutoSwitchPlaceAndSelect = false;
 			DrawPointUnderCursor = false;
         }

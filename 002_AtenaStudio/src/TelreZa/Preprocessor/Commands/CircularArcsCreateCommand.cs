@@ -350,7 +350,7 @@ namespace AtenaStudio.Preprocessor.Commands
             _previousPoint = CcPoint3d.Zero;
             ActiveState.DrawPointUnderCursor = false;
 
-            Scene.ControlMode = SceneControlMode.Manipulator;
+            Scene.ControlMode = SceneControlMode.Place;
 
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.CircularArcsCreate);

@@ -854,7 +854,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = true;
             ShowPrompt(_locateStartPointPrompt);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.EditPoint;
+            Scene.ControlMode = SceneControlMode.Place;
             RaiseUnfocusAll(null);
             RaiseForceToRedraw(null);
             StartPointLocatingWasStarted?.Invoke(this, null);
@@ -871,7 +871,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = true;
             ShowPrompt(_locateEndPointPrompt);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.EditPoint;
+            Scene.ControlMode = SceneControlMode.Place;
             RaiseUnfocusAll(null);
             RaiseForceToRedraw(null);
             EndPointLocatingWasStarted?.Invoke(this, null);
@@ -921,7 +921,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // Direction phase switches to free scene control. The direction itself is set outside
             // this method.
-            Scene.ControlMode = SceneControlMode.Free;
+            Scene.ControlMode = SceneControlMode.None;
             ShowPrompt(_selectProjectDirectionPrompt);
 
             RaiseForceToRedraw(null);

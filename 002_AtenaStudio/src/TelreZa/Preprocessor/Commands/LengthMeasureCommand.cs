@@ -235,7 +235,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Cursor drawing is switched off and the scene goes to navigation on every phase
             // change, so both phases start from the same view state.
             ActiveState.DrawPointUnderCursor = false;
-            Scene.ControlMode = SceneControlMode.Navigation;
+            Scene.ControlMode = SceneControlMode.None;
 
             base.RaiseUnfocusAll();
             base.RaiseForceToRedraw();
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Commands
             IsSelectingStartPoint = false;
 
             ActiveState.DrawPointUnderCursor = false;
-            Scene.ControlMode = SceneControlMode.Navigation;
+            Scene.ControlMode = SceneControlMode.None;
 
             base.RaiseUnfocusAll();
             base.RaiseForceToRedraw();
