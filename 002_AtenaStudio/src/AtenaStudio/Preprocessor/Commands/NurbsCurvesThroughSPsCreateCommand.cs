@@ -419,7 +419,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             _nurbsCurveCreatePhase = NurbsCurveThroughSPsCreatePhases.PlacingSP;
             ShowPrompt(_placeSPPrompt);
-            Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
+            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
             RaiseForceToRedraw();
         }
         public void AddSamplePoint()
