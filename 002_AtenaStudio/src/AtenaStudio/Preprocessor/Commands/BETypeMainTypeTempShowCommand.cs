@@ -120,7 +120,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 				// Types of other main categories are hidden too, so only BE types of the chosen
 				// main type stay visible.
-				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.BE))
+				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.BEType))
 				{
 					et.SaveDrawableState();
 					et.IsVisible = false;
@@ -132,7 +132,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					et.RestoreDrawableState();
 				}
-				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.BE))
+				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.BEType))
 				{
 					et.RestoreDrawableState();
 				}

@@ -973,14 +973,14 @@ namespace AtenaStudio.Preprocessor.Commands
                     for (int first = 0; first < surfaceAssembly.Length; first++)
                     {
                         CcSurface o = surfaceAssembly[first];
-                        HashSet<CcSimpleCurve> boundaryCurvesHashSet1 = o.SurfaceBrep.GetAllCurves(CcBoundaryType.Outer);
+                        HashSet<CcSimpleCurve> boundaryCurvesHashSet1 = o.SurfaceBrep.GetAllCurves(CcBoundaryType.OuterBoundary);
                         for (int second = first+1; second < surfaceAssembly.Length; second++)
                         {
                             CcSurface secondSurface = surfaceAssembly[second];
                             bool shouldBreak = false;
                             if (o.IsGeometricallySameAs(secondSurface, true))
                             {
-                                HashSet<CcSimpleCurve> boundaryCurvesHashSet2 = secondSurface.SurfaceBrep.GetAllCurves(CcBoundaryType.Outer);
+                                HashSet<CcSimpleCurve> boundaryCurvesHashSet2 = secondSurface.SurfaceBrep.GetAllCurves(CcBoundaryType.OuterBoundary);
                                 foreach (CcSimpleCurve curveAtI in boundaryCurvesHashSet1)
                                 {
                                     foreach (CcSimpleCurve curveAtK in boundaryCurvesHashSet2)
@@ -1008,14 +1008,14 @@ namespace AtenaStudio.Preprocessor.Commands
                     for (int first = 0; first < solidAssembly.Length; first++)
                     {
                         CcSolid o = solidAssembly[first];
-                        HashSet<CcSurface> boundarySurfacesHashSet1 = o.SolidBrep.GetAllSurfaces(CcBoundaryType.Outer);
+                        HashSet<CcSurface> boundarySurfacesHashSet1 = o.SolidBrep.GetAllSurfaces(CcBoundaryType.OuterBoundary);
                         for (int second = first + 1; second < solidAssembly.Length; second++)
                         {
                             CcSolid secondSolid = solidAssembly[second];
                             bool shouldBreak = false;
                             if (o.IsGeometricallySameAs(secondSolid, true))
                             {
-                                HashSet<CcSurface> boundarySurfacesHashSet2 = secondSolid.SolidBrep.GetAllSurfaces(CcBoundaryType.Outer);
+                                HashSet<CcSurface> boundarySurfacesHashSet2 = secondSolid.SolidBrep.GetAllSurfaces(CcBoundaryType.OuterBoundary);
                                 foreach (CcSurface curveAtI in boundarySurfacesHashSet1)
                                 {
                                     foreach (CcSurface curveAtK in boundarySurfacesHashSet2)

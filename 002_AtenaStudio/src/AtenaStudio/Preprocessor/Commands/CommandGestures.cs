@@ -280,7 +280,7 @@ public static class CommandGestures
             // Solid Undefined Element Type Create
             gestureDictionary.Add("Ctrl+B, W", (ElementTypeCreateCommand.Instance, BEMainType.UndefSolid));
             // All Beam Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.Beam));
+            gestureDictionary.Add("Ctrl+Shift+B, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.BEType));
             // Beam Undefined Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, U", (BETypeMainTypeTempShowCommand.Instance, BEMainType.UndefBeam));
             // Euler-Bernoulli Beam Elements Editable Show
@@ -304,7 +304,7 @@ public static class CommandGestures
             // Structural Cable Element Type Create
             gestureDictionary.Add("Ctrl+R, R", (ElementTypeCreateCommand.Instance, REMainType.StructuralCable));
             // All Reinforcement Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.Reinforcement));
+            gestureDictionary.Add("Ctrl+Shift+R, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.REType));
             // Reinforcement Undefined Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+R, B", (RETypeMainTypeTempShowCommand.Instance, REMainType.UndefFiber));
             // Embedded Bar or Tendon Elements Editable Show
@@ -324,7 +324,7 @@ public static class CommandGestures
             // Spring Surface Element Type Create
             gestureDictionary.Add("Ctrl+Z, S", (ElementTypeCreateCommand.Instance, SpringMainType.Surface));
             // All Spring Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.Spring));
+            gestureDictionary.Add("Ctrl+Shift+Z, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.SpringType));
             // Spring Point Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+Z, P", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Point));
             // Spring Curve Elements Editable Show
@@ -336,58 +336,58 @@ public static class CommandGestures
             // 3D Interface Element Type Create
             gestureDictionary.Add("Ctrl+Y, V", (ElementTypeCreateCommand.Instance, InterfaceMainType.Volume));
             // All Interface Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Y, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.Interface));
+            gestureDictionary.Add("Ctrl+Shift+Y, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.InterfaceType));
             // 2D Interface Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+Y, S", (InterfaceTypeMainTypeTempShowCommand.Instance, InterfaceMainType.Surface));
             // 3D Interface Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+Y, V", (InterfaceTypeMainTypeTempShowCommand.Instance, InterfaceMainType.Volume));
 
             // FEMesh2dParams Point Create
-            gestureDictionary.Add("Ctrl+E, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Size)));
             // Curve FEMesh2dParams Create
-            gestureDictionary.Add("Ctrl+E, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.Size)));
             // Surface FEMesh2dParams Create
-            gestureDictionary.Add("Ctrl+E, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Size)));
             // Solid FEMesh2dParams Create
-            gestureDictionary.Add("Ctrl+E, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Size)));
             // All T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.Size)));
             // Point T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Size)));
             // Curve T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.Size)));
             // Surface T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Size)));
             // Solid T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Size)));
             // Surface FEMesh3dParams Long Create
-            gestureDictionary.Add("Ctrl+G, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+G, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Type)));
             // Solid FEMesh3dParams Long Create
-            gestureDictionary.Add("Ctrl+G, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+G, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Type)));
             // All L3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+G, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+Shift+G, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.Type)));
             // Surface L3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+G, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+Shift+G, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Type)));
             // Solid L3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+G, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+Shift+G, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Type)));
             // Point H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+H, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Advanced)));
             // Curve H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+H, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.Advanced)));
             // Surface H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+H, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Advanced)));
             // Solid H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.H3DSolid)));
+            gestureDictionary.Add("Ctrl+H, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Advanced)));
             // All H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.Advanced)));
             // Point H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Advanced)));
             // Curve H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.Advanced)));
             // Surface H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Advanced)));
             // Solid H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.H3DSolid)));
+            gestureDictionary.Add("Ctrl+Shift+H, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Advanced)));
             // This begins the loads and conditions group under Ctrl+L. Plain "Ctrl+L" is a
             // separate entry further down and does not clash with these two-key chords.
             gestureDictionary.Add("Ctrl+L, N", LoadCaseCreateCommand.Instance);

@@ -106,16 +106,16 @@ namespace AtenaStudio.Preprocessor.Commands
 				// only the visibility of the types below changes.
 				switch (_mainType)
 				{
-					case ElementMainType.BE:
+					case ElementMainType.BEType:
 						vm.PreScene.Settings.ShowTemporarilyBETypes = show;
 						break;
-					case ElementMainType.RE:
+					case ElementMainType.REType:
 						vm.PreScene.Settings.ShowTemporarilyREType = show;
 						break;
-					case ElementMainType.Spring:
+					case ElementMainType.SpringType:
 						vm.PreScene.Settings.ShowTemporarilySpringTypes = show;
 						break;
-					case ElementMainType.Interface:
+					case ElementMainType.InterfaceType:
 						vm.PreScene.Settings.ShowTemporarilyInterfaceTypes = show;
 						break;
 					default:

@@ -655,13 +655,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // would abort the session start or exit.
             switch (_elType.ElementMainType)
             {
-                case ElementMainType.Beam:
+                case ElementMainType.BEType:
                     return "BE";
-                case ElementMainType.Rigid:
+                case ElementMainType.REType:
                     return "RE";
-                case ElementMainType.Spring:
+                case ElementMainType.SpringType:
                     return "Spring";
-                case ElementMainType.Interface:
+                case ElementMainType.InterfaceType:
                     return "Interface";
                 default:
                     throw new NotSupportedException();

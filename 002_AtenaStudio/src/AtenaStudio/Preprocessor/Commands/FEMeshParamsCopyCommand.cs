@@ -70,7 +70,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             clone = (source as FEMeshAdvancedParams).CreateClone();
                             DataCenter.Instance.FEMeshAdvancedParams.Add(clone as FEMeshAdvancedParams, stamp: Stamp);
                             break;
-                        case FEMeshParamsType.Extruded:
+                        case FEMeshParamsType.Extrusion:
                             clone = (source as FEMeshExtrusionParams).CreateClone();
                             DataCenter.Instance.FEMeshExtrusionParams.Add(clone as FEMeshExtrusionParams, stamp: Stamp);
                             break;
@@ -120,7 +120,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         clone = (source as FEMeshAdvancedParams).CreateClone();
                         DataCenter.Instance.FEMeshAdvancedParams.Add(clone as FEMeshAdvancedParams, stamp: Stamp);
                         break;
-                    case FEMeshParamsType.Extruded:
+                    case FEMeshParamsType.Extrusion:
                         clone = (source as FEMeshExtrusionParams).CreateClone();
                         DataCenter.Instance.FEMeshExtrusionParams.Add(clone as FEMeshExtrusionParams, stamp: Stamp);
                         break;
@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             return false;
                         }
                         break;
-                    case FEMeshParamsType.Extruded:
+                    case FEMeshParamsType.Extrusion:
                         if (!FindHelper.TryFindEntity(meshParamsName, DataCenter.Instance.FEMeshExtrusionParams, out meshParams))
                         {
                             return false;
@@ -279,7 +279,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     return FEMeshTypeParams.RootName;
                 case FEMeshParamsType.Advanced:
                     return FEMeshAdvancedParams.RootName;
-                case FEMeshParamsType.Extruded:
+                case FEMeshParamsType.Extrusion:
                     return FEMeshExtrusionParams.RootName;
                 default:
                     break;

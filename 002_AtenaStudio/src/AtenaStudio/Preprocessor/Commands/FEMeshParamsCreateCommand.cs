@@ -251,17 +251,17 @@ namespace AtenaStudio.Preprocessor.Commands
 
 
             // **** 開啟Dialog
-            if (_feMeshParamsType == FEMeshParamsType.FEMeshSizeParams)
+            if (_feMeshParamsType == FEMeshParamsType.Size)
             {
                 PreWindowManager.Instance.ShowDialog(
                     DialogTypes.FEMeshSizeParams, true, _viewModel);
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshTypeParams)
+            else if (_feMeshParamsType == FEMeshParamsType.Type)
             {
                 PreWindowManager.Instance.ShowDialog(
                     DialogTypes.FEMeshTypeParams, true, _viewModel);
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshAdvancedParams)
+            else if (_feMeshParamsType == FEMeshParamsType.Advanced)
             {
                 PreWindowManager.Instance.ShowDialog(
                     DialogTypes.FEMeshAdvancedParams, true, _viewModel);
@@ -277,7 +277,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // cancel and nothing is added.
             if (_viewModel.DialogResult == true)
             {
-                if (_feMeshParamsType == FEMeshParamsType.FEMeshSizeParams)
+                if (_feMeshParamsType == FEMeshParamsType.Size)
                 {
                     // Every type that is not size, element type or advanced ends up in the
                     // extrusion branch. The "as" cast gives null if the view model's model does
@@ -285,12 +285,12 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.FEMeshSizeParams.Add(
                          _viewModel.Model as FEMeshSizeParams, true, Stamp);
                 }
-                else if (_feMeshParamsType == FEMeshParamsType.FEMeshTypeParams)
+                else if (_feMeshParamsType == FEMeshParamsType.Type)
                 {
                     DataCenter.Instance.FEMeshTypeParams.Add(
                         _viewModel.Model as FEMeshTypeParams, true, Stamp);
                 }
-                else if (_feMeshParamsType == FEMeshParamsType.FEMeshAdvancedParams)
+                else if (_feMeshParamsType == FEMeshParamsType.Advanced)
                 {
                     DataCenter.Instance.FEMeshAdvancedParams.Add(
                          _viewModel.Model as FEMeshAdvancedParams, true, Stamp);
@@ -329,25 +329,25 @@ namespace AtenaStudio.Preprocessor.Commands
             // Script or direct path with a ready-made parameter set. It is stamped for undo only
             // when a script-execute command supplies a stamp, and otherwise added without undo. A
             // type matching no branch is not stored, yet its script line is still recorded below.
-            if (feMeshParams.FEMeshParamsType == FEMeshParamsType.FEMeshSizeParams)
+            if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Size)
             {
                 DataCenter.Instance.FEMeshSizeParams.Add(
                     feMeshParams as FEMeshSizeParams, ActiveState.StampOfScriptExecuteCommand != null, 
                     ActiveState.StampOfScriptExecuteCommand);
             }
-            else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.FEMeshTypeParams)
+            else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Type)
             {
                 DataCenter.Instance.FEMeshTypeParams.Add(
                     feMeshParams as FEMeshTypeParams, ActiveState.StampOfScriptExecuteCommand != null, 
                     ActiveState.StampOfScriptExecuteCommand);
             }
-            else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.FEMeshAdvancedParams)
+            else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Advanced)
             {
                 DataCenter.Instance.FEMeshAdvancedParams.Add(
                     feMeshParams as FEMeshAdvancedParams, ActiveState.StampOfScriptExecuteCommand != null, 
                     ActiveState.StampOfScriptExecuteCommand);
             }
-            else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.FEMeshExtrusionParams)
+            else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Extrusion)
             {
                 DataCenter.Instance.FEMeshExtrusionParams.Add(
                     feMeshParams as FEMeshExtrusionParams, ActiveState.StampOfScriptExecuteCommand != null, 

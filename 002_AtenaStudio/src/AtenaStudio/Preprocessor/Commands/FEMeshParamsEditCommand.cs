@@ -190,21 +190,21 @@ namespace AtenaStudio.Preprocessor.Commands
             // Each lookup runs only when the type matches, so a set with the right id but another
             // type is never found.
             FEMeshParams feMeshParams = null;
-            if (_feMeshParamsType == FEMeshParamsType.FEMeshSizeParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshSizeParams, out feMeshParams, MessageDisplayType.MLCenter, false))
+            if (_feMeshParamsType == FEMeshParamsType.Size && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshSizeParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
                 // The current state is saved under the command stamp before the dialog edits it,
                 // so cancel can roll back to it.
                 DataCenter.Instance.FEMeshSizeParams.Save(feMeshParams as FEMeshSizeParams, Stamp, silent: false);
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshTypeParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshTypeParams, out feMeshParams, MessageDisplayType.MLCenter, false))
+            else if (_feMeshParamsType == FEMeshParamsType.Type && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshTypeParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
                 DataCenter.Instance.FEMeshTypeParams.Save(feMeshParams as FEMeshTypeParams, Stamp, silent: false);
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshAdvancedParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshAdvancedParams, out feMeshParams, MessageDisplayType.MLCenter, false))
+            else if (_feMeshParamsType == FEMeshParamsType.Advanced && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshAdvancedParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
                 DataCenter.Instance.FEMeshAdvancedParams.Save(feMeshParams as FEMeshAdvancedParams, Stamp, silent: false);
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshExtrusionParams && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshExtrusionParams, out feMeshParams, MessageDisplayType.MLCenter, false))
+            else if (_feMeshParamsType == FEMeshParamsType.Extrusion && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshExtrusionParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
                 DataCenter.Instance.FEMeshExtrusionParams.Save(feMeshParams as FEMeshExtrusionParams, Stamp, silent: false);
             }
@@ -215,15 +215,15 @@ namespace AtenaStudio.Preprocessor.Commands
                 ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 ActiveState.EditedEntity = feMeshParams;
                 _viewModel = FEMeshParamsViewModel.GetViewModel(_feMeshParamsType, feMeshParams);
-                if (_feMeshParamsType == FEMeshParamsType.FEMeshSizeParams)
+                if (_feMeshParamsType == FEMeshParamsType.Size)
                 {
                     PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshSizeParams, validatedModelClass: true, model: _viewModel);
                 }
-                else if (_feMeshParamsType == FEMeshParamsType.FEMeshTypeParams)
+                else if (_feMeshParamsType == FEMeshParamsType.Type)
                 {
                     PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshTypeParams, validatedModelClass: true, model: _viewModel);
                 }
-                else if (_feMeshParamsType == FEMeshParamsType.FEMeshAdvancedParams)
+                else if (_feMeshParamsType == FEMeshParamsType.Advanced)
                 {
                     PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshAdvancedParams, validatedModelClass: true, model: _viewModel);
                 }
@@ -249,16 +249,16 @@ namespace AtenaStudio.Preprocessor.Commands
                     UndoAfterCancel(Stamp);
                     switch (_feMeshParamsType)
                     {
-                        case FEMeshParamsType.FEMeshSizeParams:
+                        case FEMeshParamsType.Size:
                             DataCenter.Instance.FEMeshSizeParams[id].ValidateAllAndUpdateHasProperties();
                             break;
-                        case FEMeshParamsType.FEMeshTypeParams:
+                        case FEMeshParamsType.Type:
                             DataCenter.Instance.FEMeshTypeParams[id].ValidateAllAndUpdateHasProperties();
                             break;
-                        case FEMeshParamsType.FEMeshAdvancedParams:
+                        case FEMeshParamsType.Advanced:
                             DataCenter.Instance.FEMeshAdvancedParams[id].ValidateAllAndUpdateHasProperties();
                             break;
-                        case FEMeshParamsType.FEMeshExtrusionParams:
+                        case FEMeshParamsType.Extrusion:
                             DataCenter.Instance.FEMeshExtrusionParams[id].ValidateAllAndUpdateHasProperties();
                             break;
                         default:
@@ -284,19 +284,19 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (ActiveState.StampOfScriptExecuteCommand != null)
             {
-                if (feMeshParams.FEMeshParamsType == FEMeshParamsType.FEMeshSizeParams)
+                if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Size)
                 {
                     DataCenter.Instance.FEMeshSizeParams.Save(feMeshParams as FEMeshSizeParams, ActiveState.StampOfScriptExecuteCommand, silent: true);
                 }
-                else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.FEMeshTypeParams)
+                else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Type)
                 {
                     DataCenter.Instance.FEMeshTypeParams.Save(feMeshParams as FEMeshTypeParams, ActiveState.StampOfScriptExecuteCommand, silent: true);
                 }
-                else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.FEMeshAdvancedParams)
+                else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Advanced)
                 {
                     DataCenter.Instance.FEMeshAdvancedParams.Save(feMeshParams as FEMeshAdvancedParams, ActiveState.StampOfScriptExecuteCommand, silent: true);
                 }
-                else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.FEMeshExtrusionParams)
+                else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Extrusion)
                 {
                     DataCenter.Instance.FEMeshExtrusionParams.Save(feMeshParams as FEMeshExtrusionParams, ActiveState.StampOfScriptExecuteCommand, silent: true);
                 }

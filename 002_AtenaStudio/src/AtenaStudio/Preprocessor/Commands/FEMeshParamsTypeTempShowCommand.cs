@@ -138,7 +138,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             DataCenter.Instance.UnselectAll();
 
-            if (_feMeshParamsType == FEMeshParamsType.FEMeshSizeParams)
+            if (_feMeshParamsType == FEMeshParamsType.Size)
             {
                 foreach(var viewModel in (UserInterface.PreWindowManager.Instance.Anchorables.OfType<AtenaStudio.Preprocessor.ViewModel.ModelViewViewModel>()))
                 {
@@ -158,7 +158,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshTypeParams)
+            else if (_feMeshParamsType == FEMeshParamsType.Type)
             {
                 foreach (var viewModel in (UserInterface.PreWindowManager.Instance.Anchorables.OfType<AtenaStudio.Preprocessor.ViewModel.ModelViewViewModel>()))
                 {
@@ -175,7 +175,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                 }
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshAdvancedParams)
+            else if (_feMeshParamsType == FEMeshParamsType.Advanced)
             {
                 foreach (var viewModel in (UserInterface.PreWindowManager.Instance.Anchorables.OfType<AtenaStudio.Preprocessor.ViewModel.ModelViewViewModel>()))
                 {
@@ -192,7 +192,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                 }
             }
-            else if (_feMeshParamsType == FEMeshParamsType.FEMeshExtrusionParams)
+            else if (_feMeshParamsType == FEMeshParamsType.Extrusion)
             {
                 foreach (var viewModel in (UserInterface.PreWindowManager.Instance.Anchorables.OfType<AtenaStudio.Preprocessor.ViewModel.ModelViewViewModel>()))
                 {

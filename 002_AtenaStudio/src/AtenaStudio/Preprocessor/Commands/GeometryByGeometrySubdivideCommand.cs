@@ -514,8 +514,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                                     foreach (var surface in surfaces)
                                     {
-                                        points.AddRange(surface.SurfaceBrep.GetAllPoints(CcBoundaryType.Trimming).Select(p => p.Location));
-                                        curves.AddRange(surface.SurfaceBrep.GetAllCurves(CcBoundaryType.Trimming));
+                                        points.AddRange(surface.SurfaceBrep.GetAllPoints(CcBoundaryType.Holes).Select(p => p.Location));
+                                        curves.AddRange(surface.SurfaceBrep.GetAllCurves(CcBoundaryType.Holes));
                                     }
                                 }
 

@@ -250,13 +250,13 @@ namespace AtenaStudio.Preprocessor.Commands
                 string typeString = string.Empty;
                 switch (geometry.ElementType!.ElementMainType)
                 {
-                    case ElementMainType.BeamElement:
+                    case ElementMainType.BEType:
                         typeString = "BE type";
                         break;
-                    case ElementMainType.RodElement:
+                    case ElementMainType.REType:
                         typeString = "RE type";
                         break;
-                    case ElementMainType.InterfaceElement:
+                    case ElementMainType.InterfaceType:
                         typeString = "Interface type";
                         break;
                 }

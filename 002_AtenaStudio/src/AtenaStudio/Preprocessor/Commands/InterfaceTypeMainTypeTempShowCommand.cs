@@ -120,7 +120,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					et.SaveDrawableState();
 					et.IsVisible = false;
 				}
-				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.Interface))
+				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.InterfaceType))
 				{
 					et.SaveDrawableState();
 					et.IsVisible = false;
@@ -134,7 +134,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					et.RestoreDrawableState();
 				}
-				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.Interface))
+				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.InterfaceType))
 				{
 					et.RestoreDrawableState();
 				}

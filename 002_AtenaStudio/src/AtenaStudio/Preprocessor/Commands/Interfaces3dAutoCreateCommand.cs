@@ -388,7 +388,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     if (surface1.ParentInterface == null &&
                         surface2.ParentInterface == null &&
                         surface1.IsGeometricallySameAs(surface2) &&
-                        surface1.CcSurface.SurfaceBrep.GetAllCurves(CcBoundaryType.AllOpenSimpleCurves).Intersect(surface2.CcSurface.SurfaceBrep.GetAllCurves(CcBoundaryType.AllOpenSimpleCurves)).Count() == 0)
+                        surface1.CcSurface.SurfaceBrep.GetAllCurves(CcBoundaryType.All).Intersect(surface2.CcSurface.SurfaceBrep.GetAllCurves(CcBoundaryType.All)).Count() == 0)
                     {
                         surface1.Select();
                         surface2.Select();

@@ -92,8 +92,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             List<GmObject> list = new List<GmObject>() { solid };
             list.AddRange(solid.OuterBoundary.Faces);
-            list.AddRange(solid.GetAllCurves(CcBoundaryType.Outer));
-            list.AddRange(solid.GetAllPoints(CcBoundaryType.Outer));
+            list.AddRange(solid.GetAllCurves(CcBoundaryType.OuterBoundary));
+            list.AddRange(solid.GetAllPoints(CcBoundaryType.OuterBoundary));
 
             return list;
         }
@@ -325,8 +325,8 @@ namespace AtenaStudio.Preprocessor.Commands
                                                 new EntitiesGroup(GetCompleteHierarchy(_savedSolid)), stamp);
 
                             // Necessary - copy faces
-                            var solidPoints = solid.SolidBrep.GetAllPoints(CcBoundaryType.Outer);
-                            var savedPoints = _savedSolid.CcSolid.SolidBrep.GetAllPoints(CcBoundaryType.Outer);
+                            var solidPoints = solid.SolidBrep.GetAllPoints(CcBoundaryType.OuterBoundary);
+                            var savedPoints = _savedSolid.CcSolid.SolidBrep.GetAllPoints(CcBoundaryType.OuterBoundary);
                             int k = 0;
                             foreach (var pp in solidPoints)
                             {
@@ -338,8 +338,8 @@ namespace AtenaStudio.Preprocessor.Commands
                                 k++;
                             }
 
-                            var solidCurves = solid.SolidBrep.GetAllCurves(CcBoundaryType.Outer);
-                            var savedCurves = _savedSolid.CcSolid.SolidBrep.GetAllCurves(CcBoundaryType.Outer);
+                            var solidCurves = solid.SolidBrep.GetAllCurves(CcBoundaryType.OuterBoundary);
+                            var savedCurves = _savedSolid.CcSolid.SolidBrep.GetAllCurves(CcBoundaryType.OuterBoundary);
                             k = 0;
                             foreach (var cc in solidCurves)
                             {
@@ -351,8 +351,8 @@ namespace AtenaStudio.Preprocessor.Commands
                             }
                                                 
 
-                            var solidSurfaces = solid.SolidBrep.GetAllSurfaces(CcBoundaryType.Outer);
-                            var savedSurfaces = _savedSolid.CcSolid.SolidBrep.GetAllSurfaces(CcBoundaryType.Outer);
+                            var solidSurfaces = solid.SolidBrep.GetAllSurfaces(CcBoundaryType.OuterBoundary);
+                            var savedSurfaces = _savedSolid.CcSolid.SolidBrep.GetAllSurfaces(CcBoundaryType.OuterBoundary);
                             k = 0;
                             foreach (var ss in solidSurfaces)
                             {

@@ -125,9 +125,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     springType.IsVisible = false;
                 }
 
-                // Concrete slab element types are left untouched both when hiding and when
+                // Spring element types are left to the loop above both when hiding and when
                 // restoring.
-                foreach (ElementType elementType in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.ConcreteSlab))
+                foreach (ElementType elementType in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.SpringType))
                 {
                     elementType.SaveDrawableState();
                     elementType.IsVisible = false;
@@ -142,7 +142,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     springType.RestoreDrawableState();
                 }
 
-                foreach (ElementType elementType in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.ConcreteSlab))
+                foreach (ElementType elementType in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != ElementMainType.SpringType))
                 {
                     elementType.RestoreDrawableState();
                 }

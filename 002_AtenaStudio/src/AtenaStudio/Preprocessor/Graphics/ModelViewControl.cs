@@ -952,7 +952,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     GridPoint gridPoint = null;
 
                     // snap to grid intersection
-                    if (ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.GridPoint))
+                    if (ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.Grid))
                     {
                         gridPoint = preScene.Settings.WorkingPlane.FindClosestPoint(ActiveState.PointUnderCursorInWorkingPlane);
                     }
@@ -960,10 +960,10 @@ namespace AtenaStudio.Preprocessor.Graphics
                     CcPoint3d? centerPoint = null;
 
                     // find the nearest center of geometry on the points laying on the cursor ray intersected with the plane
-                    if (ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.PointCenter) ||
-                        ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.LineCenter) ||
-                        ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.PolygonCenter) ||
-                        ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.PolyhedronCenter))
+                    if (ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.Points) ||
+                        ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.CurveMidPoints) ||
+                        ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.SurfaceCenters) ||
+                        ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.SolidCenters))
                     {
                         centerPoint = findNearestCenterOfGeometry(ProjectSettings.Instance.SnapType, winX, winY);
                     }
@@ -1041,8 +1041,8 @@ namespace AtenaStudio.Preprocessor.Graphics
             double minDist = double.MaxValue;
             Vector4d tmpV4;
             // find points in the cursor 
-            foreach (var point in DataCenter.Instance.GetCentersFromVisibleGeometry(snapType.HasFlag(SnapTypes.PointCenter), snapType.HasFlag(SnapTypes.LineCenter),
-                                                                                    snapType.HasFlag(SnapTypes.PolygonCenter),snapType.HasFlag(SnapTypes.PolyhedronCenter)))
+            foreach (var point in DataCenter.Instance.GetCentersFromVisibleGeometry(snapType.HasFlag(SnapTypes.Points), snapType.HasFlag(SnapTypes.CurveMidPoints),
+                                                                                    snapType.HasFlag(SnapTypes.SurfaceCenters),snapType.HasFlag(SnapTypes.SolidCenters)))
             {
                 // Points that fail to project to window coordinates are skipped.
                 if (CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d(point.X, point.Y, point.Z, 1),

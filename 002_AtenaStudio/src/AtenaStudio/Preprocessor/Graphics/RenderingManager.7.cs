@@ -40,25 +40,25 @@ namespace AtenaStudio.Preprocessor.Graphics
                 // named here always pass once they are drawable.
                 switch (el.ElementMainType)
                 {
-                    case ElementMainType.BE:
+                    case ElementMainType.BEType:
                         if (!Settings.ShowBETypes)
                         {
                             return false;
                         }
                         break;
-                    case ElementMainType.RE:
+                    case ElementMainType.REType:
                         if (!Settings.ShowRETypes)
                         {
                             return false;
                         }
                         break;
-                    case ElementMainType.Spring:
+                    case ElementMainType.SpringType:
                         if (!Settings.ShowSpringTypes)
                         {
                             return false;
                         }
                         break;
-                    case ElementMainType.Interface:
+                    case ElementMainType.InterfaceType:
                         if (!Settings.ShowInterfaceTypes)
                         {
                             return false;

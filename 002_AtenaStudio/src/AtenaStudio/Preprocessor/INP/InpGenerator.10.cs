@@ -104,7 +104,7 @@ public sealed partial class InpGenerator : ObservableObject
         {
             // Point reinforcements
             var gmPoints = DataCenter.Instance.GmPoints
-                .Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.RE);
+                .Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.REType);
             // With no point reinforcements the point map keeps its earlier contents, because it is
             // cleared only after this check.
             if (gmPoints.Count() == 0)
@@ -228,7 +228,7 @@ public sealed partial class InpGenerator : ObservableObject
         worker?.ReportProgress(0, msg);
 
         var rETypes = DataCenter.Instance.ElementTypes.RETypes
-            .Where(item => item.ElementMainType == ElementMainType.RE);
+            .Where(item => item.ElementMainType == ElementMainType.REType);
 
         WriteRETypes(rETypes, sb);
 

@@ -457,7 +457,7 @@ public sealed partial class InpGenerator : ObservableObject
 
                 // Spring elements on a curve do not count as properties of their own. Such a curve
                 // is kept only when it is a slave line or lies on an accepted face.
-                bool haveProperties = (simpleCurve.ElementType != null && !(simpleCurve.ElementType.ElementMainType == ElementMainType.Spring)) || isSlave || faceFixed;
+                bool haveProperties = (simpleCurve.ElementType != null && !(simpleCurve.ElementType.ElementMainType == ElementMainType.SpringType)) || isSlave || faceFixed;
 
                 if (haveProperties)
                 {

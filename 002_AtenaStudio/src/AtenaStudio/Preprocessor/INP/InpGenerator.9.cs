@@ -426,7 +426,7 @@ namespace AtenaStudio.Preprocessor.INP
             _reinforcedSolids.Clear();
 
             // The query is deferred and runs again for each Count() and for the loop.
-            var curves = DataCenter.Instance.GmCurves.Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.Reinforcement);
+            var curves = DataCenter.Instance.GmCurves.Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.REType);
 
             if (curves.Count() != 0)
             {

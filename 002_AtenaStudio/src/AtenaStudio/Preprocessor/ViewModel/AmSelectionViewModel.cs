@@ -565,7 +565,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       {
         return;
       }
-      int countOfSelectedBEs = SelectedElementTypes.Count(t => t.ElementMainType == ElementMainType.BE);
+      int countOfSelectedBEs = SelectedElementTypes.Count(t => t.ElementMainType == ElementMainType.BEType);
 
       if (countOfSelectedBEs == 0)
       {
@@ -582,7 +582,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         _activateBETypes = null;
       }
 
-      int countOfSelectedREs = SelectedElementTypes.Count(t => t.ElementMainType == ElementMainType.RE);
+      int countOfSelectedREs = SelectedElementTypes.Count(t => t.ElementMainType == ElementMainType.REType);
 
       if (countOfSelectedREs == 0)
       {
@@ -597,7 +597,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         _activateRETypes = null;
       }
 
-      int countOfSelectedSprings = SelectedElementTypes.Count(t => t.ElementMainType == ElementMainType.Spring);
+      int countOfSelectedSprings = SelectedElementTypes.Count(t => t.ElementMainType == ElementMainType.SpringType);
 
       if (countOfSelectedSprings == 0)
       {
@@ -612,7 +612,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         _activateSpringTypes = null;
       }
 
-      int countOfSelectedInterfaces = SelectedElementTypes.Count(t => t.ElementMainType == ElementMainType.Interface);
+      int countOfSelectedInterfaces = SelectedElementTypes.Count(t => t.ElementMainType == ElementMainType.InterfaceType);
 
       if (countOfSelectedInterfaces == 0)
       {
@@ -779,10 +779,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
     /// setter.
     /// </summary>
     private bool? _activateBETypes;
-    private ElementType[] _beElTypes = DataCenter.Instance.ElementTypes.Where(e => e.ElementMainType == ElementMainType.BE).ToArray();
-    private ElementType[] _reElTypes = DataCenter.Instance.ElementTypes.Where(e => e.ElementMainType == ElementMainType.RE).ToArray();
-    private ElementType[] _springElTypes = DataCenter.Instance.ElementTypes.Where(e => e.ElementMainType == ElementMainType.Spring).ToArray();
-    private ElementType[] _interfaceElTypes = DataCenter.Instance.ElementTypes.Where(e => e.ElementMainType == ElementMainType.Interface).ToArray();
+    private ElementType[] _beElTypes = DataCenter.Instance.ElementTypes.Where(e => e.ElementMainType == ElementMainType.BEType).ToArray();
+    private ElementType[] _reElTypes = DataCenter.Instance.ElementTypes.Where(e => e.ElementMainType == ElementMainType.REType).ToArray();
+    private ElementType[] _springElTypes = DataCenter.Instance.ElementTypes.Where(e => e.ElementMainType == ElementMainType.SpringType).ToArray();
+    private ElementType[] _interfaceElTypes = DataCenter.Instance.ElementTypes.Where(e => e.ElementMainType == ElementMainType.InterfaceType).ToArray();
 
     /// <summary>
     /// These start unchecked, which matches a new selection with only BE types added.

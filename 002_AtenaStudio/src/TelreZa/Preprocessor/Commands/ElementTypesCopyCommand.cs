@@ -48,19 +48,19 @@ namespace AtenaStudio.Preprocessor.Commands
                     // source and elMainType null.
                     switch(el.ElementMainType)
                     {
-                        case ElementMainType.BE:
+                        case ElementMainType.BEType:
                             elMainType = (el as BEType).BEMainType;
                             source = DataCenter.Instance.ElementTypes.BETypes.Select(n => n.Name);
                             break;
-                        case ElementMainType.RE:
+                        case ElementMainType.REType:
                             elMainType = (el as REType).REMainType;
                             source = DataCenter.Instance.ElementTypes.RETypes.Select(n => n.Name);
                             break;
-                        case ElementMainType.SPRING:
+                        case ElementMainType.SpringType:
                             elMainType = "Spring";
                             source = DataCenter.Instance.ElementTypes.SpringTypes.Select(n => n.Name);
                             break;
-                        case ElementMainType.INTERFACE:
+                        case ElementMainType.InterfaceType:
                             elMainType = "Interface";
                             source = DataCenter.Instance.ElementTypes.InterfaceTypes.Select(n => n.Name);
                             break;

@@ -55,14 +55,14 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 switch (_selection.SelectionSubject)
                 {
-                    case AmSelectionSubject.Points:
+                    case AmSelectionSubject.Point:
                         return PreprocessorLoc.Commands.PointsSeparatedByComma;
-                    case AmSelectionSubject.Curves:
+                    case AmSelectionSubject.Line:
                         return PreprocessorLoc.Commands.CurvesSeparatedByComma;
-                    case AmSelectionSubject.Surfaces:
-                    case AmSelectionSubject.Shells:
+                    case AmSelectionSubject.PlanarSurface:
+                    case AmSelectionSubject.Quad:
                         return PreprocessorLoc.Commands.SurfacesSeparatedByComma;
-                    case AmSelectionSubject.Solids:
+                    case AmSelectionSubject.Hexahedron:
                         return PreprocessorLoc.Commands.SolidsSeparatedByComma;
                     default:
                         return String.Empty;
@@ -303,28 +303,28 @@ namespace AtenaStudio.Preprocessor.Commands
 
             switch (_selection.SelectionSubject)
             {
-                case AmSelectionSubject.Points:
+                case AmSelectionSubject.Point:
                 {
                     if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmPoints, out entities))
                         return;
                     break;
                 }
-                case AmSelectionSubject.Curves:
+                case AmSelectionSubject.Line:
                 {
                     if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmCurves, out entities))
                         return;
                     break;
                 }
-                case AmSelectionSubject.Surfaces:
+                case AmSelectionSubject.PlanarSurface:
                 // Shells are picked from the surface collection, just as in Prompt and the entity
                 // mapping.
-                case AmSelectionSubject.Shells:
+                case AmSelectionSubject.Quad:
                 {
                     if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out entities))
                         return;
                     break;
                 }
-                case AmSelectionSubject.Solids:
+                case AmSelectionSubject.Hexahedron:
                 {
                     if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSolids, out entities))
                         return;
@@ -446,14 +446,14 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (selectionSubject)
             {
-                case AmSelectionSubject.Points:
+                case AmSelectionSubject.Point:
                     return SelectionEntityType.Points;
-                case AmSelectionSubject.Curves:
+                case AmSelectionSubject.Line:
                     return SelectionEntityType.Curves;
-                case AmSelectionSubject.Surfaces:
-                case AmSelectionSubject.Shells:
+                case AmSelectionSubject.PlanarSurface:
+                case AmSelectionSubject.Quad:
                     return SelectionEntityType.Surfaces;
-                case AmSelectionSubject.Solids:
+                case AmSelectionSubject.Hexahedron:
                     return SelectionEntityType.Solids;
                 default:
                     return SelectionEntityType.None;
@@ -467,14 +467,14 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (selectionSubject)
             {
-                case AmSelectionSubject.Points:
+                case AmSelectionSubject.Point:
                     return DataCenter.Instance.SelectedGmPoints;
-                case AmSelectionSubject.Curves:
+                case AmSelectionSubject.Line:
                     return DataCenter.Instance.SelectedGmCurves;
-                case AmSelectionSubject.Surfaces:
-                case AmSelectionSubject.Shells:
+                case AmSelectionSubject.PlanarSurface:
+                case AmSelectionSubject.Quad:
                     return DataCenter.Instance.SelectedGmSurfaces;
-                case AmSelectionSubject.Solids:
+                case AmSelectionSubject.Hexahedron:
                     return DataCenter.Instance.SelectedGmSolids;
                 default:
                     return null;

@@ -21,11 +21,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			// Splits the stored flag set into one bool per snap mode so each check box binds to
 			// its own property.
 			SnapAroundCursorLength = _settingsObject.SnapLength;
-			SnapToGrid = _settingsObject.SnapType.HasFlag(SnapTypes.SnapToGrid);
-			SnapToPoints = _settingsObject.SnapType.HasFlag(SnapTypes.SnapToPoints);
-			SnapToCurveMidPoints = _settingsObject.SnapType.HasFlag(SnapTypes.SnapToCurveMidPoints);
-			SnapToSurfaceCenters = _settingsObject.SnapType.HasFlag(SnapTypes.SnapToSurfaceCenters);
-			SnapToSolidCenters = _settingsObject.SnapType.HasFlag(SnapTypes.SnapToSolidCenters);
+			SnapToGrid = _settingsObject.SnapType.HasFlag(SnapTypes.Grid);
+			SnapToPoints = _settingsObject.SnapType.HasFlag(SnapTypes.Points);
+			SnapToCurveMidPoints = _settingsObject.SnapType.HasFlag(SnapTypes.CurveMidPoints);
+			SnapToSurfaceCenters = _settingsObject.SnapType.HasFlag(SnapTypes.SurfaceCenters);
+			SnapToSolidCenters = _settingsObject.SnapType.HasFlag(SnapTypes.SolidCenters);
 		}
 
 		public override void ApplyChanges()
@@ -41,11 +41,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			// Rebuilt from None rather than toggled, so any flag not backed by a check box here is
 			// cleared on apply.
 			_settingsObject.SnapType = SnapTypes.None;
-			if (SnapToGrid) _settingsObject.SnapType |= SnapTypes.SnapToGrid;
-			if (SnapToPoints) _settingsObject.SnapType |= SnapTypes.SnapToPoints;
-			if (SnapToCurveMidPoints) _settingsObject.SnapType |= SnapTypes.SnapToCurveMidPoints;
-			if (SnapToSurfaceCenters) _settingsObject.SnapType |= SnapTypes.SnapToSurfaceCenters;
-			if (SnapToSolidCenters) _settingsObject.SnapType |= SnapTypes.SnapToSolidCenters;
+			if (SnapToGrid) _settingsObject.SnapType |= SnapTypes.Grid;
+			if (SnapToPoints) _settingsObject.SnapType |= SnapTypes.Points;
+			if (SnapToCurveMidPoints) _settingsObject.SnapType |= SnapTypes.CurveMidPoints;
+			if (SnapToSurfaceCenters) _settingsObject.SnapType |= SnapTypes.SurfaceCenters;
+			if (SnapToSolidCenters) _settingsObject.SnapType |= SnapTypes.SolidCenters;
 
 			// Must run after both settings are written, because it pairs the old values saved
 			// above with the current ones.

@@ -25,14 +25,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			// Writes straight to the project settings with no apply step, so every toggle takes
 			// effect at once.
-			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.SnapToGrid);
+			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.Grid);
 			set
 			{
 				// Sets or clears only this flag and leaves the other snap modes as they are.
 				if (value)
-					ProjectSettings.Instance.SnapType |= SnapTypes.SnapToGrid;
+					ProjectSettings.Instance.SnapType |= SnapTypes.Grid;
 				else
-					ProjectSettings.Instance.SnapType &= ~SnapTypes.SnapToGrid;
+					ProjectSettings.Instance.SnapType &= ~SnapTypes.Grid;
 
 				RaisePropertyChanged(() => SnapToGrid);
 			}
@@ -40,13 +40,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 		public bool SnapToPoints
 		{
-			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.SnapToPoints);
+			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.Points);
 			set
 			{
 				if (value)
-					ProjectSettings.Instance.SnapType |= SnapTypes.SnapToPoints;
+					ProjectSettings.Instance.SnapType |= SnapTypes.Points;
 				else
-					ProjectSettings.Instance.SnapType &= ~SnapTypes.SnapToPoints;
+					ProjectSettings.Instance.SnapType &= ~SnapTypes.Points;
 
 				RaisePropertyChanged(() => SnapToPoints);
 			}
@@ -54,13 +54,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 		public bool SnapToCurveMidPoints
 		{
-			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.SnapToCurveMidPoints);
+			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.CurveMidPoints);
 			set
 			{
 				if (value)
-					ProjectSettings.Instance.SnapType |= SnapTypes.SnapToCurveMidPoints;
+					ProjectSettings.Instance.SnapType |= SnapTypes.CurveMidPoints;
 				else
-					ProjectSettings.Instance.SnapType &= ~SnapTypes.SnapToCurveMidPoints;
+					ProjectSettings.Instance.SnapType &= ~SnapTypes.CurveMidPoints;
 
 				RaisePropertyChanged(() => SnapToCurveMidPoints);
 			}
@@ -68,13 +68,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 		public bool SnapToSurfaceCenters
 		{
-			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.SnapToSurfaceCenters);
+			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.SurfaceCenters);
 			set
 			{
 				if (value)
-					ProjectSettings.Instance.SnapType |= SnapTypes.SnapToSurfaceCenters;
+					ProjectSettings.Instance.SnapType |= SnapTypes.SurfaceCenters;
 				else
-					ProjectSettings.Instance.SnapType &= ~SnapTypes.SnapToSurfaceCenters;
+					ProjectSettings.Instance.SnapType &= ~SnapTypes.SurfaceCenters;
 
 				RaisePropertyChanged(() => SnapToSurfaceCenters);
 			}
@@ -82,13 +82,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 		public bool SnapToSolidCenters
 		{
-			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.SnapToSolidCenters);
+			get => ProjectSettings.Instance.SnapType.HasFlag(SnapTypes.SolidCenters);
 			set
 			{
 				if (value)
-					ProjectSettings.Instance.SnapType |= SnapTypes.SnapToSolidCenters;
+					ProjectSettings.Instance.SnapType |= SnapTypes.SolidCenters;
 				else
-					ProjectSettings.Instance.SnapType &= ~SnapTypes.SnapToSolidCenters;
+					ProjectSettings.Instance.SnapType &= ~SnapTypes.SolidCenters;
 
 				RaisePropertyChanged(() => SnapToSolidCenters);
 			}
