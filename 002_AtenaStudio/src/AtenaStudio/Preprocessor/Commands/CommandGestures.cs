@@ -270,11 +270,11 @@ public static class CommandGestures
             // Beam Undefined Element Type Create
             gestureDictionary.Add("Ctrl+B, U", (ElementTypeCreateCommand.Instance, BEMainType.UndefBeam));
             // Euler-Bernoulli Beam Element Type Create
-            gestureDictionary.Add("Ctrl+B, B", (ElementTypeCreateCommand.Instance, BEMainType.Beam));
+            gestureDictionary.Add("Ctrl+B, B", (ElementTypeCreateCommand.Instance, BEMainType.BeamType));
             // Plane Stress Membrane Element Type Create
             gestureDictionary.Add("Ctrl+B, C", (ElementTypeCreateCommand.Instance, BEMainType.Membrane));
             // Plate Element Type Create
-            gestureDictionary.Add("Ctrl+B, P", (ElementTypeCreateCommand.Instance, BEMainType.Plate));
+            gestureDictionary.Add("Ctrl+B, P", (ElementTypeCreateCommand.Instance, BEMainType.PlateType));
             // Shell Element Type Create
             gestureDictionary.Add("Ctrl+B, S", (ElementTypeCreateCommand.Instance, BEMainType.Shell));
             // Solid Undefined Element Type Create
@@ -284,37 +284,37 @@ public static class CommandGestures
             // Beam Undefined Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, U", (BETypeMainTypeTempShowCommand.Instance, BEMainType.UndefBeam));
             // Euler-Bernoulli Beam Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, B", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Beam));
+            gestureDictionary.Add("Ctrl+Shift+B, B", (BETypeMainTypeTempShowCommand.Instance, BEMainType.BeamType));
             // Undefined Plane Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, C", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Membrane));
             // Plate Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, P", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Plate));
+            gestureDictionary.Add("Ctrl+Shift+B, P", (BETypeMainTypeTempShowCommand.Instance, BEMainType.PlateType));
             // Shell Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, S", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Shell));
             // Solid Undefined Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, W", (BETypeMainTypeTempShowCommand.Instance, BEMainType.UndefSolid));
             // Reinforcement Undefined Element Type Create
-            gestureDictionary.Add("Ctrl+R, B", (ElementTypeCreateCommand.Instance, REMainType.UndefFiber));
+            gestureDictionary.Add("Ctrl+R, B", (ElementTypeCreateCommand.Instance, REMainType.BarType));
             // Embedded Bar or Tendon Element Type Create
-            gestureDictionary.Add("Ctrl+R, T", (ElementTypeCreateCommand.Instance, REMainType.EmbeddedBarTendon));
+            gestureDictionary.Add("Ctrl+R, T", (ElementTypeCreateCommand.Instance, REMainType.TendonType));
             // Embedded Cable Element Type Create
-            gestureDictionary.Add("Ctrl+R, C", (ElementTypeCreateCommand.Instance, REMainType.EmbeddedCable));
+            gestureDictionary.Add("Ctrl+R, C", (ElementTypeCreateCommand.Instance, REMainType.CircumferentialBar));
             // Structural Bar or Tendon Element Type Create
-            gestureDictionary.Add("Ctrl+R, M", (ElementTypeCreateCommand.Instance, REMainType.StructuralBarTendon));
+            gestureDictionary.Add("Ctrl+R, M", (ElementTypeCreateCommand.Instance, REMainType.MeshType));
             // Structural Cable Element Type Create
-            gestureDictionary.Add("Ctrl+R, R", (ElementTypeCreateCommand.Instance, REMainType.StructuralCable));
+            gestureDictionary.Add("Ctrl+R, R", (ElementTypeCreateCommand.Instance, REMainType.RadialMembrane));
             // All Reinforcement Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+R, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.REType));
             // Reinforcement Undefined Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, B", (RETypeMainTypeTempShowCommand.Instance, REMainType.UndefFiber));
+            gestureDictionary.Add("Ctrl+Shift+R, B", (RETypeMainTypeTempShowCommand.Instance, REMainType.BarType));
             // Embedded Bar or Tendon Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, T", (RETypeMainTypeTempShowCommand.Instance, REMainType.EmbeddedBarTendon));
+            gestureDictionary.Add("Ctrl+Shift+R, T", (RETypeMainTypeTempShowCommand.Instance, REMainType.TendonType));
             // Embedded Cable Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, C", (RETypeMainTypeTempShowCommand.Instance, REMainType.EmbeddedCable));
+            gestureDictionary.Add("Ctrl+Shift+R, C", (RETypeMainTypeTempShowCommand.Instance, REMainType.CircumferentialBar));
             // Structural Bar or Tendon Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, M", (RETypeMainTypeTempShowCommand.Instance, REMainType.StructuralBarTendon));
+            gestureDictionary.Add("Ctrl+Shift+R, M", (RETypeMainTypeTempShowCommand.Instance, REMainType.MeshType));
             // Structural Cable Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, R", (RETypeMainTypeTempShowCommand.Instance, REMainType.StructuralCable));
+            gestureDictionary.Add("Ctrl+Shift+R, R", (RETypeMainTypeTempShowCommand.Instance, REMainType.RadialMembrane));
             // Approximated Inner Reinforcement Editable Show
             gestureDictionary.Add("Ctrl+Shift+R, F", ApproximatedReinfsTempShowCommand.Instance);
             // Spring Point Element Type Create

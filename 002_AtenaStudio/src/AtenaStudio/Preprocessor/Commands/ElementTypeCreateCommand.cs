@@ -669,23 +669,23 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (type)
             {
-                case EntityDataTypes.TYPE_REBAR_2D:
-                    return REMainType.Rebar;
+                case EntityDataTypes.REBarType:
+                    return REMainType.BarType;
 
-                case EntityDataTypes.TYPE_RECURVE_2D:
-                    return REMainType.Curve;
+                case EntityDataTypes.RECircumferentialBarType:
+                    return REMainType.CircumferentialBar;
 
-                case EntityDataTypes.TYPE_REBAR_3D:
-                    return REMainType.Bond;
+                case EntityDataTypes.RECircumferentialMembraneType:
+                    return REMainType.CircumferentialMembrane;
 
-                case EntityDataTypes.TYPE_REPARTITION_2D:
-                    return REMainType.Partition;
+                case EntityDataTypes.REMeshType:
+                    return REMainType.MeshType;
 
-                case EntityDataTypes.TYPE_REPARTITION_3D:
-                    return REMainType.Surface;
+                case EntityDataTypes.RERadialMembraneType:
+                    return REMainType.RadialMembrane;
 
-                case EntityDataTypes.TYPE_RETENDON:
-                    return REMainType.Tendon;
+                case EntityDataTypes.RETendonType:
+                    return REMainType.TendonType;
             }
             return 0;
         }
@@ -719,7 +719,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     return BEMainType.PlaneStrain;
 
                 case Collections.EntityDataTypes.TYPE_BEBEAM_2D:
-                    return BEMainType.Beam;
+                    return BEMainType.BeamType;
 
                 case Collections.EntityDataTypes.TYPE_BEBEAM_2DWRAPPED:
                     return BEMainType.BeamWrapped;

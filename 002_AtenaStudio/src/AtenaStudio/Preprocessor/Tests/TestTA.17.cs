@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var solids = DataCenter.Instance.GmSolids;
             var types = DataCenter.Instance.ElementTypes;
 
-            beamVM = new BETypeViewModel(BEMainType.Beam);
+            beamVM = new BETypeViewModel(BEMainType.BeamType);
             types.Add(beamVM.ElementType);
 
             beamVM.ElementSubtypeViewModel.SelectedSubtype = BEBeamSubtype.Beam;
@@ -148,7 +148,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var script = ElementTypeToGeometryAssignCommand.Instance.ToScript(beamVM.ElementType);
             ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
 
-            platesVM = new BETypeViewModel(BEMainType.Plate);
+            platesVM = new BETypeViewModel(BEMainType.PlateType);
             types.Add(platesVM.ElementType);
 
             platesVM.ElementType.SetMaterial(platesVM.SelectedMaterial, null);

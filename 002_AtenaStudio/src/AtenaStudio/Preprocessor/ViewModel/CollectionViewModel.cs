@@ -269,105 +269,105 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.BEBeamType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Beam);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.BeamType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEBeamTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEBeamType>();
                     this.Title = General.BEBeamTypes;
                     break;
 
                 case EntityDataTypes.BEChimneyType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Chimney);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.ChimneyType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEChimneyTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEChimneyType>();
                     this.Title = General.BEChimneyTypes;
                     break;
 
                 case EntityDataTypes.BEColumnType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Column);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.ColumnType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEColumnTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEColumnType>();
                     this.Title = General.BEColumnTypes;
                     break;
 
                 case EntityDataTypes.BECoveringType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Covering);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.CoveringType);
                     itemsSource = DataCenter.Instance.ElementTypes.BECoveringTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BECoveringType>();
                     this.Title = General.BECoveringTypes;
                     break;
 
                 case EntityDataTypes.BECurtainWallType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.CurtainWall);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.CurtainWallType);
                     itemsSource = DataCenter.Instance.ElementTypes.BECurtainWallTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BECurtainWallType>();
                     this.Title = General.BECurtainWallTypes;
                     break;
 
                 case EntityDataTypes.BEFootingType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Footing);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.FootingType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEFootingTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEFootingType>();
                     this.Title = General.BEFootingTypes;
                     break;
 
                 case EntityDataTypes.BEMemberType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Member);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.MemberType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEMemberTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEMemberType>();
                     this.Title = General.BEMemberTypes;
                     break;
 
                 case EntityDataTypes.BEPileType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Pile);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.PileType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEPileTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEPileType>();
                     this.Title = General.BEPileTypes;
                     break;
 
                 case EntityDataTypes.BEPlateType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Plate);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.PlateType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEPlateTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEPlateType>();
                     this.Title = General.BEPlateTypes;
                     break;
 
                 case EntityDataTypes.BEProxyType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Proxy);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.ProxyType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEProxyTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEProxyType>();
                     this.Title = General.BEUnspecifiedTypes;
                     break;
 
                 case EntityDataTypes.BERailingType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Railing);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.RailingType);
                     itemsSource = DataCenter.Instance.ElementTypes.BERailingTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BERailingType>();
                     this.Title = General.BERailingTypes;
                     break;
 
                 case EntityDataTypes.BERampFlightType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.RampFlight);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.RampFlightType);
                     itemsSource = DataCenter.Instance.ElementTypes.BERampFlightTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BERampFlightType>();
                     this.Title = General.BERampFlightTypes;
                     break;
 
                 case EntityDataTypes.BESlabType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Slab);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.SlabType);
                     itemsSource = DataCenter.Instance.ElementTypes.BESlabTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BESlabType>();
                     this.Title = General.BESlabTypes;
                     break;
 
                 case EntityDataTypes.BEStairFlightType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.StairFlight);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.StairFlightType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEStairFlightTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEStairFlightType>();
                     this.Title = General.BEStairFlightTypes;
                     break;
 
                 case EntityDataTypes.BEWallType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.Wall);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.WallType);
                     itemsSource = DataCenter.Instance.ElementTypes.BEWallTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEWallType>();
                     this.Title = General.BEWallTypes;

@@ -23,105 +23,105 @@ namespace AtenaStudio.Preprocessor.ViewModel
             var beSubtype = _elementType as BEType;
             switch (beSubtype.BEMainType)
             {
-                case BEMainType.Beam:
+                case BEMainType.BeamType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEBeamSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Chimney:
+                case BEMainType.ChimneyType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEChimneySubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Column:
+                case BEMainType.ColumnType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEColumnSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Covering:
+                case BEMainType.CoveringType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BECoveringSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.CurtainWall:
+                case BEMainType.CurtainWallType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BECurtainWallSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Footing:
+                case BEMainType.FootingType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEFootingSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Member:
+                case BEMainType.MemberType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEMemberSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Pile:
+                case BEMainType.PileType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEPileSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Plate:
+                case BEMainType.PlateType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEPlateSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Proxy:
+                case BEMainType.ProxyType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEProxySubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Railing:
+                case BEMainType.RailingType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BERailingSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.RampFlight:
+                case BEMainType.RampFlightType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BERampFlightSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Slab:
+                case BEMainType.SlabType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BESlabSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.StairFlight:
+                case BEMainType.StairFlightType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEStairFlightSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
                         break;
                     }
 
-                case BEMainType.Wall:
+                case BEMainType.WallType:
                     {
                         var subtypeValues = HelperFunctions.GetValuesOfEnum<BEWallSubtype>(); // available subtypes
                         AvailableSubtypes = subtypeValues.Cast<object>().ToArray();
@@ -149,91 +149,91 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // AvailableSubtypes, or the unboxing cast throws.
             switch ((_elementType as BEType).BEMainType)
             {
-                case BEMainType.Beam:
+                case BEMainType.BeamType:
                     {
                         (_elementType as BEBeamType).Subtype = (BEBeamSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Chimney:
+                case BEMainType.ChimneyType:
                     {
                         (_elementType as BEChimneyType).Subtype = (BEChimneySubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Column:
+                case BEMainType.ColumnType:
                     {
                         (_elementType as BEColumnType).Subtype = (BEColumnSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Covering:
+                case BEMainType.CoveringType:
                     {
                         (_elementType as BECoveringType).Subtype = (BECoveringSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.CurtainWall:
+                case BEMainType.CurtainWallType:
                     {
                         (_elementType as BECurtainWallType).Subtype = (BECurtainWallSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Footing:
+                case BEMainType.FootingType:
                     {
                         (_elementType as BEFootingType).Subtype = (BEFootingSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Member:
+                case BEMainType.MemberType:
                     {
                         (_elementType as BEMemberType).Subtype = (BEMemberSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Pile:
+                case BEMainType.PileType:
                     {
                         (_elementType as BEPileType).Subtype = (BEPileSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Plate:
+                case BEMainType.PlateType:
                     {
                         (_elementType as BEPlateType).Subtype = (BEPlateSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Proxy:
+                case BEMainType.ProxyType:
                     {
                         (_elementType as BEProxyType).Subtype = (BEProxySubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Railing:
+                case BEMainType.RailingType:
                     {
                         (_elementType as BERailingType).Subtype = (BERailingSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.RampFlight:
+                case BEMainType.RampFlightType:
                     {
                         (_elementType as BERampFlightType).Subtype = (BERampFlightSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Slab:
+                case BEMainType.SlabType:
                     {
                         (_elementType as BESlabType).Subtype = (BESlabSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.StairFlight:
+                case BEMainType.StairFlightType:
                     {
                         (_elementType as BEStairFlightType).Subtype = (BEStairFlightSubtype)SelectedSubtype;
                         break;
                     }
 
-                case BEMainType.Wall:
+                case BEMainType.WallType:
                     {
                         (_elementType as BEWallType).Subtype = (BEWallSubtype)SelectedSubtype;
                         break;
