@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                 // Only mid-surface faces keep the stored normal; every other face type shows the
                 // reversed one.
-                var reverseNormal = surface.CcSurface.T3dFaceType != T3dFaceType.MidSurface;
+                var reverseNormal = surface.CcSurface.T3dFaceType != T3dFaceType.Shell;
 
                 drawNormal(surface, reverseNormal);
             }

@@ -51,12 +51,12 @@ namespace AtenaStudio.Preprocessor.INP
       // Only ids whose surface type is FACE are counted as patches, from both the regular and the
       // hole lists. The patch row below recounts the same two parts, so the total always equals
       // physical plus holes.
-      int facesCount = _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.FACE) + _facesHoleIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.FACE);
+      int facesCount = _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Patch) + _facesHoleIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Patch);
       // Surfaces take their virtual part from the virtual list, whereas patches and shells take a
       // hole part from the hole list. Every id must exist in GmSurfaces, or the indexer fails
       // before any text is written.
-      int surfacesCount = _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.SURFACE) + _facesVirtualIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.SURFACE);
-      int shellsCount = _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.SHELL) + _facesHoleIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.SHELL);
+      int surfacesCount = _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Surface) + _facesVirtualIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Surface);
+      int shellsCount = _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Shell) + _facesHoleIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Shell);
       int regionsCount = _regionsIds.Count + _regionsHoleIds.Count;
       int interfacesCount = _interfaces2dIds.Count + _interfaces3dIds.Count;
 
@@ -85,9 +85,9 @@ namespace AtenaStudio.Preprocessor.INP
       commentsSb.FormatInvariantAppendLine("// ==                                                  Total   Physical  Fixed  Virtual  Holes ==", new object[0]);
       commentsSb.FormatInvariantAppendLine("// == Number of vertices                            {0,8}   {1,8} {2,6}   {3,6}      - ==", new object[] { verticesCount, _verticesIds.Count, verticesPhysicalFixedCount, _verticesVirtualIds.Count });
       commentsSb.FormatInvariantAppendLine("// == Number of curves                              {0,8}   {1,8} {2,6}        -      - ==", new object[] { curvesCount, _curvesIds.Count + _curvesPostVerticesIds.Count, curvesPhysicalFixedCount, _curvesVirtualIds.Count });
-      commentsSb.FormatInvariantAppendLine("// == Number of patches                             {0,8}   {1,8}      -        - {2,6} ==", new object[] { facesCount, _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.FACE), _facesHoleIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.FACE) });
-      commentsSb.FormatInvariantAppendLine("// == Number of surfaces                            {0,8}   {1,8}      -   {2,6}      - ==", new object[] { surfacesCount, _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.SURFACE), _facesVirtualIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.SURFACE) });
-      commentsSb.FormatInvariantAppendLine("// == Number of shells                              {0,8}   {1,8}      -        - {2,6} ==", new object[] { shellsCount, _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.SHELL), _facesHoleIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.SHELL) });
+      commentsSb.FormatInvariantAppendLine("// == Number of patches                             {0,8}   {1,8}      -        - {2,6} ==", new object[] { facesCount, _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Patch), _facesHoleIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Patch) });
+      commentsSb.FormatInvariantAppendLine("// == Number of surfaces                            {0,8}   {1,8}      -   {2,6}      - ==", new object[] { surfacesCount, _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Surface), _facesVirtualIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Surface) });
+      commentsSb.FormatInvariantAppendLine("// == Number of shells                              {0,8}   {1,8}      -        - {2,6} ==", new object[] { shellsCount, _facesIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Shell), _facesHoleIds.Count(f => DataCenter.Instance.GmSurfaces[f].CcSurface.T3dFaceType == T3dFaceType.Shell) });
       commentsSb.FormatInvariantAppendLine("// == Number of regions                             {0,8}   {1,8}      -        - {2,6} ==", new object[] { regionsCount, _regionsIds.Count, _regionsHoleIds.Count });
       // Interfaces have no fixed, virtual or hole part, so the same sum fills both the total and
       // the physical column.

@@ -526,7 +526,7 @@ public sealed partial class InpGenerator : ObservableObject
                         {
                             // The cast assumes that a Face target is always a GmSurface with a
                             // CcSurface.
-                            if ((curve.FixedToGeometryMesh as GmSurface).CcSurface.T3dFaceType == T3dFaceType.NormalNodesDependOnSelfElements)
+                            if ((curve.FixedToGeometryMesh as GmSurface).CcSurface.T3dFaceType == T3dFaceType.Surface)
                             {
                                 _curvesFixedOnSurfacesIds.Add(curve.Id);
                             }
@@ -682,16 +682,16 @@ public sealed partial class InpGenerator : ObservableObject
                         // Face targets of any other face type are dropped before the membership
                         // test.
                         T3dFaceType t3dFaceType = ((point.FixedToGeometryMesh.CcGeometry as CcSurface).T3dFaceType);
-                        if (t3dFaceType == T3dFaceType.VirtualForShellElements
-                            || t3dFaceType == T3dFaceType.VirtualForBeamElements
-                            || t3dFaceType == T3dFaceType.NormalNodesDependOnSelfElements)
+                        if (t3dFaceType == T3dFaceType.Shell
+                            || t3dFaceType == T3dFaceType.Patch
+                            || t3dFaceType == T3dFaceType.Surface)
                         {
                             if (_facesIds.Contains(fixedMeshId)
                                 || _facesVirtualIds.Contains(fixedMeshId)
                                 || _facesFixedIds.Contains(fixedMeshId)
                                 || _facesHoleIds.Contains(fixedMeshId))
                             {
-                                if (t3dFaceType == T3dFaceType.NormalNodesDependOnSelfElements)
+                                if (t3dFaceType == T3dFaceType.Surface)
                                 {
                                     _verticesFixedOnSurfacesIds.Add(point.Id);
                                 }

@@ -319,7 +319,7 @@ namespace AtenaStudio.Preprocessor.T3d
 
             // Boundary faces are written before plain surfaces, each block followed by a blank
             // line only when it is not empty.
-            var bnd = DataCenter.Instance.GmSurfaces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Boundary);
+            var bnd = DataCenter.Instance.GmSurfaces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Patch);
             var bnds = DataCenter.Instance.GmSurfaces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Surface);
 
             if (bnd.Count() > 0)
@@ -361,7 +361,7 @@ namespace AtenaStudio.Preprocessor.T3d
                 // The solid is looked up by its id, so each id in the list must be a valid key or
                 // index of GmSolids.
                 var solid = DataCenter.Instance.GmSolids[item];
-                var bnd = solid.OuterBoundary.Faces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Boundary);
+                var bnd = solid.OuterBoundary.Faces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Patch);
                 var bnds = solid.OuterBoundary.Faces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Surface);
 
                 sb.AppendFormat("region {0}", item);

@@ -347,7 +347,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // A trimmed hole is fixed on the owner's mesh together with its outer boundary
                     // edges and vertices, so the owner's mesh includes the boundary of the new
                     // face.
-                    if (holeSurface.CcSurface.T3dFaceType == T3dFaceType.TRIMMED)
+                    if (holeSurface.CcSurface.T3dFaceType == T3dFaceType.Patch)
                     {
                         holeSurface.FixOnGeometryMesh(surfaceToAddHoleSurfaces, true, true, stamp);
 
