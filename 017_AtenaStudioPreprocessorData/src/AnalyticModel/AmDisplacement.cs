@@ -14,7 +14,7 @@ using System.Xml.Linq;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Data.AnalyticModel.Resources;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Common;
 
 namespace AtenaStudio.Preprocessor.Data.AnalyticModel
@@ -82,10 +82,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
             {
-                case CloneTypes.CopyPaste:
-                // CopyPaste and BasicCopy share the source's function objects, so editing a
+                case CloneTypes.WithLinks:
+                // WithLinks and WithoutLinks share the source's function objects, so editing a
                 // function through either condition changes both.
-                case CloneTypes.BasicCopy:
+                case CloneTypes.WithoutLinks:
                     Function1 = displacement.Function1;
                     Function2 = displacement.Function2;
                     Function3 = displacement.Function3;
@@ -93,7 +93,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // A Project clone keeps only the function ids; the references stay null until
                 // Link() resolves them against DataCenter.Instance.AmFunctions. A missing source
                 // function is stored as id 0.
-                case CloneTypes.Project:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = displacement.Function1?.Id ?? 0;
                     _function2LinkId = displacement.Function2?.Id ?? 0;
                     _function3LinkId = displacement.Function3?.Id ?? 0;
@@ -743,7 +743,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public override void Link()
         {
             base.Link();
-            if (FindHelper.TryFindEntity(_function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity(_function1LinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.MLCenter))
             {
                 Function1 = function;
             }
@@ -752,7 +752,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 SetupFunction1();
             }
 
-            if (FindHelper.TryFindEntity(_function2LinkId, DataCenter.Instance.AmFunctions, out AmFunction function2, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity(_function2LinkId, DataCenter.Instance.AmFunctions, out AmFunction function2, MessageDisplayType.MLCenter))
             {
                 Function2 = function2;
             }
@@ -761,7 +761,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 SetupFunction2();
             }
 
-            if (FindHelper.TryFindEntity(_function3LinkId, DataCenter.Instance.AmFunctions, out AmFunction function3, MessageDisplayType.Log))
+            if (FindHelper.TryFindEntity(_function3LinkId, DataCenter.Instance.AmFunctions, out AmFunction function3, MessageDisplayType.MLCenter))
             {
                 Function3 = function3;
             }

@@ -4,7 +4,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Utilities;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using System;
@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		public static readonly Dictionary<string, object> DefaultValues = new Dictionary<string, object>
 		{
 			{ "AmObjectsById", new List<int>() },
-			{ "ComputationSubject", AnalysisType.Matrix_analysis },
+			{ "ComputationSubject", AnalysisType.Static },
 			{ "DegreeOfFreedom", NodalDegreeOfFreedom.Deformation_stage },
 			{ "DisplacementType", DisplacementType.UxUyUz},
 			{ "ECovariantComponentType", EcovariantComponentType.None },
@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			{ "OutputDataTypeReinf", OutputDataType.ResultantForce },
 			{ "DisplacementTypeReinf", DisplacementType.UxUyUz },
 			{ "DisplacementTypeLTC", DisplacementTypeLTC.UxUyUz },
-            { "ComputationSubjectReinf", AnalysisType.LinearFactor_analysis },
+            { "ComputationSubjectReinf", AnalysisType.Static },
 			{ "GeometryTypeReinf", SubjectGeometryReinf.Curve },
 			{ "ProjectionTypeReinf", ProjectionType.Default_projection },
 			{ "PositioningTypeReinf", AxisPositionType.Points },
@@ -216,9 +216,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// <summary>
 		/// 2D and axisymmetric offer the same subjects; only 3D adds Solid.
 		/// </summary>
-		public static readonly MonitorSubject[] MonitorSubjects_2d = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Element_edge, MonitorSubject.Surface, MonitorSubject.Reinf_element };
-		public static readonly MonitorSubject[] MonitorSubjects_Axisymmetric = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Element_edge, MonitorSubject.Surface, MonitorSubject.Reinf_element };
-		public static readonly MonitorSubject[] MonitorSubjects_3d = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Element_edge, MonitorSubject.Surface, MonitorSubject.Solid, MonitorSubject.Reinf_element };
+		public static readonly MonitorSubject[] MonitorSubjects_2d = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Curve, MonitorSubject.Surface, MonitorSubject.Reinforcement };
+		public static readonly MonitorSubject[] MonitorSubjects_Axisymmetric = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Curve, MonitorSubject.Surface, MonitorSubject.Reinforcement };
+		public static readonly MonitorSubject[] MonitorSubjects_3d = new MonitorSubject[] { MonitorSubject.Point, MonitorSubject.Curve, MonitorSubject.Surface, MonitorSubject.Solid, MonitorSubject.Reinforcement };
 
 
 		/// <summary>
@@ -227,17 +227,17 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// </summary>
 		public static MonitorSubject[] GetAvailableMonitorSubjects(SpaceType spaceType)
 		{
-			if (spaceType == SpaceType.Space_3d)
+			if (spaceType == SpaceType.Atena3D)
 			{
 				return MonitorSubjects_3d;
 			}
 
-			if (spaceType == SpaceType.Space_2d)
+			if (spaceType == SpaceType.Atena2D)
 			{
 				return MonitorSubjects_2d;
 			}
 
-			if (spaceType == SpaceType.Space_2d_AS)
+			if (spaceType == SpaceType.Axisymmetric)
 			{
 				return MonitorSubjects_Axisymmetric;
 			}
@@ -303,7 +303,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 					// Each subject is checked on its own; a subject with no branch here accepts
 					// any geometry that passed the selection check.
-					if (monitor.SubjectType == MonitorSubject.Element_edge)
+					if (monitor.SubjectType == MonitorSubject.Curve)
 					{
 						if (!(geometryObject is GmSimpleCurve))
 						{
@@ -351,7 +351,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 						}
 					}
 
-					if (monitor.SubjectType == MonitorSubject.Reinf_element)
+					if (monitor.SubjectType == MonitorSubject.Reinforcement)
 					{
 						// Only curves are checked here: a curve must carry an REType, while
 						// points, surfaces and solids pass this branch unchecked.

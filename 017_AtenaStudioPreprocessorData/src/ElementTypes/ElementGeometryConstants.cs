@@ -8,7 +8,7 @@ using AtenaStudio.Preprocessor.Data.ElementGeometries;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
-using IdealisationType = AtenaStudio.Preprocessor.Settings.IdealisationType;
+using IdealisationType = AtenaStudio.Preprocessor.Data.ElementTypes.IdealisationType;
 
 namespace AtenaStudio.Preprocessor.Data.ElementTypes
 {
@@ -1541,7 +1541,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             // Thickness is checked only outside Space3D. In 3D the thickness rule is skipped
             // entirely.
-            return PreProject.Instance.SpaceType != Settings.SpaceType.Space3D;
+            return PreProject.Instance.SpaceType != Settings.SpaceType.Atena3D;
         }        
 
         private static bool validateDirectionVector( ErrorType errorType, object param )

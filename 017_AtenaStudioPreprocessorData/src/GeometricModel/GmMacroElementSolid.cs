@@ -5,17 +5,17 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using AtenaStudio;
-using AtenaStudio.Localization.Wpf;
-using AtenaStudio.Localization.Wpf.LocalizationCenter;
+using AtenaStudio.Localization;
+using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.Comparers;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Visualization3D;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Logging;
@@ -83,11 +83,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // A brief clone shares the same interface type instance. A deserialization clone keeps
             // only its id so that Link can resolve it later. Any other clone type leaves both the
             // interface type and its id unset.
-            if (cloneType == CloneTypes.Brief)
+            if (cloneType == CloneTypes.WithLinks)
             {
                 _interfaceType = solid.InterfaceType;
             }
-            else if (cloneType == CloneTypes.Deserialization)
+            else if (cloneType == CloneTypes.WithLinkIds)
             {
                 _interfaceTypeLinkId = solid.InterfaceType != null ? solid.InterfaceType.Id : 0;
             }
@@ -727,7 +727,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             XAttribute interfaceType = element.Attribute("InterfaceType");
             int id;
             // A value that does not parse is only logged and leaves the link id unchanged.
-            if (interfaceType != null && ParserHelper.TryParse<int>(interfaceType.Value, out id, MessageDisplayType.OnlyLog))
+            if (interfaceType != null && ParserHelper.TryParse<int>(interfaceType.Value, out id, MessageDisplayType.MLCenter))
             {
                 _interfaceTypeLinkId = id;
             }
@@ -769,7 +769,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             ElementType interfaceType;
             // An id of 0 means no interface type. A found type that is not an Interface3DType
             // becomes null.
-            if (_interfaceTypeLinkId > 0 && FindHelper.TryFindEntity(_interfaceTypeLinkId, DataCenter.Instance.ElementTypes, out interfaceType, MessageDisplayType.OnlyLog))
+            if (_interfaceTypeLinkId > 0 && FindHelper.TryFindEntity(_interfaceTypeLinkId, DataCenter.Instance.ElementTypes, out interfaceType, MessageDisplayType.MLCenter))
             {
                 _interfaceType = interfaceType as Interface3DType;
             }
@@ -783,7 +783,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 List<GmSurface> linkedSurfaces;
                 // If any linked surface cannot be found, this returns early and UpdateProperties
                 // is skipped.
-                if (!FindHelper.TryFindEntities(_outerSurfacesLinkIds, DataCenter.Instance.GmSurfaces, out linkedSurfaces, MessageDisplayType.OnlyLog))
+                if (!FindHelper.TryFindEntities(_outerSurfacesLinkIds, DataCenter.Instance.GmSurfaces, out linkedSurfaces, MessageDisplayType.MLCenter))
                 {
                     return;
                 }

@@ -12,15 +12,15 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Data.Tools;
-using AtenaStudio.Preprocessor.Data.VisualModel;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Pages;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Trace;
-using AtenaStudio.Preprocessor.UserInterface.UCInteractiveCommand;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel
@@ -1474,7 +1474,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                     // The settings are copied to the patches without geometry links, then cleared
                     // from the source before the source is removed.
-                    ruledSurface.CopyAllNonGeometryLinks(newSubSurfaces.OfType<GmObject>().ToList(), stamp, AssignItemsEnum.All ^ AssignItemsEnum.GeometryLinks);
+                    ruledSurface.CopyAllNonGeometryLinks(newSubSurfaces.OfType<GmObject>().ToList(), stamp, AssignItemsEnum.All);
                     ruledSurface.ClearAllNonGeometryLinks(stamp);
                 }
             }
@@ -1523,7 +1523,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                     ResolveLinksAfterSubdivision(interface2d, newInterfaces1d, null);
                     subdividedInterfaces2d.Add(interface2d);
-                    interface2d.CopyAllNonGeometryLinks(newInterfaces1d.OfType<GmObject>().ToList(), stamp, AssignItemsEnum.All ^ AssignItemsEnum.GeometryLinks);
+                    interface2d.CopyAllNonGeometryLinks(newInterfaces1d.OfType<GmObject>().ToList(), stamp, AssignItemsEnum.All);
                     interface2d.ClearAllNonGeometryLinks(stamp);
                 }
             }

@@ -20,9 +20,9 @@ using System.Linq;
 using System.Windows.Media;
 using System.Xml;
 using System.Xml.Linq;
-using AtenaStudio.Preprocessor.Data.Constants;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.T3d.Section;
+using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 
@@ -65,7 +65,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         /// <summary>
         /// Clone constructor. The cloneType decides how geometry links are carried over. Linked
         /// copies only the source's ids and leaves the geometry sets empty until Link runs.
-        /// Independent copies the four sets and rebuilds the ids from them. Copy starts with empty
+        /// WithLinks copies the four sets and rebuilds the ids from them. Copy starts with empty
         /// sets, so UpdateLinkIds leaves all four id arrays empty.
         /// </summary>
         protected FEMeshParams(FEMeshParams feMeshParams, CloneTypes cloneType) : base(feMeshParams)
@@ -88,7 +88,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 
             switch (cloneType)
             {
-                case CloneTypes.Linked:
+                case CloneTypes.WithLinkIds:
                     // Only ids are taken here. The four HashSets keep their empty initialisers, so
                     // Points, Curves, Surfaces and Solids stay empty until Link resolves these ids
                     // against the data center.
@@ -98,7 +98,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                     _solidLinkIds = feMeshParams.Solids.Select(s => s.Id).ToArray();
 
                     break;
-                case CloneTypes.Independent:
+                case CloneTypes.WithLinks:
                     // These are new sets that hold the same geometry objects. Adding to or
                     // removing from the clone's sets leaves the source's sets unchanged.
                     _points = new HashSet<AtenaStudio.Preprocessor.Data.GeometricModel.GmPoint>(feMeshParams.Points);
@@ -110,7 +110,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                     // later Link see the same geometry.
                     UpdateLinkIds();
                     break;
-                case CloneTypes.Copy:
+                case CloneTypes.WithoutLinks:
                     // No geometry is copied for this clone type. This call sets every id array to
                     // an empty array rather than leaving it null.
                     UpdateLinkIds();
@@ -897,7 +897,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             // Automatic name
             var attribute = element.Attribute("AutomaticName");
             if (attribute != null
-                && ParserHelper.TryParse(attribute.Value, out bool automaticName, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParse(attribute.Value, out bool automaticName, MessageDisplayType.Box))
             {
                 _automaticName = automaticName;
             }
@@ -905,35 +905,35 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             // Color
             attribute = element.Attribute("Color");
             if (attribute != null
-                && ParserHelper.TryParse(attribute.Value, out Color color, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParse(attribute.Value, out Color color, MessageDisplayType.Box))
             {
                 _color = color;
             }
 
             attribute = element.Attribute("Points");
             if (attribute != null
-                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] pointIds, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] pointIds, MessageDisplayType.Box))
             {
                 _pointLinkIds = pointIds;
             }
 
             attribute = element.Attribute("Curves");
             if (attribute != null
-                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] curveIds, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] curveIds, MessageDisplayType.Box))
             {
                 _curveLinkIds = curveIds;
             }
 
             attribute = element.Attribute("Surfaces");
             if (attribute != null
-                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] surfaceIds, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] surfaceIds, MessageDisplayType.Box))
             {
                 _surfaceLinkIds = surfaceIds;
             }
 
             attribute = element.Attribute("Solids");
             if (attribute != null
-                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] solidIds, MessageDisplayType.MessageBox))
+                && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] solidIds, MessageDisplayType.Box))
             {
                 _solidLinkIds = solidIds;
             }
@@ -953,7 +953,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         {
             ActiveState.FEMeshParams = this;
 
-            if (FindHelper.TryFindEntities(_pointLinkIds, Data.Storage.DataCenter.Instance.GmPoints, out var pointList, MessageDisplayType.MessageBox))
+            if (FindHelper.TryFindEntities(_pointLinkIds, Data.Storage.DataCenter.Instance.GmPoints, out var pointList, MessageDisplayType.Box))
             {
                 // A new set is assigned instead of filling the old one. Any earlier Points
                 // enumerator from GeometryEntities is then left reading the old set.
@@ -964,7 +964,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                 _points.Clear();
             }
 
-            if (FindHelper.TryFindEntities(_curveLinkIds, Data.Storage.DataCenter.Instance.GmCurves, out var curveList, MessageDisplayType.MessageBox))
+            if (FindHelper.TryFindEntities(_curveLinkIds, Data.Storage.DataCenter.Instance.GmCurves, out var curveList, MessageDisplayType.Box))
             {
                 _curves = new HashSet<AtenaStudio.Preprocessor.Data.GeometricModel.GmCurve>(curveList.Where(c => FEMeshParamsConstants.GeometryAssignPredicate(c)));
             }
@@ -973,7 +973,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                 _curves.Clear();
             }
 
-            if (FindHelper.TryFindEntities(_surfaceLinkIds, Data.Storage.DataCenter.Instance.GmSurfaces, out var surfaceList, MessageDisplayType.MessageBox))
+            if (FindHelper.TryFindEntities(_surfaceLinkIds, Data.Storage.DataCenter.Instance.GmSurfaces, out var surfaceList, MessageDisplayType.Box))
             {
                 _surfaces = new HashSet<AtenaStudio.Preprocessor.Data.GeometricModel.GmSurface>(surfaceList.Where(s => FEMeshParamsConstants.GeometryAssignPredicate(s)));
             }
@@ -982,7 +982,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
                 _surfaces.Clear();
             }
 
-            if (FindHelper.TryFindEntities(_solidLinkIds, Data.Storage.DataCenter.Instance.GmSolids, out var solidList, MessageDisplayType.MessageBox))
+            if (FindHelper.TryFindEntities(_solidLinkIds, Data.Storage.DataCenter.Instance.GmSolids, out var solidList, MessageDisplayType.Box))
             {
                 _solids = new HashSet<AtenaStudio.Preprocessor.Data.GeometricModel.GmSolid>(solidList.Where(s => FEMeshParamsConstants.GeometryAssignPredicate(s)));
             }

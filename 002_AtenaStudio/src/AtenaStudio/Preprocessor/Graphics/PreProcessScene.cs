@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 PostScene = postScene;
 
                 Settings = new ViewportSettings(UserPreferences.Instance.ViewportSettings);
-                if (PreProject.Instance.SpaceType == SpaceType.PlaneStrain)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena2D)
                     Settings.Projection = CcPredefinedProjection.ParallelNOZ;
                 else
                     Settings.Projection = CcPredefinedProjection.Perspective;
@@ -176,9 +176,9 @@ namespace AtenaStudio.Preprocessor.Graphics
                 // The full color clear happens only in normal mode or while a selection rectangle
                 // or polygon is drawn. The other modes clear only depth, so the color buffer from
                 // the previous pass stays underneath.
-                if (RenderingObject.Mode == RenderingMode.Normal ||
-                    SelectionManager.Instance.SelectionMethod == SelectionMethod.DrawRectangle ||
-                    SelectionManager.Instance.SelectionMethod == SelectionMethod.DrawPolygon)
+                if (RenderingObject.Mode == RenderingMode.Render ||
+                    SelectionManager.Instance.SelectionMethod == SelectionMethod.FrustumCulling ||
+                    SelectionManager.Instance.SelectionMethod == SelectionMethod.FrustumCulling)
                 {
                     GL.ClearColor(Settings.BackgroundColor4);
                     GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 if (Settings.ShowFEOrT3dModel && Settings.CanShowFEOrT3dModel)
                 {
 
-                    if (ProjectSettings.Instance.SpaceType != SpaceType.PlaneStrain)
+                    if (ProjectSettings.Instance.SpaceType != SpaceType.Atena2D)
                     {
                         // The post model is lit from the negated light position. The position is
                         // restored right after, so the pre model drawn next uses the original
@@ -233,7 +233,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                     PostScene.Draw();
 
-                    if (ProjectSettings.Instance.SpaceType != SpaceType.PlaneStrain)
+                    if (ProjectSettings.Instance.SpaceType != SpaceType.Atena2D)
                     {
                         GL.Light(LightName.Light0, LightParameter.Position, Settings.LightPosition);
                     }

@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (!ParserHelper.TryParseArraySeparatedByComma(value, out int[] ids))
                     return;
 
-                if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out System.Collections.Generic.List<GmSurface> holeSurfaces, MessageDisplayType.DialogWindow))
+                if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out System.Collections.Generic.List<GmSurface> holeSurfaces, MessageDisplayType.Box))
                     return;
 
                 // The flag stays set while selection is rewritten so the command does not treat
@@ -256,7 +256,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // works from the current selection to highlight the curves that close the loop.
                 TopologySelector.SelectAndHighlightCurvesLoop();
 
-                PreWindowManager.Instance.RedrawAllViewports(redrawElementTrees: false, redrawIcons: true);
+                PreWindowManager.Instance.RedrawAllViewports(false, true);
 
                 // The complemented lists depend on the loop highlighting just computed, so they
                 // are raised after it.
