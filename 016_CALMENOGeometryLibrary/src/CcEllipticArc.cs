@@ -85,7 +85,7 @@ namespace CALMENO.GeometryLibrary
                 return 0;
 
             double fac = SmoothingFactor.ConstantCurvature(smoothingQuality);
-            return (int)Math.Ceiling(fac * this.Angle / CcSettings.Tau);
+            return (int)Math.Ceiling(fac * this.Angle / CcAngle.DoublePI);
         }
 
         public CcPoint3d[] Approximate(SmoothingQuality smoothingQuality, bool reversed = false)
@@ -511,7 +511,7 @@ namespace CALMENO.GeometryLibrary
             {
                 // True when the sweep equals a full turn within ZeroTolerance, in either
                 // direction.
-                return ((Math.Abs(Math.Abs(Angle) - CcSettings.Tau) <= CcSettings.ZeroTolerance));
+                return ((Math.Abs(Math.Abs(Angle) - CcAngle.DoublePI) <= CcSettings.ZeroTolerance));
             }
         }
 
@@ -538,6 +538,19 @@ namespace CALMENO.GeometryLibrary
         #endregion
 
         #region Methods
+        /// <summary>
+        /// Exact NURBS form: the arc of the same angles on the unit circle of the plane, stretched
+        /// by the two semiaxes.
+        /// </summary>
+        public Rhino.Geometry.NurbsCurve ToNurbsCurve()
+        {
+            Rhino.Geometry.Plane plane = Plane;
+            var arc = new Rhino.Geometry.Arc(new Rhino.Geometry.Circle(plane, 1.0), new Rhino.Geometry.Interval(StartAngle, EndAngle));
+            var nurbsCurve = arc.ToNurbsCurve();
+            nurbsCurve.Transform(Rhino.Geometry.Transform.Scale(plane, SemiaxisX, SemiaxisY, 1.0));
+            return nurbsCurve;
+        }
+
         public CcBoundingBox GetBoundingBox(bool accurate)
         {
             if (!IsValid || CcGlobals.FastMode.HasFlag(CcFastMode.NoBoundingBox))
@@ -549,7 +562,7 @@ namespace CALMENO.GeometryLibrary
             // The sample count is a full-turn count scaled by the arc's sweep, so short arcs are
             // sampled as densely as long ones.
             int numSegments = accurate ? CcSettings.AccurateNumSegments : CcSettings.InaccurateNumSegments;
-            return new CcBoundingBox(Approximate((int)Math.Ceiling(numSegments * Angle / CcSettings.Tau)).ToList());
+            return new CcBoundingBox(Approximate((int)Math.Ceiling(numSegments * Angle / CcAngle.DoublePI)).ToList());
         }
 
         public double GetLength(bool accurate)
@@ -567,7 +580,7 @@ namespace CALMENO.GeometryLibrary
                 return BaseCurve.GetCircumference();
 
             int numSegments = accurate ? CcSettings.AccurateNumSegments : CcSettings.InaccurateNumSegments;
-            return new CcPolyline(Approximate((int)Math.Ceiling(numSegments * Angle / CcSettings.Tau)).ToList()).Length;
+            return new CcPolyline(Approximate((int)Math.Ceiling(numSegments * Angle / CcAngle.DoublePI)).ToList()).Length;
         }
 
         /// <summary>
@@ -722,7 +735,7 @@ namespace CALMENO.GeometryLibrary
                 !CcSettings.IsValidPositiveDouble(_semiaxisX) ||
                 !CcSettings.IsValidPositiveDouble(_semiaxisY) ||
                 _angleDomain.T0 < 0 ||
-                _angleDomain.T1 > CcSettings.Tau)
+                _angleDomain.T1 > CcAngle.DoublePI)
                 return false;
 
             return true;

@@ -266,13 +266,13 @@ namespace CALMENO.GeometryLibrary
             if (verifyAngle) 
             {
                 if (CcVector3d.Angle(_polygonPoints[nextIdx] - _polygonPoints[currIdx],
-                                     _polygonPoints[prevIdx] - _polygonPoints[currIdx], _polygon.Plane) >= Math.PI - CcSettings.ZeroTolerance)
+                                     _polygonPoints[prevIdx] - _polygonPoints[currIdx], _polygon.Plane, true) >= Math.PI - CcSettings.ZeroTolerance)
                     return false;
             }
             //evaluates if an ear has a self intersection
             else 
             {
-                var tri = new CcPolygon(_polygonPoints[prevIdx], _polygonPoints[currIdx], _polygonPoints[nextIdx]);
+                var tri = new CcPolygon(false, _polygonPoints[prevIdx], _polygonPoints[currIdx], _polygonPoints[nextIdx]);
 
                 var maxSqrLength = Math.Max((_polygonPoints[prevIdx] - _polygonPoints[currIdx]).SquareLength,
                                             (_polygonPoints[nextIdx] - _polygonPoints[currIdx]).SquareLength);
@@ -295,7 +295,7 @@ namespace CALMENO.GeometryLibrary
                             var ls1 = new CcLineSegment(_polygonPoints[nextIdx], _polygonPoints[prevIdx]);
                             var ls2 = new CcLineSegment(_polygonPoints[currIdx], _polygonPoints[i]);
                             if (CcIntersection.LineLine(ls1, ls2, out double rhino1stValOut, out double rhino2ndValOut, 
-                                                        tolerance: CcSettings.CoordinateTolerance, true))
+                                                        tolerance: CcSettings.CoordinateTolerance, false))
                             {
                                 // The vertex blocks the ear when the segment from the tip to it
                                 // reaches the opposite diagonal within that diagonal's span.
@@ -328,13 +328,14 @@ namespace CALMENO.GeometryLibrary
             _polygonIndices[prevIdx].Next = nextIdx;
             _polygonIndices[nextIdx].Prev = prevIdx;
 
-            // Neighbours are rechecked only by angle, not by intersection.
-            if (IsEar(prevIdx, true))
+            // Neighbours are rechecked by angle and by intersection, as at the start: an ear
+            // that holds another vertex would cut outside the polygon.
+            if (IsEar(prevIdx, true) && IsEar(prevIdx, false))
                 _ears[prevIdx] = cTrue;
             else
                 _ears[prevIdx] = cFalse;
 
-            if (IsEar(nextIdx, true))
+            if (IsEar(nextIdx, true) && IsEar(nextIdx, false))
                 _ears[nextIdx] = cTrue;
             else
                 _ears[nextIdx] = cFalse;
@@ -349,7 +350,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         bool IsConvex()
         {
-            for (int i = 0; i < _polygon.Angles.Count; i++)
+            for (int i = 0; i < _polygon.Angles.Length; i++)
                 if (_polygon.Angles[i] > Math.PI + CcSettings.ZeroTolerance)
                     return false;
 
@@ -391,7 +392,7 @@ namespace CALMENO.GeometryLibrary
         double GetAngle(int prevIdx, int currIdx, int nextIdx)
         {
             return CcVector3d.Angle(_polygonPoints[nextIdx] - _polygonPoints[currIdx],
-                                    _polygonPoints[prevIdx] - _polygonPoints[currIdx], _polygon.Plane);
+                                    _polygonPoints[prevIdx] - _polygonPoints[currIdx], _polygon.Plane, true);
         }
         double GetAngle(int currIdx)
         {

@@ -10,12 +10,12 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Scripting;
-using AtenaStudio.Preprocessor.Serialization;
-using AtenaStudio.Preprocessor.UI.Selectors;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Settings;
 
 using CsllInterface = CALMENO.GeometryLibrary.CcGlobals;
 using Common = AtenaStudio.Common;
-using Units = CALMENO.GeometryLibrary.Units;
+using Units = AtenaStudio.Preprocessor.Settings.UnitType;
 
 namespace AtenaStudio.Preprocessor.Settings
 {
@@ -80,7 +80,7 @@ namespace AtenaStudio.Preprocessor.Settings
             this.ApplicationStartMode = ApplicationStartMode.DefaultEmptyProject;
             this.ProjectName = "Project";
             this.ProjectDirectoryPath = AppFoldersHelper.PreprocessorMyProjectsRoamingDataFolder;
-            this.AnalysisType = Common.AnalysisType.Piecemeal;                      // AM - Piecemeal Analysis is set as default
+            this.AnalysisType = Common.AnalysisType.Static;                         // AM - Static Analysis is set as default
             this.SpaceType = SpaceType.Atena3D;
             // This global is set here but SetUserSettings does not touch it, so only a reset to
             // defaults changes it.

@@ -9,7 +9,7 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Xml;
+using AtenaStudio.Preprocessor;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -55,15 +55,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             _dirichletTemperature = temperature.DirichletTemperature;
             DirichletTemperatureUnit = temperature.DirichletTemperatureUnit;
             _activateFunction1 = temperature.ActivateFunction1;
-            // Deep and CadImport clones share the source's function object. A Linked clone keeps
+            // WithLinks and WithoutLinks clones share the source's function object. A WithLinkIds clone keeps
             // only the id until Link runs.
             switch (cloneType)
             {
-                case CloneTypes.Deep:
-                case CloneTypes.CadImport:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = temperature.Function1;
                     break;
-                case CloneTypes.Linked:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = temperature.Function1 != null ? temperature.Function1.Id : 0;
                     break;
             }
@@ -239,7 +239,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 // Non-mechanical conditions use the selection name with "_&T" appended. Mechanical
                 // conditions use the plain name.
-                String selT = SubjectType == ConditionSubject.Mechanical ? "" : "_&T";
+                String selT = SubjectType == ConditionSubject.Point ? "" : "_&T";
                 // Degree of freedom 2 is fixed to the temperature change, converted as a
                 // temperature difference rather than an absolute temperature.
                 builder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}{1}\" dof 2 VALUE {2:" + valuesFormat + "}", assignedGeomety.SelectionName(CanAssignOnlyToSelection), selT, UnitsConverter.ConvertToInp("DELTA_UNIT_TEMPERATURE", DirichletTemperature));
@@ -308,7 +308,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             attr = element.Attribute(nameof(DirichletTemperature));
             Double doubleValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out doubleValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out doubleValue, MessageDisplayType.MLCenter))
             {
                 // Converted from the unit just loaded, which is why the unit must be read first.
                 DirichletTemperature = UnitsConverter.ConvertToDefaultUnits(DirichletTemperatureUnit, doubleValue, "DELTA_UNIT_TEMPERATURE");
@@ -316,14 +316,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             attr = element.Attribute("ActivateFunction");
             Boolean boolValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out boolValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out boolValue, MessageDisplayType.MLCenter))
             {
                 ActivateFunction1 = boolValue;
             }
 
             attr = element.Attribute("Function");
             Int32 intValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out intValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out intValue, MessageDisplayType.MLCenter))
             {
                 // Only the id is kept here; Link resolves it after all functions are loaded.
                 _function1LinkId = intValue;

@@ -217,7 +217,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                         // coeff_z is written only for 3D models, and CoefficientZ is ignored
                         // otherwise.
-                        if (PreProject.Instance.SpaceType == SpaceType._3D)
+                        if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                         {
                             double coefz = coefConversion * iniHum * UnitsConverter.ConvertToInp("PERCENT", CoefficientZ);
                             gm.FormatInvariantAppendLine($"coeff_z {{0:{nodalHumidityFormat}}}", coefz);
@@ -230,7 +230,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     // The generate keyword depends on the analysis type, so this choice must
                     // follow the current project's AnalysisType.
-                    if (PreProject.Instance.AnalysisType == AnalysisType.ThermalHygral)
+                    if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
                         gm.AppendLine("GENERATE_H ; ");
                     else
                         gm.AppendLine("GENERATE_HUMIDITY ; ");

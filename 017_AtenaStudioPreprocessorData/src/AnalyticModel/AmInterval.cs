@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       #region Copy constructor
 
       /// <summary>
-      /// CloneType2All and CloneType0Msp share the source's parameters and functions. CloneType1Gui
+      /// WithLinks and WithoutLinks share the source's parameters and functions. WithLinkIds
       /// keeps only their ids, leaving the references null until Link resolves them; any other
       /// clone type copies neither. Child items are cloned and re-parented to this interval.
       /// </summary>
@@ -196,15 +196,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
          switch (cloneType)
          {
-            case CloneTypes.CloneType2All:
-            case CloneTypes.CloneType0Msp:
+            case CloneTypes.WithLinks:
+            case CloneTypes.WithoutLinks:
                _parameters = interval.Parameters;
                _functionForTime = interval.FunctionForTime;
                _functionForMultiplier = interval.FunctionForMultiplier;
                _functionForCycles = interval.FunctionForCycles;
                UpdateLinkIds();
                break;
-            case CloneTypes.CloneType1Gui:
+            case CloneTypes.WithLinkIds:
                // A null reference is stored as id 0.
                _parametersLinkId = interval.Parameters != null ? interval.Parameters.Id : 0;
                _functionForTimeLinkId = interval.FunctionForTime != null ? interval.FunctionForTime.Id : 0;
@@ -1067,7 +1067,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
       public void SetSpringLoadCase()
       {
-         var loadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(s => s.LoadType == LoadType.SpringLoad);
+         var loadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(s => s.LoadType == LoadType.Spring);
          if (loadCase != null)
          {
             var ilc = new AmIntervalLoadCase(this, loadCase);
@@ -1082,7 +1082,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       /// </summary>
       public void SetTransportLoadCase()
       {
-         var loadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(s => s.LoadType == LoadType.TransportLoad);
+         var loadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(s => s.LoadType == LoadType.Transport);
          if (loadCase != null)
          {
             var ilc = new AmIntervalLoadCase(this, loadCase);
@@ -2050,7 +2050,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       {
          AmParameters parameters;
          if (FindHelper.TryFindEntity<AmParameters>(_parametersLinkId, DataCenter.Instance.AmParameters, out parameters,
-            Messaging.MessageDisplayType.NoMessageBut, false))
+            Messaging.MessageDisplayType.MLCenter, false))
          {
             _parameters = parameters;
          }
@@ -2061,7 +2061,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
          AmFunction function;
          if (FindHelper.TryFindEntity<AmFunction>(_functionForTimeLinkId, DataCenter.Instance.AmFunctions, out function,
-            Messaging.MessageDisplayType.NoMessageBut, false))
+            Messaging.MessageDisplayType.MLCenter, false))
          {
             FunctionForTime = function;
          }
@@ -2072,7 +2072,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
          AmFunction functionM;
          if (FindHelper.TryFindEntity<AmFunction>(_functionForMultiplierLinkId, DataCenter.Instance.AmFunctions, out functionM,
-            Messaging.MessageDisplayType.NoMessageBut, false))
+            Messaging.MessageDisplayType.MLCenter, false))
          {
             FunctionForMultiplier = functionM;
          }
@@ -2083,7 +2083,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
          AmFunction functionC;
          if (FindHelper.TryFindEntity<AmFunction>(_functionForCyclesLinkId, DataCenter.Instance.AmFunctions, out functionC,
-            Messaging.MessageDisplayType.NoMessageBut, false))
+            Messaging.MessageDisplayType.MLCenter, false))
          {
             FunctionForCycles = functionC;
          }

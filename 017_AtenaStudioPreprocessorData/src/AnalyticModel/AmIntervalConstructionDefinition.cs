@@ -11,12 +11,12 @@ using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Common.Extensions;
-using AtenaStudio.Preprocessor.Common.Geometry.Primitives3D;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.Geometry.Elements;
-using AtenaStudio.Preprocessor.Data.Geometry.Primitives;
-using AtenaStudio.Preprocessor.Data.LoadCases;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
@@ -94,12 +94,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // id and needs Link to resolve it.
             switch (cloneType)
             {
-                case CloneTypes.Base:
-                case CloneTypes.Deep:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     _baseConstructionProcess = constructionProcess.BaseConstructionProcess;
                     break;
 
-                case CloneTypes.Reference:
+                case CloneTypes.WithLinkIds:
                     // A missing process is stored as link id 0.
                     _baseConstructionProcessLinkId = constructionProcess.BaseConstructionProcess != null ? constructionProcess.BaseConstructionProcess.Id : 0;
                     break;

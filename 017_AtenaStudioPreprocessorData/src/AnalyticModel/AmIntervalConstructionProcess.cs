@@ -10,12 +10,12 @@ using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Common.Extensions;
-using AtenaStudio.Preprocessor.Common.Geometry.Primitives3D;
+using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.Geometry.Elements;
-using AtenaStudio.Preprocessor.Data.Geometry.Primitives;
-using AtenaStudio.Preprocessor.Data.LoadCases;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
@@ -92,13 +92,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // their ids for Link.
             switch (cloneType)
             {
-                case CloneTypes.Base:
-                case CloneTypes.Deep:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     _baseElementType = constructionProcess.BaseElementType;
                     _anotherElementType = constructionProcess.AnotherElementType;
                     break;
 
-                case CloneTypes.Reference:
+                case CloneTypes.WithLinkIds:
                     _baseElementTypeLinkId = constructionProcess.BaseElementType != null ? constructionProcess.BaseElementType.Id : 0;
                     _anotherElementTypeLinkId = constructionProcess.AnotherElementType != null ? constructionProcess.AnotherElementType.Id : 0;
                     break;

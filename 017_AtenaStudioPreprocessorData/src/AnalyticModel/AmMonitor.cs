@@ -210,7 +210,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // selection name uses that group value plus one. For example, a curve mapped to 4
             // gives "$N$BR5". When the curve has no mapping, an error is logged and the rest of
             // the command is still written.
-            if (this.SubjectType == MonitorSubject.EmbeddedPoint)
+            if (this.SubjectType == MonitorSubject.Reinforcement)
             {
                 if (ElementType.ElementGroupCurveDictionary.TryGetValue(geometry.Id, out int bar))
                 {
@@ -304,7 +304,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // For each object, the selection name is chosen by the same rules as in
                 // WriteInpString. Nearest IP/node handling is not applied here, so no macro joints
                 // are generated for multi-object monitors.
-                if (this.SubjectType == MonitorSubject.EmbeddedPoint)
+                if (this.SubjectType == MonitorSubject.Reinforcement)
                 {
                     if (ElementType.ElementGroupCurveDictionary.TryGetValue(geometry.Id, out int bar))
                     {
@@ -487,7 +487,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             switch (cloneType)
                     {
-                        case CloneTypes.Exact:
+                        case CloneTypes.WithLinks:
                             // A new list holding the same geometry instances, so later adds or
                             // removes on the clone do not change the source list. The geometry
                             // objects do not get this clone registered on them.
@@ -495,13 +495,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             this.UpdateLinkIds();
                             break;
 
-                        case CloneTypes.AlmostExact:
+                        case CloneTypes.WithLinkIds:
                             // Only ids are kept here; the geometry list stays empty until Link
                             // runs. No ids gives null, which matches UpdateLinkIds.
                             _geometryLinkId = monitor.AssignedGeometry.Count > 0 ? monitor.AssignedGeometry.Select(g => g.Id).ToArray() : null;
                             break;
 
-                case CloneTypes.Cross:
+                case CloneTypes.WithoutLinks:
                     // The geometry list is still empty at this point, so this sets the link ids to
                     // null.
                     this.UpdateLinkIds();
@@ -866,7 +866,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // overrides any shared keys.
             this.SetDefaultValues(AmMonitorConstants.DefaultValues);
 
-            if (PreProject.Instance.AnalysisType == AnalysisType.StructuralThermal)
+            if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
             {
                 this.SetDefaultValues(AmMonitorConstants.DefaultValuesT);
             }
@@ -1181,9 +1181,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             // can not be empty
             XAttribute attribute = element.Attribute("SubjectType");
-            if (attribute == null || !ParserHelper.TryParse(attribute.Value, out MonitorSubject subject, MessageDisplayType.Log, true))
+            if (attribute == null || !ParserHelper.TryParse(attribute.Value, out MonitorSubject subject, MessageDisplayType.MLCenter, true))
             {
-                RegularMessages.ErrorNotFoundSerializeAttribName("SubjectType", element.Name.LocalName, MessageDisplayType.Log);
+                RegularMessages.ErrorNotFoundSerializeAttribName("SubjectType", element.Name.LocalName, MessageDisplayType.MLCenter);
                 return null;
             }
 
@@ -1194,79 +1194,79 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                        
             // parsing subjects
             attribute = element.Attribute("GeometryIds");
-            if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] ids, MessageDisplayType.Log))
+            if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] ids, MessageDisplayType.MLCenter))
             {
                 monitor._geometryLinkId = ids;
             }
 
             attribute = element.Attribute("CanAssignOnlyToSelection");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool canAssignOnlyToSelection, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool canAssignOnlyToSelection, MessageDisplayType.MLCenter, true))
             {
                 monitor.CanAssignOnlyToSelection = canAssignOnlyToSelection;
             }
 
             attribute = element.Attribute("NearestElement");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out NearestElement nearestElement, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out NearestElement nearestElement, MessageDisplayType.MLCenter, true))
             {
                 monitor.NearestElement = nearestElement;
             }
 
             attribute = element.Attribute("NearestElementType");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out NearestElementType nearestElementType, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out NearestElementType nearestElementType, MessageDisplayType.MLCenter, true))
             {
                 monitor.NearestElementType = nearestElementType;
             }
 
             attribute = element.Attribute("OutputDataType");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out OutputDataType outputDataType, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out OutputDataType outputDataType, MessageDisplayType.MLCenter, true))
             {
                 monitor.OutputDataType = outputDataType;
             }
 
             attribute = element.Attribute("DrawEachIteration");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool drawEachIteration, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool drawEachIteration, MessageDisplayType.MLCenter, true))
             {
                 monitor.DrawEachIteration = drawEachIteration;
             }
 
             attribute = element.Attribute("Component1");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component1, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component1, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component1 = component1;
             }
 
             attribute = element.Attribute("Component2");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component2, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component2, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component2 = component2;
             }
 
             attribute = element.Attribute("Component3");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component3, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component3, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component3 = component3;
             }
 
             attribute = element.Attribute("Component4");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component4, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component4, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component4 = component4;
             }
 
             attribute = element.Attribute("Component5");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component5, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component5, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component5 = component5;
             }
 
             attribute = element.Attribute("Component6");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component6, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool component6, MessageDisplayType.MLCenter, true))
             {
                 monitor.Component6 = component6;
             }
 
             attribute = element.Attribute("MathOperation");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out MathOperation mathOperation, MessageDisplayType.Log, true))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out MathOperation mathOperation, MessageDisplayType.MLCenter, true))
             {
                 monitor.MathOperation = mathOperation;
             }
@@ -1302,7 +1302,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 case MonitorSubject.Curve:
                 // An embedded point is stored on a curve, so it is resolved against the curves.
-                case MonitorSubject.EmbeddedPoint:
+                case MonitorSubject.Reinforcement:
                         if (FindHelper.TryFindEntities(this._geometryLinkId, DataCenter.Instance.GmCurves, out List<GmCurve> curves))
                                 {
                             this._assignedGeometry = curves.Where(p => AmMonitorConstants.GeometryAssignPredicate(p)).OfType<GmObject>().ToList();
@@ -1327,7 +1327,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             break;
 
                         // Selection subjects have no geometry to resolve; the list stays empty.
-                        case MonitorSubject.Selection:
+                        case MonitorSubject.None:
                             break;
                     }
 

@@ -9,7 +9,7 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Xml;
+using AtenaStudio.Preprocessor;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -58,16 +58,16 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             _humidityFlux = humidity.HumidityFlux;
             HumidityFluxUnit = humidity.HumidityFluxUnit;
             _activateFunction1 = humidity.ActivateFunction1;
-            // Deep and CadImport clones share the source's function object. A Linked clone stores
+            // WithLinks and WithoutLinks clones share the source's function object. A WithLinkIds clone stores
             // only its id and needs Link to resolve it. Any other clone type leaves Function1
             // empty.
             switch (cloneType)
             {
-                case CloneTypes.Deep:
-                case CloneTypes.CadImport:
+                case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     Function1 = humidity.Function1;
                     break;
-                case CloneTypes.Linked:
+                case CloneTypes.WithLinkIds:
                     _function1LinkId = humidity.Function1 != null ? humidity.Function1.Id : 0;
                     break;
             }
@@ -248,7 +248,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     // case Function1 must not be null.
                     builder.FormatInvariantAppend("{0} FUNCTION {1} ", Function1.FunctionType.GetInpName(), Function1.Id);
                 }
-                if (PreProject.Instance.SpaceType == SpaceType.Space3Dim)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     // In 3D every assigned item must be a surface. Any other type makes the cast
                     // return null and the next line throw.
@@ -257,7 +257,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     {
                         // The flux goes to the first parent solid that has an element type, so the
                         // user is warned when a surface has more than one parent solid.
-                        RegularMessages.MessageToMLCenterOrShowBox("Surface shared by two solids", "Moisture flux boundary load applied on internal surface shared by two solids. Moisture flux will be applied to only one.", MessageDisplayType.MessageLoggingCenter, MessageType.Warning);
+                        RegularMessages.MessageToMLCenterOrShowBox("Surface shared by two solids", "Moisture flux boundary load applied on internal surface shared by two solids. Moisture flux will be applied to only one.", MessageDisplayType.MLCenter, MessageType.Warning);
                     }
                     GmSolid parentSolid = solids.FirstOrDefault(g => g.ElementType != null);
                     if (parentSolid != null)
@@ -276,7 +276,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     IEnumerable<GmSurface> surfaces = (assignedGeomety as GmSimpleCurve).ParentSurfaces;
                     if (surfaces.Count() > 1)
                     {
-                        RegularMessages.MessageToMLCenterOrShowBox("Curve shared by multiple surfaces", "Moisture flux boundary load applied on internal curve shared by multiple surfaces. Moisture flux will be applied to only one.", MessageDisplayType.MessageLoggingCenter, MessageType.Warning);
+                        RegularMessages.MessageToMLCenterOrShowBox("Curve shared by multiple surfaces", "Moisture flux boundary load applied on internal curve shared by multiple surfaces. Moisture flux will be applied to only one.", MessageDisplayType.MLCenter, MessageType.Warning);
                     }
                     GmSurface parentSurface = surfaces.FirstOrDefault(g => g.ElementType != null);
                     if (parentSurface != null)
@@ -351,21 +351,21 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // defaults is kept.
             attr = element.Attribute(nameof(HumidityFlux));
             Double doubleValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out doubleValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out doubleValue, MessageDisplayType.MLCenter))
             {
                 HumidityFlux = UnitsConverter.ConvertToDefaultUnits(HumidityFluxUnit, doubleValue);
             }
 
             attr = element.Attribute("ActivateFunction");
             Boolean boolValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out boolValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out boolValue, MessageDisplayType.MLCenter))
             {
                 ActivateFunction1 = boolValue;
             }
 
             attr = element.Attribute("Function");
             Int32 intValue;
-            if (attr != null && ParserHelper.TryParse(attr.Value, out intValue, MessageDisplayType.MessageLoggingCenter))
+            if (attr != null && ParserHelper.TryParse(attr.Value, out intValue, MessageDisplayType.MLCenter))
             {
                 // Only the id is stored here. The function is resolved in Link once all functions
                 // have been loaded.

@@ -15,11 +15,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
     using AtenaStudio.Preprocessor.Data.ElementTypes;
     using AtenaStudio.Preprocessor.Data.GeometricModel;
     using AtenaStudio.Preprocessor.Data.GraphicsSymbols;
-    using AtenaStudio.Preprocessor.Data.Selections;
+    using AtenaStudio.Preprocessor.Data;
     using AtenaStudio.Preprocessor.Extensions;
     using AtenaStudio.Preprocessor.Helpers;
     using AtenaStudio.Preprocessor.Settings;
-    using AtenaStudio.Preprocessor.Validation.Analytic;
+    using AtenaStudio.Preprocessor;
     using Python.Runtime;
     using CALMENO.GeometryLibrary;
 
@@ -445,7 +445,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 // The Z component is written only for 3D projects; in 2D an active Z weight is
                 // dropped from the output.
-                if (this.ActivateWeightZ && PreProject.Instance.SpaceType == SpaceType.Space3D)
+                if (this.ActivateWeightZ && PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
                     if (go is GmMacroElementSolid && go.AmSelection == null)
                     {

@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     public sealed class AmMonitorsCollection : PreprocessorCollection<AnalyticModel.AmMonitor>
     {
         public AmMonitorsCollection()
-            : base(CollectionDataTypes.SolutionMonitorsCollection)
+            : base(CollectionDataTypes.AmMonitor)
         {
         }
 
@@ -23,7 +23,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         {
             // Cleared first so repeated calls never register the same item type twice.
             this.SerializableItemTypes.Clear();
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.SolutionMonitorEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.AmMonitor));
         }
     }
 }

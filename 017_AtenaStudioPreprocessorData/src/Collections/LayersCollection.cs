@@ -16,14 +16,14 @@ namespace AtenaStudio.Preprocessor.Data.Collections
     public sealed class LayersCollection : PreprocessorCollection<Layer>
     {
         public LayersCollection()
-            : base(CollectionDataTypes.LayersCollection)
+            : base(CollectionDataTypes.Layer)
         {
         }
 
         protected override void AddAllSerializableItemTypes()
         {
             this.SerializableItemTypes.Clear();
-            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.LayerEntity));
+            this.AddSerializableItemType(EntityDataTypesMap.Convert(EntityDataTypes.Layer));
         }
 
         public override bool UndoCommand(CommandStamp commandStamp)

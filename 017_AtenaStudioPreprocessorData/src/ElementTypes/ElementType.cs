@@ -288,7 +288,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			}
 
 			switch (cloneType) {
-			case CloneTypes.Deep:
+			case CloneTypes.WithLinks:
 				_material = elType.Material;
 				_points = new HashSet<GmPoint>(elType.Points);
 				_curves = new HashSet<GmCurve>(elType.Curves);
@@ -298,7 +298,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 				_interfaces3d = new HashSet<GmInterface3d>(elType.Interfaces3d);
 				UpdateLinkIds();
 				break;
-			case CloneTypes.Shallow:
+			case CloneTypes.WithLinkIds:
 				_materialLinkId = elType.Material != null ? elType.Material.Id : 0;
 				_pointLinkIds = elType.Points.Select(s => s.Id).ToArray();
 				_curveLinkIds = elType.Curves.Select(s => s.Id).ToArray();
@@ -307,7 +307,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 				_interface2dLinkIds = elType.Interfaces2d.Select(s => s.Id).ToArray();
 				_interface3dLinkIds = elType.Interfaces3d.Select(s => s.Id).ToArray();
 				break;
-			case CloneTypes.ShallowWithMaterial:
+			case CloneTypes.WithoutLinks:
 				_material = elType.Material;
 				UpdateLinkIds();
 				break;
@@ -1408,7 +1408,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 				tetraType = FeType.CCIsoTetra10x;
 			}
 			else if (this.Geometry is Geometry3D) {
-				bool gauss = PreProject.Instance.AnalysisType == AnalysisType.IncrementalPackage && this.IntegrationMethod == IntegrationMethod.Gaussian;
+				bool gauss = PreProject.Instance.AnalysisType == AnalysisType.Transport && this.IntegrationMethod == IntegrationMethod.Gaussian;
 				if (FEMeshQuadratic) {
 					hexaType = gauss ? FeType.CCIsoBrickGauss20x : FeType.CCIsoBrick20x;
 					wedgeType = gauss ? FeType.CCIsoWedgeGauss15x : FeType.CCIsoWedge15x;
@@ -1483,7 +1483,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			if (this.Material != null)
 				writer.WriteAttributeString("Material", Material.Id.ToString());
 			writer.WriteAttributeString("Linearity", Linearity.ToString());
-			if (PreProject.Instance.AnalysisType == AnalysisType.IncrementalPackage) {
+			if (PreProject.Instance.AnalysisType == AnalysisType.Transport) {
 				writer.WriteAttributeString("IntegrationMethod", this.IntegrationMethod.ToString());
 			}
 			writer.WriteAttributeString("IgnoreNegativeJacobian", IgnoreNegativeJacobian.ToString());
@@ -1592,7 +1592,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
 		#region ILinked METHODS
 		public virtual void Link() {
-			if (FindHelper.TryFindEntity(_materialLinkId, DataCenter.Instance.Materials, out Material material, MessageDisplayType.OnProcessConsole, false))
+			if (FindHelper.TryFindEntity(_materialLinkId, DataCenter.Instance.Materials, out Material material, MessageDisplayType.MLCenter, false))
 				Material = material;
 			else
 				Material = null;
@@ -1694,7 +1694,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 					else
 						return new FeType[] { FeType.CCIsoGap8x };
 				}
-				else if (PreProject.Instance.AnalysisType == AnalysisType.IncrementalPackage && this.IntegrationMethod == IntegrationMethod.Gaussian) {
+				else if (PreProject.Instance.AnalysisType == AnalysisType.Transport && this.IntegrationMethod == IntegrationMethod.Gaussian) {
 					if (feMeshQuadratic)
 						return new FeType[] { FeType.CCIsoBrickGauss20x, FeType.CCIsoWedgeGauss15x, FeType.CCIsoTetraGauss10x };
 					else
@@ -1753,7 +1753,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 		public static List<Material> GetAvailableBeMaterials(out Material firstAvailableMaterial) {
 			List<Material> materials = new List<Material>();
 			firstAvailableMaterial = null;
-			if (ProjectSettings.Instance.AnalysisType != AnalysisType.IncrementalPackage) {
+			if (ProjectSettings.Instance.AnalysisType != AnalysisType.Transport) {
 				materials.Add(new ConcreteMaterial("__/Concrete/__", false));
 				materials.AddRange(DataCenter.Instance.Materials.Concretes);
 				materials.Add(new SoilRockMaterial("__/SoilRock/__", false));
@@ -1762,7 +1762,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 				materials.AddRange(DataCenter.Instance.Materials.Steels);
 				materials.Add(new ElasticMaterial("__/Elastic/__", false));
 				materials.AddRange(DataCenter.Instance.Materials.Elastics);
-				if (ProjectSettings.Instance.AnalysisType == AnalysisType.CreepAndSpecifiedDate) {
+				if (ProjectSettings.Instance.AnalysisType == AnalysisType.Creep) {
 					materials.Add(new CreepMaterial("__/Creep/__", false));
 					materials.AddRange(DataCenter.Instance.Materials.Creeps);
 				}
