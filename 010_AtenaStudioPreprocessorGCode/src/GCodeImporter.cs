@@ -9,7 +9,6 @@ using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Data.Settings;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Settings;
@@ -17,7 +16,7 @@ using AtenaStudio.Preprocessor.UserInterface;
 
 using CALMENO.GeometryLibrary;
 
-using static AtenaStudio.Preprocessor.Common.CM;
+using static AtenaStudio.Preprocessor.Common.UnitsConverter;
 
 namespace AtenaStudio.Preprocessor.GCode {
     /// <summary>

@@ -24,9 +24,7 @@ using AtenaStudio.Preprocessor.Collections;
 
 using CALMENO.GeometryLibrary;
 
-using GemBox.Spreadsheet;
 
-using SharpFont;
 
 using System;
 

@@ -24,11 +24,9 @@ using AtenaStudio.Preprocessor.Collections;
 
 using CALMENO.GeometryLibrary;
 
-using GemBox.Spreadsheet;
 
 using Microsoft.VisualBasic;
 
-using SharpFont;
 
 using System;
 
