@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 	using CALMENO.GeometryLibrary;
 	using Common;
 	using Base;
-	using Constants;
+	using Settings;
 	using Extensions;
 	using GeometricModel;
 	using Helpers;

@@ -7,7 +7,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 	using Attributes;
 	using Collections;
 	using CALMENO.GeometryLibrary;
-	using Constants;
+	using Settings;
 	using Extensions;
 	using Common;
 	using Base;

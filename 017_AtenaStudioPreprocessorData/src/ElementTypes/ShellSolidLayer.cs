@@ -30,6 +30,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 		public ShellSolidLayer( ShellSolidLayer layer )
 			: base( layer ) {}
 
+		public override ShellLayer CreateClone( CloneTypes type )
+		{
+			return new ShellSolidLayer( this );
+		}
+
 		#endregion
 
 		#region Properties

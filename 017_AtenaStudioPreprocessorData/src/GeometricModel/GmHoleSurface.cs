@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
     /// Represents hole surface from curved Polygon.
     /// </summary>
     [SerializeName("HoleSurface")]
-    [OldSerializeNames("SubShellSurface")]
+    [OldSerializeNames(new[] { "SubShellSurface" })]
     [ClassDisplayString("Hole surface")]
     public sealed class GmHoleSurface : GmSurface
     {

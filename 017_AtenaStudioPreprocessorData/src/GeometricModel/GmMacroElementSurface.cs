@@ -32,6 +32,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public GmMacroElementSurface(GmMacroElementSurface surface, CloneTypes cloneType) : base(surface, cloneType) { }
 
+        public override GmSurface CreateClone(CloneTypes cloneType)
+        {
+            return new GmMacroElementSurface(this, cloneType);
+        }
+
         public CcMacroElementSurface CcMacroElementSurface => CcGeometry as CcMacroElementSurface;
         public List<GmSurface> InternalSurfaces { get; private set; }
 

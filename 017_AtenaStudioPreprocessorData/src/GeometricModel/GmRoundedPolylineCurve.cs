@@ -31,6 +31,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public GmRoundedPolylineCurve(GmRoundedPolylineCurve polyCurve, CloneTypes cloneType)
             : base(polyCurve, cloneType) { }
 
+        public override GmCurve CreateClone(CloneTypes cloneType)
+        {
+            return new GmRoundedPolylineCurve(this, cloneType);
+        }
+
         public CcRoundedPolylineCurve CcRoundedPolylineCurve => CcGeometry as CcRoundedPolylineCurve;
 
         public override string T3dString(bool useParams)

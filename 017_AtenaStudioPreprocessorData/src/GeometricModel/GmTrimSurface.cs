@@ -17,7 +17,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
     /// Represents shell surface from NURBSSurface type.
     /// </summary>
     [SerializeName("TrimSurface")]
-    [OldSerializeNames("ShellSurface")]
+    [OldSerializeNames(new[] { "ShellSurface" })]
     [ClassDisplayString("Trim surface")]
     public sealed class GmTrimSurface : GmSurface
     {

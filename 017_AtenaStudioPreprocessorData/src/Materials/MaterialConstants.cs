@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using CC.Math;
+using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Templating;

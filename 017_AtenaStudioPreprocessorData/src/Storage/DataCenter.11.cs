@@ -26,7 +26,6 @@ namespace AtenaStudio.Preprocessor.Data.Storage
     /// <summary>
     ///     Class containing data.
     /// </summary>
-    [ClassVersion(0.1)]
     public sealed partial class DataCenter : ObservableObject
     {
         /// <summary>

@@ -75,6 +75,12 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             ExecuteApplyFunction();
         }
 
+        public override string GetValueToInp()
+        {
+            // A button writes nothing to the solver input.
+            return string.Empty;
+        }
+
         public override void Serialize(XmlWriter writer)
         {
             var attribute = AttributeHelper.GetAttribute<SerializeNameAttribute>(GetType(), true);

@@ -82,6 +82,18 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             return Parameters;
         }
 
+        public override void SetValue(object value)
+        {
+            // A group holds no value of its own; its parameters are set one by one.
+            throw new NotSupportedException();
+        }
+
+        public override string GetValueToInp()
+        {
+            // The group's solver input is written by InpString.
+            return InpString();
+        }
+
         public string InpString()
         {
             if (!string.IsNullOrWhiteSpace(InputScript))

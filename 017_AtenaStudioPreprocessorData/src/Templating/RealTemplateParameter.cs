@@ -1,5 +1,5 @@
 using CALMENO.GeometryLibrary;
-using CC.Mathematics;
+using CALMENO.GeometryLibrary;
 using AtenaStudio.Common.Validation;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Templating;
@@ -12,7 +12,7 @@ using AtenaStudio.Preprocessor.Settings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Data;
+using Rule = AtenaStudio.Common.Validation.Rule;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Xml;

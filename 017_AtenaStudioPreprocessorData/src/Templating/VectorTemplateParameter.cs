@@ -6,6 +6,8 @@ using System.Xml.Linq;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Common.Validation;
@@ -135,6 +137,11 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         public override Object GetValue()
         {
             return Value;
+        }
+
+        public override string GetValueToInp()
+        {
+            return string.Format("{0} {1} {2}", Value.X.ToInvariantString(ProjectSettings.Instance.InpValuesFormat), Value.Y.ToInvariantString(ProjectSettings.Instance.InpValuesFormat), Value.Z.ToInvariantString(ProjectSettings.Instance.InpValuesFormat));
         }
 
         public override void SetValue(Object value)

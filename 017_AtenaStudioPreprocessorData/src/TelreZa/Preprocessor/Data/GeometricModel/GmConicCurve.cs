@@ -644,6 +644,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
         }
 
+        public override GmCurve CreateClone(CloneTypes cloneType)
+        {
+            return new GmMacroElementCurve(this, cloneType);
+        }
+
         /// <summary>
         /// Gets the cc macro element curve
         /// </summary>

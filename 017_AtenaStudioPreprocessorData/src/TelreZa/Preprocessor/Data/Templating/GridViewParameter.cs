@@ -67,6 +67,22 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             return new GridViewParameter<T>(this, newName, newParentObject, newParentGenOrSubGen);
         }
 
+        // A layout grid arranges other parameters and holds no value of its own, like a separator.
+        public override object GetValue()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void SetValue(object value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override string GetValueToInp()
+        {
+            throw new NotImplementedException();
+        }
+
         #endregion //Methods
 
         #region Serialization
