@@ -67,7 +67,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                     // The type is pushed before the ID, so the picker reads the pair in that
                     // order; the two PopName calls must always match the two pushes.
-                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.PushName)
+                    if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                     {
                         int id = intLn.Id;
                         GL.PushName((int)SelectionEntityType.Interfaces2d);
@@ -82,15 +82,15 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                         GL.PopName();
                     }
-                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.UnsignedByte4)
+                    else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.ColorPicking)
                     {
                         // Colour picking covers interfaces that are the active selection type, and
                         // also covers them in filled display styles so that they hide the entities
                         // behind them.
                         if (SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Interfaces2d)
                             || (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe
-                            && Settings.DisplayStyle != ViewportDisplayStyle.Interiorline
-                            && Settings.DisplayStyle != ViewportDisplayStyle.Empty))
+                            && Settings.DisplayStyle != ViewportDisplayStyle.WireframeSurfaceMesh
+                            && Settings.DisplayStyle != ViewportDisplayStyle.Wireframe))
                         {
                             // The ID is encoded in the RGBA colour, so this colour must reach the
                             // buffer unchanged for the ID to decode back.
@@ -185,7 +185,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             }
 
             //表示モード
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Mesh && Settings.DisplayStyle != ViewportDisplayStyle.TransparentMesh)
+            if (Settings.DisplayStyle != ViewportDisplayStyle.SurfaceMesh && Settings.DisplayStyle != ViewportDisplayStyle.WireframeSurfaceMesh)
             {
                 return;
             }
