@@ -122,9 +122,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             _beMainType = type._beMainType;
 
-            GenerateShapeCoordsParameter = type.GenerateShapeCoordsParameter.Clone(type.GenerateShapeCoordsParameter.Name, this) as GeneratorTemplateParameter<ElementType>;
-            GenerateRebarCoordsParameter = type.GenerateRebarCoordsParameter.Clone(type.GenerateRebarCoordsParameter.Name, this) as GeneratorTemplateParameter<ElementType>;
-            GenerateShapeRasterParameter = type.GenerateShapeRasterParameter.Clone(type.GenerateShapeRasterParameter.Name, this) as GeneratorTemplateParameter<ElementType>;
+            GenerateShapeCoordsParameter = type.GenerateShapeCoordsParameter.Clone(type.GenerateShapeCoordsParameter.Name, this, null) as GeneratorTemplateParameter<ElementType>;
+            GenerateRebarCoordsParameter = type.GenerateRebarCoordsParameter.Clone(type.GenerateRebarCoordsParameter.Name, this, null) as GeneratorTemplateParameter<ElementType>;
+            GenerateShapeRasterParameter = type.GenerateShapeRasterParameter.Clone(type.GenerateShapeRasterParameter.Name, this, null) as GeneratorTemplateParameter<ElementType>;
         }
 
         public override string Prototype => "CcBEType";
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         /// </summary>
         private void setupGenerateParameters()
         {
-            GenerateShapeRasterParameter = new("Generate shape", "Generate shape", this, subName: GenerateShapeRasterSubName);
+            GenerateShapeRasterParameter = new("Generate shape", "Generate shape", this, null, generatorSubName: GenerateShapeRasterSubName);
             var defaultSc =
                 SubGenerators.Values.FirstOrDefault(s => s.SubName == GenerateShapeRasterSubName);
             if (defaultSc != null)
@@ -236,7 +236,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 defaultSc.ConnectLinkParametersWithItems();
             }
 
-            GenerateShapeCoordsParameter = new("Generate fibers", "Generate fibers", this, subName: GenerateShapeCoordsSubName);
+            GenerateShapeCoordsParameter = new("Generate fibers", "Generate fibers", this, null, generatorSubName: GenerateShapeCoordsSubName);
             var defaultFrc =
                 SubGenerators.Values.FirstOrDefault(s => s.SubName == GenerateShapeCoordsSubName);
             if (defaultFrc != null)
@@ -245,7 +245,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 defaultFrc.ConnectLinkParametersWithItems();
             }
 
-            GenerateRebarCoordsParameter = new("Generate rebars", "Generate rebars", this, subName: GenerateRebarCoordsSubName);
+            GenerateRebarCoordsParameter = new("Generate rebars", "Generate rebars", this, null, generatorSubName: GenerateRebarCoordsSubName);
             var defaultRcc =
                 SubGenerators.Values.FirstOrDefault(s => s.SubName == GenerateRebarCoordsSubName);
             if (defaultRcc != null)

@@ -80,11 +80,6 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 			if ( attValue != null && ParserHelper.TryParse( attValue.Value, out thickness ) ) Thickness = thickness;
 		}
 
-		public override ShellLayer CreateClone( CloneTypes type )
-		{
-			return new ShellSolidLayer( this );
-		}
-
 		#endregion
 	}
 }

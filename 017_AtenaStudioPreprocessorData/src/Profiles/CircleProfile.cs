@@ -1,5 +1,4 @@
 using AtenaStudio.Preprocessor.Attributes;
-using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
 using CALMENO.GeometryLibrary;
 
@@ -16,15 +15,6 @@ namespace AtenaStudio.Preprocessor.Data.Profiles
         public CircleProfile(CcCircleProfile profileDef, CcProfileResultingType resultingType, string name = null, CommandStamp stamp = null) : base(profileDef, resultingType, name)
         {
         }
-
-        protected CircleProfile(CircleProfile profile, CloneTypes cloneType) : base(profile, cloneType)
-        {
-        }
         #endregion
-
-        public override Profile CreateClone(CloneTypes type)
-        {
-            return new CircleProfile(this, type);
-        }
     }
 }

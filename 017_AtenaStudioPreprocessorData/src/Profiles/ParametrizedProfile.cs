@@ -1,6 +1,5 @@
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Attributes;
-using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor;
 
@@ -18,8 +17,5 @@ namespace AtenaStudio.Preprocessor.Data.Profiles
         /// </summary>
         protected ParametrizedProfile(CcProfile profileDef, CcProfileResultingType resultingType, string name)
             : base(profileDef, resultingType, name) { }
-
-        protected ParametrizedProfile(ParametrizedProfile profile, CloneTypes cloneType)
-            : base(profile, cloneType) { }
     }
 }

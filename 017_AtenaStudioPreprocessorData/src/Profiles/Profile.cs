@@ -2,7 +2,6 @@ using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using CALMENO.GeometryLibrary;
@@ -307,16 +306,6 @@ namespace AtenaStudio.Preprocessor.Data.Profiles
             return SetSelected(false);
         }
        
-        #endregion
-        #region Implementations: ISerializableObject, ICreateClone
-
-        public virtual void Serialize(System.Xml.XmlWriter writer)
-        {
-            AsIProjectEntity.Serialize(writer);
-        }
-
-        public abstract Profile CreateClone(CloneTypes type);
-
         #endregion
         public void Link()
         {

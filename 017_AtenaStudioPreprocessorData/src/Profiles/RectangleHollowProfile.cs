@@ -1,5 +1,4 @@
 using AtenaStudio.Preprocessor.Attributes;
-using AtenaStudio.Preprocessor.Base;
 using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.Data.Profiles
@@ -16,15 +15,6 @@ namespace AtenaStudio.Preprocessor.Data.Profiles
         public RectangleHollowProfile(CcRectangleHollowProfile profileDef, CcProfileResultingType resultingType, string name = null, Commands.CommandStamp stamp = null) : base(profileDef, resultingType, name, stamp)
         {
         }
-
-        private RectangleHollowProfile(RectangleHollowProfile profile, CloneTypes cloneType) : base(profile, cloneType)
-        {
-        }
         #endregion
-
-        public override Profile CreateClone(CloneTypes type)
-        {
-            return new RectangleHollowProfile(this, type);
-        }
     }
 }
