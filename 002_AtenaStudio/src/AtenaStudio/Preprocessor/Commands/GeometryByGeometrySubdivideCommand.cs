@@ -135,7 +135,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Clearing the predicate removes any filter that a previous command left, so only the
             // entity-type limits from UpdateSelectionMode apply.
             AtenaStudio.Preprocessor.Settings.ActiveState.SelectPredicate = null;
-            Scene.ControlMode = SceneControlMode.Edit;
+            Scene.ControlMode = SceneControlMode.Place;
             // The selection mode must be set before updatePrompt and the redraw, so the prompt
             // matches what can be picked.
             UpdateSelectionMode();
@@ -514,8 +514,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                                     foreach (var surface in surfaces)
                                     {
-                                        points.AddRange(surface.SurfaceBrep.GetAllPoints(CcBoundaryType.Trimming).Select(p => p.Location));
-                                        curves.AddRange(surface.SurfaceBrep.GetAllCurves(CcBoundaryType.Trimming));
+                                        points.AddRange(surface.SurfaceBrep.GetAllPoints(CcBoundaryType.Holes).Select(p => p.Location));
+                                        curves.AddRange(surface.SurfaceBrep.GetAllCurves(CcBoundaryType.Holes));
                                     }
                                 }
 
