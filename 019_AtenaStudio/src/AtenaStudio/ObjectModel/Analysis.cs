@@ -488,8 +488,8 @@ namespace AtenaStudio.ObjectModel
         }
 
         /// <summary>
-        /// Runs one output command on the kernel, on the given step's model when one is given; the
-        /// end comes through CommandExecutionFinished. saveToDB asks the kernel to keep the
+        /// Runs one output command on the kernel, on the given step's model, else on the active
+        /// step's; the end comes through CommandExecutionFinished. saveToDB asks the kernel to keep the
         /// command's results (replacing earlier ones); the execution parameters carry no such
         /// field, so it is not passed on.
         /// </summary>
@@ -498,7 +498,7 @@ namespace AtenaStudio.ObjectModel
             var parameters = new ExecutionCommandParameters()
             {
                 OutputCommand = outputCommand,
-                CurrentStepFEModel = feModelCache,
+                CurrentStepFEModel = feModelCache ?? (ActiveStep != null ? ActiveStep.FEModelCache : null),
                 CatchFPInstructs = catchFPInstructs
             };
             Execution exe = Execution.CreateNew(parameters);
