@@ -6,7 +6,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using Layer = AtenaStudio.Preprocessor.Data.Layers.Layer;
+using Layer = AtenaStudio.Preprocessor.Data.Layer;
 
 namespace AtenaStudio.Preprocessor.Data
 {

@@ -9,15 +9,15 @@ namespace AtenaStudio.Preprocessor.Data
 	using GeometricModel;
 	using System.ComponentModel.DataAnnotations;
 	using Common;
-	using Localization.LocalizedAttributes;
+	using AtenaStudio.Preprocessor.Data;
 	using Utils;
 	using ElementGeometries;
-	using ElementGeometriesCollections;
+	using AtenaStudio.Preprocessor.Data;
 	using ElementTypes;
-	using ElementTypesCollections;
-	using GeometricModels;
-	using FEMeshingResult;
-	using FiniteElementModel;
+	using AtenaStudio.Preprocessor.Data;
+	using AtenaStudio.Preprocessor.Data;
+	using AtenaStudio.Preprocessor.Data;
+	using AtenaStudio.Preprocessor.Data;
 	using T3d;
 
 	public static class InpGeneratorHelper

@@ -11,7 +11,7 @@ using System.Windows.Media;
 using System.Xml;
 using System.Xml.Linq;
 using AtenaStudio.Common;
-using AtenaStudio.Graphics.ColorScale;
+using AtenaStudio;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;

@@ -8,7 +8,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using CALMENO.GeometryLibrary;
-using CommentsModule;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

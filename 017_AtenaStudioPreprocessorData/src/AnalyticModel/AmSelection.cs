@@ -23,7 +23,7 @@ using System.Text;
 using System.Diagnostics;
 using EventArgs = System.EventArgs;
 using System.Windows.Media;
-using AtenaStudio.Graphics.ColorScale;
+using AtenaStudio;
 using AtenaStudio.Common;
 using Xceed.Wpf.Toolkit;
 

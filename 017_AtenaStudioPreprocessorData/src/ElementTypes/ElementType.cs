@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio.Graphics.ColorScale;
+using AtenaStudio;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;

@@ -1,6 +1,6 @@
 using AtenaStudio.Common;
 using AtenaStudio.Common.Validation;
-using AtenaStudio.Graphics.ColorScale;
+using AtenaStudio;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;

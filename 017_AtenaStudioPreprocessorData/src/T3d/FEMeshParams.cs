@@ -1,4 +1,4 @@
-using AtenaStudio.Graphics.ColorScale;
+using AtenaStudio;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;

@@ -6,7 +6,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
     using System.Windows;
     using System.Xml;
     using System.Xml.Linq;
-    using Common.Validation;
+    using AtenaStudio.Common.Validation;
     using Preprocessor.Attributes;
     using Preprocessor.Data;
     using Preprocessor.Data.AnalyticModel;
