@@ -8,14 +8,18 @@ using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data;
 
+using AtenaStudio.Preprocessor.Data.Storage;
 using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.Data.Common;
 
 public static class CollectionDataTypesMap {
-    public static Dictionary<EntityDataTypes, IEnumerable<CollectionDataTypes>> Dictionary = new Dictionary<EntityDataTypes, IEnumerable<CollectionDataTypes>>() {
-        { EntityDataTypes.None, new CollectionDataTypes[]{ CollectionDataTypes.None} }
-    };
+    /// <summary>
+    /// Every entity kind with the collection that stores it (None for kinds without one).
+    /// </summary>
+    public static Dictionary<EntityDataTypes, IEnumerable<CollectionDataTypes>> Dictionary =
+        System.Enum.GetValues(typeof(EntityDataTypes)).Cast<EntityDataTypes>().ToDictionary(
+            type => type, type => (IEnumerable<CollectionDataTypes>)new CollectionDataTypes[]{ DataCenter.GetCollectionTypeFromEntityType(type) });
 
     /// <summary>
     /// Reverse lookup: returns every entity type whose collection list contains the given

@@ -279,7 +279,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
         /// <summary>
         /// Get CollectionDataTypes from EntityDataTypes.
         /// </summary>
-        public CollectionDataTypes GetCollectionTypeFromEntityType( EntityDataTypes entityType )
+        public static CollectionDataTypes GetCollectionTypeFromEntityType( EntityDataTypes entityType )
         {
             // This switch is the only mapping from entity kind to storage collection. A new
             // EntityDataTypes member that is not listed here falls into None silently instead
