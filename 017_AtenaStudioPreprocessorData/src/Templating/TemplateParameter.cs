@@ -1073,7 +1073,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         /// The XML element name selects the concrete parameter type. Any parse failure, including
         /// an unknown element, is rethrown as XmlException with the element text for context.
         /// </summary>
-        public static TemplateParameter<T> DeserializeAbstractFromTemplate(XElement parameterElement, T parentObject, TemplateGenerator<T> parentGenOrSubGen)
+        public static TemplateParameter<T> DeserializeAbstractFromTemplate(XElement parameterElement, T parentObject, TemplateGenerator<T> parentGenOrSubGen = null)
         {
             TemplateParameter<T> parameter = default(TemplateParameter<T>);
 
