@@ -59,11 +59,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             { nameof( GeometryBeam.ReferenceWidth ), 0.3 },
             { nameof( GeometryBeam.ReferenceHeight ), 0.4 },
             { nameof( GeometryBeam.NumberOfIPsInR ), 2 }, // Between 2-3 of s-direction.
-            { nameof( GeometryBeam.DefineLocalAxisZ ), true },
+            { "DefineLocalAxisZ", true },
             { nameof( GeometryBeam.LocalAxisZ ), new CcVector3d( 0, 0, 1 ) },
             { nameof( GeometryBeam.ReduceTau_XY ), false },
             { nameof( GeometryBeam.ReduceTau_XZ ), false },
-            { nameof( GeometryBeam.ReinfBarAreaUnit ), AreaUnit.MilliMeterSquaredName },
+            { "ReinfBarAreaUnit", AreaUnit.MilliMeterSquaredName },
         };
 
         public static readonly Dictionary<string, object> DefaultValuesBeam1D = new Dictionary<string, object>()
@@ -510,14 +510,14 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         public static RulesCollection RulesBeam1D = new RulesCollection()
         {
             {
-                nameof( GeometryBeam.BeamHeight ), new HashSet<RuleRecord>()
+                nameof( GeometryBeam.ReferenceHeight ), new HashSet<RuleRecord>()
                 {
                     Rule.Record( ErrorType.Error, Rule<double>.ClosedInterval( 0.0001, 1000 ) ),
                     Rule.Record( ErrorType.Warning, Rule<double>.ClosedInterval( 0.1, 1 ) ),
                 }
             },
             {
-                nameof( GeometryBeam.BeamWidth ), new HashSet<RuleRecord>()
+                nameof( GeometryBeam.ReferenceWidth ), new HashSet<RuleRecord>()
                 {
                     Rule.Record( ErrorType.Error, Rule<double>.ClosedInterval( 0.0001, 1000 ) ),
                     Rule.Record( ErrorType.Warning, Rule<double>.ClosedInterval( 0.1, 1 ) ),

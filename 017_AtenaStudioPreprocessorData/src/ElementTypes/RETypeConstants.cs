@@ -37,7 +37,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// </summary>
         public static readonly Dictionary<string, object> DefaultValuesTendon =
             new Dictionary<string, object> {
-                { nameof(GeometryTruss.TensionForce) , 0.0 },
+                { "TensionForce" , 0.0 },
             };
 
         public static readonly Dictionary<string, object> DefaultValuesAxisymmetricTypes =
@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         // Rules
 
         public static RulesCollection Rules = new RulesCollection() {
-			{ nameof(REType.RebarPropertiesReference), new HashSet<RuleRecord>() {
+			{ "RebarPropertiesReference", new HashSet<RuleRecord>() {
 				Rule.CallValidImmediate(),
 			} },
 			{ nameof(REType.Material), new HashSet<RuleRecord>() {
@@ -96,16 +96,16 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// otherwise it reports EnabledUnchecked.
         /// </summary>
         public static RulesCollection RulesBar = new RulesCollection() {
-			{ nameof(RECurveType.UseVariableCrossSection), new HashSet<RuleRecord>() {
+			{ "UseVariableCrossSection", new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
 			{ nameof(RECurveType.NumProfiles), new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
-			{ nameof(RECurveType.MinCrossSectionArea), new HashSet<RuleRecord>() {
+			{ "MinCrossSectionArea", new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,			
 			} },
-			{ nameof(RECurveType.MaxCrossSectionArea), new HashSet<RuleRecord>() {
+			{ "MaxCrossSectionArea", new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
 			{ nameof(RECurveType.ProfileArea), new HashSet<RuleRecord>() {
@@ -116,19 +116,19 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			} },
 		};
         public static RulesCollection RulesMesh = new RulesCollection() {
-			{ nameof(REMeshType.UseVariableCrossSection), new HashSet<RuleRecord>() {
+			{ "UseVariableCrossSection", new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
-			{ nameof(REMeshType.MCRotationAngle), new HashSet<RuleRecord>() {
+			{ "MCRotationAngle", new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
-			{ nameof(REMeshType.MinCrossSectionArea), new HashSet<RuleRecord>() {
+			{ "MinCrossSectionArea", new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
-			{ nameof(REMeshType.MaxCrossSectionArea), new HashSet<RuleRecord>() {
+			{ "MaxCrossSectionArea", new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
-			{ nameof(REMeshType.ReinforcingPercent), new HashSet<RuleRecord>() {
+			{ "ReinforcingPercent", new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
 			{ nameof(REMeshType.ProfileArea), new HashSet<RuleRecord> () {
@@ -148,10 +148,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         /// Axisymmetric types must have both normal direction components equal to 0.0.
         /// </summary>
         public static RulesCollection RulesAxisymmetricTypes = new RulesCollection() {
-			{ nameof(REType.DirNormJy), new HashSet<RuleRecord>() {
+			{ "DirNormJy", new HashSet<RuleRecord>() {
 				Rule.RecordEqual(ErrorType.Error, 0.0, Validation.EnabledUnchecked) ,
 			} },
-			{ nameof(REType.DirNormJz), new HashSet<RuleRecord>() {
+			{ "DirNormJz", new HashSet<RuleRecord>() {
 				Rule.RecordEqual(ErrorType.Error, 0.0, Validation.EnabledUnchecked) ,
 			} },
 		};
