@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             { nameof( ShellReinfLayer.Enabled ), true },
             { nameof( ShellReinfLayer.IsCalculator ), true },
-            { nameof( ShellReinfLayer.ReinforcementLocation ), ReinforcementLocation.Both },
+            { nameof( ShellReinfLayer.Location ), ReinforcementLocation.Both },
             { nameof( ShellReinfLayer.NumberOfProfiles ), 5 },
             { nameof( ShellReinfLayer.Vector ), new CcVector3d( 1, 0, 0 ) },
             { nameof( ShellReinfLayer.ActiveInCompression ), true },
@@ -192,7 +192,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             { nameof( GeometryPointSpring.CrossSectionArea1 ), 1.0d },
             { nameof( GeometryPointSpring.CrossSectionArea2 ), 1.0d },
             { nameof( GeometryPointSpring.CrossSectionArea3 ), 1.0d },
-            { nameof( GeometryCableBar.CrossSectionAreaUnit ), AreaUnit.MeterSquaredName },
+            { nameof( GeometryPointSpring.CrossSectionAreaUnit ), AreaUnit.MeterSquaredName },
         };
 
         public static readonly Dictionary<string, object> DefaultValuesCurveSpring = new Dictionary<string, object>()
