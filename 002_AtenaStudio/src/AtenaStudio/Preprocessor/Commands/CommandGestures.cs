@@ -100,7 +100,7 @@ public static class CommandGestures
             // Points To Curve Mesh Force
             gestureDictionary.Add("Ctrl+P, F", (EntitiesToMeshForceCommand.Instance, ForceMeshMode.PointsToCurveMesh));
             // Entities Delete
-            gestureDictionary.Add("Ctrl+P, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Points));
+            gestureDictionary.Add("Ctrl+P, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmPoint));
 
             // Lines Create
             gestureDictionary.Add("Ctrl+C, L", LinesCreateCommand.Instance);
@@ -125,7 +125,7 @@ public static class CommandGestures
             // Curves On Surface Project
             gestureDictionary.Add("Ctrl+C, P", CurvesOnSurfaceProjectCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+C, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Curves));
+            gestureDictionary.Add("Ctrl+C, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmCurve));
 
             // Surfaces By Edges Create
             gestureDictionary.Add("Ctrl+S, E", SurfacesByEdgesCreateCommand.Instance);
@@ -148,7 +148,7 @@ public static class CommandGestures
             // Surfaces Non-Editable Show
             gestureDictionary.Add("Ctrl+Shift+S, B", BackgroundSurfacesTempShowCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+S, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Surfaces));
+            gestureDictionary.Add("Ctrl+S, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmSurface));
 
             // Solids By Surfaces Create
             gestureDictionary.Add("Ctrl+V, F", SolidsBySurfacesCreateCommand.Instance);
@@ -161,7 +161,7 @@ public static class CommandGestures
             // Solids Beam Vectors Change
             gestureDictionary.Add("Ctrl+V, B", SolidsBeamVectorsChangeCommand.Instance);
             // Extrudable Make
-            gestureDictionary.Add("Ctrl+V, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.Solids));
+            gestureDictionary.Add("Ctrl+V, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.GmSolid));
             // Solids Editable Show
             gestureDictionary.Add("Ctrl+Shift+V, H", HoleSolidsTempShowCommand.Instance);
             // Shell Top Surfaces Editable Show
@@ -169,7 +169,7 @@ public static class CommandGestures
             // Beam Front - Top Surfaces Editable Show
             gestureDictionary.Add("Ctrl+Shift+V, B", BeamFrontTopSurfacesTempShowCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+V, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Solids));
+            gestureDictionary.Add("Ctrl+V, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmSolid));
 
             // Interfaces2d Create
             gestureDictionary.Add("Ctrl+J, N", Interfaces2dCreateCommand.Instance);
@@ -180,18 +180,18 @@ public static class CommandGestures
             // Interfaces2d Swap
             gestureDictionary.Add("Ctrl+J, S", Interfaces2dSwapCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+J, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Interfaces2d));
+            gestureDictionary.Add("Ctrl+J, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmInterface2d));
 
             // Interfaces3d Create
             gestureDictionary.Add("Ctrl+K, N", Interfaces3dCreateCommand.Instance);
             // Interfaces3d AutoCreate
             gestureDictionary.Add("Ctrl+K, A", Interfaces3dAutoCreateCommand.Instance);
             // Interface3d's Solid Extrudable Make
-            gestureDictionary.Add("Ctrl+K, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.Interfaces3d));
+            gestureDictionary.Add("Ctrl+K, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.GmInterface3d));
             // Interfaces3d Swap
             gestureDictionary.Add("Ctrl+K, S", Interfaces3dSwapCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+K, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Interfaces3d));
+            gestureDictionary.Add("Ctrl+K, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmInterface3d));
 
             // Entities Translate
             gestureDictionary.Add("Ctrl+O, T", EntitiesTranslateCommand.Instance);

@@ -232,7 +232,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			ActiveState.CursorMessage = null;
 			PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
 			PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.CurvesBeamVectorChange);
-			PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurves);
+			PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
 
 			// callback reactOnSelectionChange will not be called -> do it because curves may be selected and therefore LCS must be drawn
 			GmCurve[] selectedCurves = DataCenter.Instance.GmCurves.Where(c => c.IsSelected && this.Curve_Beam1dPredicate(c)).ToArray();

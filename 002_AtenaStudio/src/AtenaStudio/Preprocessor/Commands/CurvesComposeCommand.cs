@@ -178,7 +178,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.CursorMessage = null;
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.CurvesCompose);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Curve);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             ActiveState.SelectPredicate = GmObjectConstants.Curve_ComposePredicate;
             RaiseUnmarkedAll();
             RaiseForceToRedraw();

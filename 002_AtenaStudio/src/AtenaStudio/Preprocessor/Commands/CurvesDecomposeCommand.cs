@@ -180,7 +180,7 @@ namespace AtenaStudio.Preprocessor.Commands {
             // select only compound curve
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.CurvesDecompose);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GM_CURVE);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             ActiveState.SelectPredicate = GmObjectConstants.Curve_DecomposePredicate;
             RaiseUnmarkedAll();
             RaiseForceToRedraw();

@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.Commands {
 
          UserInterface.PreWindowManager.Instance.ShowAnchorableWindow(UserInterface.AnchorableWindows.ActiveCommandSettings);
          UserInterface.PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(UserInterface.CommandSettingsTypes.CurvesReverse);
-         UserInterface.PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Curves);
+         UserInterface.PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
          
          var modelViewVM = UserInterface.PreWindowManager.Instance.GetReferencedModelViewVM();
          if(modelViewVM != null) modelViewVM.ToolbarViewModel.ShowCurveDirections = true;

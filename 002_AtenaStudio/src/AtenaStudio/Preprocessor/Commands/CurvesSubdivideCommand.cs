@@ -521,7 +521,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // limit with -1.
             SelectionManager.Instance.MaxNumberOfSelectedEntities = 1;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Points);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmPoint);
 
             ShowPrompt(_locateNearPointPrompt);
 
@@ -545,7 +545,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.MaxNumberOfSelectedEntities = -1;
             ShowPrompt(_selectCurvesPrompt);
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Curves);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             SelectingCurvesStarted?.Invoke();
             RaiseForceToRedraw();
         }

@@ -653,14 +653,14 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (type)
             {
-                case EntityDataTypes.TYPE_SPRING_TRANSLATION:
-                    return SpringMainType.Translation;
+                case EntityDataTypes.SpringPointType:
+                    return SpringMainType.SpringPointType;
 
-                case EntityDataTypes.TYPE_SPRING_ROTATION:
-                    return SpringMainType.Rotation;
+                case EntityDataTypes.SpringCurveType:
+                    return SpringMainType.SpringCurveType;
 
-                case EntityDataTypes.TYPE_SPRING_GENERAL:
-                    return SpringMainType.General;
+                case EntityDataTypes.SpringSurfaceType:
+                    return SpringMainType.SpringSurfaceType;
             }
             return 0;
         }
@@ -694,10 +694,11 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (type)
             {
-                // Both planar entity kinds map to the same interface main type.
-                case EntityDataTypes.TYPE_INTERSYSTEMDIRECT_2D:
-                case EntityDataTypes.TYPE_ININTERFACE_2D:
-                    return InterfaceMainType.Planar;
+                case EntityDataTypes.Interface2DType:
+                    return InterfaceMainType.Interface2D;
+
+                case EntityDataTypes.Interface3DType:
+                    return InterfaceMainType.Interface3D;
             }
             return 0;
         }
@@ -706,50 +707,50 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (type)
             {
-                case Collections.EntityDataTypes.TYPE_BEMEMBRANE_3D:
-                    return BEMainType.Membrane;
-
-                case Collections.EntityDataTypes.TYPE_BEMEMBRANE_3DAS:
-                    return BEMainType.MembraneAs;
-
-                case Collections.EntityDataTypes.TYPE_BEMEMPLOYEE_2DPS:
-                    return BEMainType.PlaneStress;
-
-                case Collections.EntityDataTypes.TYPE_BEMEMPLOYEE_2DPE:
-                    return BEMainType.PlaneStrain;
-
-                case Collections.EntityDataTypes.TYPE_BEBEAM_2D:
+                case EntityDataTypes.BEBeamType:
                     return BEMainType.BeamType;
 
-                case Collections.EntityDataTypes.TYPE_BEBEAM_2DWRAPPED:
-                    return BEMainType.BeamWrapped;
+                case EntityDataTypes.BEChimneyType:
+                    return BEMainType.ChimneyType;
 
-                case Collections.EntityDataTypes.TYPE_BEBEAM_3D:
-                    return BEMainType.EulerBeam;
+                case EntityDataTypes.BEColumnType:
+                    return BEMainType.ColumnType;
 
-                case Collections.EntityDataTypes.TYPE_BEBEAM_3DWRAPPED:
-                    return BEMainType.EulerBeamWrapped;
+                case EntityDataTypes.BECoveringType:
+                    return BEMainType.CoveringType;
 
-                case Collections.EntityDataTypes.TYPE_BECABLE_2D:
-                    return BEMainType.Cable;
+                case EntityDataTypes.BECurtainWallType:
+                    return BEMainType.CurtainWallType;
 
-                case Collections.EntityDataTypes.TYPE_BECABLE_3D:
-                    return BEMainType.CableAs;
+                case EntityDataTypes.BEFootingType:
+                    return BEMainType.FootingType;
 
-                case Collections.EntityDataTypes.TYPE_BECONTACT_2D:
-                    return BEMainType.Contact;
+                case EntityDataTypes.BEMemberType:
+                    return BEMainType.MemberType;
 
-                case Collections.EntityDataTypes.TYPE_BECONTINUUM_3D:
-                    return BEMainType.SolidAs;
+                case EntityDataTypes.BEPileType:
+                    return BEMainType.PileType;
 
-                case Collections.EntityDataTypes.TYPE_BELAYER_3D:
-                    return BEMainType.ShellAs;
+                case EntityDataTypes.BEPlateType:
+                    return BEMainType.PlateType;
 
-                case Collections.EntityDataTypes.TYPE_BELAYER_3DWRAPPED:
-                    return BEMainType.ShellWrapped;
+                case EntityDataTypes.BEProxyType:
+                    return BEMainType.ProxyType;
 
-                case Collections.EntityDataTypes.TYPE_BESHELLAXIALSYM_2D:
-                    return BEMainType.PlaneRotSym;
+                case EntityDataTypes.BERailingType:
+                    return BEMainType.RailingType;
+
+                case EntityDataTypes.BERampFlightType:
+                    return BEMainType.RampFlightType;
+
+                case EntityDataTypes.BESlabType:
+                    return BEMainType.SlabType;
+
+                case EntityDataTypes.BEStairFlightType:
+                    return BEMainType.StairFlightType;
+
+                case EntityDataTypes.BEWallType:
+                    return BEMainType.WallType;
             }
             return 0;
         }

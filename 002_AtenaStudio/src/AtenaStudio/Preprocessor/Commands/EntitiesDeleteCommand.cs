@@ -103,27 +103,27 @@ namespace AtenaStudio.Preprocessor.Commands
 				AtenaStudio.Preprocessor.Collections.EntityDataTypes? dataType = null; // both
 				if (this.Group.AllGeometry.All(g => g is Preprocessor.Data.GeometricModel.GmPoint))
 				{
-					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.Points;
+					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.GmPoint;
 				}
 				else if (this.Group.AllGeometry.All(g => g is Preprocessor.Data.GeometricModel.GmCurve))
 				{
-					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.Curves;
+					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.GmCurve;
 				}
 				else if (this.Group.AllGeometry.All(g => g is Preprocessor.Data.GeometricModel.GmSurface))
 				{
-					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.Surfaces;
+					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.GmSurface;
 				}
 				else if (this.Group.AllGeometry.All(g => g is Preprocessor.Data.GeometricModel.GmSolid))
 				{
-					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.Solids;
+					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.GmSolid;
 				}
 				else if (this.Group.AllGeometry.All(g => g is Preprocessor.Data.GeometricModel.GmInterface2d))
 				{
-					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.Interfaces2d;
+					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.GmInterface2d;
 				}
 				else if (this.Group.AllGeometry.All(g => g is Preprocessor.Data.GeometricModel.GmInterface3d))
 				{
-					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.Interfaces3d;
+					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.GmInterface3d;
 				}
 
 				this.start(dataType);
@@ -766,22 +766,22 @@ namespace AtenaStudio.Preprocessor.Commands
 			{
 				switch (type)
 				{
-					case Collections.EntityDataTypes.Points:
+					case Collections.EntityDataTypes.GmPoint:
 						SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
 						break;
-					case Collections.EntityDataTypes.Curves:
+					case Collections.EntityDataTypes.GmCurve:
 						SelectionManager.Instance.SelectOnly(SelectionEntityType.Curves);
 						break;
-					case Collections.EntityDataTypes.Surfaces:
+					case Collections.EntityDataTypes.GmSurface:
 						SelectionManager.Instance.SelectOnly(SelectionEntityType.Surfaces);
 						break;
-					case Collections.EntityDataTypes.Solids:
+					case Collections.EntityDataTypes.GmSolid:
 						SelectionManager.Instance.SelectOnly(SelectionEntityType.Solids);
 						break;
-					case Collections.EntityDataTypes.Interfaces2d:
+					case Collections.EntityDataTypes.GmInterface2d:
 						SelectionManager.Instance.SelectOnly(SelectionEntityType.Interfaces2d);
 						break;
-					case Collections.EntityDataTypes.Interfaces3d:
+					case Collections.EntityDataTypes.GmInterface3d:
 						SelectionManager.Instance.SelectOnly(SelectionEntityType.Interfaces3d);
 						break;
 				}

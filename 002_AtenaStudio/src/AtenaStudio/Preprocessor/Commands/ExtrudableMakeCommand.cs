@@ -51,12 +51,12 @@ namespace AtenaStudio.Preprocessor.Commands
 
 		protected override void DoExecute(object parameter)
 		{
-			if (parameter is EntityDataTypes entityDataType && entityDataType == EntityDataTypes.Solid)
+			if (parameter is EntityDataTypes entityDataType && entityDataType == EntityDataTypes.GmSolid)
 			{
 				this._makeSolidsExtrudable = true;
 				this.startInteraction();
 			}
-			else if (parameter is EntityDataTypes entityDataType2 && entityDataType2 == EntityDataTypes.Interface3d)
+			else if (parameter is EntityDataTypes entityDataType2 && entityDataType2 == EntityDataTypes.GmInterface3d)
 			{
 				this._makeSolidsExtrudable = false;
 				this.startInteraction();
@@ -334,11 +334,11 @@ namespace AtenaStudio.Preprocessor.Commands
 			PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.ExtrudableMake);
 			if (this._makeSolidsExtrudable)
 			{
-				PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Solid);
+				PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
 			}
 			else
 			{
-				PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Interface3d);
+				PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmInterface3d);
 			}
 			this._fixedCount = 0;
 			this._unfixedCount = 0;

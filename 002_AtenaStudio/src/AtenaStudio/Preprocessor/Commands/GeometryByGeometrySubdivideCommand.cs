@@ -730,16 +730,16 @@ namespace AtenaStudio.Preprocessor.Commands
                     case GeometryByGeometrySubdividePairs.CurveVsCurve:
                     case GeometryByGeometrySubdividePairs.CurveVsSurface:
                     case GeometryByGeometrySubdividePairs.CurveVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Curves);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
                         ShowPrompt(_selectFirstCurvePrompt);
                         break;
                     case GeometryByGeometrySubdividePairs.SurfaceVsSurface:
                     case GeometryByGeometrySubdividePairs.SurfaceVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Surfaces);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
                         ShowPrompt(_selectFirstSurfacePrompt);
                         break;
                     case GeometryByGeometrySubdividePairs.SolidVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Solids);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
                         ShowPrompt(_selectFirstSolidPrompt);
                         break;
                     default:
@@ -751,18 +751,18 @@ namespace AtenaStudio.Preprocessor.Commands
                 switch (SubdividePair)
                 {
                     case GeometryByGeometrySubdividePairs.CurveVsCurve:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Curves);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
                         ShowPrompt(_selectSecondCurvePrompt);
                         break;
                     case GeometryByGeometrySubdividePairs.CurveVsSurface:
                     case GeometryByGeometrySubdividePairs.SurfaceVsSurface:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Surfaces);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
                         ShowPrompt(_selectSecondSurfacePrompt);
                         break;
                     case GeometryByGeometrySubdividePairs.CurveVsSolid:
                     case GeometryByGeometrySubdividePairs.SurfaceVsSolid:
                     case GeometryByGeometrySubdividePairs.SolidVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Solids);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
                         ShowPrompt(_selectSecondSolidPrompt);
                         break;
                     default:

@@ -740,7 +740,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     case GeometryIntersectPairs.CurveVsCurve:
                     case GeometryIntersectPairs.CurveVsSurface:
                     case GeometryIntersectPairs.CurveVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Curve);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmCurve);
                         ShowPrompt(_selectFirstCurvePrompt);
                         break;
                     case GeometryIntersectPairs.SurfaceVsSurface:
@@ -749,7 +749,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         ShowPrompt(_selectFirstSurfacePrompt);
                         break;
                     case GeometryIntersectPairs.SolidVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Solid);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSolid);
                         ShowPrompt(_selectFirstSolidPrompt);
                         break;
                     default:
@@ -761,7 +761,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 switch (IntersectPair)
                 {
                     case GeometryIntersectPairs.CurveVsCurve:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Curve);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmCurve);
                         ShowPrompt(_selectSecondCurvePrompt);
                         break;
                     case GeometryIntersectPairs.CurveVsSurface:
@@ -772,7 +772,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     case GeometryIntersectPairs.CurveVsSolid:
                     case GeometryIntersectPairs.SurfaceVsSolid:
                     case GeometryIntersectPairs.SolidVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Solid);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSolid);
                         ShowPrompt(_selectSecondSolidPrompt);
                         break;
                     default:

@@ -436,7 +436,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // One subject solid at a time; -1 in the other phases allows any number.
             SelectionManager.Instance.MaxNumberOfSelectedEntities = 1;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Solids);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
             ShowPrompt(_selectSolidToHolePrompt);
 
             SelectingSolidStarted?.Invoke();
@@ -455,7 +455,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.MaxNumberOfSelectedEntities = -1;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Solids);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
             ShowPrompt(_selectHoleSolidPrompt);
 
             SelectingHoleSolidsStarted?.Invoke();

@@ -236,7 +236,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.Interfaces2dCreate);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Interfaces2d);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmInterface2d);
 
             resetValues();
 

@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectInterfaces2dPrompt);
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.Interfaces2dSwap);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Interfaces2d);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmInterface2d);
             // The count starts at zero for each interaction, so Exit reports only swaps made in
             // this session.
             _swappedCount = 0;

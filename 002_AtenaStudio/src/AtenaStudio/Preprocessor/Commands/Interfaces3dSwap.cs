@@ -275,7 +275,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectInterfaces3dPrompt);
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.Interfaces3dSwap);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Interfaces3d);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmInterface3d);
             // The count starts at zero for each interaction, so Exit reports only swaps made in
             // this session.
             _swappedCount = 0;

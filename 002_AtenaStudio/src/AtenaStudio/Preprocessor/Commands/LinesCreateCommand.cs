@@ -407,7 +407,7 @@ namespace AtenaStudio.Preprocessor.Commands
             //show normal dialog
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.LinesCreate);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurves);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
 
             //unmark all and go to init state
             RaiseUnmarkedAll();

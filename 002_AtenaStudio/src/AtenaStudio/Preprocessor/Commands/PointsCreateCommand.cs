@@ -338,7 +338,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			//data center
 			AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
 
-			UserInterface.PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Points);
+			UserInterface.PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmPoint);
 			RaiseUnmarkedAll();
 
 			RaiseForceToRedraw();

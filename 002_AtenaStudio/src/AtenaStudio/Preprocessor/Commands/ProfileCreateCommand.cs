@@ -138,7 +138,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (type)
             {
-                case EntityDataTypes.ProfileCircle:
+                case EntityDataTypes.CircleProfile:
                     return CcProfileType.Circle;
                 case EntityDataTypes.ProfileUshape:
                     return CcProfileType.Ushape;

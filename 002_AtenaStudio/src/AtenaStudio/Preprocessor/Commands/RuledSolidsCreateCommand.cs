@@ -224,7 +224,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.RuledSolidsCreate);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Solid);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
 
             RaiseUnmarkedAll();
             RaiseForceToRedraw();

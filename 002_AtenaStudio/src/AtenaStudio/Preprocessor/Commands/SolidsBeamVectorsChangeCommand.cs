@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.SolidsBeamVectorsChange);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Solids);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
 
             // Initialization
 

@@ -501,7 +501,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // GUI
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.SolidsBySurfacesCreate);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolids);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
 
             RaiseUnmarkedAll();
             RaiseForceToRedraw();

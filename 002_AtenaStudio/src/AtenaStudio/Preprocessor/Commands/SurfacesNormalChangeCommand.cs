@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectSurfacesPrompt);
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.SurfacesNormalChange);
-            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSurfaces);
+            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSurface);
             RaiseUnmarkedAll();
             RaiseForceToRedraw();
         }

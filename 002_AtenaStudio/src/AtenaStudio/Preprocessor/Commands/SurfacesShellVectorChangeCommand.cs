@@ -263,7 +263,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.SurfacesShellVectorChange);
 
             ActiveState.SelectPredicate = Surface_Shell2dPredicate;
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Surfaces);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
 
             // Captured before RaiseUnmarkedAll clears the selection, so valid shell surfaces that
             // were already selected are kept and non-shell ones are dropped.

@@ -399,7 +399,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
 			ActiveState.SelectPredicate = GmObjectConstants.Surface_TrimSubjectSurfacePredicate;
-			PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Surfaces);
+			PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
 
 			ShowPrompt(_selectSubjectSurfacePrompt);
 			RaiseForceToRedraw(null);
@@ -420,7 +420,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			// The subject predicate is cleared here because it applies to surfaces only and would
 			// otherwise filter curve picks.
 			ActiveState.SelectPredicate = null;
-			PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Curves);
+			PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
 
 			ShowPrompt(_selectCurvesLoopPrompt);
 			RaiseForceToRedraw(null);

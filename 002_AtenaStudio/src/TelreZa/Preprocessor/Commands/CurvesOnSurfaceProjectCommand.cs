@@ -823,7 +823,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             ActiveState.SelectPredicate = SelectSurfacesPredicate;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurfaces);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
             ShowPrompt(_selectSurfacePrompt);
 
             // The valid selection is snapshotted before everything is unselected, and only
@@ -894,7 +894,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             ActiveState.SelectPredicate = SelectedCurvesPredicate;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurves);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             ShowPrompt(_selectCurvesLoopPrompt);
 
             // Same snapshot and reselect as for surfaces, keeping only curves.

@@ -326,7 +326,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.RuledSurfacesCreate);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Surfaces);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
 
             RaiseUnmarkedAll();
             RaiseForceToRedraw();

@@ -755,7 +755,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.MaxNumberOfSelectedEntities = 1;
             ActiveState.SelectPredicate = GmObjectConstants.Surface_HoleSubjectSurfacePredicate;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Surfaces);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
             
             ShowPrompt(_selectSubjectSurfacePrompt);
 
@@ -774,7 +774,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             ActiveState.SelectPredicate = GmObjectConstants.Surface_HoleSurfacesPredicate;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Surfaces);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
             
             // Curves left over from curve mode are unselected with reactions off, so switching
             // modes does not leave a half-selected loop.
@@ -804,7 +804,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.MaxNumberOfSelectedEntities = -1;
             ActiveState.SelectPredicate = GmObjectConstants.Curve_HoleCurvePredicate;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Curves);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
 
             // Going back to curve mode drops any cutter surfaces picked earlier, so the two modes
             // never mix.
