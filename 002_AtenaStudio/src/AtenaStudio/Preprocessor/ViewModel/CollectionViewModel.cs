@@ -131,10 +131,15 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.GmCurve:
-                case EntityDataTypes.GmSimpleCurve:
-                case EntityDataTypes.GmExplicitCurve:
-                case EntityDataTypes.GmImplicitCurve:
-                case EntityDataTypes.GmParametricCurve:
+                case EntityDataTypes.GmCircleCurve:
+                case EntityDataTypes.GmCircularArcCurve:
+                case EntityDataTypes.GmEllipseCurve:
+                case EntityDataTypes.GmEllipticArcCurve:
+                case EntityDataTypes.GmLineCurve:
+                case EntityDataTypes.GmNurbsCurve:
+                case EntityDataTypes.GmPolyCurve:
+                case EntityDataTypes.GmRoundedPolylineCurve:
+                case EntityDataTypes.GmPolylineCurve:
                     newContent = new GmCurvesView();
                     itemsSource = DataCenter.Instance.GmCurves;
                     selectedItems = DataCenter.Instance.SelectedGmCurves;
@@ -142,12 +147,18 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.GmSurface:
-                case EntityDataTypes.GmPlane:
-                case EntityDataTypes.GmRuledSurface:
-                case EntityDataTypes.GmSweepingSurface:
-                case EntityDataTypes.GmFilletSurface:
-                case EntityDataTypes.GmAssembledSurface:
+                case EntityDataTypes.GmCircularSurface:
+                case EntityDataTypes.GmEllipticSurface:
                 case EntityDataTypes.GmExtrudedSurface:
+                case EntityDataTypes.GmNurbsSurface:
+                case EntityDataTypes.GmPlanarSurface:
+                case EntityDataTypes.GmPolygonalSurface:
+                case EntityDataTypes.GmRectangularSurface:
+                case EntityDataTypes.GmRegularPolygonalSurface:
+                case EntityDataTypes.GmRevolvedSurface:
+                case EntityDataTypes.GmRuledSurface:
+                case EntityDataTypes.GmTrimSurface:
+                case EntityDataTypes.GmHoleSurface:
                     newContent = new GmSurfacesView();
                     itemsSource = DataCenter.Instance.GmSurfaces;
                     selectedItems = DataCenter.Instance.SelectedGmSurfaces;
@@ -167,6 +178,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     this.Title = Geometry.Interface3D;
                     break;
                 case EntityDataTypes.GmSolid:
+                case EntityDataTypes.GmBlockSolid:
+                case EntityDataTypes.GmFacetedBrepSolid:
+                case EntityDataTypes.GmGeneralBrepSolid:
+                case EntityDataTypes.GmExtrudedSolid:
+                case EntityDataTypes.GmRevolvedSolid:
+                case EntityDataTypes.GmRuledSolid:
                 case EntityDataTypes.GmMacroElementSolid:
                     newContent = new GmSolidsView();
                     itemsSource = DataCenter.Instance.GmSolids;
@@ -262,7 +279,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.BEType:
-                    newContent = new BETypesView(Data.ElementTypes.BEMainType.All);
+                    newContent = new BETypesView(Data.ElementTypes.BEMainType.None);
                     itemsSource = DataCenter.Instance.ElementTypes.BETypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.BEType>();
                     this.Title = General.BETypes;
@@ -374,48 +391,48 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.SpringType:
-                    newContent = new SpringTypesView(Data.ElementTypes.SpringMainType.LinearSpring);
+                    newContent = new SpringTypesView(Data.ElementTypes.SpringMainType.None);
                     itemsSource = DataCenter.Instance.ElementTypes.SpringTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.SpringType>();
                     this.Title = General.SpringTypes;
                     break;
 
                 case EntityDataTypes.SpringPointType:
-                    newContent = new SpringTypesView(Data.ElementTypes.SpringMainType.PointSpring);
+                    newContent = new SpringTypesView(Data.ElementTypes.SpringMainType.SpringPointType);
                     itemsSource = DataCenter.Instance.ElementTypes.SpringPointTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.SpringPointType>();
                     this.Title = General.SpringPointTypes;
                     break;
 
                 case EntityDataTypes.SpringCurveType:
-                    newContent = new SpringTypesView(Data.ElementTypes.SpringMainType.CurveSpring);
+                    newContent = new SpringTypesView(Data.ElementTypes.SpringMainType.SpringCurveType);
                     itemsSource = DataCenter.Instance.ElementTypes.SpringCurveTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.SpringCurveType>();
                     this.Title = General.SpringCurveTypes;
                     break;
 
                 case EntityDataTypes.SpringSurfaceType:
-                    newContent = new SpringTypesView(Data.ElementTypes.SpringMainType.SurfaceSpring);
+                    newContent = new SpringTypesView(Data.ElementTypes.SpringMainType.SpringSurfaceType);
                     itemsSource = DataCenter.Instance.ElementTypes.SpringSurfaceTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.SpringSurfaceType>();
                     this.Title = General.SpringSurfaceTypes;
                     break;
 
                 case EntityDataTypes.InterfaceType:
-                    newContent = new InterfaceTypesView(Data.ElementTypes.InterfaceMainType.InterfaceType);
+                    newContent = new InterfaceTypesView(Data.ElementTypes.InterfaceMainType.None);
                     itemsSource = DataCenter.Instance.ElementTypes.InterfaceTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.InterfaceType>();
                     this.Title = General.InterfaceTypes;
                     break;
 
-                case EntityDataTypes.Interface2dType:
+                case EntityDataTypes.Interface2DType:
                     newContent = new InterfaceTypesView(Data.ElementTypes.InterfaceMainType.Interface2D);
                     itemsSource = DataCenter.Instance.ElementTypes.Interface2DTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.Interface2DType>();
                     this.Title = General.Interfaces2d;
                     break;
 
-                case EntityDataTypes.Interface3dType:
+                case EntityDataTypes.Interface3DType:
                     newContent = new InterfaceTypesView(Data.ElementTypes.InterfaceMainType.Interface3D);
                     itemsSource = DataCenter.Instance.ElementTypes.Interface3DTypes;
                     selectedItems = DataCenter.Instance.SelectedElementTypes.OfType<Data.ElementTypes.Interface3DType>();
@@ -423,7 +440,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.Material:
-                    newContent = new MaterialsView(Data.Materials.MaterialType.Unspecified);
+                    newContent = new MaterialsView(Data.Materials.MaterialType.None);
                     itemsSource = DataCenter.Instance.Materials;
                     selectedItems = DataCenter.Instance.SelectedMaterials;
                     this.Title = General.Materials;
@@ -500,10 +517,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.FEMeshSizeParams:
-                case EntityDataTypes.FEMeshSizeParamsPoint:
-                case EntityDataTypes.FEMeshSizeParamsCurve:
-                case EntityDataTypes.FEMeshSizeParamsSurface:
-                case EntityDataTypes.FEMeshSizeParamsSolid:
+                case EntityDataTypes.FEMeshSizePointParams:
+                case EntityDataTypes.FEMeshSizeCurveParams:
+                case EntityDataTypes.FEMeshSizeSurfaceParams:
+                case EntityDataTypes.FEMeshSizeSolidParams:
                     newContent = new FEMeshSizeParamsView();
                     itemsSource = DataCenter.Instance.FEMeshSizeParams;
                     selectedItems = DataCenter.Instance.SelectedFEMeshSizeParams;
@@ -511,8 +528,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.FEMeshTypeParams:
-                case EntityDataTypes.FEMeshTypeParamsCurve:
-                case EntityDataTypes.FEMeshTypeParamsSurface:
+                case EntityDataTypes.FEMeshTypeSurfaceParams:
+                case EntityDataTypes.FEMeshTypeSolidParams:
                     newContent = new FEMeshTypeParamsView();
                     itemsSource = DataCenter.Instance.FEMeshTypeParams;
                     selectedItems = DataCenter.Instance.SelectedFEMeshTypeParams;
@@ -520,10 +537,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.FEMeshAdvancedParams:
-                case EntityDataTypes.FEMeshAdvancedParamsPoint:
-                case EntityDataTypes.FEMeshAdvancedParamsCurve:
-                case EntityDataTypes.FEMeshAdvancedParamsSurface:
-                case EntityDataTypes.FEMeshAdvancedParamsSolid:
+                case EntityDataTypes.FEMeshAdvancedPointParams:
+                case EntityDataTypes.FEMeshAdvancedCurveParams:
+                case EntityDataTypes.FEMeshAdvancedSurfaceParams:
+                case EntityDataTypes.FEMeshAdvancedSolidParams:
                     newContent = new FEMeshAdvancedParamsView();
                     itemsSource = DataCenter.Instance.FEMeshAdvancedParams;
                     selectedItems = DataCenter.Instance.SelectedFEMeshAdvancedParams;
@@ -531,7 +548,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.FEMeshExtrusionParams:
-                case EntityDataTypes.FEMeshExtrusionParamsSurface:
+                case EntityDataTypes.FEMeshExtrusionSolidParams:
                     newContent = new FEMeshExtrusionParamsView();
                     itemsSource = DataCenter.Instance.FEMeshExtrusionParams;
                     selectedItems = DataCenter.Instance.SelectedFEMeshExtrusionParams;
@@ -545,39 +562,48 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     selectedItems = DataCenter.Instance.SelectedAmObjects;
                     break;
 
-                case EntityDataTypes.AmBoundaryCondition:
-                case EntityDataTypes.AmBCPointDisplacement:
-                case EntityDataTypes.AmBCCurveDisplacement:
-                case EntityDataTypes.AmBCSurfaceDisplacement:
-                case EntityDataTypes.AmBCSolidDisplacement:
-                case EntityDataTypes.AmBCSprings:
-                case EntityDataTypes.AmBCPointSprings:
-                case EntityDataTypes.AmBCCurveSprings:
-                case EntityDataTypes.AmBCSurfaceSprings:
-                case EntityDataTypes.AmBCSolidSprings:
-                case EntityDataTypes.AmBCPointLoad:
-                case EntityDataTypes.AmBCCurveLoad:
-                case EntityDataTypes.AmBCSurfaceLoad:
-                case EntityDataTypes.AmBCSolidLoad:
-                case EntityDataTypes.AmBCInitStressLoad:
-                case EntityDataTypes.AmBCSurfaceTemperature:
-                case EntityDataTypes.AmBCSolidTemperature:
-                case EntityDataTypes.AmBCFlux:
-                case EntityDataTypes.AmBCPointHydrodynamicLoad:
-                case EntityDataTypes.AmBCCurveHydrodynamicLoad:
-                case EntityDataTypes.AmBCSurfaceHydrodynamicLoad:
-                case EntityDataTypes.AmBCSolidHydrodynamicLoad:
-                case EntityDataTypes.AmBCFluidSurface:
-                case EntityDataTypes.AmBCPointRandomLoad:
-                case EntityDataTypes.AmBCCurveRandomLoad:
-                case EntityDataTypes.AmBCSurfaceRandomLoad:
-                case EntityDataTypes.AmBCSolidRandomLoad:
-                case EntityDataTypes.AmBCPointMovingLoad:
-                case EntityDataTypes.AmBCCurveMovingLoad:
-                case EntityDataTypes.AmBCSurfaceMovingLoad:
-                case EntityDataTypes.AmBCSolidMovingLoad:
-                case EntityDataTypes.AmBCRadiation:
-                case EntityDataTypes.AmBCReinforcement:
+                case EntityDataTypes.AmCondition:
+                case EntityDataTypes.AmConstraint:
+                case EntityDataTypes.AmRotationConstraint:
+                case EntityDataTypes.AmDisplacement:
+                case EntityDataTypes.AmRotation:
+                case EntityDataTypes.AmLoadForce:
+                case EntityDataTypes.AmLoadForceUniversally:
+                case EntityDataTypes.AmLoadMoment:
+                case EntityDataTypes.AmWeight:
+                case EntityDataTypes.AmFixedContact:
+                case EntityDataTypes.AmFixed1dBeamToSolid:
+                case EntityDataTypes.AmFixed2dShellToSolid:
+                case EntityDataTypes.AmTemperature:
+                case EntityDataTypes.AmHumidity:
+                case EntityDataTypes.AmInitialTemperature:
+                case EntityDataTypes.AmInitialHumidity:
+                case EntityDataTypes.AmInitialStrain:
+                case EntityDataTypes.AmInitialStress:
+                case EntityDataTypes.AmChlorides:
+                case EntityDataTypes.AmCarbonation:
+                case EntityDataTypes.AmASR:
+                case EntityDataTypes.AmPrestressingByStrain:
+                case EntityDataTypes.AmPrestressing:
+                case EntityDataTypes.AmForcesForNATM:
+                case EntityDataTypes.AmMomentsForNATM:
+                case EntityDataTypes.AmLumpedMass:
+                case EntityDataTypes.AmAccelaration:
+                case EntityDataTypes.AmMassAccelaration:
+                case EntityDataTypes.AmVelocity:
+                case EntityDataTypes.AmInitialAcceleration:
+                case EntityDataTypes.AmInitialVelocity:
+                case EntityDataTypes.AmDirichletTemperature:
+                case EntityDataTypes.AmDirichletHumidity:
+                case EntityDataTypes.AmNeumannTemperature:
+                case EntityDataTypes.AmNeumannHumidity:
+                case EntityDataTypes.AmMoistureTemperatureBoundary:
+                case EntityDataTypes.AmFireBoundary:
+                case EntityDataTypes.AmInternalTemperatureSource:
+                case EntityDataTypes.AmGlobalShellNodes:
+                case EntityDataTypes.AmImport:
+                case EntityDataTypes.AmShellSolidContact:
+                case EntityDataTypes.AmInitialGapLoad:
                     newContent = new BoundaryConditionsView();
                     itemsSource = DataCenter.Instance.AmConditions;
                     selectedItems = DataCenter.Instance.SelectedAmConditions;
@@ -612,7 +638,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     this.Title = Analysis.Monitors;
                     break;
 
-                case EntityDataTypes.AmParameter:
+                case EntityDataTypes.AmParameters:
                     newContent = new SolutionParametersView();
                     itemsSource = DataCenter.Instance.AmParameters;
                     selectedItems = DataCenter.Instance.SelectedAmParameters;
@@ -620,10 +646,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     break;
 
                 case EntityDataTypes.AmTask:
-                case EntityDataTypes.AmTask_LinearStatic:
-                case EntityDataTypes.AmTask_LinearBuckling:
-                case EntityDataTypes.AmTask_Heat:
-                case EntityDataTypes.AmTask_Dynamic:
+                case EntityDataTypes.AmTaskStatic:
+                case EntityDataTypes.AmTaskCreep:
+                case EntityDataTypes.AmTaskDynamic:
+                case EntityDataTypes.AmTaskTransport:
                     newContent = new TasksView();
                     itemsSource = DataCenter.Instance.AmTasks;
                     this.Title = Analysis.Tasks;
