@@ -115,145 +115,116 @@ namespace AtenaStudio.Preprocessor.ViewModel
             switch (type)
             {
                 // Geometry collections start their own creation commands with no parameter.
-                case EntityDataTypes.PointCollection:
+                case EntityDataTypes.GmPoint:
                     PointsCreateCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.CurveCollection:
+                case EntityDataTypes.GmCurve:
                     LinesCreateCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.SurfaceCollection:
+                case EntityDataTypes.GmSurface:
                     SurfacesByEdgesCreateCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.SolidCollection:
+                case EntityDataTypes.GmSolid:
                     SolidsBySurfacesCreateCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.Interfaces2dCollection:
+                case EntityDataTypes.GmInterface2d:
                     Interfaces2dCreateCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.Interfaces3dCollection:
+                case EntityDataTypes.GmInterface3d:
                     Interfaces3dCreateCommand.Instance.Execute(null);
                     break;
-                // The interface branch chooses the interface element main type from the project's
-                // SpaceType. DIM1 selects INTERFACE2D, and any other space type selects
-                // INTERFACE3D.
-                case EntityDataTypes.InterfaceCollection:
+                // The interface and spring families choose the main type from the project's
+                // SpaceType: 2D projects get the 2D interface and point springs.
+                case EntityDataTypes.InterfaceType:
                     if (PreProject.Instance.SpaceType == SpaceType.Atena2D)
-                        ElementTypeCreateCommand.Instance.Execute(ElementTypes.InterfaceMainType.INTERFACE2D);
+                        ElementTypeCreateCommand.Instance.Execute(ElementTypes.InterfaceMainType.Interface2D);
                     else
-                        ElementTypeCreateCommand.Instance.Execute(ElementTypes.InterfaceMainType.INTERFACE3D);
+                        ElementTypeCreateCommand.Instance.Execute(ElementTypes.InterfaceMainType.Interface3D);
                     break;
-                case EntityDataTypes.SpringCollection:
-                    // The spring branch also chooses by SpaceType. DIM1 selects Spring3d, and any
-                    // other space type selects Spring2d. This pairing is the opposite of the
-                    // interface branch above, so keep the two branches in step only on purpose.
-                    if (PreProject.Instance.SpaceType == SpaceType.Atena2D)
-                        ElementTypeCreateCommand.Instance.Execute(ElementTypes.SpringMainType.Spring3d);
-                    else
-                        ElementTypeCreateCommand.Instance.Execute(ElementTypes.SpringMainType.Spring2d);
+                case EntityDataTypes.SpringType:
+                    ElementTypeCreateCommand.Instance.Execute(ElementTypes.SpringMainType.SpringPointType);
                     break;
-                // Every concrete element collection and element family passes the entity type
-                // itself as the parameter. The element type command then decides which element it
-                // creates.
-                case EntityDataTypes.Pipe3dCollection:
-                case EntityDataTypes.Beam2d4NCollection:
-                case EntityDataTypes.Beam2d5NCollection:
-                case EntityDataTypes.Beam2d6NCollection:
-                case EntityDataTypes.Beam2d7NCollection:
-                case EntityDataTypes.Beam3d6NCollection:
-                case EntityDataTypes.Beam3d11NCollection:
-                case EntityDataTypes.Beam3d18NCollection:
-                case EntityDataTypes.Beam3d19NCollection:
-                case EntityDataTypes.Bar2d4NCollection:
-                case EntityDataTypes.Bar2d5NCollection:
-                case EntityDataTypes.Bar2d6NCollection:
-                case EntityDataTypes.Bar2d7NCollection:
-                case EntityDataTypes.Bar3d6NCollection:
-                case EntityDataTypes.Bar3d11NCollection:
-                case EntityDataTypes.Bar3d18NCollection:
-                case EntityDataTypes.Bar3d19NCollection:
-                case EntityDataTypes.Shell4NCollection:
-                case EntityDataTypes.Shell6NCollection:
-                case EntityDataTypes.Shell8NCollection:
-                case EntityDataTypes.Shell9NCollection:
-                case EntityDataTypes.Membrane4NCollection:
-                case EntityDataTypes.Membrane6NCollection:
-                case EntityDataTypes.Membrane8NCollection:
-                case EntityDataTypes.Membrane9NCollection:
-                case EntityDataTypes.PlaneStrain3NCollection:
-                case EntityDataTypes.PlaneStrain6NCollection:
-                case EntityDataTypes.PlaneStrain8NCollection:
-                case EntityDataTypes.PlaneStrain9NCollection:
-                case EntityDataTypes.PlaneStress3NCollection:
-                case EntityDataTypes.PlaneStress6NCollection:
-                case EntityDataTypes.PlaneStress8NCollection:
-                case EntityDataTypes.PlaneStress9NCollection:
-                case EntityDataTypes.Solid4NCollection:
-                case EntityDataTypes.Solid8NCollection:
-                case EntityDataTypes.Solid10NCollection:
-                case EntityDataTypes.Solid20NCollection:
-                case EntityDataTypes.Solid27NCollection:
-                case EntityDataTypes.Membrane:
-                case EntityDataTypes.Plate:
-                case EntityDataTypes.PlaneStrain:
-                case EntityDataTypes.PlaneStress:
-                case EntityDataTypes.Axisymmetric:
-                case EntityDataTypes.Solid3d:
-                case EntityDataTypes.Shell:
-                case EntityDataTypes.Pipe3d:
-                case EntityDataTypes.Beam2d:
-                case EntityDataTypes.Beam3d:
-                case EntityDataTypes.Bar2d:
-                case EntityDataTypes.Bar3d:
+                // Every concrete element family passes the entity type itself as the parameter. The
+                // element type command then decides which element it creates.
+                case EntityDataTypes.BEType:
+                case EntityDataTypes.BEBeamType:
+                case EntityDataTypes.BEChimneyType:
+                case EntityDataTypes.BEColumnType:
+                case EntityDataTypes.BECoveringType:
+                case EntityDataTypes.BECurtainWallType:
+                case EntityDataTypes.BEFootingType:
+                case EntityDataTypes.BEMemberType:
+                case EntityDataTypes.BEPileType:
+                case EntityDataTypes.BEPlateType:
+                case EntityDataTypes.BEProxyType:
+                case EntityDataTypes.BERailingType:
+                case EntityDataTypes.BERampFlightType:
+                case EntityDataTypes.BESlabType:
+                case EntityDataTypes.BEStairFlightType:
+                case EntityDataTypes.BEWallType:
+                case EntityDataTypes.REType:
+                case EntityDataTypes.REBarType:
+                case EntityDataTypes.REMeshType:
+                case EntityDataTypes.RETendonType:
+                case EntityDataTypes.RECircumferentialBarType:
+                case EntityDataTypes.RECircumferentialMembraneType:
+                case EntityDataTypes.RERadialMembraneType:
+                case EntityDataTypes.SpringPointType:
+                case EntityDataTypes.SpringCurveType:
+                case EntityDataTypes.SpringSurfaceType:
+                case EntityDataTypes.Interface2DType:
+                case EntityDataTypes.Interface3DType:
                     ElementTypeCreateCommand.Instance.Execute(type);
                     break;
                 // Each material entry opens the material dialog with the matching MaterialType.
-                // The entity and material enums share member names but are different types, so
-                // each one is mapped explicitly.
-                case EntityDataTypes.Steel:
+                case EntityDataTypes.ConcreteMaterial:
+                    MaterialDialogCommand.Instance.Execute(MaterialType.Concrete);
+                    break;
+                case EntityDataTypes.CreepMaterial:
+                    MaterialDialogCommand.Instance.Execute(MaterialType.Creep);
+                    break;
+                case EntityDataTypes.ElasticMaterial:
+                    MaterialDialogCommand.Instance.Execute(MaterialType.Elastic);
+                    break;
+                case EntityDataTypes.InterfaceMaterial:
+                    MaterialDialogCommand.Instance.Execute(MaterialType.Interface);
+                    break;
+                case EntityDataTypes.ReinforcementMaterial:
+                    MaterialDialogCommand.Instance.Execute(MaterialType.Reinforcement);
+                    break;
+                case EntityDataTypes.SoilRockMaterial:
+                    MaterialDialogCommand.Instance.Execute(MaterialType.SoilRock);
+                    break;
+                case EntityDataTypes.SpringMaterial:
+                    MaterialDialogCommand.Instance.Execute(MaterialType.Spring);
+                    break;
+                case EntityDataTypes.SteelMaterial:
                     MaterialDialogCommand.Instance.Execute(MaterialType.Steel);
                     break;
-                case EntityDataTypes.Glass:
-                    MaterialDialogCommand.Instance.Execute(MaterialType.Glass);
+                case EntityDataTypes.TransportMaterial:
+                    MaterialDialogCommand.Instance.Execute(MaterialType.Transport);
                     break;
-                case EntityDataTypes.General:
-                    MaterialDialogCommand.Instance.Execute(MaterialType.General);
-                    break;
-                case EntityDataTypes.Liquid:
-                    MaterialDialogCommand.Instance.Execute(MaterialType.Liquid);
-                    break;
-                case EntityDataTypes.Reinforcing:
-                    MaterialDialogCommand.Instance.Execute(MaterialType.Reinforcing);
-                    break;
-                case EntityDataTypes.Venting:
-                    MaterialDialogCommand.Instance.Execute(MaterialType.Venting);
-                    break;
-                case EntityDataTypes.Connections:
-                    MaterialDialogCommand.Instance.Execute(MaterialType.Connections);
-                    break;
-                case EntityDataTypes.Springs:
-                    MaterialDialogCommand.Instance.Execute(MaterialType.Springs);
-                    break;
-                case EntityDataTypes.Concrete:
-                    MaterialDialogCommand.Instance.Execute(MaterialType.Concrete);
+                case EntityDataTypes.ResourceMaterial:
+                    MaterialDialogCommand.Instance.Execute(MaterialType.Resource);
                     break;
                 // Load cases, functions, construction process, solution parameters, tasks and
                 // selections start their create commands with no parameter.
-                case EntityDataTypes.LoadCase:
+                case EntityDataTypes.AmLoadCase:
                     LoadCaseCreateCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.FunctionsCollection:
+                case EntityDataTypes.AmFunction:
                     FunctionCreateDialogCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.ConstructionProcess:
+                case EntityDataTypes.AmConstructionProcess:
                     ConstructionProcessCreateCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.SolutionParameters:
+                case EntityDataTypes.AmParameters:
                     SolutionParametersCreateCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.Task:
+                case EntityDataTypes.AmTask:
                     TaskCreateCommand.Instance.Execute(null);
                     break;
-                case EntityDataTypes.SelectionCollection:
+                case EntityDataTypes.AmSelection:
                     SelectionCreateCommand.Instance.Execute(null);
                     break;
                 default:
