@@ -745,7 +745,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         break;
                     case GeometryIntersectPairs.SurfaceVsSurface:
                     case GeometryIntersectPairs.SurfaceVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Surface);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSurface);
                         ShowPrompt(_selectFirstSurfacePrompt);
                         break;
                     case GeometryIntersectPairs.SolidVsSolid:
@@ -766,7 +766,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         break;
                     case GeometryIntersectPairs.CurveVsSurface:
                     case GeometryIntersectPairs.SurfaceVsSurface:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Surface);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSurface);
                         ShowPrompt(_selectSecondSurfacePrompt);
                         break;
                     case GeometryIntersectPairs.CurveVsSolid:

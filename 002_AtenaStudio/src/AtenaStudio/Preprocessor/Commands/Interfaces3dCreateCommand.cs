@@ -357,7 +357,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.Interfaces3dCreate);
 
             // show created interfaces in collection panel
-            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmInterfaces3d);
+            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmInterface3d);
 
             // initialize
             resetValues();

@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.NurbsCurvesThroughSPsCreate);
             ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = true;
             ActiveState.DrawPointUnderCursor = false;
-            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Point);
+            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmPoint);
             _previousPoint = CcPoint3d.Zero;
             _newCurvesCount = 0;
             _newPointsCount = 0;

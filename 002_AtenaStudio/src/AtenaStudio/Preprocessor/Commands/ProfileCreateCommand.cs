@@ -140,10 +140,10 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 case EntityDataTypes.CircleProfile:
                     return CcProfileType.Circle;
-                case EntityDataTypes.ProfileUshape:
-                    return CcProfileType.Ushape;
-                case EntityDataTypes.ProfileLshape:
-                    return CcProfileType.Lshape;
+                case EntityDataTypes.RectangleProfile:
+                    return CcProfileType.Rectangle;
+                case EntityDataTypes.RectangleHollowProfile:
+                    return CcProfileType.RectangleHollow;
                 default:
                     return CcProfileType.Circle;
             }

@@ -354,7 +354,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
             }
             ActiveState.CursorMessage = null;
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.ShellSolids);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
 
             GmSurface.IsSelectedChanged += GmSurface_IsSelectedChanged;
             GmSolid.IsSelectedChanged += GmSolid_IsSelectedChanged;

@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             if (!isEmpty && text.Contains('='))
             {
                 Commands.GlobalParameterCreateCommand.Instance.Execute(text);
-                UserInterface.PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GLOBAL_PARAMETER);
+                UserInterface.PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GlobalParameter);
                 return;
             }
 

@@ -354,7 +354,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.CircularArcsCreate);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Shapes);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
 
             // Order added is surface, curve, point, the order in which they are drawn.
             DBOs.Clear();

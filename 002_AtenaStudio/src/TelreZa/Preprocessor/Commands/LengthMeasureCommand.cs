@@ -276,7 +276,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.LengthMeasure);
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Point);
+            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmPoint);
 
             StartSelectingStartPoint();
         }
