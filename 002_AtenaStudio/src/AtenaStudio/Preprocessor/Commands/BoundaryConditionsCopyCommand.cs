@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // the names already in the collection so it does not collide.
                     string copyOfName = NamesHelper.GetSuitableName(originalCondition.ConditionType.GetName(), DataCenter.Instance.AmConditions.Select(c => c.Name));
 
-                    var newCondition = originalCondition.CreateClone(CloneTypes.DoNotSave);
+                    var newCondition = originalCondition.CreateClone(CloneTypes.WithoutLinks);
                     newCondition.Name = copyOfName;
                     // The clone is attached to its load case before it joins the condition
                     // collection, and the link ids are refreshed only after both steps.
@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // FirstOrDefault gives null when no condition has this name; the clone call then
                 // throws, so the name is expected to be checked during parsing.
                 var originalCondition = DataCenter.Instance.AmConditions.FirstOrDefault(m => m.Name == selectedConditionName);
-                var newCondition = originalCondition.CreateClone(CloneTypes.DoNotSave);
+                var newCondition = originalCondition.CreateClone(CloneTypes.WithoutLinks);
                 newCondition.Name = newConditionName;
                 newCondition.LoadCase.AddCondition(newCondition, false, ActiveState.StampOfScriptExecuteCommand);
 

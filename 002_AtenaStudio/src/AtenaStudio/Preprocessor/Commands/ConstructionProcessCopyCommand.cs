@@ -50,7 +50,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // The name is recomputed on every pass, after the previous clone was added, so
                     // two copies in one call never receive the same suggested name.
                     string cpName = NamesHelper.GetSuitableName(AtenaStudio.Localization.Analysis.ConstructionProcess, DataCenter.Instance.AmConstructionProcesses.Select(lc => lc.Name));
-                    AmConstructionProcess constructionProcessClone = constructionProcess.CreateClone(CloneTypes.Copy);
+                    AmConstructionProcess constructionProcessClone = constructionProcess.CreateClone(CloneTypes.WithoutLinks);
                     constructionProcessClone.Name = cpName;
                     // Only this path validates the clone. The script path below keeps whatever
                     // flags CreateClone produced.
@@ -77,7 +77,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // FirstOrDefault returns null if no process has this name. The next line then
                 // fails, so this branch depends on the checks in TryParseScript.
                 AmConstructionProcess constructionProcess = DataCenter.Instance.AmConstructionProcesses.FirstOrDefault(m => m.Name == cpName);
-                AmConstructionProcess constructionProcessClone = constructionProcess.CreateClone(CloneTypes.Copy);
+                AmConstructionProcess constructionProcessClone = constructionProcess.CreateClone(CloneTypes.WithoutLinks);
                 constructionProcessClone.Name = newName;
 
                 string script = ToScript(new Tuple<string, string>(constructionProcess.Name, constructionProcessClone.Name));

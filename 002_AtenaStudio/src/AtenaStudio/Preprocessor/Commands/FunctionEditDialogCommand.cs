@@ -143,7 +143,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Id 0 marks a function not yet stored in AmFunctions, so nothing can be restored from
             // the store. A classic copy is taken before the dialog so that Cancel can hand back
             // the unedited values.
-            AmFunction oldFunction = functionParameter.Function.Id == 0 ? functionParameter.Function.CreateClone(CloneTypes.ClassicCopy) : null;
+            AmFunction oldFunction = functionParameter.Function.Id == 0 ? functionParameter.Function.CreateClone(CloneTypes.WithLinks) : null;
             if (!this.editFunction(functionParameter.Function, true, true))
             {
                 // For a stored function (Id > 0), the stored entry has already been rolled back by
@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void editFunction(FunctionTemplateParameter<Plugin> functionParameter)
         {
-            AmFunction oldFunction = functionParameter.Function.Id == 0 ? functionParameter.Function.CreateClone(CloneTypes.ClassicCopy) : null;
+            AmFunction oldFunction = functionParameter.Function.Id == 0 ? functionParameter.Function.CreateClone(CloneTypes.WithLinks) : null;
             if (!this.editFunction(functionParameter.Function, true, true))
             {
                 oldFunction = oldFunction ?? DataCenter.Instance.AmFunctions[functionParameter.Function.Id];
@@ -167,7 +167,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // Same restore-on-cancel scheme as for templates. Here type picks which GeometryCable
             // slot gets the old function back.
-            AmFunction oldFunction = function.Id == 0 ? function.CreateClone(CloneTypes.ClassicCopy) : null;
+            AmFunction oldFunction = function.Id == 0 ? function.CreateClone(CloneTypes.WithLinks) : null;
             if (!editFunction(function, true, true))
             {
                 oldFunction = oldFunction ?? DataCenter.Instance.AmFunctions[function.Id];
@@ -228,7 +228,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void editFunction(AmFunction function, AmCondition parentCondition, int type, bool applyEquation)
         {
-            AmFunction oldFunction = function.Id == 0 ? function.CreateClone(CloneTypes.ClassicCopy) : null;
+            AmFunction oldFunction = function.Id == 0 ? function.CreateClone(CloneTypes.WithLinks) : null;
             // Only the condition and interval overloads pass applyEquation to the dialog. The
             // cable overload takes the argument but does not use it.
             if (!editFunction(function, true, true, applyEquation))
@@ -469,7 +469,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void editFunction(AmFunction function, AmInterval parentInterval, int type, bool applyEquation)
         {
-            AmFunction oldFunction = function.Id == 0 ? function.CreateClone(CloneTypes.ClassicCopy) : null;
+            AmFunction oldFunction = function.Id == 0 ? function.CreateClone(CloneTypes.WithLinks) : null;
             if (!editFunction(function, true, true, applyEquation))
             {
                 oldFunction = oldFunction ?? DataCenter.Instance.AmFunctions[function.Id];

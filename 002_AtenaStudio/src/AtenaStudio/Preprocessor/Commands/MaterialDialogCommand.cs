@@ -213,7 +213,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			Material oldParent = ActiveState.TemplatedObject as Material;
 			// The clone keeps inner ids, so on cancel the edit window can be put back to the
 			// pre-generation state as if nothing happened.
-			Material oldParentClone = oldParent.CreateClone(CloneTypes.GenerateWithInnerIdCopy); //is stored here, in case editWindow is cancelled
+			Material oldParentClone = oldParent.CreateClone(CloneTypes.WithLinks); //is stored here, in case editWindow is cancelled
 			
 			TemplateGenerateViewModel<Material> generatorVM = new TemplateGenerateViewModel<Material>(oldParent.Generator);
 			

@@ -56,7 +56,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // Each new name is computed after earlier clones in the loop were added, so
                     // two copies of one type get distinct names.
                     string newSuitableName = NamesHelper.GetSuitableName(mat.Type.ToString(), DataCenter.Instance.Materials.Select(m => m.Name));
-                    Material cloneObj = mat.CreateClone(CloneTypes.OnlyPrimitiveData);
+                    Material cloneObj = mat.CreateClone(CloneTypes.WithoutLinks);
                     cloneObj.Name = newSuitableName;
                     // Each copy writes its own script line, so replay rebuilds the exact names
                     // instead of generating new ones.
@@ -78,7 +78,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Assumes TryParseScript has already confirmed the source exists; a missing name
                 // makes mat null here.
                 Material mat = DataCenter.Instance.Materials.FirstOrDefault(m => m.Name == materialName);
-                Material cloneObj = mat.CreateClone(CloneTypes.OnlyPrimitiveData);
+                Material cloneObj = mat.CreateClone(CloneTypes.WithoutLinks);
                 cloneObj.Name = newMaterialName;
                 string msgScript = ToScript(new Tuple<string, string>(mat.Name, cloneObj.Name));
                 ScriptManager.Instance.ScriptHistory.AddScript(msgScript);

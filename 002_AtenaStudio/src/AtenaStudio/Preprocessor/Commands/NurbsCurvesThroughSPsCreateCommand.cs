@@ -424,7 +424,7 @@ namespace AtenaStudio.Preprocessor.Commands
         }
         public void AddSamplePoint()
         {
-            var point = new PointExpressionsCmdData(SamplePoint, CloneTypes.Clone);
+            var point = new PointExpressionsCmdData(SamplePoint, CloneTypes.WithLinks);
             SamplePoints.Add(point);
             SamplePointsCollectionWasChanged?.Invoke();
         }

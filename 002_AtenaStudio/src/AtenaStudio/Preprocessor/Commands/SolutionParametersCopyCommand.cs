@@ -66,7 +66,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					// previous copy was already added.
 					string newName = NamesHelper.GetSuitableName(Localization.Analysis.SolutionParameters, DataCenter.Instance.AmParameters.Select(p => p.Name));
 
-					AmParameters newParameters = parametersItem.CreateClone(CloneTypes.WithoutTraceItems);
+					AmParameters newParameters = parametersItem.CreateClone(CloneTypes.WithoutLinks);
 					newParameters.Name = newName;
 
 					newParameters.ValidateAllAndUpdateHasProperties();
@@ -94,7 +94,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				// checked that the name exists.
 				AmParameters parametersItem = DataCenter.Instance.AmParameters.FirstOrDefault(m => m.Name == parametersName);
 
-				AmParameters newParameters = parametersItem.CreateClone(CloneTypes.WithoutTraceItems);
+				AmParameters newParameters = parametersItem.CreateClone(CloneTypes.WithoutLinks);
 				newParameters.Name = newParametersName;
 
 				string script = ToScript(new Tuple<string, string>(parametersItem.Name, newParameters.Name));

@@ -292,7 +292,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             AmFunction function = this.IntervalLoadCase.Function;
             // The deep clone is the snapshot used to restore the function if the edit dialog is
             // cancelled, because the dialog edits the original instance in place.
-            AmFunction cloneFunction = function.CreateClone(CloneTypes.DeepCloneWithHistory) as AmFunction;
+            AmFunction cloneFunction = function.CreateClone(CloneTypes.WithLinks) as AmFunction;
 
             ActiveState.EditedEntity = function;
 

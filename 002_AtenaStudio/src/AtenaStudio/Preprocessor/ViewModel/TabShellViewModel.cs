@@ -772,7 +772,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             CalculatorShellDialog = new CalculatorShellDialog() { };
             // A snapshot taken before the dialog, so a cancel can restore the layer even though
             // the calculator edits it in place.
-            ShellReinfLayer shellReinfLayer = SelectedReinforcementLayers.Layer.CreateClone(CloneTypes.ViewModel) as ShellReinfLayer;
+            ShellReinfLayer shellReinfLayer = SelectedReinforcementLayers.Layer.CreateClone(CloneTypes.WithLinks) as ShellReinfLayer;
             CalculatorShellViewModel = new CalculatorShellViewModel(this, true) { };
 
             CalculatorShellDialog.DataContext = CalculatorShellViewModel;

@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.AmTasks.Save(interval.Task, ActiveState.StampOfScriptExecuteCommand);
                 }
 
-                var newInterval = interval.CreateClone(CloneTypes.WithNewId);
+                var newInterval = interval.CreateClone(CloneTypes.WithLinks);
                 newInterval.Name = name;
 
                 // Max over the task's intervals is safe here because the source interval is in the

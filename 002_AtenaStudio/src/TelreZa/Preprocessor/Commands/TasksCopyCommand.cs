@@ -49,7 +49,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     // Each clone takes its own generated name in place of the copied one, so the
                     // source name is never duplicated.
-                    AmTask clone = task.CreateClone(AtenaStudio.Preprocessor.Base.CloneTypes.Copy);
+                    AmTask clone = task.CreateClone(AtenaStudio.Preprocessor.Base.CloneTypes.WithoutLinks);
                     clone.Name = newName;
 
                     clone.ValidateAllAndUpdateHasProperties();
@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // The source is looked up by exact name; TryParseScript has already confirmed it
                 // exists.
                 AmTask sample = DataCenter.Instance.AmTasks.FirstOrDefault(m => m.Name == copyFromTaskName);
-                AmTask clone = sample.CreateClone(AtenaStudio.Preprocessor.Base.CloneTypes.Copy);
+                AmTask clone = sample.CreateClone(AtenaStudio.Preprocessor.Base.CloneTypes.WithoutLinks);
                 clone.Name = copyToTaskName;
 
                 string script = ToScript(new Tuple<string, string>(sample.Name, clone.Name));

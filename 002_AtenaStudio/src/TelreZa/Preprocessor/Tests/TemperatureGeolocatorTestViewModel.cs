@@ -564,7 +564,7 @@ namespace AtenaStudio.Preprocessor.Tests
             FunctionDialog dialog = new FunctionDialog();
             // A deep clone taken before editing allows the function to be restored if the dialog
             // is cancelled.
-            AmFunction meAsIWas = this.FunctionForDailyTemperature.CreateClone(CloneTypes.Deep);
+            AmFunction meAsIWas = this.FunctionForDailyTemperature.CreateClone(CloneTypes.WithLinks);
             AmFunctionViewModel vm = new AmFunctionViewModel(FunctionForDailyTemperature, dialog.graphView, "Edit function", true, true, false);
             dialog.DataContext = vm;
             var dialogResult = dialog.ShowDialog() == true;
