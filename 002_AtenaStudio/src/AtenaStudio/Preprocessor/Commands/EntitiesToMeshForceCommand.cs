@@ -666,7 +666,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 foreach (GmPoint point in geometryToFix.OfType<GmPoint>())
                 {
                     PointRelation relation = selectedCurve.GetPointRelation(point, CcSettings.CoordinateTolerance);
-                    if (relation == PointRelation.ExistingPoint || relation == PointRelation.PointOnCurve)
+                    if (relation == PointRelation.OnVertex || relation == PointRelation.OnEdge)
                         fixedGeometry.Add(point);
                     else
                         unfixedGeometry.Add(point);
@@ -695,9 +695,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     foreach (GmPoint pointToFix in geometryToFix.OfType<GmPoint>())
                     {
                         PointRelation relation = selectedSurface.GetPointRelation(pointToFix, CcSettings.CoordinateTolerance);
-                        // For a surface, UnsurePointOnSurface counts as fixed too. For a curve
-                        // only ExistingPoint and PointOnCurve count.
-                        if (relation == PointRelation.ExistingPoint || relation == PointRelation.UnsurePointOnSurface || relation == PointRelation.PointOnSurface)
+                        // For a surface, a point on its edge counts as fixed too. For a curve
+                        // only a point on a vertex or on the curve counts.
+                        if (relation == PointRelation.OnVertex || relation == PointRelation.OnEdge || relation == PointRelation.OnSurface)
                             fixedGeometry.Add(pointToFix);
                         else
                             unfixedGeometry.Add(pointToFix);
@@ -710,12 +710,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 foreach (GmPoint point in geometryToFix.OfType<GmPoint>())
                 {
                     PointRelation relation = selectedSolid.GetPointRelation(point, CcSettings.CoordinateTolerance);
-                    // A solid also accepts PointInVolume, so a point inside the volume is fixed as
+                    // A solid also accepts Inside, so a point inside the volume is fixed as
                     // well as one on its boundary.
-                    if (relation == PointRelation.ExistingPoint
-                        || relation == PointRelation.UnsurePointOnSurface
-                        || relation == PointRelation.PointOnSurface
-                        || relation == PointRelation.PointInVolume)
+                    if (relation == PointRelation.OnVertex
+                        || relation == PointRelation.OnEdge
+                        || relation == PointRelation.OnSurface
+                        || relation == PointRelation.Inside)
                         fixedGeometry.Add(point);
                     else
                         unfixedGeometry.Add(point);

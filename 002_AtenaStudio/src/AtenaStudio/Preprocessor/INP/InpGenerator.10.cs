@@ -123,9 +123,9 @@ public sealed partial class InpGenerator : ObservableObject
                     var spacePointRelation = surface.CcSurface.SurfaceMesh.GetPointRelation(ref loc, CcSettings.CoordinateTolerance);
                     switch (spacePointRelation)
                     {
-                        case PointRelation.OnBoundary:
+                        case PointRelation.OnEdge:
                         case PointRelation.Inside:
-                        case PointRelation.CoincidentWithVertex:
+                        case PointRelation.OnVertex:
                             // A point that lies in several surfaces keeps only the last surface
                             // visited, so each point is written with a single host.
                             _reinforcementPoints[gmPoint.Id] = surface.Id;

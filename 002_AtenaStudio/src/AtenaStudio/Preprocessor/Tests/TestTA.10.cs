@@ -147,7 +147,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 PointRelation relation = gmsolid.GetPointRelation(point, CcSettings.ZeroTolerance);
                 if ( strict )
                 {
-                    if ( relation == PointRelation.In )
+                    if ( relation == PointRelation.Inside )
                     {
                         point.Highlight();
                     }
@@ -157,9 +157,9 @@ namespace AtenaStudio.Preprocessor.Tests
                     // In/on mode accepts every boundary relation a solid can report: face, vertex
                     // and edge. Strict mode accepts only In, so points within ZeroTolerance of the
                     // boundary are left out.
-                    if ( relation == PointRelation.In ||
-                        relation == PointRelation.On ||
-                        relation == PointRelation.OnPoint ||
+                    if ( relation == PointRelation.Inside ||
+                        relation == PointRelation.OnSurface ||
+                        relation == PointRelation.OnVertex ||
                         relation == PointRelation.OnEdge )
                     {
                         point.Highlight();
@@ -209,16 +209,16 @@ namespace AtenaStudio.Preprocessor.Tests
                 PointRelation relation = solid.GetPointRelation(point, CcSettings.ZeroTolerance);
                 if ( strict )
                 {
-                    if ( relation == PointRelation.In )
+                    if ( relation == PointRelation.Inside )
                     {
                         point.Highlight();
                     }
                 }
                 else
                 {
-                    if ( relation == PointRelation.In ||
-                        relation == PointRelation.On ||
-                        relation == PointRelation.OnPoint ||
+                    if ( relation == PointRelation.Inside ||
+                        relation == PointRelation.OnSurface ||
+                        relation == PointRelation.OnVertex ||
                         relation == PointRelation.OnEdge )
                     {
                         point.Highlight();
@@ -259,16 +259,16 @@ namespace AtenaStudio.Preprocessor.Tests
                 PointRelation relation = solid.GetPointRelation(point, CcSettings.ZeroTolerance);
                 if ( strict )
                 {
-                    if ( relation == PointRelation.In )
+                    if ( relation == PointRelation.Inside )
                     {
                         point.Highlight();
                     }
                 }
                 else
                 {
-                    if ( relation == PointRelation.In ||
-                        relation == PointRelation.On ||
-                        relation == PointRelation.OnPoint ||
+                    if ( relation == PointRelation.Inside ||
+                        relation == PointRelation.OnSurface ||
+                        relation == PointRelation.OnVertex ||
                         relation == PointRelation.OnEdge )
                     {
                         point.Highlight();
@@ -314,16 +314,16 @@ namespace AtenaStudio.Preprocessor.Tests
                 PointRelation relation = solid.GetPointRelation(point, CcSettings.ZeroTolerance);
                 if ( strict )
                 {
-                    if ( relation == PointRelation.In )
+                    if ( relation == PointRelation.Inside )
                     {
                         point.Highlight();
                     }
                 }
                 else
                 {
-                    if ( relation == PointRelation.In ||
-                        relation == PointRelation.On ||
-                        relation == PointRelation.OnPoint ||
+                    if ( relation == PointRelation.Inside ||
+                        relation == PointRelation.OnSurface ||
+                        relation == PointRelation.OnVertex ||
                         relation == PointRelation.OnEdge )
                     {
                         point.Highlight();
@@ -416,7 +416,7 @@ namespace AtenaStudio.Preprocessor.Tests
                     PointRelation relation = gmsurface.GetPointRelation(point, CcSettings.ZeroTolerance);
                     if ( strict )
                     {
-                        if ( relation == PointRelation.In )
+                        if ( relation == PointRelation.Inside )
                         {
                             point.Highlight();
                         }
@@ -425,9 +425,9 @@ namespace AtenaStudio.Preprocessor.Tests
                     {
                         // Surfaces have no OnEdge case in this check, unlike solids. A point
                         // reported as OnEdge by a surface stays unhighlighted even in in/on mode.
-                        if ( relation == PointRelation.In ||
-                            relation == PointRelation.On ||
-                            relation == PointRelation.OnPoint )
+                        if ( relation == PointRelation.Inside ||
+                            relation == PointRelation.OnSurface ||
+                            relation == PointRelation.OnVertex )
                         {
                             point.Highlight();
                         }
@@ -514,16 +514,16 @@ namespace AtenaStudio.Preprocessor.Tests
 
                 if ( strict )
                 {
-                    if ( relation == PointRelation.In )
+                    if ( relation == PointRelation.Inside )
                     {
                         point.Highlight();
                     }
                 }
                 else
                 {
-                    if ( relation == PointRelation.In ||
-                        relation == PointRelation.On ||
-                        relation == PointRelation.OnPoint )
+                    if ( relation == PointRelation.Inside ||
+                        relation == PointRelation.OnSurface ||
+                        relation == PointRelation.OnVertex )
                     {
                         point.Highlight();
                     }

@@ -71,14 +71,14 @@ namespace AtenaStudio.Preprocessor.Tests
                 foreach (GmPoint point in DataCenter.Instance.GmPoints)
                 {
                     var relation = curve.GetPointRelation(point, CcSettings.ZeroTolerance);
-                    if (strict && PointRelation.PointIsInside == relation)
+                    if (strict && PointRelation.Inside == relation)
                     {
                         point.Highlight();
                         // Skips the non-strict test, which would only highlight the same point
                         // again.
                         continue;
                     }
-                    if (!strict && (relation == PointRelation.PointIsInside || relation == PointRelation.PointIsChord))
+                    if (!strict && (relation == PointRelation.Inside || relation == PointRelation.OnEdge))
                     {
                         point.Highlight();
                         continue;
@@ -125,12 +125,12 @@ namespace AtenaStudio.Preprocessor.Tests
                 foreach (GmPoint point in DataCenter.Instance.GmPoints)
                 {
                     var relation = curve.GetPointRelation(point, CcSettings.ZeroTolerance);
-                    if (strict && PointRelation.PointIsInside == relation)
+                    if (strict && PointRelation.Inside == relation)
                     {
                         point.Highlight();
                         continue;
                     }
-                    if (!strict && (relation == PointRelation.PointIsInside ||  relation == PointRelation.PointIsChord  ||  relation == PointRelation.PointIsWithout))
+                    if (!strict && (relation == PointRelation.Inside ||  relation == PointRelation.OnEdge  ||  relation == PointRelation.Outside))
                     {
                         point.Highlight();
                         continue;
