@@ -77,7 +77,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         return Commands.SurfacesSeparatedByComma;
                     case ConditionSubject.Solid:
                         return Commands.SolidsSeparatedByComma;
-                    case ConditionSubject.ReinforcementCurve:
+                    case ConditionSubject.Reinforcement:
                         return Commands.ReinfCurvesSeparatedByComma;
                     default:
                         return string.Empty;
@@ -232,7 +232,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Reinforcement-curve conditions take ordinary curves, matching the mapping used
                 // for selection and for typed ids.
                 if (!(condition.SubjectType == ConditionSubject.Curve ||
-                      condition.SubjectType == ConditionSubject.ReinforcementCurve))
+                      condition.SubjectType == ConditionSubject.Reinforcement))
                     RegularMessages.ErrorCannotAssign(condition.Name, "curves");
                 else
                 {
@@ -429,7 +429,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     break;
 
                 case ConditionSubject.Curve:
-                case ConditionSubject.ReinforcementCurve:
+                case ConditionSubject.Reinforcement:
                     if (FindHelper.TryFindEntities(idList, DataCenter.Instance.GmCurves, out entities) == false)
                         return;
                     break;
@@ -507,7 +507,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     return SelectionEntityType.Points;
 
                 case ConditionSubject.Curve:
-                case ConditionSubject.ReinforcementCurve:
+                case ConditionSubject.Reinforcement:
                     return SelectionEntityType.Curves;
 
                 case ConditionSubject.Surface:
@@ -529,7 +529,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     return DataCenter.Instance.SelectedGmPoints;
 
                 case ConditionSubject.Curve:
-                case ConditionSubject.ReinforcementCurve:
+                case ConditionSubject.Reinforcement:
                     return DataCenter.Instance.SelectedGmCurves;
 
                 case ConditionSubject.Surface:

@@ -96,7 +96,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // Clears the set first so that the hide pass below restores the saved drawing state
             // and turns the temporary display off.
-            _conditionSubject = ConditionSubject.NoneConditions;
+            _conditionSubject = ConditionSubject.None;
             showHideConditions(false);
             ActiveState.TempShowCommand = null;
 
@@ -117,7 +117,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // Hiding one category keeps temporary display on in the views while any other
                     // category is still shown.
-                    if (_conditionSubject == ConditionSubject.NoneConditions)
+                    if (_conditionSubject == ConditionSubject.None)
                     {
                         modelViewVM.PreScene.Settings.ShowTemporarilyConditions = false;
                     }
@@ -128,11 +128,11 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 // Only the radiating surface subjects hide every other condition first, saving
                 // each drawing state so it can be restored on exit.
-                if (_conditionSubject == ConditionSubject.AllRadiatingSurfaceBoundaries
-                    || _conditionSubject == ConditionSubject.RadiatingSurfaceBoundariesType1
-                    || _conditionSubject == ConditionSubject.RadiatingSurfaceBoundariesType2
-                    || _conditionSubject == ConditionSubject.RadiatingSurfaceBoundariesType3
-                    || _conditionSubject == ConditionSubject.RadiatingSurfaceBoundariesType4)
+                if (_conditionSubject == ConditionSubject.Surface
+                    || _conditionSubject == ConditionSubject.Surface
+                    || _conditionSubject == ConditionSubject.Surface
+                    || _conditionSubject == ConditionSubject.Surface
+                    || _conditionSubject == ConditionSubject.Surface)
                 {
                     foreach (var condition in DataCenter.Instance.AmConditions)
                     {
@@ -158,7 +158,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else
             {
-                if (_conditionSubject == ConditionSubject.NoneConditions)
+                if (_conditionSubject == ConditionSubject.None)
                 {
                     foreach (var condition in DataCenter.Instance.AmConditions)
                     {

@@ -392,51 +392,51 @@ public static class CommandGestures
             // separate entry further down and does not clash with these two-key chords.
             gestureDictionary.Add("Ctrl+L, N", LoadCaseCreateCommand.Instance);
             // Concentrated Loading Create
-            gestureDictionary.Add("Ctrl+L, P", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Loading));
+            gestureDictionary.Add("Ctrl+L, P", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Point));
             // Constraints Create
-            gestureDictionary.Add("Ctrl+L, C", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Constraints));
+            gestureDictionary.Add("Ctrl+L, C", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Curve));
             // Supports Create
-            gestureDictionary.Add("Ctrl+L, S", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Supports));
+            gestureDictionary.Add("Ctrl+L, S", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Surface));
             // Volumes Create
-            gestureDictionary.Add("Ctrl+L, V", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Volumes));
+            gestureDictionary.Add("Ctrl+L, V", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Solid));
             // Fluxes Creat
-            gestureDictionary.Add("Ctrl+L, R", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Fluxes));
+            gestureDictionary.Add("Ctrl+L, R", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Reinforcement));
             // All Editable Loads Show
-            gestureDictionary.Add("Ctrl+Shift+L, A", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.AnyCondition));
+            gestureDictionary.Add("Ctrl+Shift+L, A", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.All));
             // Concentrated Loading Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, P", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Loading));
+            gestureDictionary.Add("Ctrl+Shift+L, P", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Point));
             // Constraints Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, C", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Constraints));
+            gestureDictionary.Add("Ctrl+Shift+L, C", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Curve));
             // Supports Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, S", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Supports));
+            gestureDictionary.Add("Ctrl+Shift+L, S", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Surface));
             // Volumes Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, V", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Volumes));
+            gestureDictionary.Add("Ctrl+Shift+L, V", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Solid));
             // Fluxes Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, R", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Fluxes));
+            gestureDictionary.Add("Ctrl+Shift+L, R", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Reinforcement));
             // Create Selection Set
             gestureDictionary.Add("Ctrl+U, N", SelectionCreateCommand.Instance);
             // Point Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, P", (MonitorCreateCommand.Instance, MonitorSubject.Points));
+            gestureDictionary.Add("Ctrl+N, P", (MonitorCreateCommand.Instance, MonitorSubject.Point));
             // Curve Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, C", (MonitorCreateCommand.Instance, MonitorSubject.Curves));
+            gestureDictionary.Add("Ctrl+N, C", (MonitorCreateCommand.Instance, MonitorSubject.Curve));
             // Surface Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, S", (MonitorCreateCommand.Instance, MonitorSubject.Surfaces));
+            gestureDictionary.Add("Ctrl+N, S", (MonitorCreateCommand.Instance, MonitorSubject.Surface));
             // Solid Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, V", (MonitorCreateCommand.Instance, MonitorSubject.Solids));
+            gestureDictionary.Add("Ctrl+N, V", (MonitorCreateCommand.Instance, MonitorSubject.Solid));
             // Reinforcement Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, R", (MonitorCreateCommand.Instance, MonitorSubject.Reinforcements));
+            gestureDictionary.Add("Ctrl+N, R", (MonitorCreateCommand.Instance, MonitorSubject.Reinforcement));
             // All Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, A", (MonitorsTempShowCommand.Instance, MonitorSubject.AnyMonitor));
+            gestureDictionary.Add("Ctrl+Shift+N, A", (MonitorsTempShowCommand.Instance, MonitorSubject.All));
             // Point Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, P", (MonitorsTempShowCommand.Instance, MonitorSubject.Points));
+            gestureDictionary.Add("Ctrl+Shift+N, P", (MonitorsTempShowCommand.Instance, MonitorSubject.Point));
             // Curve Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, C", (MonitorsTempShowCommand.Instance, MonitorSubject.Curves));
+            gestureDictionary.Add("Ctrl+Shift+N, C", (MonitorsTempShowCommand.Instance, MonitorSubject.Curve));
             // Surface Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, S", (MonitorsTempShowCommand.Instance, MonitorSubject.Surfaces));
+            gestureDictionary.Add("Ctrl+Shift+N, S", (MonitorsTempShowCommand.Instance, MonitorSubject.Surface));
             // Solid Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, V", (MonitorsTempShowCommand.Instance, MonitorSubject.Solids));
+            gestureDictionary.Add("Ctrl+Shift+N, V", (MonitorsTempShowCommand.Instance, MonitorSubject.Solid));
             // Reinforcement Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, R", (MonitorsTempShowCommand.Instance, MonitorSubject.Reinforcements));
+            gestureDictionary.Add("Ctrl+Shift+N, R", (MonitorsTempShowCommand.Instance, MonitorSubject.Reinforcement));
             // Solution Parameters Create
             gestureDictionary.Add("Ctrl+T, S", SolutionParametersCreateCommand.Instance);
             // Task Create

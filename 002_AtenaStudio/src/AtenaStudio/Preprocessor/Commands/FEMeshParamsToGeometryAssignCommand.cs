@@ -445,17 +445,15 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (conditionSubject)
             {
-                case ConditionSubject.GmPoint:
+                case ConditionSubject.Point:
                     return DataCenter.Instance.SelectedGmPoints;
-                case ConditionSubject.GmCurve:
+                case ConditionSubject.Curve:
                     return DataCenter.Instance.SelectedGmCurves;
-                case ConditionSubject.GmSurface:
+                case ConditionSubject.Surface:
                     return DataCenter.Instance.SelectedGmSurfaces;
-                case ConditionSubject.GmSolid:
+                case ConditionSubject.Solid:
                     return DataCenter.Instance.SelectedGmSolids;
-                case ConditionSubject.GdCurve:
-                    return DataCenter.Instance.SelectedGmCurves;
-                // GdCurve maps to the selected geometric curves, and any other subject returns
+                // Any other subject returns
                 // null, which callers must handle.
                 default:
                     return null;

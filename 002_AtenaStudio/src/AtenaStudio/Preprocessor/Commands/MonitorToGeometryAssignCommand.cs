@@ -49,13 +49,13 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 switch (_monitor.SubjectType)
                 {
-                    case MonitorSubject.Points:
+                    case MonitorSubject.Point:
                         return Localization.Commands.PointsSeparatedByComma;
-                    case MonitorSubject.Curves:
+                    case MonitorSubject.Curve:
                         return Localization.Commands.CurvesSeparatedByComma;
-                    case MonitorSubject.Surfaces:
+                    case MonitorSubject.Surface:
                         return Localization.Commands.SurfacesSeparatedByComma;
-                    case MonitorSubject.Solids:
+                    case MonitorSubject.Solid:
                         return Localization.Commands.SolidsSeparatedByComma;
                     default:
                         return String.Empty;
@@ -287,22 +287,21 @@ namespace AtenaStudio.Preprocessor.Commands
             List<GmObject> geometryEntities = null;
             switch (_monitor.SubjectType)
             {
-                case MonitorSubject.Points:
+                case MonitorSubject.Point:
                     if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmPoints, out geometryEntities))
                         return;
                     break;
-                // Edge monitors pick from curves, the same as the mappings in mapToSelectionEntity
+                // Curve monitors pick from curves, the same as the mappings in mapToSelectionEntity
                 // and getSelectedEntities.
-                case MonitorSubject.Edges:
-                case MonitorSubject.Curves:
+                case MonitorSubject.Curve:
                     if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmCurves, out geometryEntities))
                         return;
                     break;
-                case MonitorSubject.Surfaces:
+                case MonitorSubject.Surface:
                     if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSurfaces, out geometryEntities))
                         return;
                     break;
-                case MonitorSubject.Solids:
+                case MonitorSubject.Solid:
                     if (!FindHelper.TryFindEntities(ids, DataCenter.Instance.GmSolids, out geometryEntities))
                         return;
                     break;
@@ -409,14 +408,13 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (monitorSubject)
             {
-                case MonitorSubject.Points:
+                case MonitorSubject.Point:
                     return SelectionEntityType.Points;
-                case MonitorSubject.Edges:
-                case MonitorSubject.Curves:
+                case MonitorSubject.Curve:
                     return SelectionEntityType.Curves;
-                case MonitorSubject.Surfaces:
+                case MonitorSubject.Surface:
                     return SelectionEntityType.Surfaces;
-                case MonitorSubject.Solids:
+                case MonitorSubject.Solid:
                     return SelectionEntityType.Solids;
                 default:
                     // An unknown subject maps to no selectable kind.
@@ -428,14 +426,13 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (monitorSubject)
             {
-                case MonitorSubject.Points:
+                case MonitorSubject.Point:
                     return DataCenter.Instance.SelectedGmPoints;
-                case MonitorSubject.Edges:
-                case MonitorSubject.Curves:
+                case MonitorSubject.Curve:
                     return DataCenter.Instance.SelectedGmCurves;
-                case MonitorSubject.Surfaces:
+                case MonitorSubject.Surface:
                     return DataCenter.Instance.SelectedGmSurfaces;
-                case MonitorSubject.Solids:
+                case MonitorSubject.Solid:
                     return DataCenter.Instance.SelectedGmSolids;
                 default:
                     // A null result for an unknown subject would make Apply fail on OfType.

@@ -125,7 +125,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // State is saved and all monitors are hidden only when the mask equals exactly one
                 // of these single kinds. Combined masks, such as a second kind added later, skip
                 // the save and keep the earlier saved state.
-                if ((_monitorSubject == MonitorSubject.NodalSpring || _monitorSubject == MonitorSubject.LinearLinkElement || _monitorSubject == MonitorSubject.Force || _monitorSubject == MonitorSubject.Moment))
+                if ((_monitorSubject == MonitorSubject.Point || _monitorSubject == MonitorSubject.Curve || _monitorSubject == MonitorSubject.Surface || _monitorSubject == MonitorSubject.Solid))
                 {
                     foreach (AmMonitor monitor in DataCenter.Instance.AmMonitors)
                     {

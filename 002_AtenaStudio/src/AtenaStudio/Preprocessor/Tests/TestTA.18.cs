@@ -32,7 +32,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // heating
             AmConditionsViewModel conditionVM = new AmConditionsViewModel(
-                ConditionSubject.GeometryBased, DataCenter.Instance.AmLoadCases[2]);
+                ConditionSubject.All, DataCenter.Instance.AmLoadCases[2]);
             // The condition type is set before anything else is touched, so that the
             // DirichletTemperature and FixedContact view models read below belong to the chosen
             // type.
@@ -61,7 +61,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ScriptManager.Instance.ScriptHistory.AddScript(script);
 
             conditionVM = new AmConditionsViewModel(
-                ConditionSubject.GeometryBased, DataCenter.Instance.AmLoadCases[5]);
+                ConditionSubject.All, DataCenter.Instance.AmLoadCases[5]);
             conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
@@ -78,7 +78,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // cooling
             conditionVM = new AmConditionsViewModel(
-                ConditionSubject.GeometryBased, DataCenter.Instance.AmLoadCases[5]);
+                ConditionSubject.All, DataCenter.Instance.AmLoadCases[5]);
             conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
@@ -94,7 +94,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ScriptManager.Instance.ScriptHistory.AddScript(script);
 
             conditionVM = new AmConditionsViewModel(
-                ConditionSubject.GeometryBased, DataCenter.Instance.AmLoadCases[5]);
+                ConditionSubject.All, DataCenter.Instance.AmLoadCases[5]);
             conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // master + slave: top
             conditionVM = new AmConditionsViewModel(
-                ConditionSubject.GeometryBased, DataCenter.Instance.AmLoadCases[10]);
+                ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
             // Fixed contacts go into load case 10, apart from the temperature load case 5.
             conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
 
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ScriptManager.Instance.ScriptHistory.AddScript(script);
 
             conditionVM = new AmConditionsViewModel(
-                ConditionSubject.GeometryBased, DataCenter.Instance.AmLoadCases[10]);
+                ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
             conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // master + slave: bottom
             conditionVM = new AmConditionsViewModel(
-                ConditionSubject.GeometryBased, DataCenter.Instance.AmLoadCases[10]);
+                ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
             conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
@@ -168,7 +168,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ScriptManager.Instance.ScriptHistory.AddScript(script);
 
             conditionVM = new AmConditionsViewModel(
-                ConditionSubject.GeometryBased, DataCenter.Instance.AmLoadCases[10]);
+                ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
             conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
@@ -193,7 +193,7 @@ namespace AtenaStudio.Preprocessor.Tests
         {
             GmPointsCollection points = DataCenter.Instance.GmPoints;
 
-            AmMonitorViewModel monitorVM = new AmMonitorViewModel(MonitorSubject.GeometryBased);
+            AmMonitorViewModel monitorVM = new AmMonitorViewModel(MonitorSubject.All);
             // The monitor is created from its model before the properties are set; the property
             // changes below then act on the instance that was already created.
             MonitorCreateCommand.Instance.Execute(monitorVM.Model);

@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			var solids = DataCenter.Instance.GmSolids;
 
 			// podpora linie
-			var support1 = new AmConditionsViewModel(ConditionSubject.Curves, DataCenter.Instance.AmLoadCases[2]);
+			var support1 = new AmConditionsViewModel(ConditionSubject.Curve, DataCenter.Instance.AmLoadCases[2]);
 			support1.ConditionType = ConditionType.BoundaryCondition;
 			DataCenter.Instance.AmConditions.Add(support1.Condition, true);
 			// The load case is set again after the condition is added to the collection, using the
@@ -118,7 +118,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
 
 			// podpora surfaces
-			var support2 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[2]);
+			var support2 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[2]);
 			support2.ConditionType = ConditionType.BoundaryCondition;
 			DataCenter.Instance.AmConditions.Add(support2.Condition, true);
 			support2.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2]);
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
 
 			// vlastni tize
-			var dblBodyG = new AmConditionsViewModel(ConditionSubject.Solids, DataCenter.Instance.AmLoadCases[1]);
+			var dblBodyG = new AmConditionsViewModel(ConditionSubject.Solid, DataCenter.Instance.AmLoadCases[1]);
 			dblBodyG.ConditionType = ConditionType.Gravity;
 			DataCenter.Instance.AmConditions.Add(dblBodyG.Condition, true);
 			dblBodyG.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[1]);
@@ -147,7 +147,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
 
 			// Master-Slave interface #1 behind
-			var support3 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[10]);
+			var support3 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
 			support3.ConditionType = ConditionType.TieInterFaceCondition;
 			DataCenter.Instance.AmConditions.Add(support3.Condition, true);
 			support3.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
@@ -162,7 +162,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
 
 			// interface #1 slave Side infront -> flexible block
-			var support4 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[10]);
+			var support4 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
 			support4.ConditionType = ConditionType.TieInterFaceCondition;
 			DataCenter.Instance.AmConditions.Add(support4.Condition, true);
 			support4.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
@@ -175,7 +175,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
 
 			// interface #2 master Side infront
-			var support5 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[10]);
+			var support5 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
 			support5.ConditionType = ConditionType.TieInterFaceCondition;
 			DataCenter.Instance.AmConditions.Add(support5.Condition, true);
 			support5.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
@@ -188,7 +188,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
 
 			// interface #2 slave Side infront -> flexible block
-			var support6 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[10]);
+			var support6 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
 			support6.ConditionType = ConditionType.TieInterFaceCondition;
 			DataCenter.Instance.AmConditions.Add(support6.Condition, true);
 			support6.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
@@ -209,7 +209,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			var points = DataCenter.Instance.GmPoints;
 
 			// displ Z on the point #34
-			var monitor7 = new AmMonitorViewModel(MonitorSubject.Points);
+			var monitor7 = new AmMonitorViewModel(MonitorSubject.Point);
 			// The monitor is created through the command before its properties are set.
 			MonitorCreateCommand.Instance.Execute(monitor7.Model);
 			monitor7.Name = "Displ Z";

@@ -104,7 +104,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var solids = DataCenter.Instance.GmSolids;
 
             // support line (19)
-            var amVM0 = new AmConditionsViewModel(ConditionSubject.Curves, DataCenter.Instance.AmLoadCases[2]);
+            var amVM0 = new AmConditionsViewModel(ConditionSubject.Curve, DataCenter.Instance.AmLoadCases[2]);
             amVM0.ConditionType = ConditionType.BCconstraints;
             // The condition is registered before its load case and geometry are set. The view
             // model already received case 2 in its constructor, and SetLoadCase sets it again on
@@ -126,7 +126,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ScriptManager.Instance.ScriptHistory.AddScript(script0, true, true);
 
             // support surface (3)
-            var amVM1 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[2]);
+            var amVM1 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[2]);
             amVM1.ConditionType = ConditionType.BCconstraints;
             DataCenter.Instance.AmConditions.Add(amVM1.Condition);
             amVM1.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2]);
@@ -141,7 +141,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ScriptManager.Instance.ScriptHistory.AddScript(script1, true, true);
 
             // gravity load (1)
-            var amVM2 = new AmConditionsViewModel(ConditionSubject.Solids, DataCenter.Instance.AmLoadCases[1]);
+            var amVM2 = new AmConditionsViewModel(ConditionSubject.Solid, DataCenter.Instance.AmLoadCases[1]);
             amVM2.ConditionType = ConditionType.BCweight;
             DataCenter.Instance.AmConditions.Add(amVM2.Condition);
             amVM2.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[1]);
@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ScriptManager.Instance.ScriptHistory.AddScript(script2, true, true);
 
             // prescribed displacement (6)
-            var amVM3 = new AmConditionsViewModel(ConditionSubject.Curves, DataCenter.Instance.AmLoadCases[4]);
+            var amVM3 = new AmConditionsViewModel(ConditionSubject.Curve, DataCenter.Instance.AmLoadCases[4]);
             amVM3.ConditionType = ConditionType.BCdisplacement;
             DataCenter.Instance.AmConditions.Add(amVM3.Condition);
             amVM3.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[4]);
@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // contact: top (1,9)
             // contact: master
-            var amVM4 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[10]);
+            var amVM4 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
             amVM4.ConditionType = ConditionType.BCcontact;
             DataCenter.Instance.AmConditions.Add(amVM4.Condition);
             amVM4.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
@@ -187,7 +187,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ScriptManager.Instance.ScriptHistory.AddScript(script4, true, true);
 
             // contact: slave
-            var amVM5 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[10]);
+            var amVM5 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
             amVM5.ConditionType = ConditionType.BCcontact;
             DataCenter.Instance.AmConditions.Add(amVM5.Condition);
             amVM5.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
@@ -201,7 +201,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // contact: bottom (2,14)
             // contact: master
-            var amVM6 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[10]);
+            var amVM6 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
             amVM6.ConditionType = ConditionType.BCcontact;
             DataCenter.Instance.AmConditions.Add(amVM6.Condition);
             amVM6.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
@@ -215,7 +215,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ScriptManager.Instance.ScriptHistory.AddScript(script6, true, true);
 
             // contact: slave
-            var amVM7 = new AmConditionsViewModel(ConditionSubject.Surfaces, DataCenter.Instance.AmLoadCases[10]);
+            var amVM7 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
             amVM7.ConditionType = ConditionType.BCcontact;
             DataCenter.Instance.AmConditions.Add(amVM7.Condition);
             amVM7.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
@@ -232,7 +232,7 @@ namespace AtenaStudio.Preprocessor.Tests
         {
             var nodes = DataCenter.Instance.GmPoints;
 
-            var amVM0 = new AmMonitorViewModel(MonitorSubject.Displacement);
+            var amVM0 = new AmMonitorViewModel(MonitorSubject.All);
             // The monitor is created through the command before its properties are set, so the
             // settings below apply to an already registered model.
             MonitorCreateCommand.Instance.Execute(amVM0.Model);

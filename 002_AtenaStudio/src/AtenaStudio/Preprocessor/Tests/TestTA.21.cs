@@ -157,7 +157,7 @@ namespace AtenaStudio.Preprocessor.Tests
          var surfaces = DataCenter.Instance.GmSurfaces;
          // Podpora line
 
-         var viewModel = new AmConditionsViewModel(ConditionSubject.Line, DataCenter.Instance.AmLoadCases[2])
+         var viewModel = new AmConditionsViewModel(ConditionSubject.Curve, DataCenter.Instance.AmLoadCases[2])
          {
             ConditionType = ConditionType.Constraint
          };

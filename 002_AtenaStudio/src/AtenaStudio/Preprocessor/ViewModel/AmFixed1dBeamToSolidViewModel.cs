@@ -30,8 +30,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // Conditions applied to a master or slave geometrical dimension shape start in solid
             // mode. Setting the property here, rather than the model field, also records a script
             // step during construction.
-            if (Model.SubjectType == ConditionSubject.MasterGeometricalDimensionShape ||
-                Model.SubjectType == ConditionSubject.SlaveGeometricalDimensionShape)
+            if (Model.SubjectType == ConditionSubject.Curve ||
+                Model.SubjectType == ConditionSubject.Solid)
             {
                 SolidCondition = true;
             }
@@ -346,8 +346,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // The beam controls are enabled only when the subject is not a master or slave
                 // geometrical dimension shape, the same subjects that turn solid mode on in the
                 // constructor.
-                if (Model.SubjectType != ConditionSubject.MasterGeometricalDimensionShape &&
-                    Model.SubjectType != ConditionSubject.SlaveGeometricalDimensionShape)
+                if (Model.SubjectType != ConditionSubject.Curve &&
+                    Model.SubjectType != ConditionSubject.Solid)
                     return true;
                 return false;
             }

@@ -1346,7 +1346,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return !(Model.SubjectType == ConditionSubject.Global);
+                return !(Model.SubjectType == ConditionSubject.All);
             }
         }
 
@@ -1469,19 +1469,19 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         private void PrepareEnums()
         {
-            if (Model.SubjectType == ConditionSubject.Global)
+            if (Model.SubjectType == ConditionSubject.All)
             {
                 // ToList takes a copy at this moment, so the list does not react to later changes
                 // of the project.
                 CoordinateSystems = typeof(BcCoordinateSystem).GetLocalized<int>(AmConditionConstants.CoordinateSystemFilterGlobalOnly).ToList();
             }
 
-            else if (Model.SubjectType == ConditionSubject.Curve2D && PreProject.Instance.SpaceType != SpaceType.Atena3D)
+            else if (Model.SubjectType == ConditionSubject.Curve && PreProject.Instance.SpaceType != SpaceType.Atena3D)
             {
                 CoordinateSystems = typeof(BcCoordinateSystem).GetLocalized<int>(AmConditionConstants.CoordinateSystemFilterCurve2D).ToList();
             }
 
-            else if (Model.SubjectType == ConditionSubject.Surface3D && PreProject.Instance.SpaceType == SpaceType.Atena3D)
+            else if (Model.SubjectType == ConditionSubject.Surface && PreProject.Instance.SpaceType == SpaceType.Atena3D)
             {
                 CoordinateSystems = typeof(BcCoordinateSystem).GetLocalized<int>(AmConditionConstants.CoordinateSystemFilterSurface3D).ToList();
             }

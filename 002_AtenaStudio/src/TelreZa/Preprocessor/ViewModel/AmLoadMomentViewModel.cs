@@ -33,7 +33,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             // Loads applied to a node leave the coordinate system choice disabled; every other
             // subject type enables it.
-            get { return Model.SubjectType != ConditionSubject.Node; }
+            get { return Model.SubjectType != ConditionSubject.Point; }
         }
 
         /// <summary>
