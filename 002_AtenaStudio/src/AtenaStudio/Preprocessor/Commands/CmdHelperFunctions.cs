@@ -774,11 +774,11 @@ namespace AtenaStudio.Preprocessor.Commands
                         Dictionary<CcGeometryBase, CcGeometryBase> duplicated1;
                         CcGeometryDuplicater.Duplicate(completeSelectedCcGeometryList, out duplicated1);
                         BrepConverter.Convert(duplicated1, respectLayers, stamp);
-                        // Non-geometric links such as folders, team and user attributes are copied
+                        // Non-geometric links (element types, mesh parameters, analysis items) are copied
                         // from each original to its duplicate only when one of those flags is
                         // asked for.
-                        if (parameters.AssignItems.HasFlag(AssignItemsEnum.Folders) || parameters.AssignItems.HasFlag(AssignItemsEnum.Team)
-                            || parameters.AssignItems.HasFlag(AssignItemsEnum.UserAttributes))
+                        if (parameters.AssignItems.HasFlag(AssignItemsEnum.ElementTypes) || parameters.AssignItems.HasFlag(AssignItemsEnum.FEMeshParams)
+                            || parameters.AssignItems.HasFlag(AssignItemsEnum.Analysis))
                             foreach (var pair in duplicated1)
                         {
                             var original = pair.Key;

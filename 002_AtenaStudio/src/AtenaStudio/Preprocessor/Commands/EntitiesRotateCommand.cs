@@ -731,17 +731,17 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (assignItems != AssignItemsEnum.All)
                 {
                     List<string> strAssignItems = new List<string>();
-                    if (assignItems.HasFlag(AssignItemsEnum.BoundaryConditions))
+                    if (assignItems.HasFlag(AssignItemsEnum.Analysis))
                     {
-                        strAssignItems.Add(AssignItemsEnum.BoundaryConditions.ToString());
+                        strAssignItems.Add(AssignItemsEnum.Analysis.ToString());
                     }
-                    if (assignItems.HasFlag(AssignItemsEnum.Loadings))
+                    if (assignItems.HasFlag(AssignItemsEnum.Analysis))
                     {
-                        strAssignItems.Add(AssignItemsEnum.Loadings.ToString());
+                        strAssignItems.Add(AssignItemsEnum.Analysis.ToString());
                     }
-                    if (assignItems.HasFlag(AssignItemsEnum.MaterialsAndODs))
+                    if (assignItems.HasFlag(AssignItemsEnum.ElementTypes))
                     {
-                        strAssignItems.Add(AssignItemsEnum.MaterialsAndODs.ToString());
+                        strAssignItems.Add(AssignItemsEnum.ElementTypes.ToString());
                     }
 
                     //Default value:

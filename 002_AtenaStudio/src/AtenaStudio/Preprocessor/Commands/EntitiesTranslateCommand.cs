@@ -444,7 +444,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     CcVector3d currentTranslationVector = totalTranslationVector * i;
 
-                    var parameters = new TranslationParameters(Stamp, true, currentTranslationVector, totalTranslationVector, IsExtruding, IsKeepingParametric, IsCreatingSurfacesAfterExtruding, IsCreatingSolidsAfterExtruding, AssignItemsEnum.CreateNew);
+                    var parameters = new TranslationParameters(Stamp, true, currentTranslationVector, totalTranslationVector, IsExtruding, IsKeepingParametric, IsCreatingSurfacesAfterExtruding, IsCreatingSolidsAfterExtruding, AssignItemsEnum.None);
 
                     foreach (GmObject currentObjectToTranslate in allSelectedGeometry.AllGeometry)
                     {
@@ -849,13 +849,13 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 translateOptionsScript += ScriptHelper.CreateScriptBodyFromSelectedGeometryGroup(group);
 
-                if (assignItems != (AssignItemsEnum.AssignToLayer | AssignItemsEnum.AssignToObject | AssignItemsEnum.AssignToGroup))
+                if (assignItems != (AssignItemsEnum.ElementTypes | AssignItemsEnum.FEMeshParams | AssignItemsEnum.Analysis))
                 {
                     var assignItemsOptions = new List<string>();
-                    if (assignItems.HasFlag(AssignItemsEnum.AssignToLayer)) assignItemsOptions.Add(AssignItemsEnum.AssignToLayer.ToString());
-                    if (assignItems.HasFlag(AssignItemsEnum.AssignToObject)) assignItemsOptions.Add(AssignItemsEnum.AssignToObject.ToString());
-                    if (assignItems.HasFlag(AssignItemsEnum.AssignToGroup)) assignItemsOptions.Add(AssignItemsEnum.AssignToGroup.ToString());
-                    if (assignItemsOptions.Count == 0) assignItemsOptions.Add(AssignItemsEnum.CreateNew.ToString());
+                    if (assignItems.HasFlag(AssignItemsEnum.ElementTypes)) assignItemsOptions.Add(AssignItemsEnum.ElementTypes.ToString());
+                    if (assignItems.HasFlag(AssignItemsEnum.FEMeshParams)) assignItemsOptions.Add(AssignItemsEnum.FEMeshParams.ToString());
+                    if (assignItems.HasFlag(AssignItemsEnum.Analysis)) assignItemsOptions.Add(AssignItemsEnum.Analysis.ToString());
+                    if (assignItemsOptions.Count == 0) assignItemsOptions.Add(AssignItemsEnum.None.ToString());
 
                     translateOptionsScript = $"{translateOptionsScript}, {ConvertHelper.ToStringSeparatedByComma(new object[] { ConvertHelper.ToStringSeparatedByComma(assignItemsOptions.ToArray()) }, new string[] { "assignItems" }, new bool[] { true })}";
                 }
@@ -1011,7 +1011,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 nextArgumentIndex++;
 
 
-                AssignItemsEnum assignItems = AssignItemsEnum.AssignToLayer | AssignItemsEnum.AssignToObject | AssignItemsEnum.AssignToGroup;
+                AssignItemsEnum assignItems = AssignItemsEnum.ElementTypes | AssignItemsEnum.FEMeshParams | AssignItemsEnum.Analysis;
                 if (args[nextArgumentIndex] != null)
                 {
                     if (!ConvertHelper.TryIronPythonListToStandardArray<AssignItemsEnum>(args[nextArgumentIndex], out var assignItemsArray))
@@ -1019,7 +1019,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         return false;
                     }
 
-                    assignItems = AssignItemsEnum.CreateNew;
+                    assignItems = AssignItemsEnum.None;
 
                     foreach (var item in assignItemsArray)
                     {
@@ -1143,7 +1143,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// <summary>
         /// A set of option which can used be to set the way new geometry is assigned to exising one.
         /// </summary>
-        public AssignItemsEnum AssignItems = AssignItemsEnum.AssignToLayer | AssignItemsEnum.AssignToObject | AssignItemsEnum.AssignToGroup;
+        public AssignItemsEnum AssignItems = AssignItemsEnum.ElementTypes | AssignItemsEnum.FEMeshParams | AssignItemsEnum.Analysis;
 
         /// <summary>
         /// The previous point, which is used for validation of the values, entered with command line.

@@ -580,18 +580,18 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             // The three assign options are bits of one flags value. Each setter raises notices for
             // all three, so bindings stay in step with the combined value.
-            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.ElementType); }
+            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.ElementTypes); }
             set
             {
                 if (value)
                 {
-                    _cadCommand.AssignItems |= AssignItemsEnum.ElementType;
+                    _cadCommand.AssignItems |= AssignItemsEnum.ElementTypes;
                 }
                 else
                 {
                     // Clearing one bit leaves the other flags untouched. For example, ElementType
                     // | FEMesh minus ElementType leaves FEMesh.
-                    _cadCommand.AssignItems &= ~(AssignItemsEnum.ElementType);
+                    _cadCommand.AssignItems &= ~(AssignItemsEnum.ElementTypes);
                 }
                 RaisePropertyChanged(() => AssignElementTypes);
                 RaisePropertyChanged(() => AssignFEMeshParams);
@@ -600,16 +600,16 @@ namespace AtenaStudio.Preprocessor.ViewModel
         }
         public bool AssignFEMeshParams
         {
-            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.FEMesh); }
+            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.FEMeshParams); }
             set
             {
                 if (value)
                 {
-                    _cadCommand.AssignItems |= AssignItemsEnum.FEMesh;
+                    _cadCommand.AssignItems |= AssignItemsEnum.FEMeshParams;
                 }
                 else
                 {
-                    _cadCommand.AssignItems &= ~(AssignItemsEnum.FEMesh);
+                    _cadCommand.AssignItems &= ~(AssignItemsEnum.FEMeshParams);
                 }
                 RaisePropertyChanged(() => AssignElementTypes);
                 RaisePropertyChanged(() => AssignFEMeshParams);

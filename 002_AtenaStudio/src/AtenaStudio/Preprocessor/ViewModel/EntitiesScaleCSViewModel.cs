@@ -286,14 +286,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.elementType);
+                return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.ElementTypes);
             }
             set
             {
                 if (value == true)
-                    _cadCommand.AssignItems |= AssignItemsEnum.elementType;
+                    _cadCommand.AssignItems |= AssignItemsEnum.ElementTypes;
                 else
-                    _cadCommand.AssignItems &= ~AssignItemsEnum.elementType;
+                    _cadCommand.AssignItems &= ~AssignItemsEnum.ElementTypes;
 
                 // All three assign options read the same AssignItems flags, so each setter
                 // refreshes all of them.
@@ -328,14 +328,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.analysisItem);
+                return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.Analysis);
             }
             set
             {
                 if (value == true)
-                    _cadCommand.AssignItems |= AssignItemsEnum.analysisItem;
+                    _cadCommand.AssignItems |= AssignItemsEnum.Analysis;
                 else
-                    _cadCommand.AssignItems &= ~AssignItemsEnum.analysisItem;
+                    _cadCommand.AssignItems &= ~AssignItemsEnum.Analysis;
 
                 // Same as AssignElementTypes: one shared flags value, so all three options are
                 // refreshed.

@@ -418,14 +418,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // These three setters share one flags field. Each raises all three notifications so
             // every checkbox rereads its own bit after any change, even if the value did not
             // change.
-            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.AssignElementType); }
+            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.ElementTypes); }
             set
             {
                 // Setting or clearing one bit leaves the other assign flags untouched.
                 if (value)
-                    _cadCommand.AssignItems |= AssignItemsEnum.AssignElementType;
+                    _cadCommand.AssignItems |= AssignItemsEnum.ElementTypes;
                 else
-                    _cadCommand.AssignItems &= ~AssignItemsEnum.AssignElementType;
+                    _cadCommand.AssignItems &= ~AssignItemsEnum.ElementTypes;
                 RaisePropertyChanged(() => AssignElementTypes);
                 RaisePropertyChanged(() => AssignFEMeshParams);
                 RaisePropertyChanged(() => AssignAnalysisItems);
@@ -434,13 +434,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
         
         public bool AssignFEMeshParams
         {
-            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.AssignFEMeshParams); }
+            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.FEMeshParams); }
             set
             {
                 if (value)
-                    _cadCommand.AssignItems |= AssignItemsEnum.AssignFEMeshParams;
+                    _cadCommand.AssignItems |= AssignItemsEnum.FEMeshParams;
                 else
-                    _cadCommand.AssignItems &= ~AssignItemsEnum.AssignFEMeshParams;
+                    _cadCommand.AssignItems &= ~AssignItemsEnum.FEMeshParams;
                 RaisePropertyChanged(() => AssignElementTypes);
                 RaisePropertyChanged(() => AssignFEMeshParams);
                 RaisePropertyChanged(() => AssignAnalysisItems);
@@ -449,13 +449,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public bool AssignAnalysisItems
         {
-            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.AssignAnalysisItems); }
+            get { return _cadCommand.AssignItems.HasFlag(AssignItemsEnum.Analysis); }
             set
             {
                 if (value)
-                    _cadCommand.AssignItems |= AssignItemsEnum.AssignAnalysisItems;
+                    _cadCommand.AssignItems |= AssignItemsEnum.Analysis;
                 else
-                    _cadCommand.AssignItems &= ~AssignItemsEnum.AssignAnalysisItems;
+                    _cadCommand.AssignItems &= ~AssignItemsEnum.Analysis;
                 RaisePropertyChanged(() => AssignElementTypes);
                 RaisePropertyChanged(() => AssignFEMeshParams);
                 RaisePropertyChanged(() => AssignAnalysisItems);
