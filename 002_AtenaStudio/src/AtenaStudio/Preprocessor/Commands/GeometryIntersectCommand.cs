@@ -877,7 +877,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                         List<GmCurve> resultPlanarCurves;
                                         if (currentCurve.Subdivide(new CcSubdivisionParameters_Curves()
                                         {
-                                            Method = CcSubdivisionMethod_Curves.Normalized,
+                                            Method = CcSubdivisionMethod_Curves.NormalizedParameter,
                                             NormalizedParameter = t
                                         }, false, stamp, out resultPlanarCurves))
                                         {

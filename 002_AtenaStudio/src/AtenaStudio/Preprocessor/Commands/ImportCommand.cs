@@ -181,7 +181,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			ActiveState.DataCenterBatchMode = true;
 			ActiveState.Layer = null;
 
-			CcMessageLog.StartBatch(CcLogMode.Silent);
+			CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
 			CcMessageLog.Init("Import");
 
 			// The importer fills the helping instance; its collections are pushed into DataCenter

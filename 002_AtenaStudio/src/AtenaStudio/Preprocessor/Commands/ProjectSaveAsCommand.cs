@@ -78,7 +78,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // included. Solids are filtered by the relative-path check alone.
                     IEnumerable<AmConstructionProcess> relativeCPs =
                         from cp in DataCenter.Instance.AmConstructionProcesses
-                        where cp.CommonProperties.TrajectoryDefinition == TrajectoryDefinition.FILE_REFERENCE
+                        where cp.CommonProperties.TrajectoryDefinition == TrajectoryDefinition.CSV
                             && cp.CommonProperties.IsRelativeTrajectoryPath()
                         select cp;
 

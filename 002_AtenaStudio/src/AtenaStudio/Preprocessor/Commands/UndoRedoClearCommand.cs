@@ -29,7 +29,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             var result = MessageBoxStd.Show(MessageType.Question, "Undo/Redo Cleanup",
                             "Are you sure you want to permanently delete all Undo/Redo records?",
-                            MessageBoxButton.YesNo, MessageBoxDefaultButton.Button2);
+                            MessageBoxButton.YesNo, MessageBoxDefaultButton.No);
 
             if (result == MessageBoxResult.Yes)
             {

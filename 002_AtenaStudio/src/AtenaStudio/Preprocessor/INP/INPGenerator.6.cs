@@ -191,19 +191,19 @@ namespace AtenaStudio.Preprocessor.INP
         private void WriteFatigueStepBefore(AmInterval interval, int intervalStepId, int stepId, string stepName,
             StringBuilder sb, ref int fatLoadType, ref int fatLoadTypeStart, ref int fatLoadTypeEnd, ref int fatStep, ref int fatNumbersOfApply, ref double fatMultip, ref bool fatActive)
         {
-            if (interval.FatigueInterval == FatigueInterval.None) return;
+            if (interval.FatigueInterval == FatigueInterval.No) return;
 
             if (intervalStepId == 1)
             {
-                if (interval.FatigueInterval == FatigueInterval.Static)
+                if (interval.FatigueInterval == FatigueInterval.Calculate)
                 {
                     sb.AppendLine("SET FATIGUE_TASK 3");
                 }
-                else if (interval.FatigueInterval == FatigueInterval.Cyclic)
+                else if (interval.FatigueInterval == FatigueInterval.ResetAndCalculate)
                 {
                     sb.AppendLine("SET FATIGUE_TASK 1");
                 }
-                else if (interval.FatigueInterval == FatigueInterval.StaticFat)
+                else if (interval.FatigueInterval == FatigueInterval.Apply)
                 {
                     sb.AppendLine("SET FATIGUE_TASK 8");
                     // This sets the multiplier to the reciprocal of the step count. For example,
@@ -216,7 +216,7 @@ namespace AtenaStudio.Preprocessor.INP
             // gets both the start and the end fatigue commands.
             if (intervalStepId == interval.NumberOfSteps)
             {
-                if (interval.FatigueInterval == FatigueInterval.Static || interval.FatigueInterval == FatigueInterval.Cyclic)
+                if (interval.FatigueInterval == FatigueInterval.Calculate || interval.FatigueInterval == FatigueInterval.ResetAndCalculate)
                 {
                     sb.AppendLine("SET FATIGUE_TASK 4");
                     sb.FormatAppendLine("SET FATIGUE_CYCLES {0}", interval.NumberOfFatigueCycles);
@@ -340,19 +340,19 @@ namespace AtenaStudio.Preprocessor.INP
 
         /// <summary>
         /// This closes the fatigue commands opened by WriteFatigueStepBefore for the same step,
-        /// then moves the automatic cycle to its next phase. With FatigueMode.Before the order is
+        /// then moves the automatic cycle to its next phase. With FatigueMode.Top the order is
         /// load, unload, apply, load and so on. Otherwise the order is load, apply, unload, load
         /// and so on.
         /// </summary>
         private void WriteFatigueStepAfter(AmInterval interval, int intervalStepId, int stepId, string stepName, StringBuilder sb
          , ref int fatLoadType, ref int fatLoadTypeStart, ref int fatLoadTypeEnd, ref int fatStep, ref int fatNumbersOfApply, ref double fatMultip, ref bool fatActive)
         {
-            if (interval.FatigueInterval == FatigueInterval.None) return;
+            if (interval.FatigueInterval == FatigueInterval.No) return;
 
 
             if (intervalStepId == 1 || intervalStepId == interval.NumberOfSteps)
             {
-                if (interval.FatigueInterval == FatigueInterval.Static || interval.FatigueInterval == FatigueInterval.Cyclic)
+                if (interval.FatigueInterval == FatigueInterval.Calculate || interval.FatigueInterval == FatigueInterval.ResetAndCalculate)
                 {
                     sb.AppendLine("SET FATIGUE_TASK 0");
                 }
@@ -360,7 +360,7 @@ namespace AtenaStudio.Preprocessor.INP
 
             if (intervalStepId == interval.NumberOfSteps)
             {
-                if (interval.FatigueInterval == FatigueInterval.StaticFat)
+                if (interval.FatigueInterval == FatigueInterval.Apply)
                 {
                     sb.AppendLine("SET FATIGUE_TASK 0");
                 }
@@ -415,7 +415,7 @@ namespace AtenaStudio.Preprocessor.INP
                     sb.FormatAppendLine("//   AUTOMATIC FATIGUE - END OF LOAD SUBINTERVAL");
                     sb.AppendLine("");
 
-                    if (interval.FatigueApply == FatigueMode.Before)
+                    if (interval.FatigueApply == FatigueMode.Top)
                     {
                         sb.AppendLine("");
                         sb.FormatAppendLine("//   AUTOMATIC FATIGUE - START OF UNLOAD SUBINTERVAL ({0} steps)",
@@ -444,7 +444,7 @@ namespace AtenaStudio.Preprocessor.INP
                     sb.FormatAppendLine("//   AUTOMATIC FATIGUE - END OF UNLOAD SUBINTERVAL");
                     sb.AppendLine("");
 
-                    if (interval.FatigueApply == FatigueMode.Before)
+                    if (interval.FatigueApply == FatigueMode.Top)
                     {
                         sb.AppendLine("");
                         sb.FormatAppendLine("//   AUTOMATIC FATIGUE - START OF APPLY SUBINTERVAL ({0} steps)",
@@ -474,7 +474,7 @@ namespace AtenaStudio.Preprocessor.INP
                     sb.FormatAppendLine("//   AUTOMATIC FATIGUE - END OF apply SUBINTERVAL");
                     sb.AppendLine("");
 
-                    if (interval.FatigueApply == FatigueMode.Before)
+                    if (interval.FatigueApply == FatigueMode.Top)
                     {
                         sb.AppendLine("");
                         sb.FormatAppendLine("//   AUTOMATIC FATIGUE - START OF LOAD SUBINTERVAL ({0} steps)",

@@ -49,17 +49,17 @@ namespace AtenaStudio.Preprocessor.INP
                 new Dictionary<Material, HashSet<IdealisationType>>();
             foreach (var material in mats)
             {
-                // In 3D every material gets exactly one block: Reinforcement for composites,
-                // Solid3d otherwise.
+                // In 3D every material gets exactly one block: ONE_D for reinforcement materials,
+                // THREE_D otherwise.
                 if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
-                    if (material.Type == MaterialType.Composite)
+                    if (material.Type == MaterialType.Reinforcement)
                     {
-                        ActiveState.Idealisation = IdealisationType.Reinforcement;
+                        ActiveState.Idealisation = IdealisationType.ONE_D;
                     }
                     else
                     {
-                        ActiveState.Idealisation = IdealisationType.Solid3d;
+                        ActiveState.Idealisation = IdealisationType.THREE_D;
                     }
 
                     ActiveState.TemplatedObject = material;
@@ -67,35 +67,35 @@ namespace AtenaStudio.Preprocessor.INP
                 }
                 else
                 {
-                    if (material.Type == MaterialType.Composite)
+                    if (material.Type == MaterialType.Reinforcement)
                     {
-                        ActiveState.Idealisation = IdealisationType.Reinforcement;
+                        ActiveState.Idealisation = IdealisationType.ONE_D;
                         ActiveState.TemplatedObject = material;
                         sb.AppendLine(material.InpString());
                     }
-                    else if (material.Type == MaterialType.Beam)
+                    else if (material.Type == MaterialType.Spring)
                     {
-                        ActiveState.Idealisation = IdealisationType.Reinforcement;
+                        ActiveState.Idealisation = IdealisationType.ONE_D;
                         ActiveState.TemplatedObject = material;
                         sb.AppendLine(material.InpString());
                     }
-                    else if (material.Type == MaterialType.GeoLayer)
+                    else if (material.Type == MaterialType.Interface)
                     {
-                        ActiveState.Idealisation = IdealisationType.Solid;
+                        ActiveState.Idealisation = IdealisationType.THREE_D;
                         ActiveState.TemplatedObject = material;
                         var bes = material.ElementTypes.Where(b => b.GeometryEntities.Count() >= 0).OfType<Interface2DType>();
                         // When several interface types are assigned, the last one examined decides
-                        // between Plane2d and Solid. With none assigned, Solid from above stays.
+                        // between PLANE_STRESS and THREE_D. With none assigned, THREE_D from above stays.
                         foreach (var be in bes)
                         {
                             if (be.Geometry is Geometry2D)
                             {
-                                ActiveState.Idealisation = IdealisationType.Plane2d;
+                                ActiveState.Idealisation = IdealisationType.PLANE_STRESS;
                             }
 
                             if (be.Geometry is Geometry3D)
                             {
-                                ActiveState.Idealisation = IdealisationType.Solid;
+                                ActiveState.Idealisation = IdealisationType.THREE_D;
                             }
                         }
 
@@ -112,7 +112,7 @@ namespace AtenaStudio.Preprocessor.INP
                                 var beam = elementType.Geometry as GeometryBeam;
                                 if (beam.ReinforcementBars.Any(m => m.Material == material))
                                 {
-                                    idealisations.Add(IdealisationType.Reinforcement);
+                                    idealisations.Add(IdealisationType.ONE_D);
                                 }
 
                                 // A beam that references the material only through reinforcement
@@ -129,11 +129,11 @@ namespace AtenaStudio.Preprocessor.INP
 
                                 if (elementType.Geometry is GeometryBeam1D)
                                 {
-                                    idealisations.Add(IdealisationType.Beam1d);
+                                    idealisations.Add(IdealisationType.BEAM_3D);
                                 }
                                 else
                                 {
-                                    idealisations.Add(IdealisationType.Solid);
+                                    idealisations.Add(IdealisationType.THREE_D);
                                 }
                             }
                             else if (elementType.Geometry is GeometryShell)
@@ -141,7 +141,7 @@ namespace AtenaStudio.Preprocessor.INP
                                 var shell = elementType.Geometry as GeometryShell;
                                 if (shell.ReinforcementLayers.Any(m => m.Material == material))
                                 {
-                                    idealisations.Add(IdealisationType.Reinforcement);
+                                    idealisations.Add(IdealisationType.ONE_D);
                                 }
 
                                 // Shells add a body idealisation only when the material is listed
@@ -150,11 +150,11 @@ namespace AtenaStudio.Preprocessor.INP
                                 {
                                     if (elementType.Geometry is GeometryShell2D)
                                     {
-                                        idealisations.Add(IdealisationType.Shell2d);
+                                        idealisations.Add(IdealisationType.SHELL);
                                     }
                                     else
                                     {
-                                        idealisations.Add(IdealisationType.Solid);
+                                        idealisations.Add(IdealisationType.THREE_D);
                                     }
                                 }
                             }
@@ -168,7 +168,7 @@ namespace AtenaStudio.Preprocessor.INP
                         // idealisation, whatever its geometry.
                         foreach (var elementType in elementTypes.OfType<REType>())
                         {
-                            idealisations.Add(IdealisationType.Reinforcement);
+                            idealisations.Add(IdealisationType.ONE_D);
                         }
 
                         // Cleared before the probing calls below, so ScriptIdealisations holds

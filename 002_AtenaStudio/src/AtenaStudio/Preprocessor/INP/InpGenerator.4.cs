@@ -304,17 +304,17 @@ namespace AtenaStudio.Preprocessor.INP
                     sb.FormatInvariantAppendLine("SET TRANSIENT NEWMARK_METHOD ; "); // Aktivace metody pro výpočet dynamiky konstrukce
                     sb.FormatInvariantAppendLine("SET TRANSIENT NEWMARK BETA {0} GAMMA {1}", taskDynamic.ParameterBeta, taskDynamic.ParameterGamma); // Nastavení typu a parametrů metody pro analýzu dynamiky
                 }
-                else if (taskDynamic.DynamicAnalysisMethod == DynamicAnalysisMethod.HughesAlpha)
+                else if (taskDynamic.DynamicAnalysisMethod == DynamicAnalysisMethod.HilberHughesTaylor)
                 {
                     sb.FormatInvariantAppendLine("SET TRANSIENT HUGHES_ALPHA_METHOD ; ");
                     sb.FormatInvariantAppendLine("SET TRANSIENT HUGHES ALPHA {0} BETA {1} GAMMA {2}", taskDynamic.ParameterAlpha, taskDynamic.ParameterBeta, taskDynamic.ParameterGamma);
                 }
-                else if (taskDynamic.DynamicAnalysisMethod == DynamicAnalysisMethod.WilsonTheta)
+                else if (taskDynamic.DynamicAnalysisMethod == DynamicAnalysisMethod.Wilson)
                 {
                     sb.FormatInvariantAppendLine("SET TRANSIENT WILSON_THETA_METHOD  ; ");
                     sb.FormatInvariantAppendLine("SET TRANSIENT WILSON THETA {0} ", taskDynamic.ParameterTheta);
                 }
-                else if (taskDynamic.DynamicAnalysisMethod == DynamicAnalysisMethod.ModifiedWilsonTheta)
+                else if (taskDynamic.DynamicAnalysisMethod == DynamicAnalysisMethod.ModifiedWilson)
                 {
                     sb.FormatInvariantAppendLine("SET TRANSIENT MODIFIED_WILSON_THETA_METHOD ; ");
                     sb.FormatInvariantAppendLine("SET TRANSIENT WILSON THETA {0} ", taskDynamic.ParameterTheta);
@@ -414,7 +414,7 @@ namespace AtenaStudio.Preprocessor.INP
                     {
                         // Only point-defined trajectories need an explicit selection built from
                         // the individual geometry selections before it is referenced below.
-                        if (item.CommonProperties.TrajectoryDefinition == TrajectoryDefinition.Points)
+                        if (item.CommonProperties.TrajectoryDefinition == TrajectoryDefinition.CSV)
                         {
                             sb.FormatAppendLine("SELECTION \"{0}\"", item.GetGeneralGeometryElementsSelection());
                             foreach (var el in item.Geometry)

@@ -359,7 +359,7 @@ namespace AtenaStudio.Preprocessor.INP {
 
                 string trackSelectionName = null;
 
-                if (cd.BaseConstructionProcess.CommonProperties.TrajectoryDefinition == TrajectoryDefinition.Curve) {
+                if (cd.BaseConstructionProcess.CommonProperties.TrajectoryDefinition == TrajectoryDefinition.CSV) {
                     if (!trackNsDictCSVs.ContainsKey(cd.BaseConstructionProcess)) {
                         // The counter advances only on success, so a failed file does not use up a
                         // selection number.
@@ -417,7 +417,7 @@ namespace AtenaStudio.Preprocessor.INP {
                     continue;
                 }
 
-                if (cp.Action == ConstructionProcessType.ChangeBeam || cp.Action == ConstructionProcessType.ChangeShell) {
+                if (cp.Action == ConstructionProcessType.ChangeElementType || cp.Action == ConstructionProcessType.ChangeElementType) {
                     var anotherET = cp.AnotherElementType;
 
                     if (anotherET.Geometry is GeometryBeam || anotherET.Geometry is GeometryShell) {
@@ -465,7 +465,7 @@ namespace AtenaStudio.Preprocessor.INP {
 
                 sb.FormatInvariantAppendLine("\n// Construction process - From {0} - To {1} before step {2} - {3}", cp.BaseElementType.Name, cp.AnotherElementType.Name, cp.DoBeforeStep,
                     cp.Action.ToString());
-                if (cp.Action == ConstructionProcessType.Inactive) {
+                if (cp.Action == ConstructionProcessType.Inactivate) {
                     foreach (var groupId in groups) {
                         sb.FormatInvariantAppend("\nELEMENT GROUP ID {0} INACTIVE ; ", groupId);
                     }
@@ -473,7 +473,7 @@ namespace AtenaStudio.Preprocessor.INP {
                     continue;
                 }
 
-                if (cp.Action == ConstructionProcessType.Delete) {
+                if (cp.Action == ConstructionProcessType.Inactivate) {
                     foreach (var groupId in groups) {
                         sb.FormatInvariantAppend("\nDELETE MATERIAL_POINTS GROUP {0} ; ", groupId);
                         if (isSlip) {
@@ -518,7 +518,7 @@ namespace AtenaStudio.Preprocessor.INP {
                     sb.FormatInvariantAppendLine("ELEMENT GROUP ID {0} MATERIAL {1} ; ", groupId, materiId);
                     sb.FormatInvariantAppendLine("ELEMENT GROUP ID {0} GEOMETRY {1} ; ", groupId, geometryId);
 
-                    if (cp.Action == ConstructionProcessType.ChangeShell) {
+                    if (cp.Action == ConstructionProcessType.ChangeElementType) {
                         sb.FormatInvariantAppendLine("DELETE MATERIAL_POINTS GROUP {0} ; ", groupId);
                         if (isSlip) {
                             sb.FormatInvariantAppendLine("GEOMETRY ID {0} RESET_SLIPS; ", geometryId);

@@ -203,7 +203,7 @@ namespace AtenaStudio.Preprocessor.INP
             // Computed before the existence check because a model with no mesh-generator geometry
             // can still have used macro joint selections; in that case only the selections block
             // is returned. In any other mode this is null and no selections are written.
-            string macroJointSelections = (meshMode == T3dMeshModes.ExpandSelections ? CreateMacroJointSelections(worker) : null);
+            string macroJointSelections = (meshMode == T3dMeshModes.FEMesh ? CreateMacroJointSelections(worker) : null);
             bool existsAnyT3D = ExistsAnyT3dGeometry;
 
             if (!existsAnyT3D) // Nebyla definovana zadna T3D trida
@@ -222,7 +222,7 @@ namespace AtenaStudio.Preprocessor.INP
 
             resultStr.AppendLine(InsertTitle("T3D data block"));
 
-            if (meshMode == T3dMeshModes.ExpandSelections)
+            if (meshMode == T3dMeshModes.FEMesh)
             {
                 resultStr.AppendLine(CreateT3dExpandSelections());
             }
@@ -261,7 +261,7 @@ namespace AtenaStudio.Preprocessor.INP
             // The ExpandSelections mode closes the generator block with T3D_END, every other mode
             // with RETURN; the closing keyword has to match the mode that opened the block in
             // T3dGenerate.
-            if (meshMode == T3dMeshModes.ExpandSelections)
+            if (meshMode == T3dMeshModes.FEMesh)
             {
                 resultStr.AppendLine("T3D_END");
             }
@@ -324,7 +324,7 @@ namespace AtenaStudio.Preprocessor.INP
 
             // Only the ExpandSelections mode passes the meshing options; other modes get just the
             // -Q and -W flags and the epsilon.
-            if (meshMode == T3dMeshModes.ExpandSelections)
+            if (meshMode == T3dMeshModes.FEMesh)
             {
                 if (options.IncludeVirtualEntities.Value == true)
                 {

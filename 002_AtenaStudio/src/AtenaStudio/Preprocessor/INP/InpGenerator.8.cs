@@ -93,7 +93,7 @@ public sealed partial class InpGenerator : ObservableObject
                 return false; 
 			};
 
-            if (geometryFilter == T3dGeometryFilter.All_Visible)
+            if (geometryFilter == T3dGeometryFilter.OnlyVisible)
 			{
 				// Visible mode requires the object and its layer to be visible and the layer to be
 				// unfrozen. A null layer fails this direct test and falls through to the parent
@@ -107,7 +107,7 @@ public sealed partial class InpGenerator : ObservableObject
                 // ili
                 return day(pair); 
             }
-			else if (geometryFilter == T3dGeometryFilter.All_Frozen)
+			else if (geometryFilter == T3dGeometryFilter.OnlyFrozenVisible)
 			{
                 // Frozen mode is the mirror of the visible mode: same visibility checks, but the
                 // layer must be frozen.
@@ -120,7 +120,7 @@ public sealed partial class InpGenerator : ObservableObject
                 // ili
                 return day(pair);
 			}
-			else if (geometryFilter == T3dGeometryFilter.All_Selected)
+			else if (geometryFilter == T3dGeometryFilter.OnlySelectedVisible)
 			{
 				// Selected mode does not look at the frozen flag, so a selected object on a frozen
 				// but visible layer still passes.
@@ -135,7 +135,7 @@ public sealed partial class InpGenerator : ObservableObject
 			}
 
             // All_Not_Frozen
-            if (geometryFilter == T3dGeometryFilter.All_Not_Frozen)
+            if (geometryFilter == T3dGeometryFilter.AllExceptFrozen)
             {
                 // Not-frozen mode ignores visibility entirely; only the layer's frozen flag
                 // counts.

@@ -221,7 +221,7 @@ namespace AtenaStudio.Preprocessor.INP
                             grStart + c,
                             elType.Name,
                             typStart + c,
-                            mat.GetInpId(IdealisationType.ATENABeam),
+                            mat.GetInpId(IdealisationType.BEAM_3D),
                             id);
                     }
 

@@ -381,7 +381,7 @@ namespace AtenaStudio.Preprocessor.INP
 			// The geometry lists must be filled before CreateT3dDataBlock and CreateSelections
 			// read them. Here they are built from the complete model, regardless of any preview
 			// filter.
-			CreateT3dLists(T3dGeometryFilter.Complete, worker);
+			CreateT3dLists(T3dGeometryFilter.All, worker);
 
 			sb.AppendLine(CreateComment(worker));
 			sb.AppendLine(CreateTask(worker));
@@ -392,7 +392,7 @@ namespace AtenaStudio.Preprocessor.INP
 			// In the full export the macro elements block comes before the T3D data block. The
 			// preview writes them in the opposite order.
 			sb.Append(CreateMacroElementsBlock(false, worker));
-			sb.Append(CreateT3dDataBlock(T3dMeshModes.AddToDb, worker));
+			sb.Append(CreateT3dDataBlock(T3dMeshModes.FEMesh, worker));
 			sb.AppendLine(CreateSelections(worker));
 			sb.AppendLine(CreateSprings(worker));
 			sb.AppendLine(CreateReinforcements(worker));

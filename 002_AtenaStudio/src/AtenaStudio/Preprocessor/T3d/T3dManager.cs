@@ -271,7 +271,7 @@ namespace AtenaStudio.Preprocessor.T3d
         {
             if (Execution.Current != null)
             {
-                Execution.Current.Stop(StopExecutionMethod.CancelCurrentCommand);
+                Execution.Current.Stop(StopExecutionMethod.CommandBreak);
                 return true;
             }
             return false;

@@ -990,7 +990,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       get
       {
-        if (TaskDynamic == null) return DynamicAnalysisMethod.HawberHughesTaylor;
+        if (TaskDynamic == null) return DynamicAnalysisMethod.HilberHughesTaylor;
         return TaskDynamic.DynamicAnalysisMethod;
       }
       set
@@ -1151,12 +1151,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
       get {
         // The Newmark parameters also apply to HHT, and HHT adds alpha on top.
         return (DynamicAnalysisMethod == DynamicAnalysisMethod.Newmark
-          || DynamicAnalysisMethod == DynamicAnalysisMethod.HawberHughesTaylor) ? Visibility.Visible : Visibility.Collapsed; }
+          || DynamicAnalysisMethod == DynamicAnalysisMethod.HilberHughesTaylor) ? Visibility.Visible : Visibility.Collapsed; }
     }
 
     public Visibility HHTVisibility
     {
-      get { return DynamicAnalysisMethod == DynamicAnalysisMethod.HawberHughesTaylor ? Visibility.Visible : Visibility.Collapsed; }
+      get { return DynamicAnalysisMethod == DynamicAnalysisMethod.HilberHughesTaylor ? Visibility.Visible : Visibility.Collapsed; }
     }
 
     public Visibility WilsonVisibility

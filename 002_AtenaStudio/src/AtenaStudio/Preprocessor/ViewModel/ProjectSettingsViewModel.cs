@@ -292,7 +292,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             group.ToStringAppend(sb, 100);
             sb.AppendLine("\nDo you really want to delete these entities to convert a project?");
             // Button3 is given as the default button for this OK/Cancel box.
-            var msgResult = MessageBoxStd.ShowBox(MessageType.Question, title, sb.ToString(), MessageBoxButton.OKCancel, MessageBoxDefaultButton.Button3, null);
+            var msgResult = MessageBoxStd.ShowBox(MessageType.Question, title, sb.ToString(), MessageBoxButton.OKCancel, MessageBoxDefaultButton.Cancel, null);
 
             return msgResult == MessageBoxResult.OK;
         }

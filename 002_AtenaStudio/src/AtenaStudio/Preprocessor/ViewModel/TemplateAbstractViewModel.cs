@@ -71,7 +71,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                 // Cancel is the default button, so pressing Enter does not accept non-standard
                 // values.
-                if (MessageBoxStd.Show(MessageType.Question, "Non-standard values", message.ToString(), MessageBoxButton.OKCancel, MessageBoxDefaultButton.Button2) != MessageBoxResult.OK)
+                if (MessageBoxStd.Show(MessageType.Question, "Non-standard values", message.ToString(), MessageBoxButton.OKCancel, MessageBoxDefaultButton.No) != MessageBoxResult.OK)
                     return false;
             }
                 

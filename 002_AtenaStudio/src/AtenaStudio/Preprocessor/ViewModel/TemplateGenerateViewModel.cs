@@ -246,7 +246,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // first. Cancel keeps the dialog open even when validation passed.
             if (valid && this.ParentObject.IsModified)
             {
-                var result = MessageBoxStd.Show(MessageType.Question, "Changes will be lost", "If you run a generator, previous changes will be lost.\n Do you really want it?", MessageBoxButton.OKCancel, MessageBoxDefaultButton.First);
+                var result = MessageBoxStd.Show(MessageType.Question, "Changes will be lost", "If you run a generator, previous changes will be lost.\n Do you really want it?", MessageBoxButton.OKCancel, MessageBoxDefaultButton.OK);
                 if (result != MessageBoxResult.OK)
                 {
                     return false;

@@ -24,7 +24,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// Action values offered when the base type has no alternative to switch to; the setter of
         /// Action forces Deactivate in that case.
         /// </summary>
-        private static List<int> ConstructionProcessFiltr = new List<int>() { (int)ConstructionProcessType.Deactivate, (int)ConstructionProcessType.Activate, 4 };
+        private static List<int> ConstructionProcessFiltr = new List<int>() { (int)ConstructionProcessType.Inactivate, (int)ConstructionProcessType.Activate, 4 };
 
         #region Constructors
 
@@ -196,7 +196,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if ((Action == ConstructionProcessType.Replace) || (Action == ConstructionProcessType.SetupRst))
+                if ((Action == ConstructionProcessType.ChangeElementTypeAndReset) || (Action == ConstructionProcessType.Reset))
                     return Visibility.Visible;
                 else
                     return Visibility.Collapsed;
@@ -221,7 +221,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Runs through the Action setter, so even a constructor call can add a script
                 // entry when the current action is not already Deactivate.
-                Action = ConstructionProcessType.Deactivate;
+                Action = ConstructionProcessType.Inactivate;
                 return typeof(ConstructionProcessType).GetLocalized(ConstructionProcessFiltr.AsEnumerable()).ToList();
             }
         }

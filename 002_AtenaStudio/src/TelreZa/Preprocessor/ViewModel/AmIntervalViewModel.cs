@@ -264,7 +264,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			{
 				// The fatigue tab is shown when the interval is inactive, or when fatigue is
 				// neither None nor UserDefined.
-				if (!IsActive || (FatigueInterval != FatigueInterval.None && FatigueInterval != FatigueInterval.UserDefined))
+				if (!IsActive || (FatigueInterval != FatigueInterval.No && FatigueInterval != FatigueInterval.UserDefined))
 					return Visibility.Visible;
 				return Visibility.Collapsed;
 			}
@@ -1107,7 +1107,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 						SetNumberOfSteps();
 						MultiplierDefinitionByFunction = false;
 					}
-					else if (value == FatigueInterval.None || value == FatigueInterval.UserDefined)
+					else if (value == FatigueInterval.No || value == FatigueInterval.UserDefined)
 						_selectedTabIndex = 0;
 
 					RaisePropertyChanged(() => SelectedTabIndex);

@@ -42,7 +42,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// model, and the construction process is either absent or assignable to a macro element.
         /// </summary>
         public bool IsEnabledTrajectoryDefinition => _parentPrinter3dVM == null && (ConstructionProcess == null || ConstructionProcess.AssignableToMacroElement);
-        public Visibility GCodeItemsVisibility { get { if (TrajectoryDefinition != TrajectoryDefinition.GCodeProgram) return Visibility.Collapsed; else return Visibility.Visible; } }
+        public Visibility GCodeItemsVisibility { get { if (TrajectoryDefinition != TrajectoryDefinition.GCode) return Visibility.Collapsed; else return Visibility.Visible; } }
         public TrajectoryDefinition TrajectoryDefinition
         {
             get => CommonProperties.TrajectoryDefinition;
@@ -523,7 +523,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             dialog.Multiselect = false;
             dialog.CheckFileExists = true;
             dialog.Title = $"Set trajectory path";
-            if (TrajectoryDefinition == TrajectoryDefinition.GCodeProgram)
+            if (TrajectoryDefinition == TrajectoryDefinition.GCode)
             {
                 dialog.Filter = "G-Code files|*.gcode";
             }
