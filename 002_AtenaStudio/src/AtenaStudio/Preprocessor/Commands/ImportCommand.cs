@@ -626,7 +626,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 					if (is3D)
 					{
-						vSettings.Projection = CcPredefinedProjection.Axon;
+						vSettings.Projection = CcPredefinedProjection.IsoSW;
 					}
 				}
 

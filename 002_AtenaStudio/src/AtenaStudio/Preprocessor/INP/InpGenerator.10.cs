@@ -57,7 +57,7 @@ public sealed partial class InpGenerator : ObservableObject
                         var spaceCurve = surfaceItem.CcSurface.SurfaceMesh.GetCurveRelation(curve.CcCurve, CcSettings.CoordinateTolerance);
                         // A curve lying on the surface boundary counts as embedded, the same as
                         // one inside it.
-                        if (spaceCurve == CurveRelation.Contained || spaceCurve == CurveRelation.Coincident)
+                        if (spaceCurve == CurveRelation.Inside || spaceCurve == CurveRelation.Inside)
                         {
                             _reinforcedSurfaces[curveId].Add(surfaceItem.Id);
                         }
@@ -88,7 +88,7 @@ public sealed partial class InpGenerator : ObservableObject
                     var curveAccess = DataCenter.Instance.GmCurves;
                     var curve = curveAccess[curveId];
                     var spaceCurve = solidItem.CcSolid.SolidMesh.GetCurveRelation(curve.CcCurve, CcSettings.CoordinateTolerance);
-                    if (spaceCurve == CurveRelation.Contained || spaceCurve == CurveRelation.Coincident)
+                    if (spaceCurve == CurveRelation.Inside || spaceCurve == CurveRelation.Inside)
                     {
                         _reinforcedSolids[curveId].Add(solidItem.Id);
                     }

@@ -448,7 +448,7 @@ namespace AtenaStudio.Preprocessor.INP {
 
                 bool isSlip = false;
                 if (cp.BaseElementType is REType reType) {
-                    isSlip = reType.ReBondType != REBondType.Smeared;
+                    isSlip = reType.ReBondType != REBondType.PerfectBond;
                 }
 
                 var groups = cp.BaseElementType.GetGroupsId();

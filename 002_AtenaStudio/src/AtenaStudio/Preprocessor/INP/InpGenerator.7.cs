@@ -274,8 +274,8 @@ namespace AtenaStudio.Preprocessor.INP
 
             #region Preparation element type
             // These commands go after the generator block is closed and before the macro joint
-            // selections, and they are written only when boundary element types exist.
-            var elementTypes = DataCenter.Instance.ElementTypes.BETypes.Where(w => w.Geometry.GeometryType == ElementGeometryType.Boundary).ToArray();
+            // selections, and they are written only when 3D beam element types exist.
+            var elementTypes = DataCenter.Instance.ElementTypes.BETypes.Where(w => w.Geometry.GeometryType == ElementGeometryType.GeometryBeam3D).ToArray();
 
             if (elementTypes.Length != 0)
             {
@@ -283,7 +283,7 @@ namespace AtenaStudio.Preprocessor.INP
 
                 foreach (var eType in elementTypes)
                 {
-                    // Each boundary element type writes two PREPARE_CALCULATION commands, at base
+                    // Each 3D beam element type writes two PREPARE_CALCULATION commands, at base
                     // id + 2 and base id + 4. For example, a base id of 100 gives ids 102 and 104.
                     resultStr.FormatInvariantAppendLine("ELEMENT TYPE ID {0} PREPARE_CALCULATION", eType.BaseInpTypeId + 2);
                     resultStr.FormatInvariantAppendLine("ELEMENT TYPE ID {0} PREPARE_CALCULATION", eType.BaseInpTypeId + 4);

@@ -446,7 +446,7 @@ public sealed partial class InpGenerator : ObservableObject
             {
                 FEMeshAdvancedParams femap = simpleCurve.FEMeshAdvancedParams; 
 
-                bool isSlave = femap is null ? false : femap.SlaveMasterDef == FEMeshSlaveMasterDefinition.SlaveBeam2DLine;
+                bool isSlave = femap is null ? false : femap.SlaveMasterDef == FEMeshSlaveMasterDefinition.Slave;
 
                 bool faceNormal = simpleCurve.ParentSurfaces.Any(s => _facesIds.Contains(s.Id));
                 bool faceHole = simpleCurve.ParentSurfaces.Any(s => _facesHoleIds.Contains(s.Id));
