@@ -338,7 +338,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public static void CollapseSeparateCopySelectedGeometry(InteractiveCommand command, bool respectLayers, out int resultCount, out AtenaStudio.Preprocessor.Data.GeometricModel.EntitiesGroup savedSelectedGeometry)
         {
-            CcMessageLog.StartBatch(CcLogMode.Continuous);
+            CcMessageLog.StartBatch(CcLogMode.Full);
             if (CcMessageLog.Active) CcMessageLog.Init("CollapseSeparateCopySelectedGeometry");
             resultCount = 0;
             var stamp = ActiveState.StampOfScriptExecuteCommand ?? command.Stamp;
@@ -616,7 +616,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ref int mTransformedCount, ref int mDuplicatedCount, ref int mCollapsedCount,
             out AtenaStudio.Preprocessor.Data.GeometricModel.EntitiesGroup savedSelectedGeometry)
         {
-            CcMessageLog.StartBatch(CcLogMode.Continuous);
+            CcMessageLog.StartBatch(CcLogMode.Full);
             if (CcMessageLog.Active) CcMessageLog.Init("TransformSelectedGeometry");
             var originalActiveLayer = ActiveState.Layer;
             savedSelectedGeometry = null;

@@ -38,7 +38,7 @@ namespace AtenaStudio.Preprocessor.Commands
 		public CcVectorVxDef Mode = CcVectorVxDef.LocalAxisZGeometryDefinedByUser;
 		public CcVector3d UserDefinedVectorV3 = CcVector3d.Zero;
 		public List<Tuple<GmCurve, CcVector3d?, HighlightBOData, List<CcCoordinateSystem>>> PreviewLCSs = new List<Tuple<GmCurve, CcVector3d?, HighlightBOData, List<CcCoordinateSystem>>>();
-		public CcDirection ReverseVectorV1Direction = CcDirection.Negative;
+		public CcDirection ReverseVectorV1Direction = CcDirection.Opposite;
 		public bool IsReversingVectorV1 = false;
 		private HashSet<GmSimpleCurve> _changedCurves = new HashSet<GmSimpleCurve>();
 
@@ -146,10 +146,10 @@ namespace AtenaStudio.Preprocessor.Commands
 			this.NewStamp();
 			// Unspecified direction tells changeBeamVectorOfCurves to use the mode instead of
 			// reversing V1.
-			var direction = this.IsReversingVectorV1 ? this.ReverseVectorV1Direction : CcDirection.Unspecified;
+			var direction = this.IsReversingVectorV1 ? this.ReverseVectorV1Direction : CcDirection.None;
 			// Batches log output so errors from all curves are reported in one message after the
 			// loop.
-			CcMessageLog.StartBatch(CcLogMode.Batch);
+			CcMessageLog.StartBatch(CcLogMode.Full);
 			this.changeBeamVectorOfCurves(curves, this.Mode, direction, this.UserDefinedVectorV3, this.Stamp);
 			CcMessageLog.EndBatch();
 			if (CcMessageLog.BatchHasErrors)
@@ -317,7 +317,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				string scriptBody = ScriptHelper.CreateScriptBodyFromGeometryList<GmSimpleCurve>(curves, "curves");
 				// Mirrors changeBeamVectorOfCurves: with a reverse direction only that is written,
 				// otherwise mode and the user vector are written together.
-				if (reverseVectorV1Direction != CcDirection.Unspecified)
+				if (reverseVectorV1Direction != CcDirection.None)
 				{
 					scriptBody += $", {ConvertHelper.ToStringSeparatedByComma(new object[] { reverseVectorV1Direction.ToString() }, new string[] { "reverseV1Direction" }, new bool[1])}";
 				}
@@ -359,7 +359,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 				index++;
 
-				CcDirection reverseVectorV1Direction = CcDirection.Unspecified;
+				CcDirection reverseVectorV1Direction = CcDirection.None;
 				if (args[index] != null && !ParserHelper.TryParse(args[index].ToString(), out reverseVectorV1Direction, convertIronPythonVariantToMacro: true))
 				{
 					return false;
@@ -400,7 +400,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				DataCenter.Instance.GmCurves.Save(c, stamp);
 				// A reverse direction other than Unspecified takes precedence: mode and user
 				// vector are then ignored for every curve.
-				if (reverseVectorV1Direction != CcDirection.Unspecified)
+				if (reverseVectorV1Direction != CcDirection.None)
 				{
 					c.SetBeamVectorV1Direction(reverseVectorV1Direction);
                 }

@@ -357,7 +357,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 // Messages produced while materials and axes are updated are collected into one
                 // batch and released by EndBatch below. Both calls must stay paired on this path.
-                CcMessageLog.StartBatch(CcLogMode.ExternalSyncLogs);
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 ElementType e = viewModel.ElementType;
                 bool isFEShellOrBeam = e.Geometry is GeometryBeam || e.Geometry is GeometryShell;
                 List<Material> currentMaterial = gatherMaterials(e, viewModel);

@@ -520,7 +520,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             // remove geometry that is not assigned anymore
-            CcMessageLog.StartBatch(CcLogMode.Script);
+            CcMessageLog.StartBatch(CcLogMode.Full);
             foreach (var o in originGeometryList)
             {
                 // Contains is evaluated on the caller's sequence for every original entity; a

@@ -625,7 +625,7 @@ namespace AtenaStudio.Preprocessor.Commands
         private void changeControlPoints(GmNurbsSurface surface, List<GmControlPoint> cps, NurbsSurfaceEditActions action,
                                         PointExpressionsCmdData startPoint, PointExpressionsCmdData endPoint, double newWeight, CommandStamp stamp)
         {
-            CcMessageLog.StartBatch(CcLogMode.Default);
+            CcMessageLog.StartBatch(CcLogMode.Full);
             // The snapshot must be saved before any control point changes, so that undo restores
             // the previous shape.
             DataCenter.Instance.GmSurfaces.Save(surface, stamp);

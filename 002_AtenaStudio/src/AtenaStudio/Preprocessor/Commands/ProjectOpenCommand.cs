@@ -184,7 +184,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // and scripts are read only when opening.
             worker.DoWork += (s, e) =>
             {
-                CcMessageLog.StartBatch(CcLogMode.ConvertToGmMacroElement);
+                CcMessageLog.StartBatch(CcLogMode.Full);
                 CcMessageLog.Init("OpenProject");
                 if(import)
                 {

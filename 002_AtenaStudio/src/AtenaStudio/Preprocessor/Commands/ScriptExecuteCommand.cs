@@ -86,7 +86,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // Geometry messages are collected quietly during the run and copied into the log
                 // after it ends.
-                CcMessageLog.StartBatch(CcLogMode.OFF);
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 object result; ScriptManager.Instance.ExecuteScript(script, out result, false);
                 CcMessageLog.EndBatch();
 

@@ -252,7 +252,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // All messages raised while setting vectors are collected into one batch so that
             // errors are shown together once the batch ends.
-            CcMessageLog.StartBatch(CcLogMode.ExecuteContinou);
+            CcMessageLog.StartBatch(CcLogMode.Full);
 
             // After leaving solid selection in surface mode, the chosen solids are highlighted
             // rather than selected, so they are read from the highlighted set; in every other

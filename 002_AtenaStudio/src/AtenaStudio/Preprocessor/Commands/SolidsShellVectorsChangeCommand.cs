@@ -258,7 +258,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             // Messages raised while applying are gathered into one batch, so any errors are shown
             // together in a single report.
-            CcMessageLog.StartBatch(CcLogMode.UseMessageLogOnly);
+            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             this.apply(modeV1, manualV1, modeV3, manualV3, solids, topSurfaces, this.Stamp);
             CcMessageLog.EndBatch();
             if (CcMessageLog.BatchHasErrors)

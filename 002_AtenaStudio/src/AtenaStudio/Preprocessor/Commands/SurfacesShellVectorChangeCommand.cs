@@ -104,7 +104,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public CcVectorVxDef Mode = CcVectorVxDef.Vector2;
         public bool ChangeVectorV1 = true;
         public bool ReverseNormal = false;
-        public CcDirection ReverseNormalDirection = CcDirection.Negative;
+        public CcDirection ReverseNormalDirection = CcDirection.Opposite;
 
         /// <summary>
         /// One entry per selected surface: the surface, the in-plane axis used for preview (set
@@ -166,11 +166,11 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // Other means "do not flip normals", which makes changeShellVectorOfSurfaces take the
             // mode branch.
-            CcDirection reverseNormalDir = (ReverseNormal) ? ReverseNormalDirection : CcDirection.Other;
+            CcDirection reverseNormalDir = (ReverseNormal) ? ReverseNormalDirection : CcDirection.None;
 
             // Messages from all surfaces are batched so that a single error summary is shown after
             // the whole change.
-            CcMessageLog.StartBatch(CcLogMode.Message);
+            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             changeShellVectorOfSurfaces(surfaces, Mode, reverseNormalDir, UserDefinedVectorV1, Stamp);
             CcMessageLog.EndBatch();
             if (CcMessageLog.BatchHasErrors)
@@ -348,7 +348,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 var surfacesScript = ScriptHelper.CreateScriptBodyFromGeometryList(ssurfaces, "surfaces");
                 // A flip direction is written in place of mode and manualV1; when these are parsed
                 // back, mode becomes None and manualV1 stays Unset.
-                if (reverseNormalDir != CcDirection.Other)
+                if (reverseNormalDir != CcDirection.None)
                     surfacesScript += String.Format(", {0}", ConvertHelper.ToStringSeparatedByComma(new object[]{ reverseNormalDir.ToString()},
                                                                                                     new string[]{"reverseNormalDirection"}, new bool[]{false}));
                 else
@@ -405,7 +405,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 argNo++;
 
-                CcDirection reverseNormalDirection = CcDirection.Other;
+                CcDirection reverseNormalDirection = CcDirection.None;
                 if (args[argNo] != null)
                 {
                     if (ParserHelper.TryParse<CcDirection>(args[argNo].ToString(), out reverseNormalDirection) == false)
@@ -446,7 +446,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSurfaces.Save(surface, stamp);
 
                 // Flipping normals takes precedence; mode and the user vector are ignored.
-                if (reverseNormalDirection != CcDirection.Other)
+                if (reverseNormalDirection != CcDirection.None)
                 {
                     surface.SetShellNormalsDirection(reverseNormalDirection);
                 }

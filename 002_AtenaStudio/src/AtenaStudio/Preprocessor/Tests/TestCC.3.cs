@@ -222,7 +222,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             #region CCNET488 - A debug check is required when converting 3d points to 2d points in constructors.
             // We suppress message boxs temporarily
-            CcMessageLog.StartBatch(CcLogMode.All);
+            CcMessageLog.StartBatch(CcLogMode.Full);
 
             CcPoint.Create(4, 9);
             CcMessageLog.LogDetails();

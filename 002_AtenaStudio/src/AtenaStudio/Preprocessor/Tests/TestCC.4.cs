@@ -121,7 +121,7 @@ namespace AtenaStudio.Preprocessor.Tests
             DataCenter.Instance.Clear();
             // StartBatch and EndBatch must stay paired around the creation. The details call comes
             // after the batch is closed.
-            CcMessageLog.StartBatch(CcLogMode.Normal);
+            CcMessageLog.StartBatch(CcLogMode.Full);
 
             // A cube of edge 1 placed on the world XY plane.
             GmBlockSolid gmBlockSolid = new GmBlockSolid(CcBlockSolid.Create(CcPlane.WorldXY,1), "Cube");

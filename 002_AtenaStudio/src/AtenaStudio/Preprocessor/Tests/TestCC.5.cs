@@ -117,7 +117,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // Messages raised while building the faces and the solid are gathered into one batch.
             // The batch is closed only after the solid has been added to the model.
-            CcMessageLog.StartBatch(CcLogMode.Separate);
+            CcMessageLog.StartBatch(CcLogMode.Full);
 
             var v000 = Point.Create(-1.0, -1.0, -1.0);
             var v100 = Point.Create(1.0, -1.0, -1.0);

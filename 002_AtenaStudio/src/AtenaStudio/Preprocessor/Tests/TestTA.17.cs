@@ -237,23 +237,23 @@ namespace AtenaStudio.Preprocessor.Tests
                         vm.UseLineSearch = true;
                         break;
                     case 2:
-                        vm.LinearSolver = LinearSolverType.CLSolver;
+                        vm.LinearSolver = LinearSolverType.LU;
                         break;
                     case 3:
-                        vm.LinearSolver = LinearSolverType.KCGSolver;
+                        vm.LinearSolver = LinearSolverType.ICCG;
                         break;
                     case 4:
-                        vm.LinearSolver = LinearSolverType.MUMPS;
+                        vm.LinearSolver = LinearSolverType.LUCN;
                         break;
                     case 5:
-                        vm.LinearSolver = LinearSolverType.Pardiso;
+                        vm.LinearSolver = LinearSolverType.PARDISO;
                         break;
                     case 6:
                         vm.SolutionMethod = SolutionMethod.Static;
                         break;
                     case 7:
                         vm.SolutionMethod = SolutionMethod.Static;
-                        vm.LinearSolver = LinearSolverType.CLSolver;
+                        vm.LinearSolver = LinearSolverType.LU;
                         break;
                     case 8:
                         vm.SolutionMethod = SolutionMethod.Static;
@@ -261,7 +261,7 @@ namespace AtenaStudio.Preprocessor.Tests
                         break;
                     case 9:
                         vm.SolutionMethod = SolutionMethod.Static;
-                        vm.LinearSolver = LinearSolverType.MUMPS;
+                        vm.LinearSolver = LinearSolverType.LUCN;
                         break;
                 }
             }

@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             // Skyline and Pardiso hide the solver iteration limit, and every other solver shows
             // it.
-            get { return (LinearSolver == LinearSolverType.Skyline || LinearSolver == LinearSolverType.Pardiso) ? Visibility.Collapsed : Visibility.Visible; }
+            get { return (LinearSolver == LinearSolverType.LU || LinearSolver == LinearSolverType.PARDISO) ? Visibility.Collapsed : Visibility.Visible; }
         }
 
         public Visibility ArcLengthTabVisibility
@@ -174,7 +174,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 // The accuracy factor is shown for every solver except Skyline.
-                return LinearSolver != LinearSolverType.Skyline
+                return LinearSolver != LinearSolverType.LU
                     ? Visibility.Visible
                     : Visibility.Collapsed;
             }
@@ -185,7 +185,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 // The Pardiso accuracy field is shown only for the Pardiso solver.
-                return LinearSolver != LinearSolverType.Pardiso
+                return LinearSolver != LinearSolverType.PARDISO
                     ? Visibility.Collapsed
                     : Visibility.Visible;
             }

@@ -396,7 +396,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 if (this.SelectedCoordinateSystem != BcCoordinateSystem.Inclined ||
-                     this.SelectedDisplacement != RotationDisplacementDirection.X)
+                     this.SelectedDisplacement != RotationDisplacementDirection.ux)
                 {
                     return Visibility.Collapsed;
                 }
@@ -409,7 +409,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 if (this.SelectedCoordinateSystem != BcCoordinateSystem.Inclined ||
-                     this.SelectedDisplacement != RotationDisplacementDirection.Y)
+                     this.SelectedDisplacement != RotationDisplacementDirection.uy)
                 {
                     return Visibility.Collapsed;
                 }
@@ -422,7 +422,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 if (this.SelectedCoordinateSystem != BcCoordinateSystem.Inclined ||
-                     this.SelectedDisplacement != RotationDisplacementDirection.Z)
+                     this.SelectedDisplacement != RotationDisplacementDirection.uz)
                 {
                     return Visibility.Collapsed;
                 }
@@ -435,7 +435,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedMaster ||
-                     this.SelectedDisplacement != RotationDisplacementDirection.X)
+                     this.SelectedDisplacement != RotationDisplacementDirection.ux)
                 {
                     return Visibility.Collapsed;
                 }
@@ -448,7 +448,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedMaster ||
-                     this.SelectedDisplacement != RotationDisplacementDirection.Y)
+                     this.SelectedDisplacement != RotationDisplacementDirection.uy)
                 {
                     return Visibility.Collapsed;
                 }
@@ -461,7 +461,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedMaster ||
-                     this.SelectedDisplacement != RotationDisplacementDirection.Z)
+                     this.SelectedDisplacement != RotationDisplacementDirection.uz)
                 {
                     return Visibility.Collapsed;
                 }
@@ -566,11 +566,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     // Assigning through the SelectedDisplacement property rather than the model
                     // records its own script step, but only when the direction actually changes.
-                    this.SelectedDisplacement = RotationDisplacementDirection.Z;
+                    this.SelectedDisplacement = RotationDisplacementDirection.uz;
                 }
                 else
                 {
-                    this.SelectedDisplacement = RotationDisplacementDirection.Y;
+                    this.SelectedDisplacement = RotationDisplacementDirection.uy;
                 }
             }
             else
@@ -581,11 +581,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // fails and X is chosen.
                     if (this.Vector_X == 0)
                     {
-                        this.SelectedDisplacement = RotationDisplacementDirection.Z;
+                        this.SelectedDisplacement = RotationDisplacementDirection.uz;
                     }
                     else
                     {
-                        this.SelectedDisplacement = RotationDisplacementDirection.X;
+                        this.SelectedDisplacement = RotationDisplacementDirection.ux;
                     }
                 }
             }

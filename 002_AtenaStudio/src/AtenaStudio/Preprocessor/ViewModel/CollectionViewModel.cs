@@ -707,7 +707,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Only macro-element solids open a dialog, and that dialog edits their
                 // Printer3dSettings. Other geometry that maps here does nothing.
-                case CollectionDataTypes.GmMacroElement:
+                case CollectionDataTypes.GmSolid:
                     var gmObject = entity as Data.GeometricModel.GmMacroElementSolid;
                     if (gmObject != null)
                     {
@@ -723,35 +723,35 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     MaterialDialogCommand.Instance.Execute(entity.Id);
                     return;
 
-                case CollectionDataTypes.BoundaryCondition:
+                case CollectionDataTypes.AmCondition:
                     BoundaryConditionEditCommand.Instance.Execute(entity.Id);
                     return;
 
-                case CollectionDataTypes.LoadCase:
+                case CollectionDataTypes.AmLoadCase:
                     LoadCaseEditCommand.Instance.Execute(entity.Id);
                     return;
 
-                case CollectionDataTypes.Monitor:
+                case CollectionDataTypes.AmMonitor:
                     MonitorEditCommand.Instance.Execute(entity.Id);
                     return;
 
-                case CollectionDataTypes.Selection:
+                case CollectionDataTypes.AmSelection:
                     SelectionEditCommand.Instance.Execute(entity.Id);
                     return;
 
-                case CollectionDataTypes.SolutionParameters:
+                case CollectionDataTypes.AmParameters:
                     SolutionParametersEditCommand.Instance.Execute(entity.Id);
                     return;
 
-                case CollectionDataTypes.Task:
+                case CollectionDataTypes.AmTask:
                     TaskEditCommand.Instance.Execute(entity.Id);
                     return;
 
-                case CollectionDataTypes.Function:
+                case CollectionDataTypes.AmFunction:
                     FunctionEditDialogCommand.Instance.Execute(entity.Id);
                     return;
 
-                case CollectionDataTypes.ConstructionProcess:
+                case CollectionDataTypes.AmConstructionProcess:
                     ConstructionProcessEditCommand.Instance.Execute(entity.Id);
                     return;
 

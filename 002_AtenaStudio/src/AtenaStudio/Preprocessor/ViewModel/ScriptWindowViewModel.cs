@@ -562,27 +562,27 @@ namespace AtenaStudio.Preprocessor.ViewModel
             HashSet<CommandType> commandTypes = new HashSet<CommandType>();
 
             if (!filter.HasFlag(ScriptCommandsFilter.GlobalParameters))
-                commandTypes.Add(CommandType.GlobalParameters);
+                commandTypes.Add(CommandType.GlobalParameter);
             if (!filter.HasFlag(ScriptCommandsFilter.Geometry))
                 commandTypes.Add(CommandType.Geometry);
             if (!filter.HasFlag(ScriptCommandsFilter.Materials))
-                commandTypes.Add(CommandType.Materials);
+                commandTypes.Add(CommandType.Material);
             if (!filter.HasFlag(ScriptCommandsFilter.ElementTypes))
-                commandTypes.Add(CommandType.ElementTypes);
+                commandTypes.Add(CommandType.ElementType);
             if (!filter.HasFlag(ScriptCommandsFilter.FEMeshParams))
                 commandTypes.Add(CommandType.FEMeshParams);
             // The single Analysis flag covers eight command types, so toggling it shows or hides
             // all of them together.
             if (!filter.HasFlag(ScriptCommandsFilter.Analysis))
             {
-                commandTypes.Add(CommandType.Functions);
-                commandTypes.Add(CommandType.LoadCases);
-                commandTypes.Add(CommandType.Monitors);
-                commandTypes.Add(CommandType.BoundaryConditions);
-                commandTypes.Add(CommandType.Tasks);
-                commandTypes.Add(CommandType.Selections);
-                commandTypes.Add(CommandType.SolutionParameters);
-                commandTypes.Add(CommandType.Units);
+                commandTypes.Add(CommandType.AmFunction);
+                commandTypes.Add(CommandType.AmLoadCase);
+                commandTypes.Add(CommandType.AmMonitor);
+                commandTypes.Add(CommandType.AmCondition);
+                commandTypes.Add(CommandType.AmTask);
+                commandTypes.Add(CommandType.AmSelection);
+                commandTypes.Add(CommandType.AmParameters);
+                commandTypes.Add(CommandType.ProjectSettings);
             }
             if (!filter.HasFlag(ScriptCommandsFilter.FEMeshGenerator))
                 commandTypes.Add(CommandType.FEMeshGenerator);
@@ -591,7 +591,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             if (!filter.HasFlag(ScriptCommandsFilter.ProjectSettings))
                 commandTypes.Add(CommandType.ProjectSettings);
             if (!filter.HasFlag(ScriptCommandsFilter.Plugins))
-                commandTypes.Add(CommandType.Plugins);
+                commandTypes.Add(CommandType.Plugin);
             if (!filter.HasFlag(ScriptCommandsFilter.Camera))
                 commandTypes.Add(CommandType.Camera);
 
