@@ -318,19 +318,19 @@ public static class CommandGestures
             // Approximated Inner Reinforcement Editable Show
             gestureDictionary.Add("Ctrl+Shift+R, F", ApproximatedReinfsTempShowCommand.Instance);
             // Spring Point Element Type Create
-            gestureDictionary.Add("Ctrl+Z, P", (ElementTypeCreateCommand.Instance, SpringMainType.Point));
+            gestureDictionary.Add("Ctrl+Z, P", (ElementTypeCreateCommand.Instance, SpringMainType.SpringPointType));
             // Spring Curve Element Type Create
-            gestureDictionary.Add("Ctrl+Z, C", (ElementTypeCreateCommand.Instance, SpringMainType.Curve));
+            gestureDictionary.Add("Ctrl+Z, C", (ElementTypeCreateCommand.Instance, SpringMainType.SpringCurveType));
             // Spring Surface Element Type Create
-            gestureDictionary.Add("Ctrl+Z, S", (ElementTypeCreateCommand.Instance, SpringMainType.Surface));
+            gestureDictionary.Add("Ctrl+Z, S", (ElementTypeCreateCommand.Instance, SpringMainType.SpringSurfaceType));
             // All Spring Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+Z, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.SpringType));
             // Spring Point Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, P", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Point));
+            gestureDictionary.Add("Ctrl+Shift+Z, P", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringPointType));
             // Spring Curve Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, C", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Curve));
+            gestureDictionary.Add("Ctrl+Shift+Z, C", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringCurveType));
             // Spring Surface Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, S", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Surface));
+            gestureDictionary.Add("Ctrl+Shift+Z, S", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringSurfaceType));
             // 2D Interface Element Type Create
             gestureDictionary.Add("Ctrl+Y, S", (ElementTypeCreateCommand.Instance, InterfaceMainType.Surface));
             // 3D Interface Element Type Create

@@ -488,11 +488,11 @@ namespace AtenaStudio.Preprocessor.Commands
                             ellipticArc.SemiaxisY.ToInvariantString(_decimalFormat)
                             );
                     break;
-                case CcCurveType.Hypocycloid:
-                case CcCurveType.InvoluteX:
-                case CcCurveType.InvoluteY:
+                case CcCurveType.Spiral:
+                case CcCurveType.Spiral:
+                case CcCurveType.Spiral:
                     throw new NotImplementedException();
-                case CcCurveType.NonUniformRational:
+                case CcCurveType.NurbsCurve:
                     GmNurbsCurve nurbsCurve = (GmNurbsCurve)curve;
                     sb.FormatAppendLine(
                             "Is planar: {0}",
@@ -527,7 +527,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         sb
                         );
                     break;
-                case CcCurveType.PolyCurve:
+                case CcCurveType.Polycurve:
                     GmPolyCurve polyCurve = (GmPolyCurve)curve;
 
                     // Poly, polyline and rounded polyline curves are all shown as compound curves,
@@ -598,7 +598,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Straight lines have no data beyond length and end points, so they add nothing
                 // here.
                 case CcCurveType.Line:
-                case CcCurveType.ClosedLine:
+                case CcCurveType.Polygon:
                     break;
             }
 
@@ -727,7 +727,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         extrudedSurface.ExtrusionVector.Z.ToInvariantString(_decimalFormat)
                         );
                     break;
-                case CcSurfaceType.NonUniformRational:
+                case CcSurfaceType.Nurbs:
                     GmNurbsSurface nurbsSurface = (GmNurbsSurface)surface;
                     // These are the surface points at parameters (0,0), (1,0) and (0,1). The first
                     // one is taken as the origin. The other two mark the ends of the two boundary
@@ -805,8 +805,8 @@ namespace AtenaStudio.Preprocessor.Commands
                         );
                     break;
                 case CcSurfaceType.Polygonal:
-                case CcSurfaceType.PolygonalHole:
-                case CcSurfaceType.Triangular:
+                case CcSurfaceType.Hole:
+                case CcSurfaceType.Polygonal:
                     throw new NotImplementedException();
                 case CcSurfaceType.Revolved:
                     GmRevolvedSurface revolvedSurface = (GmRevolvedSurface)surface;

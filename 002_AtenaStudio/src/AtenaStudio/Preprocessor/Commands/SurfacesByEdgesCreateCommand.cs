@@ -199,7 +199,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                         // The user is asked only when a NURBS surface came from boundaries that
                         // include non-NURBS curves. Declining skips just this loop.
-                        if (ccSurface is CcNurbsSurface && simpleLoop.FirstOrDefault(c => c.CcCurveType != CcCurveType.Nurbs) != null)
+                        if (ccSurface is CcNurbsSurface && simpleLoop.FirstOrDefault(c => c.CcCurveType != CcCurveType.NurbsCurve) != null)
                         {
                             // zoznam krivok sa nepodarilo previest na vhodny tvar pre tvorbu plochy - NURBS curve object
                             if (MessageBoxStd.Show(MessageType.Question, "Converting to nurbs curves", "Selected curves must be converted to nurbs curves to create a new surface.\n" +
@@ -285,7 +285,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     return;
                 }
 
-                if (ccSurface is CcNurbsSurface && curves.FirstOrDefault(c => c.CcCurveType != CcCurveType.Nurbs) != null)
+                if (ccSurface is CcNurbsSurface && curves.FirstOrDefault(c => c.CcCurveType != CcCurveType.NurbsCurve) != null)
                 {
                     // zoznam krivok sa nepodarilo previest na vhodny tvar pre tvorbu plochy - NURBS curve object
                     if (MessageBoxStd.Show(MessageType.Question, "Converting to nurbs curves", "Selected curves must be converted to nurbs curves to create a new surface.\n" +

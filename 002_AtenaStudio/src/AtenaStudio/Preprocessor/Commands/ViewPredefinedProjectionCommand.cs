@@ -83,29 +83,29 @@ namespace AtenaStudio.Preprocessor.Commands
                 switch (argString.ToLower())
                 {
                     case "top":
-                        ptype = CcPredefinedProjection.FromTop;
+                        ptype = CcPredefinedProjection.Top;
                         break;
                     case "bottom":
-                        ptype = CcPredefinedProjection.FromBottom;
+                        ptype = CcPredefinedProjection.Bottom;
                         break;
                     case "front":
-                        ptype = CcPredefinedProjection.FromFront;
+                        ptype = CcPredefinedProjection.Front;
                         break;
                     case "back":
-                        ptype = CcPredefinedProjection.FromBack;
+                        ptype = CcPredefinedProjection.Back;
                         break;
                     case "left":
-                        ptype = CcPredefinedProjection.FromLeft;
+                        ptype = CcPredefinedProjection.Left;
                         break;
                     case "right":
-                        ptype = CcPredefinedProjection.FromRight;
+                        ptype = CcPredefinedProjection.Right;
                         break;
                     case "3d":
-                        ptype = CcPredefinedProjection.FromIsometric;
+                        ptype = CcPredefinedProjection.IsoSW;
                         break;
                     // "2d" is an alias that gives the same projection as "top".
                     case "2d":
-                        ptype = CcPredefinedProjection.FromTop;
+                        ptype = CcPredefinedProjection.Top;
                         break;
                     // An unknown name returns false and leaves result null.
                     default:

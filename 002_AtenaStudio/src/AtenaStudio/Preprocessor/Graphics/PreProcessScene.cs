@@ -61,9 +61,9 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                 Settings = new ViewportSettings(UserPreferences.Instance.ViewportSettings);
                 if (PreProject.Instance.SpaceType == SpaceType.Atena2D)
-                    Settings.Projection = CcPredefinedProjection.ParallelNOZ;
+                    Settings.Projection = CcPredefinedProjection.Top;
                 else
-                    Settings.Projection = CcPredefinedProjection.Perspective;
+                    Settings.Projection = CcPredefinedProjection.IsoSW;
 
                 RenderingObject = new RenderingManager(this);
 

@@ -48,7 +48,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			// With ?. a null surface compares unequal to Arbit, so a failed Create also stops in
 			// the debugger.
-			if (surface1?.CcSurfaceType != CcSurfaceType.Arbit)
+			if (surface1?.CcSurfaceType != CcSurfaceType.Nurbs)
 				Debugger.Break();
 			else
 				DataCenter.Instance.GmSurfaces.Add(surface1);
@@ -59,7 +59,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			// Curve c2 is passed twice. Either null or a None type counts as a pass, and the
 			// result is never added to the model.
-			if (surface2 != null && surface2.CcSurfaceType != CcSurfaceType.None)
+			if (surface2 != null && surface2.CcSurfaceType != CcSurfaceType.Unknown)
 				Debugger.Break();
 
 
@@ -86,7 +86,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			GmSurface surface3 = GmSurface.Create(new List<GmLineCurve> { c21, c22, c23, c24 }, "Square");
 
-			if (surface3?.CcSurfaceType != CcSurfaceType.Arbit)
+			if (surface3?.CcSurfaceType != CcSurfaceType.Nurbs)
 				Debugger.Break();
 			else
 				DataCenter.Instance.GmSurfaces.Add(surface3);
@@ -117,7 +117,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			GmSurface surface4 = GmSurface.Create(new List<GmLineCurve> { c31, c32, c33, c34 });
 
-			if (surface4 != null && surface4.CcSurfaceType != CcSurfaceType.None)
+			if (surface4 != null && surface4.CcSurfaceType != CcSurfaceType.Unknown)
 				Debugger.Break();
 
 
@@ -147,7 +147,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			GmSurface surface5 = GmSurface.Create(new List<GmLineCurve> { c41, c42, c43, c44 }, "Dart");
 
-			if (surface5?.CcSurfaceType != CcSurfaceType.Arbit)
+			if (surface5?.CcSurfaceType != CcSurfaceType.Nurbs)
 				Debugger.Break();
 			else
 				DataCenter.Instance.GmSurfaces.Add(surface5);
@@ -186,7 +186,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			// base curve type too.
 			GmSurface surface6 = GmSurface.Create(new List<GmCurve> { c45, c46, c47, c48, c49 });
 
-			if (surface6 != null && surface6.CcSurfaceType != CcSurfaceType.None)
+			if (surface6 != null && surface6.CcSurfaceType != CcSurfaceType.Unknown)
 				Debugger.Break();
 
 
@@ -240,7 +240,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			GmSurface surface7 = GmSurface.Create(new List<GmLineCurve> { c51, c52, c53, c54, c55, c56, c57, c58, c59, c60 });
 
 			// This ten-sided outline has several reflex corners, for example at p58 (3.5, 3.5).
-			if (surface7?.CcSurfaceType != CcSurfaceType.Arbit)
+			if (surface7?.CcSurfaceType != CcSurfaceType.Nurbs)
 				Debugger.Break();
 			else
 				DataCenter.Instance.GmSurfaces.Add(surface7);

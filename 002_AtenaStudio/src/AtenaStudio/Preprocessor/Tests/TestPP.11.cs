@@ -58,7 +58,7 @@ namespace AtenaStudio.Preprocessor.Tests {
             // A null result and a wrong surface type both stop in the debugger, and in either case
             // the surface is not added. Debugger.Break throws on .NET Framework when no debugger
             // is attached, so this path needs one.
-            if (gmSurface1 == null || gmSurface1.CcSurfaceType != CALMENO.GeometryLibrary.CcSurfaceType.OK_LINE_LINE_SURFACE) {
+            if (gmSurface1 == null || gmSurface1.CcSurfaceType != CALMENO.GeometryLibrary.CcSurfaceType.Ruled) {
                 Debugger.Break();
             } else {
                 DataCenter.Instance.GmSurfaces.Add(gmSurface1);

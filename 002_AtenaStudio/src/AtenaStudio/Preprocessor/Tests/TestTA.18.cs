@@ -204,7 +204,7 @@ namespace AtenaStudio.Preprocessor.Tests
             monitorVM.Component2 = true;
             monitorVM.Component3 = false;
             monitorVM.OutputDataType = OutputDataType.Temperature;
-            monitorVM.NearestElement = NearestElement.Element;
+            monitorVM.NearestElement = NearestElement.IP;
             // The nearest transport element is searched, as the temperature is a result of the
             // transport analysis and not of the static one.
             monitorVM.NearestElementType = NearestElementType.TransportElement;

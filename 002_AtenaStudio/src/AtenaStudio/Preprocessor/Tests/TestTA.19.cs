@@ -218,7 +218,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			monitor7.Component2 = false;
 			monitor7.Component3 = true;
 			monitor7.OutputDataType = OutputDataType.Displacements;
-			monitor7.NearestElement = NearestElement.On;
+			monitor7.NearestElement = NearestElement.Node;
 			monitor7.NearestElementType = NearestElementType.Point;
 			monitor7.Monitor.AddGeometrySubject(points[34], true);
 			var parameters = new Tuple<AmMonitor, IEnumerable<IProjectEntity>>(monitor7.Monitor, new IProjectEntity[] { points[34] });

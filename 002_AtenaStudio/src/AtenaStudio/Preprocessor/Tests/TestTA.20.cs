@@ -242,7 +242,7 @@ namespace AtenaStudio.Preprocessor.Tests
             amVM0.Component2 = false;
             amVM0.Component3 = true;
             amVM0.OutputDataType = OutputDataType.History;
-            amVM0.NearestElement = NearestElement.FE;
+            amVM0.NearestElement = NearestElement.IP;
             amVM0.NearestElementType = NearestElementType.Corner;
             // Node 34 is the monitored point. Its index depends on the point numbering of the
             // loaded geometry.

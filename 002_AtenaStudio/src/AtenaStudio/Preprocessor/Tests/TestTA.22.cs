@@ -55,7 +55,7 @@ namespace AtenaStudio.Preprocessor.Tests
     				// Only Component3, the Z component, is enabled, and the output type is
     				// Position.
     				newMonitorVM.OutputDataType = OutputDataType.Position;
-    				newMonitorVM.NearestElement = NearestElement.Center;
+    				newMonitorVM.NearestElement = NearestElement.Node;
     				newMonitorVM.NearestElementType = NearestElementType.Anything;
     				// The subject is added directly. The assignment is then only recorded as a
     				// script in history, which is built from the same monitor and point, so the

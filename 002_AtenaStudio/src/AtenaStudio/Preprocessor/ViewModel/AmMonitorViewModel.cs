@@ -196,7 +196,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return NearestElement != NearestElement.Nearest ? Visibility.Collapsed : Visibility.Visible;
+                return NearestElement != NearestElement.IP ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
@@ -544,7 +544,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     case AnalysisType.Static:
                         {
-                            if (SubjectType == MonitorSubject.Point && NearestElement == NearestElement.Nearest)
+                            if (SubjectType == MonitorSubject.Point && NearestElement == NearestElement.IP)
                             {
                                 _outputDataTypes =
                                     (typeof(OutputDataType).GetLocalized(AmMonitorConstants.OutputDataTypesFilterStaticPointNearestIP)
@@ -563,7 +563,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         }
                     case AnalysisType.Dynamic:
                         {
-                            if (SubjectType == MonitorSubject.Point && NearestElement == NearestElement.Nearest)
+                            if (SubjectType == MonitorSubject.Point && NearestElement == NearestElement.IP)
                             {
                                 _outputDataTypes =
                                     (typeof(OutputDataType).GetLocalized(AmMonitorConstants.OutputDataTypesFilterDynamicPointNearestIP)
@@ -580,7 +580,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         }
                     case AnalysisType.Creep:
                         {
-                            if (SubjectType == MonitorSubject.Point && NearestElement == NearestElement.Nearest)
+                            if (SubjectType == MonitorSubject.Point && NearestElement == NearestElement.IP)
                             {
                                 _outputDataTypes =
                                     (typeof(OutputDataType).GetLocalized(AmMonitorConstants.OutputDataTypesFilterCreepPointNearestIP).ToList());

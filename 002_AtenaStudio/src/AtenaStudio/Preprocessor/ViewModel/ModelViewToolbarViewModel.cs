@@ -932,7 +932,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			// redraw unless an import or deserialization is in progress.
 			if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
 			{
-				Projection = CcPredefinedProjection.Isometric;
+				Projection = CcPredefinedProjection.IsoSW;
 			}
 			else
 			{

@@ -342,7 +342,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     if (projectGeneralVM.SpaceType == SpaceType.Atena3D)
                     {
-                        this.ViewportsGeneralUSViewModel.Projection = CcPredefinedProjection.Axonometric;
+                        this.ViewportsGeneralUSViewModel.Projection = CcPredefinedProjection.IsoSW;
                     }
                     else
                     {

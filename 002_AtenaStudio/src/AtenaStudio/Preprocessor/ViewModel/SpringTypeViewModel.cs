@@ -173,7 +173,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     _pointButton = value;
                     if (value)
                     {
-                        ChangeTypeOfSpringType(SpringMainType.PointSpring);
+                        ChangeTypeOfSpringType(SpringMainType.SpringPointType);
                         // Point springs have no local vector option (VectorLocalEnabled is false
                         // for them), so every local flag is cleared. Each clearance records its
                         // own script through the VectorLocal setters.
@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     _curveButton = value;
                     if (value)
                     {
-                        ChangeTypeOfSpringType(SpringMainType.CurveSpring);
+                        ChangeTypeOfSpringType(SpringMainType.SpringCurveType);
                         RaisePropertyChanged(() => CurveButton);
                         RaisePropertyChanged(() => VectorLocalEnabled);
                     }
@@ -216,7 +216,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     _surfaceButton = value;
                     if (value)
                     {
-                        ChangeTypeOfSpringType(SpringMainType.SurfaceSpring);
+                        ChangeTypeOfSpringType(SpringMainType.SpringSurfaceType);
                         RaisePropertyChanged(() => SurfaceButton);
                         RaisePropertyChanged(() => VectorLocalEnabled);
                     }
