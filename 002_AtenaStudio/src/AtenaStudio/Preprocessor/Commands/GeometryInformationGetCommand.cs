@@ -489,8 +489,6 @@ namespace AtenaStudio.Preprocessor.Commands
                             );
                     break;
                 case CcCurveType.Spiral:
-                case CcCurveType.Spiral:
-                case CcCurveType.Spiral:
                     throw new NotImplementedException();
                 case CcCurveType.NurbsCurve:
                     GmNurbsCurve nurbsCurve = (GmNurbsCurve)curve;
@@ -806,7 +804,6 @@ namespace AtenaStudio.Preprocessor.Commands
                     break;
                 case CcSurfaceType.Polygonal:
                 case CcSurfaceType.Hole:
-                case CcSurfaceType.Polygonal:
                     throw new NotImplementedException();
                 case CcSurfaceType.Revolved:
                     GmRevolvedSurface revolvedSurface = (GmRevolvedSurface)surface;
