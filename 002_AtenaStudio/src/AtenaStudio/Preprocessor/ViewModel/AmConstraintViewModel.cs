@@ -1,3 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using AtenaStudio.Localization;
+using AtenaStudio.Preprocessor.Attributes;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Settings;
+using CALMENO.GeometryLibrary;
+
 namespace AtenaStudio.Preprocessor.ViewModel;
 
 /// <summary>

@@ -1,3 +1,12 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Settings;
+
 namespace AtenaStudio.Preprocessor.ViewModel;
 
 /// <summary>
