@@ -75,6 +75,12 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             ExecuteApplyFunction();
         }
 
+        public override string GetValueToInp()
+        {
+            // A button writes nothing to the solver input.
+            return string.Empty;
+        }
+
         public override void Serialize(XmlWriter writer)
         {
             var attribute = AttributeHelper.GetAttribute<SerializeNameAttribute>(GetType(), true);
@@ -223,7 +229,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             {
                 switch (Stage)
                 {
-                    case TemplateStage.Commit:
+                    case TemplateStage.None:
                         break;
                     case TemplateStage.Edit:
                         // In the edit stage only a plugin parent can supply an apply script; any
