@@ -474,7 +474,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             // The project is named after the imported file and is always set up as 3D, with the
             // coordinate tolerance taken from the import precision.
             ProjectSettings.Instance.ProjectName = IfcImportParams.FileName;
-            ProjectSettings.Instance.SpaceType = SpaceType.SPACE_3D;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
             ProjectSettings.Instance.CoordinateTolerance = IfcImportParams.Precision;
         }
 

@@ -206,11 +206,11 @@ namespace AtenaStudio.Preprocessor.Gid
             else if (ProblemType.ToLower().Contains("transport")) { AnalysisType = AnalysisType.Transport; }
             else { AnalysisType = AnalysisType.Static; }
 
-            if (isSpace3D) { SpaceType = SpaceType.Space3D; }
+            if (isSpace3D) { SpaceType = SpaceType.Atena3D; }
             else if (isAxisymmetric) { SpaceType = SpaceType.Axisymmetric; }
-            else { SpaceType = SpaceType.Space2D; }
+            else { SpaceType = SpaceType.Atena2D; }
         }
-        public GeometryAndConditionImporter(Log log, GidImporterManager gidImporterManager, SpaceType spaceType = SpaceType.Space3D)
+        public GeometryAndConditionImporter(Log log, GidImporterManager gidImporterManager, SpaceType spaceType = SpaceType.Atena3D)
         {
             _log = log;
             _gidImporterManager = gidImporterManager;
@@ -1122,7 +1122,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     elType.AddGmObject(gmObject, true);
                 }
-                else if (SpaceType == SpaceType.Space2D && elType.TargetGmType == GmObjectType.Solid)
+                else if (SpaceType == SpaceType.Atena2D && elType.TargetGmType == GmObjectType.Solid)
                 {
                     elType.Geometry = new Geometry2D(elType);
                     elType.TargetGmType = GmObjectType.Surface;

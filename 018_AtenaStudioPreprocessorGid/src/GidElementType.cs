@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 // In any space type other than ThreeD, 3D solids become plane stress. Shell and
                 // beam records are dropped by setting Idealisation to null, which falls through to
                 // the default case and returns false.
-                if (spaceType != SpaceType.ThreeD)
+                if (spaceType != SpaceType.Atena3D)
                 {
                     if (this.Idealisation == "3D")
                     {

@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.Gid
             // assumes importedId stays below 100000, so the ranges do not overlap.
             List<AmLoadCase> outLcIncrements;
             //For Thermo-Mechanical Coupled and Fracture analysis no increment load cases are created
-            if (_analysisType == AnalysisType.ThermoMechanicalCoupled || _analysisType == AnalysisType.ThermoMechanicalCoupledFracture)
+            if (_analysisType == AnalysisType.Transport || _analysisType == AnalysisType.Transport)
             {
                 // For coupled analyses every existing case with the same ID is reused, and one
                 // case is created only if there is none yet.

@@ -67,7 +67,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     // The condition-only path always assumes three-dimensional space, whatever
                     // SpaceType is set to.
-                    var geo = new GeometryAndConditionImporter(Log, this, SpaceType.ThreeDimensional);
+                    var geo = new GeometryAndConditionImporter(Log, this, SpaceType.Atena3D);
                     var mat = new MatFileImporter(Log, this);
                     geo.ReadGeoFile(geoFileName, e);
                     geo.ReadLinFile(linFileName, e);
@@ -75,7 +75,7 @@ namespace AtenaStudio.Preprocessor.Gid
                     // Only material functions are read here, because conditions may reference them
                     // while the materials themselves are not imported.
                     mat.OnlyFunction = true;
-                    mat.ReadMatFile(matFileName, e, SpaceType.ThreeDimensional);
+                    mat.ReadMatFile(matFileName, e, SpaceType.Atena3D);
 
                     geo.ReadCndFile(cndFileName, e);
                 }
@@ -85,7 +85,7 @@ namespace AtenaStudio.Preprocessor.Gid
                     if (extension == ".mat")
                     {
                         var mat = new MatFileImporter(Log, this);
-                        mat.ReadMatFile(matFileName, e, SpaceType.ThreeDimensional);
+                        mat.ReadMatFile(matFileName, e, SpaceType.Atena3D);
                     }
                     else if (extension == ".prb")
                     {
@@ -94,7 +94,7 @@ namespace AtenaStudio.Preprocessor.Gid
                     }
                     else if (extension == ".geo")
                     {
-                        var geoGometryImporter = new GeometryAndConditionImporter(Log, this, SpaceType.ThreeDimensional) { OnlyGeometry = true };
+                        var geoGometryImporter = new GeometryAndConditionImporter(Log, this, SpaceType.Atena3D) { OnlyGeometry = true };
                         geoGometryImporter.ReadGeoFile(geoFileName, e);
                     }
                 }
@@ -121,8 +121,8 @@ namespace AtenaStudio.Preprocessor.Gid
         /// </summary>
         public override void GetAnalysisAndSpaceTypeFromFile(string fileName, out AnalysisType analysisType, out SpaceType spaceType, out List<string> missingFiles)
         {
-            analysisType = AnalysisType.ThermoMechanicalCoupled;
-            spaceType = SpaceType.ThreeDimensional;
+            analysisType = AnalysisType.Transport;
+            spaceType = SpaceType.Atena3D;
 
             string extension = Path.GetExtension(fileName);
             string baseName = Path.GetFileNameWithoutExtension(fileName);

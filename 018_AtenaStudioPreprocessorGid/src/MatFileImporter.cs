@@ -70,7 +70,7 @@ namespace AtenaStudio.Preprocessor.Gid
             }
         }
 
-        public bool ReadMatFile(string fileName, DoWorkEventArgs e, SpaceType spaceType = SpaceType.E2)
+        public bool ReadMatFile(string fileName, DoWorkEventArgs e, SpaceType spaceType = SpaceType.Atena2D)
         {
             _totalNumber = File.ReadLines(fileName).Count();
             using (FileStream matFileStr = new FileStream(fileName, FileMode.Open))

@@ -38,7 +38,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import
             InitClear();
 
             // This is set for both extensions; only SpaceType depends on the file.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.THREE_D;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             FileStream fs = new FileStream(inputFilename, FileMode.Open);
             long s = fs.Length;
@@ -49,14 +49,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import
                 // Deserializing is raised around the SpaceType change so that handlers can treat
                 // it as a load rather than a user edit.
                 ActiveState.Deserializing = true;
-                ProjectSettings.Instance.SpaceType = SpaceType.TWO_D;
+                ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
                 ActiveState.Deserializing = false;
                 cc2.Read(new FineBinaryReader(fs), inputFilename);
             }
             else
             {
                 ActiveState.Deserializing = true;
-                ProjectSettings.Instance.SpaceType = SpaceType.THREE_D;
+                ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
                 ActiveState.Deserializing = false;
                 jalbera.Read(new FineBinaryReader(fs), inputFilename);
             }

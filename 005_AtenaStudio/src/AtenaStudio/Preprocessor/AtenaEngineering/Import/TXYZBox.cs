@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import
 {

@@ -38,7 +38,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             FVertex2 = ar.ReadInt32();
             FHalfEdge1 = ar.ReadInt32();
             FHalfEdge2 = ar.ReadInt32();
-            FVirtualHalfEdges.Read(ar, TBsObject.TATDataAttrKind.dk_A3HalfEdges, typed: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
+            FVirtualHalfEdges.Read(ar, TBsObject.TATDataAttrKind.dk_A3HalfEdges, ReferencesFrom: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
             // Records older than version 2 store no binding, so the edge defaults to no binding
             // with number -1.
             if (at < 2u)

@@ -46,8 +46,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                 FInnerPolygons = ar.ReadXYZPtDynArray2D();
                 if (av >= 3u)
                 {
-                    FBorderEdges.Read(ar, TBsObject.TATDataAttrKind.dk_A3Edges, typed: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
-                    FFaceHoles.Read(ar, TBsObject.TATDataAttrKind.dk_A3Holes, typed: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
+                    FBorderEdges.Read(ar, TBsObject.TATDataAttrKind.dk_A3Edges, ReferencesFrom: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
+                    FFaceHoles.Read(ar, TBsObject.TATDataAttrKind.dk_A3Holes, ReferencesFrom: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
                 }
             }
             // Before version 4 the number position stays at the origin it was created with.

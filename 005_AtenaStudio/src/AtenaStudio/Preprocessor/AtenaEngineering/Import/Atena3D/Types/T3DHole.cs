@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             ax = ar.ReadVLI();
             FOwnerFace = ar.ReadInt32();
             // The border list is read as half-edges, not as edges.
-            FBorderEdges.Read(ar, TBsObject.TATDataAttrKind.dk_A3HalfEdges, typed: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
+            FBorderEdges.Read(ar, TBsObject.TATDataAttrKind.dk_A3HalfEdges, ReferencesFrom: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
             FPolygon = ar.ReadXYZPtDynArray();
             FNumberPosition.Read(ar);
             FFaceEdge = ar.ReadInt32();
