@@ -6,6 +6,7 @@ using System.Net.Mail;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Media;
+using AtenaStudio.ObjectModel;
 
 namespace AtenaStudio.Utils
 {
@@ -165,6 +166,35 @@ namespace AtenaStudio.Utils
             {
                 var hash = sha.ComputeHash(Encoding.UTF8.GetBytes(text));
                 return string.Concat(hash.Select(b => b.ToString("x2")));
+            }
+        }
+
+        /// <summary>
+        /// Upper colour of the new-project and project-properties dialogs' gradient: a light tint
+        /// of the module's colour.
+        /// </summary>
+        public static Color GetDialogTopColorFromProjectType(AtenaModule projectType)
+        {
+            switch (projectType)
+            {
+                case AtenaModule.Dynamics: return Color.FromRgb(0xE3, 0xF4, 0xE3);
+                case AtenaModule.Transport: return Color.FromRgb(0xFB, 0xEB, 0xDD);
+                case AtenaModule.Creep: return Color.FromRgb(0xEE, 0xE6, 0xF6);
+                default: return Color.FromRgb(0xE3, 0xEC, 0xF8);
+            }
+        }
+
+        /// <summary>
+        /// Lower colour of the dialogs' gradient: the module's colour.
+        /// </summary>
+        public static Color GetDialogBottomColorFromProjectType(AtenaModule projectType)
+        {
+            switch (projectType)
+            {
+                case AtenaModule.Dynamics: return Color.FromRgb(0x9C, 0xCF, 0x9C);
+                case AtenaModule.Transport: return Color.FromRgb(0xE8, 0xB0, 0x80);
+                case AtenaModule.Creep: return Color.FromRgb(0xBC, 0xA6, 0xD8);
+                default: return Color.FromRgb(0x9C, 0xB8, 0xE0);
             }
         }
     }

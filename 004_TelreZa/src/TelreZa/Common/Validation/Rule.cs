@@ -147,6 +147,61 @@ namespace AtenaStudio.Common.Validation
         }
 
         /// <summary>
+        /// A record of a method-call rule; when the method fails and a message is given, the
+        /// message replaces whatever the method reported.
+        /// </summary>
+        public static RuleRecord RecordMethodCall(ErrorType errorType, Func<ErrorType, object, bool> method, string message, Func<ErrorType, object, bool> condition = null)
+        {
+            if (message == null)
+            {
+                return Record(errorType, MethodCall(method, condition));
+            }
+
+            return Record(errorType, MethodCall((t, p) =>
+            {
+                if (method(t, p))
+                {
+                    return true;
+                }
+                Validator.BuildMessages(t, message);
+                return false;
+            }, condition));
+        }
+
+        /// <summary>
+        /// A record whose rule passes only for a value equal to the given one.
+        /// </summary>
+        public static RuleRecord RecordEqual<T>(ErrorType errorType, T value, string message, Func<ErrorType, object, bool> condition = null)
+        {
+            return RecordMethodCall(errorType, (t, p) => Equals(p, value), message ?? Localization.Validation.ValueValid, condition);
+        }
+
+        /// <summary>
+        /// A not-null record: an error when isError is set, else a warning; the message, if
+        /// given, replaces the validator's own.
+        /// </summary>
+        public static RuleRecord IsNull(bool isError, Func<ErrorType, object, bool> condition, string message)
+        {
+            var errorType = isError ? ErrorType.Error : ErrorType.Warning;
+            if (message == null)
+            {
+                return Record(errorType, NotNull(condition));
+            }
+
+            return RecordMethodCall(errorType, (t, p) => p != null, message, condition);
+        }
+
+        /// <summary>
+        /// An error record that validates an object value at once through its own IsValid
+        /// property; a null value, or one without a boolean IsValid, passes.
+        /// </summary>
+        public static RuleRecord CallValidImmediate()
+        {
+            return Record(ErrorType.Error, MethodCall((t, p) =>
+                !(p?.GetType().GetProperty("IsValid")?.GetValue(p) is bool valid) || valid));
+        }
+
+        /// <summary>
         /// Reads text such as "[0;10] | (20;30)"; one interval gives an interval rule, two or more
         /// give a distinct-intervals rule, and empty text gives null.
         /// </summary>

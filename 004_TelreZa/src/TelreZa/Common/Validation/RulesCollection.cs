@@ -333,6 +333,17 @@ namespace AtenaStudio.Common.Validation
 		}
 
 		/// <summary>
+		/// Adds a required-value rule for the property: an empty value fails with the input
+		/// prompt followed by the description of the accepted value.
+		/// </summary>
+		public void Add(string propertyName, string prompt, string acceptedValue)
+		{
+			this.Add(propertyName, new HashSet<RuleRecord>() {
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => !string.IsNullOrEmpty(p?.ToString()), prompt + " " + acceptedValue)
+			});
+		}
+
+		/// <summary>
 		/// Appends the input rules collection to the existing collection without replacing the equal rules.
 		/// </summary>
 		/// <param name="second">RulesCollection that contains the second set of the rules.</param>
