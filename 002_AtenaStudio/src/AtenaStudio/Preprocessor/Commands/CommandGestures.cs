@@ -100,7 +100,7 @@ public static class CommandGestures
             // Points To Curve Mesh Force
             gestureDictionary.Add("Ctrl+P, F", (EntitiesToMeshForceCommand.Instance, ForceMeshMode.PointsToCurveMesh));
             // Entities Delete
-            gestureDictionary.Add("Ctrl+P, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Points));
+            gestureDictionary.Add("Ctrl+P, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmPoint));
 
             // Lines Create
             gestureDictionary.Add("Ctrl+C, L", LinesCreateCommand.Instance);
@@ -125,7 +125,7 @@ public static class CommandGestures
             // Curves On Surface Project
             gestureDictionary.Add("Ctrl+C, P", CurvesOnSurfaceProjectCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+C, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Curves));
+            gestureDictionary.Add("Ctrl+C, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmCurve));
 
             // Surfaces By Edges Create
             gestureDictionary.Add("Ctrl+S, E", SurfacesByEdgesCreateCommand.Instance);
@@ -148,7 +148,7 @@ public static class CommandGestures
             // Surfaces Non-Editable Show
             gestureDictionary.Add("Ctrl+Shift+S, B", BackgroundSurfacesTempShowCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+S, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Surfaces));
+            gestureDictionary.Add("Ctrl+S, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmSurface));
 
             // Solids By Surfaces Create
             gestureDictionary.Add("Ctrl+V, F", SolidsBySurfacesCreateCommand.Instance);
@@ -161,7 +161,7 @@ public static class CommandGestures
             // Solids Beam Vectors Change
             gestureDictionary.Add("Ctrl+V, B", SolidsBeamVectorsChangeCommand.Instance);
             // Extrudable Make
-            gestureDictionary.Add("Ctrl+V, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.Solids));
+            gestureDictionary.Add("Ctrl+V, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.GmSolid));
             // Solids Editable Show
             gestureDictionary.Add("Ctrl+Shift+V, H", HoleSolidsTempShowCommand.Instance);
             // Shell Top Surfaces Editable Show
@@ -169,7 +169,7 @@ public static class CommandGestures
             // Beam Front - Top Surfaces Editable Show
             gestureDictionary.Add("Ctrl+Shift+V, B", BeamFrontTopSurfacesTempShowCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+V, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Solids));
+            gestureDictionary.Add("Ctrl+V, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmSolid));
 
             // Interfaces2d Create
             gestureDictionary.Add("Ctrl+J, N", Interfaces2dCreateCommand.Instance);
@@ -180,18 +180,18 @@ public static class CommandGestures
             // Interfaces2d Swap
             gestureDictionary.Add("Ctrl+J, S", Interfaces2dSwapCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+J, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Interfaces2d));
+            gestureDictionary.Add("Ctrl+J, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmInterface2d));
 
             // Interfaces3d Create
             gestureDictionary.Add("Ctrl+K, N", Interfaces3dCreateCommand.Instance);
             // Interfaces3d AutoCreate
             gestureDictionary.Add("Ctrl+K, A", Interfaces3dAutoCreateCommand.Instance);
             // Interface3d's Solid Extrudable Make
-            gestureDictionary.Add("Ctrl+K, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.Interfaces3d));
+            gestureDictionary.Add("Ctrl+K, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.GmInterface3d));
             // Interfaces3d Swap
             gestureDictionary.Add("Ctrl+K, S", Interfaces3dSwapCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+K, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Interfaces3d));
+            gestureDictionary.Add("Ctrl+K, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmInterface3d));
 
             // Entities Translate
             gestureDictionary.Add("Ctrl+O, T", EntitiesTranslateCommand.Instance);
@@ -318,19 +318,19 @@ public static class CommandGestures
             // Approximated Inner Reinforcement Editable Show
             gestureDictionary.Add("Ctrl+Shift+R, F", ApproximatedReinfsTempShowCommand.Instance);
             // Spring Point Element Type Create
-            gestureDictionary.Add("Ctrl+Z, P", (ElementTypeCreateCommand.Instance, SpringMainType.Point));
+            gestureDictionary.Add("Ctrl+Z, P", (ElementTypeCreateCommand.Instance, SpringMainType.SpringPointType));
             // Spring Curve Element Type Create
-            gestureDictionary.Add("Ctrl+Z, C", (ElementTypeCreateCommand.Instance, SpringMainType.Curve));
+            gestureDictionary.Add("Ctrl+Z, C", (ElementTypeCreateCommand.Instance, SpringMainType.SpringCurveType));
             // Spring Surface Element Type Create
-            gestureDictionary.Add("Ctrl+Z, S", (ElementTypeCreateCommand.Instance, SpringMainType.Surface));
+            gestureDictionary.Add("Ctrl+Z, S", (ElementTypeCreateCommand.Instance, SpringMainType.SpringSurfaceType));
             // All Spring Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+Z, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.SpringType));
             // Spring Point Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, P", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Point));
+            gestureDictionary.Add("Ctrl+Shift+Z, P", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringPointType));
             // Spring Curve Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, C", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Curve));
+            gestureDictionary.Add("Ctrl+Shift+Z, C", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringCurveType));
             // Spring Surface Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, S", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Surface));
+            gestureDictionary.Add("Ctrl+Shift+Z, S", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringSurfaceType));
             // 2D Interface Element Type Create
             gestureDictionary.Add("Ctrl+Y, S", (ElementTypeCreateCommand.Instance, InterfaceMainType.Surface));
             // 3D Interface Element Type Create
@@ -392,51 +392,51 @@ public static class CommandGestures
             // separate entry further down and does not clash with these two-key chords.
             gestureDictionary.Add("Ctrl+L, N", LoadCaseCreateCommand.Instance);
             // Concentrated Loading Create
-            gestureDictionary.Add("Ctrl+L, P", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Loading));
+            gestureDictionary.Add("Ctrl+L, P", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Point));
             // Constraints Create
-            gestureDictionary.Add("Ctrl+L, C", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Constraints));
+            gestureDictionary.Add("Ctrl+L, C", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Curve));
             // Supports Create
-            gestureDictionary.Add("Ctrl+L, S", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Supports));
+            gestureDictionary.Add("Ctrl+L, S", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Surface));
             // Volumes Create
-            gestureDictionary.Add("Ctrl+L, V", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Volumes));
+            gestureDictionary.Add("Ctrl+L, V", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Solid));
             // Fluxes Creat
-            gestureDictionary.Add("Ctrl+L, R", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Fluxes));
+            gestureDictionary.Add("Ctrl+L, R", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Reinforcement));
             // All Editable Loads Show
-            gestureDictionary.Add("Ctrl+Shift+L, A", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.AnyCondition));
+            gestureDictionary.Add("Ctrl+Shift+L, A", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.All));
             // Concentrated Loading Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, P", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Loading));
+            gestureDictionary.Add("Ctrl+Shift+L, P", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Point));
             // Constraints Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, C", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Constraints));
+            gestureDictionary.Add("Ctrl+Shift+L, C", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Curve));
             // Supports Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, S", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Supports));
+            gestureDictionary.Add("Ctrl+Shift+L, S", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Surface));
             // Volumes Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, V", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Volumes));
+            gestureDictionary.Add("Ctrl+Shift+L, V", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Solid));
             // Fluxes Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, R", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Fluxes));
+            gestureDictionary.Add("Ctrl+Shift+L, R", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Reinforcement));
             // Create Selection Set
             gestureDictionary.Add("Ctrl+U, N", SelectionCreateCommand.Instance);
             // Point Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, P", (MonitorCreateCommand.Instance, MonitorSubject.Points));
+            gestureDictionary.Add("Ctrl+N, P", (MonitorCreateCommand.Instance, MonitorSubject.Point));
             // Curve Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, C", (MonitorCreateCommand.Instance, MonitorSubject.Curves));
+            gestureDictionary.Add("Ctrl+N, C", (MonitorCreateCommand.Instance, MonitorSubject.Curve));
             // Surface Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, S", (MonitorCreateCommand.Instance, MonitorSubject.Surfaces));
+            gestureDictionary.Add("Ctrl+N, S", (MonitorCreateCommand.Instance, MonitorSubject.Surface));
             // Solid Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, V", (MonitorCreateCommand.Instance, MonitorSubject.Solids));
+            gestureDictionary.Add("Ctrl+N, V", (MonitorCreateCommand.Instance, MonitorSubject.Solid));
             // Reinforcement Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, R", (MonitorCreateCommand.Instance, MonitorSubject.Reinforcements));
+            gestureDictionary.Add("Ctrl+N, R", (MonitorCreateCommand.Instance, MonitorSubject.Reinforcement));
             // All Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, A", (MonitorsTempShowCommand.Instance, MonitorSubject.AnyMonitor));
+            gestureDictionary.Add("Ctrl+Shift+N, A", (MonitorsTempShowCommand.Instance, MonitorSubject.All));
             // Point Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, P", (MonitorsTempShowCommand.Instance, MonitorSubject.Points));
+            gestureDictionary.Add("Ctrl+Shift+N, P", (MonitorsTempShowCommand.Instance, MonitorSubject.Point));
             // Curve Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, C", (MonitorsTempShowCommand.Instance, MonitorSubject.Curves));
+            gestureDictionary.Add("Ctrl+Shift+N, C", (MonitorsTempShowCommand.Instance, MonitorSubject.Curve));
             // Surface Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, S", (MonitorsTempShowCommand.Instance, MonitorSubject.Surfaces));
+            gestureDictionary.Add("Ctrl+Shift+N, S", (MonitorsTempShowCommand.Instance, MonitorSubject.Surface));
             // Solid Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, V", (MonitorsTempShowCommand.Instance, MonitorSubject.Solids));
+            gestureDictionary.Add("Ctrl+Shift+N, V", (MonitorsTempShowCommand.Instance, MonitorSubject.Solid));
             // Reinforcement Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, R", (MonitorsTempShowCommand.Instance, MonitorSubject.Reinforcements));
+            gestureDictionary.Add("Ctrl+Shift+N, R", (MonitorsTempShowCommand.Instance, MonitorSubject.Reinforcement));
             // Solution Parameters Create
             gestureDictionary.Add("Ctrl+T, S", SolutionParametersCreateCommand.Instance);
             // Task Create
