@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.ViewModel;
 using AtenaStudio.Common.Validation;
 using AtenaStudio.Preprocessor.Settings;
 

@@ -28,5 +28,15 @@ namespace AtenaStudio.Preprocessor.Collections {
                 return _entityIdLock;
             }
         }
+
+        /// <summary>
+        /// No access token: an IdLock set to it lets no id change through. It never equals
+        /// EntityIdLock, which is at least 10000.
+        /// </summary>
+        public static int None {
+            get {
+                return 0;
+            }
+        }
     }
 }

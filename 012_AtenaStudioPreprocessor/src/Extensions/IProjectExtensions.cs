@@ -61,7 +61,7 @@ namespace AtenaStudio.Preprocessor.Extensions
 			// SetId is guarded by IdLock, which is opened only around this assignment.
 			entity.IdLock = AccessLocks.EntityIdLock;
 			entity.SetId((int)xAttribute);
-			entity.IdLock = AccessLocks.UnLock;
+			entity.IdLock = AccessLocks.None;
 
 			xAttribute = element.Attribute("Name");
 			if (xAttribute != null)

@@ -32,9 +32,9 @@ namespace AtenaStudio.Preprocessor.Extensions
 					// 2D and axisymmetric projects list only XY, XZ and UxUz.
 					switch (value)
 					{
-						case CcPredefinedProjection.Projection_XY:
-						case CcPredefinedProjection.Projection_XZ:
-						case CcPredefinedProjection.Projection_UxUz:
+						case CcPredefinedProjection.Top:
+						case CcPredefinedProjection.Front:
+						case CcPredefinedProjection.Right:
 							break;
 
 						default:

@@ -9,6 +9,14 @@ namespace AtenaStudio.Preprocessor.Extensions
     public static class StringExtensions
     {
         /// <summary>
+        /// Shorthand for string.Format: "{0} was added.".F(name).
+        /// </summary>
+        public static string F(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        /// <summary>
         /// Keeps the leading and trailing directory names and replaces the middle with "...", so
         /// the result is at most maxLength characters whenever it is longer than "...".
         /// </summary>

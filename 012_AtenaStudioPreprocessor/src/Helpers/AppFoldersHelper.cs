@@ -297,7 +297,7 @@ namespace AtenaStudio.Preprocessor.Helpers
             Copy(PreprocessorLayoutsAppFolder, PreprocessorLayoutsRoamingFolder, true);
             Copy(PreprocessorFontsAppFolder, PreprocessorFontsRoamingFolder, true);
 
-            Copy(PostprocessorViewTemplatesAppFolder, WindowManager.GetViewsDirectory(), true);
+            Copy(PostprocessorViewTemplatesAppFolder, PostprocessorRoamingDataFolder + @"\" + Project.ATENA_DEFAULT_VIEW_TEMPLATES_DIRECTORY_NAME + @"\", true);
         }
 
         /// <summary>

@@ -71,7 +71,7 @@ namespace AtenaStudio.Preprocessor.Helpers
         : att.Name;
     }
 
-    public static double GetClassVersion(Type type)
+    public static double GetClassVersion(this Type type)
     {
       var att = type.GetAttribute<ClassVersionAttribute>(false);
       // A type without the attribute reports version 0.

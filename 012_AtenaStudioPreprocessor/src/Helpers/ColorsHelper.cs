@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Graphics.ColorScale;
 using OpenTK.Graphics;
 using System.Collections.Generic;
 using System.Windows.Media;

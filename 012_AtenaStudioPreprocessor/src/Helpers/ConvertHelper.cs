@@ -253,7 +253,7 @@ namespace AtenaStudio.Preprocessor.Helpers
         /// <summary>
         /// Replace '^2' to '²', '^3' to '³', '^4' to '⁴'
         /// </summary>
-        public static string ReplacePowerOfBySpecialChar(string value) =>
+        public static string ReplacePowerOfBySpecialChar(this string value) =>
             value.ToString()
             .Replace("^2", "²")
             .Replace("^3", "³")

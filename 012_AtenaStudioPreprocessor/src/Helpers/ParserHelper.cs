@@ -66,7 +66,7 @@ namespace AtenaStudio.Preprocessor.Helpers
         /// <summary>
         /// Try parse value of type T
         /// </summary>
-        public static bool TryParse<T>(string text, out T value, MessageDisplayType errorDisplay = MessageDisplayType.MLCenter, bool showErrorMessage = true)
+        public static bool TryParse<T>(this string text, out T value, MessageDisplayType errorDisplay = MessageDisplayType.MLCenter, bool showErrorMessage = true)
         {
             object objectValue;
 

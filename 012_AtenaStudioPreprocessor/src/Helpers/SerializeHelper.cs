@@ -71,7 +71,7 @@ namespace AtenaStudio.Preprocessor.Helpers
     /// A parse failure returns false without a message. Only a missing attribute with mustExist set
     /// is reported.
     /// </summary>
-    public static bool TryLoadAttribProperty<T>(XElement element, string attribName, out T value, bool mustExist = false)
+    public static bool TryLoadAttribProperty<T>(this XElement element, string attribName, out T value, bool mustExist = false)
     {
       value = default(T);
 

@@ -30,9 +30,9 @@ namespace AtenaStudio.Preprocessor.Messaging
             get
             {
                 if (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D)
-                    return Commands.WriteCoordinatesOrRelativeOrId_2d;
+                    return Localization.Commands.WriteCoordinatesOrRelativeOrId_2d;
                 else
-                    return Commands.WriteCoordinatesOrRelativeOrId_3d;
+                    return Localization.Commands.WriteCoordinatesOrRelativeOrId_3d;
             }
         }
 
@@ -45,9 +45,9 @@ namespace AtenaStudio.Preprocessor.Messaging
             {
                 // Same rule as the coordinate prompt: only Atena3D selects the 3D wording.
                 if (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D)
-                    return Commands.WriteVectorCoordinates_2d;
+                    return Localization.Commands.WriteVectorCoordinates_2d;
                 else
-                    return Commands.WriteVectorCoordinates_3d;
+                    return Localization.Commands.WriteVectorCoordinates_3d;
             }
         }
 
@@ -60,9 +60,9 @@ namespace AtenaStudio.Preprocessor.Messaging
             {
                 // Same rule as the coordinate prompt: only Atena3D selects the 3D wording.
                 if (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D)
-                    return Commands.WriteDistanceAndDirection_2d;
+                    return Localization.Commands.WriteDistanceAndDirection_2d;
                 else
-                    return Commands.WriteDistanceAndDirection_3d;
+                    return Localization.Commands.WriteDistanceAndDirection_3d;
             }
         }
 
@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         #endregion
 
         #region error messages
-        public static void WarnNotAssignedEntity(IProjectEntity entity, string entityTypeToAssign, MessageDisplayType displayType)
+        public static void WarnNotAssignedEntity(IProjectEntity entity, string entityTypeToAssign, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             string classDisplayString = AttributeHelper.GetClassDisplayString(entity.GetType(), true);
             MessageToMLCenterOrShowBox($"{classDisplayString} id= {entity.Id} is not assigned to {entityTypeToAssign.ToLowerInvariant()}.", null, displayType);
@@ -164,7 +164,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         public static void ErrorEntityWasNotPlaced(string entity)
         {
             // The text comes from a localized format resource filled with the entity name.
-            MessageCenter.Instance.ErrorMessage(($"{Commands.EntityWasNotPlacedFmt.F(entity)}"));
+            MessageCenter.Instance.ErrorMessage(($"{Localization.Commands.EntityWasNotPlacedFmt.F(entity)}"));
         }
 
 
@@ -182,7 +182,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of invalid creating of a new instance.
         /// </summary>
-        public static void ErrorInvalidObject(string objectType, string objectText, MessageDisplayType displayType)
+        public static void ErrorInvalidObject(string objectType, string objectText, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"\"{objectType}\" is invalid because: \"{objectText}\"", null, displayType);
         }
@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// Error message of the unexpected parameter. It says which parameters are expected in that section.
         /// </summary>
         public static void ErrorUnexpectedParameter(string entityName, string parameterName,
-            string[] expectedNames, MessageDisplayType displayType)
+            string[] expectedNames, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             // Example: parameter "x" in "Point" with expected ["id", "coords"] gives: Unexpected
             // parameter "x" in "Point" (expected parameters are: id, coords, assuming the helper
@@ -216,12 +216,12 @@ namespace AtenaStudio.Preprocessor.Messaging
                $" (expected parameters are: {ConvertHelper.ToStringSeparatedByComma(expectedNames)}", null, displayType);
         }
 
-        public static void ErrorNameCannotBeEmpty(string entityName, MessageDisplayType displayType)
+        public static void ErrorNameCannotBeEmpty(string entityName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Name cannot be empty in \"{entityName}\"", null, displayType);
         }
 
-        public static void ErrorIndexIsOutOfRange(string entityName, int index, int min, int max, MessageDisplayType displayType)
+        public static void ErrorIndexIsOutOfRange(string entityName, int index, int min, int max, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"{entityName}: \"{index}\" is out of range (valid range: {min} to {max})", null, displayType);
         }
@@ -231,7 +231,7 @@ namespace AtenaStudio.Preprocessor.Messaging
             MessageToMLCenterOrShowBox($"Given unit \"{unit}\" is not included in quantity \"{quantity}\"", null, displayType);
         }
 
-        public static void ErrorCannotMoveIntervalDownUp(string taskName, string intervalName, bool up, MessageDisplayType displayType)
+        public static void ErrorCannotMoveIntervalDownUp(string taskName, string intervalName, bool up, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             // The short text is the caption and the long text is the detail. The direction flag
             // picks both the verb and the reason: up pairs with "first", down pairs with "last".
@@ -265,7 +265,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of wrong class types of the parameter.
         /// </summary>
-        public static void ErrorCannotAssign(string entityName, string[] targetTypes, MessageDisplayType displayType)
+        public static void ErrorCannotAssign(string entityName, string[] targetTypes, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Cannot assign \"{entityName}\" to {ConvertHelper.ToStringSeparatedByComma(targetTypes)}",
                 null, displayType);
@@ -274,7 +274,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of wrong type of the entity parameter.
         /// </summary>
-        public static void ErrorNotTypesOf(string entityName, string[] targetTypes, MessageDisplayType displayType)
+        public static void ErrorNotTypesOf(string entityName, string[] targetTypes, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Wrong type of object \"{entityName}\"" +
                 $" (available: {ConvertHelper.ToStringSeparatedByComma(targetTypes)}).", null, displayType);
@@ -283,7 +283,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of not available textual parameter.
         /// </summary>
-        public static void ErrorNotValues(string entityName, string parameterName, string[] targetValues, MessageDisplayType displayType)
+        public static void ErrorNotValues(string entityName, string parameterName, string[] targetValues, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Parameter \"{parameterName}\" of \"{entityName}\" is not available" +
             $" (available parameters are: {ConvertHelper.ToStringSeparatedByComma(targetValues)})", null, displayType);
@@ -292,7 +292,7 @@ namespace AtenaStudio.Preprocessor.Messaging
             /// <summary>
             /// Error message of the wrong entity parameter.
             /// </summary>
-        public static void ErrorNotTypeOf(string entityName, string targetType, MessageDisplayType displayType)
+        public static void ErrorNotTypeOf(string entityName, string targetType, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"\"{entityName}\" is not type type of {targetType}.", null, displayType);
         }
@@ -307,7 +307,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the wrong number of the parameters: it says the given and the expected number of properties.
         /// </summary>
-        public static void ErrorWrongNumberOfParameters(string parameterName, int givenCount, int[] expectedCounts, MessageDisplayType displayType)
+        public static void ErrorWrongNumberOfParameters(string parameterName, int givenCount, int[] expectedCounts, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Wrong number parameters of {parameterName}. Given: {givenCount}, expected: {ConvertHelper.ToStringSeparatedByComma(expectedCounts)}", null, displayType);
         }
@@ -315,7 +315,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the wrong number of parameters: it says the given and the expected number of parameters.
         /// </summary>
-        public static void ErrorWrongNumberOfParameters(string parameterName, int givenCount, int expectedCount, MessageDisplayType displayType)
+        public static void ErrorWrongNumberOfParameters(string parameterName, int givenCount, int expectedCount, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             // The caption carries no counts. The counts appear only in the detailed text, which
             // reuses the caption as its opening.
@@ -324,7 +324,7 @@ namespace AtenaStudio.Preprocessor.Messaging
             MessageToMLCenterOrShowBox(shortMessage, longMessage, displayType, MessageType.Error);
         }
 
-        public static void ErrorWrongNumberOfParametersInScript(string scriptName, int givenCount, int[] expectedCounts, MessageDisplayType displayType)
+        public static void ErrorWrongNumberOfParametersInScript(string scriptName, int givenCount, int[] expectedCounts, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Wrong number of parameters in script method {scriptName}." +
                 $" Given: {givenCount}, expected: {ConvertHelper.ToStringSeparatedByComma(expectedCounts)}", null, displayType);
@@ -333,7 +333,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the undefined script parameters.
         /// </summary>
-        public static void ErrorUndefinedParametersInScript(string scriptName, string parameterSets, MessageDisplayType displayType)
+        public static void ErrorUndefinedParametersInScript(string scriptName, string parameterSets, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Any of these parameter sets: {parameterSets} are not completelly defined in script method {scriptName}.",
                 null, displayType);
@@ -342,7 +342,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the required parameter of a script.
         /// </summary>
-        public static void ErrorRequiredParameterNotFound(string scriptName, string parameterName, MessageDisplayType displayType)
+        public static void ErrorRequiredParameterNotFound(string scriptName, string parameterName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Parameter \"{parameterName}\" is required in script method \"{scriptName}\", but it was not found.",
                 null, displayType);
@@ -352,7 +352,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// Error message of the wrong number of parameters: it says the given number of parameters as well as the minimum and maximum number
         /// of expected parameters.
         /// </summary>
-        public static void ErrorWrongNumberOfParameters(string parameterName, int givenCount, int expectedMinCount, int expectedMaxCount, MessageDisplayType displayType)
+        public static void ErrorWrongNumberOfParameters(string parameterName, int givenCount, int expectedMinCount, int expectedMaxCount, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Wrong number of {parameterName}. Given: {givenCount}, expected: from {expectedMinCount} to {expectedMaxCount}", null, displayType);
         }
@@ -360,7 +360,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the wrong number of values.
         /// </summary>
-        public static void ErrorWrongNumberOfValues(int givenCount, int expectedCount, MessageDisplayType displayType)
+        public static void ErrorWrongNumberOfValues(int givenCount, int expectedCount, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Wrong number of values. Given: {givenCount}, expected: {expectedCount}", null, displayType);
         }
@@ -372,7 +372,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the wrong textual parameter.
         /// </summary>
-        public static void ErrorIsNotNumber(string text, MessageDisplayType displayType)
+        public static void ErrorIsNotNumber(string text, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"\"{text}\" is not a number", null, displayType);
         }
@@ -406,7 +406,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the not found variable or property of an entity.
         /// </summary>
-        public static void ErrorNotFoundProperty(string entityName, string propertyName, MessageDisplayType displayType)
+        public static void ErrorNotFoundProperty(string entityName, string propertyName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"\"{propertyName}\" was not found in object \"{entityName}\"",
                 null, displayType);
@@ -415,7 +415,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the not found variable or property in the entity's entity.
         /// </summary>
-        public static void ErrorNotFoundProperty(string parentEntityName, string entityName, string propertyName, MessageDisplayType displayType)
+        public static void ErrorNotFoundProperty(string parentEntityName, string entityName, string propertyName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Variable \"{propertyName}\" was not found" +
                 $" in \"{entityName}\" of \"{parentEntityName}\".",
@@ -425,7 +425,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the not found variable or property in the entity's entity.
         /// </summary>
-        public static void ErrorNotFoundProperty(string parentParentEntityName, string parentEntityName, string entityName, string propertyName, MessageDisplayType displayType)
+        public static void ErrorNotFoundProperty(string parentParentEntityName, string parentEntityName, string entityName, string propertyName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Variable \"{propertyName}\" was not found" +
                 $" in \"{entityName}\" of \"{parentEntityName}\" of \"{parentParentEntityName}\".",
@@ -463,7 +463,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the not found name of the entiy.
         /// </summary>
-        public static void ErrorNotFoundEntity(string entityType, string name, MessageDisplayType displayType)
+        public static void ErrorNotFoundEntity(string entityType, string name, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"{entityType} \"{name}\" was not found.", null, displayType);
         }
@@ -471,7 +471,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the not found ID of the entiy.
         /// </summary>
-        public static void ErrorNotFoundEntity(string entityType, int id, MessageDisplayType displayType)
+        public static void ErrorNotFoundEntity(string entityType, int id, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"{entityType} ID = {id} was not found.", null, displayType);
         }
@@ -479,12 +479,12 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the not found template prorotype.
         /// </summary>
-        public static void ErrorNotFoundTemplatePrototype(string prototype, string entityName, MessageDisplayType displayType)
+        public static void ErrorNotFoundTemplatePrototype(string prototype, string entityName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Unknown template prototype \"{prototype}\" in entity \"{entityName}\".", null, displayType);
         }
 
-        public static void UnsupportedMaterialInformation(string prototype, string material, MessageDisplayType displayType)
+        public static void UnsupportedMaterialInformation(string prototype, string material, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             var shortMessage = $"Unsupported material prototype \"{prototype}\"";
             // These messages are reported as Information, so they are logged as info rather than
@@ -492,7 +492,7 @@ namespace AtenaStudio.Preprocessor.Messaging
             var longMessage = $"Material prototype \"{prototype}\" in material \"{material}\" is not supported. Material was not imported.".F();
             MessageToMLCenterOrShowBox(shortMessage, longMessage, displayType, MessageType.Information);
         }
-        public static void UnsupportedVersionToImport(string importfile, string version, MessageDisplayType displayType)
+        public static void UnsupportedVersionToImport(string importfile, string version, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             var shortMessage = $"Error loading \"{importfile}\"";
             var longMessage = $"Version \"{version}\" is not supported. {importfile} was not imported.".F();
@@ -508,7 +508,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of the not found template generator.
         /// </summary>
-        public static void ErrorNotFoundTemplateGenerator(string generator, string entityName, MessageDisplayType displayType)
+        public static void ErrorNotFoundTemplateGenerator(string generator, string entityName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Unknown template generator \"{generator}\" in entity \"{entityName}\".", null, displayType);
         }
@@ -518,7 +518,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of identical entity name for the entity with id entityIdWithSameName.
         /// </summary>
-        public static void ErrorNameAlreadyExists(string name, int entityIdWithSameName, MessageDisplayType displayType)
+        public static void ErrorNameAlreadyExists(string name, int entityIdWithSameName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             var shortCaption = $"Name is already used";
             var longCaption = $"Name \"{name}\" is already used by the entity ID = {entityIdWithSameName}.";
@@ -540,7 +540,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message of parsing text to a type.
         /// </summary>
-        public static void ErrorCannotParseAs(string text, string type, MessageDisplayType displayType)
+        public static void ErrorCannotParseAs(string text, string type, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Cannot convert \"{text}\" to {type}.", null, displayType);
         }
@@ -641,14 +641,14 @@ namespace AtenaStudio.Preprocessor.Messaging
         #region errors connected with serializing
 
         #region suported serializing
-        public static void ErrorNotSupportedSerializeElementName(string elementName, MessageDisplayType displayType)
+        public static void ErrorNotSupportedSerializeElementName(string elementName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             // The message reads the current project's space and analysis type at the time of the
             // call. These values come from PreProject, whereas the prompts above read the space
             // type from ProjectSettings.
             MessageToMLCenterOrShowBox($"Unsupported element name \"{elementName}\" in \"{PreProject.Instance.SpaceType}\" space and \"{PreProject.Instance.AnalysisType}\" analysis", null, displayType);
         }
-        public static void ErrorNotSupportedSerializeShortName(string shortName, string attributeName, MessageDisplayType displayType)
+        public static void ErrorNotSupportedSerializeShortName(string shortName, string attributeName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Unsupported short name \"{shortName}\" in \"{attributeName}\"", null, displayType);
         }
@@ -675,12 +675,12 @@ namespace AtenaStudio.Preprocessor.Messaging
                $" Create at least one element type and retry.";
             MessageToMLCenterOrShowBox(shortMessage, longMessage, displayType, MessageType.Error);
         }
-        public static void ErrorNotFoundSerializeAttribName(string attribName, string elementName, MessageDisplayType displayType)
+        public static void ErrorNotFoundSerializeAttribName(string attribName, string elementName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Required attribute \"{attribName}\" in element \"{elementName}\" was not found.", null, displayType);
         }
 
-        public static void ErrorNotFoundSerializeElementName(string parentElementName, string elementName, MessageDisplayType displayType)
+        public static void ErrorNotFoundSerializeElementName(string parentElementName, string elementName, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             MessageToMLCenterOrShowBox($"Required element \"{elementName}\" of element \"{parentElementName}\" was not found.", null, displayType);
         }
@@ -734,7 +734,7 @@ namespace AtenaStudio.Preprocessor.Messaging
         /// <summary>
         /// Error message for unsupported type in space
         /// </summary>
-        public static void ErrorNotSupportedTypeInSpace(System.Enum enumItem, MessageDisplayType displayType)
+        public static void ErrorNotSupportedTypeInSpace(System.Enum enumItem, MessageDisplayType displayType = MessageDisplayType.MLCenter)
         {
             string shortMessage = $"Not supported item type in space";
             // The space type is read from the current project when the message is built.

@@ -169,7 +169,7 @@ namespace AtenaStudio.Preprocessor.Scripting
         /// </summary>
         public ScriptingEngine()
         {
-            pyEngine = Python.CreateEngine();                       // for Python language engine
+            pyEngine = IronPython.Hosting.Python.CreateEngine();                     // for Python language engine
             this.pyScope = this.pyEngine.CreateScope();
 
             // Add paths to standard packages

@@ -35,6 +35,11 @@ namespace AtenaStudio.Preprocessor.Settings
        
         public static int IntervalStepId = 0; // default
 
+        /// <summary>
+        /// Version data of the pre-processor, written into saved projects as PreVersion.
+        /// </summary>
+        public static AssemblyInfo AssemblyInfo { get; } = new AssemblyInfo(typeof(ActiveState).Assembly);
+
 
 
         /// <summary>

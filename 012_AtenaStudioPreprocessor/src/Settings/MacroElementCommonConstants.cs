@@ -46,34 +46,34 @@ namespace AtenaStudio.Preprocessor.Settings {
 		/// Represents a collection of validation rules for common macro element properties.
 		/// </summary>
 		public static RulesCollection Rules = new RulesCollection {
-			{ nameof(MacroElementCommonProperties.LayerHeight),
+			{ nameof(MacroElementCommonProperties.MaxRelativeHeight),
 				new HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000000))),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000)))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000)))
 				}
 			},
 			{ nameof(MacroElementCommonProperties.LayerThickness),
 				new HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000000))),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000)))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000)))
 				}
 			},
 			{ nameof(MacroElementCommonProperties.LayerWidth),
 				new HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000000))),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000)))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000)))
 				}
 			},
 			{ nameof(MacroElementCommonProperties.SimplifyHorizontalDirection),
 				new HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000), IsSimplifyHorizontalDirection)),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10), IsSimplifyHorizontalDirection))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10), IsSimplifyHorizontalDirection))
 				}
 			},
 			{ nameof(MacroElementCommonProperties.SimplifyVerticalDirection),
 				new HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000),IsSimplifyVerticalDirection)),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10),IsSimplifyVerticalDirection))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10),IsSimplifyVerticalDirection))
 				}
 			},
 			{ nameof(MacroElementCommonProperties.TrajectoryPath),

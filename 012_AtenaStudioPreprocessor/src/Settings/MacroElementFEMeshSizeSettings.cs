@@ -53,57 +53,57 @@ namespace AtenaStudio.Preprocessor.Settings
         };
 
         /// <summary>
-        /// LeftOpen(a, b) excludes a and includes b, so zero is always rejected. Fatal marks a size
-        /// outside (0, 10]; Critical marks one outside (0, 1]. For example, 0.05 passes both
-        /// checks, 5 passes only the Fatal check, and 12 fails both.
+        /// LeftOpen(a, b) excludes a and includes b, so zero is always rejected. A size
+        /// outside (0, 10] is an error; one outside (0, 1] is a warning. For example, 0.05 passes both
+        /// checks, 5 passes only the error check, and 12 fails both.
         /// </summary>
         public static RulesCollection Rules = new RulesCollection
         {
             {
                 nameof(MacroElementFEMeshProperties.RDirectionSize), new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Fatal, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10), null)),
-                    Rule.Record(ErrorType.Critical, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1), null))
+                    Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10), null)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1), null))
                 }
             },
 
             {
                 nameof(MacroElementFEMeshProperties.SDirectionSize), new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Fatal, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10), null)),
-                    Rule.Record(ErrorType.Critical, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1), null))
+                    Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10), null)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1), null))
                 }
             },
 
             {
                 nameof(MacroElementFEMeshProperties.TDirectionSize), new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Fatal, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10), null)),
-                    Rule.Record(ErrorType.Critical, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1), null))
+                    Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 10), null)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1), null))
                 }
             },
 
             {
                 nameof(MacroElementFEMeshProperties.RDirectionDivisions), new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Fatal, Rule<int>.Interval(Interval<int>.LeftOpen(0, 1000), null)),
-                    Rule.Record(ErrorType.Critical, Rule<int>.Interval(Interval<int>.LeftOpen(0, 100), null))
+                    Rule.Record(ErrorType.Error, Rule<int>.Interval(Interval<int>.LeftOpen(0, 1000), null)),
+                    Rule.Record(ErrorType.Warning, Rule<int>.Interval(Interval<int>.LeftOpen(0, 100), null))
                 }
             },
 
                         {
                 nameof(MacroElementFEMeshProperties.SDirectionDivisions), new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Fatal, Rule<int>.Interval(Interval<int>.LeftOpen(0, 1000), null)),
-                    Rule.Record(ErrorType.Critical, Rule<int>.Interval(Interval<int>.LeftOpen(0, 100), null))
+                    Rule.Record(ErrorType.Error, Rule<int>.Interval(Interval<int>.LeftOpen(0, 1000), null)),
+                    Rule.Record(ErrorType.Warning, Rule<int>.Interval(Interval<int>.LeftOpen(0, 100), null))
                 }
             },
 
             {
                 nameof(MacroElementFEMeshProperties.TDirectionDivisions), new HashSet<RuleRecord>
                 {
-                    Rule.Record(ErrorType.Fatal, Rule<int>.Interval(Interval<int>.LeftOpen(0, 1000), null)),
-                    Rule.Record(ErrorType.Critical, Rule<int>.Interval(Interval<int>.LeftOpen(0, 100), null))
+                    Rule.Record(ErrorType.Error, Rule<int>.Interval(Interval<int>.LeftOpen(0, 1000), null)),
+                    Rule.Record(ErrorType.Warning, Rule<int>.Interval(Interval<int>.LeftOpen(0, 100), null))
                 }
             }
         };

@@ -353,7 +353,7 @@ namespace AtenaStudio.Preprocessor.Settings
 			{
 				// This overwrites the class's ClassVersion attribute instance with the file's
 				// version for later readers.
-				GetType().GetAttribute<ClassVersionAttribute>().Version = version;
+				GetType().GetAttribute<ClassVersionAttribute>(false).Version = version;
 			}
 			ActiveState.ActiveXElement = null;
 

@@ -79,7 +79,7 @@ namespace AtenaStudio.Preprocessor.Settings {
 		/// <param name="element">The XML element to deserialize from.</param>
 		public void DeserializeFrom(XElement element) {
 			// Name
-			if (SerializeHelper.TryLoadAttribProperty(element, nameof(Name), out string name, throwIfAttribNotFound: false)) {
+			if (SerializeHelper.TryLoadAttribProperty(element, nameof(Name), out string name, mustExist: false)) {
 				// A missing Name attribute keeps the current name instead of throwing.
 				Name = name;
 			}

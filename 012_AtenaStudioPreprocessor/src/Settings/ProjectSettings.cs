@@ -330,13 +330,13 @@ namespace AtenaStudio.Preprocessor.Settings
                 switch (_spaceType)
                 {
                     case SpaceType.Atena3D:
-                        CcGlobals.SpaceMode = CcSpaceMode.Space3d;
+                        CcGlobals.SpaceMode = CcSpaceMode.Space3D;
                         break;
                     case SpaceType.Atena2D:
-                        CcGlobals.SpaceMode = CcSpaceMode.Plane;
+                        CcGlobals.SpaceMode = CcSpaceMode.Space2D;
                         break;
                     case SpaceType.Axisymmetric:
-                        CcGlobals.SpaceMode = CcSpaceMode.Axial;
+                        CcGlobals.SpaceMode = CcSpaceMode.Axisymmetric;
                         break;
                 }
                 

@@ -11,22 +11,22 @@ namespace AtenaStudio.Preprocessor.Settings {
 	public class ProjectSettingsConstants {
 		// Declaration of constants for validation rules
 		public static RulesCollection CommonFixedContactsRules = new RulesCollection {
-			{ nameof(Common.Data.FixedContacts.AmFixedContactsDistance),
+			{ nameof(SharedSettingsObject.AmFixedContactsDistance),
 				new System.Collections.Generic.HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 100))),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0.001, 1)))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0.001, 1)))
 				}
 			},
-			{ nameof(Common.Data.FixedContacts.AmFixedContactsRadius),
+			{ nameof(SharedSettingsObject.AmFixedContactsRadius),
 				new System.Collections.Generic.HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000))),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0.1, 10)))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0.1, 10)))
 				}
 			},
-			{ nameof(Common.Data.FixedContacts.AmFixedContactsOutsideElement),
+			{ nameof(SharedSettingsObject.AmFixedContactsOutsideElement),
 				new System.Collections.Generic.HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 100))),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0.001, 1)))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0.001, 1)))
 				}
 			}
 		};
@@ -37,22 +37,22 @@ namespace AtenaStudio.Preprocessor.Settings {
 		/// is open, so zero is always an error.
 		/// </summary>
 		public static RulesCollection DataGridFixedContactsRules = new RulesCollection {
-			{ nameof(Common.Data.FixedContacts.Distance),
+			{ nameof(AmFixedContactName.Distance),
 				new System.Collections.Generic.HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 100))),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0.001, 1)))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0.001, 1)))
 				}
 			},
-			{ nameof(Common.Data.FixedContacts.Radius),
+			{ nameof(AmFixedContactName.Radius),
 				new System.Collections.Generic.HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 1000))),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0.1, 10)))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0.1, 10)))
 				}
 			},
-			{ nameof(Common.Data.FixedContacts.OutsideElement),
+			{ nameof(AmFixedContactName.OutsideElement),
 				new System.Collections.Generic.HashSet<RuleRecord> {
 					Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.LeftOpen(0, 100))),
-					Rule.Record(ErrorType.Warn, Rule<double>.Interval(Interval<double>.LeftOpen(0.001, 1)))
+					Rule.Record(ErrorType.Warning, Rule<double>.Interval(Interval<double>.LeftOpen(0.001, 1)))
 				}
 			}
 		};

@@ -135,15 +135,15 @@ namespace AtenaStudio.Preprocessor.Settings
                             switch (value)
                             {
                                 case SpaceType.Atena3D:
-                                    CcGlobals.SpaceMode = CcSpaceMode.smThreeDimensional;
+                                    CcGlobals.SpaceMode = CcSpaceMode.Space3D;
                                     break;
 
                                 case SpaceType.Atena2D:
-                                    CcGlobals.SpaceMode = CcSpaceMode.smPlaneStrain;
+                                    CcGlobals.SpaceMode = CcSpaceMode.Space2D;
                                     break;
 
                                 case SpaceType.Axisymmetric:
-                                    CcGlobals.SpaceMode = CcSpaceMode.smPlaneAxiSymmetry;
+                                    CcGlobals.SpaceMode = CcSpaceMode.Axisymmetric;
                                     break;
                             }
                         

@@ -56,7 +56,7 @@ namespace AtenaStudio.Preprocessor.Settings
         /// Defaults are applied at construction, so every property has a value even when no file
         /// exists or loading returns early.
         /// </summary>
-        private UserPreferences() : base(initializeAlways: true) { SetDefault(true); }
+        private UserPreferences() : base(isUserPreferences: true) { SetDefault(true); }
 
         /// <summary>
         /// Set by LoadFromFile when the file has no readable Version or an older one, and cleared
@@ -80,11 +80,11 @@ namespace AtenaStudio.Preprocessor.Settings
             this.ApplicationStartMode = ApplicationStartMode.DefaultEmptyProject;
             this.ProjectName = "Project";
             this.ProjectDirectoryPath = AppFoldersHelper.PreprocessorMyProjectsRoamingDataFolder;
-            this.AnalysisType = Common.AnalysisType.Static;                         // AM - Static Analysis is set as default
+            this.AnalysisType = AtenaStudio.Common.AnalysisType.Static;                         // AM - Static Analysis is set as default
             this.SpaceType = SpaceType.Atena3D;
             // This global is set here but SetUserSettings does not touch it, so only a reset to
             // defaults changes it.
-            CsllInterface.SpaceMode = CALMENO.GeometryLibrary.CcSpaceMode.Space;
+            CsllInterface.SpaceMode = CALMENO.GeometryLibrary.CcSpaceMode.Space3D;
             this.UnitsBaseSystem = "SI_MN_m_kton_sec_°C";
             this.SaveScriptHistory = true;
             this.IncludeLowerGeometryToLayer = true;
@@ -98,13 +98,13 @@ namespace AtenaStudio.Preprocessor.Settings
             this.AutoSaveSendReport = false; 
 
             // Modelling:
-            this.SmoothingQuality = CALMENO.GeometryLibrary.SmoothingQuality.Best;
+            this.SmoothingQuality = CALMENO.GeometryLibrary.SmoothingQuality.Finest;
             this.PointSizeUnderCursor = 4;
             this.SnapType = SnapTypes.Grid;
             this.SnapLength = 5;
             this.SelectionSizeUnderCursor = 15;
             this.CollapsingPointDiameter = 0.05;
-            this.OutlineMode = CALMENO.GeometryLibrary.CcOutlineMode.PositiveIncremental;
+            this.OutlineMode = CALMENO.GeometryLibrary.CcOutlineMode.Offset;
             this.OutlineOffset = 0.1;
             this.OutlineRatio = 0.1;
             this.IsZoomInByForwardMouseWheeling = false;
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Settings
             this.RoundingErrorTolerance = 1e-15;
 
             // 3d:
-            this.ProfileRadius = CALMENO.GeometryLibrary.CcProfilesRadiuses.None;
+            this.ProfileRadius = CALMENO.GeometryLibrary.CcProfilesRadiuses.Ignore;
 
             // AM:
             this.AmFixedContactsDistance = 0.01;

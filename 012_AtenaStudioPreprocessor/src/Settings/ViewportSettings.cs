@@ -192,7 +192,7 @@ namespace AtenaStudio.Preprocessor.Settings
             // Colours set below are read through the style-dependent getters, so DisplayStyle is
             // set first.
             DisplayStyle = ViewportDisplayStyle.Wireframe;
-            Projection = CcPredefinedProjection.IsometricView;
+            Projection = CcPredefinedProjection.IsoNE;
             PointSize = 6.0f;
             LineWidth = 1.0f;
             SurfaceSelectionLineWidth = 1.0f;
@@ -1660,7 +1660,7 @@ namespace AtenaStudio.Preprocessor.Settings
             var v = new CcVector3d(0, 0, 0);
             switch (Projection)
             {
-                case CcPredefinedProjection.FrontView:  //XZ
+                case CcPredefinedProjection.Front:  //XZ
                     {
                         if (ProjectSettings.Instance.IsInvertedZAxis)
                         {
@@ -1674,7 +1674,7 @@ namespace AtenaStudio.Preprocessor.Settings
                         }
                         break;
                     }
-                case CcPredefinedProjection.RearView:
+                case CcPredefinedProjection.Back:
                     {
                         if (ProjectSettings.Instance.IsInvertedZAxis)
                         {
@@ -1688,13 +1688,13 @@ namespace AtenaStudio.Preprocessor.Settings
                         }
                         break;
                     }
-                case CcPredefinedProjection.LeftView:
+                case CcPredefinedProjection.Left:
                     {
                         u = new CcVector3d(1.0, 0.0, 0.0);
                         v = new CcVector3d(0.0, 1.0, 0.0);
                         break;
                     }
-                case CcPredefinedProjection.TopView:
+                case CcPredefinedProjection.Top:
                     {
                         if (ProjectSettings.Instance.IsInvertedZAxis)
                         {
@@ -1708,7 +1708,7 @@ namespace AtenaStudio.Preprocessor.Settings
                         }
                         break;
                     }
-                case CcPredefinedProjection.BottomView:
+                case CcPredefinedProjection.Bottom:
                     {
                         if (ProjectSettings.Instance.IsInvertedZAxis)
                         {

@@ -9,21 +9,21 @@ namespace AtenaStudio.Preprocessor.UColor
     /// </summary>
     public sealed class Color3
     {
-        public Color3(int e, string n)
+        public Color3(uint e, string n)
         {
             Value = e;
             Name = n;
         }
 
         public Color3(System.Windows.Media.Color color, string n)
-            : this((color.R << 16) | (color.G << 8) | color.B, n)
+            : this((uint)((color.R << 16) | (color.G << 8) | color.B), n)
         {
         }
 
         /// <summary>
         /// The packed 0xRRGGBB value.
         /// </summary>
-        public int Value { get; private set; }
+        public uint Value { get; private set; }
 
         /// <summary>
         /// Display name; null for custom colours.

@@ -14,6 +14,9 @@ namespace AtenaStudio.Common
 		Creep = 8,
 		// Project type of G-code (3D printing) trajectories; the G-code import menu needs it.
 		[Display(Name = "GCode", ResourceType = typeof(Localization.Analysis))]
-		GCode = 16
+		GCode = 16,
+		// CalculiX fracture-mechanics projects (*.ccx, *.ccxf); their .inp names drop the "CC" prefix.
+		[Display(Name = "CalculiX fracture mechanics")]
+		CalculixFractureMechanics = 32
 	}
 }

@@ -715,7 +715,7 @@ namespace AtenaStudio.Preprocessor.Collections
 					// Each item type must offer a public static DeserializeFromProject that takes
 					// the element, either its own or one it inherits; the name in the file decides
 					// which type's method is called.
-					var methodInfo = valueType.GetMethod(nameof(ISerializableObject.DeserializeFromProject), BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy);
+					var methodInfo = valueType.GetMethod("DeserializeFromProject", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy);
 					object[] parameters = new object[] { valueChildElement };
 					var value = (TValue)methodInfo.Invoke(null, parameters);
 					if (value != null)
