@@ -32,7 +32,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         /// <param name="subjectType">Condition subject type</param>
         public AmConstraint(ConditionSubject subjectType) :
-            base(subjectType, ConditionType.Support)
+            base(subjectType, ConditionType.Constraint)
         {
             SymbolType = GraphicsSymbols.GraphicsSymbolType.Badge;
         }
@@ -301,7 +301,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 // Separate direction symbols are shown only for the Cartesian system.
-                return CoordinateSystem == BcCoordinateSystem.Cartesian;
+                return CoordinateSystem == BcCoordinateSystem.Global;
             }
         }
 
@@ -312,7 +312,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             get
             {
-                if (CoordinateSystem == BcCoordinateSystem.Cartesian)
+                if (CoordinateSystem == BcCoordinateSystem.Global)
                 {
                     // Example: X and Z active gives "Cartesian: X, Z". When Z is off, the trailing
                     // ", " is removed by Trim followed by TrimEnd.
@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         ((assignedGeometryElement.AmSelection == null) || !CanAssignOnlyToSelection))
                         extraTdataString = "_&T";
 
-                    if (CoordinateSystem == BcCoordinateSystem.Cartesian)
+                    if (CoordinateSystem == BcCoordinateSystem.Global)
                     {
                         // Selection operation __SELECTION__ is allowed only when selecting points
                         // in any other selection, the operations "FROMPOINTS" and "TOPOINTS" are allowed
@@ -431,7 +431,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 extraTdataString);
                         }
                     }
-                    else if (CoordinateSystem == BcCoordinateSystem.InclinedPlaneBC)
+                    else if (CoordinateSystem == BcCoordinateSystem.InclinedPlane)
                     {
                         // Selection operation __SELECTION__ is allowed only when selecting points
                         // in any other selection, the operations "FROMPOINTS" and "TOPOINTS" are allowed
@@ -446,7 +446,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                            extraTdataString);
 
                         // definition dof of master node:
-                        if (this.DisplacementDirection == DisplacementDirection.DispX)
+                        if (this.DisplacementDirection == DisplacementDirection.ux)
                         {
                             // Zero coefficients are left out, so only the non-zero terms of the
                             // plane equation appear on the master line. The dof matching
@@ -468,7 +468,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 assignedGeometryElement.SelectionName(CanAssignOnlyToSelection),
                                 extraTdataString);
                         }
-                        else if (this.DisplacementDirection == DisplacementDirection.DispY)
+                        else if (this.DisplacementDirection == DisplacementDirection.uy)
                         {
                             if (F1Coefficient != 0)
                             {
@@ -485,7 +485,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 assignedGeometryElement.SelectionName(CanAssignOnlyToSelection),
                                 extraTdataString);
                         }
-                        else if (this.DisplacementDirection == DisplacementDirection.DispZ)
+                        else if (this.DisplacementDirection == DisplacementDirection.uz)
                         {
                             if (F1Coefficient != 0)
                             {
@@ -503,7 +503,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 extraTdataString);
                         }
                     }
-                    else if (CoordinateSystem == BcCoordinateSystem.InclinedLineBC)
+                    else if (CoordinateSystem == BcCoordinateSystem.InclinedLine)
                     {
                         // Selection operation __SELECTION__ is allowed only when selecting points
                         // in any other selection, the operations "FROMPOINTS" and "TOPOINTS" are allowed
@@ -511,7 +511,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         // definition dof of master node:
                         stringBuilder.FormatInvariantAppendLine(
                             "   SUPPORT COMPLEX          // inclined line");
-                        if (this.DisplacementDirection == DisplacementDirection.DispX)
+                        if (this.DisplacementDirection == DisplacementDirection.ux)
                         {
                             // The inclined line is written as two complex supports that share the
                             // master dof. Each one ties one of the other dofs to it by the ratio
@@ -543,7 +543,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 assignedGeometryElement.SelectionName(CanAssignOnlyToSelection),
                                 extraTdataString);
                         }
-                        else if (this.DisplacementDirection == DisplacementDirection.DispY)
+                        else if (this.DisplacementDirection == DisplacementDirection.uy)
                         {
                             // This mirrors the X case with dof 2 as the master, so both factors
                             // are divided by F2Coefficient.
@@ -573,7 +573,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                                 assignedGeometryElement.SelectionName(CanAssignOnlyToSelection),
                                 extraTdataString);
                         }
-                        else if (this.DisplacementDirection == DisplacementDirection.DispZ)
+                        else if (this.DisplacementDirection == DisplacementDirection.uz)
                         {
                             // This mirrors the X case with dof 3 as the master, so both factors
                             // are divided by F3Coefficient.

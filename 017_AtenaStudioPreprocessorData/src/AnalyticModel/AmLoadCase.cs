@@ -11,24 +11,24 @@ using System.Windows.Media;
 using System.Xml;
 using System.Xml.Linq;
 using AtenaStudio.Common;
-using AtenaStudio.Graphics.ColorScale;
+using AtenaStudio;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Commands.Base;
+using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.DevelopmentTools;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Templates;
-using AtenaStudio.Preprocessor.Templates.Settings;
+using AtenaStudio.Preprocessor;
+using AtenaStudio.Preprocessor;
 
 #endregion
 
@@ -49,8 +49,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             new Tuple<LoadType, string>(LoadType.PrescribedDeformation, "CcPrescribedDeformation"),
             new Tuple<LoadType, string>(LoadType.Temperature, "CcTemperature"),
             new Tuple<LoadType, string>(LoadType.Shrinkage, "CcShrinkage"),
-            new Tuple<LoadType, string>(LoadType.Prestress, "CcPrestressing"),
-            new Tuple<LoadType, string>(LoadType.Moisture, "CcHumidity"),
+            new Tuple<LoadType, string>(LoadType.Prestressing, "CcPrestressing"),
+            new Tuple<LoadType, string>(LoadType.Humidity, "CcHumidity"),
             new Tuple<LoadType, string>(LoadType.ASR, "CcASR"),
             new Tuple<LoadType, string>(LoadType.Corrosion, "CcCorrosion"),
             new Tuple<LoadType, string>(LoadType.Fire, "CcFire"),
@@ -58,8 +58,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             new Tuple<LoadType, string>(LoadType.Snow, "CcSnow"),
             new Tuple<LoadType, string>(LoadType.Wind, "CcWind"),
             new Tuple<LoadType, string>(LoadType.InitialCondition, "CcInitialCondition"),
-            new Tuple<LoadType, string>(LoadType.NATM, "CcNATM"),
-            new Tuple<LoadType, string>(LoadType.NATMChild, "CcNATM"),
+            new Tuple<LoadType, string>(LoadType.NATMSupport, "CcNATM"),
+            new Tuple<LoadType, string>(LoadType.NATMSupportForces, "CcNATM"),
             new Tuple<LoadType, string>(LoadType.Spring, "CcSpring"),
             new Tuple<LoadType, string>(LoadType.Transport, "CcTransport"),
             new Tuple<LoadType, string>(LoadType.General, "CcGeneral")
@@ -206,9 +206,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     || LoadType == LoadType.Corrosion
                     || LoadType == LoadType.Fire
                     || LoadType == LoadType.TemperatureBoundary
-                    || LoadType == LoadType.Forces && ApplicationMethod == ApplicationMethod.Resultant
-                    || LoadType == LoadType.Temperature && ApplicationMethod == ApplicationMethod.Resultant
-                    || LoadType == LoadType.General && ApplicationMethod == ApplicationMethod.Resultant
+                    || LoadType == LoadType.Forces && ApplicationMethod == ApplicationMethod.Total
+                    || LoadType == LoadType.Temperature && ApplicationMethod == ApplicationMethod.Total
+                    || LoadType == LoadType.General && ApplicationMethod == ApplicationMethod.Total
                 )
                     return true;
 
@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     // to 1. The other types reach this only through SetApplicationMethod.
                     if (LoadType == LoadType.General)
                     {
-                        if (value == ApplicationMethod.Resultant)
+                        if (value == ApplicationMethod.Total)
                         {
                             Multiplier = 1d;
                         }
@@ -422,7 +422,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             if (_parentNATMLoadCase != null)
             {
-                return NamesHelper.GetSuitableName(LoadType.NATMChild.GetName(),
+                return NamesHelper.GetSuitableName(LoadType.NATMSupportForces.GetName(),
                     DataCenter.Instance.AmLoadCases.Where(c => c != this).Select(lc => lc.Name));
             }
             return NamesHelper.GetSuitableName(_loadType.GetName(),
@@ -433,9 +433,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             switch (PreProject.Instance.AnalysisType)
             {
-                case AnalysisType.NonlinearIncrementalStatic:
-                case AnalysisType.NonlinearIncrementalDynamic:
-                case AnalysisType.ConstructionSimulationNatm:
+                case AnalysisType.Static:
+                case AnalysisType.Dynamic:
+                case AnalysisType.Creep:
                     this.SetDefaultValues(AmLoadCaseConstants.DefaultValuesCDS);
                     break;
                 case AnalysisType.Transport:
@@ -537,11 +537,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     _color = Colors.GreenYellow;
                     break;
 
-                case LoadType.Prestress:
+                case LoadType.Prestressing:
                     _color = Colors.MediumVioletRed;
                     break;
 
-                case LoadType.Moisture:
+                case LoadType.Humidity:
                     _color = Colors.Lime;
                     break;
 
@@ -567,8 +567,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     _color = Colors.Pink;
                     break;
 
-                case LoadType.NATM:
-                case LoadType.NATMChild:
+                case LoadType.NATMSupport:
+                case LoadType.NATMSupportForces:
                     _color = Colors.LightGray;
                     break;
                 case LoadType.Spring:
@@ -592,18 +592,18 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 case LoadType.PrescribedDeformation:
                 case LoadType.Temperature:
                 case LoadType.Shrinkage:
-                case LoadType.Prestress:
-                case LoadType.Moisture:
+                case LoadType.Prestressing:
+                case LoadType.Humidity:
                 case LoadType.Snow:
                 case LoadType.Wind:
                 case LoadType.InitialCondition:
-                case LoadType.NATM:
-                case LoadType.NATMChild:
+                case LoadType.NATMSupport:
+                case LoadType.NATMSupportForces:
                 case LoadType.Spring:
                 case LoadType.Transport:
                     // Going through the property raises change notifications. For General the
                     // current method is kept, and only a Resultant method resets the multiplier.
-                    ApplicationMethod = ApplicationMethod.Smeared;
+                    ApplicationMethod = ApplicationMethod.Incremental;
                     break;
 
                 case LoadType.Supports:
@@ -613,12 +613,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 case LoadType.TemperatureBoundary:
                     // Resultant types always use a multiplier of 1, which is restored every time
                     // the type is set.
-                    ApplicationMethod = ApplicationMethod.Resultant;
+                    ApplicationMethod = ApplicationMethod.Total;
                     Multiplier = 1;
                     break;
 
                 case LoadType.General:
-                    if (ApplicationMethod == ApplicationMethod.Resultant)
+                    if (ApplicationMethod == ApplicationMethod.Total)
                     {
                         Multiplier = 1;
                     }
@@ -767,7 +767,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         Name = "Spring LC",
                         IsLocked = true,
                         LoadType = LoadType.Spring,
-                        LoadCategory = LoadCategory.Other
+                        LoadCategory = LoadCategory.Undefined
                     };
                     DataCenter.Instance.AmLoadCases.Add(springLoadCase, enableUndo, commandStamp);
                 }
@@ -804,7 +804,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     Name = "Transport LC",
                     IsLocked = true,
                     LoadType = LoadType.Transport,
-                    LoadCategory = LoadCategory.Other
+                    LoadCategory = LoadCategory.Undefined
                 };
                 DataCenter.Instance.AmLoadCases.Add(newLoadCase, false, null);
                 // Only one direction of the change can apply per call: add when the analysis is
@@ -1434,7 +1434,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // A NATMChild load case writes no conditions of its own. It writes only the NATM
                 // force and moment conditions of load cases whose serialized connected id equals
                 // this Id, and then skips the normal branch for every condition.
-                if (LoadType == LoadType.NATMChild)
+                if (LoadType == LoadType.NATMSupportForces)
                 {
                     // This matches on _connectedLoadCaseId, not on ConnectedLoadCase. It therefore
                     // depends on UpdateLinkIds or deserialization having filled the id.

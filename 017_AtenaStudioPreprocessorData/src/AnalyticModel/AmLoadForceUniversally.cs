@@ -3,15 +3,15 @@ using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Data.AnalyticModel.Materials;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.Loads;
-using AtenaStudio.Preprocessor.Data.Sections;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Validations;
+using AtenaStudio.Preprocessor;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -220,7 +220,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // The general defaults are applied first. When the subject is Element, the surface
             // defaults are applied next and override any values both sets share.
             this.SetDefaultValues(AmConditionConstants.DefaultValuesLoadForceUniversally);
-            if(SubjectType == ConditionSubject.Element)
+            if(SubjectType == ConditionSubject.Surface)
             {
                 this.SetDefaultValues(AmConditionConstants.DefaultValuesLoadForceUniversallySurface);
 

@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio.Preprocessor.AnalyticModel.SolutionStrategy;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
@@ -8,7 +8,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using CALMENO.GeometryLibrary;
-using CommentsModule;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             {"RestartAnalysis", false }, // "Activate restart analysis "
             {"StoredStepForRestart", 1 }, // StoredStepForRestart
-            {"OldResultDeletion", OldResultsDeletion.ResultsOfAllTasksAreDeleted}, // OldResultsDeletion
+            {"OldResultDeletion", OldResultsDeletion.Delete}, // OldResultsDeletion
 
             // Static and Dynamic
             {"ActivateCreepMaterials", false }, // "Activate Creep Materials", visible only for creep materials in tasks
@@ -81,7 +81,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             { "StartTime", 0.0 },
             { "StartTimeUnit", "sec"},
-            { "DynamicAnalysisMethod", DynamicAnalysisMethod.ModalAnalysis},
+            { "DynamicAnalysisMethod", DynamicAnalysisMethod.Newmark},
             { "ParameterAlpha", -0.05 },
             { "ParameterBeta",0.25 },
             { "ParameterGamma", 0.5 },
@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             { "StartTime", 0.0 },
             { "StartTimeUnit", "day" },
-            { "TransientTimeIntegration", TransientTimeIntegration.CrankNicholsonMethodWithParameter},
+            { "TransientTimeIntegration", TransientTimeIntegration.CrankNicholson},
             { "CrankNicholsonTheta",0.7},
             { "ExportTransportResults", false },
             { "ExportResultsTo", @"..\Thermal_Results.thw" },
@@ -118,15 +118,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// These arrays are public and mutable and are returned directly by GetAvailableTaskTypes,
         /// so changing an element affects every caller.
         /// </summary>
-        public static EntityDataTypes[] TaskTypes_Static = { EntityDataTypes.StaticTask };
-        public static EntityDataTypes[] TaskTypes_Dynamic = { EntityDataTypes.DynamicExplTask };
+        public static EntityDataTypes[] TaskTypes_Static = { EntityDataTypes.AmTaskStatic };
+        public static EntityDataTypes[] TaskTypes_Dynamic = { EntityDataTypes.AmTaskDynamic };
         public static EntityDataTypes[] TaskTypes_Creep =
         {
-            EntityDataTypes.CreepTask
+            EntityDataTypes.AmTaskCreep
         };
         public static EntityDataTypes[] TaskTypes_Transport =
         {
-            EntityDataTypes.TransportThermalTask
+            EntityDataTypes.AmTaskTransport
         };
         /// <summary>
         /// Maps each analysis kind to the task types it may contain; every kind currently has
@@ -136,13 +136,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             switch (analysisType)
             {
-                case AnalysisType.S:
+                case AnalysisType.Static:
                     return TaskTypes_Static;
-                case AnalysisType.D:
+                case AnalysisType.Dynamic:
                     return TaskTypes_Dynamic;
-                case AnalysisType.T:
+                case AnalysisType.Transport:
                     return TaskTypes_Transport;
-                case AnalysisType.C:
+                case AnalysisType.Creep:
                     return TaskTypes_Creep;
                 default:
                     // Any AnalysisType without a case here throws, so a new analysis kind must be

@@ -5,17 +5,17 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using AtenaStudio;
-using AtenaStudio.Localization.Wpf;
-using AtenaStudio.Localization.Wpf.LocalizationCenter;
+using AtenaStudio.Localization;
+using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.Comparers;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Visualization3D;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Logging;
@@ -515,12 +515,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             writer.FormatAppendLine("   LAYER WIDTH {0}", properties.LayerWidth);
 
             // Regular trajectories write the relative height bounds and the G-code track import.
-            if (properties.TrajectoryDefinition == TrajectoryDefinition.Regular)
+            if (properties.TrajectoryDefinition == TrajectoryDefinition.GCode)
             {
                 writer.FormatAppendLine("   MIN_REL_HEIGHT {0}", properties.MinRelativeHeight);
                 writer.FormatAppendLine("   MAX_REL_HEIGHT {0}", properties.MaxRelativeHeight);
 
-                if (forceWriteGCodePath || properties.TrajectoryDefinition == TrajectoryDefinition.Regular)
+                if (forceWriteGCodePath || properties.TrajectoryDefinition == TrajectoryDefinition.GCode)
                 {
                     // On ATENA cloud only the file name is written, so the file must be supplied
                     // alongside the input. Locally the absolute path is used.
@@ -572,7 +572,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             writer.FormatAppendLine("MACRO_ELEMENT {0} GENERATE TYPE \"CCEnhancedIsoMacroElement3\"", macroElementId);
             
             // A full trajectory type tracks all macro nodes; any other type uses TRACK_MNODES.
-            string trackMNodes = settings.CommonProperties.TrajectoryType == TrajectoryType.Full ? "TRACK_MNODES_ALL" : "TRACK_MNODES";
+            string trackMNodes = settings.CommonProperties.TrajectoryType == TrajectoryType.AllLayers ? "TRACK_MNODES_ALL" : "TRACK_MNODES";
             writer.FormatAppendLine("   {0} \"{1}\"", trackMNodes, GmMacroElementSolid.GetTrackMNodesIdsName(macroElementId));
 
             // Passes true so that the G-code path is requested for every export from this method.
@@ -790,7 +790,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                 // The log is initialized before Create, so that HasErrors reflects only this
                 // creation.
-                CcMessageLog.Init(this.Id, CcSolidType.MacroElementSolid, "Link", null);
+                CcMessageLog.Init(this.Id, CcSolidType.MacroElement, "Link", null);
 
                 CcMacroElementSolid ccSolid = CcMacroElementSolid.Create(linkedSurfaces.Select(s => s.CcSurface));
                 // Errors are reported, but a non-null solid whose mesh is in space is still

@@ -8,8 +8,8 @@ using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Messaging.ConsoleWindowMessages;
-using AtenaStudio.Preprocessor.Messaging.RegularMessages;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using System.Diagnostics;
@@ -48,7 +48,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public static readonly EntityDataTypes[] GmCurveTypes_2d_3d_Axisymmetric = new EntityDataTypes[]
         {
-            EntityDataTypes.GmSimpleCurve,
+            EntityDataTypes.GmCurve,
         };
 
         /// <summary>
@@ -72,12 +72,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public static readonly EntityDataTypes[] GmInterface2dTypes_2d_3d_Axisymmetric = new EntityDataTypes[]
         {
-            EntityDataTypes.GmInterface2D,
+            EntityDataTypes.GmInterface2d,
         };
 
         public static readonly EntityDataTypes[] GmInterface3dTypes_3d = new EntityDataTypes[]
         {
-            EntityDataTypes.GmInterface3D,
+            EntityDataTypes.GmInterface3d,
         };
 
         #region Available GmObject types
@@ -396,7 +396,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
             // Conditions whose subject is a parent curve are the kind meant for reinforcement, so
             // a curve carrying one cannot become a surface edge.
-            if (curve.AmConditions.Any(ac => ac.SubjectType == ConditionSubject.AmGmParentCurve))
+            if (curve.AmConditions.Any(ac => ac.SubjectType == ConditionSubject.Curve))
             {
                 string msg = string.Format("Curve {0} cannot be used as a surface edge, because it has assigned a boundary condition assignable only on reinforcements.", e.Id);
                 MessageLoggingCenter.Instance.ErrorMessage(msg);
@@ -585,7 +585,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 {
                     // This sets a cursor message instead of logging an error, so the refusal shows
                     // up as feedback while the user is hovering or picking.
-                    ActiveState.CursorMessage = new Tuple<MessageType, string>(MessageType.Info, string.Format("Curve {0} cannot be used to trim or create hole, because is already part of a selected surface.", simpleCurve.Id));
+                    ActiveState.CursorMessage = new Tuple<MessageType, string>(MessageType.Information, string.Format("Curve {0} cannot be used to trim or create hole, because is already part of a selected surface.", simpleCurve.Id));
                     return false;
                 }
             }

@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Constants;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Messaging;
@@ -30,6 +30,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public GmRoundedPolylineCurve(GmRoundedPolylineCurve polyCurve, CloneTypes cloneType)
             : base(polyCurve, cloneType) { }
+
+        public override GmCurve CreateClone(CloneTypes cloneType)
+        {
+            return new GmRoundedPolylineCurve(this, cloneType);
+        }
 
         public CcRoundedPolylineCurve CcRoundedPolylineCurve => CcGeometry as CcRoundedPolylineCurve;
 

@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Commands.Loads;
-using AtenaStudio.Preprocessor.Data.Loads;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Scripting;
@@ -11,8 +11,8 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using Python.Runtime;
-using AtenaStudio.Preprocessor.Commands.PassiveDamage;
-using AtenaStudio.Preprocessor.Commands.IdealPlasticity;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Commands;
 
 namespace AtenaStudio.Preprocessor.Data.Scripting
 {
@@ -144,22 +144,22 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         { 
             if (!File.Exists(this.pythonCommandMethodsPath))
             {
-                MessageBoxExt.Show(MessageType.Critical, "Python file was not found.", $"Python file:\n\"{this.pythonCommandMethodsPath}\nwas not found.");
+                MessageBoxExt.Show(MessageType.FatalError, "Python file was not found.", $"Python file:\n\"{this.pythonCommandMethodsPath}\nwas not found.");
                 return;
             }
             if (!File.Exists(this.pythonMaterialToInpPath))
             {
-                MessageBoxExt.Show(MessageType.Critical, "Python file was not found.", $"Python file:\n\"{this.pythonMaterialToInpPath}\nwas not found.");
+                MessageBoxExt.Show(MessageType.FatalError, "Python file was not found.", $"Python file:\n\"{this.pythonMaterialToInpPath}\nwas not found.");
                 return;
             }
             if (!File.Exists(this.pythonMaterialGlobalsPath))
             {
-                MessageBoxExt.Show(MessageType.Critical, "Python file was not found.", $"Python file:\n\"{this.pythonMaterialGlobalsPath}\nwas not found.");
+                MessageBoxExt.Show(MessageType.FatalError, "Python file was not found.", $"Python file:\n\"{this.pythonMaterialGlobalsPath}\nwas not found.");
                 return;
             }
             if (!File.Exists(this.pythonHelpMathPath))
             {
-                MessageBoxExt.Show(MessageType.Critical, "Python file was not found.", $"Python file:\n\"{this.pythonHelpMathPath}\nwas not found.");
+                MessageBoxExt.Show(MessageType.FatalError, "Python file was not found.", $"Python file:\n\"{this.pythonHelpMathPath}\nwas not found.");
                 return;
             }
 

@@ -39,20 +39,20 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             EntitiesDeleteHelper_New.DeleteInvalidGeometry();
 
             // delete unused entities after importing
-            if (ActiveState.Log != null && ActiveState.Log.LogType != LogType.verification && ActiveState.Log.LogType != LogType.generalOutput && ActiveState.Importing)
+            if (ActiveState.Log != null && ActiveState.Log.LogType != LogType.GeometryControl && ActiveState.Log.LogType != LogType.GeometryRepair && ActiveState.Importing)
             {
                 // The unused-entity cleanup below runs only while importing and only when the log
                 // type is neither verification nor general output.
                 var unusedEntities = new EntitiesGroup()
                 {
                     ElementTypes = Instance.ElementTypes.Where(e => !e.IsUsed).ToList(),
-                    LoadCases = Instance.AmLoadCases.Where(lc => lc.AllConditions.Count() == 0 && lc.LoadType != LoadType.connectionforce).ToList(),
+                    LoadCases = Instance.AmLoadCases.Where(lc => lc.AllConditions.Count() == 0 && lc.LoadType != LoadType.Spring).ToList(),
                 };
                 // Iterates a snapshot because the loop appends to LoadCases; each unused interval
                 // load case also takes its connected load case with it.
                 foreach (var loadCase in unusedEntities.LoadCases.ToArray())
                 {
-                    if (loadCase.LoadType == LoadType.intervals)
+                    if (loadCase.LoadType == LoadType.NATMSupportForces)
                     {
                         unusedEntities.LoadCases.Add(loadCase.ConnectedLoadCase);
                     }

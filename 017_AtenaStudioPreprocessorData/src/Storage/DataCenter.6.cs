@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                         }
                         break;
 
-                    case CcObjectType.Face:
+                    case CcObjectType.Surface:
                         if ( FindHelper.TryFindEntity( geometry.Id, GmSurfaces, out GmSurface gmSurface ) )
                         {
                             GmSurfaces.Save( gmSurface, stamp, true );
@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                         }
                         break;
 
-                    case CcObjectType.PairOfFaces:
+                    case CcObjectType.Interface:
                         // PairOfFaces covers both interface kinds. The split depends on the kind
                         // of the first geometry: a curve means a 2D interface and anything else a
                         // 3D one. The cast assumes that every PairOfFaces object is a CcInterface;
@@ -279,180 +279,194 @@ namespace AtenaStudio.Preprocessor.Data.Storage
         /// <summary>
         /// Get CollectionDataTypes from EntityDataTypes.
         /// </summary>
-        public CollectionDataTypes GetCollectionTypeFromEntityType( EntityDataTypes entityType )
+        public static CollectionDataTypes GetCollectionTypeFromEntityType( EntityDataTypes entityType )
         {
             // This switch is the only mapping from entity kind to storage collection. A new
-            // EntityDataTypes member that is not listed here falls into FlatList silently instead
+            // EntityDataTypes member that is not listed here falls into None silently instead
             // of failing.
             switch ( entityType )
             {
                 case EntityDataTypes.GmPoint:
-                    return CollectionDataTypes.PointCollection;
+                    return CollectionDataTypes.GmPoint;
                 case EntityDataTypes.GmCurve:
+                case EntityDataTypes.GmCircleCurve:
+                case EntityDataTypes.GmCircularArcCurve:
+                case EntityDataTypes.GmEllipseCurve:
+                case EntityDataTypes.GmEllipticArcCurve:
+                case EntityDataTypes.GmLineCurve:
+                case EntityDataTypes.GmNurbsCurve:
+                case EntityDataTypes.GmPolyCurve:
+                case EntityDataTypes.GmRoundedPolylineCurve:
+                case EntityDataTypes.GmPolylineCurve:
+                    return CollectionDataTypes.GmCurve;
                 case EntityDataTypes.GmSurface:
+                case EntityDataTypes.GmCircularSurface:
+                case EntityDataTypes.GmEllipticSurface:
+                case EntityDataTypes.GmExtrudedSurface:
+                case EntityDataTypes.GmNurbsSurface:
+                case EntityDataTypes.GmPlanarSurface:
+                case EntityDataTypes.GmPolygonalSurface:
+                case EntityDataTypes.GmRectangularSurface:
+                case EntityDataTypes.GmRegularPolygonalSurface:
+                case EntityDataTypes.GmRevolvedSurface:
+                case EntityDataTypes.GmRuledSurface:
+                case EntityDataTypes.GmTrimSurface:
+                case EntityDataTypes.GmHoleSurface:
+                    return CollectionDataTypes.GmSurface;
                 case EntityDataTypes.GmSolid:
+                case EntityDataTypes.GmBlockSolid:
+                case EntityDataTypes.GmFacetedBrepSolid:
+                case EntityDataTypes.GmGeneralBrepSolid:
+                case EntityDataTypes.GmExtrudedSolid:
+                case EntityDataTypes.GmRevolvedSolid:
+                case EntityDataTypes.GmRuledSolid:
+                case EntityDataTypes.GmMacroElementSolid:
+                    return CollectionDataTypes.GmSolid;
                 case EntityDataTypes.GmInterface2d:
+                    return CollectionDataTypes.GmInterface2d;
                 case EntityDataTypes.GmInterface3d:
-                case EntityDataTypes.GmArc:
-                case EntityDataTypes.GmSpline:
-                case EntityDataTypes.GmPolygon:
-                    return CollectionDataTypes.GeometryCollection;
-                case EntityDataTypes.AmSupportCondition:
-                case EntityDataTypes.AmDisplacementCondition:
-                case EntityDataTypes.AmForceCondition:
-                case EntityDataTypes.AmBodyForceCondition:
-                case EntityDataTypes.AmTemperatureCondition:
-                case EntityDataTypes.AmShrinkageCondition:
-                case EntityDataTypes.AmPrestressingCondition:
-                    return CollectionDataTypes.ConditionCollection;
-                case EntityDataTypes.AmInterval:
-                case EntityDataTypes.AmStep:
-                case EntityDataTypes.AmLoadHistory:
-                case EntityDataTypes.AmLoadFunction:
-                case EntityDataTypes.AmFunctionPoint:
-                case EntityDataTypes.AmTimeFunction:
-                case EntityDataTypes.AmLoadCombination:
-                    return CollectionDataTypes.AnalysisStepCollection;
-                case EntityDataTypes.AmSelection:
-                    return CollectionDataTypes.SelectionCollection;
-                case EntityDataTypes.AmMonitor:
-                    return CollectionDataTypes.MonitorCollection;
-                case EntityDataTypes.AmLoadCase:
-                    return CollectionDataTypes.LoadCaseCollection;
-                case EntityDataTypes.AmSpring:
-                case EntityDataTypes.AmSpringLine:
-                case EntityDataTypes.AmSpringSurface:
-                case EntityDataTypes.AmElasticFoundation:
-                case EntityDataTypes.AmContactSpring:
-                    return CollectionDataTypes.SpringCollection;
-                case EntityDataTypes.FEMeshTypeParams:
+                    return CollectionDataTypes.GmInterface3d;
+                case EntityDataTypes.GmGroup:
+                    return CollectionDataTypes.GmGroup;
                 case EntityDataTypes.FEMeshSizeParams:
-                case EntityDataTypes.FEMeshExtrusionParams:
+                case EntityDataTypes.FEMeshSizePointParams:
+                case EntityDataTypes.FEMeshSizeCurveParams:
+                case EntityDataTypes.FEMeshSizeSurfaceParams:
+                case EntityDataTypes.FEMeshSizeSolidParams:
+                    return CollectionDataTypes.FEMeshSizeParams;
+                case EntityDataTypes.FEMeshTypeParams:
+                case EntityDataTypes.FEMeshTypeSurfaceParams:
+                case EntityDataTypes.FEMeshTypeSolidParams:
+                    return CollectionDataTypes.FEMeshTypeParams;
                 case EntityDataTypes.FEMeshAdvancedParams:
-                case EntityDataTypes.FEMeshRefinementParams:
-                    return CollectionDataTypes.MeshParamsCollection;
-                case EntityDataTypes.SolutionParams:
-                case EntityDataTypes.SolverParams:
-                case EntityDataTypes.IterationParams:
-                    return CollectionDataTypes.SolutionParamsCollection;
-                case EntityDataTypes.ReinforcementBar:
-                case EntityDataTypes.ReinforcementCable:
-                case EntityDataTypes.SmearedReinforcement:
-                case EntityDataTypes.ReinforcementBond:
-                case EntityDataTypes.ReinforcementLayer:
-                    return CollectionDataTypes.ReinforcementCollection;
-                case EntityDataTypes.AmCrossSection:
-                case EntityDataTypes.AmCrossSectionProfile:
-                    return CollectionDataTypes.CrossSectionCollection;
+                case EntityDataTypes.FEMeshAdvancedPointParams:
+                case EntityDataTypes.FEMeshAdvancedCurveParams:
+                case EntityDataTypes.FEMeshAdvancedSurfaceParams:
+                case EntityDataTypes.FEMeshAdvancedSolidParams:
+                    return CollectionDataTypes.FEMeshAdvancedParams;
+                case EntityDataTypes.FEMeshExtrusionParams:
+                case EntityDataTypes.FEMeshExtrusionSolidParams:
+                    return CollectionDataTypes.FEMeshExtrusionParams;
+                case EntityDataTypes.Profile:
+                case EntityDataTypes.CircleProfile:
+                case EntityDataTypes.ParametrizedProfile:
+                case EntityDataTypes.RectangleProfile:
+                case EntityDataTypes.RectangleHollowProfile:
+                    return CollectionDataTypes.Profile;
+                case EntityDataTypes.ElementType:
+                case EntityDataTypes.BEType:
+                case EntityDataTypes.BEBeamType:
+                case EntityDataTypes.BEChimneyType:
+                case EntityDataTypes.BEColumnType:
+                case EntityDataTypes.BECoveringType:
+                case EntityDataTypes.BECurtainWallType:
+                case EntityDataTypes.BEFootingType:
+                case EntityDataTypes.BEMemberType:
+                case EntityDataTypes.BEPileType:
+                case EntityDataTypes.BEPlateType:
+                case EntityDataTypes.BEProxyType:
+                case EntityDataTypes.BERailingType:
+                case EntityDataTypes.BERampFlightType:
+                case EntityDataTypes.BESlabType:
+                case EntityDataTypes.BEStairFlightType:
+                case EntityDataTypes.BEWallType:
+                case EntityDataTypes.REType:
+                case EntityDataTypes.REBarType:
+                case EntityDataTypes.REMeshType:
+                case EntityDataTypes.RETendonType:
+                case EntityDataTypes.RECircumferentialBarType:
+                case EntityDataTypes.RECircumferentialMembraneType:
+                case EntityDataTypes.RERadialMembraneType:
+                case EntityDataTypes.SpringType:
+                case EntityDataTypes.SpringPointType:
+                case EntityDataTypes.SpringCurveType:
+                case EntityDataTypes.SpringSurfaceType:
+                case EntityDataTypes.InterfaceType:
+                case EntityDataTypes.Interface2DType:
+                case EntityDataTypes.Interface3DType:
+                    return CollectionDataTypes.ElementType;
+                case EntityDataTypes.Material:
+                case EntityDataTypes.ConcreteMaterial:
+                case EntityDataTypes.CreepMaterial:
                 case EntityDataTypes.ElasticMaterial:
-                case EntityDataTypes.PlaneStressElasticMaterial:
-                case EntityDataTypes.SbetaMaterial:
-                case EntityDataTypes.NonLinCementitiousMaterial:
-                case EntityDataTypes.NonLinCementitious2Material:
-                case EntityDataTypes.NonLinCementitious3Material:
-                case EntityDataTypes.NonLinCementitious2UserMaterial:
-                case EntityDataTypes.NonLinCementitious2FatigueMaterial:
-                case EntityDataTypes.NonLinCementitious2ShccMaterial:
-                case EntityDataTypes.NonLinCementitious2VariableMaterial:
-                case EntityDataTypes.FractureCementitiousMaterial:
-                case EntityDataTypes.MicroplaneMaterial:
-                case EntityDataTypes.DruckerPragerMaterial:
-                case EntityDataTypes.MohrCoulombMaterial:
-                case EntityDataTypes.ModifiedCamClayMaterial:
-                case EntityDataTypes.HypoplasticClayMaterial:
-                case EntityDataTypes.VonMisesMaterial:
-                case EntityDataTypes.BilinearSteelVonMisesMaterial:
                 case EntityDataTypes.InterfaceMaterial:
                 case EntityDataTypes.ReinforcementMaterial:
-                case EntityDataTypes.ReinforcementBondMaterial:
+                case EntityDataTypes.SoilRockMaterial:
                 case EntityDataTypes.SpringMaterial:
-                case EntityDataTypes.CyclingReinforcementMaterial:
-                case EntityDataTypes.PrestressingMaterial:
-                case EntityDataTypes.MasonryMaterial:
-                case EntityDataTypes.TimberMaterial:
-                case EntityDataTypes.ThermalMaterial:
-                case EntityDataTypes.MoistureMaterial:
-                case EntityDataTypes.UserMaterial:
-                case EntityDataTypes.ShellMaterial:
-                case EntityDataTypes.BeamMaterial:
-                    return CollectionDataTypes.MaterialCollection;
-                case EntityDataTypes.SolidElementType:
-                case EntityDataTypes.ShellElementType:
-                case EntityDataTypes.BeamElementType:
-                case EntityDataTypes.InterfaceElementType:
-                case EntityDataTypes.TrussElementType:
-                case EntityDataTypes.SpringElementType:
-                case EntityDataTypes.PlaneStressElementType:
-                case EntityDataTypes.AxisymmetricElementType:
-                case EntityDataTypes.ReinforcementElementType:
-                case EntityDataTypes.ContactElementType:
-                    return CollectionDataTypes.ElementTypeCollection;
-                case EntityDataTypes.ResultDisplacements:
-                case EntityDataTypes.ResultReactions:
-                case EntityDataTypes.ResultStresses:
-                case EntityDataTypes.ResultStrains:
-                case EntityDataTypes.ResultPrincipalStresses:
-                case EntityDataTypes.ResultPrincipalStrains:
-                case EntityDataTypes.ResultCracks:
-                case EntityDataTypes.ResultCrackWidths:
-                case EntityDataTypes.ResultPlasticStrains:
-                case EntityDataTypes.ResultDamage:
-                case EntityDataTypes.ResultTemperatures:
-                case EntityDataTypes.ResultMoisture:
-                case EntityDataTypes.ResultInternalForces:
-                case EntityDataTypes.ResultReinforcementStresses:
-                case EntityDataTypes.ResultReinforcementStrains:
-                case EntityDataTypes.ResultBondSlip:
-                case EntityDataTypes.ResultBondStresses:
-                case EntityDataTypes.ResultInterfaceStresses:
-                case EntityDataTypes.ResultInterfaceDisplacements:
-                case EntityDataTypes.ResultSpringForces:
-                case EntityDataTypes.ResultContactForces:
-                case EntityDataTypes.ResultNodalForces:
-                case EntityDataTypes.ResultResidualForces:
-                case EntityDataTypes.ResultEnergy:
-                case EntityDataTypes.ResultIterations:
-                case EntityDataTypes.ResultConvergence:
-                case EntityDataTypes.ResultLoadFactor:
-                case EntityDataTypes.ResultEigenValues:
-                case EntityDataTypes.ResultEigenModes:
-                case EntityDataTypes.ResultVelocities:
-                case EntityDataTypes.ResultAccelerations:
-                case EntityDataTypes.ResultCreep:
-                case EntityDataTypes.ResultShrinkage:
-                case EntityDataTypes.ResultFatigue:
-                case EntityDataTypes.ResultStiffness:
-                case EntityDataTypes.ResultHydration:
-                case EntityDataTypes.ResultPorePressure:
-                case EntityDataTypes.ResultSaturation:
-                case EntityDataTypes.ResultUserQuantity:
-                    return CollectionDataTypes.ResultCollection;
-                case EntityDataTypes.AmScript:
-                    return CollectionDataTypes.ScriptCollection;
-                case EntityDataTypes.AmCommand:
-                    return CollectionDataTypes.CommandCollection;
-                case EntityDataTypes.FEMesh:
-                    return CollectionDataTypes.MeshCollection;
-                case EntityDataTypes.FENode:
-                    return CollectionDataTypes.NodeCollection;
-                case EntityDataTypes.FEElement:
-                    return CollectionDataTypes.ElementCollection;
-                case EntityDataTypes.ViewSettings:
-                case EntityDataTypes.CameraSettings:
-                case EntityDataTypes.ColorScale:
-                case EntityDataTypes.Annotation:
-                case EntityDataTypes.SectionView:
-                    return CollectionDataTypes.VisualizationCollection;
-                case EntityDataTypes.ProjectSettings:
-                    return CollectionDataTypes.ProjectSettingsCollection;
-                case EntityDataTypes.UnitSystem:
-                    return CollectionDataTypes.UnitSystemCollection;
-                case EntityDataTypes.ImportedModel:
-                    return CollectionDataTypes.ImportedModelCollection;
-
-                // FlatList is the fallback for every kind not listed above.
+                case EntityDataTypes.SteelMaterial:
+                case EntityDataTypes.TransportMaterial:
+                case EntityDataTypes.ResourceMaterial:
+                    return CollectionDataTypes.Material;
+                case EntityDataTypes.AmCondition:
+                case EntityDataTypes.AmConstraint:
+                case EntityDataTypes.AmRotationConstraint:
+                case EntityDataTypes.AmDisplacement:
+                case EntityDataTypes.AmRotation:
+                case EntityDataTypes.AmLoadForce:
+                case EntityDataTypes.AmLoadForceUniversally:
+                case EntityDataTypes.AmLoadMoment:
+                case EntityDataTypes.AmWeight:
+                case EntityDataTypes.AmFixedContact:
+                case EntityDataTypes.AmFixed1dBeamToSolid:
+                case EntityDataTypes.AmFixed2dShellToSolid:
+                case EntityDataTypes.AmTemperature:
+                case EntityDataTypes.AmHumidity:
+                case EntityDataTypes.AmInitialTemperature:
+                case EntityDataTypes.AmInitialHumidity:
+                case EntityDataTypes.AmInitialStrain:
+                case EntityDataTypes.AmInitialStress:
+                case EntityDataTypes.AmChlorides:
+                case EntityDataTypes.AmCarbonation:
+                case EntityDataTypes.AmASR:
+                case EntityDataTypes.AmPrestressingByStrain:
+                case EntityDataTypes.AmPrestressing:
+                case EntityDataTypes.AmForcesForNATM:
+                case EntityDataTypes.AmMomentsForNATM:
+                case EntityDataTypes.AmLumpedMass:
+                case EntityDataTypes.AmAccelaration:
+                case EntityDataTypes.AmMassAccelaration:
+                case EntityDataTypes.AmVelocity:
+                case EntityDataTypes.AmInitialAcceleration:
+                case EntityDataTypes.AmInitialVelocity:
+                case EntityDataTypes.AmDirichletTemperature:
+                case EntityDataTypes.AmDirichletHumidity:
+                case EntityDataTypes.AmNeumannTemperature:
+                case EntityDataTypes.AmNeumannHumidity:
+                case EntityDataTypes.AmMoistureTemperatureBoundary:
+                case EntityDataTypes.AmFireBoundary:
+                case EntityDataTypes.AmInternalTemperatureSource:
+                case EntityDataTypes.AmGlobalShellNodes:
+                case EntityDataTypes.AmImport:
+                case EntityDataTypes.AmShellSolidContact:
+                case EntityDataTypes.AmInitialGapLoad:
+                    return CollectionDataTypes.AmCondition;
+                case EntityDataTypes.AmFunction:
+                    return CollectionDataTypes.AmFunction;
+                case EntityDataTypes.AmLoadCase:
+                    return CollectionDataTypes.AmLoadCase;
+                case EntityDataTypes.AmMonitor:
+                    return CollectionDataTypes.AmMonitor;
+                case EntityDataTypes.AmParameters:
+                    return CollectionDataTypes.AmParameters;
+                case EntityDataTypes.AmConstructionProcess:
+                    return CollectionDataTypes.AmConstructionProcess;
+                case EntityDataTypes.AmTask:
+                case EntityDataTypes.AmTaskStatic:
+                case EntityDataTypes.AmTaskCreep:
+                case EntityDataTypes.AmTaskDynamic:
+                case EntityDataTypes.AmTaskTransport:
+                    return CollectionDataTypes.AmTask;
+                case EntityDataTypes.AmSelection:
+                    return CollectionDataTypes.AmSelection;
+                case EntityDataTypes.GlobalParameter:
+                    return CollectionDataTypes.GlobalParameter;
+                case EntityDataTypes.Layer:
+                    return CollectionDataTypes.Layer;
+                case EntityDataTypes.Plugin:
+                    return CollectionDataTypes.Plugin;
+                // Kinds without a collection of their own (GmObject, FEMeshParams, AmObject, None).
                 default:
-                    return CollectionDataTypes.FlatList;
+                    return CollectionDataTypes.None;
             }
         }
 
@@ -474,11 +488,11 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                     return FindHelper.TryFindEntity( id, DataCenter.Instance.GmPoints, out foundGmObject );
                 case CcObjectType.Curve:
                     return FindHelper.TryFindEntity( id, DataCenter.Instance.GmCurves, out foundGmObject );
-                case CcObjectType.Face:
+                case CcObjectType.Surface:
                     return FindHelper.TryFindEntity( id, DataCenter.Instance.GmSurfaces, out foundGmObject );
                 case CcObjectType.Solid:
                     return FindHelper.TryFindEntity( id, DataCenter.Instance.GmSolids, out foundGmObject );
-                case CcObjectType.PairOfFaces:
+                case CcObjectType.Interface:
                     // This overload chooses between 2D and 3D by the runtime type CcInterface2d.
                     // SaveCcGeometryObjects decides by the type of FirstGeometry instead, so the
                     // two methods agree only while a CcInterface2d is exactly the interface whose

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Bases;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 			}
 			else if (_feMeshDefinition == FEMeshDefinition.Density)
 			{
-				if (DensityDefinition == FEMeshDensityDefinition.Definition)
+				if (DensityDefinition == FEMeshDensityDefinition.Default)
 				{
 					// "density def" is written only when the global default curve density is
 					// non-zero; with a zero default, Definition mode adds nothing at all.

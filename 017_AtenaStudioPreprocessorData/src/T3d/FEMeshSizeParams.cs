@@ -2,15 +2,15 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Data.Base;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Database;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Validations;
+using AtenaStudio.Preprocessor;
 using System;
 using System.Globalization;
 using System.Text;
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             StringBuilder builder = new StringBuilder();
 
             // Size definition
-            if (FEMeshDefinition == FEMeshDefinition.Length && SizeDefinition != FEMeshSizeDefinition.DefaultLocal)
+            if (FEMeshDefinition == FEMeshDefinition.Size && SizeDefinition != FEMeshSizeDefinition.Default)
             {
                 if (SizeDefinition == FEMeshSizeDefinition.Uniform)
                 {
@@ -277,7 +277,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             {
                 _size = UnitsConverter.ConvertToDefaultUnits(SizeUnit, size);
             }
-            else if (_sizeDefinition == FEMeshSizeDefinition.DefaultLocal)
+            else if (_sizeDefinition == FEMeshSizeDefinition.Default)
             {
                 _size = T3dGlobalOptions.Instance.DefaultMeshSize.Value;
             }

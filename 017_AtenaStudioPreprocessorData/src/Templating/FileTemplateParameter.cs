@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.Exceptions;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Logging;
@@ -216,7 +216,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 // An existing file is replaced only after the user confirms.
                 if (File.Exists(path))
                 {
-                    if (MessageBoxStd.Show(MessageType.QUESTION, "Overwrite existing file",
+                    if (MessageBoxStd.Show(MessageType.Question, "Overwrite existing file",
                                            "Do you want to overwrite an existing file by a default content?",
                                            MessageBoxButton.OKCancel) != MessageBoxResult.OK)
                     return;

@@ -1,7 +1,7 @@
 using AtenaStudio.Common;
 using AtenaStudio.Common.Validation;
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Data.Texts;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Logging;
@@ -1073,7 +1073,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         /// The XML element name selects the concrete parameter type. Any parse failure, including
         /// an unknown element, is rethrown as XmlException with the element text for context.
         /// </summary>
-        public static TemplateParameter<T> DeserializeAbstractFromTemplate(XElement parameterElement, T parentObject, TemplateGenerator<T> parentGenOrSubGen)
+        public static TemplateParameter<T> DeserializeAbstractFromTemplate(XElement parameterElement, T parentObject, TemplateGenerator<T> parentGenOrSubGen = null)
         {
             TemplateParameter<T> parameter = default(TemplateParameter<T>);
 

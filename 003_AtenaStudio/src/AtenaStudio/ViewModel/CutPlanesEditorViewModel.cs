@@ -79,9 +79,9 @@ namespace AtenaStudio.ViewModel
                 string units = string.Empty;
                 switch (quantity.Quantity)
                 {
-                    case IntegratedQuantitiesOnCutPlane.ForceX:
-                    case IntegratedQuantitiesOnCutPlane.ForceY:
-                    case IntegratedQuantitiesOnCutPlane.ForceZ:
+                    case IntegratedQuantitiesOnCutPlane.NormalForce:
+                    case IntegratedQuantitiesOnCutPlane.ShearForceY:
+                    case IntegratedQuantitiesOnCutPlane.ShearForceZ:
                         units = forceUnits;
                         break;
 
@@ -1314,7 +1314,7 @@ namespace AtenaStudio.ViewModel
                     // whose definition changed. Otherwise the cached result is kept.
                     if (!annotation.IsShown || definition.WasDefinitionChanged)
                     {
-                        if (!postProcess.IntegrateStressOnCutPlane(definition, ref annotation))
+                        if (!postProcess.IntegrateStressOnCutPlane(definition, out annotation))
                         {
                             WindowManager.ReportMessage("Can not perform operation.", "Stress integration", MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
                             // The first failure stops the loop, and the remaining annotations are
@@ -1782,7 +1782,7 @@ namespace AtenaStudio.ViewModel
         /// <summary>
         /// Determines if current project is Post Processor.
         /// </summary>
-        public bool IsPostProcessor => WindowManager.CurrentInstance.ProgramMode == ProgramMode.PostProcessor;
+        public bool IsPostProcessor => WindowManager.CurrentInstance.ProgramMode == ProgramMode.Postprocessor;
 
         /// <summary>
         /// Determines if current project is not Transport.
@@ -2569,7 +2569,7 @@ namespace AtenaStudio.ViewModel
         /// <summary>
         /// Visibility of switch to outline option, hidden for wire frame view style.
         /// </summary>
-        public Visibility SwitchToOutlineVisibility => postProcess.GetModelViewStyle() == ModelViewStyle.WireFrame ? Visibility.Collapsed : Visibility.Visible;
+        public Visibility SwitchToOutlineVisibility => postProcess.GetModelViewStyle() == ModelViewStyle.Wireframe ? Visibility.Collapsed : Visibility.Visible;
 
         /// <summary>
         /// Command of "Select first node" button.

@@ -32,7 +32,7 @@ namespace AtenaStudio.ViewModel
             CanNotChangeProjectDirectory = false;
 
             AvailableProjectTypes = HelperFunctions.GetValuesOfEnum<AtenaModule>();
-            SelectedProjectType = AtenaModule.Undefined;
+            SelectedProjectType = AtenaModule.Statics;
             Location = Project.GetProjectsDefaultLocation();
             ProjectName = "MyProject";
             CreateDirectoryForProject = true;
@@ -382,8 +382,8 @@ namespace AtenaStudio.ViewModel
         }
         private void updateDialogColor()
         {
-            DialogTopColor = HelperFunctions.GetDialogTopColorFromProjectType(SelectedProjectType);
-            DialogBottomColor = HelperFunctions.GetDialogBottomColorFromProjectType(SelectedProjectType);
+            DialogTopColor = ProjectTypeColors.GetDialogTopColorFromProjectType(SelectedProjectType);
+            DialogBottomColor = ProjectTypeColors.GetDialogBottomColorFromProjectType(SelectedProjectType);
 
             updateBackgroundBrush();
         }

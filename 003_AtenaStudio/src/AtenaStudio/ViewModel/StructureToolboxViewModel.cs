@@ -6,7 +6,7 @@ using AtenaStudio.Graphics;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.UserInterface;
 using AtenaStudio.Utils;
-using AtenaStudio.Charts;
+using RennoVex;
 
 using RennoVex;
 using Xceed.Wpf.Toolkit;
@@ -19,7 +19,7 @@ namespace AtenaStudio.ViewModel
 		public StructureToolboxViewModel(StructureWindow structureWindow, PostProcess postProcess)
 		{
 			initializing = true;
-			windowManager = WindowManager.Instance;
+			windowManager = WindowManager.CurrentInstance;
 			this.structureWindow = structureWindow;
 			scene = structureWindow.Scene;
 			scene.RedrawNeeded += scene_RedrawNeeded;
@@ -1281,6 +1281,21 @@ namespace AtenaStudio.ViewModel
 		/// one result type. It reads the current state through the properties and then writes
 		/// everything back through the setters, so each change raises its own notification.
 		/// </summary>
+		/// <summary>
+		/// Builds the kernel's item database of every result type once the results are at rest
+		/// (no analysis running); while one runs, the lists show "Loading items..." until the
+		/// results task stops (analysis_TaskChanged).
+		/// </summary>
+		private void CreateUpdateDatabases()
+		{
+			if (Execution.Current != null && Execution.Current.State == ExecutionState.Running)
+				return;
+			postProcess.CreateDatabaseForResultData(ResultType.Scalar);
+			postProcess.CreateDatabaseForResultData(ResultType.Evolution);
+			postProcess.CreateDatabaseForResultData(ResultType.Vector);
+			postProcess.CreateDatabaseForResultData(ResultType.Tensor);
+		}
+
 		private void updateDataItems(ResultType resultType)
 		{
 			string[] dataItems;
@@ -1549,7 +1564,7 @@ namespace AtenaStudio.ViewModel
 		{
 			// A user-defined colour scale is flagged for rebuild when the iso-area mode changes.
 			// This check must come before the new mode is written to postProcess.
-			if (postProcess.ScalarDrawIsoAreas != scalarDrawIsoAreas && scalarColorScaleType == ColorScaleTypes.UserDefined) {
+			if (postProcess.ScalarDrawIsoAreas != scalarDrawIsoAreas && scalarColorScaleType == ColorScaleTypes.User_defined) {
 				postProcess.NeedToUpdateScalarColorScale_UserDefined = true;
 			}
 
@@ -1648,7 +1663,7 @@ namespace AtenaStudio.ViewModel
 		{
 			// A colour scale rebuild is needed only when vectors are coloured by value and not
 			// with one colour.
-			if (!vectorUseOnlyOneColor && postProcess.VectorDrawIsoAreas != vectorDrawIsoAreas && vectorColorScaleType == ColorScaleTypes.UserDefined) {
+			if (!vectorUseOnlyOneColor && postProcess.VectorDrawIsoAreas != vectorDrawIsoAreas && vectorColorScaleType == ColorScaleTypes.User_defined) {
 				postProcess.NeedToUpdateVectorColorScale_UserDefined = true;
 			}
 
@@ -1700,7 +1715,7 @@ namespace AtenaStudio.ViewModel
 		private void applyTensors()
 		{
 			// The same rule applies to tensors, skipped when only two colours are used.
-			if (!tensorUseOnlyTwoColors && postProcess.TensorDrawIsoAreas != tensorDrawIsoAreas && tensorColorScaleType == ColorScaleTypes.UserDefined) {
+			if (!tensorUseOnlyTwoColors && postProcess.TensorDrawIsoAreas != tensorDrawIsoAreas && tensorColorScaleType == ColorScaleTypes.User_defined) {
 				postProcess.NeedToUpdateTensorColorScale_UserDefined = true;
 			}
 

@@ -50,7 +50,7 @@ namespace AtenaStudio.ViewModel
 
             //Parent project must be present
             var p = Analysis.Current.ParentProject;
-            var userSelections = p.Selections.Where(s => s.Origin == SelectionOrigins.User);
+            var userSelections = p.Selections.Where(s => s.Origin == SelectionOrigins.AtenaStudio);
             AvailableUserSelections = new ObservableCollection<Selection>(userSelections);
             // The EmptySelection stands for "no selection" and sits at index 0, so FirstOrDefault
             // on this list returns it while it is present.
@@ -59,10 +59,10 @@ namespace AtenaStudio.ViewModel
             // A null scene selection is shown as the empty entry, the reverse of the mapping in
             // the CurrentSelection setter.
             currentSelection = scene.CurrentSelection ?? noSelection;
-            AvailableSelectionsDividedIntoGroups = p.GetSelectionsDividedIntoGroups();
-            AvailableLayers = p.GetNonEmptyLayers();
-            SelectionToAdd = p.GetFirstValidSelection();
-            LayerToAdd = p.GetFirstValidLayer();
+            AvailableSelectionsDividedIntoGroups = p.GetSelectionsDividedIntoGroups(true, true);
+            AvailableLayers = p.GetNonEmptyLayers(true, true);
+            SelectionToAdd = p.GetFirstValidSelection(true, true);
+            LayerToAdd = p.GetFirstValidLayer(true, true);
             AvailableEntitiesToSelect = HelperFunctions.GetValuesOfEnum<EntitiesToSelect>(EntitiesToSelect.None);
             // Setting the property, not the field, also sets scene.SelectionMode to SelectNode and
             // clears the add/remove flags.
@@ -168,7 +168,7 @@ namespace AtenaStudio.ViewModel
                 {
                     //From selection of ElementIPs to another one without clear selection mode: save the element ips selections in a dictionary, clear the ips selection and make selected again the element ips saved in the dictionary 
                     //I create a selection within this explorer (in an indipendent way) because, for not lose previous selection, you must work with three different ElementIP modes at the same time
-                    if (currentEntitiesToSelect == EntitiesToSelect.ElementIPs)
+                    if (currentEntitiesToSelect == EntitiesToSelect.ElementIps)
                     {
                         // The picked IPs must be read before the two clears below, which would
                         // otherwise discard them.
@@ -178,14 +178,14 @@ namespace AtenaStudio.ViewModel
                         // Only the picked IPs are reselected, so the internal IPs selected on
                         // entering ElementIPs mode no longer limit what is visible.
                         postProcess.SelectElementIPs(selectedIps);
-                        scene.InvokeRedraw(redrawStencil: false); //Make entire scene visible while only ElementIPs are visible
+                        scene.InvokeRedraw(); //Make entire scene visible while only ElementIPs are visible
                     }
-                    else if (value == EntitiesToSelect.ElementIPs)
+                    else if (value == EntitiesToSelect.ElementIps)
                     {
                         // Entering ElementIPs mode selects every internal IP, which makes the IPs
                         // visible and hides the rest of the model.
                         postProcess.SelectAll(SelectionMode.SelectElementIPInternal);
-                        scene.InvokeRedraw(redrawStencil: false); //Make ElementIPs visible and the rest of the entities not visible
+                        scene.InvokeRedraw(); //Make ElementIPs visible and the rest of the entities not visible
                     }
 
                     currentEntitiesToSelect = value;
@@ -193,7 +193,7 @@ namespace AtenaStudio.ViewModel
                         scene.SelectionMode = SelectionMode.SelectNode;
                     else if (currentEntitiesToSelect == EntitiesToSelect.Elements)
                         scene.SelectionMode = SelectionMode.SelectElement;
-                    else if (currentEntitiesToSelect == EntitiesToSelect.ElementIPs)
+                    else if (currentEntitiesToSelect == EntitiesToSelect.ElementIps)
                         scene.SelectionMode = SelectionMode.SelectElementIP;
                     else
                         scene.SelectionMode = SelectionMode.None; //Mode not covered
@@ -316,7 +316,7 @@ namespace AtenaStudio.ViewModel
                 if (postProcess.ShowHiddenFaces != value)
                 {
                     postProcess.ShowHiddenFaces = value;
-                    scene.InvokeRedraw(redrawStencil: false);
+                    scene.InvokeRedraw();
                     OnPropertyChanged(nameof(IsCheckedSelectInternalEntities));
                 }
             }
@@ -338,12 +338,12 @@ namespace AtenaStudio.ViewModel
                 postProcess.ClearSelection(SelectionMode.SelectElementIP);
 
                 //I check the ElementIP selection mode because this mode turn not visible all the ElementIPInternal instances
-                if (CurrentEntitiesToSelect != EntitiesToSelect.ElementIPs)
+                if (CurrentEntitiesToSelect != EntitiesToSelect.ElementIps)
                     postProcess.ClearSelection(SelectionMode.SelectElementIPInternal);
                 postProcess.SelectNodes(model.GetSelectedNodes());
                 postProcess.SelectElements(model.GetSelectedElements());
                 postProcess.SelectElementIPs(model.GetSelectedElementIps());
-                scene.InvokeRedraw(redrawStencil: false); 
+                scene.InvokeRedraw(); 
             }
         }
 
@@ -390,12 +390,12 @@ namespace AtenaStudio.ViewModel
             // other commands see the edit mode.
             EditingSelection = true;
             //Elements and ElementIP are mutual exclusive in visibility, Element needed due to possibility that has been ElementIPInternal
-            if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIPs)
+            if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIps)
             {
                 // Every internal IP is selected so that only ElementIPs stay visible while editing
                 // in that mode.
                 postProcess.SelectAll(SelectionMode.SelectElementIPInternal);
-                scene.InvokeRedraw(redrawStencil: false); //Only ElementIP will be visible
+                scene.InvokeRedraw(); //Only ElementIP will be visible
             }
             prepareToEditCurrentSelection();
         }
@@ -415,7 +415,7 @@ namespace AtenaStudio.ViewModel
             // example, IDs 1, 2 and 5 give 6.
             if (Analysis.Current.ParentProject.Selections.Count > 0)
                 newID = Analysis.Current.ParentProject.Selections.Max(sel => sel.ID) + 1; 
-            var newSelection = new Selection(newID, SelectionOrigins.User);
+            var newSelection = new Selection(newID, SelectionOrigins.AtenaStudio);
             // The number comes from the names already in the list, independent of the ID.
             newSelection.Name = "Selection " + HelperFunctions.GetNextNumberFromListOfNumberedTitles(AvailableUserSelections.Select(s => s.Name)).ToString();
             // Assigning the group runs the setter, which highlights its empty entity lists and so
@@ -456,7 +456,7 @@ namespace AtenaStudio.ViewModel
             CurrentSelection.SelectedElementIps = postProcess.GetSelectedElementIPs();
             // The internal IPs selected for editing are cleared and only the saved IPs are
             // reselected.
-            if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIPs)
+            if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIps)
             {
                 postProcess.ClearSelection(SelectionMode.SelectElementIPInternal);
                 postProcess.SelectElementIPs(CurrentSelection.SelectedElementIps);
@@ -475,7 +475,7 @@ namespace AtenaStudio.ViewModel
                 //Visible the current activity, so shading and elevation can be shown when enable/disable these property
                 postProcess.ShowHiddenFaces = savedIsCheckedSelectInternalEntities;
                 ActivityControlViewModel.SetVisibleActivity(scene.CurrentActivity, postProcess, scene);
-                scene.InvokeRedraw(redrawStencil: false);
+                scene.InvokeRedraw();
             }
             else
             {
@@ -484,8 +484,8 @@ namespace AtenaStudio.ViewModel
                 IsCheckedSelectInternalEntities = savedIsCheckedSelectInternalEntities;
                 // The ElementIP clearing above still needs a redraw, whether or not the property
                 // changed.
-                if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIPs)
-                    scene.InvokeRedraw(redrawStencil: false);
+                if (CurrentEntitiesToSelect == EntitiesToSelect.ElementIps)
+                    scene.InvokeRedraw();
             }
             divideSelectionsIntoGroups();
         }
@@ -493,7 +493,7 @@ namespace AtenaStudio.ViewModel
         {
             // The grouped list is rebuilt, not updated in place, so the whole property is raised
             // as changed.
-            AvailableSelectionsDividedIntoGroups = Analysis.Current.ParentProject.GetSelectionsDividedIntoGroups();
+            AvailableSelectionsDividedIntoGroups = Analysis.Current.ParentProject.GetSelectionsDividedIntoGroups(true, true);
             OnPropertyChanged(() => AvailableSelectionsDividedIntoGroups);
         }
         private void cancelEditingSelectionExecute(object param)
@@ -534,7 +534,7 @@ namespace AtenaStudio.ViewModel
                 postProcess.SelectNodes(currentSelection.SelectedNodes);
                 postProcess.SelectElements(currentSelection.SelectedElements);
                 postProcess.SelectElementIPs(currentSelection.SelectedElementIps);
-                scene.InvokeRedraw(redrawStencil: false);
+                scene.InvokeRedraw();
             }
         }
         private void addSelectionExecute(object param)
@@ -543,14 +543,14 @@ namespace AtenaStudio.ViewModel
             postProcess.SelectNodes(SelectionToAdd.SelectedNodes);
             postProcess.SelectElements(SelectionToAdd.SelectedElements);
             postProcess.SelectElementIPs(SelectionToAdd.SelectedElementIps);
-            scene.InvokeRedraw(redrawStencil: false);
+            scene.InvokeRedraw();
         }
         private void addLayerExecute(object param)
         {
             postProcess.SelectNodes(LayerToAdd.SelectedNodes);
             postProcess.SelectElements(LayerToAdd.SelectedElements);
             postProcess.SelectElementIPs(LayerToAdd.SelectedElementIps);
-            scene.InvokeRedraw(redrawStencil: false);
+            scene.InvokeRedraw();
         }
         /// <summary>
         /// Only the empty entry disables adding a group.

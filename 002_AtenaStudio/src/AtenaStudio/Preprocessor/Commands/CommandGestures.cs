@@ -100,7 +100,7 @@ public static class CommandGestures
             // Points To Curve Mesh Force
             gestureDictionary.Add("Ctrl+P, F", (EntitiesToMeshForceCommand.Instance, ForceMeshMode.PointsToCurveMesh));
             // Entities Delete
-            gestureDictionary.Add("Ctrl+P, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Points));
+            gestureDictionary.Add("Ctrl+P, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmPoint));
 
             // Lines Create
             gestureDictionary.Add("Ctrl+C, L", LinesCreateCommand.Instance);
@@ -125,7 +125,7 @@ public static class CommandGestures
             // Curves On Surface Project
             gestureDictionary.Add("Ctrl+C, P", CurvesOnSurfaceProjectCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+C, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Curves));
+            gestureDictionary.Add("Ctrl+C, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmCurve));
 
             // Surfaces By Edges Create
             gestureDictionary.Add("Ctrl+S, E", SurfacesByEdgesCreateCommand.Instance);
@@ -148,7 +148,7 @@ public static class CommandGestures
             // Surfaces Non-Editable Show
             gestureDictionary.Add("Ctrl+Shift+S, B", BackgroundSurfacesTempShowCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+S, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Surfaces));
+            gestureDictionary.Add("Ctrl+S, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmSurface));
 
             // Solids By Surfaces Create
             gestureDictionary.Add("Ctrl+V, F", SolidsBySurfacesCreateCommand.Instance);
@@ -161,7 +161,7 @@ public static class CommandGestures
             // Solids Beam Vectors Change
             gestureDictionary.Add("Ctrl+V, B", SolidsBeamVectorsChangeCommand.Instance);
             // Extrudable Make
-            gestureDictionary.Add("Ctrl+V, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.Solids));
+            gestureDictionary.Add("Ctrl+V, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.GmSolid));
             // Solids Editable Show
             gestureDictionary.Add("Ctrl+Shift+V, H", HoleSolidsTempShowCommand.Instance);
             // Shell Top Surfaces Editable Show
@@ -169,7 +169,7 @@ public static class CommandGestures
             // Beam Front - Top Surfaces Editable Show
             gestureDictionary.Add("Ctrl+Shift+V, B", BeamFrontTopSurfacesTempShowCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+V, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Solids));
+            gestureDictionary.Add("Ctrl+V, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmSolid));
 
             // Interfaces2d Create
             gestureDictionary.Add("Ctrl+J, N", Interfaces2dCreateCommand.Instance);
@@ -180,18 +180,18 @@ public static class CommandGestures
             // Interfaces2d Swap
             gestureDictionary.Add("Ctrl+J, S", Interfaces2dSwapCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+J, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Interfaces2d));
+            gestureDictionary.Add("Ctrl+J, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmInterface2d));
 
             // Interfaces3d Create
             gestureDictionary.Add("Ctrl+K, N", Interfaces3dCreateCommand.Instance);
             // Interfaces3d AutoCreate
             gestureDictionary.Add("Ctrl+K, A", Interfaces3dAutoCreateCommand.Instance);
             // Interface3d's Solid Extrudable Make
-            gestureDictionary.Add("Ctrl+K, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.Interfaces3d));
+            gestureDictionary.Add("Ctrl+K, E", (ExtrudableMakeCommand.Instance, EntityDataTypes.GmInterface3d));
             // Interfaces3d Swap
             gestureDictionary.Add("Ctrl+K, S", Interfaces3dSwapCommand.Instance);
             // Entities Delete
-            gestureDictionary.Add("Ctrl+K, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.Interfaces3d));
+            gestureDictionary.Add("Ctrl+K, D", (EntitiesDeleteCommand.Instance, EntityDataTypes.GmInterface3d));
 
             // Entities Translate
             gestureDictionary.Add("Ctrl+O, T", EntitiesTranslateCommand.Instance);
@@ -270,173 +270,173 @@ public static class CommandGestures
             // Beam Undefined Element Type Create
             gestureDictionary.Add("Ctrl+B, U", (ElementTypeCreateCommand.Instance, BEMainType.UndefBeam));
             // Euler-Bernoulli Beam Element Type Create
-            gestureDictionary.Add("Ctrl+B, B", (ElementTypeCreateCommand.Instance, BEMainType.Beam));
+            gestureDictionary.Add("Ctrl+B, B", (ElementTypeCreateCommand.Instance, BEMainType.BeamType));
             // Plane Stress Membrane Element Type Create
             gestureDictionary.Add("Ctrl+B, C", (ElementTypeCreateCommand.Instance, BEMainType.Membrane));
             // Plate Element Type Create
-            gestureDictionary.Add("Ctrl+B, P", (ElementTypeCreateCommand.Instance, BEMainType.Plate));
+            gestureDictionary.Add("Ctrl+B, P", (ElementTypeCreateCommand.Instance, BEMainType.PlateType));
             // Shell Element Type Create
             gestureDictionary.Add("Ctrl+B, S", (ElementTypeCreateCommand.Instance, BEMainType.Shell));
             // Solid Undefined Element Type Create
             gestureDictionary.Add("Ctrl+B, W", (ElementTypeCreateCommand.Instance, BEMainType.UndefSolid));
             // All Beam Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.Beam));
+            gestureDictionary.Add("Ctrl+Shift+B, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.BEType));
             // Beam Undefined Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, U", (BETypeMainTypeTempShowCommand.Instance, BEMainType.UndefBeam));
             // Euler-Bernoulli Beam Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, B", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Beam));
+            gestureDictionary.Add("Ctrl+Shift+B, B", (BETypeMainTypeTempShowCommand.Instance, BEMainType.BeamType));
             // Undefined Plane Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, C", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Membrane));
             // Plate Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, P", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Plate));
+            gestureDictionary.Add("Ctrl+Shift+B, P", (BETypeMainTypeTempShowCommand.Instance, BEMainType.PlateType));
             // Shell Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, S", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Shell));
             // Solid Undefined Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, W", (BETypeMainTypeTempShowCommand.Instance, BEMainType.UndefSolid));
             // Reinforcement Undefined Element Type Create
-            gestureDictionary.Add("Ctrl+R, B", (ElementTypeCreateCommand.Instance, REMainType.UndefFiber));
+            gestureDictionary.Add("Ctrl+R, B", (ElementTypeCreateCommand.Instance, REMainType.BarType));
             // Embedded Bar or Tendon Element Type Create
-            gestureDictionary.Add("Ctrl+R, T", (ElementTypeCreateCommand.Instance, REMainType.EmbeddedBarTendon));
+            gestureDictionary.Add("Ctrl+R, T", (ElementTypeCreateCommand.Instance, REMainType.TendonType));
             // Embedded Cable Element Type Create
-            gestureDictionary.Add("Ctrl+R, C", (ElementTypeCreateCommand.Instance, REMainType.EmbeddedCable));
+            gestureDictionary.Add("Ctrl+R, C", (ElementTypeCreateCommand.Instance, REMainType.CircumferentialBar));
             // Structural Bar or Tendon Element Type Create
-            gestureDictionary.Add("Ctrl+R, M", (ElementTypeCreateCommand.Instance, REMainType.StructuralBarTendon));
+            gestureDictionary.Add("Ctrl+R, M", (ElementTypeCreateCommand.Instance, REMainType.MeshType));
             // Structural Cable Element Type Create
-            gestureDictionary.Add("Ctrl+R, R", (ElementTypeCreateCommand.Instance, REMainType.StructuralCable));
+            gestureDictionary.Add("Ctrl+R, R", (ElementTypeCreateCommand.Instance, REMainType.RadialMembrane));
             // All Reinforcement Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.Reinforcement));
+            gestureDictionary.Add("Ctrl+Shift+R, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.REType));
             // Reinforcement Undefined Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, B", (RETypeMainTypeTempShowCommand.Instance, REMainType.UndefFiber));
+            gestureDictionary.Add("Ctrl+Shift+R, B", (RETypeMainTypeTempShowCommand.Instance, REMainType.BarType));
             // Embedded Bar or Tendon Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, T", (RETypeMainTypeTempShowCommand.Instance, REMainType.EmbeddedBarTendon));
+            gestureDictionary.Add("Ctrl+Shift+R, T", (RETypeMainTypeTempShowCommand.Instance, REMainType.TendonType));
             // Embedded Cable Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, C", (RETypeMainTypeTempShowCommand.Instance, REMainType.EmbeddedCable));
+            gestureDictionary.Add("Ctrl+Shift+R, C", (RETypeMainTypeTempShowCommand.Instance, REMainType.CircumferentialBar));
             // Structural Bar or Tendon Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, M", (RETypeMainTypeTempShowCommand.Instance, REMainType.StructuralBarTendon));
+            gestureDictionary.Add("Ctrl+Shift+R, M", (RETypeMainTypeTempShowCommand.Instance, REMainType.MeshType));
             // Structural Cable Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+R, R", (RETypeMainTypeTempShowCommand.Instance, REMainType.StructuralCable));
+            gestureDictionary.Add("Ctrl+Shift+R, R", (RETypeMainTypeTempShowCommand.Instance, REMainType.RadialMembrane));
             // Approximated Inner Reinforcement Editable Show
             gestureDictionary.Add("Ctrl+Shift+R, F", ApproximatedReinfsTempShowCommand.Instance);
             // Spring Point Element Type Create
-            gestureDictionary.Add("Ctrl+Z, P", (ElementTypeCreateCommand.Instance, SpringMainType.Point));
+            gestureDictionary.Add("Ctrl+Z, P", (ElementTypeCreateCommand.Instance, SpringMainType.SpringPointType));
             // Spring Curve Element Type Create
-            gestureDictionary.Add("Ctrl+Z, C", (ElementTypeCreateCommand.Instance, SpringMainType.Curve));
+            gestureDictionary.Add("Ctrl+Z, C", (ElementTypeCreateCommand.Instance, SpringMainType.SpringCurveType));
             // Spring Surface Element Type Create
-            gestureDictionary.Add("Ctrl+Z, S", (ElementTypeCreateCommand.Instance, SpringMainType.Surface));
+            gestureDictionary.Add("Ctrl+Z, S", (ElementTypeCreateCommand.Instance, SpringMainType.SpringSurfaceType));
             // All Spring Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.Spring));
+            gestureDictionary.Add("Ctrl+Shift+Z, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.SpringType));
             // Spring Point Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, P", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Point));
+            gestureDictionary.Add("Ctrl+Shift+Z, P", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringPointType));
             // Spring Curve Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, C", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Curve));
+            gestureDictionary.Add("Ctrl+Shift+Z, C", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringCurveType));
             // Spring Surface Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Z, S", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.Surface));
+            gestureDictionary.Add("Ctrl+Shift+Z, S", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringSurfaceType));
             // 2D Interface Element Type Create
             gestureDictionary.Add("Ctrl+Y, S", (ElementTypeCreateCommand.Instance, InterfaceMainType.Surface));
             // 3D Interface Element Type Create
             gestureDictionary.Add("Ctrl+Y, V", (ElementTypeCreateCommand.Instance, InterfaceMainType.Volume));
             // All Interface Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Y, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.Interface));
+            gestureDictionary.Add("Ctrl+Shift+Y, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.InterfaceType));
             // 2D Interface Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+Y, S", (InterfaceTypeMainTypeTempShowCommand.Instance, InterfaceMainType.Surface));
             // 3D Interface Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+Y, V", (InterfaceTypeMainTypeTempShowCommand.Instance, InterfaceMainType.Volume));
 
             // FEMesh2dParams Point Create
-            gestureDictionary.Add("Ctrl+E, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Size)));
             // Curve FEMesh2dParams Create
-            gestureDictionary.Add("Ctrl+E, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.Size)));
             // Surface FEMesh2dParams Create
-            gestureDictionary.Add("Ctrl+E, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Size)));
             // Solid FEMesh2dParams Create
-            gestureDictionary.Add("Ctrl+E, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+E, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Size)));
             // All T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.Size)));
             // Point T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Size)));
             // Curve T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.Size)));
             // Surface T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Size)));
             // Solid T2D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+E, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.T2D)));
+            gestureDictionary.Add("Ctrl+Shift+E, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Size)));
             // Surface FEMesh3dParams Long Create
-            gestureDictionary.Add("Ctrl+G, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+G, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Type)));
             // Solid FEMesh3dParams Long Create
-            gestureDictionary.Add("Ctrl+G, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+G, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Type)));
             // All L3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+G, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+Shift+G, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.Type)));
             // Surface L3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+G, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+Shift+G, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Type)));
             // Solid L3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+G, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.L3D)));
+            gestureDictionary.Add("Ctrl+Shift+G, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Type)));
             // Point H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+H, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Advanced)));
             // Curve H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+H, C", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.Advanced)));
             // Surface H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+H, S", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Advanced)));
             // Solid H3D FEMeshParams Create
-            gestureDictionary.Add("Ctrl+H, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.H3DSolid)));
+            gestureDictionary.Add("Ctrl+H, V", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Advanced)));
             // All H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, A", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.All, FEMeshParamsType.Advanced)));
             // Point H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, P", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Advanced)));
             // Curve H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, C", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Curve, FEMeshParamsType.Advanced)));
             // Surface H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.H3D)));
+            gestureDictionary.Add("Ctrl+Shift+H, S", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Advanced)));
             // Solid H3D FEMeshParams Editable Show
-            gestureDictionary.Add("Ctrl+Shift+H, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.H3DSolid)));
+            gestureDictionary.Add("Ctrl+Shift+H, V", (FEMeshParamsTypeTempShowCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Advanced)));
             // This begins the loads and conditions group under Ctrl+L. Plain "Ctrl+L" is a
             // separate entry further down and does not clash with these two-key chords.
             gestureDictionary.Add("Ctrl+L, N", LoadCaseCreateCommand.Instance);
             // Concentrated Loading Create
-            gestureDictionary.Add("Ctrl+L, P", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Loading));
+            gestureDictionary.Add("Ctrl+L, P", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Point));
             // Constraints Create
-            gestureDictionary.Add("Ctrl+L, C", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Constraints));
+            gestureDictionary.Add("Ctrl+L, C", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Curve));
             // Supports Create
-            gestureDictionary.Add("Ctrl+L, S", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Supports));
+            gestureDictionary.Add("Ctrl+L, S", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Surface));
             // Volumes Create
-            gestureDictionary.Add("Ctrl+L, V", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Volumes));
+            gestureDictionary.Add("Ctrl+L, V", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Solid));
             // Fluxes Creat
-            gestureDictionary.Add("Ctrl+L, R", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Fluxes));
+            gestureDictionary.Add("Ctrl+L, R", (BoundaryConditionCreateCommand.Instance, ConditionSubject.Reinforcement));
             // All Editable Loads Show
-            gestureDictionary.Add("Ctrl+Shift+L, A", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.AnyCondition));
+            gestureDictionary.Add("Ctrl+Shift+L, A", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.All));
             // Concentrated Loading Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, P", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Loading));
+            gestureDictionary.Add("Ctrl+Shift+L, P", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Point));
             // Constraints Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, C", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Constraints));
+            gestureDictionary.Add("Ctrl+Shift+L, C", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Curve));
             // Supports Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, S", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Supports));
+            gestureDictionary.Add("Ctrl+Shift+L, S", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Surface));
             // Volumes Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, V", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Volumes));
+            gestureDictionary.Add("Ctrl+Shift+L, V", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Solid));
             // Fluxes Editable Show
-            gestureDictionary.Add("Ctrl+Shift+L, R", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Fluxes));
+            gestureDictionary.Add("Ctrl+Shift+L, R", (BoundaryConditionsTempShowCommand.Instance, ConditionSubject.Reinforcement));
             // Create Selection Set
             gestureDictionary.Add("Ctrl+U, N", SelectionCreateCommand.Instance);
             // Point Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, P", (MonitorCreateCommand.Instance, MonitorSubject.Points));
+            gestureDictionary.Add("Ctrl+N, P", (MonitorCreateCommand.Instance, MonitorSubject.Point));
             // Curve Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, C", (MonitorCreateCommand.Instance, MonitorSubject.Curves));
+            gestureDictionary.Add("Ctrl+N, C", (MonitorCreateCommand.Instance, MonitorSubject.Curve));
             // Surface Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, S", (MonitorCreateCommand.Instance, MonitorSubject.Surfaces));
+            gestureDictionary.Add("Ctrl+N, S", (MonitorCreateCommand.Instance, MonitorSubject.Surface));
             // Solid Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, V", (MonitorCreateCommand.Instance, MonitorSubject.Solids));
+            gestureDictionary.Add("Ctrl+N, V", (MonitorCreateCommand.Instance, MonitorSubject.Solid));
             // Reinforcement Results Monitor Create
-            gestureDictionary.Add("Ctrl+N, R", (MonitorCreateCommand.Instance, MonitorSubject.Reinforcements));
+            gestureDictionary.Add("Ctrl+N, R", (MonitorCreateCommand.Instance, MonitorSubject.Reinforcement));
             // All Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, A", (MonitorsTempShowCommand.Instance, MonitorSubject.AnyMonitor));
+            gestureDictionary.Add("Ctrl+Shift+N, A", (MonitorsTempShowCommand.Instance, MonitorSubject.All));
             // Point Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, P", (MonitorsTempShowCommand.Instance, MonitorSubject.Points));
+            gestureDictionary.Add("Ctrl+Shift+N, P", (MonitorsTempShowCommand.Instance, MonitorSubject.Point));
             // Curve Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, C", (MonitorsTempShowCommand.Instance, MonitorSubject.Curves));
+            gestureDictionary.Add("Ctrl+Shift+N, C", (MonitorsTempShowCommand.Instance, MonitorSubject.Curve));
             // Surface Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, S", (MonitorsTempShowCommand.Instance, MonitorSubject.Surfaces));
+            gestureDictionary.Add("Ctrl+Shift+N, S", (MonitorsTempShowCommand.Instance, MonitorSubject.Surface));
             // Solid Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, V", (MonitorsTempShowCommand.Instance, MonitorSubject.Solids));
+            gestureDictionary.Add("Ctrl+Shift+N, V", (MonitorsTempShowCommand.Instance, MonitorSubject.Solid));
             // Reinforcement Results Monitors Show
-            gestureDictionary.Add("Ctrl+Shift+N, R", (MonitorsTempShowCommand.Instance, MonitorSubject.Reinforcements));
+            gestureDictionary.Add("Ctrl+Shift+N, R", (MonitorsTempShowCommand.Instance, MonitorSubject.Reinforcement));
             // Solution Parameters Create
             gestureDictionary.Add("Ctrl+T, S", SolutionParametersCreateCommand.Instance);
             // Task Create

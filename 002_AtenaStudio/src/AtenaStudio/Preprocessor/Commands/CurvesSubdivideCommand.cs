@@ -514,14 +514,14 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = true;
             ActiveState.SelectPredicate = null;
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.InteractiveCommand;
+            Scene.ControlMode = SceneControlMode.Place;
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
             // Only one point may be selected as the near point. Curve selection below lifts the
             // limit with -1.
             SelectionManager.Instance.MaxNumberOfSelectedEntities = 1;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Points);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmPoint);
 
             ShowPrompt(_locateNearPointPrompt);
 
@@ -537,7 +537,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = false;
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Curves);
-            Scene.ControlMode = SceneControlMode.FramingSelectionBegin;
+            Scene.ControlMode = SceneControlMode.SelectPre;
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
             // The predicate restricts scene picking to curves that can be subdivided.
@@ -545,7 +545,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.MaxNumberOfSelectedEntities = -1;
             ShowPrompt(_selectCurvesPrompt);
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Curves);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             SelectingCurvesStarted?.Invoke();
             RaiseForceToRedraw();
         }

@@ -431,7 +431,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // scene
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
-            Scene.ControlMode = SceneControlMode.Selection;
+            Scene.ControlMode = SceneControlMode.SelectPre;
 
             // owning
             ActiveState.TemplatedObject = _elType;
@@ -520,7 +520,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             // remove geometry that is not assigned anymore
-            CcMessageLog.StartBatch(CcLogMode.Script);
+            CcMessageLog.StartBatch(CcLogMode.Full);
             foreach (var o in originGeometryList)
             {
                 // Contains is evaluated on the caller's sequence for every original entity; a
@@ -655,13 +655,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // would abort the session start or exit.
             switch (_elType.ElementMainType)
             {
-                case ElementMainType.Beam:
+                case ElementMainType.BEType:
                     return "BE";
-                case ElementMainType.Rigid:
+                case ElementMainType.REType:
                     return "RE";
-                case ElementMainType.Spring:
+                case ElementMainType.SpringType:
                     return "Spring";
-                case ElementMainType.Interface:
+                case ElementMainType.InterfaceType:
                     return "Interface";
                 default:
                     throw new NotSupportedException();

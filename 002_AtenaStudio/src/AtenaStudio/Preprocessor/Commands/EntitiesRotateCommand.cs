@@ -731,17 +731,17 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (assignItems != AssignItemsEnum.All)
                 {
                     List<string> strAssignItems = new List<string>();
-                    if (assignItems.HasFlag(AssignItemsEnum.BoundaryConditions))
+                    if (assignItems.HasFlag(AssignItemsEnum.Analysis))
                     {
-                        strAssignItems.Add(AssignItemsEnum.BoundaryConditions.ToString());
+                        strAssignItems.Add(AssignItemsEnum.Analysis.ToString());
                     }
-                    if (assignItems.HasFlag(AssignItemsEnum.Loadings))
+                    if (assignItems.HasFlag(AssignItemsEnum.Analysis))
                     {
-                        strAssignItems.Add(AssignItemsEnum.Loadings.ToString());
+                        strAssignItems.Add(AssignItemsEnum.Analysis.ToString());
                     }
-                    if (assignItems.HasFlag(AssignItemsEnum.MaterialsAndODs))
+                    if (assignItems.HasFlag(AssignItemsEnum.ElementTypes))
                     {
-                        strAssignItems.Add(AssignItemsEnum.MaterialsAndODs.ToString());
+                        strAssignItems.Add(AssignItemsEnum.ElementTypes.ToString());
                     }
 
                     //Default value:
@@ -1069,7 +1069,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = false;
             SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
             this.SelectAccordingToSavedSelectionType();
-            startLocatingOrSelecting(SceneControlMode.Selection, false);
+            startLocatingOrSelecting(SceneControlMode.SelectPre, false);
             this.RaiseGeometrySelectingWasStarted();
         }
         public void StartLocatingFirstPoint()
@@ -1082,7 +1082,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 this.SaveSelectionType();
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            startLocatingOrSelecting(SceneControlMode.PointPlaceCreationAndSelection, true);
+            startLocatingOrSelecting(SceneControlMode.Place, true);
             FirstPointLocatingWasStarted?.Invoke(this, null);
         }
         public void StartLocatingSecondPoint()
@@ -1095,7 +1095,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 this.SaveSelectionType();
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            startLocatingOrSelecting(SceneControlMode.PointPlaceCreationAndSelection, true);
+            startLocatingOrSelecting(SceneControlMode.Place, true);
             SecondPointLocatingWasStarted?.Invoke(this, null);
         }
         public void StartLocatingThirdPoint()
@@ -1111,7 +1111,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DataCenter.Instance.SaveSelectedOnlyTheHighestGeometry();
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            startLocatingOrSelecting(SceneControlMode.PointPlaceCreationAndSelection, true);
+            startLocatingOrSelecting(SceneControlMode.Place, true);
             ThirdPointLocatingWasStarted?.Invoke(this, null);
         }
         #endregion

@@ -249,7 +249,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // The user cannot switch entity kind during picking, which keeps the selection to
             // TargetGmType.
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
-            Scene.ControlMode = SceneControlMode.UserInteraction;
+            Scene.ControlMode = SceneControlMode.Place;
             ActiveState.FEMeshParams = feMeshParams;
             _isAssigning = true;
             // The returned display text is not used here.
@@ -445,17 +445,15 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             switch (conditionSubject)
             {
-                case ConditionSubject.GmPoint:
+                case ConditionSubject.Point:
                     return DataCenter.Instance.SelectedGmPoints;
-                case ConditionSubject.GmCurve:
+                case ConditionSubject.Curve:
                     return DataCenter.Instance.SelectedGmCurves;
-                case ConditionSubject.GmSurface:
+                case ConditionSubject.Surface:
                     return DataCenter.Instance.SelectedGmSurfaces;
-                case ConditionSubject.GmSolid:
+                case ConditionSubject.Solid:
                     return DataCenter.Instance.SelectedGmSolids;
-                case ConditionSubject.GdCurve:
-                    return DataCenter.Instance.SelectedGmCurves;
-                // GdCurve maps to the selected geometric curves, and any other subject returns
+                // Any other subject returns
                 // null, which callers must handle.
                 default:
                     return null;

@@ -407,7 +407,7 @@ namespace AtenaStudio.Preprocessor.Commands
             //show normal dialog
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.LinesCreate);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurves);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
 
             //unmark all and go to init state
             RaiseUnmarkedAll();
@@ -714,7 +714,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             _linesCreatePhase = LinesCreatePhases.PlacingStartPoint;
             ShowPrompt(_locateStartPointPrompt);
-            Scene.ControlMode = SceneControlMode.Measure;
+            Scene.ControlMode = SceneControlMode.Place;
             RaiseForceToRedraw();
             StartPointPlacingWasStarted?.Invoke(this, null);
         }
@@ -723,7 +723,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             _linesCreatePhase = LinesCreatePhases.PlacingEndPoint;
             showPromptIfPlacingEndPoint();
-            Scene.ControlMode = SceneControlMode.Measure;
+            Scene.ControlMode = SceneControlMode.Place;
             RaiseForceToRedraw();
             EndPointPlacingWasStarted?.Invoke(this, null);
         }

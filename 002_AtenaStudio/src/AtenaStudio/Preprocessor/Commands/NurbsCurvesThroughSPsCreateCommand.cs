@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.NurbsCurvesThroughSPsCreate);
             ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = true;
             ActiveState.DrawPointUnderCursor = false;
-            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Point);
+            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmPoint);
             _previousPoint = CcPoint3d.Zero;
             _newCurvesCount = 0;
             _newPointsCount = 0;
@@ -419,12 +419,12 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             _nurbsCurveCreatePhase = NurbsCurveThroughSPsCreatePhases.PlacingSP;
             ShowPrompt(_placeSPPrompt);
-            Graphics.Scene.ControlMode = Graphics.SceneControlMode.Selector_Pan_Zoom_Orbit;
+            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
             RaiseForceToRedraw();
         }
         public void AddSamplePoint()
         {
-            var point = new PointExpressionsCmdData(SamplePoint, CloneTypes.Clone);
+            var point = new PointExpressionsCmdData(SamplePoint, CloneTypes.WithLinks);
             SamplePoints.Add(point);
             SamplePointsCollectionWasChanged?.Invoke();
         }

@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             Boolean openingOrImporting = import;
             String projectFileNameToOpenOrImport = projectFile;
-            Log operationLog = LoggingCenter.Instance.CreateLog(LogType.NONE, string.Format("Project {0} log\nFile: {1} ", openingOrImporting ? "importing" : "opening", projectFileNameToOpenOrImport));
+            Log operationLog = LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing, string.Format("Project {0} log\nFile: {1} ", openingOrImporting ? "importing" : "opening", projectFileNameToOpenOrImport));
             ActiveState.Log = operationLog;
 
             String startEventMessage = String.Format("Project \"{0}\" {1} started...", projectFileNameToOpenOrImport, openingOrImporting ? "importing" : "opening");
@@ -184,7 +184,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // and scripts are read only when opening.
             worker.DoWork += (s, e) =>
             {
-                CcMessageLog.StartBatch(CcLogMode.ConvertToGmMacroElement);
+                CcMessageLog.StartBatch(CcLogMode.Full);
                 CcMessageLog.Init("OpenProject");
                 if(import)
                 {

@@ -36,7 +36,7 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             if (IsSelectionMode)
             {
-                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.SelectionBuffer)
+                if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                 {
                     foreach (var cp in nurbsSurface.InnerControlPoints)
                     {
@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PopName();
                     }
                 }
-                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.Conventional)
+                else if (SelectionManager.Instance.SelectionMethod == SelectionMethod.OpenGL)
                 {
                     foreach (var cp in nurbsSurface.InnerControlPoints)
                     {
@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                 // Only mid-surface faces keep the stored normal; every other face type shows the
                 // reversed one.
-                var reverseNormal = surface.CcSurface.T3dFaceType != T3dFaceType.MidSurface;
+                var reverseNormal = surface.CcSurface.T3dFaceType != T3dFaceType.Shell;
 
                 drawNormal(surface, reverseNormal);
             }
@@ -359,7 +359,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 return;
             }
 
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Surfaces || !Settings.ShowSurfaces)
+            if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe || !Settings.ShowSurfaces)
             {
                 return;
             }
@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 return;
             }
 
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Surfaces || !Settings.ShowSurfaces)
+            if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe || !Settings.ShowSurfaces)
             {
                 return;
             }

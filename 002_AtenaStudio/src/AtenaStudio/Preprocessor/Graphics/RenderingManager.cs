@@ -36,7 +36,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
-using static AtenaStudio.Preprocessor.Data.Results.GpUserResult;
+using AtenaStudio.Preprocessor.Data;
 using Vector3 = GShark.Geometry.Vector3;
 
 namespace AtenaStudio.Preprocessor.Graphics {
@@ -317,7 +317,7 @@ namespace AtenaStudio.Preprocessor.Graphics {
 
             // BVH selection picks from the prebuilt hierarchy and needs no drawing pass, so the
             // frame stops after processing the selection.
-            bool isSelectingBvh = IsSelectionMode && SelectionManager.Instance.SelectionMethod == SelectionMethod.StaticBvh;
+            bool isSelectingBvh = IsSelectionMode && SelectionManager.Instance.SelectionMethod == SelectionMethod.FrustumCulling;
             if (isSelectingBvh) {
                 processSelection();
                 return;
@@ -364,7 +364,7 @@ namespace AtenaStudio.Preprocessor.Graphics {
             drawCurves();
 
             //DrawModel - preview - Axisymmetric entity
-            if (Settings.DisplayStyle == ViewportDisplayStyle.Geometry) {
+            if (Settings.DisplayStyle == ViewportDisplayStyle.Wireframe) {
                 drawAxisymmetricPreview();
             }
 
@@ -402,7 +402,7 @@ namespace AtenaStudio.Preprocessor.Graphics {
                 enableLighting();
             }
 
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Geometry && Settings.DisplayStyle != ViewportDisplayStyle.Mesh) {
+            if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe && Settings.DisplayStyle != ViewportDisplayStyle.WireframeSurfaceMesh) {
                 //Draw objects with different order
                 if (IsSelectionMode && !SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Solids)) {
                     drawSolidsInterior();
@@ -421,9 +421,9 @@ namespace AtenaStudio.Preprocessor.Graphics {
                 enableLighting();
             }
 
-            // Complements the Geometry-only preview earlier: in every other display style the
+            // Complements the Wireframe-only preview earlier: in every other display style the
             // preview is drawn after the interiors.
-            if (Settings.DisplayStyle != ViewportDisplayStyle.Geometry) {
+            if (Settings.DisplayStyle != ViewportDisplayStyle.Wireframe) {
                 drawAxisymmetricPreview();
             }
 

@@ -18,7 +18,7 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
-using MaterialType = AtenaStudio.Preprocessor.Data.ElementTypes.MaterialType;
+using MaterialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType;
 
 namespace AtenaStudio.Preprocessor.INP;
 
@@ -57,7 +57,7 @@ public sealed partial class InpGenerator : ObservableObject
                         var spaceCurve = surfaceItem.CcSurface.SurfaceMesh.GetCurveRelation(curve.CcCurve, CcSettings.CoordinateTolerance);
                         // A curve lying on the surface boundary counts as embedded, the same as
                         // one inside it.
-                        if (spaceCurve == CurveRelation.Contained || spaceCurve == CurveRelation.Coincident)
+                        if (spaceCurve == CurveRelation.Inside || spaceCurve == CurveRelation.Inside)
                         {
                             _reinforcedSurfaces[curveId].Add(surfaceItem.Id);
                         }
@@ -88,7 +88,7 @@ public sealed partial class InpGenerator : ObservableObject
                     var curveAccess = DataCenter.Instance.GmCurves;
                     var curve = curveAccess[curveId];
                     var spaceCurve = solidItem.CcSolid.SolidMesh.GetCurveRelation(curve.CcCurve, CcSettings.CoordinateTolerance);
-                    if (spaceCurve == CurveRelation.Contained || spaceCurve == CurveRelation.Coincident)
+                    if (spaceCurve == CurveRelation.Inside || spaceCurve == CurveRelation.Inside)
                     {
                         _reinforcedSolids[curveId].Add(solidItem.Id);
                     }
@@ -104,7 +104,7 @@ public sealed partial class InpGenerator : ObservableObject
         {
             // Point reinforcements
             var gmPoints = DataCenter.Instance.GmPoints
-                .Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.RE);
+                .Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.REType);
             // With no point reinforcements the point map keeps its earlier contents, because it is
             // cleared only after this check.
             if (gmPoints.Count() == 0)
@@ -123,9 +123,9 @@ public sealed partial class InpGenerator : ObservableObject
                     var spacePointRelation = surface.CcSurface.SurfaceMesh.GetPointRelation(ref loc, CcSettings.CoordinateTolerance);
                     switch (spacePointRelation)
                     {
-                        case PointRelation.OnBoundary:
+                        case PointRelation.OnEdge:
                         case PointRelation.Inside:
-                        case PointRelation.CoincidentWithVertex:
+                        case PointRelation.OnVertex:
                             // A point that lies in several surfaces keeps only the last surface
                             // visited, so each point is written with a single host.
                             _reinforcementPoints[gmPoint.Id] = surface.Id;
@@ -228,7 +228,7 @@ public sealed partial class InpGenerator : ObservableObject
         worker?.ReportProgress(0, msg);
 
         var rETypes = DataCenter.Instance.ElementTypes.RETypes
-            .Where(item => item.ElementMainType == ElementMainType.RE);
+            .Where(item => item.ElementMainType == ElementMainType.REType);
 
         WriteRETypes(rETypes, sb);
 

@@ -221,7 +221,7 @@ namespace AtenaStudio.Preprocessor.INP
                             grStart + c,
                             elType.Name,
                             typStart + c,
-                            mat.GetInpId(IdealisationType.ATENABeam),
+                            mat.GetInpId(IdealisationType.BEAM_3D),
                             id);
                     }
 
@@ -426,7 +426,7 @@ namespace AtenaStudio.Preprocessor.INP
             _reinforcedSolids.Clear();
 
             // The query is deferred and runs again for each Count() and for the loop.
-            var curves = DataCenter.Instance.GmCurves.Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.Reinforcement);
+            var curves = DataCenter.Instance.GmCurves.Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.REType);
 
             if (curves.Count() != 0)
             {

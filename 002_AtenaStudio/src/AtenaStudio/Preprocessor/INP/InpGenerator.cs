@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.INP
 			// called back.
 			if (DataCenter.CheckDemoModeLimits(0))
 			{
-				var log = LoggingCenter.Instance.CreateLog(LogType.Export, null);
+				var log = LoggingCenter.Instance.CreateLog(LogType.InpExport, null);
 				ActiveState.Log = log;
 				MessageCenter.Instance.StartEventMessage(StartText, null);
 				log.StartEvent(StartText, $"Creating INP file for {meshMode}");
@@ -322,7 +322,7 @@ namespace AtenaStudio.Preprocessor.INP
 						// during the run. Only a non-Done result points the user to the log.
 						string ReadErrorsString = log.GetResultMessage("INP file creation");
 						log.Record(log.ResultMessageType, ReadErrorsString);
-						if (log.ResultMessageType == MessageType.Done)
+						if (log.ResultMessageType == MessageType.Success)
 						{
 							MessageCenter.Instance.NewMessage(log.ResultMessageType, ReadErrorsString, null);
 						}
@@ -381,7 +381,7 @@ namespace AtenaStudio.Preprocessor.INP
 			// The geometry lists must be filled before CreateT3dDataBlock and CreateSelections
 			// read them. Here they are built from the complete model, regardless of any preview
 			// filter.
-			CreateT3dLists(T3dGeometryFilter.Complete, worker);
+			CreateT3dLists(T3dGeometryFilter.All, worker);
 
 			sb.AppendLine(CreateComment(worker));
 			sb.AppendLine(CreateTask(worker));
@@ -392,7 +392,7 @@ namespace AtenaStudio.Preprocessor.INP
 			// In the full export the macro elements block comes before the T3D data block. The
 			// preview writes them in the opposite order.
 			sb.Append(CreateMacroElementsBlock(false, worker));
-			sb.Append(CreateT3dDataBlock(T3dMeshModes.AddToDb, worker));
+			sb.Append(CreateT3dDataBlock(T3dMeshModes.FEMesh, worker));
 			sb.AppendLine(CreateSelections(worker));
 			sb.AppendLine(CreateSprings(worker));
 			sb.AppendLine(CreateReinforcements(worker));
@@ -425,7 +425,7 @@ namespace AtenaStudio.Preprocessor.INP
 
 				Task = task;
 
-				var log = LoggingCenter.Instance.CreateLog(LogType.Export, $"INP file writing\nFile: {task.InpFilePath}");
+				var log = LoggingCenter.Instance.CreateLog(LogType.InpExport, $"INP file writing\nFile: {task.InpFilePath}");
 				ActiveState.Log = log;
 				MessageCenter.Instance.StartEventMessage(StartText, null);
 				log.StartEvent(StartText, null);
@@ -475,11 +475,11 @@ namespace AtenaStudio.Preprocessor.INP
 						{
 							string ReadErrorsString = log.GetResultMessage("INP file writting");
 							log.Record(log.ResultMessageType, ReadErrorsString);
-							if (log.ResultMessageType != MessageType.Done && !ActiveState.BatchImporting)
+							if (log.ResultMessageType != MessageType.Success && !ActiveState.BatchImporting)
 							{
 								MessageCenter.Instance.NewMessage(log.ResultMessageType, ReadErrorsString + " See log for more information.", null, true, log);
 							}
-							if (log.ResultMessageType == MessageType.Done)
+							if (log.ResultMessageType == MessageType.Success)
 							{
 								MessageCenter.Instance.NewMessage(log.ResultMessageType, ReadErrorsString, null);
 							}

@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var solids = DataCenter.Instance.GmSolids;
             var types = DataCenter.Instance.ElementTypes;
 
-            beamVM = new BETypeViewModel(BEMainType.Beam);
+            beamVM = new BETypeViewModel(BEMainType.BeamType);
             types.Add(beamVM.ElementType);
 
             beamVM.ElementSubtypeViewModel.SelectedSubtype = BEBeamSubtype.Beam;
@@ -148,7 +148,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var script = ElementTypeToGeometryAssignCommand.Instance.ToScript(beamVM.ElementType);
             ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
 
-            platesVM = new BETypeViewModel(BEMainType.Plate);
+            platesVM = new BETypeViewModel(BEMainType.PlateType);
             types.Add(platesVM.ElementType);
 
             platesVM.ElementType.SetMaterial(platesVM.SelectedMaterial, null);
@@ -237,23 +237,23 @@ namespace AtenaStudio.Preprocessor.Tests
                         vm.UseLineSearch = true;
                         break;
                     case 2:
-                        vm.LinearSolver = LinearSolverType.CLSolver;
+                        vm.LinearSolver = LinearSolverType.LU;
                         break;
                     case 3:
-                        vm.LinearSolver = LinearSolverType.KCGSolver;
+                        vm.LinearSolver = LinearSolverType.ICCG;
                         break;
                     case 4:
-                        vm.LinearSolver = LinearSolverType.MUMPS;
+                        vm.LinearSolver = LinearSolverType.LUCN;
                         break;
                     case 5:
-                        vm.LinearSolver = LinearSolverType.Pardiso;
+                        vm.LinearSolver = LinearSolverType.PARDISO;
                         break;
                     case 6:
                         vm.SolutionMethod = SolutionMethod.Static;
                         break;
                     case 7:
                         vm.SolutionMethod = SolutionMethod.Static;
-                        vm.LinearSolver = LinearSolverType.CLSolver;
+                        vm.LinearSolver = LinearSolverType.LU;
                         break;
                     case 8:
                         vm.SolutionMethod = SolutionMethod.Static;
@@ -261,7 +261,7 @@ namespace AtenaStudio.Preprocessor.Tests
                         break;
                     case 9:
                         vm.SolutionMethod = SolutionMethod.Static;
-                        vm.LinearSolver = LinearSolverType.MUMPS;
+                        vm.LinearSolver = LinearSolverType.LUCN;
                         break;
                 }
             }

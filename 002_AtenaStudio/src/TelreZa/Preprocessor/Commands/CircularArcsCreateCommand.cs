@@ -350,11 +350,11 @@ namespace AtenaStudio.Preprocessor.Commands
             _previousPoint = CcPoint3d.Zero;
             ActiveState.DrawPointUnderCursor = false;
 
-            Scene.ControlMode = SceneControlMode.Manipulator;
+            Scene.ControlMode = SceneControlMode.Place;
 
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.CircularArcsCreate);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Shapes);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
 
             // Order added is surface, curve, point, the order in which they are drawn.
             DBOs.Clear();

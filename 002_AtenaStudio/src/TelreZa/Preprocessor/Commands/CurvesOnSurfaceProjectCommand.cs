@@ -823,7 +823,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             ActiveState.SelectPredicate = SelectSurfacesPredicate;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurfaces);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
             ShowPrompt(_selectSurfacePrompt);
 
             // The valid selection is snapshotted before everything is unselected, and only
@@ -854,7 +854,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = true;
             ShowPrompt(_locateStartPointPrompt);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.EditPoint;
+            Scene.ControlMode = SceneControlMode.Place;
             RaiseUnfocusAll(null);
             RaiseForceToRedraw(null);
             StartPointLocatingWasStarted?.Invoke(this, null);
@@ -871,7 +871,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = true;
             ShowPrompt(_locateEndPointPrompt);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.EditPoint;
+            Scene.ControlMode = SceneControlMode.Place;
             RaiseUnfocusAll(null);
             RaiseForceToRedraw(null);
             EndPointLocatingWasStarted?.Invoke(this, null);
@@ -894,7 +894,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             ActiveState.SelectPredicate = SelectedCurvesPredicate;
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurves);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             ShowPrompt(_selectCurvesLoopPrompt);
 
             // Same snapshot and reselect as for surfaces, keeping only curves.
@@ -921,7 +921,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // Direction phase switches to free scene control. The direction itself is set outside
             // this method.
-            Scene.ControlMode = SceneControlMode.Free;
+            Scene.ControlMode = SceneControlMode.None;
             ShowPrompt(_selectProjectDirectionPrompt);
 
             RaiseForceToRedraw(null);

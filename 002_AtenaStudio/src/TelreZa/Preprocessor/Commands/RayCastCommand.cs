@@ -230,7 +230,7 @@ namespace AtenaStudio.Preprocessor.Commands
             IsSelectingStartPoint = true;
 
             ActiveState.DrawPointUnderCursor = false;
-            Scene.ControlMode = SceneControlMode.Navigation;
+            Scene.ControlMode = SceneControlMode.None;
 
             base.RaiseUnfocusAll();
             base.RaiseForceToRedraw();
@@ -242,7 +242,7 @@ namespace AtenaStudio.Preprocessor.Commands
             IsSelectingStartPoint = false;
 
             ActiveState.DrawPointUnderCursor = false;
-            Scene.ControlMode = SceneControlMode.Navigation;
+            Scene.ControlMode = SceneControlMode.None;
 
             base.RaiseUnfocusAll();
             base.RaiseForceToRedraw();
@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.RayCast);
 
-            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Point);
+            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmPoint);
 
             StartSelectingStartPoint();
         }

@@ -1,10 +1,10 @@
-using AtenaStudio.Common.Fonts;
+using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Resources.Fonts;
+using AtenaStudio.Preprocessor.Resources;
 using AtenaStudio.Preprocessor.Common;
 using System;
 using System.Collections.Generic;
@@ -65,6 +65,22 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         public override TemplateParameter<T> Clone(string newName, T newParentObject, TemplateGenerator<T> newParentGenOrSubGen)
         {
             return new GridViewParameter<T>(this, newName, newParentObject, newParentGenOrSubGen);
+        }
+
+        // A layout grid arranges other parameters and holds no value of its own, like a separator.
+        public override object GetValue()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void SetValue(object value)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override string GetValueToInp()
+        {
+            throw new NotImplementedException();
         }
 
         #endregion //Methods
