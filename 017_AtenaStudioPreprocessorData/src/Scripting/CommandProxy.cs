@@ -40,10 +40,10 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             }
 
             var commandName = commandTypeObject.CommandName;
-            // The command class is found by name in the AtenaStudio.Preprocessor assembly and must
+            // The command class is found by name in the AtenaStudio.Preprocessor.Common assembly and must
             // expose a public static Instance property. Otherwise type or GetProperty yields null
             // and this line throws.
-            var type = System.Type.GetType("AtenaStudio.Preprocessor.Commands." + commandName + ", AtenaStudio.Preprocessor");
+            var type = System.Type.GetType("AtenaStudio.Preprocessor.Commands." + commandName + ", AtenaStudio.Preprocessor.Common");
             var instance = type.GetProperty("Instance", BindingFlags.Static | BindingFlags.Public).GetValue(null, null);
 
             command = instance as BaseCommand;

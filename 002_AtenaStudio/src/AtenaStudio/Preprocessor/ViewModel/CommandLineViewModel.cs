@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     {
                         // The command class is resolved by name from the map entry and must expose
                         // a public static Instance property deriving from BaseCommand.
-                        var type = Type.GetType("AtenaStudio.Preprocessor.Commands." + value.CommandName + ", AtenaStudio.Preprocessor");
+                        var type = Type.GetType("AtenaStudio.Preprocessor.Commands." + value.CommandName + ", AtenaStudio.Preprocessor.Common");
 
                         var obj = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null, null) as Commands.BaseCommand;
                         obj.Execute(null);
