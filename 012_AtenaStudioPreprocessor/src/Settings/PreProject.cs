@@ -258,7 +258,7 @@ namespace AtenaStudio.Preprocessor.Settings
             using (new AtenaStudio.Utils.WaitCursor())
 			{
 				//Check whether the project stays within the limits allowed in Demo mode
-				var dataCenterType = Type.GetType("AtenaStudio.Preprocessor.Data.Storage.DataCenter, AtenaStudio.Preprocessor.Data");
+				var dataCenterType = Type.GetType("AtenaStudio.Preprocessor.Data.Storage.DataCenter, AtenaStudio.Preprocessor.Common");
 				// The demo-limit check is found by reflection, so renaming that type or method
 				// shows up only at run time as a null reference.
 				var checkDemoModeLimitsMethod = dataCenterType.GetMethod("CheckDemoModeLimits", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
