@@ -486,7 +486,7 @@ namespace AtenaStudio.Preprocessor.Iges
                 CcSubdivisionParameters_Curves subdivisionParameters = new CcSubdivisionParameters_Curves()
                 {
                     Divisions = 2,
-                    Method = CcSubdivisionMethod_Curves.EqualCurveLength,
+                    Method = CcSubdivisionMethod_Curves.Divisions,
                 };
 
                 int faceCount = _model.Faces.Count();
@@ -552,10 +552,10 @@ namespace AtenaStudio.Preprocessor.Iges
                             CcNurbsSurface[] splittedNurbsSurface = nurbsSurface.SplitClosed();
                             if (splittedNurbsSurface != null)
                             {
-                                CcGeometryOrganizer.Collapse(faceCcClosedCurve, splittedNurbsSurface);
+                                CcGeometryOrganizer.Collapse(faceCcClosedCurve, splittedNurbsSurface, out _, out _);
                                 for (int r = 1; r < fce.Loops.Count; r++)
-                                    CcGeometryOrganizer.Collapse((fce.Loops[r].ModelEntity as Loop).Segments.Where(s => s.IsSetEdge).Select(s => s.Edge.Curve), splittedNurbsSurface);
-                                CcGeometryOrganizer.Collapse(new CcGeometryBase[] { splittedNurbsSurface[0] }, new CcGeometryBase[] { splittedNurbsSurface[1] }); // complete collapse
+                                    CcGeometryOrganizer.Collapse((fce.Loops[r].ModelEntity as Loop).Segments.Where(s => s.IsSetEdge).Select(s => s.Edge.Curve), splittedNurbsSurface, out _, out _);
+                                CcGeometryOrganizer.Collapse(new CcGeometryBase[] { splittedNurbsSurface[0] }, new CcGeometryBase[] { splittedNurbsSurface[1] }, out _, out _); // complete collapse
 
                                 fce.ResultSurfaces = splittedNurbsSurface;
                             }
@@ -573,7 +573,7 @@ namespace AtenaStudio.Preprocessor.Iges
                             // surface edges are swapped for the file's curves to share edges with
                             // neighbouring faces. Otherwise the surface is trimmed by the file
                             // boundary.
-                            if (bSrfOuterBndry.IsGeometricallySameAs(bOuterBndry))
+                            if (bSrfOuterBndry.IsGeometricallySameAs(bOuterBndry.Edges, true))
                             {
                                 for (int e = 0; e < bSrfOuterBndry.Edges.Count; e++)
                                 {
@@ -620,7 +620,7 @@ namespace AtenaStudio.Preprocessor.Iges
                                     // DataCenter mandatorily because trimming tool
                                     DataCenter.Instance.GmSurfaces.Add(gmSurface, false, null);
 
-                                    CcTrimSurface trim = CcTrimSurface.Create(ccSurface, bOuterBndry);
+                                    CcTrimSurface trim = CcTrimSurface.Create(ccSurface, bOuterBndry, CcSurfaceMeshLevel.All);
                                     if (trim != null)
                                     {
                                         fce.ResultSurfaces = new CcSurface[] { trim };
