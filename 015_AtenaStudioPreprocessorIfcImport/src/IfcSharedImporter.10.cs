@@ -42,25 +42,25 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             switch (ifcSubtype)
             {
                 case IfcReinforcingBarTypeEnum.ANCHORING:
-                    return REBarSubtype.REBAR_ANCHORING;
+                    return REBarSubtype.Anchoring;
                 case IfcReinforcingBarTypeEnum.EDGE:
-                    return REBarSubtype.REBAR_EDGE;
+                    return REBarSubtype.Edge;
                 case IfcReinforcingBarTypeEnum.LIGATURE:
-                    return REBarSubtype.REBAR_LIGATURE;
+                    return REBarSubtype.Ligature;
                 case IfcReinforcingBarTypeEnum.MAIN:
-                    return REBarSubtype.REBAR_MAIN;
+                    return REBarSubtype.Main;
                 case IfcReinforcingBarTypeEnum.PUNCHING:
-                    return REBarSubtype.REBAR_PUNCHING;
+                    return REBarSubtype.Punching;
                 case IfcReinforcingBarTypeEnum.RING:
-                    return REBarSubtype.REBAR_RING;
+                    return REBarSubtype.Ring;
                 case IfcReinforcingBarTypeEnum.SHEAR:
-                    return REBarSubtype.REBAR_SHEAR;
+                    return REBarSubtype.Shear;
                 case IfcReinforcingBarTypeEnum.STUD:
-                    return REBarSubtype.REBAR_STUD;
+                    return REBarSubtype.Stud;
                 case IfcReinforcingBarTypeEnum.USERDEFINED:
-                    return REBarSubtype.USERDEFINED;
+                    return REBarSubtype.UserDefined;
                 case IfcReinforcingBarTypeEnum.NOTDEFINED:
-                    return REBarSubtype.UNDEFINED;
+                    return REBarSubtype.NotDefined;
             }
             return REBarSubtype.OTHER_SUBTYPE;
         }
@@ -109,7 +109,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 {
                     // Only beam, proxy, column, slab and wall read the IFC predefined type. The
                     // other kinds always get UNDEFINED.
-                    BEChimneySubtype subtype = BEChimneySubtype.UNDEFINED;
+                    BEChimneySubtype subtype = BEChimneySubtype.NotDefined;
                     preType = new BEChimneyType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcColumnType)
@@ -119,17 +119,17 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 }
                 else if (ifcType is IIfcCoveringType)
                 {
-                    BECoveringSubtype subtype = BECoveringSubtype.UNDEFINED;
+                    BECoveringSubtype subtype = BECoveringSubtype.NotDefined;
                     preType = new BECoveringType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcCurtainWallType)
                 {
-                    BECurtainWallSubtype subtype = BECurtainWallSubtype.UNDEFINED;
+                    BECurtainWallSubtype subtype = BECurtainWallSubtype.NotDefined;
                     preType = new BECurtainWallType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcPileType)
                 {
-                    BEPileSubtype subtype = BEPileSubtype.UNDEFINED;
+                    BEPileSubtype subtype = BEPileSubtype.NotDefined;
                     preType = new BEPileType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcDoorType)
@@ -141,27 +141,27 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 }
                 else if (ifcType is IIfcFootingType)
                 {
-                    BEFootingSubtype subtype = BEFootingSubtype.UNDEFINED;
+                    BEFootingSubtype subtype = BEFootingSubtype.NotDefined;
                     preType = new BEFootingType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcMemberType)
                 {
-                    BEMemberSubtype subtype = BEMemberSubtype.UNDEFINED;
+                    BEMemberSubtype subtype = BEMemberSubtype.NotDefined;
                     preType = new BEMemberType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcPlateType)
                 {
-                    BEPlateSubtype subtype = BEPlateSubtype.UNDEFINED;
+                    BEPlateSubtype subtype = BEPlateSubtype.NotDefined;
                     preType = new BEPlateType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcRailingType)
                 {
-                    BERailingSubtype subtype = BERailingSubtype.UNDEFINED;
+                    BERailingSubtype subtype = BERailingSubtype.NotDefined;
                     preType = new BERailingType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcRampFlightType)
                 {
-                    BERampFlightSubtype subtype = BERampFlightSubtype.UNDEFINED;
+                    BERampFlightSubtype subtype = BERampFlightSubtype.NotDefined;
                     preType = new BERampFlightType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcSlabType)
@@ -171,7 +171,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 }
                 else if (ifcType is IIfcStairFlightType)
                 {
-                    BEStairFlightSubtype subtype = BEStairFlightSubtype.UNDEFINED;
+                    BEStairFlightSubtype subtype = BEStairFlightSubtype.NotDefined;
                     preType = new BEStairFlightType(subtype, ifcType.Name);
                 }
                 else if (ifcType is IIfcWallType)
@@ -188,7 +188,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 {
                     // Any building element type not matched above is kept as a proxy with an
                     // UNDEFINED subtype rather than dropped.
-                    BEProxySubtype subtype = BEProxySubtype.UNDEFINED;
+                    BEProxySubtype subtype = BEProxySubtype.NotDefined;
                     preType = new BEProxyType(subtype, ifcType.Name);
                 }
                 if (preType != null)
@@ -265,7 +265,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     }
                     else if (ifcElement is IIfcChimney)
                     {
-                        BEChimneySubtype subtype = BEChimneySubtype.UNDEFINED;
+                        BEChimneySubtype subtype = BEChimneySubtype.NotDefined;
                         preType = new BEChimneyType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcColumn)
@@ -275,17 +275,17 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     }
                     else if (ifcElement is IIfcCovering)
                     {
-                        BECoveringSubtype subtype = BECoveringSubtype.UNDEFINED;
+                        BECoveringSubtype subtype = BECoveringSubtype.NotDefined;
                         preType = new BECoveringType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcCurtainWall)
                     {
-                        BECurtainWallSubtype subtype = BECurtainWallSubtype.UNDEFINED;
+                        BECurtainWallSubtype subtype = BECurtainWallSubtype.NotDefined;
                         preType = new BECurtainWallType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcPile)
                     {
-                        BEPileSubtype subtype = BEPileSubtype.UNDEFINED;
+                        BEPileSubtype subtype = BEPileSubtype.NotDefined;
                         preType = new BEPileType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcDoor)
@@ -297,27 +297,27 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     }
                     else if (ifcElement is IIfcFooting)
                     {
-                        BEFootingSubtype subtype = BEFootingSubtype.UNDEFINED;
+                        BEFootingSubtype subtype = BEFootingSubtype.NotDefined;
                         preType = new BEFootingType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcMember)
                     {
-                        BEMemberSubtype subtype = BEMemberSubtype.UNDEFINED;
+                        BEMemberSubtype subtype = BEMemberSubtype.NotDefined;
                         preType = new BEMemberType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcPlate)
                     {
-                        BEPlateSubtype subtype = BEPlateSubtype.UNDEFINED;
+                        BEPlateSubtype subtype = BEPlateSubtype.NotDefined;
                         preType = new BEPlateType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcRailing)
                     {
-                        BERailingSubtype subtype = BERailingSubtype.UNDEFINED;
+                        BERailingSubtype subtype = BERailingSubtype.NotDefined;
                         preType = new BERailingType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcRampFlight)
                     {
-                        BERampFlightSubtype subtype = BERampFlightSubtype.UNDEFINED;
+                        BERampFlightSubtype subtype = BERampFlightSubtype.NotDefined;
                         preType = new BERampFlightType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcSlab)
@@ -327,7 +327,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     }
                     else if (ifcElement is IIfcStairFlight)
                     {
-                        BEStairFlightSubtype subtype = BEStairFlightSubtype.UNDEFINED;
+                        BEStairFlightSubtype subtype = BEStairFlightSubtype.NotDefined;
                         preType = new BEStairFlightType(subtype, ifcElement.Name);
                     }
                     else if (ifcElement is IIfcWall)
@@ -342,7 +342,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     }
                     else
                     {
-                        BEProxySubtype subtype = BEProxySubtype.UNDEFINED;
+                        BEProxySubtype subtype = BEProxySubtype.NotDefined;
                         preType = new BEProxyType(subtype, ifcElement.Name);
                     }
                     if (preType != null)
@@ -391,7 +391,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         /// </summary>
         private BEBeamSubtype GetSubtype(IfcBeamTypeEnum? subtype)
         {
-            if (subtype == null) return BEBeamSubtype.UNDEFINED;
+            if (subtype == null) return BEBeamSubtype.NotDefined;
             return GetSubtype(subtype.Value);
         }
 

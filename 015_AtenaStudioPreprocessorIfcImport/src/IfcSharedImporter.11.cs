@@ -43,15 +43,15 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             switch (subtype)
             {
-                case IfcBeamTypeEnum.BEAM: return BEBeamSubtype.BEAM;
-                case IfcBeamTypeEnum.HOLLOWCORE: return BEBeamSubtype.HOLLOWCORE;
-                case IfcBeamTypeEnum.JOIST: return BEBeamSubtype.JOIST;
-                case IfcBeamTypeEnum.LINTEL: return BEBeamSubtype.LINTEL;
-                case IfcBeamTypeEnum.SPANDREL: return BEBeamSubtype.SPANDREL;
-                case IfcBeamTypeEnum.T_BEAM: return BEBeamSubtype.T_BEAM;
-                case IfcBeamTypeEnum.USERDEFINED: return BEBeamSubtype.USERDEFINED;
-                case IfcBeamTypeEnum.NOTDEFINED: return BEBeamSubtype.UNDEFINED;
-                default: return BEBeamSubtype.UNKNOWN;
+                case IfcBeamTypeEnum.BEAM: return BEBeamSubtype.Beam;
+                case IfcBeamTypeEnum.HOLLOWCORE: return BEBeamSubtype.HollowCore;
+                case IfcBeamTypeEnum.JOIST: return BEBeamSubtype.Joist;
+                case IfcBeamTypeEnum.LINTEL: return BEBeamSubtype.Lintel;
+                case IfcBeamTypeEnum.SPANDREL: return BEBeamSubtype.Spandrel;
+                case IfcBeamTypeEnum.T_BEAM: return BEBeamSubtype.T_Beam;
+                case IfcBeamTypeEnum.USERDEFINED: return BEBeamSubtype.UserDefined;
+                case IfcBeamTypeEnum.NOTDEFINED: return BEBeamSubtype.NotDefined;
+                default: return BEBeamSubtype.Unknown;
             }
         }
 
@@ -63,7 +63,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             if (!subtype.HasValue)
             {
-                return BEColumnSubtype.UNDEFINED;
+                return BEColumnSubtype.NotDefined;
             }
 
             return GetSubtype(subtype.Value);
@@ -77,11 +77,11 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             switch (subtype)
             {
-                case IfcColumnTypeEnum.COLUMN: return BEColumnSubtype.COLUMN;
-                case IfcColumnTypeEnum.PILASTER: return BEColumnSubtype.PILASTER;
-                case IfcColumnTypeEnum.USERDEFINED: return BEColumnSubtype.USERDEFINED;
-                case IfcColumnTypeEnum.NOTDEFINED: return BEColumnSubtype.UNDEFINED;
-                default: return BEColumnSubtype.UNKNOWN;
+                case IfcColumnTypeEnum.COLUMN: return BEColumnSubtype.Column;
+                case IfcColumnTypeEnum.PILASTER: return BEColumnSubtype.Pilaster;
+                case IfcColumnTypeEnum.USERDEFINED: return BEColumnSubtype.UserDefined;
+                case IfcColumnTypeEnum.NOTDEFINED: return BEColumnSubtype.NotDefined;
+                default: return BEColumnSubtype.Unknown;
             }
         }
 
@@ -92,7 +92,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             if (!subtype.HasValue)
             {
-                return BEProxySubtype.UNDEFINED;
+                return BEProxySubtype.NotDefined;
             }
 
             return GetSubtype(subtype.Value);
@@ -105,14 +105,14 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             switch (subtype)
             {
-                case IfcBuildingElementProxyTypeEnum.COMPLEX: return BEProxySubtype.COMPLEX;
-                case IfcBuildingElementProxyTypeEnum.ELEMENT: return BEProxySubtype.ELEMENT;
-                case IfcBuildingElementProxyTypeEnum.PARTIAL: return BEProxySubtype.PARTIAL;
-                case IfcBuildingElementProxyTypeEnum.PROVISIONFORSPACE: return BEProxySubtype.PROVISIONFORSPACE;
-                case IfcBuildingElementProxyTypeEnum.PROVISIONFORVOID: return BEProxySubtype.PROVISIONFORVOID;
-                case IfcBuildingElementProxyTypeEnum.USERDEFINED: return BEProxySubtype.USERDEFINED;
-                case IfcBuildingElementProxyTypeEnum.NOTDEFINED: return BEProxySubtype.UNDEFINED;
-                default: return BEProxySubtype.UNKNOWN;
+                case IfcBuildingElementProxyTypeEnum.COMPLEX: return BEProxySubtype.Complex;
+                case IfcBuildingElementProxyTypeEnum.ELEMENT: return BEProxySubtype.Element;
+                case IfcBuildingElementProxyTypeEnum.PARTIAL: return BEProxySubtype.Partial;
+                case IfcBuildingElementProxyTypeEnum.PROVISIONFORSPACE: return BEProxySubtype.ProvisionForSpace;
+                case IfcBuildingElementProxyTypeEnum.PROVISIONFORVOID: return BEProxySubtype.ProvisionForVoid;
+                case IfcBuildingElementProxyTypeEnum.USERDEFINED: return BEProxySubtype.UserDefined;
+                case IfcBuildingElementProxyTypeEnum.NOTDEFINED: return BEProxySubtype.NotDefined;
+                default: return BEProxySubtype.Unknown;
             }
         }
 
@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             if (!subtype.HasValue)
             {
-                return BESlabSubtype.UNDEFINED;
+                return BESlabSubtype.NotDefined;
             }
 
             return GetSubtype(subtype.Value);
@@ -136,13 +136,13 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             switch (subtype)
             {
-                case IfcSlabTypeEnum.BASESLAB: return BESlabSubtype.BASESLAB;
-                case IfcSlabTypeEnum.FLOOR: return BESlabSubtype.FLOOR;
-                case IfcSlabTypeEnum.LANDING: return BESlabSubtype.LANDING;
-                case IfcSlabTypeEnum.ROOF: return BESlabSubtype.ROOF;
-                case IfcSlabTypeEnum.USERDEFINED: return BESlabSubtype.USERDEFINED;
-                case IfcSlabTypeEnum.NOTDEFINED: return BESlabSubtype.UNDEFINED;
-                default: return BESlabSubtype.UNKNOWN;
+                case IfcSlabTypeEnum.BASESLAB: return BESlabSubtype.BaseSlab;
+                case IfcSlabTypeEnum.FLOOR: return BESlabSubtype.Floor;
+                case IfcSlabTypeEnum.LANDING: return BESlabSubtype.Landing;
+                case IfcSlabTypeEnum.ROOF: return BESlabSubtype.Roof;
+                case IfcSlabTypeEnum.USERDEFINED: return BESlabSubtype.UserDefined;
+                case IfcSlabTypeEnum.NOTDEFINED: return BESlabSubtype.NotDefined;
+                default: return BESlabSubtype.Unknown;
             }
         }
 
@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             if (!subtype.HasValue)
             {
-                return BEWallSubtype.UNDEFINED;
+                return BEWallSubtype.NotDefined;
             }
 
             return GetSubtype(subtype.Value);
@@ -166,17 +166,17 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             switch (subtype)
             {
-                case IfcWallTypeEnum.ELEMENTEDWALL: return BEWallSubtype.ELEMENTEDWALL;
-                case IfcWallTypeEnum.MOVABLE: return BEWallSubtype.MOVABLE;
-                case IfcWallTypeEnum.PARAPET: return BEWallSubtype.PARAPET;
-                case IfcWallTypeEnum.PARTITIONING: return BEWallSubtype.PARTITIONING;
-                case IfcWallTypeEnum.PLUMBINGWALL: return BEWallSubtype.PLUMBINGWALL;
-                case IfcWallTypeEnum.POLYGONAL: return BEWallSubtype.POLYGONAL;
-                case IfcWallTypeEnum.SHEAR: return BEWallSubtype.SHEAR;
-                case IfcWallTypeEnum.SOLIDWALL: return BEWallSubtype.SOLIDWALL;
-                case IfcWallTypeEnum.USERDEFINED: return BEWallSubtype.USERDEFINED;
-                case IfcWallTypeEnum.NOTDEFINED: return BEWallSubtype.UNDEFINED;
-                default: return BEWallSubtype.UNKNOWN;
+                case IfcWallTypeEnum.ELEMENTEDWALL: return BEWallSubtype.ElementedWall;
+                case IfcWallTypeEnum.MOVABLE: return BEWallSubtype.Moveable;
+                case IfcWallTypeEnum.PARAPET: return BEWallSubtype.Parapet;
+                case IfcWallTypeEnum.PARTITIONING: return BEWallSubtype.Partitioning;
+                case IfcWallTypeEnum.PLUMBINGWALL: return BEWallSubtype.PlumbingWall;
+                case IfcWallTypeEnum.POLYGONAL: return BEWallSubtype.Polygonal;
+                case IfcWallTypeEnum.SHEAR: return BEWallSubtype.Shear;
+                case IfcWallTypeEnum.SOLIDWALL: return BEWallSubtype.SolidWall;
+                case IfcWallTypeEnum.USERDEFINED: return BEWallSubtype.UserDefined;
+                case IfcWallTypeEnum.NOTDEFINED: return BEWallSubtype.NotDefined;
+                default: return BEWallSubtype.Unknown;
             }
         }
 

@@ -271,7 +271,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
     {
       // The subtype is only a local parameter here; reassigning it does not change the caller's
       // preType.Subtype.
-      if (subType == REBarSubtype.NotSpecified)
+      if (subType == REBarSubtype.NotDefined)
       {
         subType = GetSubtype(byType.PredefinedType);
       }
@@ -369,7 +369,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
       // "IFC_1234".
       preType.Name = (ifcBar.Name != null && ifcBar.Name.ToString().Trim() != "") ? ifcBar.Name.ToString() : ("IFC_" + ifcBar.EntityLabel);
       preType.ImportedId = ifcBar.EntityLabel;
-      preType.Subtype = ifcBar.PredefinedType != null ? GetSubtype(ifcBar.PredefinedType.Value) : REBarSubtype.NotSpecified;
+      preType.Subtype = ifcBar.PredefinedType != null ? GetSubtype(ifcBar.PredefinedType.Value) : REBarSubtype.NotDefined;
       barProps.Description = ifcBar.Description != null ? ifcBar.Description.ToString() : null;
       barProps.Tag = ifcBar.Tag != null ? ifcBar.Tag.ToString() : null;
       barProps.SteelGrade = ifcBar.SteelGrade != null ? ifcBar.SteelGrade.ToString() : null;
