@@ -17,7 +17,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 	using GraphicsSymbols;
 	using ElementTypes;
 	using Messaging;
-	using Resources;
+	using AtenaStudio.Preprocessor;
 	using System.Linq;
 	using Localization;
 

@@ -16,7 +16,7 @@ using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Resources;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;

@@ -4,7 +4,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Resources;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Data.Storage;
 using CALMENO.GeometryLibrary;

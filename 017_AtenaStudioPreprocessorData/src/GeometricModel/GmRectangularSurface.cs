@@ -7,7 +7,7 @@ using AtenaStudio.Preprocessor.Messaging;
 using CALMENO.GeometryLibrary;
 using System.Xml;
 using System.Xml.Linq;
-using AtenaStudio.Preprocessor.Resources;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel

@@ -5,7 +5,7 @@ using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Resources;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using System.Xml;
 using System.Xml.Linq;

@@ -4,7 +4,7 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Resources;
+using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Common;
 using System;
 using System.Collections.Generic;
