@@ -229,6 +229,14 @@ namespace AtenaStudio.Preprocessor.Base
             return SetProperty(propertyName, ref field, newValue);
         }
 
+        /// <summary>
+        /// Sets a property's backing field, naming the property by expression after the value.
+        /// </summary>
+        protected bool SetProperty<T>(ref T field, T newValue, Expression<Func<T>> propertyExpression)
+        {
+            return SetProperty(propertyExpression, ref field, newValue);
+        }
+
         public void UpdateAllProperties()
         {
             // An empty name in PropertyChanged tells WPF bindings to refresh every property of the
