@@ -338,7 +338,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public static void CollapseSeparateCopySelectedGeometry(InteractiveCommand command, bool respectLayers, out int resultCount, out AtenaStudio.Preprocessor.Data.GeometricModel.EntitiesGroup savedSelectedGeometry)
         {
-            CcMessageLog.StartBatch(CcLogMode.Continuous);
+            CcMessageLog.StartBatch(CcLogMode.Full);
             if (CcMessageLog.Active) CcMessageLog.Init("CollapseSeparateCopySelectedGeometry");
             resultCount = 0;
             var stamp = ActiveState.StampOfScriptExecuteCommand ?? command.Stamp;
@@ -616,7 +616,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ref int mTransformedCount, ref int mDuplicatedCount, ref int mCollapsedCount,
             out AtenaStudio.Preprocessor.Data.GeometricModel.EntitiesGroup savedSelectedGeometry)
         {
-            CcMessageLog.StartBatch(CcLogMode.Continuous);
+            CcMessageLog.StartBatch(CcLogMode.Full);
             if (CcMessageLog.Active) CcMessageLog.Init("TransformSelectedGeometry");
             var originalActiveLayer = ActiveState.Layer;
             savedSelectedGeometry = null;
@@ -774,11 +774,11 @@ namespace AtenaStudio.Preprocessor.Commands
                         Dictionary<CcGeometryBase, CcGeometryBase> duplicated1;
                         CcGeometryDuplicater.Duplicate(completeSelectedCcGeometryList, out duplicated1);
                         BrepConverter.Convert(duplicated1, respectLayers, stamp);
-                        // Non-geometric links such as folders, team and user attributes are copied
+                        // Non-geometric links (element types, mesh parameters, analysis items) are copied
                         // from each original to its duplicate only when one of those flags is
                         // asked for.
-                        if (parameters.AssignItems.HasFlag(AssignItemsEnum.Folders) || parameters.AssignItems.HasFlag(AssignItemsEnum.Team)
-                            || parameters.AssignItems.HasFlag(AssignItemsEnum.UserAttributes))
+                        if (parameters.AssignItems.HasFlag(AssignItemsEnum.ElementTypes) || parameters.AssignItems.HasFlag(AssignItemsEnum.FEMeshParams)
+                            || parameters.AssignItems.HasFlag(AssignItemsEnum.Analysis))
                             foreach (var pair in duplicated1)
                         {
                             var original = pair.Key;

@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.NurbsCurvesThroughSPsCreate);
             ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = true;
             ActiveState.DrawPointUnderCursor = false;
-            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Point);
+            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmPoint);
             _previousPoint = CcPoint3d.Zero;
             _newCurvesCount = 0;
             _newPointsCount = 0;
@@ -424,7 +424,7 @@ namespace AtenaStudio.Preprocessor.Commands
         }
         public void AddSamplePoint()
         {
-            var point = new PointExpressionsCmdData(SamplePoint, CloneTypes.Clone);
+            var point = new PointExpressionsCmdData(SamplePoint, CloneTypes.WithLinks);
             SamplePoints.Add(point);
             SamplePointsCollectionWasChanged?.Invoke();
         }

@@ -252,7 +252,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // All messages raised while setting vectors are collected into one batch so that
             // errors are shown together once the batch ends.
-            CcMessageLog.StartBatch(CcLogMode.ExecuteContinou);
+            CcMessageLog.StartBatch(CcLogMode.Full);
 
             // After leaving solid selection in surface mode, the chosen solids are highlighted
             // rather than selected, so they are read from the highlighted set; in every other
@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.SolidsBeamVectorsChange);
-            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.Solids);
+            PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
 
             // Initialization
 

@@ -57,7 +57,7 @@ public sealed partial class InpGenerator : ObservableObject
                         var spaceCurve = surfaceItem.CcSurface.SurfaceMesh.GetCurveRelation(curve.CcCurve, CcSettings.CoordinateTolerance);
                         // A curve lying on the surface boundary counts as embedded, the same as
                         // one inside it.
-                        if (spaceCurve == CurveRelation.Contained || spaceCurve == CurveRelation.Coincident)
+                        if (spaceCurve == CurveRelation.Inside || spaceCurve == CurveRelation.Inside)
                         {
                             _reinforcedSurfaces[curveId].Add(surfaceItem.Id);
                         }
@@ -88,7 +88,7 @@ public sealed partial class InpGenerator : ObservableObject
                     var curveAccess = DataCenter.Instance.GmCurves;
                     var curve = curveAccess[curveId];
                     var spaceCurve = solidItem.CcSolid.SolidMesh.GetCurveRelation(curve.CcCurve, CcSettings.CoordinateTolerance);
-                    if (spaceCurve == CurveRelation.Contained || spaceCurve == CurveRelation.Coincident)
+                    if (spaceCurve == CurveRelation.Inside || spaceCurve == CurveRelation.Inside)
                     {
                         _reinforcedSolids[curveId].Add(solidItem.Id);
                     }
@@ -123,9 +123,9 @@ public sealed partial class InpGenerator : ObservableObject
                     var spacePointRelation = surface.CcSurface.SurfaceMesh.GetPointRelation(ref loc, CcSettings.CoordinateTolerance);
                     switch (spacePointRelation)
                     {
-                        case PointRelation.OnBoundary:
+                        case PointRelation.OnEdge:
                         case PointRelation.Inside:
-                        case PointRelation.CoincidentWithVertex:
+                        case PointRelation.OnVertex:
                             // A point that lies in several surfaces keeps only the last surface
                             // visited, so each point is written with a single host.
                             _reinforcementPoints[gmPoint.Id] = surface.Id;
