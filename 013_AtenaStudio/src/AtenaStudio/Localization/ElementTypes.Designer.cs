@@ -331,6 +331,12 @@ namespace AtenaStudio.Localization {
             }
         }
         
+        public static string Linear {
+            get {
+                return ResourceManager.GetString("Linear", resourceCulture);
+            }
+        }
+        
         public static string LinearE {
             get {
                 return ResourceManager.GetString("LinearE", resourceCulture);
@@ -427,6 +433,12 @@ namespace AtenaStudio.Localization {
             }
         }
         
+        public static string Quadratic {
+            get {
+                return ResourceManager.GetString("Quadratic", resourceCulture);
+            }
+        }
+        
         public static string RadialMembraneE {
             get {
                 return ResourceManager.GetString("RadialMembraneE", resourceCulture);
@@ -493,6 +505,18 @@ namespace AtenaStudio.Localization {
             }
         }
         
+        public static string ShowAllElTypes {
+            get {
+                return ResourceManager.GetString("ShowAllElTypes", resourceCulture);
+            }
+        }
+        
+        public static string ShowAllInterfaceTypes {
+            get {
+                return ResourceManager.GetString("ShowAllInterfaceTypes", resourceCulture);
+            }
+        }
+        
         public static string ShowAllRETypes {
             get {
                 return ResourceManager.GetString("ShowAllRETypes", resourceCulture);
@@ -505,6 +529,12 @@ namespace AtenaStudio.Localization {
             }
         }
         
+        public static string ShowAxiRotationalTypes {
+            get {
+                return ResourceManager.GetString("ShowAxiRotationalTypes", resourceCulture);
+            }
+        }
+        
         public static string ShowBarTypes {
             get {
                 return ResourceManager.GetString("ShowBarTypes", resourceCulture);
@@ -514,6 +544,12 @@ namespace AtenaStudio.Localization {
         public static string ShowReinfRegionTypes {
             get {
                 return ResourceManager.GetString("ShowReinfRegionTypes", resourceCulture);
+            }
+        }
+        
+        public static string ShowTendonTypes {
+            get {
+                return ResourceManager.GetString("ShowTendonTypes", resourceCulture);
             }
         }
         

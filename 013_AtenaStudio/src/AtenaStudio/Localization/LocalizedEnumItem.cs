@@ -9,29 +9,29 @@ namespace AtenaStudio.Localization
     {
         public LocalizedEnumItem(Enum value, string name, string description)
         {
-            Value = value;
-            Name = name;
-            Description = description;
+            EnumItem = value;
+            ItemDisplayName = name;
+            ItemDescription = description;
         }
 
         /// <summary>
         /// The enum value the item stands for.
         /// </summary>
-        public Enum Value { get; private set; }
+        public Enum EnumItem { get; private set; }
 
         /// <summary>
         /// Display name from the member's Display attribute, or the member name without one.
         /// </summary>
-        public string Name { get; private set; }
+        public string ItemDisplayName { get; private set; }
 
         /// <summary>
         /// Display description (tool tip) from the member's Display attribute, if any.
         /// </summary>
-        public string Description { get; private set; }
+        public string ItemDescription { get; private set; }
 
         public override string ToString()
         {
-            return Name;
+            return ItemDisplayName;
         }
     }
 }
