@@ -64,8 +64,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
          CcSettings.SetDefaultValues();
          // Set after SetDefault, because SetDefault would overwrite them. Tests therefore start as
          // 3D nonlinear-geometry projects.
-         ProjectSettings.Instance.SpaceType = SpaceType.Space3D;
-         ProjectSettings.Instance.AnalysisType = AnalysisType.NLGeometric;
+         ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
+         ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
          // Subscribe necessary events.
          if (_runTestType == UnitTestType.CompleteAnalysis)

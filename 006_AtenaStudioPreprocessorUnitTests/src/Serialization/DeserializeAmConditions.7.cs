@@ -7,7 +7,7 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Serialization;
+using AtenaStudio.Preprocessor.Common;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Geometry;
-using AtenaStudio.Preprocessor.Serialization;
+using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Common;
 using AtenaStudio.Common.Validation;

@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     using AtenaStudio.Preprocessor.Data.Materials;
     using AtenaStudio.Preprocessor.Helpers;
     using AtenaStudio.Preprocessor.Messaging;
-    using AtenaStudio.Preprocessor.Serialization;
+    using AtenaStudio.Preprocessor.Common;
     using AtenaStudio.Preprocessor.Data.Storage;
     using AtenaStudio.Preprocessor.Settings;
     using CALMENO.GeometryLibrary;
