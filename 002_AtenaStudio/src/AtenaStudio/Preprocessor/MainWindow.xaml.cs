@@ -11,7 +11,6 @@ using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.T3d;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
 using RennoVex;

@@ -1,4 +1,3 @@
-using AtenaStudio.Preprocessor.Data.Settings;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.ViewModel;
 using Xceed.Wpf.Toolkit;

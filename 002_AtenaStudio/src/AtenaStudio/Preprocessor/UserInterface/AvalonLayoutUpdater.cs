@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows;
 using AvalonDock.Layout;
-using AtenaStudio.Preprocessor.Analysis;
 
 namespace AtenaStudio.Preprocessor.UserInterface
 {

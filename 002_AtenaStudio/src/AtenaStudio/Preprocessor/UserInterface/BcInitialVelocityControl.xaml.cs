@@ -1,4 +1,3 @@
-using AtenaStudio.Preprocessor.Data.Analyses.BoundaryConditions;
 using AtenaStudio.Preprocessor.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

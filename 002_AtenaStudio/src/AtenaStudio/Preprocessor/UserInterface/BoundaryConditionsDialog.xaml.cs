@@ -1,5 +1,4 @@
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.Analyses;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
 using System;

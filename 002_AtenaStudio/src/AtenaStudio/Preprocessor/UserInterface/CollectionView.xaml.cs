@@ -1,6 +1,5 @@
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Geometry;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using System.Collections.Generic;

@@ -2,12 +2,10 @@ using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Windows.AnalyticModel;
 using AtenaStudio.Preprocessor.Helpers;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using AtenaStudio.Preprocessor.Structures;
 
 #region usings
 

@@ -3,9 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using AtenaStudio.Common;
 using AtenaStudio.ObjectModel;
-using AtenaStudio.Preprocessor.Undo;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.UndoRedo;
 
 namespace AtenaStudio.Preprocessor.UserInterface
 {

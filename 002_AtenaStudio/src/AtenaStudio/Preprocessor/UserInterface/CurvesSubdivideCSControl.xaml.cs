@@ -3,8 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.UndoRedo;
-using AtenaStudio.Preprocessor.Undo;
 using AtenaStudio.ObjectModel;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Common;

@@ -1,4 +1,3 @@
-using AtenaStudio.Preprocessor.GlobalSettings;
 using System.Windows;
 using System.Windows.Controls;
 

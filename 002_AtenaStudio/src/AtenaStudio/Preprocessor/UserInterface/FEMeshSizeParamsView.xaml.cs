@@ -1,16 +1,11 @@
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.Geometry;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.UserInterface.TaskForms.AddElementForms;
-using AtenaStudio.Preprocessor.UserInterface.TaskForms.FEMeshParams;
-using AtenaStudio.Preprocessor.UserInterface.TaskForms.FEMeshParams.FESetParams;
-using AtenaStudio.Preprocessor.UserInterface.View3D;
 using System;
 using System.Collections.Specialized;
 using System.Linq;

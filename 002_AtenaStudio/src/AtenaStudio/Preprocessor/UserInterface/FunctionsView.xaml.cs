@@ -1,7 +1,6 @@
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Geometry;
 using AtenaStudio.Preprocessor.Properties;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Controls;
-using AtenaStudio.UndoRedo;
 using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Common;
 using System.Windows;
-using AtenaStudio.Preprocessor.Undo;
 using AtenaStudio.ObjectModel;
 
 namespace AtenaStudio.Preprocessor.UserInterface

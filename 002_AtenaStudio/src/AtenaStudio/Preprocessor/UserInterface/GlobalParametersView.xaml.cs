@@ -1,4 +1,3 @@
-using AtenaStudio.Collections;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Helpers;

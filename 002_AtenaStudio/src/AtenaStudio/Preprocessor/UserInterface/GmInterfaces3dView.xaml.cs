@@ -2,13 +2,10 @@ using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.IO;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.UserInterface.ContextMenu;
 using System.Windows;
 using System.Windows.Controls;
-using AtenaStudio.Preprocessor.Structures;
 
 #region usings
 

@@ -4,8 +4,6 @@ using RennoVex;
 using AtenaStudio.Localization;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.UndoRedo;
-using AtenaStudio.Preprocessor.Undo;
 using GShark.Geometry;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Common;

@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Markup;
 
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.BoundaryConditions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;

@@ -1,4 +1,3 @@
-using AtenaStudio.Preprocessor.Controller;
 using AtenaStudio.Preprocessor.Data.Common;
 using AtenaStudio.Preprocessor.Data.Profiles;
 using System.Collections.Generic;

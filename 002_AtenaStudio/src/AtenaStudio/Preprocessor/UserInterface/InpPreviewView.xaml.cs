@@ -11,12 +11,8 @@ using System.Xml;
 using AtenaStudio.Common;
 
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Controls;
-using AtenaStudio.Preprocessor.DataManager;
-using AtenaStudio.Preprocessor.InternalData;
 using AtenaStudio.Preprocessor.Properties;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Utils;
 
 using AtenaStudio.UserInterface;
 

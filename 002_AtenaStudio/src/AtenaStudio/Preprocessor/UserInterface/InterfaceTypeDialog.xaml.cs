@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Geometries;
 
 namespace AtenaStudio.Preprocessor.UserInterface
 {

@@ -1,7 +1,6 @@
 using AtenaStudio.Common;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.UndoRedo;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Controls;
-using AtenaStudio.UndoRedo;
 using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Common;
-using AtenaStudio.Preprocessor.Undo;
 using AtenaStudio.ObjectModel;
 using System.Windows;
 using AtenaStudio.Localization;

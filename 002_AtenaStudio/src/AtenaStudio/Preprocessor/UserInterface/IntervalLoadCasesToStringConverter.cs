@@ -7,7 +7,6 @@ using System.Windows.Markup;
 
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.Templating;
-using AtenaStudio.Preprocessor.Data.BoundaryConditions;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 
 namespace AtenaStudio.Preprocessor.UserInterface

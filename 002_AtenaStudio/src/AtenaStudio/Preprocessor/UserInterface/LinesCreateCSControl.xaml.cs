@@ -3,12 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.ObjectModel;
-using AtenaStudio.GeometryLibrary;
-using AtenaStudio.Parameters;
-using AtenaStudio.GeometryLibrary.Enums;
 using AtenaStudio.Localization;
-using AtenaStudio.WPF;
-using AtenaStudio.Preprocessor.Data.ObjectModel;
 using AtenaStudio.Preprocessor.Enums;
 using AtenaStudio.Preprocessor.ViewModel;
 

@@ -2,7 +2,6 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Geometry;
 using AtenaStudio.Preprocessor.Settings;
 using System.Linq;
 using System.Windows;

@@ -4,7 +4,6 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Forms;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.ViewModel;
 using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
@@ -12,11 +11,9 @@ using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventA
 using Button = System.Windows.Controls.Button;
 using System.Windows.Controls;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Utils;
 using AtenaStudio.Utils;
 using System.Windows;
 using System.Linq.Expressions;
-using AtenaStudio.Preprocessor.Data.Sections;
 
 namespace AtenaStudio.Preprocessor.UserInterface
 {

@@ -2,8 +2,6 @@ using AtenaStudio.Preprocessor.Data;
 using System.Windows;
 using System.Windows.Controls;
 using AtenaStudio.Preprocessor.Data.Common;
-using AtenaStudio.Preprocessor.Charts;
-using AtenaStudio.Common.Logger;
 
 namespace AtenaStudio.Preprocessor.UserInterface
 {

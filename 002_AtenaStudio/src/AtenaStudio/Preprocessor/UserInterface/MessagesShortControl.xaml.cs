@@ -7,7 +7,6 @@ using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.ViewModel;
 using ICSharpCode.AvalonEdit.Utils;
 using System.Collections.Generic;
-using AtenaStudio.Common.Messaging;
 using AtenaStudio.Preprocessor.Base;
 
 namespace AtenaStudio.Preprocessor.UserInterface

@@ -1,11 +1,9 @@
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Tools;
-using AtenaStudio.Preprocessor.Data.Utils;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.CoreGraphics;
 using AtenaStudio.UserInterface;
 using System;
 using System.Collections.Generic;

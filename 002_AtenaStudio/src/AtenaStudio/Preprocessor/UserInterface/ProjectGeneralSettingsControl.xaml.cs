@@ -1,5 +1,3 @@
-using AtenaStudio.Preprocessor.Data.Files;
-using AtenaStudio.Preprocessor.Data.ProjectFile;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using AtenaStudio.Localization;
-using AtenaStudio.Preprocessor.Controller;
 using System.Windows;
 using System.Windows.Controls;
 

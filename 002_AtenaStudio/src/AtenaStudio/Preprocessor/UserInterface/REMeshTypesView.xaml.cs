@@ -2,7 +2,6 @@ using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.IO;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using Newtonsoft.Json;

@@ -1,9 +1,7 @@
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.CollectionsData;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.Elements;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using System;

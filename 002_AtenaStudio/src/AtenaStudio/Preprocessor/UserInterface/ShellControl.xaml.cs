@@ -1,16 +1,13 @@
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Data.Cache;
 using AtenaStudio.Preprocessor.Data.ElementGeometries;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Models;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.Report;
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

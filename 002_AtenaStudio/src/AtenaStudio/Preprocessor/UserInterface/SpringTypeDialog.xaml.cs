@@ -1,5 +1,4 @@
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Data.Elements;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.ViewModel;

@@ -3,10 +3,8 @@ using RennoVex;
 using AtenaStudio.Localization;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.UndoRedo;
 using System.Windows;
 using AtenaStudio.Common;
-using AtenaStudio.Preprocessor.Undo;
 using System.Windows.Controls;
 
 namespace AtenaStudio.Preprocessor.UserInterface

@@ -5,9 +5,7 @@ using RennoVex;
 using AtenaStudio.Localization;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.UndoRedo;
 using AtenaStudio.Common;
-using AtenaStudio.Preprocessor.Undo;
 
 namespace AtenaStudio.Preprocessor.UserInterface
 {

@@ -2,7 +2,6 @@ using AtenaStudio.Common.Validation;
 using AtenaStudio.Preprocessor.Data.Templating;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Resources;
-using AtenaStudio.UserInterface.Log;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Items;
 using CALMENO.GeometryLibrary;
 using System.Windows.Input;
 using AtenaStudio.Preprocessor.ViewModel;

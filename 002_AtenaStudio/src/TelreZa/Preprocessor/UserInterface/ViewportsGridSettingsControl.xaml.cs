@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using AtenaStudio.Common;
 using AtenaStudio.ObjectModel;
-using AtenaStudio.Preprocessor.Localization;
 
 namespace AtenaStudio.Preprocessor.UserInterface
 {
