@@ -740,16 +740,16 @@ namespace AtenaStudio.Preprocessor.Commands
                     case GeometryIntersectPairs.CurveVsCurve:
                     case GeometryIntersectPairs.CurveVsSurface:
                     case GeometryIntersectPairs.CurveVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Curve);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmCurve);
                         ShowPrompt(_selectFirstCurvePrompt);
                         break;
                     case GeometryIntersectPairs.SurfaceVsSurface:
                     case GeometryIntersectPairs.SurfaceVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Surface);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSurface);
                         ShowPrompt(_selectFirstSurfacePrompt);
                         break;
                     case GeometryIntersectPairs.SolidVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Solid);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSolid);
                         ShowPrompt(_selectFirstSolidPrompt);
                         break;
                     default:
@@ -761,18 +761,18 @@ namespace AtenaStudio.Preprocessor.Commands
                 switch (IntersectPair)
                 {
                     case GeometryIntersectPairs.CurveVsCurve:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Curve);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmCurve);
                         ShowPrompt(_selectSecondCurvePrompt);
                         break;
                     case GeometryIntersectPairs.CurveVsSurface:
                     case GeometryIntersectPairs.SurfaceVsSurface:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Surface);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSurface);
                         ShowPrompt(_selectSecondSurfacePrompt);
                         break;
                     case GeometryIntersectPairs.CurveVsSolid:
                     case GeometryIntersectPairs.SurfaceVsSolid:
                     case GeometryIntersectPairs.SolidVsSolid:
-                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Solid);
+                        PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSolid);
                         ShowPrompt(_selectSecondSolidPrompt);
                         break;
                     default:
@@ -877,7 +877,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                         List<GmCurve> resultPlanarCurves;
                                         if (currentCurve.Subdivide(new CcSubdivisionParameters_Curves()
                                         {
-                                            Method = CcSubdivisionMethod_Curves.Normalized,
+                                            Method = CcSubdivisionMethod_Curves.NormalizedParameter,
                                             NormalizedParameter = t
                                         }, false, stamp, out resultPlanarCurves))
                                         {
