@@ -10,7 +10,7 @@ using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Tools;
 using System.Windows.Controls;
 using System.Windows;
-using AtenaStudio.ObjectModel.Project;
+using AtenaStudio.ObjectModel;
 
 
 namespace AtenaStudio.Preprocessor.UserInterface

@@ -6,7 +6,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Tools;
 using System.Windows.Controls;
-using AtenaStudio.ObjectModel.Project;
+using AtenaStudio.ObjectModel;
 using System.Windows;
 
 namespace AtenaStudio.Preprocessor.UserInterface

@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Extensions.TreeViewExtensions;
+using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

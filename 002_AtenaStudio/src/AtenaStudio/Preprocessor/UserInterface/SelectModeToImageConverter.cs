@@ -1,4 +1,5 @@
 using AtenaStudio.Preprocessor.Graphics;
+using SelectionMode = AtenaStudio.Preprocessor.Graphics.SelectionMode;
 using System;
 using System.Windows;
 using System.Windows.Controls;
