@@ -13,7 +13,7 @@ namespace AtenaStudio.Preprocessor.Helpers
     /// Id 0 means "not set": it fails silently unless checkZeroId is set. Negative ids are never
     /// looked up but are always reported.
     /// </summary>
-    public static bool TryFindEntity<T>(int id, PreprocessorCollection<T> collection,
+    public static bool TryFindEntity<T>(this int id, PreprocessorCollection<T> collection,
                                         out T entity, MessageDisplayType errorDisplay = MessageDisplayType.MLCenter,
                                         bool checkZeroId = false)
       where T : IProjectEntity, ISerializableObject, ICreateClone<T>
@@ -56,7 +56,7 @@ namespace AtenaStudio.Preprocessor.Helpers
     /// <summary>
     /// Same id rules as the collection overload, but a linear search of the sequence.
     /// </summary>
-    public static bool TryFindEntity<T>(int id, IEnumerable<T> collection, out T entity, MessageDisplayType errorDisplay = MessageDisplayType.MLCenter, bool checkZeroId = false)
+    public static bool TryFindEntity<T>(this int id, IEnumerable<T> collection, out T entity, MessageDisplayType errorDisplay = MessageDisplayType.MLCenter, bool checkZeroId = false)
       where T : IProjectEntity
     {
       entity = default(T);
@@ -119,7 +119,7 @@ namespace AtenaStudio.Preprocessor.Helpers
     /// entities still holds the found ones, but the result is false and all missing ids are
     /// reported together. Repeated ids add the entity repeatedly.
     /// </summary>
-    public static bool TryFindEntities<T>(int[] ids, PreprocessorCollection<T> collection,
+    public static bool TryFindEntities<T>(this int[] ids, PreprocessorCollection<T> collection,
                                           out List<T> entities,
                                           MessageDisplayType errorDisplay = MessageDisplayType.MLCenter)
       where T : IProjectEntity, ISerializableObject, ICreateClone<T>
@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.Helpers
     /// <summary>
     /// Same result rules as the PreprocessorCollection overload, with a linear search per id.
     /// </summary>
-    public static bool TryFindEntities<T>(int[] ids, IEnumerable<T> collection,
+    public static bool TryFindEntities<T>(this int[] ids, IEnumerable<T> collection,
                                           out List<T> entities,
                                           MessageDisplayType errorDisplay = MessageDisplayType.MLCenter)
       where T : IProjectEntity

@@ -41,7 +41,7 @@ namespace AtenaStudio.Preprocessor.Helpers
     /// Reads a comma-separated attribute on the element itself. An exactValuesCount of 0 or less
     /// skips the count check. A missing attribute is reported only when mustExist is set.
     /// </summary>
-    public static bool TryLoadArrayAttribProperty<T>(XElement element, string attribName, out T[] values, bool mustExist = false, int exactValuesCount = -1)
+    public static bool TryLoadArrayAttribProperty<T>(this XElement element, string attribName, out T[] values, bool mustExist = false, int exactValuesCount = -1)
     {
       values = null;
       var attribute = element.Attribute(attribName);

@@ -1,5 +1,6 @@
 using AtenaStudio.Common;
 using AtenaStudio;
+using AtenaStudio.Graphics.ColorScale;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;

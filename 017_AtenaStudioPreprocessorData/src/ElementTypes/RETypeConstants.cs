@@ -131,10 +131,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			{ "ReinforcingPercent", new HashSet<RuleRecord>() {
 				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
-			{ nameof(REMeshType.ProfileArea), new HashSet<RuleRecord> () {
+			{ nameof(RECurveType.ProfileArea), new HashSet<RuleRecord> () {
 				 Rule.RecordMethodCall(ErrorType.Error, (t,p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
-			{ nameof(REMeshType.ProfileDiameter), new HashSet<RuleRecord> () {
+			{ nameof(RECurveType.ProfileDiameter), new HashSet<RuleRecord> () {
 				 Rule.RecordMethodCall(ErrorType.Error, (t,p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
 			} },
 		};

@@ -143,12 +143,12 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         /// would leave the source null.
         /// </summary>
         public static SpringMainType[] SpringMainTypes_2d_Axisymmetric =
-            SpringTypes_2d_Axisymmetric.Select(x => x.GetInitialValue<SpringMainType>()).ToArray();
+            SpringTypes_2d_Axisymmetric.Select(x => System.Enum.Parse<SpringMainType>(x.ToString())).ToArray();
         /// <summary>
         /// Same ordering rule as above: SpringTypes_3d must be initialized first.
         /// </summary>
         public static SpringMainType[] SpringMainTypes_3d =
-            SpringTypes_3d.Select(x => x.GetInitialValue<SpringMainType>()).ToArray();
+            SpringTypes_3d.Select(x => System.Enum.Parse<SpringMainType>(x.ToString())).ToArray();
 
         /// <summary>
         /// Unlike 3D, no surface target is offered in 2D/axisymmetric space.

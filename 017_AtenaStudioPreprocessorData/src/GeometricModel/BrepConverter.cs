@@ -97,7 +97,7 @@ public static class BrepConverter
                     //not found(not added)
                     var newPoint = new GmPoint(ccPoint);
                     // An Add result of zero is treated as failure.
-                    if (DataCenter.Instance.GmPoints.Add(newPoint, stamp: stamp) == 0)
+                    if (DataCenter.Instance.GmPoints.Add(newPoint, commandStamp: stamp) == 0)
                         return false;
 
                     ccPoint.Id = newPoint.Id;
@@ -136,7 +136,7 @@ public static class BrepConverter
 
                     if (newCurve == null) return false;
 
-                    DataCenter.Instance.GmCurves.Add(newCurve, stamp: stamp);
+                    DataCenter.Instance.GmCurves.Add(newCurve, commandStamp: stamp);
                     ccBrep2d.Id = newCurve.Id;
                 }
             };
@@ -157,15 +157,15 @@ public static class BrepConverter
                 {
                     List<GmSurface> newGmSurfaces = new List<GmSurface>();
                     // A trim surface's background surface must be in the store before the trimmed
-                    // surface is created, so it is registered first with isBackgroundOnly set.
+                    // surface is created, so it is registered first.
                     if (ccSurface is CcTrimSurface && ((ccSurface as CcTrimSurface).BackgroundSurface.Id) < 0)
                     {
                         //add the background surface instance
 
-                        var bkSurface = GmSurface.Create((ccSurface as CcTrimSurface).BackgroundSurface, stamp: stamp, isBackgroundOnly: true);
+                        var bkSurface = GmSurface.Create((ccSurface as CcTrimSurface).BackgroundSurface, stamp: stamp);
                         if (bkSurface != null)
                         {
-                            DataCenter.Instance.GmSurfaces.Add(bkSurface, stamp: stamp);
+                            DataCenter.Instance.GmSurfaces.Add(bkSurface, commandStamp: stamp);
                             newGmSurfaces.Add(bkSurface);
                         }
                         else
@@ -184,7 +184,7 @@ public static class BrepConverter
                             //Failed.
                             return false;
                         newGmSurfaces.Add(newSurface);
-                        DataCenter.Instance.GmSurfaces.Add(newSurface, stamp: stamp);
+                        DataCenter.Instance.GmSurfaces.Add(newSurface, commandStamp: stamp);
                     }
                     else
                     {
@@ -206,10 +206,10 @@ public static class BrepConverter
                                 return false;
                             }
 
-                            DataCenter.Instance.GmSurfaces.Add(hSurface, stamp: stamp);
+                            DataCenter.Instance.GmSurfaces.Add(hSurface, commandStamp: stamp);
                             holeSurface.Id = hSurface.Id;
 
-                            newSurface.AddHoleSurface(hSurface);
+                            newSurface.AddHoleSurface(hSurface, false);
                             newGmSurfaces.Add(hSurface);
                         }
                     }
@@ -242,7 +242,7 @@ public static class BrepConverter
                     if (newSolid == null)
                         return false;
 
-                    DataCenter.Instance.GmSolids.Add(newSolid, stamp: stamp);
+                    DataCenter.Instance.GmSolids.Add(newSolid, commandStamp: stamp);
                     ccSolid.Id = newSolid.Id;
 
                     if (ccSolid.HasHoleSolids)
@@ -258,11 +258,11 @@ public static class BrepConverter
                                 return false;
                             }
 
-                            DataCenter.Instance.GmSolids.Add(hSolid, stamp: stamp);
+                            DataCenter.Instance.GmSolids.Add(hSolid, commandStamp: stamp);
                             holeSolid.Id = hSolid.Id;
 
                             //Add a hole.
-                            newSolid.AddHoleSolid(hSolid);
+                            newSolid.AddHoleSolid(hSolid, false);
                         }
                     }
                 }
@@ -282,7 +282,7 @@ public static class BrepConverter
             {
                 //not found(not added)
                 var newInterface = new GmInterface2d(ccInterface, stamp: stamp);
-                DataCenter.Instance.GmInterfaces2d.Add(newInterface, stamp: stamp);
+                DataCenter.Instance.GmInterfaces2d.Add(newInterface, commandStamp: stamp);
                 ccInterface.Id = newInterface.Id;
             }
             else
@@ -305,7 +305,7 @@ public static class BrepConverter
             {
                 //not found(not added)
                 var newInterface = new GmInterface3d(ccInterface, stamp: stamp);
-                DataCenter.Instance.GmInterfaces3d.Add(newInterface, stamp: stamp);
+                DataCenter.Instance.GmInterfaces3d.Add(newInterface, commandStamp: stamp);
                 ccInterface.Id = newInterface.Id;
             }
             else
@@ -378,7 +378,7 @@ public static class BrepConverter
             {
                 //not found(not added)
                 var newPoint = new GmPoint(point);
-                if (DataCenter.Instance.GmPoints.Add(newPoint, stamp: stamp) == 0)
+                if (DataCenter.Instance.GmPoints.Add(newPoint, commandStamp: stamp) == 0)
                     return false;
 
                 point.Id = newPoint.Id;
@@ -400,7 +400,7 @@ public static class BrepConverter
                 var newCurve = GmSimpleCurve.Create(curve, stamp: stamp);
                 if (newCurve != null)
                 {
-                    DataCenter.Instance.GmCurves.Add(newCurve, stamp: stamp);
+                    DataCenter.Instance.GmCurves.Add(newCurve, commandStamp: stamp);
                     curve.Id = newCurve.Id;
                 }
                 else
@@ -430,10 +430,10 @@ public static class BrepConverter
                 if (surface is CcTrimSurface && ((CcTrimSurface)surface).BackgroundSurface.Id < 0)
                 {
                     //add the background surface instance
-                    var background = GmSurface.Create(((CcTrimSurface)surface).BackgroundSurface, stamp: stamp, isBackgroundOnly: true);
+                    var background = GmSurface.Create(((CcTrimSurface)surface).BackgroundSurface, stamp: stamp);
                     if (background != null)
                     {
-                        DataCenter.Instance.GmSurfaces.Add(background, stamp: stamp);
+                        DataCenter.Instance.GmSurfaces.Add(background, commandStamp: stamp);
                         newGmSurfaces.Add(background);
                     }
                     else
@@ -446,7 +446,7 @@ public static class BrepConverter
                     var newSurface = GmSurface.Create(surface, stamp: stamp);
                     if (newSurface != null)
                     {
-                        DataCenter.Instance.GmSurfaces.Add(newSurface, stamp: stamp);
+                        DataCenter.Instance.GmSurfaces.Add(newSurface, commandStamp: stamp);
                         newGmSurfaces.Add(newSurface);
                     }
                     else
@@ -553,37 +553,37 @@ public static class BrepConverter
 
             if (cadGeometry is CcPoint &&
                 FindHelper.TryFindEntity<GmPoint>(cadGeometry.Id, DataCenter.Instance.GmPoints, out GmPoint pointObject,
-                  logType: MessageDisplayType.None))
+                  errorDisplay: MessageDisplayType.None))
             {
                 obj = pointObject;
             }
             else if (cadGeometry is CcCurve &&
                 FindHelper.TryFindEntity<GmCurve>(cadGeometry.Id, DataCenter.Instance.GmCurves, out GmCurve curveObject,
-                logType: MessageDisplayType.None))
+                errorDisplay: MessageDisplayType.None))
             {
                 obj = curveObject;
             }
             else if (cadGeometry is CcSurface &&
                 FindHelper.TryFindEntity<GmSurface>(cadGeometry.Id, DataCenter.Instance.GmSurfaces, out GmSurface surfaceObject,
-                logType: MessageDisplayType.None))
+                errorDisplay: MessageDisplayType.None))
             {
                 obj = surfaceObject;
             }
             else if (cadGeometry is CcSolid &&
                 FindHelper.TryFindEntity<GmSolid>(cadGeometry.Id, DataCenter.Instance.GmSolids, out GmSolid solidObject,
-                logType: MessageDisplayType.None))
+                errorDisplay: MessageDisplayType.None))
             {
                 obj = solidObject;
             }
             else if (cadGeometry is CcInterface2d &&
                 FindHelper.TryFindEntity<GmInterface2d>(cadGeometry.Id, DataCenter.Instance.GmInterfaces2d, out GmInterface2d interfaceObject,
-                logType: MessageDisplayType.None))
+                errorDisplay: MessageDisplayType.None))
             {
                 obj = interfaceObject;
             }
             else if (cadGeometry is CcInterface3d &&
                 FindHelper.TryFindEntity<GmInterface3d>(cadGeometry.Id, DataCenter.Instance.GmInterfaces3d, out GmInterface3d interfaceObject3d,
-                logType: MessageDisplayType.None))
+                errorDisplay: MessageDisplayType.None))
             {
                 obj = interfaceObject3d;
             }
@@ -611,8 +611,8 @@ public static class BrepConverter
             if (cadGeometry.Key is CcPoint)
             {
                 if (FindHelper.TryFindEntity<GmPoint>(cadGeometry.Key.Id, DataCenter.Instance.GmPoints, out GmPoint oldPoint,
-                    logType: MessageDisplayType.None) && FindHelper.TryFindEntity<GmPoint>(cadGeometry.Value.Id, DataCenter.Instance.GmPoints, out GmPoint newPoint,
-                    logType: MessageDisplayType.None))
+                    errorDisplay: MessageDisplayType.None) && FindHelper.TryFindEntity<GmPoint>(cadGeometry.Value.Id, DataCenter.Instance.GmPoints, out GmPoint newPoint,
+                    errorDisplay: MessageDisplayType.None))
                 {
                     // The old object is removed before the new one is added, so a key whose Id
                     // matches its value's Id ends up still in the selection.
@@ -626,8 +626,8 @@ public static class BrepConverter
             if (cadGeometry.Key is CcCurve)
             {
                 if (FindHelper.TryFindEntity<GmCurve>(cadGeometry.Key.Id, DataCenter.Instance.GmCurves, out GmCurve oldCurve,
-                    logType: MessageDisplayType.None) && FindHelper.TryFindEntity<GmCurve>(cadGeometry.Value.Id, DataCenter.Instance.GmCurves, out GmCurve newCurve,
-                    logType: MessageDisplayType.None))
+                    errorDisplay: MessageDisplayType.None) && FindHelper.TryFindEntity<GmCurve>(cadGeometry.Value.Id, DataCenter.Instance.GmCurves, out GmCurve newCurve,
+                    errorDisplay: MessageDisplayType.None))
                 {
                     originGeometry.Curves.Remove(oldCurve);
                     originGeometry.Curves.Add(newCurve);
@@ -638,8 +638,8 @@ public static class BrepConverter
             if (cadGeometry.Key is CcSurface)
             {
                 if (FindHelper.TryFindEntity<GmSurface>(cadGeometry.Key.Id, DataCenter.Instance.GmSurfaces, out GmSurface oldSurface,
-                    logType: MessageDisplayType.None) && FindHelper.TryFindEntity<GmSurface>(cadGeometry.Value.Id, DataCenter.Instance.GmSurfaces, out GmSurface newSurface,
-                    logType: MessageDisplayType.None))
+                    errorDisplay: MessageDisplayType.None) && FindHelper.TryFindEntity<GmSurface>(cadGeometry.Value.Id, DataCenter.Instance.GmSurfaces, out GmSurface newSurface,
+                    errorDisplay: MessageDisplayType.None))
                 {
                     originGeometry.Surfaces.Remove(oldSurface);
                     originGeometry.Surfaces.Add(newSurface);
@@ -648,8 +648,8 @@ public static class BrepConverter
             }
 
             if (cadGeometry.Key is CcSolid && FindHelper.TryFindEntity<GmSolid>(cadGeometry.Key.Id, DataCenter.Instance.GmSolids, out GmSolid oldSolid,
-                    logType: MessageDisplayType.None) && FindHelper.TryFindEntity<GmSolid>(cadGeometry.Value.Id, DataCenter.Instance.GmSolids, out GmSolid newSolid,
-                    logType: MessageDisplayType.None))
+                    errorDisplay: MessageDisplayType.None) && FindHelper.TryFindEntity<GmSolid>(cadGeometry.Value.Id, DataCenter.Instance.GmSolids, out GmSolid newSolid,
+                    errorDisplay: MessageDisplayType.None))
             {
                 originGeometry.Solids.Remove(oldSolid);
                 originGeometry.Solids.Add(newSolid);

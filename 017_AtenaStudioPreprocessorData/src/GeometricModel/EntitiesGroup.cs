@@ -901,7 +901,7 @@ public class EntitiesGroup
     /// </summary>
     public bool Contains(IProjectEntity entity)
     {
-        CollectionDataTypes[] array = CollectionDataTypesMap.Convert(entity);
+        CollectionDataTypes[] array = CollectionDataTypesMap.Convert(entity).ToArray();
         foreach (CollectionDataTypes collectionDataTypes in array)
         {
             switch (collectionDataTypes)

@@ -104,7 +104,7 @@ public sealed class GmBlockSolid: GmSolid
 		// partial load leaves the plane unset and the sizes at zero.
 		if (CanDeserializeLink())
 		{
-			CcMessageLog.Init(Id, CcSolidType.Block);
+			CcMessageLog.Init(Id, CcSolidType.Block, nameof(Link));
 			CcGeometry = CcBlockSolid.Create(_dPlane, _dDimU, _dDimV, _dDimW);
 			// A failed build is only reported, not thrown, so DeserializePostLink and
 			// UpdateProperties still run.

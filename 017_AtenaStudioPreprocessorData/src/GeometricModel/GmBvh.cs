@@ -705,7 +705,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                 // Only nodes whose box is hit by the ray are opened; point is only a scratch
                 // output here.
-                if (CcIntersection.RayBoundingBox(node.Box, ray.Position, ray.Direction, ref point))
+                if (CcIntersection.RayBoundingBox(node.Box, ray.Position, ray.Direction, out point))
                 {
                     if (node is CcBvhInteriorNode)
                     {

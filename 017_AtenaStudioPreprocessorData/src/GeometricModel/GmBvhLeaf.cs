@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             // Built once so curves, surfaces, solids and interfaces are all tested against the
             // same finite line, and rayParameters are returned on that line's parameterization.
-            var rayCurve = CcLineCurve.Create(ray);
+            var rayCurve = CcLineCurve.Create((CcLineSegment)ray);
             if (ParentCcGeometry is CcCurve curve)
             {
                 // Only the parameters on the ray side are kept; the parameters on the model curve
@@ -154,7 +154,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     // parameter comes back even when the ray crosses several edges.
                     foreach (var lineSegment in surface.SurfaceMesh.LinesSelection)
                     {
-                        if (CcIntersection.LineLine(rayCurve.LineSegment, lineSegment, ref cp, ref segmentParameter, surfaceLineTolerance, true))
+                        if (CcIntersection.LineLine(rayCurve.LineSegment, lineSegment, out cp, out segmentParameter, surfaceLineTolerance, true))
                         {
                             rayParameters = new[] { cp };
                             intersectsRay = true;
@@ -199,7 +199,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                     foreach (var lineSegment in solid.SolidMesh.LinesSelection)
                     {
-                        if (CcIntersection.LineLine(rayCurve.LineSegment, lineSegment, ref cp, ref segmentParameter, solidLineTolerance, true))
+                        if (CcIntersection.LineLine(rayCurve.LineSegment, lineSegment, out cp, out segmentParameter, solidLineTolerance, true))
                         {
                             rayParameters = new[] { cp };
                             intersectsRay = true;
@@ -226,7 +226,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     {
                         // Both a proper crossing and a coplanar match count as a hit; t is the ray
                         // parameter for that triangle.
-                        var relation = CcIntersection.TriangleRay(triangle, ray, false, CcSettings.CoordinateTolerance, ref t, ref u, ref v);
+                        var relation = CcIntersection.TriangleRay(triangle, ray, false, CcSettings.CoordinateTolerance, out t, out u, out v);
                         if (relation == RayIntersectionRelation.Inside || relation == RayIntersectionRelation.Boundary)
                         {
                             rayParameters = new[] { t };
@@ -244,7 +244,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                     foreach (var lineSegment in interface2d.SurfaceMesh.LinesSelection)
                     {
-                        if (CcIntersection.LineLine(rayCurve.LineSegment, lineSegment, ref cp, ref segmentParameter, interface2dLineTolerance, true))
+                        if (CcIntersection.LineLine(rayCurve.LineSegment, lineSegment, out cp, out segmentParameter, interface2dLineTolerance, true))
                         {
                             rayParameters = new[] { cp };
                             intersectsRay = true;
@@ -270,7 +270,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     {
                         foreach (var triangle in surfaceMesh.Triangles)
                         {
-                            var relation = CcIntersection.TriangleRay(triangle, ray, false, CcSettings.CoordinateTolerance, ref t, ref u, ref v);
+                            var relation = CcIntersection.TriangleRay(triangle, ray, false, CcSettings.CoordinateTolerance, out t, out u, out v);
                             if (relation == RayIntersectionRelation.Inside || relation == RayIntersectionRelation.Boundary)
                             {
                                 rayParameters = new[] { t };
@@ -289,7 +289,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                     foreach (var lineSegment in interface3d.SolidMesh.LinesSelection)
                     {
-                        if (CcIntersection.LineLine(rayCurve.LineSegment, lineSegment, ref cp, ref segmentParameter, interface3dLineTolerance, true))
+                        if (CcIntersection.LineLine(rayCurve.LineSegment, lineSegment, out cp, out segmentParameter, interface3dLineTolerance, true))
                         {
                             rayParameters = new[] { cp };
                             intersectsRay = true;

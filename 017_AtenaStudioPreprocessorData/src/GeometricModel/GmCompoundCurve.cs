@@ -151,12 +151,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 if (segVertex.Id < 0)
                 {
                     gmVertex = new GmPoint(segVertex);
-                    DataCenter.Instance.GmPoints.Add(gmVertex, addToHandler: stamp != null, stamp: stamp);
+                    DataCenter.Instance.GmPoints.Add(gmVertex, enableUndo: stamp != null, commandStamp: stamp);
                 }
 
                 // Else, reuse or update
                 else if (FindHelper.TryFindEntity(
-                    segVertex.Id, DataCenter.Instance.GmPoints, out gmVertex, showMessage: false)
+                    segVertex.Id, DataCenter.Instance.GmPoints, out gmVertex, errorDisplay: MessageDisplayType.None)
                     && stamp != null)
                     DataCenter.Instance.GmPoints.Save(gmVertex, stamp, true);
 
@@ -182,14 +182,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     // The segment curve is newly created and need to be assigned due to its new id
                     var newGmSegmentCurve = GmSimpleCurve.Create(segCurve, stamp: stamp);
                     newGmSegmentCurve.SetParentCompoundCurve(this);
-                    DataCenter.Instance.GmCurves.Add(newGmSegmentCurve, addToHandler: stamp != null, stamp: stamp);
+                    DataCenter.Instance.GmCurves.Add(newGmSegmentCurve, enableUndo: stamp != null, commandStamp: stamp);
                     SegmentCurves.Add(newGmSegmentCurve);
                     continue;
                 }
 
                 // The segment curve is supposed already to exist in datacenter
                 if (FindHelper.TryFindEntity(
-                    segCurve.Id, DataCenter.Instance.GmCurves, out GmCurve gmSegmentCurve, showMessage: false))
+                    segCurve.Id, DataCenter.Instance.GmCurves, out GmCurve gmSegmentCurve, errorDisplay: MessageDisplayType.None))
                 {
                     if (stamp != null)
                         DataCenter.Instance.GmCurves.Save(gmSegmentCurve, stamp, true);
@@ -218,11 +218,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             // Reverse Gm links
             if (!FindHelper.TryFindEntity(CcCurve.VertexAtStart.Id,
-                DataCenter.Instance.GmPoints, out GmPoint newStartPoint, showMessage: false))
+                DataCenter.Instance.GmPoints, out GmPoint newStartPoint, errorDisplay: MessageDisplayType.None))
                 return false;
 
             if (!FindHelper.TryFindEntity(CcCurve.VertexAtEnd.Id,
-                DataCenter.Instance.GmPoints, out GmPoint newEndPoint, showMessage: false))
+                DataCenter.Instance.GmPoints, out GmPoint newEndPoint, errorDisplay: MessageDisplayType.None))
                 return false;
 
             // The backing fields are set directly and notification follows after the lists are
@@ -261,9 +261,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // Fix exported compound curve
             if (ElementType != null) SetElementType(null, true, true, stamp);
             if (AmMonitors != null)
-                foreach (AmMonitor monitor in AmMonitors.ToArray()) RemoveMonitor(monitor, addToHistory: true, stamp: stamp);
+                foreach (AmMonitor monitor in AmMonitors.ToArray()) RemoveMonitor(monitor, crossLink: true, stamp: stamp);
             if (AmConditions != null)
-                foreach (AmCondition condtion in AmConditions.ToArray()) RemoveCondition(condtion, addToHistory: true, stamp: stamp);
+                foreach (AmCondition condtion in AmConditions.ToArray()) RemoveCondition(condtion, crossLink: true, stamp: stamp);
             // Remove this condition from start and end points
             SegmentVertices.First().RemoveParentCurve(this, stamp);
             // For a closed curve the first and last vertex are the same point, so the parent link
@@ -271,7 +271,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (SegmentVertices.First() != SegmentVertices.Last())
                 SegmentVertices.Last().RemoveParentCurve(this, stamp);
             // Remove from datacenter
-            DataCenter.Instance.GmCurves.Remove(Id, addToHandler: stamp != null, stamp: stamp);
+            DataCenter.Instance.GmCurves.Remove(Id, enableUndo: stamp != null, commandStamp: stamp);
         }
 
         /// <summary>
@@ -309,13 +309,13 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             foreach (GmSimpleCurve segCurve in SegmentCurves.ToArray())
                 if (!subGmCurves.Any(s => (s is GmSimpleCurve && s == segCurve)
                     || (s is GmCompoundCurve && ((s as GmCompoundCurve).SegmentCurves.Contains(segCurve)))))
-                    DataCenter.Instance.GmCurves.Remove(segCurve.Id, addToHandler: true, stamp: stamp);
+                    DataCenter.Instance.GmCurves.Remove(segCurve.Id, enableUndo: true, commandStamp: stamp);
             foreach (GmPoint segVertex in SegmentVertices.ToArray())
                 if (!subGmCurves.Any(s => s.AllVertices.Contains(segVertex)))
-                    DataCenter.Instance.GmPoints.Remove(segVertex.Id, addToHandler: true, stamp: stamp);
+                    DataCenter.Instance.GmPoints.Remove(segVertex.Id, enableUndo: true, commandStamp: stamp);
 
             // Remove this compound curve
-            DataCenter.Instance.GmCurves.Remove(Id, addToHandler: true, stamp: stamp);
+            DataCenter.Instance.GmCurves.Remove(Id, enableUndo: true, commandStamp: stamp);
             return true;
         }
 
@@ -478,7 +478,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     // Fix topology for all vertices
                     foreach (GmPoint vertex in SegmentVertices)
                         if (vertex.ParentCurves.Count() != vertex.CcPoint.Parents.Count)
-                            vertex.LoadLinksFromCcGeometry(updateLinkIds: true);
+                            vertex.LoadLinksFromCcGeometry(needToUpdateLinkIds: true);
                 }
                 else
                     CcGeometry = null;

@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 if (BaseSurface != null && FindHelper.TryFindEntities(_outerSurfacesLinkIds, DataCenter.Instance.GmSurfaces,
                     out List<GmSurface> firstConstructionVectors))
                 {
-                    CcMessageLog.Init(Id, CcSolidType.Extruded);
+                    CcMessageLog.Init(Id, CcSolidType.Extruded, nameof(Link));
                     var es = CcExtrudedSolid.Create(
                         firstConstructionVectors.Select(s => s.CcSurface).ToArray(),
                         BaseSurface.CcSurface, _dExtrusionVector);

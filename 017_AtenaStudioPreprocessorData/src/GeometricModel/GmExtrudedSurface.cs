@@ -251,7 +251,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             base.DeserializeFrom(element);
 
             // Deserialize extruded vector
-            if (!SerializeHelper.TryLoadArrayAttribProperty(element, "ExtrusionVector", out double[] dExtrusionVector, length: 3))
+            if (!SerializeHelper.TryLoadArrayAttribProperty(element, "ExtrusionVector", out double[] dExtrusionVector, exactValuesCount: 3))
                 return;
 
             // A missing or malformed vector leaves the field Unset, which is then passed as is to

@@ -122,7 +122,7 @@ public sealed class GmFacetedBrepSolid: GmSolid
 				return;
 			}
 
-			CcMessageLog.Init(Id, CcSolidType.FacetedBrep);
+			CcMessageLog.Init(Id, CcSolidType.FacetedBrep, nameof(Link));
 			var ccSolid = CcSolidCreator.CreateSolid(outerSurfaces.Select(s => s.CcSurface));
 			if (CcMessageLog.HasErrors)
 				MessageLoggingCenter.Instance.ErrorMessage($"Failed creating geometry of the faceted brep solid {Id}.", CcMessageLog.ErrorDetails());

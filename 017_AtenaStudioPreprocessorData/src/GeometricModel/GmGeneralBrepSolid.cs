@@ -122,7 +122,7 @@ public sealed class GmGeneralBrepSolid: GmSolid
 			if (!FindHelper.TryFindEntities(_outerSurfacesLinkIds, DataCenter.Instance.GmSurfaces, out List<GmSurface>? outerSurfaces))
 				return;
 
-			CcMessageLog.Init(Id, CcSolidType.GeneralBrep);
+			CcMessageLog.Init(Id, CcSolidType.GeneralBrep, nameof(Link));
 			// All outer surfaces are passed together; the solid is assembled from the closed set
 			// they form.
 			var ccSolid = CcSolidCreator.CreateSolid(outerSurfaces.Select(s => s.CcSurface));

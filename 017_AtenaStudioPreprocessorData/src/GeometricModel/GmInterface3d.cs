@@ -134,8 +134,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // throws here.
             if (linkSurfacesToInterface)
             {
-                FirstSurface.SetParentInterface(this, stamp: stamp);
-                SecondSurface.SetParentInterface(this, stamp: stamp);
+                FirstSurface.SetParentInterface(this, false, stamp);
+                SecondSurface.SetParentInterface(this, false, stamp);
             }
 
             // Buffers are built last, once the kernel geometry and the surface links are in place.
@@ -529,7 +529,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 CcInterface3d.ReplaceFirstGeometry(surface.CcSurface);
                 // The parent link is set on the surface that was current before the replacement;
                 // the given surface is picked up only when LoadLinksFromCcGeometry runs next.
-                FirstSurface.SetParentInterface(this, stamp: stamp);
+                FirstSurface.SetParentInterface(this, false, stamp);
 
                 LoadLinksFromCcGeometry();
             }
@@ -551,7 +551,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (crossLink && SecondSurface != null)
             {
                 CcInterface3d.ReplaceSecondGeometry(surface.CcSurface);
-                SecondSurface.SetParentInterface(this, stamp: stamp);
+                SecondSurface.SetParentInterface(this, false, stamp);
 
                 LoadLinksFromCcGeometry();
             }
@@ -628,7 +628,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 DBOData = null;
                 DynamicMesh = null;
 
-                CcSolidMesh tmpMesh = CcInterface3d.CreateSolidMesh();
+                CcSolidMesh tmpMesh = CcInterface3d.CreateSolidMesh(CcSolidMeshLevel.All);
                 if (tmpMesh != null)
                 {
                     tmpMesh.Translate(parameters.PositionDelta, parameters.TranslationDelta);
@@ -676,7 +676,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 DBOData = null;
                 DynamicMesh = null;
 
-                CcSolidMesh tmpMesh = CcInterface3d.CreateSolidMesh();
+                CcSolidMesh tmpMesh = CcInterface3d.CreateSolidMesh(CcSolidMeshLevel.All);
                 if (tmpMesh != null)
                 {
                     tmpMesh.Scale(parameters.ScaleCenter, parameters.ScaleFactor);
@@ -720,7 +720,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 DBOData = null;
                 DynamicMesh = null;
 
-                CcSolidMesh tmpMesh = CcInterface3d.CreateSolidMesh();
+                CcSolidMesh tmpMesh = CcInterface3d.CreateSolidMesh(CcSolidMeshLevel.All);
                 if (tmpMesh != null)
                 {
                     tmpMesh.Rotate(parameters.Arc.Angle, parameters.Arc.Axis.Direction, parameters.Arc.Center);
@@ -796,8 +796,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         // The kernel object takes the data-center id, so later lookups by geometry
                         // id find this interface.
                         CcGeometry.Id = Id;
-                        FirstSurface?.SetParentInterface(this);
-                        SecondSurface?.SetParentInterface(this);
+                        FirstSurface?.SetParentInterface(this, false);
+                        SecondSurface?.SetParentInterface(this, false);
                     }
 
                     if (CcMessageLog.HasErrors)

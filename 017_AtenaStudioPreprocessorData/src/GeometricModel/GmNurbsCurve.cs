@@ -188,7 +188,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 				int id = 1;
 				for (int i = 0; i < CcNurbsCurve.ControlPointsCount; ++i)
 				{
-					var controlPoint = new GmControlPoint(ccControlPoints[i], id, i);
+					var controlPoint = new GmControlPoint(ccControlPoints[i], id, i, 0);
 					ControlPoints.Add(controlPoint);
 
 					id++;
@@ -340,7 +340,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
 					// Points whose coordinates fail to parse are silently dropped, which shortens
 					// the list instead of aborting the load.
-					if (attr != null && ParserHelper.TryParseCoordinates(attr.Value, ref samplePoint))
+					if (attr != null && ParserHelper.TryParseCoordinates(attr.Value, out samplePoint))
 						_dSamplePoints.Add(samplePoint);
 				}
 			}

@@ -485,14 +485,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 								// A match found without regard to orientation keeps the edge's own
 								// orientation. A match found only when orientation is considered
 								// gets the opposite flag.
-								if ( curve.IsGeometricallySameAs( boundaryCurve, considerOrientation: false ) )
+								if ( curve.IsGeometricallySameAs( boundaryCurve, ignoreOrientation: true ) )
 								{
 									CcNurbsSurface.ReplaceOuterBoundaryEdge( curve, i, boundaryCurveOrientation );
 									found = true;
 									break;
 								}
 
-								if ( curve.IsGeometricallySameAs( boundaryCurve, considerOrientation: true ) )
+								if ( curve.IsGeometricallySameAs( boundaryCurve, ignoreOrientation: false ) )
 								{
 									CcNurbsSurface.ReplaceOuterBoundaryEdge( curve, i, !boundaryCurveOrientation );
 									found = true;

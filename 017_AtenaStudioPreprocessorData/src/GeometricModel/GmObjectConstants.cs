@@ -1029,11 +1029,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 return false;
             }
 
-            // A solid that is not a macro element returns false without logging through the
-            // message center.
+            // A solid that is not a macro element is reported and returns false.
             if (!(solid is GmMacroElementSolid))
             {
-                new ErrorNotTypeOf(solid.Name, nameof(GmMacroElementSolid));
+                RegularMessages.ErrorNotTypeOf(solid.Name, nameof(GmMacroElementSolid));
                 return false;
             }
 

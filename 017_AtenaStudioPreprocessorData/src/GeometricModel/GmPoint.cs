@@ -852,11 +852,13 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 if (parameters.CanExtrude)
                 {
                     CcPoint3d fromPnt = Location;
-                    fromPnt.Translate(parameters.PositionDelta);
+                    var positionDelta = parameters.PositionDelta;
+                    fromPnt.Translate(ref positionDelta);
                     CcPoint3d toPnt = Location;
-                    toPnt.Translate(parameters.PositionDelta + parameters.TranslationDelta);
+                    var endDelta = parameters.PositionDelta + parameters.TranslationDelta;
+                    toPnt.Translate(ref endDelta);
                     CcLineSegment ccline = new CcLineSegment(fromPnt, toPnt);
-                    CurveDynamicMesh = ccline.CreateCurveMesh();
+                    CurveDynamicMesh = ccline.CreateCurveMesh(CcCurveMeshLevel.Lines);
                     CurveDBOData = CurveDynamicMesh is null ? null : CurveDynamicMesh.CreateBOData() as CurveBOData;
                 }
                 else
@@ -1183,7 +1185,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (ParentCurves.Count() > 0)
             {
                 writer.WriteAttributeString("Curves", ConvertHelper.ToStringSeparatedByComma(ParentCurves.Select(c => c.Id).
-                    OrderBy(id => id).ToArray(), sortWithAlpharithmeticalSymbols: true));
+                    OrderBy(id => id).ToArray()));
             }
 
             if (_springType != null)

@@ -98,11 +98,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             writer.WriteAttributeString("DimV", CcRectangularSurface.DimV.ToInvariantString());
             writer.WriteStartElement("Plane");
             writer.WriteAttributeString("Origin", ConvertHelper.ToStringSeparatedByComma([
-                Plane.Origin.X, Plane.Origin.Y, Plane.Origin.Z], withoutWhiteSpaces: true));
+                Plane.Origin.X, Plane.Origin.Y, Plane.Origin.Z]));
             writer.WriteAttributeString("XAxis", ConvertHelper.ToStringSeparatedByComma([
-                Plane.XAxis.X, Plane.XAxis.Y, Plane.XAxis.Z], withoutWhiteSpaces: true));
+                Plane.XAxis.X, Plane.XAxis.Y, Plane.XAxis.Z]));
             writer.WriteAttributeString("YAxis", ConvertHelper.ToStringSeparatedByComma([
-                Plane.YAxis.X, Plane.YAxis.Y, Plane.YAxis.Z], withoutWhiteSpaces: true));
+                Plane.YAxis.X, Plane.YAxis.Y, Plane.YAxis.Z]));
             writer.WriteEndElement();
             SerializeHoleSurfaces(writer);
             writer.WriteEndElement();

@@ -266,7 +266,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 if (BaseSurface != null && FindHelper.TryFindEntities(_outerSurfacesLinkIds, DataCenter.Instance.GmSurfaces,
                     out List<GmSurface> firstConstructionVectors))
                 {
-                    CcMessageLog.Init(Id, CcSolidType.Revolved);
+                    CcMessageLog.Init(Id, CcSolidType.Revolved, nameof(Link));
                     var rs = CcRevolvedSolid.Create(
                         firstConstructionVectors.Select(s => s.CcSurface).ToArray(),
                         BaseSurface.CcSurface, _dAxisOfRevolution, _dAngle);

@@ -208,11 +208,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             base.DeserializeFrom(element);
             // A missing or malformed attribute stops loading here, leaving the axis Unset and the
             // angle 0.
-            if (!SerializeHelper.TryLoadArrayAttribProperty(element, "AxisOfRevolution_Position", out var position, true, 3))
+            if (!SerializeHelper.TryLoadArrayAttribProperty(element, "AxisOfRevolution_Position", out double[] position, true, 3))
                 return;
             var pt = new CcPoint3d(position[0], position[1], position[2]);
 
-            if (!SerializeHelper.TryLoadArrayAttribProperty(element, "AxisOfRevolution_Direction", out var direction, true, 3))
+            if (!SerializeHelper.TryLoadArrayAttribProperty(element, "AxisOfRevolution_Direction", out double[] direction, true, 3))
                 return;
             var vec = new CcVector3d(direction[0], direction[1], direction[2]);
             _dAxisOfRevolution = new CcLine(pt, vec);

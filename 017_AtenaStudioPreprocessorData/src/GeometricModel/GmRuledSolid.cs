@@ -260,7 +260,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (CanDeserializeLink())
             {
                 // The log is reset before construction so HasErrors reflects only this solid.
-                CcMessageLog.Init(Id, CcSolidType.Ruled);
+                CcMessageLog.Init(Id, CcSolidType.Ruled, nameof(Link));
                 // Both end surfaces must resolve to build the ruled form. Otherwise, if outer
                 // surfaces exist, a generic solid is built from those alone. The CC geometry is
                 // replaced even when the log reports errors.

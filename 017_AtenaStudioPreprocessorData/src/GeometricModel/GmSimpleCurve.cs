@@ -163,7 +163,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public CcVectorVxDef BeamVectorV3Def => HasBeamProperties ? CcSimpleCurve.BeamProperties.VectorV3Def : CcVectorVxDef.None;
 
-        public string BeamVectorV3Text => BeamVectorV3 != CcVector3d.Unset ? ConvertHelper.ToStringSeparatedByComma(BeamVectorV3[0], BeamVectorV3[1], BeamVectorV3[2]) : string.Empty;
+        public string BeamVectorV3Text => BeamVectorV3 != CcVector3d.Unset ? ConvertHelper.ToStringSeparatedByComma(new[] { BeamVectorV3[0], BeamVectorV3[1], BeamVectorV3[2] }) : string.Empty;
 
         public Dictionary<Materials.Material, List<SurfaceBOData>> BeamBOData { get; private set; }
 
@@ -1168,7 +1168,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (HasBeamVector)
             {
                 writer.WriteAttributeString("BeamV3Def", CcSimpleCurve.BeamProperties.VectorV3Def.ToString());
-                writer.WriteAttributeString("BeamV3", ConvertHelper.ToStringSeparatedByComma(BeamVectorV3[0], BeamVectorV3[1], BeamVectorV3[2]));
+                writer.WriteAttributeString("BeamV3", ConvertHelper.ToStringSeparatedByComma(new[] { BeamVectorV3[0], BeamVectorV3[1], BeamVectorV3[2] }));
             }
 
             if (HasBeamProperties)
@@ -1211,14 +1211,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             a = element.Attribute("Interface");
             int parentInterfaceId;
             // Ids that are not positive are ignored, so the link id stays 0, which means no link.
-            if (a != null && ParserHelper.TryParse(a.Value, out parentInterfaceId, requiredPositive: true))
+            if (a != null && ParserHelper.TryParse(a.Value, out parentInterfaceId) && parentInterfaceId > 0)
             {
                 _parentInterfaceLinkId = parentInterfaceId;
             }
 
             a = element.Attribute("SpringType");
             int springTypeId;
-            if (a != null && ParserHelper.TryParse(a.Value, out springTypeId, requiredPositive: true))
+            if (a != null && ParserHelper.TryParse(a.Value, out springTypeId) && springTypeId > 0)
             {
                 _springTypeLinkId = springTypeId;
             }
@@ -1237,7 +1237,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     CcVectorVxDef beamV3Def;
                     // The beam vector is kept only when it has three components and a valid
                     // definition. Both are then applied in DeserializePostLink.
-                    if (a != null && ParserHelper.TryParse(a.Value, out beamV3Def, requiredPositive: true))
+                    if (a != null && ParserHelper.TryParse(a.Value, out beamV3Def))
                     {
                         _dBeamV3 = new CcVector3d(v[0], v[1], v[2]);
                         _dBeamV3Def = beamV3Def;
@@ -1246,7 +1246,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
 
             a = element.Attribute("OrientationReversed");
-            if (a != null && ParserHelper.TryParse(a.Value, out bool orientationReversed, requiredPositive: true))
+            if (a != null && ParserHelper.TryParse(a.Value, out bool orientationReversed))
             {
                 _dOrientationReversed = orientationReversed;
             }

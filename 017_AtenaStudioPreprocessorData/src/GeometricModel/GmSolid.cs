@@ -1857,7 +1857,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     if (_shellTopSurfaceLinkId > 0 && _shellTopSurfaceLinkId.TryFindEntity(DataCenter.Instance.GmSurfaces, out GmSurface surface))
                     {
                         shellProps.TopSurface = surface.CcSurface;
-                        surface.SetParentShellSolid(this, false);
+                        surface.SetParentShellSolid(this, false, null);
                     }
                     CcSolid.SetShell(shellProps);
                     reportErrorIfExists();
@@ -1881,12 +1881,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     if (_beamTopSurfaceLinkId > 0 && _beamTopSurfaceLinkId.TryFindEntity(DataCenter.Instance.GmSurfaces, out gmSurf))
                     {
                         beamprops.TopSurface = gmSurf.CcSurface;
-                        gmSurf.SetParentBeamSolid(this);
+                        gmSurf.SetParentBeamSolid(this, null);
                     }
                     if (_beamFrontSurfaceLinkId > 0 && _beamFrontSurfaceLinkId.TryFindEntity(DataCenter.Instance.GmSurfaces, out gmSurf))
                     {
                         beamprops.FrontSurface = gmSurf.CcSurface;
-                        gmSurf.SetParentBeamSolid(this);
+                        gmSurf.SetParentBeamSolid(this, null);
                     }
                     CcSolid.SetBeam(beamprops);
                     reportErrorIfExists();
@@ -1961,7 +1961,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 }
                 if (_feMeshExtrusionParams != null)
                 {
-                    sb.Append(_feMeshExtrusionParams.T3dString());
+                    sb.Append(_feMeshExtrusionParams.T3dString(FeMeshFilter.None));
                 }
 
                 // Each geometry reserves four consecutive group ids. For example,
@@ -1982,12 +1982,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
                 if (_feMeshTypeParams != null)
                 {
-                    sb.Append(_feMeshTypeParams.T3dString());
+                    sb.Append(_feMeshTypeParams.T3dString(FeMeshFilter.None));
                 }
 
                 if (_feMeshSizeParams != null)
                 {
-                    sb.Append(_feMeshSizeParams.T3dString());
+                    sb.Append(_feMeshSizeParams.T3dString(FeMeshFilter.None));
                 }
 
                 return sb.ToString();

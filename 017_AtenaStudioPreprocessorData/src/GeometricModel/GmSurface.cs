@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // The clone gets its own copy of the Cc geometry and copies of the render objects.
             // Only full clones are supported; they copy every link as Ids, with 0 or null meaning
             // none.
-            CcGeometry = surface.CcSurface.DuplicateSurface();
+            CcGeometry = surface.CcSurface.DuplicateSurface(false);
 
             RBO = surface.RBO != null ? new SurfaceRBO(surface.RBO) : null;
             AxiRBO = surface.AxiRBO != null ? new SolidRBO(surface.AxiRBO) : null;
@@ -1972,7 +1972,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public void UpdateAxiBOData()
         {
             var axis = new CcLine(CcPoint3d.Zero, CcVector3d.YAxis);
-            var dirSurface = CcSurface.DuplicateSurface();
+            var dirSurface = CcSurface.DuplicateSurface(false);
 
             // The axisymmetric preview revolves a copy of the surface about the global Y axis
             // through the origin, in two half turns. The two BOData sets are joined into one. If

@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     curvesInPath.Add(currentCurve);
 
                     CcPlane plane = new CcPlane();
-                    if (!CcCurvesHelper.AreCurvesPlanar(curvesInPath.Select(c => c.CcSimpleCurve), ref plane))
+                    if (!CcCurvesHelper.AreCurvesPlanar(curvesInPath.Select(c => c.CcSimpleCurve), out plane))
                     {
                         break;
                     }
@@ -286,7 +286,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                     double maxDistance = 0;
                                     // Duplicates are culled because neighbouring curves share end
                                     // vertices. If the fit fails, the candidate is dropped.
-                                    if (CcPlane.FitPlaneToPointsOrthoReg(CcPoint3d.CullDuplicates(vertices), ref plane, ref maxDistance))
+                                    if (CcPlane.FitPlaneToPointsOrthoReg(CcPoint3d.CullDuplicates(vertices), out plane, out maxDistance))
                                     {
                                         // Check if curve is planar only if parts are already planar.
                                         if (maxDistance < CcSettings.PlanarityTolerance / 2)
@@ -398,7 +398,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                             // Some curves are not explicitly planar. Thus we have to check it.
                             CcPlane plane = new CcPlane();
                             double maxDistance = 0;
-                            if (CcPlane.FitPlaneToPointsOrthoReg(CcPoint3d.CullDuplicates(vertices), ref plane, ref maxDistance))
+                            if (CcPlane.FitPlaneToPointsOrthoReg(CcPoint3d.CullDuplicates(vertices), out plane, out maxDistance))
                             {
                                 // Check if curve is planar only if parts are already planar.
                                 if (maxDistance < CcSettings.PlanarityTolerance / 2)
@@ -534,7 +534,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public static bool PathIsPlanar(CurveLoopPath inputLoop)
         {
             CcPlane plane = new CcPlane();
-            return CcCurvesHelper.AreCurvesPlanar(inputLoop.Curves.Select(c => c.CcSimpleCurve), ref plane);
+            return CcCurvesHelper.AreCurvesPlanar(inputLoop.Curves.Select(c => c.CcSimpleCurve), out plane);
         }
 
         /// <summary>

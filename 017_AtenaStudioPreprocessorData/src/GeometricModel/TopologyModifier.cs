@@ -451,7 +451,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                             {
                                 // A NURBS surface needs NURBS edges. If the user declines the
                                 // conversion, this loop is skipped and no surface is made from it.
-                                if (surfaceCurves.FirstOrDefault(c => c.CcCurveType != CcCurveType.NurbsCurve) != null && MessageBoxStd.Show(MessageType.Question, Text.ConvertingToNurbsCurves, Text.SelectedCurvesMustBeConvertedToNurbsCurves, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+                                if (surfaceCurves.FirstOrDefault(c => c.CcCurveType != CcCurveType.NurbsCurve) != null && MessageBoxStd.Show(MessageType.Question, Geometry.ConvertingToNurbsCurves, Geometry.SelectedCurvesMustBeConvertedToNurbsCurves, MessageBoxButton.YesNo) != MessageBoxResult.Yes)
                                 {
                                     continue;
                                 }

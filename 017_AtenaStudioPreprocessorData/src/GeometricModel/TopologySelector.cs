@@ -58,7 +58,7 @@ public static class TopologySelector
 
         // The path is taken from the given curve itself and not from the current selection, so a
         // loop can be unselected even when the selection has no two boundary points.
-        var path = TopologyExplorer.FindLongestDefinitePath(curve, true, false);
+        var path = TopologyExplorer.FindLongestDefinitePath<GmCurve>(curve, true, false);
         foreach (var c in path)
             c.Unselect();
 

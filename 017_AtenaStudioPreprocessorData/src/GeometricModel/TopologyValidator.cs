@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                   // SetId is wrapped in the entity Id lock and the lock is freed
                                   // straight after, so the change is allowed only for this repair.
                                   gmObject.SetId(gmObject.CcGeometry.Id);
-                                  gmObject.IdLock = AccessLocks.Freed;
+                                  gmObject.IdLock = AccessLocks.None;
                               }
                           }))
                 return false;
@@ -1721,7 +1721,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                              string.Format("Point {0} has location in Gm={1} and in Cc={2}", point.Id, point.Location, point.CcPoint.Location),
                              p =>
                              {
-                                 p.RefreshLocationFromCcPoint();
+                                 p.RefreshLocationFromCcPoint(null);
                              }))
                 return false;
 
@@ -1807,7 +1807,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                             ElementType.GetAvailableBeMaterials(out mat);
                                             break;
                                         case ElementMainType.REType:
-                                            ElementType.GetAvailableReMaterials(out mat);
+                                            ElementType.GetAvailableReMaterials(out mat, true);
                                             break;
                                         case ElementMainType.InterfaceType:
                                             mat = DataCenter.Instance.Materials.FirstOrDefault(m => m is InterfaceMaterial);

@@ -1,6 +1,7 @@
 using AtenaStudio.Common;
 using AtenaStudio.Common.Validation;
 using AtenaStudio;
+using AtenaStudio.Graphics.ColorScale;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;

@@ -50,7 +50,7 @@ namespace AtenaStudio.Preprocessor.Data.Materials
         {
             // The static constructor runs only on first use of this class, so changes before that
             // point are not handled here.
-            LocalizationManager.Changed += (s, e) => UpdateUnitsBaseSystems();
+            AtenaStudio.Localization.LanguageSelector.Changed += (s, e) => UpdateUnitsBaseSystems();
         }
 
 

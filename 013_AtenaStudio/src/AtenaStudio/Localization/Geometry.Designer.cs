@@ -79,6 +79,12 @@ namespace AtenaStudio.Localization {
             }
         }
         
+        public static string ConvertingToNurbsCurves {
+            get {
+                return ResourceManager.GetString("ConvertingToNurbsCurves", resourceCulture);
+            }
+        }
+        
         public static string CrossSectionArea {
             get {
                 return ResourceManager.GetString("CrossSectionArea", resourceCulture);
@@ -202,6 +208,12 @@ namespace AtenaStudio.Localization {
         public static string ReduceTau_XZ_YZ {
             get {
                 return ResourceManager.GetString("ReduceTau_XZ_YZ", resourceCulture);
+            }
+        }
+        
+        public static string SelectedCurvesMustBeConvertedToNurbsCurves {
+            get {
+                return ResourceManager.GetString("SelectedCurvesMustBeConvertedToNurbsCurves", resourceCulture);
             }
         }
         

@@ -211,7 +211,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
       {
         // Initialize the log for this Id and curve type, so errors raised while building the
         // spiral can be reported afterwards.
-        CcMessageLog.Init(Id, CcCurveType.Spiral);
+        CcMessageLog.Init(Id, CcCurveType.Spiral, nameof(Link));
 
         var spiral   = new CcSpiral(_dPlane, _dRadius, _dPitch, _dTurnCount);
         var spiralCurve = new CcSpiralCurve(spiral, StartPoint.CcPoint, EndPoint.CcPoint, Id);
@@ -392,7 +392,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
       // loaded successfully.
       if (CanDeserializeLink() && _dPlane != CcPlane.Unset && _dDomain != CcInterval.Unset)
       {
-        CcMessageLog.Init(Id, CcCurveType.CircularArc);
+        CcMessageLog.Init(Id, CcCurveType.CircularArc, nameof(Link));
 
         // A zero radius builds a degenerate arc at the start point's location with the loaded
         // domain, instead of using the plane.
@@ -570,7 +570,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
       // is rebuilt.
       if (CanDeserializeLink() && _dSemiaxisX > 0 && _dSemiaxisY > 0 && _dPlane != CcPlane.Unset && _dDomain != CcInterval.Unset)
       {
-        CcMessageLog.Init(Id, CcCurveType.EllipticArc);
+        CcMessageLog.Init(Id, CcCurveType.EllipticArc, nameof(Link));
 
         CcEllipticArc arc = new CcEllipticArc(_dPlane, _dSemiaxisX, _dSemiaxisY, _dDomain);
         // The elliptic arc is assigned without the mesh-in-space check used for the other curves.
