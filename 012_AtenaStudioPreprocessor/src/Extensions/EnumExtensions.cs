@@ -24,6 +24,18 @@ namespace AtenaStudio.Preprocessor.Extensions
         }
 
         /// <summary>
+        /// Gets the display name of enum, localized through the DisplayAttribute's ResourceType.
+        /// </summary>
+        public static string GetName(this Enum enumType)
+        {
+            return enumType.GetType()
+                           .GetMember(enumType.ToString())
+                           .First()
+                           .GetCustomAttribute<DisplayAttribute>()
+                           .GetName();
+        }
+
+        /// <summary>
         /// A field carrying GidImportAttribute matches only by that attribute's Name, never by its
         /// own field name. Fields without the attribute match by field name. The first match wins,
         /// and no match throws an ArgumentException.

@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // The generator parameter is cloned with this instance as its owner. A shared
             // parameter would make edits on the copy affect the source.
-            GenerateChloridesParameter = chlorides.GenerateChloridesParameter.Clone(chlorides.GenerateChloridesParameter.Name, this) as GeneratorTemplateParameter<AmCondition>;
+            GenerateChloridesParameter = chlorides.GenerateChloridesParameter.Clone(chlorides.GenerateChloridesParameter.Name, this, null) as GeneratorTemplateParameter<AmCondition>;
 
             switch(cloneType)
             {

@@ -295,7 +295,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // highlighting run once per change, not on every assignment.
                 if (SetProperty(ref _isSelected, value))
                 {
-                    IsSelectedChanged?.TryInvoke(this, null);
+                    IsSelectedChanged?.Invoke(this, null);
                     // Selecting a condition highlights all its geometry; deselecting clears it.
                     // Focus drives the same geometry highlight flag.
                     foreach (var geometry in AssignedGeometry)
@@ -329,7 +329,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 if (SetProperty(ref _isVisible, value))
                 {
-                    IsVisibleChanged?.TryInvoke(this, null);
+                    IsVisibleChanged?.Invoke(this, null);
                 }
             }
         }
@@ -385,7 +385,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 if (SetProperty(ref _isShownLabel, value))
                 {
-                    IsShownLabelChanged?.TryInvoke(this, null);
+                    IsShownLabelChanged?.Invoke(this, null);
                 }
             }
         }
@@ -610,7 +610,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// Writes to inp model file, an error message to be added to beginning of each string to write.
         /// Since user can see this string also in the script support function, they should not see any id or inp format strings in it.
         /// </summary>
-        public void InpStringMissingElType(GmObject geometry, StringBuilder sb, bool strictlyOnEntity)
+        public void InpStringMissingElType(GmObject geometry, StringBuilder sb, bool strictlyOnEntity = false)
         {
             // The log message goes through RegularMessages, while the inp text gets a comment
             // line, so the solver input still carries a marker.

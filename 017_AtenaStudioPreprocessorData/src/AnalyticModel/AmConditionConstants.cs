@@ -11,6 +11,7 @@ using AtenaStudio.Common;
 using System.Reflection;
 using System.IO;
 using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Interfaces;
@@ -488,7 +489,6 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				{"C2SFlag", false},
 				{"ConcreteCover", 0.05f},
 				{"MaxReinfDepth", 0.1f},
-				{"ExposureClass", ExposureClass.XC3},
 				{"ParameterA1", 5.0f},
 				{"ParameterA2", 2000.0f},
 				{"ParameterA3", 250000.0f},
@@ -502,7 +502,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				{"CoordinateSystemXAxis", BcCoordinateSystemAxis.Axis1},
 				{"CoordinateSystemYAxis", BcCoordinateSystemAxis.Axis2},
 				{"CoordinateSystemZAxis", BcCoordinateSystemAxis.Axis3},
-				{"ASRValue", ASRType.NoASR},
+				{"ASRValue", Conditions.ASRMode.ApplyNothing},
 				{"ASRFunctionType", 2},
 				{"AltenativaTempFunction", false},
 				{"UC", 170.0f},
@@ -603,10 +603,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				{"CoordinateSystemZAxis", BcCoordinateSystemAxis.Axis3},
 				{"MapXAxis", BcCoordinateSystemAxis.Axis1},
 				{"MapYAxis", BcCoordinateSystemAxis.Axis2},
-				{"IndependentVariable", BcIndependentVariableOnImport.Time},
 				{"TemperatureDifferentStartTime", 0.0},
 				{"TemperatureDifferentEndTime", 0.0},
-				{"TimeToIndepTimeFunc", new TemperatureDifferentTimeToIndepTimeFunc1()}
 			};
 
 		// LumpedMass
@@ -1988,8 +1986,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// </summary>
 		public static RulesCollection RulesImport = new RulesCollection {
 			{ "ImportFile", new ValidationRule(ValidateFile, "File cannot be empty.") },
-			{ "TemperatureDifferentStartTime", new ValidationRule(isTemperatureDifferentTimeActive, validateTemperatureDifferentStartTime, "") },
-			{ "TemperatureDifferentEndTime", new ValidationRule(isTemperatureDifferentTimeActive, validateTemperatureDifferentEndTime, "") }};
+			{ "TemperatureDifferentStartTime", new HashSet<RuleRecord> { Rule.Record(ErrorType.Error, Rule.MethodCall(validateTemperatureDifferentStartTime, isTemperatureDifferentTimeActive)) } },
+			{ "TemperatureDifferentEndTime", new HashSet<RuleRecord> { Rule.Record(ErrorType.Error, Rule.MethodCall(validateTemperatureDifferentEndTime, isTemperatureDifferentTimeActive)) } }};
 
 		/// <summary>
 		/// Validation rules of LumpedMass condition.

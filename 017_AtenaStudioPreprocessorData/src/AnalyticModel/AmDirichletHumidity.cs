@@ -76,13 +76,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public double DirichletHumidity
         {
             get => _dirichletHumidity;
-            set => SetProperty(ref _dirichletHumidity, value, () => DirichletHumidity, () => BaseParameters);
+            set { if (SetProperty(ref _dirichletHumidity, value, () => DirichletHumidity)) RaisePropertyChanged(() => BaseParameters); }
         }
 
         public string DirichletHumidityUnit
         {
             get => _dirichletHumidityUnit;
-            set => SetProperty(ref _dirichletHumidityUnit, value, () => DirichletHumidityUnit, () => BaseParameters);
+            set { if (SetProperty(ref _dirichletHumidityUnit, value, () => DirichletHumidityUnit)) RaisePropertyChanged(() => BaseParameters); }
         }
 
         public override string BaseParameters

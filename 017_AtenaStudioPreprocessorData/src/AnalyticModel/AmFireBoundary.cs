@@ -279,7 +279,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		{
 			// create name
 			int id = ActiveState.BoundaryCondition != null ? (ActiveState.BoundaryCondition as AmCondition).Id : DataCenter.Instance.AmConditions.NextId;
-			string name = (id.ToString() + "_Function_for_Fire_Boundary").GetSuitableName(DataCenter.Instance.AmFunctions.Select(c => c.Name));
+			string name = NamesHelper.GetSuitableName(id.ToString() + "_Function_for_Fire_Boundary", DataCenter.Instance.AmFunctions.Select(c => c.Name));
 
 			// set defaults
 			Function1 = new AmFunction(name);

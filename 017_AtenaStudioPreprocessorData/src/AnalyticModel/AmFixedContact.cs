@@ -65,30 +65,30 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public BcMasterSlave TypeOfCondition
         {
             get => _typeOfCondition;
-            set => SetProperty(ref _typeOfCondition, value, () => TypeOfCondition, () => BaseParameters);
+            set { if (SetProperty(ref _typeOfCondition, value, () => TypeOfCondition)) RaisePropertyChanged(() => BaseParameters); }
         }
         public string ContactName
         {
             get => _contactName;
             set
             {
-                SetProperty(ref _contactName, value, () => ContactName, () => BaseParameters);
+                if (SetProperty(ref _contactName, value, () => ContactName)) RaisePropertyChanged(() => BaseParameters);
             }
         }
         public bool ConnectX
         {
             get => _connectX;
-            set => SetProperty(ref _connectX, value, () => ConnectX, () => BaseParameters);
+            set { if (SetProperty(ref _connectX, value, () => ConnectX)) RaisePropertyChanged(() => BaseParameters); }
         }
         public bool ConnectY
         {
             get => _connectY;
-            set => SetProperty(ref _connectY, value, () => ConnectY, () => BaseParameters);
+            set { if (SetProperty(ref _connectY, value, () => ConnectY)) RaisePropertyChanged(() => BaseParameters); }
         }
         public bool ConnectZ
         {
             get => _connectZ;
-            set => SetProperty(ref _connectZ, value, () => ConnectZ, () => BaseParameters);
+            set { if (SetProperty(ref _connectZ, value, () => ConnectZ)) RaisePropertyChanged(() => BaseParameters); }
         }
         public bool ActivateAdvancedParameters
         {

@@ -245,7 +245,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     else
                     { 
                         sb.FormatInvariantAppend("NODAL TEMPERATURE SETTING SELECTION \"{0}\"",
-                        gmObject.SelectionNameT(CanAssignOnlyToSelection, formatted:true));
+                        gmObject.SelectionNameT(CanAssignOnlyToSelection));
                     }
                     // The base temperature is converted to input units once and reused by every
                     // term below.
@@ -393,7 +393,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("InitialTemperature");
             // A missing attribute, or one that fails to parse, leaves the default value. Parse
             // failures are only logged.
-            if (attr != null && attr.Value.TryParse(out double valInitTemp, MessageDisplayType.MLCenter, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valInitTemp, MessageDisplayType.MLCenter))
             {
                 // The stored value is in user units and is converted back to default units here.
                 InitialTemperature = UnitsConverter.ConvertToDefaultUnits(this.InitialTemperatureUnit, valInitTemp);
@@ -408,7 +408,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             //DeserializeConstant
             attr = element.Attribute("Constant");
-            if (attr != null && attr.Value.TryParse(out double valConst, MessageDisplayType.MLCenter, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valConst, MessageDisplayType.MLCenter))
             {
                 // Constant and all three coefficients are converted through the temperature unit,
                 // matching how Serialize wrote them.
@@ -417,21 +417,21 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             //Deserialize CoefX
             attr = element.Attribute("CoefficientX");
-            if (attr != null && attr.Value.TryParse(out double valCoefX, MessageDisplayType.MLCenter, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valCoefX, MessageDisplayType.MLCenter))
             {
                 CoefficientX = UnitsConverter.ConvertToDefaultUnits(this.InitialTemperatureUnit, valCoefX);
             }
 
             //Deserialize CoefY
             attr = element.Attribute("CoefficientY");
-            if (attr != null && attr.Value.TryParse(out double valCoefY, MessageDisplayType.MLCenter, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valCoefY, MessageDisplayType.MLCenter))
             {
                 CoefficientY = UnitsConverter.ConvertToDefaultUnits(this.InitialTemperatureUnit, valCoefY);
             }
 
             //Deserialize CoefZ
             attr = element.Attribute("CoefficientZ");
-            if (attr != null && attr.Value.TryParse(out double valCoefZ, MessageDisplayType.MLCenter, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double valCoefZ, MessageDisplayType.MLCenter))
             {
                 CoefficientZ = UnitsConverter.ConvertToDefaultUnits(this.InitialTemperatureUnit, valCoefZ);
             }

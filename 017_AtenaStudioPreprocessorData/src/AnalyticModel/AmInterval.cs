@@ -190,7 +190,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             SubGenerators[sg.Key] = sg.Value.Clone(this);
          }
 
-         GenerateIntervalParameter = interval.GenerateIntervalParameter.Clone(interval.GenerateIntervalParameter.Name, this) as GeneratorTemplateParameter<AmInterval>;
+         GenerateIntervalParameter = interval.GenerateIntervalParameter.Clone(interval.GenerateIntervalParameter.Name, this, null) as GeneratorTemplateParameter<AmInterval>;
 
          #endregion
 
@@ -309,7 +309,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
       public string DefaultTimeUnit
       {
-         get { return Common.UnitsConverter.GetDefaultUnitsFor("TIME"); }
+         get { return Preprocessor.Common.UnitsConverter.GetDefaultUnitsFor("TIME"); }
       }
 
       public AmParameters Parameters
@@ -444,7 +444,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
       public double DurationInpUnits
       {
-         get { return Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, Duration, PreProject.Instance.UnitsBaseSystem); }
+         get { return Preprocessor.Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, Duration, PreProject.Instance.UnitsBaseSystem); }
       }
 
       /// <summary>
@@ -457,7 +457,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
       public double StepDurationInpUnits
       {
-         get { return Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, StepDuration, PreProject.Instance.UnitsBaseSystem); }
+         get { return Preprocessor.Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, StepDuration, PreProject.Instance.UnitsBaseSystem); }
       }
 
       public double IntegrationTime
@@ -472,14 +472,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       {
          get
          {
-            return Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, IntegrationTime,
+            return Preprocessor.Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, IntegrationTime,
                  PreProject.Instance.UnitsBaseSystem);
          }
       }
 
       public double EndTimeInpUnits
       {
-         get { return Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, EndTime, PreProject.Instance.UnitsBaseSystem); }
+         get { return Preprocessor.Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, EndTime, PreProject.Instance.UnitsBaseSystem); }
       }
 
       public bool ActivateTimeDefinition
@@ -816,7 +816,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
       public double StartTimeInpUnits
       {
-         get { return Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, StartTime, PreProject.Instance.UnitsBaseSystem); }
+         get { return Preprocessor.Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, StartTime, PreProject.Instance.UnitsBaseSystem); }
       }
 
       public bool IsModified { get; set; }
@@ -1144,7 +1144,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
          if (stepNumber < 1 || stepNumber > NumberOfSteps)
             return double.NaN;
          double time = StartTime + StepDuration * (stepNumber - 1);
-         return Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, time, PreProject.Instance.UnitsBaseSystem);
+         return Preprocessor.Common.UnitsConverter.Convert("TIME", DefaultTimeUnit, time, PreProject.Instance.UnitsBaseSystem);
       }
 
       /// <summary>
@@ -1264,7 +1264,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
          if (PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Dynamic)
          {
             // Integration time is written only for dynamic analyses, converted into its own unit.
-            writer.WriteAttributeString("IntegrationTime", Common.UnitsConverter.ConvertToUserUnits(IntegrationTimeUnit, IntegrationTime).ToInvariantString());
+            writer.WriteAttributeString("IntegrationTime", Preprocessor.Common.UnitsConverter.ConvertToUserUnits(IntegrationTimeUnit, IntegrationTime).ToInvariantString());
             writer.WriteAttributeString("IntegrationTimeUnit", IntegrationTimeUnit.ToString());
          }
 
@@ -1478,7 +1478,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
          writer.WriteAttributeString("TimeUnit", TimeUnit.ToString());
          // Duration is held in default units and saved in DurationUnit. Deserialization converts
          // it back with the same unit.
-         writer.WriteAttributeString("Duration", Common.UnitsConverter.ConvertToUserUnits(DurationUnit, Duration).ToInvariantString());
+         writer.WriteAttributeString("Duration", Preprocessor.Common.UnitsConverter.ConvertToUserUnits(DurationUnit, Duration).ToInvariantString());
          writer.WriteAttributeString("DurationUnit", DurationUnit.ToString());
          writer.WriteEndElement();      
       }
@@ -1531,7 +1531,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             double duration;
             if (ParserHelper.TryParse(attr.Value, out duration))
             {
-               Duration = Common.UnitsConverter.ConvertToDefaultUnits(DurationUnit, duration);
+               Duration = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(DurationUnit, duration);
             }
          }
 
@@ -1978,7 +1978,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
          attr = element.Attribute("IntegrationTime");
          if (attr != null && ParserHelper.TryParse(attr.Value, out double integrationTime))
          {
-            IntegrationTime = Common.UnitsConverter.ConvertToDefaultUnits(IntegrationTimeUnit, integrationTime);
+            IntegrationTime = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(IntegrationTimeUnit, integrationTime);
          }
 
          attr = element.Attribute("SavingMode");

@@ -107,49 +107,49 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         #region Rules
         public static RulesCollection Rules = new RulesCollection{
             { "Name", new HashSet<RuleRecord>{
-                new Rule().Required().Record(),
-                new Rule().MethodCall(UniqueName).Record(),
+                Rule.Record(ErrorType.Error, Rule.Required()),
+                Rule.Record(ErrorType.Error, Rule.MethodCall(UniqueName)),
                 }
             },
             { "Parameters", new HashSet<RuleRecord>{
-                new Rule().NotNull(isActiveInterval).Record(),
+                Rule.Record(ErrorType.Error, Rule.NotNull(isActiveInterval)),
                 }
             },
             { "Duration", new HashSet<RuleRecord>{
-                new Rule<double>().OpenInterval(0, 3.1536e10, isActiveInterval).Record(),
-                new Rule<double>().LeftOpenInterval(0, 3.1536e8, isActiveInterval).Record(ErrorType.Warning),
+                Rule.Record(ErrorType.Error, Rule<double>.OpenInterval(0, 3.1536e10, isActiveInterval)),
+                Rule.Record(ErrorType.Warning, Rule<double>.LeftOpenInterval(0, 3.1536e8, isActiveInterval)),
                 }
             },
             { "NumberOfSteps", new HashSet<RuleRecord>{
-                new Rule<int>().ClosedInterval(1, 100000, isActiveInterval).Record()
+                Rule.Record(ErrorType.Error, Rule<int>.ClosedInterval(1, 100000, isActiveInterval))
                 }
             },
             { "Multiplier", new HashSet<RuleRecord>{
-                new Rule<double>().ClosedInterval(-100000, 100000, isActiveInterval).Record()
+                Rule.Record(ErrorType.Error, Rule<double>.ClosedInterval(-100000, 100000, isActiveInterval))
                 }
             },
             { "IntervalMultiplier", new HashSet<RuleRecord>{
-                new Rule<double>().ClosedInterval(-100000, 100000, isActiveInterval).Record()
+                Rule.Record(ErrorType.Error, Rule<double>.ClosedInterval(-100000, 100000, isActiveInterval))
                 }
             },
             { "NthStepToSave", new HashSet<RuleRecord>{
-                new Rule<int>().ClosedInterval(1, 100000, isActiveInterval).Record()
+                Rule.Record(ErrorType.Error, Rule<int>.ClosedInterval(1, 100000, isActiveInterval))
                 }
             },
         };
         public static RulesCollection RulesDynamic = new RulesCollection{
             { "IntegrationTime", new HashSet<RuleRecord>{
-                new Rule().MethodCall(validateIntegrationTime, isActiveInterval).Record(),
-                new Rule<double>().OpenInterval(0, 3.1536e10,isActiveInterval).Record(),
+                Rule.Record(ErrorType.Error, Rule.MethodCall(validateIntegrationTime, isActiveInterval)),
+                Rule.Record(ErrorType.Error, Rule<double>.OpenInterval(0, 3.1536e10,isActiveInterval)),
                 }
             },
         };
         public static RulesCollection RulesConstructionProcess = new RulesCollection
         {
             { "DoBeforeStep", new HashSet<RuleRecord>{
-                new Rule().MethodCall(validateDoBeforeStep, isActive).Record(),
-                new Rule<int>().ClosedInterval(1, 1000000).Record(),
-                new Rule().MethodCall(validateElementType, isActive).Record(),
+                Rule.Record(ErrorType.Error, Rule.MethodCall(validateDoBeforeStep, isActive)),
+                Rule.Record(ErrorType.Error, Rule<int>.ClosedInterval(1, 1000000)),
+                Rule.Record(ErrorType.Error, Rule.MethodCall(validateElementType, isActive)),
                 }
             },
         };

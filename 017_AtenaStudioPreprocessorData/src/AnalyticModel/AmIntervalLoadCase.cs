@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // after construction.
             IdLock = AccessLocks.EntityIdLock;
             SetId(parentLoadCase.Id);
-            IdLock = AccessLocks.NoLock;
+            IdLock = AccessLocks.None;
 
             UpdateLinkIds();
         }
@@ -346,17 +346,17 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             (AsIProjectEntity).DeserializeFrom(element);
 
             XAttribute xAttribute = element.Attribute(nameof(IsActive));
-            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out bool value, MessageDisplayType.MLCenter, displayErrorMessage: true))
+            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out bool value, MessageDisplayType.MLCenter, showErrorMessage: true))
             {
                 IsActive = value;
             }
             xAttribute = element.Attribute(nameof(Multiplier));
-            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out double result, MessageDisplayType.MLCenter, displayErrorMessage: true))
+            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out double result, MessageDisplayType.MLCenter, showErrorMessage: true))
             {
                 Multiplier = result;
             }
             xAttribute = element.Attribute(nameof(Function));
-            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out int value2, MessageDisplayType.MLCenter, displayErrorMessage: true))
+            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out int value2, MessageDisplayType.MLCenter, showErrorMessage: true))
             {
                 _functionLinkId = value2;
             }
@@ -379,7 +379,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 RegularMessages.ErrorNotFoundSerializeAttribName(nameof(LoadCase), element.Name.LocalName, MessageDisplayType.MLCenter);
                 return null;
             }
-            if (!ParserHelper.TryParse(xAttribute.Value, out int value, MessageDisplayType.MLCenter, displayErrorMessage: true))
+            if (!ParserHelper.TryParse(xAttribute.Value, out int value, MessageDisplayType.MLCenter, showErrorMessage: true))
             {
                 return null;
             }
@@ -394,7 +394,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         public void Link()
         {
-            if (FindHelper.TryFindEntity(_loadCaseLinkId, DataCenter.Instance.AmLoadCases, out AmLoadCase lc, MessageDisplayType.MLCenter, displayErrorMessage: false))
+            if (FindHelper.TryFindEntity(_loadCaseLinkId, DataCenter.Instance.AmLoadCases, out AmLoadCase lc, MessageDisplayType.MLCenter, checkZeroId: false))
             {
                 _loadCase = lc;
             }
@@ -402,7 +402,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 _loadCase = null;
             }
-            if (FindHelper.TryFindEntity(_functionLinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.MLCenter, displayErrorMessage: false))
+            if (FindHelper.TryFindEntity(_functionLinkId, DataCenter.Instance.AmFunctions, out AmFunction function, MessageDisplayType.MLCenter, checkZeroId: false))
             {
                 _function = function;
             }

@@ -12,6 +12,7 @@ using System.Xml;
 using System.Xml.Linq;
 using AtenaStudio.Common;
 using AtenaStudio;
+using AtenaStudio.Graphics.ColorScale;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;

@@ -397,7 +397,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // Deserialize force. This data is stored only in user units and later re-calculates on load to default units:
             attr = element.Attribute("Force");
-            if (attr != null && attr.Value.TryParse(out double forceVal, MessageDisplayType.MLCenter, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double forceVal, MessageDisplayType.MLCenter))
             {
                 // The stored number is in user units. It becomes default units here, so Force
                 // keeps the same units as in memory.
@@ -437,7 +437,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             }
             // Deserialize distance. This data is stored only in user units and later re-calculates on load to default units:
             attr = element.Attribute("Distance");
-            if (attr != null && attr.Value.TryParse(out double distanceVal, MessageDisplayType.MLCenter, useCulture: true))
+            if (attr != null && attr.Value.TryParse(out double distanceVal, MessageDisplayType.MLCenter))
             {
                 // If DistanceUnit is missing from the XML, the conversion uses whatever
                 // DistanceUnit the instance already holds.

@@ -149,7 +149,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // The generator parameter is cloned and bound to the new instance, so the copy does
             // not point back at the source boundary.
-            GenerateMoistureTemperatureParameter = moistureBoundary.GenerateMoistureTemperatureParameter.Clone(moistureBoundary.GenerateMoistureTemperatureParameter.Name, this) as GeneratorTemplateParameter<AmCondition>;
+            GenerateMoistureTemperatureParameter = moistureBoundary.GenerateMoistureTemperatureParameter.Clone(moistureBoundary.GenerateMoistureTemperatureParameter.Name, this, null) as GeneratorTemplateParameter<AmCondition>;
 
             // WithLinks and WithoutLinks make the copy share the same function instances as the source.
             // DbFlat stores only their ids, with 0 for null, and the references stay unset until

@@ -14,6 +14,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 	using Collections;
 	using CALMENO.GeometryLibrary;
 	using Common;
+	using AtenaStudio.Common;
 	using Base;
 	using Settings;
 	using Extensions;

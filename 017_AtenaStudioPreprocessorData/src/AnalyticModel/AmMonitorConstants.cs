@@ -1,3 +1,4 @@
+using AtenaStudio.Common;
 using AtenaStudio.Common.Validation;
 using AtenaStudio.Preprocessor.Data.Collections;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
@@ -20,7 +21,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// AnalyticModelData.Instance held at that moment; a later replacement of AmMonitors is not
 		/// seen here.
 		/// </summary>
-		private static readonly AmMonitorsCollection Collection = AnalyticModelData.Instance.AmMonitors;
+		private static readonly AmMonitorsCollection Collection = Storage.DataCenter.Instance.AmMonitors;
 
 		#region Default Values
 

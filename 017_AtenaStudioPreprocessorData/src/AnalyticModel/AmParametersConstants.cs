@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {"PardisoRequiredAccuracy", 1e-8},
             {"NegligibleSizeType", NegligibleSizeType.Default},
             #region arc-length method
-            {"ArcLengthType", AtenaStudio.Preprocessor.Settings.ArcLengthType.SteepestPath},
+            {"ArcLengthType", AtenaStudio.Preprocessor.Settings.ArcLengthType.ConsistentlyLinearised},
             {"ArcLengthOptimization", ArcLengthOptimization.Constant},
             {"LoadDisplacementRatio", 0.2},
             {"LoadingDisplacement", ArcLengthLoadingDisplacement.RatioConstant},

@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 else
                 {
-                    InpStringMissingElType(assGeo, stringBuilder, canSelect: true);
+                    InpStringMissingElType(assGeo, stringBuilder, strictlyOnEntity: true);
                 }
             }
             return stringBuilder.ToString();

@@ -1,3 +1,4 @@
+using AtenaStudio.Common;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;

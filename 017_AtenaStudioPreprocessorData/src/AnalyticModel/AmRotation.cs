@@ -45,7 +45,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         #region Constructors
 
         public AmRotation(Settings.ConditionSubject subjectType)
-            : base(subjectType, Settings.ConditionType.AmRotation)
+            : base(subjectType, Settings.ConditionType.Rotation)
         {
             // Rotation is drawn as an arrow whose origin is at the tip.
             SymbolType = GraphicsSymbolType.Arrow_OriginAtTop;
@@ -383,7 +383,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         strB.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}{1}\"" +
                             " dof 4 VALUE {2:" + inpFormat + "}",
                             geometry.SelectionName(CanAssignOnlyToSelection, true), postfix,
-                            Common.UnitsConverter.ConvertToInp("ANGLE", RotationX));
+                            Preprocessor.Common.UnitsConverter.ConvertToInp("ANGLE", RotationX));
                     }
                     if (ActivateRotationY)
                     {
@@ -393,7 +393,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         strB.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}{1}\"" +
                             " dof 5 VALUE {2:" + inpFormat + "}",
                             geometry.SelectionName(CanAssignOnlyToSelection, true), postfix,
-                            Common.UnitsConverter.ConvertToInp("ANGLE", RotationY));
+                            Preprocessor.Common.UnitsConverter.ConvertToInp("ANGLE", RotationY));
                     }
                     if (ActivateRotationZ)
                     {
@@ -403,7 +403,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         strB.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}{1}\"" +
                             " dof 6 VALUE {2:" + inpFormat + "}",
                             geometry.SelectionName(CanAssignOnlyToSelection, true), postfix,
-                            Common.UnitsConverter.ConvertToInp("ANGLE", RotationZ));
+                            Preprocessor.Common.UnitsConverter.ConvertToInp("ANGLE", RotationZ));
                     }
                 }
                 else
@@ -425,7 +425,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // Values are stored in memory in default units and written in the user unit named by
             // UnitX. DeserializeFrom converts them back with ConvertToDefaultUnits, so both sides
             // must use the same unit string.
-            writer.WriteAttributeString("X", Common.UnitsConverter.ConvertToUserUnits(RotationXUnit, RotationX).ToInvariantString());
+            writer.WriteAttributeString("X", Preprocessor.Common.UnitsConverter.ConvertToUserUnits(RotationXUnit, RotationX).ToInvariantString());
             writer.WriteAttributeString("UnitX", RotationXUnit.ToString());
             writer.WriteAttributeString("ActivateFunctionX", ActivateFunction1.ToString());
             // FunctionX is left out when no function is set. On load, _function1LinkId then stays
@@ -434,13 +434,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (Function1 != null)
                 writer.WriteAttributeString("FunctionX", Function1.Id.ToString());
             writer.WriteAttributeString("ActivateY", ActivateRotationY.ToString());
-            writer.WriteAttributeString("Y", Common.UnitsConverter.ConvertToUserUnits(RotationYUnit, RotationY).ToInvariantString());
+            writer.WriteAttributeString("Y", Preprocessor.Common.UnitsConverter.ConvertToUserUnits(RotationYUnit, RotationY).ToInvariantString());
             writer.WriteAttributeString("UnitY", RotationYUnit.ToString());
             writer.WriteAttributeString("ActivateFunctionY", ActivateFunction2.ToString());
             if (Function2 != null)
                 writer.WriteAttributeString("FunctionY", Function2.Id.ToString());
             writer.WriteAttributeString("ActivateZ", ActivateRotationZ.ToString());
-            writer.WriteAttributeString("Z", Common.UnitsConverter.ConvertToUserUnits(RotationZUnit, RotationZ).ToInvariantString());
+            writer.WriteAttributeString("Z", Preprocessor.Common.UnitsConverter.ConvertToUserUnits(RotationZUnit, RotationZ).ToInvariantString());
             writer.WriteAttributeString("UnitZ", RotationZUnit.ToString());
             writer.WriteAttributeString("ActivateFunctionZ", ActivateFunction3.ToString());
             if (Function3 != null)
@@ -475,7 +475,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 // A value that is missing or fails to parse leaves the current setting unchanged,
                 // so the defaults from construction remain.
-                if (ParserHelper.TryParse(attr.Value, out bool result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out bool result))
                 {
                     ActivateRotationX = result;
                 }
@@ -491,15 +491,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("X");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out double result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out double result))
                 {
-                    RotationX = Common.UnitsConverter.ConvertToDefaultUnits(RotationXUnit, result);
+                    RotationX = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(RotationXUnit, result);
                 }
             }
             attr = element.Attribute("ActivateFunctionX");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out bool result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out bool result))
                 {
                     ActivateFunction1 = result;
                 }
@@ -509,7 +509,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 // Only the id is stored here, because the function objects may not be loaded yet.
                 // Link resolves the id after all AmFunctions are in DataCenter.
-                if (ParserHelper.TryParse(attr.Value, out int result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out int result))
                 {
                     _function1LinkId = result;
                 }
@@ -518,7 +518,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("ActivateY");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out bool result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out bool result))
                 {
                     ActivateRotationY = result;
                 }
@@ -531,15 +531,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("Y");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out double result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out double result))
                 {
-                    RotationY = Common.UnitsConverter.ConvertToDefaultUnits(RotationYUnit, result);
+                    RotationY = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(RotationYUnit, result);
                 }
             }
             attr = element.Attribute("ActivateFunctionY");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out bool result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out bool result))
                 {
                     ActivateFunction2 = result;
                 }
@@ -547,7 +547,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("FunctionY");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out int result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out int result))
                 {
                     _function2LinkId = result;
                 }
@@ -556,7 +556,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("ActivateZ");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out bool result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out bool result))
                 {
                     ActivateRotationZ = result;
                 }
@@ -569,15 +569,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("Z");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out double result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out double result))
                 {
-                    RotationZ = Common.UnitsConverter.ConvertToDefaultUnits(RotationZUnit, result);
+                    RotationZ = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(RotationZUnit, result);
                 }
             }
             attr = element.Attribute("ActivateFunctionZ");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out bool result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out bool result))
                 {
                     ActivateFunction3 = result;
                 }
@@ -585,7 +585,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attr = element.Attribute("FunctionZ");
             if (attr != null)
             {
-                if (ParserHelper.TryParse(attr.Value, out int result, allowNull: true))
+                if (ParserHelper.TryParse(attr.Value, out int result))
                 {
                     _function3LinkId = result;
                 }

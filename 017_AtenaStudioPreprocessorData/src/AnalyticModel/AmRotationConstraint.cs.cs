@@ -67,7 +67,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 // The summary text depends on these values, so BaseParameters is re-raised only
                 // when the value really changed.
-                if (SetProperty(value))
+                if (SetProperty(ref _coordinateSystem, value))
                     RaisePropertyChanged(() => BaseParameters);
             }
         }
@@ -79,7 +79,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get { return _activateRotationConstraintX; }
             set
             {
-                if (SetProperty(value))
+                if (SetProperty(ref _activateRotationConstraintX, value))
                     RaisePropertyChanged(() => BaseParameters);
             }
         }
@@ -91,7 +91,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get { return _activateRotationConstraintY; }
             set
             {
-                if (SetProperty(value))
+                if (SetProperty(ref _activateRotationConstraintY, value))
                     RaisePropertyChanged(() => BaseParameters);
             }
         }
@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get { return _activateRotationConstraintZ; }
             set
             {
-                if (SetProperty(value))
+                if (SetProperty(ref _activateRotationConstraintZ, value))
                     RaisePropertyChanged(() => BaseParameters);
             }
         }
@@ -113,7 +113,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public bool DefinitionByVector
         {
             get { return _definitionByVector; }
-            set { SetProperty(value); }
+            set { SetProperty(ref _definitionByVector, value); }
         }
 
         private CcVector3d _vector;
@@ -173,7 +173,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public double F1Coefficient
         {
             get { return _f1Coefficient; }
-            set { SetProperty(value); }
+            set { SetProperty(ref _f1Coefficient, value); }
         }
 
         private double _f2Coefficient;
@@ -181,7 +181,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public double F2Coefficient
         {
             get { return _f2Coefficient; }
-            set { SetProperty(value); }
+            set { SetProperty(ref _f2Coefficient, value); }
         }
 
         private double _f3Coefficient;
@@ -189,7 +189,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public double F3Coefficient
         {
             get { return _f3Coefficient; }
-            set { SetProperty(value); }
+            set { SetProperty(ref _f3Coefficient, value); }
         }
 
         public RotationDisplacementDirection DisplacementDirection { get; set; }

@@ -10,6 +10,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
     using CALMENO.GeometryLibrary;
     using Collections;
     using Common;
+    using AtenaStudio.Preprocessor.Common;
     using Extensions;
     using GeometricModel;
     using GraphicsSymbols;
@@ -382,7 +383,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     // Degree of freedom 1 is the X axis, and 2 and 3 below are Y and Z. The number
                     // is formatted with the project's InpValuesFormat after conversion to input
                     // units.
-                    stringBuilder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}\" dof 1 VALUE {1:" + fmt + "}", geo.SelectionName(CanAssignOnlyToSelection, appendSelectionKeyword: true), UnitsConverter.ConvertToInp("VELOCITY", VelocityX));
+                    stringBuilder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}\" dof 1 VALUE {1:" + fmt + "}", geo.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("VELOCITY", VelocityX));
                 }
 
                 if (VelocityY > 0)
@@ -393,7 +394,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         stringBuilder.FormatInvariantAppend("{0} FUNCTION {1} ", Function2.FunctionType.GetInpName(), Function2.Id);
                     }
 
-                    stringBuilder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}\" dof 2 VALUE {1:" + fmt + "}", geo.SelectionName(CanAssignOnlyToSelection, appendSelectionKeyword: true), UnitsConverter.ConvertToInp("VELOCITY", VelocityY));
+                    stringBuilder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}\" dof 2 VALUE {1:" + fmt + "}", geo.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("VELOCITY", VelocityY));
                 }
 
                 if (VelocityZ > 0)
@@ -404,7 +405,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         stringBuilder.FormatInvariantAppend("{0} FUNCTION {1} ", Function3.FunctionType.GetInpName(), Function3.Id);
                     }
 
-                    stringBuilder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}\" dof 3 VALUE {1:" + fmt + "}", geo.SelectionName(CanAssignOnlyToSelection, appendSelectionKeyword: true), UnitsConverter.ConvertToInp("VELOCITY", VelocityZ));
+                    stringBuilder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}\" dof 3 VALUE {1:" + fmt + "}", geo.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("VELOCITY", VelocityZ));
                 }
             }
 
