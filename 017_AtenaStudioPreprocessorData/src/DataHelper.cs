@@ -7,6 +7,7 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using Layer = AtenaStudio.Preprocessor.Data.Layer;
+using AtenaStudio.Preprocessor.Extensions;
 
 namespace AtenaStudio.Preprocessor.Data
 {
@@ -192,7 +193,7 @@ namespace AtenaStudio.Preprocessor.Data
         /// </summary>
         public static AmLoadCase CreateLoadCase1()
         {
-            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains(LoadType.BodyForce))
+            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains((int)LoadType.BodyForce))
                 return null;
 
             var lc = new AmLoadCase(LoadType.BodyForce, null);
@@ -205,7 +206,7 @@ namespace AtenaStudio.Preprocessor.Data
         /// </summary>
         public static AmLoadCase CreateLoadCase2()
         {
-            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains(LoadType.Forces))
+            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains((int)LoadType.Forces))
                 return null;
 
             var lc = new AmLoadCase(LoadType.Forces, null);
@@ -218,7 +219,7 @@ namespace AtenaStudio.Preprocessor.Data
         /// </summary>
         public static AmLoadCase CreateLoadCase3()
         {
-            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains(LoadType.Wind))
+            if (!AmLoadCaseConstants.GetAvailableLoadTypes(PreProject.Instance.AnalysisType).Contains((int)LoadType.Wind))
                 return null;
 
             var lc = new AmLoadCase(LoadType.Wind, null);

@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Data
         /// </summary>
         private static Queue<Color> colorQueue = new Queue<Color>();
 
-        public static string LayerName = nameof(NameStrings.Layer);
+        public static string LayerName = nameof(AtenaStudio.Localization.General.Layer);
         public static event EventHandler IsSelectedChanged;
         public static event EventHandler IsActiveChanged;
         public static event EventHandler IsVisibleChanged;

@@ -427,7 +427,7 @@ namespace AtenaStudio.Preprocessor.Data
             this.Parameters = new Dictionary<string, TemplateParameter<Plugin>>();
             foreach (var kvp in plugin.Parameters)
             {
-                this.Parameters[kvp.Key] = kvp.Value.Clone(kvp.Value.Name, this);
+                this.Parameters[kvp.Key] = kvp.Value.Clone(kvp.Value.Name, this, null);
             }
 
             this.TabSections = new Dictionary<string, RichVisibility>();
@@ -858,7 +858,7 @@ namespace AtenaStudio.Preprocessor.Data
                     foreach (var innerParam in group.Parameters.Values)
                     {
                         // Repeated tab section names are simply reset to Visible.
-                        newPlugin.TabSections[innerParam.TabSection] = new RichVisibility(innerParam.TabSection, Visibility.Visible);
+                        newPlugin.TabSections[innerParam.TabSection] = new RichVisibility(innerParam.TabSection, Visibility.Visible, true);
                     }
                 }
                 else
@@ -866,7 +866,7 @@ namespace AtenaStudio.Preprocessor.Data
                     // Every non-group parameter's TabSection must be registered here. Otherwise
                     // the TabSections indexer in the validation filters throws
                     // KeyNotFoundException.
-                    newPlugin.TabSections[newParam.TabSection] = new RichVisibility(newParam.TabSection, Visibility.Visible);
+                    newPlugin.TabSections[newParam.TabSection] = new RichVisibility(newParam.TabSection, Visibility.Visible, true);
                 }
             }
 

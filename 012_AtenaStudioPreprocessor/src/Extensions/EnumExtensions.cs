@@ -24,6 +24,17 @@ namespace AtenaStudio.Preprocessor.Extensions
         }
 
         /// <summary>
+        /// Gets the localized display name of enum; a member without DisplayAttribute gives its own name.
+        /// </summary>
+        public static string GetName(this Enum enumType)
+        {
+            return enumType.GetType()
+                           .GetField(enumType.ToString())
+                           ?.GetCustomAttribute<DisplayAttribute>()
+                           ?.GetName() ?? enumType.ToString();
+        }
+
+        /// <summary>
         /// A field carrying GidImportAttribute matches only by that attribute's Name, never by its
         /// own field name. Fields without the attribute match by field name. The first match wins,
         /// and no match throws an ArgumentException.

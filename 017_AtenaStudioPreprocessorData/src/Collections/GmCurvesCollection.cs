@@ -30,7 +30,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         {
             // In demo mode the limit check can refuse the add; 0 is returned then, the same value
             // as a failed base add.
-            if (!DataCenter.CheckDemoModeLimits((int)Data.Storage.DemoModeEntityTypes.GeometryEntity))
+            if (!DataCenter.CheckDemoModeLimits())
             {
                 return 0;
             }
@@ -59,7 +59,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         /// </summary>
         public override int Add(int id, GmCurve instance, bool enableUndo = true, CommandStamp commandStamp = null)
         {
-            if (!DataCenter.CheckDemoModeLimits((int)Data.Storage.DemoModeEntityTypes.GeometryEntity))
+            if (!DataCenter.CheckDemoModeLimits())
             {
                 return 0;
             }

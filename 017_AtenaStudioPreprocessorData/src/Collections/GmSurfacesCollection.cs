@@ -33,7 +33,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
           && ActiveState.Layer is Layer layer
           && !ActiveState.UndoRedoInProcess
           && !ActiveState.Deserializing)
-        layer.AddGmObject(instance, commandStamp: commandStamp);
+        layer.AddGmObject(instance, true, commandStamp);
       return result;
     }
 
@@ -48,7 +48,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
           && ActiveState.Layer is Layer layer
           && !ActiveState.UndoRedoInProcess
           && !ActiveState.Deserializing)
-        layer.AddGmObject(instance, commandStamp: commandStamp);
+        layer.AddGmObject(instance, true, commandStamp);
       return result;
     }
 

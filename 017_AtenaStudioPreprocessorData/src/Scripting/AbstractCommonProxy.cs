@@ -454,7 +454,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     return false;
                 }
                 var items = new List<int>();
-                foreach (var item in DataCenter.Instance.BatchOfAddedItems)
+                foreach (var item in DataCenter.Instance.BatchOfAddedItems.OfType<GmObject>())
                 {
                     if ((string)args[0] == "surface")
                     {

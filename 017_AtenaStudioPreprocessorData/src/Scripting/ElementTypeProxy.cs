@@ -131,15 +131,15 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       }
 
       double valueNumber;
-      if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out valueNumber, isLogged: true)) {
+      if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out valueNumber)) {
         return false;
       }
 
       string unit = args[2].ToString();
       // The quantity is inferred from the unit string alone. The number is stored in that
       // quantity's default unit, while the unit given by the caller is stored for display.
-      String defaultUnitName = Common.UnitsConverter.GetDefaultUnitsFor(Common.UnitsConverter.GetQuantityFor(unit));
-      double valueInDefaultUnits = Common.UnitsConverter.Convert(Common.UnitsConverter.GetQuantityFor(unit), unit, defaultUnitName, valueNumber, null);
+      String defaultUnitName = Preprocessor.Common.UnitsConverter.GetDefaultUnitsFor(Preprocessor.Common.UnitsConverter.GetQuantityFor(unit));
+      double valueInDefaultUnits = Preprocessor.Common.UnitsConverter.Convert(Preprocessor.Common.UnitsConverter.GetQuantityFor(unit), unit, defaultUnitName, valueNumber, null);
 
       if (elTypeProp != null && elTypeUnitProp != null) {
         elTypeProp.SetValue(elType, valueInDefaultUnits);
@@ -213,10 +213,10 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
         if (recordsPropObject is Data.AnalyticModel.AmFunction && args.Length == 3) {
           Data.AnalyticModel.AmFunction amf = recordsPropObject as Data.AnalyticModel.AmFunction;
           double x, y;
-          if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out x, isLogged: true)) {
+          if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out x)) {
             return false;
           }
-          if (!ParserHelper.TryParse<double>(args[2].ToInvariantString(), out y, isLogged: true)) {
+          if (!ParserHelper.TryParse<double>(args[2].ToInvariantString(), out y)) {
             return false;
           }
           amf.AddRecord(x, new double[] { y });
@@ -227,18 +227,18 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
           string solidUnit;
           // This parses args[0], the records property name, not a separate unit argument, so
           // isReinf is true only when that name equals "ReinforcementBars".
-          if (!ParserHelper.TryParse<string>(args[0].ToString(), out solidUnit, isLogged: true)) {
+          if (!ParserHelper.TryParse<string>(args[0].ToString(), out solidUnit)) {
             return false;
           }
           double width, height;
-          if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out width, isLogged: true)) {
+          if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out width)) {
             return false;
           }
-          if (!ParserHelper.TryParse<double>(args[2].ToInvariantString(), out height, isLogged: true)) {
+          if (!ParserHelper.TryParse<double>(args[2].ToInvariantString(), out height)) {
             return false;
           }
           double y;
-          if (!ParserHelper.TryParse<double>(args[3].ToInvariantString(), out y, isLogged: true)) {
+          if (!ParserHelper.TryParse<double>(args[3].ToInvariantString(), out y)) {
             return false;
           }
           Material mat = tryGetLinkedMaterial(args[4]);
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
           }
           bool isReinf = (solidUnit == "ReinforcementBars");
           beamCells.Add(new BeamCell(elType.Geometry as GeometryBeam,
-            isReinf, beamCells.Count + 1, mat, y, width, height, isUndoCommand: true));
+            isReinf, beamCells.Count + 1, mat, y, width, height, true));
           return true;
         }
       }
@@ -267,19 +267,19 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       }
 
       double valueHeight;
-      if (!ParserHelper.TryParse<double>(args[0].ToInvariantString(), out valueHeight, isLogged: true)) {
+      if (!ParserHelper.TryParse<double>(args[0].ToInvariantString(), out valueHeight)) {
         return false;
       }
       double valueWidth;
-      if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out valueWidth, isLogged: true)) {
+      if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out valueWidth)) {
         return false;
       }
 
       string unit = args[2].ToString();
       // Both sizes share one unit. The positivity check is made after conversion, so a unit that
       // converts to zero or less is rejected too.
-      double height = Common.UnitsConverter.ConvertToDefaultUnits(unit, valueHeight);
-      double width = Common.UnitsConverter.ConvertToDefaultUnits(unit, valueWidth);
+      double height = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(unit, valueHeight);
+      double width = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(unit, valueWidth);
 
       if (height <= 0 || width <= 0) {
         return false;
@@ -305,22 +305,22 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       }
 
       int row1;
-      if (!ParserHelper.TryParse<int>(args[0].ToInvariantString(), out row1, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[0].ToInvariantString(), out row1)) {
         return false;
       }
 
       int col1;
-      if (!ParserHelper.TryParse<int>(args[1].ToInvariantString(), out col1, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[1].ToInvariantString(), out col1)) {
         return false;
       }
 
       int row2;
-      if (!ParserHelper.TryParse<int>(args[2].ToInvariantString(), out row2, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[2].ToInvariantString(), out row2)) {
         return false;
       }
 
       int col2;
-      if (!ParserHelper.TryParse<int>(args[3].ToInvariantString(), out col2, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[3].ToInvariantString(), out col2)) {
         return false;
       }
 
@@ -344,22 +344,22 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       }
 
       int row1;
-      if (!ParserHelper.TryParse<int>(args[0].ToInvariantString(), out row1, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[0].ToInvariantString(), out row1)) {
         return false;
       }
 
       int col1;
-      if (!ParserHelper.TryParse<int>(args[1].ToInvariantString(), out col1, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[1].ToInvariantString(), out col1)) {
         return false;
       }
 
       int row2;
-      if (!ParserHelper.TryParse<int>(args[2].ToInvariantString(), out row2, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[2].ToInvariantString(), out row2)) {
         return false;
       }
 
       int col2;
-      if (!ParserHelper.TryParse<int>(args[3].ToInvariantString(), out col2, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[3].ToInvariantString(), out col2)) {
         return false;
       }
 
@@ -412,20 +412,20 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       GeometryBeam beam = elType.Geometry as GeometryBeam;
 
       int nRows;
-      if (!ParserHelper.TryParse<int>(args[0].ToString(), out nRows, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[0].ToString(), out nRows)) {
         return false;
       }
       int nCols;
-      if (!ParserHelper.TryParse<int>(args[1].ToString(), out nCols, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[1].ToString(), out nCols)) {
         return false;
       }
 
       double cWidth;
-      if (!ParserHelper.TryParse<double>(args[2].ToInvariantString(), out cWidth, isLogged: true)) {
+      if (!ParserHelper.TryParse<double>(args[2].ToInvariantString(), out cWidth)) {
         return false;
       }
       double rHeight;
-      if (!ParserHelper.TryParse<double>(args[3].ToInvariantString(), out rHeight, isLogged: true)) {
+      if (!ParserHelper.TryParse<double>(args[3].ToInvariantString(), out rHeight)) {
         return false;
       }
 
@@ -436,8 +436,8 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
         return false;
       }
 
-      double width = Common.UnitsConverter.ConvertToDefaultUnits(units, cWidth);
-      double height = Common.UnitsConverter.ConvertToDefaultUnits(units, rHeight);
+      double width = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(units, cWidth);
+      double height = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(units, rHeight);
 
       // This rebuilds the whole grid from scratch, so any materials assigned earlier are
       // discarded.
@@ -458,11 +458,11 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       GeometryBeam beam = elType.Geometry as GeometryBeam;
 
       int rowNum;
-      if (!ParserHelper.TryParse<int>(args[0].ToString(), out rowNum, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[0].ToString(), out rowNum)) {
         return false;
       }
       double rHeight;
-      if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out rHeight, isLogged: true)) {
+      if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out rHeight)) {
         return false;
       }
       if (rowNum > beam.SolidHeightsNumber || rowNum < 1)
@@ -472,7 +472,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
 
       // The value is taken in the beam's reference unit, not a unit the caller passes. It must be
       // strictly below the whole reference height.
-      double newRowHeight = Common.UnitsConverter.ConvertToDefaultUnits(beam.ReferenceUnit, rHeight);
+      double newRowHeight = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(beam.ReferenceUnit, rHeight);
       if (newRowHeight >= beam.ReferenceHeight)
       {
         return false;
@@ -502,11 +502,11 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       GeometryBeam beam = elType.Geometry as GeometryBeam;
 
       int colNum;
-      if (!ParserHelper.TryParse<int>(args[0].ToString(), out colNum, isLogged: true)) {
+      if (!ParserHelper.TryParse<int>(args[0].ToString(), out colNum)) {
         return false;
       }
       double cWidth;
-      if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out cWidth, isLogged: true)) {
+      if (!ParserHelper.TryParse<double>(args[1].ToInvariantString(), out cWidth)) {
         return false;
       }
       if (colNum > beam.SolidWidthsNumber || colNum < 1)
@@ -516,7 +516,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
 
       // Same rule as for rows: the width is in the reference unit and must be strictly less than
       // the reference width.
-      double newColWidth = Common.UnitsConverter.ConvertToDefaultUnits(beam.ReferenceUnit, cWidth);
+      double newColWidth = Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(beam.ReferenceUnit, cWidth);
       if (newColWidth >= beam.ReferenceWidth)
       {
         return false;

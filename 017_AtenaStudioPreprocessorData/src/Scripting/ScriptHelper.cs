@@ -526,7 +526,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             // space is reported but does not fail the method.
             if (args[startIndex] != null)
             {
-                if(!PreProject.Instance.SpaceType.GetAvailableGmObjectTypes().Contains(GmObjectType.Solid))
+                if(!GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Solid))
                 {
                     RegularMessages.ErrorNotSupportedTypeInSpace(GmObjectType.Solid);
                 }
@@ -541,7 +541,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
 
             if (args[startIndex] != null)
             {
-                if (!PreProject.Instance.SpaceType.GetAvailableGmObjectTypes().Contains(GmObjectType.Interface3d))
+                if (!GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains(GmObjectType.Interface3d))
                 {
                     RegularMessages.ErrorNotSupportedTypeInSpace(GmObjectType.Interface3d);
                 }

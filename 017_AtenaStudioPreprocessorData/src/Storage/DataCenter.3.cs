@@ -336,13 +336,13 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             foreach (var point in Instance.GmPoints)
             {
                 point.CreateRBO(false);
-                point.CreateAxiRBO(includeTorsionalLineSegments: true);
+                point.CreateAxiRBO(true);
             }
 
             foreach (var curve in Instance.GmCurves)
             {
                 curve.CreateRBO(false);
-                curve.CreateAxiRBO(includeTorsionalLineSegments: true);
+                curve.CreateAxiRBO(true);
                 // Simple curves additionally need beam data and the invalid-beam buffer after
                 // their own buffer exists.
                 if (curve is GmSimpleCurve)
@@ -377,7 +377,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             foreach (var surface in Instance.GmSurfaces)
             {
                 surface.CreateRBO(false);
-                surface.CreateAxiRBO(includeTorsionalLineSegments: true);
+                surface.CreateAxiRBO(true);
             }
 
             foreach (var solid in Instance.GmSolids)

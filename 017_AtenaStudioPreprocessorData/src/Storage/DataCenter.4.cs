@@ -30,12 +30,12 @@ namespace AtenaStudio.Preprocessor.Data.Storage
         /// </summary>
         public void FinalizeImportingOrDeserializing()
         {
-            AmLoadCase.AddLoadCaseForSpring(false);
+            AmLoadCase.AddLoadCaseForSpring(false, null);
             AmLoadCase.AddOrRemoveTransportLoadCase();
             RaiseAllCollectionAndPropertyChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             AddAllItemsToSubCollections();
 
-            TopologyModifier.SubdivideAllClosedCurvesToTwoParts();
+            TopologyModifier.SubdivideAllClosedCurvesToTwoParts(null);
             EntitiesDeleteHelper_New.DeleteInvalidGeometry();
 
             // delete unused entities after importing
@@ -239,17 +239,17 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             if (fixedItems != null && fixedItems.Count > 0)
             {
                 MessageLoggingCenter.Instance.SuccessMessage($"Following {entityName} were made extrudable ({fixedItems.Count}): " +
-                    $"{fixedItems.Select(f => f.Id).ToArray().ToStringSeparatedByComma(printDots: true)}");
+                    $"{fixedItems.Select(f => f.Id).ToArray().ToStringSeparatedByComma()}");
             }
             if (unfixedItems != null && unfixedItems.Count > 0)
             {
                 MessageLoggingCenter.Instance.WarningMessage($"Following {entityName} couldn't be made extrudable ({unfixedItems.Count}): " +
-                    $"{unfixedItems.Select(f => f.Id).ToArray().ToStringSeparatedByComma(printDots: true)}");
+                    $"{unfixedItems.Select(f => f.Id).ToArray().ToStringSeparatedByComma()}");
             }
             if (alreadyExtrudableItems != null && alreadyExtrudableItems.Count > 0)
             {
                 MessageLoggingCenter.Instance.InfoMessage($"Following {entityName} were already extrudable ({alreadyExtrudableItems.Count}): " +
-                    $"{alreadyExtrudableItems.Select(f => f.Id).ToArray().ToStringSeparatedByComma(printDots: true)}");
+                    $"{alreadyExtrudableItems.Select(f => f.Id).ToArray().ToStringSeparatedByComma()}");
             }
         }
     }

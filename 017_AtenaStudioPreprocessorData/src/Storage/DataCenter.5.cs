@@ -99,14 +99,14 @@ namespace AtenaStudio.Preprocessor.Data.Storage
 		/// </summary>
 		public void UpdateBoundingBox()
 		{
-			// Only reference geometry counts toward the model extent; entities without
-			// IsReferenceGeometry are left out.
-			IEnumerable<CcBoundingBox> gmPoints = GmPoints.Where((p) => p.IsReferenceGeometry).Select((p) => p.BoundingBox);
-			IEnumerable<CcBoundingBox> gmCurves = GmCurves.Where((c) => c.IsReferenceGeometry).Select((p) => p.BoundingBox);
-			IEnumerable<CcBoundingBox> gmSurfaces = GmSurfaces.Where((s) => s.IsReferenceGeometry).Select((p) => p.BoundingBox);
-			IEnumerable<CcBoundingBox> gmSolids = GmSolids.Where((s) => s.IsReferenceGeometry).Select((p) => p.BoundingBox);
-			IEnumerable<CcBoundingBox> gmInterface2d = GmInterfaces2d.Where((s) => s.IsReferenceGeometry).Select((p) => p.BoundingBox);
-			IEnumerable<CcBoundingBox> gmInterface3d = GmInterfaces3d.Where((s) => s.IsReferenceGeometry).Select((p) => p.BoundingBox);
+			// Only geometry listed in its collection counts toward the model extent; the hidden
+			// inner vertices and segments of compound curves lie within them anyway.
+			IEnumerable<CcBoundingBox> gmPoints = GmPoints.Where((p) => p.IsVisibleInCollection).Select((p) => p.BoundingBox);
+			IEnumerable<CcBoundingBox> gmCurves = GmCurves.Where((c) => c.IsVisibleInCollection).Select((p) => p.BoundingBox);
+			IEnumerable<CcBoundingBox> gmSurfaces = GmSurfaces.Where((s) => s.IsVisibleInCollection).Select((p) => p.BoundingBox);
+			IEnumerable<CcBoundingBox> gmSolids = GmSolids.Where((s) => s.IsVisibleInCollection).Select((p) => p.BoundingBox);
+			IEnumerable<CcBoundingBox> gmInterface2d = GmInterfaces2d.Where((s) => s.IsVisibleInCollection).Select((p) => p.BoundingBox);
+			IEnumerable<CcBoundingBox> gmInterface3d = GmInterfaces3d.Where((s) => s.IsVisibleInCollection).Select((p) => p.BoundingBox);
 
 			List<CcBoundingBox> bboxes = new List<CcBoundingBox>();
 			bboxes.AddRange(gmPoints);

@@ -186,38 +186,38 @@ namespace AtenaStudio.Preprocessor.Data.Storage
         {
             if (usePoints)
             {
-                foreach (var point in GmPoints.Where(p => p.Visible))
+                foreach (var point in GmPoints.Where(p => p.IsVisible))
                 {
                     // A visible point yields its own coordinate before the centres of the visible
                     // entities that use it.
-                    yield return point.Coo;
+                    yield return point.Location;
                     //non points
                     if (!useCurves && !useSurfaces && !useSolids)
                         continue;
                     //curves 
-                    foreach (var hasCurve in GmCurves.Where(c => c.Visible))
+                    foreach (var hasCurve in GmCurves.Where(c => c.IsVisible))
                     {
                         // Points are compared with ==, so a curve counts only if it holds the same
                         // point instance, or one equal under whatever == GmPoint defines.
-                        if(hasCurve.Points.Any(p => p == point))
-                            yield return hasCurve.Center;
+                        if(hasCurve.AllVertices.Any(p => p == point))
+                            yield return hasCurve.CenterPoint;
 
                     }
                     //surfaces
-                    foreach (var hasSurface in GmSurfaces.Where(c => c.Visible))
+                    foreach (var hasSurface in GmSurfaces.Where(c => c.IsVisible))
                     {
-                        if (hasSurface.Points.Any(p => p == point))
-                            yield return hasSurface.Center;
+                        if (hasSurface.GetAllPoints(CcBoundaryType.All).Any(p => p == point))
+                            yield return hasSurface.CenterPoint;
 
                     }
                     //solids
-                    foreach (var hasSolids in GmSolids.Where(c => c.Visible))
+                    foreach (var hasSolids in GmSolids.Where(c => c.IsVisible))
                     {
                         // A solid has no direct point list, so its points are gathered from all
                         // its boundaries; a point shared by several boundaries still yields the
                         // centre only once per point, because Any stops at the first match.
-                        if (hasSolids.Boundaries.SelectMany(c=>c.Points).Any(p => p == point))
-                            yield return hasSolids.Center;
+                        if (hasSolids.GetAllPoints(CcBoundaryType.All).Any(p => p == point))
+                            yield return hasSolids.CenterPoint;
 
                     }
 
@@ -228,23 +228,23 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             // repeat any centre already yielded through a point.
             if (useCurves)
             {
-                foreach (var curve in GmCurves.Where(c => c.Visible))
+                foreach (var curve in GmCurves.Where(c => c.IsVisible))
                 {
-                    yield return curve.Center;
+                    yield return curve.CenterPoint;
                 }
             }
             if (useSurfaces)
             {
-                foreach (var surface in GmSurfaces.Where(c => c.Visible))
+                foreach (var surface in GmSurfaces.Where(c => c.IsVisible))
                 {
-                    yield return surface.Center;
+                    yield return surface.CenterPoint;
                 }
             }
             if (useSolids)
             {
-                foreach (var solid in GmSolids.Where(c => c.Visible))
+                foreach (var solid in GmSolids.Where(c => c.IsVisible))
                 {
-                    yield return solid.Center;
+                    yield return solid.CenterPoint;
                 }
             }
 
@@ -327,22 +327,23 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 p.SetVisible(status);
             }
 
-            // Geometry flagged Hidden keeps its current visibility, so ShowAll cannot bring it
-            // back. Interfaces, loads and the other non-geometric collections have no such filter.
-            foreach (var p in GmSolids.Where(g => !g.Hidden))
+            // Geometry hidden from its collection (inner vertices and segments of compound curves)
+            // keeps its current visibility, so ShowAll cannot bring it back. Interfaces, loads and
+            // the other non-geometric collections have no such filter.
+            foreach (var p in GmSolids.Where(g => g.IsVisibleInCollection))
             {
                 p.SetVisible(status);
             }
-            foreach (var p in GmSurfaces.Where(g => !g.Hidden))
+            foreach (var p in GmSurfaces.Where(g => g.IsVisibleInCollection))
             {
                 p.SetVisible(status);
             }
 
-            foreach (var p in GmCurves.Where(g => !g.Hidden))
+            foreach (var p in GmCurves.Where(g => g.IsVisibleInCollection))
             {
                 p.SetVisible(status);
             }
-            foreach (var p in GmPoints.Where(g => !g.Hidden))
+            foreach (var p in GmPoints.Where(g => g.IsVisibleInCollection))
             {
                 p.SetVisible(status);
             }

@@ -169,15 +169,14 @@ namespace AtenaStudio.Preprocessor.Data.Storage
         public void FilterOnlySelectedGmDuplicities(Dictionary<GmObject, List<GmObject>> selectedDuplicitiesMap)
         {
             
-            // Only objects without host elements and not hosting child objects are compared, so
-            // embedded or parent geometry is never marked as a duplicate. Points must also carry
-            // TelemParamsAnalyticalPoint geometry parameters.
-            GmPoint[] points = this.GmPoints.Where(point => !point.HasHostElements && !point.IsHostOfChildObjects && point.GeometryParams is TelemParamsAnalyticalPoint).ToArray();
-            GmCurve[] curves = this.GmCurves.Where(curve => !curve.HasHostElements && !curve.IsHostOfChildObjects).ToArray();
-            GmSurface[] surfaces = this.GmSurfaces.Where(surface => !surface.HasHostElements && !surface.IsHostOfChildObjects).ToArray();
-            GmSolid[] solids = this.GmSolids.Where(solid => !solid.HasHostElements && !solid.IsHostOfChildObjects).ToArray();
-            GmInterface2d[] interfaces2d = this.GmInterfaces2d.Where(interf2d => !interf2d.HasHostElements && !interf2d.IsHostOfChildObjects).ToArray();
-            GmInterface3d[] interfaces3d = this.GmInterfaces3d.Where(interf3d => !interf3d.HasHostElements && !interf3d.IsHostOfChildObjects).ToArray();
+            // Only objects listed in their collections are compared, so the inner vertices and
+            // segments of compound curves are never marked as duplicates.
+            GmPoint[] points = this.GmPoints.Where(point => point.IsVisibleInCollection).ToArray();
+            GmCurve[] curves = this.GmCurves.Where(curve => curve.IsVisibleInCollection).ToArray();
+            GmSurface[] surfaces = this.GmSurfaces.Where(surface => surface.IsVisibleInCollection).ToArray();
+            GmSolid[] solids = this.GmSolids.Where(solid => solid.IsVisibleInCollection).ToArray();
+            GmInterface2d[] interfaces2d = this.GmInterfaces2d.Where(interf2d => interf2d.IsVisibleInCollection).ToArray();
+            GmInterface3d[] interfaces3d = this.GmInterfaces3d.Where(interf3d => interf3d.IsVisibleInCollection).ToArray();
 
             // The candidate arrays are taken before unselecting, and everything is unselected
             // first, so afterwards only the duplicates found below are left selected.

@@ -428,7 +428,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                         // the file fails against a limit of 100.
                         if (gmpointel != null && !CheckDemoModeLimits(gmpointel.Count()))
                         {
-                            AtenaStudio.Preprocessor.Data.Storage.DataHelper.AddDefaultItemsToDataCenter(true);
+                            AtenaStudio.Preprocessor.Data.DataHelper.AddDefaultItemsToDataCenter(true);
                             return;
                         }
                     }
@@ -465,7 +465,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 // are added, cross-references are resolved, transport load cases are added,
                 // invalid geometry is removed, and expressions are recomputed last against the
                 // final model. They run even when loading was cancelled part way through.
-                AmLoadCase.AddLoadCaseForSpring(false);
+                AmLoadCase.AddLoadCaseForSpring(false, null);
                 LinkAll();
                 AmLoadCase.AddLoadCaseForTransportToTask();
                 EntitiesDeleteHelper_New.DeleteInvalidGeometry();

@@ -241,7 +241,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             }
         }
 
-        public ObservableCollection<Xceed.Wpf.Toolkit.ColorItem> StandardColors => ColorScale.StandardColors;
+        public ObservableCollection<Xceed.Wpf.Toolkit.ColorItem> StandardColors => AtenaStudio.Graphics.ColorScale.ColorScale.StandardColors;
 
         protected void SetDefaultColor()
         {

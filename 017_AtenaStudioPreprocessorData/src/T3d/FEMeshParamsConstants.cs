@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         public static readonly Dictionary<string, object> DefaultValuesTypeParams = new Dictionary<string, object>
         {
             #region FEMeshTypeSurfaceParams
-            { "PolarOrderOfNodes", PolarOrderOfNodesOptions.One },
+            { "PolarOrderOfNodes", 1 },
             { "PolarTransitionFactor", 0.7 },
             #endregion FEMeshTypeSurfaceParams
         };
@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         /// </summary>
         public static RulesCollection RulesFEMeshSizeParams = new RulesCollection
         {
-            { "Size", Rule.Record(ErrorType.Error, Rule<double>.Positive(isActivateFactor)) }
+            { "Size", new HashSet<RuleRecord> { Rule.Record(ErrorType.Error, Rule<double>.Interval(Interval<double>.Positives(), isActivateFactor)) } }
         };
 
         /// <summary>

@@ -149,7 +149,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             // trigger change handling mid-load.
             parameter.StartDeserializing();
 
-            DeserializeCommon<ApplyButtonTemplateParameter<T>>(element, parameter);
+            DeserializeCommon(element, parameter);
 
             deserializeCommon(element, parameter);
             parameter.EndDeserializing();

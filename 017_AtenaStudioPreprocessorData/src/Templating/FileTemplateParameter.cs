@@ -79,7 +79,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
                     if (!this.Deserializing)
                     {
-                        this.OnParameterChanged(this.value);
+                        this.OnParameterChanged(this.value, null);
                         this.ExecuteOnChangeFunction();
                     }
                     this.RaisePropertyChanged("Value");

@@ -226,7 +226,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
             // Unlike the other parameters, common attributes are read here before entering
             // deserialization mode.
-            DeserializeCommon<GroupTemplateParameter<T>>(element, parameter);
+            DeserializeCommon(element, parameter);
             parameter.StartDeserializing();
 
             var fileNameAttribute = element.Attribute("File");

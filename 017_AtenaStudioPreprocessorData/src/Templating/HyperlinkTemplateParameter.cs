@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             GridTemplateCell<T> newCell = new GridTemplateCell<T>(this, value);
 
             GridValues.Insert(index, newCell);
-            OnParameterChanged(stringValue);
+            OnParameterChanged(stringValue, null);
             RaisePropertyChanged(() => GridValues);
         }
 
@@ -164,7 +164,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
             parameter.StartDeserializing();
 
-            DeserializeCommon<HyperlinkTemplateParameter<T>>(element, parameter);
+            DeserializeCommon(element, parameter);
 
             deserializeCommon(element, parameter);
             parameter.EndDeserializing();

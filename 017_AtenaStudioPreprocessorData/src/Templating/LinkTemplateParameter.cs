@@ -69,7 +69,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                     {
                         // LinkedItem.Name is read here without a null check, so setting null
                         // outside deserialization throws.
-                        OnParameterChanged(LinkedItem.Name);
+                        OnParameterChanged(LinkedItem.Name, null);
                         ExecuteOnChangeFunction();
                     }
                     RaisePropertyChanged(nameof(LinkedItem));

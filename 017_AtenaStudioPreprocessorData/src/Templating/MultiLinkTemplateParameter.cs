@@ -206,7 +206,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                     return result;
                 }
 
-                if (columnName == nameof(Values) || columnName == nameof(LinkedItems))
+                if (columnName == "Values" || columnName == nameof(LinkedItems))
                 {
                     if (IsValid == false)
                     {
@@ -380,8 +380,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                             }
                             else
                             {
-                                MessageLoggingCenter.Instance.ErrorMessage(string.Format("Argument \"{0}\" of a method SetValue() was not found.", name),
-                                                                          applyDisplayType: false);
+                                MessageLoggingCenter.Instance.ErrorMessage(string.Format("Argument \"{0}\" of a method SetValue() was not found.", name));
                             }
                         }
 

@@ -489,7 +489,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             string realValue = Value.ToInvariantString();
             ExpressionObject expressionObject = new ExpressionObject(realValue, MessageDisplayType.MLCenter);
-            GlobalParameter globalParameter = new GlobalParameter(Name, expressionObject, Unit);
+            GlobalParameter globalParameter = new GlobalParameter(Name, expressionObject, Unit, false, null);
             // Avoid overwriting
             if(!DataCenter.Instance.GlobalParameters.ExistsParameterName(Name))
             {
@@ -755,7 +755,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             int maxDecimalsCount = 1;
             foreach (ValueWithUnit vup in ValuesWithUnitCollection)
             {
-                maxDecimalsCount = Math.Max(maxDecimalsCount, vup.Value.GetIndexOfFirstValidDecimal() + 2);
+                maxDecimalsCount = Math.Max(maxDecimalsCount, CcMathHelper.GetIndexOfFirstValidDecimal(vup.Value) + 2);
             }
 
             foreach (ValueWithUnit vup in ValuesWithUnitCollection)

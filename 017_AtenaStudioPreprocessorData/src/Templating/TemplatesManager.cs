@@ -13,6 +13,7 @@ using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Interfaces;
+using AtenaStudio.Preprocessor.Base;
 
 namespace AtenaStudio.Preprocessor.Data.Templating
 {
@@ -494,7 +495,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
             // The object is built as a clone of the stored prototype, so the template in the
             // dictionary is never changed by edits to the new object.
-            var target = prototypeTemplate.CreateClone();
+            var target = prototypeTemplate.CreateClone(CloneTypes.WithoutLinks);
             target.Name = newName;
             // The generator is cloned with the new object as its owner, so generator state is
             // never shared with the template or with other objects made from it.
@@ -518,7 +519,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 return default(T);
             }
 
-            var target = prototypeTemplate.CreateClone();
+            var target = prototypeTemplate.CreateClone(CloneTypes.WithoutLinks);
             target.Name = newName;
 
             return target;
@@ -537,7 +538,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 return default(T);
             }
 
-            var target = prototypeTemplate.CreateClone();
+            var target = prototypeTemplate.CreateClone(CloneTypes.WithoutLinks);
             target.Name = name;
 
             return target;

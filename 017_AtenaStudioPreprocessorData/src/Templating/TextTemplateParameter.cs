@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                     if (!this.Deserializing)
                     {
                         // Receives the raw value, before the escape sequences are decoded.
-                        this.OnParameterChanged(value);
+                        this.OnParameterChanged(value, null);
                         this.ExecuteOnChangeFunction();
                     }
                     this.RaisePropertyChanged(() => this.Text);
@@ -142,7 +142,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             GridTemplateCell<T> cell = new GridTemplateCell<T>(this, value);
             this.GridValues.Insert(index, cell);
 
-            this.OnParameterChanged(oldVal);
+            this.OnParameterChanged(oldVal, null);
             this.RaisePropertyChanged(() => this.GridValues);
         }
 

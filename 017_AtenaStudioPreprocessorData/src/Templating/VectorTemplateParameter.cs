@@ -70,7 +70,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                     // triggers parameter-changed handlers or change scripts.
                     if (!Deserializing)
                     {
-                        OnParameterChanged(_value);
+                        OnParameterChanged(_value, null);
 
                         this.ExecuteOnChangeFunction();
                     }
@@ -357,10 +357,9 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             if (canBeZeroVectorAttribute != null)
             {
                 bool result;
-                // With throwOnError set, a malformed flag is expected to throw rather than be
-                // ignored. The constructors' default of true holds only when the attribute is
-                // absent.
-                if (ParserHelper.TryParse(canBeZeroVectorAttribute.Value, out result, throwOnError: true))
+                // A malformed flag is reported to the message log and leaves the value as it is.
+                // The constructors' default of true holds only when the attribute is absent.
+                if (ParserHelper.TryParse(canBeZeroVectorAttribute.Value, out result))
                 {
                     parameter.CanBeZeroVector = result;
                 }

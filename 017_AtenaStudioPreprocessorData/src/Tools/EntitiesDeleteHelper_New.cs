@@ -21,6 +21,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Extensions;
 
 namespace AtenaStudio.Preprocessor.Data.Tools
 {

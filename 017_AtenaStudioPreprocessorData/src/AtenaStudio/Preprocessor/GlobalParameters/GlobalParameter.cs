@@ -158,7 +158,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
                         for (int i = 0; i < regCount; i++)
                         {
                             KeyValuePair<IProjectEntity, int> pair = parameter.RegisteredEntities.ElementAt(i);
-                            _registeredEntityLinkIds[i] = new Tuple<int, EntityDataTypes, int>(pair.Key.Id, pair.Key.Convert(), pair.Value);
+                            _registeredEntityLinkIds[i] = new Tuple<int, EntityDataTypes, int>(pair.Key.Id, EntityDataTypesMap.Convert(pair.Key), pair.Value);
                         }
                     }
                     else
@@ -444,7 +444,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
                 for (int i = 0; i < _registredEntities.Count; i++)
                 {
                     KeyValuePair<IProjectEntity, int> pair = _registredEntities.ElementAt(i);
-                    _registeredEntityLinkIds[i] = new Tuple<int, EntityDataTypes, int>(pair.Key.Id, pair.Key.Convert(), pair.Value);
+                    _registeredEntityLinkIds[i] = new Tuple<int, EntityDataTypes, int>(pair.Key.Id, EntityDataTypesMap.Convert(pair.Key), pair.Value);
                 }
             }
             else
@@ -608,7 +608,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
                 List<string> idColnt = new List<string>();
                 foreach (var item in _registredEntities)
                 {
-                    string minorNameAbbrevation = AttributeHelper.GetSerializeShortName(item.Key.Convert());
+                    string minorNameAbbrevation = AttributeHelper.GetSerializeShortName(EntityDataTypesMap.Convert(item.Key));
                     if (item.Value > 1)
                     {
                         idColnt.Add(string.Format("{0}{1}:{2}", minorNameAbbrevation, item.Key.Id, item.Value));

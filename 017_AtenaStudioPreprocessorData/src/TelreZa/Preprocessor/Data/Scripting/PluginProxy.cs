@@ -193,7 +193,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
 					//check for duplicated name
 					if (DataCenter.Instance.AmFunctions.Values.FirstOrDefault((f) => f.Name == functionName) != null)
 					{
-						functionName = functionName.GetSuitableName(DataCenter.Instance.AmFunctions.Values.Select((f) => f.Name));
+						functionName = NamesHelper.GetSuitableName(functionName, DataCenter.Instance.AmFunctions.Values.Select((f) => f.Name));
 					}
 
 					if (func.Id == 0)

@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                     if (material != null)
                         material.RaisePropertyChanged(() => material.BaseParameters);
 
-                    RaisePropertyChanged(nameof(Value), raiseChildBind: true);
+                    RaisePropertyChanged(nameof(Value), true);
                 }
             }
         }

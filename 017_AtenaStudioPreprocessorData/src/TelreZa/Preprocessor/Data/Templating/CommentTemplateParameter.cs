@@ -120,7 +120,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
             GridTemplateCell<T> gridValue = new GridTemplateCell<T>(this, value);
             GridValues.Insert(index, gridValue);
-            OnParameterChanged(oldValue);
+            OnParameterChanged(oldValue, null);
             RaisePropertyChanged(() => GridValues);
         }
 

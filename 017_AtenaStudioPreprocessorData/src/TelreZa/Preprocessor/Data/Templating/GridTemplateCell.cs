@@ -67,7 +67,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 IProjectEntity entity = value as IProjectEntity;
                 if (entity != null)
                 {
-                    ParentColumnParameter.OnGridRowParameterChanged(RowIndex, entity.Name);
+                    ParentColumnParameter.OnGridRowParameterChanged(RowIndex, entity.Name, null);
                 }
                 else
                 {
@@ -76,11 +76,11 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                     {
                         // Entity arrays are reported as their comma-separated names in brackets.
                         ParentColumnParameter.OnGridRowParameterChanged(RowIndex,
-                            "[" + ConvertHelper.ToStringSeparatedByComma((from e in entities select e.Name).ToArray()) + "]");
+                            "[" + ConvertHelper.ToStringSeparatedByComma((from e in entities select e.Name).ToArray()) + "]", null);
                     }
                     else
                     {
-                        ParentColumnParameter.OnGridRowParameterChanged(RowIndex, value);
+                        ParentColumnParameter.OnGridRowParameterChanged(RowIndex, value, null);
                     }
                 }
             }

@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
                 // Only the first collection of the mapped type is used; an unknown or blank name
                 // yields null, which turns off every id check.
-                return DataCenter.Instance.GetCollections(collectionEnum).First() as ICollection;
+                return DataCenter.Instance.GetCollections(new[] { collectionEnum }).First() as ICollection;
             }
         }
 
@@ -98,7 +98,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 					// notification and the on-change function are skipped.
 					if (!Deserializing)
 					{
-						OnParameterChanged(_value);
+						OnParameterChanged(_value, null);
 						ExecuteOnChangeFunction();
 					}
 
