@@ -23,7 +23,7 @@ namespace AtenaStudio.Preprocessor.Helpers
     /// <summary>
     /// Color4 components are expected in [0, 1]. Scaling truncates, so 0.5 becomes 127.
     /// </summary>
-    public static Color MediaColorFromColor4(Color4 color)
+    public static Color MediaColorFromColor4(this Color4 color)
     {
       byte a = (byte)(color.A * 255);
       byte r = (byte)(color.R * 255);
@@ -37,7 +37,7 @@ namespace AtenaStudio.Preprocessor.Helpers
       // This Color4 constructor takes bytes and scales them to [0, 1].
       return new Color4(color.R, color.G, color.B, color.A);
     }
-    public static Color4 Color4FromMediaColor(Color color)
+    public static Color4 Color4FromMediaColor(this Color color)
     {
       return new Color4(color.R, color.G, color.B, color.A);
     }

@@ -69,7 +69,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "DRef", value));
                     // Because forceCreateEntry is true, each accepted change gets its own history
                     // entry, together with the current state.
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => DRef);
                 }
             }
@@ -84,7 +84,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.TimeDRef = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "TimeDRef", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => TimeDRef);
                 }
             }
@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MCoeff = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MCoeff", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => MCoeff);
                 }
             }
@@ -114,7 +114,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.TimeMCoeff = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "TimeMCoeff", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => TimeMCoeff);
                 }
             }
@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.CS = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "CS", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => CS);
                 }
             }
@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.CLCrit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "CLCrit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => CLCrit);
                 }
             }
@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ConcreteCover = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ConcreteCover", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ConcreteCover);
                 }
             }
@@ -174,7 +174,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MaxReinfDepth = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MaxReinfDepth", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => MaxReinfDepth);
                 }
             }
@@ -189,7 +189,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.FTCh = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "FTCh", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => FTCh);
                 }
             }
@@ -204,7 +204,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.DxCorrDtSpalling = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "DxCorrDtSpalling", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => DxCorrDtSpalling);
                 }
             }
@@ -219,7 +219,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.RCorr = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "RCorr", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => RCorr);
                 }
             }
@@ -238,7 +238,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateFunction1 = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ActivateFunction1", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ActivateFunction1);
                 }
             }
@@ -253,7 +253,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.CementMass = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "CementMass", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => CementMass);
                 }
             }
@@ -268,7 +268,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.TAverOffset = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "TAverOffset", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => TAverOffset);
                 }
             }
@@ -283,7 +283,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateImmediateUpdateCorrosion = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ActivateImmediateUpdateCorrosion", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ActivateImmediateUpdateCorrosion);
                 }
             }
@@ -298,7 +298,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateAdvancedParameters = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ActivateAdvancedParameters", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ActivateAdvancedParameters);
                     // AdvancedParametersVisibility is derived from this flag, so it has to be
                     // re-raised together with it.
@@ -316,7 +316,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ParameterA1 = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ParameterA1", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ParameterA1);
                 }
             }
@@ -331,7 +331,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ParameterA2 = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ParameterA2", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ParameterA2);
                 }
             }
@@ -346,7 +346,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ParameterA3 = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ParameterA3", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ParameterA3);
                 }
             }
@@ -361,7 +361,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.WD = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "WD", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => WD);
                 }
             }
@@ -376,7 +376,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ParameterB = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ParameterB", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ParameterB);
                 }
             }
@@ -391,7 +391,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MaxCorrDt = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MaxCorrDt", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => MaxCorrDt);
                 }
             }
@@ -406,7 +406,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.Psi = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "Psi", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => Psi);
                 }
             }
@@ -425,7 +425,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.DRefUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "DRefUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     // The value is raised before the unit, using the same order as every other
                     // unit setter.
                     RaisePropertyChanged(() => DRef);
@@ -443,7 +443,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.TimeDRefUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "TimeDRefUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => TimeDRef);
                     RaisePropertyChanged(() => TimeDRefUnit);
                 }
@@ -459,7 +459,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.TimeMCoeffUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "TimeMCoeffUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => TimeMCoeff);
                     RaisePropertyChanged(() => TimeMCoeffUnit);
                 }
@@ -475,7 +475,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ConcreteCoverUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ConcreteCoverUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ConcreteCover);
                     RaisePropertyChanged(() => ConcreteCoverUnit);
                 }
@@ -491,7 +491,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MaxReinfDepthUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MaxReinfDepthUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => MaxReinfDepth);
                     RaisePropertyChanged(() => MaxReinfDepthUnit);
                 }
@@ -507,7 +507,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.FTChUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "FTChUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => FTCh);
                     RaisePropertyChanged(() => FTChUnit);
                 }
@@ -523,7 +523,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.DxCorrDtSpallingUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "DxCorrDtSpallingUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => DxCorrDtSpalling);
                     RaisePropertyChanged(() => DxCorrDtSpallingUnit);
                 }
@@ -539,7 +539,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.CementMassUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "CementMassUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => CementMass);
                     RaisePropertyChanged(() => CementMassUnit);
                 }
@@ -555,7 +555,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.TAverOffsetUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "TAverOffsetUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => TAverOffset);
                     RaisePropertyChanged(() => TAverOffsetUnit);
                 }
@@ -571,7 +571,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ParameterA1Unit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ParameterA1Unit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ParameterA1);
                     RaisePropertyChanged(() => ParameterA1Unit);
                 }
@@ -587,7 +587,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ParameterA2Unit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ParameterA2Unit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ParameterA2);
                     RaisePropertyChanged(() => ParameterA2Unit);
                 }
@@ -603,7 +603,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ParameterA3Unit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ParameterA3Unit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => ParameterA3);
                     RaisePropertyChanged(() => ParameterA3Unit);
                 }
@@ -619,7 +619,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.WDUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "WDUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => WD);
                     RaisePropertyChanged(() => WDUnit);
                 }
@@ -635,7 +635,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MaxCorrDtUnit = value;
                     var command = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MaxCorrDtUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => MaxCorrDt);
                     RaisePropertyChanged(() => MaxCorrDtUnit);
                 }
@@ -664,7 +664,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // Function changes use their own script command with an AmFunction payload,
                     // separate from the edit command used for the numeric and flag properties.
                     var command = BoundaryConditionFunctionSetCommand.Instance.ToScript(new Tuple<AmCondition, string, AmFunction>(Model, "Function1", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(command, addCurrentState: true, forceCreateEntry: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(command, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => Function1);
                 }
             }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using AtenaStudio.Localization;
+using AtenaStudio.Utils;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
@@ -297,7 +298,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if (((PreProject.Instance.AnalysisType != AnalysisType.Transport) && (PreProject.Instance.AnalysisType != AnalysisType.Transport))
+			if (((PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Transport) && (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Transport))
 				)
 			{
 				return Visibility.Collapsed;
@@ -314,7 +315,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if ((SelectedCoordinateSystem != BcCoordinateSystem.Slave) || (SelectedDisplacement != DisplacementDirection.ux))
+			if ((SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane) || (SelectedDisplacement != DisplacementDirection.ux))
 			{
 				return Visibility.Collapsed;
 			}
@@ -326,7 +327,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if ((SelectedCoordinateSystem != BcCoordinateSystem.Slave) || (SelectedDisplacement != DisplacementDirection.uy))
+			if ((SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane) || (SelectedDisplacement != DisplacementDirection.uy))
 			{
 				return Visibility.Collapsed;
 			}
@@ -340,7 +341,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 		{
 			// The uz variants also need 3D space, since in 2D uz is left out of
 			// AvailableDisplacement.
-			if ((PreProject.Instance.SpaceType != SpaceType.Atena3D) || (SelectedCoordinateSystem != BcCoordinateSystem.Slave) || (SelectedDisplacement != DisplacementDirection.uz))
+			if ((PreProject.Instance.SpaceType != SpaceType.Atena3D) || (SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane) || (SelectedDisplacement != DisplacementDirection.uz))
 			{
 				return Visibility.Collapsed;
 			}
@@ -352,7 +353,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if ((SelectedCoordinateSystem != BcCoordinateSystem.Master) || (SelectedDisplacement != DisplacementDirection.ux))
+			if ((SelectedCoordinateSystem != BcCoordinateSystem.InclinedLine) || (SelectedDisplacement != DisplacementDirection.ux))
 			{
 				return Visibility.Collapsed;
 			}
@@ -364,7 +365,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if ((SelectedCoordinateSystem != BcCoordinateSystem.Master) || (SelectedDisplacement != DisplacementDirection.uy))
+			if ((SelectedCoordinateSystem != BcCoordinateSystem.InclinedLine) || (SelectedDisplacement != DisplacementDirection.uy))
 			{
 				return Visibility.Collapsed;
 			}
@@ -376,7 +377,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if ((PreProject.Instance.SpaceType != SpaceType.Atena3D) || (SelectedCoordinateSystem != BcCoordinateSystem.Master) || (SelectedDisplacement != DisplacementDirection.uz))
+			if ((PreProject.Instance.SpaceType != SpaceType.Atena3D) || (SelectedCoordinateSystem != BcCoordinateSystem.InclinedLine) || (SelectedDisplacement != DisplacementDirection.uz))
 			{
 				return Visibility.Collapsed;
 			}
@@ -391,8 +392,8 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if (BcCoordinateSystem.Master != SelectedCoordinateSystem &&
-				BcCoordinateSystem.Slave != SelectedCoordinateSystem)
+			if (BcCoordinateSystem.InclinedLine != SelectedCoordinateSystem &&
+				BcCoordinateSystem.InclinedPlane != SelectedCoordinateSystem)
 			{
 				return Visibility.Collapsed;
 			}
@@ -435,7 +436,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if (SelectedCoordinateSystem != BcCoordinateSystem.Slave)
+			if (SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane)
 			{
 				return Analysis.LineVector;
 			}
@@ -447,7 +448,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			if (SelectedCoordinateSystem != BcCoordinateSystem.Slave)
+			if (SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane)
 			{
 				return "Master DoF";
 			}
@@ -463,7 +464,7 @@ public sealed class AmConstraintViewModel : AmConditionSubViewModel
 	{
 		get
 		{
-			string drawingImage = (SelectedCoordinateSystem == BcCoordinateSystem.Master ? "inclined_lineDrawingImage" : "inclined_planeDrawingImage");
+			string drawingImage = (SelectedCoordinateSystem == BcCoordinateSystem.InclinedLine ? "inclined_lineDrawingImage" : "inclined_planeDrawingImage");
 			return (ImageSource)Application.Current.FindResource(drawingImage);
 		}
 	}

@@ -872,7 +872,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         protected override void SetRules()
         {
-            _rules = new Common.Validation.RulesCollection();
+            _rules = new AtenaStudio.Common.Validation.RulesCollection();
             
             _rules.Append(ConstructionProcess.Rules);
             _rules.Append(ConstructionProcess.InternalConnections.Rules);

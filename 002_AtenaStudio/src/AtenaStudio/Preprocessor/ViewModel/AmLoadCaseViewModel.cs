@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Substeps are shown only for Dynamic and Creep analyses. This value does not
                 // depend on the load case, so no setter raises a change for it.
-                return PreProject.Instance.AnalysisType == Common.AnalysisType.Dynamic || PreProject.Instance.AnalysisType == Common.AnalysisType.Creep ? Visibility.Visible : Visibility.Collapsed;
+                return PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Dynamic || PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Creep ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
@@ -227,14 +227,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     }
                     else
                     {
-                        if (PreProject.Instance.AnalysisType == Common.AnalysisType.Static)
+                        if (PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Static)
                         {
                             if (LoadType == LoadType.TemperatureIncremental)
                             {
                                 return true;
                             }
                         }
-                        else if (PreProject.Instance.AnalysisType == Common.AnalysisType.Dynamic)
+                        else if (PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Dynamic)
                         {
                             if (LoadType == LoadType.ForceIncremental)
                             {
@@ -383,16 +383,16 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             switch (PreProject.Instance.AnalysisType)
             {
-                case Common.AnalysisType.Static:
+                case AtenaStudio.Common.AnalysisType.Static:
                     _loadTypes = typeof(LoadType).GetLocalized(AmLoadCaseConstants.LoadTypesFilterStatic).ToList();
                     break;
-                case Common.AnalysisType.Dynamic:
+                case AtenaStudio.Common.AnalysisType.Dynamic:
                     _loadTypes = typeof(LoadType).GetLocalized(AmLoadCaseConstants.LoadTypesFilterDynamic).ToList();
                     break;
-                case Common.AnalysisType.Creep:
+                case AtenaStudio.Common.AnalysisType.Creep:
                     _loadTypes = typeof(LoadType).GetLocalized(AmLoadCaseConstants.LoadTypesFilterCreep).ToList();
                     break;
-                case Common.AnalysisType.BridgeMovingLoad:
+                case AtenaStudio.Common.AnalysisType.BridgeMovingLoad:
                     _loadTypes = typeof(LoadType).GetLocalized(AmLoadCaseConstants.LoadTypesFilterTransport).ToList();
                     break;
                 default:
@@ -496,16 +496,16 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             switch (PreProject.Instance.AnalysisType)
             {
-                case Common.AnalysisType.Dynamic:
+                case AtenaStudio.Common.AnalysisType.Dynamic:
                     _loadCategories = typeof(LoadCategory).GetLocalized(AmLoadCaseConstants.LoadCategoriesFilterDynamic).ToList();
                     break;
-                case Common.AnalysisType.Static:
+                case AtenaStudio.Common.AnalysisType.Static:
                     _loadCategories = typeof(LoadCategory).GetLocalized(AmLoadCaseConstants.LoadCategoriesFilterStatic).ToList();
                     break;
-                case Common.AnalysisType.BridgeMovingLoad:
+                case AtenaStudio.Common.AnalysisType.BridgeMovingLoad:
                     _loadCategories = typeof(LoadCategory).GetLocalized(AmLoadCaseConstants.LoadCategoriesFilterTransport).ToList();
                     break;
-                case Common.AnalysisType.Creep:
+                case AtenaStudio.Common.AnalysisType.Creep:
                     _loadCategories = typeof(LoadCategory).GetLocalized(AmLoadCaseConstants.LoadCategoriesFilterCreep).ToList();
                     break;
                 default:

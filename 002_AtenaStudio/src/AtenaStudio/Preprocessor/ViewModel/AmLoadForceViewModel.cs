@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // the change is applied a second time through the script, and replaying the
                     // history reproduces the choice.
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.CoordinateSystem), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
 
                     this.RaisePropertyChanged(() => this.SelectedCoordinateSystem);
                     // The coefficient and force values are refreshed only when the new system is
@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // The vector command records only the single component that changed, named by
                     // its lowercase axis letter.
                     string script = BoundaryConditionVectorSetCommand.Instance.ToScript(new Tuple<AmCondition, string, string, double>(Model, nameof(Model.VectorV1), "x", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
 
                     // All three components are refreshed because the model receives a whole new
                     // vector.
@@ -184,7 +184,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.VectorV1 = _vectorV1;
 
                     string script = BoundaryConditionVectorSetCommand.Instance.ToScript(new Tuple<AmCondition, string, string, double>(Model, nameof(Model.VectorV1), "y", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
 
                     this.RaisePropertyChanged(() => this.VectorV1_X);
                     this.RaisePropertyChanged(() => this.VectorV1_Y);
@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.VectorV1 = _vectorV1;
 
                     string script = BoundaryConditionVectorSetCommand.Instance.ToScript(new Tuple<AmCondition, string, string, double>(Model, nameof(Model.VectorV1), "z", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
 
                     this.RaisePropertyChanged(() => this.VectorV1_X);
                     this.RaisePropertyChanged(() => this.VectorV1_Y);
@@ -228,7 +228,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateForceX = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ActivateForceX), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
 
                     // Switching one component on or off refreshes all three checkboxes and the
                     // value of this component.
@@ -265,7 +265,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateForceY = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ActivateForceY), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
 
                     this.RaisePropertyChanged(() => this.ActivateForceX);
                     this.RaisePropertyChanged(() => this.ActivateForceY);
@@ -297,7 +297,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateForceZ = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ActivateForceZ), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
 
                     this.RaisePropertyChanged(() => this.ActivateForceX);
                     this.RaisePropertyChanged(() => this.ActivateForceY);
@@ -329,7 +329,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateCalculator = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ActivateCalculator), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
 
                     this.RaisePropertyChanged(() => this.ActivateCalculator);
                     this.RaisePropertyChanged(() => this.CalculatorEnabled);
@@ -354,7 +354,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.F1XCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F1XCoefficient), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
@@ -378,7 +378,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.F2XCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F2XCoefficient), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
@@ -402,7 +402,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.F3XCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F3XCoefficient), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
@@ -430,7 +430,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ForceX = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ForceX), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
@@ -454,7 +454,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.F1YCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F1YCoefficient), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
@@ -478,7 +478,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.F2YCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F2YCoefficient), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
@@ -502,7 +502,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.F3YCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F3YCoefficient), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
@@ -526,7 +526,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ForceY = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ForceY), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
@@ -550,7 +550,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.F1ZCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F1ZCoefficient), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
@@ -574,7 +574,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.F2ZCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F2ZCoefficient), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
@@ -598,7 +598,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.F3ZCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F3ZCoefficient), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
@@ -622,7 +622,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ForceZ = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ForceZ), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
@@ -652,7 +652,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.AXPoint = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.AXPoint), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.AXPoint);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -685,7 +685,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.AYPoint = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.AYPoint), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.AYPoint);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -718,7 +718,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.AZPoint = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.AZPoint), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.AZPoint);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -754,7 +754,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.BXPoint = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.BXPoint), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.BXPoint);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -787,7 +787,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.BYPoint = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.BYPoint), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.BYPoint);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -820,7 +820,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.BZPoint = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.BZPoint), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.BZPoint);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -857,7 +857,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.AXValue = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.AXValue), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.AXValue);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -890,7 +890,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.AYValue = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.AYValue), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.AYValue);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -923,7 +923,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.AZValue = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.AZValue), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.AZValue);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -959,7 +959,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.BXValue = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.BXValue), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.BXValue);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -992,7 +992,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.BYValue = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.BYValue), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.BYValue);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -1025,7 +1025,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.BZValue = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.BZValue), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.BZValue);
                     this.RaisePropertyChanged(() => this.F1XCoefficient);
                     this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -1057,7 +1057,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.FXUnit = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.FXUnit), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     // The coefficients are refreshed for every system except Nt, which is a wider
                     // set than the ParCs/ParSs check the value setters use. CoeffXUnit is
                     // refreshed because the model may derive the coefficient unit from the force
@@ -1087,7 +1087,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.FYUnit = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.FYUnit), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem != BcCoordinateSystem.Nt)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
@@ -1113,7 +1113,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.FZUnit = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.FZUnit), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     if (SelectedCoordinateSystem != BcCoordinateSystem.Nt)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
@@ -1171,7 +1171,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.PointUnit = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.PointUnit), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.AXPoint);
                     this.RaisePropertyChanged(() => this.AYPoint);
                     this.RaisePropertyChanged(() => this.AZPoint);
@@ -1199,7 +1199,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ValueAtPointUnit = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ValueAtPointUnit), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.AXValue);
                     this.RaisePropertyChanged(() => this.AYValue);
                     this.RaisePropertyChanged(() => this.AZValue);
@@ -1223,7 +1223,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.CoordinateUnits = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.CoordinateUnits), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, executeOnAdd: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
                     this.RaisePropertyChanged(() => this.CoordinateUnits);
                 }
             }

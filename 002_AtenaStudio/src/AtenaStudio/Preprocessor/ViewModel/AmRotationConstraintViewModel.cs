@@ -378,8 +378,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Visible only for the elasto-plastic analysis types. This is read from the
                 // project on each get, with no change notice from this class.
-                if (PreProject.Instance.AnalysisType != Common.AnalysisType.ElastoPlasticity &&
-                     PreProject.Instance.AnalysisType != Common.AnalysisType.QuasiStaticElastoPlasticity)
+                if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.ElastoPlasticity &&
+                     PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.QuasiStaticElastoPlasticity)
                 {
                     return Visibility.Collapsed;
                 }
@@ -395,7 +395,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (this.SelectedCoordinateSystem != BcCoordinateSystem.Inclined ||
+                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane ||
                      this.SelectedDisplacement != RotationDisplacementDirection.ux)
                 {
                     return Visibility.Collapsed;
@@ -408,7 +408,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (this.SelectedCoordinateSystem != BcCoordinateSystem.Inclined ||
+                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane ||
                      this.SelectedDisplacement != RotationDisplacementDirection.uy)
                 {
                     return Visibility.Collapsed;
@@ -421,7 +421,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (this.SelectedCoordinateSystem != BcCoordinateSystem.Inclined ||
+                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane ||
                      this.SelectedDisplacement != RotationDisplacementDirection.uz)
                 {
                     return Visibility.Collapsed;
@@ -434,7 +434,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedMaster ||
+                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedLine ||
                      this.SelectedDisplacement != RotationDisplacementDirection.ux)
                 {
                     return Visibility.Collapsed;
@@ -447,7 +447,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedMaster ||
+                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedLine ||
                      this.SelectedDisplacement != RotationDisplacementDirection.uy)
                 {
                     return Visibility.Collapsed;
@@ -460,7 +460,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedMaster ||
+                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedLine ||
                      this.SelectedDisplacement != RotationDisplacementDirection.uz)
                 {
                     return Visibility.Collapsed;
@@ -474,7 +474,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 // Shown for both inclined variants. Every other coordinate system hides it.
-                if (BcCoordinateSystem.Inclined != this.SelectedCoordinateSystem && BcCoordinateSystem.InclinedMaster != this.SelectedCoordinateSystem)
+                if (BcCoordinateSystem.InclinedPlane != this.SelectedCoordinateSystem && BcCoordinateSystem.InclinedLine != this.SelectedCoordinateSystem)
                 {
                     return Visibility.Collapsed;
                 }
@@ -485,7 +485,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (this.SelectedCoordinateSystem != BcCoordinateSystem.XY)
+                if (this.SelectedCoordinateSystem != BcCoordinateSystem.Global)
                 {
                     return Visibility.Collapsed;
                 }
@@ -500,7 +500,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // The Z row needs both a 3D project and the XY system. In 2D only the XY row can
                 // appear.
                 if (PreProject.Instance.SpaceType != SpaceType.Atena3D ||
-                    this.SelectedCoordinateSystem != BcCoordinateSystem.XY)
+                    this.SelectedCoordinateSystem != BcCoordinateSystem.Global)
                 {
                     return Visibility.Collapsed;
                 }
@@ -514,7 +514,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Every system other than Inclined, InclinedMaster included, uses the line-vector
                 // label. Only Inclined uses the normal-vector label.
-                if (this.SelectedCoordinateSystem != BcCoordinateSystem.Inclined)
+                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane)
                 {
                     return Analysis.LineVector;
                 }
@@ -530,7 +530,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 // Follows the same split as VectorLabel: only Inclined is labelled with slave DoF.
-                if (this.SelectedCoordinateSystem != BcCoordinateSystem.Inclined)
+                if (this.SelectedCoordinateSystem != BcCoordinateSystem.InclinedPlane)
                 {
                     return "Master DoF";
                 }
@@ -547,7 +547,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // InclinedMaster gets the line drawing. Every other system, not only Inclined,
                 // gets the plane drawing.
-                var imageSourceName = (this.SelectedCoordinateSystem == BcCoordinateSystem.InclinedMaster) ? "inclined_lineDrawingImage" : "inclined_planeDrawingImage";
+                var imageSourceName = (this.SelectedCoordinateSystem == BcCoordinateSystem.InclinedLine) ? "inclined_lineDrawingImage" : "inclined_planeDrawingImage";
                 // FindResource throws if the key is missing from the application resources.
                 return (ImageSource)Application.Current.FindResource(imageSourceName);
             }

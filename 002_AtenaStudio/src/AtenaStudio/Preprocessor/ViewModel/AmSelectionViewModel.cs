@@ -34,7 +34,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       // to pass OKCanExecute.
       if (DataCenter.Instance.ElementTypes.Count == 0)
       {
-        Model = new AmSelection(AmSelectionType.Node);
+        Model = new AmSelection(AmSelectionType.NearestNode);
         AvailableSelectionTypes = new AmSelectionType[1].GetLocalized().ToList();
       }
       else
@@ -430,7 +430,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       get
       {
-        if (SelectionType == AmSelectionType.Node)
+        if (SelectionType == AmSelectionType.NearestNode)
         {
           return Visibility.Collapsed;
         }
@@ -508,7 +508,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       get
       {
         // Every type except Node needs at least one element type selected.
-        return SelectionType == AmSelectionType.Node || SelectedElementTypes.Count() > 0;
+        return SelectionType == AmSelectionType.NearestNode || SelectedElementTypes.Count() > 0;
       }
     }
 

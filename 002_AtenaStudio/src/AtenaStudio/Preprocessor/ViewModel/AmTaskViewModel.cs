@@ -216,7 +216,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
           // Each setter here records one script step only when the value really changes. A
           // repeated value adds nothing to the history.
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "AutomaticName", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           // Turning automatic naming on also renames the task, which goes through the Name setter
           // and records its own script step.
           if (value)
@@ -239,7 +239,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
           // written before the model changes.
           if (!ValidateName(value, DataCenter.Instance.AmTasks)) return;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "Name", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           Task.Name = value;
           RaisePropertyChanged(() => InpFileName);
           RaisePropertyChanged(() => Name);
@@ -256,7 +256,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.Description = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "Description", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => Description);
         }
       }
@@ -333,7 +333,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.StartTime = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "StartTime", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           // Start times of all intervals follow the task start. The course is redrawn only on the
           // time axis, because the step axis does not depend on time.
           UpdateStartTimes();
@@ -366,7 +366,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.StartTimeUnit = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "StartTimeUnit", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
           if (IntervalVMs != null && IntervalVMs.Count > 0
             && !HasHorizontalAxisStepUnit)
@@ -398,7 +398,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.ActivateRestartAnalysis = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ActivateRestartAnalysis", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RestartVisibility);
           RaisePropertyChanged(() => StoredStepForRestart);
           RaisePropertyChanged(() => ActivateRestartAnalysis);
@@ -415,7 +415,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.StoredStepForRestart = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "StoredStepForRestart", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => StoredStepForRestart);
         }
       }
@@ -430,7 +430,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.OldResultDeletion = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "OldResultDeletion", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => OldResultDeletion);
         }
       }
@@ -488,7 +488,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.Calculator = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "Calculator", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => UseExistingCcsFileVisibility);
           RaisePropertyChanged(() => CalculateInSettingsVisibility);
           RaisePropertyChanged(() => ManualCalculateInPathVisibility);
@@ -516,7 +516,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.NumberOfThreads = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "NumberOfThreads", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => NumberOfThreads);
         }
       }
@@ -531,7 +531,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.OverwriteProtocolFiles = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "OverwriteProtocolFiles", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => OverwriteProtocolFiles);
         }
       }
@@ -546,7 +546,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.RunInSilentMode = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "RunInSilentMode", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RunInSilentMode);
         }
       }
@@ -561,7 +561,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.RunInTurboMode = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "RunInTurboMode", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RunInTurboMode);
         }
       }
@@ -576,7 +576,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.CatchFPInstructs = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "CatchFPInstructs", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => CatchFPInstructs);
         }
       }
@@ -591,7 +591,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.Execute = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "Execute", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => Execute);
         }
       }
@@ -606,7 +606,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.CloseAfterExecutionFinished = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "CloseAfterExecutionFinished", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => CloseAfterExecutionFinished);
         }
       }
@@ -638,7 +638,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.IsManualInpFileName = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "IsManualInpFileName", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           // Switching to a manual name starts from the current automatic name, so the shown file
           // name does not jump.
           if (value)
@@ -660,7 +660,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.InpManualFileNameWithoutExtension = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "InpManualFileNameWithoutExtension", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => InpDirectoryPath);
           RaisePropertyChanged(() => InpFileName);
         }
@@ -676,7 +676,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.UseExistingCcsFile = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "UseExistingCcsFile", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => UseExistingCcsFile);
         }
       }
@@ -691,7 +691,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.ExistingCcsFilePath = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ExistingCcsFilePath", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => ExistingCcsFilePath);
         }
       }
@@ -708,7 +708,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.UseManualCalculateInPath = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "UseManualCalculateInPath", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => UseManualCalculateInPath);
           RaisePropertyChanged(() => ManualCalculateInPath);
         }
@@ -764,7 +764,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.CalculationSettings.ManualCalculateInPath = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ManualCalculateInPath", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => ManualCalculateInPath);
         }
       }
@@ -783,7 +783,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskCreep.RetardationTimesPerDecade = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "RetardationTimesPerDecade", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RetardationTimesPerDecade);
         }
       }
@@ -802,7 +802,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskCreep.RetardationTimesFromAutomatic = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "RetardationTimesFromAutomatic", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RetardationTimesFrom);
           RaisePropertyChanged(() => RetardationTimesFromVisibility);
           RaisePropertyChanged(() => RetardationTimesFromAutomatic);
@@ -823,7 +823,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskCreep.RetardationTimesFromUnit = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "RetardationTimesFromUnit", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RetardationTimesFrom);
           RaisePropertyChanged(() => RetardationTimesFromUnit);
         }
@@ -844,7 +844,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskCreep.RetardationTimesFrom = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "RetardationTimesFrom", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RetardationTimesFrom);
         }
       }
@@ -863,7 +863,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskCreep.RetardationTimesToAutomatic = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "RetardationTimesToAutomatic", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RetardationTimesTo);
           RaisePropertyChanged(() => RetardationTimesToVisibility);
           RaisePropertyChanged(() => RetardationTimesToAutomatic);
@@ -880,7 +880,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.ActivateCreepMaterials = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ActivateCreepMaterials", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => ApplyInCreepMaterialVisibility);
           RaisePropertyChanged(() => ActivateCreepMaterials);
         }
@@ -896,7 +896,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.NumberOfIntervalsTemperature = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "NumberOfIntervalsTemperature", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => NumberOfIntervalsTemperature);
         }
       }
@@ -911,7 +911,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           Task.NumberOfIntervalsHumidity = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "NumberOfIntervalsHumidity", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => NumberOfIntervalsHumidity);
         }
       }
@@ -930,7 +930,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskCreep.RetardationTimesToUnit = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "RetardationTimesToUnit", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RetardationTimesTo);
           RaisePropertyChanged(() => RetardationTimesToUnit);
         }
@@ -956,7 +956,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskCreep.RetardationTimesTo = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "RetardationTimesTo", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => RetardationTimesTo);
         }
       }
@@ -975,7 +975,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskCreep.SampleTimesPerDecade = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "SampleTimesPerDecade", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => SampleTimesPerDecade);
         }
       }
@@ -1000,7 +1000,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskDynamic.DynamicAnalysisMethod = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "DynamicAnalysisMethod", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => NewmarkVisibility);
           RaisePropertyChanged(() => HHTVisibility);
           RaisePropertyChanged(() => WilsonVisibility);
@@ -1022,7 +1022,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskDynamic.ParameterAlpha = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ParameterAlpha", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => ParameterAlpha);
         }
       }
@@ -1041,7 +1041,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskDynamic.ParameterBeta = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ParameterBeta", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => ParameterBeta);
         }
       }
@@ -1060,7 +1060,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskDynamic.ParameterGamma = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ParameterGamma", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => ParameterGamma);
         }
       }
@@ -1079,7 +1079,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskDynamic.ParameterTheta = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ParameterTheta", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => ParameterTheta);
         }
       }
@@ -1100,7 +1100,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskDynamic.IsDampingByCoeff = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "IsDampingByCoeff", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => DampingByRegressionVisibility);
           RaisePropertyChanged(() => DampingByCoeffVisibility);
           RaisePropertyChanged(() => IsDampingByCoeff);
@@ -1121,7 +1121,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskDynamic.DampingMassCoeff = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "DampingMassCoeff", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => DampingMassCoeff);
         }
       }
@@ -1140,7 +1140,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskDynamic.DampingStiffnessCoeff = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "DampingStiffnessCoeff", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => DampingStiffnessCoeff);
         }
       }
@@ -1192,7 +1192,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskTransport.TransientTimeIntegration = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "TransientTimeIntegration", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => TransientTimeIntegration);
         }
       }
@@ -1211,7 +1211,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskTransport.CrankNicholsonTheta = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "CrankNicholsonTheta", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => CrankNicholsonTheta);
         }
       }
@@ -1230,7 +1230,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskTransport.ExportTransportResults = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ExportTransportResults", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => VisibilityExport);
           RaisePropertyChanged(() => ExportTransportResults);
         }
@@ -1250,7 +1250,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskTransport.ExportResultsTo = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ExportResultsTo", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => ExportResultsTo);
         }
       }
@@ -1269,7 +1269,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
           TaskTransport.ExportGeometryTo = value;
           string command = TaskEditCommand.Instance.ToScript(new Tuple<AmTask, string, object>(Task, "ExportGeometryTo", value));
-          ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+          ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
           RaisePropertyChanged(() => ExportGeometryTo);
         }
       }
@@ -1289,7 +1289,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       // replaying the history creates it in the same order.
       AmInterval newInterval = new AmInterval(Task, this.IntervalsNextId);
       string command = IntervalCreateCommand.Instance.ToScript(newInterval);
-      ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+      ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
       AmIntervalViewModel newIntervalVM = new AmIntervalViewModel(this, newInterval);
       this.IntervalVMs.Add(newIntervalVM);
@@ -1314,7 +1314,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       AmInterval newInterval = new AmInterval(Task, selectedIndex);
       newInterval.Name = NamesHelper.GetSuitableName("Inserted interval", this.IntervalVMs.Select(i => i.Interval.Name));
       string command = global::AtenaStudio.Preprocessor.Commands.IntervalInsertCommand.Instance.ToScript(newInterval);
-      ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+      ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
       AmIntervalViewModel newIntervalVM = new AmIntervalViewModel(this, newInterval);
       this.IntervalVMs.Insert(selectedIndex, newIntervalVM);
@@ -1349,7 +1349,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       AmIntervalViewModel newIntervalVM = new AmIntervalViewModel(this, newInterval);
 
       string command = global::AtenaStudio.Preprocessor.Commands.IntervalCopyCommand.Instance.ToScript(new Tuple<AmInterval, AmInterval>(original.Interval, newInterval));
-      ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+      ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
       this.IntervalVMs.Add(newIntervalVM);
       // Unlike Add, the copy goes straight into Task.Intervals and does not call UpdateCommands.
@@ -1376,7 +1376,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         int index = this.IntervalVMs.IndexOf(intervalVM);
 
         string command = global::AtenaStudio.Preprocessor.Commands.IntervalDeleteCommand.Instance.ToScript(intervalVM.Interval);
-        ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+        ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
         this.IntervalVMs.Remove(intervalVM);
         this.Task.RemoveInterval(intervalVM.Interval);
@@ -1412,7 +1412,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       if (index == 0) return;
 
       string command = IntervalUpMoveCommand.Instance.ToScript(this.SelectedIntervalVM.Interval);
-      ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+      ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
       // The view model list and the model list are moved in the same way so their positions stay
       // matched. Step and start times are then recalculated for the new order.
@@ -1433,7 +1433,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       if (index == (this.IntervalVMs.Count - 1)) return;
 
       string command = IntervalDownMoveCommand.Instance.ToScript(this.SelectedIntervalVM.Interval);
-      ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+      ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
       this.IntervalVMs.Move(index, index + 1);
       this.Task.Intervals.Move(index, index + 1);
@@ -1485,7 +1485,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       // New regressions take the next id after the current maximum, or 1 when there are none.
       AmRegression newRegression = new AmRegression(Task, RegressionsNextId);
       string command = RegressionCreateCommand.Instance.ToScript(newRegression);
-      ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+      ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
       AmRegressionViewModel newRegressionVM = new AmRegressionViewModel(this, newRegression);
       this.RegressionVMs.Add(newRegressionVM);
@@ -1505,7 +1505,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       // assigns ids by position.
       AmRegression newRegression = new AmRegression(Task, selectedIndex);
       string command = global::AtenaStudio.Preprocessor.Commands.RegressionInsertCommand.Instance.ToScript(newRegression);
-      ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+      ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
       AmRegressionViewModel newRegressionVM = new AmRegressionViewModel(this, newRegression);
       this.RegressionVMs.Insert(selectedIndex, newRegressionVM);
@@ -1530,7 +1530,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         int index = this.RegressionVMs.IndexOf(regressionVM);
 
         string command = global::AtenaStudio.Preprocessor.Commands.RegressionDeleteCommand.Instance.ToScript(regressionVM.Regression);
-        ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+        ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
         this.RegressionVMs.Remove(regressionVM);
         this.Task.RemoveRegression(regressionVM.Regression);
@@ -1636,7 +1636,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       AmInterval firstInterval = new AmInterval(Task, IntervalsNextId);
       Task.Intervals.Add(firstInterval);
       string command = IntervalCreateCommand.Instance.ToScript(firstInterval);
-      ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+      ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
       IntervalVMs = new ObservableCollection<AmIntervalViewModel>();
       SelectedIntervalVM = new AmIntervalViewModel(this, firstInterval);
       IntervalVMs.Add(SelectedIntervalVM);
@@ -1663,7 +1663,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
       Task.Regressions.Add(newRegression);
       string command = RegressionCreateCommand.Instance.ToScript(newRegression);
-      ScriptManager.Instance.ScriptHistory.AddScript(script: command, edited: true);
+      ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
       SelectedRegressionVM = new AmRegressionViewModel(this, newRegression);
       RegressionVMs.Add(SelectedRegressionVM);
     }

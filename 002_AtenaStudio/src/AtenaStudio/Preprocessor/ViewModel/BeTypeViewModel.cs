@@ -312,7 +312,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (_elementType.Geometry is Geometry2D)
                     return Geometry2D.Idealisation;
                 else
-                    return IdealisationType.PlaneStress;
+                    return IdealisationType.PLANE_STRESS;
             }
             set
             {
@@ -331,7 +331,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return Idealisation == IdealisationType.PlaneStress;
+                return Idealisation == IdealisationType.PLANE_STRESS;
             }
             set
             {
@@ -339,7 +339,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // raised because they are exclusive.
                 if (value)
                 {
-                    Idealisation = IdealisationType.PlaneStress;
+                    Idealisation = IdealisationType.PLANE_STRESS;
                     this.RaisePropertyChanged(() => StressIdealisation);
                     this.RaisePropertyChanged(() => StrainIdealisation);
                 }
@@ -350,13 +350,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return Idealisation == IdealisationType.PlaneStrain;
+                return Idealisation == IdealisationType.PLANE_STRAIN;
             }
             set
             {
                 if (value)
                 {
-                    Idealisation = IdealisationType.PlaneStrain;
+                    Idealisation = IdealisationType.PLANE_STRAIN;
                     this.RaisePropertyChanged(() => StrainIdealisation);
                     this.RaisePropertyChanged(() => StressIdealisation);
                 }
@@ -595,7 +595,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public Visibility CurveButtonVisibility
         {
-            get { return PreProject.Instance.SpaceType != SpaceType.Atena2D || PreProject.Instance.AnalysisType == Common.AnalysisType.BlockFall ? Visibility.Collapsed : Visibility.Visible; }
+            get { return PreProject.Instance.SpaceType != SpaceType.Atena2D || PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.BlockFall ? Visibility.Collapsed : Visibility.Visible; }
         }
 
         public Visibility SolidButtonVisibility
@@ -608,7 +608,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 return _elementType.Geometry is Geometry2D && (PreProject.Instance.SpaceType != SpaceType.Atena3D
-                    && PreProject.Instance.AnalysisType != Common.AnalysisType.BlockFall) ? Visibility.Visible : Visibility.Collapsed;
+                    && PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.BlockFall) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

@@ -143,7 +143,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				return GetIdsFromSelectedEntitiesAsText (GmObjectType.Curve);
+				return ActiveCommandSettingsViewModel.GetIdsFromSelectedEntitiesAsText (GmObjectType.Curve);
 			}
 			set
 			{
@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 					curve.Unselect ();
 				}
 
-				SelectEntitiesUsingIds (GmObjectType.Curve, value);
+				ActiveCommandSettingsViewModel.SelectEntitiesUsingIds (GmObjectType.Curve, value);
 
 				_cadCommand.DontReactOnSelectionChange = false;
 

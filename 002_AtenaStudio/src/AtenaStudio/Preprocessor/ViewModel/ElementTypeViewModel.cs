@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _elementType.Linearity = value;
                     var script = ElementTypeEditCommand.Instance.ToScript(new Tuple<ElementType, string, object>(_elementType, nameof(ElementType.Linearity), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, AppendResult: true, AddResult: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => SelectedNonLinearity);
                 }
             }
@@ -88,7 +88,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // the model always agree.
                     _elementType.IntegrationMethod = value;
                     var script = ElementTypeEditCommand.Instance.ToScript(new Tuple<ElementType, string, object>(_elementType, nameof(ElementType.IntegrationMethod), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, AppendResult: true, AddResult: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => SelectedIntegrationMethod);
                     // The available finite-element types are derived from the integration method
                     // and must refresh with it.
@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _elementType.IgnoreNegativeJacobian = value;
                     var script = ElementTypeEditCommand.Instance.ToScript(new Tuple<ElementType, string, object>(_elementType, nameof(ElementType.IgnoreNegativeJacobian), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, AppendResult: true, AddResult: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => IgnoreNegativeJacobian);
                 }
             }
@@ -125,7 +125,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _elementType.IgnoreElementTypeException = value;
                     var script = ElementTypeEditCommand.Instance.ToScript(new Tuple<ElementType, string, object>(_elementType, nameof(ElementType.IgnoreElementTypeException), value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, AppendResult: true, AddResult: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => IgnoreElementTypeException);
                 }
             }

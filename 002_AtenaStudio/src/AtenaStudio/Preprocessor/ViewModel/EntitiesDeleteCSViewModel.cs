@@ -72,13 +72,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 List<string> listInterval = new List<string>();
                 foreach (var interval in task.Value)
                 {
-                    string intervalString = $"({interval.Key.Id}: ({ConvertHelper.ToStringSeparatedByComma(interval.Value.Select(ilc => ilc.Id).ToArray(), maxCount: maxIdsLength)}))";
+                    string intervalString = $"({interval.Key.Id}: ({ConvertHelper.ToStringSeparatedByComma(interval.Value.Select(ilc => ilc.Id).ToArray(), maxValuesLength: maxIdsLength)}))";
                     listInterval.Add(intervalString);
                 }
-                string taskString = $"({task.Key.Id}: ({ConvertHelper.ToStringSeparatedByComma(listInterval.ToArray(), maxCount: maxIdsLength)}))";
+                string taskString = $"({task.Key.Id}: ({ConvertHelper.ToStringSeparatedByComma(listInterval.ToArray(), maxValuesLength: maxIdsLength)}))";
                 listTask.Add(taskString);
             }
-            return ConvertHelper.ToStringSeparatedByComma(listTask.ToArray(), maxCount: maxIdsLength);
+            return ConvertHelper.ToStringSeparatedByComma(listTask.ToArray(), maxValuesLength: maxIdsLength);
         }
 
         /// <summary>
@@ -464,13 +464,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // Tasks whose interval list is null are skipped instead of producing "(id/)".
                     if (task.Value != null)
                     {
-                        string taskString = $"({task.Key.Id}/{ConvertHelper.ToStringSeparatedByComma(task.Value.Select(inter => inter.Id).ToArray(), wipeEmpty: false, maxCount: maxIdsLength)})";
+                        string taskString = $"({task.Key.Id}/{ConvertHelper.ToStringSeparatedByComma(task.Value.Select(inter => inter.Id).ToArray(), maxValuesLength: maxIdsLength)})";
                         listTask.Add(taskString);
                     }
                 }
                 if (listTask.Count > 0)
                 {
-                    return ConvertHelper.ToStringSeparatedByComma(listTask.ToArray(), wipeEmpty: false, maxCount: maxIdsLength);
+                    return ConvertHelper.ToStringSeparatedByComma(listTask.ToArray(), maxValuesLength: maxIdsLength);
                 }
                 else
                 {
@@ -502,7 +502,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         {
                             if (interval.Value != null)
                             {
-                                string taskString = $"({task.Key.Id}/{interval.Key.Id}/{ConvertHelper.ToStringSeparatedByComma(interval.Value.Select(lc => lc.Id).ToArray(), wipeEmpty: false, maxCount: maxIdsLength)})";
+                                string taskString = $"({task.Key.Id}/{interval.Key.Id}/{ConvertHelper.ToStringSeparatedByComma(interval.Value.Select(lc => lc.Id).ToArray(), maxValuesLength: maxIdsLength)})";
                                 listTask.Add(taskString);
                             }
                         }
@@ -510,7 +510,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 }
                 if (listTask.Count > 0)
                 {
-                    return ConvertHelper.ToStringSeparatedByComma(listTask.ToArray(), wipeEmpty: false, maxCount: maxIdsLength);
+                    return ConvertHelper.ToStringSeparatedByComma(listTask.ToArray(), maxValuesLength: maxIdsLength);
                 }
                 else
                 {
@@ -1338,7 +1338,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // derived kinds.
             foreach (var entityMsgs in EntitiesDeleteHelper_New.UndeletableSelectedEntities.Where(p => type.IsAssignableFrom(p.Key.GetType())))
             {
-                undeletableMessage.FormatAppendLine("{0} {1}: {2}", displayString, entityMsgs.Key.Id, ConvertHelper.ToStringSeparatedBySemicolon(entityMsgs.Value.ToArray(), wipeEmpty: true));
+                undeletableMessage.FormatAppendLine("{0} {1}: {2}", displayString, entityMsgs.Key.Id, ConvertHelper.ToStringSeparatedBySemicolon(entityMsgs.Value.ToArray()));
             }
         }
 
@@ -1368,81 +1368,81 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // the helper with maxIdsLength as the limit. Empty or null families add no line.
             if (Group.Points != null && Group.Points.Count > 0)
             {
-                message += $"Points ({Group.Points.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Points.Select(p => p.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Points ({Group.Points.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Points.Select(p => p.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Curves != null && Group.Curves.Count > 0)
             {
-                message += $"Curves ({Group.Curves.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Curves.Select(c => c.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Curves ({Group.Curves.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Curves.Select(c => c.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Surfaces != null && Group.Surfaces.Count > 0)
             {
-                message += $"Surfaces ({Group.Surfaces.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Surfaces.Select(s => s.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Surfaces ({Group.Surfaces.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Surfaces.Select(s => s.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Solids != null && Group.Solids.Count > 0)
             {
-                message += $"Solids ({Group.Solids.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Solids.Select(s => s.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Solids ({Group.Solids.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Solids.Select(s => s.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Interfaces2d != null && Group.Interfaces2d.Count > 0)
             {
-                message += $"Interfaces 2d ({Group.Interfaces2d.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Interfaces2d.Select(i => i.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Interfaces 2d ({Group.Interfaces2d.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Interfaces2d.Select(i => i.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Interfaces3d != null && Group.Interfaces3d.Count > 0)
             {
-                message += $"Interfaces 3d ({Group.Interfaces3d.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Interfaces3d.Select(i => i.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Interfaces 3d ({Group.Interfaces3d.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Interfaces3d.Select(i => i.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Profiles != null && Group.Profiles.Count > 0)
             {
-                message += $"Profiles ({Group.Profiles.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Profiles.Select(p => p.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Profiles ({Group.Profiles.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Profiles.Select(p => p.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             // Element types share one collection, so each subtype is counted with OfType and
             // listed on its own line.
             if (Group.ElementTypes != null && Group.ElementTypes.OfType<BEType>().Count() > 0)
             {
-                message += $"Building element types ({Group.ElementTypes.OfType<BEType>().Count()}): {ConvertHelper.ToStringSeparatedByComma(Group.ElementTypes.OfType<BEType>().Select(et => et.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Building element types ({Group.ElementTypes.OfType<BEType>().Count()}): {ConvertHelper.ToStringSeparatedByComma(Group.ElementTypes.OfType<BEType>().Select(et => et.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.ElementTypes != null && Group.ElementTypes.OfType<REType>().Count() > 0)
             {
-                message += $"Reinforcing types ({Group.ElementTypes.OfType<REType>().Count()}): {ConvertHelper.ToStringSeparatedByComma(Group.ElementTypes.OfType<REType>().Select(et => et.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Reinforcing types ({Group.ElementTypes.OfType<REType>().Count()}): {ConvertHelper.ToStringSeparatedByComma(Group.ElementTypes.OfType<REType>().Select(et => et.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.ElementTypes != null && Group.ElementTypes.OfType<InterfaceType>().Count() > 0)
             {
-                message += $"Interface types ({Group.ElementTypes.OfType<InterfaceType>().Count()}): {ConvertHelper.ToStringSeparatedByComma(Group.ElementTypes.OfType<InterfaceType>().Select(et => et.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Interface types ({Group.ElementTypes.OfType<InterfaceType>().Count()}): {ConvertHelper.ToStringSeparatedByComma(Group.ElementTypes.OfType<InterfaceType>().Select(et => et.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.ElementTypes != null && Group.ElementTypes.OfType<SpringType>().Count() > 0)
             {
-                message += $"Spring types ({Group.ElementTypes.OfType<SpringType>().Count()}): {ConvertHelper.ToStringSeparatedByComma(Group.ElementTypes.OfType<SpringType>().Select(et => et.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Spring types ({Group.ElementTypes.OfType<SpringType>().Count()}): {ConvertHelper.ToStringSeparatedByComma(Group.ElementTypes.OfType<SpringType>().Select(et => et.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Materials != null && Group.Materials.Count > 0)
             {
-                message += $"Materials ({Group.Materials.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Materials.Select(m => m.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Materials ({Group.Materials.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Materials.Select(m => m.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Functions != null && Group.Functions.Count > 0)
             {
-                message += $"Functions ({Group.Functions.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Functions.Select(f => f.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Functions ({Group.Functions.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Functions.Select(f => f.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.LoadCases != null && Group.LoadCases.Count > 0)
             {
-                message += $"Load cases ({Group.LoadCases.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.LoadCases.Select(lc => lc.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Load cases ({Group.LoadCases.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.LoadCases.Select(lc => lc.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.BoundaryConditions != null && Group.BoundaryConditions.Count > 0)
             {
-                message += $"Boundary conditions ({Group.BoundaryConditions.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.BoundaryConditions.Select(bc => bc.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Boundary conditions ({Group.BoundaryConditions.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.BoundaryConditions.Select(bc => bc.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Monitors != null && Group.Monitors.Count > 0)
             {
-                message += $"Monitors ({Group.Monitors.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Monitors.Select(m => m.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Monitors ({Group.Monitors.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Monitors.Select(m => m.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Selections != null && Group.Selections.Count > 0)
             {
-                message += $"Selections ({Group.Selections.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Selections.Select(s => s.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Selections ({Group.Selections.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Selections.Select(s => s.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.SolutionParameters != null && Group.SolutionParameters.Count > 0)
             {
-                message += $"Solution parameters ({Group.SolutionParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.SolutionParameters.Select(sp => sp.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Solution parameters ({Group.SolutionParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.SolutionParameters.Select(sp => sp.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.Tasks != null && Group.Tasks.Count > 0)
             {
-                message += $"Tasks ({Group.Tasks.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Tasks.Select(t => t.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Tasks ({Group.Tasks.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.Tasks.Select(t => t.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             // Intervals and interval load cases use the nested text properties instead of a flat
             // Id list, because each Id only has meaning together with its task.
@@ -1456,27 +1456,27 @@ namespace AtenaStudio.Preprocessor.ViewModel
             }
             if (Group.GlobalParameters != null && Group.GlobalParameters.Count > 0)
             {
-                message += $"Global parameters ({Group.GlobalParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.GlobalParameters.Select(gp => gp.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Global parameters ({Group.GlobalParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.GlobalParameters.Select(gp => gp.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.FEMeshSizeParameters != null && Group.FEMeshSizeParameters.Count > 0)
             {
-                message += $"FE mesh size parameters ({Group.FEMeshSizeParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.FEMeshSizeParameters.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"FE mesh size parameters ({Group.FEMeshSizeParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.FEMeshSizeParameters.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.FEMeshTypeParameters != null && Group.FEMeshTypeParameters.Count > 0)
             {
-                message += $"FE mesh type parameters ({Group.FEMeshTypeParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.FEMeshTypeParameters.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"FE mesh type parameters ({Group.FEMeshTypeParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.FEMeshTypeParameters.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.FEMeshAdvancedParameters != null && Group.FEMeshAdvancedParameters.Count > 0)
             {
-                message += $"FE mesh advanced parameters ({Group.FEMeshAdvancedParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.FEMeshAdvancedParameters.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"FE mesh advanced parameters ({Group.FEMeshAdvancedParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.FEMeshAdvancedParameters.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.FEMeshExtrusionParameters != null && Group.FEMeshExtrusionParameters.Count > 0)
             {
-                message += $"FE mesh extrusion parameters ({Group.FEMeshExtrusionParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.FEMeshExtrusionParameters.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"FE mesh extrusion parameters ({Group.FEMeshExtrusionParameters.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.FEMeshExtrusionParameters.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             if (Group.ConstructionProcesses != null && Group.ConstructionProcesses.Count > 0)
             {
-                message += $"Construction processes ({Group.ConstructionProcesses.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.ConstructionProcesses.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxCount: maxIdsLength)}\n";
+                message += $"Construction processes ({Group.ConstructionProcesses.Count}): {ConvertHelper.ToStringSeparatedByComma(Group.ConstructionProcesses.Select(fp => fp.Id).OrderBy(id => id).ToArray(), maxValuesLength: maxIdsLength)}\n";
             }
             // The question appears only when something will be deleted. The undeletable section
             // below may follow it.

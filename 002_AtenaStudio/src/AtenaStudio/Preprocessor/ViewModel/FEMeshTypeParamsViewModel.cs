@@ -880,8 +880,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                             DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.Tetrahedron)) ||
                             (SelectedGeometryType == ElementGeometryType.Hexahedron &&
                             DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.Hexahedron)) ||
-                            (SelectedGeometryType == ElementGeometryType.Beam3D &&
-                            DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.Beam3D)))
+                            (SelectedGeometryType == ElementGeometryType.GeometryBeam3D &&
+                            DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.GeometryBeam3D)))
                         {
                             return true;
                         }

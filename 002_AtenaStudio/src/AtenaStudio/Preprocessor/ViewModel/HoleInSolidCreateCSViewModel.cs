@@ -222,7 +222,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         public string SelectedSurfaceIds
         {
-            get { return GetIdsFromSelectedEntitiesAsText(GmObjectType.Surface); }
+            get { return ActiveCommandSettingsViewModel.GetIdsFromSelectedEntitiesAsText(GmObjectType.Surface); }
             set
             {
                 _cadCommand.DontReactOnSelectionChange = true;
@@ -231,7 +231,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 foreach (var prevSurface in DataCenter.Instance.SelectedGmSurfaces.ToArray())
                     prevSurface.Unselect();
 
-                SelectEntitiesUsingIds(GmObjectType.Surface, value);
+                ActiveCommandSettingsViewModel.SelectEntitiesUsingIds(GmObjectType.Surface, value);
 
                 _cadCommand.DontReactOnSelectionChange = false;
                 // Complemented surfaces depend on the final selection, so they are recomputed only
@@ -249,7 +249,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         public string ComplementedSurfaceIds
         {
-            get { return GetIdsFromHighlightedEntitiesAsText(GmObjectType.Surface); }
+            get { return ActiveCommandSettingsViewModel.GetIdsFromHighlightedEntitiesAsText(GmObjectType.Surface); }
         }
         #endregion
 

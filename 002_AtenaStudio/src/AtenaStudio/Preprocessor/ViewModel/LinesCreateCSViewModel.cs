@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             // Distance is allowed to be zero, unlike the coordinate fields which take their
             // constraints from GmObjectConstants.
-            _distanceViewModel = new ParametricInputViewModel(_cadCommand.Distance, canAcceptZeroValue:true);
+            _distanceViewModel = new ParametricInputViewModel(_cadCommand.Distance);
             _distanceViewModel.ValueOrExpressionWasChanged += distanceViewModel_ValueOrExpressionWasChanged;
 
             // One SelectPointProperties instance is shared by both pick commands and passed by

@@ -120,14 +120,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
             _addSamplePointCommand = new RelayCommand(addSamplePointExecute);
 
             _samplePointXViewModel = new ParametricInputViewModel(
-                valueOrExpression: _cadCommand.SamplePoint.ValueOrExpressionX,
-                functionality: GmObjectConstants.CanAcceptOnlyNotNegativeCoordinates());
+                valueOrExpressionObject: _cadCommand.SamplePoint.ValueOrExpressionX,
+                acceptOnlyNotNegativeValues: GmObjectConstants.CanAcceptOnlyNotNegativeCoordinates());
             _samplePointYViewModel = new ParametricInputViewModel(
-                valueOrExpression: _cadCommand.SamplePoint.ValueOrExpressionY,
-                functionality: false);
+                valueOrExpressionObject: _cadCommand.SamplePoint.ValueOrExpressionY,
+                acceptOnlyNotNegativeValues: false);
             _samplePointZViewModel = new ParametricInputViewModel(
-                valueOrExpression: _cadCommand.SamplePoint.ValueOrExpressionZ,
-                functionality: false);
+                valueOrExpressionObject: _cadCommand.SamplePoint.ValueOrExpressionZ,
+                acceptOnlyNotNegativeValues: false);
 
             _samplePointXViewModel.ValueOrExpressionWasChanged += samplePointViewModel_ValueOrExpressionWasChanged;
             _samplePointYViewModel.ValueOrExpressionWasChanged += samplePointViewModel_ValueOrExpressionWasChanged;

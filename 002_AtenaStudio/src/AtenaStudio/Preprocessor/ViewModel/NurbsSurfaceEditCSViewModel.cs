@@ -181,7 +181,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             StartPointXViewModel.UpdateProperties(false);
             StartPointYViewModel.UpdateProperties(false);
             StartPointZViewModel.UpdateProperties(false);
-            RaisePropertyChanged("StartPointId", alsoChangeVisuals: true);
+            RaisePropertyChanged("StartPointId", verify: true);
         }
 
         private void updateEndPoint()
@@ -189,7 +189,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             EndPointXViewModel.UpdateProperties(false);
             EndPointYViewModel.UpdateProperties(false);
             EndPointZViewModel.UpdateProperties(false);
-            RaisePropertyChanged("EndPointId", alsoChangeVisuals: true);
+            RaisePropertyChanged("EndPointId", verify: true);
         }
 
         /// <summary>
@@ -198,9 +198,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         private void updateNurbsEditPhases()
         {
-            RaisePropertyChanged("IsSelectingControlPoints", alsoChangeVisuals: true);
-            RaisePropertyChanged("IsSelectingStartPoint", alsoChangeVisuals: true);
-            RaisePropertyChanged("IsSelectingEndPoint", alsoChangeVisuals: true);
+            RaisePropertyChanged("IsSelectingControlPoints", verify: true);
+            RaisePropertyChanged("IsSelectingStartPoint", verify: true);
+            RaisePropertyChanged("IsSelectingEndPoint", verify: true);
         }
 
         public int SurfaceId
@@ -223,9 +223,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     _cadCommand.Action = value;
                     _cadCommand.StartSelectingControlPoints();
-                    RaisePropertyChanged("Action", alsoChangeVisuals: true);
-                    RaisePropertyChanged("TranslateControlPointsVisibility", alsoChangeVisuals: true);
-                    RaisePropertyChanged("ChangeWeightsVisibility", alsoChangeVisuals: true);
+                    RaisePropertyChanged("Action", verify: true);
+                    RaisePropertyChanged("TranslateControlPointsVisibility", verify: true);
+                    RaisePropertyChanged("ChangeWeightsVisibility", verify: true);
                 }
             }
         }
@@ -273,7 +273,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 _cadCommand.NewWeight = weight;
                 delayTimer.Stop();
                 delayTimer.Start();
-                RaisePropertyChanged("NewWeight", alsoChangeVisuals: true);
+                RaisePropertyChanged("NewWeight", verify: true);
             }
         }
 

@@ -44,7 +44,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         private GlobalParameterViewModel _selectedParameter;
         private RelayCommand _applySelectedParameterCommand;
 
-        public ParametricInputViewModel(ValueOrExpressionCmdData valueOrExpressionObject, Boolean acceptOnlyNotNegativeValues)
+        public ParametricInputViewModel(ValueOrExpressionCmdData valueOrExpressionObject, Boolean acceptOnlyNotNegativeValues = false)
         {
             this._valueOrExpressionData = valueOrExpressionObject;
             this._isOpenPopup = false;

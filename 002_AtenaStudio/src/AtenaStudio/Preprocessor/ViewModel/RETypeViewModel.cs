@@ -117,9 +117,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                 if ((DataCenter.Instance.GmPoints.Count > 0 && REType.REMainType == REMainType.UnboundedTendon)
                     || DataCenter.Instance.GmCurves.Any(t => (t is GmCompoundCurve || (t is GmSimpleCurve && (t as GmSimpleCurve).ParentSurfaces.Count() == 0)) &&
-                    (REType.REMainType == REMainType.Bar || REType.REMainType == REMainType.Tendon || REType.REMainType == REMainType.EmbeddedBeam || REType.REMainType == REMainType.PreCrackedFRCM)))
+                    (REType.REMainType == REMainType.BarType || REType.REMainType == REMainType.TendonType || REType.REMainType == REMainType.EmbeddedBeam || REType.REMainType == REMainType.PreCrackedFRCM)))
                     return true;
-                if (DataCenter.Instance.GmSolids.Count > 0 && REType.REMainType == REMainType.Mesh)
+                if (DataCenter.Instance.GmSolids.Count > 0 && REType.REMainType == REMainType.MeshType)
                     return true;
                 return false;
             }
@@ -1112,7 +1112,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// <summary>
         /// A mesh takes the remaining width; other types size to their content.
         /// </summary>
-        public GridLength AutoWidth => _selectedREMainType == REMainType.Mesh ? new GridLength(1, GridUnitType.Star) : GridLength.Auto;
+        public GridLength AutoWidth => _selectedREMainType == REMainType.MeshType ? new GridLength(1, GridUnitType.Star) : GridLength.Auto;
 
         /// <summary>
         /// These static fields outlive a single dialog. Each new create dialog starts from the
@@ -1199,7 +1199,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (SelectedBondType == REBondType.Cyclic)
+                if (SelectedBondType == REBondType.CyclicBond)
                     return ElementsPropertyIds.CyclicBondHdr;
                 else if (SelectedBondType == REBondType.Unbounded)
                     return ElementsPropertyIds.UnbondedTendonHdr;
@@ -1251,12 +1251,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// includes unbounded tendons.
         /// </summary>
         public Visibility BondVisibility =>
-            _selectedREMainType == REMainType.Bar || _selectedREMainType == REMainType.Tendon ? Visibility.Visible : Visibility.Collapsed;
+            _selectedREMainType == REMainType.BarType || _selectedREMainType == REMainType.TendonType ? Visibility.Visible : Visibility.Collapsed;
 
-        public Visibility BarTendonVisibility => _selectedREMainType == REMainType.Bar || _selectedREMainType == REMainType.Tendon || _selectedREMainType == REMainType.UnboundedTendon ?
+        public Visibility BarTendonVisibility => _selectedREMainType == REMainType.BarType || _selectedREMainType == REMainType.TendonType || _selectedREMainType == REMainType.UnboundedTendon ?
             Visibility.Visible : Visibility.Collapsed;
 
-        public Visibility MeshVisibility => _selectedREMainType == REMainType.Mesh ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility MeshVisibility => _selectedREMainType == REMainType.MeshType ? Visibility.Visible : Visibility.Collapsed;
 
         /// <summary>
         /// Meshes never show the bond tab. Other types show it only for Bond, Cyclic or Unbounded
@@ -1266,11 +1266,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (_selectedREMainType == REMainType.Mesh)
+                if (_selectedREMainType == REMainType.MeshType)
                     return Visibility.Collapsed;
 
                 if (SelectedBondType == REBondType.Bond ||
-                    SelectedBondType == REBondType.Cyclic ||
+                    SelectedBondType == REBondType.CyclicBond ||
                     SelectedBondType == REBondType.Unbounded)
                     return Visibility.Visible;
 
@@ -1280,7 +1280,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// <summary>
         /// The slip unload coefficient applies only to Cyclic bond.
         /// </summary>
-        public Visibility SlipUnloadCoefficientVisibility => SelectedBondType == REBondType.Cyclic ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility SlipUnloadCoefficientVisibility => SelectedBondType == REBondType.CyclicBond ? Visibility.Visible : Visibility.Collapsed;
 
         public Visibility UnboundedVisibility => SelectedBondType == REBondType.Unbounded ? Visibility.Visible : Visibility.Collapsed;
 
@@ -1311,7 +1311,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (_selectedREMainType == REMainType.Mesh)
+                if (_selectedREMainType == REMainType.MeshType)
                     return Visibility.Collapsed;
 
                 if (SelectedBondType == REBondType.Tendon)
@@ -1376,7 +1376,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // In calculator mode a tendon's strand is re-applied: the last one chosen in
                     // any dialog, otherwise the type's own. This runs after IsCalculator is set to
                     // true, because the strand setter ignores values while it is false.
-                    if (_selectedREMainType == REMainType.Tendon)
+                    if (_selectedREMainType == REMainType.TendonType)
                     {
                         if (_prevProfileDiameterType != null)
                             SelectedStrandDiameter = _prevProfileDiameterType;
@@ -1439,10 +1439,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// The bar diameter is shown only in calculator mode for bars and unbounded tendons.
         /// Tendons use the strand diameter instead.
         /// </summary>
-        public Visibility BarDiameterVisibility => REType.IsCalculator && (REType.REMainType == REMainType.Bar || REType.REMainType == REMainType.UnboundedTendon) ?
+        public Visibility BarDiameterVisibility => REType.IsCalculator && (REType.REMainType == REMainType.BarType || REType.REMainType == REMainType.UnboundedTendon) ?
             Visibility.Visible : Visibility.Collapsed;
 
-        public Visibility TendonDiameterVisibility => REType.REMainType == REMainType.Tendon && REType.IsCalculator ?
+        public Visibility TendonDiameterVisibility => REType.REMainType == REMainType.TendonType && REType.IsCalculator ?
             Visibility.Visible : Visibility.Collapsed;
 
         /// <summary>
@@ -1618,7 +1618,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // new main type offers it. Otherwise UnboundedTendon, EmbeddedBeam and
                     // PreCrackedFRCM default to Isolated, and every other main type takes the
                     // first offered bond type.
-                    if (_prevBondType != REBondType.Undefined && AvailableBondTypes.Contains(_prevBondType))
+                    if (_prevBondType != REBondType.None && AvailableBondTypes.Contains(_prevBondType))
                         SelectedBondType = _prevBondType;
                     else if (_selectedREMainType == REMainType.UnboundedTendon || _selectedREMainType == REMainType.EmbeddedBeam ||
                       _selectedREMainType == REMainType.PreCrackedFRCM)
@@ -1636,7 +1636,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                 // The strand diameter is restored only for tendons. The SelectedStrandDiameter
                 // setter ignores the value while IsCalculator is false.
-                if (mainType == REMainType.Tendon && _prevProfileDiameterType != null)
+                if (mainType == REMainType.TendonType && _prevProfileDiameterType != null)
                     SelectedStrandDiameter = _prevProfileDiameterType;
             }
             else

@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             StartPointXViewModel.UpdateProperties(false);
             StartPointYViewModel.UpdateProperties(false);
             StartPointZViewModel.UpdateProperties(false);
-            RaisePropertyChanged("StartPointId", alsoChangeVisuals: true);
+            RaisePropertyChanged("StartPointId", verify: true);
         }
 
         private void updateEndPoint()
@@ -65,7 +65,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             EndPointXViewModel.UpdateProperties(false);
             EndPointYViewModel.UpdateProperties(false);
             EndPointZViewModel.UpdateProperties(false);
-            RaisePropertyChanged("EndPointId", alsoChangeVisuals: true);
+            RaisePropertyChanged("EndPointId", verify: true);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         private void updateLinesCreatePhases()
         {
-            RaisePropertyChanged("IsSelectingStartPoint", alsoChangeVisuals: true);
+            RaisePropertyChanged("IsSelectingStartPoint", verify: true);
         }
 
         private void LinesCreateCommand_StartPointWasSet()
@@ -142,7 +142,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         _cadCommand.StartSelectingEndPoint();
                     }
                     PreWindowManager.Instance.RedrawAllViewports();
-                    RaisePropertyChanged("IsSelectingStartPoint", alsoChangeVisuals: true);
+                    RaisePropertyChanged("IsSelectingStartPoint", verify: true);
                 }
             }
         }

@@ -17,22 +17,22 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // would then fail.
             switch ((_elementType as REType).REMainType)
             {
-                case REMainType.BarReinforcement:
+                case REMainType.BarType:
                     AvailableSubtypes = HelperFunctions.GetValuesOfEnum<REBarSubtype>().Cast<object>().ToArray();
                     break;
-                case REMainType.PlaneReinforcement:
+                case REMainType.MeshType:
                     AvailableSubtypes = HelperFunctions.GetValuesOfEnum<REMeshSubtype>().Cast<object>().ToArray();
                     break;
                 case REMainType.PrestressedTendon:
                     AvailableSubtypes = HelperFunctions.GetValuesOfEnum<RETendonSubtype>().Cast<object>().ToArray();
                     break;
-                case REMainType.Rotational1DReinforcement:
+                case REMainType.CircumferentialBar:
                     AvailableSubtypes = HelperFunctions.GetValuesOfEnum<RECircumferentialBarSubtype>().Cast<object>().ToArray();
                     break;
-                case REMainType.Rotational2DReinforcement:
+                case REMainType.CircumferentialMembrane:
                     AvailableSubtypes = HelperFunctions.GetValuesOfEnum<RECircumferentialMembraneSubtype>().Cast<object>().ToArray();
                     break;
-                case REMainType.RadialMembraneReinforcement:
+                case REMainType.RadialMembrane:
                     AvailableSubtypes = HelperFunctions.GetValuesOfEnum<RERadialMembraneSubtype>().Cast<object>().ToArray();
                     break;
                 default:
@@ -50,22 +50,22 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // runtime class must agree, or the cast yields null and the assignment throws.
             switch ((_elementType as REType).REMainType)
             {
-                case REMainType.BarReinforcement:
+                case REMainType.BarType:
                     (_elementType as REBarType).Subtype = (REBarSubtype)SelectedSubtype;
                     break;
-                case REMainType.PlaneReinforcement:
+                case REMainType.MeshType:
                     (_elementType as REMeshType).Subtype = (REMeshSubtype)SelectedSubtype;
                     break;
                 case REMainType.PrestressedTendon:
                     (_elementType as RETendonType).Subtype = (RETendonSubtype)SelectedSubtype;
                     break;
-                case REMainType.Rotational1DReinforcement:
+                case REMainType.CircumferentialBar:
                     (_elementType as RECircumferentialBarType).Subtype = (RECircumferentialBarSubtype)SelectedSubtype;
                     break;
-                case REMainType.Rotational2DReinforcement:
+                case REMainType.CircumferentialMembrane:
                     (_elementType as RECircumferentialMembraneType).Subtype = (RECircumferentialMembraneSubtype)SelectedSubtype;
                     break;
-                case REMainType.RadialMembraneReinforcement:
+                case REMainType.RadialMembrane:
                     (_elementType as RERadialMembraneType).Subtype = (RERadialMembraneSubtype)SelectedSubtype;
                     break;
                 default:

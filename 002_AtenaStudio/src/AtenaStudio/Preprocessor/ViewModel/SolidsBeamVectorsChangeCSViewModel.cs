@@ -704,7 +704,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // The components are printed with "G4". Two keys that differ only past four
                 // significant digits get separate rows that can read the same.
-                string data = !item.Key.HasValue ? "Not defined" : new double[] { item.Key.Value.X, item.Key.Value.Y, item.Key.Value.Z }.ToStringSeparatedByComma(dec: "G4");
+                string data = !item.Key.HasValue ? "Not defined" : new double[] { item.Key.Value.X, item.Key.Value.Y, item.Key.Value.Z }.ToStringSeparatedByComma(format: "G4");
                 // Example: solids 12, 4 and 9 sharing one axis give "(3): 4, 9, 12".
                 string count = String.Format("({0}): {1}", item.Value.Count, item.Value.Select(c => c.Id).OrderBy(id => id).ToArray().ToStringSeparatedByComma());
 
@@ -715,7 +715,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             foreach (KeyValuePair<CcVector3d?, List<GmSolid>> item in dictionaryV3)
             {
-                string data = !item.Key.HasValue ? "Not defined" : new double[] { item.Key.Value.X, item.Key.Value.Y, item.Key.Value.Z }.ToStringSeparatedByComma(dec: "G4");
+                string data = !item.Key.HasValue ? "Not defined" : new double[] { item.Key.Value.X, item.Key.Value.Y, item.Key.Value.Z }.ToStringSeparatedByComma(format: "G4");
                 string count = String.Format("({0}): {1}", item.Value.Count, item.Value.Select(c => c.Id).OrderBy(id => id).ToArray().ToStringSeparatedByComma());
 
                 ElementTypesVectorsV3Items.Add(new SolidsVectorItem(count, data));

@@ -332,7 +332,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 return (IsChangingV3OrTopSurface && IsChangingVectors && !IsChangingV3 ? DataCenter.Instance.HighlightedGmSolids : DataCenter.Instance.SelectedGmSolids).Select(s => s.Id)
                     .OrderBy(id => id)
                     .ToArray()
-                    .ToStringSeparatedByComma(addSpace: true);
+                    .ToStringSeparatedByComma();
             }
             set
             {
@@ -610,14 +610,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // still being different keys.
                 string vectorString = kvp.Key == null ? "Not defined" : new double[] { kvp.Key.Value.X, kvp.Key.Value.Y, kvp.Key.Value.Z }.ToStringSeparatedByComma(format: "G4");
                 // Example: solids 9 and 3 sharing one vector give "(2): 3, 9".
-                string separatedIdsString = $"({kvp.Value.Count}): {kvp.Value.Select(c => c.Id).OrderBy(id => id).ToArray().ToStringSeparatedByComma(addSpace: true)}";
+                string separatedIdsString = $"({kvp.Value.Count}): {kvp.Value.Select(c => c.Id).OrderBy(id => id).ToArray().ToStringSeparatedByComma()}";
                 ElementTypesVectorsV1Items.Add(new SolidsVectorItem(separatedIdsString, vectorString));
             }
 
             foreach (KeyValuePair<CcVector3d?, List<GmSolid>> kvp in elementTypesVectorsV3Dict)
             {
                 string vectorString = kvp.Key == null ? "Not defined" : new double[] { kvp.Key.Value.X, kvp.Key.Value.Y, kvp.Key.Value.Z }.ToStringSeparatedByComma(format: "G4");
-                string separatedIdsString = $"({kvp.Value.Count}): {kvp.Value.Select(c => c.Id).OrderBy(id => id).ToArray().ToStringSeparatedByComma(addSpace: true)}";
+                string separatedIdsString = $"({kvp.Value.Count}): {kvp.Value.Select(c => c.Id).OrderBy(id => id).ToArray().ToStringSeparatedByComma()}";
                 ElementTypesVectorsV3Items.Add(new SolidsVectorItem(separatedIdsString, vectorString));
             }
         }

@@ -235,7 +235,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public string SelectedCurveIds
         {
-            get => GetIdsFromSelectedEntitiesAsText(GmObjectType.Curve);
+            get => ActiveCommandSettingsViewModel.GetIdsFromSelectedEntitiesAsText(GmObjectType.Curve);
 
             set
             {
@@ -248,7 +248,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 foreach (GmCurve selectedCurve in DataCenter.Instance.SelectedGmCurves.ToArray())
                     selectedCurve.Unselect();
 
-                SelectEntitiesUsingIds(GmObjectType.Curve, value);
+                ActiveCommandSettingsViewModel.SelectEntitiesUsingIds(GmObjectType.Curve, value);
 
                 _cadCommand.DontReactOnSelectionChange = false;
 
@@ -278,7 +278,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public string ComplementedCurveIds
         {
-            get => GetIdsFromHighlightedEntitiesAsText(GmObjectType.Curve);
+            get => ActiveCommandSettingsViewModel.GetIdsFromHighlightedEntitiesAsText(GmObjectType.Curve);
         }
 
         /// <summary>

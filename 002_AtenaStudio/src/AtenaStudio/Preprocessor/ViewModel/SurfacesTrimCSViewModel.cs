@@ -173,7 +173,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         }
         public string SelectedCurveIds
         {
-            get { return GetIdsFromSelectedEntitiesAsText(GmObjectType.Curve); }
+            get { return ActiveCommandSettingsViewModel.GetIdsFromSelectedEntitiesAsText(GmObjectType.Curve); }
             set
             {
                 _cadCommand.DontReactOnSelectionChange = true;
@@ -182,7 +182,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 foreach (var prevCurve in DataCenter.Instance.SelectedGmCurves.ToArray())
                     prevCurve.Unselect();
 
-                SelectEntitiesUsingIds(GmObjectType.Curve, value);
+                ActiveCommandSettingsViewModel.SelectEntitiesUsingIds(GmObjectType.Curve, value);
 
                 _cadCommand.DontReactOnSelectionChange = false;
                 // Runs after the flag is cleared so the loop search sees the final curve
@@ -204,7 +204,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         }
         public string ComplementedCurveIds
         {
-            get { return GetIdsFromHighlightedEntitiesAsText(GmObjectType.Curve); }
+            get { return ActiveCommandSettingsViewModel.GetIdsFromHighlightedEntitiesAsText(GmObjectType.Curve); }
         }
         /// <summary>
         /// Trim curves can only be picked once a subject surface is set.

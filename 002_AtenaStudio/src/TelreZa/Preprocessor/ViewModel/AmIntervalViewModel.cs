@@ -134,7 +134,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType != Common.AnalysisType.Eigenvalues)
+				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Eigenvalues)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}
@@ -154,7 +154,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType != Common.AnalysisType.Dynamic)
+				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Dynamic)
 					return Visibility.Visible;
 				return Visibility.Collapsed;
 			}
@@ -174,7 +174,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType != Common.AnalysisType.Dynamic)
+				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Dynamic)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}
@@ -224,7 +224,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType == Common.AnalysisType.Transport)
+				if (PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Transport)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}
@@ -234,7 +234,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType != Common.AnalysisType.Dynamic)
+				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Dynamic)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}
@@ -244,7 +244,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType == Common.AnalysisType.Transport)
+				if (PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Transport)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}
@@ -253,7 +253,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType != Common.AnalysisType.Transport)
+				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Transport)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}
@@ -318,7 +318,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType != Common.AnalysisType.Eigenvalues)
+				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Eigenvalues)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}
@@ -838,7 +838,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			{
 				// Outside dynamic analysis, time definition always counts as active, whatever
 				// value is stored.
-				return PreProject.Instance.AnalysisType == Common.AnalysisType.Dynamic
+				return PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Dynamic
 					? Interval.ActivateTimeDefinition
 					: true;
 			}

@@ -51,7 +51,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateMassAccelerationX = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ActivateMassAccelerationX", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     // The value and its visibility depend on this flag. All three activate flags
                     // are raised so that any binding linking the axes refreshes together.
@@ -72,7 +72,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateMassAccelerationY = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ActivateMassAccelerationY", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     RaisePropertyChanged(() => MassAccelerationY);
                     RaisePropertyChanged(() => MassAccelerationYVisibility);
@@ -91,7 +91,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateMassAccelerationZ = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ActivateMassAccelerationZ", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     RaisePropertyChanged(() => MassAccelerationZ);
                     RaisePropertyChanged(() => MassAccelerationZVisibility);
@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MassAccelerationX = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MassAccelerationX", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     // Only this value is raised. The axis visibility depends solely on the
                     // activate flag.
@@ -128,7 +128,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MassAccelerationY = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MassAccelerationY", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     RaisePropertyChanged(() => MassAccelerationY);
                 }
@@ -143,7 +143,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MassAccelerationZ = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MassAccelerationZ", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     RaisePropertyChanged(() => MassAccelerationZ);
                 }
@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MassAccelerationXUnit = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MassAccelerationXUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     // The value is raised along with the unit so its displayed form refreshes. The
                     // number itself is not converted.
@@ -177,7 +177,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MassAccelerationYUnit = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MassAccelerationYUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     RaisePropertyChanged(() => MassAccelerationY);
                     RaisePropertyChanged(() => MassAccelerationYUnit);
@@ -193,7 +193,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.MassAccelerationZUnit = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "MassAccelerationZUnit", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     RaisePropertyChanged(() => MassAccelerationZ);
                     RaisePropertyChanged(() => MassAccelerationZUnit);
@@ -214,7 +214,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // Functions are recorded with their own command and a typed tuple, not as a
                     // generic object edit.
                     string script = Commands.BoundaryConditionFunctionSetCommand.Instance.ToScript(new Tuple<AmCondition, string, AmFunction>(Model, "Function1", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => Function1);
                 }
             }
@@ -228,7 +228,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.Function2 = value;
                     string script = Commands.BoundaryConditionFunctionSetCommand.Instance.ToScript(new Tuple<AmCondition, string, AmFunction>(Model, "Function2", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => Function2);
                 }
             }
@@ -242,7 +242,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.Function3 = value;
                     string script = Commands.BoundaryConditionFunctionSetCommand.Instance.ToScript(new Tuple<AmCondition, string, AmFunction>(Model, "Function3", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => Function3);
                 }
             }
@@ -257,7 +257,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateFunction1 = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ActivateFunction1", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     // All three function flags are raised together so linked checkboxes stay
                     // consistent.
@@ -276,7 +276,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateFunction2 = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ActivateFunction2", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     RaisePropertyChanged(() => ActivateFunction1);
                     RaisePropertyChanged(() => ActivateFunction2);
@@ -293,7 +293,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Model.ActivateFunction3 = value;
                     string script = Commands.BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, "ActivateFunction3", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     RaisePropertyChanged(() => ActivateFunction1);
                     RaisePropertyChanged(() => ActivateFunction2);

@@ -50,7 +50,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // The model is changed before the script is recorded, so the history holds the
                     // state that already exists. The equality guard keeps a repeated set from
                     // adding a duplicate script.
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
                     RaisePropertyChanged(() => IsActive);
                 }
             }
@@ -67,11 +67,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Regression.AngularVelocity = value;
                     string script = Commands.RegressionEditCommand.Instance.ToScript(new Tuple<AmRegression, string, object>(Regression, "AngularVelocity", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
                     // The property name is passed as a string, so renaming the property means
                     // updating this literal and the name inside the script.
-                    RaisePropertyChanged("AngularVelocity", withValidation: true);
+                    RaisePropertyChanged("AngularVelocity", verify: true);
                 }
             }
         }
@@ -84,9 +84,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Regression.Damping = value;
                     string script = Commands.RegressionEditCommand.Instance.ToScript(new Tuple<AmRegression, string, object>(Regression, "Damping", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
-                    RaisePropertyChanged("Damping", withValidation: true);
+                    RaisePropertyChanged("Damping", verify: true);
                 }
             }
         }
@@ -99,9 +99,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     Regression.Weight = value;
                     string script = Commands.RegressionEditCommand.Instance.ToScript(new Tuple<AmRegression, string, object>(Regression, "Weight", value));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, SaveScriptIndex: true, RecordChange: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
-                    RaisePropertyChanged("Weight", withValidation: true);
+                    RaisePropertyChanged("Weight", verify: true);
                 }
             }
         }

@@ -147,7 +147,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return GetIdsFromSelectedEntitiesAsText(GmObjectType.Surface);
+                return ActiveCommandSettingsViewModel.GetIdsFromSelectedEntitiesAsText(GmObjectType.Surface);
             }
             set
             {
@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     gmSurface.Unselect();
                 }
-                SelectEntitiesUsingIds(GmObjectType.Surface, value);
+                ActiveCommandSettingsViewModel.SelectEntitiesUsingIds(GmObjectType.Surface, value);
                 _cadCommand.DontReactOnSelectionChange = false;
                 // Complemented surfaces are recomputed once after the final selection is in place,
                 // instead of once per unselect or select.
@@ -194,7 +194,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return GetIdsFromHighlightedEntitiesAsText(GmObjectType.Surface);
+                return ActiveCommandSettingsViewModel.GetIdsFromHighlightedEntitiesAsText(GmObjectType.Surface);
             }
         }
 

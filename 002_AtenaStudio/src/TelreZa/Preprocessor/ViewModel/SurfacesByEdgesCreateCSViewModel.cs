@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return GetIdsFromSelectedEntitiesAsText(GmObjectType.Curve);
+                return ActiveCommandSettingsViewModel.GetIdsFromSelectedEntitiesAsText(GmObjectType.Curve);
             }
             set
             {
@@ -168,7 +168,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     gmCurve.Unselect();
                 }
-                SelectEntitiesUsingIds(GmObjectType.Curve, value);
+                ActiveCommandSettingsViewModel.SelectEntitiesUsingIds(GmObjectType.Curve, value);
                 _cadCommand.DontReactOnSelectionChange = false;
                 // After the typed selection is in place, the curve loop is selected and
                 // highlighted once, which refreshes the complemented curves.
@@ -195,7 +195,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return GetIdsFromHighlightedEntitiesAsText(GmObjectType.Curve);
+                return ActiveCommandSettingsViewModel.GetIdsFromHighlightedEntitiesAsText(GmObjectType.Curve);
             }
         }
 
