@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                     DataCenter.Instance.Layers);
 
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                     DataCenter.Instance.Layers);
 
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -409,7 +409,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(Prompt);
 
             StartAssigningChanged?.Invoke();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processCommandLine(string text)
@@ -461,7 +461,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         entity.SetSelected(appliedSelection);
                     }
                 }
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
         }
 
@@ -470,7 +470,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // The condition is saved to the stamp before its geometry is cleared so undo can
             // restore the previous assignment. A null stamp records no undo state.
             if (stamp != null)
-                DataCenter.Instance.AmConditions.Save(condition, stamp, withNeighbor: true);
+                DataCenter.Instance.AmConditions.Save(condition, stamp);
 
             // Remove old geometry 
             condition.RemoveAllGeometrySubjects(withNeighbor: true, stamp: stamp);
@@ -487,7 +487,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // still give the same items after the assignment.
             var result = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(condition, geometryEntities);
             string script = ToScript(result);
-            ScriptManager.Instance.ScriptHistory.AddScript(script, logging: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(script);
 
             // Cleared so saving GmObject data does not run the assign predicate against this
             // condition.
@@ -496,7 +496,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Set flag to true because the project was modified
             PreProject.Instance.NeedToSave = true;
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private SelectionEntityType mapToSelectionEntity(ConditionSubject conditionSubject)

@@ -64,7 +64,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     newCondition.LoadCase.AddCondition(newCondition, false, Stamp);
 
                     string script = ToScript(new System.Tuple<string, string>(originalCondition.Name, newCondition.Name));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, scriptExecuted: true, willBeVisible: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script);
 
                     DataCenter.Instance.AmConditions.Add(newCondition, true, Stamp);
                     newCondition.LoadCase.UpdateLinkIds();
@@ -88,11 +88,11 @@ namespace AtenaStudio.Preprocessor.Commands
                 newCondition.LoadCase.AddCondition(newCondition, false, ActiveState.StampOfScriptExecuteCommand);
 
                 string script = ToScript(new System.Tuple<string, string>(originalCondition.Name, newCondition.Name));
-                ScriptManager.Instance.ScriptHistory.AddScript(script, scriptExecuted: true, willBeVisible: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
 
                 // Outside a running script the stamp is null, so the add is then not marked as
                 // command generated.
-                DataCenter.Instance.AmConditions.Add(newCondition, commandGenerated: ActiveState.StampOfScriptExecuteCommand is not null, ActiveState.StampOfScriptExecuteCommand);
+                DataCenter.Instance.AmConditions.Add(newCondition, enableUndo: ActiveState.StampOfScriptExecuteCommand is not null, ActiveState.StampOfScriptExecuteCommand);
                 newCondition.LoadCase.UpdateLinkIds();
             }
             else

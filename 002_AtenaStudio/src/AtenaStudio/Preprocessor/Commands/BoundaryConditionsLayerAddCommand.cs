@@ -101,14 +101,14 @@ namespace AtenaStudio.Preprocessor.Commands
             // changed, so that step keeps a history entry.
             if (ActiveState.StampOfScriptExecuteCommand is not null)
             {
-                DataCenter.Instance.AmConditions.Save(condition, ActiveState.StampOfScriptExecuteCommand, hasHistory: true);
+                DataCenter.Instance.AmConditions.Save(condition, ActiveState.StampOfScriptExecuteCommand);
             }
 
             // The script line is written only after the layer has been added.
             condition.AddLayer(param);
 
             string script = ToScript(new System.Tuple<AmCondition, string>(condition, param));
-            ScriptManager.Instance.ScriptHistory.AddScript(script, scriptExecuted: true, willBeVisible: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(script);
         }
     }
 }

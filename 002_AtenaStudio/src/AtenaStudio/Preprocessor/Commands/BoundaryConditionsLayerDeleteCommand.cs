@@ -116,14 +116,14 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 // The condition is saved under the script stamp before the layer is removed, so
                 // that step keeps a history entry.
-                DataCenter.Instance.AmConditions.Save(condition, ActiveState.StampOfScriptExecuteCommand, hasHistory: true);
+                DataCenter.Instance.AmConditions.Save(condition, ActiveState.StampOfScriptExecuteCommand);
             }
 
             // No script line is recorded when no layer with that id exists.
             if (DeleteLayer(condition, layer.Id))
             {
                 string script = ToScript(new Tuple<AmCondition, int>(condition, layer.Id));
-                ScriptManager.Instance.ScriptHistory.AddScript(script, scriptExecuted: true, willBeVisible: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
             }
         }
 

@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			base.ReactOnSelectionChange();
 			this.UpdatePreviewLCSs();
-			this.RaiseGeometrySelectionWasChanged();
+			this.RaiseGeometrySelectionWasChanged(EventArgs.Empty);
 		}
 
 		public override void Apply()
@@ -164,8 +164,8 @@ namespace AtenaStudio.Preprocessor.Commands
 			this.TempCoordinateSystems.Clear();
             this.HighlightedDBOs.Clear();
 			
-			this.RaiseForceToRedraw();
-			this.RaiseWasApplied();
+			this.RaiseForceToRedraw(EventArgs.Empty);
+			this.RaiseWasApplied(EventArgs.Empty);
 		}
 
 		public override void Escape()
@@ -183,8 +183,8 @@ namespace AtenaStudio.Preprocessor.Commands
 		    this.RaiseUnmarkedAll(null);
 		    this.DontReactOnSelectionChange = false;
             this.UpdatePreviewLCSs();
-            this.RaiseWasEscaped();
-			this.RaiseForceToRedraw();
+            this.RaiseWasEscaped(EventArgs.Empty);
+			this.RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		public override void Exit()
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			this.DontReactOnSelectionChange = false;
 			this.ReactOnSelectionChange();
 
-			this.RaiseForceToRedraw();
+			this.RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		#endregion
@@ -278,7 +278,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 				
 				this.UpdatePreviewLCSs();
-				this.RaiseGeometrySelectionWasChanged(); 
+				this.RaiseGeometrySelectionWasChanged(EventArgs.Empty); 
 			}
 		}
 
@@ -294,13 +294,13 @@ namespace AtenaStudio.Preprocessor.Commands
 		public override void Undo(CommandStamp stamp)
 		{
 			this.UndoAndLink(stamp, DataCenter.Instance.GmCurves, DataCenter.Instance.Layers);
-			this.RaiseForceToRedraw();
+			this.RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		public override void Redo(CommandStamp stamp)
 		{
 			this.RedoAndLink(stamp, DataCenter.Instance.GmCurves, DataCenter.Instance.Layers);
-			this.RaiseForceToRedraw();
+			this.RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		public string ToScript(object parameter)
@@ -353,14 +353,14 @@ namespace AtenaStudio.Preprocessor.Commands
 				// A null mode argument falls back to EntityAndPosition, which leaves beams
 				// untouched unless a reverse direction is given.
 				CcVectorVxDef mode = CcVectorVxDef.EntityAndPosition;
-				if (args[index] != null && !ParserHelper.TryParse(args[index].ToString(), out mode, convertIronPythonVariantToMacro:true))
+				if (args[index] != null && !ParserHelper.TryParse(args[index].ToString(), out mode))
 				{
 					return false;
 				}
 				index++;
 
 				CcDirection reverseVectorV1Direction = CcDirection.None;
-				if (args[index] != null && !ParserHelper.TryParse(args[index].ToString(), out reverseVectorV1Direction, convertIronPythonVariantToMacro: true))
+				if (args[index] != null && !ParserHelper.TryParse(args[index].ToString(), out reverseVectorV1Direction))
 				{
 					return false;
 				}

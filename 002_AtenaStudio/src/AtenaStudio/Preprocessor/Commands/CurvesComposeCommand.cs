@@ -76,7 +76,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 FindLongestPath();
             }
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         public override void Apply()
@@ -106,8 +106,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         public override void Escape()
@@ -123,8 +123,8 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = true;
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
-            RaiseWasEscaped();
-            RaiseForceToRedraw();
+            RaiseWasEscaped(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Exit()
@@ -181,7 +181,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             ActiveState.SelectPredicate = GmObjectConstants.Curve_ComposePredicate;
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processCommandLine(string text)
@@ -212,10 +212,10 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else
             {
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         protected override void processScript<T>(T parameter)
@@ -237,7 +237,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers
                 });
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
@@ -250,7 +250,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers
             });
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -316,7 +316,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 DontReactOnSelectionChange = false;
             }
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private static void CcGeometryOrganizer_GeometryIsGoingToBeModified(IEnumerable<CcGeometryBase> geometryCollection)
@@ -393,7 +393,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // the input list. forceEvenWhenScripting means it is recorded even while a
                     // script is running.
                     var script = ToScript(new Tuple<IEnumerable<GmSimpleCurve>, string>(cc_cc_gm.SegmentCurves, name));
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, saveLastScriptExecuteCommand: true, forceEvenWhenScripting: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script);
 
                     // Psin 1
                     DataCenter.Instance.GmCurves.Add(cc_cc_gm, stamp != null, stamp);

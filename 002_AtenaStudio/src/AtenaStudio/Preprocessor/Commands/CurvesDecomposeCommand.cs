@@ -98,8 +98,8 @@ namespace AtenaStudio.Preprocessor.Commands {
             decomposeCurves(compoundCurves, Stamp);
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         public override void Escape() {
@@ -114,8 +114,8 @@ namespace AtenaStudio.Preprocessor.Commands {
                 DontReactOnSelectionChange = true;
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
-                RaiseWasEscaped();
-                RaiseForceToRedraw();
+                RaiseWasEscaped(EventArgs.Empty);
+                RaiseForceToRedraw(EventArgs.Empty);
             }
         }
 
@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.Commands {
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             ActiveState.SelectPredicate = GmObjectConstants.Curve_DecomposePredicate;
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processCommandLine(string text) {
@@ -210,8 +210,8 @@ namespace AtenaStudio.Preprocessor.Commands {
             }
 
             // inform all observer
-            RaiseGeometrySelectionWasChanged();
-            RaiseForceToRedraw();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processScript<T>(T parameter) {
@@ -235,7 +235,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                DataCenter.Instance.AmConditions,
                DataCenter.Instance.AmMonitors,
                DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp) {
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                 DataCenter.Instance.AmConditions,
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter) {

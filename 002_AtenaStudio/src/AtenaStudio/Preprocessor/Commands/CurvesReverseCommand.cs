@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace AtenaStudio.Preprocessor.Commands {
+	using Commands = AtenaStudio.Localization.Commands;
    #region Class
 
    /// <summary>
@@ -108,8 +109,8 @@ namespace AtenaStudio.Preprocessor.Commands {
 
          SendUndoSaved(this);
          RaiseUnmarkedAll();
-         RaiseForceToRedraw();
-         RaiseWasApplied();
+         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseWasApplied(EventArgs.Empty);
       }
       public override void Escape() {
          // Escape with nothing selected leaves the command. Otherwise it only clears the selection
@@ -124,8 +125,8 @@ namespace AtenaStudio.Preprocessor.Commands {
          DontReactOnSelectionChange = true;
          RaiseUnmarkedAll();
          DontReactOnSelectionChange = false;
-         RaiseWasEscaped();
-         RaiseForceToRedraw();
+         RaiseWasEscaped(EventArgs.Empty);
+         RaiseForceToRedraw(EventArgs.Empty);
       }
       public override void Exit() {
          // The summary message is only shown for interactive use, so running a script does not
@@ -151,7 +152,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                      DataCenter.Instance.AmMonitors,
                      DataCenter.Instance.AmSelections,
                      DataCenter.Instance.Layers);
-         RaiseForceToRedraw();
+         RaiseForceToRedraw(EventArgs.Empty);
       }
       public override void Redo(CommandStamp stamp) {
          RedoAndLink(stamp,
@@ -167,7 +168,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                      DataCenter.Instance.AmMonitors,
                      DataCenter.Instance.AmSelections,
                      DataCenter.Instance.Layers);
-         RaiseForceToRedraw();
+         RaiseForceToRedraw(EventArgs.Empty);
       }
 
       #endregion
@@ -221,7 +222,7 @@ namespace AtenaStudio.Preprocessor.Commands {
          foreach(var curve in selectedCurves) {
             curve.Select();
          }
-         RaiseForceToRedraw();
+         RaiseForceToRedraw(EventArgs.Empty);
       }
       protected override void processCommandLine(string text) {
          // An empty line confirms, which applies the reversal to the current selection. Any other
@@ -238,8 +239,8 @@ namespace AtenaStudio.Preprocessor.Commands {
                   curve.Select();
                }
             }
-            RaiseGeometrySelectionWasChanged();
-            RaiseForceToRedraw();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
          }
       }
       protected override void processScript<T>(T parameter) {

@@ -175,7 +175,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 UpdateDBO();
 
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else if (!IsSelectingNearPoint)
             {
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Selection is cleared only after the undo state is saved, so the undo step is
                 // taken with the curves still selected.
                 RaiseUnselectAll();
-                RaiseWasApplied();
+                RaiseWasApplied(EventArgs.Empty);
             }
         }
 
@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             UpdateDBO();
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         public void UpdateDBO()
@@ -526,7 +526,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_locateNearPointPrompt);
 
             SelectingNearPointStarted?.Invoke();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public void StartSelectingCurvesToSubdivide()
@@ -547,7 +547,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             SelectingCurvesStarted?.Invoke();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private bool subdivideCurves(List<GmCurve> curves, CcSubdivisionParameters_Curves parameters, GmPoint nearPoint, bool collapseNewPoints, CommandStamp stamp, bool showBox, out List<GmCurve> subdividedCurves)
@@ -636,11 +636,11 @@ namespace AtenaStudio.Preprocessor.Commands
                 // also added to the history.
                 var script = ToScript(new Tuple<List<GmCurve>, CcSubdivisionParameters_Curves, GmPoint, bool>(subdividedCurves, parameters, nearPoint, collapseNewPoints));
 
-                ScriptManager.Instance.ScriptHistory.AddScript(script, activateItem: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
             }
 
             PreWindowManager.Instance?.UpdateAllRenderingProperties();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
 
             return true;
         }

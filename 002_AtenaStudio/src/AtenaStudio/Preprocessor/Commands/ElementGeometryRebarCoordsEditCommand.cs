@@ -132,7 +132,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // ignores or coerces the value adds no history line.
             if (!Equals(oldValue, rebarProperty.GetValue(rebar))) {
                 var script = ToScript(new Tuple<GeometryBeam, int, string, object>(geometryBeam, rebar.Id, parameter, value));
-                ScriptManager.Instance.ScriptHistory.AddScript(script, isExecuted: true, isNewAction: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
             }
         }
 

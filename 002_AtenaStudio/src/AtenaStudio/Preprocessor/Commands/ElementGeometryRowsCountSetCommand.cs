@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SetSolidSize(geometryShell, value, material);
 
             var script = ToScript(new Tuple<GeometryShell, int, Material>(geometryShell, value, material));
-            ScriptManager.Instance.ScriptHistory.AddScript(script, isExecuted: true, isNewAction: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(script);
 
         }
 

@@ -98,7 +98,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // The id is read from the removed cell object, which still holds it after removal.
             var script = ToScript(new Tuple<GeometryBeam, int>
                 (geometryBeam, cell.Id));
-            ScriptManager.Instance.ScriptHistory.AddScript(script, isExecuted: true, isNewAction: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(script);
         }
 
         /// <summary>

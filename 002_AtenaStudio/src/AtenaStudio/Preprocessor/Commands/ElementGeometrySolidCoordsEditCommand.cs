@@ -135,7 +135,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (!Equals(oldValue, solidProperty.GetValue(solidCell))) {
                 var script = ToScript(new Tuple<GeometryBeam, int, string, object>(geometryBeam, 
                     solidCell.Id, parameter, value));
-                ScriptManager.Instance.ScriptHistory.AddScript(script, isExecuted: true, isNewAction: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
             }
         }
 

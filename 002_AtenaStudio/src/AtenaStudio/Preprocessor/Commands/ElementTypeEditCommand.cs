@@ -425,9 +425,9 @@ namespace AtenaStudio.Preprocessor.Commands
                         // Only curves whose beam vector is left at the default definition (O)
                         // follow the type's local Z axis. Vectors the user defined on a curve are
                         // kept.
-                        if (curve.BeamVectorV3Def == CcVectorVxDef.O)
+                        if (curve.BeamVectorV3Def == CcVectorVxDef.ElementType)
                         {
-                            curve.SetBeam(CcVectorVxDef.O, ((e.Geometry as GeometryBeam1D)!).LocalAxisZ);
+                            curve.SetBeam(CcVectorVxDef.ElementType, ((e.Geometry as GeometryBeam1D)!).LocalAxisZ);
                         }
                     }
                 }
@@ -435,9 +435,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     foreach (GmSurface surface in e.Surfaces)
                     {
-                        if (surface.ShellVectorV1Def == CcVectorVxDef.O)
+                        if (surface.ShellVectorV1Def == CcVectorVxDef.ElementType)
                         {
-                            surface.SetShellVectorV1(CcVectorVxDef.O, (e.Geometry as GeometryShell2D)!.LocalAxisX);
+                            surface.SetShellVectorV1(CcVectorVxDef.ElementType, (e.Geometry as GeometryShell2D)!.LocalAxisX);
                         }
                     }
                 }
@@ -448,21 +448,21 @@ namespace AtenaStudio.Preprocessor.Commands
                         // Each solid vector that is still at the default (O) is set from the
                         // type's local axes. The V3 axis is set alone only when there is no top
                         // surface, which presumably supplies that direction itself.
-                        if (solid.VectorV1Def == CcVectorVxDef.O && solid.VectorV3Def == CcVectorVxDef.O)
+                        if (solid.VectorV1Def == CcVectorVxDef.ElementType && solid.VectorV3Def == CcVectorVxDef.ElementType)
                         {
-                            solid.SetShellVectors(CcVectorVxDef.O, gs3d.LocalAxisX, CcVectorVxDef.O, gs3d.LocalAxisZ, Stamp);
+                            solid.SetShellVectors(CcVectorVxDef.ElementType, gs3d.LocalAxisX, CcVectorVxDef.ElementType, gs3d.LocalAxisZ, Stamp);
                         }
-                        else if (solid.VectorV1Def == CcVectorVxDef.O)
+                        else if (solid.VectorV1Def == CcVectorVxDef.ElementType)
                         {
-                            solid.SetShellVectorV1(CcVectorVxDef.O, gs3d.LocalAxisX, Stamp);
+                            solid.SetShellVectorV1(CcVectorVxDef.ElementType, gs3d.LocalAxisX, Stamp);
                         }
-                        else if (solid.VectorV3Def == CcVectorVxDef.O && solid.ShellTopSurface == null)
+                        else if (solid.VectorV3Def == CcVectorVxDef.ElementType && solid.ShellTopSurface == null)
                         {
-                            solid.SetShellVectorV3(CcVectorVxDef.O, gs3d.LocalAxisZ, Stamp);
+                            solid.SetShellVectorV3(CcVectorVxDef.ElementType, gs3d.LocalAxisZ, Stamp);
                         }
                         // Local coordinate systems are rebuilt only when a default vector was
                         // involved. A solid with both vectors user-defined is left as it is.
-                        if (solid.VectorV3Def == CcVectorVxDef.O || solid.VectorV1Def == CcVectorVxDef.O)
+                        if (solid.VectorV3Def == CcVectorVxDef.ElementType || solid.VectorV1Def == CcVectorVxDef.ElementType)
                         {
                             solid.UpdateShellLCSs();
                         }
@@ -476,19 +476,19 @@ namespace AtenaStudio.Preprocessor.Commands
                         // orientation is not overwritten from the type axes.
                         if (solid.BeamTopSurface == null && solid.BeamFrontSurface == null)
                         {
-                            if (solid.VectorV1Def == CcVectorVxDef.O && solid.VectorV3Def == CcVectorVxDef.O)
+                            if (solid.VectorV1Def == CcVectorVxDef.ElementType && solid.VectorV3Def == CcVectorVxDef.ElementType)
                             {
-                                solid.SetBeamVectors(CcVectorVxDef.O, gb3d.LocalAxisX, CcVectorVxDef.O, gb3d.LocalAxisZ, Stamp);
+                                solid.SetBeamVectors(CcVectorVxDef.ElementType, gb3d.LocalAxisX, CcVectorVxDef.ElementType, gb3d.LocalAxisZ, Stamp);
                             }
-                            else if (solid.VectorV1Def == CcVectorVxDef.O)
+                            else if (solid.VectorV1Def == CcVectorVxDef.ElementType)
                             {
-                                solid.SetBeamVectorV1(CcVectorVxDef.O, gb3d.LocalAxisX, Stamp);
+                                solid.SetBeamVectorV1(CcVectorVxDef.ElementType, gb3d.LocalAxisX, Stamp);
                             }
-                            else if (solid.VectorV3Def == CcVectorVxDef.O)
+                            else if (solid.VectorV3Def == CcVectorVxDef.ElementType)
                             {
-                                solid.SetBeamVectorV3(CcVectorVxDef.O, gb3d.LocalAxisZ, Stamp);
+                                solid.SetBeamVectorV3(CcVectorVxDef.ElementType, gb3d.LocalAxisZ, Stamp);
                             }
-                            if (solid.VectorV3Def == CcVectorVxDef.O || solid.VectorV1Def == CcVectorVxDef.O)
+                            if (solid.VectorV3Def == CcVectorVxDef.ElementType || solid.VectorV1Def == CcVectorVxDef.ElementType)
                             {
                                 solid.UpdateBeamLCSs();
                             }

@@ -145,10 +145,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 // The non-short-circuit | runs all four parses, so each out variable is set from
                 // the same string. A value only counts when it is non-default and matches the
                 // family of the found element type.
-                if (!(args[1].ToString().TryParse<REMainType>(out reMainType, MessageDisplayType.None, ignoreCase: true) |
-                      args[1].ToString().TryParse<BEMainType>(out beMainType, MessageDisplayType.None, ignoreCase: true) |
-                      args[1].ToString().TryParse<InterfaceMainType>(out interfaceMainType, MessageDisplayType.None, ignoreCase: true) |
-                      args[1].ToString().TryParse<SpringMainType>(out springMainType, MessageDisplayType.None, ignoreCase: true)))
+                if (!(args[1].ToString().TryParse<REMainType>(out reMainType, MessageDisplayType.None) |
+                      args[1].ToString().TryParse<BEMainType>(out beMainType, MessageDisplayType.None) |
+                      args[1].ToString().TryParse<InterfaceMainType>(out interfaceMainType, MessageDisplayType.None) |
+                      args[1].ToString().TryParse<SpringMainType>(out springMainType, MessageDisplayType.None)))
                 {
                     // A single string naming all four enum types is passed as the list of accepted
                     // types.

@@ -42,7 +42,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 TemplateSubGeneratorRunCommand<ElementType>.Instance.Execute(parameter);
                 //Script
                 string sc = ToScript(parameter);
-                ScriptManager.Instance.ScriptHistory.AddScript(sc, undoable: true, executed: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(sc);
             }
             else
                 throw new NotImplementedException();

@@ -46,7 +46,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 TemplateSubGeneratorSetCommand<ElementType>.Instance.Execute(parameter);
                 //Script
                 string sc = ToScript(parameter);
-                ScriptManager.Instance.ScriptHistory.AddScript(sc, undoable: true, executed: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(sc);
             }
             else
                 throw new NotImplementedException();

@@ -20,6 +20,7 @@ using System.Text;
 
 namespace AtenaStudio.Preprocessor.Commands
 {
+	using Commands = AtenaStudio.Localization.Commands;
     public sealed class ElementTypeToGeometryAssignCommand : InteractiveCommand, IScriptable
     {
         /// <summary>
@@ -161,7 +162,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.FEMeshSizeParams,
                 DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshAdvancedParams, DataCenter.Instance.FEMeshExtrusionParams,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
@@ -171,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.FEMeshSizeParams,
                 DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshAdvancedParams, DataCenter.Instance.FEMeshExtrusionParams,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         } 
 
         #endregion // UndoRedo 
@@ -357,7 +358,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.TemplatedObject = null;
             ActiveState.SelectPredicate = null;
             RaiseUnmarkedAll(null);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
             FinishAssigningChanged?.Invoke();
 
             base.Exit();
@@ -501,7 +502,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             StartAssigningChanged?.Invoke();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         #region Helper Functions

@@ -12,6 +12,7 @@ using System;
 using System.Linq;
 
 namespace AtenaStudio.Preprocessor.Commands {
+	using Commands = AtenaStudio.Localization.Commands;
    #region Class
 
    /// <summary>
@@ -121,8 +122,8 @@ namespace AtenaStudio.Preprocessor.Commands {
          }
 
          RaiseUnmarkedAll();
-         RaiseForceToRedraw();
-         RaiseWasApplied();
+         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseWasApplied(EventArgs.Empty);
       }
       public override void Escape() {
          // Only selected curves are checked here. Selected points or surfaces alone therefore lead
@@ -134,8 +135,8 @@ namespace AtenaStudio.Preprocessor.Commands {
          DontReactOnSelectionChange = true;
          RaiseUnmarkedAll();
          DontReactOnSelectionChange = false;
-         RaiseWasEscaped();
-         RaiseForceToRedraw();
+         RaiseWasEscaped(EventArgs.Empty);
+         RaiseForceToRedraw(EventArgs.Empty);
       }
       public override void Exit() {
          if(!ActiveState.Scripting) {
@@ -158,7 +159,7 @@ namespace AtenaStudio.Preprocessor.Commands {
          PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
          PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.EntitiesCopy);
          RaiseUnmarkedAll();
-         RaiseForceToRedraw();
+         RaiseForceToRedraw(EventArgs.Empty);
       }
       protected override void processCommandLine(string text) {
       }
@@ -193,11 +194,11 @@ namespace AtenaStudio.Preprocessor.Commands {
       public override void Undo(CommandStamp stamp) {
          // All data collections are relinked, since a copy can add entities of any type.
          UndoAndLink(stamp, DataCenter.Instance.Collections);
-         RaiseForceToRedraw();
+         RaiseForceToRedraw(EventArgs.Empty);
       }
       public override void Redo(CommandStamp stamp) {
          RedoAndLink(stamp, DataCenter.Instance.Collections);
-         RaiseForceToRedraw();
+         RaiseForceToRedraw(EventArgs.Empty);
       }
 
       #endregion
@@ -227,7 +228,7 @@ namespace AtenaStudio.Preprocessor.Commands {
          if(args.Length == 7) {            
             int i = 0;
             bool respectLayers = true;
-            if(args[i] != null && (!ParserHelper.TryParse<bool>(args[i].ToString(), out respectLayers, (Messaging.MessageDisplayType.MLCenter | Messaging.MessageDisplayType.Box), quietly: true))) {
+            if(args[i] != null && (!ParserHelper.TryParse<bool>(args[i].ToString(), out respectLayers, (Messaging.MessageDisplayType.MLCenter | Messaging.MessageDisplayType.Box)))) {
                return false;
             }
             i++;

@@ -128,7 +128,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 				this.start(dataType);
 
-				this.RaiseForceToRedraw();
+				this.RaiseForceToRedraw(EventArgs.Empty);
 				if (this.settingsViewModel != null)
 				{
 					this.settingsViewModel.ApplyCommand.Execute(null);
@@ -153,12 +153,12 @@ namespace AtenaStudio.Preprocessor.Commands
 		public override void Undo(CommandStamp stamp)
 		{
 			base.UndoAndLink(stamp, AtenaStudio.Preprocessor.Data.Storage.DataCenter.Instance.Collections);
-			base.RaiseForceToRedraw();
+			base.RaiseForceToRedraw(EventArgs.Empty);
 		}
 		public override void Redo(CommandStamp stamp)
 		{
 			base.RedoAndLink(stamp, AtenaStudio.Preprocessor.Data.Storage.DataCenter.Instance.Collections);
-			base.RaiseForceToRedraw();
+			base.RaiseForceToRedraw(EventArgs.Empty);
 		}
 		public override void ReactOnSelectionChange()
 		{
@@ -232,7 +232,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			// call base method
 			this.SendUndoRemoved(this);
-			this.RaiseForceToRedraw();
+			this.RaiseForceToRedraw(EventArgs.Empty);
 			base.Apply();
 		}
 		public override void Escape()
@@ -255,8 +255,8 @@ namespace AtenaStudio.Preprocessor.Commands
 					this.settingsViewModel.RefreshEntitiesToDelete();
 					this.settingsViewModel.RestoreState();
 				}
-				this.RaiseUnhighlightAll();
-				this.RaiseGeometrySelectionWasChanged();
+				this.RaiseUnhighlightAll(EventArgs.Empty);
+				this.RaiseGeometrySelectionWasChanged(EventArgs.Empty);
 			}
 			else
 			{
@@ -301,7 +301,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					// the same selection always gives the same script text.
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.Profiles.Where(i => i.IsSelected)
-						.Select(p => p.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(p => p.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "profiles" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -310,7 +310,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.ElementTypes.Where(i => i.IsSelected)
-						.Select(et => et.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(et => et.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "elementTypes" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -319,7 +319,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.Materials.Where(i => i.IsSelected)
-						.Select(m => m.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(m => m.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "materials" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -328,7 +328,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.Functions.Where(i => i.IsSelected)
-						.Select(f => f.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(f => f.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "functions" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -337,7 +337,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.LoadCases.Where(i => i.IsSelected)
-						.Select(lc => lc.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(lc => lc.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "loadCases" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -346,7 +346,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.BoundaryConditions.Where(i => i.IsSelected)
-						.Select(bc => bc.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(bc => bc.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "boundaryConditions" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -355,7 +355,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.Monitors.Where(i => i.IsSelected)
-						.Select(m => m.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(m => m.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "monitors" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -364,7 +364,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.Selections.Where(i => i.IsSelected)
-						.Select(s => s.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(s => s.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "selections" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -373,7 +373,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.SolutionParameters.Where(i => i.IsSelected)
-						.Select(sp => sp.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(sp => sp.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "solutionParameters" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -382,7 +382,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.Tasks.Where(i => i.IsSelected)
-						.Select(t => t.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(t => t.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "tasks" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -391,7 +391,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.GlobalParameters.Where(i => i.IsSelected)
-						.Select(gp => gp.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(gp => gp.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "globalParameters" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -400,7 +400,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.FEMeshSizeParameters.Where(i => i.IsSelected)
-						.Select(fp => fp.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(fp => fp.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "feMeshSizeParameters" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -409,7 +409,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.FEMeshTypeParameters.Where(i => i.IsSelected)
-						.Select(fp => fp.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(fp => fp.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "feMeshTypeParameters" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -418,7 +418,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.FEMeshAdvancedParameters.Where(i => i.IsSelected)
-						.Select(fp => fp.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(fp => fp.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "feMeshAdvancedParameters" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -427,7 +427,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.FEMeshExtrusionParameters.Where(i => i.IsSelected)
-						.Select(fp => fp.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(fp => fp.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "feMeshExtrusionParameters" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -436,7 +436,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					str += ", " + ConvertHelper.ToStringSeparatedByComma(new object[] {
 						ConvertHelper.ToStringSeparatedByComma(group.ConstructionProcesses.Where(i => i.IsSelected)
-						.Select(cp => cp.Id).OrderBy(id => id).ToArray(), overrideSeparation: true)
+						.Select(cp => cp.Id).OrderBy(id => id).ToArray())
 					}, new string[] { "constructionProcesses" }, new bool[] { true /* no comma*/ });
 				}
 
@@ -950,7 +950,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			// Unselect all
 			AtenaStudio.Preprocessor.Data.Storage.DataCenter.Instance.UnselectAll(new AtenaStudio.Preprocessor.Interfaces.IPreprocessorCollection[] { });
-			this.RaiseForceToRedraw();
+			this.RaiseForceToRedraw(EventArgs.Empty);
 
 			// Exit
 			Exit();

@@ -138,12 +138,12 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         #endregion
         #region ESCAPE
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 setDefaultThirdPoint();
                 setDefaultSecondPoint();
                 StartLocatingSecondPoint();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else if (_rotationPhase == EntitiesRotatePhases.LocatingSecondPoint)
             {
@@ -174,7 +174,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 setDefaultSecondPoint();
                 setDefaultFirstPoint();
                 StartLocatingFirstPoint();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else if (_rotationPhase == EntitiesRotatePhases.LocatingFirstPoint)
             {
@@ -187,9 +187,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnselectAll(null);
                 DontReactOnSelectionChange = false;
-                RaiseGeometrySelectionWasChanged();
+                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
                 StartSelectingGeometry();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else if (_rotationPhase == EntitiesRotatePhases.SelectingGeometry)
             {
@@ -406,7 +406,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             setupTemporaryDBOData();
-            RaiseWasUpdated();
+            RaiseWasUpdated(EventArgs.Empty);
         }
         //---
         public override void ReactOnSelectionChange()
@@ -445,7 +445,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         if (DataCenter.Instance.SelectedGmObjectsCount > 0)
                             switchToNextPhase();
 
-                this.RaiseGeometrySelectionWasChanged();
+                this.RaiseGeometrySelectionWasChanged(EventArgs.Empty);
             }
         }
 
@@ -500,10 +500,10 @@ namespace AtenaStudio.Preprocessor.Commands
             cleanDBOsAndTempDBOs();
             SendUndoSaved(this);
             RaiseUnselectAll();
-            RaiseUnfocusAll();
-            RaiseUnhighlightAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseUnhighlightAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
 
             setDefaultSecondPoint();
             setDefaultThirdPoint();
@@ -1070,7 +1070,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
             this.SelectAccordingToSavedSelectionType();
             startLocatingOrSelecting(SceneControlMode.SelectPre, false);
-            this.RaiseGeometrySelectingWasStarted();
+            this.RaiseGeometrySelectingWasStarted(EventArgs.Empty);
         }
         public void StartLocatingFirstPoint()
         {
@@ -1182,8 +1182,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             ActiveState.DrawPointUnderCursor = drawPointUnderCursor;
             Scene.ControlMode = mode;
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         private void setupTemporaryDBOData()
         {
@@ -1519,7 +1519,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 if (needRedraw)
-                    RaiseForceToRedraw();
+                    RaiseForceToRedraw(EventArgs.Empty);
             }
             else
             {

@@ -117,13 +117,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // After undo or redo, links are restored against the shared collections and the view
             // is redrawn.
             this.UndoAndLink(stamp, Data.Storage.DataCenter.Instance.Collections);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
         {
             this.RedoAndLink(stamp, Data.Storage.DataCenter.Instance.Collections);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Escape()
@@ -138,12 +138,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnselectAll();
                 DontReactOnSelectionChange = false;
-                RaiseGeometrySelectionWasChanged();
+                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
 
                 cleanDBOsAndTempDBOs();
                 setDefaultScaleCenter();
                 StartSelectingGeometry();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else Exit();
         }
@@ -290,7 +290,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             setupTemporaryDBOData();
-            RaiseWasUpdated();
+            RaiseWasUpdated(EventArgs.Empty);
         }
 
         public override void Apply()
@@ -342,10 +342,10 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 this.SendUndoSaved(this);
                 RaiseUnselectAll();
-                RaiseUnfocusAll();
-                RaiseUnhighlightAll();
-                RaiseForceToRedraw();
-                RaiseWasApplied();
+                RaiseUnfocusAll(EventArgs.Empty);
+                RaiseUnhighlightAll(EventArgs.Empty);
+                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseWasApplied(EventArgs.Empty);
 
                 setDefaultScaleCenter();
 
@@ -478,9 +478,9 @@ namespace AtenaStudio.Preprocessor.Commands
             Graphics.SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
             AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
             this.SelectAccordingToSavedSelectionType();
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
-            RaiseGeometrySelectingWasStarted();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseGeometrySelectingWasStarted(EventArgs.Empty);
         }
 
         public void StartLocatingScaleCenter()
@@ -501,8 +501,8 @@ namespace AtenaStudio.Preprocessor.Commands
             Graphics.SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             Graphics.SelectionManager.Instance.SelectOnly(Graphics.SelectionEntityType.Points, true);
             AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Rotate;
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
             ScaleCenterLocatingWasStarted?.Invoke(this, null);
         }
 

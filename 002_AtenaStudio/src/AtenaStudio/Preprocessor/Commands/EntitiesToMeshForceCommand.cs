@@ -184,8 +184,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
 
             // The command stays active and starts a new round, so several groups can be fixed in a
             // row.
@@ -222,8 +222,8 @@ namespace AtenaStudio.Preprocessor.Commands
                         item.Unselect();
                     DontReactOnSelectionChange = false;
                     GeometryToFix.Clear();
-                    RaiseGeometrySelectingWasStarted();
-                    RaiseWasEscaped();
+                    RaiseGeometrySelectingWasStarted(EventArgs.Empty);
+                    RaiseWasEscaped(EventArgs.Empty);
                 }
             }
             else
@@ -235,7 +235,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 GeometryToFix.Clear();
 
                 StartSelectingGeometryToFix();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
         }
 
@@ -274,7 +274,7 @@ namespace AtenaStudio.Preprocessor.Commands
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces,
                                 DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces,
                                     DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         #endregion
 
@@ -473,8 +473,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.MaxNumberOfSelectedEntities = -1;
             ShowPrompt(_selectGeometryToFixPrompt);
             IsSelectingGeometryToFix = true;
-            RaiseForceToRedraw();
-            RaiseGeometrySelectingWasStarted();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseGeometrySelectingWasStarted(EventArgs.Empty);
         }
 
         public void StartSelectingGeometryMesh()

@@ -27,6 +27,7 @@ using System.Diagnostics;
 
 namespace AtenaStudio.Preprocessor.Commands
 {
+	using Commands = AtenaStudio.Localization.Commands;
     /// <summary>
     /// "Translate" command.
     /// </summary>
@@ -244,7 +245,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>
@@ -254,7 +255,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>
@@ -267,7 +268,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 cleanDBOsAndTempDBOs();
                 setDefaultEndPoint();
                 StartLocatingStartPoint();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             
             // If we are at intermediate stage when start point is located and geometry is selected
@@ -276,12 +277,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnselectAll();
                 DontReactOnSelectionChange = false;
-                RaiseUnhighlightAll();
-                RaiseGeometrySelectionWasChanged();
+                RaiseUnhighlightAll(EventArgs.Empty);
+                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
                 setDefaultStartPoint();
                 setDefaultEndPoint();
                 StartSelectingGeometry();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else
             {
@@ -526,7 +527,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             setupTemporaryDBOData();
 
-            RaiseWasUpdated();
+            RaiseWasUpdated(EventArgs.Empty);
         }
 
         /// <summary>
@@ -609,10 +610,10 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoSaved(this);
 
             RaiseUnselectAll();
-            RaiseUnfocusAll();
-            RaiseUnhighlightAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseUnhighlightAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
 
             setDefaultStartPoint();
             setDefaultEndPoint();
@@ -1189,9 +1190,9 @@ namespace AtenaStudio.Preprocessor.Commands
             Scene.ControlMode = SceneControlMode.SelectPre;
 
             this.SelectAccordingToSavedSelectionType();
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
-            RaiseGeometrySelectingWasStarted();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseGeometrySelectingWasStarted(EventArgs.Empty);
         }
 
         /// <summary>
@@ -1222,8 +1223,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.SaveSelectedOnlyTheHighestGeometry();
             }
 
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
 
             StartPointLocatingWasStarted?.Invoke(this, null);
         }
@@ -1252,8 +1253,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             DataCenter.Instance.SaveSelectedOnlyTheHighestGeometry();
 
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
 
             EndPointLocatingWasStarted?.Invoke(this, null);
         }
@@ -1335,7 +1336,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 if (somethingChanged)
                 {
-                    RaiseForceToRedraw();
+                    RaiseForceToRedraw(EventArgs.Empty);
                 }
             }
             else
@@ -1596,7 +1597,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                                                respectLayers,
                                                                assignItems
                                                    )));
-                ScriptManager.Instance.ScriptHistory.AddScript(script, isTemporary: true, saveToSettings: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
             }
 
             return newGeometryWasCreated;

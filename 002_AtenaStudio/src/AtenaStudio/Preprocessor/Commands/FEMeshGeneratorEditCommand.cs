@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     else
                         b = ToScript(Tuple.Create(prop.Name, newValue, (int)index));
                     // The change is already applied, so it is recorded as executed and undoable.
-                    ScriptManager.Instance.ScriptHistory.AddScript(b, undoable: true, executed: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(b);
                 }
             }
             else
@@ -211,7 +211,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (oldValue != newValue)
                 {
                     string b = ToScript(Tuple.Create(prop.Name, newValue));
-                    ScriptManager.Instance.ScriptHistory.AddScript(b, undoable: true, executed: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(b);
                 }
             }
         }

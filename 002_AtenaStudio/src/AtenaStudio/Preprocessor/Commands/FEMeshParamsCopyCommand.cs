@@ -60,19 +60,19 @@ namespace AtenaStudio.Preprocessor.Commands
                     {
                         case FEMeshParamsType.Size:
                             clone = (source as FEMeshSizeParams).CreateClone();
-                            DataCenter.Instance.FEMeshSizeParams.Add(clone as FEMeshSizeParams, stamp: Stamp);
+                            DataCenter.Instance.FEMeshSizeParams.Add(clone as FEMeshSizeParams, commandStamp: Stamp);
                             break;
                         case FEMeshParamsType.Type:
                             clone = (source as FEMeshTypeParams).CreateClone();
-                            DataCenter.Instance.FEMeshTypeParams.Add(clone as FEMeshTypeParams, stamp: Stamp);
+                            DataCenter.Instance.FEMeshTypeParams.Add(clone as FEMeshTypeParams, commandStamp: Stamp);
                             break;
                         case FEMeshParamsType.Advanced:
                             clone = (source as FEMeshAdvancedParams).CreateClone();
-                            DataCenter.Instance.FEMeshAdvancedParams.Add(clone as FEMeshAdvancedParams, stamp: Stamp);
+                            DataCenter.Instance.FEMeshAdvancedParams.Add(clone as FEMeshAdvancedParams, commandStamp: Stamp);
                             break;
                         case FEMeshParamsType.Extrusion:
                             clone = (source as FEMeshExtrusionParams).CreateClone();
-                            DataCenter.Instance.FEMeshExtrusionParams.Add(clone as FEMeshExtrusionParams, stamp: Stamp);
+                            DataCenter.Instance.FEMeshExtrusionParams.Add(clone as FEMeshExtrusionParams, commandStamp: Stamp);
                             break;
                         default:
                             break;
@@ -110,19 +110,19 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     case FEMeshParamsType.Size:
                         clone = (source as FEMeshSizeParams).CreateClone();
-                        DataCenter.Instance.FEMeshSizeParams.Add(clone as FEMeshSizeParams, stamp: Stamp);
+                        DataCenter.Instance.FEMeshSizeParams.Add(clone as FEMeshSizeParams, commandStamp: Stamp);
                         break;
                     case FEMeshParamsType.Type:
                         clone = (source as FEMeshTypeParams).CreateClone();
-                        DataCenter.Instance.FEMeshTypeParams.Add(clone as FEMeshTypeParams, stamp: Stamp);
+                        DataCenter.Instance.FEMeshTypeParams.Add(clone as FEMeshTypeParams, commandStamp: Stamp);
                         break;
                     case FEMeshParamsType.Advanced:
                         clone = (source as FEMeshAdvancedParams).CreateClone();
-                        DataCenter.Instance.FEMeshAdvancedParams.Add(clone as FEMeshAdvancedParams, stamp: Stamp);
+                        DataCenter.Instance.FEMeshAdvancedParams.Add(clone as FEMeshAdvancedParams, commandStamp: Stamp);
                         break;
                     case FEMeshParamsType.Extrusion:
                         clone = (source as FEMeshExtrusionParams).CreateClone();
-                        DataCenter.Instance.FEMeshExtrusionParams.Add(clone as FEMeshExtrusionParams, stamp: Stamp);
+                        DataCenter.Instance.FEMeshExtrusionParams.Add(clone as FEMeshExtrusionParams, commandStamp: Stamp);
                         break;
                     default:
                         break;

@@ -194,19 +194,19 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 // The current state is saved under the command stamp before the dialog edits it,
                 // so cancel can roll back to it.
-                DataCenter.Instance.FEMeshSizeParams.Save(feMeshParams as FEMeshSizeParams, Stamp, silent: false);
+                DataCenter.Instance.FEMeshSizeParams.Save(feMeshParams as FEMeshSizeParams, Stamp);
             }
             else if (_feMeshParamsType == FEMeshParamsType.Type && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshTypeParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
-                DataCenter.Instance.FEMeshTypeParams.Save(feMeshParams as FEMeshTypeParams, Stamp, silent: false);
+                DataCenter.Instance.FEMeshTypeParams.Save(feMeshParams as FEMeshTypeParams, Stamp);
             }
             else if (_feMeshParamsType == FEMeshParamsType.Advanced && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshAdvancedParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
-                DataCenter.Instance.FEMeshAdvancedParams.Save(feMeshParams as FEMeshAdvancedParams, Stamp, silent: false);
+                DataCenter.Instance.FEMeshAdvancedParams.Save(feMeshParams as FEMeshAdvancedParams, Stamp);
             }
             else if (_feMeshParamsType == FEMeshParamsType.Extrusion && FindHelper.TryFindEntity(id, DataCenter.Instance.FEMeshExtrusionParams, out feMeshParams, MessageDisplayType.MLCenter, false))
             {
-                DataCenter.Instance.FEMeshExtrusionParams.Save(feMeshParams as FEMeshExtrusionParams, Stamp, silent: false);
+                DataCenter.Instance.FEMeshExtrusionParams.Save(feMeshParams as FEMeshExtrusionParams, Stamp);
             }
             if (feMeshParams != null)
             {
@@ -217,19 +217,19 @@ namespace AtenaStudio.Preprocessor.Commands
                 _viewModel = FEMeshParamsViewModel.GetViewModel(_feMeshParamsType, feMeshParams);
                 if (_feMeshParamsType == FEMeshParamsType.Size)
                 {
-                    PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshSizeParams, validatedModelClass: true, model: _viewModel);
+                    PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshSizeParams, isModal: true, viewModel: _viewModel);
                 }
                 else if (_feMeshParamsType == FEMeshParamsType.Type)
                 {
-                    PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshTypeParams, validatedModelClass: true, model: _viewModel);
+                    PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshTypeParams, isModal: true, viewModel: _viewModel);
                 }
                 else if (_feMeshParamsType == FEMeshParamsType.Advanced)
                 {
-                    PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshAdvancedParams, validatedModelClass: true, model: _viewModel);
+                    PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshAdvancedParams, isModal: true, viewModel: _viewModel);
                 }
                 else
                 {
-                    PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshExtrusionParams, validatedModelClass: true, model: _viewModel);
+                    PreWindowManager.Instance.ShowDialog(DialogTypes.FEMeshExtrusionParams, isModal: true, viewModel: _viewModel);
                 }
                 // A null dialog result counts as cancel.
                 if (_viewModel.DialogResult.GetValueOrDefault())
@@ -286,19 +286,19 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Size)
                 {
-                    DataCenter.Instance.FEMeshSizeParams.Save(feMeshParams as FEMeshSizeParams, ActiveState.StampOfScriptExecuteCommand, silent: true);
+                    DataCenter.Instance.FEMeshSizeParams.Save(feMeshParams as FEMeshSizeParams, ActiveState.StampOfScriptExecuteCommand);
                 }
                 else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Type)
                 {
-                    DataCenter.Instance.FEMeshTypeParams.Save(feMeshParams as FEMeshTypeParams, ActiveState.StampOfScriptExecuteCommand, silent: true);
+                    DataCenter.Instance.FEMeshTypeParams.Save(feMeshParams as FEMeshTypeParams, ActiveState.StampOfScriptExecuteCommand);
                 }
                 else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Advanced)
                 {
-                    DataCenter.Instance.FEMeshAdvancedParams.Save(feMeshParams as FEMeshAdvancedParams, ActiveState.StampOfScriptExecuteCommand, silent: true);
+                    DataCenter.Instance.FEMeshAdvancedParams.Save(feMeshParams as FEMeshAdvancedParams, ActiveState.StampOfScriptExecuteCommand);
                 }
                 else if (feMeshParams.FEMeshParamsType == FEMeshParamsType.Extrusion)
                 {
-                    DataCenter.Instance.FEMeshExtrusionParams.Save(feMeshParams as FEMeshExtrusionParams, ActiveState.StampOfScriptExecuteCommand, silent: true);
+                    DataCenter.Instance.FEMeshExtrusionParams.Save(feMeshParams as FEMeshExtrusionParams, ActiveState.StampOfScriptExecuteCommand);
                 }
             }
             

@@ -141,7 +141,7 @@ namespace AtenaStudio.Preprocessor.Commands
             UpdateSelectionMode();
             updatePrompt();
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public void UpdateSelectionMode()
         {
@@ -250,7 +250,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 SecondGeometry = null;
                 updatePrompt();
                 UpdateDBO();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else
             {
@@ -288,7 +288,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // pair.
             SendUndoSaved(this);
             RaiseUnselectAll();
-            RaiseWasApplied();
+            RaiseWasApplied(EventArgs.Empty);
         }
         public override void Exit()
         {
@@ -357,7 +357,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = false;
             updatePrompt();
             UpdateDBO();
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
         /// <summary>
         /// Rebuilds the live preview. All buffers are emptied first, so with a missing entity or no
@@ -634,7 +634,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                 , DataCenter.Instance.AmSelections
                                 , DataCenter.Instance.Layers
                                 );
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public override void Redo(CommandStamp stamp)
         {
@@ -651,7 +651,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                 , DataCenter.Instance.AmSelections
                                 , DataCenter.Instance.Layers
                                 );
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         #endregion
 
@@ -846,12 +846,12 @@ namespace AtenaStudio.Preprocessor.Commands
             // not repeat failed attempts. It stores ids, which are resolved again when the script
             // is replayed.
             string scriptText = ToScript(new Tuple<GeometryByGeometrySubdividePairs, GmObject, GmObject, bool>(pair, firstGeometry, secondGeometry, createOnlyIntersection));
-            ScriptManager.Instance.ScriptHistory.AddScript(scriptText, writeToFile: true, updateStamp: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(scriptText);
 
             // Rendering properties are refreshed because the split can create or replace entities
             // that have not been drawn yet.
             PreWindowManager.Instance.UpdateAllRenderingProperties();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
 
             return true;
         }

@@ -80,7 +80,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			DataCenter.Instance.FilterOnlySelectedGmDuplicities(SelectedDuplicitiesMap);
 			DontReactOnSelectionChange = false;
 
-			RaiseGeometrySelectionWasChanged();
+			RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         public override void Escape()
@@ -96,9 +96,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 SelectedDuplicitiesMap.Clear();
 
                 RaiseUnmarkedAll();
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
                 
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
 
                 DontReactOnSelectionChange = false;
                 return;

@@ -1,3 +1,4 @@
+using System;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
@@ -92,7 +93,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.Log = null;
             // The view is redrawn after the log is released so that any highlighting based on the
             // check is shown.
-            this.RaiseForceToRedraw();
+            this.RaiseForceToRedraw(EventArgs.Empty);
         }
 
         #endregion BaseCommand overrides

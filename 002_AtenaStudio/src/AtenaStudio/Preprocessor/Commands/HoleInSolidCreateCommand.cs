@@ -104,7 +104,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     updateSurfaces();
             }
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
 
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoSaved(this);
 
             RaiseUnmarkedAll();
-            RaiseWasApplied();
+            RaiseWasApplied(EventArgs.Empty);
 
             // After applying, the command returns to picking a subject solid so the user can make
             // another hole without restarting.
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 DontReactOnSelectionChange = false;
                 ShowPrompt(_selectSurfacesNonCompletePrompt);
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
             else if (Phase == HoleInSolidPhases.SelectingHoleSolids)
             {
@@ -175,7 +175,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 HoleSolids.Clear();
 
                 DontReactOnSelectionChange = false;
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
             else
             {
@@ -188,7 +188,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     SubjectSolid = null;
                     DontReactOnSelectionChange = false;
 
-                    RaiseForceToRedraw();
+                    RaiseForceToRedraw(EventArgs.Empty);
                 }
                 else
                     Exit();
@@ -296,7 +296,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
 
@@ -305,7 +305,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         #region IScriptable
@@ -406,7 +406,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         public void UpdateComplementedSurfaces()
         {
-            RaiseUnhighlightAll();
+            RaiseUnhighlightAll(EventArgs.Empty);
 
             // With nothing selected there is no loop to search, and the highlights stay cleared.
             if (DataCenter.Instance.SelectedGmSurfaces.Count() > 0)
@@ -440,7 +440,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectSolidToHolePrompt);
 
             SelectingSolidStarted?.Invoke();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
 
@@ -459,7 +459,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectHoleSolidPrompt);
 
             SelectingHoleSolidsStarted?.Invoke();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
 
@@ -476,7 +476,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectSurfacesNonCompletePrompt);
 
             SelectingSurfacesStarted?.Invoke();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
 
@@ -488,7 +488,7 @@ namespace AtenaStudio.Preprocessor.Commands
             else
                 PreWindowManager.Instance.CommandLineVM.CommandPrompt = _selectSurfacesNonCompletePrompt;
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         private bool checkHoleSurfaces(List<GmSurface> holeSurfaces)
@@ -578,7 +578,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // below 1 marks such a solid, which is added under the same stamp so undo removes
                 // it with the hole. Solids the user picked already have an Id and are skipped.
                 if (holeSolid.Id < 1)
-                    DataCenter.Instance.GmSolids.Add(holeSolid, stamp: stamp);
+                    DataCenter.Instance.GmSolids.Add(holeSolid, commandStamp: stamp);
             }
 
 
@@ -594,7 +594,7 @@ namespace AtenaStudio.Preprocessor.Commands
             var holeSurfacesJson = ToScript(new Tuple<GmSolid, List<GmSurface>, List<GmSolid>>(subjectSolid, holeSurfaces, holeSolids));
 
             ScriptManager.Instance.ScriptHistory.AddScript(holeSurfacesJson);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
     }
 }

@@ -188,9 +188,9 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 resetValues();
 
-                RaiseWasApplied();
+                RaiseWasApplied(EventArgs.Empty);
                 RaiseUnmarkedAll();
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
         }
 
@@ -210,7 +210,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Exit()
@@ -242,7 +242,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             RaiseUnmarkedAll();
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processCommandLine(string text)
@@ -273,7 +273,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, 
                 DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -421,7 +421,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 Curve2Id = null;
             }
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         private void createInterface2dFromCurves(List<GmCurve> curves, string name)
@@ -450,7 +450,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // together with it.
             createInterface2d(curve1, curve2, ActiveState.StampOfScriptExecuteCommand, name);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
     }
 }

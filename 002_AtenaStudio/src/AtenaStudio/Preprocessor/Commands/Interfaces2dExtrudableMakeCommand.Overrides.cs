@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             base.ReactOnSelectionChange();
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         public override void Apply()
@@ -87,8 +87,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // NewStamp above.
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         public override void Escape()
@@ -110,8 +110,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
 
-                RaiseWasEscaped();
-                RaiseForceToRedraw();
+                RaiseWasEscaped(EventArgs.Empty);
+                RaiseForceToRedraw(EventArgs.Empty);
             }
         }
 
@@ -139,7 +139,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers});
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers});
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         #endregion

@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 interface2d.Select();
             }
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processCommandLine(string text)
@@ -97,8 +97,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                 }
 
-                RaiseGeometrySelectionWasChanged();
-                RaiseForceToRedraw();
+                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+                RaiseForceToRedraw(EventArgs.Empty);
             }
         }
 

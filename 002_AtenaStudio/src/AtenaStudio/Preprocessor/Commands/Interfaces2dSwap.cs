@@ -88,7 +88,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void ReactOnSelectionChange()
         {
             base.ReactOnSelectionChange();
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         /// <summary>Applies this instance.</summary>
@@ -131,8 +131,8 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         /// <summary>Escapes the action.</summary>
@@ -152,8 +152,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
-                RaiseWasEscaped();
-                RaiseForceToRedraw();
+                RaiseWasEscaped(EventArgs.Empty);
+                RaiseForceToRedraw(EventArgs.Empty);
             }
         }
 
@@ -191,7 +191,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         #endregion
 
@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 gm.Select();
             }
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>Processes the command line.</summary>
@@ -305,8 +305,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     gm.Select();
                 }
             }
-            RaiseGeometrySelectionWasChanged();
-            RaiseForceToRedraw();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>Processes the script.</summary>

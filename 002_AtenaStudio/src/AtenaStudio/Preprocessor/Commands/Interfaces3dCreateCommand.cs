@@ -258,9 +258,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Values are cleared after success, so the next selection starts empty instead of
                 // reusing the previous ids.
                 resetValues();
-                RaiseWasApplied();
+                RaiseWasApplied(EventArgs.Empty);
                 RaiseUnmarkedAll();
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
         }
 
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = true;
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Script execution uses the stamp shared by the whole script, so the script is undone
             // as one unit.
             createInterface3d(surface1, surface2, ActiveState.StampOfScriptExecuteCommand, name);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         #endregion
 
@@ -362,7 +362,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // initialize
             resetValues();
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>
@@ -390,7 +390,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // since creation and MakeExtrudable can touch any of them under the same stamp.
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -560,7 +560,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             // The event is raised in every case so the settings panel reflects the updated ids.
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
         #endregion
     }

@@ -63,7 +63,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				// The script is built from the new definition, so it stores the task, interval and
 				// process names, not object references.
 				var script = ToScript(constructionDefinition);
-				ScriptManager.Instance.ScriptHistory.AddScript(script, isForManualCommand: true);
+				ScriptManager.Instance.ScriptHistory.AddScript(script);
 			}
 			else
 			{

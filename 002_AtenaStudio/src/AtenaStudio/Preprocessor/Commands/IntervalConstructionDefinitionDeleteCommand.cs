@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				// The script is built after removal, but it reads only Interval and Id from the
 				// definition, which remain available.
 				var script = ToScript(constructionDefinition);
-				ScriptManager.Instance.ScriptHistory.AddScript(script, isForManualCommand: true);
+				ScriptManager.Instance.ScriptHistory.AddScript(script);
 			}
 			else
 			{

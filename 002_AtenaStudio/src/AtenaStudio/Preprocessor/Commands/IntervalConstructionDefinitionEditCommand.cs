@@ -173,7 +173,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			// the same reference assigned again does not.
 			if (property.GetValue(constructionDefinition) != oldValue)
 			{
-				ScriptManager.Instance.ScriptHistory.AddScript(script, isForManualCommand: true);
+				ScriptManager.Instance.ScriptHistory.AddScript(script);
 			}
 		}
 		#endregion

@@ -141,7 +141,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     paramValue = elementType;
                 }
                 else
-                    if (!ParserHelper.TryParse(args[cursor].ToInvariantString(), propertyInfo.PropertyType, out paramValue, MessageDisplayType.MLCenter, throwExcIfFailToFindInCollection: true))
+                    if (!ParserHelper.TryParse(args[cursor].ToInvariantString(), propertyInfo.PropertyType, out paramValue, MessageDisplayType.MLCenter))
                         return false;
                 cursor++;
 
@@ -165,12 +165,12 @@ namespace AtenaStudio.Preprocessor.Commands
             // The task is saved under the stamp before the change, which gives undo a state to
             // return to; with no stamp nothing is saved.
             if (ActiveState.StampOfScriptExecuteCommand != null)
-                DataCenter.Instance.AmTasks.Save(amIntervalConstructionProcess.Interval.Task, ActiveState.StampOfScriptExecuteCommand, linkingStamp: true);
+                DataCenter.Instance.AmTasks.Save(amIntervalConstructionProcess.Interval.Task, ActiveState.StampOfScriptExecuteCommand);
             propertyInfo.SetValue(amIntervalConstructionProcess, paramValue);
             // History is written only when the value actually changed, so setting the same value
             // again leaves no script entry.
             if (!Equals(propertyInfo.GetValue(amIntervalConstructionProcess), parameterValueBefore))
-                ScriptManager.Instance.ScriptHistory.AddScript(script, logResult: true, forwardToListners: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
         }
     }
 }

@@ -85,7 +85,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            this.RaiseForceToRedraw();
+            this.RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            this.RaiseForceToRedraw();
+            this.RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DataCenter.Instance.Layers.Add(layer, commandStamp: Stamp);
 
             var scriptArg = this.ToScript(layer);
-            ScriptManager.Instance.ScriptHistory.AddScript(scriptArg, executeScript: true, fromPreScripter: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(scriptArg);
         }
 
         private bool askToDeleteLayers(HashSet<Layer> layersToDelete, Layer refLayer, EntitiesGroup group, List<GmObject> movedGeometry)
@@ -379,7 +379,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // The script records the layers as requested, not the expanded set. Replay expands the
             // sublayers again.
             var scriptArg = this.ToScript(layersToDelete);
-            ScriptManager.Instance.ScriptHistory.AddScript(scriptArg, executeScript: true, fromPreScripter: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(scriptArg);
 
             // delete layers
             foreach (var layer in removedLayers)
