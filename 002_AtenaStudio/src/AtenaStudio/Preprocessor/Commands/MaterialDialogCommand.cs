@@ -332,7 +332,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					// right after.
 					editedParent.IdLock = AccessLocks.EntityIdLock;
 					editedParent.SetId(tmpMaterialId);
-					editedParent.IdLock = AccessLocks.PublicAccess;
+					editedParent.IdLock = AccessLocks.None;
 					DataCenter.Instance.Materials.Update(editedParent);
 				}
 

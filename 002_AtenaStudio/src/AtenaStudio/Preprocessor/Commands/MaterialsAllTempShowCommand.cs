@@ -119,7 +119,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (MaterialsShowRaised != null)
 				MaterialsShowRaised(show);
 
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(System.EventArgs.Empty);
 		}
 
 		#endregion

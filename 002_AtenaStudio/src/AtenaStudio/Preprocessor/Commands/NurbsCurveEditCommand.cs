@@ -218,9 +218,9 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectedControlPoints.Clear();
 
             SendUndoSaved(this);
-            RaiseUnfocusAll();
-            RaiseUnhighlightAll();
-            RaiseWasApplied();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseUnhighlightAll(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
 
             PreProject.Instance.NeedToSave = true;
 
@@ -283,7 +283,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         duplicatedCurve.SetControlPoint(curveControlPoint.U, changedLocation, curveControlPoint.ControlPoint.Weight);
                     }
 
-                    var newCurveBOData = duplicatedCurve.CreateCurveMesh(CcCurveMeshLevel.Medium)?.CreateBOData() as CurveBOData;
+                    var newCurveBOData = duplicatedCurve.CreateCurveMesh(CcCurveMeshLevel.Lines)?.CreateBOData() as CurveBOData;
 
                     // If no mesh can be produced, the old preview is cleared so a stale shape is
                     // not left on screen.
@@ -318,7 +318,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     duplicatedCurve.SetControlPoint(cp.U, cp.ControlPoint.Location, NewWeight);
                 }
 
-                var newCurveBOData = (duplicatedCurve.CreateCurveMesh(CcCurveMeshLevel.Medium))?.CreateBOData() as CurveBOData;
+                var newCurveBOData = (duplicatedCurve.CreateCurveMesh(CcCurveMeshLevel.Lines))?.CreateBOData() as CurveBOData;
 
                 if (newCurveBOData != null)
                     (_currentDBOMap[GmObjectType.Curve] as CurveDBO).UpdateBuffers(newCurveBOData);
@@ -348,7 +348,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         if (_curve.HasSelectedControlPoint())
                         {
                             _curve.UnselectUnfocusControlPoints();
-                            RaiseForceToRedraw();
+                            RaiseForceToRedraw(EventArgs.Empty);
                             return;
                         }
 
@@ -366,7 +366,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (_curve.HasSelectedControlPoint())
                 {
                     _curve.UnselectUnfocusControlPoints();
-                    RaiseForceToRedraw();
+                    RaiseForceToRedraw(EventArgs.Empty);
                     return;
                 }
 
@@ -386,7 +386,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ActiveState.EditedEntity = null;
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
             base.Exit();
         }
 
@@ -397,13 +397,13 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.GmCurves, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmCurves, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         #endregion
@@ -430,8 +430,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 startPoint.TryFindOrCreateGmPoint(null, false, out GmPoint startGmPoint);
                 endPoint.TryFindOrCreateGmPoint(null, false, out GmPoint endGmPoint);
 
-                string sStartPointScript = ScriptHelper.CreateScriptFromGmPoint(startGmPoint);
-                string sEndPointScript = ScriptHelper.CreateScriptFromGmPoint(endGmPoint);
+                string sStartPointScript = ScriptHelper.CreateScriptFromGmPoint(startGmPoint, true);
+                string sEndPointScript = ScriptHelper.CreateScriptFromGmPoint(endGmPoint, true);
 
                 string str = ConvertHelper.ToStringSeparatedByComma(new object[] { curve.Id, ConvertHelper.ToStringSeparatedByComma(cps.Select(cp => cp.Id).ToArray(), null, null), sStartPointScript, sEndPointScript },
                                                                     new[] { "curve", "controlPoints", "startPoint", "endPoint" },
@@ -558,7 +558,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                          double newWeight,
                                          CommandStamp stamp)
         {
-            CcMessageLog.StartBatch();
+            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             //Save for undo before changing happens!
             DataCenter.Instance.GmCurves.Save(curve, stamp);
 
@@ -624,7 +624,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Translation ignores the weight, so 0.0 has no effect here. The edit is stamped with
             // the script run's stamp so it undoes together with that run.
             changeControlPoints(curve, cps, NurbsCurveEditActions.TranslatingControlPoints, startPoint, endPoint, 0.0, ActiveState.StampOfScriptExecuteCommand);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private void processScriptParams(Tuple<GmNurbsCurve, List<GmControlPoint>, double> parameter)
@@ -635,7 +635,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // The points are null because a weight change never reads them.
             changeControlPoints(curve, cps, NurbsCurveEditActions.ChangingWeights, null, null, newWeight, ActiveState.StampOfScriptExecuteCommand);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>
@@ -711,8 +711,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 ShowPrompt(_selectControlPointsToChangePrompt);
             }
             //clear state
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
             
             ControlPointsSelectingWasStarted?.Invoke(this, null);
         }
@@ -729,8 +729,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
             Scene.ControlMode = SceneControlMode.Pan;
 
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
 
             StartPointLocatingWasStarted?.Invoke(this, null);
         }
@@ -745,8 +745,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
             Scene.ControlMode = SceneControlMode.Pan;
 
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
 
             EndPointLocatingWasStarted?.Invoke(this, null);
         }

@@ -99,13 +99,13 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, 
                 DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, 
                 DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         protected override void startInteraction()
         {
@@ -173,7 +173,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (SamplePoints.Count > 0)
             {
                 CmdHelperFunctions.ReactOnEscape(this, SamplePoints[0], SamplePoint, SamplePointWasSet, null,
-                    () => this.RaiseWasEscaped());
+                    () => this.RaiseWasEscaped(EventArgs.Empty));
                 SamplePoints.Clear();
                 SamplePointsCollectionWasChanged?.Invoke();
             }
@@ -237,7 +237,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 _currentDBO.Clear();
             }
             setupTemporaryDBOData();
-            RaiseWasUpdated();
+            RaiseWasUpdated(EventArgs.Empty);
         }
         public override void ReactOnSelectionChange()
         {
@@ -291,9 +291,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 SamplePoints.Add(new PointExpressionsCmdData(lastPoint));
                 lastPoint.Select();
             }
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
             StartPlacingSP();
         }
         public override void Exit()
@@ -420,7 +420,7 @@ namespace AtenaStudio.Preprocessor.Commands
             _nurbsCurveCreatePhase = NurbsCurveThroughSPsCreatePhases.PlacingSP;
             ShowPrompt(_placeSPPrompt);
             AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public void AddSamplePoint()
         {
@@ -523,9 +523,9 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 var parms = new CcSubdivisionParameters_Curves();
                 parms.Divisions = 2;
-                parms.Method = CcSubdivisionMethod_Curves.Bisection;
+                parms.Method = CcSubdivisionMethod_Curves.Divisions;
                 List<GmCurve> subdividedCurves = null;
-                gmCurve.Subdivide(parms, true, stamp, ref subdividedCurves);
+                gmCurve.Subdivide(parms, true, stamp, out subdividedCurves);
                 if (!ActiveState.Scripting)
                 {
                     _newCurvesCount += 2;

@@ -54,13 +54,13 @@ namespace AtenaStudio.Preprocessor.Commands
 		public override void Undo(CommandStamp stamp)
 		{
 			UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		public override void Redo(CommandStamp stamp)
 		{
 			RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		#endregion
@@ -105,8 +105,8 @@ namespace AtenaStudio.Preprocessor.Commands
 				List<double> knots = source.Item5;
 				string name = source.Item6;
 
-				string startPointScript = ScriptHelper.CreateScriptFromGmPoint(startPoint);
-				string endPointScript = ScriptHelper.CreateScriptFromGmPoint(endPoint);
+				string startPointScript = ScriptHelper.CreateScriptFromGmPoint(startPoint, true);
+				string endPointScript = ScriptHelper.CreateScriptFromGmPoint(endPoint, true);
 
 				List<string> itemList = new List<string>();
 				List<bool> isDefaultList = new List<bool>();

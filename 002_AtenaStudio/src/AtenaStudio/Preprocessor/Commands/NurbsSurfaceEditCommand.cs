@@ -319,7 +319,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         // A moved point keeps its own weight. Only the location changes.
                         newSurface.SetControlPoint(cp.U, cp.V, newLocation, cp.ControlPoint.Weight);
                     }
-                    var surfaceData = newSurface?.CreateSurfaceMesh(CcSurfaceMeshLevel.Surface)?.CreateBOData() as SurfaceBOData;
+                    var surfaceData = newSurface?.CreateSurfaceMesh(CcSurfaceMeshLevel.Triangles)?.CreateBOData() as SurfaceBOData;
                     if (surfaceData != null)
                     {
                         (_currentDBOMap[GmObjectType.Surface] as SurfaceDBO).UpdateBuffers(surfaceData);
@@ -359,7 +359,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 // The weight preview meshes the surface and its wireframe. The translation preview
                 // meshes the surface only.
-                var surfaceData = newSurface?.CreateSurfaceMesh(CcSurfaceMeshLevel.SurfaceAndWireframe)?.CreateBOData() as SurfaceBOData;
+                var surfaceData = newSurface?.CreateSurfaceMesh(CcSurfaceMeshLevel.Triangles | CcSurfaceMeshLevel.SurfaceLines)?.CreateBOData() as SurfaceBOData;
                 if (surfaceData != null)
                 {
                     (_currentDBOMap[GmObjectType.Surface] as SurfaceDBO).UpdateBuffers(surfaceData);
@@ -458,8 +458,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // The start and end points are found or created, so that each can be written into
                 // the script as a point.
-                startPoint.TryFindOrCreateGmPoint(null, false, out GmPoint startGmPoint, allowCreation: true);
-                endPoint.TryFindOrCreateGmPoint(null, false, out GmPoint endGmPoint, allowCreation: true);
+                startPoint.TryFindOrCreateGmPoint(null, false, out GmPoint startGmPoint);
+                endPoint.TryFindOrCreateGmPoint(null, false, out GmPoint endGmPoint);
 
                 string startPointScript = ScriptHelper.CreateScriptFromGmPoint(startGmPoint, true);
                 string endPointScript = ScriptHelper.CreateScriptFromGmPoint(endGmPoint, true);
@@ -512,12 +512,12 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 int index = 0;
 
-                if (!ParserHelper.TryParse<int>(args[index].ToString(), out int surfaceId, MessageDisplayType.Box, convertNegativeToDefault: true))
+                if (!ParserHelper.TryParse<int>(args[index].ToString(), out int surfaceId, MessageDisplayType.Box))
                 {
                     return false;
                 }
 
-                if (!FindHelper.TryFindEntity(surfaceId, DataCenter.Instance.GmSurfaces, out GmSurface foundSurface, MessageDisplayType.Box, issueErrorMessage: false))
+                if (!FindHelper.TryFindEntity(surfaceId, DataCenter.Instance.GmSurfaces, out GmSurface foundSurface, MessageDisplayType.None))
                 {
                     return false;
                 }
@@ -574,7 +574,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     // convertNegativeToDefault is passed for the weight as it is for the surface
                     // id.
-                    if (!ParserHelper.TryParse<double>(args[index].ToInvariantString(), out double newWeight, MessageDisplayType.Box, convertNegativeToDefault: true))
+                    if (!ParserHelper.TryParse<double>(args[index].ToInvariantString(), out double newWeight, MessageDisplayType.Box))
                     {
                         return false;
                     }

@@ -75,7 +75,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 string script = ToScript(plugin);
                 // The script is added after the removal, so a cancelled prompt leaves no script
                 // behind.
-                ScriptManager.Instance.ScriptHistory.AddScript(script, saveOldArgs: true, batchEndOnly: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
             }
             //скрытая команда - из последовательности действий генерации плагина
             else if (parameter is Tuple<Plugin, bool>)
@@ -84,14 +84,14 @@ namespace AtenaStudio.Preprocessor.Commands
                 Tuple<Plugin, bool> pack = parameter as Tuple<Plugin, bool>;
 
                 //удаление
-                DataCenter.Instance.Plugins.Remove(pack.Item1.Id, undo: ActiveState.StampOfScriptExecuteCommand != null,
-                    stamp: ActiveState.StampOfScriptExecuteCommand);
+                DataCenter.Instance.Plugins.Remove(pack.Item1.Id, enableUndo: ActiveState.StampOfScriptExecuteCommand != null,
+                    commandStamp: ActiveState.StampOfScriptExecuteCommand);
 
                 //добавление скрипта
                 string script = ToScript(pack.Item1);
                 // Unlike the user path there is no undo entry of its own; the removal joins the
                 // running script stamp if there is one.
-                ScriptManager.Instance.ScriptHistory.AddScript(script, saveOldArgs: true, batchEndOnly: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
             }
         }
 

@@ -122,14 +122,14 @@ namespace AtenaStudio.Preprocessor.Commands
             // The PluginNewCommand script is recorded so that replay creates the plugin from its
             // template.
             script = PluginNewCommand.Instance.ToScript(plugin);
-            ScriptManager.Instance.ScriptHistory.AddScript(script, saveOldArgs: true, batchEndOnly: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(script);
        
             // The plugin is added before its functions are registered, so functions added
             // afterwards can link to its Id.
             DataCenter.Instance.Plugins.Add(
-                element: plugin,
-                undo: true,
-                stamp: Stamp);
+                instance: plugin,
+                enableUndo: true,
+                commandStamp: Stamp);
 
             addFunctionsAfterEditting(plugin);
             
@@ -155,9 +155,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 Plugin plugin = ActiveState.PluginObject as Plugin;
 
                 DataCenter.Instance.Plugins.Add(
-                    element: plugin,
-                    undo: true,
-                    stamp: Stamp);
+                    instance: plugin,
+                    enableUndo: true,
+                    commandStamp: Stamp);
                 addFunctionsAfterEditting(plugin);
 
                 SendUndoAdded(this);
@@ -185,7 +185,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void editSavedPlugin(int pluginId)
         {
-            if (!FindHelper.TryFindEntity(pluginId, DataCenter.Instance.Plugins, out Plugin plugin, throwError: false))
+            if (!FindHelper.TryFindEntity(pluginId, DataCenter.Instance.Plugins, out Plugin plugin))
                 return;
 
             //проверка, может ли плагин быть редактирован согласно возможным ограничениям демонстрационной версии
@@ -195,7 +195,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.PluginObject = plugin;
             // The plugin's state is saved under this stamp before the dialog opens, so Cancel can
             // undo back to it.
-            DataCenter.Instance.Plugins.Save(plugin, stamp: Stamp, checkName: false);
+            DataCenter.Instance.Plugins.Save(plugin, Stamp);
             // Script lines produced while the dialog is open are buffered, then kept on OK or
             // discarded on Cancel.
             ScriptManager.Instance.ScriptHistory.BeginBatchScript();
@@ -270,9 +270,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (subParameter.Function.Id == 0)
                 {
                     DataCenter.Instance.AmFunctions.Add(
-                        element: subParameter.Function,
-                        undo: true,
-                        stamp: Stamp);
+                        instance: subParameter.Function,
+                        enableUndo: true,
+                        commandStamp: Stamp);
                     // The parameter's links are refreshed after Add, because Add is what gives the
                     // function its Id.
                     subParameter.UpdateLinkIds();

@@ -65,7 +65,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     string script = ToScript(parameter);
                     // batchEndOnly lets this line land inside an open dialog batch, so it is kept
                     // or dropped together with the rest of that batch.
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, saveOldArgs: true, batchEndOnly: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script);
                 }
             }
             else throw new NotImplementedException();

@@ -71,13 +71,13 @@ namespace AtenaStudio.Preprocessor.Commands
                 string script = ToScript(plugin);
                 // Only the script is recorded here; calling PluginDialogCommand instead would
                 // record and execute again in a loop.
-                ScriptManager.Instance.ScriptHistory.AddScript(script, saveOldArgs: true, batchEndOnly: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
 
                 //добавление плагина в модель
                 DataCenter.Instance.Plugins.Add(
-                    element: plugin,
-                    undo: ActiveState.StampOfScriptExecuteCommand != null,
-                    stamp: ActiveState.StampOfScriptExecuteCommand);
+                    instance: plugin,
+                    enableUndo: ActiveState.StampOfScriptExecuteCommand != null,
+                    commandStamp: ActiveState.StampOfScriptExecuteCommand);
 
                 //добавление команды в undo
                 SendUndoAdded(_instance);

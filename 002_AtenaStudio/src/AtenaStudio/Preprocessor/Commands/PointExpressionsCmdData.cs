@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             point = new GmPoint((LocationValuesOrExpressions)this, crossLink, null, stamp);
-            if (detectInSpace && !point.Mesh.IsMeshInSpace())
+            if (detectInSpace && !GmObjectConstants.IsMeshInSpace(point.Mesh))
                 return false;
             return point.IsValid;
         }

@@ -4,6 +4,7 @@ using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 
@@ -172,7 +173,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				NewStamp();
 
 				//new point with unset point data
-				GmPoint point = new GmPoint(CurrentPoint, true, CurrentPointName);
+				GmPoint point = new GmPoint((LocationValuesOrExpressions)CurrentPoint, true, CurrentPointName);
 				// A zero result from Add means nothing was stored; returning here keeps the
 				// counter, undo list and script history unchanged.
 				if (DataCenter.Instance.GmPoints.Add(point, true, Stamp) == 0)
@@ -203,10 +204,10 @@ namespace AtenaStudio.Preprocessor.Commands
 				// fixed location while the user's own locks survive for the next point.
 				CurrentPoint.SaveLocks();
 				CurrentPoint.LockAll();
-				RaiseForceToRedraw();
+				RaiseForceToRedraw(EventArgs.Empty);
 				CurrentPoint.RestoreLocks();
 
-				RaiseWasApplied();
+				RaiseWasApplied(EventArgs.Empty);
 
 			}
 		}
@@ -244,7 +245,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 			}
 
-			RaiseWasUpdated();
+			RaiseWasUpdated(EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -286,7 +287,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			}
 
 			//see more details in method
-			CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint,lastFocusedPoint, CurrentPoint, CurrentPointLocationWasSet, selectedOrFinalAction: PointWasSelected, recordContinueAction: true);
+			CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint,lastFocusedPoint, CurrentPoint, CurrentPointLocationWasSet, null, PointWasSelected);
 		}
 
 		#endregion
@@ -341,7 +342,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			UserInterface.PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmPoint);
 			RaiseUnmarkedAll();
 
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -371,13 +372,13 @@ namespace AtenaStudio.Preprocessor.Commands
 			// Layers and global parameters are passed alongside points, presumably so linked data
 			// is reverted with the point.
 			UndoAndLink(stamp, DataCenter.Instance.Layers, DataCenter.Instance.GmPoints, DataCenter.Instance.GlobalParameters);
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		public override void Redo(CommandStamp stamp)
 		{
 			RedoAndLink(stamp, DataCenter.Instance.Layers, DataCenter.Instance.GmPoints, DataCenter.Instance.GlobalParameters);
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		#endregion
@@ -396,7 +397,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			{
 				var gmPoint = parameter as GmPoint;
 
-				var location = Data.Scripting.ScriptHelper.CreateScriptFromGmPoint(gmPoint);
+				var location = Data.Scripting.ScriptHelper.CreateScriptFromGmPoint(gmPoint, false);
 				// Location and name are written as named arguments; TryParseScript reads them back
 				// by position as args[0] and args[1].
 				var argsScript = ConvertHelper.ToStringSeparatedByComma(new object[] { location, gmPoint.Name }, new[] { "location", "name" }, new[] { true, false }, true, -1, null);

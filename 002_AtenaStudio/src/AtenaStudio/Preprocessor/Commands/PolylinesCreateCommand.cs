@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			UserInterface.PreWindowManager.Instance.CommandLineVM.CommandPrompt = _startPointPrompt;
 			RaiseUnselectAll();
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -154,7 +154,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			_polylineName = null;
 
 			RaiseUnselectAll();
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 
@@ -168,14 +168,14 @@ namespace AtenaStudio.Preprocessor.Commands
 			// is never present without its points.
 			DataCenter.Instance.GmCurves.UndoCommand(stamp);
 			DataCenter.Instance.GmPoints.UndoCommand(stamp);
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		public override void Redo(CommandStamp stamp)
 		{
 			DataCenter.Instance.GmPoints.RedoCommand(stamp);
 			DataCenter.Instance.GmCurves.RedoCommand(stamp);
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		#endregion
@@ -295,7 +295,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			}
 
-			RaiseForceToRedraw();
+			RaiseForceToRedraw(EventArgs.Empty);
 		}
 
 		private void GmPoint_SelectedChanged(object sender, EventArgs e)

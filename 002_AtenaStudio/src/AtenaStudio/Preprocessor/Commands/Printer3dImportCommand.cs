@@ -321,22 +321,16 @@ namespace AtenaStudio.Preprocessor.Commands
         private void showPrinter3dProperties()
         {
             var selectionWindow = new Printer3dSettingsDialog();
-            var selectionWindowVM = new Printer3dSettingsViewModel();
+            var selectionWindowVM = new Printer3dSettingsViewModel(new Printer3dSettings(UserPreferences.Instance.Printer3dSettings), false);
             selectionWindow.DataContext = selectionWindowVM;
 
             selectionWindow.ShowDialog();
             // Cancel or close leaves state unchanged and starts nothing.
             if (selectionWindowVM.DialogResult == true)
             {
-                _activePrinter3dSettings = selectionWindowVM.Printer3dGeneralUSViewModel.GCodeModel;
+                _activePrinter3dSettings = selectionWindowVM.Printer3dGeneralUSViewModel.Model;
 
-                var printer3dSettings = new List<Printer3dSettings>();
-                // The preview input covers all existing printed solids plus the new settings, so
-                // earlier parts stay in the mesh.
-                printer3dSettings.AddRange(DataCenter.Instance.GmSolids.OfType<GmMacroElementSolid>().Select(s => s.Printer3dSettings));
-                printer3dSettings.Add(_activePrinter3dSettings);
-
-                InpGenerator.Instance.CreatePrinterPreviewInp(printer3dSettings);
+                InpGenerator.Instance.CreatePrinterPreviewInp(_activePrinter3dSettings);
 
                 // We show Model View Window, FEMeshSettings View Window and Debug View Window together
                 PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.DebugView);
@@ -348,7 +342,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 string t3dFile = InpGenerator.Instance.T3dFileName;
 
                 T3dManager.Instance.DebugEvents = false;
-                T3dManager.Instance.CreateAtenaProjectFromINP(t3dFile);
+                T3dManager.Instance.CreateAtenaProjectFromINP(t3dFile, CmdHelperFunctions.GetAtenaModule(AtenaStudio.Preprocessor.Settings.ProjectSettings.Instance.AnalysisType), null);
 
                 // Marks the preview run so the cancel command and other handlers can tell it from
                 // a normal analysis.

@@ -149,7 +149,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             string t3DFile = InpGenerator.Instance.T3dFileName;
             T3dManager.Instance.DebugEvents = false;
-            T3dManager.Instance.CreateAtenaProjectFromINP(t3DFile);
+            T3dManager.Instance.CreateAtenaProjectFromINP(t3DFile, CmdHelperFunctions.GetAtenaModule(AtenaStudio.Preprocessor.Settings.ProjectSettings.Instance.AnalysisType), null);
             ActiveState.BuildingFEMeshPreview = true;
             ProgressReporterController.Instance.RefreshCancelCommand();
 
@@ -379,9 +379,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                             foreach (var surface in surfaces)
                             {
-                                // checkDuplicates lets a face that coincides with existing
-                                // geometry be reused rather than added twice.
-                                GmSurface gmSurface = GmSurface.Create(surface, stamp: stamp, checkDuplicates: true);
+                                GmSurface gmSurface = GmSurface.Create(surface, stamp: stamp);
                                 if (gmSurface != null)
                                 {
                                     DataCenter.Instance.GmSurfaces.Add(gmSurface, stamp != null, stamp);

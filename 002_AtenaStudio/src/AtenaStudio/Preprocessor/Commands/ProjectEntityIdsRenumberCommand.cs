@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 entity.IdLock = AccessLocks.EntityIdLock;
                 entity.SetId(newId);
-                entity.IdLock = AccessLocks.Unlocked;
+                entity.IdLock = AccessLocks.None;
                 newId++;
             }
         }

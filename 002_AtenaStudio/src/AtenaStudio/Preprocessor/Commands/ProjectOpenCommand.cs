@@ -233,7 +233,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // The imported data must be merged into the main instance before
                     // FinalizeImportingOrDeserializing and validation run over it.
-                    DataCenter.PushHelpingDataToInstanceAndDeactivate();
+                    DataCenter.PushHelpingDataToInstanceAndDeactivate(null);
                     PreWindowManager.Instance.UpdateAllRenderingProperties();
                 }
 
@@ -265,9 +265,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 String resultMessage = operationLog.GetResultMessage(string.Format("Project {0}", openingOrImporting ? "importing" : "opening"));
                 MessageType resultMessageType = operationLog.ResultMessageType;
-                MessageCenter.Instance.EndEventMessage(resultMessage, null, forceDialog: false, log: operationLog, messageType: resultMessageType);
+                MessageCenter.Instance.EndEventMessage(resultMessage, null, showBox: false, seeLog: operationLog, messageType: resultMessageType);
 
-                operationLog.EndEvent(resultMessage, null, icon: resultMessageType);
+                operationLog.EndEvent(resultMessage, null, messageType: resultMessageType);
 
                 if (!import)
                 {

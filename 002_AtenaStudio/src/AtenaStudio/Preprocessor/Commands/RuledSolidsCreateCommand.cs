@@ -164,8 +164,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             //raise events
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         public override void Escape()
@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Exit()
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processCommandLine(string text)
@@ -260,7 +260,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     processSurfaces(surfacesToExecute);
                 }
             }
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processScript<T>(T parameter)
@@ -333,13 +333,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // Layers are included because the saved entities can reference layers that Undo and
             // Redo have to relink.
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -389,12 +389,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 //surface1
                 GmSurface testedSurface1;
 
-                if (FindHelper.TryFindEntity(id1, DataCenter.Instance.GmSurfaces, out testedSurface1, shouldReportError: false) == false) { return false; }
+                if (FindHelper.TryFindEntity(id1, DataCenter.Instance.GmSurfaces, out testedSurface1, errorDisplay: MessageDisplayType.None) == false) { return false; }
 
                 //surface2
                 GmSurface testedSurface2;
 
-                if (FindHelper.TryFindEntity(id2, DataCenter.Instance.GmSurfaces, out testedSurface2, shouldReportError: false) == false) { return false; }
+                if (FindHelper.TryFindEntity(id2, DataCenter.Instance.GmSurfaces, out testedSurface2, errorDisplay: MessageDisplayType.None) == false) { return false; }
 
                 //collapse
                 bool collapse = false;
@@ -438,7 +438,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 Surface2 = surfaces.ElementAt(1);
             }
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
     }
 }

@@ -1,3 +1,4 @@
+using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
@@ -103,8 +104,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Ending logging //
                 string resultMessage = log.GetResultMessage("Script execution");
                 var resultMessageType = log.ResultMessageType;
-                MessageCenter.Instance.EndEventMessage(resultMessage, log: log, resultMessageType: resultMessageType);
-                log.EndEvent(resultMessage, resultMessageType: resultMessageType);
+                MessageCenter.Instance.EndEventMessage(resultMessage, seeLog: log, messageType: resultMessageType);
+                log.EndEvent(resultMessage, messageType: resultMessageType);
 
                 // Pop helping data //
                 if (executeIndependent)
@@ -127,7 +128,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 
                 RaiseUnselectAll();
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(System.EventArgs.Empty);
                 SendUndoSaved(this);
             }
             else throw new System.NotImplementedException();
@@ -138,13 +139,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // Undo relinks only collections here; entity changes are undone through the stamps of
             // the nested commands.
             UndoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(System.EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(System.EventArgs.Empty);
         }
 
         #endregion

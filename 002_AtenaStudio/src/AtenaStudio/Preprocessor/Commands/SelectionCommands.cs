@@ -51,9 +51,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     // The new name is derived from the selection type name and made unique against
                     // all current selection names. It is computed per entity, after earlier copies
                     // in this loop were added, so two copies in one call get distinct names.
-                    string newName = NamesHelper.GetSuitableName(oldSelection.SelectionType.GetName(), DataCenter.Instance.AmSelections.Select(s => s.Name));
+                    string newName = NamesHelper.GetSuitableName(oldSelection.SelectionType.GetDisplayName(), DataCenter.Instance.AmSelections.Select(s => s.Name));
 
-                    AmSelection newSelection = oldSelection.CreateClone();
+                    AmSelection newSelection = oldSelection.CreateClone(CloneTypes.WithoutLinks);
                     newSelection.Name = newName;
                     newSelection.ValidateAllAndUpdateHasProperties();
 
@@ -74,7 +74,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 string newName = namesTuple.Item2;
 
                 AmSelection oldSelection = DataCenter.Instance.AmSelections.FirstOrDefault(m => (m.Name == oldName));
-                AmSelection newSelection = oldSelection.CreateClone();
+                AmSelection newSelection = oldSelection.CreateClone(CloneTypes.WithoutLinks);
                 newSelection.Name = newName;
 
                 string script = ToScript(new Tuple<string, string>(oldSelection.Name, newSelection.Name));

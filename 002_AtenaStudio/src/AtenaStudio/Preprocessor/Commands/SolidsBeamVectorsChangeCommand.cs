@@ -44,7 +44,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// <summary>
         /// Gets or sets the mode for the V1 vector.
         /// </summary>
-        public CcVectorVxDef ModeV1 = CcVectorVxDef.Automatic;
+        public CcVectorVxDef ModeV1 = CcVectorVxDef.ElementType;
         /// <summary>
         /// Gets or sets the manual input for the V1 vector.
         /// </summary>
@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// <summary>
         /// Gets or sets the mode for the V3 vector.
         /// </summary>
-        public CcVectorVxDef ModeV3 = CcVectorVxDef.Automatic;
+        public CcVectorVxDef ModeV3 = CcVectorVxDef.ElementType;
         /// <summary>
         /// Gets or sets the manual input for the V3 vector.
         /// </summary>
@@ -435,7 +435,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = false;
 
             // Redraw
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
 
             // With no valid preselection the command waits in solid selection; otherwise it moves
             // straight on to the next phase.
@@ -481,7 +481,7 @@ namespace AtenaStudio.Preprocessor.Commands
             UpdatePreviewLCSs();
 
             // Raise event that the selection was changed
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         public override void Undo(CommandStamp stamp)
@@ -490,14 +490,14 @@ namespace AtenaStudio.Preprocessor.Commands
             // all three collections.
             UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -531,7 +531,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 string vectorsMode1 = ConvertHelper.ToStringSeparatedByComma(
                     new object[]
                     {
-                        modeV1 != CcVectorVxDef.Nothing ? modeV1.ToString() : null,
+                        modeV1 != CcVectorVxDef.None ? modeV1.ToString() : null,
                         v1.HasValue ? ConvertHelper.ToStringSeparatedByComma(new double[] { v1.Value[0], v1.Value[1], v1.Value[2] }) : null,
                         modeV3.ToString(),
                         v3.HasValue ? ConvertHelper.ToStringSeparatedByComma(new double[] { v3.Value[0], v3.Value[1], v3.Value[2] }) : null
@@ -567,7 +567,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // 2. Mode V1
                 argIndex++;
-                CcVectorVxDef modeV1 = CcVectorVxDef.Nothing;
+                CcVectorVxDef modeV1 = CcVectorVxDef.None;
                 // A null argument leaves the mode as Nothing instead of failing.
                 if (args[argIndex] != null && !ParserHelper.TryParse<CcVectorVxDef>(args[argIndex].ToString(), out modeV1))
                     return false;
@@ -593,7 +593,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // 4. Mode V3
                 argIndex++;
-                CcVectorVxDef modeV3 = CcVectorVxDef.Nothing;
+                CcVectorVxDef modeV3 = CcVectorVxDef.None;
                 if (args[argIndex] != null && !ParserHelper.TryParse<CcVectorVxDef>(args[argIndex].ToString(), out modeV3))
                     return false;
 
@@ -664,8 +664,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Automatic mode takes the axis from the solid's beam 3D element geometry, so the
                 // solid's element type geometry is expected to be a GeometryBeam3D here; any other
                 // mode passes the given vector through, which may be null.
-                var mV1 = modeV1 == CcVectorVxDef.Automatic ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisX : v1;
-                var mV3 = modeV3 == CcVectorVxDef.Automatic ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisZ : v3;
+                var mV1 = modeV1 == CcVectorVxDef.ElementType ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisX : v1;
+                var mV3 = modeV3 == CcVectorVxDef.ElementType ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisZ : v3;
                 solid.SetBeamVectors(modeV1, mV1, modeV3, mV3, stamp);
 
                 // Solids changed while a script runs are not counted, so the end message reports
@@ -678,7 +678,7 @@ namespace AtenaStudio.Preprocessor.Commands
             var script = ToScript(new Tuple<List<GmSolid>, CcVectorVxDef, Nullable<CcVector3d>, CcVectorVxDef, Nullable<CcVector3d>>(solids.ToList(), modeV1, v1, modeV3, v3));
             ScriptManager.Instance.ScriptHistory.AddScript(script);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private void apply(Dictionary<GmSolid, Tuple<GmSurface, GmSurface>> frontTopSurfacesMap, CommandStamp stamp)
@@ -704,7 +704,7 @@ namespace AtenaStudio.Preprocessor.Commands
             var script = ToScript(frontTopSurfacesMap);
             ScriptManager.Instance.ScriptHistory.AddScript(script);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private void GmSolid_IsSelectedChanged(object sender, EventArgs e)
@@ -887,21 +887,21 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     if (IsChangingV1 && IsChangingV3)
                     {
-                        Nullable<CcVector3d> mV1 = ModeV1 == CcVectorVxDef.Automatic ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisX : ManualV1;
-                        Nullable<CcVector3d> mV3 = ModeV3 == CcVectorVxDef.Automatic ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisZ : ManualV3;
-                        solid.ValidateBeamVectors(ModeV1, mV1, ModeV3, mV3, ref dbo, ref lcss);
+                        Nullable<CcVector3d> mV1 = ModeV1 == CcVectorVxDef.ElementType ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisX : ManualV1;
+                        Nullable<CcVector3d> mV3 = ModeV3 == CcVectorVxDef.ElementType ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisZ : ManualV3;
+                        solid.ValidateBeamVectors(ModeV1, mV1, ModeV3, mV3, out dbo, out lcss);
                         PreviewLCSs.Add(new Tuple<GmSolid, Tuple<GmSurface, GmSurface>, List<CcCoordinateSystem>, HighlightBOData>(solid, null, lcss, dbo));
                     }
                     else if (IsChangingV1)
                     {
-                        Nullable<CcVector3d> mV1 = ModeV1 == CcVectorVxDef.Automatic ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisX : ManualV1;
-                        solid.ValidateBeamV1(ModeV1, mV1, ref dbo, ref lcss);
+                        Nullable<CcVector3d> mV1 = ModeV1 == CcVectorVxDef.ElementType ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisX : ManualV1;
+                        solid.ValidateBeamV1(ModeV1, mV1, out dbo, out lcss);
                         PreviewLCSs.Add(new Tuple<GmSolid, Tuple<GmSurface, GmSurface>, List<CcCoordinateSystem>, HighlightBOData>(solid, null, lcss, dbo));
                     }
                     else if (IsChangingV3)
                     {
-                        Nullable<CcVector3d> mV3 = ModeV3 == CcVectorVxDef.Automatic ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisZ : ManualV3;
-                        solid.ValidateBeamV3(ModeV3, mV3, ref dbo, ref lcss);
+                        Nullable<CcVector3d> mV3 = ModeV3 == CcVectorVxDef.ElementType ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisZ : ManualV3;
+                        solid.ValidateBeamV3(ModeV3, mV3, out dbo, out lcss);
                         PreviewLCSs.Add(new Tuple<GmSolid, Tuple<GmSurface, GmSurface>, List<CcCoordinateSystem>, HighlightBOData>(solid, null, lcss, dbo));
                     }
                 }
@@ -914,7 +914,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     if (frontSurface != null && topSurface != null)
                     {
-                        solid.ValidateBeamFrontTopSurfaces(frontSurface, topSurface, ref dbo, ref lcss);
+                        solid.ValidateBeamFrontTopSurfaces(frontSurface, topSurface, out dbo, out lcss);
                         PreviewLCSs.Add(new Tuple<GmSolid, Tuple<GmSurface, GmSurface>, List<CcCoordinateSystem>, HighlightBOData>(solid, new Tuple<GmSurface, GmSurface>(frontSurface, topSurface), lcss, dbo));
                     }
                 }

@@ -168,7 +168,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     UpdateComplementedSurfaces();
                 }
 
-                RaiseGeometrySelectionWasChanged();
+                RaiseGeometrySelectionWasChanged(System.EventArgs.Empty);
             }
         }
 
@@ -337,8 +337,8 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(System.EventArgs.Empty);
+            RaiseWasApplied(System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -357,7 +357,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = true;
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -504,7 +504,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -531,7 +531,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             // The complement is recomputed once after all ids are added, not per surface.
             UpdateComplementedSurfaces();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -572,7 +572,7 @@ namespace AtenaStudio.Preprocessor.Commands
                DataCenter.Instance.GmSolids,
                DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(System.EventArgs.Empty);
         }
 
         /// <summary>
@@ -693,7 +693,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // Old highlights are always cleared first, so a stale complement never stays when the
             // selection shrinks or complementing is off.
-            RaiseUnhighlightAll();
+            RaiseUnhighlightAll(System.EventArgs.Empty);
 
             if (ComplementSurfaces && DataCenter.Instance.SelectedGmSurfaces.Count() > 0)
             {

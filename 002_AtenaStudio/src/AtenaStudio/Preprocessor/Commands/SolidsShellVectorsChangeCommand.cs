@@ -59,7 +59,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// <summary>
         /// The mode of <see cref="V1"/>.
         /// </summary>
-        public CcVectorVxDef ModeV1 = CcVectorVxDef.LocalCoordinateSystem;
+        public CcVectorVxDef ModeV1 = CcVectorVxDef.ElementType;
         /// <summary>
         /// The manual value of vector <see cref="V1"/>.
         /// </summary>
@@ -72,7 +72,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// <summary>
         /// The mode of <see cref="V3"/>.
         /// </summary>
-        public CcVectorVxDef ModeV3 = CcVectorVxDef.LocalCoordinateSystem;
+        public CcVectorVxDef ModeV3 = CcVectorVxDef.ElementType;
         /// <summary>
         /// The manual value of <see cref="V3"/>.
         /// </summary>
@@ -232,10 +232,10 @@ namespace AtenaStudio.Preprocessor.Commands
             NewStamp();
             // A part the user is not changing is passed as Predefined, and apply leaves it
             // untouched.
-            CcVectorVxDef modeV1 = IsChangingV1 ? ModeV1 : CcVectorVxDef.Predefined;
+            CcVectorVxDef modeV1 = IsChangingV1 ? ModeV1 : CcVectorVxDef.None;
             // V3 is only applied in vector mode. In top-surface mode, V3 follows from the chosen
             // surface.
-            CcVectorVxDef modeV3 = IsChangingV3OrTopSurface && IsChangingV3 ? ModeV3 : CcVectorVxDef.Predefined;
+            CcVectorVxDef modeV3 = IsChangingV3OrTopSurface && IsChangingV3 ? ModeV3 : CcVectorVxDef.None;
             CcVector3d? manualV1 = ManualV1;
             CcVector3d? manualV3 = ManualV3;
             // When top surfaces are being picked, the solids are highlighted rather than selected,
@@ -424,9 +424,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 CcVectorVxDef modeV1 = par.Item2;
                 // A manual vector is written only in Manual mode. Predefined modes are written as
                 // null, so a replay leaves those parts untouched.
-                CcVector3d? manualV1 = modeV1 == CcVectorVxDef.Manual ? par.Item3 : null;
+                CcVector3d? manualV1 = modeV1 == CcVectorVxDef.UserDefined ? par.Item3 : null;
                 CcVectorVxDef modeV3 = par.Item4;
-                CcVector3d? manualV3 = modeV3 == CcVectorVxDef.Manual ? par.Item5 : null;
+                CcVector3d? manualV3 = modeV3 == CcVectorVxDef.UserDefined ? par.Item5 : null;
                 List<GmSurface> topSurfaces = par.Item6;
 
                 string sSolids = ScriptHelper.CreateScriptBodyFromGeometryList(solids, "solids", false);
@@ -434,9 +434,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 string str = sSolids + ", " + ConvertHelper.ToStringSeparatedByComma(new object[]
                     {
-                        modeV1 != CcVectorVxDef.Predefined ? modeV1.ToString() : null,
+                        modeV1 != CcVectorVxDef.None ? modeV1.ToString() : null,
                         manualV1.HasValue ? ConvertHelper.ToStringSeparatedByComma(new double[] { manualV1.Value[0], manualV1.Value[1], manualV1.Value[2] }, null, null, true, -1, null) : null,
-                        modeV3 != CcVectorVxDef.Predefined ? modeV3.ToString() : null,
+                        modeV3 != CcVectorVxDef.None ? modeV3.ToString() : null,
                         manualV3.HasValue ? ConvertHelper.ToStringSeparatedByComma(new double[] { manualV3.Value[0], manualV3.Value[1], manualV3.Value[2] }, null, null, true, -1, null) : null
                     },
                     new string[] { "modeV1", "vectorV1", "modeV3", "vectorV3" },
@@ -463,7 +463,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (!ScriptHelper.TryConvertParameterToGeometryCollection(args[pos], out List<GmSolid> solids))
                     return false;
                 pos++;
-                CcVectorVxDef modeV1 = CcVectorVxDef.Predefined;
+                CcVectorVxDef modeV1 = CcVectorVxDef.None;
                 if (args[pos] != null && !ParserHelper.TryParse(args[pos].ToString(), out modeV1, MessageDisplayType.MLCenter, true))
                     return false;
                 pos++;
@@ -481,7 +481,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (doubleValues != null)
                     manualV1 = new CcVector3d(doubleValues[0], doubleValues[1], doubleValues[2]);
                 pos++;
-                CcVectorVxDef modeV3 = CcVectorVxDef.Predefined;
+                CcVectorVxDef modeV3 = CcVectorVxDef.None;
                 if (args[pos] != null && !ParserHelper.TryParse(args[pos].ToString(), out modeV3, MessageDisplayType.MLCenter, true))
                     return false;
                 pos++;
@@ -529,14 +529,14 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // When both vectors change, they are set in one call, so each solid gets both
                     // vectors under the same stamp.
-                    if (modeV1 != CcVectorVxDef.Predefined && modeV3 != CcVectorVxDef.Predefined)
+                    if (modeV1 != CcVectorVxDef.None && modeV3 != CcVectorVxDef.None)
                     {
                         // In LocalCoordinateSystem mode, the vector comes from each solid's own
                         // element-type geometry. The manual value is used only for other modes, so
                         // it may differ from solid to solid.
-                        CcVector3d? usedManualV1 = modeV1 == CcVectorVxDef.LocalCoordinateSystem ?
+                        CcVector3d? usedManualV1 = modeV1 == CcVectorVxDef.ElementType ?
                             ((s.ElementType.Geometry as GeometryShell3D).LocalAxisX) : manualV1;
-                        CcVector3d? usedManualV3 = modeV3 == CcVectorVxDef.LocalCoordinateSystem ?
+                        CcVector3d? usedManualV3 = modeV3 == CcVectorVxDef.ElementType ?
                             ((s.ElementType.Geometry as GeometryShell3D).LocalAxisZ) : manualV3;
                         s.SetShellVectors(modeV1, usedManualV1, modeV3, usedManualV3, stamp);
                     }
@@ -544,9 +544,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     {
                         switch (modeV1)
                         {
-                            case CcVectorVxDef.Predefined:
+                            case CcVectorVxDef.None:
                                 break;
-                            case CcVectorVxDef.LocalCoordinateSystem:
+                            case CcVectorVxDef.ElementType:
                                 s.SetShellVectorV1(modeV1,
                                     ((s.ElementType.Geometry as GeometryShell3D).LocalAxisX), stamp);
                                 break;
@@ -554,9 +554,9 @@ namespace AtenaStudio.Preprocessor.Commands
                                 s.SetShellVectorV1(modeV1, manualV1, stamp);
                                 break;
                         }
-                        if (modeV3 != CcVectorVxDef.Predefined)
+                        if (modeV3 != CcVectorVxDef.None)
                         {
-                            CcVector3d? usedManualV3 = modeV3 == CcVectorVxDef.LocalCoordinateSystem ?
+                            CcVector3d? usedManualV3 = modeV3 == CcVectorVxDef.ElementType ?
                             ((s.ElementType.Geometry as GeometryShell3D).LocalAxisZ) : manualV3;
                             s.SetShellVectorV1(modeV3, usedManualV3, stamp);
                         }
@@ -566,14 +566,14 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     switch (modeV1)
                     {
-                        case CcVectorVxDef.Predefined:
+                        case CcVectorVxDef.None:
                             // With V1 left predefined, only the top surface is set; it relies on
                             // the list holding an entry for every solid.
                             GmSurface st = topSurfaces.ElementAt(i);
                             s.SetShellTopSurface(st, true, stamp);
                             break;
                         default:
-                            CcVector3d? usedManualV1 = modeV1 == CcVectorVxDef.LocalCoordinateSystem ?
+                            CcVector3d? usedManualV1 = modeV1 == CcVectorVxDef.ElementType ?
                                 ((s.ElementType.Geometry as GeometryShell3D).LocalAxisX) : manualV1;
                             // A top surface is taken by position, so the i-th surface belongs to
                             // the i-th solid; past the end of the list the solid gets null. The
@@ -727,40 +727,40 @@ namespace AtenaStudio.Preprocessor.Commands
                 // highlight data and the coordinate systems that the preview shows.
                 if (IsChangingV1 && IsChangingV3OrTopSurface && IsChangingV3)
                 {
-                    CcVector3d? manualV1 = ModeV1 == CcVectorVxDef.LocalCoordinateSystem ?
+                    CcVector3d? manualV1 = ModeV1 == CcVectorVxDef.ElementType ?
                                 ((s.ElementType.Geometry as GeometryShell3D).LocalAxisX) : ManualV1;
-                    CcVector3d? manualV3 = ModeV3 == CcVectorVxDef.LocalCoordinateSystem ?
+                    CcVector3d? manualV3 = ModeV3 == CcVectorVxDef.ElementType ?
                                 ((s.ElementType.Geometry as GeometryShell3D).LocalAxisZ) : ManualV3;
                     s.ValidateShellVectors(ModeV1, manualV1, ModeV3, manualV3,
-                        ref hbod, ref hlcs);
+                        out hbod, out hlcs);
                     PreviewLCSs.Add(new Tuple<GmSolid, GmSurface, List<CcCoordinateSystem>, HighlightBOData>(s, null, hlcs, hbod));
                 }
                 else if (IsChangingV1 && !IsChangingV3OrTopSurface)
                 {
-                    CcVector3d? manualV1 = ModeV1 == CcVectorVxDef.LocalCoordinateSystem ?
+                    CcVector3d? manualV1 = ModeV1 == CcVectorVxDef.ElementType ?
                                 ((s.ElementType.Geometry as GeometryShell3D).LocalAxisX) : ManualV1;
                     s.ValidateShellV1(ModeV1, manualV1,
-                        ref hbod, ref hlcs);
+                        out hbod, out hlcs);
                     PreviewLCSs.Add(new Tuple<GmSolid, GmSurface, List<CcCoordinateSystem>, HighlightBOData>(s, null, hlcs, hbod));
                 }
                 else if (IsChangingV1 && IsChangingV3OrTopSurface && !IsChangingV3)
                 {
-                    CcVector3d? manualV1 = ModeV1 == CcVectorVxDef.LocalCoordinateSystem ?
+                    CcVector3d? manualV1 = ModeV1 == CcVectorVxDef.ElementType ?
                                 ((s.ElementType.Geometry as GeometryShell3D).LocalAxisX) : ManualV1;
                     ts = s.OuterBoundary.Faces.FirstOrDefault(
                         f => f.IsSelected || f.IsHighlighted);
                     // A solid with no picked face gets no preview entry in this combination.
                     if (ts != null)
                     {
-                        s.ValidateShellV1AndTopSurface(ModeV1, manualV1, ts, ref hbod, ref hlcs);
+                        s.ValidateShellV1AndTopSurface(ModeV1, manualV1, ts, out hbod, out hlcs);
                         PreviewLCSs.Add(new Tuple<GmSolid, GmSurface, List<CcCoordinateSystem>, HighlightBOData>(s, ts, hlcs, hbod));
                     }
                 }
                 else if (!IsChangingV1 && IsChangingV3OrTopSurface && IsChangingV3)
                 {
-                    CcVector3d? manualV3 = ModeV3 == CcVectorVxDef.LocalCoordinateSystem ?
+                    CcVector3d? manualV3 = ModeV3 == CcVectorVxDef.ElementType ?
                                 ((s.ElementType.Geometry as GeometryShell3D).LocalAxisZ) : ManualV3;
-                    s.ValidateShellV3(ModeV3, manualV3, ref hbod, ref hlcs);
+                    s.ValidateShellV3(ModeV3, manualV3, out hbod, out hlcs);
                     PreviewLCSs.Add(new Tuple<GmSolid, GmSurface, List<CcCoordinateSystem>, HighlightBOData>(s, null, hlcs, hbod));
                 }
                 else if (!IsChangingV1 && IsChangingV3OrTopSurface && !IsChangingV3)
@@ -772,7 +772,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             || (!IsChangingVectors && f.IsHighlighted));
                     // Unlike the V1 branch, a null surface is still validated and added to the
                     // preview.
-                    s.ValidateShellTopSurface(ts, ref hbod, ref hlcs);
+                    s.ValidateShellTopSurface(ts, out hbod, out hlcs);
                     PreviewLCSs.Add(new Tuple<GmSolid, GmSurface, List<CcCoordinateSystem>, HighlightBOData>(s, ts, hlcs, hbod));
                 }
             }

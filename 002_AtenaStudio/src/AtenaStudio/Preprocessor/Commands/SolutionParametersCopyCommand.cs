@@ -74,7 +74,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					// The script records the source and the exact generated name, so a replay
 					// recreates the same name and does not pick a new suitable one.
 					var script = ToScript(new Tuple<string, string>(parametersItem.Name, newParameters.Name));
-					ScriptManager.Instance.ScriptHistory.AddScript(script, isForManualCommand: true);
+					ScriptManager.Instance.ScriptHistory.AddScript(script);
 
 					// Added under this command's Stamp, which is what Undo and Redo use to find
 					// the copies again.
@@ -98,7 +98,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				newParameters.Name = newParametersName;
 
 				string script = ToScript(new Tuple<string, string>(parametersItem.Name, newParameters.Name));
-				ScriptManager.Instance.ScriptHistory.AddScript(script, isForManualCommand: true);
+				ScriptManager.Instance.ScriptHistory.AddScript(script);
 
 				// The copy is stamped only when a script is running, so it joins that script's
 				// undo entry.

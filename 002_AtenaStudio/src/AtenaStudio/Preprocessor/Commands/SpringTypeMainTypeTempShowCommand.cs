@@ -149,7 +149,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             ElementTypesShowRaised?.Invoke(_mainType, show);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(System.EventArgs.Empty);
         }
     }
 }

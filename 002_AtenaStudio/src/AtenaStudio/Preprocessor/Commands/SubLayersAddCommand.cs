@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            this.RaiseForceToRedraw();
+            this.RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
@@ -81,7 +81,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            this.RaiseForceToRedraw();
+            this.RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -97,8 +97,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 var arg = new object[] { names.ToArray().ToStringSeparatedByComma(),
                                          layers.Select(l => l.Name).ToArray().ToStringSeparatedByComma() }
                                             .ToStringSeparatedByComma(
-                                                parameterNames: new string[] { nameof(names), "parentLayers" },
-                                                authorizeCollection: new bool[] { true, true });
+                                                names: new string[] { nameof(names), "parentLayers" },
+                                                isArrays: new bool[] { true, true });
                 return ScriptManager.CreateScript(this.GetType().Name, arg);
             }
             else
@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 newLayerNames.Add(name);
-                Layer layer = new Layer(parent, commandStamp: stamp) { Name = name };
+                Layer layer = new Layer(parent, stamp: stamp) { Name = name };
                 // The layer created under the last parent becomes active. If the same parent
                 // appears more than once, each of its new layers matches this check.
                 if(parent == parentLayers.Last())
@@ -193,7 +193,7 @@ namespace AtenaStudio.Preprocessor.Commands
             else
             {
                 var scriptArg = this.ToScript(new Tuple<IEnumerable<string>, IEnumerable<Layer>>(newLayerNames, parentLayers));
-                ScriptManager.Instance.ScriptHistory.AddScript(scriptArg, executeScript: true, fromPreScripter: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(scriptArg);
             }
         }
         #endregion

@@ -132,8 +132,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
             }
 
-            RaiseWasEscaped();
-            RaiseForceToRedraw();
+            RaiseWasEscaped(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Update()
@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 this.RaiseUnselectAll(null);
 
-                this.RaiseWasApplied();
+                this.RaiseWasApplied(EventArgs.Empty);
                 this.StartSelectingSurface();
             }
         }
@@ -218,7 +218,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             UpdateDBO();
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
 
@@ -243,7 +243,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         // The points use the same balanced subdivision and division count as the
                         // cutting curves, so the marks line up with where the surface will be
                         // split.
-                        var firstCurvePoints = FirstCurve.GetSubdivisionLocations(new CcSubdivisionParameters_Curves { Divisions = Divisions, Method = CcSubdivisionMethod_Curves.BalancedSubdivision });
+                        var firstCurvePoints = FirstCurve.GetSubdivisionLocations(new CcSubdivisionParameters_Curves { Divisions = Divisions, Method = CcSubdivisionMethod_Curves.Divisions });
                         if (firstCurvePoints != null)
                         {
                             points.AddRange(firstCurvePoints);
@@ -252,7 +252,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     if (SecondCurve != null)
                     {
-                        var splitCurvePoints = SecondCurve.GetSubdivisionLocations(new CcSubdivisionParameters_Curves { Divisions = Divisions, Method = CcSubdivisionMethod_Curves.BalancedSubdivision });
+                        var splitCurvePoints = SecondCurve.GetSubdivisionLocations(new CcSubdivisionParameters_Curves { Divisions = Divisions, Method = CcSubdivisionMethod_Curves.Divisions });
                         if (splitCurvePoints != null)
                         {
                             points.AddRange(splitCurvePoints);
@@ -305,13 +305,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // Undo and redo work through the stamp across all these model collections, because a
             // subdivision can affect more than surfaces and curves.
             this.UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
         {
             this.RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -570,7 +570,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 rawCurve.SetSelected(true);
             }
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private void processScript(Tuple<GmSurface, GmSimpleCurve, GmSimpleCurve, int> paramSet)
@@ -635,7 +635,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 ScriptManager.Instance.ScriptHistory.AddScript(script, true);
             }
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
 
             return success;
         }

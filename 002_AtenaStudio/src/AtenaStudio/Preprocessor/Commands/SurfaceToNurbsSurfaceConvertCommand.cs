@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // The cast to IToCcNurbsSurface is unchecked with "as"; a surface kind that lacks
                 // it yields null here and the call then throws instead of taking the warning
                 // branch below.
-                var nurbs = (surface.CcSurface as IToCcNurbsSurface<CcSurface>).ToNurbsSurface();
+                var nurbs = (surface.CcSurface as IToCcNurbsSurface<CcSurface>).ToNurbsSurface(true);
                 // A null result from the conversion is reported per surface and does not stop the
                 // remaining ones.
                 if (nurbs == null)
@@ -116,8 +116,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         //---------------------------------------------------------------------
@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         //---------------------------------------------------------------------
@@ -161,7 +161,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         //---------------------------------------------------------------------
@@ -169,7 +169,7 @@ namespace AtenaStudio.Preprocessor.Commands
         protected override void processMouseClick()
         {
             // not reacting to mouse input, not even the selection
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         //---------------------------------------------------------------------
@@ -180,7 +180,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // two stay symmetric.
             UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         //---------------------------------------------------------------------
@@ -189,7 +189,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
     }
 }

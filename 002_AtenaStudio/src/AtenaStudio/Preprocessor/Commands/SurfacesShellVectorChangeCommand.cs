@@ -101,7 +101,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// Defaults are kept between runs because the instance is shared; the settings panel is
         /// expected to edit these fields directly.
         /// </summary>
-        public CcVectorVxDef Mode = CcVectorVxDef.Vector2;
+        public CcVectorVxDef Mode = CcVectorVxDef.ElementType;
         public bool ChangeVectorV1 = true;
         public bool ReverseNormal = false;
         public CcDirection ReverseNormalDirection = CcDirection.Opposite;
@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             base.ReactOnSelectionChange();
             UpdatePreviewLCSs();
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         public override void Apply()
@@ -182,8 +182,8 @@ namespace AtenaStudio.Preprocessor.Commands
             TempCoordinateSystems.Clear();
             HighlightedDBOs.Clear();
             SendUndoSaved(this);
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         public override void Escape()
@@ -202,8 +202,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 UpdatePreviewLCSs();
 
-                RaiseForceToRedraw();
-                RaiseWasEscaped();
+                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseWasEscaped(EventArgs.Empty);
             }
         }
 
@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // while it happened.
             ReactOnSelectionChange();
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processCommandLine(string text)
@@ -306,7 +306,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         }
 
                         UpdatePreviewLCSs();
-                        RaiseGeometrySelectionWasChanged();
+                        RaiseGeometrySelectionWasChanged(EventArgs.Empty);
                     }
                 }
             }
@@ -326,13 +326,13 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(Object parameter)
@@ -454,10 +454,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     switch (mode)
                     {
-                        case CcVectorVxDef.Vector1:
+                        case CcVectorVxDef.AtenaDefault:
                             surface.SetShellVectorV1(mode, null);
                             break;
-                        case CcVectorVxDef.Vector2:
+                        case CcVectorVxDef.ElementType:
                             // In Vector2 mode, a surface whose element type is missing or is not a
                             // 2D shell is saved and counted but left unchanged.
                             if(surface.ElementType != null && surface.ElementType.Geometry is GeometryShell2D)
@@ -465,7 +465,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                 surface.SetShellVectorV1(mode, (surface.ElementType.Geometry as GeometryShell2D).LocalAxisX);
                             }
                             break;
-                        case CcVectorVxDef.UserDefinedV1:
+                        case CcVectorVxDef.UserDefined:
                             surface.SetShellVectorV1(mode, userDefinedVector);
                             break;
                     }
@@ -510,7 +510,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // Unlike the apply path, this assumes ElementType is set and that its geometry
                     // is GeometryShell2D.
-                    if (Mode == CcVectorVxDef.Vector2)
+                    if (Mode == CcVectorVxDef.ElementType)
                     {
                         previewLInSPlane = (surface.ElementType.Geometry as GeometryShell2D).LocalAxisX;
                         surface.ValidateShell(Mode, previewLInSPlane, out highlightData, out lcss);

@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.Commands
 						if (curve.IsSelected == false)                                    //the curve was just unselected
 							TopologySelector.UnselectCurvesLoop(curve);                     //unselect all
 						else                                                              //the curve was just selected
-							TopologySelector.SelectAndHighlightCurvesLoop(null, limit: false);  //select all already highlighted, unlimited				
+							TopologySelector.SelectAndHighlightCurvesLoop(null);  //select all already highlighted, unlimited				
 					}
 
 					RaiseForceToRedraw(null);
@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				// The script is recorded only after a successful trim, so replaying the history
 				// never repeats a failed trim.
 				var script = ToScript(new Tuple<GmSurface, List<GmSimpleCurve>>(SubjectSurface, trimCurves));
-				ScriptManager.Instance.ScriptHistory.AddScript(script, writeToLog: true, updateGui: true);
+				ScriptManager.Instance.ScriptHistory.AddScript(script);
 				SendUndoSaved(this);
 				RaiseWasApplied(null);
 				StartSelectingSubjectSurface();
@@ -284,7 +284,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (CmdHelperFunctions.TrimSurface(sss.Item1, sss.Item2, ActiveState.StampOfScriptExecuteCommand) is not null)
 			{
 				var script = ToScript(new Tuple<GmSurface, List<GmSimpleCurve>>(sss.Item1, sss.Item2));				
-				ScriptManager.Instance.ScriptHistory.AddScript(script, writeToLog: true, updateGui: true);
+				ScriptManager.Instance.ScriptHistory.AddScript(script);
 				RaiseForceToRedraw(null);
 			}
 

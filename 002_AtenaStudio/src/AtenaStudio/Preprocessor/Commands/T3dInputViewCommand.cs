@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         private void showInp(T3dMeshModes mode, T3dGeometryFilter filter, bool includeReinforcements)
         {
-            bool isMesh = mode == T3dMeshModes.Mesh;
+            bool isMesh = mode == T3dMeshModes.FEMesh;
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.InpPreview);
             PreWindowManager.Instance.InputPreviewVM.Title = (isMesh ? "Mesh" : "Geometry") + " INP";
             // Any mode other than Mesh is titled Geometry.

@@ -88,7 +88,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ProgressReporterController.Instance.RefreshCancelCommand();
 
             // The mesh is generated only in Mesh mode; geometry previews run without it.
-            bool generateMeshOnExecute = _mode == T3dMeshModes.Mesh;
+            bool generateMeshOnExecute = _mode == T3dMeshModes.FEMesh;
             T3dManager.Instance.RunExecution(generateMeshOnExecute, true, null);
         }
 

@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // shown and nothing is scripted.
             if (DataCenter.Instance.AmLoadCases.Count == 0 || DataCenter.Instance.AmParameters.Count == 0)
             {
-                MessageBoxExt.Error(Analysis.CannotCreateNewTaskMsg, Analysis.CannotCreateNewTaskMsgExt);
+                MessageBoxExt.Error(AtenaStudio.Localization.Analysis.CannotCreateNewTaskMsg, AtenaStudio.Localization.Analysis.CannotCreateNewTaskMsgExt);
                 return;
             }
 
@@ -208,7 +208,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                         // A cycles function is registered only for constant amplitude with
                         // variable cycles intervals.
-                        if (idInterval.FatigueInterval == FatigueInterval.ConstAmplitudeVarCycles && idInterval.FunctionForCycles.Id == 0)
+                        if (idInterval.FatigueInterval == FatigueInterval.Automatic && idInterval.FunctionForCycles.Id == 0)
                         {
                             DataCenter.Instance.AmFunctions.Add(idInterval.FunctionForCycles, true, Stamp);
                         }
@@ -253,7 +253,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.AmFunctions.Add(idInterval.FunctionForMultiplier, ActiveState.StampOfScriptExecuteCommand != null, ActiveState.StampOfScriptExecuteCommand);
                 }
 
-                if (idInterval.FatigueInterval == FatigueInterval.ConstAmplitudeVarCycles && idInterval.FunctionForCycles.Id == 0)
+                if (idInterval.FatigueInterval == FatigueInterval.Automatic && idInterval.FunctionForCycles.Id == 0)
                 {
                     DataCenter.Instance.AmFunctions.Add(idInterval.FunctionForCycles, ActiveState.StampOfScriptExecuteCommand != null, ActiveState.StampOfScriptExecuteCommand);
                 }

@@ -195,7 +195,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				// set edited entity
 				ActiveState.EditedEntity = task;
 				AmTaskViewModel amTaskViewModel = new AmTaskViewModel(task, true);
-				PreWindowManager.Instance.ShowDialog(DialogTypes.Task, true, amTaskViewModel, userControl: getTaskSettingsControl(PreProject.Instance.AnalysisType));
+				PreWindowManager.Instance.ShowDialog(DialogTypes.Task, true, amTaskViewModel, innerControl1: getTaskSettingsControl(PreProject.Instance.AnalysisType));
 				if (amTaskViewModel.DialogResult.GetValueOrDefault())
 				{
 					SendUndoSaved(this);
@@ -219,7 +219,7 @@ namespace AtenaStudio.Preprocessor.Commands
 						{
 							DataCenter.Instance.AmFunctions.Add(interval.FunctionForMultiplier, true, Stamp);
 						}
-						if (interval.FatigueInterval == FatigueInterval.IntervalByCyclesValue && interval.FunctionForCycles.Id == 0)
+						if (interval.FatigueInterval == FatigueInterval.Automatic && interval.FunctionForCycles.Id == 0)
 						{
 							DataCenter.Instance.AmFunctions.Add(interval.FunctionForCycles, true, Stamp);
 						}
@@ -261,7 +261,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			propertyInfo.SetValue(target, value);
 			if (!Equals(propertyInfo.GetValue(target), oldValue))
 			{
-				ScriptManager.Instance.ScriptHistory.AddScript(script, refuseExecute: true);
+				ScriptManager.Instance.ScriptHistory.AddScript(script);
 			}
 		}
 

@@ -43,7 +43,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 var scriptAsString = ToScript(parameter);
 
-                ScriptManager.Instance.ScriptHistory.AddScript(scriptAsString, logResult: true, forwardToListners: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(scriptAsString);
             }
             else
                 throw new NotImplementedException();
@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // Order is task, parameter, value, unit, matching args[0..3] in TryParseScript.
                 var paramAsString = new object[] { paramSet.Item1.ParentObject.Name, paramSet.Item1.Name, paramSet.Item2, paramSet.Item3 }
-                                     .ToStringSeparatedByComma("task", "parameter", "value", "unit");
+                                     .ToStringSeparatedByComma(new[] { "task", "parameter", "value", "unit" });
 
                 return ScriptManager.CreateScript(GetType().Name, paramAsString);
             }
@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // This call is made only to print the standard not-found message; its result
                     // is ignored.
-                    amtaskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.MLCenter);
+                    FindHelper.TryFindEntity(amtaskName, DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.MLCenter);
                     return false;
                 }
 
@@ -107,7 +107,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         break;
                 }
                 if (parameter == null)
-                    if (!parameterName.TryFindEntity(amTask.Generator.Parameters, out parameter, MessageDisplayType.MLCenter))
+                    if (!FindHelper.TryFindEntity(parameterName, amTask.Generator.Parameters, out parameter, MessageDisplayType.MLCenter))
                         return false;
 
                 // The unit may be null; it is passed as null instead of failing.

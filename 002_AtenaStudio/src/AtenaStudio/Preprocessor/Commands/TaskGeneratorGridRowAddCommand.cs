@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (TemplateGridRowAddCommand<AmTask>.Instance.ExecuteSuccess != false)
                 {
                     var paramAsString = ToScript(parameter);
-                    ScriptManager.Instance.ScriptHistory.AddScript(paramAsString, logResult: true, forwardToListners: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(paramAsString);
                 }
             }
             else
@@ -69,7 +69,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Task name first and parameter name second, matching args[0] and args[1] in
                 // TryParseScript.
                 var paramAsString = new[] { gridParameter.ParentObject.Name, gridParameter.Name }
-                                     .ToStringSeparatedByComma("name", "parameter");
+                                     .ToStringSeparatedByComma(new[] { "name", "parameter" });
 
                 return ScriptManager.CreateScript(GetType().Name, paramAsString);
             }
@@ -87,9 +87,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 var amTaskName = args[0].ToString();
                 var gridParameterName = args[1].ToString();
 
-                if (!amTaskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask amTask, MessageDisplayType.MLCenter))
+                if (!FindHelper.TryFindEntity(amTaskName, DataCenter.Instance.AmTasks, out AmTask amTask, MessageDisplayType.MLCenter))
                     return false;
-                if (!gridParameterName.TryFindEntity(amTask.Generator.Parameters, out TemplateParameter<AmTask> gridParameter, MessageDisplayType.MLCenter))
+                if (!FindHelper.TryFindEntity(gridParameterName, amTask.Generator.Parameters, out TemplateParameter<AmTask> gridParameter, MessageDisplayType.MLCenter))
                     return false;
                 // The named parameter must be a grid; other parameter kinds are rejected with a
                 // type error.

@@ -37,7 +37,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (TemplateGridRowDeleteCommand<AmTask>.Instance.ExecuteSuccess != false)
                 {
                     var paramAsString = ToScript(parameter);
-                    ScriptManager.Instance.ScriptHistory.AddScript(paramAsString, logResult: true, forwardToListners: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(paramAsString);
                 }
             }
             else
@@ -66,7 +66,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // The row index is written as the third argument and read back as an int.
                 var paramAsString = new object[] { paramSet.Item1.ParentObject.Name, paramSet.Item1.Name, paramSet.Item2 }
-                                     .ToStringSeparatedByComma("name", "parameter", "index");
+                                     .ToStringSeparatedByComma(new[] { "name", "parameter", "index" });
 
                 return ScriptManager.CreateScript(GetType().Name, paramAsString);
             }
@@ -84,9 +84,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 var amTaskName = args[0].ToString();
                 var gridParameterName = args[1].ToString();
 
-                if (!amTaskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask amTask, MessageDisplayType.MLCenter))
+                if (!FindHelper.TryFindEntity(amTaskName, DataCenter.Instance.AmTasks, out AmTask amTask, MessageDisplayType.MLCenter))
                     return false;
-                if (!gridParameterName.TryFindEntity(amTask.Generator.Parameters, out TemplateParameter<AmTask> gridParameter, MessageDisplayType.MLCenter))
+                if (!FindHelper.TryFindEntity(gridParameterName, amTask.Generator.Parameters, out TemplateParameter<AmTask> gridParameter, MessageDisplayType.MLCenter))
                     return false;
                 if (!(gridParameter is GridTemplateParameter<AmTask>))
                 {

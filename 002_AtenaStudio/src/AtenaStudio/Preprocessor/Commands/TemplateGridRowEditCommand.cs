@@ -1,3 +1,4 @@
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -98,9 +99,9 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 // An unparsable number shows a message and leaves the parameter unchanged, though
                 // the parent may already have been saved.
-                if (!ParserHelper.TryParse(newValue, out double newValueDouble, showMessage: true)) return;
+                if (!ParserHelper.TryParse(newValue, out double newValueDouble, showErrorMessage: true)) return;
                 (parameter as RealTemplateParameter<T>).Unit = unit;
-                (parameter as RealTemplateParameter<T>).SetValue(newValueDouble, index, useUnitConversion: false);
+                (parameter as RealTemplateParameter<T>).SetValue(newValueDouble, index, isBaseValue: true);
             }
             else
             {

@@ -187,7 +187,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 CmdHelperFunctions.ReactOnEscape(this, SecondPoint, ThirdPoint, ThirdPointWasSet, () => StartPlacingSecondPoint(),
                     () =>
                     {
-                        RaiseWasEscaped();
+                        RaiseWasEscaped(EventArgs.Empty);
                     });
                 return;
             }
@@ -196,7 +196,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 CmdHelperFunctions.ReactOnEscape(this, FirstPoint, SecondPoint, SecondPointWasSet, () => StartPlacingFirstPoint(),
                     () =>
                     {
-                        RaiseWasEscaped();
+                        RaiseWasEscaped(EventArgs.Empty);
                     });
                 return;
             }
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // The preview is rebuilt on every update, whatever the phase.
             setupDBOs();
-            RaiseWasUpdated();
+            RaiseWasUpdated(EventArgs.Empty);
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     StartPlacingFirstPoint();
                 }
             }
-            RaiseWasApplied();
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace AtenaStudio.Preprocessor.Commands
             createArcOrCircle(tuple!.Item2, tuple.Item3, tuple.Item5, tuple.Item1, tuple.Item4, tuple.Item6, tuple.Item7.Item1, tuple.Item7.Item2, tuple.Item7.Item3, ActiveState.StampOfScriptExecuteCommand, out GmPoint? dummyStartPoint,
                 out GmPoint? dummyEndPoint, out ValueOrExpression? dummyRadiusOrAngle);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>
@@ -505,10 +505,10 @@ namespace AtenaStudio.Preprocessor.Commands
                     _tempPointDBO.Clear();
                     _tempCurveDBO.Clear();
                 }
-                var curveMesh = arc.CreateCurveMesh(CcCurveMeshLevel.Level1);
+                var curveMesh = arc.CreateCurveMesh(CcCurveMeshLevel.Lines);
                 // If the mesh is missing or does not span space, the method returns before the
                 // buffer updates, keeping the cleared or previous state.
-                if (curveMesh == null || !curveMesh.IsMeshInSpace())
+                if (curveMesh == null || !GmObjectConstants.IsMeshInSpace(curveMesh))
                     return;
 
                 // Unlocked values show the measured result live, so the user sees what locking
@@ -544,16 +544,16 @@ namespace AtenaStudio.Preprocessor.Commands
                     {
                         if (CreateCircularSurface)
                         {
-                            var circleSurfaceMesh = circle.CreateSurfaceMesh(CcSurfaceMeshLevel.Level1);
-                            if (circleSurfaceMesh == null || !circleSurfaceMesh.IsMeshInSpace())
+                            var circleSurfaceMesh = circle.CreateSurfaceMesh(CcSurfaceMeshLevel.Triangles);
+                            if (circleSurfaceMesh == null || !GmObjectConstants.IsMeshInSpace(circleSurfaceMesh))
                             {
                                 CcGlobals.DisableFastMode();
                                 return;
                             }
                             surfaceVertices = circleSurfaceMesh.CreateBOData() as SurfaceBOData;
                         }
-                        var circleCurveMesh = circle.CreateCurveMesh(CcCurveMeshLevel.Level1);
-                        if (circleCurveMesh == null || !circleCurveMesh.IsMeshInSpace())
+                        var circleCurveMesh = circle.CreateCurveMesh(CcCurveMeshLevel.Lines);
+                        if (circleCurveMesh == null || !GmObjectConstants.IsMeshInSpace(circleCurveMesh))
                         {
                             CcGlobals.DisableFastMode();
                             return;
@@ -697,7 +697,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // must come after every use of arc.Center, PointAtEnd and the text positions
                     // above.
                     arc.Scale(arc.Center, 0.5);
-                    var scaledCurveMesh = arc.CreateCurveMesh(CcCurveMeshLevel.Level1);
+                    var scaledCurveMesh = arc.CreateCurveMesh(CcCurveMeshLevel.Lines);
                     if (scaledCurveMesh != null)
                     {
                         var scaledArcVertices = scaledCurveMesh.CreateBOData() as CurveBOData;
@@ -777,7 +777,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                           CcVector3d.Angle(startPoint.Location - centerPoint.Location, anglePoint.Location - centerPoint.Location, plane, true);
                 if (radiusOrAngle == null)
                 {
-                    newRadiusOrAngle = new ValueOrExpression(CcAngle.ToDegrees(angle));
+                    newRadiusOrAngle = new ValueOrExpression(CcAngle.ToDegrees(angle), null);
                 }
                 // The radius is always the center to start distance; the angle point only sets the
                 // sweep.
@@ -801,7 +801,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     Math.Max((anglePoint.Location - startPoint.Location).Length, (anglePoint.Location - endPoint.Location).Length);
                 if (radiusOrAngle == null)
                 {
-                    newRadiusOrAngle = new ValueOrExpression(radius);
+                    newRadiusOrAngle = new ValueOrExpression(radius, null);
                 }
                 var startEndDirection = (endPoint.Location - startPoint.Location).ToUnitVector();
                 var midPoint = (startPoint.Location + endPoint.Location) / 2;
@@ -884,7 +884,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 CcMessageLog.Active = true;
                 var ccArc = CcCircularArcCurve.Create(arc, true, startPoint!.CcPoint, endPoint!.CcPoint);
                 CcMessageLog.Active = false;
-                if (CmdHelperFunctions.TryToReportErrorsOfCcErrorLog() || !ccArc.CurveMesh!.IsMeshInSpace())
+                if (CmdHelperFunctions.TryToReportErrorsOfCcErrorLog() || !GmObjectConstants.IsMeshInSpace(ccArc.CurveMesh))
                 {
                     return false;
                 }
@@ -1104,8 +1104,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     ShowPrompt(_centerPointPrompt);
                     break;
             }
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
             FirstPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -1144,8 +1144,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     ShowPrompt(_startPointPrompt);
                     break;
             }
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
             SecondPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -1171,8 +1171,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     ShowPrompt(_anglePointPrompt);
                     break;
             }
-            RaiseUnfocusAll();
-            RaiseForceToRedraw();
+            RaiseUnfocusAll(EventArgs.Empty);
+            RaiseForceToRedraw(EventArgs.Empty);
             ThirdPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -1184,13 +1184,13 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             base.UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public override void Redo(CommandStamp stamp)
         {
             base.RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         /// <summary>
@@ -1214,9 +1214,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 var createCircularSurface = scriptParameters.Item7.Item2;
                 var arcName = scriptParameters.Item7.Item3;
 
-                var firstPointInInvariantString = ScriptHelper.CreateScriptFromGmPoint(firstPoint);
-                var secondPointInInvariantString = ScriptHelper.CreateScriptFromGmPoint(secondPoint);
-                var thirdPointInInvariantString = ScriptHelper.CreateScriptFromGmPoint(thirdPoint);
+                var firstPointInInvariantString = ScriptHelper.CreateScriptFromGmPoint(firstPoint, true);
+                var secondPointInInvariantString = ScriptHelper.CreateScriptFromGmPoint(secondPoint, true);
+                var thirdPointInInvariantString = ScriptHelper.CreateScriptFromGmPoint(thirdPoint, true);
                 string firstPointName;
                 string secondPointName;
                 string thirdPointName;
@@ -1258,7 +1258,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 string parametersBody;
                 if (method == CircularArcsCreateMethods.StartEndRadius)
                 {
-                    var radius = ScriptHelper.CreateScriptFromValueOrExpression(radiusOrAngle!);
+                    var radius = ScriptHelper.CreateScriptFromValueOrExpression(radiusOrAngle!, false);
                     parametersBody = new object[] { method, firstPointInInvariantString, secondPointInInvariantString, radius, thirdPointInInvariantString }
                                         .ToStringSeparatedByComma
                                         (
@@ -1268,7 +1268,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 else if (method == CircularArcsCreateMethods.CenterStartAngle)
                 {
-                    var angle = ScriptHelper.CreateScriptFromValueOrExpression(radiusOrAngle!);
+                    var angle = ScriptHelper.CreateScriptFromValueOrExpression(radiusOrAngle!, false);
                     parametersBody = new object[] { method, firstPointInInvariantString, secondPointInInvariantString, angle, thirdPointInInvariantString }
                                         .ToStringSeparatedByComma
                                         (
@@ -1361,7 +1361,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 ValueOrExpression? angle = null;
                 if (args[argsIndex] != null)
                 {
-                    if (!EntityParserHelper.TryParseValueOrExpression(args[argsIndex].ToInvariantString(), out double dresult, out var expressionObject, out _))
+                    if (!EntityParserHelper.TryParseValueOrExpression(args[argsIndex].ToInvariantString(), out double dresult, out var expressionObject, out _, MessageDisplayType.MLCenter))
                         return false;
                     angle = new ValueOrExpression(dresult, expressionObject);
                 }
@@ -1378,7 +1378,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 ValueOrExpression? radius = null;
                 if (args[argsIndex] != null)
                 {
-                    if (!EntityParserHelper.TryParseValueOrExpression(args[argsIndex].ToInvariantString(), out double dresult, out var expressionObject, out _))
+                    if (!EntityParserHelper.TryParseValueOrExpression(args[argsIndex].ToInvariantString(), out double dresult, out var expressionObject, out _, MessageDisplayType.MLCenter))
                         return false;
                     radius = new ValueOrExpression(dresult, expressionObject);
                 }

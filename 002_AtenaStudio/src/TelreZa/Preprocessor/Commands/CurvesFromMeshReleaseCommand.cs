@@ -1,3 +1,4 @@
+using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
@@ -100,7 +101,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     gmCurve.FixedToGeometryMesh.Highlight();
             }
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
         /// <summary>
         /// This method is called when the command is confirmed by enter.
@@ -130,8 +131,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoSaved(this);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
         /// <summary>
         /// This method is called when the command is escaped(unfinished) by escape button.
@@ -153,8 +154,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
-                RaiseForceToRedraw();
-                RaiseWasEscaped();
+                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseWasEscaped(EventArgs.Empty);
             }
         }
         /// <summary>
@@ -175,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public override void Redo(CommandStamp stamp)
         {
@@ -186,7 +187,7 @@ namespace AtenaStudio.Preprocessor.Commands
                DataCenter.Instance.GmSolids,
                DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public string ToScript(object parameter)
         {
@@ -248,7 +249,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // of fixed curves.
             showFixedCurves();
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         private void showMessage(List<GmObject> releasedGeometry)
         {

@@ -219,11 +219,11 @@ namespace AtenaStudio.Preprocessor.Commands
                     case CurvesOnSurfaceProjectPhases.SelectingSurface:
                         if (gmSurface != null)
                         {
-                            if (Method == CcProjectingMethods.Projecting)
+                            if (Method == CcProjectingMethods.ByVector_StartEnd)
                             {
                                 StartLocatingProjectStartPoint();
                             }
-                            else if (Method == CcProjectingMethods.ProjectingAlongLongestDirection)
+                            else if (Method == CcProjectingMethods.ByVector_Direction)
                             {
                                 StartSelectingProjectDirection();
                             }
@@ -276,11 +276,11 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // Methods other than the two handled here pass no direction.
                 var direction = new Nullable<CcVector3d>();
-                if (Method == CcProjectingMethods.Projecting)
+                if (Method == CcProjectingMethods.ByVector_StartEnd)
                 {
                     direction = ProjectEndPoint.Location - ProjectStartPoint.Location;
                 }
-                else if (Method == CcProjectingMethods.ProjectingAlongLongestDirection)
+                else if (Method == CcProjectingMethods.ByVector_Direction)
                 {
                     direction = ProjectDirection;
                 }
@@ -300,7 +300,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     var curveMeshList = new List<CcCurveMesh>();
                     foreach (var curve in projectedCurves)
                     {
-                        var mesh = curve.CreateCurveMesh();
+                        var mesh = curve.CreateCurveMesh(CcCurveMeshLevel.Lines);
                         if (mesh != null)
                             curveMeshList.Add(mesh);
                     }    
@@ -395,12 +395,12 @@ namespace AtenaStudio.Preprocessor.Commands
             bool projectionSuccess;
             // Projecting uses the point pair, so the script records points. The other methods
             // record only a direction, which exists only for ProjectingAlongLongestDirection.
-            if (Method == CcProjectingMethods.Projecting)
+            if (Method == CcProjectingMethods.ByVector_StartEnd)
                 projectionSuccess = ProjectCurvesOnSurface(selectedSurface, Method, ProjectStartPoint, ProjectEndPoint, selectedCurves, Stamp);
             else
             {
                 Nullable<CcVector3d> direction = new Nullable<CcVector3d>();
-                if (Method == CcProjectingMethods.ProjectingAlongLongestDirection)
+                if (Method == CcProjectingMethods.ByVector_Direction)
                 {
                     direction = ProjectDirection;
                 }
@@ -573,7 +573,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                     // Escape steps back one phase. For Projecting that is the end point; every
                     // other method returns to surface selection.
-                    if (Method == CcProjectingMethods.Projecting)
+                    if (Method == CcProjectingMethods.ByVector_StartEnd)
                     {
                         StartLocatingProjectEndPoint();
                     }
@@ -664,8 +664,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 projStart.TryFindOrCreateGmPoint(null, false, out projStartPoint);
                 GmPoint projEndPoint;
                 projEnd.TryFindOrCreateGmPoint(null, false, out projEndPoint);
-                var projStartArg = projStartPoint.CreateScriptFromGmPoint(true);
-                var projEndArg = projEndPoint.CreateScriptFromGmPoint(true);
+                var projStartArg = ScriptHelper.CreateScriptFromGmPoint(projStartPoint, true);
+                var projEndArg = ScriptHelper.CreateScriptFromGmPoint(projEndPoint, true);
 
                 var args = new object[] { gmSurface.Id, gmCurves.Select(c => c.Id).ToArray().ToStringSeparatedByComma(), method, projStartArg, projEndArg };
                 var names = new[] { "surface", "curves", "projectMethod", "projectStart", "projectEnd" };
@@ -789,7 +789,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Which tuple is produced depends only on the method. DoExecute dispatches on the
                 // tuple type, so this choice selects which processScriptParams overload runs. For
                 // Projecting, start or end may still be null if the script passed None.
-                if (method == CcProjectingMethods.Projecting)
+                if (method == CcProjectingMethods.ByVector_StartEnd)
                 {
                     result = new Tuple<GmSurface, IEnumerable<GmSimpleCurve>, CcProjectingMethods, PointExpressionsCmdData, PointExpressionsCmdData>(gmSurface, gmSimpleCurves, method, projStart, projEnd);
                 }

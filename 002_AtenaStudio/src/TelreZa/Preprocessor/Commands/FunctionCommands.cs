@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     ScriptManager.Instance.ScriptHistory.EndBatchScript();
                     // The entity is added to the data store only after the dialog is accepted, and
                     // under this command's stamp so Undo and Redo can find it.
-                    DataCenter.Instance.AmFunctions.Add(entity, stamp: Stamp);
+                    DataCenter.Instance.AmFunctions.Add(entity, commandStamp: Stamp);
                     // Validation runs after Add, once the function is part of the store.
                     entity.ValidateAllAndUpdateHasProperties();
                     // Only the dialog path registers an undo entry; the by-name path below relies

@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // The script line is logged only on success and holds the bound texts, not their
                 // evaluated values, so a replay evaluates them again.
                 string script = this.ToScript(tuple);
-                ScriptManager.Instance.ScriptHistory.AddScript(script, isFinal: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
             }
             else
                 throw new NotImplementedException();

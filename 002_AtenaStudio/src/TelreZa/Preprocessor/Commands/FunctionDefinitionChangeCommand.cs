@@ -43,7 +43,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 amFunc.IsDefinedByListOfCoords = isCoordsDefinition;
 
                 string script = this.ToScript(tuple);
-                ScriptManager.Instance.ScriptHistory.AddScript(script, isFinal: true);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
 
                 return;
             }

@@ -43,7 +43,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // change, so that run can be undone; an Id of zero or less is not saved.
                 if(ActiveState.StampOfScriptExecuteCommand != null && function.Id > 0)
                 {
-                    DataCenter.Instance.AmFunctions.Save(function, ActiveState.StampOfScriptExecuteCommand, saveOldVersion: true);
+                    DataCenter.Instance.AmFunctions.Save(function, ActiveState.StampOfScriptExecuteCommand);
                 }
 
                 var output = setFunctionSettings(function, parameters, showBoxes);
@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if(output.Count(s => s != null) > 1)
                 {
                     string script = ToScript(output);
-                    ScriptManager.Instance.ScriptHistory.AddScript(script, recordable: true, checkForInterpreted: true);
+                    ScriptManager.Instance.ScriptHistory.AddScript(script);
                 }
             }
             else

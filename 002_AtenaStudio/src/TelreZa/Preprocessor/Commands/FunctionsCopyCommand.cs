@@ -1,3 +1,4 @@
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -38,7 +39,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 foreach (var entity in parameter as List<IProjectEntity>)
                 {
-                    var function = DataCenter.Instance.AmFunctions[entity.Id].CreateClone() as AmFunction;
+                    var function = DataCenter.Instance.AmFunctions[entity.Id].CreateClone(CloneTypes.WithoutLinks) as AmFunction;
                     var oldName = function.Name;
                     // The new name is picked before Add, so each copy in the same list already
                     // sees the names of the earlier copies and gets a different one.
@@ -63,7 +64,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // An unknown old name makes FirstOrDefault return null and CreateClone throw;
                 // TryParseScript checks the name before this point.
-                AmFunction function = DataCenter.Instance.AmFunctions.FirstOrDefault(m => m.Name == oldName).CreateClone() as AmFunction;
+                AmFunction function = DataCenter.Instance.AmFunctions.FirstOrDefault(m => m.Name == oldName).CreateClone(CloneTypes.WithoutLinks) as AmFunction;
                 function.Name = newName;
                 // An undo entry is recorded only while a script run supplies a stamp.
                 DataCenter.Instance.AmFunctions.Add(function, ActiveState.StampOfScriptExecuteCommand != null, ActiveState.StampOfScriptExecuteCommand);

@@ -184,7 +184,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     DataCenter.Instance.AmFunctions.Add(interval.FunctionForMultiplier, true, ActiveState.StampOfScriptExecuteCommand);
                 }
-                if ((interval.FatigueInterval == FatigueInterval.CycleMultipliedByFunction) && (interval.FunctionForCycles.Id == 0))
+                if ((interval.FatigueInterval == FatigueInterval.Automatic) && (interval.FunctionForCycles.Id == 0))
                 {
                     DataCenter.Instance.AmFunctions.Add(interval.FunctionForCycles, true, ActiveState.StampOfScriptExecuteCommand);
                 }

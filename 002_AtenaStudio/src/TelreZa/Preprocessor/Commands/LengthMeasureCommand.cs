@@ -100,7 +100,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 EndPointWasSet?.Invoke();
 
                 StartSelectingStartPoint();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else
             {
@@ -181,7 +181,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // After reporting, the selection is cleared and the command goes back to picking the
             // start point, so several measurements can be taken in a row.
             base.RaiseUnselectAll();
-            RaiseWasApplied();
+            RaiseWasApplied(EventArgs.Empty);
 
             StartSelectingStartPoint();
         }
@@ -237,8 +237,8 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             Scene.ControlMode = SceneControlMode.None;
 
-            base.RaiseUnfocusAll();
-            base.RaiseForceToRedraw();
+            base.RaiseUnfocusAll(EventArgs.Empty);
+            base.RaiseForceToRedraw(EventArgs.Empty);
             StartPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -249,8 +249,8 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             Scene.ControlMode = SceneControlMode.None;
 
-            base.RaiseUnfocusAll();
-            base.RaiseForceToRedraw();
+            base.RaiseUnfocusAll(EventArgs.Empty);
+            base.RaiseForceToRedraw(EventArgs.Empty);
             EndPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -293,7 +293,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 Apply();
             }
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private void processPointFromCmdLine(GmPoint point)
@@ -308,7 +308,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 EndPoint.SetGmPoint(point);
                 Apply();
             }
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private bool tryParseCommandLineText(string text, out GmPoint point)

@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 vm.PreScene.Settings.ShowTemporarilyMaterials = show;
             // For the empty type no material is hidden or restored, but viewports, the event and
             // the redraw still run.
-            if (_materialType != MaterialType.Empty)
+            if (_materialType != MaterialType.None)
             {
                 if (show)
                 {

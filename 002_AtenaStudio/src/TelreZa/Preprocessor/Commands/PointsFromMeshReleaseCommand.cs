@@ -1,3 +1,4 @@
+using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
@@ -104,7 +105,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
             }
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
         /// <summary>
         /// This method is called when the command is confirmed by enter.
@@ -134,8 +135,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoSaved(this);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
         /// <summary>
         /// This method is called when the command is escaped(unfinished) by escape button.
@@ -157,8 +158,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
-                RaiseWasEscaped();
-                RaiseForceToRedraw();
+                RaiseWasEscaped(EventArgs.Empty);
+                RaiseForceToRedraw(EventArgs.Empty);
             }
         }
         /// <summary>
@@ -179,7 +180,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public override void Redo(CommandStamp stamp)
         {
@@ -190,7 +191,7 @@ namespace AtenaStudio.Preprocessor.Commands
                DataCenter.Instance.GmSolids,
                DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         public string ToScript(object parameter)
         {
@@ -252,7 +253,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // of fixed points.
             showFixedPoints();
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
         private void showMessage(List<GmObject> releasedGeometry)
         {

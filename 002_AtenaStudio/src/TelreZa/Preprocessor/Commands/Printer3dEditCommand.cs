@@ -36,7 +36,7 @@ namespace AtenaStudio.Preprocessor.Commands {
         }
 
         private Printer3dEditCommand()
-            : base(commandName: "Printer 3d settings edit") {
+            : base(undoRedoText: "Printer 3d settings edit") {
         }
 
         #endregion // Class Specific Constructors

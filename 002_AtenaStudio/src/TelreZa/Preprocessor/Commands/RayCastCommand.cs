@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 RayDirectionWasSet?.Invoke();
 
                 StartSelectingStartPoint();
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else
             {
@@ -161,7 +161,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Apply()
         {
             castRay();
-            RaiseWasApplied();
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         public override void ReactOnSelectionChange()
@@ -194,7 +194,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             foreach (GmSurface gmSurface in DataCenter.Instance.GmSurfaces)
             {
-                gmSurface.CreateRBO(keepFocused: false);
+                gmSurface.CreateRBO();
             }
 
             base.Exit();
@@ -232,8 +232,8 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             Scene.ControlMode = SceneControlMode.None;
 
-            base.RaiseUnfocusAll();
-            base.RaiseForceToRedraw();
+            base.RaiseUnfocusAll(EventArgs.Empty);
+            base.RaiseForceToRedraw(EventArgs.Empty);
             StartPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -244,8 +244,8 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             Scene.ControlMode = SceneControlMode.None;
 
-            base.RaiseUnfocusAll();
-            base.RaiseForceToRedraw();
+            base.RaiseUnfocusAll(EventArgs.Empty);
+            base.RaiseForceToRedraw(EventArgs.Empty);
             EndPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -284,7 +284,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 Apply();
             }
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private void processPointFromCmdLine(GmPoint point)
@@ -299,7 +299,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 EndPoint.SetGmPoint(point);
                 Apply();
             }
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         private bool tryParseCommandLineText(string text, out GmPoint point)
@@ -323,7 +323,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void castRay()
         {
-            base.RaiseUnhighlightAll();
+            base.RaiseUnhighlightAll(EventArgs.Empty);
 
             // Each pick is resolved to a model point, and may be created under this command's
             // stamp; the cast only runs when both are available.
@@ -337,8 +337,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Both fields are given fresh zero data so the next cast starts empty.
                 StartPoint = PointExpressionsCmdData.Zero;
                 EndPoint = PointExpressionsCmdData.Zero;
-                base.RaiseUnfocusAll();
-                base.RaiseForceToRedraw();
+                base.RaiseUnfocusAll(EventArgs.Empty);
+                base.RaiseForceToRedraw(EventArgs.Empty);
                 StartSelectingStartPoint();
             }
         }
@@ -352,7 +352,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Only surfaces that are visible and whose layer is not frozen are rebuilt.
             foreach (GmSurface gmSurface in DataCenter.Instance.GmSurfaces.Where(s => s.IsVisible && !s.Layer.IsFrozen))
             {
-                gmSurface.CreateRBO(keepFocused: false);
+                gmSurface.CreateRBO();
             }
         }
 

@@ -141,9 +141,9 @@ namespace AtenaStudio.Preprocessor.Commands
             
             // Fast mode is switched on only around the plane test and switched off right after, so
             // later geometry work runs in the normal mode.
-            CcGlobals.EnableFastMode(CcFastMode.Fast);
+            CcGlobals.EnableFastMode(CcFastMode.All);
             CcPlane plane = default(CcPlane);
-            bool curvesArePlanar = new CcPolyline(points).TryGetPlane(ref plane);
+            bool curvesArePlanar = new CcPolyline(points).TryGetPlane(out plane);
             CcGlobals.DisableFastMode();
             if (curvesArePlanar)
             {
@@ -257,8 +257,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoAdded(this);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         public override void Escape()
@@ -278,7 +278,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             DontReactOnSelectionChange = false;
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Exit()
@@ -329,7 +329,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processCommandLine(string text)
@@ -359,21 +359,21 @@ namespace AtenaStudio.Preprocessor.Commands
                 processCurves(curves.OfType<GmSimpleCurve>());
             }
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -452,7 +452,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 Curve2 = curves.ElementAt(1);
             }
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         void addSurface(GmRuledSurface surface)

@@ -114,7 +114,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 ActiveState.StampOfScriptExecuteCommand);
 
             string script = ToScript(parameters);
-            ScriptManager.Instance.ScriptHistory.AddScript(script, isActionScript: true, isAutoScript: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(script);
         }
 
         private void addParameters(AmParameters parameters)
@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DataCenter.Instance.AmParameters.Add(parameters, true);
 
             string script = ToScript(parameters);
-            ScriptManager.Instance.ScriptHistory.AddScript(script, isActionScript: true, isAutoScript: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(script);
         }
 
         private void createNewParameters() 
@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // The script is built from the view model's model before the dialog opens, so the
             // recorded line holds the name the model has at this moment.
             string script = ToScript(vm.Model);
-            ScriptManager.Instance.ScriptHistory.AddScript(script, isActionScript: true, isAutoScript: true);
+            ScriptManager.Instance.ScriptHistory.AddScript(script);
             
             PreWindowManager.Instance.ShowDialog(DialogTypes.SolutionParameters, true, vm);
 

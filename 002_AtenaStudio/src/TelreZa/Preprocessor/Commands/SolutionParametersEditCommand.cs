@@ -163,11 +163,11 @@ namespace AtenaStudio.Preprocessor.Commands
         private void editExistingParameters(int id)
         {
             AmParameters parameters;
-            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmParameters, out parameters, falseMsgType: MessageDisplayType.None))
+            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmParameters, out parameters, errorDisplay: MessageDisplayType.None))
             {
                 // A snapshot is saved under this command's stamp before the dialog changes
                 // anything, so a cancel can restore it; no undo entry is added yet.
-                DataCenter.Instance.AmParameters.Save(parameters, Stamp, addUndoRedoCommand: false);
+                DataCenter.Instance.AmParameters.Save(parameters, Stamp);
 
                 ScriptManager.Instance.ScriptHistory.BeginBatchScript();
 
@@ -217,7 +217,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // snapshot or undo entry.
             if (ActiveState.StampOfScriptExecuteCommand != null)
             {
-                DataCenter.Instance.AmParameters.Save(parameters, ActiveState.StampOfScriptExecuteCommand, addUndoRedoCommand: true);
+                DataCenter.Instance.AmParameters.Save(parameters, ActiveState.StampOfScriptExecuteCommand);
             }
 
             // The line is built before the setter runs, from the requested value rather than what
@@ -232,9 +232,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (curValue != prevValue)
             {
                 ScriptManager.Instance.ScriptHistory.AddScript(
-                script,
-                isActionScript: true,
-                isAutoScript: true);
+                script);
             }
             
         }

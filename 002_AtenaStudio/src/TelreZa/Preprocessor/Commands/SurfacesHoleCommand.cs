@@ -13,10 +13,10 @@ using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using Commands = AtenaStudio.Localization.Commands;
-
 namespace AtenaStudio.Preprocessor.Commands
 {
+    using Commands = AtenaStudio.Localization.Commands;
+
     #region Public Classes
 
     public sealed class SurfacesHoleCommand : CADCommand, IScriptable
@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         TopologySelector.UnselectCurvesLoop(curve);
                 }
 
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
             else
             {
@@ -143,10 +143,10 @@ namespace AtenaStudio.Preprocessor.Commands
                         .SelectedGmSurfaces
                         .Where(s => s != SubjectSurface).ToList();
 
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
 
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         public override void Apply()
@@ -167,7 +167,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 SendUndoSaved(this);
                 RaiseUnmarkedAll();
-                RaiseWasApplied();
+                RaiseWasApplied(EventArgs.Empty);
                 // After a successful hole the command stays active and starts over with a new
                 // subject.
                 SubjectSurface = null;
@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else
             {
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
         }
 
@@ -230,8 +230,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 // All curves are passed as one inner list, so they must form a single closed loop.
                 res = surface.Hole(
                     new List<List<CcSimpleCurve>>() { holeCurves.Select(c => c.CcSimpleCurve).ToList() }, 
-                    true, CcSurfaceMeshLevel.MeshType844, 
-                    ref trimSurface, 
+                    true, CcSurfaceMeshLevel.All, 
+                    out trimSurface, 
                     stamp);
             }
             else if (holeSurfaces != null)
@@ -246,7 +246,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 #endregion
 
                 res = surface.Hole(
-                    holeSurfaces.Select(h => h.CcSurface).ToList(), true, CcSurfaceMeshLevel.MeshType844,
+                    holeSurfaces.Select(h => h.CcSurface).ToList(), true, CcSurfaceMeshLevel.All,
                     out trimSurface,
                     out swappedSurfaces,
                     stamp);
@@ -403,7 +403,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     StartSelectingSubjectSurface();
                 }
 
-                RaiseWasEscaped();
+                RaiseWasEscaped(EventArgs.Empty);
             }
             else
             {
@@ -417,8 +417,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     SubjectSurface = null;
 
-                    RaiseWasEscaped();
-                    RaiseForceToRedraw();
+                    RaiseWasEscaped(EventArgs.Empty);
+                    RaiseForceToRedraw(EventArgs.Empty);
                 }
                 else
                     Exit();
@@ -580,7 +580,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // whether or not the hole succeeded.
             if (HoleSurface(param.Item1, param.Item2, param.Item3, ActiveState.StampOfScriptExecuteCommand))
             {
-                RaiseForceToRedraw();
+                RaiseForceToRedraw(EventArgs.Empty);
             }
 
             Exit();
@@ -599,7 +599,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers
                 );
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
@@ -615,7 +615,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers
                 );
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(object parameter)
@@ -661,15 +661,14 @@ namespace AtenaStudio.Preprocessor.Commands
                 #region Parse Surface
 
                 int surfId;
-                if (!ParserHelper.TryParse(args[i].ToString(), out surfId, needLog: true))
+                if (!ParserHelper.TryParse(args[i].ToString(), out surfId))
                     return false;
 
                 GmSurface surface;
                 if (!FindHelper.TryFindEntity(
                     surfId,
                     DataCenter.Instance.GmSurfaces,
-                    out surface,
-                    needLog: true))
+                    out surface))
                     return false;
 
                 i++;
@@ -759,7 +758,7 @@ namespace AtenaStudio.Preprocessor.Commands
             
             ShowPrompt(_selectSubjectSurfacePrompt);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
 
             SurfaceSelectingWasStarted?.Invoke();
         }
@@ -789,7 +788,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ShowPrompt(_selectHoleSurfacesPrompt);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
 
             HoleSurfacesSelectingWasStarted?.Invoke();
         }
@@ -818,7 +817,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ShowPrompt(_selectCurvesLoopPrompt);
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
 
             CurvesSelectingWasStarted?.Invoke();
         }

@@ -58,9 +58,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // recreates the exact names chosen here.
                     string script = ToScript(new Tuple<string, string>(task.Name, clone.Name));
                     ScriptManager.Instance.ScriptHistory.AddScript(
-                        script,
-                        isActionScript: true,
-                        isAutoScript: true);
+                        script);
                     
                     // All clones share this command's stamp, so a single undo removes the whole
                     // batch.
@@ -87,15 +85,13 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 string script = ToScript(new Tuple<string, string>(sample.Name, clone.Name));
                 ScriptManager.Instance.ScriptHistory.AddScript(
-                    script,
-                    isActionScript: true,
-                    isAutoScript: true);
+                    script);
                     
                 // Undo is recorded only while a script runs, under that script's stamp.
                 DataCenter.Instance.AmTasks.Add(
                     clone, 
-                    addUndoRedoCommand: ActiveState.StampOfScriptExecuteCommand != null, 
-                    stamp: ActiveState.StampOfScriptExecuteCommand);
+                    enableUndo: ActiveState.StampOfScriptExecuteCommand != null, 
+                    commandStamp: ActiveState.StampOfScriptExecuteCommand);
             }
             else
             {
