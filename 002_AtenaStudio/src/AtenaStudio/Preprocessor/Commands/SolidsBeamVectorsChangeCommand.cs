@@ -526,7 +526,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 var v3 = param.Item5;
 
                 string solidsScript = ScriptHelper.CreateScriptBodyFromGeometryList(solids, "solids");
-                // A Nothing mode for V1 and a missing vector are written as null; the bool array
+                // A None mode for V1 and a missing vector are written as null; the bool array
                 // marks which values are written as lists.
                 string vectorsMode1 = ConvertHelper.ToStringSeparatedByComma(
                     new object[]
@@ -568,7 +568,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // 2. Mode V1
                 argIndex++;
                 CcVectorVxDef modeV1 = CcVectorVxDef.None;
-                // A null argument leaves the mode as Nothing instead of failing.
+                // A null argument leaves the mode as None instead of failing.
                 if (args[argIndex] != null && !ParserHelper.TryParse<CcVectorVxDef>(args[argIndex].ToString(), out modeV1))
                     return false;
 
@@ -661,7 +661,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             foreach (GmSolid solid in solids)
             {
-                // Automatic mode takes the axis from the solid's beam 3D element geometry, so the
+                // ElementType mode takes the axis from the solid's beam 3D element geometry, so the
                 // solid's element type geometry is expected to be a GeometryBeam3D here; any other
                 // mode passes the given vector through, which may be null.
                 var mV1 = modeV1 == CcVectorVxDef.ElementType ? (solid.ElementType.Geometry as GeometryBeam3D).LocalAxisX : v1;

@@ -230,7 +230,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // entry are created.
             if (!IsChangingV1 && !IsChangingV3OrTopSurface) return;
             NewStamp();
-            // A part the user is not changing is passed as Predefined, and apply leaves it
+            // A part the user is not changing is passed as None, and apply leaves it
             // untouched.
             CcVectorVxDef modeV1 = IsChangingV1 ? ModeV1 : CcVectorVxDef.None;
             // V3 is only applied in vector mode. In top-surface mode, V3 follows from the chosen
@@ -422,7 +422,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 List<GmSolid> solids = par.Item1;
                 CcVectorVxDef modeV1 = par.Item2;
-                // A manual vector is written only in Manual mode. Predefined modes are written as
+                // A manual vector is written only in UserDefined mode. None modes are written as
                 // null, so a replay leaves those parts untouched.
                 CcVector3d? manualV1 = modeV1 == CcVectorVxDef.UserDefined ? par.Item3 : null;
                 CcVectorVxDef modeV3 = par.Item4;
@@ -455,7 +455,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             result = null;
             // The script needs exactly six arguments: solids, modeV1, vectorV1, modeV3, vectorV3
-            // and topSurfaces. A null argument keeps its default: Predefined for a mode, null for
+            // and topSurfaces. A null argument keeps its default: None for a mode, null for
             // a vector or the surfaces.
             if (args.Length == 6)
             {
@@ -531,7 +531,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // vectors under the same stamp.
                     if (modeV1 != CcVectorVxDef.None && modeV3 != CcVectorVxDef.None)
                     {
-                        // In LocalCoordinateSystem mode, the vector comes from each solid's own
+                        // In ElementType mode, the vector comes from each solid's own
                         // element-type geometry. The manual value is used only for other modes, so
                         // it may differ from solid to solid.
                         CcVector3d? usedManualV1 = modeV1 == CcVectorVxDef.ElementType ?

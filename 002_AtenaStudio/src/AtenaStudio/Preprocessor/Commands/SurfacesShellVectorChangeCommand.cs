@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         /// <summary>
         /// One entry per selected surface: the surface, the in-plane axis used for preview (set
-        /// only in Vector2 mode), the highlight data and the local coordinate systems from
+        /// only in ElementType mode), the highlight data and the local coordinate systems from
         /// validation.
         /// </summary>
         public List<Tuple<GmSurface, CcVector3d?, HighlightBOData, List<CcCoordinateSystem>>> PreviewLCSs = new List<Tuple<GmSurface, CcVector3d?, HighlightBOData, List<CcCoordinateSystem>>>();
@@ -357,7 +357,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                                                                                     new string[]{"mode"}, new bool[]{false}));
 
                 // The vector is written even in modes that do not use it, for example Zero in
-                // Vector2 mode.
+                // ElementType mode.
                 surfacesScript += String.Format(", {0}", ConvertHelper.ToStringSeparatedByComma(new object[]{ ConvertHelper.ToStringSeparatedByComma(new double[] { manualV1[0], manualV1[1], manualV1[2] })},
                                                                                                         new string[]{"manualV1"}, new bool[]{true}));
                 }
@@ -375,7 +375,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// <para>args[0] - <i>IEnumerable</i>: list of ids of surfaces of int</para>
         /// <para>args[1] - <i>CcVectorVxDef</i>: mode (optional)</para>
         /// <para>args[2] - <i>CcDirection</i>: reverseNormalDirection (optional - only when mode is None)</para>
-        /// <para>args[3] - <i>CcVector3d</i>: manualV1 (optional - only when mode is UserDefinedV1)</para>
+        /// <para>args[3] - <i>CcVector3d</i>: manualV1 (optional - only when mode is UserDefined)</para>
         /// </param>
         /// <param name="result">
         /// <para>result - <i>Tuple</i>: (list of surfaces, mode, direction, manualV1)</para>
@@ -458,7 +458,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             surface.SetShellVectorV1(mode, null);
                             break;
                         case CcVectorVxDef.ElementType:
-                            // In Vector2 mode, a surface whose element type is missing or is not a
+                            // In ElementType mode, a surface whose element type is missing or is not a
                             // 2D shell is saved and counted but left unchanged.
                             if(surface.ElementType != null && surface.ElementType.Geometry is GeometryShell2D)
                             {

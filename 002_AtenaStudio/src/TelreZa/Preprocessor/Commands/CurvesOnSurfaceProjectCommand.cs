@@ -393,8 +393,8 @@ namespace AtenaStudio.Preprocessor.Commands
             NewStamp();
 
             bool projectionSuccess;
-            // Projecting uses the point pair, so the script records points. The other methods
-            // record only a direction, which exists only for ProjectingAlongLongestDirection.
+            // ByVector_StartEnd uses the point pair, so the script records points. The other methods
+            // record only a direction, which exists only for ByVector_Direction.
             if (Method == CcProjectingMethods.ByVector_StartEnd)
                 projectionSuccess = ProjectCurvesOnSurface(selectedSurface, Method, ProjectStartPoint, ProjectEndPoint, selectedCurves, Stamp);
             else
@@ -571,7 +571,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     {
                         gmCurve.Unselect();
                     }
-                    // Escape steps back one phase. For Projecting that is the end point; every
+                    // Escape steps back one phase. For ByVector_StartEnd that is the end point; every
                     // other method returns to surface selection.
                     if (Method == CcProjectingMethods.ByVector_StartEnd)
                     {
@@ -788,7 +788,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // Which tuple is produced depends only on the method. DoExecute dispatches on the
                 // tuple type, so this choice selects which processScriptParams overload runs. For
-                // Projecting, start or end may still be null if the script passed None.
+                // ByVector_StartEnd, start or end may still be null if the script passed None.
                 if (method == CcProjectingMethods.ByVector_StartEnd)
                 {
                     result = new Tuple<GmSurface, IEnumerable<GmSimpleCurve>, CcProjectingMethods, PointExpressionsCmdData, PointExpressionsCmdData>(gmSurface, gmSimpleCurves, method, projStart, projEnd);
