@@ -101,14 +101,14 @@ namespace AtenaStudio.Preprocessor.Commands
         /// Defaults are kept between runs because the instance is shared; the settings panel is
         /// expected to edit these fields directly.
         /// </summary>
-        public CcVectorVxDef Mode = CcVectorVxDef.Vector2;
+        public CcVectorVxDef Mode = CcVectorVxDef.ElementType;
         public bool ChangeVectorV1 = true;
         public bool ReverseNormal = false;
         public CcDirection ReverseNormalDirection = CcDirection.Opposite;
 
         /// <summary>
         /// One entry per selected surface: the surface, the in-plane axis used for preview (set
-        /// only in Vector2 mode), the highlight data and the local coordinate systems from
+        /// only in ElementType mode), the highlight data and the local coordinate systems from
         /// validation.
         /// </summary>
         public List<Tuple<GmSurface, CcVector3d?, HighlightBOData, List<CcCoordinateSystem>>> PreviewLCSs = new List<Tuple<GmSurface, CcVector3d?, HighlightBOData, List<CcCoordinateSystem>>>();
@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             base.ReactOnSelectionChange();
             UpdatePreviewLCSs();
-            RaiseGeometrySelectionWasChanged();
+            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
         }
 
         public override void Apply()
@@ -182,8 +182,8 @@ namespace AtenaStudio.Preprocessor.Commands
             TempCoordinateSystems.Clear();
             HighlightedDBOs.Clear();
             SendUndoSaved(this);
-            RaiseForceToRedraw();
-            RaiseWasApplied();
+            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasApplied(EventArgs.Empty);
         }
 
         public override void Escape()
@@ -202,8 +202,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 UpdatePreviewLCSs();
 
-                RaiseForceToRedraw();
-                RaiseWasEscaped();
+                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseWasEscaped(EventArgs.Empty);
             }
         }
 
@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // while it happened.
             ReactOnSelectionChange();
 
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         protected override void processCommandLine(string text)
@@ -306,7 +306,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         }
 
                         UpdatePreviewLCSs();
-                        RaiseGeometrySelectionWasChanged();
+                        RaiseGeometrySelectionWasChanged(EventArgs.Empty);
                     }
                 }
             }
@@ -326,13 +326,13 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw();
+            RaiseForceToRedraw(EventArgs.Empty);
         }
 
         public string ToScript(Object parameter)
@@ -357,7 +357,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                                                                                     new string[]{"mode"}, new bool[]{false}));
 
                 // The vector is written even in modes that do not use it, for example Zero in
-                // Vector2 mode.
+                // ElementType mode.
                 surfacesScript += String.Format(", {0}", ConvertHelper.ToStringSeparatedByComma(new object[]{ ConvertHelper.ToStringSeparatedByComma(new double[] { manualV1[0], manualV1[1], manualV1[2] })},
                                                                                                         new string[]{"manualV1"}, new bool[]{true}));
                 }
@@ -375,7 +375,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// <para>args[0] - <i>IEnumerable</i>: list of ids of surfaces of int</para>
         /// <para>args[1] - <i>CcVectorVxDef</i>: mode (optional)</para>
         /// <para>args[2] - <i>CcDirection</i>: reverseNormalDirection (optional - only when mode is None)</para>
-        /// <para>args[3] - <i>CcVector3d</i>: manualV1 (optional - only when mode is UserDefinedV1)</para>
+        /// <para>args[3] - <i>CcVector3d</i>: manualV1 (optional - only when mode is UserDefined)</para>
         /// </param>
         /// <param name="result">
         /// <para>result - <i>Tuple</i>: (list of surfaces, mode, direction, manualV1)</para>
@@ -454,18 +454,18 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     switch (mode)
                     {
-                        case CcVectorVxDef.Vector1:
+                        case CcVectorVxDef.AtenaDefault:
                             surface.SetShellVectorV1(mode, null);
                             break;
-                        case CcVectorVxDef.Vector2:
-                            // In Vector2 mode, a surface whose element type is missing or is not a
+                        case CcVectorVxDef.ElementType:
+                            // In ElementType mode, a surface whose element type is missing or is not a
                             // 2D shell is saved and counted but left unchanged.
                             if(surface.ElementType != null && surface.ElementType.Geometry is GeometryShell2D)
                             {
                                 surface.SetShellVectorV1(mode, (surface.ElementType.Geometry as GeometryShell2D).LocalAxisX);
                             }
                             break;
-                        case CcVectorVxDef.UserDefinedV1:
+                        case CcVectorVxDef.UserDefined:
                             surface.SetShellVectorV1(mode, userDefinedVector);
                             break;
                     }
@@ -510,7 +510,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // Unlike the apply path, this assumes ElementType is set and that its geometry
                     // is GeometryShell2D.
-                    if (Mode == CcVectorVxDef.Vector2)
+                    if (Mode == CcVectorVxDef.ElementType)
                     {
                         previewLInSPlane = (surface.ElementType.Geometry as GeometryShell2D).LocalAxisX;
                         surface.ValidateShell(Mode, previewLInSPlane, out highlightData, out lcss);
