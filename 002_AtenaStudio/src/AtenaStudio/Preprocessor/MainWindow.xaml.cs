@@ -11,6 +11,7 @@ using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.T3d;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
 using RennoVex;
@@ -229,7 +230,7 @@ namespace AtenaStudio.Preprocessor
           DataCenter.Instance.UnfocusAll();
           DataCenter.Instance.UnhighlightAll();
           DataCenter.Instance.UnselectAll();
-          Scene.ControlMode = SceneControlMode.DynamicRotate;
+          Scene.ControlMode = SceneControlMode.Rotate;
           SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
 
           PreWindowManager.Instance.RedrawAllViewports(false, true);
@@ -350,7 +351,7 @@ namespace AtenaStudio.Preprocessor
 
         default:
           analysisType = AnalysisType.Static;
-          MessageBoxStd.ShowBox(MessageType.Error, "Unrecognized analysis type", $"Unrecognized analysis type: \"{text}\"");
+          MessageBoxStd.ShowBox(MessageType.Error, "Unrecognized analysis type", $"Unrecognized analysis type: \"{text}\"", MessageBoxButton.OK);
           return false;
       }
     }
@@ -360,20 +361,20 @@ namespace AtenaStudio.Preprocessor
       switch (text.ToLower())
       {
         case "2d":
-          spaceType = SpaceType.Plane2D;
+          spaceType = SpaceType.Atena2D;
           return true;
 
         case "3d":
-          spaceType = SpaceType.Space3D;
+          spaceType = SpaceType.Atena3D;
           return true;
 
         case "axi":
-          spaceType = SpaceType.Axisym;
+          spaceType = SpaceType.Axisymmetric;
           return true;
 
         default:
-          spaceType = SpaceType.Space3D;
-          MessageBoxStd.ShowBox(MessageType.Error, "Unrecognized space type", $"Unrecognized space type: \"{text}\"");
+          spaceType = SpaceType.Atena3D;
+          MessageBoxStd.ShowBox(MessageType.Error, "Unrecognized space type", $"Unrecognized space type: \"{text}\"", MessageBoxButton.OK);
           return false;
       }
     }
@@ -552,7 +553,7 @@ namespace AtenaStudio.Preprocessor
 
         if (!File.Exists(configFilePath))
         {
-          MessageBoxStd.ShowBox(MessageType.Error, "Configure file doesn't exist", $"Config file path \"{configFilePath}\" doesn't exist.");
+          MessageBoxStd.ShowBox(MessageType.Error, "Configure file doesn't exist", $"Config file path \"{configFilePath}\" doesn't exist.", MessageBoxButton.OK);
         }
         else
         {
@@ -654,7 +655,7 @@ namespace AtenaStudio.Preprocessor
         {
           if (!File.Exists(atena2dImportPath))
           {
-            MessageBoxStd.ShowBox(MessageType.Error, "File doesn't exist", $"File import path \"{atena2dImportPath}\" doesn't exist.");
+            MessageBoxStd.ShowBox(MessageType.Error, "File doesn't exist", $"File import path \"{atena2dImportPath}\" doesn't exist.", MessageBoxButton.OK);
             return;
           }
           else
@@ -667,7 +668,7 @@ namespace AtenaStudio.Preprocessor
         {
           if (!Directory.Exists(atena2dImportPath))
           {
-            MessageBoxStd.ShowBox(MessageType.Error, "Directory doesn't exist", $"Directory import path \"{atena2dImportPath}\" doesn't exist.");
+            MessageBoxStd.ShowBox(MessageType.Error, "Directory doesn't exist", $"Directory import path \"{atena2dImportPath}\" doesn't exist.", MessageBoxButton.OK);
             return;
           }
 

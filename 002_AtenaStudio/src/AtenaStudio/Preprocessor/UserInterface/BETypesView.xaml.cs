@@ -31,11 +31,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// while any other type creates and shows that type, with Beam as the fallback create
         /// parameter.
         /// </summary>
-        public BETypesView(BEMainType type) : base(EntityDataTypes.BETypes)
+        public BETypesView(BEMainType type) : base(EntityDataTypes.BEType)
         {
             InitializeComponent();
 
-            var defaultBeamMainType = BEMainType.Beam;
+            var defaultBeamMainType = BEMainType.BeamType;
 
             createButton.CommandParameter = type == BEMainType.None ? defaultBeamMainType : type;
             createButton.IsEnabled = true;

@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             {
                 // The conversion to base units may show its own message box on bad text. The
                 // result is then tested for > 0, which also rejects zero and negative values.
-                Double solidHeight = ((sender as TextBox).Text).ToBaseUnit(BeamViewModel.BeamUnit, MessageDisplayType.MessageBox);
+                Double solidHeight = ((sender as TextBox).Text).ToBaseUnit(BeamViewModel.BeamUnit, MessageDisplayType.Box);
                 if (solidHeight > 0)
                 {
                     // The sum is taken before the assignment, because UpdateRows needs the old
@@ -315,7 +315,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             {
                 // This mirrors RowTextBox_LostFocus for columns. The value must be strictly
                 // positive.
-                Double solidWidth = ((sender as TextBox).Text).ToBaseUnit(BeamViewModel.BeamUnit, MessageDisplayType.MessageBox);
+                Double solidWidth = ((sender as TextBox).Text).ToBaseUnit(BeamViewModel.BeamUnit, MessageDisplayType.Box);
                 if (solidWidth > 0)
                 {
                     var columnsPrevTotalSum = BeamViewModel.SolidWidths.Sum();

@@ -35,7 +35,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
     /// must detach every one of them, or the view stays referenced and keeps reacting after it is
     /// closed.
     /// </summary>
-    public BoundaryConditionsView() : base(EntityDataTypes.EntityDataTypeBounadryCondition)
+    public BoundaryConditionsView() : base(EntityDataTypes.AmCondition)
     {
       this.InitializeComponent();
 
@@ -64,9 +64,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
       this.showCurveButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Curve, true);
       this.showSurfaceButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Surface, true);
       this.showSolidButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Solid, true);
-      this.showReinfButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Reinforcing, true);
+      this.showReinfButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Reinforcement, true);
       // All five flags together, matching the mask the show handler tests for the show-all button.
-      this.showAllButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcing, true);
+      this.showAllButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcement, true);
       this.showAllButton.Content = AtenaStudio.Localization.Analysis.ShowAllConditions;
       this.showPointButton.ToolTip = AtenaStudio.Localization.Analysis.ShowPointConditions;
       this.showCurveButton.ToolTip = AtenaStudio.Localization.Analysis.ShowCurveConditions;
@@ -122,18 +122,18 @@ namespace AtenaStudio.Preprocessor.UserInterface
           this.showSolidButton.ToolTip = AtenaStudio.Localization.General.RestoreView;
         }
 
-        if (conditionSubject.HasFlag(ConditionSubject.Reinforcing))
+        if (conditionSubject.HasFlag(ConditionSubject.Reinforcement))
         {
-          this.showReinfButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Reinforcing, false);
+          this.showReinfButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Reinforcement, false);
           this.showReinfButton.Content = this._hideReinfImage;
           this.showReinfButton.ToolTip = AtenaStudio.Localization.General.RestoreView;
         }
 
         // HasFlag with the combined mask is true only when all five flags are set, so the show-all
         // button switches to restore only when every kind was shown at once.
-        if (conditionSubject.HasFlag(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcing))
+        if (conditionSubject.HasFlag(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcement))
         {
-          this.showAllButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcing, false);
+          this.showAllButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcement, false);
           this.showAllButton.Content = this.RestoreViewContent;
         }
       }
@@ -169,18 +169,18 @@ namespace AtenaStudio.Preprocessor.UserInterface
           this.showSolidButton.ToolTip = AtenaStudio.Localization.Analysis.ShowSolidConditions;
         }
 
-        if (!conditionSubject.HasFlag(ConditionSubject.Reinforcing))
+        if (!conditionSubject.HasFlag(ConditionSubject.Reinforcement))
         {
-          this.showReinfButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Reinforcing, true);
+          this.showReinfButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Reinforcement, true);
           this.showReinfButton.Content = this._showReinfImage;
           this.showReinfButton.ToolTip = AtenaStudio.Localization.Analysis.ShowReinfConditions;
         }
 
         // True as soon as any one of the five flags is missing, so a partial subject resets the
         // show-all button.
-        if (!conditionSubject.HasFlag(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcing))
+        if (!conditionSubject.HasFlag(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcement))
         {
-          this.showAllButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcing, true);
+          this.showAllButton.CommandParameter = new Tuple<ConditionSubject, bool>(ConditionSubject.Point | ConditionSubject.Curve | ConditionSubject.Surface | ConditionSubject.Solid | ConditionSubject.Reinforcement, true);
           this.showAllButton.Content = AtenaStudio.Localization.Analysis.ShowAllConditions;
         }
       }
@@ -195,7 +195,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
       this.showCurveButton.IsEnabled = DataCenter.Instance.AmConditions.Count(c => c.SubjectType == ConditionSubject.Curve) > 0;
       this.showSurfaceButton.IsEnabled = DataCenter.Instance.AmConditions.Count(c => c.SubjectType == ConditionSubject.Surface) > 0;
       this.showSolidButton.IsEnabled = DataCenter.Instance.AmConditions.Count(c => c.SubjectType == ConditionSubject.Solid) > 0;
-      this.showReinfButton.IsEnabled = DataCenter.Instance.AmConditions.Count(c => c.SubjectType == ConditionSubject.Reinforcing) > 0;
+      this.showReinfButton.IsEnabled = DataCenter.Instance.AmConditions.Count(c => c.SubjectType == ConditionSubject.Reinforcement) > 0;
       this.showAllButton.IsEnabled = DataCenter.Instance.AmConditions.Count > 0;
     }
 
@@ -311,7 +311,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         if (AmConditionConstants.IsSubjectEnabled(ConditionSubject.Solid, item))
           this.bcSolidButton.IsEnabled = true;
 
-        if (AmConditionConstants.IsSubjectEnabled(ConditionSubject.Reinforcing, item))
+        if (AmConditionConstants.IsSubjectEnabled(ConditionSubject.Reinforcement, item))
           this.bcReinfButton.IsEnabled = true;
       }
     }

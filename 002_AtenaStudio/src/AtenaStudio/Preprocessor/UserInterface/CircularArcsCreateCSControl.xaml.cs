@@ -42,7 +42,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             if ( CircularArcsCreateCommand.Instance.Method == CircularArcsCreateMethods.StartEndRadius ) {
                 parametricRadiusName.FocusTextBox( );
             }
-            else if ( CircularArcsCreateCommand.Instance.Method == CircularArcsCreateMethods.StartEndAngle ) {
+            else if ( CircularArcsCreateCommand.Instance.Method == CircularArcsCreateMethods.CenterStartAngle ) {
                 parametricAngleName.FocusTextBox( );
             }
             else {
@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     if ( CircularArcsCreateCommand.Instance.Method == CircularArcsCreateMethods.StartEndRadius ) {
                         parametricRadiusName.FocusTextBox( );
                     }
-                    else if ( CircularArcsCreateCommand.Instance.Method == CircularArcsCreateMethods.StartEndAngle ) {
+                    else if ( CircularArcsCreateCommand.Instance.Method == CircularArcsCreateMethods.CenterStartAngle ) {
                         parametricAngleName.FocusTextBox( );
                     }
                     else {
@@ -121,7 +121,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     if ( viewModel.Method == CircularArcsCreateMethods.StartEndRadius ) {
                         parametricRadiusName.FocusTextBox( );
                     }
-                    else if ( viewModel.Method == CircularArcsCreateMethods.StartEndAngle ) {
+                    else if ( viewModel.Method == CircularArcsCreateMethods.CenterStartAngle ) {
                         parametricAngleName.FocusTextBox( );
                     }
                     else {
@@ -179,7 +179,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 if ( viewModel.Method == CircularArcsCreateMethods.StartEndRadius ) {
                     parametricRadiusName.Focus( );
                 }
-                else if ( viewModel.Method == CircularArcsCreateMethods.StartEndAngle ) {
+                else if ( viewModel.Method == CircularArcsCreateMethods.CenterStartAngle ) {
                     parametricAngleName.Focus( );
                 }
                 else {

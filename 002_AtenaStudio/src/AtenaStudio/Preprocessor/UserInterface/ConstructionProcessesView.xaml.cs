@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
     public partial class ConstructionProcessesView : CollectionUserControl
     {
         public ConstructionProcessesView()
-            :base(Collections.EntityDataTypes.Process)
+            :base(Collections.EntityDataTypes.AmConstructionProcess)
         {
             InitializeComponent();
 

@@ -20,7 +20,7 @@ namespace AtenaStudio.Preprocessor.UserInterface {
         private Image _hideCurveImage;
         private Image _hideSurfaceImage;
 
-        public FEMeshAdvancedParamsView() : base(EntityDataTypes.FEMeshParams_FEMeshAdvancedParams) {
+        public FEMeshAdvancedParamsView() : base(EntityDataTypes.FEMeshAdvancedParams) {
             InitializeComponent();
             FEMeshParams.IsVisibleChanged += Item_IsVisibleChanged;
             FEMeshAdvancedParams.IsSelectedChanged += Item_IsShownLabelChanged;
@@ -28,7 +28,7 @@ namespace AtenaStudio.Preprocessor.UserInterface {
             FEMeshParamsToGeometryAssignCommand.Instance.FinishAssigningChanged += Instance_FinishAssigningChanged;
             FEMeshParamsTypeTempShowCommand.Instance.FEMeshParamsShowRaised += Instance_FEMeshParamsShowRaised;
             // Item1 is the caption; Item2 is kept across the assign and finish toggles below.
-            this.assignGeometryButton.Tag = new Tuple<string, string>(Localization.General.AssignGeometry, null);
+            this.assignGeometryButton.Tag = new Tuple<string, string>(AtenaStudio.Localization.General.AssignGeometry, null);
             WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(this.dataGrid, this.editButton, this.copyButton, this.deleteButton, this.assignGeometryButton);
             this.cancelAssignButton.Visibility = Visibility.Collapsed;
             // A null parameter on the assign button means start assigning rather than finish.
@@ -45,10 +45,10 @@ namespace AtenaStudio.Preprocessor.UserInterface {
             this.showSurfaceButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Surface, FEMeshParamsType.Advanced, true);
             // Every show button starts in the highlight state, carrying true.
             this.showAllButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.All, FEMeshParamsType.Advanced, true);
-            this.showAllButton.Content = Localization.FEMeshParameters.ShowAllParams;
-            this.showPointButton.ToolTip = Localization.FEMeshParameters.ShowPointParams;
-            this.showCurveButton.ToolTip = Localization.FEMeshParameters.ShowCurveParams;
-            this.showSurfaceButton.ToolTip = Localization.FEMeshParameters.ShowSurfaceParams;
+            this.showAllButton.Content = AtenaStudio.Localization.FEMeshParameters.ShowAllParams;
+            this.showPointButton.ToolTip = AtenaStudio.Localization.FEMeshParameters.ShowPointParams;
+            this.showCurveButton.ToolTip = AtenaStudio.Localization.FEMeshParameters.ShowCurveParams;
+            this.showSurfaceButton.ToolTip = AtenaStudio.Localization.FEMeshParameters.ShowSurfaceParams;
         }
 
         private void CollectionUserControl_Loaded(object sender, RoutedEventArgs e) {
@@ -90,17 +90,17 @@ namespace AtenaStudio.Preprocessor.UserInterface {
                 if (gmObjectType.HasFlag(GmObjectType.Point)) {
                     showPointButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Point, FEMeshParamsType.Advanced, false);
                     showPointButton.Content = _hidePointImage;
-                    showPointButton.ToolTip = Localization.General.RestoreView;
+                    showPointButton.ToolTip = AtenaStudio.Localization.General.RestoreView;
                 }
                 if (gmObjectType.HasFlag(GmObjectType.Curve)) {
                     showCurveButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Curve, FEMeshParamsType.Advanced, false);
                     showCurveButton.Content = _hideCurveImage;
-                    showCurveButton.ToolTip = Localization.General.RestoreView;
+                    showCurveButton.ToolTip = AtenaStudio.Localization.General.RestoreView;
                 }
                 if (gmObjectType.HasFlag(GmObjectType.Surface)) {
                     showSurfaceButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Surface, FEMeshParamsType.Advanced, false);
                     showSurfaceButton.Content = _hideSurfaceImage;
-                    showSurfaceButton.ToolTip = Localization.General.RestoreView;
+                    showSurfaceButton.ToolTip = AtenaStudio.Localization.General.RestoreView;
                 }
                 // Checked last so the return skips nothing; the per-kind buttons above are already
                 // switched when All is shown.
@@ -115,21 +115,21 @@ namespace AtenaStudio.Preprocessor.UserInterface {
                 if (!gmObjectType.HasFlag(GmObjectType.Point)) {
                     showPointButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Point, FEMeshParamsType.Advanced, true);
                     showPointButton.Content = _showPointImage;
-                    showPointButton.ToolTip = Localization.FEMeshParameters.ShowPointParams;
+                    showPointButton.ToolTip = AtenaStudio.Localization.FEMeshParameters.ShowPointParams;
                 }
                 if (!gmObjectType.HasFlag(GmObjectType.Curve)) {
                     showCurveButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Curve, FEMeshParamsType.Advanced, true);
                     showCurveButton.Content = _showCurveImage;
-                    showCurveButton.ToolTip = Localization.FEMeshParameters.ShowCurveParams;
+                    showCurveButton.ToolTip = AtenaStudio.Localization.FEMeshParameters.ShowCurveParams;
                 }
                 if (!gmObjectType.HasFlag(GmObjectType.Surface)) {
                     showSurfaceButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Surface, FEMeshParamsType.Advanced, true);
                     showSurfaceButton.Content = _showSurfaceImage;
-                    showSurfaceButton.ToolTip = Localization.FEMeshParameters.ShowSurfaceParams;
+                    showSurfaceButton.ToolTip = AtenaStudio.Localization.FEMeshParameters.ShowSurfaceParams;
                 }
                 if (!gmObjectType.HasFlag(GmObjectType.All)) {
                     showAllButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.All, FEMeshParamsType.Advanced, true);
-                    showAllButton.Content = Localization.FEMeshParameters.ShowAllParams;
+                    showAllButton.Content = AtenaStudio.Localization.FEMeshParameters.ShowAllParams;
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.UserInterface {
         private void Instance_StartAssigningChanged() {
             // Only Item1, the caption, changes; Item2 is carried over from the current Tag, so Tag
             // must already hold a Tuple<string, string>, as set in the constructor.
-            this.assignGeometryButton.Tag = new Tuple<string, string>(Localization.General.FinishAssigning, (this.assignGeometryButton.Tag as Tuple<string, string>).Item2);
+            this.assignGeometryButton.Tag = new Tuple<string, string>(AtenaStudio.Localization.General.FinishAssigning, (this.assignGeometryButton.Tag as Tuple<string, string>).Item2);
             this.assignGeometryButton.IsEnabled = true;
             // While assigning, the button finishes rather than starts, signalled by the true
             // parameter; the grid is disabled so the selection cannot change mid-assignment.
@@ -147,7 +147,7 @@ namespace AtenaStudio.Preprocessor.UserInterface {
         }
 
         private void Instance_FinishAssigningChanged() {
-            this.assignGeometryButton.Tag = new Tuple<string, string>(Localization.General.AssignGeometry, (this.assignGeometryButton.Tag as Tuple<string, string>).Item2);
+            this.assignGeometryButton.Tag = new Tuple<string, string>(AtenaStudio.Localization.General.AssignGeometry, (this.assignGeometryButton.Tag as Tuple<string, string>).Item2);
             // Disabled here until the next selection change re-evaluates the buttons through
             // WpfHelper.
             this.assignGeometryButton.IsEnabled = false;

@@ -23,7 +23,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         private Image _hideSolidImage;
 
         public FEMeshExtrusionParamsView()
-            : base(EntityDataTypes.T3dFEMeshExtrusionParams)
+            : base(EntityDataTypes.FEMeshExtrusionParams)
         {
             InitializeComponent();
 
@@ -42,8 +42,8 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
             DataCenter.Instance.FEMeshExtrusionParams.CollectionChanged += FEMeshExtrusionParams_CollectionChanged;
 
-            solidButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.ExtrusionParams);
-            showSolidButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Solid, FEMeshParamsType.ExtrusionParams, true);
+            solidButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Extrusion);
+            showSolidButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Solid, FEMeshParamsType.Extrusion, true);
             showSolidButton.Content = new Image()
             {
                 Source = new BitmapImage(new Uri(@"pack://application:,,,/Resources/SmallIcons/ShowSolidIcon.png"))
@@ -75,13 +75,13 @@ namespace AtenaStudio.Preprocessor.UserInterface
             {
                 // While the solids are highlighted, the button's next press sends false to restore
                 // the view; otherwise it sends true to show them.
-                showSolidButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Solid, FEMeshParamsType.ExtrusionParams, false);
+                showSolidButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Solid, FEMeshParamsType.Extrusion, false);
                 showSolidButton.Content = _hideSolidImage;
                 showSolidButton.ToolTip = General.RestoreView;
             }
             else
             {
-                showSolidButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Solid, FEMeshParamsType.ExtrusionParams, true);
+                showSolidButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType, bool>(GmObjectType.Solid, FEMeshParamsType.Extrusion, true);
                 showSolidButton.Content = _showSolidImage;
                 showSolidButton.ToolTip = FEMeshParameters.ShowSolidParams;
             }
@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // the edit button's CommandParameter; it is then wrapped with the parameter type so
             // the edit command knows which kind of parameters to open.
             editButton.CommandParameter = new Tuple<int, FEMeshParamsType>((int)editButton.CommandParameter,
-                FEMeshParamsType.ExtrusionParams);
+                FEMeshParamsType.Extrusion);
 
             if (WpfHelper.SelectIfRowsSelectionWasChanged(DataCenter.Instance.FEMeshSizeParams, e))
             {

@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// keeping their selection flags in step with the grid and switching the assign button
         /// between start and finish.
         /// </summary>
-        public FEMeshParamsView() : base(EntityDataTypes.FeMeshParams)
+        public FEMeshParamsView() : base(EntityDataTypes.FEMeshParams)
         {
             InitializeComponent();
 

@@ -17,38 +17,38 @@ namespace AtenaStudio.Preprocessor.UserInterface
     public FEMeshSettingsView()
     {
       InitializeComponent();
-      Scene.ToolboxPanel = StructureToolboxPanel.StructureToolbox;
-      SetPanel(StructureToolboxPanel.StructureToolbox);
+      Scene.ToolboxPanel = StructureToolboxPanel.ViewSettings;
+      SetPanel(StructureToolboxPanel.ViewSettings);
       toggleButtonStructureToolbox.Checked += (s, e) =>
       {
         if (!updatingPanelInProcess)
         {
-          Scene.ToolboxPanel = StructureToolboxPanel.StructureToolbox;
-          SetPanel(StructureToolboxPanel.StructureToolbox);
+          Scene.ToolboxPanel = StructureToolboxPanel.ViewSettings;
+          SetPanel(StructureToolboxPanel.ViewSettings);
         }
       };
       toggleButtonSelectionManager.Checked += (s, e) =>
       {
         if (!updatingPanelInProcess)
         {
-          Scene.ToolboxPanel = StructureToolboxPanel.SelectionManager;
-          SetPanel(StructureToolboxPanel.SelectionManager);
+          Scene.ToolboxPanel = StructureToolboxPanel.Selections;
+          SetPanel(StructureToolboxPanel.Selections);
         }
       };
       toggleButtonLabelsSignal.Checked += (s, e) =>
       {
         if (!updatingPanelInProcess)
         {
-          Scene.ToolboxPanel =  StructureToolboxPanel.LabelsSignaling;
-          SetPanel(StructureToolboxPanel.LabelsSignaling);
+          Scene.ToolboxPanel =  StructureToolboxPanel.LabelsSignal;
+          SetPanel(StructureToolboxPanel.LabelsSignal);
         }
       };
       toggleButtonViewDomain.Checked += (s, e) =>
       {
         if (!updatingPanelInProcess)
         {
-          Scene.ToolboxPanel = StructureToolboxPanel.ViewDomain;
-          SetPanel(StructureToolboxPanel.ViewDomain);
+          Scene.ToolboxPanel = StructureToolboxPanel.VisibleDomain;
+          SetPanel(StructureToolboxPanel.VisibleDomain);
         }
       };
 
@@ -56,19 +56,19 @@ namespace AtenaStudio.Preprocessor.UserInterface
       {
         // Clicking the button of the panel already shown would uncheck it; re-checking keeps
         // exactly one toggle on, so the buttons act as a radio group that can't be emptied.
-        if (!updatingPanelInProcess && Scene.ToolboxPanel == StructureToolboxPanel.StructureToolbox) {toggleButtonStructureToolbox.IsChecked = true;}
+        if (!updatingPanelInProcess && Scene.ToolboxPanel == StructureToolboxPanel.ViewSettings) {toggleButtonStructureToolbox.IsChecked = true;}
       };
       toggleButtonSelectionManager.Unchecked += (s, e) =>
       {
-        if (!updatingPanelInProcess && Scene.ToolboxPanel == StructureToolboxPanel.SelectionManager) { toggleButtonSelectionManager.IsChecked = true;}
+        if (!updatingPanelInProcess && Scene.ToolboxPanel == StructureToolboxPanel.Selections) { toggleButtonSelectionManager.IsChecked = true;}
       };
       toggleButtonLabelsSignal.Unchecked += (s, e) =>
       {
-        if (!updatingPanelInProcess && Scene.ToolboxPanel == StructureToolboxPanel.LabelsSignaling) { toggleButtonLabelsSignal.IsChecked = true;}
+        if (!updatingPanelInProcess && Scene.ToolboxPanel == StructureToolboxPanel.LabelsSignal) { toggleButtonLabelsSignal.IsChecked = true;}
       };
       toggleButtonViewDomain.Unchecked += (s, e) =>
       {
-        if (!updatingPanelInProcess && Scene.ToolboxPanel == StructureToolboxPanel.ViewDomain) { toggleButtonViewDomain.IsChecked = true;}
+        if (!updatingPanelInProcess && Scene.ToolboxPanel == StructureToolboxPanel.VisibleDomain) { toggleButtonViewDomain.IsChecked = true;}
       };
     }
 
@@ -88,24 +88,24 @@ namespace AtenaStudio.Preprocessor.UserInterface
         toggleButtonStructureToolbox.IsChecked = toggleButtonSelectionManager.IsChecked = toggleButtonLabelsSignal.IsChecked= toggleButtonViewDomain.IsChecked = false;
         switch (panel)
         {
-          case StructureToolboxPanel.StructureToolbox:
+          case StructureToolboxPanel.ViewSettings:
             structureToolboxView.Visibility = Visibility.Visible;
             toggleButtonStructureToolbox.IsChecked = true;
             break;
-          case StructureToolboxPanel.SelectionManager:
+          case StructureToolboxPanel.Selections:
             selectionView.Visibility = Visibility.Visible;
             toggleButtonSelectionManager.IsChecked = true;
-            (selectionView.DataContext as ViewModel.ViewModelBase).UpdateAllProperties();
+            (selectionView.DataContext as AtenaStudio.ViewModel.ViewModelBase).UpdateAllProperties();
             break;
-          case StructureToolboxPanel.LabelsSignaling:
+          case StructureToolboxPanel.LabelsSignal:
             labelsSignalView.Visibility = Visibility.Visible;
             toggleButtonLabelsSignal.IsChecked = true;
-            (labelsSignalView.DataContext as ViewModel.ViewModelBase).UpdateAllProperties();
+            (labelsSignalView.DataContext as AtenaStudio.ViewModel.ViewModelBase).UpdateAllProperties();
             break;
-          case StructureToolboxPanel.ViewDomain:
+          case StructureToolboxPanel.VisibleDomain:
             visibleDomainView.Visibility = Visibility.Visible;
             toggleButtonViewDomain.IsChecked = true;
-            (visibleDomainView.DataContext as ViewModel.ViewModelBase).UpdateAllProperties();
+            (visibleDomainView.DataContext as AtenaStudio.ViewModel.ViewModelBase).UpdateAllProperties();
             break;
         }
       }

@@ -50,7 +50,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             solidButton.CommandParameter = new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Solid, FEMeshParamsType.Size);
             // Solid settings only exist in a 3D project. In 2D the add button is collapsed, but
             // the show-solid button is still created and only disabled by SetButtons.
-            solidButton.Visibility = PreProject.Instance.SpaceType == SpaceType.ThreeD ? Visibility.Visible : Visibility.Collapsed;
+            solidButton.Visibility = PreProject.Instance.SpaceType == SpaceType.Atena3D ? Visibility.Visible : Visibility.Collapsed;
             SetButtons();
             #endregion
             #region Set view buttons

@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// </summary>
         Image _showSurfaceImage, _showSolidImage, _hideSurfaceImage, _hideSolidImage;
 
-        public FEMeshTypeParamsView() : base(Collections.EntityDataTypes.FEMesh)
+        public FEMeshTypeParamsView() : base(Collections.EntityDataTypes.FEMeshTypeParams)
         {
             InitializeComponent();
 
@@ -40,11 +40,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
             Data.Storage.DataCenter.Instance.FEMeshTypeParams.CollectionChanged += FEMeshTypeParams_CollectionChanged;
 
-            surfaceButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType>(Data.GeometricModel.GmObjectType.Surface, Data.T3d.FEMeshParamsType.Default);
-            solidButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType>(Data.GeometricModel.GmObjectType.Solid, Data.T3d.FEMeshParamsType.Default);
+            surfaceButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType>(Data.GeometricModel.GmObjectType.Surface, Data.T3d.FEMeshParamsType.Type);
+            solidButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType>(Data.GeometricModel.GmObjectType.Solid, Data.T3d.FEMeshParamsType.Type);
 
             // Solid settings can be created only in a three-dimensional space type.
-            solidButton.Visibility = Settings.PreProject.Instance.SpaceType == Settings.SpaceType.Space ? Visibility.Visible : Visibility.Collapsed;
+            solidButton.Visibility = Settings.PreProject.Instance.SpaceType == Settings.SpaceType.Atena3D ? Visibility.Visible : Visibility.Collapsed;
 
             // Called after subscribing to CollectionChanged so the show buttons start in line with
             // the current counts.
@@ -52,9 +52,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
             // The last tuple item true means "show"; the show handler flips it to false for
             // "restore view".
-            showSurfaceButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Surface, Data.T3d.FEMeshParamsType.Default, true);
-            showSolidButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Solid, Data.T3d.FEMeshParamsType.Default, true);
-            showAllButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.All, Data.T3d.FEMeshParamsType.Default, true);
+            showSurfaceButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Surface, Data.T3d.FEMeshParamsType.Type, true);
+            showSolidButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Solid, Data.T3d.FEMeshParamsType.Type, true);
+            showAllButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.All, Data.T3d.FEMeshParamsType.Type, true);
 
             showAllButton.Content = Localization.FEMeshParameters.ShowAllParams;
 
@@ -103,21 +103,21 @@ namespace AtenaStudio.Preprocessor.UserInterface
             {
                 if (gmObjectType.HasFlag(Data.GeometricModel.GmObjectType.Surface))
                 {
-                    showSurfaceButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Surface, Data.T3d.FEMeshParamsType.Default, false);
+                    showSurfaceButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Surface, Data.T3d.FEMeshParamsType.Type, false);
                     showSurfaceButton.Content = _hideSurfaceImage;
                     showSurfaceButton.ToolTip = Localization.General.RestoreView;
                 }
 
                 if (gmObjectType.HasFlag(Data.GeometricModel.GmObjectType.Solid))
                 {
-                    showSolidButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Solid, Data.T3d.FEMeshParamsType.Default, false);
+                    showSolidButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Solid, Data.T3d.FEMeshParamsType.Type, false);
                     showSolidButton.Content = _hideSolidImage;
                     showSolidButton.ToolTip = Localization.General.RestoreView;
                 }
 
                 if (gmObjectType.HasFlag(Data.GeometricModel.GmObjectType.All))
                 {
-                    showAllButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.All, Data.T3d.FEMeshParamsType.Default, false);
+                    showAllButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.All, Data.T3d.FEMeshParamsType.Type, false);
                     showAllButton.Content = RestoreViewContent;
                 }
             }
@@ -128,21 +128,21 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 // while resetting Solid and All.
                 if (!gmObjectType.HasFlag(Data.GeometricModel.GmObjectType.Surface))
                 {
-                    showSurfaceButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Surface, Data.T3d.FEMeshParamsType.Default, true);
+                    showSurfaceButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Surface, Data.T3d.FEMeshParamsType.Type, true);
                     showSurfaceButton.Content = _showSurfaceImage;
                     showSurfaceButton.ToolTip = Localization.FEMeshParameters.ShowSurfaceParams;
                 }
 
                 if (!gmObjectType.HasFlag(Data.GeometricModel.GmObjectType.Solid))
                 {
-                    showSolidButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Solid, Data.T3d.FEMeshParamsType.Default, true);
+                    showSolidButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.Solid, Data.T3d.FEMeshParamsType.Type, true);
                     showSolidButton.Content = _showSolidImage;
                     showSolidButton.ToolTip = Localization.FEMeshParameters.ShowSolidParams;
                 }
 
                 if (!gmObjectType.HasFlag(Data.GeometricModel.GmObjectType.All))
                 {
-                    showAllButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.All, Data.T3d.FEMeshParamsType.Default, true);
+                    showAllButton.CommandParameter = new Tuple<Data.GeometricModel.GmObjectType, Data.T3d.FEMeshParamsType, bool>(Data.GeometricModel.GmObjectType.All, Data.T3d.FEMeshParamsType.Type, true);
                     showAllButton.Content = Localization.FEMeshParameters.ShowAllParams;
                 }
             }
@@ -189,7 +189,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // The cast assumes the helper call above has left an int in
             // editButton.CommandParameter; the int is paired with the Default type for the edit
             // command.
-            editButton.CommandParameter = new Tuple<int, Data.T3d.FEMeshParamsType>((int)editButton.CommandParameter, Data.T3d.FEMeshParamsType.Default);
+            editButton.CommandParameter = new Tuple<int, Data.T3d.FEMeshParamsType>((int)editButton.CommandParameter, Data.T3d.FEMeshParamsType.Type);
 
             // Selected rows are raised only when the helper reports that the row selection itself
             // changed.

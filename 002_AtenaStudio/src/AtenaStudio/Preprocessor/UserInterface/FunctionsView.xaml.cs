@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// <summary>
         /// Lists functions; unlike load cases, it has no boundary-condition assignment state.
         /// </summary>
-        public FunctionsView() : base(Collections.EntityDataTypes.function)
+        public FunctionsView() : base(Collections.EntityDataTypes.AmFunction)
         {
 
             InitializeComponent();

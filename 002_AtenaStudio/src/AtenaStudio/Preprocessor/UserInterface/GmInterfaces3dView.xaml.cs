@@ -25,7 +25,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         private readonly string showInvalidInterfaces3dContent = "Show invalid";
 
         public GmInterfaces3dView()
-            :base(Collections.EntityDataTypes.Interface3d)
+            :base(Collections.EntityDataTypes.GmInterface3d)
         {
             InitializeComponent();
 

@@ -21,7 +21,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 		/// Constructor
 		/// </summary>
 		public GmSolidsView()
-			: base(EntityDataTypes.GmSolids)
+			: base(EntityDataTypes.GmSolid)
 		{
 			InitializeComponent();
 

@@ -17,7 +17,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 		/// Constructor
 		/// </summary>
 		public GmSurfacesView()
-			: base(EntityDataTypes.GmSurfaces)
+			: base(EntityDataTypes.GmSurface)
 		{
 			InitializeComponent();
 

@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             IProjectEntity entity;
             // Parse failures are reported to the output and give an empty array rather than the
             // old value.
-            if (ParserHelper.TryParseArraySeparatedByComma(value.ToString(), out string[] entityArray, MessageDisplayType.Output))
+            if (ParserHelper.TryParseArraySeparatedByComma(value.ToString(), out string[] entityArray, MessageDisplayType.MLCenter))
             {
                 var entities = new List<IProjectEntity>();
                 foreach (var item in entityArray)

@@ -25,14 +25,14 @@ namespace AtenaStudio.Preprocessor.UserInterface
 		{
 			InitializeComponent();
 
-			string buttonToolTip = type != InterfaceMainType.Unspecified ? type.ConvertValue() : "Interface type";
+			string buttonToolTip = type != InterfaceMainType.None ? type.ConvertValue() : "Interface type";
 
 			// With no type given, the create command gets Line for a 1D/2D project and Surface
 			// otherwise.
-			if ( type != InterfaceMainType.Unspecified )
+			if ( type != InterfaceMainType.None )
 				createButton.CommandParameter = type;
 			else
-				createButton.CommandParameter = PreProject.Instance.SpaceType == SpaceType.Dims1D2D ? InterfaceMainType.Line : InterfaceMainType.Surface;
+				createButton.CommandParameter = PreProject.Instance.SpaceType == SpaceType.Atena2D ? InterfaceMainType.Interface2D : InterfaceMainType.Interface3D;
 			createButton.IsEnabled = true;
 
 			createButtonText.Text = buttonToolTip;
@@ -48,7 +48,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 			assignGeometryButton.IsEnabled = false;
 			cancelAssignButton.Visibility = Visibility.Collapsed;
 
-			if ( type == InterfaceMainType.Unspecified )
+			if ( type == InterfaceMainType.None )
 			{
 				showAllButton.IsEnabled = true;
 				showAllButton.Content = ShowAllElementTypesContent;
@@ -155,14 +155,14 @@ namespace AtenaStudio.Preprocessor.UserInterface
 				content = General.Show;
 				switch ( mainType )
 				{
-					case InterfaceMainType.Line:
+					case InterfaceMainType.Interface2D:
 						content += General.Interface2DE;
 						break;
-					case InterfaceMainType.Surface:
+					case InterfaceMainType.Interface3D:
 						content += General.Interface3DE;
 						break;
 					// With no main type, the label is the bare Show text.
-					case InterfaceMainType.Unspecified:
+					case InterfaceMainType.None:
 					default:
 						break;
 				}

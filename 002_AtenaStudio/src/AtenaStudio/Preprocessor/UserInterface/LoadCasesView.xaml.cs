@@ -18,7 +18,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// Lists load cases and, while exactly one is selected, enables the boundary-condition
         /// buttons whose subject some load case allows.
         /// </summary>
-        public LoadCasesView() : base(Collections.EntityDataTypes.loadCase)
+        public LoadCasesView() : base(Collections.EntityDataTypes.AmLoadCase)
         {
             InitializeComponent();
             // These handlers hang on static events, so they outlive this view unless Dispose

@@ -29,15 +29,15 @@ namespace AtenaStudio.Preprocessor.UserInterface
         private readonly string _showAllMaterialsContent = Localization.Materials.ShowAllMaterials;
 
         /// <summary>
-        /// Grid and buttons for materials of one type. MaterialType.none hides both the create
+        /// Grid and buttons for materials of one type. MaterialType.None hides both the create
         /// button and the show-type button, which gives the view of all materials.
         /// </summary>
         public MaterialsView(MaterialType materialType)
-            : base(EntityDataTypes.MaterialSigma )
+            : base(EntityDataTypes.Material )
         {
             InitializeComponent();
 
-            if (materialType == MaterialType.none)
+            if (materialType == MaterialType.None)
             {
                 createButton.Visibility = Visibility.Collapsed;
             }
@@ -63,7 +63,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // button then restores the view.
             showAllButton.CommandParameter = true;
 
-            if (materialType == MaterialType.none)
+            if (materialType == MaterialType.None)
             {
                 showTypeButton.Visibility = Visibility.Collapsed;
             }
@@ -81,16 +81,16 @@ namespace AtenaStudio.Preprocessor.UserInterface
             MaterialTypeTempShowCommand.Instance.MaterialsShowRaised += MaterialType_MaterialsShowRaised;
             switch (materialType)
             {
-                case MaterialType.concrete:
+                case MaterialType.Concrete:
                     HelpProvider.SetName(this, "idConcrete");
                     break;
-                case MaterialType.soil:
+                case MaterialType.SoilRock:
                     HelpProvider.SetName(this, "idSoil-Rock");
                     break;
-                case MaterialType.steel:
+                case MaterialType.Steel:
                     HelpProvider.SetName(this, "idSteel");
                     break;
-                case MaterialType.elastic:
+                case MaterialType.Elastic:
                     HelpProvider.SetName(this, "idElastic");
                     break;
                 case MaterialType.SectionMaterials:
@@ -99,19 +99,19 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     // least seven columns in this order for these header changes to work.
                     myCollectionDataGrid.Columns[6].Header = "BE types";
                     break;
-                case MaterialType.RebarMaterial:
+                case MaterialType.Reinforcement:
                     HelpProvider.SetName(this, "idReinforcement");
                     myCollectionDataGrid.Columns[6].Header = "RE types";
                     break;
-                case MaterialType.spring:
+                case MaterialType.Spring:
                     HelpProvider.SetName(this, "idSpring");
                     myCollectionDataGrid.Columns[6].Header = "Spring types";
                     break;
-                case MaterialType.interfaceSoil:
+                case MaterialType.Interface:
                     HelpProvider.SetName(this, "idInterface");
                     myCollectionDataGrid.Columns[6].Header = "Interface types";
                     break;
-                case MaterialType.Thermal:
+                case MaterialType.Transport:
                     HelpProvider.SetName(this, "idMaterial");
                     myCollectionDataGrid.Columns[6].Header = "BE types";
                     break;

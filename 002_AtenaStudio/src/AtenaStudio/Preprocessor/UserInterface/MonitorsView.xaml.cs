@@ -32,7 +32,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// assign and temp-show commands; Dispose must remove every one of these handlers.
         /// </summary>
         public MonitorsView()
-            : base(EntityDataTypes.AmMonitorsSource | EntityDataTypes.AmMonitor)
+            : base(EntityDataTypes.AmMonitor | EntityDataTypes.AmMonitor)
         {
             this.InitializeComponent();
 

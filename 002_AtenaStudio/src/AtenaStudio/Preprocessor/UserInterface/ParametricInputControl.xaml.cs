@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// </summary>
         public static bool CheckExpressionOfTextBox(TextBox textBox)
         {
-            if (ParserHelper.TryParse(textBox.Text, out double number, MessageDisplayType.Silent, true))
+            if (ParserHelper.TryParse(textBox.Text, out double number, MessageDisplayType.None, true))
             {
                 return true;
             }
@@ -135,18 +135,18 @@ namespace AtenaStudio.Preprocessor.UserInterface
             {
                 // Only a successfully parsed definition reaches the duplicate-name check. A failed
                 // parse falls through to return false without trying it as an expression.
-                if (EntityParserHelper.TryParseGlobalParameter(textBox.Text, false, null, out GlobalParameter sourceGlobalParameter, MessageDisplayType.Popup))
+                if (EntityParserHelper.TryParseGlobalParameter(textBox.Text, false, null, out GlobalParameter sourceGlobalParameter, MessageDisplayType.Box))
                 {
                     GlobalParameter currentGlobalParameter = DataCenter.Instance.GlobalParameters.FirstOrDefault((GlobalParameter g) => g.Name == sourceGlobalParameter.Name);
                     if (currentGlobalParameter != null)
                     {
-                        RegularMessages.ErrorNameAlreadyExists(sourceGlobalParameter.Name, currentGlobalParameter.Id, MessageDisplayType.Popup);
+                        RegularMessages.ErrorNameAlreadyExists(sourceGlobalParameter.Name, currentGlobalParameter.Id, MessageDisplayType.Box);
                         return false;
                     }
                     return true;
                 }
             }
-            else if (EntityParserHelper.TryParseExpression(textBox.Text, out ExpressionObject expressionObject, MessageDisplayType.Popup))
+            else if (EntityParserHelper.TryParseExpression(textBox.Text, out ExpressionObject expressionObject, MessageDisplayType.Box))
             {
                 return true;
             }

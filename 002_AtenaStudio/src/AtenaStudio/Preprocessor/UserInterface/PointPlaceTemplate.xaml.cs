@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             if (PreProject.Instance != null)
             {
                 // Set visibility of third parametric input (corresponding to position axis Z)
-                if (PreProject.Instance.SpaceType == SpaceType.Surf2D || PreProject.Instance.SpaceType == SpaceType.Surf3D)
+                if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
                 {
                     parametricInputZName.Visibility = Visibility.Collapsed;
                 }
@@ -171,11 +171,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
         {
             // Lock-all acts as a toggle. If every relevant axis is already locked, all are
             // unlocked; otherwise all are locked. Z counts only in Solid3D space.
-            bool lockAxes = (PointXViewModel.IsLocked && PointYViewModel.IsLocked && (ProjectSettings.Instance.SpaceType != SpaceType.Solid3D || PointZViewModel.IsLocked)) == false;
+            bool lockAxes = (PointXViewModel.IsLocked && PointYViewModel.IsLocked && (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D || PointZViewModel.IsLocked)) == false;
             PointXViewModel.IsLocked = lockAxes;
             PointYViewModel.IsLocked = lockAxes;
 
-            if (ProjectSettings.Instance.SpaceType == SpaceType.Solid3D)
+            if (ProjectSettings.Instance.SpaceType == SpaceType.Atena3D)
             {
                 PointZViewModel.IsLocked = lockAxes;
             }

@@ -9,6 +9,7 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.T3d;
 using AtenaStudio.Preprocessor.ViewModel;
 using AvalonDock;
 using AvalonDock.Layout;
@@ -447,28 +448,28 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     {
                         var geometries = addedItems.OfType<GmObject>();
                         List<string> tmp = new List<string>();
-                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Points))
+                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Point))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowPoints))
                             {
                                 tmp.Add("points");
                             }
                         }
-                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Curves))
+                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Curve))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowCurves))
                             {
                                 tmp.Add("curves");
                             }
                         }
-                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Surfaces))
+                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Surface))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowSurfaces))
                             {
                                 tmp.Add("surfaces");
                             }
                         }
-                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Solids))
+                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Solid))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowSolids))
                             {

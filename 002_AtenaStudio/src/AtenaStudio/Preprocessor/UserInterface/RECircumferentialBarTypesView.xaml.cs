@@ -20,7 +20,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         // =================================================================================
         #region Constructors
 
-        public RECircumferentialBarTypesView() : base(EntityDataTypes.RETypesCircumferentialBar)
+        public RECircumferentialBarTypesView() : base(EntityDataTypes.RECircumferentialBarType)
         {
             // Must run first, since every named control used below is created here.
             InitializeComponent();

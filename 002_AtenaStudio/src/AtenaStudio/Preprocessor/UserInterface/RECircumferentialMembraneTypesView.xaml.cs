@@ -20,7 +20,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         // =================================================================================
         #region Constructors
 
-        public RECircumferentialMembraneTypesView() : base(EntityDataTypes.RETypesCircumferentialMembrane)
+        public RECircumferentialMembraneTypesView() : base(EntityDataTypes.RECircumferentialMembraneType)
         {
             // Must run first, since every named control used below is created here.
             InitializeComponent();

@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         private readonly string _showMeshTypesButtonContent = AtenaStudio.Localization.ElementTypes.ShowReinfRegionTypes;
 
         public REMeshTypesView()
-            :base(Collections.EntityDataTypes.ReinforcingRegionType)
+            :base(Collections.EntityDataTypes.REMeshType)
         {
 
             InitializeComponent();

@@ -20,7 +20,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         // =================================================================================
         #region Constructors
 
-        public RERadialMembraneTypesView() : base(EntityDataTypes.RETypesRadialMembrane)
+        public RERadialMembraneTypesView() : base(EntityDataTypes.RERadialMembraneType)
         {
             // Must run first, since every named control used below is created here.
             InitializeComponent();

@@ -21,7 +21,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// </summary>
         private readonly string _showTendonTypesButtonContent = ElementTypes.ShowTendonTypes;
 
-        public RETendonTypesView() : base(Collections.EntityDataTypes.RETendonTypes)
+        public RETendonTypesView() : base(Collections.EntityDataTypes.RETendonType)
         {
             InitializeComponent();
 

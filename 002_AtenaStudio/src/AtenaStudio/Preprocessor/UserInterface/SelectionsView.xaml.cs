@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
     public partial class SelectionsView : CollectionUserControl
     {
         public SelectionsView()
-            :base(Collections.EntityDataTypes.Selection)
+            :base(Collections.EntityDataTypes.AmSelection)
         {
             InitializeComponent();
 

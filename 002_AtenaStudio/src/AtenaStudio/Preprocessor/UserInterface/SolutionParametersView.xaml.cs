@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// selection helper enables it.
         /// </summary>
         public SolutionParametersView()
-            : base(EntityDataTypes.AmSolutionParametersSource | EntityDataTypes.AmParameters)
+            : base(EntityDataTypes.AmParameters | EntityDataTypes.AmParameters)
         {
             this.InitializeComponent();
             this.createButton.IsEnabled = true;

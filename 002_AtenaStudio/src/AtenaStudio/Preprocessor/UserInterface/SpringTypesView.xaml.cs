@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -18,7 +19,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// type picks which spring kind the create and show buttons act on; AllTypes shows the
         /// whole list with a generic caption.
         /// </summary>
-        public SpringTypesView(SpringMainType type) : base(EntityDataTypes.SpringTypes)
+        public SpringTypesView(SpringMainType type) : base(EntityDataTypes.SpringType)
         {
             InitializeComponent();
 

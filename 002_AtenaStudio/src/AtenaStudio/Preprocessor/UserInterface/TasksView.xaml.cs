@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// Create is always available. Copy starts disabled until a selection exists.
         /// </summary>
         public TasksView()
-            : base(EntityDataTypes.AmTasksSource | EntityDataTypes.AmTask)
+            : base(EntityDataTypes.AmTask | EntityDataTypes.AmTask)
         {
             this.InitializeComponent();
             this.ShowHideColumns();

@@ -222,18 +222,18 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 if (parentGenOrSubGen.IsSubGenerator)
                 {
                     _parentSubGenerator = parentGenOrSubGen;
-                    _mode = TemplateStage.ApplyTemplateSubGenerator;
+                    _mode = TemplateStage.SubGenerator;
                 }
                 else
                 {
                     _parentGenerator = parentGenOrSubGen;
-                    _mode = TemplateStage.ApplyTemplateGenerator;
+                    _mode = TemplateStage.Generator;
                 }
 
             }
             else
             {
-                _mode = TemplateStage.ViewObjectTemplate;
+                _mode = TemplateStage.Edit;
                 // In view mode, an object created by a generator also keeps that generator, so a
                 // "<Generated from>" tab can be shown.
                 var parent = _parentObject as IHasTemplateGenerator<T>;
@@ -267,15 +267,15 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // IHasTemplateParameters<T>, otherwise viewAsParent is null.
             switch (_mode)
             {
-                case TemplateStage.ApplyTemplateGenerator:
+                case TemplateStage.Generator:
                     parameters = _parentGenerator.Parameters;
                     tabSections = _parentGenerator.TabSections;
                     break;
-                case TemplateStage.ApplyTemplateSubGenerator:
+                case TemplateStage.SubGenerator:
                     parameters = _parentSubGenerator.Parameters;
                     tabSections = _parentSubGenerator.TabSections;
                     break;
-                case TemplateStage.ViewObjectTemplate:
+                case TemplateStage.Edit:
                     var viewAsParent = _parentObject as IHasTemplateParameters<T>;
                     parameters = viewAsParent.Parameters;
                     tabSections = viewAsParent.TabSections;
@@ -559,7 +559,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
             // Tabs are used for view mode or when there is more than one section. A single section
             // in an apply mode is laid out as a plain grid with no tab header.
-            if (tabSections.Count() > 1 || _mode == TemplateStage.ViewObjectTemplate)
+            if (tabSections.Count() > 1 || _mode == TemplateStage.Edit)
             {
                 var tabControl = new TabControl();
                 tabControl.MinHeight = 120;
@@ -576,7 +576,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
                 // The "<Generated from>" tab is added after the parameter tabs, so it is always
                 // the last tab.
-                if (_mode == TemplateStage.ViewObjectTemplate && _parentGenerator != null)
+                if (_mode == TemplateStage.Edit && _parentGenerator != null)
                 {
                     setupGeneratedFromTabSection(tabControl);
                 }
@@ -593,7 +593,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 // In the untabbed layout one header width covers all parameters. Apply-generator
                 // mode widens it to fit the "Generate according to" text.
                 _headerWidth = getHeaderWidth(parametersWithSubParameters);
-                if (_mode == TemplateStage.ApplyTemplateGenerator)
+                if (_mode == TemplateStage.Generator)
                 {
                     includeGenerateHeader();
                 }
@@ -640,11 +640,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
         private void includeGenerateHeader()
         {
             int length;
-            if (_mode == TemplateStage.ViewObjectTemplate)
+            if (_mode == TemplateStage.Edit)
             {
                 length = (int)(WpfHelper.MeasureString(generatedAccordingTo)).Width;
             }
-            else if (_mode == TemplateStage.ApplyTemplateGenerator)
+            else if (_mode == TemplateStage.Generator)
             {
                 length = (int)(WpfHelper.MeasureString(generateAccordingTo)).Width;
             }

@@ -13,7 +13,7 @@ namespace AtenaStudio.Preprocessor.UserInterface {
         /// This table mixes several analysis entity kinds, so no single entity type is given to the
         /// base.
         /// </summary>
-        public AnalysesView() : base(EntityDataTypes.Undefined) {
+        public AnalysesView() : base(EntityDataTypes.None) {
             InitializeComponent();
 
             deleteButton.IsEnabled = false;

@@ -18,7 +18,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 		#region Constructors
 
 		public GeometryView()
-			: base(Collections.EntityDataTypes.Geometry)
+			: base(Collections.EntityDataTypes.GmObject)
 		{
 			InitializeComponent();
 			deleteButton.IsEnabled = false;
