@@ -105,7 +105,7 @@ namespace AtenaStudio.Preprocessor
         {
             // For "beam.dxf" this gives "beam" plus the project extension; the project is saved
             // next to the source file.
-            string projectFileName = Path.GetFileNameWithoutExtension(ActiveState.ImportFileName) + PreProject.FileExtension; ;
+            string projectFileName = Path.GetFileNameWithoutExtension(ActiveState.ImportFileName) + PreProject.ProjectFileExtension; ;
             string projectDirectoryPath = Path.GetDirectoryName(ActiveState.ImportFilePath);
 
             ProjectSettings.Instance.ProjectName = Path.GetFileNameWithoutExtension(projectFileName);

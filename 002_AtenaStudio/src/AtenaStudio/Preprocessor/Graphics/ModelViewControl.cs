@@ -385,7 +385,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                             // true forces focused entities to become selected in Add mode, and
                             // false forces them to become unselected in any other non-Normal mode.
                             bool? changeToSelected = null;
-                            if (SelectionManager.Instance.SelectionMode != SelectionMode.Normal)
+                            if (SelectionManager.Instance.SelectionMode != SelectionMode.Invert)
                             {
                                 if (SelectionManager.Instance.SelectionMode == SelectionMode.Add)
                                 {
@@ -484,7 +484,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     // focusing resumes.
                     if (SelectionManager.Instance.CanFocusNextEntity())
                     {
-                        SelectionManager.Instance.FocusNextEntity();
+                        SelectionManager.Instance.FocusNextEntity(false);
                         fixedMouseFocusing = true;
                     }
                     else

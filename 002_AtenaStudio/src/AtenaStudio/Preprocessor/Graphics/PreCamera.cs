@@ -465,7 +465,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
             ZoomInFrameScale = record.ZoomInFrameScale;
             // A copy is taken, so later frame zooms do not alter the stored record.
-            zoomInFrameMatrix = DeepCopy.Copy(record.ZoomInFrameMatrix);
+            zoomInFrameMatrix = GenericDeepCopy<Matrix4d>.DeepCopy(record.ZoomInFrameMatrix);
 
             rendering.Settings.WorkingPlane = record.WorkingPlane;
 
@@ -514,17 +514,17 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             // The rotation and matrix are copied, so the record keeps this moment's view and not
             // live state.
-            float[] rotationMatrix = DeepCopy.Copy(arcBall.GetRotationMatrixInArray());
+            float[] rotationMatrix = GenericDeepCopy<float[]>.DeepCopy(arcBall.GetRotationMatrixInArray());
             WorkingPlane.GridPlane workingPlane = new WorkingPlane.GridPlane(rendering.PreScene.Settings.WorkingPlane);
 
-            return new ModelViewUndoRedoRecord(rotationMatrix, ZoomInFrameScale, DeepCopy.Copy(ZoomInFrameMatrix), HorizontalScrollPosition, VerticalScrollPosition, workingPlane);
+            return new ModelViewUndoRedoRecord(rotationMatrix, ZoomInFrameScale, GenericDeepCopy<Matrix4d>.DeepCopy(ZoomInFrameMatrix), HorizontalScrollPosition, VerticalScrollPosition, workingPlane);
         }
 
         public void Serialize(XmlWriter writer)
         {
             writer.WriteStartElement("Camera");
             writer.WriteAttributeString("RotationMatrix", arcBall.SerializeToString());
-            writer.WriteAttributeString("ZoomInFrameMatrix", zoomInFrameMatrix.ToArray().ToStringSeparatedBySemicolon());
+            writer.WriteAttributeString("ZoomInFrameMatrix", ConvertHelper.ToStringSeparatedBySemicolon(zoomInFrameMatrix.ToArray()));
             writer.WriteAttributeString("ZoomInFrameScale", ZoomInFrameScale.ToInvariantString());
             writer.WriteAttributeString("HorizontalScrollPosition", HorizontalScrollPosition.ToInvariantString());
             writer.WriteAttributeString("VerticalScrollPosition", VerticalScrollPosition.ToInvariantString());

@@ -532,7 +532,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             {
                 properties.LineWidth = Settings.LineWidth;
             }
-            properties.FillColor = createColorForEntity(condition, condition.LoadCase.Color.Color4FromMediaColor());
+            properties.FillColor = createColorForEntity(condition, ColorsHelper.Color4FromMediaColor(condition.LoadCase.Color));
             properties.PointOrLineColor = new Color4(
                 properties.FillColor.R * colorCoeffOfGraphicSymbolLines,
                 properties.FillColor.G * colorCoeffOfGraphicSymbolLines,
@@ -596,7 +596,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             {
                 properties.LineWidth = Settings.LineWidth;
             }
-            properties.FillColor = createColorForEntity(monitor, monitor.Color.Color4FromMediaColor());
+            properties.FillColor = createColorForEntity(monitor, ColorsHelper.Color4FromMediaColor(monitor.Color));
             properties.PointOrLineColor = new Color4(
                 properties.FillColor.R * colorCoeffOfGraphicSymbolLines,
                 properties.FillColor.G * colorCoeffOfGraphicSymbolLines,
@@ -618,7 +618,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             {
                 properties.LineWidth = Settings.LineWidth;
             }
-            properties.FillColor = createColorForEntity(selection, selection.Color.Color4FromMediaColor());
+            properties.FillColor = createColorForEntity(selection, ColorsHelper.Color4FromMediaColor(selection.Color));
             properties.PointOrLineColor = new Color4(
                 properties.FillColor.R * colorCoeffOfGraphicSymbolLines,
                 properties.FillColor.G * colorCoeffOfGraphicSymbolLines,
@@ -644,7 +644,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             {
                 properties.LineWidth = Settings.BETypeLineWidth;
             }
-            properties.FillColor = createColorForEntity(springType, springType.Color.Color4FromMediaColor());
+            properties.FillColor = createColorForEntity(springType, ColorsHelper.Color4FromMediaColor(springType.Color));
             properties.PointOrLineColor = new Color4(
                 properties.FillColor.R * colorCoeffOfGraphicSymbolLines,
                 properties.FillColor.G * colorCoeffOfGraphicSymbolLines,

@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Graphics {
                 return;
             foreach(KeyValuePair<AmCondition, RenderingProperties> amCondition in AmConditions) {
                 AmCondition amCond = amCondition.Key;
-                if(amCondition.Value.IsVisible && amCond.SymbolType != GraphicsSymbolType.NoSymbol) {
+                if(amCondition.Value.IsVisible && amCond.SymbolType != GraphicsSymbolType.None) {
                     int directionCounter = 0;
                     foreach(GmObject assignedGeo in amCond.AssignedGeometry) {
                         if(isVisible(assignedGeo)) {
@@ -174,7 +174,7 @@ namespace AtenaStudio.Preprocessor.Graphics {
                             if(assignedGeo.Layer.IsFrozen)
                                 symbolColor = Settings.FrozenColor;
                             else
-                                symbolColor = createColorForEntity<AmCondition>(amCond, amCond.LoadCase.Color.Color4FromMediaColor());
+                                symbolColor = createColorForEntity<AmCondition>(amCond, ColorsHelper.Color4FromMediaColor(amCond.LoadCase.Color));
                             if(assignedGeo.Layer.IsTransparent)
                                 symbolColor.A = getAlphaChannel(assignedGeo);
                             // The outline colour is the fill colour with R, G and B scaled by

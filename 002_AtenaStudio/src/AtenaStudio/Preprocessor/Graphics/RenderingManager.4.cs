@@ -388,14 +388,14 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             if (system == null) return;
 
-            GraphicsSymbol symbol = GraphicsSymbolsManager.Instance.GetSymbol(GraphicsSymbolType.LCS);
+            GraphicsSymbol symbol = GraphicsSymbolsManager.Instance.GetSymbol(GraphicsSymbolType.Arrow_OriginAtStart);
 
             //transforms origin ot system to window coords 
             Vector4d originWin = default;
             // If the origin cannot be projected to window coordinates, no axis is drawn; the early
             // return comes before any matrix push, so the modelview stack stays balanced.
             if (!CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d((double)system.Origin.X,
-                (double)system.Origin.Y, (double)system.Origin.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, ref originWin))
+                (double)system.Origin.Y, (double)system.Origin.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out originWin))
                 return;
 
             Color4 colorRed = new Color4(red.R, red.G, red.B, red.A);
@@ -465,7 +465,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 {
                     GmCurve curve = keyValuePair.Key;
 
-                    GraphicsSymbol symbol = GraphicsSymbolsManager.Instance.GetSymbol(GraphicsSymbolType.Arrow);
+                    GraphicsSymbol symbol = GraphicsSymbolsManager.Instance.GetSymbol(GraphicsSymbolType.Arrow_OriginAtStart);
 
                     //transforms origin ot curve to window coords 
                     Vector4d originWin = default;
@@ -476,7 +476,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     // This return leaves the whole method, not just this curve: one midpoint that
                     // fails to project skips the arrows of every curve after it in the dictionary.
                     // Nothing has been pushed yet, so the matrix stack stays balanced.
-                    if (!CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d((double)curveMidPoint.X, (double)curveMidPoint.Y, (double)curveMidPoint.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, ref originWin)) return;
+                    if (!CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d((double)curveMidPoint.X, (double)curveMidPoint.Y, (double)curveMidPoint.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out originWin)) return;
 
                     GL.MatrixMode(MatrixMode.Modelview);
                     GL.PushMatrix();

@@ -166,7 +166,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                                 if (curveSimple != null && !curveSimple.HasBeamProperties)
                                 {
                                     ActiveState.CanRedrawViewports = false;
-                                    curveSimple.SetBeam(CcVectorVxDef.Vector_0X, CcVector3d.ZAxis, true);
+                                    curveSimple.SetBeam(CcVectorVxDef.UserDefined, CcVector3d.ZAxis, true);
                                     usedArtificialBeamProp = true;
                                 }
 
@@ -232,7 +232,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                             // determine beam LCS for rotation of the surface symbol
                             var yAx = iBcHasSkew.VectorV1; // Ensures that the beam local x axis matches the graphical symbol x-axis as they are calculated back and forth between OpenGl and CcRenderer.!!!
-                            CcShell2dProperties prop = surface.CcSurface.CreateShell(CcVectorVxDef.Vector_0X, ref yAx, positiveX);
+                            CcShell2dProperties prop = surface.CcSurface.CreateShell(CcVectorVxDef.UserDefined, ref yAx, positiveX);
 
                             if (prop != null && prop.IsValid && prop.LCSs != null && prop.LCSs.Count > 0)
                             {

@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 new Vector4d(startP.X, startP.Y, startP.Z, 1),
                 PreScene.Camera.MVPMatrix,
                 PreScene.Camera.Viewport,
-                ref winStartP))
+                out winStartP))
             {
                 return 0;
             }
@@ -139,7 +139,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 new Vector4d(endP.X, endP.Y, endP.Z, 1),
                 PreScene.Camera.MVPMatrix,
                 PreScene.Camera.Viewport,
-                ref winEndP))
+                out winEndP))
             {
                 return 0;
             }
@@ -338,7 +338,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 new Vector4d(objPos.X, objPos.Y, objPos.Z, 1),
                 mvpMatrix,
                 PreScene.Camera.Viewport,
-                ref winP))
+                out winP))
             {
                 return;
             }

@@ -146,7 +146,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             }
             foreach (AtenaStudio.Preprocessor.Data.ElementTypes.BEType elem in beTypes)
             {
-                GL.Color4(elem.Color.Color4FromMediaColor());
+                GL.Color4(ColorsHelper.Color4FromMediaColor(elem.Color));
                 _legendColorRectangleRBO.DrawTrias(false);
                 GL.Translate(0, -rowHeight, 0);
 
@@ -179,7 +179,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 }
                 foreach (REType elem in reTypes)
                 {
-                    GL.Color4(elem.Color.Color4FromMediaColor());
+                    GL.Color4(ColorsHelper.Color4FromMediaColor(elem.Color));
                     _legendColorRectangleRBO.DrawTrias(false);
                     GL.Translate(0, -rowHeight, 0);
 
@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 }
                 foreach (SpringType elem in springTypes)
                 {
-                    GL.Color4(elem.Color.Color4FromMediaColor());
+                    GL.Color4(ColorsHelper.Color4FromMediaColor(elem.Color));
                     _legendColorRectangleRBO.DrawTrias(false);
                     GL.Translate(0, -rowHeight, 0);
 
@@ -235,7 +235,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 }
                 foreach (InterfaceType elem in interfaceTypes)
                 {
-                    GL.Color4(elem.Color.Color4FromMediaColor());
+                    GL.Color4(ColorsHelper.Color4FromMediaColor(elem.Color));
                     _legendColorRectangleRBO.DrawTrias(false);
                     GL.Translate(0, -rowHeight, 0);
 
@@ -409,7 +409,7 @@ namespace AtenaStudio.Preprocessor.Graphics
         /// </summary>
         private void drawBeam3dsLegend()
         {
-            if (Settings.ActiveState.TempShowCommand != BeamFrontTopSurfacesTempShowCommand.Instance)
+            if (AtenaStudio.Preprocessor.Settings.ActiveState.TempShowCommand != BeamFrontTopSurfacesTempShowCommand.Instance)
             {
                 return;
             }
@@ -502,7 +502,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             GL.Translate(0, -rowHeight, 0);
             foreach (var material in drawableMaterials)
             {
-                GL.Color4(material.Color.Color4FromMediaColor());
+                GL.Color4(ColorsHelper.Color4FromMediaColor(material.Color));
                 _legendColorRectangleRBO.DrawTrias(false);
                 GL.Translate(0, -rowHeight, 0);
             }

@@ -412,7 +412,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     else
                         throw new NotImplementedException();
 
-                    Color4 color = createColorForEntity(s, s.Color.Color4FromMediaColor());
+                    Color4 color = createColorForEntity(s, ColorsHelper.Color4FromMediaColor(s.Color));
 
                     // The cast gives null if the geometry is not a GeometrySpring, and the next
                     // line would then throw.

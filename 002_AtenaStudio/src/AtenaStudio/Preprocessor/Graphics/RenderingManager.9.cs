@@ -293,7 +293,7 @@ namespace AtenaStudio.Preprocessor.Graphics
         /// </summary>
         private void drawNormal(GmSurface surface, bool reverseNormal)
         {
-            var symbol = GraphicsSymbolsManager.Instance.GetSymbol(GraphicsSymbolType.NumberedNormal);
+            var symbol = GraphicsSymbolsManager.Instance.GetSymbol(GraphicsSymbolType.Arrow_OriginAtStart);
 
             var center = surface.CenterPoint;
 
@@ -305,7 +305,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             var okTransform = CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d(center.X, center.Y, center.Z, 1d),
                                                                                PreScene.Camera.MVPMatrix,
                                                                                PreScene.Camera.Viewport,
-                                                                               ref centerInWindowCoords);
+                                                                               out centerInWindowCoords);
 
             // If the centre cannot be projected to the window no scale can be derived, so nothing
             // is drawn.

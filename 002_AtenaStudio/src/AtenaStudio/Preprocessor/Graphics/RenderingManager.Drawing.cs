@@ -164,29 +164,29 @@ namespace AtenaStudio.Preprocessor.Graphics
             // Draws color rectangles for each row in the legend
             foreach (var pars in parList.Where(p => p.TargetGmType == GmObjectType.Point))
             {
-                GL.Color4(pars.Color.Color4FromMediaColor());
-                _legendColorRectangleRBO.DrawTrias(applyMeshLines: false);
+                GL.Color4(ColorsHelper.Color4FromMediaColor(pars.Color));
+                _legendColorRectangleRBO.DrawTrias(false);
                 GL.Translate(0f, -legendRowHeight, 0);
             }
 
             foreach (var pars in parList.Where(p => p.TargetGmType == GmObjectType.Curve))
             {
-                GL.Color4(pars.Color.Color4FromMediaColor());
-                _legendColorRectangleRBO.DrawTrias(applyMeshLines: false);
+                GL.Color4(ColorsHelper.Color4FromMediaColor(pars.Color));
+                _legendColorRectangleRBO.DrawTrias(false);
                 GL.Translate(0f, -legendRowHeight, 0);
             }
 
             foreach (var pars in parList.Where(p => p.TargetGmType == GmObjectType.Surface))
             {
-                GL.Color4(pars.Color.Color4FromMediaColor());
-                _legendColorRectangleRBO.DrawTrias(applyMeshLines: false);
+                GL.Color4(ColorsHelper.Color4FromMediaColor(pars.Color));
+                _legendColorRectangleRBO.DrawTrias(false);
                 GL.Translate(0f, -legendRowHeight, 0);
             }
 
             foreach (var pars in parList.Where(p => p.TargetGmType == GmObjectType.Solid))
             {
-                GL.Color4(pars.Color.Color4FromMediaColor());
-                _legendColorRectangleRBO.DrawTrias(applyMeshLines: false);
+                GL.Color4(ColorsHelper.Color4FromMediaColor(pars.Color));
+                _legendColorRectangleRBO.DrawTrias(false);
                 GL.Translate(0f, -legendRowHeight, 0);
             }
 
@@ -261,8 +261,8 @@ namespace AtenaStudio.Preprocessor.Graphics
             // Draws color rectangles for each row in the legend
             foreach (var l in layers)
             {
-                GL.Color4(l.Color.Color4FromMediaColor());
-                _legendColorRectangleRBO.DrawTrias(applyMeshLines: false);
+                GL.Color4(ColorsHelper.Color4FromMediaColor(l.Color));
+                _legendColorRectangleRBO.DrawTrias(false);
                 GL.Translate(0f, -legendRowHeight, 0);
             }
 
@@ -376,7 +376,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             // the corner.
             GL.Translate(PreScene.Camera.ViewCenterX, PreScene.Camera.ViewCenterY, PreScene.Camera.ViewCenterZ);
             GL.Scale(12, 12, 12);
-            var symbol = GraphicsSymbolsManager.Instance.GetSymbol(GraphicsSymbolType.X);
+            var symbol = GraphicsSymbolsManager.Instance.GetSymbol(GraphicsSymbolType.Arrow_OriginAtStart);
             // The symbol is turned in steps to form the three arms: 90° about Z gives X, another
             // 90° about Z gives Y, then 270° about X gives Z. Each rotation builds on the previous
             // ones, so reordering them changes every arm.

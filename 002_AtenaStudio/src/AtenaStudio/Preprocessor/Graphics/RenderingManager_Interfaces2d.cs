@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PushName((int)SelectionEntityType.Interfaces2d);
                         GL.PushName(id);
                         if (drawTrias)
-                            intLn.RBO.DrawTrias();
+                            intLn.RBO.DrawTrias(false);
                         else
                         {
                             GL.LineWidth(pair.Value.LineWidth);
@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                             SelectionManager.GetColorFromId(intLn.Id, SelectionEntityType.Interfaces2d, out float r, out float g, out float b, out float al);
                             GL.Color4(r, g, b, al);
                             if (drawTrias)
-                                intLn.RBO.DrawTrias();
+                                intLn.RBO.DrawTrias(false);
                             else
                             {
                                 GL.LineWidth(pair.Value.LineWidth);

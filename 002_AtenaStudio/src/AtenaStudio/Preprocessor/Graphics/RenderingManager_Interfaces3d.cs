@@ -76,7 +76,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         GL.PushName((int)SelectionEntityType.Interfaces3d);
                         GL.PushName(id);
                         if (drawTrias)
-                            intPt.SurfaceRBO.DrawTrias();
+                            intPt.SurfaceRBO.DrawTrias(false);
                         else
                         {
                             GL.LineWidth(pair.Value.LineWidth);
@@ -101,7 +101,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                             SelectionManager.GetColorFromId(intPt.Id, SelectionEntityType.Interfaces3d, out float r, out float g, out float b, out float al);
                             GL.Color4(r, g, b, al);
                             if (drawTrias)
-                                intPt.SurfaceRBO.DrawTrias();
+                                intPt.SurfaceRBO.DrawTrias(false);
                             else
                             {
                                 GL.LineWidth(pair.Value.LineWidth);

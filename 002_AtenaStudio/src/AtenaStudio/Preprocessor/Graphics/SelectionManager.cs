@@ -1293,8 +1293,8 @@ namespace AtenaStudio.Preprocessor.Graphics
                     List<double> paramsOnFrustumPoly = null;
                     // The segment is tested in clip space against each frustum face. The first hit
                     // parameter gives the depth, measured as the distance to the near plane.
-                    var relation = frustumMesh.IntersectsLineSegment(seg2d, CcSettings.CoordinateTolerance, ref ints, ref paramsOnSeg, ref paramsOnSeg2, ref paramsOnFrustumPoly);
-                    if (relation == RayIntersectionRelation.Coincides || (relation == RayIntersectionRelation.Clipped))
+                    var relation = frustumMesh.IntersectsLineSegment(seg2d, CcSettings.CoordinateTolerance, out ints, out paramsOnSeg, out paramsOnSeg2, out paramsOnFrustumPoly);
+                    if (relation == RayIntersectionRelation.Inside || (relation == RayIntersectionRelation.Boundary))
                     {
                         if (paramsOnSeg.Count > 0)
                         {
@@ -1342,7 +1342,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 var transformedCcTriangle2 = new CcPoint3d(transformedTri2.X, transformedTri2.Y, transformedTri2.Z);
 
                 //prekontrolujeme (pomocou trojuholnikov do pohladu) ci trojuholnik nezasahuje viewport a ak ano, zistime ci pretina nejaku plochu vo frustume.
-                var tri2d = new CcTriangle(transformedCcTriangle0, transformedCcTriangle1, transformedCcTriangle2);
+                var tri2d = new CcTriangle(transformedCcTriangle0, transformedCcTriangle1, transformedCcTriangle2, 0, 1, 2);
                 foreach (var frustumMesh in frustumPolygonMeshes)
                 {
                     foreach (var tri3dInFrustumMesh in frustumMesh.Triangles)
@@ -1350,7 +1350,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         CcPoint3d? intPointOnTri = null;
                         CcLineSegment? intSegOnTri = null;
                         CcPolygon intPolyOnTri = null;
-                        if (CcIntersection.TriangleTriangle(tri2d, tri3dInFrustumMesh, CcSettings.CoordinateTolerance, ref intPointOnTri, ref intSegOnTri, ref intPolyOnTri))
+                        if (CcIntersection.TriangleTriangle(tri2d, tri3dInFrustumMesh, CcSettings.CoordinateTolerance, out intPointOnTri, out intSegOnTri, out intPolyOnTri))
                         {
                             if (intPointOnTri != null)
                             {
@@ -1388,7 +1388,7 @@ namespace AtenaStudio.Preprocessor.Graphics
         public void CullByFrustumBox(bool isFocusing, PreProcessScene scene)
         {
             var frustumPolygons = CcProjectionMatrix.CreateFrustumBox(scene.Camera.MVPMatrix, scene.Camera.Viewport, scene.Camera.NearLimit, scene.Camera.FarLimit);
-            var frustumMeshes = frustumPolygons.Select(p => p.CreateSurfaceMesh(CcSurfaceMeshLevel.Raw)).ToArray();
+            var frustumMeshes = frustumPolygons.Select(p => p.CreateSurfaceMesh(CcSurfaceMeshLevel.Triangles)).ToArray();
             Dictionary<GmObject, double> selectableGeometry = new Dictionary<GmObject, double>();
             // Plane index 4 of CreateFrustumBox is treated as the near plane throughout this
             // class.

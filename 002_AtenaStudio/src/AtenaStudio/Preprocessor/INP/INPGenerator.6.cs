@@ -535,9 +535,9 @@ namespace AtenaStudio.Preprocessor.INP
             // interval in OnlyLast and SpecificNthStep modes. SpecificNthStep also stores every
             // multiple of NthStepToSave. For example, with 10 steps and n = 3 it stores steps 3,
             // 6, 9 and 10. An n of 0 throws DivideByZeroException.
-            if (interval.SavingMode == SavingMode.All || (interval.SavingMode == SavingMode.OnlyLast && intervalStepId == interval.NumberOfSteps) ||
-                (interval.SavingMode == SavingMode.SpecificNthStep && intervalStepId == interval.NumberOfSteps) ||
-                (interval.SavingMode == SavingMode.SpecificNthStep && intervalStepId % interval.NthStepToSave == 0))
+            if (interval.SavingMode == SavingMode.SaveAll || (interval.SavingMode == SavingMode.SaveLastOne && intervalStepId == interval.NumberOfSteps) ||
+                (interval.SavingMode == SavingMode.SaveEachNthPlusLastOne && intervalStepId == interval.NumberOfSteps) ||
+                (interval.SavingMode == SavingMode.SaveEachNthPlusLastOne && intervalStepId % interval.NthStepToSave == 0))
             {
                 // The file suffix is padded to four digits, for example "Model.0007". Step ids of
                 // 10000 and above give a longer suffix.
@@ -627,9 +627,9 @@ namespace AtenaStudio.Preprocessor.INP
 
             sb.AppendLine("OUTPUT LOCATION ELEMENTS RECOVERY NEAREST_IP ");
 
-            if (interval.SavingMode == SavingMode.All || (interval.SavingMode == SavingMode.OnlyLast && intervalStepId == interval.NumberOfSteps) ||
-                (interval.SavingMode == SavingMode.SpecificNthStep && intervalStepId == interval.NumberOfSteps) ||
-                (interval.SavingMode == SavingMode.SpecificNthStep && intervalStepId % interval.NthStepToSave == 0))
+            if (interval.SavingMode == SavingMode.SaveAll || (interval.SavingMode == SavingMode.SaveLastOne && intervalStepId == interval.NumberOfSteps) ||
+                (interval.SavingMode == SavingMode.SaveEachNthPlusLastOne && intervalStepId == interval.NumberOfSteps) ||
+                (interval.SavingMode == SavingMode.SaveEachNthPlusLastOne && intervalStepId % interval.NthStepToSave == 0))
             {
                 sb.FormatInvariantAppendLine("STORE TO \"{0}.{1:D4}\" ", PreProject.Instance.Name, stepId);
             }

@@ -159,7 +159,7 @@ public sealed partial class InpGenerator : ObservableObject
             {
                 if (!ret.ContainsKey(valueTuple.id))
                 {
-                    ret.Add(valueTuple.id, valueTuple.xyz);
+                    ret.Add(valueTuple.id, valueTuple.ptOffset);
                 }
             }
 

@@ -458,7 +458,7 @@ namespace AtenaStudio.Preprocessor.INP
                 // entity ids are stamped here for them.
                 if (elementType.Geometry is GeometryBeam1D)
                 {
-                    InpGeneratorHelper.CollectBeam1dGeometries(elementType, ref _beam1dGeometries);
+                    InpGeneratorHelper.CollectBeam1dGeometries(elementType, out _beam1dGeometries);
                     AppendBeam1dGeometriesAndGroups(sb, elementType);
                     continue;
                 }
@@ -467,7 +467,7 @@ namespace AtenaStudio.Preprocessor.INP
                 #region Shell 2D
                 if (elementType.Geometry is GeometryShell2D)
                 {
-                    InpGeneratorHelper.CollectShell2DGeometries(elementType, ref _shell2DGeometries);
+                    InpGeneratorHelper.CollectShell2DGeometries(elementType, out _shell2DGeometries);
                     AppendShell2dGeometriesAndGroups(sb, elementType);
                     continue;
                 }
@@ -478,8 +478,8 @@ namespace AtenaStudio.Preprocessor.INP
                 {
                     // The 3D beam collection also records the right top and bottom curves. The 3D
                     // shell collection records the top surfaces used by those geometries.
-                    InpGeneratorHelper.CollectBeam3dGeometries(elementType, ref _beam3DGeometries,
-                        ref _rightTopBeamCurves, ref _rightBottomBeamCurves);
+                    InpGeneratorHelper.CollectBeam3dGeometries(elementType, out _beam3DGeometries,
+                        out _rightTopBeamCurves, out _rightBottomBeamCurves);
                     AppendBeam3dGeometriesAndGroups(sb, elementType);
                     continue;
                 }
@@ -488,7 +488,7 @@ namespace AtenaStudio.Preprocessor.INP
                 #region Shell 3D
                 if (elementType.Geometry is GeometryShell3D)
                 {
-                    InpGeneratorHelper.CollectShell3DGeometries(elementType, ref _shell3DGeometries, ref _topShellSurfaces);
+                    InpGeneratorHelper.CollectShell3DGeometries(elementType, out _shell3DGeometries, out _topShellSurfaces);
                     AppendShell3dGeometriesAndGroups(sb, elementType);
                     continue;
                 }

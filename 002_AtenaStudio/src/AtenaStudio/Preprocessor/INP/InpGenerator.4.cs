@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.INP
                     // matches, and the following member access then throws.
                     InpGeneratorHelper.CollectBeam1dGeometries(
                         elType.ConstructionProcesses.FirstOrDefault(e => e.AnotherElementType.Id == elType.Id).BaseElementType,
-                        ref _beam1dGeometries);
+                        out _beam1dGeometries);
 
                     // Carries the previous scale between iterations so each InpString call can
                     // emit only what changed; Unset forces the first entry to be written in full.
@@ -55,7 +55,7 @@ namespace AtenaStudio.Preprocessor.INP
                         {
                             // The written geometry id is GeometryInpId plus one for the collected
                             // 1D variants.
-                            var inpString = geometryBeam1D.InpString(elType.GeometryInpId + 1, ref prevScale, ref newScale, mirror);
+                            var inpString = geometryBeam1D.InpString(elType.GeometryInpId + 1, ref prevScale, ref newScale, mirror, null, null);
                             sb.Append(inpString);
                         }
                     }
@@ -64,7 +64,7 @@ namespace AtenaStudio.Preprocessor.INP
                 {
                     InpGeneratorHelper.CollectShell2DGeometries(
                         elType.ConstructionProcesses.FirstOrDefault(e => e.AnotherElementType.Id == elType.Id).BaseElementType,
-                        ref this._shell2DGeometries);
+                        out this._shell2DGeometries);
 
                     CcVector3d prevScale = CcVector3d.Unset;
 
@@ -77,7 +77,7 @@ namespace AtenaStudio.Preprocessor.INP
                         {
                             // Argument order differs from the beam case: new scale first, previous
                             // second.
-                            var inpString = geometryShell2D.InpString(elType.GeometryInpId + 1, ref newScale, ref prevScale, mirror);
+                            var inpString = geometryShell2D.InpString(elType.GeometryInpId + 1, ref newScale, ref prevScale, mirror, null);
                             sb.Append(inpString);
                         }
                     }
@@ -86,7 +86,7 @@ namespace AtenaStudio.Preprocessor.INP
                 {
                     InpGeneratorHelper.CollectBeam3dGeometries(
                         elType.ConstructionProcesses.FirstOrDefault(e => e.AnotherElementType.Id == elType.Id).BaseElementType,
-                        ref this._beam3DGeometries, ref this._rightTopBeamCurves, ref this._rightBottomBeamCurves);
+                        out this._beam3DGeometries, out this._rightTopBeamCurves, out this._rightBottomBeamCurves);
 
                     CcVector3d prevScale = CcVector3d.Unset;
 
@@ -101,7 +101,7 @@ namespace AtenaStudio.Preprocessor.INP
                             if (pair.Value.DefinedByCurves)
                                 inpString = geometryBeam3D.InpString(elType.GeometryInpId + 1, ref prevScale, ref prevScale, true, SelectionNameBeamCurvesRT, SelectionNameBeamCurvesRB);
                             else
-                                inpString = geometryBeam3D.InpString(elType.GeometryInpId + 1, ref pair.Value.V1, ref pair.Value.V3, false);
+                                inpString = geometryBeam3D.InpString(elType.GeometryInpId + 1, ref pair.Value.V1, ref pair.Value.V3, false, null, null);
                             sb.Append(inpString);
                         }
                     }
@@ -110,7 +110,7 @@ namespace AtenaStudio.Preprocessor.INP
                 {
                     InpGeneratorHelper.CollectShell3DGeometries(
                         elType.ConstructionProcesses.FirstOrDefault(e => e.AnotherElementType.Id == elType.Id).BaseElementType,
-                        ref this._shell3DGeometries, ref this._topShellSurfaces);
+                        out this._shell3DGeometries, out this._topShellSurfaces);
 
                     CcVector3d prevScale = CcVector3d.Unset;
 
@@ -125,7 +125,7 @@ namespace AtenaStudio.Preprocessor.INP
                             if (pair.Value.DefinedByTop)
                                 inpString = geometryShell.InpString(elType.GeometryInpId + 1, ref pair.Value.V1, ref prevScale, true, SelectionNameShellTops);
                             else
-                                inpString = geometryShell.InpString(elType.GeometryInpId + 1, ref pair.Value.V1, ref pair.Value.V3, false);
+                                inpString = geometryShell.InpString(elType.GeometryInpId + 1, ref pair.Value.V1, ref pair.Value.V3, false, null);
                             sb.Append(inpString);
                         }
                     }
@@ -175,7 +175,7 @@ namespace AtenaStudio.Preprocessor.INP
         {
             foreach (AmIntervalLoadCase ilc in interval.IntervalLoadCases)
             {
-                AmLoadCase selfweigthTotalLoadcase = (ilc.LoadCase.LoadType == LoadType.Selfweight && ilc.LoadCase.IsTotal) ? ilc.LoadCase : null;
+                AmLoadCase selfweigthTotalLoadcase = (ilc.LoadCase.LoadType == LoadType.BodyForce && ilc.LoadCase.IsTotal) ? ilc.LoadCase : null;
 
                 // Total selfweight load cases are rewritten in every step even after first being
                 // written; others are written once, in the first step whose StepNumbers contain
@@ -200,7 +200,7 @@ namespace AtenaStudio.Preprocessor.INP
         {
             foreach (AmIntervalLoadCase ilc in interval.IntervalLoadCases)
             {
-                AmLoadCase selfweigthTotalLoadcase = (ilc.LoadCase.LoadType == LoadType.Selfweight && ilc.LoadCase.IsTotal) ? ilc.LoadCase : null;
+                AmLoadCase selfweigthTotalLoadcase = (ilc.LoadCase.LoadType == LoadType.BodyForce && ilc.LoadCase.IsTotal) ? ilc.LoadCase : null;
 
                 if (selfweigthTotalLoadcase != null)
                 {

@@ -71,13 +71,13 @@ namespace AtenaStudio.Preprocessor.INP {
                 StringBuilder intLBAdd = new StringBuilder();
                 if (interval.IsActive) {
                     var saving = "No";
-                    if (interval.SavingMode == SavingMode.OnlyLastOf) {
+                    if (interval.SavingMode == SavingMode.SaveLastOne) {
                         saving = "Last one";
                     }
-                    else if (interval.SavingMode == SavingMode.All) {
+                    else if (interval.SavingMode == SavingMode.SaveAll) {
                         saving = "All";
                     }
-                    else if (interval.SavingMode == SavingMode.NthStepOf) {
+                    else if (interval.SavingMode == SavingMode.SaveEachNthPlusLastOne) {
                         saving = "Each " + interval.NthStepToSave.ToString();
                     }
 
@@ -109,7 +109,7 @@ namespace AtenaStudio.Preprocessor.INP {
                 // Initial conditions are written before any interval that has an active
                 // finite-element-based load case, and this happens even if the interval itself is
                 // inactive.
-                if (interval.IntervalLoadCases.Any(ilc => ilc.LoadCase.LoadType == LoadType.FiniteElementBasedLoad && ilc.IsActive)) {
+                if (interval.IntervalLoadCases.Any(ilc => ilc.LoadCase.LoadType == LoadType.InitialCondition && ilc.IsActive)) {
                     foreach (var ic in initialConditions) {
                         sb.AppendLine(ic.InpStringBeforeLC());
                     }
@@ -142,7 +142,7 @@ namespace AtenaStudio.Preprocessor.INP {
                     // Only the first transport-material load case of the interval is written. It
                     // is remembered in loadCasesToDelete together with the load cases collected by
                     // WriteLoadCaseBefore.
-                    var transportLC = interval.IntervalLoadCases.FirstOrDefault(ilc => ilc.LoadCase.LoadType == LoadType.TransportMaterial);
+                    var transportLC = interval.IntervalLoadCases.FirstOrDefault(ilc => ilc.LoadCase.LoadType == LoadType.Transport);
                     if (transportLC != null) {
                         sb.AppendLine(transportLC.LoadCase.InpForTransport(interval));
                         loadCasesToDelete.Add(transportLC.LoadCase);
@@ -190,7 +190,7 @@ namespace AtenaStudio.Preprocessor.INP {
                     // Total prestress load cases are deleted after all steps of the interval, so
                     // they act only within this interval.
                     foreach (var ilc in interval.IntervalLoadCases) {
-                        var loadCase = ilc.LoadCase.LoadType == LoadType.PreStress && ilc.LoadCase.IsTotal ? ilc.LoadCase : null;
+                        var loadCase = ilc.LoadCase.LoadType == LoadType.Prestressing && ilc.LoadCase.IsTotal ? ilc.LoadCase : null;
                         if (loadCase != null) {
                             sb.FormatInvariantAppendLine("DELETE LOAD CASE {0};\n", loadCase.Id);
                         }
@@ -263,7 +263,7 @@ namespace AtenaStudio.Preprocessor.INP {
             }
             catch (Exception e) {
                 MessageLoggingCenter.Instance.ErrorMessage("Error occured while importing function from file",
-                    e.Message, suppressErrorMessages: !ActiveState.Scripting);
+                    e.Message, showBox: ActiveState.Scripting);
                 return false;
             }
 
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.INP {
             }
 
             object[] textSplitObj = textSplit;
-            if (!ParserHelper.TryParseArray(textSplitObj, out double[] values, displayMessage: MessageDisplayType.MLCenter)) {
+            if (!ParserHelper.TryParseArray(textSplitObj, out double[] values, errorDisplay: MessageDisplayType.MLCenter)) {
                 MessageLoggingCenter.Instance.ErrorMessage("CSV file doesn't contain only coordinates.");
                 return false;
             }

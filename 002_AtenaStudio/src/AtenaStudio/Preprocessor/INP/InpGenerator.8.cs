@@ -164,7 +164,7 @@ public sealed partial class InpGenerator : ObservableObject
         if(T3dGeometrySolids > 0)
 		{
 			string text = "Gathering T3d regions + holes"; 
-			worker?.ReportProgress(step: 0, userState: text) ;
+			worker?.ReportProgress(percentProgress: 0, userState: text) ;
 
 			int countSolids = 0;
 			foreach (GmSolid solid in solids)
@@ -226,7 +226,7 @@ public sealed partial class InpGenerator : ObservableObject
 				// The percentage is cast to double before dividing to avoid integer division. For
 				// example, 3 of 8 solids gives (int)(100 * 0.375) = 37. Skipped solids do not
 				// advance the count, so the bar may not reach 100.
-				worker?.ReportProgress(step: (Int32)((100 * ((Double)(countSolids) / (Double)(T3dGeometrySolids))))
+				worker?.ReportProgress(percentProgress: (Int32)((100 * ((Double)(countSolids) / (Double)(T3dGeometrySolids))))
 					, userState: text); 
 			}
 		}
@@ -251,7 +251,7 @@ public sealed partial class InpGenerator : ObservableObject
 		if (T3dGeometrySurfaces > 0)
 		{
 			string text = "Gathering T3d faces + virtual + holes";
-			worker?.ReportProgress(step: 0, userState: text);
+			worker?.ReportProgress(percentProgress: 0, userState: text);
 
             int countSurfaces = 0;
             foreach (GmSurface surface in surfaces)
@@ -326,7 +326,7 @@ public sealed partial class InpGenerator : ObservableObject
 
 
                 countSurfaces++;
-                worker?.ReportProgress(step: (Int32)((100 * ((Double)(countSurfaces) / (Double)(T3dGeometrySurfaces))))
+                worker?.ReportProgress(percentProgress: (Int32)((100 * ((Double)(countSurfaces) / (Double)(T3dGeometrySurfaces))))
                     , userState: text); 
             }
         }
@@ -342,7 +342,7 @@ public sealed partial class InpGenerator : ObservableObject
         {
             string text = "Gathering T3d intefaces 3d";
 
-			worker?.ReportProgress(step: 0, userState: text);
+			worker?.ReportProgress(percentProgress: 0, userState: text);
 
             int countInterfaces3d = 0; 
 
@@ -382,7 +382,7 @@ public sealed partial class InpGenerator : ObservableObject
 
 
                 countInterfaces3d++;
-                worker?.ReportProgress(step: (int)((100 * ((double)(countInterfaces3d) / (double)(T3dGeometryInterfaces3d))))
+                worker?.ReportProgress(percentProgress: (int)((100 * ((double)(countInterfaces3d) / (double)(T3dGeometryInterfaces3d))))
                     , userState: text); 
             }
         }
@@ -397,7 +397,7 @@ public sealed partial class InpGenerator : ObservableObject
         {
             string text = "Gathering T3d fixed faces";
 
-			worker?.ReportProgress(step: 0, userState: text);
+			worker?.ReportProgress(percentProgress: 0, userState: text);
 
 
             int countFixedSurfaces = 0;
@@ -412,7 +412,7 @@ public sealed partial class InpGenerator : ObservableObject
 
 
                 countFixedSurfaces++;
-                worker?.ReportProgress(step: (int)((100 * ((double)(countFixedSurfaces) / (double)(T3dGeometryFixedSurfaces))))
+                worker?.ReportProgress(percentProgress: (int)((100 * ((double)(countFixedSurfaces) / (double)(T3dGeometryFixedSurfaces))))
                     , userState: text); 
             }
         }
@@ -439,7 +439,7 @@ public sealed partial class InpGenerator : ObservableObject
         {
             string text = "Gathering T3d curves + virtual";
 
-			worker?.ReportProgress(step: 0, userState: text);
+			worker?.ReportProgress(percentProgress: 0, userState: text);
 
             int countSimpleCurves = 0;
             foreach (GmSimpleCurve simpleCurve in simpleCurves)
@@ -487,7 +487,7 @@ public sealed partial class InpGenerator : ObservableObject
 
 
                 countSimpleCurves++;
-                worker?.ReportProgress(step: (int)((100 * ((double)(countSimpleCurves) / (double)(T3dGeometrySimpleCurves))))
+                worker?.ReportProgress(percentProgress: (int)((100 * ((double)(countSimpleCurves) / (double)(T3dGeometrySimpleCurves))))
                     , userState: text); 
             }
         }
@@ -503,7 +503,7 @@ public sealed partial class InpGenerator : ObservableObject
         {
             string text = "Gathering T3d fixed curves";
 
-			worker?.ReportProgress(step: 0, userState: text);
+			worker?.ReportProgress(percentProgress: 0, userState: text);
 
             int countFixedCurves = 0;
             foreach (GmCurve curve in curvesFixed)
@@ -540,7 +540,7 @@ public sealed partial class InpGenerator : ObservableObject
 
 
                 countFixedCurves++;
-                worker?.ReportProgress(step: (int)((100 * ((double)(countFixedCurves) / (double)(T3dGeometryFixedCurves))))
+                worker?.ReportProgress(percentProgress: (int)((100 * ((double)(countFixedCurves) / (double)(T3dGeometryFixedCurves))))
                     , userState: text); 
             }
         }
@@ -560,7 +560,7 @@ public sealed partial class InpGenerator : ObservableObject
         {
             string text = "Gathering T3d interfaces 2d";
 
-			worker?.ReportProgress(step: 0, userState: text);
+			worker?.ReportProgress(percentProgress: 0, userState: text);
 
             int countInterfaces2d = 0;
             foreach (GmInterface2d interfacee in interfaces2d)
@@ -581,7 +581,7 @@ public sealed partial class InpGenerator : ObservableObject
 
 
                 countInterfaces2d++;
-                worker?.ReportProgress(step: (int)((100 * ((double)(countInterfaces2d) / (double)(T3dGeometryInterfaces2d))))
+                worker?.ReportProgress(percentProgress: (int)((100 * ((double)(countInterfaces2d) / (double)(T3dGeometryInterfaces2d))))
                     , userState: text);               
             }
         }
@@ -609,7 +609,7 @@ public sealed partial class InpGenerator : ObservableObject
         {
             string text = "Gathering T3d vertices";
 
-			worker?.ReportProgress(step: 0, userState: text); 
+			worker?.ReportProgress(percentProgress: 0, userState: text); 
 
             int countPoints = 0; 
             foreach (GmPoint point in points)
@@ -640,7 +640,7 @@ public sealed partial class InpGenerator : ObservableObject
 		        }
 
                 countPoints ++; 
-                worker?.ReportProgress(step: (int)((100 * ((double)(countPoints) / (double)(T3dGeometryPoints))))
+                worker?.ReportProgress(percentProgress: (int)((100 * ((double)(countPoints) / (double)(T3dGeometryPoints))))
                     , userState: text); 
             }
 		}
@@ -657,7 +657,7 @@ public sealed partial class InpGenerator : ObservableObject
         {
             string text = "Gathering T3d fixed vertices";
 
-			worker?.ReportProgress(step: 0, userState: text);
+			worker?.ReportProgress(percentProgress: 0, userState: text);
 
             int countFixedPoints = 0;
             foreach (GmPoint point in pointsFixed)
@@ -711,7 +711,7 @@ public sealed partial class InpGenerator : ObservableObject
 
 
                 countFixedPoints ++; 
-                worker?.ReportProgress(step: (int)((100 * ((double)(countFixedPoints) / (double)(T3dGeometryFixedPoints))))
+                worker?.ReportProgress(percentProgress: (int)((100 * ((double)(countFixedPoints) / (double)(T3dGeometryFixedPoints))))
                     , userState: text); 
             }
         }

@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.INP
             // call does not invalidate the enumeration.
             foreach (var item in ids.ToArray())
             {
-                stringBuilder.AppendLine(getItem(item).T3dString());
+                stringBuilder.AppendLine(getItem(item).T3dString(false));
                 i++;
                 // Percentage of items written so far; for example, 3 of 12 items reports 25.
                 worker?.ReportProgress((int)(100 * ((double)i / count)), titleLower);
@@ -185,7 +185,7 @@ namespace AtenaStudio.Preprocessor.INP
                     if (geom.Value.DefinedByCurves)
                         geomString = geomBeam.InpString(id, ref dummyStartPoint, ref dummyStartPoint, true, SelectionNameBeamCurvesRT, SelectionNameBeamCurvesRB);
                     else
-                        geomString = geomBeam.InpString(id, ref geom.Value.V1, ref geom.Value.V3, false);
+                        geomString = geomBeam.InpString(id, ref geom.Value.V1, ref geom.Value.V3, false, null, null);
 
                     sb.Append(geomString);
 
@@ -315,7 +315,7 @@ namespace AtenaStudio.Preprocessor.INP
 
                 if (elType.Geometry is GeometryBeam1D geomBeam)
                 {
-                    string geomString = geomBeam.InpString(id, ref dummyStartPoint, ref endPos, inversed);
+                    string geomString = geomBeam.InpString(id, ref dummyStartPoint, ref endPos, inversed, null, null);
                     sb.Append(geomString);
 
                     var mat = elType.AllMaterials.First();
@@ -356,8 +356,8 @@ namespace AtenaStudio.Preprocessor.INP
             InitializeData();
 
             var writer = new StringBuilder();
-            writer.AppendLine(CreateTask());
-            writer.AppendLine(CreateUnits());
+            writer.AppendLine(CreateTask(null));
+            writer.AppendLine(CreateUnits(null));
 
             if (settings != null)
             {
@@ -408,7 +408,7 @@ namespace AtenaStudio.Preprocessor.INP
 
         public static void WritePrinterMacroElement(StringBuilder writer, int macroElementId, Printer3dSettings settings)
         {
-            writer.AppendLine(GmMacroElementSolid.T3dStringPreviewWithDummyMaterials(macroElementId, settings));
+            writer.AppendLine(GmMacroElementSolid.T3dStringPreviewWithDummyMaterials(macroElementId, settings, false));
             writer.AppendLine();
         }
 

@@ -66,7 +66,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var gmSurface3 = new GmRuledSurface(surface3 as CcRuledSurface, "Rotated");
             DataCenter.Instance.GmSurfaces.Add(gmSurface3, false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         private static void RuledSurface2CurvesManipulationTest_Click(object sender, RoutedEventArgs e)
         {
@@ -105,7 +105,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var gmSurface3 = new GmRuledSurface(surface3 as CcRuledSurface, "Rotated");
             DataCenter.Instance.GmSurfaces.Add(gmSurface3, false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         public static void NurbsSurfaceFromRevolvedSurfaceTest1_Click(object sender, RoutedEventArgs e)
         {
@@ -125,7 +125,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmSurfaces.Add(nurbsSurface, false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         public static void NurbsSurfaceFromRevolvedSurfaceTest2_Click(object sender, RoutedEventArgs e)
         {
@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmSurfaces.Add(nurbsSurface, false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         /// <summary>
         /// Builds many surface types in one model via a script, converts every surface to NURBS,
@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Tests
         /// </summary>
         public static void NurbsSurfaceFromManySurfacesTest_Click(object sender, RoutedEventArgs e)
         {
-            ProjectNewCommand.Instance.Execute();
+            ProjectNewCommand.Instance.Execute(null);
 
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("line(startPoint = [9, -9.5, 0], endPoint = [9, -8, 0]) # id = 1");
@@ -256,7 +256,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // NURBS copies and before the view is fitted.
             NurbsSurface5Test_Click(null, null);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
 
             // The preview is restricted to surfaces and shown with the planes mesh mode.
             T3dPreviewCommand.Instance.Execute(new Tuple<Data.T3d.T3dMeshModes, Data.T3d.T3dGeometryFilter>(Data.T3d.T3dMeshModes.T3dMeshModesPlanes, Data.T3d.T3dGeometryFilter.T3dGeomFilterSurfaces));

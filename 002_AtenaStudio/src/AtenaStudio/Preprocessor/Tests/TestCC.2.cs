@@ -79,7 +79,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmSurfaces.Add(ps2);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void NurbsCurveFromCircleTest_Click(object sender, RoutedEventArgs e)
@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmCurves.Add(c1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmCurves.Add(c1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void NurbsCurveFromEllipseTest_Click(object sender, RoutedEventArgs e)
@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmCurves.Add(c1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void NurbsCurveFromLineSegmentTest_Click(object sender, RoutedEventArgs e)
@@ -152,7 +152,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmCurves.Add(c1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace AtenaStudio.Preprocessor.Tests
         private static void PolyCurveTest_Click(object sender, RoutedEventArgs e)
         {
             DataCenter.Instance.Clear(true, true);
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void PolylineCurveTest_Click(object sender, RoutedEventArgs e)
@@ -184,7 +184,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmCurves.Add(c1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace AtenaStudio.Preprocessor.Tests
         private static void RoundedPolylineCurveTest_Click(object sender, RoutedEventArgs e)
         {
             DataCenter.Instance.Clear(true, true);
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void CircleCurveManipulationTest_Click(object sender, RoutedEventArgs e)
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Tests
             GmCircleCurve c3 = new GmCircleCurve(rotatedCurve as CcCircleCurve, "Rotated", null, true);
             DataCenter.Instance.GmCurves.Add(c3);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void CircularArcCurveManipulationTest_Click(object sender, RoutedEventArgs e)
@@ -258,7 +258,7 @@ namespace AtenaStudio.Preprocessor.Tests
             GmCircularArcCurve c3 = new GmCircularArcCurve(rotatedCurveOrg as CcCircularArcCurve, "Rotated", null, true);
             DataCenter.Instance.GmCurves.Add(c3);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void EllipseCurveManipulationTest_Click(object sender, RoutedEventArgs e)
@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.Tests
             GmEllipseCurve c3 = new GmEllipseCurve(rotatedCurveOrg as CcEllipseCurve, "Rotated", null, true);
             DataCenter.Instance.GmCurves.Add(c3);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void EllipticArcCurveManipulationTest_Click(object sender, RoutedEventArgs e)
@@ -316,7 +316,7 @@ namespace AtenaStudio.Preprocessor.Tests
             GmEllipticArcCurve c3 = new GmEllipticArcCurve(rotatedCurveOrg as CcEllipticArcCurve, "Rotated", null, true);
             DataCenter.Instance.GmCurves.Add(c3);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void LineCurveManipulationTest_Click(object sender, RoutedEventArgs e)
@@ -344,7 +344,7 @@ namespace AtenaStudio.Preprocessor.Tests
             GmLineCurve c3 = new GmLineCurve(rotatedCurveOrg as CcLineCurve, "Rotated", null, true);
             DataCenter.Instance.GmCurves.Add(c3);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
     }
 }

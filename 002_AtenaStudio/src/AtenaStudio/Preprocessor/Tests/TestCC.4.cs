@@ -38,7 +38,7 @@ namespace AtenaStudio.Preprocessor.Tests
             gmPolygonalSurface = new GmPolygonalSurface(CcSurfaceCreator.Create(new CcSimpleCurve[] { lineCurves[4], lineCurves[5], lineCurves[6], lineCurves[1] }) as CcPolygonalSurface, "Second");
             DataCenter.Instance.GmSurfaces.Add(gmPolygonalSurface);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace AtenaStudio.Preprocessor.Tests
             gmPolygonalSurface = new GmPolygonalSurface(CcSurfaceCreator.Create(new CcSimpleCurve[] { lineCurves[3], lineCurves[4], lineCurves[5], lineCurves[1], lineCurves[0] }) as CcPolygonalSurface, "Second");
             DataCenter.Instance.GmSurfaces.Add(gmPolygonalSurface);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace AtenaStudio.Preprocessor.Tests
                                                                           lineCurves[18], lineCurves[19], lineCurves[20], lineCurves[1], lineCurves[5], lineCurves[9] }) as CcPolygonalSurface, "Second");
             DataCenter.Instance.GmSurfaces.Add(gmPolygonalSurface);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace AtenaStudio.Preprocessor.Tests
             CcMessageLog.EndBatch();
             CcMessageLog.BatchDetails(false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 DataCenter.Instance.GmSolids.Add(gmBlockSolid);
             }
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 DataCenter.Instance.GmSolids.Add(gmExtrudedSolid);
             }
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -240,7 +240,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 DataCenter.Instance.GmSolids.Add(gmExtrudedSolid);
             }
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace AtenaStudio.Preprocessor.Tests
             );
             DataCenter.Instance.GmSolids.Add(gmExtrudedSolid);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace AtenaStudio.Preprocessor.Tests
             );
             DataCenter.Instance.GmSolids.Add(gmExtrudedSolid);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 DataCenter.Instance.GmSolids.Add(gmExtrudedSolid);
             }
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
     }
 }

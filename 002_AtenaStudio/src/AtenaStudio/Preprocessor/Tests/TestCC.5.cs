@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 var temp = new GmExtrudedSolid(item, solverMode: true);
                 DataCenter.Instance.GmSolids.Add(temp);
             }
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void ExtrudedRuled4EdgesSolidTest_Click(object sender, RoutedEventArgs e)
@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 CcExtrudedSolid.Create(CcSurfaceCreator.Create(cs[0], cs[1], cs[2], cs[3]), CcVector3d.ZAxis * 2), solverMode: true);
             DataCenter.Instance.GmSolids.Add(solid);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void ExtrudedRuled2CurvesSolidTest_Click(object sender, RoutedEventArgs e)
@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 CcRuledSurface.Create(c1, c2), CcVector3d.ZAxis * 2), solverMode: true);
             DataCenter.Instance.GmSolids.Add(solid);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void FacetedCubeTest_Click(object sender, RoutedEventArgs e)
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Tests
             CcMessageLog.EndBatch();
             CcMessageLog.BatchDetails(false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         public static void SkewedCubeTest_Click(object sender, RoutedEventArgs e)
@@ -229,7 +229,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // links between those stored items are refreshed in one pass.
             DataCenter.Instance.UpdateAllLinkIds();
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         public static void RevolvedCircularSolidTest_Click(object sender, RoutedEventArgs e)
@@ -251,7 +251,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void RevolvedEllipticSolidTest_Click(object sender, RoutedEventArgs e)
@@ -270,7 +270,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void RevolvedPlanarSolidTest_Click(object sender, RoutedEventArgs e)
@@ -320,7 +320,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void RevolvedPolygonalSolidTest_Click(object sender, RoutedEventArgs e)
@@ -355,7 +355,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         #endregion
     }

@@ -44,7 +44,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRevolvedSolid gmSolid = new GmRevolvedSolid(ccSolid);
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 		private static void RevolvedRegularPolygonalSolidTest_Click(object sender, RoutedEventArgs e)
 		{
@@ -55,7 +55,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRevolvedSolid gmSolid = new GmRevolvedSolid(ccSolid);
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 		private static void RevolvedRuled4EdgesSolidTest_Click(object sender, RoutedEventArgs e)
 		{
@@ -82,7 +82,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRevolvedSolid gmSolid = new GmRevolvedSolid(ccSolid);
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 		private static void RevolvedRuled2SolidTest_Click(object sender, RoutedEventArgs e)
 		{
@@ -104,7 +104,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRevolvedSolid gmSolid = new GmRevolvedSolid(ccSolid);
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 		private static void RuledRightPyramidalFrustumSolidTest_Click(object sender, RoutedEventArgs e)
 		{
@@ -117,7 +117,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRuledSolid gmSolid = new GmRuledSolid(CcRuledSolid.Create(bottom, top));
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 		private static void RuledConicalFrustumSolidTest_Click(object sender, RoutedEventArgs e)
 		{
@@ -129,7 +129,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRuledSolid gmSolid = new GmRuledSolid(CcRuledSolid.Create(bottom, top));
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 		private static void RuledHyperboloidSolidTest_Click(object sender, RoutedEventArgs e)
 		{
@@ -143,7 +143,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRuledSolid gmSolid = new GmRuledSolid(CcRuledSolid.Create(bottom, top));
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 
 		private static void RuledCircularWedgeSolidTest_Click(object sender, RoutedEventArgs e)
@@ -158,7 +158,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRuledSolid gmSolid = new GmRuledSolid(CcRuledSolid.Create(bottom, top));
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 		private static void RuledCutCylinderSolidTest_Click(object sender, RoutedEventArgs e)
 		{
@@ -172,7 +172,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRuledSolid gmSolid = new GmRuledSolid(CcRuledSolid.Create(bottom, top));
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 		private static void RuledCutProfileSolid1Test_Click(object sender, RoutedEventArgs e)
 		{
@@ -236,7 +236,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRuledSolid gmSolid = new GmRuledSolid(CcRuledSolid.Create(bottom, top));
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 
 		private static void RuledCircularEllipticSolidTest_Click(object sender, RoutedEventArgs e)
@@ -248,7 +248,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRuledSolid gmSolid = new GmRuledSolid(CcRuledSolid.Create(bottom, top));
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 		private static void RuledCircularRectangularSolidTest_Click(object sender, RoutedEventArgs e)
 		{
@@ -289,7 +289,7 @@ namespace  AtenaStudio.Preprocessor.Tests
 			GmRuledSolid gmSolid = new GmRuledSolid(CcRuledSolid.Create(bottom, top));
 			DataCenter.Instance.GmSolids.Add(gmSolid);
 
-			ViewFitAllCommand.Instance.Execute();
+			ViewFitAllCommand.Instance.Execute(null);
 		}
 	}
 }

@@ -71,7 +71,7 @@ namespace AtenaStudio.Preprocessor.Tests {
 
             // The view is fitted even when no surface was added, which leaves the four edges
             // visible for inspection.
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>

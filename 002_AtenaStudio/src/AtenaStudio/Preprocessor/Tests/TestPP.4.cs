@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
+using GeometricModel = AtenaStudio.Preprocessor.Data.GeometricModel;
 
 namespace AtenaStudio.Preprocessor.Tests
 {

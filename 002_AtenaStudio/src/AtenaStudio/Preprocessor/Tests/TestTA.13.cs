@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Tests
             DataCenter.Instance.UpdateAllLinkIds();
             // Fits the view after all geometry is added, so the camera takes in the full extent, x
             // 0..2 and y -1..1.
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
 
         }
         /// <summary>
@@ -178,7 +178,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 DataCenter.Instance.GmCurves.Add(item);
 
             DataCenter.Instance.UpdateAllLinkIds();
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         /// <summary>
         /// Builds the 12 edges of a unit cube and no faces or solids. Nodes 0 to 3 form the y = 0
@@ -234,7 +234,7 @@ namespace AtenaStudio.Preprocessor.Tests
             //! [create lines]
 
             DataCenter.Instance.UpdateAllLinkIds();
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         /// <summary>

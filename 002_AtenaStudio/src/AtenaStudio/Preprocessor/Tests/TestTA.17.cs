@@ -329,7 +329,7 @@ namespace AtenaStudio.Preprocessor.Tests
             newIntVm.Name = "Temp";
             newIntVm.NumberOfSteps = 10;
             newIntVm.IntervalMultiplier = 1;
-            newIntVm.SavingMode = SavingMode.AllSubsteps;
+            newIntVm.SavingMode = SavingMode.SaveAll;
 
             // Duration 360000 split into 10 steps gives 36000 per step.
             newIntVm.Duration = 360000;

@@ -43,11 +43,11 @@ namespace AtenaStudio.Preprocessor.Tests
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
             // The view model was opened on load case 2, but the condition is moved to load case 5
             // here, so all four temperature conditions end up in the same load case.
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
             conditionVM.Name = "teplota40_1";
             conditionVM.DirichletTemperature.DirichletTemperature = 40.0;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[15]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[15], true);
 
             Tuple<AmCondition, IEnumerable<IProjectEntity>> arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[15] });
@@ -65,11 +65,11 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
             conditionVM.Name = "teplota40_2";
             conditionVM.DirichletTemperature.DirichletTemperature = 40.0;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[16]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[16], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[16] });
@@ -82,11 +82,11 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
             conditionVM.Name = "teplota10_1";
             conditionVM.DirichletTemperature.DirichletTemperature = 10.0;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[8]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[8], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[8] });
@@ -98,11 +98,11 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
             conditionVM.Name = "teplota10_2";
             conditionVM.DirichletTemperature.DirichletTemperature = 10.0;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[7]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[7], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[7] });
@@ -116,7 +116,7 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Master Top";
             // A master and a slave are paired by sharing the same ContactName, so "Top" here and
             // on the slave below must match exactly.
@@ -125,7 +125,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // slave (surface 9 for Top, surface 14 for Bottom).
             conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.MasterBc;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[1]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[1], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[1] });
@@ -137,12 +137,12 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Slave Top";
             conditionVM.FixedContact.ContactName = "Top";
             conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.SlaveBc;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[9]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[9], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[9] });
@@ -155,12 +155,12 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Master Bottom";
             conditionVM.FixedContact.ContactName = "Bottom";
             conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.MasterBc;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[2]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[2], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[2] });
@@ -172,12 +172,12 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Slave Bottom";
             conditionVM.FixedContact.ContactName = "Bottom";
             conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.SlaveBc;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[14]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[14], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[14] });
@@ -208,7 +208,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // The nearest transport element is searched, as the temperature is a result of the
             // transport analysis and not of the static one.
             monitorVM.NearestElementType = NearestElementType.TransportElement;
-            monitorVM.Monitor.AddGeometrySubject(points[30]);
+            monitorVM.Monitor.AddGeometrySubject(points[30], true);
 
             Tuple<AmMonitor, IEnumerable<IProjectEntity>> arguments = new Tuple<AmMonitor, IEnumerable<IProjectEntity>>(
                 monitorVM.Monitor, new IProjectEntity[] { points[30] });

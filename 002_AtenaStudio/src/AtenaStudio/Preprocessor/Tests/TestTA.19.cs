@@ -102,7 +102,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			DataCenter.Instance.AmConditions.Add(support1.Condition, true);
 			// The load case is set again after the condition is added to the collection, using the
 			// same case the view model was built with.
-			support1.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2]);
+			support1.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], true, true);
 			support1.Name = "Podpora linie";
 			support1.Constraint.ActivateConstraintX = false;
 			support1.Constraint.ActivateConstraintY = true;
@@ -121,7 +121,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			var support2 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[2]);
 			support2.ConditionType = ConditionType.BoundaryCondition;
 			DataCenter.Instance.AmConditions.Add(support2.Condition, true);
-			support2.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2]);
+			support2.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], true, true);
 			support2.Name = "Podpora surface";
 			support2.Constraint.ActivateConstraintX = true;
 			support2.Constraint.ActivateConstraintY = false;
@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			var dblBodyG = new AmConditionsViewModel(ConditionSubject.Solid, DataCenter.Instance.AmLoadCases[1]);
 			dblBodyG.ConditionType = ConditionType.Gravity;
 			DataCenter.Instance.AmConditions.Add(dblBodyG.Condition, true);
-			dblBodyG.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[1]);
+			dblBodyG.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[1], true, true);
 			dblBodyG.Name = "Vlastni vaha";
 			dblBodyG.Weight.ActivateWeightZ = true;
 			// The minus sign makes the weight point along -Z. Read as N/m³, 23.0E3 is 23 kN/m³.
@@ -150,7 +150,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			var support3 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
 			support3.ConditionType = ConditionType.TieInterFaceCondition;
 			DataCenter.Instance.AmConditions.Add(support3.Condition, true);
-			support3.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+			support3.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
 			support3.Name = "Master Top";
 			// A master and a slave pair up through the same ContactName ("Top" here, "Bottom"
 			// below). Renaming only one side breaks the pair.
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			var support4 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
 			support4.ConditionType = ConditionType.TieInterFaceCondition;
 			DataCenter.Instance.AmConditions.Add(support4.Condition, true);
-			support4.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+			support4.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
 			support4.Name = "Slave Top";
 			support4.FixedContact.ContactName = "Top";
 			support4.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
@@ -178,7 +178,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			var support5 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
 			support5.ConditionType = ConditionType.TieInterFaceCondition;
 			DataCenter.Instance.AmConditions.Add(support5.Condition, true);
-			support5.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+			support5.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
 			support5.Name = "Master Bottom";
 			support5.FixedContact.ContactName = "Bottom";
 			support5.FixedContact.TypeOfCondition = BcMasterSlave.Master;
@@ -191,7 +191,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			var support6 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
 			support6.ConditionType = ConditionType.TieInterFaceCondition;
 			DataCenter.Instance.AmConditions.Add(support6.Condition, true);
-			support6.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+			support6.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
 			support6.Name = "Slave Bottom";
 			support6.FixedContact.ContactName = "Bottom";
 			support6.FixedContact.TypeOfCondition = BcMasterSlave.Slave;

@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Tests
             interval0.Name = "Prescribed displacement";
             interval0.NumberOfSteps = 5;
             interval0.IntervalMultiplier = 1.0;
-            interval0.SavingMode = SavingMode.AllSteps;
+            interval0.SavingMode = SavingMode.SaveAll;
             // Duration 3.0 with IntegrationTime 0.6 gives 3.0 / 0.6 = 5 integration steps, the
             // same as NumberOfSteps.
             interval0.Duration = 3.0;
@@ -81,7 +81,7 @@ namespace AtenaStudio.Preprocessor.Tests
             interval1.Name = "Free";
             interval1.NumberOfSteps = 20;
             interval1.IntervalMultiplier = 1.0;
-            interval1.SavingMode = SavingMode.AllSteps;
+            interval1.SavingMode = SavingMode.SaveAll;
             // Duration 0.08 with IntegrationTime 0.0001 gives 0.08 / 0.0001 = 800 integration
             // steps, against 20 NumberOfSteps.
             interval1.Duration = 0.08;
@@ -110,14 +110,14 @@ namespace AtenaStudio.Preprocessor.Tests
             // model already received case 2 in its constructor, and SetLoadCase sets it again on
             // the condition itself.
             DataCenter.Instance.AmConditions.Add(amVM0.Condition);
-            amVM0.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2]);
+            amVM0.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], true, true);
             amVM0.Name = "Podpora linie";
             // The line support fixes Y and Z only. The surface support below fixes X only.
             amVM0.Constraint.ActivateConstraintX = false;
             amVM0.Constraint.ActivateConstraintY = true;
             amVM0.Constraint.ActivateConstraintZ = true;
             amVM0.Constraint.SelectedCoordinateSystem = BcCoordinateSystem.Global;
-            amVM0.Condition.AddGeometrySubject(curves[19]);
+            amVM0.Condition.AddGeometrySubject(curves[19], true);
             // The condition is attached directly and also recorded as a script, so that replaying
             // ScriptHistory reproduces the same assignment. The tuple of condition and entities is
             // the parameter shape ToScript takes.
@@ -129,13 +129,13 @@ namespace AtenaStudio.Preprocessor.Tests
             var amVM1 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[2]);
             amVM1.ConditionType = ConditionType.BCconstraints;
             DataCenter.Instance.AmConditions.Add(amVM1.Condition);
-            amVM1.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2]);
+            amVM1.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], true, true);
             amVM1.Name = "Podpora surface";
             amVM1.Constraint.ActivateConstraintX = true;
             amVM1.Constraint.ActivateConstraintY = false;
             amVM1.Constraint.ActivateConstraintZ = false;
             amVM1.Constraint.SelectedCoordinateSystem = BcCoordinateSystem.Global;
-            amVM1.Condition.AddGeometrySubject(surfaces[3]);
+            amVM1.Condition.AddGeometrySubject(surfaces[3], true);
             var params1 = new Tuple<AmCondition, System.Collections.Generic.IEnumerable<Interfaces.IProjectEntity>>(amVM1.Condition, new[] { surfaces[3] });
             var script1 = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(params1);
             ScriptManager.Instance.ScriptHistory.AddScript(script1, true, true);
@@ -144,12 +144,12 @@ namespace AtenaStudio.Preprocessor.Tests
             var amVM2 = new AmConditionsViewModel(ConditionSubject.Solid, DataCenter.Instance.AmLoadCases[1]);
             amVM2.ConditionType = ConditionType.BCweight;
             DataCenter.Instance.AmConditions.Add(amVM2.Condition);
-            amVM2.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[1]);
+            amVM2.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[1], true, true);
             amVM2.Name = "Vlastni vaha";
             amVM2.Weight.ActivateWeightZ = true;
             // The negative value makes the self-weight act in the -Z direction of the solid.
             amVM2.Weight.WeightZ = -23000;
-            amVM2.Condition.AddGeometrySubject(solids[1]);
+            amVM2.Condition.AddGeometrySubject(solids[1], true);
             var params2 = new Tuple<AmCondition, System.Collections.Generic.IEnumerable<Interfaces.IProjectEntity>>(amVM2.Condition, new[] { solids[1] });
             var script2 = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(params2);
             ScriptManager.Instance.ScriptHistory.AddScript(script2, true, true);
@@ -158,14 +158,14 @@ namespace AtenaStudio.Preprocessor.Tests
             var amVM3 = new AmConditionsViewModel(ConditionSubject.Curve, DataCenter.Instance.AmLoadCases[4]);
             amVM3.ConditionType = ConditionType.BCdisplacement;
             DataCenter.Instance.AmConditions.Add(amVM3.Condition);
-            amVM3.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[4]);
+            amVM3.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[4], true, true);
             amVM3.Name = "Linie posun";
             amVM3.Displacement.ActivateDisplacementZ = true;
             // This is a small downward displacement of the curve, reached over the first
             // interval's steps.
             amVM3.Displacement.DisplacementZ = -1e-4;
             amVM3.Displacement.SelectedCoordinateSystem = BcCoordinateSystem.Global;
-            amVM3.Condition.AddGeometrySubject(curves[6]);
+            amVM3.Condition.AddGeometrySubject(curves[6], true);
             var params3 = new Tuple<AmCondition, System.Collections.Generic.IEnumerable<Interfaces.IProjectEntity>>(amVM3.Condition, new[] { curves[6] });
             var script3 = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(params3);
             ScriptManager.Instance.ScriptHistory.AddScript(script3, true, true);
@@ -175,13 +175,13 @@ namespace AtenaStudio.Preprocessor.Tests
             var amVM4 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
             amVM4.ConditionType = ConditionType.BCcontact;
             DataCenter.Instance.AmConditions.Add(amVM4.Condition);
-            amVM4.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            amVM4.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             amVM4.Name = "Master Top";
             // Master and slave conditions are paired by ContactName. "Top" must be spelled the
             // same in both the master and the slave condition, or the pair is not formed.
             amVM4.FixedContact.ContactName = "Top";
             amVM4.FixedContact.TypeOfCondition = BcMasterSlave.Master;
-            amVM4.Condition.AddGeometrySubject(surfaces[1]);
+            amVM4.Condition.AddGeometrySubject(surfaces[1], true);
             var params4 = new Tuple<AmCondition, System.Collections.Generic.IEnumerable<Interfaces.IProjectEntity>>(amVM4.Condition, new[] { surfaces[1] });
             var script4 = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(params4);
             ScriptManager.Instance.ScriptHistory.AddScript(script4, true, true);
@@ -190,11 +190,11 @@ namespace AtenaStudio.Preprocessor.Tests
             var amVM5 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
             amVM5.ConditionType = ConditionType.BCcontact;
             DataCenter.Instance.AmConditions.Add(amVM5.Condition);
-            amVM5.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            amVM5.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             amVM5.Name = "Slave Top";
             amVM5.FixedContact.ContactName = "Top";
             amVM5.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
-            amVM5.Condition.AddGeometrySubject(surfaces[9]);
+            amVM5.Condition.AddGeometrySubject(surfaces[9], true);
             var params5 = new Tuple<AmCondition, System.Collections.Generic.IEnumerable<Interfaces.IProjectEntity>>(amVM5.Condition, new[] { surfaces[9] });
             var script5 = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(params5);
             ScriptManager.Instance.ScriptHistory.AddScript(script5, true, true);
@@ -204,12 +204,12 @@ namespace AtenaStudio.Preprocessor.Tests
             var amVM6 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
             amVM6.ConditionType = ConditionType.BCcontact;
             DataCenter.Instance.AmConditions.Add(amVM6.Condition);
-            amVM6.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            amVM6.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             amVM6.Name = "Master Bottom";
             // This is the second pair, kept apart from "Top" by its own ContactName "Bottom".
             amVM6.FixedContact.ContactName = "Bottom";
             amVM6.FixedContact.TypeOfCondition = BcMasterSlave.Master;
-            amVM6.Condition.AddGeometrySubject(surfaces[2]);
+            amVM6.Condition.AddGeometrySubject(surfaces[2], true);
             var params6 = new Tuple<AmCondition, System.Collections.Generic.IEnumerable<Interfaces.IProjectEntity>>(amVM6.Condition, new[] { surfaces[2] });
             var script6 = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(params6);
             ScriptManager.Instance.ScriptHistory.AddScript(script6, true, true);
@@ -218,11 +218,11 @@ namespace AtenaStudio.Preprocessor.Tests
             var amVM7 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
             amVM7.ConditionType = ConditionType.BCcontact;
             DataCenter.Instance.AmConditions.Add(amVM7.Condition);
-            amVM7.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            amVM7.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             amVM7.Name = "Slave Bottom";
             amVM7.FixedContact.ContactName = "Bottom";
             amVM7.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
-            amVM7.Condition.AddGeometrySubject(surfaces[14]);
+            amVM7.Condition.AddGeometrySubject(surfaces[14], true);
             var params7 = new Tuple<AmCondition, System.Collections.Generic.IEnumerable<Interfaces.IProjectEntity>>(amVM7.Condition, new[] { surfaces[14] });
             var script7 = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(params7);
             ScriptManager.Instance.ScriptHistory.AddScript(script7, true, true);
@@ -246,7 +246,7 @@ namespace AtenaStudio.Preprocessor.Tests
             amVM0.NearestElementType = NearestElementType.Corner;
             // Node 34 is the monitored point. Its index depends on the point numbering of the
             // loaded geometry.
-            amVM0.Monitor.AddGeometrySubject(nodes[34]);
+            amVM0.Monitor.AddGeometrySubject(nodes[34], true);
             var params0 = new Tuple<AmMonitor, System.Collections.Generic.IEnumerable<Interfaces.IProjectEntity>>(amVM0.Monitor, new[] { nodes[34] });
             var script0 = MonitorToGeometryAssignCommand.Instance.ToScript(params0);
             ScriptManager.Instance.ScriptHistory.AddScript(script0, true, true);

@@ -138,7 +138,7 @@ namespace AtenaStudio.Preprocessor.Tests
          // saved for it.
          static1.NumberOfSteps = 40;
          static1.IntervalMultiplier = 40;
-         static1.SavingMode = SavingMode.NoSave;
+         static1.SavingMode = SavingMode.WithoutSaving;
          // Load cases 2, 4 and 10 are the same ones the conditions below are attached to. The
          // supports, the prescribed displacement and the contacts therefore all act during this
          // interval.
@@ -166,7 +166,7 @@ namespace AtenaStudio.Preprocessor.Tests
          // script. The direct attachment changes the current model, and the history entry lets the
          // assignment be replayed.
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
-         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], false);
+         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], false, true);
          viewModel.Name = "Podpora linie";
          // This line support holds Y and Z in global coordinates and leaves X free. The surface
          // support below holds only X.
@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Tests
          viewModel.Constraint.SelectedCoordinateSystem = BcCoordinateSystem.Global;
          // Curves, surfaces and points are chosen by list index, so these conditions depend on the
          // numbering produced by the geometry step.
-         viewModel.Condition.AddGeometrySubject(curves[19]);
+         viewModel.Condition.AddGeometrySubject(curves[19], true);
          var parametersTuple = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(viewModel.Condition, new IProjectEntity[] { curves[19] });
          var script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parametersTuple);
          ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
@@ -188,13 +188,13 @@ namespace AtenaStudio.Preprocessor.Tests
             ConditionType = ConditionType.Constraint
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
-         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], false);
+         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], false, true);
          viewModel.Name = "Podpora surface";
          viewModel.Constraint.ActivateConstraintX = true;
          viewModel.Constraint.ActivateConstraintY = false;
          viewModel.Constraint.ActivateConstraintZ = false;
          viewModel.Constraint.SelectedCoordinateSystem = BcCoordinateSystem.Global;
-         viewModel.Condition.AddGeometrySubject(surfaces[3]);
+         viewModel.Condition.AddGeometrySubject(surfaces[3], true);
          parametersTuple = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(viewModel.Condition, new IProjectEntity[] { surfaces[3] });
          script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parametersTuple);
          ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
@@ -205,14 +205,14 @@ namespace AtenaStudio.Preprocessor.Tests
             ConditionType = ConditionType.Displacement
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
-         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[4], false);
+         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[4], false, true);
          viewModel.Name = "Bod posun";
          viewModel.Displacement.ActivateDisplacementZ = true;
          // A prescribed displacement of -0.0001 in global Z is applied at points[29] through load
          // case 4.
          viewModel.Displacement.DisplacementZ = -0.0001;
          viewModel.Displacement.SelectedCoordinateSystem = BcCoordinateSystem.Global;
-         viewModel.Condition.AddGeometrySubject(points[29]);
+         viewModel.Condition.AddGeometrySubject(points[29], true);
          parametersTuple = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(viewModel.Condition, new IProjectEntity[] { points[29] });
          script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parametersTuple);
          ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
@@ -225,13 +225,13 @@ namespace AtenaStudio.Preprocessor.Tests
             ConditionType = ConditionType.FixedContactMaster
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
-         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false);
+         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false, true);
          viewModel.Name = "Master Top";
          // The master and the slave that share a ContactName ("Top" or "Bottom") form one
          // connection. Renaming one side without the other breaks the pairing.
          viewModel.FixedContact.ContactName = "Top";
          viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Master;
-         viewModel.Condition.AddGeometrySubject(surfaces[1]);
+         viewModel.Condition.AddGeometrySubject(surfaces[1], true);
          parametersTuple = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(viewModel.Condition, new IProjectEntity[] { surfaces[1] });
          script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parametersTuple);
          ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
@@ -244,11 +244,11 @@ namespace AtenaStudio.Preprocessor.Tests
             ConditionType = ConditionType.FixedContactMaster
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
-         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false);
+         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false, true);
          viewModel.Name = "Slave Top";
          viewModel.FixedContact.ContactName = "Top";
          viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
-         viewModel.Condition.AddGeometrySubject(surfaces[9]);
+         viewModel.Condition.AddGeometrySubject(surfaces[9], true);
          parametersTuple = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(viewModel.Condition, new IProjectEntity[] { surfaces[9] });
          script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parametersTuple);
          ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
@@ -260,11 +260,11 @@ namespace AtenaStudio.Preprocessor.Tests
             ConditionType = ConditionType.FixedContactMaster
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
-         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false);
+         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false, true);
          viewModel.Name = "Master Bottom";
          viewModel.FixedContact.ContactName = "Bottom";
          viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Master;
-         viewModel.Condition.AddGeometrySubject(surfaces[2]);
+         viewModel.Condition.AddGeometrySubject(surfaces[2], true);
          parametersTuple = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(viewModel.Condition, new IProjectEntity[] { surfaces[2] });
          script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parametersTuple);
          ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
@@ -276,11 +276,11 @@ namespace AtenaStudio.Preprocessor.Tests
             ConditionType = ConditionType.FixedContactMaster
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
-         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false);
+         viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false, true);
          viewModel.Name = "Slave Bottom";
          viewModel.FixedContact.ContactName = "Bottom";
          viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
-         viewModel.Condition.AddGeometrySubject(surfaces[14]);
+         viewModel.Condition.AddGeometrySubject(surfaces[14], true);
          parametersTuple = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(viewModel.Condition, new IProjectEntity[] { surfaces[14] });
          script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parametersTuple);
          ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);

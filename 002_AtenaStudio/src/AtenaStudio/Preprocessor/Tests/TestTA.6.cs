@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.Constraint.SelectedCoordinateSystem = BcCoordinateSystem.Global;
       // Geometry is addressed by fixed list index, so the method expects a loaded model in which
       // these curve, surface and point indices exist and mean the intended entities.
-      viewModel.Condition.AddGeometrySubject(curves[27]);
+      viewModel.Condition.AddGeometrySubject(curves[27], true);
       var diff13_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
         viewModel.Condition,
         new Interfaces.IProjectEntity[] {
@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.Constraint.ActivateConstraintY = false;
       viewModel.Constraint.ActivateConstraintZ = false;
       viewModel.Constraint.SelectedCoordinateSystem = BcCoordinateSystem.Global;
-      viewModel.Condition.AddGeometrySubject(surfaces[5]);
+      viewModel.Condition.AddGeometrySubject(surfaces[5], true);
       var diff4_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
         viewModel.Condition,
         new Interfaces.IProjectEntity[] {
@@ -81,7 +81,7 @@ namespace AtenaStudio.Preprocessor.Tests
       // This is a downward displacement of -0.0001 along the global Z axis.
       viewModel.Displacement.DisplacementZ = -0.0001;
       viewModel.Displacement.SelectedCoordinateSystem = BcCoordinateSystem.Global;
-      viewModel.Condition.AddGeometrySubject(points[29]);
+      viewModel.Condition.AddGeometrySubject(points[29], true);
       var cond3_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
         viewModel.Condition,
         new Interfaces.IProjectEntity[] {
@@ -107,7 +107,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.FixedContact.ContactName = "Top";
       viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Master;
 
-      viewModel.Condition.AddGeometrySubject(surfaces[1]);
+      viewModel.Condition.AddGeometrySubject(surfaces[1], true);
 
 
       var cond1_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.FixedContact.ContactName = "Top";
       viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
 
-      viewModel.Condition.AddGeometrySubject(surfaces[9]);
+      viewModel.Condition.AddGeometrySubject(surfaces[9], true);
 
 
       var cond2_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
@@ -157,7 +157,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.FixedContact.ContactName = "Bottom";
       viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Master;
 
-      viewModel.Condition.AddGeometrySubject(surfaces[2]);
+      viewModel.Condition.AddGeometrySubject(surfaces[2], true);
 
 
       var cond4_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.FixedContact.ContactName = "Bottom";
       viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
 
-      viewModel.Condition.AddGeometrySubject(surfaces[14]);
+      viewModel.Condition.AddGeometrySubject(surfaces[14], true);
 
 
       var cond6_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
