@@ -356,7 +356,7 @@ public sealed partial class InpGenerator : ObservableObject
                 sb.AppendLine();
 
                 // Monitors
-                if (DataCenter.Instance.AmMonitors.Where(monitor => monitor.Reinforcement != null && monitor.Reinforcement.Id == reinf.Id).Count() > 0)
+                if (DataCenter.Instance.AmMonitors.Where(monitor => monitor.SubjectType == MonitorSubject.Reinforcement && monitor.AssignedGeometry.Any(g => g.ElementType != null && g.ElementType.Id == reinf.Id)).Count() > 0)
                 {
                     // Selection names derive from the written group ID, e.g. group 3001 gives
                     // "$N$BR3001" with segments L1 up to L(n-1) for n nodes.

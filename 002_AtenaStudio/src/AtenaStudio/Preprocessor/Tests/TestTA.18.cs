@@ -36,7 +36,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // The condition type is set before anything else is touched, so that the
             // DirichletTemperature and FixedContact view models read below belong to the chosen
             // type.
-            conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
+            conditionVM.ConditionType = ConditionType.DirichletTemperature;
 
             // The condition is added to the collection before the load case, name, values and
             // geometry are set, so every later change is made to the stored instance.
@@ -62,7 +62,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[5]);
-            conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
+            conditionVM.ConditionType = ConditionType.DirichletTemperature;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
             conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
@@ -79,7 +79,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // cooling
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[5]);
-            conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
+            conditionVM.ConditionType = ConditionType.DirichletTemperature;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
             conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
@@ -95,7 +95,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[5]);
-            conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
+            conditionVM.ConditionType = ConditionType.DirichletTemperature;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
             conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
@@ -113,7 +113,7 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
             // Fixed contacts go into load case 10, apart from the temperature load case 5.
-            conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
+            conditionVM.ConditionType = ConditionType.FixedContact;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
             conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM.FixedContact.ContactName = "Top";
             // Each pair has exactly one master (surface 1 for Top, surface 2 for Bottom) and one
             // slave (surface 9 for Top, surface 14 for Bottom).
-            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.MasterBc;
+            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.Master;
 
             conditionVM.Condition.AddGeometrySubject(surfaces[1], true);
 
@@ -134,13 +134,13 @@ namespace AtenaStudio.Preprocessor.Tests
 
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
-            conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
+            conditionVM.ConditionType = ConditionType.FixedContact;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
             conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Slave Top";
             conditionVM.FixedContact.ContactName = "Top";
-            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.SlaveBc;
+            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
 
             conditionVM.Condition.AddGeometrySubject(surfaces[9], true);
 
@@ -152,13 +152,13 @@ namespace AtenaStudio.Preprocessor.Tests
             // master + slave: bottom
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
-            conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
+            conditionVM.ConditionType = ConditionType.FixedContact;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
             conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Master Bottom";
             conditionVM.FixedContact.ContactName = "Bottom";
-            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.MasterBc;
+            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.Master;
 
             conditionVM.Condition.AddGeometrySubject(surfaces[2], true);
 
@@ -169,13 +169,13 @@ namespace AtenaStudio.Preprocessor.Tests
 
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
-            conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
+            conditionVM.ConditionType = ConditionType.FixedContact;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
             conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Slave Bottom";
             conditionVM.FixedContact.ContactName = "Bottom";
-            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.SlaveBc;
+            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
 
             conditionVM.Condition.AddGeometrySubject(surfaces[14], true);
 

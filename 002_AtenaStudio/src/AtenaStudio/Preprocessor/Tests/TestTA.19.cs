@@ -98,7 +98,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			// podpora linie
 			var support1 = new AmConditionsViewModel(ConditionSubject.Curve, DataCenter.Instance.AmLoadCases[2]);
-			support1.ConditionType = ConditionType.BoundaryCondition;
+			support1.ConditionType = ConditionType.Constraint;
 			DataCenter.Instance.AmConditions.Add(support1.Condition, true);
 			// The load case is set again after the condition is added to the collection, using the
 			// same case the view model was built with.
@@ -119,7 +119,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			// podpora surfaces
 			var support2 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[2]);
-			support2.ConditionType = ConditionType.BoundaryCondition;
+			support2.ConditionType = ConditionType.Constraint;
 			DataCenter.Instance.AmConditions.Add(support2.Condition, true);
 			support2.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], true, true);
 			support2.Name = "Podpora surface";
@@ -134,7 +134,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			// vlastni tize
 			var dblBodyG = new AmConditionsViewModel(ConditionSubject.Solid, DataCenter.Instance.AmLoadCases[1]);
-			dblBodyG.ConditionType = ConditionType.Gravity;
+			dblBodyG.ConditionType = ConditionType.Weight;
 			DataCenter.Instance.AmConditions.Add(dblBodyG.Condition, true);
 			dblBodyG.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[1], true, true);
 			dblBodyG.Name = "Vlastni vaha";
@@ -148,7 +148,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			// Master-Slave interface #1 behind
 			var support3 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
-			support3.ConditionType = ConditionType.TieInterFaceCondition;
+			support3.ConditionType = ConditionType.FixedContact;
 			DataCenter.Instance.AmConditions.Add(support3.Condition, true);
 			support3.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
 			support3.Name = "Master Top";
@@ -163,7 +163,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			// interface #1 slave Side infront -> flexible block
 			var support4 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
-			support4.ConditionType = ConditionType.TieInterFaceCondition;
+			support4.ConditionType = ConditionType.FixedContact;
 			DataCenter.Instance.AmConditions.Add(support4.Condition, true);
 			support4.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
 			support4.Name = "Slave Top";
@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			// interface #2 master Side infront
 			var support5 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
-			support5.ConditionType = ConditionType.TieInterFaceCondition;
+			support5.ConditionType = ConditionType.FixedContact;
 			DataCenter.Instance.AmConditions.Add(support5.Condition, true);
 			support5.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
 			support5.Name = "Master Bottom";
@@ -189,7 +189,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 			// interface #2 slave Side infront -> flexible block
 			var support6 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
-			support6.ConditionType = ConditionType.TieInterFaceCondition;
+			support6.ConditionType = ConditionType.FixedContact;
 			DataCenter.Instance.AmConditions.Add(support6.Condition, true);
 			support6.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
 			support6.Name = "Slave Bottom";

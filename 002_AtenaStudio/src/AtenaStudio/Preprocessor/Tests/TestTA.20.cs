@@ -105,7 +105,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // support line (19)
             var amVM0 = new AmConditionsViewModel(ConditionSubject.Curve, DataCenter.Instance.AmLoadCases[2]);
-            amVM0.ConditionType = ConditionType.BCconstraints;
+            amVM0.ConditionType = ConditionType.Constraint;
             // The condition is registered before its load case and geometry are set. The view
             // model already received case 2 in its constructor, and SetLoadCase sets it again on
             // the condition itself.
@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // support surface (3)
             var amVM1 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[2]);
-            amVM1.ConditionType = ConditionType.BCconstraints;
+            amVM1.ConditionType = ConditionType.Constraint;
             DataCenter.Instance.AmConditions.Add(amVM1.Condition);
             amVM1.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[2], true, true);
             amVM1.Name = "Podpora surface";
@@ -142,7 +142,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // gravity load (1)
             var amVM2 = new AmConditionsViewModel(ConditionSubject.Solid, DataCenter.Instance.AmLoadCases[1]);
-            amVM2.ConditionType = ConditionType.BCweight;
+            amVM2.ConditionType = ConditionType.Weight;
             DataCenter.Instance.AmConditions.Add(amVM2.Condition);
             amVM2.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[1], true, true);
             amVM2.Name = "Vlastni vaha";
@@ -156,7 +156,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // prescribed displacement (6)
             var amVM3 = new AmConditionsViewModel(ConditionSubject.Curve, DataCenter.Instance.AmLoadCases[4]);
-            amVM3.ConditionType = ConditionType.BCdisplacement;
+            amVM3.ConditionType = ConditionType.Displacement;
             DataCenter.Instance.AmConditions.Add(amVM3.Condition);
             amVM3.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[4], true, true);
             amVM3.Name = "Linie posun";
@@ -173,7 +173,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // contact: top (1,9)
             // contact: master
             var amVM4 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
-            amVM4.ConditionType = ConditionType.BCcontact;
+            amVM4.ConditionType = ConditionType.FixedContact;
             DataCenter.Instance.AmConditions.Add(amVM4.Condition);
             amVM4.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             amVM4.Name = "Master Top";
@@ -188,7 +188,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // contact: slave
             var amVM5 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
-            amVM5.ConditionType = ConditionType.BCcontact;
+            amVM5.ConditionType = ConditionType.FixedContact;
             DataCenter.Instance.AmConditions.Add(amVM5.Condition);
             amVM5.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             amVM5.Name = "Slave Top";
@@ -202,7 +202,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // contact: bottom (2,14)
             // contact: master
             var amVM6 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
-            amVM6.ConditionType = ConditionType.BCcontact;
+            amVM6.ConditionType = ConditionType.FixedContact;
             DataCenter.Instance.AmConditions.Add(amVM6.Condition);
             amVM6.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             amVM6.Name = "Master Bottom";
@@ -216,7 +216,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // contact: slave
             var amVM7 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
-            amVM7.ConditionType = ConditionType.BCcontact;
+            amVM7.ConditionType = ConditionType.FixedContact;
             DataCenter.Instance.AmConditions.Add(amVM7.Condition);
             amVM7.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             amVM7.Name = "Slave Bottom";

@@ -222,7 +222,7 @@ namespace AtenaStudio.Preprocessor.Tests
          // Master Top
          viewModel = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10])
          {
-            ConditionType = ConditionType.FixedContactMaster
+            ConditionType = ConditionType.FixedContact
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
          viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false, true);
@@ -241,7 +241,7 @@ namespace AtenaStudio.Preprocessor.Tests
          // Slave Top
          viewModel = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10])
          {
-            ConditionType = ConditionType.FixedContactMaster
+            ConditionType = ConditionType.FixedContact
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
          viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false, true);
@@ -257,7 +257,7 @@ namespace AtenaStudio.Preprocessor.Tests
          // Master Bottom
          viewModel = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10])
          {
-            ConditionType = ConditionType.FixedContactMaster
+            ConditionType = ConditionType.FixedContact
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
          viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false, true);
@@ -273,7 +273,7 @@ namespace AtenaStudio.Preprocessor.Tests
          // Slave Bottom
          viewModel = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10])
          {
-            ConditionType = ConditionType.FixedContactMaster
+            ConditionType = ConditionType.FixedContact
          };
          DataCenter.Instance.AmConditions.Add(viewModel.Condition);
          viewModel.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], false, true);

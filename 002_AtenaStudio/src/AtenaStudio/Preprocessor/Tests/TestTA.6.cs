@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Tests
       var viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Curve, Data.Storage.DataCenter.Instance.AmLoadCases[2]);
       // ConditionType is set right after construction and before Constraint, Displacement or
       // FixedContact is used. The same sequence is kept in every block below.
-      viewModel.ConditionType = ConditionType.DisplacementConstraint;
+      viewModel.ConditionType = ConditionType.Constraint;
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[2], false, true);
       Data.Storage.DataCenter.Instance.AmConditions.Add(viewModel.Condition, true);
       viewModel.Name = "Podpora linie";
@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[2]);
-      viewModel.ConditionType = ConditionType.DisplacementConstraint;
+      viewModel.ConditionType = ConditionType.Constraint;
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[2], false, true);
       Data.Storage.DataCenter.Instance.AmConditions.Add(viewModel.Condition, true);
       viewModel.Name = "Podpora surface";
@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.Tests
       // The prescribed displacement uses load case 4, separate from the supports in load case 2,
       // and only its Z component is activated.
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Point, Data.Storage.DataCenter.Instance.AmLoadCases[4]);
-      viewModel.ConditionType = ConditionType.OtherDisplacement;
+      viewModel.ConditionType = ConditionType.Displacement;
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[4], false, true);
       Data.Storage.DataCenter.Instance.AmConditions.Add(viewModel.Condition, true);
       viewModel.Name = "Bod posun";
@@ -91,10 +91,10 @@ namespace AtenaStudio.Preprocessor.Tests
       var script3 = Commands.BoundaryConditionToGeometryAssignCommand.Instance.ToScript(cond3_BC);
       ScriptManager.Instance.ScriptHistory.AddScript(script3, true, true);
 
-      // The four contact blocks use ConditionType.OtherForce together with the FixedContact
+      // The four contact blocks use ConditionType.LoadForce together with the FixedContact
       // settings, and all of them are in load case 10.
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[10]);
-      viewModel.ConditionType = ConditionType.OtherForce;
+      viewModel.ConditionType = ConditionType.LoadForce;
 
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[10], false, true);
 
@@ -121,7 +121,7 @@ namespace AtenaStudio.Preprocessor.Tests
       ScriptManager.Instance.ScriptHistory.AddScript(script1, true, true);
 
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[10]);
-      viewModel.ConditionType = ConditionType.OtherForce;
+      viewModel.ConditionType = ConditionType.LoadForce;
 
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[10], false, true);
 
@@ -146,7 +146,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[10]);
-      viewModel.ConditionType = ConditionType.OtherForce;
+      viewModel.ConditionType = ConditionType.LoadForce;
 
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[10], false, true);
 
@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[10]);
-      viewModel.ConditionType = ConditionType.OtherForce;
+      viewModel.ConditionType = ConditionType.LoadForce;
 
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[10], false, true);
 
