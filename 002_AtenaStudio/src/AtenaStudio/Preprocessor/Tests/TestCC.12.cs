@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.Tests
         {
             // Clears the model and its database first so that the surfaces added below are the
             // only entities shown.
-            DataCenter.Instance.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            DataCenter.Instance.Clear();
 
             // Create Ruled Surface
             var points = new CcPoint[]
@@ -70,7 +70,7 @@ namespace AtenaStudio.Preprocessor.Tests
         }
         private static void RuledSurface2CurvesManipulationTest_Click(object sender, RoutedEventArgs e)
         {
-            DataCenter.Instance.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            DataCenter.Instance.Clear();
 
             // Create Ruled Surface
             var curve1 = CcCircularArcCurve.Create(new CcPoint3d(-1, -1, 0), new CcPoint3d(0, -1, 0.5), new CcPoint3d(1, -1, 0));
@@ -109,7 +109,7 @@ namespace AtenaStudio.Preprocessor.Tests
         }
         public static void NurbsSurfaceFromRevolvedSurfaceTest1_Click(object sender, RoutedEventArgs e)
         {
-            DataCenter.Instance.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            DataCenter.Instance.Clear();
 
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("circularArc(method=\"StartInteriorEnd\", startPoint = [1.9, -0.3, 0], interiorPoint = [1.7, -1.3, 0], endPoint = [0.6, -1.9, 0], createCircle = \"False\", createCircularSurface = \"False\") # id = 1");
@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Tests
         }
         public static void NurbsSurfaceFromRevolvedSurfaceTest2_Click(object sender, RoutedEventArgs e)
         {
-            DataCenter.Instance.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            DataCenter.Instance.Clear();
 
             StringBuilder sb = new StringBuilder();
             // The points all have x = 0, so the curve lies in the plane x = 0 before it is
@@ -270,7 +270,7 @@ namespace AtenaStudio.Preprocessor.Tests
         {
             DataCenter dataCenter = DataCenter.Instance;
 
-            dataCenter.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            dataCenter.Clear();
 
             // Create Points
             var gmPoint1 = new GmPoint(new CcPoint3d(0, 0, 0));

@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 // for the formatting below; step through to inspect the earlier ones.
                 CcPlane.FitPlaneToPointsEb(points4, out testPlane, out graviRadius);
                 CcPlane.FitPlaneToPoints(points4, out testPlane, out graviRadius);
-                CcPlaneEigen retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points4, out testPlane, out eigenRatio);
+                bool retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points4, out testPlane, out eigenRatio);
 
                 // The axes are scaled by random factors here, so these strings show sign and
                 // direction handling rather than unit vectors.
@@ -315,7 +315,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 double eigenRatio;
                 CcPlane.FitPlaneToPointsEb(points, out testPlane, out graviRadius);
                 CcPlane.FitPlaneToPoints(points, out testPlane, out graviRadius);
-                CcPlaneEigen retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
+                bool retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
 
                 string t1 = VecFormat(testPlane.XAxis);
                 string t2 = VecFormat(testPlane.YAxis);
@@ -340,7 +340,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 double eigenRatio;
                 CcPlane.FitPlaneToPointsEb(colinearPoints, out testPlane, out graviRadius);
                 CcPlane.FitPlaneToPoints(colinearPoints, out testPlane, out graviRadius);
-                CcPlaneEigen retOrtho = CcPlane.FitPlaneToPointsOrthoReg(colinearPoints, out testPlane, out eigenRatio);
+                bool retOrtho = CcPlane.FitPlaneToPointsOrthoReg(colinearPoints, out testPlane, out eigenRatio);
 
                 string t1 = VecFormat(testPlane.XAxis);
                 string t2 = VecFormat(testPlane.YAxis);
@@ -365,7 +365,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 double eigenRatio;
                 CcPlane.FitPlaneToPointsEb(colinearPoints, out testPlane, out graviRadius);
                 CcPlane.FitPlaneToPoints(colinearPoints, out testPlane, out graviRadius);
-                CcPlaneEigen retOrtho = CcPlane.FitPlaneToPointsOrthoReg(colinearPoints, out testPlane, out eigenRatio);
+                bool retOrtho = CcPlane.FitPlaneToPointsOrthoReg(colinearPoints, out testPlane, out eigenRatio);
 
                 string t1 = VecFormat(testPlane.XAxis);
                 string t2 = VecFormat(testPlane.YAxis);
@@ -392,7 +392,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 double eigenRatio;
                 CcPlane.FitPlaneToPointsEb(points, out testPlane, out graviRadius);
                 CcPlane.FitPlaneToPoints(points, out testPlane, out graviRadius);
-                CcPlaneEigen retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
+                bool retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
 
                 string t1 = VecFormat(testPlane.XAxis);
                 string t2 = VecFormat(testPlane.YAxis);
@@ -419,7 +419,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 double eigenRatio;
                 CcPlane.FitPlaneToPointsEb(points, out testPlane, out graviRadius);
                 CcPlane.FitPlaneToPoints(points, out testPlane, out graviRadius);
-                CcPlaneEigen retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
+                bool retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
 
                 string t1 = VecFormat(testPlane.XAxis);
                 string t2 = VecFormat(testPlane.YAxis);
@@ -449,7 +449,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 double eigenRatio;
                 CcPlane.FitPlaneToPointsEb(points, out testPlane, out graviRadius);
                 CcPlane.FitPlaneToPoints(points, out testPlane, out graviRadius);
-                CcPlaneEigen retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
+                bool retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
 
                 string t1 = VecFormat(testPlane.XAxis);
                 string t2 = VecFormat(testPlane.YAxis);
@@ -469,7 +469,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 double eigenRatio;
                 CcPlane.FitPlaneToPointsEb(points, out var testPlane, out graviRadius);
                 CcPlane.FitPlaneToPoints(points, out testPlane, out graviRadius);
-                CcPlaneEigen retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
+                bool retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
 
                 string t1 = VecFormat(testPlane.XAxis);
                 string t2 = VecFormat(testPlane.YAxis);
@@ -485,7 +485,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 double eigenRatio;
                 CcPlane.FitPlaneToPointsEb(points, out var testPlane, out graviRadius);
                 CcPlane.FitPlaneToPoints(points, out testPlane, out graviRadius);
-                CcPlaneEigen retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
+                bool retOrtho = CcPlane.FitPlaneToPointsOrthoReg(points, out testPlane, out eigenRatio);
 
                 string t1 = VecFormat(testPlane.XAxis);
                 string t2 = VecFormat(testPlane.YAxis);

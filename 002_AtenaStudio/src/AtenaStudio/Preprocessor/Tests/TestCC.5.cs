@@ -50,7 +50,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             foreach (var item in solids)
             {
-                var temp = new GmExtrudedSolid(item, solverMode: true);
+                var temp = new GmExtrudedSolid(item);
                 DataCenter.Instance.GmSolids.Add(temp);
             }
             ViewFitAllCommand.Instance.Execute(null);
@@ -80,7 +80,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 
             var solid = new GmExtrudedSolid(
-                CcExtrudedSolid.Create(CcSurfaceCreator.Create(cs[0], cs[1], cs[2], cs[3]), CcVector3d.ZAxis * 2), solverMode: true);
+                CcExtrudedSolid.Create(CcSurfaceCreator.Create(cs[0], cs[1], cs[2], cs[3]), CcVector3d.ZAxis * 2));
             DataCenter.Instance.GmSolids.Add(solid);
 
             ViewFitAllCommand.Instance.Execute(null);
@@ -105,7 +105,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var c2 = CcNurbsCurve.Create(2, cps);
 
             var solid = new GmExtrudedSolid(CcExtrudedSolid.Create(
-                CcRuledSurface.Create(c1, c2), CcVector3d.ZAxis * 2), solverMode: true);
+                CcRuledSurface.Create(c1, c2), CcVector3d.ZAxis * 2));
             DataCenter.Instance.GmSolids.Add(solid);
 
             ViewFitAllCommand.Instance.Execute(null);
@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // other solid type.
             var solid1 = CcSolidCreator.CreateSolid(surf1, surf3, surf5, surf6, surf2, surf4);
 
-            var gmSolid1 = new GmFacetedBrepSolid(solid1 as CcFacetedBrepSolid, "Cube", solverMode: true);
+            var gmSolid1 = new GmFacetedBrepSolid(solid1 as CcFacetedBrepSolid, "Cube");
             DataCenter.Instance.GmSolids.Add(gmSolid1);
 
             CcMessageLog.EndBatch();
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // full turn.
             double angle = 2.0 * Math.PI / 3;
 
-            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, line, angle), solverMode: true);
+            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, line, angle));
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
@@ -266,7 +266,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var surf = CcEllipticSurface.Create(ellipse);
             double angle = 2.0 * Math.PI / 3;
 
-            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, line, angle), solverMode: true);
+            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, line, angle));
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
@@ -316,7 +316,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var surf = CcPlanarSurface.Create(cs);
             double angle = 2.0 * Math.PI / 3;
 
-            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, surfLine, angle), solverMode: true);
+            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, surfLine, angle));
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
@@ -351,7 +351,7 @@ namespace AtenaStudio.Preprocessor.Tests
             double angle = 2.0 * Math.PI / 3;
 
             var solid1 = new GmRevolvedSolid(
-                CcRevolvedSolid.Create(surf, surfLine, angle), solverMode: true);
+                CcRevolvedSolid.Create(surf, surfLine, angle));
 
             DataCenter.Instance.GmSolids.Add(solid1);
 

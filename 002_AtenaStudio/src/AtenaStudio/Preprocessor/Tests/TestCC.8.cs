@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // This test does not clear the model first, so each click adds another copy of the
             // patch to whatever is already loaded.
-            DataCenter.Instance.GmSurfaces.Add(surface, addIdgs: false);
+            DataCenter.Instance.GmSurfaces.Add(surface);
             ViewFitAllCommand.Instance.Execute(null);
 
         }
@@ -120,8 +120,8 @@ namespace AtenaStudio.Preprocessor.Tests
             };
 
             var surface = new GmPlanarSurface(
-                CcPlanarSurface.Create(cvs), isIdAuto: true);
-            DataCenter.Instance.GmSurfaces.Add(surface, addIdgs: false);
+                CcPlanarSurface.Create(cvs));
+            DataCenter.Instance.GmSurfaces.Add(surface);
             ViewFitAllCommand.Instance.Execute(null);
         }
 
@@ -147,8 +147,8 @@ namespace AtenaStudio.Preprocessor.Tests
                 // The four rectangles surround the origin, each 0.25 away from it; for example the
                 // first starts at x = 0.75 and spans 1.5 by 1.0, covering x from 0.75 to 2.25 and
                 // y from -0.5 to 0.5.
-                var surface = new GmRectangularSurface(rs, isIdAuto: true);
-                DataCenter.Instance.GmSurfaces.Add(surface, addIdgs: false);
+                var surface = new GmRectangularSurface(rs);
+                DataCenter.Instance.GmSurfaces.Add(surface);
             }
             ViewFitAllCommand.Instance.Execute(null);
         }
@@ -178,8 +178,8 @@ namespace AtenaStudio.Preprocessor.Tests
             {
                 // The polygons sit on a 2.5 grid, four per row, with the side count going from 3
                 // to 10, so one run shows every count in that range.
-                var surface = new GmRegularPolygonalSurface(rs, isIdAuto: true);
-                DataCenter.Instance.GmSurfaces.Add(surface, addIdgs: false);
+                var surface = new GmRegularPolygonalSurface(rs);
+                DataCenter.Instance.GmSurfaces.Add(surface);
             }
             ViewFitAllCommand.Instance.Execute(null);
         }
@@ -211,14 +211,14 @@ namespace AtenaStudio.Preprocessor.Tests
 
             var gmLineCurves = new GmLineCurve[]
             {
-                new GmLineCurve(gmPoints[0], gmPoints[1], isIdAuto: false),
-                new GmLineCurve(gmPoints[1], gmPoints[2], isIdAuto: false),
-                new GmLineCurve(gmPoints[2], gmPoints[3], isIdAuto: false),
-                new GmLineCurve(gmPoints[3], gmPoints[0], isIdAuto: false),
+                new GmLineCurve(gmPoints[0], gmPoints[1]),
+                new GmLineCurve(gmPoints[1], gmPoints[2]),
+                new GmLineCurve(gmPoints[2], gmPoints[3]),
+                new GmLineCurve(gmPoints[3], gmPoints[0]),
             };
             foreach (var gk in gmLineCurves)
             {
-                DataCenter.Instance.GmCurves.Add(gk, addIdgs: false);
+                DataCenter.Instance.GmCurves.Add(gk);
             }
 
             // --- 押し出し曲面定義
@@ -234,8 +234,8 @@ namespace AtenaStudio.Preprocessor.Tests
             // --- 押し出し曲面追加
             foreach (var ce in ces2)
             {
-                var surface = new GmExtrudedSurface(ce, isIdAuto: true);
-                DataCenter.Instance.GmSurfaces.Add(surface, addIdgs: false);
+                var surface = new GmExtrudedSurface(ce);
+                DataCenter.Instance.GmSurfaces.Add(surface);
             }
 
             // --- 関連付け
@@ -278,14 +278,14 @@ namespace AtenaStudio.Preprocessor.Tests
             // values, so the arcs' end points coincide with the points already added.
             var gmCircularArcCurves = new GmCircularArcCurve[]
             {
-                new GmCircularArcCurve(ccCircularArcCurves[0], isIdAuto: false),
-                new GmCircularArcCurve(ccCircularArcCurves[1], isIdAuto: false),
-                new GmCircularArcCurve(ccCircularArcCurves[2], isIdAuto: false),
-                new GmCircularArcCurve(ccCircularArcCurves[3], isIdAuto: false),
+                new GmCircularArcCurve(ccCircularArcCurves[0]),
+                new GmCircularArcCurve(ccCircularArcCurves[1]),
+                new GmCircularArcCurve(ccCircularArcCurves[2]),
+                new GmCircularArcCurve(ccCircularArcCurves[3]),
             };
             foreach (var gkzs in gmCircularArcCurves)
             {
-                DataCenter.Instance.GmCurves.Add(gkzs, addIdgs: false);
+                DataCenter.Instance.GmCurves.Add(gkzs);
             }
 
             // --- 押し出し曲面定義
@@ -301,8 +301,8 @@ namespace AtenaStudio.Preprocessor.Tests
             // --- 押し出し曲面追加
             foreach (var ce in ces2)
             {
-                var surface = new GmExtrudedSurface(ce, isIdAuto: true);
-                DataCenter.Instance.GmSurfaces.Add(surface, addIdgs: false);
+                var surface = new GmExtrudedSurface(ce);
+                DataCenter.Instance.GmSurfaces.Add(surface);
             }
 
             // --- 関連付け
@@ -345,10 +345,10 @@ namespace AtenaStudio.Preprocessor.Tests
                 // add their own point at a common corner, and the store holds two points there.
                 var gmPoint1 = new GmPoint(cczh.VertexAtStart);
                 var gmPoint2 = new GmPoint(cczh.VertexAtEnd);
-                DataCenter.Instance.GmPoints.Add(gmPoint1, addIdgs: true);
-                DataCenter.Instance.GmPoints.Add(gmPoint2, addIdgs: true);
-                var gk = new GmEllipticArcCurve(cczh, isIdAuto: false);
-                DataCenter.Instance.GmCurves.Add(gk, addIdgs: true);
+                DataCenter.Instance.GmPoints.Add(gmPoint1);
+                DataCenter.Instance.GmPoints.Add(gmPoint2);
+                var gk = new GmEllipticArcCurve(cczh);
+                DataCenter.Instance.GmCurves.Add(gk);
                 gmEllipticArcCurves.Add(gk);
             }
 
@@ -365,8 +365,8 @@ namespace AtenaStudio.Preprocessor.Tests
             // --- 押し出し曲面追加
             foreach (var ce in ces2)
             {
-                var surface = new GmExtrudedSurface(ce, isIdAuto: true);
-                DataCenter.Instance.GmSurfaces.Add(surface, addIdgs: false);
+                var surface = new GmExtrudedSurface(ce);
+                DataCenter.Instance.GmSurfaces.Add(surface);
             }
 
             // --- 関連付け

@@ -118,7 +118,7 @@ namespace AtenaStudio.Preprocessor.Tests
             CcPlane pln0 = CcPlane.WorldXY;
 
             // сдвинем поверхность
-            CcSurface srf1 = srf0.DuplicateSurface();
+            CcSurface srf1 = srf0.DuplicateSurface(true);
             // The surface has no thickness in Y, so the spacing of 2 per copy (2, 4, 6) only
             // leaves a visible gap between the rows.
             srf1.Translate(new CcVector3d(0.0, 2.0, 0.0));
@@ -138,7 +138,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // 2. Clip
             // сдвинем поверхность
-            CcSurface srf2 = srf0.DuplicateSurface();
+            CcSurface srf2 = srf0.DuplicateSurface(true);
             srf2.Translate(new CcVector3d(0.0, 4.0, 0.0));
 
             // Clip (вырезка и оставление)
@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // Clip (вырезка и оставление)
             // сдвинем поверхность
-            CcSurface srf4 = srf0.DuplicateSurface();
+            CcSurface srf4 = srf0.DuplicateSurface(true);
             srf4.Translate(new CcVector3d(0.0, 6.0, 0.0));
 
             // The copy at Y = 6 keeps the side opposite to the copy at Y = 4.

@@ -353,7 +353,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // TASK STATIC
 
             var t = new AmTaskStatic();
-            var vt = new AmTaskViewModel(t);
+            var vt = new AmTaskViewModel(t, false);
             foreach (var vi in vt.ActiveIntervals) vi.AddAllLoadCasesExecute(true);
             // Steps and time are recomputed only after the intervals have their load cases.
             vt.Task.UpdateStepsAndTime();
@@ -498,7 +498,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // TASK STATIC
 
             var t = new AmTaskStatic();
-            var vt = new AmTaskViewModel(t);
+            var vt = new AmTaskViewModel(t, false);
             foreach (var vi in vt.ActiveIntervals) vi.AddAllLoadCasesExecute(true);
             vt.Task.UpdateStepsAndTime();
             DataCenter.Instance.AmTasks.Add(t);
@@ -617,7 +617,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // TASK STATIC
 
             var t = new AmTaskStatic();
-            var vt = new AmTaskViewModel(t);
+            var vt = new AmTaskViewModel(t, false);
             foreach (var vi in vt.ActiveIntervals) vi.AddAllLoadCasesExecute(true);
             vt.Task.UpdateStepsAndTime();
             DataCenter.Instance.AmTasks.Add(t);

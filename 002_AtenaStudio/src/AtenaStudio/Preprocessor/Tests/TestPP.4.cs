@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using GeometricModel = AtenaStudio.Preprocessor.Data.GeometricModel;
+using Storage = AtenaStudio.Preprocessor.Data.Storage;
 
 namespace AtenaStudio.Preprocessor.Tests
 {

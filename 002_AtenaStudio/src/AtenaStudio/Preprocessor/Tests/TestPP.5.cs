@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.Tests
             DataCenter dataCenter = DataCenter.Instance;
             // Clearing first means each click starts from an empty model, so repeated clicks do
             // not stack duplicate geometry.
-            dataCenter.Clear(clearHistory: true, raiseEvent: true);
+            dataCenter.Clear();
             //格子点生成
             GmPoint p0 = new GmPoint(new CcPoint3d(0.0, 0.0, 0.0));
             GmPoint p1 = new GmPoint(new CcPoint3d(2.0, 0.0, 0.0));
@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Tests
         private static void GmFacetedBrepSolidTetrahedronTest_Click(Object sender, RoutedEventArgs e)
         {
             DataCenter dataCenter = DataCenter.Instance;
-            dataCenter.Clear(clearHistory: true, raiseEvent: true);
+            dataCenter.Clear();
             //格子点生成
             GmPoint p0 = new GmPoint(new CcPoint3d(0.0, 0.0, 0.0));
             GmPoint p1 = new GmPoint(new CcPoint3d(2.0, 0.0, 0.0));

@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.Tests
             {
                 return gmnurbs.CcNurbsCurve;
             }
-            return simpleCurve.CcSimpleCurve.ToCcNurbsCurve();
+            return simpleCurve.CcSimpleCurve.ToCcNurbsCurve(false);
         }
     }
 }

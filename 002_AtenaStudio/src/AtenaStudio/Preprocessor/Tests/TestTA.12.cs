@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             var analysisAm = new Data.AnalyticModel.AmTaskStatic();
 
-            var analysisVM = new AmTaskViewModel(analysisAm);
+            var analysisVM = new AmTaskViewModel(analysisAm, false);
 
             // Every load case is attached to each active interval first. Steps and time are
             // recomputed afterwards so they include these load cases.

@@ -45,7 +45,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // The damping coefficients are set once here for the whole task. Both intervals below
             // inherit them.
-            var am0VM = new AmTaskViewModel(am0) { Description = "Dynamic task", DampingMassCoeff = 0.00005, DampingStiffnessCoeff = 0.00005 };
+            var am0VM = new AmTaskViewModel(am0, false) { Description = "Dynamic task", DampingMassCoeff = 0.00005, DampingStiffnessCoeff = 0.00005 };
 
             // This takes the last active interval, which at this point is the one the task view
             // model starts with. It must run before IntervalAddExecute, because after that call

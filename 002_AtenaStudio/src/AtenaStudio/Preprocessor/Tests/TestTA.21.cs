@@ -132,7 +132,7 @@ namespace AtenaStudio.Preprocessor.Tests
          DataCenter.Instance.AmTasks.Add(task);
          // A new task view model provides an active interval, and the last one is configured here
          // as the loading interval.
-         var static1 = new AmTaskViewModel(task) { Description = "Static task" }.ActiveIntervals.Last();
+         var static1 = new AmTaskViewModel(task, false) { Description = "Static task" }.ActiveIntervals.Last();
          static1.Name = "Load";
          // The interval runs in 40 steps with an interval multiplier of 40, and no results are
          // saved for it.

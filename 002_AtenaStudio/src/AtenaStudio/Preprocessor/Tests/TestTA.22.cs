@@ -206,7 +206,7 @@ namespace AtenaStudio.Preprocessor.Tests
     		Action<XElement> deserialize_preWindowManager = PreWindowManager.Instance.LoadLayout;
     		Action<XElement> deserialize_scriptManager = ScriptManager.Instance.DeserializeFrom;
     
-    		PreProject.Instance.LoadFromFile(filePath, deserialize_dataCenter, deserialize_T3dGlobalOptions, deserialize_preWindowManager, deserialize_scriptManager);
+    		PreProject.Instance.LoadFromFile(filePath, deserialize_dataCenter, deserialize_T3dGlobalOptions, deserialize_preWindowManager, deserialize_scriptManager, null);
     	}
     
     	private static void createSubmenusToT3D(MenuItem menuItem)
