@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.Tests
         {
             // Clears the model and its database first so that the surfaces added below are the
             // only entities shown.
-            DataCenter.Instance.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            DataCenter.Instance.Clear();
 
             // Create Ruled Surface
             var points = new CcPoint[]
@@ -66,11 +66,11 @@ namespace AtenaStudio.Preprocessor.Tests
             var gmSurface3 = new GmRuledSurface(surface3 as CcRuledSurface, "Rotated");
             DataCenter.Instance.GmSurfaces.Add(gmSurface3, false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         private static void RuledSurface2CurvesManipulationTest_Click(object sender, RoutedEventArgs e)
         {
-            DataCenter.Instance.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            DataCenter.Instance.Clear();
 
             // Create Ruled Surface
             var curve1 = CcCircularArcCurve.Create(new CcPoint3d(-1, -1, 0), new CcPoint3d(0, -1, 0.5), new CcPoint3d(1, -1, 0));
@@ -105,11 +105,11 @@ namespace AtenaStudio.Preprocessor.Tests
             var gmSurface3 = new GmRuledSurface(surface3 as CcRuledSurface, "Rotated");
             DataCenter.Instance.GmSurfaces.Add(gmSurface3, false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         public static void NurbsSurfaceFromRevolvedSurfaceTest1_Click(object sender, RoutedEventArgs e)
         {
-            DataCenter.Instance.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            DataCenter.Instance.Clear();
 
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("circularArc(method=\"StartInteriorEnd\", startPoint = [1.9, -0.3, 0], interiorPoint = [1.7, -1.3, 0], endPoint = [0.6, -1.9, 0], createCircle = \"False\", createCircularSurface = \"False\") # id = 1");
@@ -125,11 +125,11 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmSurfaces.Add(nurbsSurface, false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         public static void NurbsSurfaceFromRevolvedSurfaceTest2_Click(object sender, RoutedEventArgs e)
         {
-            DataCenter.Instance.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            DataCenter.Instance.Clear();
 
             StringBuilder sb = new StringBuilder();
             // The points all have x = 0, so the curve lies in the plane x = 0 before it is
@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             DataCenter.Instance.GmSurfaces.Add(nurbsSurface, false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         /// <summary>
         /// Builds many surface types in one model via a script, converts every surface to NURBS,
@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Tests
         /// </summary>
         public static void NurbsSurfaceFromManySurfacesTest_Click(object sender, RoutedEventArgs e)
         {
-            ProjectNewCommand.Instance.Execute();
+            ProjectNewCommand.Instance.Execute(null);
 
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("line(startPoint = [9, -9.5, 0], endPoint = [9, -8, 0]) # id = 1");
@@ -256,7 +256,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // NURBS copies and before the view is fitted.
             NurbsSurface5Test_Click(null, null);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
 
             // The preview is restricted to surfaces and shown with the planes mesh mode.
             T3dPreviewCommand.Instance.Execute(new Tuple<Data.T3d.T3dMeshModes, Data.T3d.T3dGeometryFilter>(Data.T3d.T3dMeshModes.T3dMeshModesPlanes, Data.T3d.T3dGeometryFilter.T3dGeomFilterSurfaces));
@@ -270,7 +270,7 @@ namespace AtenaStudio.Preprocessor.Tests
         {
             DataCenter dataCenter = DataCenter.Instance;
 
-            dataCenter.Clear(deleteDatabase: true, deleteRegistryWhenYouDeleteDatabase: true);
+            dataCenter.Clear();
 
             // Create Points
             var gmPoint1 = new GmPoint(new CcPoint3d(0, 0, 0));

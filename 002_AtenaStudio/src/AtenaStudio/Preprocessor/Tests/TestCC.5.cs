@@ -50,10 +50,10 @@ namespace AtenaStudio.Preprocessor.Tests
 
             foreach (var item in solids)
             {
-                var temp = new GmExtrudedSolid(item, solverMode: true);
+                var temp = new GmExtrudedSolid(item);
                 DataCenter.Instance.GmSolids.Add(temp);
             }
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void ExtrudedRuled4EdgesSolidTest_Click(object sender, RoutedEventArgs e)
@@ -80,10 +80,10 @@ namespace AtenaStudio.Preprocessor.Tests
 
 
             var solid = new GmExtrudedSolid(
-                CcExtrudedSolid.Create(CcSurfaceCreator.Create(cs[0], cs[1], cs[2], cs[3]), CcVector3d.ZAxis * 2), solverMode: true);
+                CcExtrudedSolid.Create(CcSurfaceCreator.Create(cs[0], cs[1], cs[2], cs[3]), CcVector3d.ZAxis * 2));
             DataCenter.Instance.GmSolids.Add(solid);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void ExtrudedRuled2CurvesSolidTest_Click(object sender, RoutedEventArgs e)
@@ -105,10 +105,10 @@ namespace AtenaStudio.Preprocessor.Tests
             var c2 = CcNurbsCurve.Create(2, cps);
 
             var solid = new GmExtrudedSolid(CcExtrudedSolid.Create(
-                CcRuledSurface.Create(c1, c2), CcVector3d.ZAxis * 2), solverMode: true);
+                CcRuledSurface.Create(c1, c2), CcVector3d.ZAxis * 2));
             DataCenter.Instance.GmSolids.Add(solid);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void FacetedCubeTest_Click(object sender, RoutedEventArgs e)
@@ -159,13 +159,13 @@ namespace AtenaStudio.Preprocessor.Tests
             // other solid type.
             var solid1 = CcSolidCreator.CreateSolid(surf1, surf3, surf5, surf6, surf2, surf4);
 
-            var gmSolid1 = new GmFacetedBrepSolid(solid1 as CcFacetedBrepSolid, "Cube", solverMode: true);
+            var gmSolid1 = new GmFacetedBrepSolid(solid1 as CcFacetedBrepSolid, "Cube");
             DataCenter.Instance.GmSolids.Add(gmSolid1);
 
             CcMessageLog.EndBatch();
             CcMessageLog.BatchDetails(false);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         public static void SkewedCubeTest_Click(object sender, RoutedEventArgs e)
@@ -229,7 +229,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // links between those stored items are refreshed in one pass.
             DataCenter.Instance.UpdateAllLinkIds();
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         public static void RevolvedCircularSolidTest_Click(object sender, RoutedEventArgs e)
@@ -247,11 +247,11 @@ namespace AtenaStudio.Preprocessor.Tests
             // full turn.
             double angle = 2.0 * Math.PI / 3;
 
-            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, line, angle), solverMode: true);
+            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, line, angle));
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void RevolvedEllipticSolidTest_Click(object sender, RoutedEventArgs e)
@@ -266,11 +266,11 @@ namespace AtenaStudio.Preprocessor.Tests
             var surf = CcEllipticSurface.Create(ellipse);
             double angle = 2.0 * Math.PI / 3;
 
-            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, line, angle), solverMode: true);
+            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, line, angle));
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void RevolvedPlanarSolidTest_Click(object sender, RoutedEventArgs e)
@@ -316,11 +316,11 @@ namespace AtenaStudio.Preprocessor.Tests
             var surf = CcPlanarSurface.Create(cs);
             double angle = 2.0 * Math.PI / 3;
 
-            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, surfLine, angle), solverMode: true);
+            var solid1 = new GmRevolvedSolid(CcRevolvedSolid.Create(surf, surfLine, angle));
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
 
         private static void RevolvedPolygonalSolidTest_Click(object sender, RoutedEventArgs e)
@@ -351,11 +351,11 @@ namespace AtenaStudio.Preprocessor.Tests
             double angle = 2.0 * Math.PI / 3;
 
             var solid1 = new GmRevolvedSolid(
-                CcRevolvedSolid.Create(surf, surfLine, angle), solverMode: true);
+                CcRevolvedSolid.Create(surf, surfLine, angle));
 
             DataCenter.Instance.GmSolids.Add(solid1);
 
-            ViewFitAllCommand.Instance.Execute();
+            ViewFitAllCommand.Instance.Execute(null);
         }
         #endregion
     }

@@ -36,18 +36,18 @@ namespace AtenaStudio.Preprocessor.Tests
             // The condition type is set before anything else is touched, so that the
             // DirichletTemperature and FixedContact view models read below belong to the chosen
             // type.
-            conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
+            conditionVM.ConditionType = ConditionType.DirichletTemperature;
 
             // The condition is added to the collection before the load case, name, values and
             // geometry are set, so every later change is made to the stored instance.
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
             // The view model was opened on load case 2, but the condition is moved to load case 5
             // here, so all four temperature conditions end up in the same load case.
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
             conditionVM.Name = "teplota40_1";
             conditionVM.DirichletTemperature.DirichletTemperature = 40.0;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[15]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[15], true);
 
             Tuple<AmCondition, IEnumerable<IProjectEntity>> arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[15] });
@@ -62,14 +62,14 @@ namespace AtenaStudio.Preprocessor.Tests
 
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[5]);
-            conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
+            conditionVM.ConditionType = ConditionType.DirichletTemperature;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
             conditionVM.Name = "teplota40_2";
             conditionVM.DirichletTemperature.DirichletTemperature = 40.0;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[16]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[16], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[16] });
@@ -79,14 +79,14 @@ namespace AtenaStudio.Preprocessor.Tests
             // cooling
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[5]);
-            conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
+            conditionVM.ConditionType = ConditionType.DirichletTemperature;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
             conditionVM.Name = "teplota10_1";
             conditionVM.DirichletTemperature.DirichletTemperature = 10.0;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[8]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[8], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[8] });
@@ -95,14 +95,14 @@ namespace AtenaStudio.Preprocessor.Tests
 
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[5]);
-            conditionVM.ConditionType = ConditionType.TransportTemperatureBc;
+            conditionVM.ConditionType = ConditionType.DirichletTemperature;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[5], true, true);
             conditionVM.Name = "teplota10_2";
             conditionVM.DirichletTemperature.DirichletTemperature = 10.0;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[7]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[7], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[7] });
@@ -113,19 +113,19 @@ namespace AtenaStudio.Preprocessor.Tests
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
             // Fixed contacts go into load case 10, apart from the temperature load case 5.
-            conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
+            conditionVM.ConditionType = ConditionType.FixedContact;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Master Top";
             // A master and a slave are paired by sharing the same ContactName, so "Top" here and
             // on the slave below must match exactly.
             conditionVM.FixedContact.ContactName = "Top";
             // Each pair has exactly one master (surface 1 for Top, surface 2 for Bottom) and one
             // slave (surface 9 for Top, surface 14 for Bottom).
-            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.MasterBc;
+            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.Master;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[1]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[1], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[1] });
@@ -134,15 +134,15 @@ namespace AtenaStudio.Preprocessor.Tests
 
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
-            conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
+            conditionVM.ConditionType = ConditionType.FixedContact;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Slave Top";
             conditionVM.FixedContact.ContactName = "Top";
-            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.SlaveBc;
+            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[9]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[9], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[9] });
@@ -152,15 +152,15 @@ namespace AtenaStudio.Preprocessor.Tests
             // master + slave: bottom
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
-            conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
+            conditionVM.ConditionType = ConditionType.FixedContact;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Master Bottom";
             conditionVM.FixedContact.ContactName = "Bottom";
-            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.MasterBc;
+            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.Master;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[2]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[2], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[2] });
@@ -169,15 +169,15 @@ namespace AtenaStudio.Preprocessor.Tests
 
             conditionVM = new AmConditionsViewModel(
                 ConditionSubject.All, DataCenter.Instance.AmLoadCases[10]);
-            conditionVM.ConditionType = ConditionType.TransportFixedContactBc;
+            conditionVM.ConditionType = ConditionType.FixedContact;
 
             DataCenter.Instance.AmConditions.Add(conditionVM.Condition);
-            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10]);
+            conditionVM.Condition.SetLoadCase(DataCenter.Instance.AmLoadCases[10], true, true);
             conditionVM.Name = "Slave Bottom";
             conditionVM.FixedContact.ContactName = "Bottom";
-            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.SlaveBc;
+            conditionVM.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
 
-            conditionVM.Condition.AddGeometrySubject(surfaces[14]);
+            conditionVM.Condition.AddGeometrySubject(surfaces[14], true);
 
             arguments = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(
                 conditionVM.Condition, new IProjectEntity[] { surfaces[14] });
@@ -208,7 +208,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // The nearest transport element is searched, as the temperature is a result of the
             // transport analysis and not of the static one.
             monitorVM.NearestElementType = NearestElementType.TransportElement;
-            monitorVM.Monitor.AddGeometrySubject(points[30]);
+            monitorVM.Monitor.AddGeometrySubject(points[30], true);
 
             Tuple<AmMonitor, IEnumerable<IProjectEntity>> arguments = new Tuple<AmMonitor, IEnumerable<IProjectEntity>>(
                 monitorVM.Monitor, new IProjectEntity[] { points[30] });

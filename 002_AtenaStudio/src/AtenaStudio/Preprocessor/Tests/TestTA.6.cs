@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Tests
       var viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Curve, Data.Storage.DataCenter.Instance.AmLoadCases[2]);
       // ConditionType is set right after construction and before Constraint, Displacement or
       // FixedContact is used. The same sequence is kept in every block below.
-      viewModel.ConditionType = ConditionType.DisplacementConstraint;
+      viewModel.ConditionType = ConditionType.Constraint;
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[2], false, true);
       Data.Storage.DataCenter.Instance.AmConditions.Add(viewModel.Condition, true);
       viewModel.Name = "Podpora linie";
@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.Constraint.SelectedCoordinateSystem = BcCoordinateSystem.Global;
       // Geometry is addressed by fixed list index, so the method expects a loaded model in which
       // these curve, surface and point indices exist and mean the intended entities.
-      viewModel.Condition.AddGeometrySubject(curves[27]);
+      viewModel.Condition.AddGeometrySubject(curves[27], true);
       var diff13_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
         viewModel.Condition,
         new Interfaces.IProjectEntity[] {
@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[2]);
-      viewModel.ConditionType = ConditionType.DisplacementConstraint;
+      viewModel.ConditionType = ConditionType.Constraint;
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[2], false, true);
       Data.Storage.DataCenter.Instance.AmConditions.Add(viewModel.Condition, true);
       viewModel.Name = "Podpora surface";
@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.Constraint.ActivateConstraintY = false;
       viewModel.Constraint.ActivateConstraintZ = false;
       viewModel.Constraint.SelectedCoordinateSystem = BcCoordinateSystem.Global;
-      viewModel.Condition.AddGeometrySubject(surfaces[5]);
+      viewModel.Condition.AddGeometrySubject(surfaces[5], true);
       var diff4_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
         viewModel.Condition,
         new Interfaces.IProjectEntity[] {
@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.Tests
       // The prescribed displacement uses load case 4, separate from the supports in load case 2,
       // and only its Z component is activated.
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Point, Data.Storage.DataCenter.Instance.AmLoadCases[4]);
-      viewModel.ConditionType = ConditionType.OtherDisplacement;
+      viewModel.ConditionType = ConditionType.Displacement;
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[4], false, true);
       Data.Storage.DataCenter.Instance.AmConditions.Add(viewModel.Condition, true);
       viewModel.Name = "Bod posun";
@@ -81,7 +81,7 @@ namespace AtenaStudio.Preprocessor.Tests
       // This is a downward displacement of -0.0001 along the global Z axis.
       viewModel.Displacement.DisplacementZ = -0.0001;
       viewModel.Displacement.SelectedCoordinateSystem = BcCoordinateSystem.Global;
-      viewModel.Condition.AddGeometrySubject(points[29]);
+      viewModel.Condition.AddGeometrySubject(points[29], true);
       var cond3_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
         viewModel.Condition,
         new Interfaces.IProjectEntity[] {
@@ -91,10 +91,10 @@ namespace AtenaStudio.Preprocessor.Tests
       var script3 = Commands.BoundaryConditionToGeometryAssignCommand.Instance.ToScript(cond3_BC);
       ScriptManager.Instance.ScriptHistory.AddScript(script3, true, true);
 
-      // The four contact blocks use ConditionType.OtherForce together with the FixedContact
+      // The four contact blocks use ConditionType.LoadForce together with the FixedContact
       // settings, and all of them are in load case 10.
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[10]);
-      viewModel.ConditionType = ConditionType.OtherForce;
+      viewModel.ConditionType = ConditionType.LoadForce;
 
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[10], false, true);
 
@@ -107,7 +107,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.FixedContact.ContactName = "Top";
       viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Master;
 
-      viewModel.Condition.AddGeometrySubject(surfaces[1]);
+      viewModel.Condition.AddGeometrySubject(surfaces[1], true);
 
 
       var cond1_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
@@ -121,7 +121,7 @@ namespace AtenaStudio.Preprocessor.Tests
       ScriptManager.Instance.ScriptHistory.AddScript(script1, true, true);
 
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[10]);
-      viewModel.ConditionType = ConditionType.OtherForce;
+      viewModel.ConditionType = ConditionType.LoadForce;
 
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[10], false, true);
 
@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.FixedContact.ContactName = "Top";
       viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
 
-      viewModel.Condition.AddGeometrySubject(surfaces[9]);
+      viewModel.Condition.AddGeometrySubject(surfaces[9], true);
 
 
       var cond2_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
@@ -146,7 +146,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[10]);
-      viewModel.ConditionType = ConditionType.OtherForce;
+      viewModel.ConditionType = ConditionType.LoadForce;
 
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[10], false, true);
 
@@ -157,7 +157,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.FixedContact.ContactName = "Bottom";
       viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Master;
 
-      viewModel.Condition.AddGeometrySubject(surfaces[2]);
+      viewModel.Condition.AddGeometrySubject(surfaces[2], true);
 
 
       var cond4_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
 
       viewModel = new ViewModel.AmConditionsViewModel(ConditionSubject.Surface, Data.Storage.DataCenter.Instance.AmLoadCases[10]);
-      viewModel.ConditionType = ConditionType.OtherForce;
+      viewModel.ConditionType = ConditionType.LoadForce;
 
       viewModel.Condition.SetLoadCase(Data.Storage.DataCenter.Instance.AmLoadCases[10], false, true);
 
@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.Tests
       viewModel.FixedContact.ContactName = "Bottom";
       viewModel.FixedContact.TypeOfCondition = BcMasterSlave.Slave;
 
-      viewModel.Condition.AddGeometrySubject(surfaces[14]);
+      viewModel.Condition.AddGeometrySubject(surfaces[14], true);
 
 
       var cond6_BC = new Tuple<Data.AnalyticModel.AmCondition, IEnumerable<Interfaces.IProjectEntity>>(
