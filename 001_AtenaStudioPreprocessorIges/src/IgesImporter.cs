@@ -1,6 +1,6 @@
 namespace AtenaStudio.Preprocessor.Iges
 {
-    using AtenaStudio.Preprocessor.Utils;
+    using AtenaStudio.Preprocessor.Helpers;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -252,8 +252,8 @@ namespace AtenaStudio.Preprocessor.Iges
                                 default:
                                     // The message reports line[72], which is a different char from
                                     // the one switched on when the line contains diacritics. The
-                                    // severity is Exception, so the catch below stops loading.
-                                    throw new IgesImportException("Unknown section code (" + line[72] + ")", this._lineNumber, MessageType.Exception);
+                                    // severity is FatalError, so the catch below stops loading.
+                                    throw new IgesImportException("Unknown section code (" + line[72] + ")", this._lineNumber, MessageType.FatalError);
                                 case StartSectionCode:
                                     break;
                             }
@@ -266,7 +266,7 @@ namespace AtenaStudio.Preprocessor.Iges
                         catch (IgesImportException argException)
                         {
                             Log.Record(argException.Severity, argException.Message + ": " + argException.LineNumber, string.Empty);
-                            if (argException.Severity == MessageType.Exception)
+                            if (argException.Severity == MessageType.FatalError)
                                 break;
                             continue;
                         }
@@ -274,7 +274,7 @@ namespace AtenaStudio.Preprocessor.Iges
                         {
                             // Only the inner exception message is recorded as detail. With no
                             // inner exception the detail is null.
-                            Log.Record(MessageType.Exception, string.Format("Fatal error was occured on line {0}.", _lineNumber), ex.InnerException != null ? ex.InnerException.Message : null);
+                            Log.Record(MessageType.FatalError, string.Format("Fatal error was occured on line {0}.", _lineNumber), ex.InnerException != null ? ex.InnerException.Message : null);
                             break; // the worst exception => break
                         }
                     }
@@ -722,7 +722,7 @@ namespace AtenaStudio.Preprocessor.Iges
                             if (gmResultSurface is GmTrimSurface)
                             {
                                 GmTrimSurface gmTrimResultSurface = (GmTrimSurface)gmResultSurface;
-                                gmTrimResultSurface.BackgroundSurface.AddTrimSurface(gmTrimResultSurface);
+                                gmTrimResultSurface.BackgroundSurface.AddTrimSurface(gmTrimResultSurface, false);
                             }
 
                             List<List<CcSimpleCurve>> ccHoles = null;
@@ -781,7 +781,7 @@ namespace AtenaStudio.Preprocessor.Iges
                                 // If cutting produces a trim, the pre-hole surface is registered
                                 // as its background, and the new trimmed surface replaces it for
                                 // the face.
-                                gmResultSurface.Hole(ccHoles, true, out trim);
+                                gmResultSurface.Hole(ccHoles, true, CcSurfaceMeshLevel.All, out trim);
                                 if (trim != null)
                                 {
                                     DataCenter.Instance.GmSurfaces.Add(gmResultSurface, true);
@@ -1521,7 +1521,7 @@ namespace AtenaStudio.Preprocessor.Iges
                 s = s.Replace("D", "E");
             }
             double value;
-            if (!ParserHelper.TryParse(s, out value, MessageDisplayType.Statusbar))
+            if (!ParserHelper.TryParse(s, out value, MessageDisplayType.None))
             {
                 throw new IgesImportException("Floating-point number expected", _lineNumber, MessageType.Information);
             }

@@ -391,7 +391,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                 start -= 2 * Math.PI;
             }
 
-            GmCircularArcCurve gmCurve = new GmCircularArcCurve(CcCircularArcCurve.Create(new CcCircularArc(plane, dxfArc.Radius * Scale, new CcInterval(start, end))), checkIntersection: true);
+            GmCircularArcCurve gmCurve = new GmCircularArcCurve(CcCircularArcCurve.Create(new CcCircularArc(plane, dxfArc.Radius * Scale, new CcInterval(start, end))));
 
             if (gmCurve != null)
             {
@@ -407,7 +407,7 @@ namespace AtenaStudio.Preprocessor.Dxf
             CcPoint3d center = new CcPoint3d(dxfCircle.Center.X * Scale, dxfCircle.Center.Y * Scale, dxfCircle.Center.Z * Scale);
             CcVector3d normvec = new CcVector3d(dxfCircle.Normal.X, dxfCircle.Normal.Y, dxfCircle.Normal.Z);
 
-            GmCircleCurve gmCircle = new GmCircleCurve(CcCircleCurve.Create(new CcPlane(center, normvec), dxfCircle.Radius * Scale), checkIntersection: true);
+            GmCircleCurve gmCircle = new GmCircleCurve(CcCircleCurve.Create(new CcPlane(center, normvec), dxfCircle.Radius * Scale));
 
             if (gmCircle != null)
             {
@@ -455,7 +455,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                     CcPoint3d mpoint = new CcPoint3d((startpoint.Location.X + endpoint.Location.X) / 2, (startpoint.Location.Y + endpoint.Location.Y) / 2, (startpoint.Location.Z + endpoint.Location.Z) / 2);
                     CcPoint3d perpoint = new CcPoint3d(mpoint.X + (unitTn.X * gamma), mpoint.Y + (unitTn.Y * gamma), mpoint.Z + (unitTn.Z * gamma));
                     // The arc is defined through three points: start, the bulge midpoint and end.
-                    GmCircularArcCurve gmCircularArcCurve = new GmCircularArcCurve(CcCircularArcCurve.Create(startpoint.CcPoint, perpoint, endpoint.CcPoint), checkIntersection: true);
+                    GmCircularArcCurve gmCircularArcCurve = new GmCircularArcCurve(CcCircularArcCurve.Create(startpoint.CcPoint, perpoint, endpoint.CcPoint));
                     DataCenter.Instance.GmCurves.Add(gmCircularArcCurve);
                     ccCurveSegments.Add((CcSimpleCurve)gmCircularArcCurve.CcSimpleCurve);
                 }
@@ -494,7 +494,7 @@ namespace AtenaStudio.Preprocessor.Dxf
             //if the combined curve could be created, create and add the compound curve
             if (combinedCurve is CcCompoundCurve)
             {
-                GmCompoundCurve gmCompoundCurve = GmCompoundCurve.Create((CcCompoundCurve)combinedCurve, checkIntersection: true);
+                GmCompoundCurve gmCompoundCurve = GmCompoundCurve.Create((CcCompoundCurve)combinedCurve);
 
                 if (gmCompoundCurve != null)
                 {
@@ -540,7 +540,7 @@ namespace AtenaStudio.Preprocessor.Dxf
             CcPoint tangentStart = new CcPoint(cp.First());
             CcPoint tangentEnd = new CcPoint(cp.Last());
 
-            GmNurbsCurve gmNurbsCurve = new GmNurbsCurve(CcNurbsCurve.Create(degree, cp, kn, w, tangentStart, tangentEnd), checkIntersection: true);
+            GmNurbsCurve gmNurbsCurve = new GmNurbsCurve(CcNurbsCurve.Create(degree, cp, kn, w, tangentStart, tangentEnd));
 
             if (gmNurbsCurve != null)
             {
@@ -560,7 +560,7 @@ namespace AtenaStudio.Preprocessor.Dxf
             CcPoint3d FourthVertex = new CcPoint3d(face3D.FourthVertex.X * Scale, face3D.FourthVertex.Y * Scale, face3D.FourthVertex.Z * Scale);
 
             //Cull dublicates
-            CcPolygon polygon = new CcPolygon(CcPoint3d.CullDuplicates(new CcPoint3d[] { FirstVertex, SecondVertex, ThirdVertex, FourthVertex }).ToArray(), newExceptionIfIntersects: false);
+            CcPolygon polygon = new CcPolygon(CcPoint3d.CullDuplicates(new CcPoint3d[] { FirstVertex, SecondVertex, ThirdVertex, FourthVertex }).ToArray());
 
             //Check if points exists in the datacenter
             List<GmPoint> points = new List<GmPoint>(5);
@@ -606,7 +606,7 @@ namespace AtenaStudio.Preprocessor.Dxf
             //create surface
             if (curves.Count() > 2)
             {
-                GmSurface gmSurface = GmSurface.Create(curves, checkIntersection: false);
+                GmSurface gmSurface = GmSurface.Create(curves);
                 if (gmSurface != null)
                 {
                     DataCenter.Instance.GmSurfaces.Add(gmSurface);
