@@ -59,7 +59,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         #region Command events
         public static event EventHandler ForceToRedraw;
-        protected void RaiseForceToRedraw(EventArgs e)
+        protected void RaiseForceToRedraw(EventArgs e = null)
         {
             if (ForceToRedraw != null)
             {
@@ -78,7 +78,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         //Unfocuses every collection
         public static event EventHandler UnfocusAll;
-        protected void RaiseUnfocusAll(EventArgs e)
+        protected void RaiseUnfocusAll(EventArgs e = null)
         {
             if (UnfocusAll != null)
             {
@@ -96,7 +96,7 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         public static event EventHandler UnhighlightAll;
-        protected void RaiseUnhighlightAll(EventArgs e)
+        protected void RaiseUnhighlightAll(EventArgs e = null)
         {
             if (UnhighlightAll != null)
             {

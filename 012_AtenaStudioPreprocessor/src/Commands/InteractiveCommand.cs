@@ -25,7 +25,7 @@ namespace AtenaStudio.Preprocessor.Commands
         #region Static Methods and Properties
         #region Command events
         public static event EventHandler GeometrySelectingWasStarted;
-        protected void RaiseGeometrySelectingWasStarted(EventArgs e)
+        protected void RaiseGeometrySelectingWasStarted(EventArgs e = null)
         {
             if (GeometrySelectingWasStarted != null)
             {
@@ -34,7 +34,7 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         public static event EventHandler GeometrySelectionWasChanged;
-        public void RaiseGeometrySelectionWasChanged(EventArgs e)
+        public void RaiseGeometrySelectionWasChanged(EventArgs e = null)
         {
             if (GeometrySelectionWasChanged != null)
             {
@@ -43,7 +43,7 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         public static event EventHandler WasExited;
-        protected void RaiseWasExited(EventArgs e)
+        protected void RaiseWasExited(EventArgs e = null)
         {
             if (WasExited != null)
             {
@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         public static event EventHandler WasApplied;
-        protected void RaiseWasApplied(EventArgs e)
+        protected void RaiseWasApplied(EventArgs e = null)
         {
             if (WasApplied != null)
             {
@@ -61,7 +61,7 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         public static event EventHandler WasEscaped;
-        protected void RaiseWasEscaped(EventArgs e)
+        protected void RaiseWasEscaped(EventArgs e = null)
         {
             if (WasEscaped != null)
             {
@@ -70,7 +70,7 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         public static event EventHandler WasUpdated;
-        protected void RaiseWasUpdated(EventArgs e)
+        protected void RaiseWasUpdated(EventArgs e = null)
         {
             if (WasUpdated != null)
             {

@@ -167,7 +167,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             ShowRaised?.Invoke(show);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
 

@@ -107,7 +107,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				DataCenter.Instance.GmSolids,
 				DataCenter.Instance.ElementTypes);
 
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		/// <summary>
@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				DataCenter.Instance.GmSolids,
 				DataCenter.Instance.ElementTypes);
 
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		/// <summary>

@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                     DataCenter.Instance.Layers);
 
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                     DataCenter.Instance.Layers);
 
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -409,7 +409,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(Prompt);
 
             StartAssigningChanged?.Invoke();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text)
@@ -461,7 +461,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         entity.SetSelected(appliedSelection);
                     }
                 }
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
         }
 
@@ -496,7 +496,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Set flag to true because the project was modified
             PreProject.Instance.NeedToSave = true;
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private SelectionEntityType mapToSelectionEntity(ConditionSubject conditionSubject)

@@ -195,7 +195,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Subscribers get the final set after the change, not the category that was toggled.
             ConditionsShowRaised?.Invoke(show, _conditionSubject);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
     }
 }

@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Commands
                        DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConstructionProcesses, DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
                        DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshAdvancedParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -132,7 +132,7 @@ namespace AtenaStudio.Preprocessor.Commands
                        DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConstructionProcesses, DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
                        DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshAdvancedParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -268,7 +268,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ShowPrompt(Prompt);
             StartAssigningChanged?.Invoke();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -390,7 +390,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
 
             PreProject.Instance.NeedToSave = true;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
     }
 }

@@ -112,8 +112,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // Markers are cleared and the view redrawn before announcing the apply, so listeners
             // see the final state.
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         //---------------------------------------------------------------------
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         //---------------------------------------------------------------------
@@ -157,7 +157,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         //---------------------------------------------------------------------
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Commands
         protected override void processMouseClick()
         {
             // not reacting to mouse input, not even the selection
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         //---------------------------------------------------------------------
@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // the same collections.
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         //---------------------------------------------------------------------
@@ -185,7 +185,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
     }
 }

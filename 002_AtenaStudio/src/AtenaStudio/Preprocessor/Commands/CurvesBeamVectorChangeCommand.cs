@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			base.ReactOnSelectionChange();
 			this.UpdatePreviewLCSs();
-			this.RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+			this.RaiseGeometrySelectionWasChanged();
 		}
 
 		public override void Apply()
@@ -164,8 +164,8 @@ namespace AtenaStudio.Preprocessor.Commands
 			this.TempCoordinateSystems.Clear();
             this.HighlightedDBOs.Clear();
 			
-			this.RaiseForceToRedraw(EventArgs.Empty);
-			this.RaiseWasApplied(EventArgs.Empty);
+			this.RaiseForceToRedraw();
+			this.RaiseWasApplied();
 		}
 
 		public override void Escape()
@@ -183,8 +183,8 @@ namespace AtenaStudio.Preprocessor.Commands
 		    this.RaiseUnmarkedAll(null);
 		    this.DontReactOnSelectionChange = false;
             this.UpdatePreviewLCSs();
-            this.RaiseWasEscaped(EventArgs.Empty);
-			this.RaiseForceToRedraw(EventArgs.Empty);
+            this.RaiseWasEscaped();
+			this.RaiseForceToRedraw();
 		}
 
 		public override void Exit()
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			this.DontReactOnSelectionChange = false;
 			this.ReactOnSelectionChange();
 
-			this.RaiseForceToRedraw(EventArgs.Empty);
+			this.RaiseForceToRedraw();
 		}
 
 		#endregion
@@ -278,7 +278,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 				
 				this.UpdatePreviewLCSs();
-				this.RaiseGeometrySelectionWasChanged(EventArgs.Empty); 
+				this.RaiseGeometrySelectionWasChanged(); 
 			}
 		}
 
@@ -294,13 +294,13 @@ namespace AtenaStudio.Preprocessor.Commands
 		public override void Undo(CommandStamp stamp)
 		{
 			this.UndoAndLink(stamp, DataCenter.Instance.GmCurves, DataCenter.Instance.Layers);
-			this.RaiseForceToRedraw(EventArgs.Empty);
+			this.RaiseForceToRedraw();
 		}
 
 		public override void Redo(CommandStamp stamp)
 		{
 			this.RedoAndLink(stamp, DataCenter.Instance.GmCurves, DataCenter.Instance.Layers);
-			this.RaiseForceToRedraw(EventArgs.Empty);
+			this.RaiseForceToRedraw();
 		}
 
 		public string ToScript(object parameter)

@@ -76,7 +76,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 FindLongestPath();
             }
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         public override void Apply()
@@ -106,8 +106,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         public override void Escape()
@@ -123,8 +123,8 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = true;
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
-            RaiseWasEscaped(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasEscaped();
+            RaiseForceToRedraw();
         }
 
         public override void Exit()
@@ -181,7 +181,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             ActiveState.SelectPredicate = GmObjectConstants.Curve_ComposePredicate;
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text)
@@ -212,10 +212,10 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else
             {
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         protected override void processScript<T>(T parameter)
@@ -237,7 +237,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers
                 });
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -250,7 +250,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers
             });
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -316,7 +316,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 DontReactOnSelectionChange = false;
             }
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private static void CcGeometryOrganizer_GeometryIsGoingToBeModified(IEnumerable<CcGeometryBase> geometryCollection)

@@ -98,8 +98,8 @@ namespace AtenaStudio.Preprocessor.Commands {
             decomposeCurves(compoundCurves, Stamp);
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         public override void Escape() {
@@ -114,8 +114,8 @@ namespace AtenaStudio.Preprocessor.Commands {
                 DontReactOnSelectionChange = true;
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
-                RaiseWasEscaped(EventArgs.Empty);
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseWasEscaped();
+                RaiseForceToRedraw();
             }
         }
 
@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.Commands {
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             ActiveState.SelectPredicate = GmObjectConstants.Curve_DecomposePredicate;
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text) {
@@ -210,8 +210,8 @@ namespace AtenaStudio.Preprocessor.Commands {
             }
 
             // inform all observer
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
+            RaiseForceToRedraw();
         }
 
         protected override void processScript<T>(T parameter) {
@@ -235,7 +235,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                DataCenter.Instance.AmConditions,
                DataCenter.Instance.AmMonitors,
                DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp) {
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                 DataCenter.Instance.AmConditions,
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter) {

@@ -109,8 +109,8 @@ namespace AtenaStudio.Preprocessor.Commands {
 
          SendUndoSaved(this);
          RaiseUnmarkedAll();
-         RaiseForceToRedraw(EventArgs.Empty);
-         RaiseWasApplied(EventArgs.Empty);
+         RaiseForceToRedraw();
+         RaiseWasApplied();
       }
       public override void Escape() {
          // Escape with nothing selected leaves the command. Otherwise it only clears the selection
@@ -125,8 +125,8 @@ namespace AtenaStudio.Preprocessor.Commands {
          DontReactOnSelectionChange = true;
          RaiseUnmarkedAll();
          DontReactOnSelectionChange = false;
-         RaiseWasEscaped(EventArgs.Empty);
-         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseWasEscaped();
+         RaiseForceToRedraw();
       }
       public override void Exit() {
          // The summary message is only shown for interactive use, so running a script does not
@@ -152,7 +152,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                      DataCenter.Instance.AmMonitors,
                      DataCenter.Instance.AmSelections,
                      DataCenter.Instance.Layers);
-         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseForceToRedraw();
       }
       public override void Redo(CommandStamp stamp) {
          RedoAndLink(stamp,
@@ -168,7 +168,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                      DataCenter.Instance.AmMonitors,
                      DataCenter.Instance.AmSelections,
                      DataCenter.Instance.Layers);
-         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseForceToRedraw();
       }
 
       #endregion
@@ -222,7 +222,7 @@ namespace AtenaStudio.Preprocessor.Commands {
          foreach(var curve in selectedCurves) {
             curve.Select();
          }
-         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseForceToRedraw();
       }
       protected override void processCommandLine(string text) {
          // An empty line confirms, which applies the reversal to the current selection. Any other
@@ -239,8 +239,8 @@ namespace AtenaStudio.Preprocessor.Commands {
                   curve.Select();
                }
             }
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
+            RaiseForceToRedraw();
          }
       }
       protected override void processScript<T>(T parameter) {

@@ -175,7 +175,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 UpdateDBO();
 
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else if (!IsSelectingNearPoint)
             {
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Selection is cleared only after the undo state is saved, so the undo step is
                 // taken with the curves still selected.
                 RaiseUnselectAll();
-                RaiseWasApplied(EventArgs.Empty);
+                RaiseWasApplied();
             }
         }
 
@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             UpdateDBO();
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         public void UpdateDBO()
@@ -526,7 +526,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_locateNearPointPrompt);
 
             SelectingNearPointStarted?.Invoke();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public void StartSelectingCurvesToSubdivide()
@@ -547,7 +547,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmCurve);
             SelectingCurvesStarted?.Invoke();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private bool subdivideCurves(List<GmCurve> curves, CcSubdivisionParameters_Curves parameters, GmPoint nearPoint, bool collapseNewPoints, CommandStamp stamp, bool showBox, out List<GmCurve> subdividedCurves)
@@ -640,7 +640,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             PreWindowManager.Instance?.UpdateAllRenderingProperties();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
 
             return true;
         }

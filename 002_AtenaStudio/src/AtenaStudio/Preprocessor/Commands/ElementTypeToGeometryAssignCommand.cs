@@ -162,7 +162,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.FEMeshSizeParams,
                 DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshAdvancedParams, DataCenter.Instance.FEMeshExtrusionParams,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.FEMeshSizeParams,
                 DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshAdvancedParams, DataCenter.Instance.FEMeshExtrusionParams,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         } 
 
         #endregion // UndoRedo 
@@ -358,7 +358,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.TemplatedObject = null;
             ActiveState.SelectPredicate = null;
             RaiseUnmarkedAll(null);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
             FinishAssigningChanged?.Invoke();
 
             base.Exit();
@@ -502,7 +502,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             StartAssigningChanged?.Invoke();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         #region Helper Functions

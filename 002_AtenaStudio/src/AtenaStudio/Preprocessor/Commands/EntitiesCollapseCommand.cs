@@ -128,10 +128,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Filtering changes the selection, so reactions are switched off while it runs and
                 // switched back on afterwards.
                 DataCenter.Instance.FilterOnlySelectedGmDuplicities();
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
                 DontReactOnSelectionChange = false;
             }
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.EntitiesCollapse);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -221,8 +221,8 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
 
             DontReactOnSelectionChange = false;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         #endregion Help Methods

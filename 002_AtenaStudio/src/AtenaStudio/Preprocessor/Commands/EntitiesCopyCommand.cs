@@ -122,8 +122,8 @@ namespace AtenaStudio.Preprocessor.Commands {
          }
 
          RaiseUnmarkedAll();
-         RaiseForceToRedraw(EventArgs.Empty);
-         RaiseWasApplied(EventArgs.Empty);
+         RaiseForceToRedraw();
+         RaiseWasApplied();
       }
       public override void Escape() {
          // Only selected curves are checked here. Selected points or surfaces alone therefore lead
@@ -135,8 +135,8 @@ namespace AtenaStudio.Preprocessor.Commands {
          DontReactOnSelectionChange = true;
          RaiseUnmarkedAll();
          DontReactOnSelectionChange = false;
-         RaiseWasEscaped(EventArgs.Empty);
-         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseWasEscaped();
+         RaiseForceToRedraw();
       }
       public override void Exit() {
          if(!ActiveState.Scripting) {
@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.Commands {
          PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
          PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.EntitiesCopy);
          RaiseUnmarkedAll();
-         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseForceToRedraw();
       }
       protected override void processCommandLine(string text) {
       }
@@ -194,11 +194,11 @@ namespace AtenaStudio.Preprocessor.Commands {
       public override void Undo(CommandStamp stamp) {
          // All data collections are relinked, since a copy can add entities of any type.
          UndoAndLink(stamp, DataCenter.Instance.Collections);
-         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseForceToRedraw();
       }
       public override void Redo(CommandStamp stamp) {
          RedoAndLink(stamp, DataCenter.Instance.Collections);
-         RaiseForceToRedraw(EventArgs.Empty);
+         RaiseForceToRedraw();
       }
 
       #endregion

@@ -128,7 +128,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 				this.start(dataType);
 
-				this.RaiseForceToRedraw(EventArgs.Empty);
+				this.RaiseForceToRedraw();
 				if (this.settingsViewModel != null)
 				{
 					this.settingsViewModel.ApplyCommand.Execute(null);
@@ -153,12 +153,12 @@ namespace AtenaStudio.Preprocessor.Commands
 		public override void Undo(CommandStamp stamp)
 		{
 			base.UndoAndLink(stamp, AtenaStudio.Preprocessor.Data.Storage.DataCenter.Instance.Collections);
-			base.RaiseForceToRedraw(EventArgs.Empty);
+			base.RaiseForceToRedraw();
 		}
 		public override void Redo(CommandStamp stamp)
 		{
 			base.RedoAndLink(stamp, AtenaStudio.Preprocessor.Data.Storage.DataCenter.Instance.Collections);
-			base.RaiseForceToRedraw(EventArgs.Empty);
+			base.RaiseForceToRedraw();
 		}
 		public override void ReactOnSelectionChange()
 		{
@@ -232,7 +232,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			// call base method
 			this.SendUndoRemoved(this);
-			this.RaiseForceToRedraw(EventArgs.Empty);
+			this.RaiseForceToRedraw();
 			base.Apply();
 		}
 		public override void Escape()
@@ -255,8 +255,8 @@ namespace AtenaStudio.Preprocessor.Commands
 					this.settingsViewModel.RefreshEntitiesToDelete();
 					this.settingsViewModel.RestoreState();
 				}
-				this.RaiseUnhighlightAll(EventArgs.Empty);
-				this.RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+				this.RaiseUnhighlightAll();
+				this.RaiseGeometrySelectionWasChanged();
 			}
 			else
 			{
@@ -950,7 +950,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			// Unselect all
 			AtenaStudio.Preprocessor.Data.Storage.DataCenter.Instance.UnselectAll(new AtenaStudio.Preprocessor.Interfaces.IPreprocessorCollection[] { });
-			this.RaiseForceToRedraw(EventArgs.Empty);
+			this.RaiseForceToRedraw();
 
 			// Exit
 			Exit();

@@ -138,12 +138,12 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         #endregion
         #region ESCAPE
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 setDefaultThirdPoint();
                 setDefaultSecondPoint();
                 StartLocatingSecondPoint();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else if (_rotationPhase == EntitiesRotatePhases.LocatingSecondPoint)
             {
@@ -174,7 +174,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 setDefaultSecondPoint();
                 setDefaultFirstPoint();
                 StartLocatingFirstPoint();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else if (_rotationPhase == EntitiesRotatePhases.LocatingFirstPoint)
             {
@@ -187,9 +187,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnselectAll(null);
                 DontReactOnSelectionChange = false;
-                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+                RaiseGeometrySelectionWasChanged();
                 StartSelectingGeometry();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else if (_rotationPhase == EntitiesRotatePhases.SelectingGeometry)
             {
@@ -406,7 +406,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             setupTemporaryDBOData();
-            RaiseWasUpdated(EventArgs.Empty);
+            RaiseWasUpdated();
         }
         //---
         public override void ReactOnSelectionChange()
@@ -445,7 +445,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         if (DataCenter.Instance.SelectedGmObjectsCount > 0)
                             switchToNextPhase();
 
-                this.RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+                this.RaiseGeometrySelectionWasChanged();
             }
         }
 
@@ -500,10 +500,10 @@ namespace AtenaStudio.Preprocessor.Commands
             cleanDBOsAndTempDBOs();
             SendUndoSaved(this);
             RaiseUnselectAll();
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseUnhighlightAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseUnhighlightAll();
+            RaiseForceToRedraw();
+            RaiseWasApplied();
 
             setDefaultSecondPoint();
             setDefaultThirdPoint();
@@ -1070,7 +1070,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
             this.SelectAccordingToSavedSelectionType();
             startLocatingOrSelecting(SceneControlMode.SelectPre, false);
-            this.RaiseGeometrySelectingWasStarted(EventArgs.Empty);
+            this.RaiseGeometrySelectingWasStarted();
         }
         public void StartLocatingFirstPoint()
         {
@@ -1182,8 +1182,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             ActiveState.DrawPointUnderCursor = drawPointUnderCursor;
             Scene.ControlMode = mode;
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
         }
         private void setupTemporaryDBOData()
         {
@@ -1519,7 +1519,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 if (needRedraw)
-                    RaiseForceToRedraw(EventArgs.Empty);
+                    RaiseForceToRedraw();
             }
             else
             {

@@ -117,13 +117,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // After undo or redo, links are restored against the shared collections and the view
             // is redrawn.
             this.UndoAndLink(stamp, Data.Storage.DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
             this.RedoAndLink(stamp, Data.Storage.DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Escape()
@@ -138,12 +138,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnselectAll();
                 DontReactOnSelectionChange = false;
-                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+                RaiseGeometrySelectionWasChanged();
 
                 cleanDBOsAndTempDBOs();
                 setDefaultScaleCenter();
                 StartSelectingGeometry();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else Exit();
         }
@@ -290,7 +290,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             setupTemporaryDBOData();
-            RaiseWasUpdated(EventArgs.Empty);
+            RaiseWasUpdated();
         }
 
         public override void Apply()
@@ -342,10 +342,10 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 this.SendUndoSaved(this);
                 RaiseUnselectAll();
-                RaiseUnfocusAll(EventArgs.Empty);
-                RaiseUnhighlightAll(EventArgs.Empty);
-                RaiseForceToRedraw(EventArgs.Empty);
-                RaiseWasApplied(EventArgs.Empty);
+                RaiseUnfocusAll();
+                RaiseUnhighlightAll();
+                RaiseForceToRedraw();
+                RaiseWasApplied();
 
                 setDefaultScaleCenter();
 
@@ -478,9 +478,9 @@ namespace AtenaStudio.Preprocessor.Commands
             Graphics.SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
             AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
             this.SelectAccordingToSavedSelectionType();
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseGeometrySelectingWasStarted(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
+            RaiseGeometrySelectingWasStarted();
         }
 
         public void StartLocatingScaleCenter()
@@ -501,8 +501,8 @@ namespace AtenaStudio.Preprocessor.Commands
             Graphics.SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             Graphics.SelectionManager.Instance.SelectOnly(Graphics.SelectionEntityType.Points, true);
             AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Rotate;
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
             ScaleCenterLocatingWasStarted?.Invoke(this, null);
         }
 

@@ -114,7 +114,7 @@ namespace AtenaStudio.Preprocessor.Commands
             base.ReactOnSelectionChange();
             // Only the base reaction and the change notification run here; the separate command
             // does not filter the selection.
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         /// <summary>
@@ -160,8 +160,8 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
 
             DontReactOnSelectionChange = false;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.EntitiesSeparate);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         #endregion AdvancedUndoRedo

@@ -184,8 +184,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
 
             // The command stays active and starts a new round, so several groups can be fixed in a
             // row.
@@ -222,8 +222,8 @@ namespace AtenaStudio.Preprocessor.Commands
                         item.Unselect();
                     DontReactOnSelectionChange = false;
                     GeometryToFix.Clear();
-                    RaiseGeometrySelectingWasStarted(EventArgs.Empty);
-                    RaiseWasEscaped(EventArgs.Empty);
+                    RaiseGeometrySelectingWasStarted();
+                    RaiseWasEscaped();
                 }
             }
             else
@@ -235,7 +235,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 GeometryToFix.Clear();
 
                 StartSelectingGeometryToFix();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
         }
 
@@ -274,7 +274,7 @@ namespace AtenaStudio.Preprocessor.Commands
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces,
                                 DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces,
                                     DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         #endregion
 
@@ -473,8 +473,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.MaxNumberOfSelectedEntities = -1;
             ShowPrompt(_selectGeometryToFixPrompt);
             IsSelectingGeometryToFix = true;
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseGeometrySelectingWasStarted(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseGeometrySelectingWasStarted();
         }
 
         public void StartSelectingGeometryMesh()

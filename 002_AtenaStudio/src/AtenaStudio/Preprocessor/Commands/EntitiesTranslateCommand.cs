@@ -245,7 +245,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.Collections);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 cleanDBOsAndTempDBOs();
                 setDefaultEndPoint();
                 StartLocatingStartPoint();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             
             // If we are at intermediate stage when start point is located and geometry is selected
@@ -277,12 +277,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnselectAll();
                 DontReactOnSelectionChange = false;
-                RaiseUnhighlightAll(EventArgs.Empty);
-                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+                RaiseUnhighlightAll();
+                RaiseGeometrySelectionWasChanged();
                 setDefaultStartPoint();
                 setDefaultEndPoint();
                 StartSelectingGeometry();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else
             {
@@ -527,7 +527,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             setupTemporaryDBOData();
 
-            RaiseWasUpdated(EventArgs.Empty);
+            RaiseWasUpdated();
         }
 
         /// <summary>
@@ -610,10 +610,10 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoSaved(this);
 
             RaiseUnselectAll();
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseUnhighlightAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseUnhighlightAll();
+            RaiseForceToRedraw();
+            RaiseWasApplied();
 
             setDefaultStartPoint();
             setDefaultEndPoint();
@@ -1190,9 +1190,9 @@ namespace AtenaStudio.Preprocessor.Commands
             Scene.ControlMode = SceneControlMode.SelectPre;
 
             this.SelectAccordingToSavedSelectionType();
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseGeometrySelectingWasStarted(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
+            RaiseGeometrySelectingWasStarted();
         }
 
         /// <summary>
@@ -1223,8 +1223,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.SaveSelectedOnlyTheHighestGeometry();
             }
 
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
 
             StartPointLocatingWasStarted?.Invoke(this, null);
         }
@@ -1253,8 +1253,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             DataCenter.Instance.SaveSelectedOnlyTheHighestGeometry();
 
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
 
             EndPointLocatingWasStarted?.Invoke(this, null);
         }
@@ -1336,7 +1336,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 if (somethingChanged)
                 {
-                    RaiseForceToRedraw(EventArgs.Empty);
+                    RaiseForceToRedraw();
                 }
             }
             else

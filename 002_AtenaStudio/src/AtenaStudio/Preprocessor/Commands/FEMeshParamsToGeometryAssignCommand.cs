@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.FEMeshExtrusionParams,
                     DataCenter.Instance.Layers
                 });
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -120,7 +120,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.FEMeshExtrusionParams,
                     DataCenter.Instance.Layers
                 });
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -291,7 +291,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             StartAssigningChanged?.Invoke();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private void applyAssigning(FEMeshParams feMeshParams, List<GmPoint> points, List<GmCurve> curves, List<GmSurface> surfaces, List<GmSolid> solids)

@@ -141,7 +141,7 @@ namespace AtenaStudio.Preprocessor.Commands
             UpdateSelectionMode();
             updatePrompt();
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public void UpdateSelectionMode()
         {
@@ -250,7 +250,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 SecondGeometry = null;
                 updatePrompt();
                 UpdateDBO();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else
             {
@@ -288,7 +288,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // pair.
             SendUndoSaved(this);
             RaiseUnselectAll();
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseWasApplied();
         }
         public override void Exit()
         {
@@ -357,7 +357,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = false;
             updatePrompt();
             UpdateDBO();
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
         /// <summary>
         /// Rebuilds the live preview. All buffers are emptied first, so with a missing entity or no
@@ -634,7 +634,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                 , DataCenter.Instance.AmSelections
                                 , DataCenter.Instance.Layers
                                 );
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public override void Redo(CommandStamp stamp)
         {
@@ -651,7 +651,7 @@ namespace AtenaStudio.Preprocessor.Commands
                                 , DataCenter.Instance.AmSelections
                                 , DataCenter.Instance.Layers
                                 );
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         #endregion
 
@@ -851,7 +851,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Rendering properties are refreshed because the split can create or replace entities
             // that have not been drawn yet.
             PreWindowManager.Instance.UpdateAllRenderingProperties();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
 
             return true;
         }

@@ -80,7 +80,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			DataCenter.Instance.FilterOnlySelectedGmDuplicities(SelectedDuplicitiesMap);
 			DontReactOnSelectionChange = false;
 
-			RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+			RaiseGeometrySelectionWasChanged();
         }
 
         public override void Escape()
@@ -96,9 +96,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 SelectedDuplicitiesMap.Clear();
 
                 RaiseUnmarkedAll();
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
                 
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
 
                 DontReactOnSelectionChange = false;
                 return;

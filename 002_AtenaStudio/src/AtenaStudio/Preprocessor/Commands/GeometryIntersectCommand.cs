@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Commands
             UpdateSelectionMode();
             updatePrompt();
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 SecondGeometry = null;
                 updatePrompt();
                 UpdateDBO();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else
             {
@@ -314,7 +314,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 this.SendUndoSaved(this);
                 RaiseUnselectAll();
-                RaiseWasApplied(EventArgs.Empty);
+                RaiseWasApplied();
             }
             else
             {
@@ -390,7 +390,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = false;
             updatePrompt();
             UpdateDBO();
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         /// <summary>
@@ -643,7 +643,7 @@ namespace AtenaStudio.Preprocessor.Commands
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConditions,
                 DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -654,7 +654,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConditions,
                 DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -1079,7 +1079,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // the script reproduces the same call.
             string s = ToScript(new Tuple<GeometryIntersectPairs, GmObject, GmObject, bool>(pair, firstGeometry, secondGeometry, subdivide));
             ScriptManager.Instance.ScriptHistory.AddScript(s, true);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
             return true;
         }
 

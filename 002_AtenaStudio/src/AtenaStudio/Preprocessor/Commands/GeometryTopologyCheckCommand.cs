@@ -93,7 +93,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.Log = null;
             // The view is redrawn after the log is released so that any highlighting based on the
             // check is shown.
-            this.RaiseForceToRedraw(EventArgs.Empty);
+            this.RaiseForceToRedraw();
         }
 
         #endregion BaseCommand overrides

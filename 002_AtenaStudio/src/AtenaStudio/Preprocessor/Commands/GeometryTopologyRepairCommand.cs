@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Clearing the active log stops later operations from writing into a log whose event
             // has already ended.
             ActiveState.Log = null;
-            this.RaiseForceToRedraw(EventArgs.Empty);
+            this.RaiseForceToRedraw();
         }
 
         #endregion BaseCommand overrides

@@ -104,7 +104,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     updateSurfaces();
             }
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
 
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoSaved(this);
 
             RaiseUnmarkedAll();
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseWasApplied();
 
             // After applying, the command returns to picking a subject solid so the user can make
             // another hole without restarting.
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 DontReactOnSelectionChange = false;
                 ShowPrompt(_selectSurfacesNonCompletePrompt);
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
             else if (Phase == HoleInSolidPhases.SelectingHoleSolids)
             {
@@ -175,7 +175,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 HoleSolids.Clear();
 
                 DontReactOnSelectionChange = false;
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
             else
             {
@@ -188,7 +188,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     SubjectSolid = null;
                     DontReactOnSelectionChange = false;
 
-                    RaiseForceToRedraw(EventArgs.Empty);
+                    RaiseForceToRedraw();
                 }
                 else
                     Exit();
@@ -296,7 +296,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
 
@@ -305,7 +305,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         #region IScriptable
@@ -406,7 +406,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         public void UpdateComplementedSurfaces()
         {
-            RaiseUnhighlightAll(EventArgs.Empty);
+            RaiseUnhighlightAll();
 
             // With nothing selected there is no loop to search, and the highlights stay cleared.
             if (DataCenter.Instance.SelectedGmSurfaces.Count() > 0)
@@ -440,7 +440,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectSolidToHolePrompt);
 
             SelectingSolidStarted?.Invoke();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
 
@@ -459,7 +459,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectHoleSolidPrompt);
 
             SelectingHoleSolidsStarted?.Invoke();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
 
@@ -476,7 +476,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectSurfacesNonCompletePrompt);
 
             SelectingSurfacesStarted?.Invoke();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
 
@@ -488,7 +488,7 @@ namespace AtenaStudio.Preprocessor.Commands
             else
                 PreWindowManager.Instance.CommandLineVM.CommandPrompt = _selectSurfacesNonCompletePrompt;
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         private bool checkHoleSurfaces(List<GmSurface> holeSurfaces)
@@ -594,7 +594,7 @@ namespace AtenaStudio.Preprocessor.Commands
             var holeSurfacesJson = ToScript(new Tuple<GmSolid, List<GmSurface>, List<GmSolid>>(subjectSolid, holeSurfaces, holeSolids));
 
             ScriptManager.Instance.ScriptHistory.AddScript(holeSurfacesJson);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
     }
 }

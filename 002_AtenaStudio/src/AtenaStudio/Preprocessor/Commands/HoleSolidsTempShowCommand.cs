@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             ShowRaised?.Invoke(show);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
 

@@ -138,7 +138,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             ShowRaised?.Invoke(show);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
 

@@ -115,7 +115,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // createInterfaces2dFromCurvePairs. Both use the pairs, so they must run before
                 // the clear.
                 Pairs.Clear();
-                RaiseWasApplied(EventArgs.Empty);
+                RaiseWasApplied();
                 RaiseUnmarkedAll();
             }
         }
@@ -171,7 +171,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 ProcessCurves(Data.Storage.DataCenter.Instance.SelectedGmCurves);
-                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+                RaiseGeometrySelectionWasChanged();
             }
         }
 
@@ -180,13 +180,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // The collections restored here hold no 2d interface collection, so interface creation
             // is undone only through whatever these collections link back to.
             UndoAndLink(stamp, Data.Storage.DataCenter.Instance.GmPoints, Data.Storage.DataCenter.Instance.GmCurves, Data.Storage.DataCenter.Instance.GmSurfaces, Data.Storage.DataCenter.Instance.GmSolids, Data.Storage.DataCenter.Instance.GmInterfaces3d, Data.Storage.DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, Data.Storage.DataCenter.Instance.GmPoints, Data.Storage.DataCenter.Instance.GmCurves, Data.Storage.DataCenter.Instance.GmSurfaces, Data.Storage.DataCenter.Instance.GmSolids, Data.Storage.DataCenter.Instance.GmInterfaces3d, Data.Storage.DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -290,7 +290,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 string script = ToScript(pairs);
                 Data.Scripting.ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
 
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
                 return true;
             }
 
@@ -392,7 +392,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             updateDBOs();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -411,8 +411,8 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             updateDBOs();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseGeometrySelectionWasChanged();
         }
     }
 }

@@ -188,9 +188,9 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 resetValues();
 
-                RaiseWasApplied(EventArgs.Empty);
+                RaiseWasApplied();
                 RaiseUnmarkedAll();
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
         }
 
@@ -210,7 +210,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Exit()
@@ -242,7 +242,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             RaiseUnmarkedAll();
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text)
@@ -273,7 +273,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, 
                 DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -421,7 +421,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 Curve2Id = null;
             }
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         private void createInterface2dFromCurves(List<GmCurve> curves, string name)
@@ -450,7 +450,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // together with it.
             createInterface2d(curve1, curve2, ActiveState.StampOfScriptExecuteCommand, name);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
     }
 }

@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             base.ReactOnSelectionChange();
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         public override void Apply()
@@ -87,8 +87,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // NewStamp above.
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         public override void Escape()
@@ -110,8 +110,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
 
-                RaiseWasEscaped(EventArgs.Empty);
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseWasEscaped();
+                RaiseForceToRedraw();
             }
         }
 
@@ -139,7 +139,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers});
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers});
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         #endregion

@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 interface2d.Select();
             }
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text)
@@ -97,8 +97,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                 }
 
-                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseGeometrySelectionWasChanged();
+                RaiseForceToRedraw();
             }
         }
 

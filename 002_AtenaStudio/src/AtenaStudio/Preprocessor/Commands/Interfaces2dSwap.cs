@@ -88,7 +88,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void ReactOnSelectionChange()
         {
             base.ReactOnSelectionChange();
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         /// <summary>Applies this instance.</summary>
@@ -131,8 +131,8 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         /// <summary>Escapes the action.</summary>
@@ -152,8 +152,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
-                RaiseWasEscaped(EventArgs.Empty);
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseWasEscaped();
+                RaiseForceToRedraw();
             }
         }
 
@@ -191,7 +191,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         #endregion
 
@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 gm.Select();
             }
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>Processes the command line.</summary>
@@ -305,8 +305,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     gm.Select();
                 }
             }
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
+            RaiseForceToRedraw();
         }
 
         /// <summary>Processes the script.</summary>

@@ -95,7 +95,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 SendUndoAdded(this);
                 // Pairs is cleared only after success, so a failed Apply keeps the user's pairs.
                 Pairs.Clear();
-                RaiseWasApplied(EventArgs.Empty);
+                RaiseWasApplied();
                 RaiseUnmarkedAll();
             }
         }
@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     surface.Unselect();
                 }
                 ProcessSurfaces(DataCenter.Instance.SelectedGmSurfaces);
-                RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+                RaiseGeometrySelectionWasChanged();
             }
         }
 
@@ -170,7 +170,7 @@ namespace AtenaStudio.Preprocessor.Commands
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                        DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                        DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -178,7 +178,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                        DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                        DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         #region IScriptable
@@ -305,7 +305,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     var script = ToScript(pairs);
                     ScriptManager.Instance.ScriptHistory.AddScript(script, true);
                 }
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
                 return true;
             }
             return false;
@@ -402,7 +402,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             updateDBOs();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public void ProcessSurfaces(IEnumerable<GmSurface> selectedSurfaces)
@@ -417,8 +417,8 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             updateDBOs();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseGeometrySelectionWasChanged();
         }
     }
 }

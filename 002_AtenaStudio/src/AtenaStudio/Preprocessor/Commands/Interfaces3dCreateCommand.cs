@@ -258,9 +258,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Values are cleared after success, so the next selection starts empty instead of
                 // reusing the previous ids.
                 resetValues();
-                RaiseWasApplied(EventArgs.Empty);
+                RaiseWasApplied();
                 RaiseUnmarkedAll();
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
         }
 
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = true;
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -327,7 +327,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Script execution uses the stamp shared by the whole script, so the script is undone
             // as one unit.
             createInterface3d(surface1, surface2, ActiveState.StampOfScriptExecuteCommand, name);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         #endregion
 
@@ -362,7 +362,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // initialize
             resetValues();
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -390,7 +390,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // since creation and MakeExtrudable can touch any of them under the same stamp.
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -560,7 +560,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             // The event is raised in every case so the settings panel reflects the updated ids.
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
         #endregion
     }

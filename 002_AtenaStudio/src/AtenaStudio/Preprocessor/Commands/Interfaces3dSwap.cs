@@ -92,7 +92,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void ReactOnSelectionChange()
         {
             base.ReactOnSelectionChange();
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         /// <summary>Applies this instance.</summary>
@@ -136,8 +136,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // Undo is announced before selection marks are cleared and the view is redrawn.
             SendUndoSaved(this);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         /// <summary>Escapes the action.</summary>
@@ -157,8 +157,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
-                RaiseWasEscaped(EventArgs.Empty);
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseWasEscaped();
+                RaiseForceToRedraw();
             }
         }
 
@@ -196,7 +196,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.AmSelections,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         #endregion
 
@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 gm.Select();
             }
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>Processes the command line.</summary>
@@ -311,8 +311,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     gm.Select();
                 }
             }
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
+            RaiseForceToRedraw();
         }
 
         /// <summary>Processes the script.</summary>

@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 ShowRaised?.Invoke(show);
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
         }
 

@@ -70,7 +70,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public override void Redo(CommandStamp stamp)
         {
@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)

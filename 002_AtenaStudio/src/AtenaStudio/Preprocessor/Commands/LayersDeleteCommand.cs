@@ -85,7 +85,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            this.RaiseForceToRedraw(EventArgs.Empty);
+            this.RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            this.RaiseForceToRedraw(EventArgs.Empty);
+            this.RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)

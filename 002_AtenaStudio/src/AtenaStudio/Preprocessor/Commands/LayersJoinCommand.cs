@@ -98,7 +98,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             // 再描画
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -134,7 +134,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             // 再描画
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>

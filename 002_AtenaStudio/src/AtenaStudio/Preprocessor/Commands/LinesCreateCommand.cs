@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 OriginPoint = null;
                 _lineSegments.Clear();
                 CmdHelperFunctions.ReactOnEscape(this, StartPoint, EndVectorDirectionPoint, EndPointWasSet,
-                    StartPlacingStartPoint, () => RaiseWasEscaped(EventArgs.Empty));
+                    StartPlacingStartPoint, () => RaiseWasEscaped());
             }
             else
             {
@@ -201,7 +201,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             setupDBOs();
-            RaiseWasUpdated(EventArgs.Empty);
+            RaiseWasUpdated();
         }
 
         public override void Apply()
@@ -365,11 +365,11 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                     else
                     {
-                        RaiseForceToRedraw(EventArgs.Empty);
+                        RaiseForceToRedraw();
                     }
                 }
             }
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseWasApplied();
         }
 
         protected override void startInteraction()
@@ -536,13 +536,13 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -715,7 +715,7 @@ namespace AtenaStudio.Preprocessor.Commands
             _linesCreatePhase = LinesCreatePhases.PlacingStartPoint;
             ShowPrompt(_locateStartPointPrompt);
             Scene.ControlMode = SceneControlMode.Place;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
             StartPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -724,7 +724,7 @@ namespace AtenaStudio.Preprocessor.Commands
             _linesCreatePhase = LinesCreatePhases.PlacingEndPoint;
             showPromptIfPlacingEndPoint();
             Scene.ControlMode = SceneControlMode.Place;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
             EndPointPlacingWasStarted?.Invoke(this, null);
         }
 

@@ -117,7 +117,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.FEMeshExtrusionParams,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -139,7 +139,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.FEMeshExtrusionParams,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -268,7 +268,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(Prompt);
             StartAssigningChanged?.Invoke();
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processScript<T>(T parameter)
@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Commands
             string script = ToScript(monitorAndGeometries);
             ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
             PreProject.Instance.NeedToSave = true;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private SelectionEntityType mapToSelectionEntity(MonitorSubject monitorSubject)

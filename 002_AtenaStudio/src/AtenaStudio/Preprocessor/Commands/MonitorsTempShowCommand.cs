@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             MonitorsShowRaised?.Invoke(show, _monitorSubject);
-            base.RaiseForceToRedraw(EventArgs.Empty);
+            base.RaiseForceToRedraw();
         }
     }
 }

@@ -218,9 +218,9 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectedControlPoints.Clear();
 
             SendUndoSaved(this);
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseUnhighlightAll(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseUnhighlightAll();
+            RaiseWasApplied();
 
             PreProject.Instance.NeedToSave = true;
 
@@ -348,7 +348,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         if (_curve.HasSelectedControlPoint())
                         {
                             _curve.UnselectUnfocusControlPoints();
-                            RaiseForceToRedraw(EventArgs.Empty);
+                            RaiseForceToRedraw();
                             return;
                         }
 
@@ -366,7 +366,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (_curve.HasSelectedControlPoint())
                 {
                     _curve.UnselectUnfocusControlPoints();
-                    RaiseForceToRedraw(EventArgs.Empty);
+                    RaiseForceToRedraw();
                     return;
                 }
 
@@ -386,7 +386,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ActiveState.EditedEntity = null;
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
             base.Exit();
         }
 
@@ -397,13 +397,13 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.GmCurves, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmCurves, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         #endregion
@@ -624,7 +624,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // Translation ignores the weight, so 0.0 has no effect here. The edit is stamped with
             // the script run's stamp so it undoes together with that run.
             changeControlPoints(curve, cps, NurbsCurveEditActions.TranslatingControlPoints, startPoint, endPoint, 0.0, ActiveState.StampOfScriptExecuteCommand);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private void processScriptParams(Tuple<GmNurbsCurve, List<GmControlPoint>, double> parameter)
@@ -635,7 +635,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // The points are null because a weight change never reads them.
             changeControlPoints(curve, cps, NurbsCurveEditActions.ChangingWeights, null, null, newWeight, ActiveState.StampOfScriptExecuteCommand);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -711,8 +711,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 ShowPrompt(_selectControlPointsToChangePrompt);
             }
             //clear state
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
             
             ControlPointsSelectingWasStarted?.Invoke(this, null);
         }
@@ -729,8 +729,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
             Scene.ControlMode = SceneControlMode.Pan;
 
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
 
             StartPointLocatingWasStarted?.Invoke(this, null);
         }
@@ -745,8 +745,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
             Scene.ControlMode = SceneControlMode.Pan;
 
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
 
             EndPointLocatingWasStarted?.Invoke(this, null);
         }

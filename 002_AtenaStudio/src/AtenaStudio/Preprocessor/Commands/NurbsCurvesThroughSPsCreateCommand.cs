@@ -99,13 +99,13 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, 
                 DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, 
                 DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         protected override void startInteraction()
         {
@@ -173,7 +173,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (SamplePoints.Count > 0)
             {
                 CmdHelperFunctions.ReactOnEscape(this, SamplePoints[0], SamplePoint, SamplePointWasSet, null,
-                    () => this.RaiseWasEscaped(EventArgs.Empty));
+                    () => this.RaiseWasEscaped());
                 SamplePoints.Clear();
                 SamplePointsCollectionWasChanged?.Invoke();
             }
@@ -237,7 +237,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 _currentDBO.Clear();
             }
             setupTemporaryDBOData();
-            RaiseWasUpdated(EventArgs.Empty);
+            RaiseWasUpdated();
         }
         public override void ReactOnSelectionChange()
         {
@@ -291,9 +291,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 SamplePoints.Add(new PointExpressionsCmdData(lastPoint));
                 lastPoint.Select();
             }
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
+            RaiseWasApplied();
             StartPlacingSP();
         }
         public override void Exit()
@@ -420,7 +420,7 @@ namespace AtenaStudio.Preprocessor.Commands
             _nurbsCurveCreatePhase = NurbsCurveThroughSPsCreatePhases.PlacingSP;
             ShowPrompt(_placeSPPrompt);
             AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public void AddSamplePoint()
         {

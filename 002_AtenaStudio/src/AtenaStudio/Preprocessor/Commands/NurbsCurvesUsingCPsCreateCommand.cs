@@ -54,13 +54,13 @@ namespace AtenaStudio.Preprocessor.Commands
 		public override void Undo(CommandStamp stamp)
 		{
 			UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		public override void Redo(CommandStamp stamp)
 		{
 			RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		#endregion

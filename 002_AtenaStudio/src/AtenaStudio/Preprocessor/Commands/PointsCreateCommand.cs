@@ -204,10 +204,10 @@ namespace AtenaStudio.Preprocessor.Commands
 				// fixed location while the user's own locks survive for the next point.
 				CurrentPoint.SaveLocks();
 				CurrentPoint.LockAll();
-				RaiseForceToRedraw(EventArgs.Empty);
+				RaiseForceToRedraw();
 				CurrentPoint.RestoreLocks();
 
-				RaiseWasApplied(EventArgs.Empty);
+				RaiseWasApplied();
 
 			}
 		}
@@ -245,7 +245,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 			}
 
-			RaiseWasUpdated(EventArgs.Empty);
+			RaiseWasUpdated();
 		}
 
 		/// <summary>
@@ -342,7 +342,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			UserInterface.PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmPoint);
 			RaiseUnmarkedAll();
 
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		/// <summary>
@@ -372,13 +372,13 @@ namespace AtenaStudio.Preprocessor.Commands
 			// Layers and global parameters are passed alongside points, presumably so linked data
 			// is reverted with the point.
 			UndoAndLink(stamp, DataCenter.Instance.Layers, DataCenter.Instance.GmPoints, DataCenter.Instance.GlobalParameters);
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		public override void Redo(CommandStamp stamp)
 		{
 			RedoAndLink(stamp, DataCenter.Instance.Layers, DataCenter.Instance.GmPoints, DataCenter.Instance.GlobalParameters);
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		#endregion

@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			UserInterface.PreWindowManager.Instance.CommandLineVM.CommandPrompt = _startPointPrompt;
 			RaiseUnselectAll();
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		/// <summary>
@@ -154,7 +154,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			_polylineName = null;
 
 			RaiseUnselectAll();
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 
@@ -168,14 +168,14 @@ namespace AtenaStudio.Preprocessor.Commands
 			// is never present without its points.
 			DataCenter.Instance.GmCurves.UndoCommand(stamp);
 			DataCenter.Instance.GmPoints.UndoCommand(stamp);
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		public override void Redo(CommandStamp stamp)
 		{
 			DataCenter.Instance.GmPoints.RedoCommand(stamp);
 			DataCenter.Instance.GmCurves.RedoCommand(stamp);
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		#endregion
@@ -295,7 +295,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			}
 
-			RaiseForceToRedraw(EventArgs.Empty);
+			RaiseForceToRedraw();
 		}
 
 		private void GmPoint_SelectedChanged(object sender, EventArgs e)

@@ -164,8 +164,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             //raise events
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         public override void Escape()
@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Exit()
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSolid);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text)
@@ -260,7 +260,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     processSurfaces(surfacesToExecute);
                 }
             }
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processScript<T>(T parameter)
@@ -333,13 +333,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // Layers are included because the saved entities can reference layers that Undo and
             // Redo have to relink.
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -438,7 +438,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 Surface2 = surfaces.ElementAt(1);
             }
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
     }
 }

@@ -435,7 +435,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = false;
 
             // Redraw
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
 
             // With no valid preselection the command waits in solid selection; otherwise it moves
             // straight on to the next phase.
@@ -481,7 +481,7 @@ namespace AtenaStudio.Preprocessor.Commands
             UpdatePreviewLCSs();
 
             // Raise event that the selection was changed
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         public override void Undo(CommandStamp stamp)
@@ -490,14 +490,14 @@ namespace AtenaStudio.Preprocessor.Commands
             // all three collections.
             UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -678,7 +678,7 @@ namespace AtenaStudio.Preprocessor.Commands
             var script = ToScript(new Tuple<List<GmSolid>, CcVectorVxDef, Nullable<CcVector3d>, CcVectorVxDef, Nullable<CcVector3d>>(solids.ToList(), modeV1, v1, modeV3, v3));
             ScriptManager.Instance.ScriptHistory.AddScript(script);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private void apply(Dictionary<GmSolid, Tuple<GmSurface, GmSurface>> frontTopSurfacesMap, CommandStamp stamp)
@@ -704,7 +704,7 @@ namespace AtenaStudio.Preprocessor.Commands
             var script = ToScript(frontTopSurfacesMap);
             ScriptManager.Instance.ScriptHistory.AddScript(script);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private void GmSolid_IsSelectedChanged(object sender, EventArgs e)

@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            this.RaiseForceToRedraw(EventArgs.Empty);
+            this.RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -81,7 +81,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 PreWindowManager.Instance.LayersVM.RaiseNeedToReloadTree();
             }
 
-            this.RaiseForceToRedraw(EventArgs.Empty);
+            this.RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)

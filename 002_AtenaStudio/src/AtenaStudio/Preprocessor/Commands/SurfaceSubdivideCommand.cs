@@ -132,8 +132,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
             }
 
-            RaiseWasEscaped(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseWasEscaped();
+            RaiseForceToRedraw();
         }
 
         public override void Update()
@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 this.RaiseUnselectAll(null);
 
-                this.RaiseWasApplied(EventArgs.Empty);
+                this.RaiseWasApplied();
                 this.StartSelectingSurface();
             }
         }
@@ -218,7 +218,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             UpdateDBO();
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
 
@@ -305,13 +305,13 @@ namespace AtenaStudio.Preprocessor.Commands
             // Undo and redo work through the stamp across all these model collections, because a
             // subdivision can affect more than surfaces and curves.
             this.UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
             this.RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -570,7 +570,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 rawCurve.SetSelected(true);
             }
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private void processScript(Tuple<GmSurface, GmSimpleCurve, GmSimpleCurve, int> paramSet)
@@ -635,7 +635,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 ScriptManager.Instance.ScriptHistory.AddScript(script, true);
             }
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
 
             return success;
         }

@@ -116,8 +116,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         //---------------------------------------------------------------------
@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         //---------------------------------------------------------------------
@@ -161,7 +161,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.ActiveCommandSettings);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         //---------------------------------------------------------------------
@@ -169,7 +169,7 @@ namespace AtenaStudio.Preprocessor.Commands
         protected override void processMouseClick()
         {
             // not reacting to mouse input, not even the selection
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         //---------------------------------------------------------------------
@@ -180,7 +180,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // two stay symmetric.
             UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         //---------------------------------------------------------------------
@@ -189,7 +189,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
     }
 }

@@ -92,8 +92,8 @@ namespace AtenaStudio.Preprocessor.Commands
             _rotatesSurfacesCount += surfaces.Count;
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         public override void Escape()
@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = true;
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Exit()
@@ -142,7 +142,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.SurfacesBoundaryRotate);
             PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSurface);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text)
@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
             }
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processScript<T>(T parameter)
@@ -203,7 +203,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmInterfaces3d,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -217,7 +217,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmInterfaces3d,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)

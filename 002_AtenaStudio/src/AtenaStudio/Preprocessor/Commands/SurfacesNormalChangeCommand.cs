@@ -80,8 +80,8 @@ namespace AtenaStudio.Preprocessor.Commands
             _normalsChangedCount += surfaces.Count;
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         public override void Escape()
@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = true;
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Exit()
@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ActiveCommandSettingsVM.SetContentAndDataContext(CommandSettingsTypes.SurfacesNormalChange);
             PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.GmSurface);
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text)
@@ -161,7 +161,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
             }
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processScript<T>(T parameter)
@@ -190,7 +190,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmInterfaces3d,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -204,7 +204,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmInterfaces3d,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)

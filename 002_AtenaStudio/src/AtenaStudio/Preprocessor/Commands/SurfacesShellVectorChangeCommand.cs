@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             base.ReactOnSelectionChange();
             UpdatePreviewLCSs();
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         public override void Apply()
@@ -182,8 +182,8 @@ namespace AtenaStudio.Preprocessor.Commands
             TempCoordinateSystems.Clear();
             HighlightedDBOs.Clear();
             SendUndoSaved(this);
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         public override void Escape()
@@ -202,8 +202,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 UpdatePreviewLCSs();
 
-                RaiseForceToRedraw(EventArgs.Empty);
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseForceToRedraw();
+                RaiseWasEscaped();
             }
         }
 
@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // while it happened.
             ReactOnSelectionChange();
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text)
@@ -306,7 +306,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         }
 
                         UpdatePreviewLCSs();
-                        RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+                        RaiseGeometrySelectionWasChanged();
                     }
                 }
             }
@@ -326,13 +326,13 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(Object parameter)

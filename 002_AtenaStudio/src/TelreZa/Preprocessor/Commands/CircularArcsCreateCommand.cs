@@ -187,7 +187,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 CmdHelperFunctions.ReactOnEscape(this, SecondPoint, ThirdPoint, ThirdPointWasSet, () => StartPlacingSecondPoint(),
                     () =>
                     {
-                        RaiseWasEscaped(EventArgs.Empty);
+                        RaiseWasEscaped();
                     });
                 return;
             }
@@ -196,7 +196,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 CmdHelperFunctions.ReactOnEscape(this, FirstPoint, SecondPoint, SecondPointWasSet, () => StartPlacingFirstPoint(),
                     () =>
                     {
-                        RaiseWasEscaped(EventArgs.Empty);
+                        RaiseWasEscaped();
                     });
                 return;
             }
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // The preview is rebuilt on every update, whatever the phase.
             setupDBOs();
-            RaiseWasUpdated(EventArgs.Empty);
+            RaiseWasUpdated();
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     StartPlacingFirstPoint();
                 }
             }
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseWasApplied();
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace AtenaStudio.Preprocessor.Commands
             createArcOrCircle(tuple!.Item2, tuple.Item3, tuple.Item5, tuple.Item1, tuple.Item4, tuple.Item6, tuple.Item7.Item1, tuple.Item7.Item2, tuple.Item7.Item3, ActiveState.StampOfScriptExecuteCommand, out GmPoint? dummyStartPoint,
                 out GmPoint? dummyEndPoint, out ValueOrExpression? dummyRadiusOrAngle);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>
@@ -1104,8 +1104,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     ShowPrompt(_centerPointPrompt);
                     break;
             }
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
             FirstPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -1144,8 +1144,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     ShowPrompt(_startPointPrompt);
                     break;
             }
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
             SecondPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -1171,8 +1171,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     ShowPrompt(_anglePointPrompt);
                     break;
             }
-            RaiseUnfocusAll(EventArgs.Empty);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseUnfocusAll();
+            RaiseForceToRedraw();
             ThirdPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -1184,13 +1184,13 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             base.UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public override void Redo(CommandStamp stamp)
         {
             base.RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.GlobalParameters, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         /// <summary>

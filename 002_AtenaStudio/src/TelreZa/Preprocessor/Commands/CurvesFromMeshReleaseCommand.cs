@@ -101,7 +101,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     gmCurve.FixedToGeometryMesh.Highlight();
             }
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
         /// <summary>
         /// This method is called when the command is confirmed by enter.
@@ -131,8 +131,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoSaved(this);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
         /// <summary>
         /// This method is called when the command is escaped(unfinished) by escape button.
@@ -154,8 +154,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
-                RaiseForceToRedraw(EventArgs.Empty);
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseForceToRedraw();
+                RaiseWasEscaped();
             }
         }
         /// <summary>
@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public override void Redo(CommandStamp stamp)
         {
@@ -187,7 +187,7 @@ namespace AtenaStudio.Preprocessor.Commands
                DataCenter.Instance.GmSolids,
                DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public string ToScript(object parameter)
         {
@@ -249,7 +249,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // of fixed curves.
             showFixedCurves();
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         private void showMessage(List<GmObject> releasedGeometry)
         {

@@ -100,7 +100,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 EndPointWasSet?.Invoke();
 
                 StartSelectingStartPoint();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else
             {
@@ -181,7 +181,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // After reporting, the selection is cleared and the command goes back to picking the
             // start point, so several measurements can be taken in a row.
             base.RaiseUnselectAll();
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseWasApplied();
 
             StartSelectingStartPoint();
         }
@@ -237,8 +237,8 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             Scene.ControlMode = SceneControlMode.None;
 
-            base.RaiseUnfocusAll(EventArgs.Empty);
-            base.RaiseForceToRedraw(EventArgs.Empty);
+            base.RaiseUnfocusAll();
+            base.RaiseForceToRedraw();
             StartPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -249,8 +249,8 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             Scene.ControlMode = SceneControlMode.None;
 
-            base.RaiseUnfocusAll(EventArgs.Empty);
-            base.RaiseForceToRedraw(EventArgs.Empty);
+            base.RaiseUnfocusAll();
+            base.RaiseForceToRedraw();
             EndPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -293,7 +293,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 Apply();
             }
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private void processPointFromCmdLine(GmPoint point)
@@ -308,7 +308,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 EndPoint.SetGmPoint(point);
                 Apply();
             }
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private bool tryParseCommandLineText(string text, out GmPoint point)

@@ -105,7 +105,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
             }
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
         /// <summary>
         /// This method is called when the command is confirmed by enter.
@@ -135,8 +135,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoSaved(this);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
         /// <summary>
         /// This method is called when the command is escaped(unfinished) by escape button.
@@ -158,8 +158,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 RaiseUnmarkedAll();
                 DontReactOnSelectionChange = false;
-                RaiseWasEscaped(EventArgs.Empty);
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseWasEscaped();
+                RaiseForceToRedraw();
             }
         }
         /// <summary>
@@ -180,7 +180,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public override void Redo(CommandStamp stamp)
         {
@@ -191,7 +191,7 @@ namespace AtenaStudio.Preprocessor.Commands
                DataCenter.Instance.GmSolids,
                DataCenter.Instance.Layers);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         public string ToScript(object parameter)
         {
@@ -253,7 +253,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // of fixed points.
             showFixedPoints();
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
         private void showMessage(List<GmObject> releasedGeometry)
         {

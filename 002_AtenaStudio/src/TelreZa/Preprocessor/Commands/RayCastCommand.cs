@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 RayDirectionWasSet?.Invoke();
 
                 StartSelectingStartPoint();
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else
             {
@@ -161,7 +161,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Apply()
         {
             castRay();
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseWasApplied();
         }
 
         public override void ReactOnSelectionChange()
@@ -232,8 +232,8 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             Scene.ControlMode = SceneControlMode.None;
 
-            base.RaiseUnfocusAll(EventArgs.Empty);
-            base.RaiseForceToRedraw(EventArgs.Empty);
+            base.RaiseUnfocusAll();
+            base.RaiseForceToRedraw();
             StartPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -244,8 +244,8 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.DrawPointUnderCursor = false;
             Scene.ControlMode = SceneControlMode.None;
 
-            base.RaiseUnfocusAll(EventArgs.Empty);
-            base.RaiseForceToRedraw(EventArgs.Empty);
+            base.RaiseUnfocusAll();
+            base.RaiseForceToRedraw();
             EndPointPlacingWasStarted?.Invoke(this, null);
         }
 
@@ -284,7 +284,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 Apply();
             }
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private void processPointFromCmdLine(GmPoint point)
@@ -299,7 +299,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 EndPoint.SetGmPoint(point);
                 Apply();
             }
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         private bool tryParseCommandLineText(string text, out GmPoint point)
@@ -323,7 +323,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void castRay()
         {
-            base.RaiseUnhighlightAll(EventArgs.Empty);
+            base.RaiseUnhighlightAll();
 
             // Each pick is resolved to a model point, and may be created under this command's
             // stamp; the cast only runs when both are available.
@@ -337,8 +337,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Both fields are given fresh zero data so the next cast starts empty.
                 StartPoint = PointExpressionsCmdData.Zero;
                 EndPoint = PointExpressionsCmdData.Zero;
-                base.RaiseUnfocusAll(EventArgs.Empty);
-                base.RaiseForceToRedraw(EventArgs.Empty);
+                base.RaiseUnfocusAll();
+                base.RaiseForceToRedraw();
                 StartSelectingStartPoint();
             }
         }

@@ -257,8 +257,8 @@ namespace AtenaStudio.Preprocessor.Commands
             SendUndoAdded(this);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
-            RaiseWasApplied(EventArgs.Empty);
+            RaiseForceToRedraw();
+            RaiseWasApplied();
         }
 
         public override void Escape()
@@ -278,7 +278,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             DontReactOnSelectionChange = false;
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Exit()
@@ -329,7 +329,7 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.CollectionVM.ShowContent(EntityDataTypes.GmSurface);
 
             RaiseUnmarkedAll();
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         protected override void processCommandLine(string text)
@@ -359,21 +359,21 @@ namespace AtenaStudio.Preprocessor.Commands
                 processCurves(curves.OfType<GmSimpleCurve>());
             }
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves,
                 DataCenter.Instance.GmSurfaces, DataCenter.Instance.Layers);
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -452,7 +452,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 Curve2 = curves.ElementAt(1);
             }
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         void addSurface(GmRuledSurface surface)

@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         TopologySelector.UnselectCurvesLoop(curve);
                 }
 
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
             else
             {
@@ -143,10 +143,10 @@ namespace AtenaStudio.Preprocessor.Commands
                         .SelectedGmSurfaces
                         .Where(s => s != SubjectSurface).ToList();
 
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
 
-            RaiseGeometrySelectionWasChanged(EventArgs.Empty);
+            RaiseGeometrySelectionWasChanged();
         }
 
         public override void Apply()
@@ -167,7 +167,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 SendUndoSaved(this);
                 RaiseUnmarkedAll();
-                RaiseWasApplied(EventArgs.Empty);
+                RaiseWasApplied();
                 // After a successful hole the command stays active and starts over with a new
                 // subject.
                 SubjectSurface = null;
@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else
             {
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
         }
 
@@ -403,7 +403,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     StartSelectingSubjectSurface();
                 }
 
-                RaiseWasEscaped(EventArgs.Empty);
+                RaiseWasEscaped();
             }
             else
             {
@@ -417,8 +417,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     SubjectSurface = null;
 
-                    RaiseWasEscaped(EventArgs.Empty);
-                    RaiseForceToRedraw(EventArgs.Empty);
+                    RaiseWasEscaped();
+                    RaiseForceToRedraw();
                 }
                 else
                     Exit();
@@ -580,7 +580,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // whether or not the hole succeeded.
             if (HoleSurface(param.Item1, param.Item2, param.Item3, ActiveState.StampOfScriptExecuteCommand))
             {
-                RaiseForceToRedraw(EventArgs.Empty);
+                RaiseForceToRedraw();
             }
 
             Exit();
@@ -599,7 +599,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers
                 );
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
@@ -615,7 +615,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmMonitors,
                 DataCenter.Instance.Layers
                 );
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
         }
 
         public string ToScript(object parameter)
@@ -758,7 +758,7 @@ namespace AtenaStudio.Preprocessor.Commands
             
             ShowPrompt(_selectSubjectSurfacePrompt);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
 
             SurfaceSelectingWasStarted?.Invoke();
         }
@@ -788,7 +788,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ShowPrompt(_selectHoleSurfacesPrompt);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
 
             HoleSurfacesSelectingWasStarted?.Invoke();
         }
@@ -817,7 +817,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ShowPrompt(_selectCurvesLoopPrompt);
 
-            RaiseForceToRedraw(EventArgs.Empty);
+            RaiseForceToRedraw();
 
             CurvesSelectingWasStarted?.Invoke();
         }
