@@ -68,6 +68,8 @@ namespace Swordfish.WPF.Charts
 		public double PointSize { get; set; }
 		/// <summary>Index of the point marked on every line, or null.</summary>
 		public int? HighlightedPoint { get; set; }
+		/// <summary>Draws each legend row's line sample before its label.</summary>
+		public bool ShowRowPrefix { get; set; } = true;
 
 		public bool UseXAutoUnitDistance { get; set; }
 		public bool UseYAutoUnitDistance { get; set; }
@@ -273,7 +275,8 @@ namespace Swordfish.WPF.Charts
 				for (int i = 0; i < legend.Count; i++)
 				{
 					double y = box.Top + 2 + i * rowHeight + rowHeight / 2;
-					dc.DrawLine(new Pen(new SolidColorBrush(legend[i].Color), Math.Max(1.0, legend[i].LineThickness)), new Point(box.Left + 4, y), new Point(box.Left + 22, y));
+					if (ShowRowPrefix)
+						dc.DrawLine(new Pen(new SolidColorBrush(legend[i].Color), Math.Max(1.0, legend[i].LineThickness)), new Point(box.Left + 4, y), new Point(box.Left + 22, y));
 					dc.DrawText(labels[i], new Point(box.Left + 26, y - rowHeight / 2));
 				}
 			}

@@ -111,8 +111,9 @@ namespace AtenaStudio.Preprocessor.Extensions
         /// <summary>
         /// Returns null or text of at most maxTotalLength unchanged. Longer text ends in "...".
         /// When maxTotalLength is below 3 the result is just "...", which is longer than the limit.
+        /// Chart titles and axis labels take the default of 50.
         /// </summary>
-        public static string TrimText(string text, int maxTotalLength) 
+        public static string TrimText(this string text, int maxTotalLength = 50) 
         {
             if (text == null || text.Length <= maxTotalLength)
                 return text;

@@ -11,8 +11,9 @@ namespace AtenaStudio.Preprocessor.Settings
         /// <summary>
         /// Each Display name is a resource key in Analysis, and TemperatureE, HumidityE, ASRE,
         /// LumpedMassE and PrestressingE are also used by other enums. BodyForce comes first and so
-        /// is the default value. General is last. Adding a member anywhere but the end would
-        /// renumber every member after it.
+        /// is the default value. Adding a member anywhere but the end would renumber every member
+        /// after it. The members after General have no resource key: their Display names are plain
+        /// text, since GetName reads the Display attribute of every member.
         /// </summary>
         [Display(Name = "BodyForceE", ResourceType = typeof(Analysis))] BodyForce,
         [Display(Name = "LumpedMassE", ResourceType = typeof(Analysis))] LumpedMass,
@@ -35,5 +36,14 @@ namespace AtenaStudio.Preprocessor.Settings
         [Display(Name = "SpringE", ResourceType = typeof(Analysis))] Spring,
         [Display(Name = "TransportE", ResourceType = typeof(Analysis))] Transport,
         [Display(Name = "GeneralE", ResourceType = typeof(Analysis))] General,
+        /// <summary>Derived from a Temperature load case, whose connected load case it is.</summary>
+        [Display(Name = "Temperature gradient")] TemperatureGradient,
+        /// <summary>Manual temperature with a connected HeatingTemperature load case.</summary>
+        [Display(Name = "Manual temperature with heating")] ManualTemperatureWithHeating,
+        [Display(Name = "Heating temperature")] HeatingTemperature,
+        /// <summary>Skipped by the load step coefficients of the INP writer.</summary>
+        [Display(Name = "Trajectory")] Trajectory,
+        /// <summary>Holds conditions only; the INP writer writes no load case for it.</summary>
+        [Display(Name = "Conditions only")] ConditionsOnly,
     }
 }

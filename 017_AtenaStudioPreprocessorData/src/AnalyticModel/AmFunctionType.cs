@@ -17,6 +17,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         [Display(Name = "Incremental"),
         InpAttribute(Name = "INCREMENT"),
         GidImportAttribute(Name = "INCREMENT")]
-        Incremental
+        Incremental,
+
+        /// <summary>
+        /// A repeating load trend: the INP writer writes a total selfweight load case again in
+        /// every interval step when one of its conditions has a cyclic function. It has no INP or
+        /// import keyword of its own.
+        /// </summary>
+        [Display(Name = "Cyclic")]
+        Cyclic
     }
 }

@@ -31,6 +31,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		protected int _endPointLinkId;
 		#endregion
 
+		/// <summary>
+		/// Place of the curve in the order of its beam path. The INP writer puts only curves of
+		/// order 0 into a beam 1d element group; nothing sets another order, so every curve is 0.
+		/// </summary>
+		public int CurveOrder { get; set; }
+
 		#region Abstract Methods
 
 		public abstract bool Reverse(CommandStamp stamp = null);

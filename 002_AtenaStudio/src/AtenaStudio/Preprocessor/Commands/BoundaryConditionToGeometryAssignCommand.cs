@@ -217,7 +217,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Geometry of a kind the condition cannot take is reported and skipped; parsing
                 // still succeeds with whatever valid kinds remain.
                 if (condition.SubjectType != ConditionSubject.Point)
-                    RegularMessages.ErrorCannotAssign(condition.Name, "points");
+                    RegularMessages.ErrorCannotAssign(condition.Name, "points", MessageDisplayType.MLCenter);
                 else
                 {
                     if (ScriptHelper.TryConvertParameterToGeometryCollection(args[index], out List<GmPoint> points))
@@ -233,7 +233,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // for selection and for typed ids.
                 if (!(condition.SubjectType == ConditionSubject.Curve ||
                       condition.SubjectType == ConditionSubject.Reinforcement))
-                    RegularMessages.ErrorCannotAssign(condition.Name, "curves");
+                    RegularMessages.ErrorCannotAssign(condition.Name, "curves", MessageDisplayType.MLCenter);
                 else
                 {
                     if (ScriptHelper.TryConvertParameterToGeometryCollection(args[index], out List<GmCurve> curves))
@@ -246,7 +246,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args[index] != null)
             {
                 if (condition.SubjectType != ConditionSubject.Surface)
-                    RegularMessages.ErrorCannotAssign(condition.Name, "surfaces");
+                    RegularMessages.ErrorCannotAssign(condition.Name, "surfaces", MessageDisplayType.MLCenter);
                 else
                 {
                     if (ScriptHelper.TryConvertParameterToGeometryCollection(args[index], out List<GmSurface> surfaces))
@@ -259,7 +259,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (args[index] != null)
             {
                 if (condition.SubjectType != ConditionSubject.Solid)
-                    RegularMessages.ErrorCannotAssign(condition.Name, "solids");
+                    RegularMessages.ErrorCannotAssign(condition.Name, "solids", MessageDisplayType.MLCenter);
                 else
                 {
                     if (ScriptHelper.TryConvertParameterToGeometryCollection(args[index], out List<GmSolid> solids))
@@ -386,7 +386,7 @@ namespace AtenaStudio.Preprocessor.Commands
             DataCenter.Instance.UnselectAll();
 
             //Get only the visible and selectable geometry entities 
-            SelectionManager.Instance.SelectOnly(selectionOption, onlySelectable: true);
+            SelectionManager.Instance.SelectOnly(selectionOption, invokeUpdate: true);
             // The selection kind is locked so the user cannot switch to geometry this condition
             // cannot take.
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
@@ -473,10 +473,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.AmConditions.Save(condition, stamp);
 
             // Remove old geometry 
-            condition.RemoveAllGeometrySubjects(withNeighbor: true, stamp: stamp);
+            condition.RemoveAllGeometrySubjects(crossLink: true, stamp: stamp);
 
             foreach (var entity in geometryEntities)
-                entity.AddCondition(condition, withNeighbor: true, stamp: stamp);
+                entity.AddCondition(condition, crossLink: true, stamp: stamp);
 
             // Scripted runs share the script-execution stamp, so only interactive runs announce
             // their own undo step.

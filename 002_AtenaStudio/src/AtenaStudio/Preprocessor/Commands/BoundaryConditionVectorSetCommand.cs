@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 double newValue;
                 // The value is turned into invariant text before parsing, so a double written as
                 // 1.5 is read the same whatever the current culture is.
-                if (!ParserHelper.TryParse(args[3].ToInvariantString(), out newValue, true))
+                if (!ParserHelper.TryParse(args[3].ToInvariantString(), out newValue, MessageDisplayType.MLCenter, true))
                 {
                     return false;
                 }

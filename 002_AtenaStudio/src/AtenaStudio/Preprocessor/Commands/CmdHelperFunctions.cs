@@ -624,8 +624,8 @@ namespace AtenaStudio.Preprocessor.Commands
             bool scaling = parameters is ScalingParameters;
             bool rotation = parameters is RotationParameters;
             bool translation = parameters is TranslationParameters;
-            bool extrude = translation && (parameters as TranslationParameters).CanExtrude;
-            bool revolve = rotation && (parameters as RotationParameters).CanRevolve;
+            bool extrude = translation && ((TranslationParameters)parameters).CanExtrude;
+            bool revolve = rotation && ((RotationParameters)parameters).CanRevolve;
             // Solids and interfaces cannot be extruded or revolved; the whole operation is refused
             // before anything is saved.
             if (revolve || extrude)
@@ -659,7 +659,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 if (translation)
                 {
-                    if (!gmObject.CanTranslate(parameters as TranslationParameters))
+                    if (!gmObject.CanTranslate((TranslationParameters)parameters))
                     {
                         if (CcMessageLog.Active) CcMessageLog.AddError("Translation was not confirmed, because final translated geometry is out of space.");
                         return false;
@@ -667,7 +667,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 else if (rotation)
                 {
-                    if (!gmObject.CanRotate(parameters as RotationParameters))
+                    if (!gmObject.CanRotate((RotationParameters)parameters))
                     {
                         if (CcMessageLog.Active) CcMessageLog.AddError("Rotation was not confirmed, because final rotated geometry is out of space.");
                         return false;
@@ -675,7 +675,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 else if (scaling)
                 {
-                    if (!gmObject.CanScale(parameters as ScalingParameters))
+                    if (!gmObject.CanScale((ScalingParameters)parameters))
                     {
                         if (CcMessageLog.Active) CcMessageLog.AddError("Scaling was not confirmed, because final scaled geometry is out of space.");
                         return false;
@@ -717,7 +717,7 @@ namespace AtenaStudio.Preprocessor.Commands
             int duplicated = 0;
             int collapsed = 0;
             int transformed = 0;
-            CcVector3d initialScaleFactor = scaling ? (parameters as ScalingParameters).ScaleFactor : CcVector3d.Unset;
+            CcVector3d initialScaleFactor = scaling ? ((ScalingParameters)parameters).ScaleFactor : CcVector3d.Unset;
             var scaleFactor = initialScaleFactor;
             int count = canCopy ? copiesCount : 1;
             var completeSelectedCcGeometryList = selectedHighestGeometry.AllCcGeometry.ToList();
@@ -864,10 +864,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     //!Finding whole scale isn't so easy as above way with linked together geometry. Scale factors of each components need to be multiplied unlinked, because
                     //! transformator instance is vewed as whole.
-                    parameters = new ScalingParameters(stamp, false, (parameters as ScalingParameters).ScaleCenter, scaleFactor, parameters.AssignItems);
+                    parameters = new ScalingParameters(stamp, false, ((ScalingParameters)parameters).ScaleCenter, scaleFactor, parameters.AssignItems);
                     foreach (var gmObject in selectedHighestGeometry.AllGeometry)
                     {
-                        gmObject.Scale(parameters as ScalingParameters);
+                        gmObject.Scale((ScalingParameters)parameters);
                     }
                 }
                 else if (translation || rotation)
@@ -883,8 +883,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                         if (respectLayers) ActiveState.Layer = gmObject.Layer;
 
-                        if (translation) gmObject.Translate(parameters as TranslationParameters);
-                        else gmObject.Rotate(parameters as RotationParameters);
+                        if (translation) gmObject.Translate((TranslationParameters)parameters);
+                        else gmObject.Rotate((RotationParameters)parameters);
 
                         if (extrude || revolve)
                         {

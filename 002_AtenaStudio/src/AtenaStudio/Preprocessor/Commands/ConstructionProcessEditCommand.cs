@@ -95,7 +95,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // Description is free text, so it is converted into a script-safe string.
                     value = ScriptHelper.StringToSafeStringConvert(value.ToString());
                 }
-                else if (parameterName == nameof(AmConstructionProcess.TrajectoryPath))
+                else if (parameterName == nameof(MacroElementCommonProperties.TrajectoryPath))
                 {
                     // Backslashes in the path are doubled, for example C:\a becomes C:\\a, so the
                     // value survives the script's escape handling.

@@ -68,9 +68,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (recalculateCoords)
             {
-                // Converting to Random turns absolute coordinates into increments; the first value
+                // Converting to Incremental turns absolute coordinates into increments; the first value
                 // stays as the base. For example, 0, 2, 5 becomes 0, 2, 3.
-                if (type == AmFunctionType.Random)
+                if (type == AmFunctionType.Incremental)
                 {
                     // Requires the first vertical series to hold at least one value when
                     // recalculation is requested.

@@ -74,7 +74,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 var scriptParams = new object[]
                 { amIntervalConstructionProcess.Interval.Task.
                   Name, amIntervalConstructionProcess.Interval.Name, amIntervalConstructionProcess.Id, propertyInfo.Name, paramValue.ToString() }
-                                     .ToStringSeparatedByComma("task", "interval", "constructionProcess", "parameter", "value");
+                                     .ToStringSeparatedByComma(new[] { "task", "interval", "constructionProcess", "parameter", "value" });
 
                 return ScriptManager.CreateScript(GetType().Name, scriptParams);
             }
@@ -97,13 +97,13 @@ namespace AtenaStudio.Preprocessor.Commands
                 var taskName = args[cursor].ToString();
                 // Each lookup reports its failure to the console and stops parsing at the first
                 // entity that cannot be found.
-                if (!taskName.TryFindEntity(DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.MLCenter))
+                if (!FindHelper.TryFindEntity(taskName, DataCenter.Instance.AmTasks, out AmTask task, MessageDisplayType.MLCenter))
                     return false;
                 cursor++;
 
                 // Interval
                 var intervalName = args[cursor].ToString();
-                if (!intervalName.TryFindEntity(task.Intervals, out AmInterval interval, MessageDisplayType.MLCenter))
+                if (!FindHelper.TryFindEntity(intervalName, task.Intervals, out AmInterval interval, MessageDisplayType.MLCenter))
                     return false;
                 cursor++;
 
@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     propertyName == nameof(AmIntervalConstructionProcess.AnotherElementType))
                 {
                     // Элементный тип обработки должен быть определён в коллекции типов элементов.
-                    if (!args[cursor].ToString().TryFindEntity(DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.MLCenter))
+                    if (!FindHelper.TryFindEntity(args[cursor].ToString(), DataCenter.Instance.ElementTypes, out ElementType elementType, MessageDisplayType.MLCenter))
                         return false;
                     paramValue = elementType;
                 }

@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void editExistingLoadCase(int id)
         {
-            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmLoadCases, out AmLoadCase LoadCase, showMessage: false))
+            if (FindHelper.TryFindEntity(id, DataCenter.Instance.AmLoadCases, out AmLoadCase LoadCase, errorDisplay: MessageDisplayType.None))
             {
                 // The load case is saved under the stamp before the dialog opens, so a cancel can
                 // restore it with UndoAfterCancel.

@@ -206,7 +206,7 @@ namespace AtenaStudio.Preprocessor.INP
                 {
                     // A cyclic total selfweight case is written again in every interval step
                     // except the first, which WriteLoadCaseBefore already covers.
-                    if (selfweigthTotalLoadcase.AllConditions.Any(r => r.LoadTrendFunction.Type == FunctionType.Cyclic) && intervalStepId != 1)
+                    if (selfweigthTotalLoadcase.AllConditions.Any(r => r.AllFunctions != null && r.AllFunctions.Any(f => f.FunctionType == AmFunctionType.Cyclic)) && intervalStepId != 1)
                     {
                         sb.FormatAppendLine("LOAD CASE ID {0} NAME \"{1}\" ", selfweigthTotalLoadcase.Id, selfweigthTotalLoadcase.Name);
                         // Set before the conditions are written, since their InpString reads the

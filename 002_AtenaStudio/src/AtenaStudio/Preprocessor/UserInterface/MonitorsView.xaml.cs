@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // The Tag holds a label pair: Item1 is the caption text and Item2 is passed through
             // unchanged whenever the caption is swapped between assign and finish.
             this.assignGeometryButton.Tag = new Tuple<string, string>(General.AssignGeometry, null);
-            this.dataGrid.ChangeButtonsContentIfSelectedCellsChanged(this.editButton, this.copyButton, this.deleteButton, this.assignGeometryButton);
+            WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(this.dataGrid, this.editButton, this.copyButton, this.deleteButton, this.assignGeometryButton);
 
             // The cancel button is only visible while an assignment is in progress.
             this.cancelAssignButton.Visibility = Visibility.Collapsed;
@@ -158,10 +158,10 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 return;
             }
 
-            (sender as DataGrid).ChangeButtonsContentIfSelectedCellsChanged(this.editButton, this.copyButton, this.deleteButton, this.assignGeometryButton);
+            WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(sender as DataGrid, this.editButton, this.copyButton, this.deleteButton, this.assignGeometryButton);
             // Listeners are notified only when the shared collection reports that the row
             // selection really changed.
-            if (DataCenter.Instance.AmMonitors.SelectIfRowsSelectionWasChanged(e))
+            if (WpfHelper.SelectIfRowsSelectionWasChanged(DataCenter.Instance.AmMonitors, e))
             {
                 this.RaiseSelectedRowsChanged(e.AddedItems);
             }

@@ -36,7 +36,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // Buttons are refreshed even when the shared collection reports no selection change,
             // so they match the grid's current selection.
             this.refreshButtons();
-            if (DataCenter.Instance.AmParameters.SelectIfRowsSelectionWasChanged(e))
+            if (WpfHelper.SelectIfRowsSelectionWasChanged(DataCenter.Instance.AmParameters, e))
             {
                 this.RaiseSelectedRowsChanged(e.AddedItems);
             }
@@ -45,7 +45,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         private void refreshButtons()
         {
             // Null is passed because this panel has no assign-geometry button.
-            this.dataGrid.ChangeButtonsContentIfSelectedCellsChanged(this.editButton, this.copyButton, this.deleteButton, null);
+            WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(this.dataGrid, this.editButton, this.copyButton, this.deleteButton, null);
         }
 
         public override void Dispose()

@@ -41,7 +41,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // Refreshed before the shared collection is updated, so the buttons follow the grid's
             // own selection.
             this.refreshButtons();
-            if (DataCenter.Instance.AmTasks.SelectIfRowsSelectionWasChanged(e))
+            if (WpfHelper.SelectIfRowsSelectionWasChanged(DataCenter.Instance.AmTasks, e))
             {
                 this.RaiseSelectedRowsChanged(e.AddedItems);
             }
@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// </summary>
         private void refreshButtons()
         {
-            this.dataGrid.ChangeButtonsContentIfSelectedCellsChanged(this.editButton, this.copyButton, this.deleteButton, null);
+            WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(this.dataGrid, this.editButton, this.copyButton, this.deleteButton, null);
             if (this.dataGrid.SelectedItems.Count == 0)
             {
                 this.previewButton.IsEnabled = false;

@@ -197,31 +197,31 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         private void initializeViewModels()
         {
-            this.ProjectGeneralUSViewModel = new ProjectGeneralUSViewModel(segregatedMode: false);
-            this.ProjectAutoSaveUSViewModel = new ProjectAutoSaveUSViewModel(segregatedMode: false);
-            this.ProjectTextFormatsUSViewModel = new ProjectTextFormatsUSViewModel(segregatedMode: false);
+            this.ProjectGeneralUSViewModel = new ProjectGeneralUSViewModel(isUserPreferences: false);
+            this.ProjectAutoSaveUSViewModel = new ProjectAutoSaveUSViewModel(isUserPreferences: false);
+            this.ProjectTextFormatsUSViewModel = new ProjectTextFormatsUSViewModel(isUserPreferences: false);
 
 
-            this.ModellingGeneralUSViewModel = new ModellingGeneralUSViewModel(segregatedMode: false);
-            this.ModellingSnapsUSViewModel = new ModellingSnapsUSViewModel(segregatedMode: false);
-            this.ModellingTolerancesUSViewModel = new ModellingTolerancesUSViewModel(segregatedMode: false);
+            this.ModellingGeneralUSViewModel = new ModellingGeneralUSViewModel(isUserPreferences: false);
+            this.ModellingSnapsUSViewModel = new ModellingSnapsUSViewModel(isUserPreferences: false);
+            this.ModellingTolerancesUSViewModel = new ModellingTolerancesUSViewModel(isUserPreferences: false);
 
             // Viewport settings come from the referenced model view when there is one, and
             // otherwise from user preferences. They are not read from the viewport passed to the
             // constructor.
             var viewport = PreWindowManager.Instance.GetReferencedModelViewVM();
             var viewportSettings = (viewport != null) ? viewport.PreScene.Settings : UserPreferences.Instance.ViewportSettings;
-            this.ViewportsGeneralUSViewModel = new ViewportsGeneralUSViewModel(segregatedMode: false, viewportSettings: viewportSettings);
+            this.ViewportsGeneralUSViewModel = new ViewportsGeneralUSViewModel(isUserPreferences: false, viewport: viewportSettings);
 
-            this.UndoRedoGeneralUSViewModel = new UndoRedoGeneralUSViewModel(segregatedMode: false);
+            this.UndoRedoGeneralUSViewModel = new UndoRedoGeneralUSViewModel(isUserPreferences: false);
 
 
-            this.AmConditionsGeneralUSViewModel = new AmConditionsGeneralUSViewModel(segregatedMode: false);
-            this.AmConditionsFixedContactsUSViewModel = new AmConditionsFixedContactsUSViewModel(segregatedMode: false);
-            this.AmConditionsFixed1d2dContactsUSViewModel = new AmConditionsFixed1d2dContactsUSViewModel(segregatedMode: false);
+            this.AmConditionsGeneralUSViewModel = new AmConditionsGeneralUSViewModel(isUserPreferences: false);
+            this.AmConditionsFixedContactsUSViewModel = new AmConditionsFixedContactsUSViewModel(isUserPreferences: false);
+            this.AmConditionsFixed1d2dContactsUSViewModel = new AmConditionsFixed1d2dContactsUSViewModel(isUserPreferences: false);
 
-            this.ImportGeneralUSViewModel = new ImportGeneralUSViewModel(segregatedMode : false);
-            this.ImportIFCUSViewModel = new ImportIFCUSViewModel(segregatedMode : false);
+            this.ImportGeneralUSViewModel = new ImportGeneralUSViewModel(isUserPreferences: false);
+            this.ImportIFCUSViewModel = new ImportIFCUSViewModel(isUserPreferences: false);
 
             // This array drives validation, error and warning collection, applying and disposal. A
             // new page must be added here as well as to its property, or it will be shown but

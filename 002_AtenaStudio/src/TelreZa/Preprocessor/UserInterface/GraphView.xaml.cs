@@ -75,7 +75,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 		{
 			// The zoom and pan hints are removed for the copy so they do not appear in the
 			// exported image, then restored afterwards.
-			IEnumerable<string> notes = xyLineChart.SubNotes as IEnumerable<string>;
+			string[] notes = xyLineChart.SubNotes;
 			xyLineChart.SubNotes = null;
 
 			// A width or height of zero or less falls back to the current rendered size of the
@@ -144,10 +144,10 @@ namespace AtenaStudio.Preprocessor.UserInterface
 		private void changeAxisRange()
 		{
 			// Null leaves that axis bound to the chart.
-			xyLineChart.minAxisX = function.MinAxisX ?? null;
-			xyLineChart.maxAxisX = function.MaxAxisX ?? null;
-			xyLineChart.minAxisY = function.MinAxisY ?? null;
-			xyLineChart.maxAxisY = function.MaxAxisY ?? null;
+			xyLineChart.UseXAutoMinValue = function.MinAxisX == null; xyLineChart.XManualMinValue = function.MinAxisX ?? 0;
+			xyLineChart.UseXAutoMaxValue = function.MaxAxisX == null; xyLineChart.XManualMaxValue = function.MaxAxisX ?? 1;
+			xyLineChart.UseYAutoMinValue = function.MinAxisY == null; xyLineChart.YManualMinValue = function.MinAxisY ?? 0;
+			xyLineChart.UseYAutoMaxValue = function.MaxAxisY == null; xyLineChart.YManualMaxValue = function.MaxAxisY ?? 1;
 		}
 
 		#endregion Private methods
@@ -219,7 +219,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 						if (double.IsNaN(function.HorizontalSeries.Values[i]) || double.IsNaN(verticalSeries.Values[i]))
 							continue;
 
-						if (function.FunctionType == AmFunctionType.Function)
+						if (function.FunctionType == AmFunctionType.Total)
 						{
 							if (Function.IsDrawnMultipliedByConstant)
 								cp.AddPoint(function.HorizontalSeries.Values[i], verticalSeries.Values[i] * functionConstant);
@@ -228,7 +228,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 						}
 						else
 						{
-							// Any type other than Function plots a running total: values 1, 2, 3
+							// Any type other than Total plots a running total: values 1, 2, 3
 							// give 1, 3, 6, each scaled by the constant first when that is
 							// enabled.
 							if (Function.IsDrawnMultipliedByConstant)

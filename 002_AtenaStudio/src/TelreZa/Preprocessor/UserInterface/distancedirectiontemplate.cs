@@ -134,7 +134,7 @@ namespace AtenaStudio.Preprocessor.UserInterface {
             {
 				// In these space types Z is collapsed, not removed, so the control still exists
 				// and the direction still has a Z value.
-				if (PreProject.Instance.SpaceType == SpaceType.XZPlane || PreProject.Instance.SpaceType == SpaceType.Two2_5Dimension)
+				if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
                 {
                     this.parametricInputZName.Visibility = Visibility.Collapsed;
 				}
@@ -167,9 +167,9 @@ namespace AtenaStudio.Preprocessor.UserInterface {
 			this.DirectionZViewModel.IsLocked = true;
 
 			// 値を設定
-			this.DirectionXViewModel.SetValueAndExpression(x);
-			this.DirectionYViewModel.SetValueAndExpression(y);
-			this.DirectionZViewModel.SetValueAndExpression(z);
+			this.DirectionXViewModel.SetValueAndExpression(x, null);
+			this.DirectionYViewModel.SetValueAndExpression(y, null);
+			this.DirectionZViewModel.SetValueAndExpression(z, null);
 
 			// 再描画
 			PreWindowManager.Instance.RedrawAllViewports();
@@ -191,10 +191,10 @@ namespace AtenaStudio.Preprocessor.UserInterface {
 			// Toggle: if every relevant axis is already locked, unlock all; otherwise lock all. Z
 			// counts only in ThreeDimension, e.g. X and Y locked in a 2D space gives false.
 			bool isLockAll = !(this.DirectionXViewModel.IsLocked && this.DirectionYViewModel.IsLocked
-                                && (ProjectSettings.Instance.SpaceType != SpaceType.ThreeDimension || this.DirectionZViewModel.IsLocked));
+                                && (ProjectSettings.Instance.SpaceType != SpaceType.Atena3D || this.DirectionZViewModel.IsLocked));
 			this.DirectionXViewModel.IsLocked = isLockAll;
 			this.DirectionYViewModel.IsLocked = isLockAll;
-			if (ProjectSettings.Instance.SpaceType == SpaceType.ThreeDimension)
+			if (ProjectSettings.Instance.SpaceType == SpaceType.Atena3D)
             {
 				this.DirectionZViewModel.IsLocked = isLockAll;
             }
@@ -211,9 +211,9 @@ namespace AtenaStudio.Preprocessor.UserInterface {
 			this.DirectionZViewModel.IsLocked = true;
 
 			// 値を設定
-			this.DirectionXViewModel.SetValueAndExpression(0.0);
-			this.DirectionYViewModel.SetValueAndExpression(0.0);
-			this.DirectionZViewModel.SetValueAndExpression(0.0);
+			this.DirectionXViewModel.SetValueAndExpression(0.0, null);
+			this.DirectionYViewModel.SetValueAndExpression(0.0, null);
+			this.DirectionZViewModel.SetValueAndExpression(0.0, null);
 
 			// 再描画
 			PreWindowManager.Instance.RedrawAllViewports();
