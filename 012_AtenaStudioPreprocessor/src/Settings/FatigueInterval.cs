@@ -21,6 +21,7 @@ namespace AtenaStudio.Preprocessor.Settings
         [Display(Name = "ApplyE", ResourceType = typeof(Analysis))]
         Apply,
         [Display(Name = "AutomaticE", ResourceType = typeof(Analysis))]
-        Automatic
+        Automatic,
+        UserDefined
     }
 }

@@ -782,7 +782,30 @@ namespace AtenaStudio.Preprocessor.Settings
         /// </summary>
         [AtenaStudio.Preprocessor.Attributes.Inp(Name = "T_ALPHA_PAIRS")]
         [System.ComponentModel.DataAnnotations.Display(Name = "DegreeOfHydrationE", ResourceType = typeof(AtenaStudio.Localization.Analysis))]
-        TAlphaPairs = 37
+        TAlphaPairs = 37,
+        None,
+        DoH,
+        ForceAndMomentTendon,
+        StressElastic,
+        StressPlastic,
+        StressTotalOctahedralAndPrincipal,
+        StressTotalVonMises,
+        StressElasticOctahedralAndPrincipal,
+        StressElasticPrincipal,
+        StressElasticVonMises,
+        StressPlasticOctahedralAndPrincipal,
+        StressPlasticPrincipal,
+        StressPlasticVonMises,
+        StrainOctahedralAndPrincipal,
+        StrainVonMises,
+        PlasticStrainOctahedralAndPrincipal,
+        PlasticStrainVonMises,
+        Damage,
+        ThermalAbsorption,
+        EnergyDissipation,
+        Interaction,
+        NonprestressingAndPrestressingSteelStress,
+        ForceSharpAndTopAndSideAndBottom
     }
 
     /// <summary>

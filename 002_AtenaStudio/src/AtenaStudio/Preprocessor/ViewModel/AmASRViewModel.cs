@@ -1063,7 +1063,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get 
             {
-                if (SelectedASRMode == ASRMode.PARAMETER)
+                if (SelectedASRMode == ASRMode.Define)
                     return Visibility.Visible;
                 else
                     return Visibility.Collapsed;

@@ -733,7 +733,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // If the key is not found, no message is shown and the method returns at this
                     // point.
                     if (FindHelper.TryFindEntity(key, vm.ParentObjectWithSubGenerators.SubGenerators, out generator,
-                        showMessageBox: MessageDisplayType.None) == false)
+                        errorDisplay: MessageDisplayType.None) == false)
                     {
                         return;
                     }

@@ -38,7 +38,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         private AmLoadCase _loadCase;
         private ConditionType _conditionType;
 
-        public AmConditionsViewModel(ConditionSubject subject) : base()
+        public AmConditionsViewModel(ConditionSubject subject) : base(false)
         {
             this._initializing = true;
             this._rules = AmConditionConstants.CommonRules;
@@ -65,7 +65,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             this.ValidateAll();
         }
 
-        public AmConditionsViewModel(ConditionSubject subject, AmLoadCase loadCase) : base()
+        public AmConditionsViewModel(ConditionSubject subject, AmLoadCase loadCase) : base(false)
         {
             this._initializing = true;
             this._rules = AmConditionConstants.CommonRules;

@@ -303,8 +303,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 // Exactly one of the maximum temperature input and the user curve is shown: the
-                // curve only for FireType.UserFunction, the maximum otherwise.
-                if (SelectedFireType != FireType.UserFunction)
+                // curve only for FireType.UserCurve, the maximum otherwise.
+                if (SelectedFireType != FireType.UserCurve)
                     return Visibility.Visible;
                 else
                     return Visibility.Collapsed;
@@ -317,7 +317,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (SelectedFireType != FireType.UserFunction)
+                if (SelectedFireType != FireType.UserCurve)
                     return Visibility.Collapsed;
                 else
                     return Visibility.Visible;

@@ -24,13 +24,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
             ParentViewModel = parentViewModel;
             // The transport type starts from the load case's application method. Any method other
             // than steady state thermal falls through to transient.
-            if (parentViewModel.LoadCase.ApplicationMethod == ApplicationMethod.Steady_State_Thermal)
+            if (parentViewModel.LoadCase.ApplicationMethod == ApplicationMethod.Total)
             {
-                SelectedTransportImport = TransportImport.Steady_State_Thermal;
+                SelectedTransportImport = TransportImport.IntervalBeginning;
             }
             else
             {
-                SelectedTransportImport = TransportImport.Transient_Thermal;
+                SelectedTransportImport = TransportImport.EachStep;
             }
 
             ImportFromFileCommand = new RelayCommand(ImportFromFileExecute);
@@ -285,7 +285,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // This reads the load case at call time, while the constructor fixes the transport
                 // type only once.
-                return Model.LoadCase.ApplicationMethod == ApplicationMethod.Steady_State_Thermal;
+                return Model.LoadCase.ApplicationMethod == ApplicationMethod.Total;
             }
         }
 

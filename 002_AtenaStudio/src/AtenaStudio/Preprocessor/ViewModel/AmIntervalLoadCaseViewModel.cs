@@ -204,7 +204,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                             CanChangeFunctionType = true
                         };
                         FunctionDialog dialog = new FunctionDialog();
-                        AmFunctionViewModel vm = new AmFunctionViewModel(function, dialog.graphView, "Create new function", false, isNew: true, false);
+                        AmFunctionViewModel vm = new AmFunctionViewModel(function, dialog.graphView, "Create new function", false, hasNoParents: true, false);
                         dialog.DataContext = vm;
                         // The create script and anything the dialog records form one inner batch,
                         // so cancelling the dialog drops the create script as well.
@@ -276,7 +276,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             // The field is set directly so the property setter's function-creation, history-script
             // and course-refresh logic is bypassed.
-            _functionILCVM = new AmFunctionILCViewModel(function);
+            _functionILCVM = new AmFunctionILCViewModel(function, false);
 
             // The flag blocks the setter while the item is added, because a bound selector may
             // push the new item back into FunctionILCVM during the collection change.
@@ -297,7 +297,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             ActiveState.EditedEntity = function;
 
             FunctionDialog dialog = new FunctionDialog();
-            AmFunctionViewModel vm = new AmFunctionViewModel(function, dialog.graphView, "Edit function", true);
+            AmFunctionViewModel vm = new AmFunctionViewModel(function, dialog.graphView, "Edit function", true, false);
             dialog.DataContext = vm;
 
             // All scripts recorded while the dialog is open form one inner batch that is either
@@ -386,14 +386,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public void SetupAvailableFunctions()
         {
             var functionILCVMs = new List<AmFunctionILCViewModel>();
-            functionILCVMs.Add(new AmFunctionILCViewModel(isContinuous: false));
-            functionILCVMs.Add(new AmFunctionILCViewModel(isContinuous: true));
+            functionILCVMs.Add(new AmFunctionILCViewModel(null, isFunctionCreator: false));
+            functionILCVMs.Add(new AmFunctionILCViewModel(null, isFunctionCreator: true));
             functionILCVMs.AddRange(DataCenter.Instance.AmFunctions
                 .Where(f => f.VerticalSeries.Count == 1 &&
                        (f.HorizontalSeries.Quantity == null || f.HorizontalSeries.Quantity == "TIME") &&
                         f.HorizontalSeries.IsMonotone &&
                         f.VerticalSeries[0].Quantity == null)
-                .Select(f => new AmFunctionILCViewModel(f)));
+                .Select(f => new AmFunctionILCViewModel(f, false)));
 
             // On later calls the existing collection is cleared and refilled instead of replaced,
             // so bindings to the same instance keep working.
@@ -432,7 +432,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             if (sender is AmIntervalViewModel)
             {
-                if (e.PropertyName == nameof(this.IntervalVM.Multiplier))
+                if (e.PropertyName == nameof(this.IntervalVM.IntervalMultiplier))
                 {
                     RaisePropertyChanged(() => FinalMultiplier);
                 }

@@ -4,6 +4,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
 using System;
@@ -186,7 +187,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Initial conditions are not applied as a load over steps, so this option is
                 // hidden for that type.
-                return (LoadType == LoadType.InitialConditions) ? Visibility.Collapsed : Visibility.Visible;
+                return (LoadType == LoadType.InitialCondition) ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
@@ -195,7 +196,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 // Same rule as InitialConditionsVisibility: initial conditions take no multiplier.
-                return (LoadType == LoadType.InitialConditions) ? Visibility.Collapsed : Visibility.Visible;
+                return (LoadType == LoadType.InitialCondition) ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
@@ -204,7 +205,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 // Prestress loads cannot be applied per substep.
-                return !(LoadType == LoadType.Prestress);
+                return !(LoadType == LoadType.Prestressing);
             }
         }
 
@@ -221,7 +222,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // With no conditions, Prestress is always enabled. Static analyses also enable
                     // TemperatureIncremental, and Dynamic analyses also enable ForceIncremental.
                     // Every other combination, including all of Creep, returns false.
-                    if (LoadType == LoadType.Prestress)
+                    if (LoadType == LoadType.Prestressing)
                     {
                         return true;
                     }
@@ -229,14 +230,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     {
                         if (PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Static)
                         {
-                            if (LoadType == LoadType.TemperatureIncremental)
+                            if (LoadType == LoadType.Temperature)
                             {
                                 return true;
                             }
                         }
                         else if (PreProject.Instance.AnalysisType == AtenaStudio.Common.AnalysisType.Dynamic)
                         {
-                            if (LoadType == LoadType.ForceIncremental)
+                            if (LoadType == LoadType.Forces)
                             {
                                 return true;
                             }
@@ -254,7 +255,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // The multiplier is editable only for the Multiplier method. ApplicationMethod's
                 // setter raises this property, so the view stays in sync.
-                return ApplicationMethod == ApplicationMethod.Multiplier;
+                return ApplicationMethod == ApplicationMethod.Incremental;
             }
         }
 
@@ -392,7 +393,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 case AtenaStudio.Common.AnalysisType.Creep:
                     _loadTypes = typeof(LoadType).GetLocalized(AmLoadCaseConstants.LoadTypesFilterCreep).ToList();
                     break;
-                case AtenaStudio.Common.AnalysisType.BridgeMovingLoad:
+                case AtenaStudio.Common.AnalysisType.Transport:
                     _loadTypes = typeof(LoadType).GetLocalized(AmLoadCaseConstants.LoadTypesFilterTransport).ToList();
                     break;
                 default:
@@ -414,22 +415,22 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             // Prestress is always offered. If the conditions fit none of the filters below, for
             // example a mix of kinds, it is the only choice.
-            var values = new List<LoadType> { LoadType.Prestress };
+            var values = new List<LoadType> { LoadType.Prestressing };
 
             // Every condition must belong to one filter. The first filter that matches wins, so
             // where filters overlap, their order decides the type. The list is not empty here, so
             // All() cannot pass trivially.
             if (conditions.All(c => AmConditionConstants.ConditionTypeFilterBodyForce.Contains((int)c.ConditionType)))
             {
-                values.Add(LoadType.Dead);
+                values.Add(LoadType.BodyForce);
             }
             else if (conditions.All(c => AmConditionConstants.ConditionTypeFilterSupports.Contains((int)c.ConditionType)))
             {
-                values.Add(LoadType.Support);
+                values.Add(LoadType.Supports);
             }
             else if (conditions.All(c => AmConditionConstants.ConditionTypeFilterForcesIncremental.Contains((int)c.ConditionType)))
             {
-                values.Add(LoadType.ForceIncremental);
+                values.Add(LoadType.Forces);
             }
             else if (conditions.All(c => AmConditionConstants.ConditionTypeFilterPrescribedDeformation.Contains((int)c.ConditionType)))
             {
@@ -437,7 +438,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             }
             else if (conditions.All(c => AmConditionConstants.ConditionTypeFilterTemperatureIncremental.Contains((int)c.ConditionType)))
             {
-                values.Add(LoadType.TemperatureIncremental);
+                values.Add(LoadType.Temperature);
             }
             else if (conditions.All(c => AmConditionConstants.ConditionTypeFilterShrinkage.Contains((int)c.ConditionType)))
             {
@@ -477,7 +478,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             }
             else if (conditions.All(c => AmConditionConstants.ConditionTypeFilterInitialCondition.Contains((int)c.ConditionType)))
             {
-                values.Add(LoadType.InitialConditions);
+                values.Add(LoadType.InitialCondition);
             }
             else if (conditions.All(c => AmConditionConstants.ConditionTypeFilterNATM.Contains((int)c.ConditionType)))
             {
@@ -502,7 +503,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 case AtenaStudio.Common.AnalysisType.Static:
                     _loadCategories = typeof(LoadCategory).GetLocalized(AmLoadCaseConstants.LoadCategoriesFilterStatic).ToList();
                     break;
-                case AtenaStudio.Common.AnalysisType.BridgeMovingLoad:
+                case AtenaStudio.Common.AnalysisType.Transport:
                     _loadCategories = typeof(LoadCategory).GetLocalized(AmLoadCaseConstants.LoadCategoriesFilterTransport).ToList();
                     break;
                 case AtenaStudio.Common.AnalysisType.Creep:

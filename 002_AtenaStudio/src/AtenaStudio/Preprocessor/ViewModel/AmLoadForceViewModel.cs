@@ -74,9 +74,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // coordinate system step below.
                     switch (value)
                     {
-                        case BcCoordinateSystem.Nt:
-                        case BcCoordinateSystem.ParX:
-                        case BcCoordinateSystem.Z:
+                        case BcCoordinateSystem.Local:
+                        case BcCoordinateSystem.Projection:
+                        case BcCoordinateSystem.Global:
                             this.ActivateCalculator = false;
                             break;
                     }
@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // The coefficient and force values are refreshed only when the new system is
                     // ParCs or ParSs. Switching away from those systems leaves the bound values as
                     // they were last shown.
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
                         this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -240,7 +240,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // In ParCs and ParSs the coefficients of this component and all three column
                     // widths are refreshed, since the widths follow the activation flags and the
                     // layout is proportional only in those systems.
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
                         this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -272,7 +272,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     this.RaisePropertyChanged(() => this.ActivateForceZ);
                     this.RaisePropertyChanged(() => this.ForceY);
                     this.RaisePropertyChanged(() => this.ForceYVisibility);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
                         this.RaisePropertyChanged(() => this.F2YCoefficient);
@@ -304,7 +304,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     this.RaisePropertyChanged(() => this.ActivateForceZ);
                     this.RaisePropertyChanged(() => this.ForceZ);
                     this.RaisePropertyChanged(() => this.ForceZVisibility);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
                         this.RaisePropertyChanged(() => this.F2ZCoefficient);
@@ -355,7 +355,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.F1XCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F1XCoefficient), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
                         this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -379,7 +379,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.F2XCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F2XCoefficient), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
                         this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -403,7 +403,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.F3XCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F3XCoefficient), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
                         this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -431,7 +431,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.ForceX = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ForceX), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
                         this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -455,7 +455,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.F1YCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F1YCoefficient), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
                         this.RaisePropertyChanged(() => this.F2YCoefficient);
@@ -479,7 +479,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.F2YCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F2YCoefficient), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
                         this.RaisePropertyChanged(() => this.F2YCoefficient);
@@ -503,7 +503,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.F3YCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F3YCoefficient), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
                         this.RaisePropertyChanged(() => this.F2YCoefficient);
@@ -527,7 +527,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.ForceY = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ForceY), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
                         this.RaisePropertyChanged(() => this.F2YCoefficient);
@@ -551,7 +551,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.F1ZCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F1ZCoefficient), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
                         this.RaisePropertyChanged(() => this.F2ZCoefficient);
@@ -575,7 +575,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.F2ZCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F2ZCoefficient), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
                         this.RaisePropertyChanged(() => this.F2ZCoefficient);
@@ -599,7 +599,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.F3ZCoefficient = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.F3ZCoefficient), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
                         this.RaisePropertyChanged(() => this.F2ZCoefficient);
@@ -623,7 +623,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.ForceZ = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.ForceZ), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem == BcCoordinateSystem.ParCs || SelectedCoordinateSystem == BcCoordinateSystem.ParSs)
+                    if (SelectedCoordinateSystem == BcCoordinateSystem.GlobalLinear || SelectedCoordinateSystem == BcCoordinateSystem.LocalLinear)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
                         this.RaisePropertyChanged(() => this.F2ZCoefficient);
@@ -1062,7 +1062,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // set than the ParCs/ParSs check the value setters use. CoeffXUnit is
                     // refreshed because the model may derive the coefficient unit from the force
                     // unit.
-                    if (SelectedCoordinateSystem != BcCoordinateSystem.Nt)
+                    if (SelectedCoordinateSystem != BcCoordinateSystem.Local)
                     {
                         this.RaisePropertyChanged(() => this.F1XCoefficient);
                         this.RaisePropertyChanged(() => this.F2XCoefficient);
@@ -1088,7 +1088,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.FYUnit = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.FYUnit), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem != BcCoordinateSystem.Nt)
+                    if (SelectedCoordinateSystem != BcCoordinateSystem.Local)
                     {
                         this.RaisePropertyChanged(() => this.F1YCoefficient);
                         this.RaisePropertyChanged(() => this.F2YCoefficient);
@@ -1114,7 +1114,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     Model.FZUnit = value;
                     string script = BoundaryConditionEditCommand.Instance.ToScript(new Tuple<AmCondition, string, object>(Model, nameof(Model.FZUnit), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true);
-                    if (SelectedCoordinateSystem != BcCoordinateSystem.Nt)
+                    if (SelectedCoordinateSystem != BcCoordinateSystem.Local)
                     {
                         this.RaisePropertyChanged(() => this.F1ZCoefficient);
                         this.RaisePropertyChanged(() => this.F2ZCoefficient);
@@ -1237,7 +1237,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs)
+                if (SelectedCoordinateSystem != BcCoordinateSystem.GlobalLinear && SelectedCoordinateSystem != BcCoordinateSystem.LocalLinear)
                 {
                     return GridLength.Auto;
                 }
@@ -1253,7 +1253,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if ((SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs) || PreProject.Instance.SpaceType != SpaceType.Atena3D)
+                if ((SelectedCoordinateSystem != BcCoordinateSystem.GlobalLinear && SelectedCoordinateSystem != BcCoordinateSystem.LocalLinear) || PreProject.Instance.SpaceType != SpaceType.Atena3D)
                 {
                     return GridLength.Auto;
                 }
@@ -1314,7 +1314,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs)
+                if (SelectedCoordinateSystem != BcCoordinateSystem.GlobalLinear && SelectedCoordinateSystem != BcCoordinateSystem.LocalLinear)
                 {
                     return Visibility.Collapsed;
                 }
@@ -1330,7 +1330,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (Model.CoordinateSystem != BcCoordinateSystem.ParCs && Model.CoordinateSystem != BcCoordinateSystem.ParSs)
+                if (Model.CoordinateSystem != BcCoordinateSystem.GlobalLinear && Model.CoordinateSystem != BcCoordinateSystem.LocalLinear)
                 {
                     return Visibility.Collapsed;
                 }
@@ -1369,7 +1369,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // The direction vector is shown only in volumetric space and only for ParX or
                 // ParSs. This differs from the ParCs/ParSs pair used by the other layout
                 // properties.
-                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.ParX && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.Projection && SelectedCoordinateSystem != BcCoordinateSystem.LocalLinear))
                 {
                     return Visibility.Collapsed;
                 }
@@ -1383,7 +1383,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // These three properties share one rule: they are visible only for ParCs or ParSs
                 // in volumetric space.
-                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.GlobalLinear && SelectedCoordinateSystem != BcCoordinateSystem.LocalLinear))
                 {
                     return Visibility.Collapsed;
                 }
@@ -1395,7 +1395,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.GlobalLinear && SelectedCoordinateSystem != BcCoordinateSystem.LocalLinear))
                 {
                     return Visibility.Collapsed;
                 }
@@ -1407,7 +1407,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.ParCs && SelectedCoordinateSystem != BcCoordinateSystem.ParSs))
+                if (PreProject.Instance.SpaceType != SpaceType.Atena3D || (SelectedCoordinateSystem != BcCoordinateSystem.GlobalLinear && SelectedCoordinateSystem != BcCoordinateSystem.LocalLinear))
                 {
                     return Visibility.Collapsed;
                 }

@@ -654,7 +654,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 switch (OutputDataType)
                 {
-                    case OutputDataType.RelativeFluidPressureAndTemperature:
+                    case OutputDataType.ElemTotalTemperature:
                         Labels[1] = Analysis.Humidity;
                         Labels[2] = Analysis.Temperature;
                         Labels[3] = Analysis.WaterContent;
@@ -666,8 +666,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         Component4Visibility = Component5Visibility = Component6Visibility = Visibility.Collapsed;
                         break;
 
-                    case OutputDataType.Flow:
-                    case OutputDataType.ConcreteMoisture:
+                    case OutputDataType.HeatFlux:
+                    case OutputDataType.WaterFlux:
                         Labels[1] = Analysis.DirectionX;
                         Labels[2] = Analysis.DirectionY;
                         Labels[3] = Analysis.DirectionZ;
@@ -702,7 +702,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 switch (OutputDataType)
                 {
-                    case OutputDataType.DisplacementRotation:
+                    case OutputDataType.Displacements:
                         Labels[1] = Analysis.DirectionX;
                         Labels[2] = Analysis.DirectionY;
                         Labels[3] = Analysis.DirectionZ;
@@ -721,9 +721,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         }
                         break;
 
-                    case OutputDataType.ForceAndMomentTotal:
+                    case OutputDataType.InternalForces:
                     case OutputDataType.ForceAndMomentTendon:
-                    case OutputDataType.ForceAndMomentConstraint:
+                    case OutputDataType.Reactions:
                         Labels[1] = Analysis.ForceX;
                         Labels[2] = Analysis.ForceY;
                         Labels[3] = Analysis.ForceZ;
@@ -740,7 +740,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         }
                         break;
 
-                    case OutputDataType.StressTotal:
+                    case OutputDataType.Stress:
                     case OutputDataType.StressElastic:
                     case OutputDataType.StressPlastic:
                     case OutputDataType.Strain:
@@ -753,7 +753,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         break;
 
                     case OutputDataType.StressTotalOctahedralAndPrincipal:
-                    case OutputDataType.StressTotalPrincipal:
+                    case OutputDataType.PrincipalStress:
                     case OutputDataType.StressTotalVonMises:
                     case OutputDataType.StressElasticOctahedralAndPrincipal:
                     case OutputDataType.StressElasticPrincipal:
@@ -762,10 +762,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     case OutputDataType.StressPlasticPrincipal:
                     case OutputDataType.StressPlasticVonMises:
                     case OutputDataType.StrainOctahedralAndPrincipal:
-                    case OutputDataType.StrainPrincipal:
+                    case OutputDataType.PrincipalStrain:
                     case OutputDataType.StrainVonMises:
                     case OutputDataType.PlasticStrainOctahedralAndPrincipal:
-                    case OutputDataType.PlasticStrainPrincipal:
+                    case OutputDataType.PrincipalPlasticStrain:
                     case OutputDataType.PlasticStrainVonMises:
                     case OutputDataType.Damage:
                     case OutputDataType.ThermalAbsorption:
@@ -804,7 +804,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                     // Only five captions are replaced. Component 6 keeps its default caption and
                     // stays visible and enabled.
-                    case OutputDataType.ReinforcementStressSlipCorrosionStatus:
+                    case OutputDataType.Reinforcement:
                         Labels[1] = Analysis.StressLbl;
                         Labels[2] = Analysis.StrainLbl;
                         Labels[3] = Analysis.PlasticStrainLbl;

@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             // The arc-length tab appears only for the load-controlled arc-length method.
             // SolutionMethod's setter raises this.
-            get { return SolutionMethod == SolutionMethod.LoadControlledArcLength ? Visibility.Visible : Visibility.Collapsed; }
+            get { return SolutionMethod == SolutionMethod.ArcLength ? Visibility.Visible : Visibility.Collapsed; }
         }
 
         public Visibility LineSearchVisibility
@@ -208,14 +208,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             // Without a user-defined step length, the selector spans both grid columns, because
             // the length field beside it is hidden.
-            get { return BaseStepLength != ArcLengthBaseStepLength.UserDefined ? 2 : 1; }
+            get { return BaseStepLength != ArcLengthBaseStepLength.Specify ? 2 : 1; }
         }
 
         public Visibility StepLengthVisibility
         {
             // Hidden rather than Collapsed keeps the field's layout slot, which the column span
             // above adjusts for.
-            get { return BaseStepLength != ArcLengthBaseStepLength.UserDefined ? Visibility.Hidden :  Visibility.Visible; }
+            get { return BaseStepLength != ArcLengthBaseStepLength.Specify ? Visibility.Hidden :  Visibility.Visible; }
         }
 
         public Visibility StepLengthAtNodeVisibility

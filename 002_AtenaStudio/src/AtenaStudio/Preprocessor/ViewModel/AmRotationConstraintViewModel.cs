@@ -378,8 +378,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Visible only for the elasto-plastic analysis types. This is read from the
                 // project on each get, with no change notice from this class.
-                if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.ElastoPlasticity &&
-                     PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.QuasiStaticElastoPlasticity)
+                if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Static &&
+                     PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Static)
                 {
                     return Visibility.Collapsed;
                 }

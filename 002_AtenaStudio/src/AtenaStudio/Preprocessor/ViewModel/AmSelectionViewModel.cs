@@ -5,6 +5,7 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Localization;
 using Microsoft.Scripting.Utils;
@@ -258,8 +259,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       get
       {
-        if (SelectionType == AmSelectionType.Line1D || SelectionType == AmSelectionType.OffsetPoint2D ||
-            SelectionType == AmSelectionType.OffsetPoint3D)
+        if (SelectionType == AmSelectionType.DistanceFromLine || SelectionType == AmSelectionType.DistanceFromPoint ||
+            SelectionType == AmSelectionType.DistanceFromPlane)
         {
           return Visibility.Visible;
         }
@@ -412,7 +413,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       get
       {
-        if (SelectionType == AmSelectionType.Line1D)
+        if (SelectionType == AmSelectionType.DistanceFromLine)
         {
           return Visibility.Visible;
         }
@@ -540,9 +541,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
     public ObservableCollection<ElementType> GetAvailableElementTypes()
     {
       ObservableCollection<ElementType> alElementTypes = new ObservableCollection<ElementType>();
-      alElementTypes.Add(new BEProxyType(BEProxySubtype.User, "__/BETypes/__"));
+      alElementTypes.Add(new BEProxyType(BEProxySubtype.UserDefined, "__/BETypes/__"));
       alElementTypes.AddRange(_beElTypes);
-      alElementTypes.Add(new RETendonType(RETendonSubtype.User, "__/REType/__"));
+      alElementTypes.Add(new RETendonType(RETendonSubtype.UserDefined, "__/REType/__"));
       alElementTypes.AddRange(_reElTypes);
       alElementTypes.Add(new SpringPointType("__/SpringTypes/__"));
       alElementTypes.AddRange(_springElTypes);
@@ -769,7 +770,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     /// Shared by every instance, so a new dialog opens on the selection type chosen last. The
     /// setter of SelectionType updates it, and it starts as Point3D.
     /// </summary>
-    private static AmSelectionType _selectionType = AmSelectionType.Point3D;
+    private static AmSelectionType _selectionType = AmSelectionType.NearestNode;
 
     private bool _isInternalChange = false;
 

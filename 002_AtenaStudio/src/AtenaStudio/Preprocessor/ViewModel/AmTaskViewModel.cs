@@ -1163,7 +1163,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       get {
         return (DynamicAnalysisMethod == DynamicAnalysisMethod.Wilson ||
-          DynamicAnalysisMethod == DynamicAnalysisMethod.DifferenceCD)
+          DynamicAnalysisMethod == DynamicAnalysisMethod.ModifiedWilson)
           ? Visibility.Visible : Visibility.Collapsed; }
     }
 
@@ -1183,7 +1183,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       get
       {
-        if (TaskTransport == null) return TransientTimeIntegration.Implicit;
+        if (TaskTransport == null) return TransientTimeIntegration.CrankNicholson;
         return TaskTransport.TransientTimeIntegration;
       }
       set
@@ -1293,7 +1293,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
       AmIntervalViewModel newIntervalVM = new AmIntervalViewModel(this, newInterval);
       this.IntervalVMs.Add(newIntervalVM);
-      this.Task.AddInterval(newInterval);
+      this.Task.AddInterval(newInterval, true);
 
       this.SelectedIntervalVM = newIntervalVM;
       this.UpdateAllIntervalConstructionDefinitionVMs();
@@ -1320,7 +1320,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       this.IntervalVMs.Insert(selectedIndex, newIntervalVM);
       this.IntervalRenumbering();
 
-      this.Task.InsertInterval(selectedIndex, newInterval);
+      this.Task.InsertInterval(selectedIndex, newInterval, true);
 
       this.SelectedIntervalVM = newIntervalVM;
       this.UpdateAllIntervalConstructionDefinitionVMs();
@@ -1339,7 +1339,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       // The copy gets the next free id, and its name records which interval id it was copied from.
       string newName = AmIntervalConstants.GetUniqueName(newId) + " (copy of #" + original.Interval.Id + ")";
 
-      AmInterval newInterval = original.Interval.CreateClone();
+      AmInterval newInterval = original.Interval.CreateClone(CloneTypes.WithLinks);
       newInterval.Name = newName;
       // SetId is only allowed while the id lock is held, so the lock is set just for this call.
       newInterval.IdLock = AccessLocks.EntityIdLock;
@@ -1379,7 +1379,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
         this.IntervalVMs.Remove(intervalVM);
-        this.Task.RemoveInterval(intervalVM.Interval);
+        this.Task.RemoveInterval(intervalVM.Interval, true);
         // After a delete, the previous interval is selected; if the first one was deleted, the new
         // first one takes its place.
         if (index > 0)
@@ -1489,7 +1489,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
       AmRegressionViewModel newRegressionVM = new AmRegressionViewModel(this, newRegression);
       this.RegressionVMs.Add(newRegressionVM);
-      this.Task.AddRegression(newRegression);
+      this.Task.AddRegression(newRegression, true);
 
       this.SelectedRegressionVM = newRegressionVM;
 
@@ -1511,7 +1511,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       this.RegressionVMs.Insert(selectedIndex, newRegressionVM);
       this.RegressionRenumbering();
 
-      this.Task.InsertRegression(selectedIndex, newRegression);
+      this.Task.InsertRegression(selectedIndex, newRegression, true);
 
       this.SelectedRegressionVM = newRegressionVM;
 
@@ -1533,7 +1533,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         ScriptManager.Instance.ScriptHistory.AddScript(script: command, invokeEventHandler: true);
 
         this.RegressionVMs.Remove(regressionVM);
-        this.Task.RemoveRegression(regressionVM.Regression);
+        this.Task.RemoveRegression(regressionVM.Regression, true);
         if (index > 0)
           this.SelectedRegressionVM = this.RegressionVMs[index - 1];
         else
@@ -1578,7 +1578,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
       if (!editMode)
       {
-        this.DialogTitle = Analysis.NewTaskHdr;
+        this.DialogTitle = AtenaStudio.Localization.Analysis.NewTaskHdr;
 
         // A new task with no intervals gets one created and recorded as a script step. Only this
         // path subscribes to interval collection changes.
@@ -1602,7 +1602,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       }
       else
       {
-        this.DialogTitle = string.Format(Analysis.EditTaskHdrFmt, task.Id);
+        this.DialogTitle = string.Format(AtenaStudio.Localization.Analysis.EditTaskHdrFmt, task.Id);
         this.LoadIntervals();
         if (PreProject.Instance.AnalysisType == AnalysisType.Dynamic)
           this.LoadRegressions();
@@ -1812,7 +1812,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                   double value = AmFunction.GetVerticalValueOnHorizontalMonotoneFunction(time, loadCaseForSerie.FunctionILCVM.Function);
                   // A cumulative function gives a total value, so the value at the previous step
                   // time is subtracted to get only this step's share.
-                  if (loadCaseForSerie.FunctionILCVM.Function.FunctionType == AmFunctionType.Cumulative)
+                  if (loadCaseForSerie.FunctionILCVM.Function.FunctionType == AmFunctionType.Total)
                     value -= AmFunction.GetVerticalValueOnHorizontalMonotoneFunction(intervalStart, loadCaseForSerie.FunctionILCVM.Function);
                   increment *= value;
                 }

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Settings;

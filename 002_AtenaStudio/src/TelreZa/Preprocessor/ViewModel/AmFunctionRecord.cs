@@ -205,7 +205,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                         // The limit range is tested before the standard range, so a value failing
                         // both reports only the limit error.
-                        if (horizontalLimitRule != null && !Validator.IsContained<double>(horizontalLimitRule, HorizontalValue, ErrorType.LimitError))
+                        if (horizontalLimitRule != null && !Validator.IsContained<double>(horizontalLimitRule, HorizontalValue, ErrorType.Error))
                         {
                             result = Validator.ErrorMessageExt;
                             IsHorizontalLimitValid = false;
@@ -214,7 +214,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                         Rule horizontalStandardRule = parentFunctionVM.Function.HorizontalSeries.StandardRangesRule;
 
-                        if (horizontalStandardRule != null && !Validator.IsContained<double>(horizontalStandardRule, HorizontalValue, ErrorType.StandardError))
+                        if (horizontalStandardRule != null && !Validator.IsContained<double>(horizontalStandardRule, HorizontalValue, ErrorType.Warning))
                         {
                             result = Validator.ErrorMessageExt;
                             IsHorizontalStandardValid = false;
@@ -238,7 +238,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                         Rule verticalLimitRule = parentFunctionVM.SelectedVerticalSeries.LimitRangesRule;
 
-                        if (verticalLimitRule != null && !Validator.IsContained<double>(verticalLimitRule, VerticalValue, ErrorType.LimitError))
+                        if (verticalLimitRule != null && !Validator.IsContained<double>(verticalLimitRule, VerticalValue, ErrorType.Error))
                         {
                             result = Validator.ErrorMessageExt;
                             IsVerticalLimitValid = false;
@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                         Rule verticalStandardRule = parentFunctionVM.SelectedVerticalSeries.StandardRangesRule;
 
-                        if (verticalStandardRule != null && !Validator.IsContained<double>(verticalStandardRule, VerticalValue, ErrorType.StandardError))
+                        if (verticalStandardRule != null && !Validator.IsContained<double>(verticalStandardRule, VerticalValue, ErrorType.Warning))
                         {
                             result = Validator.ErrorMessageExt;
                             IsVerticalStandardValid = false;

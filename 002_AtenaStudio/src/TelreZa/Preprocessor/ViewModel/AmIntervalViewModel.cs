@@ -134,7 +134,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Eigenvalues)
+				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Dynamic)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}
@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (SavingMode != SavingMode.SaveNthStep)
+				if (SavingMode != SavingMode.SaveEachNthPlusLastOne)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}
@@ -318,7 +318,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Eigenvalues)
+				if (PreProject.Instance.AnalysisType != AtenaStudio.Common.AnalysisType.Dynamic)
 					return Visibility.Collapsed;
 				return Visibility.Visible;
 			}

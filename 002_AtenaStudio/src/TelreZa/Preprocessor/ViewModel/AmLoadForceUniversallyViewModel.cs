@@ -265,7 +265,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // The surface inputs need at least one active direction and, in addition, a
                 // condition applied to a face; on other subjects they stay hidden.
-                if ((!ActivateForceX) && (!ActivateForceY) && (!ActivateForceZ) || Model.SubjectType != Settings.ConditionSubject.Face)
+                if ((!ActivateForceX) && (!ActivateForceY) && (!ActivateForceZ) || Model.SubjectType != Settings.ConditionSubject.Surface)
                     return System.Windows.Visibility.Collapsed;
                 else
                     return System.Windows.Visibility.Visible;
