@@ -35,7 +35,10 @@ namespace CALMENO.GeometryLibrary
     {
         LessThan180Deg,
         Between180And360Deg,
-        EqualsTo360Deg
+        EqualsTo360Deg,
+        ZeroPlus360,
+        Minus180Plus180,
+        Minus360Zero
     }
 
     // For conformity with CC_Phy

@@ -36,7 +36,7 @@ namespace AtenaStudio.Preprocessor.Commands
 		protected override void DoExecute(object parameter)
 		{
 			// The dialog is shown with no parameter check, so any parameter value opens it.
-			UserInterface.PreWindowManager.Instance.ShowDialog(UserInterface.DialogTypes.About);
+			UserInterface.PreWindowManager.Instance.ShowDialog(UserInterface.DialogTypes.About, true, null);
 		}
 
 		#endregion

@@ -167,7 +167,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             boData.LinesVertices[i] = item.Item2.ToVector3();
                             ++i;
                         }
-                        boData.LinesIndices = BOHelper.CreateCurveIndices(pairs.Count,0);
+                        boData.LinesIndices = BOHelper.CreateCurveIndices(pairs.Count,0).ToArray();
                     }
                     // Curves with no approximation still add empty entries, so the lists keep one
                     // entry per processed curve.

@@ -332,15 +332,15 @@ public static class CommandGestures
             // Spring Surface Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+Z, S", (SpringTypeMainTypeTempShowCommand.Instance, SpringMainType.SpringSurfaceType));
             // 2D Interface Element Type Create
-            gestureDictionary.Add("Ctrl+Y, S", (ElementTypeCreateCommand.Instance, InterfaceMainType.Surface));
+            gestureDictionary.Add("Ctrl+Y, S", (ElementTypeCreateCommand.Instance, InterfaceMainType.Interface2D));
             // 3D Interface Element Type Create
-            gestureDictionary.Add("Ctrl+Y, V", (ElementTypeCreateCommand.Instance, InterfaceMainType.Volume));
+            gestureDictionary.Add("Ctrl+Y, V", (ElementTypeCreateCommand.Instance, InterfaceMainType.Interface3D));
             // All Interface Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+Y, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.InterfaceType));
             // 2D Interface Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Y, S", (InterfaceTypeMainTypeTempShowCommand.Instance, InterfaceMainType.Surface));
+            gestureDictionary.Add("Ctrl+Shift+Y, S", (InterfaceTypeMainTypeTempShowCommand.Instance, InterfaceMainType.Interface2D));
             // 3D Interface Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+Y, V", (InterfaceTypeMainTypeTempShowCommand.Instance, InterfaceMainType.Volume));
+            gestureDictionary.Add("Ctrl+Shift+Y, V", (InterfaceTypeMainTypeTempShowCommand.Instance, InterfaceMainType.Interface3D));
 
             // FEMesh2dParams Point Create
             gestureDictionary.Add("Ctrl+E, P", (FEMeshParamsCreateCommand.Instance, new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Size)));

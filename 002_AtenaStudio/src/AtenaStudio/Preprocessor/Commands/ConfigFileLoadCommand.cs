@@ -131,7 +131,11 @@ namespace AtenaStudio.Preprocessor.Commands
                         ProjectSettings.Instance.LanguageType = type;
                         // Language is stored in project settings and also applied to the running
                         // application at once.
-                        App.SetLanguage(type);
+                        // App.SetLanguage is in the program assembly, which this library cannot reach, so the
+                        // two selectors it sets are set here.
+                        string code = type == LanguageType.Czech ? "CSY" : type == LanguageType.German ? "DEU" : "ENU";
+                        AtenaStudio.Localization.LanguageSelector.SetLanguage(code);
+                        CALMENO.GeometryLibrary.LanguageSelector.SetLanguage(code);
                     }
                 }
 

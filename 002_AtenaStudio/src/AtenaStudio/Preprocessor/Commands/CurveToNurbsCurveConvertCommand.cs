@@ -94,7 +94,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // A null result means the geometry library could not convert this curve; the loop
                 // reports it and moves on instead of failing the whole batch.
-                var nurbs = (curve as GmCurve).CcSimpleCurve.ToCcNurbsCurve();
+                var nurbs = (curve as GmCurve).CcSimpleCurve.ToCcNurbsCurve(true);
                 if (nurbs == null)
                 {
                     MessageCenter.Instance.WarningMessage($"Curve {curve.Id} was not converted to a nurbs curve.");

@@ -35,7 +35,7 @@ namespace AtenaStudio.Preprocessor.Commands
 		private static readonly CurvesBeamVectorChangeCommand _instance = new CurvesBeamVectorChangeCommand();
 		private List<ElementType> _availableElTypes = null;
 		
-		public CcVectorVxDef Mode = CcVectorVxDef.LocalAxisZGeometryDefinedByUser;
+		public CcVectorVxDef Mode = CcVectorVxDef.ElementType;
 		public CcVector3d UserDefinedVectorV3 = CcVector3d.Zero;
 		public List<Tuple<GmCurve, CcVector3d?, HighlightBOData, List<CcCoordinateSystem>>> PreviewLCSs = new List<Tuple<GmCurve, CcVector3d?, HighlightBOData, List<CcCoordinateSystem>>>();
 		public CcDirection ReverseVectorV1Direction = CcDirection.Opposite;
@@ -350,9 +350,9 @@ namespace AtenaStudio.Preprocessor.Commands
 				List<GmSimpleCurve> simpleCurves = curves.OfType<GmSimpleCurve>().Where(c => GmObjectConstants.Curve_Beam1dPredicate(c)).ToList();
 				index++;
 
-				// A null mode argument falls back to EntityAndPosition, which leaves beams
+				// A null mode argument falls back to None, which leaves beams
 				// untouched unless a reverse direction is given.
-				CcVectorVxDef mode = CcVectorVxDef.EntityAndPosition;
+				CcVectorVxDef mode = CcVectorVxDef.None;
 				if (args[index] != null && !ParserHelper.TryParse(args[index].ToString(), out mode))
 				{
 					return false;
@@ -408,18 +408,18 @@ namespace AtenaStudio.Preprocessor.Commands
 				{
 					switch (mode)
 					{
-						// EntityAndPosition and any unlisted mode leave the beam untouched, yet
+						// None and any unlisted mode leave the beam untouched, yet
 						// the curve is still saved and counted as changed.
-						case CcVectorVxDef.EntityAndPosition:
+						case CcVectorVxDef.None:
 						default:
 							break;
-						case CcVectorVxDef.DefinedVector1XZPlane:
+						case CcVectorVxDef.AtenaDefault:
 							c.SetBeam(mode, null);
 							break;
-						case CcVectorVxDef.UserDefinedVector:
+						case CcVectorVxDef.UserDefined:
 							c.SetBeam(mode, userDefinedVectorV3);
 							break;
-						case CcVectorVxDef.LocalAxisZGeometryDefinedByUser:
+						case CcVectorVxDef.ElementType:
 							// Takes the local Z axis from the curve's element type geometry; the
 							// cast throws if that geometry is not a GeometryBeam1D.
 							c.SetBeam(mode, ((GeometryBeam1D)c.ElementType.Geometry).LocalAxisZ);
@@ -457,8 +457,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			this.TempCoordinateSystems.Clear();
 			this.HighlightedDBOs.Clear();
 			CcVector3d? vector3;
-			// highlight and lcss are declared outside the loop and passed by ref; a curve whose
-			// validation does not assign them will reuse the previous curve's values.
+			// highlight and lcss are declared outside the loop and set by each validation.
 			HighlightBOData highlight = null;
 			List<CcCoordinateSystem> lcss = null;
 
@@ -469,16 +468,16 @@ namespace AtenaStudio.Preprocessor.Commands
 				// element type's local Z, then the user vector for all other modes.
 				if (this.IsReversingVectorV1)
 				{
-					c.ValidateBeam(this.ReverseVectorV1Direction, ref highlight, ref lcss);
+					c.ValidateBeam(this.ReverseVectorV1Direction, out highlight, out lcss);
                 }
-				else if (this.Mode == CcVectorVxDef.LocalAxisZGeometryDefinedByUser)
+				else if (this.Mode == CcVectorVxDef.ElementType)
 				{
 					vector3 = ((GeometryBeam1D)c.ElementType.Geometry).LocalAxisZ;
-					c.ValidateBeam(this.Mode, vector3, ref highlight, ref lcss);
+					c.ValidateBeam(this.Mode, vector3, out highlight, out lcss);
 				}
 				else
 				{
-					c.ValidateBeam(this.Mode, this.UserDefinedVectorV3, ref highlight, ref lcss);
+					c.ValidateBeam(this.Mode, this.UserDefinedVectorV3, out highlight, out lcss);
 				}				
 				// vector3 is only non-null in the LocalAxisZ mode; other modes record null here.
 				this.PreviewLCSs.Add(new Tuple<GmCurve, CcVector3d?, HighlightBOData, List<CcCoordinateSystem>>(c, vector3, highlight, lcss));

@@ -158,7 +158,7 @@ namespace AtenaStudio.Preprocessor.Commands
             _newCurvesCount = 0;
             _deletedPointsCount = 0;
             _deletedCurvesCount = 0;
-            SelectionManager.Instance.SelectOnly(SelectionEntityType.Curves, preserveSelection: true);
+            SelectionManager.Instance.SelectOnly(SelectionEntityType.Curves);
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             ShowPrompt(_selectCurvesPrompt);
             DataCenter.Instance.LockAllCollections(new[]
@@ -229,7 +229,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // The collection list must match the one in Redo, because compose can change points,
             // curves, element types, conditions, monitors and layers.
-            UndoAndLink(stamp, new[] {
+            UndoAndLink(stamp, new IPreprocessorCollection[] {
                 DataCenter.Instance.GmPoints,
                 DataCenter.Instance.GmCurves,
                 DataCenter.Instance.ElementTypes,
@@ -242,7 +242,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Redo(CommandStamp stamp)
         {
-            RedoAndLink(stamp, new[] {
+            RedoAndLink(stamp, new IPreprocessorCollection[] {
                 DataCenter.Instance.GmPoints,
                 DataCenter.Instance.GmCurves,
                 DataCenter.Instance.ElementTypes,
@@ -310,7 +310,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Selecting the path curves would otherwise call ReactOnSelectionChange again,
                 // which would run this method recursively.
                 DontReactOnSelectionChange = true;
-                foreach (var c in TopologyExplorer.FindLongestDefinitePath(boundaryPoints.First(), boundaryPoints.Last(), DataCenter.Instance.SelectedGmCurves, considerOnlyLayerVisibility: false))
+                foreach (var c in TopologyExplorer.FindLongestDefinitePath(boundaryPoints.First(), boundaryPoints.Last(), DataCenter.Instance.SelectedGmCurves, mustBeSelected: false))
                 {
                     c.Select();
                 }
@@ -432,10 +432,10 @@ namespace AtenaStudio.Preprocessor.Commands
                     if (gmSegmentWithElementType != null)
                     {
                         var elementType = gmSegmentWithElementType.ElementType;
-                        cc_cc_gm.SetElementType(elementType, finalize: false, stamp: stamp);
+                        cc_cc_gm.SetElementType(elementType, false, true, stamp);
                         foreach (var gm_cc in cc_cc_gm.SegmentCurves)
                         {
-                            gm_cc.SetElementType(null);
+                            gm_cc.SetElementType(null, true, false, stamp);
                         }
                     }
 
@@ -461,7 +461,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // message box appears only outside scripting.
                     bool wasCursorInteracting = ActiveState.CursorInteracting;
                     ActiveState.CursorInteracting = false;
-                    MessageLoggingCenter.Instance.ErrorMessage(CcMessageLog.ErrorDetails(), showMessageBox: !ActiveState.Scripting);
+                    MessageLoggingCenter.Instance.ErrorMessage(CcMessageLog.ErrorDetails(), showBox: !ActiveState.Scripting);
                     ActiveState.CursorInteracting = wasCursorInteracting;
                 }
             }

@@ -148,7 +148,7 @@ namespace AtenaStudio.Preprocessor.Commands {
             MessageCenter.Instance.StartEventMessageWithoutTime(string.Format(_startInformation, $"{Commands.EnterToConfirm}, {Commands.EscapeToLeave}"));
 
             // prepare for selection
-            SelectionManager.Instance.SelectOnly(SelectionEntityType.Curves, onlyLayer: true);
+            SelectionManager.Instance.SelectOnly(SelectionEntityType.Curves);
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
             // prepare for information
@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                 if (ParserHelper.TryParseEntityFromId(id,
                     DataCenter.Instance.GmCurves,
                     out var gmCurve,
-                    showErrorMessage: MessageDisplayType.Box)) {
+                    errorDisplay: MessageDisplayType.Box)) {
                     // Ids of curves that fail the decompose predicate are skipped without a
                     // message; ids that cannot be parsed show a popup.
                     if (GmObjectConstants.Curve_DecomposePredicate(gmCurve)) {

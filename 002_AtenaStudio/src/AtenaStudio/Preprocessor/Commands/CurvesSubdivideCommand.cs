@@ -239,7 +239,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (subdivideCurves(DataCenter.Instance.SelectedGmCurves.ToList(), Parameters, nearPoint, CollapseNewPoints, Stamp, true, out List<GmCurve> subdividedCurves))
             {
-                MessageCenter.Instance.SuccessMessage($"Curves ({subdividedCurves.Count}): {subdividedCurves.Select(c => c.Id).ToArray().ToStringSeparatedByComma(useBrackets: true)} were subdivided.");
+                MessageCenter.Instance.SuccessMessage($"Curves ({subdividedCurves.Count}): {subdividedCurves.Select(c => c.Id).ToArray().ToStringSeparatedByComma()} were subdivided.");
 
                 UpdateDBO();
 

@@ -37,7 +37,7 @@ namespace AtenaStudio.Preprocessor.Commands
             string msg = "Your current layout will be replaced by default.\nDo you really want it?";
             // Any answer other than OK, including closing the box, returns without changing the
             // layout.
-            if (MessageBoxStd.Show(caption: "Load default layout", message: msg, type: MessageType.Warning,
+            if (MessageBoxStd.Show(messageType: MessageType.Warning, caption: "Load default layout", message: msg,
                 button: MessageBoxButton.OKCancel) != MessageBoxResult.OK)
                 return;
 

@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 DontReactOnSelectionChange = true;
                 // Filtering changes the selection, so reactions are switched off while it runs and
                 // switched back on afterwards.
-                DataCenter.Instance.FilterOnlySelectedGmDuplicities();
+                DataCenter.Instance.FilterOnlySelectedGmDuplicities(null);
                 RaiseForceToRedraw();
                 DontReactOnSelectionChange = false;
             }

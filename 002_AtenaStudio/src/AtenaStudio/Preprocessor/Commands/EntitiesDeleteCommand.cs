@@ -219,7 +219,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (copy.Solids != null && copy.Solids.Any(s => s is Preprocessor.Data.GeometricModel.GmMacroElementSolid))
 			{
 				// Update printer preview input
-				AtenaStudio.Preprocessor.INP.InpGenerator.Instance.CreatePrinterPreviewInp();
+				AtenaStudio.Preprocessor.INP.InpGenerator.Instance.CreatePrinterPreviewInp(AtenaStudio.Preprocessor.Settings.ProjectSettings.Instance.Printer3dSettings);
 
 				// Update T3d
 				AtenaStudio.Preprocessor.T3d.T3dManager.Instance.RunExecution(true);
@@ -821,7 +821,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (!ParserHelper.TryParse<int>(text.Substring(indexParenthesisStart + 1, indexColon - indexParenthesisStart - 1), out int taskId)) return false;
 
 			// AmTask
-			if (FindHelper.TryFindEntity(taskId, DataCenter.Instance.AmTasks, out AmTask task, showErrorMessage: false))
+			if (FindHelper.TryFindEntity(taskId, DataCenter.Instance.AmTasks, out AmTask task, errorDisplay: MessageDisplayType.None))
 			{
 				int indexParenthesisStart2 = text.LastIndexOf("(");
 				int indexParenthesisEnd = text.IndexOf(")");
@@ -878,7 +878,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (!ParserHelper.TryParse<int>(text.Substring(indexParenthesisStart + 1, indexColon - indexParenthesisStart - 1), out int taskId)) return false;
 
 			// AmTask
-			if (FindHelper.TryFindEntity(taskId, DataCenter.Instance.AmTasks, out AmTask task, showErrorMessage: false))
+			if (FindHelper.TryFindEntity(taskId, DataCenter.Instance.AmTasks, out AmTask task, errorDisplay: MessageDisplayType.None))
 			{
 				string[] informationAboutInterval;
 				if (ParserHelper.TryParseArraySeparatedBySemicolon(text.Substring(indexColon + 1).Replace("(", "").Replace(")", ""), out informationAboutInterval))
@@ -896,7 +896,7 @@ namespace AtenaStudio.Preprocessor.Commands
 						if (!ParserHelper.TryParse<int>(il.Substring(0, indexColon2), out int ill)) continue;
 
 						// AmInterval
-						if (FindHelper.TryFindEntity(ill, task.Intervals, out AmInterval i, showErrorMessage: false))
+						if (FindHelper.TryFindEntity(ill, task.Intervals, out AmInterval i, errorDisplay: MessageDisplayType.None))
 						{
 							if (ParserHelper.TryParseArraySeparatedByComma(il.Substring(indexColon2 + 1), out int[] loadCases))
 							{

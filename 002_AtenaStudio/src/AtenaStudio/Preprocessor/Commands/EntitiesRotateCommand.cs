@@ -41,7 +41,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public PointExpressionsCmdData FirstPoint = PointExpressionsCmdData.Zero;
         public PointExpressionsCmdData SecondPoint = PointExpressionsCmdData.Zero;
         public PointExpressionsCmdData ThirdPoint = PointExpressionsCmdData.Zero;
-        public ValueOrExpressionCmdData AngleOrRadius = new ValueOrExpressionCmdData(new ValueOrExpression(90));
+        public ValueOrExpressionCmdData AngleOrRadius = new ValueOrExpressionCmdData(new ValueOrExpression(90, null));
         public bool KeepParametric = true;
         public bool CanCreateSurfacesAfterRevolve = true;
         public bool CanCreateSolidsAfterRevolve = true;
@@ -291,7 +291,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     // Fast mode must be disabled again after the loop. Otherwise later geometry
                     // operations would keep running in dynamic mode.
-                    CcGlobals.EnableFastMode(CcFastMode.DynamicMode);
+                    CcGlobals.EnableFastMode(CcFastMode.All);
 
                     CcPoint3d arcEnd = arc.PointAtEnd;
                     CcPoint3d arcStart = arc.PointAtStart;
@@ -659,10 +659,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 bool respectLayers = parameters.Rest.Item6;
                 AssignItemsEnum assignItems = parameters.Rest.Item7;
 
-                string arg1 = ScriptHelper.CreateScriptFromGmPoint(firstPoint);
-                string arg2 = ScriptHelper.CreateScriptFromGmPoint(secondPoint);
-                string arg3 = thirdPoint != null ? ScriptHelper.CreateScriptFromGmPoint(thirdPoint) : null;
-                string arg4 = angleOrRadius != null ? ScriptHelper.CreateScriptFromValueOrExpression(angleOrRadius) : null;
+                string arg1 = ScriptHelper.CreateScriptFromGmPoint(firstPoint, true);
+                string arg2 = ScriptHelper.CreateScriptFromGmPoint(secondPoint, true);
+                string arg3 = thirdPoint != null ? ScriptHelper.CreateScriptFromGmPoint(thirdPoint, true) : null;
+                string arg4 = angleOrRadius != null ? ScriptHelper.CreateScriptFromValueOrExpression(angleOrRadius, false) : null;
 
                 string args = "";
                 switch (method)
@@ -814,7 +814,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 //angle:
                 if (args[i] != null)
                 {
-                    if (!EntityParserHelper.TryParseValueOrExpression(args[i].ToInvariantString(), out double angleValue, out ExpressionObject angleExpression, out _))
+                    if (!EntityParserHelper.TryParseValueOrExpression(args[i].ToInvariantString(), out double angleValue, out ExpressionObject angleExpression, out _, MessageDisplayType.MLCenter))
                         return false;
                     angleOrRadius = new ValueOrExpression(angleValue, angleExpression);
                 }
@@ -829,7 +829,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 //radius and radiusPoint:
                 if (args[i] != null)
                 {
-                    if (!EntityParserHelper.TryParseValueOrExpression(args[i].ToInvariantString(), out double radiusValue, out ExpressionObject radiusExpression, out _))
+                    if (!EntityParserHelper.TryParseValueOrExpression(args[i].ToInvariantString(), out double radiusValue, out ExpressionObject radiusExpression, out _, MessageDisplayType.MLCenter))
                         return false;
                     radius = new ValueOrExpression(radiusValue, radiusExpression);
 
@@ -866,7 +866,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 ExpressionObject copiesExpression = null;
                 if (args[i] != null)
                 {
-                    if (!EntityParserHelper.TryParseValueOrExpression(args[i].ToInvariantString(), out double copiesValue, out copiesExpression, out _))
+                    if (!EntityParserHelper.TryParseValueOrExpression(args[i].ToInvariantString(), out double copiesValue, out copiesExpression, out _, MessageDisplayType.MLCenter))
                         return false;
                     // A small tolerance is added before truncating, so an expression that
                     // evaluates to 2.9999999 still yields 3 copies instead of 2.
@@ -988,7 +988,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         default:
                             throw new NotImplementedException();
                     }
-                    angle = new ValueOrExpression(CcAngle.ToDegrees(a));
+                    angle = new ValueOrExpression(CcAngle.ToDegrees(a), null);
                 }
                 else if (firstPoint != null && secondPoint != null && angleOrRadius != null && anglePoint != null)
                 {
@@ -1237,7 +1237,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             plane.Reverse();
                             arc.Plane = plane;
                         }
-                    CcCurveMesh arcMesh = arc.CreateCurveMesh(CcCurveMeshLevel.Default);
+                    CcCurveMesh arcMesh = arc.CreateCurveMesh(CcCurveMeshLevel.Lines);
                     if (arcMesh != null)
                     {
                         //Vectors for moments:

@@ -41,16 +41,16 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public PointExpressionsCmdData ScaleCenter = PointExpressionsCmdData.Zero;
         public PointExpressionsCmdData ScaleFactor = new PointExpressionsCmdData(
-            new ValueOrExpressionCmdData(new GlobalParameters.ValueOrExpression(defaultScaleFactor)),
-            new ValueOrExpressionCmdData(new GlobalParameters.ValueOrExpression(defaultScaleFactor)),
-            new ValueOrExpressionCmdData(new GlobalParameters.ValueOrExpression(defaultScaleFactor)));
+            new ValueOrExpressionCmdData(new GlobalParameters.ValueOrExpression(defaultScaleFactor, null)),
+            new ValueOrExpressionCmdData(new GlobalParameters.ValueOrExpression(defaultScaleFactor, null)),
+            new ValueOrExpressionCmdData(new GlobalParameters.ValueOrExpression(defaultScaleFactor, null)));
         public int CopiesCount = 1;
         public bool CanCopy = false;
         public bool CanCollapse = true;
         public bool RespectLayers = true;
 
-        public Base.AssignItemsEnum AssignItems = Base.AssignItemsEnum.CommonAttribute
-            | Base.AssignItemsEnum.Name | Base.AssignItemsEnum.GeometryDefinedPath;
+        public Base.AssignItemsEnum AssignItems = Base.AssignItemsEnum.ElementTypes
+            | Base.AssignItemsEnum.FEMeshParams | Base.AssignItemsEnum.Analysis;
 
         private Enums.EntitiesScalePhases _scalePhase = Enums.EntitiesScalePhases.SelectingGeometry;
         private Enums.EntitiesScalePhases _savedScalePhase;
@@ -228,7 +228,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 var newSolidDBO = new List<CALMENO.GeometryLibrary.SolidBOData>();
 
                 // Disable log and recalculate for performance boost
-                CALMENO.GeometryLibrary.CcGlobals.EnableFastMode(CALMENO.GeometryLibrary.CcFastMode.NoLogs | CALMENO.GeometryLibrary.CcFastMode.NoRecalculation);
+                CALMENO.GeometryLibrary.CcGlobals.EnableFastMode(CALMENO.GeometryLibrary.CcFastMode.All);
 
                 // Without copying, only one preview pass runs. With copying, every copy is
                 // previewed, so CopiesCount sets the number of passes.
@@ -248,9 +248,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     // The preview uses isTemporary and NoAssigning, so the scaled positions are
                     // only shown and no attributes are copied. The model is changed only when the
                     // command is applied.
-                    var parameters = new Base.ScalingParameters(Stamp, isTemporary: true,
+                    var parameters = new Base.ScalingParameters(Stamp, isDynamic: true,
                         rotationCenterLocation,
-                        tempScaleFactor, assignItems: AtenaStudio.Preprocessor.Base.AssignItemsEnum.NoAssigning);
+                        tempScaleFactor, assignItems: AtenaStudio.Preprocessor.Base.AssignItemsEnum.None);
                     foreach (var geometry in entities.AllGeometry)
                     {
                         geometry.Scale(parameters);
@@ -259,17 +259,17 @@ namespace AtenaStudio.Preprocessor.Commands
                     // are collected. 2D interfaces go into the surface buffer and 3D interfaces
                     // into the solid buffer.
                     if (entities.Points.Count > 0) newPointDBO.AddRange(
-                         entities.Points.Where(p => p.DynamicMesh.IsMeshInSpace()).Select(p => p.DBOData).Where(d => d != null));
+                         entities.Points.Where(p => GmObjectConstants.IsMeshInSpace(p.DynamicMesh)).Select(p => p.DBOData).Where(d => d != null));
                     if (entities.Curves.Count > 0) newCurveDBO.AddRange(
-                        entities.Curves.Where(p => p.DynamicMesh.IsMeshInSpace()).Select(c => c.DBOData).Where(d => d != null));
+                        entities.Curves.Where(p => GmObjectConstants.IsMeshInSpace(p.DynamicMesh)).Select(c => c.DBOData).Where(d => d != null));
                     if (entities.Surfaces.Count > 0) newSurfaceDBO.AddRange(
-                        entities.Surfaces.Where(p => p.DynamicMesh.IsMeshInSpace()).Select(s => s.DBOData).Where(d => d != null));
+                        entities.Surfaces.Where(p => GmObjectConstants.IsMeshInSpace(p.DynamicMesh)).Select(s => s.DBOData).Where(d => d != null));
                     if (entities.Solids.Count > 0) newSolidDBO.AddRange(
-                        entities.Solids.Where(p => p.DynamicMesh.IsMeshInSpace()).Select(s => s.DBOData).Where(d => d != null));
+                        entities.Solids.Where(p => GmObjectConstants.IsMeshInSpace(p.DynamicMesh)).Select(s => s.DBOData).Where(d => d != null));
                     if (entities.Interfaces2d.Count > 0) newSurfaceDBO.AddRange(
-                        entities.Interfaces2d.Where(p => p.DynamicMesh.IsMeshInSpace()).Select(it => it.DBOData).Where(d => d != null));
+                        entities.Interfaces2d.Where(p => GmObjectConstants.IsMeshInSpace(p.DynamicMesh)).Select(it => it.DBOData).Where(d => d != null));
                     if (entities.Interfaces3d.Count > 0) newSolidDBO.AddRange(
-                        entities.Interfaces3d.Where(p => p.DynamicMesh.IsMeshInSpace()).Select(it => it.DBOData).Where(d => d != null));
+                        entities.Interfaces3d.Where(p => GmObjectConstants.IsMeshInSpace(p.DynamicMesh)).Select(it => it.DBOData).Where(d => d != null));
                 }
 
                 // Enable again
@@ -521,9 +521,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Points without an id are written inline. Points with an id of 1 or more are
                 // written by reference, which the flags below control.
                 ScaleCenter.TryFindOrCreateGmPoint(null, false, out var scaleCenterGmPoint, true);
-                var scaleCenterScript = Data.Scripting.ScriptHelper.CreateScriptFromGmPoint(scaleCenterGmPoint);
+                var scaleCenterScript = Data.Scripting.ScriptHelper.CreateScriptFromGmPoint(scaleCenterGmPoint, true);
                 ScaleFactor.TryFindOrCreateGmPoint(null, false, out var scaleFactorGmPoint);
-                var scaleFactorScript = Data.Scripting.ScriptHelper.CreateScriptFromGmPoint(scaleFactorGmPoint);
+                var scaleFactorScript = Data.Scripting.ScriptHelper.CreateScriptFromGmPoint(scaleFactorGmPoint, true);
 
                 var arguments = Helpers.ConvertHelper.ToStringSeparatedByComma(
                     new object[] { scaleCenterScript, scaleFactorScript },
@@ -557,25 +557,25 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // Assign items are written only when they differ from the default set. An empty
                 // set is written as NoAssigning, so replay does not fall back to the default.
-                if (assignItems != (Base.AssignItemsEnum.CommonAttribute
-                    | Base.AssignItemsEnum.Name | Base.AssignItemsEnum.GeometryDefinedPath))
+                if (assignItems != (Base.AssignItemsEnum.ElementTypes
+                    | Base.AssignItemsEnum.FEMeshParams | Base.AssignItemsEnum.Analysis))
                 {
                     var ii = new List<string>();
-                    if (assignItems.HasFlag(Base.AssignItemsEnum.CommonAttribute))
+                    if (assignItems.HasFlag(Base.AssignItemsEnum.ElementTypes))
                     {
-                        ii.Add(Base.AssignItemsEnum.CommonAttribute.ToString());
+                        ii.Add(Base.AssignItemsEnum.ElementTypes.ToString());
                     }
-                    if (assignItems.HasFlag(Base.AssignItemsEnum.Name))
+                    if (assignItems.HasFlag(Base.AssignItemsEnum.FEMeshParams))
                     {
-                        ii.Add(Base.AssignItemsEnum.Name.ToString());
+                        ii.Add(Base.AssignItemsEnum.FEMeshParams.ToString());
                     }
-                    if (assignItems.HasFlag(Base.AssignItemsEnum.GeometryDefinedPath))
+                    if (assignItems.HasFlag(Base.AssignItemsEnum.Analysis))
                     {
-                        ii.Add(Base.AssignItemsEnum.GeometryDefinedPath.ToString());
+                        ii.Add(Base.AssignItemsEnum.Analysis.ToString());
                     }
                     if (ii.Count == 0)
                     {
-                        ii.Add(Base.AssignItemsEnum.NoAssigning.ToString());
+                        ii.Add(Base.AssignItemsEnum.None.ToString());
                     }
 
                     arguments += ", " + Helpers.ConvertHelper.ToStringSeparatedByComma(new object[]
@@ -597,7 +597,7 @@ namespace AtenaStudio.Preprocessor.Commands
             result = null;
             // The argument count must match the fixed instruction size exactly. Optional arguments
             // arrive as null and keep their defaults.
-            if (args.Length == (int)Data.Scripting.Instructions.InstructionParameterAmountEnums.EntitiesScale)
+            if (args.Length == 12)
             {
                 var geometry = new Data.GeometricModel.EntitiesGroup();
                 int i = 0;
@@ -631,13 +631,13 @@ namespace AtenaStudio.Preprocessor.Commands
                 Data.Scripting.ScriptHelper.FillGeometryGroupAccordingToScriptArguments(geometry, args, ref i);
 
                 i++;
-                Base.AssignItemsEnum assignItems = Base.AssignItemsEnum.CommonAttribute
-                    | Base.AssignItemsEnum.Name | Base.AssignItemsEnum.GeometryDefinedPath;
+                Base.AssignItemsEnum assignItems = Base.AssignItemsEnum.ElementTypes
+                    | Base.AssignItemsEnum.FEMeshParams | Base.AssignItemsEnum.Analysis;
                 if (args[i] != null)
                 {
                     // When assign items are given, they replace the default set instead of adding
                     // to it.
-                    assignItems = Base.AssignItemsEnum.NoAssigning;
+                    assignItems = Base.AssignItemsEnum.None;
                     if (!Helpers.ConvertHelper.TryIronPythonListToStandardArray<Base.AssignItemsEnum>(args[i],
                         out var assignItemsSpecific))
                     {
@@ -752,12 +752,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 ((CALMENO.GeometryLibrary.SolidDBO)_currentDBOMap[Data.GeometricModel.GmObjectType.Solid]).Clear();
 
                 Messaging.MessageLoggingCenter.Instance.ErrorMessage("Scale factor cannot be zero.",
-                    showMessageBox: !Settings.ActiveState.Scripting);
+                    showBox: !Settings.ActiveState.Scripting);
                 return false;
             }
 
             var tempScaleFactor = (CALMENO.GeometryLibrary.CcVector3d)scaleFactor.Location;
-            var parameters = new Base.ScalingParameters(stamp, isTemporary: false,
+            var parameters = new Base.ScalingParameters(stamp, isDynamic: false,
                 scaleCenter.Location, tempScaleFactor, assignItems);
 
             // The geometry library's message log is active only while the real transform runs.

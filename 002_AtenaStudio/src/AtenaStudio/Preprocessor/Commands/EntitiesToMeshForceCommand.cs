@@ -684,7 +684,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     foreach (GmCurve curveToFix in geometryToFix.OfType<GmCurve>())
                     {
-                        if (selectedSurface.GetCurveRelation(curveToFix, CcSettings.CoordinateTolerance) == CurveRelation.CurveOnSurface)
+                        if (selectedSurface.GetCurveRelation(curveToFix, CcSettings.CoordinateTolerance) == CurveRelation.Inside)
                             fixedGeometry.Add(curveToFix);
                         else
                             unfixedGeometry.Add(curveToFix);

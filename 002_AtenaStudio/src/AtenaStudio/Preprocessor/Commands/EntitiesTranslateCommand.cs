@@ -377,7 +377,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     case EntitiesTranslateMethods.TranslationVector:
                         var centroid = getCentroidOfSelectedGeometry();
                         var translationVector = (focusedGmPoint?.Location ?? ActiveState.PointUnderCursor) - centroid;
-                        StartDirectionVectorPoint.SetOnlyUnfixedCoordinates(translationVector);
+                        CmdHelperFunctions.SetOnlyUnfixedCoordinates(StartDirectionVectorPoint, (CcPoint3d)translationVector);
                         StartDirectionVectorPoint.GmPoint = null;
                         StartPointWasSet?.Invoke();
                         break;
@@ -385,7 +385,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         centroid = getCentroidOfSelectedGeometry();
                         var normalizedDirection = ((focusedGmPoint?.Location ?? ActiveState.PointUnderCursor) - centroid).ToUnitVector();
                         var distance = ((focusedGmPoint?.Location ?? ActiveState.PointUnderCursor) - centroid).Length;
-                        StartDirectionVectorPoint.SetOnlyUnfixedCoordinates(normalizedDirection);
+                        CmdHelperFunctions.SetOnlyUnfixedCoordinates(StartDirectionVectorPoint, (CcPoint3d)normalizedDirection);
                         StartDirectionVectorPoint.GmPoint = null;
                         if (!Distance.IsLocked)
                         {
@@ -430,11 +430,11 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     // It can be the case, when end point is still not located, but translation vector is already located and end point is 0.
                     // So, subtraction is not used here.
-                    totalTranslationVector = StartDirectionVectorPoint.Location;
+                    totalTranslationVector = (CcVector3d)StartDirectionVectorPoint.Location;
                 }
                 else if (_method == EntitiesTranslateMethods.DistanceDirection)
                 {
-                    totalTranslationVector = Distance.Result * StartDirectionVectorPoint.Location.ToUnitVector();
+                    totalTranslationVector = Distance.Result * ((CcVector3d)StartDirectionVectorPoint.Location).ToUnitVector();
                 }
                 else
                 {
@@ -456,9 +456,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     if (allSelectedGeometry.Points.Count > 0)
                     {
-                        var temporaryGmPoints = allSelectedGeometry.Points.Where(p => (p.DynamicMesh == null || p.DynamicMesh.IsMeshInSpace()) &&
-                                                                                      (p.CurveDynamicMesh == null || p.CurveDynamicMesh.IsMeshInSpace()) &&
-                                                                                      (p.SurfaceDynamicMesh == null || p.SurfaceDynamicMesh.IsMeshInSpace()));
+                        var temporaryGmPoints = allSelectedGeometry.Points.Where(p => (p.DynamicMesh == null || GmObjectConstants.IsMeshInSpace(p.DynamicMesh)) &&
+                                                                                      (p.CurveDynamicMesh == null || GmObjectConstants.IsMeshInSpace(p.CurveDynamicMesh)) &&
+                                                                                      (p.SurfaceDynamicMesh == null || GmObjectConstants.IsMeshInSpace(p.SurfaceDynamicMesh)));
                         tempPointBos.AddRange(temporaryGmPoints.Select(p => p.DBOData).Where(dbo => dbo != null));
 
                         if (IsExtruding)
@@ -469,8 +469,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     if (allSelectedGeometry.Curves.Count > 0)
                     {
-                        var temporaryGmCurves = allSelectedGeometry.Curves.Where(c => (c.DynamicMesh == null || c.DynamicMesh.IsMeshInSpace()) &&
-                                                                                      (c.SurfaceDynamicMesh == null || c.SurfaceDynamicMesh.IsMeshInSpace()));
+                        var temporaryGmCurves = allSelectedGeometry.Curves.Where(c => (c.DynamicMesh == null || GmObjectConstants.IsMeshInSpace(c.DynamicMesh)) &&
+                                                                                      (c.SurfaceDynamicMesh == null || GmObjectConstants.IsMeshInSpace(c.SurfaceDynamicMesh)));
 
                         tempCurveBos.AddRange(temporaryGmCurves.Select(c => c.DBOData).Where(dbo => dbo != null));
 
@@ -482,8 +482,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     if (allSelectedGeometry.Surfaces.Count > 0)
                     {
-                        var temporaryGmSurfaces = allSelectedGeometry.Surfaces.Where(s => (s.DynamicMesh == null || s.DynamicMesh.IsMeshInSpace()) &&
-                                                                                          (s.SolidDynamicMesh == null || s.SolidDynamicMesh.IsMeshInSpace()));
+                        var temporaryGmSurfaces = allSelectedGeometry.Surfaces.Where(s => (s.DynamicMesh == null || GmObjectConstants.IsMeshInSpace(s.DynamicMesh)) &&
+                                                                                          (s.SolidDynamicMesh == null || GmObjectConstants.IsMeshInSpace(s.SolidDynamicMesh)));
 
                         tempSurfaceBos.AddRange(temporaryGmSurfaces.Select(s => s.DBOData).Where(dbo => dbo != null));
 
@@ -496,17 +496,17 @@ namespace AtenaStudio.Preprocessor.Commands
                     if (allSelectedGeometry.Solids.Count > 0)
                     {
                         // Here should be explicitly asked whether dynamic mesh exits. Because even if collection does not contain any selected solid, selected intersection may appear.
-                        tempSolidBos.AddRange(allSelectedGeometry.Solids.Where(s => s.DynamicMesh.IsMeshInSpace()).Select(ss => ss.DBOData).Where(dbo => dbo != null));
+                        tempSolidBos.AddRange(allSelectedGeometry.Solids.Where(s => GmObjectConstants.IsMeshInSpace(s.DynamicMesh)).Select(ss => ss.DBOData).Where(dbo => dbo != null));
                     }
 
                     if (allSelectedGeometry.Interfaces2d.Count > 0)
                     {
-                        tempSurfaceBos.AddRange(allSelectedGeometry.Interfaces2d.Where(i2d => i2d.DynamicMesh.IsMeshInSpace()).Select(f => f.DBOData).Where(dbo => dbo != null));
+                        tempSurfaceBos.AddRange(allSelectedGeometry.Interfaces2d.Where(i2d => GmObjectConstants.IsMeshInSpace(i2d.DynamicMesh)).Select(f => f.DBOData).Where(dbo => dbo != null));
                     }
 
                     if (allSelectedGeometry.Interfaces3d.Count > 0)
                     {
-                        tempSolidBos.AddRange(allSelectedGeometry.Interfaces3d.Where(i3d => i3d.DynamicMesh.IsMeshInSpace()).Select(f => f.DBOData).Where(dbo => dbo != null));
+                        tempSolidBos.AddRange(allSelectedGeometry.Interfaces3d.Where(i3d => GmObjectConstants.IsMeshInSpace(i3d.DynamicMesh)).Select(f => f.DBOData).Where(dbo => dbo != null));
                     }
                 }
 
@@ -788,8 +788,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 string translateOptionsScript;
 
-                string firstPointScript = ScriptHelper.CreateScriptFromGmPoint(firstPoint);
-                string secondPointScript = secondPoint != null ? ScriptHelper.CreateScriptFromGmPoint(secondPoint) : null;
+                string firstPointScript = ScriptHelper.CreateScriptFromGmPoint(firstPoint, true);
+                string secondPointScript = secondPoint != null ? ScriptHelper.CreateScriptFromGmPoint(secondPoint, true) : null;
 
                 switch (method)
                 {
@@ -806,7 +806,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     case EntitiesTranslateMethods.DistanceDirection:
                         {
-                            var distanceScript = ScriptHelper.CreateScriptFromValueOrExpression(distance);
+                            var distanceScript = ScriptHelper.CreateScriptFromValueOrExpression(distance, false);
                             translateOptionsScript = ConvertHelper.ToStringSeparatedByComma(new object[] { distanceScript,
                                                                                                            firstPointScript }, 
                                                                                                            new string[] { "distance",
@@ -905,7 +905,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 GmPoint direction = null;
                 if (args[nextArgumentIndex] != null)
                 {
-                    if (!EntityParserHelper.TryParseValueOrExpression(args[nextArgumentIndex].ToInvariantString(), out double result1, out var expression, out _))
+                    if (!EntityParserHelper.TryParseValueOrExpression(args[nextArgumentIndex].ToInvariantString(), out double result1, out var expression, out _, MessageDisplayType.MLCenter))
                     {
                         return false;
                     }
@@ -938,7 +938,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 int copiesCount = 0;
                 if (args[nextArgumentIndex] != null)
                 {
-                    if (!EntityParserHelper.TryParseValueOrExpression(args[nextArgumentIndex].ToInvariantString(), out double result1, out var expression, out _))
+                    if (!EntityParserHelper.TryParseValueOrExpression(args[nextArgumentIndex].ToInvariantString(), out double result1, out var expression, out _, MessageDisplayType.MLCenter))
                     {
                         return false;
                     }
@@ -1433,12 +1433,12 @@ namespace AtenaStudio.Preprocessor.Commands
                         curveBOData.LinesVertices = new Vector3[] { centroid.ToVector3(), endPoint.ToVector3() };
                         curveBOData.LinesIndices = new int[] { 0, 1 };
 
-                        TempText.Add(((centroid + endPoint) / 2, $"{StartDirectionVectorPoint.Location.Length.ToInvariantString(viewCoordinatesFormat)}"));
+                        TempText.Add(((centroid + endPoint) / 2, $"{((CcVector3d)StartDirectionVectorPoint.Location).Length.ToInvariantString(viewCoordinatesFormat)}"));
                         break;
 
                     case EntitiesTranslateMethods.DistanceDirection:
                         centroid = getCentroidOfSelectedGeometry();
-                        endPoint = centroid + Distance.Result * StartDirectionVectorPoint.Location.ToUnitVector();
+                        endPoint = centroid + Distance.Result * ((CcVector3d)StartDirectionVectorPoint.Location).ToUnitVector();
 
                         pointBOData = new PointBOData();
                         pointBOData.PointsVertices = new Vector3[] { centroid.ToVector3(), endPoint.ToVector3() };
@@ -1546,12 +1546,12 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else if (method == EntitiesTranslateMethods.DistanceDirection)
             {
-                CcVector3d normalized = firstPoint.Location.ToUnitVector();
+                CcVector3d normalized = ((CcVector3d)firstPoint.Location).ToUnitVector();
                 totalTranslationVector = new CcVector3d(distance.Result * normalized.X, distance.Result * normalized.Y, distance.Result * normalized.Z);
             }
             else if (method == EntitiesTranslateMethods.TranslationVector)
             {
-                totalTranslationVector = firstPoint.Location;
+                totalTranslationVector = (CcVector3d)firstPoint.Location;
             }
             else
             {

@@ -117,12 +117,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 // order points, curves, surfaces, solids, 2D interfaces, 3D interfaces, which
                 // TryParseScript reads back by position.
                 string body = ConvertHelper.ToStringSeparatedByComma<object>(new object[] { layer.Name }, new string[] { "layer" }, new bool[1], true, -1, null);
-                body += geometry.OfType<GmPoint>().CreateScriptBodyFromGeometryList("points", true);
-                body += geometry.OfType<GmCurve>().CreateScriptBodyFromGeometryList("curves", true);
-                body += geometry.OfType<GmSurface>().CreateScriptBodyFromGeometryList("surfaces", true);
-                body += geometry.OfType<GmSolid>().CreateScriptBodyFromGeometryList("solids", true);
-                body += geometry.OfType<GmInterface2d>().CreateScriptBodyFromGeometryList("interfaces2d", true);
-                body += geometry.OfType<GmInterface3d>().CreateScriptBodyFromGeometryList("interfaces3d", true);
+                body += ScriptHelper.CreateScriptBodyFromGeometryList(geometry.OfType<GmPoint>(), "points", true);
+                body += ScriptHelper.CreateScriptBodyFromGeometryList(geometry.OfType<GmCurve>(), "curves", true);
+                body += ScriptHelper.CreateScriptBodyFromGeometryList(geometry.OfType<GmSurface>(), "surfaces", true);
+                body += ScriptHelper.CreateScriptBodyFromGeometryList(geometry.OfType<GmSolid>(), "solids", true);
+                body += ScriptHelper.CreateScriptBodyFromGeometryList(geometry.OfType<GmInterface2d>(), "interfaces2d", true);
+                body += ScriptHelper.CreateScriptBodyFromGeometryList(geometry.OfType<GmInterface3d>(), "interfaces3d", true);
 
                 return ScriptManager.CreateScript(GetType().Name, body, "");
             }

@@ -87,8 +87,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // The message center and the log both receive the same result text and type, so the
             // on-screen report matches the stored log.
-            MessageCenter.Instance.EndEventMessage(resultMessage: resultMessage, messageType: resultMessageType, log: log);
-            log.EndEvent(resultMessage: resultMessage, messageType: resultMessageType);
+            MessageCenter.Instance.EndEventMessage(resultMessage, messageType: resultMessageType, seeLog: log);
+            log.EndEvent(resultMessage, messageType: resultMessageType);
 
             ActiveState.Log = null;
             // The view is redrawn after the log is released so that any highlighting based on the

@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             MessageType resultMessageType = log.ResultMessageType;
 
-            MessageCenter.Instance.EndEventMessage(resultMessage, messageType: resultMessageType, log: log);
+            MessageCenter.Instance.EndEventMessage(resultMessage, messageType: resultMessageType, seeLog: log);
             log.EndEvent(resultMessage, messageType: resultMessageType);
 
             // Clearing the active log stops later operations from writing into a log whose event

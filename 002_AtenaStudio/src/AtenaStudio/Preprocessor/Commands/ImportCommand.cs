@@ -567,7 +567,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			EventsHelper.DoEvents(DispatcherPriority.ContextIdle);
 
 			// push HelpingDataCollections to DataCenter and deactivate helping instance
-			DataCenter.PushHelpingDataToInstanceAndDeactivate();
+			DataCenter.PushHelpingDataToInstanceAndDeactivate(null);
 
 			// Must follow the push, because finalization works on the data now held by
 			// DataCenter.Instance.

@@ -126,9 +126,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
                         string err;
                         var extrd = CALMENO.GeometryLibrary.CcExtrudabilityHelper.GetExtrudability(item.FirstSurface.CcSurface, item.SecondSurface.CcSurface, out err);
-                        // Any result other than IsExtrudable counts as invalid; the error text in
+                        // Any result other than Direct counts as invalid; the error text in
                         // err is not reported.
-                        if (extrd != CALMENO.GeometryLibrary.CcExtrudability.IsExtrudable)
+                        if (extrd != CALMENO.GeometryLibrary.CcExtrudability.Direct)
                         {
                             item.Highlight();
                             invalids.Add(item.Id);

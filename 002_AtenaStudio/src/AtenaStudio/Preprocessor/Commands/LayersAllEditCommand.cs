@@ -193,7 +193,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 foreach (var item in PreWindowManager.Instance.LayersVM.AllNodes)
                 {
-                    item.RaisePropertyChanged();
+                    item.RaisePropertyChanged(string.Empty);
                 }
                 // These three properties also need their aggregated "all" state in the layer view
                 // refreshed.

@@ -119,8 +119,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 var listLayers = layers.Select(u => u.Name).OrderBy(n => n).ToArray().ToStringSeparatedByComma();
 
                 var arg = new object[] { listLayers }.ToStringSeparatedByComma(
-                                                parameterNames: new string[] { nameof(layers) },
-                                                authorizeCollection: new bool[] { true });
+                                                names: new string[] { nameof(layers) },
+                                                isArrays: new bool[] { true });
                 return ScriptManager.CreateScript(this.GetType().Name, arg);
             }
             else
@@ -161,7 +161,7 @@ namespace AtenaStudio.Preprocessor.Commands
         private void createRootLayer()
         {
             var name = NamesHelper.GetSuitableName(Layer.LayerName, DataCenter.Instance.Layers.Select(l => l.Name));
-            Layer layer = new Layer(null, commandStamp: null) { Name = name, IsActive = true};
+            Layer layer = new Layer(null, stamp: null) { Name = name, IsActive = true};
             DataCenter.Instance.Layers.Add(layer, commandStamp: Stamp);
 
             var scriptArg = this.ToScript(layer);
@@ -310,7 +310,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
             }
 
-            var group = EntitiesDeleteHelper_New.GetEntitiesToDelete();
+            var group = EntitiesDeleteHelper_New.GetEntitiesToDelete(false, false);
 
             List<GmObject> movedGeometry = new List<GmObject>();
             // Anything on a removed layer that the helper did not mark for deletion must survive.
@@ -360,14 +360,14 @@ namespace AtenaStudio.Preprocessor.Commands
             // create root layer if not found
             if (newActiveLayer == null)
             {
-                newActiveLayer = new Layer(null, commandStamp: null) { Name = "Layer 1", IsActive = true };
+                newActiveLayer = new Layer(null, stamp: null) { Name = "Layer 1", IsActive = true };
                 DataCenter.Instance.Layers.Add(newActiveLayer, commandStamp: stamp);
             }
 
             // move geometry to active layer
             foreach (var entity in movedGeometry)
             {
-                entity.SetLayer(newActiveLayer, true, silent: true, commandStamp: stamp);
+                entity.SetLayer(newActiveLayer, true, true, stamp);
             }
 
             // delete objects

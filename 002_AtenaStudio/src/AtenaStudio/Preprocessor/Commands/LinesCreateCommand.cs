@@ -118,7 +118,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 // In scripting mode no summary is printed; its counts only grow for interactive
                 // work.
-                MessageCenter.Instance.EndEventMessageWithoutTime(string.Format(_endInformation, _newCurvesCount, _newPointsCount), log: false);
+                MessageCenter.Instance.EndEventMessageWithoutTime(string.Format(_endInformation, _newCurvesCount, _newPointsCount));
             }
             base.Exit();
         }
@@ -169,7 +169,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             // In vector mode the end holds a relative vector, cursor minus start,
                             // not an absolute point.
                             var v = (point != null ? point.Location : ActiveState.PointUnderCursor) - StartPoint.Location;
-                            CmdHelperFunctions.SetOnlyUnfixedCoordinates(EndVectorDirectionPoint, v);
+                            CmdHelperFunctions.SetOnlyUnfixedCoordinates(EndVectorDirectionPoint, (CcPoint3d)v);
                             EndVectorDirectionPoint.GmPoint = null;
                             EndPointWasSet?.Invoke();
                         }
@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             // direction is undefined.
                             CcVector3d v = (p - StartPoint.Location).ToUnitVector();
                             double len = (p - StartPoint.Location).Length;
-                            CmdHelperFunctions.SetOnlyUnfixedCoordinates(EndVectorDirectionPoint, v);
+                            CmdHelperFunctions.SetOnlyUnfixedCoordinates(EndVectorDirectionPoint, (CcPoint3d)v);
                             EndVectorDirectionPoint.GmPoint = null;
 
                             // A locked distance keeps the typed value; otherwise the cursor
@@ -243,7 +243,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             MessageCenter.Instance.ErrorMessage("Distance cannot be zero");
                             return;
                         }
-                        CcVector3d unit = endPoint.Location.ToUnitVector();
+                        CcVector3d unit = ((CcVector3d)endPoint.Location).ToUnitVector();
 
                         endOfLine = new GmPoint(startPoint.ValuesOrExpressions + Distance.ValueOrExpression * unit, true, null, null);
                         break;
@@ -446,7 +446,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else
             {
-                return new ValueOrExpression(startExpression.Value + vectorExpression.Value);
+                return new ValueOrExpression(startExpression.Value + vectorExpression.Value, null);
             }
         }
 
@@ -475,7 +475,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 // Plain numbers are combined directly with the same normalisation; directionLength
                 // must not be zero or the result is infinite or NaN.
-                return new ValueOrExpression(startExpression.Value + distanceExpression.Value * directionExpression.Value / directionLength);
+                return new ValueOrExpression(startExpression.Value + distanceExpression.Value * directionExpression.Value / directionLength, null);
             }
         }
 
@@ -510,7 +510,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     break;
 
                 case LinesCreateMethods.StartPointAndDistanceDirection:
-                    CcVector3d unit = endPoint.Location.ToUnitVector();
+                    CcVector3d unit = ((CcVector3d)endPoint.Location).ToUnitVector();
                     // Unlike the vector branch, this point gets no name and no stamp.
                     thirdPoint = new GmPoint(startPoint.ValuesOrExpressions + distanceExp * unit, true, null, null);
                     break;
@@ -558,8 +558,8 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 var p = parameter as Tuple<LinesCreateMethods, GmPoint, GmPoint, ValueOrExpression, string>;
                 var method = p.Item1;
-                string startPoint = ScriptHelper.CreateScriptFromGmPoint(p.Item2);
-                string endPoint = ScriptHelper.CreateScriptFromGmPoint(p.Item3);
+                string startPoint = ScriptHelper.CreateScriptFromGmPoint(p.Item2, true);
+                string endPoint = ScriptHelper.CreateScriptFromGmPoint(p.Item3, true);
                 var distanceExp = p.Item4;
                 var name = p.Item5;
 
@@ -655,7 +655,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // distance is ignored and falls through to the undefined-parameters error.
                 if (args[p] != null)
                 {
-                    if (!EntityParserHelper.TryParseValueOrExpression(args[p].ToInvariantString(), out double val, out ExpressionObject exp, out string error))
+                    if (!EntityParserHelper.TryParseValueOrExpression(args[p].ToInvariantString(), out double val, out ExpressionObject exp, out string error, MessageDisplayType.MLCenter))
                     {
                         return false;
                     }
@@ -884,7 +884,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             break;
                         case LinesCreateMethods.StartPointAndDistanceDirection:
                             cbd.LinesVertices = new Vector3[] { StartPoint.Location.ToVector3(),
-                                (StartPoint.Location + Distance.Result * EndVectorDirectionPoint.Location.ToUnitVector()).ToVector3() };
+                                (StartPoint.Location + Distance.Result * ((CcVector3d)EndVectorDirectionPoint.Location).ToUnitVector()).ToVector3() };
                             break;
                     }
                     cbd.LinesIndices = new int[] { 0, 1 };
@@ -901,7 +901,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             break;
                         case LinesCreateMethods.StartPointAndDistanceDirection:
                             cbd.LinesVertices = new Vector3[] { StartPoint.Location.ToVector3(),
-                                (StartPoint.Location + Distance.Result * EndVectorDirectionPoint.Location.ToUnitVector()).ToVector3(), OriginPoint.Location.ToVector3() };
+                                (StartPoint.Location + Distance.Result * ((CcVector3d)EndVectorDirectionPoint.Location).ToUnitVector()).ToVector3(), OriginPoint.Location.ToVector3() };
                             break;
                     }
                     // Two edges: start to end, then end back to origin.
@@ -922,11 +922,11 @@ namespace AtenaStudio.Preprocessor.Commands
 
                         // The preview surface is built in fast mode and is temporary, so it is
                         // never stored.
-                        CcGlobals.EnableFastMode(CcFastMode.Surface);
+                        CcGlobals.EnableFastMode(CcFastMode.All);
                         var s = CcSurfaceCreator.Create(curves);
                         if (s != null)
                         {
-                            sbd = s.CreateSurfaceMesh(CcSurfaceMeshLevel.Level2)?.CreateBOData() as SurfaceBOData;
+                            sbd = s.CreateSurfaceMesh(CcSurfaceMeshLevel.Triangles)?.CreateBOData() as SurfaceBOData;
                         }
                         // The temporary curve and surface are detached from their points and
                         // curves so the preview leaves no links on model geometry.
@@ -977,10 +977,10 @@ namespace AtenaStudio.Preprocessor.Commands
                             pbd.PointsVertices = new Vector3[] { (StartPoint.Location + EndVectorDirectionPoint.Location).ToVector3() };
                         }
 
-                        TempText.Add((dimPoint, string.Format("{0}", EndVectorDirectionPoint.Location.Length.ToInvariantString(format))));
+                        TempText.Add((dimPoint, string.Format("{0}", ((CcVector3d)EndVectorDirectionPoint.Location).Length.ToInvariantString(format))));
                         break;
                     case LinesCreateMethods.StartPointAndDistanceDirection:
-                        var end = StartPoint.Location + Distance.Result * EndVectorDirectionPoint.Location.ToUnitVector();
+                        var end = StartPoint.Location + Distance.Result * ((CcVector3d)EndVectorDirectionPoint.Location).ToUnitVector();
                         dimPoint = (StartPoint.Location + end) / 2.0;
 
                         if (StartPoint.GmPoint == null)
