@@ -36,6 +36,8 @@ namespace CALMENO.GeometryLibrary
         [Display(Name = "Isometric North-East underneath", GroupName = "IsoExtended")] IsoUnderneathNE = 18,
         [Display(Name = "Isometric North-West underneath", GroupName = "IsoExtended")] IsoUnderneathNW = 19,
         [Display(Name = "Isometric South-East underneath", GroupName = "IsoExtended")] IsoUnderneathSE = 20,
-        [Display(Name = "Isometric South-West underneath", GroupName = "IsoExtended")] IsoUnderneathSW = 21
+        [Display(Name = "Isometric South-West underneath", GroupName = "IsoExtended")] IsoUnderneathSW = 21,
+        Dim,
+        Iso
     }
 }

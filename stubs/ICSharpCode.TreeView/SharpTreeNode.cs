@@ -144,6 +144,37 @@ namespace ICSharpCode.TreeView
 
         public virtual bool SaveEditText(string value) => true;
 
+        private bool isEditing;
+        private bool wasEditing;
+
+        /// <summary>True while the node's text is being edited in the tree.</summary>
+        public bool IsEditing
+        {
+            get => isEditing;
+            set
+            {
+                if (isEditing == value) return;
+                // The first edit a node gets is its initial naming.
+                if (value && !wasEditing) IsInitEditing = true;
+                wasEditing |= value;
+                isEditing = value;
+                RaisePropertyChanged(nameof(IsEditing));
+            }
+        }
+
+        /// <summary>Set while the first edit of the node runs; the node clears it when the edit is saved.</summary>
+        public bool IsInitEditing { get; set; }
+
+        /// <summary>Tells the descendants that their visibility may have changed.</summary>
+        protected void UpdateChildIsVisible(bool updateFlattener)
+        {
+            foreach (var child in Children)
+            {
+                child.RaisePropertyChanged(nameof(IsVisible));
+                child.UpdateChildIsVisible(updateFlattener);
+            }
+        }
+
         public virtual void ActivateItem(RoutedEventArgs e) { }
 
         public virtual bool CanCopy(SharpTreeNode[] nodes) => false;

@@ -132,7 +132,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                         dataGrid.ItemContainerGenerator.ItemsChanged -= itemsChangedHandler;
                         return;
                     }
-                    dataGrid.GetVisualChildCollection<DataGridRow>()
+                    WpfHelper.GetVisualChildCollection<DataGridRow>(dataGrid)
                             .ForEach(d => d.Header = d.GetIndex() + 1);
                 };
                 dataGrid.ItemContainerGenerator.ItemsChanged += itemsChangedHandler;

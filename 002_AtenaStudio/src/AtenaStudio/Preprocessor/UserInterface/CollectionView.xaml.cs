@@ -62,7 +62,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
         private void UserControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
-            var collectionDataGrids = (sender as UserControl).FindVisualChildren<CollectionDataGrid>();
+            var collectionDataGrids = WpfHelper.FindVisualChildren<CollectionDataGrid>(sender as UserControl);
             // A control without a collection data grid keeps no selection.
             if (collectionDataGrids != null && collectionDataGrids.FirstOrDefault() != null)
             {

@@ -196,7 +196,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             }
             else if (value is RuleInterval<double> singleInterval)
             {
-                return singleInterval.Interval.ToString(viewValuesFormat: ProjectSettings.Instance.ViewValuesFormat);
+                return singleInterval.Interval.ToString(OpenBrackets.Round, ProjectSettings.Instance.ViewValuesFormat);
             }
             else
                 return string.Empty;
@@ -226,10 +226,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 {
                     // A parse failure is reported to the message center and the converter returns
                     // null; nothing shows on the status bar.
-                    MessageCenter.Instance.NewMessage(type: MessageType.Error,
-                                                      sender: "Cannot parse text as interval.",
-                                                      message: e.InnerException.Message,
-                                                      showOnStatusBar: false);
+                    MessageCenter.Instance.NewMessage(messageType: MessageType.Error,
+                                                      shortMessage: "Cannot parse text as interval.",
+                                                      detailedMessage: e.InnerException.Message);
                 }
             }
             return null;

@@ -42,7 +42,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 						{
 								// With any other method, apply is the last stop and Tab stays
 								// there.
-								if (vm.SelectedMethod == CcSubdivisionMethod_Curves.ByIntersectionPoint)
+								if (vm.SelectedMethod == CcSubdivisionMethod_Curves.NearPoint)
 								{
 										selectNearPointName.FocusFirstElement();
 										// The flag is set after focusing, so picks made now go to
@@ -71,7 +71,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 						{
 								// With any other method, curves is the first stop and Shift+Tab
 								// stays there.
-								if (vm.SelectedMethod == CcSubdivisionMethod_Curves.ByIntersectionPoint)
+								if (vm.SelectedMethod == CcSubdivisionMethod_Curves.NearPoint)
 								{
 										// The flag is set before focusing the last field here, the
 										// opposite order to forward navigation.
@@ -90,7 +90,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 						var vm = DataContext as CurvesSubdivideCSViewModel;
 						// Only the intersection method has near-point fields, so only then does
 						// focus go back to them after apply.
-						if (vm.SelectedMethod == CcSubdivisionMethod_Curves.ByIntersectionPoint)
+						if (vm.SelectedMethod == CcSubdivisionMethod_Curves.NearPoint)
 						{
 								selectNearPointName.FocusFirstElement();
 						}
@@ -100,7 +100,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 				{
 						var vm = DataContext as CurvesSubdivideCSViewModel;
 						// Escape refocuses near point under the same condition as apply.
-						if (vm.SelectedMethod == CcSubdivisionMethod_Curves.ByIntersectionPoint)
+						if (vm.SelectedMethod == CcSubdivisionMethod_Curves.NearPoint)
 						{
 								selectNearPointName.FocusFirstElement();
 						}

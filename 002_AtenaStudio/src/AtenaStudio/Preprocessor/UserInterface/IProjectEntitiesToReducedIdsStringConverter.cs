@@ -37,7 +37,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     stringsLimit = -1;
                 }
                 // IDs keep the enumeration order of the collection.
-                return ConvertHelper.ToStringSeparatedByComma(entities.Select(i => i.Id).ToArray(), stringsLimit: stringsLimit);
+                return ConvertHelper.ToStringSeparatedByComma(entities.Select(i => i.Id).ToArray(), maxValuesLength: stringsLimit);
             }
             else if (entities == null || entities.Count() == 0)
             {

@@ -476,14 +476,14 @@ namespace AtenaStudio.Preprocessor.UserInterface
                                 tmp.Add("solids");
                             }
                         }
-                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Interfaces2d))
+                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Interface2d))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowInterfaces2d))
                             {
                                 tmp.Add("interfaces 2d");
                             }
                         }
-                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Interfaces3d))
+                        if (geometries.Any(g => g.GmObjectType == GmObjectType.Interface3d))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowInterfaces3d))
                             {

@@ -98,13 +98,13 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     return Application.Current.Resources["ProjectionDimSEIcon"];
                 case CcPredefinedProjection.DimSW:
                     return Application.Current.Resources["ProjectionDimSWIcon"];
-                case CcPredefinedProjection.DimUnderNE:
+                case CcPredefinedProjection.DimUnderneathNE:
                     return Application.Current.Resources["ProjectionDimUnderNEIcon"];
-                case CcPredefinedProjection.DimUnderNW:
+                case CcPredefinedProjection.DimUnderneathNW:
                     return Application.Current.Resources["ProjectionDimUnderNWIcon"];
-                case CcPredefinedProjection.DimUnderSE:
+                case CcPredefinedProjection.DimUnderneathSE:
                     return Application.Current.Resources["ProjectionDimUnderSEIcon"];
-                case CcPredefinedProjection.DimUnderSW:
+                case CcPredefinedProjection.DimUnderneathSW:
                     return Application.Current.Resources["ProjectionDimUnderSWIcon"];
                 case CcPredefinedProjection.IsoNE:
                     return Application.Current.Resources["ProjectionIsoNEIcon"];
@@ -114,13 +114,13 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     return Application.Current.Resources["ProjectionIsoSEIcon"];
                 case CcPredefinedProjection.IsoSW:
                     return Application.Current.Resources["ProjectionIsoSWIcon"];
-                case CcPredefinedProjection.IsoUnderNE:
+                case CcPredefinedProjection.IsoUnderneathNE:
                     return Application.Current.Resources["ProjectionIsoUnderNEIcon"];
-                case CcPredefinedProjection.IsoUnderNW:
+                case CcPredefinedProjection.IsoUnderneathNW:
                     return Application.Current.Resources["ProjectionIsoUnderNWIcon"];
-                case CcPredefinedProjection.IsoUnderSE:
+                case CcPredefinedProjection.IsoUnderneathSE:
                     return Application.Current.Resources["ProjectionIsoUnderSEIcon"];
-                case CcPredefinedProjection.IsoUnderSW:
+                case CcPredefinedProjection.IsoUnderneathSW:
                     return Application.Current.Resources["ProjectionIsoUnderSWIcon"];
                 // An unlisted projection gives null, which shows no image.
                 default:

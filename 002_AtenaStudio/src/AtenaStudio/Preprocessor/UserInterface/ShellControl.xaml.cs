@@ -181,7 +181,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             int index;
             if (int.TryParse((sender as TextBox).Name.Substring(10), out index))
             {
-                var value = (sender as TextBox).Text.ToBaseUnit(ShellViewModel.ShellUnit);
+                var value = (sender as TextBox).Text.ToBaseUnit(ShellViewModel.ShellUnit, MessageDisplayType.Box);
                 // Zero or negative thickness is refused with a warning and the model is left
                 // unchanged.
                 if (value > 0)

@@ -29,7 +29,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             double result;
             // Commas become dots first, so "1,5" parses as 1.5; this also makes "1,000" read as
             // 1.0.
-            if (ParserHelper.TryParse(value.ToString().Replace(",", "."), out result, MessageDisplayType.ErrorDialog, true))
+            if (ParserHelper.TryParse(value.ToString().Replace(",", "."), out result, MessageDisplayType.Box, true))
                 return result;
             else
                 return value;

@@ -23,21 +23,21 @@ namespace AtenaStudio.Preprocessor.UserInterface
             {
                 case ViewportDisplayStyle.Wireframe:
                     return Application.Current.Resources["__wireframeDrawingImage"];
-                case ViewportDisplayStyle.Hidden_Lines:
+                case ViewportDisplayStyle.HiddenLines:
                     // The keys must match the resource dictionary exactly, including their
                     // spelling; a key that is not found gives null and no icon.
                     return Application.Current.Resources["__hiden_linesDrawingImage"];
                 case ViewportDisplayStyle.Solid:
                     return Application.Current.Resources["__solidDrawingImage"];
-                case ViewportDisplayStyle.Solid_With_Edges:
+                case ViewportDisplayStyle.OutlinedSolid:
                     return Application.Current.Resources["__outlined_solidDrawingImage"];
                 case ViewportDisplayStyle.Transparent:
                     return Application.Current.Resources["__transparentDrawingImage"];
-                case ViewportDisplayStyle.Transparent_With_Edges:
+                case ViewportDisplayStyle.OutlinedTransparent:
                     return Application.Current.Resources["__outlined_transparentDrawingImage"];
-                case ViewportDisplayStyle.Surface_Mesh:
+                case ViewportDisplayStyle.SurfaceMesh:
                     return Application.Current.Resources["__surface_meshDrawingImage"];
-                case ViewportDisplayStyle.Wireframe_With_Surface_Mesh:
+                case ViewportDisplayStyle.WireframeSurfaceMesh:
                     return Application.Current.Resources["__wireframe_surface_meshDrawingImage"];
                 // Any other style gives null, which shows no image.
                 default:

@@ -548,7 +548,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
              * This is nice because we can e.g. create a new rules and add it to the material at the same time. */
             switch (Parameter.Stage)
             {
-                case TemplateStage.Constructor:
+                case TemplateStage.Generator:
                     // The row type is chosen from T. Material is tested before the other types,
                     // and a T with no matching branch does nothing for this stage.
                     if (typeof(T).IsAssignableFrom(typeof(Data.Materials.Material)))
@@ -556,7 +556,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     else if (typeof(T).IsAssignableFrom(typeof(Data.AnalyticModel.AmTask)))
                         TaskGeneratorGridRowAddCommand.Instance.Execute(Parameter);
                     break;
-                case TemplateStage.SubConstructor:
+                case TemplateStage.SubGenerator:
                     if (typeof(T).IsAssignableFrom(typeof(Data.Materials.Material)))
                         MaterialSubGeneratorGridRowAddCommand.Instance.Execute(new Tuple<TemplateGenerator<T>, GridTemplateParameter<T>>(Parameter.ParentSubGenerator, Parameter));
                     else if (typeof(T).IsAssignableFrom(typeof(Data.Plugin)))
@@ -564,7 +564,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     else if (typeof(T).IsAssignableFrom(typeof(Data.AnalyticModel.AmTask)))
                         TaskSubGeneratorGridRowAddCommand.Instance.Execute(new Tuple<TemplateGenerator<T>, GridTemplateParameter<T>>(Parameter.ParentSubGenerator, Parameter));
                     break;
-                case TemplateStage.GeneratorCall:
+                case TemplateStage.Edit:
                     if (typeof(T).IsAssignableFrom(typeof(Data.Materials.Material)))
                         MaterialGridRowAddCommand.Instance.Execute(Parameter);
                     else if (typeof(T).IsAssignableFrom(typeof(Data.Plugin)))
@@ -586,13 +586,13 @@ namespace AtenaStudio.Preprocessor.UserInterface
             var selIndex = Collection.IndexOf(SelectedItem);
             switch (Parameter.Stage)
             {
-                case TemplateStage.Constructor:
+                case TemplateStage.Generator:
                     if (typeof(T).IsAssignableFrom(typeof(Data.Materials.Material)))
                         MaterialGeneratorGridRowDeleteCommand.Instance.Execute(new Tuple<GridTemplateParameter<T>, int>(Parameter, selIndex));
                     else if (typeof(T).IsAssignableFrom(typeof(Data.AnalyticModel.AmTask)))
                         TaskGeneratorGridRowDeleteCommand.Instance.Execute(new Tuple<GridTemplateParameter<T>, int>(Parameter, selIndex));
                     break;
-                case TemplateStage.SubConstructor:
+                case TemplateStage.SubGenerator:
                     if (typeof(T).IsAssignableFrom(typeof(Data.Materials.Material)))
                         MaterialSubGeneratorGridRowDeleteCommand.Instance.Execute(new Tuple<TemplateGenerator<T>, GridTemplateParameter<T>, int>(Parameter.ParentSubGenerator, Parameter, selIndex));
                     else if (typeof(T).IsAssignableFrom(typeof(Data.Plugin)))
@@ -600,7 +600,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     else if (typeof(T).IsAssignableFrom(typeof(Data.AnalyticModel.AmTask)))
                         TaskSubGeneratorGridRowDeleteCommand.Instance.Execute(new Tuple<TemplateGenerator<T>, GridTemplateParameter<T>, int>(Parameter.ParentSubGenerator, Parameter, selIndex));
                     break;
-                case TemplateStage.GeneratorCall:
+                case TemplateStage.Edit:
                     if (typeof(T).IsAssignableFrom(typeof(Data.Materials.Material)))
                         MaterialGridRowDeleteCommand.Instance.Execute(new Tuple<GridTemplateParameter<T>, int>(Parameter, selIndex));
                     else if (typeof(T).IsAssignableFrom(typeof(Data.Plugin)))

@@ -765,7 +765,6 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     return;
 
                 // General mesh parameters and any unlisted type open no dialog.
-                case CollectionDataTypes.FEMeshParams:
                 default:
                     return;
             }

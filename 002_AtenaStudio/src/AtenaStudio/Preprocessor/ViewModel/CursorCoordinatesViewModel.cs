@@ -105,7 +105,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (Settings.PreProject.Instance.SpaceType == Settings.SpaceType.Plane)
+                if (Settings.PreProject.Instance.SpaceType == Settings.SpaceType.Atena2D)
                 {
                     return Visibility.Collapsed;
                 }

@@ -277,7 +277,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 					// The shortest-way method has no start or end points, so a phase that locates
 					// one of them is moved to curve selection rather than left active while its
 					// inputs are hidden.
-					if (_cadCommand.Method == CcProjectingMethods.ShortestWayAlongBaseSurface)
+					if (_cadCommand.Method == CcProjectingMethods.ClosestPoints)
 					{
 						if (IsSelectingEndPoint ||
 							IsSelectingStartPoint)
@@ -302,12 +302,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
 				// Step numbers follow the sections visible for each method: shortest-way and axial
 				// show curves second, the direction method adds a direction step before them, and
 				// the line-by-line method adds start and end points.
-				if (Method == CcProjectingMethods.ShortestWayAlongBaseSurface ||
-					Method == CcProjectingMethods.AxlyAlongBaseSurface)
+				if (Method == CcProjectingMethods.ClosestPoints ||
+					Method == CcProjectingMethods.ByVector_SurfaceNormal)
 					return "2. Curves to project on base surface";
-				if (Method == CcProjectingMethods.LineByLineAlongBaseSurface)
+				if (Method == CcProjectingMethods.ByVector_StartEnd)
 					return "4. Curves to project on base surface";
-				if (Method == CcProjectingMethods.AlongSpecifiedDirection)
+				if (Method == CcProjectingMethods.ByVector_Direction)
 					return "3. Curves to project on base surface";
 
 				// Reached only for a method not listed above; execution halts here when a debugger
@@ -322,7 +322,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			get
 			{
 				// Start and end points are shown only for the line-by-line method.
-				if (Method != CcProjectingMethods.LineByLineAlongBaseSurface)
+				if (Method != CcProjectingMethods.ByVector_StartEnd)
 					return Visibility.Collapsed;
 
 				return Visibility.Visible;
@@ -334,7 +334,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			get
 			{
 				// The direction inputs are shown only for projection along a specified direction.
-				if (Method != CcProjectingMethods.AlongSpecifiedDirection)
+				if (Method != CcProjectingMethods.ByVector_Direction)
 					return Visibility.Collapsed;
 
 				return Visibility.Visible;
@@ -430,7 +430,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 				GmSurface surface;
 				if (!FindHelper.TryFindEntity(surfaceId, DataCenter.Instance.GmSurfaces,
-											  out surface, showErrorMsg: false))
+											  out surface, errorDisplay: MessageDisplayType.None))
 					return;
 
 				// All surfaces are unselected first so that exactly one base surface stays

@@ -34,10 +34,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // The command is a singleton, so every handler attached below has to be detached in
             // Dispose or the instance keeps this view model alive.
             _cadCommand = CurvesSubdivideCommand.Instance;
-            // Only the methods from None through Subdivide_atParam are offered, as bounded by the
-            // helper's two arguments.
+            // Every method but the two the helper is given (None and Parameter) is offered.
             AvailableMethods = HelperFunctions.GetValuesOfEnum<CcSubdivisionMethod_Curves>(CcSubdivisionMethod_Curves.None,
-                CcSubdivisionMethod_Curves.Subdivide_atParam);
+                CcSubdivisionMethod_Curves.Parameter);
 
             // Only X is built with the non-negative coordinate check; Y and Z accept any value.
             _nearPointXViewModel = new ParametricInputViewModel(_cadCommand.NearPoint.ValueOrExpressionX, GmObjectConstants.CanAcceptOnlyNotNegativeCoordinates());
@@ -116,7 +115,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             // The numbered header appears only in the near point method, where the near point step
             // comes before curve selection.
-            get { return (SelectedMethod == CcSubdivisionMethod_Curves.SubdivideAtPerpendicularByLength) ? "2. Curves to subdivide" : "Curves to subdivide"; }
+            get { return (SelectedMethod == CcSubdivisionMethod_Curves.NearPoint) ? "2. Curves to subdivide" : "Curves to subdivide"; }
         }
 
         public CcSubdivisionParameters_Curves Parameters
@@ -150,9 +149,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // Switching to the near point method starts near point picking, and switching
                     // away returns to curve picking, so the picking mode always matches the
                     // method.
-                    if (Parameters.Method == CcSubdivisionMethod_Curves.SubdivideAtPerpendicularByLength && !IsSelectingNearPoint)
+                    if (Parameters.Method == CcSubdivisionMethod_Curves.NearPoint && !IsSelectingNearPoint)
                         _cadCommand.StartSelectingNearPoint();
-                    else if (Parameters.Method != CcSubdivisionMethod_Curves.SubdivideAtPerpendicularByLength && IsSelectingNearPoint)
+                    else if (Parameters.Method != CcSubdivisionMethod_Curves.NearPoint && IsSelectingNearPoint)
                         _cadCommand.StartSelectingCurvesToSubdivide();
 
                     // The preview is rebuilt before the visibility notifications so the viewport
@@ -175,32 +174,32 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public Visibility NearPointVisibility
         {
-            get { return (SelectedMethod == CcSubdivisionMethod_Curves.SubdivideAtPerpendicularByLength) ? Visibility.Visible : Visibility.Collapsed; }
+            get { return (SelectedMethod == CcSubdivisionMethod_Curves.NearPoint) ? Visibility.Visible : Visibility.Collapsed; }
         }
 
         public Visibility DivisionsVisibility
         {
-            get { return (SelectedMethod == CcSubdivisionMethod_Curves.SubdivideAtPerpendicularByEqualIntervals) ? Visibility.Visible : Visibility.Collapsed; }
+            get { return (SelectedMethod == CcSubdivisionMethod_Curves.Divisions) ? Visibility.Visible : Visibility.Collapsed; }
         }
 
         public Visibility ParameterVisibility
         {
-            get { return (SelectedMethod == CcSubdivisionMethod_Curves.Subdivide_atnormParam) ? Visibility.Visible : Visibility.Collapsed; }
+            get { return (SelectedMethod == CcSubdivisionMethod_Curves.NormalizedParameter) ? Visibility.Visible : Visibility.Collapsed; }
         }
 
         public Visibility RelativeLengthVisibility
         {
-            get { return (SelectedMethod == CcSubdivisionMethod_Curves.Subdivide_atnormLenFromStart) ? Visibility.Visible : Visibility.Collapsed; }
+            get { return (SelectedMethod == CcSubdivisionMethod_Curves.RelativeLength) ? Visibility.Visible : Visibility.Collapsed; }
         }
 
         public Visibility LengthVisibility
         {
-            get { return (SelectedMethod == CcSubdivisionMethod_Curves.Subdivide_atLenFromStart) ? Visibility.Visible : Visibility.Collapsed; }
+            get { return (SelectedMethod == CcSubdivisionMethod_Curves.Length) ? Visibility.Visible : Visibility.Collapsed; }
         }
 
         public Visibility StepLengthVisibility
         {
-            get { return (SelectedMethod == CcSubdivisionMethod_Curves.EqualLengthZones_FromFixLen) ? Visibility.Visible : Visibility.Collapsed; }
+            get { return (SelectedMethod == CcSubdivisionMethod_Curves.StepLength) ? Visibility.Visible : Visibility.Collapsed; }
         }
 
         public bool IsSelectingNearPoint

@@ -22,8 +22,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			_geometrySelectTemplateViewModel = new GeometrySelectTemplateViewModel(_cadCommand);
 
 			// pokud je workingSpace nejake pretvarny, skryji se odpovidajici volby
-			if ((Settings.PreProject.Instance.SpaceType == Settings.SpaceType.STRAIN) ||
-				(Settings.PreProject.Instance.SpaceType == Settings.SpaceType.STRESS))
+			if ((Settings.PreProject.Instance.SpaceType == Settings.SpaceType.Atena2D) ||
+				(Settings.PreProject.Instance.SpaceType == Settings.SpaceType.Axisymmetric))
 			{
 				// In strain or stress space there are no solids or 3D interfaces to choose, so
 				// those options are hidden.

@@ -415,7 +415,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			get
 			{
-				if (!PreProject.Instance.SpaceType.GetAvailableGmObjectTypes ().Contains (GmObjectType.Solid))
+				if (!GmObjectConstants.GetAvailableGmObjectTypes(PreProject.Instance.SpaceType).Contains (GmObjectType.Solid))
 				{
 					return Visibility.Collapsed;
 				}

@@ -343,7 +343,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (Method != EntitiesTranslateMethods.Vector)
+                if (Method != EntitiesTranslateMethods.TranslationVector)
                 {
                     return Visibility.Collapsed;
                 }

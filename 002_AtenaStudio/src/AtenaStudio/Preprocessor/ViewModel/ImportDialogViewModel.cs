@@ -106,8 +106,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             {
                 nameof(Scale),[
-                    Rule.Record(ErrorType.Good, new Rule<double>.ClosedInterval(-1e9, 1e9)),
-                    Rule.Record(ErrorType.Warning, new Rule<double>.ClosedInterval(-1e6, 1e6))
+                    Rule.Record(ErrorType.Error, Rule<double>.ClosedInterval(-1e9, 1e9)),
+                    Rule.Record(ErrorType.Warning, Rule<double>.ClosedInterval(-1e6, 1e6))
                 ]
             }
 

@@ -266,7 +266,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return (Method == LinesCreateMethods.TwoPoints) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                return (Method == LinesCreateMethods.StartAndEndPoint) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
             }
         }
 

@@ -110,7 +110,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // analysis type; with no templates loaded the entry is collapsed. The template
                 // list is scanned on every read, so a change in templates shows only after
                 // UpdateMaterialsVisibility is called.
-                return (TemplatesManager.Materials.Count(m => m.AnalysisTypes.Contains(PreProject.Instance.AnalysisType) && m.Type == MaterialType.Linear) > 0) ? Visibility.Visible : Visibility.Collapsed;
+                return (TemplatesManager.Materials.Count(m => m.AnalysisTypes.Contains(PreProject.Instance.AnalysisType) && m.Type == MaterialType.Elastic) > 0) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
@@ -154,7 +154,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return (TemplatesManager.Materials.Count(m => m.AnalysisTypes.Contains(PreProject.Instance.AnalysisType) && m.Type == MaterialType.SoilGeologic) > 0) ? Visibility.Visible : Visibility.Collapsed;
+                return (TemplatesManager.Materials.Count(m => m.AnalysisTypes.Contains(PreProject.Instance.AnalysisType) && m.Type == MaterialType.SoilRock) > 0) ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

@@ -62,7 +62,7 @@ namespace AtenaStudio.Preprocessor.ViewModel {
                 // before.
                 PostProcessObject.UnsetAllDrawEntityTypes();
                 if (preScene.Settings.CanShowFEOrT3dModel && preScene.Settings.ShowFEModel && preScene.Settings.ShowFEOrT3dModel) {
-                    PostProcessObject.AddDrawEntityType(DrawEntityTypes.FE_Faces);
+                    PostProcessObject.AddDrawEntityType(DrawEntityTypes.DRAW_FE);
                 }
                 PostProcessObject.AddDrawEntityType(DrawEntityTypes.Lines);
                 PostProcessObject.AddDrawEntityType(DrawEntityTypes.Vertices);

@@ -273,7 +273,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 }
                 catch (System.Exception)
                 {
-                    MessageBoxStd.ShowBox(MessageType.Error, "Can't create directory", string.Format("Invalid directory path{0}\"{1}\"", System.Environment.NewLine, ProjectDirectoryPath));
+                    MessageBoxStd.ShowBox(MessageType.Error, "Can't create directory", string.Format("Invalid directory path{0}\"{1}\"", System.Environment.NewLine, ProjectDirectoryPath), MessageBoxButton.OK);
                     return false;
                 }
             }

@@ -288,7 +288,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return Action == NurbsSurfaceEditActions.TranslateControlPoints ? Visibility.Visible : Visibility.Collapsed;
+                return Action == NurbsSurfaceEditActions.TranslatingControlPoints ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

@@ -152,7 +152,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 			if (Helpers.ParserHelper.TryParse(text, out intId, Messaging.MessageDisplayType.Box, true) &&
 				Helpers.FindHelper.TryFindEntity(intId, Data.Storage.DataCenter.Instance.GmSurfaces,
-					out surfaceToSelect, Messaging.MessageDisplayType.Box, silentMode: false))
+					out surfaceToSelect, Messaging.MessageDisplayType.Box))
 			{
 				if (Data.GeometricModel.GmObjectConstants.Surface_RuledSolidCreatePredicate(surfaceToSelect))
 				{

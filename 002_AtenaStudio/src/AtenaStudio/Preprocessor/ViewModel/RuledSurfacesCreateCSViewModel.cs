@@ -152,7 +152,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 			if (Helpers.ParserHelper.TryParse(text, out intId, Messaging.MessageDisplayType.Box, true) &&
 				Helpers.FindHelper.TryFindEntity(intId, Data.Storage.DataCenter.Instance.GmCurves,
-					out curveToSelect, Messaging.MessageDisplayType.Box, silentMode: false))
+					out curveToSelect, Messaging.MessageDisplayType.Box))
 			{
 				if (Data.GeometricModel.GmObjectConstants.Curve_RuledSurfaceCreatePredicate(curveToSelect))
 				{

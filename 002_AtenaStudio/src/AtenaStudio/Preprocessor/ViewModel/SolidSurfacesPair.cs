@@ -40,7 +40,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     return;
 
                 GmSurface foundObject;
-                if (!FindHelper.TryFindEntity(itemId, DataCenter.Instance.GmSurfaces, out foundObject, messagesToDisplay: (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
+                if (!FindHelper.TryFindEntity(itemId, DataCenter.Instance.GmSurfaces, out foundObject, errorDisplay: (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                     return;
 
                 // A surface already marked as a beam top cannot also be a front. The check reads
@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     return;
 
                 GmSurface foundObject;
-                if (!FindHelper.TryFindEntity(itemId, DataCenter.Instance.GmSurfaces, out foundObject, messagesToDisplay: (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
+                if (!FindHelper.TryFindEntity(itemId, DataCenter.Instance.GmSurfaces, out foundObject, errorDisplay: (MessageDisplayType.MLCenter | MessageDisplayType.Box)))
                     return;
 
                 // The same rule in reverse: a surface already marked as a beam front cannot become

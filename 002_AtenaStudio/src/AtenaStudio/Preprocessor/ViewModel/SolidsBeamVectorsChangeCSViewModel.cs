@@ -32,8 +32,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             // The same two modes apply to both axes. A separate array is kept for each so that the
             // two combo boxes bind to their own list.
-            AvailableModesV1 = new CcVectorVxDef[] { CcVectorVxDef.SolidAxes, CcVectorVxDef.UserDefined };
-            AvailableModesV3 = new CcVectorVxDef[] { CcVectorVxDef.SolidAxes, CcVectorVxDef.UserDefined };
+            AvailableModesV1 = new CcVectorVxDef[] { CcVectorVxDef.ElementType, CcVectorVxDef.UserDefined };
+            AvailableModesV3 = new CcVectorVxDef[] { CcVectorVxDef.ElementType, CcVectorVxDef.UserDefined };
 
             // The subscriptions are to static events, so they hold this instance until Dispose
             // removes them.
@@ -192,7 +192,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Axis 1's panels depend only on the mode, so toggling IsChangingV1 hides them
                 // only through the outer ChangeVectorV1Visibility.
-                if (SelectedModeV1 != CcVectorVxDef.SolidAxes)
+                if (SelectedModeV1 != CcVectorVxDef.ElementType)
                     return Visibility.Collapsed;
 
                 else
@@ -342,7 +342,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Unlike axis 1, both axis-3 panels also depend on IsChangingV3. This is why the
                 // IsChangingV3 setter raises them.
-                if (!IsChangingV3 || SelectedModeV3 != CcVectorVxDef.SolidAxes)
+                if (!IsChangingV3 || SelectedModeV3 != CcVectorVxDef.ElementType)
                     return Visibility.Collapsed;
 
                 else

@@ -46,12 +46,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             AvailableModesV1 = new CcVectorVxDef[]
             {
-                CcVectorVxDef.ElementTypes,
+                CcVectorVxDef.ElementType,
                 CcVectorVxDef.UserDefined
             };
             AvailableModesV3 = new CcVectorVxDef[]
             {
-                CcVectorVxDef.ElementTypes,
+                CcVectorVxDef.ElementType,
                 CcVectorVxDef.UserDefined
             };
 
@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 }
             }
         }
-        public Visibility ElementTypesVectorsV1Visibility => SelectedModeV1 == CcVectorVxDef.ElementTypes ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility ElementTypesVectorsV1Visibility => SelectedModeV1 == CcVectorVxDef.ElementType ? Visibility.Visible : Visibility.Collapsed;
         public Visibility UserDefinedVectorV1Visibility => SelectedModeV1 == CcVectorVxDef.UserDefined ? Visibility.Visible : Visibility.Collapsed;
 
         public RelayCommand SetVectorV1XCommand => _setVectorV1XCommand;
@@ -236,7 +236,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 }
             }
         }
-        public Visibility ElementTypesVectorsV3Visibility => IsChangingV3OrTopSurface && IsChangingV3 && SelectedModeV3 == CcVectorVxDef.ElementTypes ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility ElementTypesVectorsV3Visibility => IsChangingV3OrTopSurface && IsChangingV3 && SelectedModeV3 == CcVectorVxDef.ElementType ? Visibility.Visible : Visibility.Collapsed;
         public Visibility UserDefinedVectorV3Visibility => IsChangingV3OrTopSurface && IsChangingV3 && SelectedModeV3 == CcVectorVxDef.UserDefined ? Visibility.Visible : Visibility.Collapsed;
 
         public RelayCommand SetVectorV3XCommand => _setVectorV3XCommand;
@@ -341,7 +341,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 if (!ParserHelper.TryParseArraySeparatedByComma(
                         value,
                         out int[] ids,
-                        messageDisplayType: Messaging.MessageDisplayType.Box))
+                        errorDisplay: Messaging.MessageDisplayType.Box))
                 {
                     return;
                 }
@@ -352,7 +352,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         ids,
                         DataCenter.Instance.GmSolids,
                         out List<GmSolid> solids,
-                        messageDisplayType: Messaging.MessageDisplayType.Box))
+                        errorDisplay: Messaging.MessageDisplayType.Box))
                 {
                     return;
                 }

@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public ViewportsGeneralUSViewModel ViewportsGeneralUSViewModel
         {
             get { return _viewportsGeneralUSViewModel; }
-            private set { if (_viewportsGeneralUSViewModel != value) { _viewportsGeneralUSViewModel = value; OnPropertyChanged("ViewportsGeneralUSViewModel"); } }
+            private set { if (_viewportsGeneralUSViewModel != value) { _viewportsGeneralUSViewModel = value; RaisePropertyChanged("ViewportsGeneralUSViewModel"); } }
         }
 
         #region Commands

@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             GL.Disable(EnableCap.Lighting);
             // Blending lets the fill's alpha of 0.65 show what lies beneath it.
             GL.Enable(EnableCap.Blend);
-            GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+            GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
             // Without depth testing, later primitives draw over earlier ones, so draw order
             // decides layering.
             GL.Disable(EnableCap.DepthTest);

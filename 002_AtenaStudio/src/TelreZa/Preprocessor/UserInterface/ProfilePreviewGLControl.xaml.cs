@@ -82,9 +82,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
             _minPoint = cc.BoundingBox.Min.ToVector3();
             _maxPoint = cc.BoundingBox.Max.ToVector3();
             _centerPoint = cc.BoundingBox.Center.ToVector3();
-            CcPolyline pPolyline = new CcPolyline(cc.Approximate(SmoothingQuality.HighSmoothing, false));
+            CcPolyline pPolyline = new CcPolyline(cc.Approximate(SmoothingQuality.Fine, false));
             // Only a plain profile gets a fill; the outline is drawn either way.
-            if (_profile.ResultingType == CcProfileResultingType.Plain)
+            if (_profile.ResultingType == CcProfileResultingType.Area)
             {
                 DrawPolylineArea(pPolyline);
             }

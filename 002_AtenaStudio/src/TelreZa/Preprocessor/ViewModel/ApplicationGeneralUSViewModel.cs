@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             set => SetProperty( ref _projectDirectoryPath, value, nameof( ProjectDirectoryPath ) );
         }
 
-        public bool StartWithEmptyProject => StartMode == ApplicationStartMode.Empty;
+        public bool StartWithEmptyProject => StartMode == ApplicationStartMode.DefaultEmptyProject;
 
         public bool SaveScriptHistory
         {

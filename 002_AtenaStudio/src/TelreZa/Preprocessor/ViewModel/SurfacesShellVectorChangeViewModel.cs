@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // example surfaces 7, 3 and 5 give "(3): " followed by 3, 5, 7 joined by the
                 // helper.
                 var surfaceText = $"({item.Value.Count}): {ConvertHelper.ToStringSeparatedByComma(item.Value.Select(c => c.Id).OrderBy(id => id).ToArray(), null, null, true, -1, null)}";
-                if (SelectedMode == CcVectorVxDef.ElementTypes)
+                if (SelectedMode == CcVectorVxDef.ElementType)
                 {
                     ElementTypesVectorsV1Items.Add(new SurfacesVectorV1Item(surfaceText, vectorText));
                 }
@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (SelectedMode != CcVectorVxDef.ElementTypes ||
+                if (SelectedMode != CcVectorVxDef.ElementType ||
                     ReverseNormal == true)
                     return Visibility.Collapsed;
 
