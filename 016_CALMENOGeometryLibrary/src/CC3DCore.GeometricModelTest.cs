@@ -66,10 +66,10 @@ namespace CALMENO.GeometryLibrary
 
             // The open chain runs (0,0) → (2,0) → (2,2) → (1.5,2) → (1.5,0.5) → (0.5,0.5) →
             // (0.5,2) → (0,2). This is a U-shaped outline with a notch cut from the top.
-            CcPolygon ccPolygon = new CcPolygon(closed: false, p0, p2, p8, p14, p10, p9, p13, p6);
+            CcPolygon ccPolygon = new CcPolygon(writeToLog: false, p0, p2, p8, p14, p10, p9, p13, p6);
             CcSurface ccSurface;
-            // Merging collinear edges joins consecutive segments that lie on one line.
-            CcSimpleCurve[] ccCrossSection = ccPolygon.GetSegmentCurves(mergeCollinear: true);
+            // Neighbouring segments share the CcPoint at their common end.
+            CcSimpleCurve[] ccCrossSection = ccPolygon.GetSegmentCurves(shareVertices: true, convertToArcs: false).ToArray();
             ccSurface = CcSurfaceCreator.Create(ccCrossSection);
             if (ccSurface == null || !ccSurface.IsValid)
                 System.Diagnostics.Debugger.Break();
@@ -328,7 +328,7 @@ namespace CALMENO.GeometryLibrary
             CcPoint3d p13 = new CcPoint3d(0.5, 2.0, 0.0);
             CcPoint3d p14 = new CcPoint3d(1.5, 2.0, 0.0);
 
-            CcPolygon ccPolygon = new CcPolygon(closed: false, p0, p2, p8, p14, p10, p9, p13, p6);
+            CcPolygon ccPolygon = new CcPolygon(writeToLog: false, p0, p2, p8, p14, p10, p9, p13, p6);
             CcPolygonalSurface ccPolygonalSurface = CcPolygonalSurface.Create(ccPolygon);
             if (ccPolygonalSurface == null || !ccPolygonalSurface.IsValid)
                 System.Diagnostics.Debugger.Break();

@@ -334,9 +334,9 @@ namespace AtenaStudio.Preprocessor.Tests
                 {
                     var relation = solid.Mesh.GetCurveRelation(curve.CcCurve, CcSettings.ZeroTolerance);
 
-                    // Only Overlap and Cross count as reinforcing. Any other relation leaves the
+                    // Only Inside and Intersects count as reinforcing. Any other relation leaves the
                     // solid off the list.
-                    if (relation == CurveRelation.Overlap || relation == CurveRelation.Cross)
+                    if (relation == CurveRelation.Inside || relation == CurveRelation.Intersects)
                     {
                         // The list is created only on the first hit, so a curve that meets no
                         // solid keeps ReinforcedSolids as null.

@@ -90,7 +90,7 @@ namespace AtenaStudio.Preprocessor.Tests
             DataCenter.Instance.GmPoints.Add(gm3);
             // The spiral and its two end points use the same radius, slope and turns. Change them
             // together.
-            var c = new CcSpiralCurve(new CcSpiral(CcPlane.WorldXY, x2, slope, turns), gm2.CcPoint, gm3.CcPoint);
+            var c = new CcSpiralCurve(new CcSpiral(CcPlane.WorldXY, x2, slope, turns), gm2.CcPoint, gm3.CcPoint, -1);
             DataCenter.Instance.GmCurves.Add(new GmSpiralCurve(c, null));
             // Link ids are refreshed only after every point and curve has been added.
             DataCenter.Instance.UpdateAllLinkIds();
@@ -335,7 +335,7 @@ namespace AtenaStudio.Preprocessor.Tests
             lc = new AmLoadCaseViewModel();
             DataCenter.Instance.AmLoadCases.Add(lc.LoadCase);
             lc = new AmLoadCaseViewModel();
-            lc.LoadType = LoadType.SpecialAction;
+            lc.LoadType = LoadType.General;
             // The condition script below refers to this load case by the name "General". The case
             // must therefore be added before that script runs, and the two names must match.
             lc.Name = "General";
@@ -487,7 +487,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // Unlike the element types sample, this special action case keeps its default name,
             // because no condition here refers to it.
             lc = new AmLoadCaseViewModel();
-            lc.LoadType = LoadType.SpecialAction;
+            lc.LoadType = LoadType.General;
             DataCenter.Instance.AmLoadCases.Add(lc.LoadCase);
 
             // PARAMETERS
@@ -606,7 +606,7 @@ namespace AtenaStudio.Preprocessor.Tests
             lc = new AmLoadCaseViewModel();
             DataCenter.Instance.AmLoadCases.Add(lc.LoadCase);
             lc = new AmLoadCaseViewModel();
-            lc.LoadType = LoadType.SpecialAction;
+            lc.LoadType = LoadType.General;
             DataCenter.Instance.AmLoadCases.Add(lc.LoadCase);
 
             // PARAMETERS

@@ -143,6 +143,24 @@ namespace AtenaStudio.Preprocessor.Tests
             Debugger.Break();
         }
 
+        static void SpringSurfaceTypeTest_Click(object sender, RoutedEventArgs e)
+        {
+            SpringMaterial spMat = new SpringMaterial("SpringMat", false);
+            spMat.AnalysisTypes = new[] { PreProject.Instance.AnalysisType };
+
+            SpringSurfaceType elTypeDef = new SpringSurfaceType("SpringSurfaceType 1");
+            elTypeDef.Material = spMat;
+            elTypeDef.IgnoreElementTypeException = true;
+            elTypeDef.IgnoreNegativeJacobian = true;
+            (elTypeDef.Geometry as GeometrySurfaceSpring).Material1 = (elTypeDef.Geometry as GeometrySurfaceSpring).Material2 = (elTypeDef.Geometry as GeometrySurfaceSpring).Material3 = spMat;
+
+            XElement xml = XDocument.Parse(Serialize(elTypeDef)).Root;
+            new SpringSurfaceType(null).DeserializeFrom(xml);
+
+            elTypeDef.InpString();
+            Debugger.Break();
+        }
+
         #endregion
 
         #region Geometric Model

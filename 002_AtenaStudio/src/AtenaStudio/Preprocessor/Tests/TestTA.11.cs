@@ -174,6 +174,37 @@ namespace AtenaStudio.Preprocessor.Tests
             createSubmenusToBrepsCreating(subMenu);
         }
 
+        /// <summary>
+        /// Adds the items that build surfaces and solids (B-reps) from points, curves and scripts.
+        /// </summary>
+        private static void createSubmenusToBrepsCreating(MenuItem menuItem)
+        {
+            MenuItem item = new MenuItem();
+            item.Header = "Three curves";
+            item.Click += ThreeCurvesItem_Click;
+            menuItem.Items.Add(item);
+            item = new MenuItem();
+            item.Header = "Four curves";
+            item.Click += FourCurvesItem_Click;
+            menuItem.Items.Add(item);
+            item = new MenuItem();
+            item.Header = "Surfaces from 4 general curves";
+            item.Click += SurfacesFrom4GeneralCurvesItem_Click;
+            menuItem.Items.Add(item);
+            item = new MenuItem();
+            item.Header = "Planar surfaces";
+            item.Click += PlanarSurfacesItem_Click;
+            menuItem.Items.Add(item);
+            item = new MenuItem();
+            item.Header = "Faceted B-rep solids";
+            item.Click += FacetedBrepSolidsItem_Click;
+            menuItem.Items.Add(item);
+            item = new MenuItem();
+            item.Header = "NURBS solids 1";
+            item.Click += NurbsSolids1Item_Click;
+            menuItem.Items.Add(item);
+        }
+
         private static void EllipticArcsItem_Click(object sender, RoutedEventArgs e)
         {
             initClear();
@@ -262,10 +293,8 @@ namespace AtenaStudio.Preprocessor.Tests
             }
             var secondCurve = getNurbsCurve(lastSimpleCurve);
             var firstCurve = getNurbsCurve(anotherSimpleCurve);
-            // The tangents at the start and end of the first curve are passed to the sweep.
-            var v1 = firstCurve.TangentAtStart;
-            var v2 = firstCurve.TangentAtEnd;
-            var srfNurbs = CcNurbsSurface.Create(GShark.Geometry.NurbsSurface.FromSweep(firstCurve, secondCurve, v1, v2));
+            // The first curve is the rail, the second the profile swept along it.
+            var srfNurbs = CcNurbsSurface.Create(GShark.Geometry.NurbsSurface.FromSweep((GShark.Geometry.NurbsCurve)firstCurve, (GShark.Geometry.NurbsCurve)secondCurve), reverseUV: false);
             if (srfNurbs != null)
             {
                 var gm = GmSurface.Create(srfNurbs) as GmNurbsSurface;

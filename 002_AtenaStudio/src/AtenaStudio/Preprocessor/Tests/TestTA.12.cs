@@ -17,7 +17,7 @@ namespace AtenaStudio.Preprocessor.Tests
             initClear();
 
             // The analysis type is set before any model data is created.
-            ProjectSettings.Instance.AnalysisType = Common.AnalysisType.TA;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // Points 0-3 lie in the plane y=0, and points 4-7 repeat them at y=1 in the same
             // order. The curve and face indices below rely on this order.

@@ -77,34 +77,34 @@ namespace AtenaStudio.Preprocessor.Tests
                 switch (i)
                 {
                     case 1:
-                        vm.LoadType = LoadType.Load;
+                        vm.LoadType = LoadType.Forces;
                         vm.LoadCategory = LoadCategory.A;
                         vm.ApplyInAllSubsteps = true;
                         break;
                     case 2:
-                        vm.LoadType = LoadType.Prestress;
-                        vm.LoadCategory = LoadCategory.Qi;
+                        vm.LoadType = LoadType.Prestressing;
+                        vm.LoadCategory = LoadCategory.LiveLoad;
                         vm.ApplyInAllSubsteps = true;
                         break;
                     case 3:
-                        vm.LoadType = LoadType.DirectDisplacements;
-                        vm.LoadCategory = LoadCategory.G;
+                        vm.LoadType = LoadType.PrescribedDeformation;
+                        vm.LoadCategory = LoadCategory.DeadLoad;
                         vm.ApplyInAllSubsteps = false;
                         break;
                     case 4:
                         vm.LoadType = LoadType.InitialStrains;
-                        vm.LoadCategory = LoadCategory.Qi;
+                        vm.LoadCategory = LoadCategory.LiveLoad;
                         vm.ApplyInAllSubsteps = false;
                         break;
                     // Cases 5 to 10 leave ApplyInAllSubsteps at whatever the view model starts
                     // with.
                     case 5:
                         vm.LoadType = LoadType.Settlement;
-                        vm.LoadCategory = LoadCategory.P;
+                        vm.LoadCategory = LoadCategory.Prestressing;
                         break;
                     case 6:
-                        vm.LoadType = LoadType.EnforcedDisplacement;
-                        vm.LoadCategory = LoadCategory.Qi;
+                        vm.LoadType = LoadType.PrescribedDeformation;
+                        vm.LoadCategory = LoadCategory.LiveLoad;
                         break;
                     case 7:
                         vm.LoadType = LoadType.Concrete;
@@ -112,7 +112,7 @@ namespace AtenaStudio.Preprocessor.Tests
                         break;
                     case 8:
                         vm.LoadType = LoadType.SeismicResponseSpectrum;
-                        vm.LoadCategory = LoadCategory.E;
+                        vm.LoadCategory = LoadCategory.Earthquake;
                         break;
                     case 9:
                         vm.LoadType = LoadType.AutoSeismicResponseSpectrum;
@@ -120,7 +120,7 @@ namespace AtenaStudio.Preprocessor.Tests
                         break;
                     case 10:
                         vm.LoadType = LoadType.ImplicitSurfaceLoad;
-                        vm.LoadCategory = LoadCategory.Qi;
+                        vm.LoadCategory = LoadCategory.LiveLoad;
                         break;
                 }
             }
@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var solids = DataCenter.Instance.GmSolids;
             var types = DataCenter.Instance.ElementTypes;
 
-            beamVM = new BETypeViewModel(BEMainType.BeamType);
+            beamVM = new BETypeViewModel(BEMainType.BeamType, ElementTypeCreateCommand.Instance.Stamp);
             types.Add(beamVM.ElementType);
 
             beamVM.ElementSubtypeViewModel.SelectedSubtype = BEBeamSubtype.Beam;
@@ -148,7 +148,7 @@ namespace AtenaStudio.Preprocessor.Tests
             var script = ElementTypeToGeometryAssignCommand.Instance.ToScript(beamVM.ElementType);
             ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
 
-            platesVM = new BETypeViewModel(BEMainType.PlateType);
+            platesVM = new BETypeViewModel(BEMainType.PlateType, ElementTypeCreateCommand.Instance.Stamp);
             types.Add(platesVM.ElementType);
 
             platesVM.ElementType.SetMaterial(platesVM.SelectedMaterial, null);
@@ -196,10 +196,10 @@ namespace AtenaStudio.Preprocessor.Tests
             LinesCreateCommand.Instance.Execute(line);
             LinesCreateCommand.Instance.Execute(line2);
 
-            var vm = new RETypeViewModel(REMainType.Rebar);
+            var vm = new RETypeViewModel(REMainType.BarType, ElementTypeCreateCommand.Instance.Stamp);
             DataCenter.Instance.ElementTypes.Add(vm.REType);
 
-            vm.SelectedBondType = REBondType.Interface;
+            vm.SelectedBondType = REBondType.Bond;
             vm.REType.SetMaterial(vm.Material, null);
             (vm.REType.Geometry as GeometryTruss).CrossSectionArea = vm.CrossSectionArea;
             vm.Name = "Rebars";
@@ -276,7 +276,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // The analysis type is set before any geometry or element types are built, so objects
             // created afterwards are made for a transport analysis.
-            ProjectSettings.Instance.AnalysisType = Common.AnalysisType.Transport;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Transport;
             ShearBeam_Geometry();
             ShearBeam_Transport_Materials();
             // Element types have to exist before ShearBeam_Transport_BETypes can swap their

@@ -203,7 +203,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // value.
             monitorVM.Component2 = true;
             monitorVM.Component3 = false;
-            monitorVM.OutputDataType = OutputDataType.Temperature;
+            monitorVM.OutputDataType = OutputDataType.ElemTotalTemperature;
             monitorVM.NearestElement = NearestElement.IP;
             // The nearest transport element is searched, as the temperature is a result of the
             // transport analysis and not of the static one.

@@ -115,7 +115,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			var script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parameters);
 			// asPartOfPreviousCommand merges this step into the previous history entry instead of
 			// making a separate undoable step.
-			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
+			ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
 			// podpora surfaces
 			var support2 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[2]);
@@ -130,7 +130,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			support2.Condition.AddGeometrySubject(surfaces[3], true);
 			parameters = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(support2.Condition, new IProjectEntity[] { surfaces[3] });
 			script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parameters);
-			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
+			ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
 			// vlastni tize
 			var dblBodyG = new AmConditionsViewModel(ConditionSubject.Solid, DataCenter.Instance.AmLoadCases[1]);
@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			dblBodyG.Condition.AddGeometrySubject(solids[1], true);
 			parameters = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(dblBodyG.Condition, new IProjectEntity[] { solids[1] });
 			script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parameters);
-			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
+			ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
 			// Master-Slave interface #1 behind
 			var support3 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
@@ -159,7 +159,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			support3.Condition.AddGeometrySubject(surfaces[1], true);
 			parameters = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(support3.Condition, new IProjectEntity[] { surfaces[1] });
 			script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parameters);
-			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
+			ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
 			// interface #1 slave Side infront -> flexible block
 			var support4 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			support4.Condition.AddGeometrySubject(surfaces[9], true);
 			parameters = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(support4.Condition, new IProjectEntity[] { surfaces[9] });
 			script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parameters);
-			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
+			ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
 			// interface #2 master Side infront
 			var support5 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
@@ -185,7 +185,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			support5.Condition.AddGeometrySubject(surfaces[2], true);
 			parameters = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(support5.Condition, new IProjectEntity[] { surfaces[2] });
 			script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parameters);
-			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
+			ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 
 			// interface #2 slave Side infront -> flexible block
 			var support6 = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[10]);
@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			support6.Condition.AddGeometrySubject(surfaces[14], true);
 			parameters = new Tuple<AmCondition, IEnumerable<IProjectEntity>>(support6.Condition, new IProjectEntity[] { surfaces[14] });
 			script = BoundaryConditionToGeometryAssignCommand.Instance.ToScript(parameters);
-			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
+			ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 		}
 
 		/// <summary>
@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			monitor7.Monitor.AddGeometrySubject(points[34], true);
 			var parameters = new Tuple<AmMonitor, IEnumerable<IProjectEntity>>(monitor7.Monitor, new IProjectEntity[] { points[34] });
 			var script = MonitorToGeometryAssignCommand.Instance.ToScript(parameters);
-			ScriptManager.Instance.ScriptHistory.AddScript(script, record: true, asPartOfPreviousCommand: true);
+			ScriptManager.Instance.ScriptHistory.AddScript(script, invokeEventHandler: true, removeEmptyEntries: true);
 		}
 
 		/// <summary>

@@ -53,8 +53,8 @@ namespace AtenaStudio.Preprocessor.Tests
     				newMonitorVM.Component2 = false;
     				newMonitorVM.Component3 = true;
     				// Only Component3, the Z component, is enabled, and the output type is
-    				// Position.
-    				newMonitorVM.OutputDataType = OutputDataType.Position;
+    				// Displacements.
+    				newMonitorVM.OutputDataType = OutputDataType.Displacements;
     				newMonitorVM.NearestElement = NearestElement.Node;
     				newMonitorVM.NearestElementType = NearestElementType.Anything;
     				// The subject is added directly. The assignment is then only recorded as a
@@ -74,7 +74,7 @@ namespace AtenaStudio.Preprocessor.Tests
     				newMonitorVM.Component1 = false;
     				newMonitorVM.Component2 = false;
     				newMonitorVM.Component3 = true;
-    				newMonitorVM.OutputDataType = OutputDataType.Reaction;
+    				newMonitorVM.OutputDataType = OutputDataType.Reactions;
     				// The reaction is sampled at the nearest node, whereas the displacement
     				// monitor above uses the element center.
     				newMonitorVM.NearestElement = NearestElement.Node;
@@ -389,9 +389,9 @@ namespace AtenaStudio.Preprocessor.Tests
     		innerSurfaces.Add(cS);		
     		CcTrimSurface trimS;
     		Dictionary<CcSurface, CcHoleSurface> holeSurfs;
-    		// The true flag and CcSurfaceMeshLevel.Final are passed through to Hole. The resulting
+    		// The true flag and CcSurfaceMeshLevel.All are passed through to Hole. The resulting
     		// trim surface and hole surfaces are not used further here.
-    		surface.Hole(innerSurfaces, true, CcSurfaceMeshLevel.Final, out trimS, out holeSurfs);
+    		surface.Hole(innerSurfaces, true, CcSurfaceMeshLevel.All, out trimS, out holeSurfs);
     		
     		ViewFitAllCommand.Instance.Execute(null);			
     	}

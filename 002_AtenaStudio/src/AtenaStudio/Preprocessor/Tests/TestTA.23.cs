@@ -65,12 +65,12 @@ namespace AtenaStudio.Preprocessor.Tests {
             // Trim runs before Hole on the same surface, so the hole is cut from the already
             // trimmed result.
             sur1.Trim(listCcSimpleCurvesHoles1,
-                true, CcSurfaceMeshLevel.Standard,
+                true, CcSurfaceMeshLevel.All,
                 out var tmp1);
 
             // Each CcSurface in the list is cut out as a separate hole.
             sur1.Hole(listHoleSurfaces1,
-                true, CcSurfaceMeshLevel.Standard,
+                true, CcSurfaceMeshLevel.All,
                 out var tmp,
                 out var output);
 
@@ -87,7 +87,7 @@ namespace AtenaStudio.Preprocessor.Tests {
             // call.
             GmSurface sur2 = DataCenter.Instance.GmSurfaces[6];
             sur2.Hole(listHoleSurfaces2,
-                true, CcSurfaceMeshLevel.Standard,
+                true, CcSurfaceMeshLevel.All,
                 out var tmp2,
                 out var output2);
 
@@ -158,7 +158,7 @@ namespace AtenaStudio.Preprocessor.Tests {
             T3dPreviewCommand.Instance.Execute(new Tuple<
                     Data.T3d.T3dMeshModes,
                     Data.T3d.T3dGeometryFilter>(
-                        Data.T3d.T3dMeshModes.SurfaceAndElement,
+                        Data.T3d.T3dMeshModes.FEMesh,
                         Data.T3d.T3dGeometryFilter.All));
 
             PreWindowManager.Instance.RedrawAllViewports(false, true);
@@ -278,11 +278,11 @@ namespace AtenaStudio.Preprocessor.Tests {
             // trimSurfTmp1 is passed again as the out argument of Hole, so only the Hole result
             // remains in it.
             sur1.Trim(listCcSimpleCurvesHoles1,
-                true, CcSurfaceMeshLevel.Standard,
+                true, CcSurfaceMeshLevel.All,
                 out trimSurfTmp1);
             Dictionary<CcSurface, CcHoleSurface> hSurfCcSurf;
             sur1.Hole(listHoleSurfaces2,
-                true, CcSurfaceMeshLevel.Standard,
+                true, CcSurfaceMeshLevel.All,
                 out trimSurfTmp1,
                 out hSurfCcSurf);
             ViewFitAllCommand.Instance.Execute(null);
@@ -316,7 +316,7 @@ namespace AtenaStudio.Preprocessor.Tests {
             CcTrimSurface trimSurfTmp;
             Dictionary<CcSurface, CcHoleSurface> hSurfCcSurf;
             gmSur.Hole(listHoleSurfaces,
-                true, CcSurfaceMeshLevel.Standard,
+                true, CcSurfaceMeshLevel.All,
                 out trimSurfTmp,
                 out hSurfCcSurf);
             ViewFitAllCommand.Instance.Execute(null);
