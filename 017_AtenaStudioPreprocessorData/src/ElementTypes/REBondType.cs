@@ -31,6 +31,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         /// ExternalCable corresponds by name to the CCExternalCable element type in FeType.
         /// </summary>
         [Display(Name = nameof(Localization.ElementTypes.ExternalCableE), ResourceType = typeof(Localization.ElementTypes))]
-        ExternalCable
+        ExternalCable,
+        Isolated,
+        Tendon
     }
 }

@@ -33,5 +33,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         [Display(Name = nameof(Localization.ElementTypes.RadialMembraneE), ResourceType = typeof(Localization.ElementTypes))]
         [Ifc]
         RadialMembrane,
+        UnboundedTendon,
+        EmbeddedBeam,
+        PreCrackedFRCM,
     }
 }

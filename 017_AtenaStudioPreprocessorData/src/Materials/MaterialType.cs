@@ -60,5 +60,6 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 		/// </summary>
 		[Display(Name = "CreepE", ResourceType = typeof(AtenaStudio.Localization.Materials))]
 		Creep,
+		SectionMaterials,
 	};
 }

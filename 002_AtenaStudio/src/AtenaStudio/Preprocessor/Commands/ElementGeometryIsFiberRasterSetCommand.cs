@@ -152,13 +152,13 @@ namespace AtenaStudio.Preprocessor.Commands
             geometryBeam.ReinforcementBars = new System.Collections.ObjectModel.ObservableCollection<BeamCell>();
             // One rebar cell at the origin with the fixed value 0.00038 passed to BeamCell; the
             // collection is replaced, not appended to.
-            geometryBeam.ReinforcementBars.Add(new BeamCell(geometryBeam, true, 1, material, 0.00038, 0.0, 0.0));
+            geometryBeam.ReinforcementBars.Add(new BeamCell(geometryBeam, true, 1, material, 0.00038, 0.0, 0.0, true));
         }
         public void AddFirstSolidCoords(GeometryBeam geometryBeam, Material material)
         {
             geometryBeam.SolidCell = new System.Collections.ObjectModel.ObservableCollection<BeamCell>();
             // One solid cell at the origin with the fixed value 0.01 passed to BeamCell.
-            geometryBeam.SolidCell.Add(new BeamCell(geometryBeam, false, 1, material, 0.01, 0.0, 0.0));
+            geometryBeam.SolidCell.Add(new BeamCell(geometryBeam, false, 1, material, 0.01, 0.0, 0.0, true));
         }
     }
 }

@@ -87,7 +87,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			// deletion an Id can repeat: with layers 1, 2, 3 and layer 1 deleted, the next add
 			// gets Id 3 again.
 			int nextId = geometryShell.ReinforcementLayers.Count;
-			geometryShell.ReinforcementLayers.Add(new ShellReinfLayer(geometryShell: geometryShell, id: nextId + 1, material: material));
+			geometryShell.ReinforcementLayers.Add(new ShellReinfLayer(geometry: geometryShell, id: nextId + 1, material: material));
 		}
 	}
 }

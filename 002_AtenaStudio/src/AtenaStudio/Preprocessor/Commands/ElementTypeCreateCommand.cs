@@ -1,3 +1,4 @@
+using AtenaStudio.Common;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data;
@@ -37,7 +38,7 @@ namespace AtenaStudio.Preprocessor.Commands
         #region Public methods
 
         /// <summary>
-        /// Only cable reinforcement curves with CableIncrement or CableInTube bond get functions
+        /// Only cable reinforcement curves with Bond or CyclicBond bond get functions
         /// added. The bond strength function is always added when its Id is 0. Every other function
         /// is added only when its matching IsActive flag is set and its Id is 0, so a function that
         /// is already stored is never added again.
@@ -46,7 +47,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             if (elType is RECurveType reType) {
                 if (reType.Geometry is GeometryCable geometry) {
-                    if (reType.ReBondType == REBondType.CableIncrement || reType.ReBondType == REBondType.CableInTube) {
+                    if (reType.ReBondType == REBondType.Bond || reType.ReBondType == REBondType.CyclicBond) {
                         if (geometry.FunctionForBondStrength.Id == 0) {
                             DataCenter.Instance.AmFunctions.Add(geometry.FunctionForBondStrength, true, stamp);
                         }

@@ -227,7 +227,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // predicate is dropped silently rather than failing the parse.
                 if (args[1] != null)    // points
                 {
-                    if (!args[1].TryConvertParameterToGeometryCollection(out List<GmPoint> pts))
+                    if (!ScriptHelper.TryConvertParameterToGeometryCollection(args[1], out List<GmPoint> pts))
                     {
                         return false;
                     }
@@ -236,7 +236,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 if (args[2] != null)    // curves
                 {
-                    if (!args[2].TryConvertParameterToGeometryCollection(out List<GmCurve> curves))
+                    if (!ScriptHelper.TryConvertParameterToGeometryCollection(args[2], out List<GmCurve> curves))
                     {
                         return false;
                     }
@@ -245,7 +245,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 if (args[3] != null)    // surfaces
                 {
-                    if (!args[3].TryConvertParameterToGeometryCollection(out List<GmSurface> surfaces))
+                    if (!ScriptHelper.TryConvertParameterToGeometryCollection(args[3], out List<GmSurface> surfaces))
                     {
                         return false;
                     }
@@ -254,7 +254,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 if (args[4] != null)    // solids
                 {
-                    if (!args[4].TryConvertParameterToGeometryCollection(out List<GmSolid> solids))
+                    if (!ScriptHelper.TryConvertParameterToGeometryCollection(args[4], out List<GmSolid> solids))
                     {
                         return false;
                     }
@@ -263,7 +263,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 if (args[5] != null)    // interfaces2d
                 {
-                    if (!args[5].TryConvertParameterToGeometryCollection(out List<GmInterface2d> interfaces2d))
+                    if (!ScriptHelper.TryConvertParameterToGeometryCollection(args[5], out List<GmInterface2d> interfaces2d))
                     {
                         return false;
                     }
@@ -272,7 +272,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 if (args[6] != null)    // interface3d
                 {
-                    if (!args[6].TryConvertParameterToGeometryCollection(out List<GmInterface3d> interfaces3d))
+                    if (!ScriptHelper.TryConvertParameterToGeometryCollection(args[6], out List<GmInterface3d> interfaces3d))
                     {
                         return false;
                     }

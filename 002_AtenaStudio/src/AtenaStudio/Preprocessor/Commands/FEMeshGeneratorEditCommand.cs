@@ -215,5 +215,20 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
             }
         }
+
+        /// <summary>
+        /// The property a script line changes on a settings option: its enabled flag, the bool
+        /// list of a flags option, or its value.
+        /// </summary>
+        private static PropertyInfo getValuePropertyFromSettingsOption(ISettingsOption opt, bool isEnabled = false)
+        {
+            Type type = opt.GetType();
+            if (isEnabled)
+                return type.GetProperty("IsEnabled");
+            PropertyInfo selected = type.GetProperty("Selected");
+            if (selected != null && selected.PropertyType == typeof(BindingList<bool>))
+                return selected;
+            return type.GetProperty("Value");
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.T3d;
@@ -59,19 +60,19 @@ namespace AtenaStudio.Preprocessor.Commands
                     switch (source.FEMeshParamsType)
                     {
                         case FEMeshParamsType.Size:
-                            clone = (source as FEMeshSizeParams).CreateClone();
+                            clone = (source as FEMeshSizeParams).CreateClone(CloneTypes.WithoutLinks);
                             DataCenter.Instance.FEMeshSizeParams.Add(clone as FEMeshSizeParams, commandStamp: Stamp);
                             break;
                         case FEMeshParamsType.Type:
-                            clone = (source as FEMeshTypeParams).CreateClone();
+                            clone = (source as FEMeshTypeParams).CreateClone(CloneTypes.WithoutLinks);
                             DataCenter.Instance.FEMeshTypeParams.Add(clone as FEMeshTypeParams, commandStamp: Stamp);
                             break;
                         case FEMeshParamsType.Advanced:
-                            clone = (source as FEMeshAdvancedParams).CreateClone();
+                            clone = (source as FEMeshAdvancedParams).CreateClone(CloneTypes.WithoutLinks);
                             DataCenter.Instance.FEMeshAdvancedParams.Add(clone as FEMeshAdvancedParams, commandStamp: Stamp);
                             break;
                         case FEMeshParamsType.Extrusion:
-                            clone = (source as FEMeshExtrusionParams).CreateClone();
+                            clone = (source as FEMeshExtrusionParams).CreateClone(CloneTypes.WithoutLinks);
                             DataCenter.Instance.FEMeshExtrusionParams.Add(clone as FEMeshExtrusionParams, commandStamp: Stamp);
                             break;
                         default:
@@ -109,19 +110,19 @@ namespace AtenaStudio.Preprocessor.Commands
                 switch (source.FEMeshParamsType)
                 {
                     case FEMeshParamsType.Size:
-                        clone = (source as FEMeshSizeParams).CreateClone();
+                        clone = (source as FEMeshSizeParams).CreateClone(CloneTypes.WithoutLinks);
                         DataCenter.Instance.FEMeshSizeParams.Add(clone as FEMeshSizeParams, commandStamp: Stamp);
                         break;
                     case FEMeshParamsType.Type:
-                        clone = (source as FEMeshTypeParams).CreateClone();
+                        clone = (source as FEMeshTypeParams).CreateClone(CloneTypes.WithoutLinks);
                         DataCenter.Instance.FEMeshTypeParams.Add(clone as FEMeshTypeParams, commandStamp: Stamp);
                         break;
                     case FEMeshParamsType.Advanced:
-                        clone = (source as FEMeshAdvancedParams).CreateClone();
+                        clone = (source as FEMeshAdvancedParams).CreateClone(CloneTypes.WithoutLinks);
                         DataCenter.Instance.FEMeshAdvancedParams.Add(clone as FEMeshAdvancedParams, commandStamp: Stamp);
                         break;
                     case FEMeshParamsType.Extrusion:
-                        clone = (source as FEMeshExtrusionParams).CreateClone();
+                        clone = (source as FEMeshExtrusionParams).CreateClone(CloneTypes.WithoutLinks);
                         DataCenter.Instance.FEMeshExtrusionParams.Add(clone as FEMeshExtrusionParams, commandStamp: Stamp);
                         break;
                     default:

@@ -284,8 +284,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     var inextrudableInterfaces = new List<GmInterface3d>();
                     foreach (var itf in allInterfaces)
                     {
-                        if (CcExtrudabilityHelper.GetExtrudability(itf.FirstSurface.CcSurface, itf.SecondSurface.CcSurface, ref result) !=
-                            CcExtrudability.Extrudable)
+                        if (CcExtrudabilityHelper.GetExtrudability(itf.FirstSurface.CcSurface, itf.SecondSurface.CcSurface, out result) !=
+                            CcExtrudability.Direct)
                             inextrudableInterfaces.Add(itf);
 
                         itf.UpdateIsValid();
@@ -297,7 +297,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     ActiveState.CursorInteracting = false;
                     if (inextrudableInterfaces.Count > 0)
                     {
-                        MessageLoggingCenter.Instance.ErrorMessage($"These interfaces 3d ({inextrudableInterfaces.Count}): {ConvertHelper.ToStringSeparatedByComma(inextrudableInterfaces.Select(i => i.Id).ToArray())} are invalid, because they are not extrudable.", addToLog: !ActiveState.Scripting);
+                        MessageLoggingCenter.Instance.ErrorMessage($"These interfaces 3d ({inextrudableInterfaces.Count}): {ConvertHelper.ToStringSeparatedByComma(inextrudableInterfaces.Select(i => i.Id).ToArray())} are invalid, because they are not extrudable.", showBox: !ActiveState.Scripting);
                     }
                     ActiveState.CursorInteracting = cursorInteracting;
                     // The script records every requested pair, including pairs whose interface

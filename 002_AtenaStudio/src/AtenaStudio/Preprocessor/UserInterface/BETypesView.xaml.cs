@@ -72,7 +72,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
             showMainTypeButton.IsEnabled = true;
             showMainTypeButton.Content = _showAllBETypesContent;
-            showMainTypeButton.CommandParameter = Tuple.Create(ElementMainType.None, true);
+            showMainTypeButton.CommandParameter = Tuple.Create(ElementMainType.BEType, true);
 
             // These are static or singleton events, so every subscription here must be removed in
             // Dispose or the view stays referenced after it closes.
@@ -197,7 +197,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             if (dataGrid.SelectedItems.Count > 0)
             {
                 // Cast throws if a selected item is not an ElementType.
-                if (dataGrid.SelectedItems.Cast<ElementType>().All(g => g.Geometry.GeometryType == ElementGeometryType.Curve))
+                if (dataGrid.SelectedItems.Cast<ElementType>().All(g => g.Geometry.GeometryType == ElementGeometryType.GeometryBeam1D))
                 {
                     changeLCSButton.IsEnabled = true;
                     changeLCSButton.Command = CurvesBeamVectorChangeCommand.Instance;
@@ -205,7 +205,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     return;
                 }
 
-                if (dataGrid.SelectedItems.Cast<ElementType>().All(g => g.Geometry.GeometryType == ElementGeometryType.Solid))
+                if (dataGrid.SelectedItems.Cast<ElementType>().All(g => g.Geometry.GeometryType == ElementGeometryType.GeometryBeam3D))
                 {
                     changeLCSButton.IsEnabled = true;
                     changeLCSButton.Command = SolidsBeamVectorsChangeCommand.Instance;
@@ -213,7 +213,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     return;
                 }
 
-                if (dataGrid.SelectedItems.Cast<ElementType>().All(g => g.Geometry.GeometryType == ElementGeometryType.CurvedSurface))
+                if (dataGrid.SelectedItems.Cast<ElementType>().All(g => g.Geometry.GeometryType == ElementGeometryType.GeometryShell2D))
                 {
                     changeLCSButton.IsEnabled = true;
                     changeLCSButton.Command = SurfacesShellVectorChangeCommand.Instance;
@@ -221,7 +221,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     return;
                 }
 
-                if (dataGrid.SelectedItems.Cast<ElementType>().All(g => g.Geometry.GeometryType == ElementGeometryType.SolidSurface))
+                if (dataGrid.SelectedItems.Cast<ElementType>().All(g => g.Geometry.GeometryType == ElementGeometryType.GeometryShell3D))
                 {
                     changeLCSButton.IsEnabled = true;
                     changeLCSButton.Command = SolidsShellVectorsChangeCommand.Instance;

@@ -25,7 +25,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 		{
 			InitializeComponent();
 
-			string buttonToolTip = type != InterfaceMainType.None ? type.ConvertValue() : "Interface type";
+			string buttonToolTip = type != InterfaceMainType.None ? EnumToStringConverter.ConvertValue(type) : "Interface type";
 
 			// With no type given, the create command gets Line for a 1D/2D project and Surface
 			// otherwise.

@@ -49,12 +49,12 @@ namespace AtenaStudio.Preprocessor.UserInterface
             this.showMainTypeButton.Content = Localization.ElementTypes.ShowAllRETypes;
             // A true flag asks for the view to be shown; the raised event then flips the parameter
             // to false so the next click restores the view.
-            this.showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.RE, true);
+            this.showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.REType, true);
             this.showTypeButton.IsEnabled = true;
             this.showTypeButton.Content = this._showRebarTypesButtonContent;
-            this.showTypeButton.CommandParameter = new Tuple<REMainType, bool>(REMainType.RE, true);
+            this.showTypeButton.CommandParameter = new Tuple<REMainType, bool>(REMainType.BarType, true);
             this.showApproximatedReinfsButton.IsEnabled = true;
-            this.showApproximatedReinfsButton.Content = this.ShowApproximatedReinfsContent;
+            this.showApproximatedReinfsButton.Content = ShowApproximatedReinfsContent;
             this.showApproximatedReinfsButton.CommandParameter = true;
 
             ElementType.ColorChanged += this.Item_ColorChanged;

@@ -38,10 +38,10 @@ namespace AtenaStudio.Preprocessor.UserInterface
             showMainTypeButton.IsEnabled = true;
             showMainTypeButton.Content = ElementTypes.ShowAllRETypes;
             // Initial parameter asks to show; the handler below flips it after each raise.
-            showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.RE, true);
+            showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.REType, true);
             showTypeButton.IsEnabled = true;
             showTypeButton.Content = _showAxiRotationalTypesButtonContent;
-            showTypeButton.CommandParameter = new Tuple<REMainType, bool>(REMainType.AxiRotationalType, true);
+            showTypeButton.CommandParameter = new Tuple<REMainType, bool>(REMainType.CircumferentialMembrane, true);
 
             // Add event delegates
             ElementType.IsVisibleChanged += Item_IsVisibleChanged;

@@ -52,11 +52,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
             showMainTypeButton.Content = AtenaStudio.Localization.ElementTypes.ShowAllRETypes;
             // The true in the parameter asks the command to show; the handler for its event flips
             // it to false while the view is shown.
-            showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.ReinforcingRegion, true);
+            showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.REType, true);
 
             showTypeButton.IsEnabled = true;
             showTypeButton.Content = _showMeshTypesButtonContent;
-            showTypeButton.CommandParameter = new Tuple<REMainType, bool>(REMainType.Mesh, true);
+            showTypeButton.CommandParameter = new Tuple<REMainType, bool>(REMainType.MeshType, true);
 
             // These are static events, so every instance stays reachable until Dispose removes the
             // same handlers.

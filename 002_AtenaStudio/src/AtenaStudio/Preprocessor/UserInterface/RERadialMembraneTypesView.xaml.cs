@@ -40,12 +40,12 @@ namespace AtenaStudio.Preprocessor.UserInterface
             showMainTypeButton.IsEnabled = true;
             showMainTypeButton.Content = ElementTypes.ShowAllRETypes;
             // Initial parameter asks to show; the handler below flips it after each raise.
-            showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.RE, true);
+            showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.REType, true);
             showTypeButton.IsEnabled = true;
             showTypeButton.Content = _showAxiRotationalTypesButtonContent;
             // Starts on the axi-rotational group; later raises reuse whatever main type the
             // command reports.
-            showTypeButton.CommandParameter = new Tuple<REMainType, bool>(REMainType.AxiRotationalType, true);
+            showTypeButton.CommandParameter = new Tuple<REMainType, bool>(REMainType.RadialMembrane, true);
 
             // Add event delegates
             ElementType.ColorChanged += Item_ColorChanged;

@@ -41,9 +41,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
             this.showAllButton.CommandParameter = true;
             this.showMainTypeButton.IsEnabled = true;
             this.showMainTypeButton.Content = Localization.ElementTypes.ShowAllRETypes;
-            this.showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.RE, true);
+            this.showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.REType, true);
             this.showApproximatedReinfsButton.IsEnabled = true;
-            this.showApproximatedReinfsButton.Content = this.ShowApproximatedReinfsContent;
+            this.showApproximatedReinfsButton.Content = ShowApproximatedReinfsContent;
             this.showApproximatedReinfsButton.CommandParameter = true;
 
             ApproximatedReinfsTempShowCommand.Instance.ApproximatedReinfsShowRaised += this.Instance_ApproximatedReinfsShowRaised;
@@ -56,7 +56,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // Sets the approximated-reinforcement button to the same state it was given a few
             // lines above.
             this.showApproximatedReinfsButton.IsEnabled = true;
-            this.showApproximatedReinfsButton.Content = this.ShowApproximatedReinfsContent;
+            this.showApproximatedReinfsButton.Content = ShowApproximatedReinfsContent;
             this.showApproximatedReinfsButton.CommandParameter = true;
         }
 

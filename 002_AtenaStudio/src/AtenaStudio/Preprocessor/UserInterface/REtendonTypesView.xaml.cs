@@ -43,12 +43,12 @@ namespace AtenaStudio.Preprocessor.UserInterface
             showMainTypeButton.Content = ElementTypes.ShowAllRETypes;
             // The true in the parameter asks the command to show. The handlers swap the parameter
             // to false when the view is already showing, so the same button toggles.
-            showMainTypeButton.CommandParameter = new Tuple<Data.ElementTypes.ElementMainType, bool>(Data.ElementTypes.ElementMainType.RETypes, true);
+            showMainTypeButton.CommandParameter = new Tuple<Data.ElementTypes.ElementMainType, bool>(Data.ElementTypes.ElementMainType.REType, true);
 
             // Setup Show RE-Tendon Types button
             showTypeButton.IsEnabled = true;
             showTypeButton.Content = _showTendonTypesButtonContent;
-            showTypeButton.CommandParameter = new Tuple<Data.ElementTypes.REMainType, bool>(Data.ElementTypes.REMainType.RETendonTypes, true);
+            showTypeButton.CommandParameter = new Tuple<Data.ElementTypes.REMainType, bool>(Data.ElementTypes.REMainType.TendonType, true);
 
             // Setup Show Approximated Reinfs button
             showApproximatedReinfsButton.IsEnabled = true;

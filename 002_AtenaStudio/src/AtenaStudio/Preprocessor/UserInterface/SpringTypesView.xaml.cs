@@ -23,9 +23,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
         {
             InitializeComponent();
 
-            string elementMainTypeString = type != SpringMainType.AllTypes ? EnumToStringConverter.ConvertValue(type) : "Spring";
+            string elementMainTypeString = type != SpringMainType.None ? EnumToStringConverter.ConvertValue(type) : "Spring";
 
-            if (type != SpringMainType.AllTypes)
+            if (type != SpringMainType.None)
             {
                 createButton.CommandParameter = type;
             }
@@ -33,7 +33,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             {
                 // With all types listed there is no single kind to create, so the default is
                 // surface in 3D space and curve otherwise.
-                createButton.CommandParameter = PreProject.Instance.SpaceType == SpaceType.d3 ? SpringMainType.Surface : SpringMainType.Curve;
+                createButton.CommandParameter = PreProject.Instance.SpaceType == SpaceType.Atena3D ? SpringMainType.SpringSurfaceType : SpringMainType.SpringCurveType;
             }
 
             createButton.IsEnabled     = true;
@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
             // AllTypes gets the show-all button; a specific kind gets the per-kind show button
             // instead, since setupShowTypeButtonContent throws for AllTypes.
-            if (type == SpringMainType.AllTypes)
+            if (type == SpringMainType.None)
             {
                 showAllButton.IsEnabled     = true;
                 showAllButton.Content       = ShowAllElementTypesContent;
@@ -69,7 +69,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
             showMainTypeButton.IsEnabled = true;
             showMainTypeButton.Content = _showAllSpringTypesContent;
-            showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.spring, true);
+            showMainTypeButton.CommandParameter = new Tuple<ElementMainType, bool>(ElementMainType.SpringType, true);
 
             // Static and shared-command events; Dispose must remove each one or this view stays
             // referenced after closing.
@@ -164,16 +164,16 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
                 switch (mainType)
                 {
-                    case SpringMainType.Point:
+                    case SpringMainType.SpringPointType:
                         content += "point";
                         break;
-                    case SpringMainType.Curve:
+                    case SpringMainType.SpringCurveType:
                         content += "curve";
                         break;
-                    case SpringMainType.Surface:
+                    case SpringMainType.SpringSurfaceType:
                         content += "surface";
                         break;
-                    case SpringMainType.AllTypes:
+                    case SpringMainType.None:
                     default:
                         throw new ArgumentOutOfRangeException(nameof(mainType));
                 }

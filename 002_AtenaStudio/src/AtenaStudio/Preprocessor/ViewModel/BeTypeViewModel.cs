@@ -72,7 +72,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         private void commonInit(BEMainType mainType)
         {
             // The unknown main type is excluded from the selectable main types.
-            AvailableMainTypes = HelperFunctions.GetValuesOfEnum<BEMainType>(BEMainType.BEType_TypeUnknown);
+            AvailableMainTypes = HelperFunctions.GetValuesOfEnum<BEMainType>(BEMainType.None);
             _selectedBEType = mainType;
 
             SetEnabledButton();
@@ -662,6 +662,26 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         #region Private methods
         /// <summary>
+        /// The geometries a building element can take on the given target kind: a 1D beam on
+        /// curves, a plate or a layered shell on surfaces, and a solid, a 3D beam or a 3D shell on
+        /// solids. Other kinds offer none.
+        /// </summary>
+        private static ElementGeometryType[] GetGeometryTypes(GmObjectType targetGmType)
+        {
+            switch (targetGmType)
+            {
+                case GmObjectType.Curve:
+                    return new[] { ElementGeometryType.GeometryBeam1D };
+                case GmObjectType.Surface:
+                    return new[] { ElementGeometryType.Geometry2D, ElementGeometryType.GeometryShell2D };
+                case GmObjectType.Solid:
+                    return new[] { ElementGeometryType.Geometry3D, ElementGeometryType.GeometryBeam3D, ElementGeometryType.GeometryShell3D };
+                default:
+                    return new ElementGeometryType[0];
+            }
+        }
+
+        /// <summary>
         /// Sets mesh-order flags, tab visibility and the beam/shell tab view models for a geometry.
         /// Beam and shell geometries allow only quadratic meshing; other geometries allow both
         /// orders and keep the current choice.
@@ -670,8 +690,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             switch (geometry)
             {
-                case ElementGeometryType.Geometry_Beam1D: //BEAM
-                case ElementGeometryType.Geometry_Beam3D:
+                case ElementGeometryType.GeometryBeam1D: //BEAM
+                case ElementGeometryType.GeometryBeam3D:
                     FEMeshQuadratic = true;
                     FEMeshLinearEnabled = false;
                     FEMeshQuadraticEnabled = true;
@@ -693,8 +713,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     this.RaisePropertyChanged(() => this.TabBeamViewModel);
 
                     break;
-                case ElementGeometryType.Geometry_Surface3D: // SHELL
-                case ElementGeometryType.Geometry_Shell3D:
+                case ElementGeometryType.GeometryShell2D: // SHELL
+                case ElementGeometryType.GeometryShell3D:
                     FEMeshQuadratic = true;
                     FEMeshLinearEnabled = false;
                     FEMeshQuadraticEnabled = true;

@@ -137,12 +137,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // SpaceType: 2D projects get the 2D interface and point springs.
                 case EntityDataTypes.InterfaceType:
                     if (PreProject.Instance.SpaceType == SpaceType.Atena2D)
-                        ElementTypeCreateCommand.Instance.Execute(ElementTypes.InterfaceMainType.Interface2D);
+                        ElementTypeCreateCommand.Instance.Execute(Data.ElementTypes.InterfaceMainType.Interface2D);
                     else
-                        ElementTypeCreateCommand.Instance.Execute(ElementTypes.InterfaceMainType.Interface3D);
+                        ElementTypeCreateCommand.Instance.Execute(Data.ElementTypes.InterfaceMainType.Interface3D);
                     break;
                 case EntityDataTypes.SpringType:
-                    ElementTypeCreateCommand.Instance.Execute(ElementTypes.SpringMainType.SpringPointType);
+                    ElementTypeCreateCommand.Instance.Execute(Data.ElementTypes.SpringMainType.SpringPointType);
                     break;
                 // Every concrete element family passes the entity type itself as the parameter. The
                 // element type command then decides which element it creates.

@@ -33,7 +33,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // plus the converted type, with a suffix chosen by NamesHelper if that name is taken.
             // _idOld still holds its default here because it is assigned below, so the filter
             // excludes nothing unless an Id equals that default.
-            var suitableName = NamesHelper.GetSuitableName($"{FEMeshAdvancedParams.RootName}{targetGmType.ConvertValue()}",
+            var suitableName = NamesHelper.GetSuitableName($"{FEMeshAdvancedParams.RootName}{EnumToStringConverter.ConvertValue(targetGmType)}",
                 DataCenter.Instance.FEMeshParams.Where(m => m.Id != _idOld).Select(m => m.Name));
             _model = FEMeshParamsHelper.CreateFEMeshAdvancedParams(targetGmType, suitableName);
             // Zero marks this view model as creating new parameters; CanAssignToGeometry depends
@@ -541,12 +541,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public Visibility TransitionCurveVisibility => (IsUsedTransition && _targetGmType == GmObjectType.Curve) ? Visibility.Visible : Visibility.Collapsed;
 
         /// <summary>
-        /// True only when transition is on and the first end uses the User definition; otherwise
+        /// True only when transition is on and the first end uses the UserDefined definition; otherwise
         /// the factor input is disabled.
         /// </summary>
-        public bool TransitionEnabled1 => (IsUsedTransition && SelectedTransitionDefinition1 == FEMeshUserDefaultDefinition.User) ? true : false;
+        public bool TransitionEnabled1 => (IsUsedTransition && SelectedTransitionDefinition1 == FEMeshUserDefaultDefinition.UserDefined) ? true : false;
 
-        public bool TransitionEnabled2 => (IsUsedTransition && SelectedTransitionDefinition2 == FEMeshUserDefaultDefinition.User) ? true : false;
+        public bool TransitionEnabled2 => (IsUsedTransition && SelectedTransitionDefinition2 == FEMeshUserDefaultDefinition.UserDefined) ? true : false;
 
         public Visibility OriginSurfaceVisibility => (IsUsedOrigin && _targetGmType == GmObjectType.Surface) ? Visibility.Visible : Visibility.Collapsed;
 

@@ -186,7 +186,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     if (this._targetGmType == GmObjectType.Solid)
                     {
-                        if (GS::DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.Extrusion))
+                        if (GS::DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.Geometry3D))
                         {
                             return true;
                         }
@@ -202,7 +202,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Only the global surface mode shows this field; the other modes collapse it, so
                 // it takes no layout space.
-                if (this.SelectedExtrusionDefinition != FEMeshExtrusionDefinition.Surface)
+                if (this.SelectedExtrusionDefinition != FEMeshExtrusionDefinition.SurfaceId)
                 {
                     return Visibility.Collapsed;
                 }
@@ -216,7 +216,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Only the local surface mode shows this field; together with the previous
                 // property, at most one surface field is visible.
-                if (this.SelectedExtrusionDefinition != FEMeshExtrusionDefinition.LocalSurface)
+                if (this.SelectedExtrusionDefinition != FEMeshExtrusionDefinition.SurfaceNumber)
                 {
                     return Visibility.Collapsed;
                 }

@@ -1,5 +1,6 @@
 using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Graphics;
+using AtenaStudio.Preprocessor.UserInterface;
 using RennoVex;
 using AtenaStudio.ViewModel;
 using System.Windows;
@@ -15,6 +16,25 @@ namespace AtenaStudio.Preprocessor.ViewModel
 	{
 		private ModelViewViewModel _modelViewVM;
 
+
+		#region constructor
+
+		/// <summary>
+		/// The choice lists are fixed; the child view models follow the model of the given viewport.
+		/// </summary>
+		public FEMeshSettingsViewModel(string title, ModelViewViewModel modelViewVM)
+			: base(title, AnchorableWindows.FEMeshSettings)
+		{
+			_modelViewVM = modelViewVM;
+			AvailableFontSizes = new int[] { 10, 11, 12, 13, 14, 15, 16, 18, 20, 22, 24, 26, 28, 30, 32, 34, 36, 38 };
+			AvailableLineWidthValues = new float[] { 1, 2, 3, 4, 6, 8, 10 };
+			AvailableQuadraticsSizes = new int[] { 1, 2, 4, 6, 8, 10, 12, 14, 16, 18, 20, 25, 30 };
+			AvailableMeshModelViewStyles = (ModelViewStyle[])System.Enum.GetValues(typeof(ModelViewStyle));
+			AvailableGeometryModelViewStyles = (T3dModelViewStyle[])System.Enum.GetValues(typeof(T3dModelViewStyle));
+			UpdateViewModels();
+		}
+
+		#endregion
 
 		#region public methods
 

@@ -117,11 +117,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         new Tuple<FEMeshParams, string, object>(FEMeshSizeParams, nameof(FEMeshSizeParams.SizeDefinition), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script);
 
-                    // DefaultGlobal and Uniform take the size from the global options and go
+                    // Default and Uniform take the size from the global options and go
                     // through the Size setter, which records its own script. Other definitions
                     // restore the saved user value if there is one and otherwise leave Size as it
                     // is.
-                    if (value == FEMeshSizeDefinition.DefaultGlobal)
+                    if (value == FEMeshSizeDefinition.Default)
                         Size = T3dGlobalOptions.Instance.DefaultMeshSize.Value;
                     else if (value == FEMeshSizeDefinition.Uniform)
                         Size = T3dGlobalOptions.Instance.UniformMeshSize.Value;
@@ -178,8 +178,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public FEMeshDensityDefinition SelectedMeshDensityDefinition
         {
-            // Non-curve models report DefaultGlobal here so that bindings still get a value.
-            get => FEMeshSizeCurveParams?.DensityDefinition ?? FEMeshDensityDefinition.DefaultGlobal;
+            // Non-curve models report Default here so that bindings still get a value.
+            get => FEMeshSizeCurveParams?.DensityDefinition ?? FEMeshDensityDefinition.Default;
             set
             {
                 // This setter has no null check and assumes a curve model; the control is hidden
@@ -192,9 +192,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         new Tuple<FEMeshParams, string, object>(FEMeshSizeParams, nameof(FEMeshSizeCurveParams.DensityDefinition), value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script);
 
-                    // Only DefaultGlobal has a global preset for density; every other choice
+                    // Only Default has a global preset for density; every other choice
                     // restores the saved user density if there is one.
-                    if (value == FEMeshDensityDefinition.DefaultGlobal)
+                    if (value == FEMeshDensityDefinition.Default)
                         Density = T3dGlobalOptions.Instance.DefaultCurveDensity.Value;
                     else if (_savedMeshDensity.HasValue)
                         Density = _savedMeshDensity.Value;

@@ -169,10 +169,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                // When the parameters are not solid, Tetrahedron is reported, which keeps the
+                // When the parameters are not solid, Geometry3D (tetrahedra) is reported, which keeps the
                 // structured-mesh row visibility based only on the structured-mesh choice.
                 if (FEMeshTypeSolidParams == null)
-                    return ElementGeometryType.Tetrahedron;
+                    return ElementGeometryType.Geometry3D;
 
                 return FEMeshTypeSolidParams.SelectedGeometryType;
             }
@@ -186,7 +186,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // structured mesh off also clears IsUsedIso. Each of these setters records its
                     // own command first, so the history holds Hexa, StructuredMesh and IsUsedIso
                     // before this geometry-type command.
-                    if (value == ElementGeometryType.Hexahedron)
+                    if (value == ElementGeometryType.Geometry2D)
                     {
                         Hexa = true;
                         SelectedStructuredMesh = FEMeshYesNoNotUsedDefinition.No;
@@ -413,7 +413,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 if (FEMeshTypeSurfaceParams == null)
-                    return FEMeshDiagonalDefinition.MinPoints;
+                    return FEMeshDiagonalDefinition.None;
 
                 return FEMeshTypeSurfaceParams.DiagonalDefinition;
             }
@@ -450,7 +450,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 if (FEMeshTypeSurfaceParams == null)
-                    return FEMeshTriaQuadDefinition.Triangle;
+                    return FEMeshTriaQuadDefinition.Tria;
 
                 return FEMeshTypeSurfaceParams.IsoTriaQuad;
             }
@@ -876,10 +876,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     if (FEMeshTypeSolidParams != null)
                     {
-                        if ((SelectedGeometryType == ElementGeometryType.Tetrahedron &&
-                            DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.Tetrahedron)) ||
-                            (SelectedGeometryType == ElementGeometryType.Hexahedron &&
-                            DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.Hexahedron)) ||
+                        if ((SelectedGeometryType == ElementGeometryType.Geometry3D &&
+                            DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.Geometry3D)) ||
+                            (SelectedGeometryType == ElementGeometryType.Geometry2D &&
+                            DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.Geometry2D)) ||
                             (SelectedGeometryType == ElementGeometryType.GeometryBeam3D &&
                             DataCenter.Instance.ElementTypes.Any(g => g.Geometry.GeometryType == ElementGeometryType.GeometryBeam3D)))
                         {
@@ -920,7 +920,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // For hexahedra the Beam3D option is disabled. This agrees with
                 // SelectedGeometryType forcing Hexa on.
-                return !(SelectedGeometryType == ElementGeometryType.Hexahedron);
+                return !(SelectedGeometryType == ElementGeometryType.Geometry2D);
             }
         }
 
@@ -1031,7 +1031,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // Both conditions are needed. A Points definition left selected while the diagonal
                 // is off stays hidden.
-                if (!IsUsedDiagonal || SelectedDiagonalDefinition != FEMeshDiagonalDefinition.Points)
+                if (!IsUsedDiagonal || SelectedDiagonalDefinition != FEMeshDiagonalDefinition.Point)
                     return Visibility.Collapsed;
 
                 return Visibility.Visible;
@@ -1046,8 +1046,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 // The structured-grid row applies only to tetrahedra. It is also shown for surface
-                // editors, because their geometry type reads as Tetrahedron.
-                if (SelectedGeometryType != ElementGeometryType.Tetrahedron || SelectedStructuredMesh == FEMeshYesNoNotUsedDefinition.No)
+                // editors, because their geometry type reads as Geometry3D.
+                if (SelectedGeometryType != ElementGeometryType.Geometry3D || SelectedStructuredMesh == FEMeshYesNoNotUsedDefinition.No)
                     return Visibility.Collapsed;
 
                 return Visibility.Visible;
@@ -1062,7 +1062,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get
             {
                 // Iso options never apply to hexahedra, even if IsUsedIso was left true.
-                if (!IsUsedIso || SelectedGeometryType == ElementGeometryType.Hexahedron)
+                if (!IsUsedIso || SelectedGeometryType == ElementGeometryType.Geometry2D)
                     return Visibility.Collapsed;
 
                 return Visibility.Visible;

@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             SetInterfaceText();
 
             // Any geometry that is not Surface checks the solid button.
-            if (_elementType.Geometry.GeometryType == ElementGeometryType.Surface)
+            if (_elementType.Geometry.GeometryType == ElementGeometryType.Geometry2D)
                 _surfaceButton = true;
             else
                 _solidButton = true;
@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // avoid a second rebuild through its setter.
                     if (value) // if not value, skip setter from check box with unchanged value
                     {
-                        changeTypeOfInterfaceType(InterfaceMainType.Surface);
+                        changeTypeOfInterfaceType(InterfaceMainType.Interface2D);
                         // This runs after changeTypeOfInterfaceType, so _solidButton still holds
                         // true while that rebuild runs, and no PropertyChanged is raised for
                         // SolidButton here.
@@ -174,7 +174,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     _solidButton = value;
                     if (value) // if not value, skip setter from check box with unchanged value
                     {
-                        changeTypeOfInterfaceType(InterfaceMainType.Solid);
+                        changeTypeOfInterfaceType(InterfaceMainType.Interface3D);
                         // Same order as in SurfaceButton: the surface flag is cleared only after
                         // the rebuild, and no PropertyChanged is raised for SurfaceButton here.
                         _surfaceButton = false;

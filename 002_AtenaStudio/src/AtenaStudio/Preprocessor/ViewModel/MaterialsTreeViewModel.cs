@@ -116,7 +116,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                var results = TemplatesManager.Materials.Count(m => m.AnalysisTypes.Contains(PreProject.Instance.AnalysisType) && m.Type == MaterialType.SoilAndRock);
+                var results = TemplatesManager.Materials.Count(m => m.AnalysisTypes.Contains(PreProject.Instance.AnalysisType) && m.Type == MaterialType.SoilRock);
                 if (results <= 0)
                     return Visibility.Collapsed;
                 return Visibility.Visible;

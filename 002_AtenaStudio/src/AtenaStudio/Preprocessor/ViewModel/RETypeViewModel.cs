@@ -1119,7 +1119,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// choices made in the previous one, for as long as the process runs.
         /// </summary>
         private static REBondType _prevBondType = REBondType.Isolated;
-        private static RERegionType _prevRegionType = RERegionType.Undefined;
+        private static RERegionType _prevRegionType = RERegionType.None;
         private static Material _prevSelectedMaterial = null;
         private static RETendonDiameter _prevProfileDiameterType = null;
 
@@ -1174,8 +1174,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public RERegionType SelectedRegionType
         {
-            // Types without solid geometry report Surface.
-            get => RESolidType?.ReRegionType ?? RERegionType.Surface;
+            // Types without solid geometry report None.
+            get => RESolidType?.ReRegionType ?? RERegionType.None;
             set
             {
                 if (RESolidType != null && RESolidType.ReRegionType != value)
@@ -1201,7 +1201,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 if (SelectedBondType == REBondType.CyclicBond)
                     return ElementsPropertyIds.CyclicBondHdr;
-                else if (SelectedBondType == REBondType.Unbounded)
+                else if (SelectedBondType == REBondType.UnbondedTendon)
                     return ElementsPropertyIds.UnbondedTendonHdr;
                 else
                     return ElementsPropertyIds.BondHdr;
@@ -1212,8 +1212,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public REBarEnd SelectedBarEnd
         {
-            // Types without cable geometry report Both for bar ends and T for the anchor type.
-            get => GeometryCable?.BarEnd ?? REBarEnd.Both;
+            // Types without cable geometry report FixedBoth for bar ends and Both for the anchor type.
+            get => GeometryCable?.BarEnd ?? REBarEnd.FixedBoth;
 
             set
             {
@@ -1232,7 +1232,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public REAnchorType SelectedAnchorType
         {
-            get => GeometryCable?.AnchorType ?? REAnchorType.T;
+            get => GeometryCable?.AnchorType ?? REAnchorType.Both;
             set
             {
                 if (GeometryCable.AnchorType != value)
@@ -1271,7 +1271,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                 if (SelectedBondType == REBondType.Bond ||
                     SelectedBondType == REBondType.CyclicBond ||
-                    SelectedBondType == REBondType.Unbounded)
+                    SelectedBondType == REBondType.UnbondedTendon)
                     return Visibility.Visible;
 
                 return Visibility.Collapsed;
@@ -1282,7 +1282,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         public Visibility SlipUnloadCoefficientVisibility => SelectedBondType == REBondType.CyclicBond ? Visibility.Visible : Visibility.Collapsed;
 
-        public Visibility UnboundedVisibility => SelectedBondType == REBondType.Unbounded ? Visibility.Visible : Visibility.Collapsed;
+        public Visibility UnboundedVisibility => SelectedBondType == REBondType.UnbondedTendon ? Visibility.Visible : Visibility.Collapsed;
 
         public Visibility Geometry2DVisibility => _elementType.Geometry is Geometry2D ? Visibility.Visible : Visibility.Collapsed;
 
@@ -1629,7 +1629,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // Region type follows the same rule: the last choice if it is still offered, else
                 // the first available value. The SelectedRegionType setter ignores this when the
                 // new type is not an RESolidType.
-                if (_prevRegionType != RERegionType.Undefined && AvailableRegionTypes.Contains(_prevRegionType))
+                if (_prevRegionType != RERegionType.None && AvailableRegionTypes.Contains(_prevRegionType))
                     SelectedRegionType = _prevRegionType;
                 else
                     SelectedRegionType = AvailableRegionTypes.FirstOrDefault();
@@ -1683,6 +1683,21 @@ namespace AtenaStudio.Preprocessor.ViewModel
             SetLabels();
             UpdateAllProperties();
             ValidateAll();
+        }
+
+        /// <summary>
+        /// Fills the choice lists for the current main type: the main types RETypeHelper can
+        /// create, the bond types the main type offers (null when it offers none), and every
+        /// region type, bar end and anchor type but None.
+        /// </summary>
+        private void SetAllAvailableTypes()
+        {
+            AvailableREMainTypes = new[] { REMainType.BarType, REMainType.TendonType, REMainType.MeshType,
+                REMainType.CircumferentialBar, REMainType.CircumferentialMembrane, REMainType.RadialMembrane };
+            AvailableBondTypes = REType.GetAvailableBondTypes(_selectedREMainType);
+            AvailableRegionTypes = new[] { RERegionType.DiscreteReinforcement, RERegionType.SmearedReinforcement };
+            AvailableBarEnds = (REBarEnd[])Enum.GetValues(typeof(REBarEnd));
+            AvailableAnchorTypes = (REAnchorType[])Enum.GetValues(typeof(REAnchorType));
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 case REMainType.MeshType:
                     AvailableSubtypes = HelperFunctions.GetValuesOfEnum<REMeshSubtype>().Cast<object>().ToArray();
                     break;
-                case REMainType.PrestressedTendon:
+                case REMainType.TendonType:
                     AvailableSubtypes = HelperFunctions.GetValuesOfEnum<RETendonSubtype>().Cast<object>().ToArray();
                     break;
                 case REMainType.CircumferentialBar:
@@ -56,7 +56,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 case REMainType.MeshType:
                     (_elementType as REMeshType).Subtype = (REMeshSubtype)SelectedSubtype;
                     break;
-                case REMainType.PrestressedTendon:
+                case REMainType.TendonType:
                     (_elementType as RETendonType).Subtype = (RETendonSubtype)SelectedSubtype;
                     break;
                 case REMainType.CircumferentialBar:

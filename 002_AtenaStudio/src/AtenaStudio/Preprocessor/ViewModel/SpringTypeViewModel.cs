@@ -93,12 +93,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // The backing fields are set directly instead of through the button setters,
                 // because those setters would call ChangeTypeOfSpringType and replace the element
                 // type that was just created.
-                if (_elementType.Geometry.GeometryType == ElementGeometryType.PointSpring)
+                if (_elementType.Geometry.GeometryType == ElementGeometryType.GeometryPointSpring)
                 {
                     _pointButton = true;
                     RaisePropertyChanged(() => PointButton);
                 }
-                else if (_elementType.Geometry.GeometryType == ElementGeometryType.CurveSpring)
+                else if (_elementType.Geometry.GeometryType == ElementGeometryType.GeometryCurveSpring)
                 {
                     _curveButton = true;
                     RaisePropertyChanged(() => CurveButton);

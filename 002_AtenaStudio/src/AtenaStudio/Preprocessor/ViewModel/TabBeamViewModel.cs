@@ -608,13 +608,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
         }
 
         /// <summary>
-        /// V1 is the local X axis. It is edited only for geometry types other than Beam2D.
+        /// V1 is the local X axis. It is edited only for geometry types other than GeometryBeam1D.
         /// </summary>
         public Visibility VectorV1Visibility
         {
             get
             {
-                return _beTypeViewModel.SelectedGeometry != ElementGeometryType.Beam2D ? Visibility.Visible : Visibility.Collapsed;
+                return _beTypeViewModel.SelectedGeometry != ElementGeometryType.GeometryBeam1D ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 

@@ -79,7 +79,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 }
             }
         }
-        public Visibility FirstLayerOnlyVisibility { get { if (TrajectoryType == TrajectoryType.FirstLayerSpiral) return Visibility.Visible; else return Visibility.Collapsed; } }
+        public Visibility FirstLayerOnlyVisibility { get { if (TrajectoryType == TrajectoryType.FirstLayerOnly) return Visibility.Visible; else return Visibility.Collapsed; } }
         public bool AllowReversePrinting
         {
             get => CommonProperties.AllowReversePrinting;
@@ -213,7 +213,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 }
             }
         }
-        public Visibility PrintingDirectionVectorVisibility { get { if (PrintingDirectionType != Printer3dDirectionType.UserDefinedVector) return Visibility.Collapsed; else return Visibility.Visible; } }
+        public Visibility PrintingDirectionVectorVisibility { get { if (PrintingDirectionType != Printer3dDirectionType.Vector) return Visibility.Collapsed; else return Visibility.Visible; } }
         public double PrintingDirectionX
         {
             get => CommonProperties.PrintingDirection.X;
