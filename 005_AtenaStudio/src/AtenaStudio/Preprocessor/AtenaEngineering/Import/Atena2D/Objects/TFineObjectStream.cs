@@ -1,7 +1,4 @@
-using CC.Files.Binary;
-using AtenaStudio.Preprocessor.AtenaEngineering.Analysis;
-using AtenaStudio.Preprocessor.AtenaEngineering.Analysis.Drawing;
-using AtenaStudio.Preprocessor.AtenaEngineering.Analysis.Utils;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Bases;
@@ -13,28 +10,8 @@ using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Spri
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Items;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Lists;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.TV;
-using AtenaStudio.Preprocessor.CrossSection;
-using AtenaStudio.Preprocessor.Data.Bonds;
 using AtenaStudio.Preprocessor.Data.Common;
-using AtenaStudio.Preprocessor.Data.Geometry;
-using AtenaStudio.Preprocessor.Data.Geometry.Subdomains;
-using AtenaStudio.Preprocessor.Data.LoadingCases;
-using AtenaStudio.Preprocessor.Data.LoadingCases.Loads.VolumetricLoads;
-using AtenaStudio.Preprocessor.Data.LoadingCases.Loads;
-using AtenaStudio.Preprocessor.Data.LoadingCases.Loads.Points;
-using AtenaStudio.Preprocessor.Data.LoadingCases.Loads.Surfaces;
-using AtenaStudio.Preprocessor.Data.LoadingCases.Loads.Volumes;
-using AtenaStudio.Preprocessor.Data.LoadingCases.NonlinearAnaysis;
-using AtenaStudio.Preprocessor.Data.LoadingCases.NonlinearAnaysis.Criteria;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Output;
-using AtenaStudio.Preprocessor.Data.Output.Monitors.OutputFunctions;
-using AtenaStudio.Preprocessor.Data.Output.Surfaces;
-using AtenaStudio.Preprocessor.Data.StaticConstraints;
-using AtenaStudio.Preprocessor.Data.Support;
-using AtenaStudio.Preprocessor.Data.Support.Constraints;
-using AtenaStudio.Preprocessor.Data.Support.Springs;
-using AtenaStudio.Preprocessor.Math;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects
 {

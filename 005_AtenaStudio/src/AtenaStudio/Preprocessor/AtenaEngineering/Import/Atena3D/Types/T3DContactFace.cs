@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Common.Kernel;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.StructuralModel;
-using AtenaStudio.Preprocessor.Geometry;
 using AtenaStudio.Preprocessor.Settings;
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 {
@@ -53,12 +51,12 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
             // The load case is attached before the condition enters the global condition list, so
             // the list gets a condition that already knows its load case.
-            _AmContact.SetLoadCase(AmLoadCase, silent: false, handleSubjects: true);
-            DataCenter.Instance.AmConditions.Add(_AmContact, undo: true, commandStamp: null);
+            _AmContact.SetLoadCase(AmLoadCase, false, true, null);
+            DataCenter.Instance.AmConditions.Add(_AmContact, true, null);
             // Removing before adding keeps the condition in the load case only once, even if
             // SetLoadCase has already registered it.
-            AmLoadCase.RemoveCondition(_AmContact, silent: false, commandStamp: null);
-            AmLoadCase.AddCondition(_AmContact, silent: false, commandStamp: null);
+            AmLoadCase.RemoveCondition(_AmContact, false, null);
+            AmLoadCase.AddCondition(_AmContact, false, null);
             // The cast throws if the matched solid is not a faceted brep solid.
             GmFacetedBrepSolid gmFacetedBrepSolid = (GmFacetedBrepSolid)DataCenter.Instance.GmSolids
                                                                              .Where(p =>
@@ -89,13 +87,13 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             // Object indices are stored zero-based and shown one-based, so objects 0 and 1 give
             // "Contact 1 - 2".
             string ContactName = "Contact " + (FObject1 + 1) + " - " + (FObject2 + 1);
-            var AmLoadCase = new AmLoadCase(it_result: true)
+            var AmLoadCase = new AmLoadCase(true)
             {
                 LoadType = LoadType.Contact,
                 LoadCategory = LoadCategory.OtherTypes
             };
             AmLoadCase.ImportedId = Id;
-            DataCenter.Instance.AmLoadCases.Add(AmLoadCase, undo: true, commandStamp: null);
+            DataCenter.Instance.AmLoadCases.Add(AmLoadCase, true, null);
             // Face indices are shifted by one here because the ImportedId of a face is one-based,
             // while object ids are passed unchanged.
             AddContact(AmLoadCase.ImportedId, FObject2, FFace2 + 1, ContactName, BcMasterSlave.Slave);

@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Common.Kernel;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 {
     /// <summary>

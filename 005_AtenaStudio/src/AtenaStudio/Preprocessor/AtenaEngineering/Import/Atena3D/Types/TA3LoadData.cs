@@ -2,7 +2,7 @@ using System;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.PreprocessorComponents;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.Data.Storage;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types

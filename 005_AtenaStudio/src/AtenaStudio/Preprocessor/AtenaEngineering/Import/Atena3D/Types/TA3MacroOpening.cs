@@ -1,13 +1,10 @@
 using System;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Common.Kernel;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Geometry;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.UserInterface.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.UserInterface.Data.GeometricModel;
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 {
     /// <summary>

@@ -1,5 +1,5 @@
 using System;
-using AtenaStudio.Preprocessor.AtenaEngineering.Export.Atena3;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;

@@ -6,7 +6,7 @@ using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
-using AtenaStudio.Preprocessor.PreprocessorComponents;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 {

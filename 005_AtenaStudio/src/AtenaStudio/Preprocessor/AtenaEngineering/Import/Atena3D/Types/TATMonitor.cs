@@ -2,23 +2,18 @@ using AtenaStudio.Preprocessor.Commands;
 
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 
-using AtenaStudio.Preprocessor.Data.Controller;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 
 using AtenaStudio.Preprocessor.Data.Storage;
 
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 
-using AtenaStudio.Preprocessor.Data.Mesh;
 
-using AtenaStudio.Preprocessor.Data.Miscellaneous;
 
 using AtenaStudio.Preprocessor.Settings;
 
-using AtenaStudio.Preprocessor.Textable;
 
-using AtenaStudio.Preprocessor.Translator;
 
-using AtenaStudio.Preprocessor.Utility;
 
 using AtenaStudio.Preprocessor.Collections;
 
@@ -89,7 +84,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             GmPoint TempPoint = GetPoint(Monitor);
             if (TempPoint == null)
                 return false;
-            Monitor.AddGeometrySubject(TempPoint);
+            Monitor.AddGeometrySubject(TempPoint, true);
             SetComponent(Monitor);
 
             DataCenter.Instance.AmMonitors.Add(Monitor);

@@ -1,5 +1,3 @@
-using AtenaStudio.Preprocessor.Common.Kernel;
-using AtenaStudio.Preprocessor.Geometry;
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 {
     /// <summary>

@@ -2,7 +2,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Utils;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using System;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data

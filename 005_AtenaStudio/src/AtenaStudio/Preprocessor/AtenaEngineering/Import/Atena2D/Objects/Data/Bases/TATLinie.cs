@@ -1,7 +1,7 @@
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Import.Atena2D;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using CALMENO.GeometryLibrary;
 using System.Linq;
 

@@ -5,7 +5,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
-using AtenaStudio.Preprocessor.Import.Atena2D;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using System.Linq;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Bases
@@ -96,7 +96,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             bet.TargetGmType = GmObjectType.Surface;
             (bet.Geometry as Geometry2D).Thickness = this.ch_tloustka;
             DataCenter.Instance.ElementTypes.Add(bet);
-            gmp.SetElementType(bet);
+            gmp.SetElementType(bet, false, true);
             int FStandardBasicMaterial = this.ch_material;
             // A negative material index means no material is assigned. Otherwise the stored index
             // is zero-based, so index 0 maps to material id 1.
@@ -109,13 +109,13 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             // si_delka is passed as the size while the definition is set to ByNumber.
             msp.SizeDefinition = FEMeshSizeDefinition.ByNumber;
             msp.Size = this.si_delka;
-            msp.AddGmObject(gmp);
+            msp.AddGmObject(gmp, true);
             DataCenter.Instance.FEMeshSizeParams.Add(msp);
             FEMeshTypeSurfaceParams mp = new FEMeshTypeSurfaceParams("MeshTypeSurfaceParams " + gmp.Name);
             // Only a quad mesh type gives Quad true, so both the triangle and the mixed types
             // produce triangles.
             if (this.si_typsite == TTypSite.tsCtyruhelnikova) mp.Quad = true; else mp.Quad = false;
-            mp.AddGmObject(gmp);
+            mp.AddGmObject(gmp, true);
             DataCenter.Instance.FEMeshTypeParams.Add(mp);
             return true;
         }

@@ -1,6 +1,7 @@
 using System.Linq;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
 using Settings = AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Loads
@@ -50,7 +51,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             // Throws if no load case has this id, because Last fails on an empty sequence.
             AmLoadCase loadcase = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();
             AmConstraint PodporaLinie = new AmConstraint(subject);
-            PodporaLinie.SetLoadCase(loadcase);
+            PodporaLinie.SetLoadCase(loadcase, false, true);
             // Only a fixed support type activates the direction; any other type leaves that
             // direction free.
             PodporaLinie.ActivateConstraintX = ch_podepreni_X == TATZatizeni.TTypPodepreni.tpPevne;
@@ -64,13 +65,13 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             if (PodporaLinie.Name == null) return false;
 
             if (item != null)
-                PodporaLinie.AddGeometrySubject(item);
+                PodporaLinie.AddGeometrySubject(item, true);
 
             DataCenter.Instance.AmConditions.Add(PodporaLinie);
 
             // Removing first keeps the condition from being listed twice in the load case.
-            loadcase.RemoveCondition(PodporaLinie);
-            loadcase.AddCondition(PodporaLinie);
+            loadcase.RemoveCondition(PodporaLinie, false);
+            loadcase.AddCondition(PodporaLinie, false);
 
             return true;
         }

@@ -1,6 +1,6 @@
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using WMessageBox = AtenaStudio.Preprocessor.Views.Messages.WMessageBox;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
 using System.Linq;
 using Settings = AtenaStudio.Preprocessor.Settings;
 
@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             AmLoadCase loadcase = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();
 
             AmLoadForce Sila = new AmLoadForce(subject);
-            Sila.SetLoadCase(loadcase);
+            Sila.SetLoadCase(loadcase, false, true);
 
             bool getLineY = false;
 
@@ -111,7 +111,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             if (Sila.Name == null) return false;
 
             if (item != null)
-                Sila.AddGeometrySubject(item);
+                Sila.AddGeometrySubject(item, true);
 
             // For a trapezoid over the whole line, the calculator interpolates between the curve's
             // start and end points, with value V1 at start and V2 at end; for example V1 2 and V2
@@ -145,8 +145,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             DataCenter.Instance.AmConditions.Add(Sila);
 
             // Removing first keeps the condition from being listed twice in the load case.
-            loadcase.RemoveCondition(Sila);
-            loadcase.AddCondition(Sila);
+            loadcase.RemoveCondition(Sila, false);
+            loadcase.AddCondition(Sila, false);
 
             return true;
         }

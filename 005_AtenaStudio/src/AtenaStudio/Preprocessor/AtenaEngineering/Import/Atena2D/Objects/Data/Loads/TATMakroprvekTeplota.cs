@@ -2,12 +2,10 @@ using System;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.DeformationModel;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Properties;
 using Settings = AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Views.Messages;
-using WMessageBox = AtenaStudio.Preprocessor.Views.Messages.WMessageBox;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Loads
 {

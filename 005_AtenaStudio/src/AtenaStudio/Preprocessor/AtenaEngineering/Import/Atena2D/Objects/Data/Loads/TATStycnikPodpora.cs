@@ -47,7 +47,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 
             AmLoadCase loadcase = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();
             AmConstraint PodporaBod = new AmConstraint(subject);
-            PodporaBod.SetLoadCase(loadcase);
+            PodporaBod.SetLoadCase(loadcase, false, true);
             PodporaBod.ActivateConstraintX = ch_podepreni_X == TATZatizeni.TTypPodepreni.tpPevne;
             PodporaBod.ActivateConstraintY = ch_podepreni_Y == TATZatizeni.TTypPodepreni.tpPevne;
 
@@ -58,13 +58,13 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             if (PodporaBod.Name == null) return false;
 
             if (item != null)
-                PodporaBod.AddGeometrySubject(item);
+                PodporaBod.AddGeometrySubject(item, true);
 
             DataCenter.Instance.AmConditions.Add(PodporaBod);
 
             // Removing first keeps the condition from being listed twice in the load case.
-            loadcase.RemoveCondition(PodporaBod);
-            loadcase.AddCondition(PodporaBod);
+            loadcase.RemoveCondition(PodporaBod, false);
+            loadcase.AddCondition(PodporaBod, false);
             return true;
         }
     }

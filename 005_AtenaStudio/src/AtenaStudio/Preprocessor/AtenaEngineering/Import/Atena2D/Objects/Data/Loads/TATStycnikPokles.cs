@@ -2,7 +2,7 @@ using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Import.Atena2D;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.Settings;
 using System.Linq;
 
@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             // recently added one.
             AmLoadCase lc = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();
             AmDisplacement disp = new AmDisplacement(condType);
-            disp.SetLoadCase(lc);
+            disp.SetLoadCase(lc, false, true);
             // A direction is prescribed only when its support type is tpPevne.
             disp.ActivateDisplacementX = (ch_podepreni_X == TTypPodepreni.tpPevne);
             disp.DisplacementX = ch_pokles.X;
@@ -46,11 +46,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             GmPoint subject = DataCenter.Instance.GmPoints.Where(p => p.ImportedId == prvek).Last();
             disp.Name = "Point " + subject.Id.ToString() + " Displacement LC" + LoadCaseId.ToString();
             if (disp.Name is null) return false;
-            if (!(subject is null)) disp.AddGeometrySubject(subject);
+            if (!(subject is null)) disp.AddGeometrySubject(subject, true);
             DataCenter.Instance.AmConditions.Add(disp);
             // Removing first keeps the condition from being listed twice in the load case.
-            lc.RemoveCondition(disp);
-            lc.AddCondition(disp);
+            lc.RemoveCondition(disp, false);
+            lc.AddCondition(disp, false);
             return true;
         }
     }

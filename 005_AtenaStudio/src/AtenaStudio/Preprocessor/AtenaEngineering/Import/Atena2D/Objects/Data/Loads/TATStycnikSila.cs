@@ -2,7 +2,7 @@ using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Import.Atena2D;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.Settings;
 using System.Linq;
 
@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             AmLoadCase lc = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();
 
             AmLoadForce ld = new AmLoadForce(condType);
-            ld.SetLoadCase(lc);
+            ld.SetLoadCase(lc, false, true);
 
             // A ch_smer value outside the listed cases leaves both activation flags as the
             // constructor set them.
@@ -70,11 +70,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             GmPoint subject = DataCenter.Instance.GmPoints.Where(p => p.ImportedId == prvek).Last();
             ld.Name = "Point " + subject.Id + " Force LC" + LoadCaseId.ToString();
             if (ld.Name is null) return false;
-            if (!(subject is null)) ld.AddGeometrySubject(subject);
+            if (!(subject is null)) ld.AddGeometrySubject(subject, true);
             DataCenter.Instance.AmConditions.Add(ld);
             // Removing first keeps the condition from being listed twice in the load case.
-            lc.RemoveCondition(ld);
-            lc.AddCondition(ld);
+            lc.RemoveCondition(ld, false);
+            lc.AddCondition(ld, false);
             return true;
         }
     }

@@ -1,4 +1,4 @@
-using AtenaStudio.Preprocessor.Import.Atena2D;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Loads
 {

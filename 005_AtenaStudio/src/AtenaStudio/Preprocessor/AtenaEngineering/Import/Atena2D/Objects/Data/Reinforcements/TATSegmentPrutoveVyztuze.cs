@@ -4,7 +4,6 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Tools;
-using WMessageBox = AtenaStudio.Preprocessor.Views.Messages.WMessageBox;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Reinforcements
 {

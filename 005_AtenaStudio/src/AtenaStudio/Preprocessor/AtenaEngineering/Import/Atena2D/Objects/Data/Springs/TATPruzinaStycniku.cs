@@ -1,12 +1,11 @@
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.DeformationModel;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Properties;
 using AtenaStudio.Preprocessor.Tools;
 using Settings = AtenaStudio.Preprocessor.Settings;
-using WMessageBox = AtenaStudio.Preprocessor.Views.Messages.WMessageBox;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Springs
 {
