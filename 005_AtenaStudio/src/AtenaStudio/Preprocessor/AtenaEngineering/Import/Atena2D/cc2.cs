@@ -61,7 +61,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 					// num counts the steps merged into this interval. For example, three equal
 					// steps give NumberOfSteps 3 and a multiplier of 3 times the coefficient.
 					amInterval.NumberOfSteps = num;
-					amInterval.SavingMode = SavingMode.LastStep;
+					amInterval.SavingMode = SavingMode.SaveLastOne;
 					for (int i2 = 0; i2 < lonints.FCount; i2++)
 					{
 						// The stored long integers are used as positions in the load case list. An
@@ -73,7 +73,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 					// Every added-weight load case is attached to every interval, whatever the
 					// step lists.
 					foreach (AmLoadCase item in from p in DataCenter.Instance.AmLoadCases
-						where p.LoadType == LoadType.LC_AddedWeight
+						where p.LoadType == LoadType.BodyForce
 						select p)
 					{
 						AmIntervalLoadCase intervalLoadCase2 = new AmIntervalLoadCase(amInterval, item);

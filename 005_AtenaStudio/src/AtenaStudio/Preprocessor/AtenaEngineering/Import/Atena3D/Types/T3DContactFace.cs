@@ -41,7 +41,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         /// </summary>
         private bool AddContact(int LoadCaseId, int ObjectId, int FaceId, string ContactName, BcMasterSlave TypeOfCondition)
         {
-            var _AmContact = new AmFixedContact(ConditionSubject.Face);
+            var _AmContact = new AmFixedContact(ConditionSubject.Surface);
             AmLoadCase AmLoadCase = DataCenter.Instance.AmLoadCases
                                                                .Where(p =>
                                                                {
@@ -89,8 +89,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             string ContactName = "Contact " + (FObject1 + 1) + " - " + (FObject2 + 1);
             var AmLoadCase = new AmLoadCase(true)
             {
-                LoadType = LoadType.Contact,
-                LoadCategory = LoadCategory.OtherTypes
+                LoadType = LoadType.Supports,
+                LoadCategory = LoadCategory.Undefined
             };
             AmLoadCase.ImportedId = Id;
             DataCenter.Instance.AmLoadCases.Add(AmLoadCase, true, null);

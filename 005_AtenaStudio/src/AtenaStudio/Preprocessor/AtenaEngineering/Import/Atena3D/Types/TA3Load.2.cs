@@ -48,11 +48,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         {
             switch (DataKind)
             {
-                case TBsObject.TATDataKind.dk_Joint: return ConditionSubject.Vertex;
+                case TBsObject.TATDataKind.dk_Joint: return ConditionSubject.Point;
                 case TBsObject.TATDataKind.dk_Line: return ConditionSubject.Curve;
                 case TBsObject.TATDataKind.dk_Surface: return ConditionSubject.Surface;
                 case TBsObject.TATDataKind.dk_Macroelement: return ConditionSubject.Solid;
-                default: return ConditionSubject.Vertex;
+                default: return ConditionSubject.Point;
             }
         }
 

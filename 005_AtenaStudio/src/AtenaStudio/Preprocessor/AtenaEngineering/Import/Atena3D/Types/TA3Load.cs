@@ -66,7 +66,7 @@ internal class TA3LoadAttrForce : TA3LoadAttr
   private TXYZPt FOrientation = new TXYZPt(0.0, 0.0, 0.0);
 
   /// <summary>
-  /// Global maps to GlobalProjected here, unlike the support mapping, which maps it to Global; user
+  /// Global maps to Projection here, unlike the support mapping, which maps it to Global; user
   /// and other values fall back to Global.
   /// </summary>
   public BcCoordinateSystem GetCoordSystemType()
@@ -74,7 +74,7 @@ internal class TA3LoadAttrForce : TA3LoadAttr
     switch (this.FCoordSystemType)
     {
       case TA3CoordinateSystemType.cst_Global:
-        return BcCoordinateSystem.GlobalProjected;
+        return BcCoordinateSystem.Projection;
       case TA3CoordinateSystemType.cst_Local:
         return BcCoordinateSystem.Local;
       default:
@@ -361,7 +361,7 @@ internal class TA3LoadAttrSupport : TA3LoadAttr
   public bool FSupportZ;
 
   /// <summary>
-  /// cst_Global maps to plain Global here, not GlobalProjected as for forces; user systems also
+  /// cst_Global maps to plain Global here, not Projection as for forces; user systems also
   /// fall back to Global.
   /// </summary>
   public BcCoordinateSystem GetCoordSystemType()

@@ -93,7 +93,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             GmSolid Solid = DataCenter.Instance.GmSolids.Where(p => p.ImportedId == MacroelementId).Last();
             FEMeshSizeSolidParams FEMeshSizeParams = new FEMeshSizeSolidParams("MeshSizeSolidParams " + Solid.Name);
 
-            FEMeshSizeParams.SizeDefinition = FEMeshSizeDefinition.ByLength;
+            FEMeshSizeParams.SizeDefinition = FEMeshSizeDefinition.UserDefined;
             // Element size is one tenth of the stored length; a stored length of 0.5 gives a size
             // of 0.05.
             FEMeshSizeParams.Size = A3MeshAttribute.FLength / 10;

@@ -65,7 +65,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                         FElastIsotropic.Read(ar);
                         // The elastic material is built first and then registered under the
                         // record's FNumber.
-                        AtenaStudio.Preprocessor.Data.Materials.Material tmpMaterial = FElastIsotropic.CreateMaterial(FNumber, MaterialType.ElasticIsotropic, "");
+                        AtenaStudio.Preprocessor.Data.Materials.Material tmpMaterial = FElastIsotropic.CreateMaterial(FNumber, MaterialType.Elastic, "");
                         FElastIsotropic.AddMaterial(FNumber, "Elastic", tmpMaterial);
                         break;
                     }

@@ -373,7 +373,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             // parameter, so intervals are numbered 1, 2, 3 and so on.
             var interval = new AmInterval(task, intrevalCount++);
             interval.NumberOfSteps = initLoadCaseCount;
-            interval.SavingMode = SavingMode.AllSteps;
+            interval.SavingMode = SavingMode.SaveAll;
             //set load cases to interval
             var loadCases = load.GetA3Load();
             for (int i = 0; i < loadCases.count; i++)
@@ -385,7 +385,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                 interval.IntervalLoadCases.Add(intervalLC);
             }
             //dead load
-            foreach (AmLoadCase deadLC in DataCenter.Instance.AmLoadCases.Where(p => p.LoadType == LoadType.DeadLoad_CL))
+            foreach (AmLoadCase deadLC in DataCenter.Instance.AmLoadCases.Where(p => p.LoadType == LoadType.BodyForce))
             {
                 AmIntervalLoadCase intervalSW = new AmIntervalLoadCase(interval, deadLC);
                 interval.IntervalLoadCases.Add(intervalSW);

@@ -158,9 +158,9 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                 case TAT_CP_ArcLengthMethod.cpalm_NormalUpdate:
                     return Settings.ArcLengthType.NormalUpdate;
                 case TAT_CP_ArcLengthMethod.cpalm_ConsistentlyLinearised:
-                    return Settings.ArcLengthType.ConsistentlyLinearized;
+                    return Settings.ArcLengthType.ConsistentlyLinearised;
                 case TAT_CP_ArcLengthMethod.cpalm_ExplicitOrthogonal:
-                    return Settings.ArcLengthType.ExplicitOrthogonalTrajectory;
+                    return Settings.ArcLengthType.ExplicitOrthogonal;
                 default:
                     return Settings.ArcLengthType.Crisfield;
             }
@@ -171,15 +171,15 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             switch (FAL_AdjMethod)
             {
                 case TAT_CP_ArcLengthAdjMethod.cpalam_Constant:
-                    return Settings.ArcLengthOptimization.CONSTANT;
+                    return Settings.ArcLengthOptimization.Constant;
                 case TAT_CP_ArcLengthAdjMethod.cpalam_ConservativeHalf:
-                    return Settings.ArcLengthOptimization.SLOW_LT;
+                    return Settings.ArcLengthOptimization.VariableConservativeHalf;
                 case TAT_CP_ArcLengthAdjMethod.cpalam_ConservativeQuarter:
-                    return Settings.ArcLengthOptimization.SLOWER_LT;
+                    return Settings.ArcLengthOptimization.VariableConservativeQuarter;
                 case TAT_CP_ArcLengthAdjMethod.cpalam_Progressive:
-                    return Settings.ArcLengthOptimization.PROGRESSIVE;
+                    return Settings.ArcLengthOptimization.VariableProgressive;
                 default:
-                    return Settings.ArcLengthOptimization.CONSTANT;
+                    return Settings.ArcLengthOptimization.Constant;
             }
         }
 
@@ -188,13 +188,13 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             switch (FAL_LoadDisplacementMethod)
             {
                 case TAT_CP_LoadDisplacementMethod.cpldm_Ratio:
-                    return Settings.ArcLengthLoadingDisplacement.RATIO;
+                    return Settings.ArcLengthLoadingDisplacement.RatioConstant;
                 case TAT_CP_LoadDisplacementMethod.cpldm_Scale:
-                    return Settings.ArcLengthLoadingDisplacement.SCALE;
+                    return Settings.ArcLengthLoadingDisplacement.ScaleConstant;
                 case TAT_CP_LoadDisplacementMethod.cpldm_Bergan:
-                    return Settings.ArcLengthLoadingDisplacement.BERGAN;
+                    return Settings.ArcLengthLoadingDisplacement.BerganConstant;
                 default:
-                    return Settings.ArcLengthLoadingDisplacement.RATIO;
+                    return Settings.ArcLengthLoadingDisplacement.RatioConstant;
             }
         }
 
@@ -203,15 +203,15 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             switch (FAL_StepLengthType)
             {
                 case TAT_CP_StepLengthType.cpslt_BasedOnFirst:
-                    return Settings.ArcLengthBaseStepLength.FIRST;
+                    return Settings.ArcLengthBaseStepLength.First;
                 case TAT_CP_StepLengthType.cpslt_BasedOnPrevious:
-                    return Settings.ArcLengthBaseStepLength.PREVIOUS;
+                    return Settings.ArcLengthBaseStepLength.Previous;
                 case TAT_CP_StepLengthType.cpslt_BasedOnCurrent:
-                    return Settings.ArcLengthBaseStepLength.CURRENT;
+                    return Settings.ArcLengthBaseStepLength.Current;
                 case TAT_CP_StepLengthType.cpslt_Specify:
-                    return Settings.ArcLengthBaseStepLength.SPECIFIED;
+                    return Settings.ArcLengthBaseStepLength.Specify;
                 default:
-                    return Settings.ArcLengthBaseStepLength.FIRST;
+                    return Settings.ArcLengthBaseStepLength.First;
             }
         }
 
@@ -220,11 +220,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             switch (FLS_Type)
             {
                 case TAT_CP_LineSearchType.cplst_WithIterations:
-                    return Settings.LineSearchIterationsUsage.WITH_ITERATIONS;
+                    return Settings.LineSearchIterationsUsage.WithIterations;
                 case TAT_CP_LineSearchType.cplst_WithoutIterations:
-                    return Settings.LineSearchIterationsUsage.WITHOUT_ITERATIONS;
+                    return Settings.LineSearchIterationsUsage.WithoutIterations;
                 default:
-                    return Settings.LineSearchIterationsUsage.WITH_ITERATIONS;
+                    return Settings.LineSearchIterationsUsage.WithIterations;
             }
         }
 
@@ -233,11 +233,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             switch (FUS_Update)
             {
                 case TAT_CP_UpdateStiffness.cpus_Modified:
-                    return Settings.UpdateStrategy.MODIFIED;
+                    return Settings.UpdateStrategy.EachStep;
                 case TAT_CP_UpdateStiffness.cpus_Full:
-                    return Settings.UpdateStrategy.FULL;
+                    return Settings.UpdateStrategy.EachIteration;
                 default:
-                    return Settings.UpdateStrategy.MODIFIED;
+                    return Settings.UpdateStrategy.EachStep;
             }
         }
 
@@ -246,16 +246,16 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             switch (FUS_Type)
             {
                 case TAT_CP_StiffnessType.cpst_Elastic:
-                    return Settings.PredictorType.ELASTIC;
+                    return Settings.PredictorType.Elastic;
                 case TAT_CP_StiffnessType.cpst_Predictor:
-                    return Settings.PredictorType.PREDICTOR;
+                    return Settings.PredictorType.Tangential;
                 default:
-                    return Settings.PredictorType.ELASTIC;
+                    return Settings.PredictorType.Elastic;
             }
         }
 
         /// <summary>
-        /// Unlike the other mappings, an unknown value here maps to NONE, so no reordering is
+        /// Unlike the other mappings, an unknown value here maps to None, so no reordering is
         /// applied.
         /// </summary>
         private Settings.OptimizationAlgorithm GetOptimizationAlgorithm()
@@ -263,14 +263,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             switch (FOptimalizationType)
             {
                 case TAT_CP_OptimalizationType.cpot_GibbsPoole:
-                    return Settings.OptimizationAlgorithm.GIBBS_POOLE;
+                    return Settings.OptimizationAlgorithm.GibbsPoole;
                 case TAT_CP_OptimalizationType.cpot_Sloan:
-                    return Settings.OptimizationAlgorithm.SLOAN;
+                    return Settings.OptimizationAlgorithm.Sloan;
 
                 case TAT_CP_OptimalizationType.cpot_None:
-                    return Settings.OptimizationAlgorithm.NONE;
+                    return Settings.OptimizationAlgorithm.None;
                 default:
-                    return Settings.OptimizationAlgorithm.NONE;
+                    return Settings.OptimizationAlgorithm.None;
             }
         }
 

@@ -33,57 +33,57 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         protected bool FNameSelfActing;
 
         /// <summary>
-        /// An unknown or None code gives LoadType.None rather than an error.
+        /// An unknown or None code gives LoadType.General rather than an error.
         /// </summary>
         private Settings.LoadType GetLoadType()
         {
             switch (FCode)
             {
                 case TATLoadCaseCode.lcc_SelfWeight:
-                    return Settings.LoadType.SelfWeight;
+                    return Settings.LoadType.BodyForce;
                 case TATLoadCaseCode.lcc_Force:
-                    return Settings.LoadType.ExternalLoad;
+                    return Settings.LoadType.Forces;
                 case TATLoadCaseCode.lcc_Support:
-                    return Settings.LoadType.SupportDisplacement;
+                    return Settings.LoadType.Supports;
                 case TATLoadCaseCode.lcc_Deformation:
-                    return Settings.LoadType.ExternalDisplacement;
+                    return Settings.LoadType.PrescribedDeformation;
                 case TATLoadCaseCode.lcc_Temperature:
                     return Settings.LoadType.Temperature;
                 case TATLoadCaseCode.lcc_Contraction:
-                    return Settings.LoadType.CrackSpacing;
+                    return Settings.LoadType.Shrinkage;
                 case TATLoadCaseCode.lcc_Prestressing:
                     return Settings.LoadType.Prestressing;
                 case TATLoadCaseCode.lcc_None:
                 default:
-                    return Settings.LoadType.None;
+                    return Settings.LoadType.General;
             }
         }
 
         /// <summary>
-        /// The category follows the code: self weight is DEAD, force is LIVE, prestressing is
-        /// PRESTRESSING, and everything else is a form of OTHER.
+        /// The category follows the code: self weight is DeadLoad, force is LiveLoad, temperature is
+        /// Temperature, prestressing is Prestressing, and everything else is Undefined.
         /// </summary>
         private Settings.LoadCategory GetLoadCategory()
         {
             switch (FCode)
             {
                 case TATLoadCaseCode.lcc_SelfWeight:
-                    return Settings.LoadCategory.DEAD;
+                    return Settings.LoadCategory.DeadLoad;
                 case TATLoadCaseCode.lcc_Force:
-                    return Settings.LoadCategory.LIVE;
+                    return Settings.LoadCategory.LiveLoad;
                 case TATLoadCaseCode.lcc_Support:
-                    return Settings.LoadCategory.OTHER;
+                    return Settings.LoadCategory.Undefined;
                 case TATLoadCaseCode.lcc_Deformation:
-                    return Settings.LoadCategory.OTHER;
+                    return Settings.LoadCategory.Undefined;
                 case TATLoadCaseCode.lcc_Temperature:
-                    return Settings.LoadCategory.OTHER_POS;
+                    return Settings.LoadCategory.Temperature;
                 case TATLoadCaseCode.lcc_Contraction:
-                    return Settings.LoadCategory.OTHER;
+                    return Settings.LoadCategory.Undefined;
                 case TATLoadCaseCode.lcc_Prestressing:
-                    return Settings.LoadCategory.PRESTRESSING;
+                    return Settings.LoadCategory.Prestressing;
                 case TATLoadCaseCode.lcc_None:
                 default:
-                    return Settings.LoadCategory.OTHER;
+                    return Settings.LoadCategory.Undefined;
             }
         }
 

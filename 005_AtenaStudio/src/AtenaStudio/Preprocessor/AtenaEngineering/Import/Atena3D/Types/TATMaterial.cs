@@ -139,7 +139,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             switch (type)
             {
                 case "Elastic":
-                    materialType = MaterialType.Linear;
+                    materialType = MaterialType.Elastic;
                     break;
                 case "CC3DNonLinCementitious2":
                 case "Cementitious2_User":

@@ -73,14 +73,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         {
             // Add returns false only when no point could be obtained. In that case the monitor is
             // not added to the data center.
-            AmMonitor Monitor = new AmMonitor(MonitorSubject.ms_Topological)
+            AmMonitor Monitor = new AmMonitor(MonitorSubject.Point)
             {
                 Name = FName
             };
 
             Monitor.OutputDataType = GetOutputDataType();
             Monitor.NearestElement = GetNearestElementType();
-            Monitor.NearestElementType = NearestElementType.Nearest;
+            Monitor.NearestElementType = NearestElementType.Solid;
             GmPoint TempPoint = GetPoint(Monitor);
             if (TempPoint == null)
                 return false;
@@ -141,10 +141,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                 case TATMonitorKind.mk_ValueNode: return NearestElement.Node;
                 case TATMonitorKind.mk_MaxElementInternalPoints:
                 case TATMonitorKind.mk_MinElementInternalPoints:
-                case TATMonitorKind.mk_ValueElementInternalPoint: return NearestElement.IntegrationPoint;
+                case TATMonitorKind.mk_ValueElementInternalPoint: return NearestElement.IP;
                 case TATMonitorKind.mk_None:
-                case TATMonitorKind.mk_Global: return NearestElement.None;
-                default: return NearestElement.None;
+                case TATMonitorKind.mk_Global: return NearestElement.No;
+                default: return NearestElement.No;
             }
         }
 
@@ -156,7 +156,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             if (FValue == "Displacements")
                 return OutputDataType.Displacements;
             if (FValue == "External_Forces")
-                return OutputDataType.NodalForces;
+                return OutputDataType.ExternalForces;
             if (FValue == "Reactions")
                 return OutputDataType.Reactions;
             return OutputDataType.Displacements; // Default

@@ -66,18 +66,18 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
         private enum TTypeStiffness { tsElastic, tsPredictor };
 
         /// <summary>
-        /// Arc length maps to manual_control, and any other stored value, including out of range
-        /// integers, falls back to iterative_prediction.
+        /// Arc length maps to ArcLength, and any other stored value, including out of range
+        /// integers, falls back to NewtonRaphson.
         /// </summary>
         Settings.SolutionMethod GetSolutionMethod()
         {
             switch (vy_metoda)
             {
                 case TMetodaReseni.mrArcLength:
-                    return Settings.SolutionMethod.manual_control;
+                    return Settings.SolutionMethod.ArcLength;
                 case TMetodaReseni.mrNewtonRaphson:
                 default:
-                    return Settings.SolutionMethod.iterative_prediction;
+                    return Settings.SolutionMethod.NewtonRaphson;
             }
         }
         /// <summary>
@@ -89,14 +89,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
             switch (vy_al_method)
             {
                 case TMethodArcLength.malNormalUpdate:
-                    return Settings.ArcLengthType.Arc_Length_Normal_Update;
+                    return Settings.ArcLengthType.NormalUpdate;
                 case TMethodArcLength.malConsistentlyLinearised:
-                    return Settings.ArcLengthType.Arc_Length_Consistently_Linearised;
+                    return Settings.ArcLengthType.ConsistentlyLinearised;
                 case TMethodArcLength.malExplicitOrthogonal:
-                    return Settings.ArcLengthType.Arc_Length_Explicit_Orthogonal;
+                    return Settings.ArcLengthType.ExplicitOrthogonal;
                 case TMethodArcLength.malCrisfield:
                 default:
-                    return Settings.ArcLengthType.Arc_Length_Crisfield;
+                    return Settings.ArcLengthType.Crisfield;
             }
         }
         Settings.ArcLengthOptimization GetArcLengthOptimization()
@@ -104,11 +104,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
             switch (vy_al_adjmethod)
             {
                 case TAdjMethodArcLength.amaConservativeHalf:
-                    return Settings.ArcLengthOptimization.Conservative_Half;
+                    return Settings.ArcLengthOptimization.VariableConservativeHalf;
                 case TAdjMethodArcLength.amaConservativeQuarter:
-                    return Settings.ArcLengthOptimization.Conservative_Quarter;
+                    return Settings.ArcLengthOptimization.VariableConservativeQuarter;
                 case TAdjMethodArcLength.amaProgressive:
-                    return Settings.ArcLengthOptimization.Progressive;
+                    return Settings.ArcLengthOptimization.VariableProgressive;
                 case TAdjMethodArcLength.amaConstant:
                 default:
                     return Settings.ArcLengthOptimization.Constant;
@@ -119,12 +119,12 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
             switch (vy_al_loaddisplmethod)
             {
                 case TLoadDisplMethod.ldmScale:
-                    return Settings.ArcLengthLoadingDisplacement.Difference_in_Scales;
+                    return Settings.ArcLengthLoadingDisplacement.ScaleConstant;
                 case TLoadDisplMethod.ldmBergan:
-                    return Settings.ArcLengthLoadingDisplacement.Bergan_et_al;
+                    return Settings.ArcLengthLoadingDisplacement.BerganConstant;
                 case TLoadDisplMethod.ldmRatio:
                 default:
-                    return Settings.ArcLengthLoadingDisplacement.Ratio_to_Reference_Increment;
+                    return Settings.ArcLengthLoadingDisplacement.RatioConstant;
             }
         }
         /// <summary>
@@ -136,15 +136,15 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
             switch (vy_al_steplengthtype)
             {
                 case TStepLengthType.sltBasedOnFirst:
-                    return Settings.ArcLengthBaseStepLength.Based_on_the_First_Arc_Length_Increment;
+                    return Settings.ArcLengthBaseStepLength.First;
                 case TStepLengthType.sltBasedOnCurrent:
-                    return Settings.ArcLengthBaseStepLength.Based_on_the_Current_Arc_Length_Increment;
+                    return Settings.ArcLengthBaseStepLength.Current;
                 case TStepLengthType.sltSpecify:
-                    return Settings.ArcLengthBaseStepLength.Specified_Step_Length;
+                    return Settings.ArcLengthBaseStepLength.Specify;
                 case TStepLengthType.sltBasedOnPrevious:
-                    return Settings.ArcLengthBaseStepLength.Based_on_the_Previous_Arc_Length_Increment;
+                    return Settings.ArcLengthBaseStepLength.Previous;
                 default:
-                    return Settings.ArcLengthBaseStepLength.Based_on_the_First_Arc_Length_Increment;
+                    return Settings.ArcLengthBaseStepLength.First;
             }
         }
         Settings.LineSearchIterationsUsage GetLineSearchIterationsUsage()
@@ -152,10 +152,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
             switch (vy_ls_typ)
             {
                 case TTypLineSearch.tlsWithoutIterations:
-                    return Settings.LineSearchIterationsUsage.Without_Iterations;
+                    return Settings.LineSearchIterationsUsage.WithoutIterations;
                 case TTypLineSearch.tlsWithIterations:
                 default:
-                    return Settings.LineSearchIterationsUsage.Iterations;
+                    return Settings.LineSearchIterationsUsage.WithIterations;
             }
         }
         Settings.UpdateStrategy GetUpdateStrategy()
@@ -163,10 +163,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
             switch (vy_us_update)
             {
                 case TUpdateStiffness.usFull:
-                    return Settings.UpdateStrategy.Full_Update;
+                    return Settings.UpdateStrategy.EachIteration;
                 case TUpdateStiffness.usModified:
                 default:
-                    return Settings.UpdateStrategy.Modified_Update;
+                    return Settings.UpdateStrategy.EachStep;
             }
         }
         Settings.PredictorType GetPredictorType()
@@ -174,10 +174,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
             switch(vy_us_type)
             {
                 case TTypeStiffness.tsPredictor:
-                    return Settings.PredictorType.Based_on_the_Previous_Converged_Solution;
+                    return Settings.PredictorType.Tangential;
                 case TTypeStiffness.tsElastic:
                 default:
-                    return Settings.PredictorType.With_Elastic_Stiffness;
+                    return Settings.PredictorType.Elastic;
             }
         }
         /// <summary>
@@ -188,7 +188,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
             switch(vy_typoptimalizace)
             {
                 case TTypOptimalizace.toGibbsPoole:
-                    return Settings.OptimizationAlgorithm.Gibbs_Poole;
+                    return Settings.OptimizationAlgorithm.GibbsPoole;
                 case TTypOptimalizace.toSloan:
                     return Settings.OptimizationAlgorithm.Sloan;
                 case TTypOptimalizace.toZadna:

@@ -106,8 +106,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
                 bet.SetMaterial(mat);
             }
             FEMeshSizeSurfaceParams msp = new FEMeshSizeSurfaceParams("MeshSizeSurfaceParams " + gmp.Name);
-            // si_delka is passed as the size while the definition is set to ByNumber.
-            msp.SizeDefinition = FEMeshSizeDefinition.ByNumber;
+            // si_delka, a length, is the user-defined element size.
+            msp.SizeDefinition = FEMeshSizeDefinition.UserDefined;
             msp.Size = this.si_delka;
             msp.AddGmObject(gmp, true);
             DataCenter.Instance.FEMeshSizeParams.Add(msp);

@@ -196,7 +196,7 @@ internal class TATMonitor2D : TATBase2D
 
         if (ch_zad_velicina == "External_Forces")
         {
-            return OutputDataType.AppliedLoads;
+            return OutputDataType.ExternalForces;
         }
 
         if (ch_zad_velicina == "Reactions")
@@ -256,11 +256,11 @@ internal class TATMonitor2D : TATBase2D
     /// </summary>
     public bool Add()
     {
-        var monitor = new AmMonitor(MonitorSubject.GeometrySubject);
+        var monitor = new AmMonitor(MonitorSubject.Point);
         monitor.Name = ch_nazev;
         monitor.OutputDataType = GetOutputDataType();
-        monitor.NearestElement = NearestElement.NearestNode;
-        monitor.NearestElementType = NearestElementType.ControlNode;
+        monitor.NearestElement = NearestElement.Node;
+        monitor.NearestElementType = NearestElementType.Solid;
         var point = GetPoint(monitor);
         if (point == null)
         {

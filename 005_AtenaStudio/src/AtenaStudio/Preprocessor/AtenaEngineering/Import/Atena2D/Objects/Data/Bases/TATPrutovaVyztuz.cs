@@ -195,6 +195,15 @@ internal class TATPrutovaVyztuz : TATBase2D
 
     // Methods
 
+    /// <summary>
+    /// Bar reinforcement is read but not yet carried into the model, as for the ATENA 3D bars
+    /// (TA3AttrBarReinforcement.Add); the caller goes on with the task.
+    /// </summary>
+    public bool Add()
+    {
+        return true;
+    }
+
     public override bool Read(FineBinaryReader ar)
     {
         base.Read(ar);

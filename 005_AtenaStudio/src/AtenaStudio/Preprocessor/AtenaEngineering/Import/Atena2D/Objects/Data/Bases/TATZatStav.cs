@@ -26,20 +26,20 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 
 		/// <summary>
 		/// Maps the stored load case code to the preprocessor load type; any code outside the known
-		/// set becomes Undefined.
+		/// set becomes General.
 		/// </summary>
 		private LoadType GetLoadType()
 		{
 			switch (FKod)
 			{
-				case TKodZatStavu.kzsVlastniTiha:			return LoadType.SelfweightOfAllStrucureElements;
-				case TKodZatStavu.kzsSilovy:					return LoadType.ForceElementalLoads;
-				case TKodZatStavu.kzsPodpory:					return LoadType.SupportsPrescribedDisplacement;
-				case TKodZatStavu.kzsPoklesy:					return LoadType.SupportsPrescribedTranslationAndRotation;
+				case TKodZatStavu.kzsVlastniTiha:			return LoadType.BodyForce;
+				case TKodZatStavu.kzsSilovy:					return LoadType.Forces;
+				case TKodZatStavu.kzsPodpory:					return LoadType.Supports;
+				case TKodZatStavu.kzsPoklesy:					return LoadType.PrescribedDeformation;
 				case TKodZatStavu.kzsTeplotni:					return LoadType.Temperature;
 				case TKodZatStavu.kzsSmrsteni:					return LoadType.Shrinkage;
-				case TKodZatStavu.kzsPredpinani:				return LoadType.PrestressTendons;
-				default:																return LoadType.Undefined;
+				case TKodZatStavu.kzsPredpinani:				return LoadType.Prestressing;
+				default:																return LoadType.General;
 			}
 		}
 
@@ -51,14 +51,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 		{
 			switch (FKod)
 			{
-				case TKodZatStavu.kzsVlastniTiha:			return LoadCategory.Dead;
-				case TKodZatStavu.kzsSilovy:					return LoadCategory.Live;
-				case TKodZatStavu.kzsPodpory:					return LoadCategory.Unspecified;
-				case TKodZatStavu.kzsPoklesy:					return LoadCategory.Unspecified;
-				case TKodZatStavu.kzsTeplotni:				return LoadCategory.Environmental;
-				case TKodZatStavu.kzsSmrsteni:				return LoadCategory.Unspecified;
-				case TKodZatStavu.kzsPredpinani:			return LoadCategory.Prestress;
-				default:															return LoadCategory.Unspecified;
+				case TKodZatStavu.kzsVlastniTiha:			return LoadCategory.DeadLoad;
+				case TKodZatStavu.kzsSilovy:					return LoadCategory.LiveLoad;
+				case TKodZatStavu.kzsPodpory:					return LoadCategory.Undefined;
+				case TKodZatStavu.kzsPoklesy:					return LoadCategory.Undefined;
+				case TKodZatStavu.kzsTeplotni:				return LoadCategory.Temperature;
+				case TKodZatStavu.kzsSmrsteni:				return LoadCategory.Undefined;
+				case TKodZatStavu.kzsPredpinani:			return LoadCategory.Prestressing;
+				default:															return LoadCategory.Undefined;
 			}
 		}
 

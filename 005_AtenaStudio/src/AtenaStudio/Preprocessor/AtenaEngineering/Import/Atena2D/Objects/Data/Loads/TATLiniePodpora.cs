@@ -46,7 +46,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         /// </summary>
         public virtual bool Add(int LoadCaseId)
         {
-            Settings.ConditionSubject subject = Settings.ConditionSubject.Geometry;
+            Settings.ConditionSubject subject = Settings.ConditionSubject.Curve;
 
             // Throws if no load case has this id, because Last fails on an empty sequence.
             AmLoadCase loadcase = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();

@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         /// </summary>
         public virtual bool Add(int LoadCaseId)
         {
-            Settings.ConditionSubject subject = Settings.ConditionSubject.Geometry;
+            Settings.ConditionSubject subject = Settings.ConditionSubject.Curve;
 
             AmLoadCase loadcase = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();
 
@@ -78,7 +78,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
                     Sila.ForceY = ch_V1;
                     break;
                 case 2:
-                    Sila.CoordinateSystem = Settings.BcCoordinateSystem.Normal;
+                    Sila.CoordinateSystem = Settings.BcCoordinateSystem.NormalOfLine;
                     Sila.ActivateForceX = true;
                     Sila.ActivateForceY = false;
                     Sila.ForceX = ch_V1;
@@ -120,11 +120,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             {
                 if (getLineY)
                 {
-                    Sila.CoordinateSystem = Settings.BcCoordinateSystem.LoadCaseXY;
+                    Sila.CoordinateSystem = Settings.BcCoordinateSystem.GlobalLinear;
                 }
                 else
                 {
-                    Sila.CoordinateSystem = Settings.BcCoordinateSystem.LineX;
+                    Sila.CoordinateSystem = Settings.BcCoordinateSystem.LocalLinear;
                 }
 
                 Sila.ActivateCalculator = true;

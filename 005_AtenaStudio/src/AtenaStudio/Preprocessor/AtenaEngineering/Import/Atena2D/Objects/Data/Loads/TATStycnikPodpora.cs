@@ -43,7 +43,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         /// </summary>
         public virtual bool Add(int LoadCaseId)
         {
-            Settings.ConditionSubject subject = Settings.ConditionSubject.Mesh;
+            Settings.ConditionSubject subject = Settings.ConditionSubject.Point;
 
             AmLoadCase loadcase = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();
             AmConstraint PodporaBod = new AmConstraint(subject);

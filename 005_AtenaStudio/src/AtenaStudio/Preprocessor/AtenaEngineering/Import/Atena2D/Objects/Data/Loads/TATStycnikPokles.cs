@@ -26,7 +26,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 
         public override bool Add(int LoadCaseId)
         {
-            ConditionSubject condType = ConditionSubject.Loading;
+            ConditionSubject condType = ConditionSubject.Point;
             // Uses the last load case with this id, so a duplicate id resolves to the most
             // recently added one.
             AmLoadCase lc = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();

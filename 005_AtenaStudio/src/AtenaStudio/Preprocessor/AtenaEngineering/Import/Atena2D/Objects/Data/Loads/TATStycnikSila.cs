@@ -35,7 +35,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         /// </summary>
         public virtual bool Add(int LoadCaseId)
         {
-            ConditionSubject condType = ConditionSubject.Loading;
+            ConditionSubject condType = ConditionSubject.Point;
             AmLoadCase lc = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();
 
             AmLoadForce ld = new AmLoadForce(condType);

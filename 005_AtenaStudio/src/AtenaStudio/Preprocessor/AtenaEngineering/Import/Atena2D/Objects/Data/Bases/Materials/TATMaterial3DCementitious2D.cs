@@ -36,7 +36,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 		{
 			if (material == null)
 			{
-				material = CreateMaterial(MaterialType.ConcreteAdvanced, "");
+				material = CreateMaterial(MaterialType.Concrete, "");
 			}
 
 			// Stresses and modulus are scaled by 1e6, so 30000 stored becomes 3e10.

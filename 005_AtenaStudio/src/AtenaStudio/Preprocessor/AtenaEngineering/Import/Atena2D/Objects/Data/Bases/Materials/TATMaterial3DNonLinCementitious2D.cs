@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 		/// </summary>
 		public void AddMaterial(string type)
 		{
-			Material material = CreateMaterial(MaterialType.ConcreteAdvanced, "");
+			Material material = CreateMaterial(MaterialType.Concrete, "");
 			MaterialValue.Set(material, "Activate crack spacing", ch_Crack_Spacing_Smax, true);
 			// Each value is hidden when its activation flag is off, while the value itself is
 			// still stored.

@@ -46,7 +46,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 
         public void AddMaterial(string type)
         {
-            Material material = CreateMaterial(MaterialType.ConcreteAdvanced, "");
+            Material material = CreateMaterial(MaterialType.Concrete, "");
             // Stresses and modulus are scaled by 1e6 and density by 1e5, as in the base concrete
             // import.
             MaterialValue.Set(material, "Young's modulus", ch_E * 1000000.0, true);

@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 		#endregion
 		public void AddMaterial(string type)
 		{
-			Material material = CreateMaterial(MaterialType.MadasSteel, "");
+			Material material = CreateMaterial(MaterialType.Reinforcement, "");
 			MaterialValue.Set(material, "Material_Prototype", "CCCyclingReinforcement", true);
 			MaterialValue.Set(material, "Bauschinger exp R", ch_R, true);
 			// Only C1 is scaled by 1e6, while R and C2 are copied unchanged.

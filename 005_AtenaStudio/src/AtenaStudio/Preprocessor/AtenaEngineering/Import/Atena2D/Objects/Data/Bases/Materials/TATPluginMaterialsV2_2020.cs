@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         {
             // A material passed in is filled as given; only when none is passed is a new elastic
             // one built from the best matching template.
-            if (material == null) material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.ElastMat);  //it executes functions OnChange
+            if (material == null) material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Elastic);  //it executes functions OnChange
 
             // Stored values are scaled by 1.0e6 on the way out, so 30000 becomes 3.0e10.
             MaterialValue.Set(material, "Young's modulus", ch_E * 1.0e6, true, true);
@@ -240,7 +240,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         /// </summary>
         public void AddMaterial(string type, AtenaStudio.Preprocessor.Data.Materials.Material material = null)
         {
-            if (material == null) material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.ReinforcementMat);  //it executes functions OnChange
+            if (material == null) material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Reinforcement);  //it executes functions OnChange
 
             MaterialValue.Set(material, "Young's modulus E_s", ch_E * 1.0E6, true, true);
             MaterialValue.Set(material, "Rho density", ch_Rho * (100.0 * 1000.0), true, true); //[kN.m^-3]
@@ -411,7 +411,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         /// </summary>
         public void AddMaterial(string type)
         {
-            var material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Cementitious2);  //it executes functions OnChange
+            var material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Concrete);  //it executes functions OnChange
 
             MaterialValue.Set(material, "Young's modulus", ch_E * 1.0e6, true, true);
             MaterialValue.Set(material, "Poisson's ratio", ch_Mu, true, true);
@@ -495,7 +495,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 
         public void AddMaterial(string type)
         {
-            var material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.ReinforcementMat);  //it executes functions OnChange
+            var material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Reinforcement);  //it executes functions OnChange
 
             MaterialValue.Set(material, "Young's modulus", ch_E * 1.0e6, true, true);
             MaterialValue.Set(material, "Rho density", ch_Rho * (100.0 * 1000.0), true, true); //[kN.m^-3]
@@ -670,22 +670,22 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             switch (type)
             {
                 case "Elastic":
-                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.ElastMat;
+                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.Elastic;
                     break;
                 case "CC3DNonLinCementitious2":
-                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.Cementitious2;
+                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.Concrete;
                     break;
                 case "Cementitious2_User":
-                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.Cementitious2;
+                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.Concrete;
                     break;
                 case "CCReinforcement":
-                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.ReinforcementMat;
+                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.Reinforcement;
                     break;
                 case "Interface":
                     materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.Interface;
                     break;
                 case "CC3DBiLinearSteelVonMises":
-                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.ReinforcementMat;
+                    materialType = AtenaStudio.Preprocessor.Data.Materials.MaterialType.Reinforcement;
                     break;
                 default:
                     return;
