@@ -2,23 +2,18 @@ using AtenaStudio.Preprocessor.Commands;
 
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 
-using AtenaStudio.Preprocessor.Data.Controller;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 
 using AtenaStudio.Preprocessor.Data.Storage;
 
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 
-using AtenaStudio.Preprocessor.Data.Mesh;
 
-using AtenaStudio.Preprocessor.Data.Miscellaneous;
 
 using AtenaStudio.Preprocessor.Settings;
 
-using AtenaStudio.Preprocessor.Textable;
 
-using AtenaStudio.Preprocessor.Translator;
 
-using AtenaStudio.Preprocessor.Utility;
 
 using AtenaStudio.Preprocessor.Collections;
 
@@ -78,18 +73,18 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         {
             // Add returns false only when no point could be obtained. In that case the monitor is
             // not added to the data center.
-            AmMonitor Monitor = new AmMonitor(MonitorSubject.ms_Topological)
+            AmMonitor Monitor = new AmMonitor(MonitorSubject.Point)
             {
                 Name = FName
             };
 
             Monitor.OutputDataType = GetOutputDataType();
             Monitor.NearestElement = GetNearestElementType();
-            Monitor.NearestElementType = NearestElementType.Nearest;
+            Monitor.NearestElementType = NearestElementType.Solid;
             GmPoint TempPoint = GetPoint(Monitor);
             if (TempPoint == null)
                 return false;
-            Monitor.AddGeometrySubject(TempPoint);
+            Monitor.AddGeometrySubject(TempPoint, true);
             SetComponent(Monitor);
 
             DataCenter.Instance.AmMonitors.Add(Monitor);
@@ -146,10 +141,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                 case TATMonitorKind.mk_ValueNode: return NearestElement.Node;
                 case TATMonitorKind.mk_MaxElementInternalPoints:
                 case TATMonitorKind.mk_MinElementInternalPoints:
-                case TATMonitorKind.mk_ValueElementInternalPoint: return NearestElement.IntegrationPoint;
+                case TATMonitorKind.mk_ValueElementInternalPoint: return NearestElement.IP;
                 case TATMonitorKind.mk_None:
-                case TATMonitorKind.mk_Global: return NearestElement.None;
-                default: return NearestElement.None;
+                case TATMonitorKind.mk_Global: return NearestElement.No;
+                default: return NearestElement.No;
             }
         }
 
@@ -161,7 +156,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             if (FValue == "Displacements")
                 return OutputDataType.Displacements;
             if (FValue == "External_Forces")
-                return OutputDataType.NodalForces;
+                return OutputDataType.ExternalForces;
             if (FValue == "Reactions")
                 return OutputDataType.Reactions;
             return OutputDataType.Displacements; // Default
