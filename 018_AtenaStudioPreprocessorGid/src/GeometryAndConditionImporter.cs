@@ -7,6 +7,7 @@ using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
+using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
@@ -1036,13 +1037,13 @@ namespace AtenaStudio.Preprocessor.Gid
 
                         if (meshDatum.EntityCode == -1) //length
                         {
-                            feMesh.FEMeshDefinition = FEMeshDefinition.Default;
+                            feMesh.FEMeshDefinition = FEMeshDefinition.Size;
                             feMesh.Size = meshDatum.Size;
                             feMesh.Equidistant = false;
                         }
                         else //number of element divisions
                         {
-                            feMesh.FEMeshDefinition = FEMeshDefinition.UserDefined;
+                            feMesh.FEMeshDefinition = FEMeshDefinition.Count;
                             feMesh.Count = meshDatum.NumberOfDivisions;
                             feMesh.Equidistant = true;
                         }
@@ -1090,7 +1091,7 @@ namespace AtenaStudio.Preprocessor.Gid
                     {
                         FEmesh = new FEMeshExtrusionSolidParams($"MeshEtrusionSolidParams {meshDatum.NumberID}");
                         var feMesh = FEmesh as FEMeshExtrusionSolidParams;
-                        feMesh.ExtrusionDefinition = FEMeshExtrusionDefinition.UseStructureGenData;
+                        feMesh.ExtrusionDefinition = FEMeshExtrusionDefinition.SurfaceNumber;
                         feMesh.ExtrudeSurfaceNumber = (int)meshDatum.StartWeight;
 
                         Mesh.Add(FEmesh);
@@ -1135,7 +1136,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 }
                 else
                 {
-                    RegularMessages.ErrorCannotAssign(elType.Name, gmObject.GmObjectType.ToString(), displayType: MessageDisplayType.Auto, gmObject.Id);
+                    RegularMessages.ErrorCannotAssign(elType.Name, gmObject.GmObjectType.ToString(), displayType: MessageDisplayType.MLCenter, gmObject.Id);
                 }
 
 
@@ -1326,7 +1327,7 @@ namespace AtenaStudio.Preprocessor.Gid
                         }
                         else
                         {
-                            RegularMessages.MessageToMLCenterOrShowBox("Unknown number of intervals", "Failed to determine number of intervals, file is corrupt.", MessageDisplayType.Show);
+                            RegularMessages.MessageToMLCenterOrShowBox("Unknown number of intervals", "Failed to determine number of intervals, file is corrupt.", MessageDisplayType.Box);
                             return false;
                         }
 
@@ -1540,7 +1541,7 @@ namespace AtenaStudio.Preprocessor.Gid
                                                                 var amIntervalConstructionProcess = new AmIntervalConstructionProcess(task.Intervals[i], elType);
 
                                                                 dictionary.TryGetValue("Construction", out string action);
-                                                                amIntervalConstructionProcess.Action = action == "INACTIVE" ? ConstructionProcessType.Remove : ConstructionProcessType.Activate;
+                                                                amIntervalConstructionProcess.Action = action == "INACTIVE" ? ConstructionProcessType.Inactivate : ConstructionProcessType.Activate;
 
                                                                 if (amIntervalConstructionProcess.Action == ConstructionProcessType.Activate)
                                                                 {
@@ -1671,7 +1672,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     return conPoint;
                 }
-                else if ((condSubject == ConditionSubject.Curve || condSubject == ConditionSubject.Node) && Curves.TryGetValue(id, out GmCurve conCurve))
+                else if ((condSubject == ConditionSubject.Curve || condSubject == ConditionSubject.Reinforcement) && Curves.TryGetValue(id, out GmCurve conCurve))
                 {
                     return conCurve;
                 }
@@ -1733,7 +1734,7 @@ namespace AtenaStudio.Preprocessor.Gid
         {
             string name;
             int id;
-            LoadType loadType = LoadType.UserDefinedRepetitious;
+            LoadType loadType = LoadType.General;
             if (condType == ConditionType.Pore_Pressure || condType == ConditionType.Water_Sources || condType == ConditionType.Backwater || condType == ConditionType.Outlet_Pressures || condType == ConditionType.Flux_Discharge)
             {
                 name = $"LC Int {importedId} {condType.GetName()}";
@@ -1741,25 +1742,25 @@ namespace AtenaStudio.Preprocessor.Gid
 
                 if (condType == ConditionType.Outlet_Pressures)
                 {
-                    loadType = LoadType.PorePressureOutlet;
+                    loadType = LoadType.Transport;
                 }
                 else if (condType == ConditionType.Flux_Discharge)
                 {
-                    loadType = LoadType.FluxDischarge;
+                    loadType = LoadType.Transport;
                 }
                 else if (condType == ConditionType.Backwater)
                 {
-                    loadType = LoadType.Backwater;
+                    loadType = LoadType.Transport;
                 }
                 else
                 {
-                    loadType = LoadType.PorePressure;
+                    loadType = LoadType.Transport;
                 }
             }
             else if (condType == ConditionType.Support_Settlement)
             {
-                name = $"LC Int {importedId} {LoadType.Settlement.GetName()}";
-                loadType = LoadType.Settlement;
+                name = $"LC Int {importedId} {LoadType.PrescribedDeformation.GetName()}";
+                loadType = LoadType.PrescribedDeformation;
                 id = importedId + 10_000;
             }
             else if (GidImport._analysisType == AnalysisType.Static || GidImport._analysisType == AnalysisType.Transport)
@@ -1786,7 +1787,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 loadCase.ImportedId = id;
                 loadCase.AutomaticName = false;
                 loadCase.Name = name;
-                loadCase.LoadCategory = LoadCategory.ConstructionLoading;
+                loadCase.LoadCategory = LoadCategory.Undefined;
                 DataCenter.Instance.AmLoadCases.Add(loadCase);
                 if (loadCase.IsTotal)
                 {
@@ -1797,11 +1798,11 @@ namespace AtenaStudio.Preprocessor.Gid
                     }
                 }
 
-                if (loadCase.LoadType == LoadType.Settlement)
+                if (loadCase.LoadType == LoadType.PrescribedDeformation)
                 {
-                    var rotation = new AmLoadCase(LoadType.Rotation, loadCase);
+                    var rotation = new AmLoadCase(LoadType.PrescribedDeformation, loadCase);
                     rotation.ImportedId = importedId + 20_000;
-                    rotation.Name = $"LC Int {importedId} {LoadType.Rotation.GetName()}";
+                    rotation.Name = $"LC Int {importedId} {LoadType.PrescribedDeformation.GetName()}";
                     DataCenter.Instance.AmLoadCases.Add(rotation);
                 }
             }

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -31,203 +31,203 @@ namespace AtenaStudio.Preprocessor.Gid
                 {"Constraint_for_Point",
                     Tuple.Create(ConditionType.Constraint, ConditionSubject.Point)},
                 {"Constraint_for_Line",
-                    Tuple.Create(ConditionType.Constraint, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Constraint, ConditionSubject.Curve)},
                 {"Constraint_for_Surface",
                     Tuple.Create(ConditionType.Constraint, ConditionSubject.Surface)},
                 {"Rotation_Constraint_for_Point",
                     Tuple.Create(ConditionType.RotationConstraint, ConditionSubject.Point)},
                 {"Rotation_Constraint_for_Line",
-                    Tuple.Create(ConditionType.RotationConstraint, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.RotationConstraint, ConditionSubject.Curve)},
                 {"Rotation_Constraint_for_Surface",
                     Tuple.Create(ConditionType.RotationConstraint, ConditionSubject.Surface)},
                 {"Load_Force_for_Point",
                     Tuple.Create(ConditionType.LoadForce, ConditionSubject.Point)},
                 {"Load_Force_for_Line",
-                    Tuple.Create(ConditionType.LoadForce, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.LoadForce, ConditionSubject.Curve)},
                 {"Load_Force_for_Surface",
                     Tuple.Create(ConditionType.LoadForce, ConditionSubject.Surface)},
                 {"Load_Moment_for_Point",
                     Tuple.Create(ConditionType.LoadMoment, ConditionSubject.Point)},
                 {"Load_universally_for_Line",
-                    Tuple.Create(ConditionType.LoadForceUniversally, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.LoadForceUniversally, ConditionSubject.Curve)},
                 {"Load_universally_for_Surface",
                     Tuple.Create(ConditionType.LoadForceUniversally, ConditionSubject.Surface)},
                 {"Displacement_for_Point",
                     Tuple.Create(ConditionType.Displacement, ConditionSubject.Point)},
                 {"Displacement_for_Line",
-                    Tuple.Create(ConditionType.Displacement, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Displacement, ConditionSubject.Curve)},
                 {"Displacement_for_Surface",
                     Tuple.Create(ConditionType.Displacement, ConditionSubject.Surface)},
                 {"Rotation_for_Point",
                     Tuple.Create(ConditionType.Rotation, ConditionSubject.Point)},
                 {"Rotation_for_Line",
-                    Tuple.Create(ConditionType.Rotation, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Rotation, ConditionSubject.Curve)},
                 {"Weight_for_1Dbeam_Line",
-                    Tuple.Create(ConditionType.Weight, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Weight, ConditionSubject.Curve)},
                 {"Weight_for_Reinf_Line",
-                    Tuple.Create(ConditionType.Weight, ConditionSubject.Bar)},
+                    Tuple.Create(ConditionType.Weight, ConditionSubject.Reinforcement)},
                 {"Weight_for_2DElem_Surface",
                     Tuple.Create(ConditionType.Weight, ConditionSubject.Surface)},
                 {"Weight_for_Volume",
-                    Tuple.Create(ConditionType.Weight, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.Weight, ConditionSubject.Solid)},
                 {"ASR_for_Volume",
-                    Tuple.Create(ConditionType.ASR, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.ASR, ConditionSubject.Solid)},
                 {"Carbonation_for_Line",
-                    Tuple.Create(ConditionType.Carbonation, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Carbonation, ConditionSubject.Curve)},
                 {"Carbonation_for_Surface",
                     Tuple.Create(ConditionType.Carbonation, ConditionSubject.Surface)},
                 {"Chlorides_for_Line",
-                    Tuple.Create(ConditionType.Chlorides, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Chlorides, ConditionSubject.Curve)},
                 {"Chlorides_for_Surface",
                     Tuple.Create(ConditionType.Chlorides, ConditionSubject.Surface)},
                 {"Temperature_for_Reinf_Line",
-                    Tuple.Create(ConditionType.Temperature, ConditionSubject.Bar)},
+                    Tuple.Create(ConditionType.Temperature, ConditionSubject.Reinforcement)},
                 {"Temperature_for_2DElem_Surface",
                     Tuple.Create(ConditionType.Temperature, ConditionSubject.Surface)},
                 {"Temperature_for_Volume",
-                    Tuple.Create(ConditionType.Temperature, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.Temperature, ConditionSubject.Solid)},
                 {"Initial_Strain_for_Reinf_Line",
-                    Tuple.Create(ConditionType.PrestressingByStrain, ConditionSubject.Bar)},
+                    Tuple.Create(ConditionType.PrestressingByStrain, ConditionSubject.Reinforcement)},
                 {"Initial_Strain_for_2DElem_Surface",
                     Tuple.Create(ConditionType.InitialStrain, ConditionSubject.Surface)},
                 {"Initial_Strain_for_Volume",
-                    Tuple.Create(ConditionType.InitialStrain, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.InitialStrain, ConditionSubject.Solid)},
                 {"Prestressing_for_Reinf_Line",
-                    Tuple.Create(ConditionType.Prestressing, ConditionSubject.Bar)},
+                    Tuple.Create(ConditionType.Prestressing, ConditionSubject.Reinforcement)},
                 {"Initial_Gap_Load_for_Volume",
-                    Tuple.Create(ConditionType.InitialGapLoad, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.InitialGapLoad, ConditionSubject.Solid)},
                 {"Fixed_Contact_for_Point",
                     Tuple.Create(ConditionType.FixedContact, ConditionSubject.Point)},
                 {"Fixed_Contact_for_Line",
-                    Tuple.Create(ConditionType.FixedContact, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.FixedContact, ConditionSubject.Curve)},
                 {"Fixed_Contact_for_Surface",
                     Tuple.Create(ConditionType.FixedContact, ConditionSubject.Surface)},
                 {"Fixed_Contact_for_Volume",
-                    Tuple.Create(ConditionType.FixedContact, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.FixedContact, ConditionSubject.Solid)},
                 {"Fixed_2D_Shell_to_Solid_for_Point",
                     Tuple.Create(ConditionType.Fixed2dShellToSolid, ConditionSubject.Point)},
                 {"Fixed_2D_Shell_to_Solid_for_Line",
-                    Tuple.Create(ConditionType.Fixed2dShellToSolid, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Fixed2dShellToSolid, ConditionSubject.Curve)},
                 {"Fixed_2D_Shell_to_Solid_for_Surface",
                     Tuple.Create(ConditionType.Fixed2dShellToSolid, ConditionSubject.Surface)},
                 {"Fixed_1D_Beam_to_Solid_for_Point",
                     Tuple.Create(ConditionType.Fixed1dBeamToSolid, ConditionSubject.Point)},
                 {"Fixed_1D_Beam_to_Solid_for_Line",
-                    Tuple.Create(ConditionType.Fixed1dBeamToSolid, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Fixed1dBeamToSolid, ConditionSubject.Curve)},
                 {"Fixed_1D_Beam_to_Solid_for_Surface",
                     Tuple.Create(ConditionType.Fixed1dBeamToSolid, ConditionSubject.Surface)},
                 {"Shell_Solid_Contact",
                     Tuple.Create(ConditionType.ShellSolidContact, ConditionSubject.Surface)},
                 {"Boundary_Reactions_for_Line",
-                    Tuple.Create(ConditionType.BoundaryReactions, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.ForcesForNATM, ConditionSubject.Curve)},
                 {"Reinforcement_Inactivity_for_Line",
-                    Tuple.Create(ConditionType.ElementsActivity, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.None, ConditionSubject.Curve)},
                 {"Elements_Activity_for_Line",
-                    Tuple.Create(ConditionType.ElementsActivity, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.None, ConditionSubject.Curve)},
                 {"Elements_Activity_for_Surface",
-                    Tuple.Create(ConditionType.ElementsActivity, ConditionSubject.Surface)},
+                    Tuple.Create(ConditionType.None, ConditionSubject.Surface)},
                 {"Elements_Activity_for_Volume",
-                    Tuple.Create(ConditionType.ElementsActivity, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.None, ConditionSubject.Solid)},
                 {"Lumped_Mass_for_Point",
                     Tuple.Create(ConditionType.LumpedMass, ConditionSubject.Point)},
                 {"Acceleration_for_Point",
                     Tuple.Create(ConditionType.Acceleration, ConditionSubject.Point)},
                 {"Acceleration_for_Line",
-                    Tuple.Create(ConditionType.Acceleration, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Acceleration, ConditionSubject.Curve)},
                 {"Acceleration_for_Surface",
                     Tuple.Create(ConditionType.Acceleration, ConditionSubject.Surface)},
                 {"Acceleration_for_Volume",
-                    Tuple.Create(ConditionType.Acceleration, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.Acceleration, ConditionSubject.Solid)},
                 {"Velocity_for_Point",
                     Tuple.Create(ConditionType.Velocity, ConditionSubject.Point)},
                 {"Velocity_for_Line",
-                    Tuple.Create(ConditionType.Velocity, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.Velocity, ConditionSubject.Curve)},
                 {"Velocity_for_Surface",
                     Tuple.Create(ConditionType.Velocity, ConditionSubject.Surface)},
                 {"Velocity_for_Volume",
-                    Tuple.Create(ConditionType.Velocity, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.Velocity, ConditionSubject.Solid)},
                 {"Initial_Acceleration_for_Point",
                     Tuple.Create(ConditionType.InitialAcceleration, ConditionSubject.Point)},
                 {"Initial_Acceleration_for_Line",
-                    Tuple.Create(ConditionType.InitialAcceleration, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.InitialAcceleration, ConditionSubject.Curve)},
                 {"Initial_Acceleration_for_Surface",
                     Tuple.Create(ConditionType.InitialAcceleration, ConditionSubject.Surface)},
                 {"Initial_Acceleration_for_Volume",
-                    Tuple.Create(ConditionType.InitialAcceleration, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.InitialAcceleration, ConditionSubject.Solid)},
                 {"Initial_Velocity_for_Point",
                     Tuple.Create(ConditionType.InitialVelocity, ConditionSubject.Point)},
                 {"Initial_Velocity_for_Line",
-                    Tuple.Create(ConditionType.InitialVelocity, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.InitialVelocity, ConditionSubject.Curve)},
                 {"Initial_Velocity_for_Surface",
                     Tuple.Create(ConditionType.InitialVelocity, ConditionSubject.Surface)},
                 {"Initial_Velocity_for_Volume",
-                    Tuple.Create(ConditionType.InitialVelocity, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.InitialVelocity, ConditionSubject.Solid)},
                 {"Dirichlet_Temperature_for_Point",
                     Tuple.Create(ConditionType.DirichletTemperature, ConditionSubject.Point)},
                 {"Dirichlet_Temperature_for_Line",
-                    Tuple.Create(ConditionType.DirichletTemperature, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.DirichletTemperature, ConditionSubject.Curve)},
                 {"Dirichlet_Temperature_for_Surface",
                     Tuple.Create(ConditionType.DirichletTemperature, ConditionSubject.Surface)},
                 {"Dirichlet_Temperature_for_Volume",
-                    Tuple.Create(ConditionType.DirichletTemperature, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.DirichletTemperature, ConditionSubject.Solid)},
                 {"Dirichlet_Humidity_for_Point",
                     Tuple.Create(ConditionType.DirichletHumidity, ConditionSubject.Point)},
                 {"Dirichlet_Humidity_for_Line",
-                    Tuple.Create(ConditionType.DirichletHumidity, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.DirichletHumidity, ConditionSubject.Curve)},
                 {"Dirichlet_Humidity_for_Surface",
                     Tuple.Create(ConditionType.DirichletHumidity, ConditionSubject.Surface)},
                 {"Dirichlet_Humidity_for_Volume",
-                    Tuple.Create(ConditionType.DirichletHumidity, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.DirichletHumidity, ConditionSubject.Solid)},
                 {"Neumann_Temperature_for_Line",
-                    Tuple.Create(ConditionType.NeumannTemperature, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.NeumannTemperature, ConditionSubject.Curve)},
                 {"Neumann_Temperature_for_Surface",
                     Tuple.Create(ConditionType.NeumannTemperature, ConditionSubject.Surface)},
                 {"Neumann_Humidity_for_Line",
-                    Tuple.Create(ConditionType.NeumannHumidity, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.NeumannHumidity, ConditionSubject.Curve)},
                 {"Neumann_Humidity_for_Surface",
                     Tuple.Create(ConditionType.NeumannHumidity, ConditionSubject.Surface)},
                 {"Moisture_Temperature_Boundary_for_Line",
-                    Tuple.Create(ConditionType.MoistureTemperatureBoundary, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.MoistureTemperatureBoundary, ConditionSubject.Curve)},
                 {"Moisture_Temperature_Boundary_for_Surface",
                     Tuple.Create(ConditionType.MoistureTemperatureBoundary, ConditionSubject.Surface)},
                 {"Fire_Boundary_for_Line",
-                    Tuple.Create(ConditionType.FireBoundary, ConditionSubject.Line)},
+                    Tuple.Create(ConditionType.FireBoundary, ConditionSubject.Curve)},
                 {"Fire_Boundary_for_Surface",
                     Tuple.Create(ConditionType.FireBoundary, ConditionSubject.Surface)},
                 {"Int_Temp_Source_for_Surface",
                     Tuple.Create(ConditionType.InternalTemperatureSource, ConditionSubject.Surface)},
                 {"Int_Temp_Source_for_Volume",
-                    Tuple.Create(ConditionType.InternalTemperatureSource, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.InternalTemperatureSource, ConditionSubject.Solid)},
                 {"Internal_Temp_Source_for_Surface",
                     Tuple.Create(ConditionType.InternalTemperatureSource, ConditionSubject.Surface)},
                 {"Internal_Temp_Source_for_Volume",
-                    Tuple.Create(ConditionType.InternalTemperatureSource, ConditionSubject.Volume)},
+                    Tuple.Create(ConditionType.InternalTemperatureSource, ConditionSubject.Solid)},
             };
 
         public static Dictionary<string, ConditionSubject> SelectionMap =
             new Dictionary<string, ConditionSubject>
             {
                 {"Selection_Nodes_for_Point",   ConditionSubject.Point},
-                {"Selection_Nodes_for_Line",    ConditionSubject.Line},
+                {"Selection_Nodes_for_Line",    ConditionSubject.Curve},
                 {"Selection_Nodes_for_Surface", ConditionSubject.Surface},
-                {"Selection_Nodes_for_Volume",  ConditionSubject.Volume},
+                {"Selection_Nodes_for_Volume",  ConditionSubject.Solid},
             };
 
         /// <summary>
         /// Several exported names map to the same subject. For example, Monitor and MaxMonitor on a
-        /// line both give MonitorSubject.Line.
+        /// line both give MonitorSubject.Curve.
         /// </summary>
         public static Dictionary<string, MonitorSubject> MonitorMap =
             new Dictionary<string, MonitorSubject>
             {
                 {"Monitor_for_Point",             MonitorSubject.Point},
                 {"Monitor_for_Point_Nearest_Node_IP", MonitorSubject.Point},
-                {"Monitor_for_Line",              MonitorSubject.Line},
+                {"Monitor_for_Line",              MonitorSubject.Curve},
                 {"Monitor_for_Surface",           MonitorSubject.Surface},
-                {"Monitor_for_Volume",            MonitorSubject.Volume},
-                {"MaxMonitor_for_Line",           MonitorSubject.Line},
+                {"Monitor_for_Volume",            MonitorSubject.Solid},
+                {"MaxMonitor_for_Line",           MonitorSubject.Curve},
                 {"MaxMonitor_for_Surface",        MonitorSubject.Surface},
-                {"MaxMonitor_for_Volume",         MonitorSubject.Volume}
+                {"MaxMonitor_for_Volume",         MonitorSubject.Solid}
             };
         #endregion
 
@@ -434,19 +434,19 @@ namespace AtenaStudio.Preprocessor.Gid
             new Dictionary<string, Tuple<string, string, Type>>
             {
                 {"Force_Component_X",
-                    Tuple.Create(nameof(AmLoadForce.ActivateForceX), default(string), typeof(bool))},
+                    Tuple.Create(nameof(AmLoadForceUniversally.ActivateForceX), default(string), typeof(bool))},
                 {"Force_Component_Y",
-                    Tuple.Create(nameof(AmLoadForce.ActivateForceY), default(string), typeof(bool))},
+                    Tuple.Create(nameof(AmLoadForceUniversally.ActivateForceY), default(string), typeof(bool))},
                 {"Force_Component_Z",
-                    Tuple.Create(nameof(AmLoadForce.ActivateForceZ), default(string), typeof(bool))},
+                    Tuple.Create(nameof(AmLoadForceUniversally.ActivateForceZ), default(string), typeof(bool))},
                 {"Force_Value",
-                    Tuple.Create(nameof(AmLoadForce.Force), nameof(AmLoadForce.ForceUnit), typeof(double))},
+                    Tuple.Create(nameof(AmLoadForceUniversally.Force), nameof(AmLoadForceUniversally.ForceUnit), typeof(double))},
                 {"A_DIV",
-                    Tuple.Create(nameof(AmLoadForce.ADivision), default(string), typeof(int))},
+                    Tuple.Create(nameof(AmLoadForceUniversally.ADivision), default(string), typeof(int))},
                 {"B_DIV",
-                    Tuple.Create(nameof(AmLoadForce.BDivision), default(string), typeof(int))},
+                    Tuple.Create(nameof(AmLoadForceUniversally.BDivision), default(string), typeof(int))},
                 {"Distance",
-                    Tuple.Create(nameof(AmLoadForce.Distance), nameof(AmLoadForce.DistanceUnit), typeof(double))},
+                    Tuple.Create(nameof(AmLoadForceUniversally.Distance), nameof(AmLoadForceUniversally.DistanceUnit), typeof(double))},
             };
 
         private static Dictionary<string, Tuple<string, string, Type>> AmLoadMomentPropertyMap =
@@ -1160,7 +1160,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 condition.AutomaticName = false;
                 // The name combines type, geometry id and interval, for example "Constraint 12 Int
                 // 3". GetSuitableName makes it unique among existing condition names.
-                condition.Name = string.Format("{0} {1} Int {2}", conditionType.Item1, geometryId, interval).GetSuitableName(DataCenter.Instance.AmConditions.Select(c => c.Name));
+                condition.Name = NamesHelper.GetSuitableName(string.Format("{0} {1} Int {2}", conditionType.Item1, geometryId, interval), DataCenter.Instance.AmConditions.Select(c => c.Name));
                 
                 // Returns null for a type with no map, for example ElementsActivity or
                 // Acceleration-free types not listed in GetPropertyMap. TryGetValue on that null
@@ -1409,7 +1409,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 // The condition is registered in DataCenter before the geometry and load case are
                 // linked to it.
                 DataCenter.Instance.AmConditions.Add(condition);
-                condition.AddGeometrySubject(gmObject);
+                condition.AddGeometrySubject(gmObject, true);
                 // The two flags passed to SetLoadCase change how the load case is attached; keep
                 // them as they are unless SetLoadCase is also reviewed.
                 condition.SetLoadCase(loadCase, false, true);
@@ -1445,7 +1445,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 monitor.AutomaticName = false;
                 // The name is made from geometry id and interval, for example "Monitor 12 Int 3",
                 // and is made unique among existing monitor names.
-                monitor.Name = string.Format("Monitor {0} Int {1}", geometryId, interval).GetSuitableName(DataCenter.Instance.AmMonitors.Select(m => m.Name));
+                monitor.Name = NamesHelper.GetSuitableName(string.Format("Monitor {0} Int {1}", geometryId, interval), DataCenter.Instance.AmMonitors.Select(m => m.Name));
                 
                 foreach (var conProp in ConditionDictionary)
                 {
@@ -1485,7 +1485,7 @@ namespace AtenaStudio.Preprocessor.Gid
                     }
                 }
                 DataCenter.Instance.AmMonitors.Add(monitor);
-                monitor.AddGeometrySubject(gmObject);
+                monitor.AddGeometrySubject(gmObject, true);
             }
             else
             {
@@ -1533,9 +1533,9 @@ namespace AtenaStudio.Preprocessor.Gid
                     return AmInitialHumidityPropertyMap;
                 case ConditionType.InitialGapLoad:
                     return AmInitialGapLoadPropertyMap;
-                case ConditionType.BoundaryReactions:
+                case ConditionType.ForcesForNATM:
                     return AmForcesForNATMPropertyMap;
-                case ConditionType.Selection:
+                case ConditionType.SelectionNodes:
                     return AmSelectionNodesPropertyMap;
                 case ConditionType.ShellSolidContact:
                     return AmShellSolidContactPropertyMap;

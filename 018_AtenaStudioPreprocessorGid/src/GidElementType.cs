@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 if (this.DataFromFile.ContainsKey("Geometrical_Non-Linearity"))
                     this.elementType.Linearity = this.DataFromFile["Geometrical_Non-Linearity"].ToUpper() == "LINEAR"
                                                      ? GeometricalLinearity.Linear
-                                                     : GeometricalLinearity.Hughes;
+                                                     : GeometricalLinearity.Nonlinear;
 
                 // Only the exact string "1" enables this flag. Values such as "true" or "yes"
                 // leave it false.
@@ -175,7 +175,7 @@ namespace AtenaStudio.Preprocessor.Gid
         private bool Load3DSolid()
         {
             this.elementType              = new BEProxyType();
-            this.elementType.TargetGmType = GmObjectType.BrickType;
+            this.elementType.TargetGmType = GmObjectType.Solid;
             this.elementType.Geometry = new Geometry3D(this.elementType);
 
             return true;
@@ -184,7 +184,7 @@ namespace AtenaStudio.Preprocessor.Gid
         private bool Load2DSolid()
         {
             this.elementType              = new BEProxyType();
-            this.elementType.TargetGmType = GmObjectType.SurfaceType;
+            this.elementType.TargetGmType = GmObjectType.Surface;
             this.elementType.Geometry
                                  = new Geometry2D(this.elementType);
 
@@ -205,7 +205,7 @@ namespace AtenaStudio.Preprocessor.Gid
             if (this.DataFromFile["Idealisation"] == "Beam3D")
             {
                 this.elementType.Geometry = new GeometryBeam3D(this.elementType);
-                this.elementType.TargetGmType = GmObjectType.BrickType;
+                this.elementType.TargetGmType = GmObjectType.Solid;
 
                 // The local X axis is set only when all three components parse. If any one is
                 // missing or malformed, the geometry keeps its default.
@@ -219,7 +219,7 @@ namespace AtenaStudio.Preprocessor.Gid
             else
             {
                 this.elementType.Geometry = new GeometryBeam1D(this.elementType);
-                elementType.TargetGmType = GmObjectType.CurveType;
+                elementType.TargetGmType = GmObjectType.Curve;
             }
 
             GeometryBeam beam = this.elementType.Geometry as GeometryBeam;
@@ -361,75 +361,75 @@ namespace AtenaStudio.Preprocessor.Gid
                 // which mapping applies.
                 if (type.Contains("AhmadElement"))
                 {
-                    this.elementType.PreferredFeType = FeType.IsoShellBrick20;
+                    this.elementType.PreferredFeType = FeType.CCIsoShellBrick16x;
                     if (AhmadElement)
                     {
                         AhmadElement = false;
-                        RegularMessages.ChangedFETypeInformation("CCAhmadElement", "CCIsoShellBrick<xxxxxxxxxxxxxxxxxxxx>(20 nodes)", MessageDisplayType.AllMessages);
+                        RegularMessages.ChangedFETypeInformation("CCAhmadElement", "CCIsoShellBrick<xxxxxxxxxxxxxxxxxxxx>(20 nodes)", MessageDisplayType.MLCenter);
                     }
                 }
                 else if (type.Contains("ShellBrick<xxxxxxxxxxxxxxxx>"))
                 {
-                    this.elementType.PreferredFeType = FeType.IsoShellBrick20;
+                    this.elementType.PreferredFeType = FeType.CCIsoShellBrick16x;
                     if (ShellBrick16)
                     {
                         ShellBrick16 = false;
-                        RegularMessages.ChangedFETypeInformation("CCIsoShellBrick<xxxxxxxxxxxxxxxx> (16 nodes)", "CCIsoShellBrick<xxxxxxxxxxxxxxxxxxxx> (20 nodes)", MessageDisplayType.AllMessages);
+                        RegularMessages.ChangedFETypeInformation("CCIsoShellBrick<xxxxxxxxxxxxxxxx> (16 nodes)", "CCIsoShellBrick<xxxxxxxxxxxxxxxxxxxx> (20 nodes)", MessageDisplayType.MLCenter);
                     }
                 }
                 else if (type.Contains("ShellWedge<xxxxxxxxxxxx>"))
                 {
-                    this.elementType.PreferredFeType = FeType.IsoShellWedge15;
+                    this.elementType.PreferredFeType = FeType.CCIsoShellWedge12x;
                     if (ShellWedge12)
                     {
                         ShellWedge12 = false;
-                        RegularMessages.ChangedFETypeInformation("CCIsoShellWedge<xxxxxxxxxxxx> (12 nodes)", "CCIsoShellWedge<xxxxxxxxxxxxxxx> (15 nodes)", MessageDisplayType.AllMessages);
+                        RegularMessages.ChangedFETypeInformation("CCIsoShellWedge<xxxxxxxxxxxx> (12 nodes)", "CCIsoShellWedge<xxxxxxxxxxxxxxx> (15 nodes)", MessageDisplayType.MLCenter);
                     }
                 }
                 else if (type.Contains("ShellQuad<xxxxxxxx>"))
                 {
-                    this.elementType.PreferredFeType = FeType.IsoShellQuad8;
+                    this.elementType.PreferredFeType = FeType.CCIsoShellQuad8x;
                 }
                 else if (type.Contains("ShellTriangle<xxxxxx>"))
                 {
-                    this.elementType.PreferredFeType = FeType.IsoShellTriangle6;
+                    this.elementType.PreferredFeType = FeType.CCIsoShellTriangle6x;
                 }
 
 
                 else if (type.Contains("ShellBrick<xxxxxxxx>"))
                 {
-                    this.elementType.PreferredFeType = FeType.IsoShellBrick20;
+                    this.elementType.PreferredFeType = FeType.CCIsoShellBrick16x;
                     if (ShellBrick8)
                     {
                         ShellBrick8 = false;
-                        RegularMessages.ChangedFETypeInformation("CCIsoShellBrick<xxxxxxxx> (8 nodes)", "CCIsoShellBrick<xxxxxxxxxxxxxxxxxxxx> (20 nodes)", MessageDisplayType.AllMessages);
+                        RegularMessages.ChangedFETypeInformation("CCIsoShellBrick<xxxxxxxx> (8 nodes)", "CCIsoShellBrick<xxxxxxxxxxxxxxxxxxxx> (20 nodes)", MessageDisplayType.MLCenter);
                     }
                 }
                 else if (type.Contains("ShellWedge<xxxxxx>"))
                 {
-                    this.elementType.PreferredFeType = FeType.IsoShellWedge15;
+                    this.elementType.PreferredFeType = FeType.CCIsoShellWedge12x;
                     if (ShellWedge6)
                     {
                         ShellWedge6 = false;
-                        RegularMessages.ChangedFETypeInformation("CCIsoShellWedge<xxxxxx> (6 nodes)", "CCIsoShellWedge<xxxxxxxxxxxxxxx> (15 nodes)", MessageDisplayType.AllMessages);
+                        RegularMessages.ChangedFETypeInformation("CCIsoShellWedge<xxxxxx> (6 nodes)", "CCIsoShellWedge<xxxxxxxxxxxxxxx> (15 nodes)", MessageDisplayType.MLCenter);
                     }
                 }
                 else if (type.Contains("CCIsoShellQuad<xxxx>"))
                 {
-                    this.elementType.PreferredFeType = FeType.IsoShellQuad8;
+                    this.elementType.PreferredFeType = FeType.CCIsoShellQuad8x;
                     if (ShellQuad4)
                     {
                         ShellQuad4 = false;
-                        RegularMessages.ChangedFETypeInformation("CCIsoShellQuad<xxxx> (4 nodes)", "CCIsoShellBrick<xxxxxxxx> (8 nodes)", MessageDisplayType.AllMessages);
+                        RegularMessages.ChangedFETypeInformation("CCIsoShellQuad<xxxx> (4 nodes)", "CCIsoShellBrick<xxxxxxxx> (8 nodes)", MessageDisplayType.MLCenter);
                     }
                 }
                 else if (type.Contains("CCIsoShellTriangle<xxx>"))
                 {
-                    this.elementType.PreferredFeType = FeType.IsoShellTriangle6;
+                    this.elementType.PreferredFeType = FeType.CCIsoShellTriangle6x;
                     if (ShellTriangle3)
                     {
                         ShellTriangle3 = false;
-                        RegularMessages.ChangedFETypeInformation("CCIsoShellTriangle<xxx> (3 nodes)", "CCIsoShellBrick<xxxxxx> (6 nodes)", MessageDisplayType.AllMessages);
+                        RegularMessages.ChangedFETypeInformation("CCIsoShellTriangle<xxx> (3 nodes)", "CCIsoShellBrick<xxxxxx> (6 nodes)", MessageDisplayType.MLCenter);
                     }
                 }
                 else
@@ -439,16 +439,16 @@ namespace AtenaStudio.Preprocessor.Gid
                 }
                 // Only quad and triangle shells are surface geometry meshed on surfaces. Every
                 // brick or wedge target becomes a 3D shell on bricks.
-                if (this.elementType.PreferredFeType == FeType.IsoShellQuad8 || this.elementType.PreferredFeType == FeType.IsoShellTriangle6)
+                if (this.elementType.PreferredFeType == FeType.CCIsoShellQuad8x || this.elementType.PreferredFeType == FeType.CCIsoShellTriangle6x)
                 {
                     this.elementType.Geometry = new GeometryShell2D(this.elementType);
-                    this.elementType.TargetGmType = GmObjectType.SurfaceType;
+                    this.elementType.TargetGmType = GmObjectType.Surface;
 
                 }
                 else
                 {
                     this.elementType.Geometry = new GeometryShell3D(this.elementType);
-                    this.elementType.TargetGmType = GmObjectType.BrickType;
+                    this.elementType.TargetGmType = GmObjectType.Solid;
                 }
 
                 GeometryShell shell = this.elementType.Geometry as GeometryShell;
@@ -460,7 +460,7 @@ namespace AtenaStudio.Preprocessor.Gid
                     }
                     else if (def == "By_Vector")
                     {
-                        shell.LocalAxisXDefinition = AxisDefinition.Vector;
+                        shell.LocalAxisXDefinition = AxisDefinition.ByVector;
                         if (this.DataFromFile.TryGetValue("V1x", out var v1x) && double.TryParse(v1x, out var v1Xd) &&
                             this.DataFromFile.TryGetValue("V1y", out var v1y) && double.TryParse(v1y, out var v1Yd) &&
                             this.DataFromFile.TryGetValue("V1z", out var v1z) && double.TryParse(v1z, out var v1Zd))
@@ -485,7 +485,7 @@ namespace AtenaStudio.Preprocessor.Gid
                             {
                                 if (n2 != null)
                                 {
-                                    shell.LocalAxisXDefinition = AxisDefinition.Vector;
+                                    shell.LocalAxisXDefinition = AxisDefinition.ByVector;
                                     shell.LocalAxisX = new CALMENO.GeometryLibrary.CcVector3d(n2.X - n1.X, n2.Y - n1.Y, n2.Z - n1.Z);
                                 }
                                 else
@@ -589,7 +589,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 if (geom_type.Contains("NORMAL"))
                 {
                     this.elementType.Geometry = new GeometryTruss(this.elementType);
-                    (this.elementType as RECurveType).ReBondType = REBondType.Normal;
+                    (this.elementType as RECurveType).ReBondType = REBondType.PerfectBond;
                     if (this.DataFromFile.TryGetValue("Area", out string areaString))
                     {
                         (this.elementType as RECurveType).GeometryTruss.CrossSectionArea = ConvertToDouble(areaString);
@@ -613,7 +613,7 @@ namespace AtenaStudio.Preprocessor.Gid
 
                         if (this.DataFromFile.TryGetValue("Cable_is_injected", out string value) && value == "1")
                         {
-                            (this.elementType as RECurveType).ReBondType = REBondType.BarWithBond;
+                            (this.elementType as RECurveType).ReBondType = REBondType.Bond;
                         }
                         else
                         {
@@ -790,7 +790,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 else
                 {
                     this.elementType.Geometry = new GeometryTruss(this.elementType);
-                    (this.elementType as RECurveType).ReBondType = REBondType.Normal;
+                    (this.elementType as RECurveType).ReBondType = REBondType.PerfectBond;
                 }
             }
             else
@@ -813,8 +813,8 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     this.elementType          = new SpringPointType();
                     this.elementType.Geometry = new GeometryPointSpring(this.elementType);
-                    this.elementType.PreferredFeType = FeType.SpringPoint;
-                    this.elementType.TargetGmType = GmObjectType.PointType;
+                    this.elementType.PreferredFeType = FeType.CCSpring;
+                    this.elementType.TargetGmType = GmObjectType.Point;
                     return true;
                 }
 
@@ -822,8 +822,8 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     this.elementType              = new SpringCurveType();
                     this.elementType.Geometry     = new GeometryCurveSpring(this.elementType);
-                    this.elementType.PreferredFeType = FeType.SpringCurve;
-                    this.elementType.TargetGmType = GmObjectType.CurveType;
+                    this.elementType.PreferredFeType = FeType.CCLineSpring;
+                    this.elementType.TargetGmType = GmObjectType.Curve;
                     return true;
                 }
 
@@ -831,8 +831,8 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     this.elementType = new SpringSurfaceType();
                     this.elementType.Geometry = new GeometrySurfaceSpring(this.elementType);
-                    this.elementType.PreferredFeType = FeType.SpringSurface;
-                    this.elementType.TargetGmType    = GmObjectType.SurfaceType;
+                    this.elementType.PreferredFeType = FeType.CCPlaneSpring;
+                    this.elementType.TargetGmType    = GmObjectType.Surface;
                     return true;
                 }
 
@@ -855,14 +855,14 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     this.elementType = new Interface3DType();
                     this.elementType.Geometry = new Geometry3D(this.elementType);
-                    this.elementType.TargetGmType = GmObjectType.BrickInterface;
+                    this.elementType.TargetGmType = GmObjectType.Interface3d;
                     return true;
                 }
                 else if (idea == "PLANE_STRESS")
                 {
                     this.elementType = new Interface2DType();
                     this.elementType.Geometry = new Geometry2D(this.elementType);
-                    this.elementType.TargetGmType = GmObjectType.SurfaceInterface;
+                    this.elementType.TargetGmType = GmObjectType.Interface2d;
                     if (DataFromFile.TryGetValue("Element_Thickness", out string thicck))
                     {
                         (this.elementType.Geometry as Geometry2D).Thickness = ConvertToDouble(thicck);
@@ -888,19 +888,19 @@ namespace AtenaStudio.Preprocessor.Gid
         static bool ShellTriangle3 = true;
         static Dictionary<string, REBondType> ReBondTypeMap = new Dictionary<string, REBondType>()
         {
-            { "NORMAL", REBondType.Normal },
-            { "BAR_WITH_BOND", REBondType.BarWithBond },
-            { "CABLE", REBondType.Tendon },
-            { "BAR_WITH_MEMORY_BOND", REBondType.BarWithMemoryBond },
-            { "INTERNAL_CABLE", REBondType.InternalCable }
+            { "NORMAL", REBondType.PerfectBond },
+            { "BAR_WITH_BOND", REBondType.Bond },
+            { "CABLE", REBondType.ExternalCable },
+            { "BAR_WITH_MEMORY_BOND", REBondType.CyclicBond },
+            { "INTERNAL_CABLE", REBondType.UnbondedTendon }
         };
 
         static Dictionary<string, REBarEnd> REBarEndMap = new Dictionary<string, REBarEnd>()
         {
-            { "Fixed_START", REBarEnd.Start },
-            { "Fixed_END", REBarEnd.End },
-            { "Fixed_BOTH", REBarEnd.Both },
-            { "Fixed_NONE", REBarEnd.None }
+            { "Fixed_START", REBarEnd.FixedStart },
+            { "Fixed_END", REBarEnd.FixedEnd },
+            { "Fixed_BOTH", REBarEnd.FixedBoth },
+            { "Fixed_NONE", REBarEnd.FixedNone }
         };
 
         static Dictionary<string, REAnchorType> ReAnchorMap = new Dictionary<string, REAnchorType>()

@@ -8,6 +8,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Localization;
 using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Gid
 {
@@ -296,8 +297,8 @@ namespace AtenaStudio.Preprocessor.Gid
                     outputInt.ImportedId = importedId;
                     outputInt.AutomaticName = false;
                     outputInt.Name = string.Format("LC Int {0}", importedId);
-                    outputInt.LoadType = LoadType.LoadControl;
-                    outputInt.LoadCategory = LoadCategory.Gravity;
+                    outputInt.LoadType = LoadType.General;
+                    outputInt.LoadCategory = LoadCategory.DeadLoad;
                     DataCenter.Instance.AmLoadCases.Add(outputInt);
                     outLoadCases.Add(outputInt);
                 }
@@ -315,8 +316,8 @@ namespace AtenaStudio.Preprocessor.Gid
                     lcBase.Name = string.Format("LC Int {0} Fixed", importedId);
                     lcBase.AutomaticName = false;
                     lcBase.ApplyInAllSubsteps = true;
-                    lcBase.LoadType = LoadType.LoadControl;
-                    lcBase.LoadCategory = LoadCategory.Gravity;
+                    lcBase.LoadType = LoadType.General;
+                    lcBase.LoadCategory = LoadCategory.DeadLoad;
                     DataCenter.Instance.AmLoadCases.Add(lcBase);
                 }
                 outLoadCases.Add(lcBase);
@@ -331,8 +332,8 @@ namespace AtenaStudio.Preprocessor.Gid
                     lcIncBase.Name = string.Format("LC Int {0} Increment", importedId);
                     lcIncBase.AutomaticName = false;
                     lcIncBase.ApplyInAllSubsteps = false;
-                    lcIncBase.LoadType = LoadType.LoadControl;
-                    lcIncBase.LoadCategory = LoadCategory.Gravity;
+                    lcIncBase.LoadType = LoadType.General;
+                    lcIncBase.LoadCategory = LoadCategory.DeadLoad;
                     DataCenter.Instance.AmLoadCases.Add(lcIncBase);
                 }
                 outLoadCases.Add(lcIncBase);

@@ -134,7 +134,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 Name = string.Join(" ", layerLines.Skip(1).Take(posNum - 6).ToArray());
                 IsFrozen = layerLines[posNum - 5].Equals("1");
                 IsVisible = layerLines[posNum - 4].Equals("1");
-                if (ParserHelper.TryParse(layerLines[posNum - 3], out uint color, MessageDisplayType.Log, true))
+                if (ParserHelper.TryParse(layerLines[posNum - 3], out uint color, MessageDisplayType.MLCenter, true))
                 {
                     // uintからtrue/falseを判定するため
                     IsTransparent = color > byte.MaxValue ? IsTransparent = true : IsTransparent = false;

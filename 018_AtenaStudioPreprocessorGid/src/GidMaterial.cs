@@ -1366,7 +1366,7 @@ namespace AtenaStudio.Preprocessor.Gid
             {
                 // Only the exact value "NONLINEAR" selects non-linear behaviour; anything else
                 // means linear.
-                GeometricalLinearity gl = vgl == "NONLINEAR" ? GeometricalLinearity.NotLinear : GeometricalLinearity.Linear;
+                GeometricalLinearity gl = vgl == "NONLINEAR" ? GeometricalLinearity.Nonlinear : GeometricalLinearity.Linear;
                 this.SetValue(material, "Geometrical non-linearity", gl);
             }
             return true;
@@ -2214,7 +2214,7 @@ namespace AtenaStudio.Preprocessor.Gid
                         {
                             real.Unit = unit;
                         }
-                        else if (UnitsConverter.GetAvailableUnitsForQuantity(real.Quantity, includingDerived: true).Any((string u) => u == unit))
+                        else if (UnitsConverter.GetAvailableUnitsForQuantity(real.Quantity, hidden: true).Any((string u) => u == unit))
                         {
                             string defaultUnitsFor = UnitsConverter.GetDefaultUnitsFor(real.Quantity, ProjectSettings.Instance.UnitsBaseSystem);
                             real.Unit = defaultUnitsFor;
@@ -2276,7 +2276,7 @@ namespace AtenaStudio.Preprocessor.Gid
             {
                 if (ParserHelper.TryParse<double>(s[i], out double x) && ParserHelper.TryParse<double>(s[i + 1], out double y))
                 {
-                    parameter.Function.AddRecord(x, y);
+                    parameter.Function.AddRecord(x, new[] { y });
                 }
             }
             // Activation is changed only for values other than "0", so passing "0" never

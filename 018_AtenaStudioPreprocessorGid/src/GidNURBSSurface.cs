@@ -316,7 +316,7 @@ namespace AtenaStudio.Preprocessor.Gid
 					}
 
 					if (hasHoles) {
-						s.Hole(holesBoundaries, CC.CcSurfaceMeshLevel.Triangles, ref direct_hole_surface);
+						s.Hole(holesBoundaries, CC.CcSurfaceMeshLevel.Triangles, out direct_hole_surface);
 
 						if (CC.CcMessageLog.HasErrors) {
 							ActiveState.Log.Error("Hole planar surface error", $"Unable to hole planar surface (id={geometryHeader.ImportedId}) because:\n{ CC.CcMessageLog.ErrorDetails() }");
@@ -399,7 +399,7 @@ namespace AtenaStudio.Preprocessor.Gid
 					if (hasHoles && ts != null) {
 						CC.CcMessageLog.Active = true;
 						try {
-							ts.Hole(holesBoundaries, CC.CcSurfaceMeshLevel.Triangles, ref hole_surface);
+							ts.Hole(holesBoundaries, CC.CcSurfaceMeshLevel.Triangles, out hole_surface);
 
 							if (CC.CcMessageLog.HasErrors) {
 								ActiveState.Log.Error("Hole trimmed surface error", $"Unable to hole trimmed surface (id={geometryHeader.ImportedId}) because:\n{ CC.CcMessageLog.ErrorDetails() }");
@@ -412,7 +412,7 @@ namespace AtenaStudio.Preprocessor.Gid
 				} else if (hasHoles) {
 					CC.CcMessageLog.Active = true;
 					try {
-						surface.Hole(holesBoundaries, CC.CcSurfaceMeshLevel.Triangles, ref hole_surface);
+						surface.Hole(holesBoundaries, CC.CcSurfaceMeshLevel.Triangles, out hole_surface);
 
 						if (CC.CcMessageLog.HasErrors) {
 							ActiveState.Log.Error("Hole NURBS surface error", $"Unable to hole NURBS surface (id={geometryHeader.ImportedId}) because:\n{ CC.CcMessageLog.ErrorDetails() }");

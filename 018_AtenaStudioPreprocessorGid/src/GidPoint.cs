@@ -1,10 +1,10 @@
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.Geometry;
-using AtenaStudio.Preprocessor.Data.Geometry.Ordering;
-using AtenaStudio.Preprocessor.Data.Mesher;
+using CALMENO.GeometryLibrary;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Gid;
-using AtenaStudio.Util;
+using AtenaStudio.Preprocessor.Gid;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Reflection.Emit;

@@ -1,5 +1,5 @@
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.Geometry;
+using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Gid;
 using CALMENO.GeometryLibrary;
 using System;

@@ -1,5 +1,5 @@
 using AtenaStudio.Common;
-using AtenaStudio.Common.Resources;
+using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -36,11 +36,11 @@ namespace AtenaStudio.Preprocessor.Gid
         {
             if (anotherElementType == null)
             {
-                return ConstructionProcessType.Remove;
+                return ConstructionProcessType.Inactivate;
             }
             if (baseElementType == anotherElementType && !reset)
             {
-                return ConstructionProcessType.Keep;
+                return ConstructionProcessType.Activate;
             }
             if (baseElementType == anotherElementType & reset)
             {
@@ -48,9 +48,9 @@ namespace AtenaStudio.Preprocessor.Gid
             }
             if (baseElementType != anotherElementType && !reset)
             {
-                return ConstructionProcessType.Replace;
+                return ConstructionProcessType.ChangeElementType;
             }
-            return ConstructionProcessType.ReplaceAndReset;
+            return ConstructionProcessType.ChangeElementTypeAndReset;
         }
 
         public GidProblemData(Dictionary<string, string> dataFromFile) 
@@ -84,12 +84,12 @@ namespace AtenaStudio.Preprocessor.Gid
             if(DataFromFile.TryGetValue("method", out conv_1))
             {
                 if(conv_1 == "Newton-Raphson")
-                    solutionParameters.SolutionMethod = SolutionMethod.NEWTON_RAPHSON;
+                    solutionParameters.SolutionMethod = SolutionMethod.NewtonRaphson;
                 else if (conv_1 == "Arc-Length")
-                    solutionParameters.SolutionMethod = SolutionMethod.ARC_LENGTH;
+                    solutionParameters.SolutionMethod = SolutionMethod.ArcLength;
                 else
                 {
-                    solutionParameters.SolutionMethod = SolutionMethod.NEWTON_RAPHSON;
+                    solutionParameters.SolutionMethod = SolutionMethod.NewtonRaphson;
                     ActiveState.Log.Warning($"Unknown solution method \"{conv_1}\"", $"The solution method was set to \"Newton-Raphson\".");
                 }
             }
@@ -137,12 +137,12 @@ namespace AtenaStudio.Preprocessor.Gid
             if (DataFromFile.TryGetValue("optimize_band_width", out conv_10))
             {
                 if(conv_10 == "Sloan")
-                    solutionParameters.OptimizationAlgorithm = OptimizationAlgorithm.SLOAN;
+                    solutionParameters.OptimizationAlgorithm = OptimizationAlgorithm.Sloan;
                 else if(conv_10 == "Gibbs-Poole")
-                    solutionParameters.OptimizationAlgorithm = OptimizationAlgorithm.Gibbs_Poole;
+                    solutionParameters.OptimizationAlgorithm = OptimizationAlgorithm.GibbsPoole;
                 else
                 {
-                    solutionParameters.OptimizationAlgorithm = OptimizationAlgorithm.SLOAN;
+                    solutionParameters.OptimizationAlgorithm = OptimizationAlgorithm.Sloan;
                     ActiveState.Log.Warning($"Unknown optimization algorithm \"{conv_10}\"", $"The optimization algorithm was set to \"Sloan\".");
                 }
             }
@@ -153,21 +153,21 @@ namespace AtenaStudio.Preprocessor.Gid
                 // these three stay consistent as a pair of fixed presets.
                 if (conv_11 == "Elastic_Predictor")
                 {
-                    solutionParameters.PredictorType = PredictorType.ELASTIC_PREDICTOR;
-                    solutionParameters.UpdateStrategy = UpdateStrategy._1;
-                    solutionParameters.SolutionMethodSubtype = SolutionMethodSubtype._XX_NR;
+                    solutionParameters.PredictorType = PredictorType.Elastic;
+                    solutionParameters.UpdateStrategy = UpdateStrategy.EachStep;
+                    solutionParameters.SolutionMethodSubtype = SolutionMethodSubtype.ModifiedNR;
                 }
                 else if (conv_11 == "Tangent_Predictor")
                 {
-                    solutionParameters.PredictorType = PredictorType.TANGENT_PREDICTOR;
-                    solutionParameters.UpdateStrategy = UpdateStrategy._2;
-                    solutionParameters.SolutionMethodSubtype = SolutionMethodSubtype._XX_NR_SubD_Tan;
+                    solutionParameters.PredictorType = PredictorType.Tangential;
+                    solutionParameters.UpdateStrategy = UpdateStrategy.EachIteration;
+                    solutionParameters.SolutionMethodSubtype = SolutionMethodSubtype.FullNR;
                 }
                 else
                 {
-                    solutionParameters.PredictorType = PredictorType.ELASTIC_PREDICTOR;
-                    solutionParameters.UpdateStrategy = UpdateStrategy._1;
-                    solutionParameters.SolutionMethodSubtype = SolutionMethodSubtype._XX_NR;
+                    solutionParameters.PredictorType = PredictorType.Elastic;
+                    solutionParameters.UpdateStrategy = UpdateStrategy.EachStep;
+                    solutionParameters.SolutionMethodSubtype = SolutionMethodSubtype.ModifiedNR;
                     ActiveState.Log.Warning($"Unknown predictor type \"{conv_11}\"", $"The predictor type was set to Elastic.");
                 }
             }
@@ -177,18 +177,18 @@ namespace AtenaStudio.Preprocessor.Gid
                 if(conv_12 == "LU")
                     solutionParameters.LinearSolver = LinearSolverType.LU;
                 else if (conv_12 == "PARDISO")
-                    solutionParameters.LinearSolver = LinearSolverType.Pardiso;
+                    solutionParameters.LinearSolver = LinearSolverType.PARDISO;
                 else if (conv_12 == "ICCG")
-                    solutionParameters.LinearSolver = LinearSolverType.CG_Iterative_ILU2;
+                    solutionParameters.LinearSolver = LinearSolverType.ICCG;
                 else if (conv_12 == "DCG")
-                    solutionParameters.LinearSolver = LinearSolverType.CG_Iterative;
+                    solutionParameters.LinearSolver = LinearSolverType.DCG;
                 else if (conv_12 == "DCGN")
-                    solutionParameters.LinearSolver = LinearSolverType.CGN_Iterative_With_Shift_Cholesky;
+                    solutionParameters.LinearSolver = LinearSolverType.DCGN;
                 else if (conv_12 == "LUCN")
-                    solutionParameters.LinearSolver = LinearSolverType.LU_NO_PIVOTING;
+                    solutionParameters.LinearSolver = LinearSolverType.LUCN;
                 else
                 {
-                    solutionParameters.LinearSolver = LinearSolverType.Pardiso;
+                    solutionParameters.LinearSolver = LinearSolverType.PARDISO;
                     ActiveState.Log.Warning($"Unknown linear solver \"{conv_12}\"", $"The linear solver was set to \"PARDISO\".");
                 }
             }
@@ -335,11 +335,11 @@ namespace AtenaStudio.Preprocessor.Gid
                 if(conv_37 == "CRISFIELD")
                     solutionParameters.ArcLengthType = ArcLengthType.Crisfield;
                 else if(conv_37 == "NORMAL_UPDATE")
-                    solutionParameters.ArcLengthType = ArcLengthType.Normal_update;
+                    solutionParameters.ArcLengthType = ArcLengthType.NormalUpdate;
                 else if (conv_37 == "CONSISTENTLY_LINEARISED")
-                    solutionParameters.ArcLengthType = ArcLengthType.Consistently_linearised;
+                    solutionParameters.ArcLengthType = ArcLengthType.ConsistentlyLinearised;
                 else if (conv_37 == "EXPLICIT_ORTHOGONAL")
-                    solutionParameters.ArcLengthType = ArcLengthType.Explicitly_orthogonal;
+                    solutionParameters.ArcLengthType = ArcLengthType.ExplicitOrthogonal;
                 else
                 {
                     solutionParameters.ArcLengthType = ArcLengthType.Crisfield;
@@ -352,11 +352,11 @@ namespace AtenaStudio.Preprocessor.Gid
                 if (conv_38 == "ARC_LENGTH_CONSTANT")
                     solutionParameters.ArcLengthOptimization = ArcLengthOptimization.Constant;
                 else if(conv_38 == "ARC_LENGTH_VARIABLE_CONSERVATIVE_1/2")
-                    solutionParameters.ArcLengthOptimization = ArcLengthOptimization.Varying_conservative_one_half;
+                    solutionParameters.ArcLengthOptimization = ArcLengthOptimization.VariableConservativeHalf;
                 else if (conv_38 == "ARC_LENGTH_VARIABLE_CONSERVATIVE_1/4")
-                    solutionParameters.ArcLengthOptimization = ArcLengthOptimization.Varying_conservative_one_quarter;
+                    solutionParameters.ArcLengthOptimization = ArcLengthOptimization.VariableConservativeQuarter;
                 else if (conv_38 == "ARC_LENGTH_VARIABLE_PROGRESSIVE")
-                    solutionParameters.ArcLengthOptimization = ArcLengthOptimization.Varying_progressive;
+                    solutionParameters.ArcLengthOptimization = ArcLengthOptimization.VariableProgressive;
                 else
                 {
                     solutionParameters.ArcLengthOptimization = ArcLengthOptimization.Constant;
@@ -372,14 +372,14 @@ namespace AtenaStudio.Preprocessor.Gid
             if (DataFromFile.TryGetValue("arc-length_load-displacement_adjustment_method", out conv_40))
             {
                 if(conv_40 == "LOADING_DISPLACEMENT_RATIO_CONSTANT")
-                    solutionParameters.LoadingDisplacement = ArcLengthLoadingDisplacement.Constant;
+                    solutionParameters.LoadingDisplacement = ArcLengthLoadingDisplacement.RatioConstant;
                 else if(conv_40 == "LOADING_DISPLACEMENT_SCALE_CONSTANT")
-                    solutionParameters.LoadingDisplacement = ArcLengthLoadingDisplacement.Scale_constant;
+                    solutionParameters.LoadingDisplacement = ArcLengthLoadingDisplacement.ScaleConstant;
                 else if (conv_40 == "LOADING_DISPLACEMENT_BERGAN_CONSTANT")
-                    solutionParameters.LoadingDisplacement = ArcLengthLoadingDisplacement.BerganPrediction_constant;
+                    solutionParameters.LoadingDisplacement = ArcLengthLoadingDisplacement.BerganConstant;
                 else
                 {
-                    solutionParameters.LoadingDisplacement = ArcLengthLoadingDisplacement.Constant;
+                    solutionParameters.LoadingDisplacement = ArcLengthLoadingDisplacement.RatioConstant;
                     ActiveState.Log.Warning($"Unknown loading displacement \"{conv_40}\"", $"The loading displacement was set to \"Ratio constant\".");
                 }
             }
@@ -402,22 +402,22 @@ namespace AtenaStudio.Preprocessor.Gid
             if (DataFromFile.TryGetValue("step_length_once_dir", out conv_44))
             {
                 if (conv_44 == "X")
-                    solutionParameters.StepLengthOnceDirection = StepLengthDirection.X;
+                    solutionParameters.StepLengthOnceDirection = StepLengthDirection.x;
                 else if (conv_44 == "Y")
-                    solutionParameters.StepLengthOnceDirection = StepLengthDirection.Y;
+                    solutionParameters.StepLengthOnceDirection = StepLengthDirection.y;
                 else if (conv_44 == "Z")
-                    solutionParameters.StepLengthOnceDirection = StepLengthDirection.Z;
+                    solutionParameters.StepLengthOnceDirection = StepLengthDirection.z;
                 else
                 {
-                    solutionParameters.StepLengthOnceDirection = StepLengthDirection.X;
+                    solutionParameters.StepLengthOnceDirection = StepLengthDirection.x;
                     ActiveState.Log.Warning($"Unknown step length once direction \"{conv_44}\"", $"The direction was set to \"x\".");
                 }
             }
             string conv_45;
             if (DataFromFile.TryGetValue("step_length_once", out conv_45))
             {
-                // Whenever a step length is given, the base step length is forced to Step_once.
-                solutionParameters.BaseStepLength = ArcLengthBaseStepLength.Step_once;
+                // Whenever a step length is given, the base step length is forced to Specify.
+                solutionParameters.BaseStepLength = ArcLengthBaseStepLength.Specify;
                 solutionParameters.StepLength = ConvertToDouble(conv_45);
             }
             // The first parameter set created, from problem data or an interval, is kept as
@@ -703,23 +703,23 @@ namespace AtenaStudio.Preprocessor.Gid
             {
                 if (store_data == "SAVE_ALL")
                 {
-                    newInterval.SavingMode = SavingMode.Save_all;
+                    newInterval.SavingMode = SavingMode.SaveAll;
                 }
                 else if (store_data == "SAVE_EACH_Nth_PLUS_LAST_ONE")
                 {
-                    newInterval.SavingMode = SavingMode.Save_each_nth_and_last;
+                    newInterval.SavingMode = SavingMode.SaveEachNthPlusLastOne;
                 }
                 else if (store_data == "SAVE_LAST_ONE")
                 {
-                    newInterval.SavingMode = SavingMode.Save_last;
+                    newInterval.SavingMode = SavingMode.SaveLastOne;
                 }
                 else if (store_data == "WITHOUT_SAVING")
                 {
-                    newInterval.SavingMode = SavingMode.No_saving;
+                    newInterval.SavingMode = SavingMode.WithoutSaving;
                 }
                 else
                 {
-                    newInterval.SavingMode = SavingMode.Save_all;
+                    newInterval.SavingMode = SavingMode.SaveAll;
                     ActiveState.Log.Warning($"Unknown saving mode \"{store_data}\"", $"The saving mode was set to save all.");
                 }
             }
@@ -772,7 +772,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 }
                 else if (fat_int_type == "RESET_AND_CALCULATE")
                 {
-                    newInterval.FatigueInterval = FatigueInterval.Reset_and_calculate;
+                    newInterval.FatigueInterval = FatigueInterval.ResetAndCalculate;
                 }
                 else if (fat_int_type == "CALCULATE")
                 {

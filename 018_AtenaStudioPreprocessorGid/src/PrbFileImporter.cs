@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Gid
                                 break;
                             case ValueType.EndProblemData:
                                 gidProblemData = new GidProblemData(DataFromFile);
-                                gidProblemData.CreateSolutionParameters(id: 0);
+                                gidProblemData.CreateSolutionParameters(intervalId: 0);
                                 if (gidProblemData.CreateTask() == false)
                                 {
                                     // A failed task creation aborts the whole import with false.

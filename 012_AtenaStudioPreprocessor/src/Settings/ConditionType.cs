@@ -188,5 +188,8 @@ namespace AtenaStudio.Preprocessor.Settings
         ///<summary> Set mass and acceleration for coupled spectral analysis. </summary>
         [Display(Name = "MassAccelerationE", ResourceType = typeof(Analysis))]
         MassAcceleration,
+
+        ///<summary> Ground-water and support-settlement conditions of GiD projects; the GiD importer gives each its own load case. </summary>
+        Pore_Pressure, Water_Sources, Backwater, Outlet_Pressures, Flux_Discharge, Support_Settlement,
     }
 }
