@@ -4,8 +4,8 @@ using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.ModellingEntities;
-using AtenaStudio.Preprocessor.Data.ModellingEntities.StructuralElements.Buildings;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using System;
@@ -62,7 +62,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 case IfcReinforcingBarTypeEnum.NOTDEFINED:
                     return REBarSubtype.NotDefined;
             }
-            return REBarSubtype.OTHER_SUBTYPE;
+            return REBarSubtype.Unknown;
         }
 
         /// <summary>

@@ -401,7 +401,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 if (!IfcImportSettings.ImportGeometryIfNoElems)
                 {
                     ActiveState.Log.Error("IFC file contains none of building or reinforcing element types. Import is broken off!");
-                    return ActionResult.FAILED;
+                    return ActionResult.Error;
                 }
 
                 // Only the warning text differs here: it says whether the file has other,
@@ -457,7 +457,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
             ProgressReporter.Text("Validating imported IFC data ...");
 
-            return ActionResult.SUCCESS;
+            return ActionResult.Success;
         }
 
         private void ValidateModel()

@@ -124,7 +124,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
                     faceEdges.Add(lastCrv);
 
                 // Surface
-                CcMessageLog.StartBatch();
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 // The batch collects the geometry library's messages so a failure can be logged
                 // with its details.
                 CcSurface tempSurface = CcSurfaceCreator.Create(faceEdges);
@@ -163,7 +163,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
                         if(lastHoleCrv != null)
                             faceHoleEdges.Add(lastHoleCrv);
 
-                        CcMessageLog.StartBatch();
+                        CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                         CcSurface holeSurface = CcSurfaceCreator.Create(faceHoleEdges);
                         CcMessageLog.EndBatch();
 
@@ -178,7 +178,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
                             // A copy is taken first so the face can be restored if adding the hole
                             // fails partway.
                             CcSurface originalTempSurface = tempSurface.DuplicateSurface(true);
-                            CcMessageLog.StartBatch();
+                            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                             // Add hole into surface
                             bool res = tempSurface.AddHoleSurfaceAndUpdateMesh(holeSurface, CcSurfaceMeshLevel.All);
                             CcMessageLog.EndBatch();
@@ -200,7 +200,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
             // the end.
             if((bool)solid.Closed) {
                 // Create polyhedron
-                CcMessageLog.StartBatch();
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 CcSolid tempSolid = CcSolidCreator.CreateSolid(surfaces);
                 CcMessageLog.EndBatch();
 

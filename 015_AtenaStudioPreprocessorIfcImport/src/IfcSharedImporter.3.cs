@@ -4,7 +4,7 @@ using System.Linq;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.ProductShape;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
@@ -128,7 +128,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
                 // Messages from surface creation are collected in a batch so that a failed
                 // triangle can report its details without flooding the log.
-                CcMessageLog.StartBatch();
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 var srf = CcSurfaceCreator.Create(faceCurves);
                 CcMessageLog.EndBatch();
 
@@ -154,7 +154,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             
             if (countOfSurfaces > 100) ProgressReporter.Text("Creating triangulated solid");
 
-            CcMessageLog.StartBatch();
+            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             CcSolid solid2 = CcSolidCreator.CreateSolid(faces);
             CcMessageLog.EndBatch();
 
@@ -168,7 +168,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     $"Import of IfcTriangulatedFaceSet ID={solid.EntityLabel} failed.");
                 CcGeometryOrganizer.Collapse(faces, out _, out _);
                 
-                CcMessageLog.StartBatch();
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 solid2 = CcSolidCreator.CreateSolid(faces);
                 CcMessageLog.EndBatch();
             }

@@ -306,7 +306,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
 					}.Collapse(out _, out _).OfType<CcSurface>().ToArray();
 			}
 			// Create the solid.
-			CcMessageLog.StartBatch();
+			CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
 			CcSolid solid = CcSolidCreator.CreateSolid(surfaces);
 			CcMessageLog.EndBatch();
 			// Check errors.

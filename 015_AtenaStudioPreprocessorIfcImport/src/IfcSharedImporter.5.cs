@@ -124,7 +124,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
                 // Library messages are collected silently in a batch so the failure details can be
                 // attached to one log entry instead of being reported on their own.
-                CcMessageLog.StartBatch(CcLogMode.TemporarySilentInBatch);
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 CcSurface faceWithoutHole = CcSurfaceCreator.Create(edgesOfSurface);
                 CcMessageLog.EndBatch();
                 if (faceWithoutHole == null)
@@ -167,7 +167,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                                 edgesOfHole.Add(finalEdge);
                             }
                         }
-                        CcMessageLog.StartBatch(CcLogMode.TemporarySilentInBatch);
+                        CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                         CcSurface validHoleSurface = CcSurfaceCreator.Create(edgesOfHole);
                         CcMessageLog.EndBatch();
                         if (validHoleSurface == null)
@@ -196,10 +196,10 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     // back to the face without any of its holes rather than a face with only some
                     // of them.
                     CcSurface backupSurface = faceWithoutHole.DuplicateSurface(false);
-                    CcMessageLog.StartBatch(CcLogMode.TemporarySilentInBatch);
+                    CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                     foreach (var holeSurface in validHolesSurface)
                     {
-                        if (!faceWithoutHole.AddHoleSurfaceAndUpdateMesh(holeSurface, CcSurfaceMeshLevel.Full))
+                        if (!faceWithoutHole.AddHoleSurfaceAndUpdateMesh(holeSurface, CcSurfaceMeshLevel.All))
                         {
                             // Reassigning the local variable does not change the entry already
                             // added to noHolegSurfaces, which keeps the object that received the
@@ -248,7 +248,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             var multipleSolids = CcSolidAnalyzer.DivideSurfacesToStandaloneGroups(noHolegSurfaces);
             foreach (var surfaceGroup in multipleSolids)
             {
-                CcMessageLog.StartBatch(CcLogMode.TemporarySilentInBatch);
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 CcSolid newBrepSolid = CcSolidCreator.CreateSolid(surfaceGroup);
                 CcMessageLog.EndBatch();
                 if (newBrepSolid is CcFacetedBrepSolid)
@@ -337,7 +337,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             string createErrorInfo = null;
             CcSurface profileSurface = null;
-            CcMessageLog.StartBatch(CcLogMode.TemporarySilentInBatch);
+            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             // For the world placement the matrix is passed straight to the profile. Otherwise the
             // placement is transformed by the matrix first, and the identity check avoids a
             // transform that would not change anything.
@@ -436,7 +436,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             //Extrusion Direction
             extrusionDirection = profileSurface.ProfilePlane.ZAxis.ToUnitVector() * ifcSolid.Depth * IfcImportParams.LengthFactor;
 
-            CcMessageLog.StartBatch(CcLogMode.TemporarySilentInBatch);
+            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             CcExtrudedSolid solid = CcExtrudedSolid.Create(profileSurface, extrusionDirection);
             CcMessageLog.EndBatch();
             if (solid == null)

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Data.BuildingProduct;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Geometry.Intersection;
+using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Structure;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.Utilities;
 using CALMENO.GeometryLibrary;
@@ -73,12 +73,12 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 			// A full turn is built as two half-turn solids (-180° and +180° about the same axis)
 			// that together cover 360°; angles above a full turn were clamped to 360° just above,
 			// so they also take this path.
-			if(angle.EpsilonEquals(360*CcAngle.Degree, CcSettings.AngleTolerance)) {
+			if(angle.EpsilonEquals(360*CcAngle.DegreesToRadiansFactor, CcSettings.AngleTolerance)) {
 				// Batch logging is opened around the geometry calls so their error details can be
 				// read with BatchErrorDetails in the failure message below.
-				CcMessageLog.StartBatch(CcLogMode.Exception);
-				var ccSolidPos = CcRevolvedSolid.Create(ccSurface, ldRotationAxis, -180*CcAngle.Degree);
-				var ccSolidNeg = CcRevolvedSolid.Create(ccSurface, ldRotationAxis, 180*CcAngle.Degree);
+				CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
+				var ccSolidPos = CcRevolvedSolid.Create(ccSurface, ldRotationAxis, -180*CcAngle.DegreesToRadiansFactor);
+				var ccSolidNeg = CcRevolvedSolid.Create(ccSurface, ldRotationAxis, 180*CcAngle.DegreesToRadiansFactor);
 				CcMessageLog.EndBatch();
 
 				if(ccSolidPos == null || ccSolidNeg == null) {
@@ -110,7 +110,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
 
 			} else {
-				CcMessageLog.StartBatch(CcLogMode.Exception);
+				CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
 				var ccSolid = CcRevolvedSolid.Create(ccSurface, ldRotationAxis, angle);
 				CcMessageLog.EndBatch();
 
@@ -303,9 +303,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 				// with the axis taken from the Z direction of the axis placement.
 				var ldRotationAxis = new CcLine(ifcSurface.AxisPosition.Location.ToCcPoint3d(), ifcSurface.AxisPosition.Z.ToCcVector3d());
 
-				CcMessageLog.StartBatch(CcLogMode.Exception);
-				var ccSurfacePos = CcRevolvedSurface.Create(ccCurve, ldRotationAxis, -180 * CcAngle.Degree);
-				var ccSurfaceNeg = CcRevolvedSurface.Create(ccCurve, ldRotationAxis, 180 * CcAngle.Degree);
+				CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
+				var ccSurfacePos = CcRevolvedSurface.Create(ccCurve, ldRotationAxis, -180 * CcAngle.DegreesToRadiansFactor);
+				var ccSurfaceNeg = CcRevolvedSurface.Create(ccCurve, ldRotationAxis, 180 * CcAngle.DegreesToRadiansFactor);
 				CcMessageLog.EndBatch();
 
 				if(ccSurfacePos == null || ccSurfaceNeg == null) {

@@ -298,7 +298,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                                             // Messages from the solid import are collected in a
                                             // debug batch. The extruded path expands them with
                                             // BatchErrorDetails only when the import returns null.
-                                            CcMessageLog.StartBatch(CcLogMode.Debug);
+                                            CcMessageLog.StartBatch(CcLogMode.Full);
                                             // The placement is passed by ref, so any change the
                                             // importer makes to it carries over to the following
                                             // items of the same opening.
@@ -329,7 +329,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                                         GmSolid solid = null;
                                         if (item is IIfcFacetedBrep facetedBrep)
                                         {
-                                            CcMessageLog.StartBatch(CcLogMode.Debug);
+                                            CcMessageLog.StartBatch(CcLogMode.Full);
                                             solid = ImportIfcFacetedBrep(facetedBrep,
                                                 ref elementPlacement);
                                             CcMessageLog.EndBatch();

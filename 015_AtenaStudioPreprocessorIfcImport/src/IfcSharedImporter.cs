@@ -1,13 +1,13 @@
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Values;
+using AtenaStudio.Preprocessor.Data.Templating;
 using AtenaStudio.Preprocessor.Settings;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using AtenaStudio.Preprocessor.Import;
+using AtenaStudio.Preprocessor.Ifc.Import;
 using AtenaStudio.Preprocessor.Commands;
 using CALMENO.GeometryLibrary;
 using Xbim.Common.Geometry;
@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 }
                 // The batch brackets the creation call, so BatchErrorDetails reports only the
                 // errors from this one surface.
-                CcMessageLog.StartBatch();
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 CcSurface surface = CcSurfaceCreator.Create(surface3DCurveLoop);
                 CcMessageLog.EndBatch();
                 // A face whose surface cannot be created is logged and omitted. Processing
@@ -193,7 +193,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                                     }
                                 }
 
-                                CcMessageLog.StartBatch();
+                                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                                 CcSurface holeSurface3D = CcSurfaceCreator.Create(surface3DCurveLoopHoles);
                                 CcMessageLog.EndBatch();
                                 if (holeSurface3D == null)
@@ -219,10 +219,10 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                         {
                             //Backup pentru suprafata veche
                             CcSurface backupSurface = surface.DuplicateSurface(false);
-                            CcMessageLog.StartBatch();
+                            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                             foreach (var holeSurface in holeSurfaces)
                             {
-                                if (!surface.AddHoleSurfaceAndUpdateMesh(holeSurface, CcSurfaceMeshLevel.AllLevels))
+                                if (!surface.AddHoleSurfaceAndUpdateMesh(holeSurface, CcSurfaceMeshLevel.All))
                                 {
                                     //In cazul in care integrarea nu reuseste, renuntam complet la noua suprafata plana cu contururi interioare
                                     surface = backupSurface; // Nu folositi surface.DuplicateSurface(); inseamna ca trebuie sa stergeti si refaceti
@@ -265,7 +265,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             }
 
             // Construieste solidul plecand de la lista de suprafete
-            CcMessageLog.StartBatch();
+            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             // The solid is only accepted as a CcFacetedBrepSolid; any other result, including
             // null, falls through to the error path.
             CcSolid solidGeometry = CcSolidCreator.CreateSolid(outerPolygonalSurfaces);
@@ -412,7 +412,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     }
                 }
                 // The batch limits BatchErrorDetails to errors raised by this surface creation.
-                CcMessageLog.StartBatch();
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                 CcSurface surface = CcSurfaceCreator.Create(surface3DCurveLoop);
                 CcMessageLog.EndBatch();
                 if (surface == null)
@@ -430,7 +430,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             }
 
             // Construieste solidul plecand de la lista de suprafete
-            CcMessageLog.StartBatch();
+            CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             CcSolid solidGeometry = CcSolidCreator.CreateSolid(outerPolygonalSurfaces);
             CcMessageLog.EndBatch();
             // Only a faceted brep result is placed and registered. Anything else is reported as a

@@ -2,7 +2,7 @@ using CALMENO.GeometryLibrary;
 using System;
 using Xbim.Ifc;
 using Xbim.Common.Geometry;
-using AtenaStudio.Preprocessor.Ifc.Import.Common;
+using AtenaStudio.Preprocessor.Ifc.Shared;
 using Xbim.Ifc4.Interfaces;
 using System.Diagnostics;
 using Xbim.Ifc4.GeometryResource;

@@ -309,7 +309,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
             // Warnings raised while the compound curve is built are collected in one batch and
             // only shown below if creation failed or the batch has errors.
-            CcMessageLog.StartBatch(CcLogMode.Warning);
+            CcMessageLog.StartBatch(CcLogMode.Full);
 
             CcCompoundCurve compoundCurve = CcCompoundCurveCreator.Create(curves);
 
@@ -421,7 +421,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 // pnt2. For example, t1 = 5.5 and t2 = 0.5 give t2 = 6.783 and a midpoint near
                 // 6.14.
                 if (t1 > t2)
-                    t2 += CcMath.TwoPI;
+                    t2 += CcAngle.DoublePI;
 
                 double t = (t1 + t2) * 0.5f;
                 CcPoint3d pntOut = circle.PointAt(t);

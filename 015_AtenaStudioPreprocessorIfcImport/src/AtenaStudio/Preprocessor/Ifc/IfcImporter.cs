@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.Ifc
                     case XbimSchemaVersion.Ifc4Add2Tc1:
                     case XbimSchemaVersion.Ifc4x3Add2:
                         {
-                            Log.EndEvent("IFC file loaded", null, 1, MessageType.success);
+                            Log.EndEvent("IFC file loaded", null, 1, MessageType.Success);
                             Log.StartEvent("Importing IFC data...", null);
                             // The flag is set only around the shared import; if Import throws, it
                             // stays true because there is no finally block.
@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.Ifc
                                 import.Import();
                             }
                             CcSettings.ImportInProgress = false;
-                            Log.EndEvent("IFC data imported", null, 1, MessageType.success);
+                            Log.EndEvent("IFC data imported", null, 1, MessageType.Success);
                             break;
                         }
                 }

@@ -342,7 +342,7 @@ public sealed partial class IfcSharedImporter : IfcMainImporter
 
         // A solid whose SolidType is FacetedBrepSolid is assumed to be a CcFacetedBrepSolid.
         // Otherwise the as cast would pass null to the constructor.
-        if (ccSolid.SolidType == CcSolidType.FacetedBrepSolid)
+        if (ccSolid.SolidType == CcSolidType.FacetedBrep)
         {
             gmClipped = new GmFacetedBrepSolid(ccSolid as CcFacetedBrepSolid, null, null)
             {
