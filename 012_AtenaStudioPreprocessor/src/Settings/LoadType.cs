@@ -45,5 +45,12 @@ namespace AtenaStudio.Preprocessor.Settings
         [Display(Name = "Trajectory")] Trajectory,
         /// <summary>Holds conditions only; the INP writer writes no load case for it.</summary>
         [Display(Name = "Conditions only")] ConditionsOnly,
+        /// <summary>Never offered in an interval and never deleted from one.</summary>
+        [Display(Name = "Restart")] Restart,
+        /// <summary>Offered for NATM conditions, with SLS.</summary>
+        [Display(Name = "ULS")] ULS,
+        [Display(Name = "SLS")] SLS,
+        /// <summary>Its interval load cases hide the total switch.</summary>
+        [Display(Name = "Environmental")] ENV,
     }
 }

@@ -51,6 +51,10 @@ namespace AtenaStudio.Preprocessor.Settings {
 		/// Represents the properties of the finite element mesh for the 3D printer.
 		/// </summary>
 		public MacroElementFEMeshProperties FEMeshProperties { get; set; }
+		/// <summary>
+		/// Number of levels the body selections of an imported print are split into.
+		/// </summary>
+		public int SplitNumberOfLevels { get; set; } = 1;
 
 		protected override void SetRules() {
 			base.SetRules();

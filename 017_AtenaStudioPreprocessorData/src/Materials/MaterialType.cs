@@ -61,5 +61,14 @@ namespace AtenaStudio.Preprocessor.Data.Materials
 		[Display(Name = "CreepE", ResourceType = typeof(AtenaStudio.Localization.Materials))]
 		Creep,
 		SectionMaterials,
+		// Material kinds the material dialog shortcuts name; a kind with no template gets the
+		// dialog's "not found material type" message.
+		LinElastOrthotropic,
+		Solid3D,
+		Oofem,
+		Elastoplastic,
+		Plastic3d,
+		PorousIsotropic,
+		Poroelastic2d,
 	};
 }

@@ -59,13 +59,13 @@ namespace AtenaStudio.Preprocessor
 
             switch (languageType)
             {
-                case LanguageType.ENU:
+                case LanguageType.English:
                     code = "ENU";
                     break;
-                case LanguageType.CSY:
+                case LanguageType.Czech:
                     code = "CSY";
                     break;
-                case LanguageType.DEU:
+                case LanguageType.German:
                     code = "DEU";
                     break;
                 default:
@@ -273,7 +273,7 @@ namespace AtenaStudio.Preprocessor
 
             // The snapshot file lives in the app folders, so it is checked only when they could be
             // verified or created.
-            if (folderResult != ActionResult.Failure)
+            if (folderResult != ActionResult.Error)
                 ActiveState.AutoSaveSnapshotExists = File.Exists(ApplicationSettings.AutoSaveSnapshotFullFileName);
            
             ActiveState.AppFoldersResult = folderResult;

@@ -17,6 +17,9 @@ namespace AtenaStudio.Common
 		GCode = 16,
 		// CalculiX fracture-mechanics projects (*.ccx, *.ccxf); their .inp names drop the "CC" prefix.
 		[Display(Name = "CalculiX fracture mechanics")]
-		CalculixFractureMechanics = 32
+		CalculixFractureMechanics = 32,
+		// Block-fall projects; the element type view hides curves and 2D geometries for them.
+		[Display(Name = "Block fall")]
+		BlockFall = 64
 	}
 }

@@ -1281,5 +1281,65 @@ namespace AtenaStudio.Localization {
                 return ResourceManager.GetString("WriteVectorCoordinates_3d", resourceCulture);
             }
         }
+        
+        public static string GeometryByGeometrySubdivide {
+            get {
+                return ResourceManager.GetString("GeometryByGeometrySubdivide", resourceCulture);
+            }
+        }
+        
+        public static string GeometryByGeometrySubdivideStartInformation {
+            get {
+                return ResourceManager.GetString("GeometryByGeometrySubdivideStartInformation", resourceCulture);
+            }
+        }
+        
+        public static string GeometryByGeometrySubdivideIntersectionCreated {
+            get {
+                return ResourceManager.GetString("GeometryByGeometrySubdivideIntersectionCreated", resourceCulture);
+            }
+        }
+        
+        public static string GeometryByGeometrySubdivideSubdivided {
+            get {
+                return ResourceManager.GetString("GeometryByGeometrySubdivideSubdivided", resourceCulture);
+            }
+        }
+        
+        public static string SelectFirstCurve {
+            get {
+                return ResourceManager.GetString("SelectFirstCurve", resourceCulture);
+            }
+        }
+        
+        public static string SelectFirstSurface {
+            get {
+                return ResourceManager.GetString("SelectFirstSurface", resourceCulture);
+            }
+        }
+        
+        public static string SelectFirstSolid {
+            get {
+                return ResourceManager.GetString("SelectFirstSolid", resourceCulture);
+            }
+        }
+        
+        public static string SelectSecondCurve {
+            get {
+                return ResourceManager.GetString("SelectSecondCurve", resourceCulture);
+            }
+        }
+        
+        public static string SelectSecondSurface {
+            get {
+                return ResourceManager.GetString("SelectSecondSurface", resourceCulture);
+            }
+        }
+        
+        public static string SelectSecondSolid {
+            get {
+                return ResourceManager.GetString("SelectSecondSolid", resourceCulture);
+            }
+        }
     }
 }

@@ -1460,7 +1460,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     curve.SaveToDataCenter(stamp);
                 }
                 var trimcurves = trimCurves != null ? trimCurves.Select(c => c.CcSimpleCurve).ToList() : null;
-                surfaceWasTrimmed = surface.Trim(trimcurves, true, CcSurfaceMeshLevel.Coarser | CcSurfaceMeshLevel.Curved | CcSurfaceMeshLevel.Interfaces | CcSurfaceMeshLevel.Smooth, out ccTrimSurface, stamp);
+                surfaceWasTrimmed = surface.Trim(trimcurves, true, CcSurfaceMeshLevel.All, out ccTrimSurface, stamp);
             }
             else surfaceWasTrimmed = surface.Trim(true, out ccTrimSurface, stamp);
             GmTrimSurface result = null;

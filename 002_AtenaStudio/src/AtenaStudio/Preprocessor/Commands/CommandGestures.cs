@@ -227,7 +227,7 @@ public static class CommandGestures
             gestureDictionary.Add("Ctrl+O, H", (GeometryByGeometrySubdivideCommand.Instance, true));
 
             // Liner-elastic Isotropic Material Dialog
-            gestureDictionary.Add("Ctrl+M, C", (MaterialDialogCommand.Instance, MaterialType.LinElastIsotropic));
+            gestureDictionary.Add("Ctrl+M, C", (MaterialDialogCommand.Instance, MaterialType.Elastic));
             // Liner-elastic Orthotropic Material Dialog
             gestureDictionary.Add("Ctrl+M, R", (MaterialDialogCommand.Instance, MaterialType.LinElastOrthotropic));
             // 3D Solid Material Dialog
@@ -235,7 +235,7 @@ public static class CommandGestures
             // OOFEM
             gestureDictionary.Add("Ctrl+M, O", (MaterialDialogCommand.Instance, MaterialType.Oofem));
             // Liner-elastic Sectional Material Dialog
-            gestureDictionary.Add("Ctrl+M, L", (MaterialDialogCommand.Instance, MaterialType.Sectional));
+            gestureDictionary.Add("Ctrl+M, L", (MaterialDialogCommand.Instance, MaterialType.SectionMaterials));
             // Elastoplastic Material Dialog
             gestureDictionary.Add("Ctrl+M, E", (MaterialDialogCommand.Instance, MaterialType.Elastoplastic));
             // 3D Plastic Material Dialog
@@ -247,7 +247,7 @@ public static class CommandGestures
             // Materials Editable Show
             gestureDictionary.Add("Ctrl+Shift+M", MaterialsAllTempShowCommand.Instance);
             // Liner-elastic Isotropic Materials Editable Show
-            gestureDictionary.Add("Ctrl+Shift+M, C", (MaterialTypeTempShowCommand.Instance, MaterialType.LinElastIsotropic));
+            gestureDictionary.Add("Ctrl+Shift+M, C", (MaterialTypeTempShowCommand.Instance, MaterialType.Elastic));
             // Liner-elastic Orthotropic Materials Editable Show
             gestureDictionary.Add("Ctrl+Shift+M, R", (MaterialTypeTempShowCommand.Instance, MaterialType.LinElastOrthotropic));
             // 3D Solid Materials Editable Show
@@ -255,7 +255,7 @@ public static class CommandGestures
             // OOFEM Materials Editable Show
             gestureDictionary.Add("Ctrl+Shift+M, O", (MaterialTypeTempShowCommand.Instance, MaterialType.Oofem));
             // Liner-elastic Sectional Materials Editable Show
-            gestureDictionary.Add("Ctrl+Shift+M, L", (MaterialTypeTempShowCommand.Instance, MaterialType.Sectional));
+            gestureDictionary.Add("Ctrl+Shift+M, L", (MaterialTypeTempShowCommand.Instance, MaterialType.SectionMaterials));
             // Elastoplastic Materials Editable Show
             gestureDictionary.Add("Ctrl+Shift+M, E", (MaterialTypeTempShowCommand.Instance, MaterialType.Elastoplastic));
             // 3D Plastic Materials Editable Show
@@ -268,31 +268,31 @@ public static class CommandGestures
             // Element Types All Hided
             gestureDictionary.Add("Ctrl+Shift+E, T", ElementTypesAllTempShowCommand.Instance);
             // Beam Undefined Element Type Create
-            gestureDictionary.Add("Ctrl+B, U", (ElementTypeCreateCommand.Instance, BEMainType.UndefBeam));
+            gestureDictionary.Add("Ctrl+B, U", (ElementTypeCreateCommand.Instance, BEMainType.ProxyType));
             // Euler-Bernoulli Beam Element Type Create
             gestureDictionary.Add("Ctrl+B, B", (ElementTypeCreateCommand.Instance, BEMainType.BeamType));
             // Plane Stress Membrane Element Type Create
-            gestureDictionary.Add("Ctrl+B, C", (ElementTypeCreateCommand.Instance, BEMainType.Membrane));
+            gestureDictionary.Add("Ctrl+B, C", (ElementTypeCreateCommand.Instance, BEMainType.WallType));
             // Plate Element Type Create
             gestureDictionary.Add("Ctrl+B, P", (ElementTypeCreateCommand.Instance, BEMainType.PlateType));
             // Shell Element Type Create
-            gestureDictionary.Add("Ctrl+B, S", (ElementTypeCreateCommand.Instance, BEMainType.Shell));
+            gestureDictionary.Add("Ctrl+B, S", (ElementTypeCreateCommand.Instance, BEMainType.SlabType));
             // Solid Undefined Element Type Create
-            gestureDictionary.Add("Ctrl+B, W", (ElementTypeCreateCommand.Instance, BEMainType.UndefSolid));
+            gestureDictionary.Add("Ctrl+B, W", (ElementTypeCreateCommand.Instance, BEMainType.ProxyType));
             // All Beam Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, A", (ElementTypeMainTypeTempShowCommand.Instance, ElementMainType.BEType));
             // Beam Undefined Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, U", (BETypeMainTypeTempShowCommand.Instance, BEMainType.UndefBeam));
+            gestureDictionary.Add("Ctrl+Shift+B, U", (BETypeMainTypeTempShowCommand.Instance, BEMainType.ProxyType));
             // Euler-Bernoulli Beam Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, B", (BETypeMainTypeTempShowCommand.Instance, BEMainType.BeamType));
             // Undefined Plane Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, C", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Membrane));
+            gestureDictionary.Add("Ctrl+Shift+B, C", (BETypeMainTypeTempShowCommand.Instance, BEMainType.WallType));
             // Plate Elements Editable Show
             gestureDictionary.Add("Ctrl+Shift+B, P", (BETypeMainTypeTempShowCommand.Instance, BEMainType.PlateType));
             // Shell Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, S", (BETypeMainTypeTempShowCommand.Instance, BEMainType.Shell));
+            gestureDictionary.Add("Ctrl+Shift+B, S", (BETypeMainTypeTempShowCommand.Instance, BEMainType.SlabType));
             // Solid Undefined Elements Editable Show
-            gestureDictionary.Add("Ctrl+Shift+B, W", (BETypeMainTypeTempShowCommand.Instance, BEMainType.UndefSolid));
+            gestureDictionary.Add("Ctrl+Shift+B, W", (BETypeMainTypeTempShowCommand.Instance, BEMainType.ProxyType));
             // Reinforcement Undefined Element Type Create
             gestureDictionary.Add("Ctrl+R, B", (ElementTypeCreateCommand.Instance, REMainType.BarType));
             // Embedded Bar or Tendon Element Type Create
@@ -450,13 +450,13 @@ public static class CommandGestures
             // About Dialog
             gestureDictionary.Add("Ctrl+A, D", AboutDialogCommand.Instance);
             // Show Direct Mesh Input in Main View
-            gestureDictionary.Add("Ctrl+T, I", (T3dInputViewCommand.Instance, T3dMeshModes.Direct));
+            gestureDictionary.Add("Ctrl+T, I", (T3dInputViewCommand.Instance, T3dMeshModes.FEMesh));
             // Hide Direct Mesh Input in Main View
-            gestureDictionary.Add("Ctrl+F, I", (T3dInputViewCommand.Instance, T3dMeshModes.Passive));
+            gestureDictionary.Add("Ctrl+F, I", (T3dInputViewCommand.Instance, T3dMeshModes.T3dGeometry));
             // Show Direct Mesh Preview in Main View
-            gestureDictionary.Add("Ctrl+T, P", (T3dPreviewCommand.Instance, T3dMeshModes.Direct));
+            gestureDictionary.Add("Ctrl+T, P", (T3dPreviewCommand.Instance, T3dMeshModes.FEMesh));
             // Hide Direct Mesh Preview in Main View
-            gestureDictionary.Add("Ctrl+F, P", (T3dPreviewCommand.Instance, T3dMeshModes.Passive));
+            gestureDictionary.Add("Ctrl+F, P", (T3dPreviewCommand.Instance, T3dMeshModes.T3dGeometry));
 
             // Root Layer Add
             gestureDictionary.Add("Ctrl+L", RootLayerAddCommand.Instance);

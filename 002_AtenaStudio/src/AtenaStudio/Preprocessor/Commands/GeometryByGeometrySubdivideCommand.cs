@@ -37,9 +37,9 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         static GeometryByGeometrySubdivideCommand() { }
 
-        private GeometryByGeometrySubdivideCommand() : base(command_Geometry_Intersect.Text)
+        private GeometryByGeometrySubdivideCommand() : base(Localization.Commands.GeometryByGeometrySubdivide)
         {
-            _startInformation = information_Command_Geometry_Intersect_Start.Text;
+            _startInformation = Localization.Commands.GeometryByGeometrySubdivideStartInformation;
         }
         private static readonly GeometryByGeometrySubdivideCommand _instance = new GeometryByGeometrySubdivideCommand();
 
@@ -48,12 +48,12 @@ namespace AtenaStudio.Preprocessor.Commands
             get { return _instance; }
         }
 
-        private readonly string _selectFirstCurvePrompt = command_FirstCurve.Text;
-        private readonly string _selectFirstSurfacePrompt = command_FirstSurface.Text;
-        private readonly string _selectFirstSolidPrompt = command_FirstSolid.Text;
-        private readonly string _selectSecondCurvePrompt = command_SecondCurve.Text;
-        private readonly string _selectSecondSurfacePrompt = command_SecondSurface.Text;
-        private readonly string _selectSecondSolidPrompt = command_SecondSolid.Text;
+        private readonly string _selectFirstCurvePrompt = Localization.Commands.SelectFirstCurve;
+        private readonly string _selectFirstSurfacePrompt = Localization.Commands.SelectFirstSurface;
+        private readonly string _selectFirstSolidPrompt = Localization.Commands.SelectFirstSolid;
+        private readonly string _selectSecondCurvePrompt = Localization.Commands.SelectSecondCurve;
+        private readonly string _selectSecondSurfacePrompt = Localization.Commands.SelectSecondSurface;
+        private readonly string _selectSecondSolidPrompt = Localization.Commands.SelectSecondSolid;
         /// <summary>
         /// FirstGeometry always has the first type of SubdividePair, and SecondGeometry the second,
         /// whenever they are set through this command.
@@ -272,9 +272,9 @@ namespace AtenaStudio.Preprocessor.Commands
             if (subdivideGeometry(SubdividePair, FirstGeometry, SecondGeometry, CreateOnlyIntersection, Stamp))
             {
                 if (CreateOnlyIntersection)
-                    MessageCenter.Instance.SuccessMessage(information_Command_Geometry_Intersect_Step_4.Text);
+                    MessageCenter.Instance.SuccessMessage(Localization.Commands.GeometryByGeometrySubdivideIntersectionCreated);
                 else
-                    MessageCenter.Instance.SuccessMessage(information_Command_Geometry_Intersect_Step_5.Text);
+                    MessageCenter.Instance.SuccessMessage(Localization.Commands.GeometryByGeometrySubdivideSubdivided);
             }
             else
             {

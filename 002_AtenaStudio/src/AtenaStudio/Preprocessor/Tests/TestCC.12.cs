@@ -259,7 +259,7 @@ namespace AtenaStudio.Preprocessor.Tests
             ViewFitAllCommand.Instance.Execute(null);
 
             // The preview is restricted to surfaces and shown with the planes mesh mode.
-            T3dPreviewCommand.Instance.Execute(new Tuple<Data.T3d.T3dMeshModes, Data.T3d.T3dGeometryFilter>(Data.T3d.T3dMeshModes.T3dMeshModesPlanes, Data.T3d.T3dGeometryFilter.T3dGeomFilterSurfaces));
+            T3dPreviewCommand.Instance.Execute(new Tuple<Data.T3d.T3dMeshModes, Data.T3d.T3dGeometryFilter>(Data.T3d.T3dMeshModes.T3dGeometry, Data.T3d.T3dGeometryFilter.All));
 
         }
         /// <summary>

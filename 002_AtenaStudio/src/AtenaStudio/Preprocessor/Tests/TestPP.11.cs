@@ -406,5 +406,45 @@ namespace AtenaStudio.Preprocessor.Tests {
             subMenu.Items.Add(subMenuItem);
 
         }
+
+        /// <summary>
+        /// Builds one slab over the footprint of the two-slab test (x 1..2, y 0..1.5, z 0..0.015).
+        /// </summary>
+        private static void GmFacetedBrepSolidSlabs1Test_Click(object sender, RoutedEventArgs e) {
+            createPrismTest(new[] { new CALMENO.GeometryLibrary.CcPoint3d(1, 0, 0), new CALMENO.GeometryLibrary.CcPoint3d(2, 0, 0),
+                new CALMENO.GeometryLibrary.CcPoint3d(2, 1.5, 0), new CALMENO.GeometryLibrary.CcPoint3d(1, 1.5, 0) }, 0.015);
+        }
+
+        /// <summary>
+        /// Builds an L-shaped solid: an L of legs 2 and width 1 in the XY plane, 1 high.
+        /// </summary>
+        private static void GmFacetedBrepSolidLSolidTest_Click(object sender, RoutedEventArgs e) {
+            createPrismTest(new[] { new CALMENO.GeometryLibrary.CcPoint3d(0, 0, 0), new CALMENO.GeometryLibrary.CcPoint3d(2, 0, 0),
+                new CALMENO.GeometryLibrary.CcPoint3d(2, 1, 0), new CALMENO.GeometryLibrary.CcPoint3d(1, 1, 0),
+                new CALMENO.GeometryLibrary.CcPoint3d(1, 2, 0), new CALMENO.GeometryLibrary.CcPoint3d(0, 2, 0) }, 1.0);
+        }
+
+        /// <summary>
+        /// Clears the model and builds a faceted solid from a base polygon lifted by height along Z:
+        /// bottom and top faces plus one side face per base edge, each edge shared by two faces.
+        /// </summary>
+        private static void createPrismTest(CALMENO.GeometryLibrary.CcPoint3d[] basePoints, double height) {
+            DataCenter dataCenter = DataCenter.Instance;
+            dataCenter.Clear();
+            int n = basePoints.Length;
+            var bottom = basePoints.Select(p => new GmPoint(p)).ToList();
+            var top = basePoints.Select(p => new GmPoint(new CALMENO.GeometryLibrary.CcPoint3d(p.X, p.Y, p.Z + height))).ToList();
+            foreach (var point in bottom.Concat(top)) dataCenter.GmPoints.Add(point);
+            var bottomEdges = Enumerable.Range(0, n).Select(i => new GmLineCurve(bottom[i], bottom[(i + 1) % n])).ToList();
+            var topEdges = Enumerable.Range(0, n).Select(i => new GmLineCurve(top[i], top[(i + 1) % n])).ToList();
+            var verticalEdges = Enumerable.Range(0, n).Select(i => new GmLineCurve(bottom[i], top[i])).ToList();
+            foreach (var curve in bottomEdges.Concat(topEdges).Concat(verticalEdges)) dataCenter.GmCurves.Add(curve);
+            var surfaces = new List<GmSurface> { GmSurface.Create(bottomEdges), GmSurface.Create(topEdges) };
+            surfaces.AddRange(Enumerable.Range(0, n).Select(i => GmSurface.Create(new List<GmLineCurve> { bottomEdges[i], verticalEdges[(i + 1) % n], topEdges[i], verticalEdges[i] })));
+            foreach (var surface in surfaces) dataCenter.GmSurfaces.Add(surface);
+            dataCenter.GmSolids.Add(GmSolid.Create(surfaces));
+            DataCenter.Instance.UpdateAllLinkIds();
+            ViewFitAllCommand.Instance.Execute(false);
+        }
     }
 }

@@ -78,7 +78,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 {
                     case 1:
                         vm.LoadType = LoadType.Forces;
-                        vm.LoadCategory = LoadCategory.A;
+                        vm.LoadCategory = LoadCategory.Undefined;
                         vm.ApplyInAllSubsteps = true;
                         break;
                     case 2:
@@ -92,14 +92,14 @@ namespace AtenaStudio.Preprocessor.Tests
                         vm.ApplyInAllSubsteps = false;
                         break;
                     case 4:
-                        vm.LoadType = LoadType.InitialStrains;
+                        vm.LoadType = LoadType.InitialCondition;
                         vm.LoadCategory = LoadCategory.LiveLoad;
                         vm.ApplyInAllSubsteps = false;
                         break;
                     // Cases 5 to 10 leave ApplyInAllSubsteps at whatever the view model starts
                     // with.
                     case 5:
-                        vm.LoadType = LoadType.Settlement;
+                        vm.LoadType = LoadType.PrescribedDeformation;
                         vm.LoadCategory = LoadCategory.Prestressing;
                         break;
                     case 6:
@@ -107,19 +107,19 @@ namespace AtenaStudio.Preprocessor.Tests
                         vm.LoadCategory = LoadCategory.LiveLoad;
                         break;
                     case 7:
-                        vm.LoadType = LoadType.Concrete;
-                        vm.LoadCategory = LoadCategory.C;
+                        vm.LoadType = LoadType.Shrinkage;
+                        vm.LoadCategory = LoadCategory.Undefined;
                         break;
                     case 8:
-                        vm.LoadType = LoadType.SeismicResponseSpectrum;
+                        vm.LoadType = LoadType.General;
                         vm.LoadCategory = LoadCategory.Earthquake;
                         break;
                     case 9:
-                        vm.LoadType = LoadType.AutoSeismicResponseSpectrum;
-                        vm.LoadCategory = LoadCategory.EN;
+                        vm.LoadType = LoadType.General;
+                        vm.LoadCategory = LoadCategory.Earthquake;
                         break;
                     case 10:
-                        vm.LoadType = LoadType.ImplicitSurfaceLoad;
+                        vm.LoadType = LoadType.Forces;
                         vm.LoadCategory = LoadCategory.LiveLoad;
                         break;
                 }
@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             platesVM.ElementType.SetMaterial(platesVM.SelectedMaterial, null);
 
-            platesVM.ElementSubtypeViewModel.SelectedSubtype = BEPlateSubtype.FourNodeQuadrilateral;
+            platesVM.ElementSubtypeViewModel.SelectedSubtype = BEPlateSubtype.UserDefined;
             platesVM.Name = "Plates";
             solids[2].SetElementType(types[2], false, true);
             solids[3].SetElementType(types[2], false, true);
@@ -167,8 +167,8 @@ namespace AtenaStudio.Preprocessor.Tests
 
             types[1].TargetGmType = GmObjectType.Solid;
             types[2].TargetGmType = GmObjectType.Solid;
-            types[1].PreferredFeType = FeType.EC8ZoneDissipative;
-            types[2].PreferredFeType = FeType.IdealizedQuad4;
+            types[1].PreferredFeType = FeType.CCIsoBrick8x;
+            types[2].PreferredFeType = FeType.CCIsoQuad4x;
             types[1].FEMeshStructured = true;
             types[2].FEMeshStructured = false;
         }
@@ -232,7 +232,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 switch (i)
                 {
                     case 1:
-                        vm.SolutionMethodSubtype = SolutionMethodSubtype.SetArcLengthMethod;
+                        vm.SolutionMethodSubtype = SolutionMethodSubtype.FullNR;
                         vm.UseIterationWithLowestError = true;
                         vm.UseLineSearch = true;
                         break;
@@ -249,18 +249,18 @@ namespace AtenaStudio.Preprocessor.Tests
                         vm.LinearSolver = LinearSolverType.PARDISO;
                         break;
                     case 6:
-                        vm.SolutionMethod = SolutionMethod.Static;
+                        vm.SolutionMethod = SolutionMethod.NewtonRaphson;
                         break;
                     case 7:
-                        vm.SolutionMethod = SolutionMethod.Static;
+                        vm.SolutionMethod = SolutionMethod.NewtonRaphson;
                         vm.LinearSolver = LinearSolverType.LU;
                         break;
                     case 8:
-                        vm.SolutionMethod = SolutionMethod.Static;
+                        vm.SolutionMethod = SolutionMethod.NewtonRaphson;
                         vm.LinearSolver = LinearSolverType.ICCG;
                         break;
                     case 9:
-                        vm.SolutionMethod = SolutionMethod.Static;
+                        vm.SolutionMethod = SolutionMethod.NewtonRaphson;
                         vm.LinearSolver = LinearSolverType.LUCN;
                         break;
                 }

@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.Tests
             monitorVM.NearestElement = NearestElement.IP;
             // The nearest transport element is searched, as the temperature is a result of the
             // transport analysis and not of the static one.
-            monitorVM.NearestElementType = NearestElementType.TransportElement;
+            monitorVM.NearestElementType = NearestElementType.Solid;
             monitorVM.Monitor.AddGeometrySubject(points[30], true);
 
             Tuple<AmMonitor, IEnumerable<IProjectEntity>> arguments = new Tuple<AmMonitor, IEnumerable<IProjectEntity>>(

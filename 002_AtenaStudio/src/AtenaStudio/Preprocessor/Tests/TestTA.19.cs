@@ -48,7 +48,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			interval2.Name = "Self weight";
 			interval2.NumberOfSteps = 5;
 			interval2.IntervalMultiplier = 1;
-			interval2.SavingMode = SavingMode.Typical;
+			interval2.SavingMode = SavingMode.SaveEachNthPlusLastOne;
 			// One day (86,400 s) for the first interval, split into 5 steps.
 			interval2.Duration = 24.0 * 60.0 * 60.0;
 			// Index 2 holds the supports; both intervals add it so the beam stays supported for
@@ -71,7 +71,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			interval1.Name = "Free";
 			interval1.NumberOfSteps = 20;
 			interval1.IntervalMultiplier = 1;
-			interval1.SavingMode = SavingMode.Typical;
+			interval1.SavingMode = SavingMode.SaveEachNthPlusLastOne;
 			// Ten years in seconds (10 * 365 * 24 * 3600 = 315,360,000 s), split into 20 steps;
 			// leap days are not counted.
 			interval1.Duration = 10 * 365.0 * 24.0 * 60.0 * 60.0;
@@ -219,7 +219,7 @@ namespace AtenaStudio.Preprocessor.Tests
 			monitor7.Component3 = true;
 			monitor7.OutputDataType = OutputDataType.Displacements;
 			monitor7.NearestElement = NearestElement.Node;
-			monitor7.NearestElementType = NearestElementType.Point;
+			monitor7.NearestElementType = NearestElementType.Solid;
 			monitor7.Monitor.AddGeometrySubject(points[34], true);
 			var parameters = new Tuple<AmMonitor, IEnumerable<IProjectEntity>>(monitor7.Monitor, new IProjectEntity[] { points[34] });
 			var script = MonitorToGeometryAssignCommand.Instance.ToScript(parameters);

@@ -241,9 +241,9 @@ namespace AtenaStudio.Preprocessor.Tests
             amVM0.Component1 = false;
             amVM0.Component2 = false;
             amVM0.Component3 = true;
-            amVM0.OutputDataType = OutputDataType.History;
+            amVM0.OutputDataType = OutputDataType.Displacements;
             amVM0.NearestElement = NearestElement.IP;
-            amVM0.NearestElementType = NearestElementType.Corner;
+            amVM0.NearestElementType = NearestElementType.Solid;
             // Node 34 is the monitored point. Its index depends on the point numbering of the
             // loaded geometry.
             amVM0.Monitor.AddGeometrySubject(nodes[34], true);

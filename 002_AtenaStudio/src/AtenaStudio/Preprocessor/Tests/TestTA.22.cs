@@ -56,7 +56,7 @@ namespace AtenaStudio.Preprocessor.Tests
     				// Displacements.
     				newMonitorVM.OutputDataType = OutputDataType.Displacements;
     				newMonitorVM.NearestElement = NearestElement.Node;
-    				newMonitorVM.NearestElementType = NearestElementType.Anything;
+    				newMonitorVM.NearestElementType = NearestElementType.Solid;
     				// The subject is added directly. The assignment is then only recorded as a
     				// script in history, which is built from the same monitor and point, so the
     				// two stay consistent.
@@ -78,7 +78,7 @@ namespace AtenaStudio.Preprocessor.Tests
     				// The reaction is sampled at the nearest node, whereas the displacement
     				// monitor above uses the element center.
     				newMonitorVM.NearestElement = NearestElement.Node;
-    				newMonitorVM.NearestElementType = NearestElementType.Anything;
+    				newMonitorVM.NearestElementType = NearestElementType.Solid;
     				newMonitorVM.Monitor.AddGeometrySubject(dc.GmPoints[29], true);
     				entities = new Tuple<AmMonitor, IEnumerable<IProjectEntity>>(newMonitorVM.Monitor, new IProjectEntity[] { dc.GmPoints[29] });
     				script = MonitorToGeometryAssignCommand.Instance.ToScript(entities);

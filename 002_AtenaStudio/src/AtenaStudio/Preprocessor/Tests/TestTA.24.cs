@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // Passing true asks Hole to also compute the cut trim surface; the out results are not
             // used afterwards, since the test only shows the holed surface.
-            surface.Hole(holeSurfaces, computeCutTrimSurface, CcSurfaceMeshLevel.Level011111, out cutTrimSurface, out HoleSurfaceDic);
+            surface.Hole(holeSurfaces, computeCutTrimSurface, CcSurfaceMeshLevel.All, out cutTrimSurface, out HoleSurfaceDic);
 
             // Fits the view so the whole surface and the new hole are visible.
             ViewFitAllCommand.Instance.Execute(null);
@@ -94,7 +94,7 @@ namespace AtenaStudio.Preprocessor.Tests
             Dictionary<CcSurface, CcHoleSurface> HoleSurfaceDic;
 
 
-            surface.Hole(holeSurfaces, computeCutTrimSurface, CcSurfaceMeshLevel.Level011111, out cutTrimSurface, out HoleSurfaceDic);
+            surface.Hole(holeSurfaces, computeCutTrimSurface, CcSurfaceMeshLevel.All, out cutTrimSurface, out HoleSurfaceDic);
 
             ViewFitAllCommand.Instance.Execute(null);
         }

@@ -130,7 +130,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         private void updateVectorV3Items()
         {
             ElementTypesVectorsV3Items.Clear();
-            if (SelectedMode == CcVectorVxDef.Along3dBeam)
+            if (SelectedMode == CcVectorVxDef.UserDefined)
             {
                 return;
             }
@@ -161,7 +161,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 var vectorText = ccGroup.Key == null ? "Not defined" : ConvertHelper.ToStringSeparatedByComma(new Double[] { ccGroup.Key.Value.X, ccGroup.Key.Value.Y, ccGroup.Key.Value.Z }, null, null, true, -1, "G4");
                 var curvesText = $"({ccGroup.Value.Count}): {ConvertHelper.ToStringSeparatedByComma(ccGroup.Value.Select(c => c.Id).OrderBy(id => id).ToArray(), null, null, true, -1, null)}";
 
-                if (SelectedMode == CcVectorVxDef.V2)
+                if (SelectedMode == CcVectorVxDef.ElementType)
                 {
                     ElementTypesVectorsV3Items.Add(new CurvesVector3Item(curvesText, vectorText));
                 }
@@ -246,14 +246,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         public Visibility ElementTypesVectorsV3Visibility
         {
-            get => (SelectedMode == CcVectorVxDef.V2 && IsReversingVectorV1 == false) ? Visibility.Visible : Visibility.Collapsed;
+            get => (SelectedMode == CcVectorVxDef.ElementType && IsReversingVectorV1 == false) ? Visibility.Visible : Visibility.Collapsed;
         }
         /// <summary>
         /// Visible only in Along3dBeam mode while vector V1 is not being reversed.
         /// </summary>
         public Visibility UserDefinedVectorV3Visibility
         {
-            get => (SelectedMode == CcVectorVxDef.Along3dBeam && IsReversingVectorV1 == false) ? Visibility.Visible : Visibility.Collapsed;
+            get => (SelectedMode == CcVectorVxDef.UserDefined && IsReversingVectorV1 == false) ? Visibility.Visible : Visibility.Collapsed;
         }
         public Visibility ChangeVectorV3Visibility
         {

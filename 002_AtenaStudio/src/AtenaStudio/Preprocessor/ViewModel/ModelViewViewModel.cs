@@ -64,12 +64,12 @@ namespace AtenaStudio.Preprocessor.ViewModel {
                 if (preScene.Settings.CanShowFEOrT3dModel && preScene.Settings.ShowFEModel && preScene.Settings.ShowFEOrT3dModel) {
                     PostProcessObject.AddDrawEntityType(DrawEntityTypes.DRAW_FE);
                 }
-                PostProcessObject.AddDrawEntityType(DrawEntityTypes.Lines);
-                PostProcessObject.AddDrawEntityType(DrawEntityTypes.Vertices);
-                PostProcessObject.AddDrawEntityType(DrawEntityTypes.NURBS_Faces);
-                PostProcessObject.AddDrawEntityType(DrawEntityTypes.SweepingLaplace);
-                PostProcessObject.AddDrawEntityType(DrawEntityTypes.RoundTo);
-                PostProcessObject.AddDrawEntityType(DrawEntityTypes.VerticesForISPerformance);
+                PostProcessObject.AddDrawEntityType(DrawEntityTypes.DRAW_T3D_CURVE);
+                PostProcessObject.AddDrawEntityType(DrawEntityTypes.DRAW_T3D_VERTEX);
+                PostProcessObject.AddDrawEntityType(DrawEntityTypes.DRAW_T3D_SURFACE);
+                PostProcessObject.AddDrawEntityType(DrawEntityTypes.DRAW_T3D_PATCH);
+                PostProcessObject.AddDrawEntityType(DrawEntityTypes.DRAW_T3D_REGION);
+                PostProcessObject.AddDrawEntityType(DrawEntityTypes.DRAW_T3D_SHELL);
                 PostProcessObject.SetDrawT3dWire(true);
                 PostProcessObject.SetDrawT3DSolid(true);
             }
