@@ -227,8 +227,8 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
 				CcCircularArcCurve profileArc2 = CcCircularArcCurve.Create(ccSouthPole, ccPoints[2], ccNorthPole);
 				CcRevolvedSurface ccSurface1 = CcRevolvedSurface.Create(profileArc1, ccAxis, Math.PI);
 				CcRevolvedSurface ccSurface2 = CcRevolvedSurface.Create(profileArc2, ccAxis, Math.PI);
-				surfaces = new CcRevolvedSurface[] { ccSurface1, ccSurface2 }
-					.Collapse(out _, out _).OfType<CcSurface>().ToArray();
+				surfaces = CcGeometryOrganizer.Collapse(new CcRevolvedSurface[] { ccSurface1, ccSurface2 }
+					, out _, out _).OfType<CcSurface>().ToArray();
 			} else if (IfcImportSettings.SphereImport == IfcSphereImportEnum.FourVertical) {
 				CcCircularArcCurve profileArc1 = CcCircularArcCurve.Create(ccSouthPole, ccPoints[0], ccNorthPole);
 				CcCircularArcCurve profileArc2 = CcCircularArcCurve.Create(ccSouthPole, ccPoints[1], ccNorthPole);
@@ -238,8 +238,8 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
 				CcRevolvedSurface ccSurface2 = CcRevolvedSurface.Create(profileArc2, ccAxis, Math.PI / 2.0);
 				CcRevolvedSurface ccSurface3 = CcRevolvedSurface.Create(profileArc3, ccAxis, Math.PI / 2.0);
 				CcRevolvedSurface ccSurface4 = CcRevolvedSurface.Create(profileArc4, ccAxis, Math.PI / 2.0);
-				surfaces = new CcRevolvedSurface[] { ccSurface1, ccSurface2, ccSurface3, ccSurface4 }
-					.Collapse(out _, out _).OfType<CcSurface>().ToArray();
+				surfaces = CcGeometryOrganizer.Collapse(new CcRevolvedSurface[] { ccSurface1, ccSurface2, ccSurface3, ccSurface4 }
+					, out _, out _).OfType<CcSurface>().ToArray();
 			} else if (IfcImportSettings.SphereImport == IfcSphereImportEnum.Four) {
 				// Create the surfaces of the profile arcs.
 				CcCircularArcCurve profileArc1 = CcCircularArcCurve.Create(ccSouthPole, ccPoints[0], ccNorthPole);
@@ -264,8 +264,8 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
 				CcCircularArcCurve arc4 = CcCircularArcCurve.Create(arcPoints[2], ccQ2, ccNorthPole);
 				CcRevolvedSurface surface3 = CcRevolvedSurface.Create(arc3, ccAxis, Math.PI);
 				CcRevolvedSurface surface4 = CcRevolvedSurface.Create(arc4, ccAxis, Math.PI);
-				surfaces = new CcRevolvedSurface[] { surface1, surface2, surface3, surface4 }
-					.Collapse(out _, out _).OfType<CcSurface>().ToArray();
+				surfaces = CcGeometryOrganizer.Collapse(new CcRevolvedSurface[] { surface1, surface2, surface3, surface4 }
+					, out _, out _).OfType<CcSurface>().ToArray();
 			} else if (IfcImportSettings.SphereImport == IfcSphereImportEnum.Eight) {
 				// These arcs use the raw 3D points, not shared CcPoint vertices, because they only
 				// serve to sample the 45° and 135° points. Nothing built from them reaches the
@@ -301,9 +301,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
 				CcRevolvedSurface surface6 = CcRevolvedSurface.Create(arc6, ccAxis, Math.PI / 2.0);
 				CcRevolvedSurface surface7 = CcRevolvedSurface.Create(arc7, ccAxis, Math.PI / 2.0);
 				CcRevolvedSurface surface8 = CcRevolvedSurface.Create(arc8, ccAxis, Math.PI / 2.0);
-				surfaces = new CcRevolvedSurface[] {
+				surfaces = CcGeometryOrganizer.Collapse(new CcRevolvedSurface[] {
 						surface1, surface2, surface3, surface4, surface5, surface6, surface7, surface8
-					}.Collapse(out _, out _).OfType<CcSurface>().ToArray();
+					}, out _, out _).OfType<CcSurface>().ToArray();
 			}
 			// Create the solid.
 			CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);

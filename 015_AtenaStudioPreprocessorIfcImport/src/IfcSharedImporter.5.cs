@@ -343,7 +343,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             // transform that would not change anything.
             if (placement == CcLocalPlacement.World)
             {
-                profileSurface = profile.CreateSurface(ref tMatrix, ref createErrorInfo);
+                profileSurface = profile.CreateSurface(ref tMatrix, out createErrorInfo);
             }
             else
             {
@@ -353,7 +353,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     // instance is changed as well.
                     placement.Transform(ref tMatrix);
                 }
-                profileSurface = profile.CreateSurface(placement, ref createErrorInfo);
+                profileSurface = profile.CreateSurface(placement, out createErrorInfo);
             }
             CcMessageLog.EndBatch();
             // The batch is closed before returning, so a caller that gets null can still read the

@@ -392,6 +392,137 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 			}
 		}
 
+		/// <summary>
+		/// Imports the "Body" representations of every building element, placed by the element's
+		/// global placement, and records each resulting geometry in PreBuildingElementGeometries
+		/// under the element's entity label, which LinkBuildingElements resolves to a type. While an
+		/// element is imported, IfcImportParams.IfcBuildingElementId holds its label, so importers
+		/// that split one item into several geometries can register the extra parts themselves.
+		/// Doors and windows are left out and reported once.
+		/// </summary>
+		private void ImportBuildingElementGeometries()
+		{
+			if(IfcBuildingElements == null) return;
+			ProgressReporter.Text("Importing geometries of IFC building elements ...");
+			int doorsCount = 0;
+			int windowsCount = 0;
+			foreach(var ifcBuildingElement in IfcBuildingElements.Values)
+			{
+				if(ifcBuildingElement is IIfcDoor)
+				{
+					++doorsCount;
+					continue;
+				}
+				if(ifcBuildingElement is IIfcWindow)
+				{
+					++windowsCount;
+					continue;
+				}
+				if(ifcBuildingElement.Representation == null) continue;
+
+				// As for openings, an element without a known placement is imported with the
+				// identity transform, and a grid placement is not supported.
+				var elementPlacement = CcTMatrix.Identity;
+				if(ifcBuildingElement.ObjectPlacement != null)
+				{
+					if(GlobalPlacements != null && GlobalPlacements.TryGetValue(ifcBuildingElement.ObjectPlacement.EntityLabel, out var globalPlacement))
+					{
+						elementPlacement = globalPlacement.ToTMatrix();
+					}
+					else if(ifcBuildingElement.ObjectPlacement is IIfcGridPlacement)
+					{
+						ActiveState.Log.Error("Grid placement is not supported",
+							$"IfcBuildingElement ID={ifcBuildingElement.EntityLabel}, name={ifcBuildingElement.Name} cannot be imported.");
+						continue;
+					}
+				}
+
+				IfcImportParams.IfcBuildingElementId = ifcBuildingElement.EntityLabel;
+				foreach(var representation in ifcBuildingElement.Representation.Representations.Where(r => r.RepresentationIdentifier == "Body"))
+				{
+					// The geometries are created in the layer of the representation, if it has one.
+					var layerAssignment = representation.LayerAssignments?.FirstOrDefault();
+					ActiveState.Layer = layerAssignment != null && PreLayers.TryGetValue(layerAssignment.EntityLabel, out var layer) ? layer : null;
+					foreach(var item in representation.Items)
+					{
+						ImportBuildingElementItem(item, ref elementPlacement, ifcBuildingElement.EntityLabel);
+					}
+				}
+			}
+			IfcImportParams.IfcBuildingElementId = 0;
+			ActiveState.Layer = null;
+
+			if(doorsCount > 0 || windowsCount > 0)
+			{
+				ReportUnsupportedDoorsWindows(doorsCount, windowsCount);
+			}
+		}
+
+		/// <summary>
+		/// Imports one representation item of a building element with the importer of its kind.
+		/// Subtypes are tested before their base types. A mapped item brings the items of its
+		/// source representation under the mapping origin, the mapping target and the element's
+		/// placement.
+		/// </summary>
+		private void ImportBuildingElementItem(IIfcRepresentationItem item, ref CcTMatrix tMatrix, int ifcBuildingElementId)
+		{
+			GmObject geometry = null;
+			switch(item)
+			{
+				case IIfcMappedItem mappedItem:
+					var itemTransformation = mappedItem.MappingSource.MappingOrigin.ToCcTMatrix();
+					itemTransformation *= mappedItem.MappingTarget.ToCcTMatrix();
+					itemTransformation *= tMatrix;
+					foreach(var mappedShape in mappedItem.MappingSource.MappedRepresentation.Items)
+					{
+						ImportBuildingElementItem(mappedShape, ref itemTransformation, ifcBuildingElementId);
+					}
+					return;
+				case IIfcBlock ifcBlock: geometry = ImportIfcBlock(ifcBlock, ref tMatrix); break;
+				case IIfcRectangularPyramid ifcPyramid: geometry = ImportIfcPyramid(ifcPyramid, ref tMatrix); break;
+				case IIfcRightCircularCone ifcCone: geometry = ImportIfcCone(ifcCone, ref tMatrix); break;
+				case IIfcRightCircularCylinder ifcCylinder: geometry = ImportIfcCylinder(ifcCylinder, ref tMatrix); break;
+				case IIfcSphere ifcSphere: geometry = ImportIfcSphere(ifcSphere, ref tMatrix); break;
+				case IIfcCsgSolid ifcCsgSolid: geometry = ImportIfcCsgSolid(ifcCsgSolid, ref tMatrix); break;
+				case IIfcAdvancedBrepWithVoids ifcAdvancedBrepWithVoids: geometry = ImportIfcAdvancedBrepWithVoids(ifcAdvancedBrepWithVoids, ref tMatrix); break;
+				case IIfcAdvancedBrep ifcAdvancedBrep: geometry = ImportIfcAdvancedBrep(ifcAdvancedBrep, ref tMatrix); break;
+				case IIfcFacetedBrepWithVoids ifcFacetedBrepWithVoids: geometry = ImportIfcFacetedBrepWithVoids(ifcFacetedBrepWithVoids, ref tMatrix); break;
+				case IIfcFacetedBrep ifcFacetedBrep: geometry = ImportIfcFacetedBrep(ifcFacetedBrep, ref tMatrix); break;
+				case IIfcExtrudedAreaSolidTapered ifcExtrudedAreaSolidTapered: geometry = ImportIfcExtrudedAreaSolidTapered(ifcExtrudedAreaSolidTapered, ref tMatrix); break;
+				case IIfcExtrudedAreaSolid ifcExtrudedAreaSolid: geometry = ImportIfcExtrudedAreaSolid(ifcExtrudedAreaSolid, ref tMatrix); break;
+				case IIfcRevolvedAreaSolidTapered ifcRevolvedAreaSolidTapered: geometry = ImportIfcRevolvedAreaSolidTapered(ifcRevolvedAreaSolidTapered, ref tMatrix); break;
+				case IIfcRevolvedAreaSolid ifcRevolvedAreaSolid: geometry = ImportIfcRevolvedAreaSolid(ifcRevolvedAreaSolid, ref tMatrix); break;
+				case IIfcFixedReferenceSweptAreaSolid ifcFixedReferenceSweptAreaSolid: geometry = ImportIfcFixedReferenceSweptAreaSolid(ifcFixedReferenceSweptAreaSolid, ref tMatrix); break;
+				case IIfcSurfaceCurveSweptAreaSolid ifcSurfaceCurveSweptAreaSolid: geometry = ImportIfcSurfaceCurveSweptAreaSolid(ifcSurfaceCurveSweptAreaSolid, ref tMatrix); break;
+				case IIfcSweptDiskSolidPolygonal ifcSweptDiskSolidPolygonal: geometry = ImportIfcSweptDiskSolidPolygonal(ifcSweptDiskSolidPolygonal, ref tMatrix); break;
+				case IIfcSweptDiskSolid ifcSweptDiskSolid: geometry = ImportIfcSweptDiskSolid(ifcSweptDiskSolid, ref tMatrix); break;
+				case IIfcSectionedSolidHorizontal ifcSectionedSolidHorizontal: geometry = ImportIfcSectionedSolidHorizontal(ifcSectionedSolidHorizontal, ref tMatrix); break;
+				case IIfcBooleanClippingResult ifcBooleanClippingResult: geometry = ImportIfcBooleanClippingResult(ifcBooleanClippingResult, ref tMatrix); break;
+				case IIfcBooleanResult ifcBooleanResult: geometry = ImportIfcBooleanResult(ifcBooleanResult, ref tMatrix); break;
+				case IIfcPolygonalFaceSet ifcPolygonalFaceSet: geometry = ImportIfcPolygonalFaceSet(ifcPolygonalFaceSet, ref tMatrix); break;
+				case IIfcTriangulatedIrregularNetwork ifcTriangulatedIrregularNetwork: geometry = ImportIfcTriangulatedIrregularNetwork(ifcTriangulatedIrregularNetwork, ref tMatrix); break;
+				case IIfcTriangulatedFaceSet ifcTriangulatedFaceSet: geometry = ImportIfcTriangulatedFaceSet(ifcTriangulatedFaceSet, ref tMatrix); break;
+				case IIfcFaceBasedSurfaceModel ifcFaceBasedSurfaceModel: geometry = ImportIfcFaceBasedSurfaceModel(ifcFaceBasedSurfaceModel, ref tMatrix); break;
+				case IIfcShellBasedSurfaceModel ifcShellBasedSurfaceModel: geometry = ImportIfcShellBasedSurfaceModel(ifcShellBasedSurfaceModel, ref tMatrix); break;
+				case IIfcGeometricSet ifcGeometricSet: geometry = ImportIfcGeometricSet(ifcGeometricSet, ref tMatrix); break;
+				case IIfcCurveBoundedPlane ifcCurveBoundedPlane: geometry = ImportIfcCurveBoundedPlane(ifcCurveBoundedPlane, ref tMatrix); break;
+				case IIfcSurfaceOfLinearExtrusion ifcSurfaceOfLinearExtrusion: geometry = ImportIfcSurfaceOfLinearExtrusion(ifcSurfaceOfLinearExtrusion, ref tMatrix); break;
+				case IIfcSurfaceOfRevolution ifcSurfaceOfRevolution: geometry = ImportIfcSurfaceOfRevolution(ifcSurfaceOfRevolution, ref tMatrix); break;
+				case IIfcClosedShell ifcClosedShell: geometry = ImportIfcClosedShell(ifcClosedShell, ref tMatrix); break;
+				case IIfcOpenShell ifcOpenShell: geometry = ImportIfcOpenShell(ifcOpenShell, ref tMatrix); break;
+				case IIfcConnectedFaceSet ifcConnectedFaceSet: geometry = ImportIfcConnectedFaceSet(ifcConnectedFaceSet, ref tMatrix); break;
+				default:
+					ActiveState.Log.Error($"{item.GetType().Name} items are not supported yet.",
+						$"{item.GetType().Name} item IFC ID={item.EntityLabel} of IfcBuildingElement ID={ifcBuildingElementId} is unsupported.");
+					break;
+			}
+
+			if(geometry != null)
+			{
+				PreBuildingElementGeometries[geometry] = ifcBuildingElementId;
+			}
+		}
+
 		#endregion
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -80,12 +81,12 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     {
                         if (!PreBuildingElementTypes2d.ContainsKey(elementTypeId))
                         {
-                            var newElementType = elementType.CreateClone() as BEType;
+                            var newElementType = elementType.CreateClone(CloneTypes.WithLinks) as BEType;
                             // Solids are taken off one at a time from the end until none are left,
                             // so the clone starts with surfaces only.
                             while (newElementType.Solids.Any())
                             {
-                                newElementType.RemoveGmObject(newElementType.Solids.Last());
+                                newElementType.RemoveGmObject(newElementType.Solids.Last(), false);
                             }
 
                             // The shell thickness starts at 0 in the import length unit. Nothing
@@ -96,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                                 ThicknessUnit = IfcImportParams.LengthUnit.Symbol
                             };
 
-                            newElementType.TargetGmType = GmObjectType.Gm2DMeshShell;
+                            newElementType.TargetGmType = GmObjectType.Surface;
                             DataCenter.Instance.ElementTypes.Add(newElementType);
                             PreBuildingElementTypes2d.Add(elementTypeId, newElementType);
                             // A clone without a material is recorded so it can be reported with
@@ -107,11 +108,11 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                             }
                         }
 
-                        PreBuildingElementTypes2d[elementTypeId].AddGmObject(elementGeometries.Key);
+                        PreBuildingElementTypes2d[elementTypeId].AddGmObject(elementGeometries.Key, true);
                     }
                     else
                     {
-                        elementType.AddGmObject(elementGeometries.Key);
+                        elementType.AddGmObject(elementGeometries.Key, true);
                     }
                 }
             }
@@ -122,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             {
                 while (elementType.Surfaces.Any())
                 {
-                    elementType.RemoveGmObject(elementType.Surfaces.Last());
+                    elementType.RemoveGmObject(elementType.Surfaces.Last(), false);
                 }
 
                 // Link ids are refreshed once per type after its geometry set has stopped

@@ -236,6 +236,54 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
             return null;
         }
+        /// <summary>
+        /// Converts a planar IfcFace bounded by poly loops into a polygonal surface in the face's own
+        /// coordinates. The outer bound (or the first bound, when none is marked outer) gives the
+        /// polygon, and every other bound becomes a hole surface. A bound whose Orientation is false
+        /// runs against its loop, so its points are reversed. Returns null when the outer bound is
+        /// not a poly loop or no surface can be created, or when a hole cannot be added.
+        /// </summary>
+        CcPolygonalSurface ConvertIfcFace(IIfcFace face)
+        {
+            var outerBound = face.Bounds.OfType<IIfcFaceOuterBound>().FirstOrDefault() ?? face.Bounds.FirstOrDefault();
+            if (!(outerBound?.Bound is IIfcPolyLoop outerLoop))
+            {
+                Debugger.Break();
+                return null;
+            }
+
+            var surface = CcPolygonalSurface.Create(GetBoundPoints(outerLoop, outerBound.Orientation));
+            if (surface == null || !surface.IsValid) return surface;
+
+            foreach (var bound in face.Bounds.Where(b => b != outerBound))
+            {
+                if (!(bound.Bound is IIfcPolyLoop holeLoop))
+                {
+                    Debugger.Break();
+                    continue;
+                }
+
+                CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
+                var holeSurface = CcPolygonalSurface.Create(GetBoundPoints(holeLoop, bound.Orientation));
+                bool holeAdded = holeSurface != null && holeSurface.IsValid &&
+                    surface.AddHoleSurfaceAndUpdateMesh(holeSurface, CcSurfaceMeshLevel.All);
+                CcMessageLog.EndBatch();
+                if (!holeAdded)
+                {
+                    ActiveState.Log.Error(string.Format("IfcFace ID={0} cannot be converted.", face.EntityLabel),
+                        string.Format("Cannot add hole of IfcFaceBound ID={0}\nGL ERROR: {1}", bound.EntityLabel, CcMessageLog.BatchErrorDetails()));
+                    return null;
+                }
+            }
+
+            return surface;
+        }
+        static IEnumerable<CcPoint3d> GetBoundPoints(IIfcPolyLoop loop, bool orientation)
+        {
+            var points = loop.Polygon.Select(p => p.ToCcPoint3d()).ToList();
+            if (!orientation) points.Reverse();
+            return points;
+        }
         CcSurface ConvertIfcAdvancedFace(IIfcAdvancedFace advancedFace)
         {
             // The converted surface is not returned, so every path of this method yields null.

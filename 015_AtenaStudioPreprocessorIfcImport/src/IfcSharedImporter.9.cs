@@ -17,11 +17,106 @@ using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
 
 namespace AtenaStudio.Preprocessor.Ifc.Import
 {
   public sealed partial class IfcSharedImporter : IfcMainImporter
   {
+
+    /// <summary>
+    /// Converts every IFC profile definition into PreProfiles. Derived profiles are imported after
+    /// the plain ones and composite profiles last, because both look up their parent or member
+    /// profiles in PreProfiles. A profile that is not converted is reported as unsupported.
+    /// </summary>
+    private void ImportProfiles()
+    {
+      var ifcProfileDefs = Store.Instances.OfType<IIfcProfileDef>().ToList();
+      if (!ifcProfileDefs.Any()) { return; }
+      ProgressReporter.Text("Importing IFC profiles ...");
+
+      foreach (IIfcProfileDef ifcProfileDef in ifcProfileDefs.Where(p => !(p is IIfcDerivedProfileDef) && !(p is IIfcCompositeProfileDef)))
+      {
+        ImportProfileDef(ifcProfileDef);
+      }
+      foreach (IIfcDerivedProfileDef ifcProfileDef in ifcProfileDefs.OfType<IIfcDerivedProfileDef>())
+      {
+        if (!ImportDerivedProfileDef(ifcProfileDef)) { ReportUnsupportedProfile("Derived", ifcProfileDef.EntityLabel); }
+      }
+      foreach (IIfcCompositeProfileDef ifcProfileDef in ifcProfileDefs.OfType<IIfcCompositeProfileDef>())
+      {
+        if (!ImportCompositeProfileDef(ifcProfileDef)) { ReportUnsupportedProfile("Composite", ifcProfileDef.EntityLabel); }
+      }
+    }
+
+
+    /// <summary>
+    /// Imports one plain profile with the importer of its kind; subtypes are tested before their
+    /// base types.
+    /// </summary>
+    private void ImportProfileDef(IIfcProfileDef ifcProfileDef)
+    {
+      Int32 id = ifcProfileDef.EntityLabel;
+      switch (ifcProfileDef)
+      {
+        case IIfcArbitraryProfileDefWithVoids profileDef:
+          if (!ImportArbitraryProfileDefWithVoids(profileDef)) { ReportUnsupportedProfile("Arbitrary", "WithVoids", id); }
+          break;
+        case IIfcArbitraryClosedProfileDef profileDef:
+          if (!ImportArbitraryClosedProfileDef(profileDef)) { ReportUnsupportedProfile("ArbitraryClosed", id); }
+          break;
+        case IIfcCenterLineProfileDef profileDef:
+          if (!ImportCenterLineProfileDef(profileDef)) { ReportUnsupportedProfile("CenterLine", id); }
+          break;
+        case IIfcArbitraryOpenProfileDef profileDef:
+          if (!ImportArbitraryOpenProfileDef(profileDef)) { ReportUnsupportedProfile("ArbitraryOpen", id); }
+          break;
+        case IIfcAsymmetricIShapeProfileDef profileDef:
+          if (!ImportIfcAsymmetricIShapeProfileDef(profileDef)) { ReportUnsupportedProfile("AsymmetricIShape", id); }
+          break;
+        case IIfcCircleHollowProfileDef profileDef:
+          if (!ImportIfcCircleHollowProfileDef(profileDef)) { ReportUnsupportedProfile("CircleHollow", id); }
+          break;
+        case IIfcCircleProfileDef profileDef:
+          if (!ImportIfcCircleProfileDef(profileDef)) { ReportUnsupportedProfile("Circle", id); }
+          break;
+        case IIfcCShapeProfileDef profileDef:
+          if (!ImportIfcCShapeProfileDef(profileDef)) { ReportUnsupportedProfile("CShape", id); }
+          break;
+        case IIfcEllipseProfileDef profileDef:
+          if (!ImportIfcEllipseProfileDef(profileDef)) { ReportUnsupportedProfile("Ellipse", id); }
+          break;
+        case IIfcIShapeProfileDef profileDef:
+          if (!ImportIfcIShapeProfileDef(profileDef)) { ReportUnsupportedProfile("IShape", id); }
+          break;
+        case IIfcLShapeProfileDef profileDef:
+          if (!ImportIfcLShapeProfileDef(profileDef)) { ReportUnsupportedProfile("LShape", id); }
+          break;
+        case IIfcRectangleHollowProfileDef profileDef:
+          if (!ImportIfcRectangleHollowProfileDef(profileDef)) { ReportUnsupportedProfile("RectangleHollow", id); }
+          break;
+        case IIfcRoundedRectangleProfileDef profileDef:
+          if (!ImportIfcRoundedRectangleProfileDef(profileDef)) { ReportUnsupportedProfile("RoundedRectangle", id); }
+          break;
+        case IIfcRectangleProfileDef profileDef:
+          if (!ImportIfcRectangleProfileDef(profileDef)) { ReportUnsupportedProfile("Rectangle", id); }
+          break;
+        case IIfcTShapeProfileDef profileDef:
+          if (!ImportIfcTShapeProfileDef(profileDef)) { ReportUnsupportedProfile("TShape", id); }
+          break;
+        case IIfcUShapeProfileDef profileDef:
+          if (!ImportIfcUShapeProfileDef(profileDef)) { ReportUnsupportedProfile("UShape", id); }
+          break;
+        case IIfcZShapeProfileDef profileDef:
+          if (!ImportIfcZShapeProfileDef(profileDef)) { ReportUnsupportedProfile("ZShape", id); }
+          break;
+        default:
+          // The runtime class is named Ifc<Kind>ProfileDef, e.g. IfcTrapeziumProfileDef gives "Trapezium".
+          ReportUnsupportedProfile(ifcProfileDef.GetType().Name.Replace("Ifc", "").Replace("ProfileDef", ""), id);
+          break;
+      }
+    }
+
 
     /// <summary>
     /// The profile import methods share one pattern: convert the profile, reject null or invalid

@@ -109,6 +109,7 @@ namespace Xbim.Ifc4.Interfaces
     public partial interface IIfcFaceSurface : IIfcFace { }
     public partial interface IIfcAdvancedFace : IIfcFaceSurface { }
     public partial interface IIfcFaceBound : IIfcTopologicalRepresentationItem { }
+    public partial interface IIfcFaceOuterBound : IIfcFaceBound { }
     public partial interface IIfcLoop : IIfcTopologicalRepresentationItem { }
     public partial interface IIfcPolyLoop : IIfcLoop { }
     public partial interface IIfcVertex : IIfcTopologicalRepresentationItem { }
