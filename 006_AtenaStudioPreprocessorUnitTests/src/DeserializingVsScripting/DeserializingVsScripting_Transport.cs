@@ -55,7 +55,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.DeserializingVsScripting
         /// The analysis type defaults to TRANSPORT; examples that hold a static analysis pass
         /// STATIC instead.
         /// </summary>
-        private void checkPreTransportExample(string fileName, AtenaStudio.Common.AnalysisType type = AtenaStudio.Common.AnalysisType.TRANSPORT)
+        private void checkPreTransportExample(string fileName, AtenaStudio.Common.AnalysisType type = AtenaStudio.Common.AnalysisType.Transport)
         {
             // The user preference is set before SetDefault, so the project settings take it as
             // their default analysis type.

@@ -1,8 +1,4 @@
 using Microsoft.VisualStudio.TestTools.UnitTesting;
-using AtenaStudio.Preprocessor.Data.Analysis;
-using AtenaStudio.Preprocessor.Data.Meshing;
-using AtenaStudio.Preprocessor.Gui;
-using AtenaStudio.Preprocessor.Gui.Wizard;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor;
@@ -10,7 +6,6 @@ using AtenaStudio.Preprocessor.Graphics;
 using System;
 using System.Linq;
 using System.Text;
-using View = AtenaStudio.Preprocessor.Graphics.View;
 using System.Threading;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Commands;

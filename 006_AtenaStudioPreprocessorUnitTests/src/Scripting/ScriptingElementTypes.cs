@@ -2,7 +2,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
     using AtenaStudio.Preprocessor.Commands;
     using AtenaStudio.Preprocessor.Common;
-    using AtenaStudio.Preprocessor.Common.Attributes;
     using AtenaStudio.Preprocessor.Data.AnalyticModel;
     using AtenaStudio.Preprocessor.Data.ElementGeometries;
     using AtenaStudio.Preprocessor.Data.ElementTypes;

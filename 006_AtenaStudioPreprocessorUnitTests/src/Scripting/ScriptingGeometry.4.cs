@@ -5,9 +5,7 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System.Text;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.Interface;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Data.Mesh;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {

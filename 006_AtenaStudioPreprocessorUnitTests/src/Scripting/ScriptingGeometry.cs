@@ -7,13 +7,11 @@ using AtenaStudio.Preprocessor.UnitTests.Common;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.UnitTests.DynamicFiles;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Localization;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
-    [TestClass]
     public partial class ScriptingGeometry
     {
         private TestContext testContextInstance;

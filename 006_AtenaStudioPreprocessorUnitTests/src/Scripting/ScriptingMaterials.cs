@@ -1,16 +1,11 @@
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Converters;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.Analysis;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Meshing;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Templating;
-using AtenaStudio.Preprocessor.Gui;
-using AtenaStudio.Preprocessor.Gui.Wizard;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.UnitTests.Common;

@@ -14,7 +14,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// XML, loads it, saves it and loads it again. It then checks one condition's flags, units and
     /// coefficients against the literals in the XML.
     /// </summary>
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         /// <summary>

@@ -16,7 +16,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// it through load, save and load, then checks the values of one condition in the shared data
     /// store.
     /// </summary>
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         /// <summary>

@@ -4,7 +4,6 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Data.LibraryConsumers;
 using AtenaStudio.Preprocessor.Gid;
 using AtenaStudio.Preprocessor.Ifc;
 using AtenaStudio.Preprocessor.Iges;
@@ -14,7 +13,6 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-  [TestClass]
   public partial class DeserializeAmConditions
   {
     [TestMethod]

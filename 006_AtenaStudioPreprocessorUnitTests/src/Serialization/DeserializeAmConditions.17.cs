@@ -15,7 +15,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
   /// checks one condition type. Each test also sets the shared ProjectSettings singleton before
   /// loading, so the tests do not depend on the order they run in.
   /// </summary>
-  [TestClass]
   public partial class DeserializeAmConditions
   {
     /// <summary>

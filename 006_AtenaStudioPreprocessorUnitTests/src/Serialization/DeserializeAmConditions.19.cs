@@ -2,10 +2,8 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.Geometry;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
-using BIM.Math;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System;
 using System.Linq;
@@ -18,7 +16,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// Checks that a surface moisture-flux condition keeps its unit, converted value, function
     /// activation and function link through a load, save and reload cycle.
     /// </summary>
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         [TestMethod]

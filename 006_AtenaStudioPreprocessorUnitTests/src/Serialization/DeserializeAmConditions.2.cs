@@ -11,7 +11,6 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         [TestMethod]

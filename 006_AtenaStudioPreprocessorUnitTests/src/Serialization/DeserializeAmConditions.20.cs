@@ -18,7 +18,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// Those singletons outlive a single test, so each test sets the analysis type itself and does
     /// not depend on the order in which tests run.
     /// </summary>
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         [TestMethod]

@@ -14,7 +14,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// <summary>
     /// Deserialization tests of conditions
     /// </summary>
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         /// <summary>

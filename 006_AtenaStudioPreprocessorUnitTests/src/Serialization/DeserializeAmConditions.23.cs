@@ -14,7 +14,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// and reload cycle, and checks the boundary condition values on the reloaded model held by the
     /// DataCenter singleton.
     /// </summary>
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         [TestMethod]

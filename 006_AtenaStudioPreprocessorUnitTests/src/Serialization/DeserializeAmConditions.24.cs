@@ -8,7 +8,6 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization;
 
-[TestClass]
 public partial class DeserializeAmConditions
 {
     /// <summary>

@@ -8,7 +8,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// and carbonation conditions keep both their stored values and their units through a load,
     /// save and reload cycle.
     /// </summary>
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         /// <summary>

@@ -8,7 +8,6 @@ using System.Text;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         [TestMethod]

@@ -12,7 +12,6 @@ using AtenaStudio.Preprocessor.UnitTests;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         [TestMethod]

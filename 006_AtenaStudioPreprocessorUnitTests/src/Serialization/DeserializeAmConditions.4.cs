@@ -4,18 +4,11 @@ using System.Text;
 
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Common.Localization;
-using AtenaStudio.Preprocessor.Common.Messages;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.StructureManager;
 using AtenaStudio.Preprocessor.Gid;
-using AtenaStudio.Preprocessor.Ifc.Geometry;
-using AtenaStudio.Preprocessor.MeshSizing;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Settings.Geometry;
-using AtenaStudio.Preprocessor.Settings.TreeView;
 
 using CALMENO.GeometryLibrary;
 

@@ -6,7 +6,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 	using AtenaStudio.Common;
 	using AtenaStudio.Preprocessor.Common;
 	using AtenaStudio.Preprocessor.Data.AnalyticModel;
-	using AtenaStudio.Preprocessor.Data.ProxyModel;
 	using AtenaStudio.Preprocessor.Data.Storage;
 	using AtenaStudio.Preprocessor.Settings;
 
@@ -14,7 +13,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 	/// The assertions read the shared DataCenter.Instance after each load, so each test relies on
 	/// the helper to replace all previous model data.
 	/// </summary>
-	[TestClass]
 	public partial class DeserializeAmConditions
 	{
 		/// <summary>

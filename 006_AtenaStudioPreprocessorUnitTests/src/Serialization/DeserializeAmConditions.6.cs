@@ -10,7 +10,6 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         [TestMethod]

@@ -11,7 +11,6 @@ using AtenaStudio.Preprocessor.Common;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         [TestMethod]

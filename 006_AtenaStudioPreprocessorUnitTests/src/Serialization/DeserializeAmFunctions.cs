@@ -4,7 +4,6 @@ using AtenaStudio.Preprocessor.UnitTests.Common;
 using System.Linq;
 using System.Text;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Geometry;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Common;

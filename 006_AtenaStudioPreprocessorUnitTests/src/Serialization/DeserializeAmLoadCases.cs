@@ -6,7 +6,6 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.IO.Serialization.Serializers.Native;
 using AtenaStudio.Preprocessor.Settings;
 using System.Windows.Media;
 

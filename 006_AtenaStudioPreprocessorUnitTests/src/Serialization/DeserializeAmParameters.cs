@@ -1,7 +1,6 @@
 using AtenaStudio.Common;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.Geometry;
 using AtenaStudio.Preprocessor.Data.Storage;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System.Text;

@@ -18,7 +18,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization;
 /// loaded again, and only the state after the second load is checked. A value that survives only
 /// the first load therefore still fails here.
 /// </summary>
-[TestClass]
 public partial class DeserializeBEType
 {
     /// <summary>

@@ -10,7 +10,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// These tests check that beam element type data survives a read, write and read round trip of
     /// project XML.
     /// </summary>
-    [TestClass()]
     public partial class DeserializeBEType
     {
         /// <summary>

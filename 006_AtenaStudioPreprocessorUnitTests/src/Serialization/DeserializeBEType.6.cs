@@ -18,7 +18,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// Round-trip test for the slab element type: the project is loaded, saved and loaded again,
     /// and the asserts check what came back.
     /// </summary>
-    [TestClass]
     public partial class DeserializeBEType
     {
         /// <summary>

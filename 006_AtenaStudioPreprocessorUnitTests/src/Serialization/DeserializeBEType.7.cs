@@ -7,11 +7,9 @@ using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Localization;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.UnitTests.SerializationHelpers;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
@@ -19,7 +17,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 	/// Round-trip test for a beam element type. The asserts run against the state after the final
 	/// load, so a property lost on saving fails here just as one lost on loading does.
 	/// </summary>
-	[TestClass]
 	public partial class DeserializeBEType
 	{
 		[TestMethod]

@@ -16,7 +16,6 @@ using static AtenaStudio.Preprocessor.Common.UnitsConverter;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeBEType
     {
         [TestMethod]

@@ -10,7 +10,6 @@ using System.Windows.Media;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeBEType
     {
         [TestMethod]

@@ -1,5 +1,4 @@
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Data.Common.Serialization;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Logging;

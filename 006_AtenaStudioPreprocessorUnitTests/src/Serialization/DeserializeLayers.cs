@@ -6,18 +6,14 @@ using AtenaStudio.Common;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Data.Common;
 using AtenaStudio.Preprocessor.Data.Collections;
-using AtenaStudio.Preprocessor.Data.Converters;
-using AtenaStudio.Preprocessor.Data.Enums;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Enums;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Repositories;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UnitTests.Common;
-using AtenaStudio.Preprocessor.Visitors;
 using AtenaStudio.Preprocessor.Helpers;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization

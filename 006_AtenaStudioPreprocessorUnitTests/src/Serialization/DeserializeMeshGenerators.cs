@@ -1,15 +1,7 @@
 using AtenaStudio.Common;
-using AtenaStudio.Preprocessor.Common.GUI.Dialogs;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Commands.CommandsModifySolution;
-using AtenaStudio.Preprocessor.Commands.CommandsRunAnalysis;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.T3d;
-using AtenaStudio.Preprocessor.Geometry;
-using AtenaStudio.Preprocessor.Geometry.BezierCurves;
-using AtenaStudio.Preprocessor.Geometry.BezierSurfaces;
-using AtenaStudio.Preprocessor.Geometry.BezierSolids;
-using AtenaStudio.Preprocessor.Geometry.Points;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Settings;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -21,7 +13,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using System.Xml;
 using System.Xml.Linq;
-using AtenaStudio.Preprocessor.Geometry.Layers;
 using AtenaStudio.Preprocessor.Common;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization

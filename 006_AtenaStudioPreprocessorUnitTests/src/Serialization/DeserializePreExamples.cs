@@ -12,7 +12,6 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Logging;
-using AtenaStudio.Preprocessor.Modelling;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;

@@ -2,26 +2,12 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.ElementLoads;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.ElementTypes.Functions;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.Labels;
-using AtenaStudio.Preprocessor.Data.Layers;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Materials.Functions;
-using AtenaStudio.Preprocessor.Data.Materials.MultistageMaterials;
-using AtenaStudio.Preprocessor.Data.Materials.MultistageMaterials.CeBuMaterials;
-using AtenaStudio.Preprocessor.Data.Mathematics;
-using AtenaStudio.Preprocessor.Data.NodalLoads;
-using AtenaStudio.Preprocessor.Data.Prescribed;
-using AtenaStudio.Preprocessor.Data.Selection;
-using AtenaStudio.Preprocessor.Data.Sets;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Supports;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.View.Labels;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System;
 using System.Linq;
@@ -30,7 +16,6 @@ using System.Windows.Media;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeREType
     {
         [TestMethod]

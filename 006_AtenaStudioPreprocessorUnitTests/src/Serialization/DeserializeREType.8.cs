@@ -11,7 +11,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// <summary>
     /// Round-trip test for reinforcing bar types whose bond law comes from a sub-generator.
     /// </summary>
-    [TestClass]
     public partial class DeserializeREType
     {
         [TestMethod]

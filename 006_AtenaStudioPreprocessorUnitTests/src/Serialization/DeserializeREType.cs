@@ -10,7 +10,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// This is a test class for DeserializeREType and is intended
     /// to contain all DeserializeREType Unit Tests
     /// </summary>
-    [TestClass]
     public partial class DeserializeREType
     {
         #region [ Test context ]

@@ -9,10 +9,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
     using AtenaStudio.Preprocessor.Collections;
     using AtenaStudio.Preprocessor.Common;
-    using AtenaStudio.Preprocessor.Data.Analyses;
     using AtenaStudio.Preprocessor.Data.ElementTypes;
-    using AtenaStudio.Preprocessor.Data.Functions;
-    using AtenaStudio.Preprocessor.Data.Loads;
     using AtenaStudio.Preprocessor.Data.Materials;
     using AtenaStudio.Preprocessor.Helpers;
     using AtenaStudio.Preprocessor.Messaging;

@@ -1,16 +1,13 @@
 using System;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Utilities;
-using AtenaStudio.Common.Utilities;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Utilities;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Collections;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.UnitTests.Serialization;
-using AtenaStudio.Preprocessor.Data.GeometricModel.LowLevelInterface;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Enums;
 using AtenaStudio.Preprocessor.UnitTests.Common;

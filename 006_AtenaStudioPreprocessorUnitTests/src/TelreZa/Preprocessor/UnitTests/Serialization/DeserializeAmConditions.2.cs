@@ -10,7 +10,6 @@ using AtenaStudio.Common;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         /// <summary>

@@ -5,7 +5,6 @@ using AtenaStudio.Preprocessor.UnitTests.Common;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-   [TestClass()]
    public partial class DeserializeAmConditions
    {
 
