@@ -31,6 +31,15 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
    {
       #region Public Methods
       /// <summary>
+      /// Call once per test class, before its first test: the program's state and data are
+      /// initialized as at its start, without the window layout.
+      /// </summary>
+      public static void TestClassInitialize()
+      {
+         App.Initialize(true, false);
+      }
+
+      /// <summary>
       /// Call before each test. addDefaultLayer is passed to DataCenter.Clear to choose whether the
       /// emptied model gets a default layer.
       /// </summary>
@@ -51,7 +60,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
          DataCenter.Instance.Clear(addDefaultLayer, true);
          MessageCenter.Instance.Clear();
          ScriptManager.Instance.ClearHistory();
-         UndoRedo.Instance.ClearAll();
+         Commands.UndoRedo.Instance.ClearAll();
          LoggingCenter.Instance.Clear();
          MessageCenter.Instance.Clear();
 
@@ -250,7 +259,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
             runPreviewInp(previewInpFinished);
          };
 
-         InpGenerator.Instance.CreateInp(T3dMeshModes.T3dMesh, T3dGeometryFilter.AllGeometry, invokeFinished);
+         InpGenerator.Instance.CreateInp(T3dMeshModes.FEMesh, T3dGeometryFilter.All, invokeFinished);
       }
 
       private static void testAnalysis()
@@ -258,12 +267,12 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
          // Only the first task is run. First() throws if the project has no tasks.
          AmTask firstTask = DataCenter.Instance.AmTasks.First();
 
-         firstTask.CalculationSettings.Calculator = CalculatorEnum.StandardCalculator;
+         firstTask.CalculationSettings.Calculator = CalculatorEnum.AtenaStudio;
          firstTask.CalculationSettings.RunInTurboMode = true;
          firstTask.CalculationSettings.CloseAfterExecutionFinished = true;
          firstTask.CalculationSettings.RunInSilentMode = true;
          firstTask.CalculationSettings.OverwriteProtocolFiles = true;
-         firstTask.CalculationSettings.NumberOfThreads = NumberOfThreadsEnum.Threads_4;
+         firstTask.CalculationSettings.NumberOfThreads = NumberOfThreadsEnum.Four;
 
          TaskRunCommand.Instance.Execute(firstTask);
       }

@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.DeserializingVsScripting
         {
             // Every example here is loaded as a static analysis; the user preference must be set
             // before SetDefault so the project settings take it.
-            Settings.UserPreferences.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.STATIC;
+            Settings.UserPreferences.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
             Settings.ProjectSettings.Instance.SetDefault(false);
 
             // Existing data is replaced with the default items before the script is replayed.

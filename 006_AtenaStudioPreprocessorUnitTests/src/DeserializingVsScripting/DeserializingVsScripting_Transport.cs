@@ -84,7 +84,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.DeserializingVsScripting
         [TestMethod]
         public void Check_4PointBendingBeam_Stat()
         {
-            checkPreTransportExample("4PointBendingBeam_stat", AtenaStudio.Common.AnalysisType.STATIC);
+            checkPreTransportExample("4PointBendingBeam_stat", AtenaStudio.Common.AnalysisType.Static);
         }
 
         [TestMethod]
@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.DeserializingVsScripting
         [TestMethod]
         public void Check_ContainerRadwaste_Stat()
         {
-            checkPreTransportExample("containerRadwaste_stat", AtenaStudio.Common.AnalysisType.STATIC);
+            checkPreTransportExample("containerRadwaste_stat", AtenaStudio.Common.AnalysisType.Static);
         }
 
         [TestMethod]

@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         {
             DataCenter.Instance.Clear(true, true);
             ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
-            ProjectSettings.Instance.SpaceType = SpaceType._3D;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
             ScriptManager.Instance.Initialize();
 
             // The culture is fixed to en-US so that numbers in the geometry files and in the saved
@@ -84,7 +84,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             LoggingCenter.Instance.Clear();
             UserPreferences.Instance.SetDefault(false);
             ProjectSettings.Instance.SetDefault(false);
-            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Simple);
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.GIDprojectImport);
 
             var importer = new GidImporterManager(ActiveState.Log);
             // The space type has to be set before the path and the import, because the importer
@@ -135,13 +135,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         /// </summary>
         private void importStatic3dExample(string fileName, bool testInpWriting = false)
         {
-            ProjectSettings.Instance.SpaceType = SpaceType._3D;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
             var filePathWithoutExtension = string.Format(@"{0}\{1}.gid\{1}", examplesDir, fileName);
             importGidExample(filePathWithoutExtension, testInpWriting);
         }
         private void importStatic3dStrengtheningExample(string fileName, bool testInpWriting = false)
         {
-            ProjectSettings.Instance.SpaceType = SpaceType._3D;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
             var filePathWithoutExtension = string.Format(@"{0}\{1}.gid\{1}", examplesDir + @"\Strengthening", fileName);
             importGidExample(filePathWithoutExtension, testInpWriting);
         }
@@ -238,7 +238,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         #region Static2D
         private void importStatic2dExample(string fileName, bool testInpWriting = false)
         {
-            ProjectSettings.Instance.SpaceType = SpaceType._2D;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
             var filePathWithoutExtension = string.Format(@"{0}\{1}.gid\{1}", examples2dDir, fileName);
             importGidExample(filePathWithoutExtension, testInpWriting);
         }
@@ -248,7 +248,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         /// </summary>
         private void importStaticAxiExample(string fileName, bool testInpWriting = false)
         {
-            ProjectSettings.Instance.SpaceType = SpaceType.Axi;
+            ProjectSettings.Instance.SpaceType = SpaceType.Axisymmetric;
             var filePathWithoutExtension = string.Format(@"{0}\{1}.gid\{1}", examples2dDir, fileName);
             importGidExample(filePathWithoutExtension, testInpWriting);
         }
@@ -301,7 +301,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
                     DataCenter.Instance.Clear(true, true);
                     MessageCenter.Instance.Clear();
                     LoggingCenter.Instance.Clear();
-                    ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Simple);
+                    ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.GIDprojectImport);
 
                     var importer = new GidImporterManager(ActiveState.Log);
                     importer.SetPath(path2);

@@ -107,7 +107,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             // The log is created only after LoggingCenter is cleared, and ActiveState.Log is set
             // before the importer is built, so the importer and later steps write to this fresh
             // log.
-            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Limited, null);
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.IfcImport, null);
 
             // The importer receives the same log instance that is asserted on below; passing a
             // different log would hide import errors from the check.

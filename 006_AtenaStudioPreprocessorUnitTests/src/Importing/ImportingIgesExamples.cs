@@ -38,8 +38,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
 
             Settings.ActiveState.Importing = false;
             Settings.ActiveState.BatchImporting = false;
-            Settings.ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.STATIC;
-            Settings.ProjectSettings.Instance.SpaceType = Settings.SpaceType.SPACE2D;
+            Settings.ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
+            Settings.ProjectSettings.Instance.SpaceType = Settings.SpaceType.Atena2D;
         }
 
         [TestInitialize]
@@ -83,7 +83,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             Messaging.MessageCenter.Instance.Clear();
             Logging.LoggingCenter.Instance.Clear();
 
-            Settings.ActiveState.Log = Logging.LoggingCenter.Instance.CreateLog(Logging.LogType.Event, null);
+            Settings.ActiveState.Log = Logging.LoggingCenter.Instance.CreateLog(Logging.LogType.IgesImport, null);
 
             // act
             var importer = new Iges.IgesImporter(Settings.ActiveState.Log);

@@ -40,7 +40,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 		/// Use TestInitialize to run code before running each test
 		/// </summary>
 		[TestInitialize()]
-		public void TestInitialize() => CommonUnitTestsClass.TestInitialize();
+		public void TestInitialize() => CommonUnitTestsClass.TestInitialize(true);
 
 		/// <summary>
 		/// Use TestCleanup to run code after each test

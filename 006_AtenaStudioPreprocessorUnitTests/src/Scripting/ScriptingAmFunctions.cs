@@ -423,7 +423,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(DataCenter.Instance.AmFunctions[2].Name, "Function 2");
 
             // There should be only one message
-            Assert.IsTrue(MessageCenter.Instance.Messages.Count(m => m.MessageType == MessageType.ScriptWarning) == 1);
+            Assert.IsTrue(MessageCenter.Instance.Messages.Count(m => m.MessageType == MessageType.Warning) == 1);
 
             // There should be only two scripts.
             Assert.AreEqual(ScriptManager.Instance.ScriptHistory.History.Count, 2);
@@ -456,7 +456,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(DataCenter.Instance.AmFunctions[1].Name, "Function 1");
 
             // There should be only one message
-            Assert.IsTrue(MessageCenter.Instance.Messages.Count(m => m.MessageType == MessageType.ScriptWarning) == 1);
+            Assert.IsTrue(MessageCenter.Instance.Messages.Count(m => m.MessageType == MessageType.Warning) == 1);
 
             // There should be only one script.
             Assert.AreEqual(ScriptManager.Instance.ScriptHistory.History.Count, 1);

@@ -436,7 +436,7 @@ public class ScriptingAmTasks
         Assert.AreEqual(DataCenter.Instance.AmTasks[1].Intervals.Count, 1);
         // The duplicate interval name is rejected with exactly one error message. Any other error
         // raised by the script would also change this count.
-        Assert.IsTrue(MessageCenter.Instance.Messages.Count(m => m.MessageType == MessageType.ErrorMessage) == 1);
+        Assert.IsTrue(MessageCenter.Instance.Messages.Count(m => m.MessageType == MessageType.Error) == 1);
         // The script has seven lines, but the history holds only six. The rejected duplicate
         // interval line is not recorded, so undo has nothing of it to revert.
         Assert.AreEqual(ScriptManager.Instance.ScriptHistory.History.Count, 6);
@@ -497,7 +497,7 @@ public class ScriptingAmTasks
         Assert.AreEqual(DataCenter.Instance.AmTasks[1].Name, "Task 1");
         // Creating a task with a taken name is refused with one error. Renaming a task to a taken
         // name, by contrast, is allowed and only flags the tasks.
-        Assert.IsTrue(MessageCenter.Instance.Messages.Count(m => m.MessageType == MessageType.ErrorMessage) == 1);
+        Assert.IsTrue(MessageCenter.Instance.Messages.Count(m => m.MessageType == MessageType.Error) == 1);
         // The rejected second task line is left out of the history, just as in the duplicate
         // interval test. Six of the seven lines are recorded.
         Assert.AreEqual(ScriptManager.Instance.ScriptHistory.History.Count, 6);

@@ -102,9 +102,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(DataCenter.Instance.AmMonitors.Count, 0);
             Assert.IsTrue(DataCenter.Instance.GmPoints[6].AmMonitors.Count() == 0);
 
-            // analyticModelChanged is true because the monitor, which is not geometry, was removed
-            // and undo must bring it back.
-            ScriptingCommon.UndoLastAndAsserts(analyticModelChanged: true);
+            // Undo must bring back the monitor too, which is not geometry: the model must be
+            // empty afterwards.
+            ScriptingCommon.UndoLastAndAsserts(true);
             #endregion
         }
         #endregion
@@ -140,7 +140,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.IsTrue(lastCurve.StartPoint.Id == 6);
             Assert.IsTrue(lastCurve.EndPoint.Id == 7);
 
-            ScriptingCommon.UndoLastAndAsserts(analyticModelChanged: true);
+            ScriptingCommon.UndoLastAndAsserts(true);
             #endregion
         }
 
@@ -166,7 +166,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             #region Asserts
             Assert.IsTrue(DataCenter.Instance.GmInterfaces2d.Count == 0);
 
-            ScriptingCommon.UndoLastAndAsserts(analyticModelChanged: true);
+            ScriptingCommon.UndoLastAndAsserts(true);
             #endregion
         }
 
@@ -199,7 +199,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             // delete removed nothing.
             Assert.AreEqual(DataCenter.Instance.GmCurves.Count, 7);
 
-            ScriptingCommon.UndoLastAndAsserts(analyticModelChanged: true);
+            ScriptingCommon.UndoLastAndAsserts(true);
             #endregion
         }
 
@@ -250,7 +250,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             var lastPoint = duplWithInt.OuterBoundary.Vertices.FirstOrDefault(v => v.Id == lastPointId);
             Assert.IsTrue(lastCurve != null);
             Assert.IsTrue(lastPoint != null);
-            ScriptingCommon.UndoLastAndAsserts(analyticModelChanged: true);
+            ScriptingCommon.UndoLastAndAsserts(true);
             #endregion
         }
 
@@ -303,7 +303,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(int1.SecondSurface, DataCenter.Instance.GmSurfaces[12]);
             Assert.AreEqual(int2.FirstSurface, DataCenter.Instance.GmSurfaces[1]);
             Assert.AreEqual(int2.SecondSurface, DataCenter.Instance.GmSurfaces[9]);
-            ScriptingCommon.UndoLastAndAsserts(analyticModelChanged: true);
+            ScriptingCommon.UndoLastAndAsserts(true);
             #endregion
         }
 

@@ -87,7 +87,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			// This is a global singleton and is set before loading. Results may depend on the
 			// analysis type, and the value stays set for any test that runs later in the same
 			// process.
-			ProjectSettings.Instance.AnalysisType = AnalysisType.NonLinearAnalysis;
+			ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
 			{
 				// The data is loaded, saved and loaded again. Every check below sees only the
@@ -210,7 +210,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
 			// The same global setting is applied in this test as well, so it does not depend on
 			// which test ran first.
-			ProjectSettings.Instance.AnalysisType = AnalysisType.NonLinearAnalysis;
+			ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
 			{
 				DeserializeHelper.DeserializeSerializeDeserialize(text);

@@ -104,7 +104,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is a singleton setting. It is set before the round trip so that
             // loading and saving run under porous-media analysis, and it stays set for any test
             // that runs afterwards.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.PorousMedia;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
 
 
             // Test

@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // ProjectSettings.Instance is process-wide state, so each test sets the analysis type
             // itself before loading rather than relying on whatever an earlier test left behind.
             // Acceleration conditions are loaded here under the Structural type.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Structural;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Dynamic;
 
             // The model goes through load, save and load again. Every assertion below checks the
             // data after the second load, so it tests both the reader and the writer.

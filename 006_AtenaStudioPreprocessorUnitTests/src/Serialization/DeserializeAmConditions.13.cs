@@ -94,7 +94,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type must be 3D before reading, because the model is an extruded solid
             // with Z coordinates; this setting is a shared singleton, so it also carries over into
             // any test that runs afterwards in the same process.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Analysis3D;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // Reads the XML, writes it out and reads it again, so the asserts below check the
             // second read and fail if any attribute is dropped when saving.
             DeserializeHelper.DeserializeSerializeDeserialize(sb);

@@ -128,7 +128,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // ProjectSettings is a shared singleton, so this test sets the analysis type itself
             // before loading rather than relying on whatever another test left behind. It is set
             // before the load so the load runs under the analytic-model analysis type.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.AnalyticModel;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // The assertions below see the state after the second load. A value lost either on
             // reading or on writing therefore fails the test.
@@ -147,7 +147,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(amInitialStress.InitialStressXUnit, "Pa");
             // The stored value is compared in default units, not as the raw 100.1 from the XML.
             // The expected value is converted with the same converter and the stored unit.
-            Assert.AreEqual(amInitialStress.InitialStressX, Common.UnitsConverter.ConvertToDefaultUnits(amInitialStress.InitialStressXUnit, 100.1));
+            Assert.AreEqual(amInitialStress.InitialStressX, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(amInitialStress.InitialStressXUnit, 100.1));
             Assert.AreEqual(amInitialStress.ActivateLinearArrayX, true);
             // The linear-array constants and coefficients are compared to the XML literals without
             // any unit conversion, unlike the stress values. Exact double equality is used for
@@ -160,7 +160,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(amInitialStress.InitialStressYUnit, "kPa");
             // Same pattern as X: the kPa unit is checked on the line above, then 200.1 is
             // converted from that unit for comparison.
-            Assert.AreEqual(amInitialStress.InitialStressY, Common.UnitsConverter.ConvertToDefaultUnits(amInitialStress.InitialStressYUnit, 200.1));
+            Assert.AreEqual(amInitialStress.InitialStressY, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(amInitialStress.InitialStressYUnit, 200.1));
             Assert.AreEqual(amInitialStress.ActivateLinearArrayY, true);
             Assert.AreEqual(amInitialStress.KYConstant, 1.1);
             Assert.AreEqual(amInitialStress.AYCoefficient, 1.2);
@@ -170,7 +170,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(amInitialStress.InitialStressZUnit, "GPa");
             // Z uses GPa with a small number, 0.3001, so this axis goes through a different
             // conversion factor than X and Y.
-            Assert.AreEqual(amInitialStress.InitialStressZ, Common.UnitsConverter.ConvertToDefaultUnits(amInitialStress.InitialStressZUnit, 0.3001));
+            Assert.AreEqual(amInitialStress.InitialStressZ, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(amInitialStress.InitialStressZUnit, 0.3001));
             Assert.AreEqual(amInitialStress.ActivateLinearArrayZ, true);
             Assert.AreEqual(amInitialStress.KZConstant, 2.2);
             Assert.AreEqual(amInitialStress.AZCoefficient, 2.3);
@@ -235,7 +235,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             xmlCode.AppendLine("  </Data>");
             // This is set here for the same reason as in the stress test: the shared singleton
             // must be in analytic-model mode before the XML is loaded.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.AnalyticModel;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             DeserializeHelper.DeserializeSerializeDeserialize(xmlCode);
             DeserializeHelper.CheckGeometryValidity();
@@ -248,10 +248,10 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The coefficients are converted from the stored temperature unit, which is only
             // asserted to be "K" further down. Those value checks are therefore only meaningful
             // together with that later unit check.
-            Assert.AreEqual(amInitialTemperature.CoefficientX, Common.UnitsConverter.ConvertToDefaultUnits(amInitialTemperature.InitialTemperatureUnit, 274.35));
-            Assert.AreEqual(amInitialTemperature.CoefficientY, Common.UnitsConverter.ConvertToDefaultUnits(amInitialTemperature.InitialTemperatureUnit, 274.45));
-            Assert.AreEqual(amInitialTemperature.CoefficientZ, Common.UnitsConverter.ConvertToDefaultUnits(amInitialTemperature.InitialTemperatureUnit, 274.55));
-            Assert.AreEqual(amInitialTemperature.Constant, Common.UnitsConverter.ConvertToDefaultUnits(amInitialTemperature.InitialTemperatureUnit, 274.6));
+            Assert.AreEqual(amInitialTemperature.CoefficientX, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(amInitialTemperature.InitialTemperatureUnit, 274.35));
+            Assert.AreEqual(amInitialTemperature.CoefficientY, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(amInitialTemperature.InitialTemperatureUnit, 274.45));
+            Assert.AreEqual(amInitialTemperature.CoefficientZ, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(amInitialTemperature.InitialTemperatureUnit, 274.55));
+            Assert.AreEqual(amInitialTemperature.Constant, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(amInitialTemperature.InitialTemperatureUnit, 274.6));
             // If the unit came back wrong, the converted expectations above would shift with it.
             // This line is what catches a lost or changed unit.
             Assert.AreEqual(amInitialTemperature.InitialTemperatureUnit, "K");

@@ -86,7 +86,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is a shared singleton setting and is set before loading, because
             // it can decide which conditions the loader accepts; tests that share this process see
             // whatever value was set last.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.IPR;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Dynamic;
 
             // Loading, saving and loading again checks that the writer emits everything the reader
             // needs, not just that the reader parses hand-written XML.
@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // A different analysis type from the velocity test, since this condition belongs to
             // the thermal side; the setting is global and is reset by each test before loading.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.MTS;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
 
             DeserializeHelper.DeserializeSerializeDeserialize(testXml);
             DeserializeHelper.CheckGeometryValidity();

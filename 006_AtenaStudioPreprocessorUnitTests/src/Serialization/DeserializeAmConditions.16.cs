@@ -80,7 +80,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       // AmLoadForce, and the next assertion would then fail with a NullReferenceException rather
       // than an assertion message.
       AmLoadForce loadForce = DataCenter.Instance.AmConditions[1] as AmLoadForce;
-      Assert.AreEqual(ConditionSubject.SURFACE, loadForce.SubjectType);
+      Assert.AreEqual(ConditionSubject.Surface, loadForce.SubjectType);
       // Geometry links are checked in both directions: the condition points at surface 1 and
       // surface 1 lists the condition back. The Conditions attributes on the surface and curves in
       // the XML must stay in step with GeometryIds on each load force, or one of these pairs
@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(UnitsConverter.ConvertToDefaultUnits(loadForce.FZUnit, 300.3), loadForce.ForceZ);
 
       AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce loadForce2 = DataCenter.Instance.AmConditions[2] as AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce;
-      Assert.AreEqual(ConditionSubject.SURFACE, loadForce2.SubjectType);
+      Assert.AreEqual(ConditionSubject.Surface, loadForce2.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmSurfaces[1], loadForce2.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].AmConditions.Contains(loadForce2));
       Assert.AreEqual(BcCoordinateSystem.GLOBAL_LINEAR, loadForce2.CoordinateSystem);
@@ -134,7 +134,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(loadForce2.CoordinateUnits, "dm");
 
       AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce loadForce3 = DataCenter.Instance.AmConditions[3] as AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce;
-      Assert.AreEqual(ConditionSubject.SURFACE, loadForce3.SubjectType);
+      Assert.AreEqual(ConditionSubject.Surface, loadForce3.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmSurfaces[1], loadForce3.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].AmConditions.Contains(loadForce3));
       Assert.AreEqual(BcCoordinateSystem.GLOBAL_LINEAR, loadForce3.CoordinateSystem);
@@ -171,7 +171,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       // Force 4 is attached to curve 1, whose Conditions="4" in the XML gives the reverse link
       // checked below. Only Y is active, so only FYUnit and ForceY are asserted; the inactive axes
       // have no attributes in the XML.
-      Assert.AreEqual(ConditionSubject.CURVE, loadForce4.SubjectType);
+      Assert.AreEqual(ConditionSubject.Curve, loadForce4.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmCurves[1], loadForce4.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmCurves[1].AmConditions.Contains(loadForce4));
       Assert.AreEqual(BcCoordinateSystem.LOCAL, loadForce4.CoordinateSystem);
@@ -182,7 +182,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(UnitsConverter.ConvertToDefaultUnits(loadForce4.FYUnit, 0.0011), loadForce4.ForceY);
 
       AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce loadForce5 = DataCenter.Instance.AmConditions[5] as AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce;
-      Assert.AreEqual(ConditionSubject.SURFACE, loadForce5.SubjectType);
+      Assert.AreEqual(ConditionSubject.Surface, loadForce5.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmSurfaces[1], loadForce5.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].AmConditions.Contains(loadForce5));
       // The Local system with only Z active on a surface checks that a single active component
@@ -195,7 +195,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(UnitsConverter.ConvertToDefaultUnits(loadForce5.FZUnit, 0.001), loadForce5.ForceZ);
 
       AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce loadForce6 = DataCenter.Instance.AmConditions[6] as AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce;
-      Assert.AreEqual(ConditionSubject.SURFACE, loadForce6.SubjectType);
+      Assert.AreEqual(ConditionSubject.Surface, loadForce6.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmSurfaces[1], loadForce6.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].AmConditions.Contains(loadForce6));
       Assert.AreEqual(BcCoordinateSystem.LOCAL_LINEAR, loadForce6.CoordinateSystem);
@@ -229,7 +229,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce loadForce7 = DataCenter.Instance.AmConditions[7] as AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce;
       // Force 7 is on curve 2, which lists Conditions="7, 8", so both curve-bound forces 7 and 8
       // must resolve to the same curve after reload.
-      Assert.AreEqual(ConditionSubject.CURVE, loadForce7.SubjectType);
+      Assert.AreEqual(ConditionSubject.Curve, loadForce7.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmCurves[2], loadForce7.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmCurves[2].AmConditions.Contains(loadForce7));
       Assert.AreEqual(BcCoordinateSystem.LOCAL_LINEAR, loadForce7.CoordinateSystem);
@@ -258,7 +258,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(loadForce7.CoordinateUnits, "mm");
 
       AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce loadForce8 = DataCenter.Instance.AmConditions[8] as AtenaStudio.Preprocessor.Data.AnalyticModel.AmLoadForce;
-      Assert.AreEqual(ConditionSubject.CURVE, loadForce8.SubjectType);
+      Assert.AreEqual(ConditionSubject.Curve, loadForce8.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmCurves[2], loadForce8.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmCurves[2].AmConditions.Contains(loadForce8));
       // The "Projection" string in the XML maps to BcCoordinateSystem.XYZ, not to an enum member

@@ -233,7 +233,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
       // Unlike the other two tests, this one loads the model with a dynamic analysis type set. The
       // setting stays on the singleton after the test ends.
-      ProjectSettings.Instance.AnalysisType = AnalysisType.DynamicImplicit;
+      ProjectSettings.Instance.AnalysisType = AnalysisType.Dynamic;
       DeserializeHelper.DeserializeSerializeDeserialize(stringBuilder);
       DeserializeHelper.CheckGeometryValidity();
 

@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is set on the shared settings singleton before the XML is read, so
             // deserialization runs in Advanced mode. Because it is process-wide state, it also
             // carries over into any later test that does not set it itself.
-            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Advanced;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
             // Reading, writing and reading again means the assertions below check the state after
             // a round trip, so an ActivateX, ActivateY or ActivateZ value that is read correctly
             // but lost on saving still makes the test fail.

@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is set before loading; the moisture-flux condition and its load
             // case are read under this analysis type, and as a shared singleton it also persists
             // for tests run afterwards.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.MBreduc;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
             // The model is loaded, saved and loaded again, so the checks below apply to data that
             // has passed through the writer as well as the reader, not only to the hand-written
             // XML.

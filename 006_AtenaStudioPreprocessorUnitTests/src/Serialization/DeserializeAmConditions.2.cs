@@ -92,7 +92,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The project type is set before loading, since the same XML is read under the
             // analysis type held by the shared project settings; another test that ran first could
             // otherwise leave a different type in place.
-            Settings.ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Fem;
+            Settings.ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Dynamic;
 
             // Act
             DeserializeHelper.DeserializeSerializeDeserialize(sb);

@@ -110,7 +110,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             stringBuilder.AppendLine("  </Data>");
 
             // Set Serialization settings
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThermalAnalysis; // => AmNeumanTemperature
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport; // => AmNeumanTemperature
 
             // This must run after the analysis type is set above. The type is a serialization
             // setting, and with ThermalAnalysis the boundary condition is treated as
@@ -267,7 +267,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             stringBuilder.AppendLine("  </Data>");
 
             // Set Serialization settings
-            ProjectSettings.Instance.AnalysisType = AnalysisType.MaterialNonLinear; 
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static; 
 
             DeserializeHelper.DeserializeSerializeDeserialize(stringBuilder);
             // This runs the same validation as the thermal test, here for the reinforcement curves

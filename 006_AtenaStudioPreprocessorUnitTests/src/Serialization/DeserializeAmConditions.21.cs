@@ -145,7 +145,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is set before loading because it lives in a global singleton that
             // the XML does not contain. Leaving it to whatever an earlier test set could change
             // how the conditions are read.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Nonlinear;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // The model is read, written back and read again, so the assertions below test the
             // state after a full save and reload, not just the first parse. Everything checked

@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // The analysis type is set before loading because it is global state shared by every
             // test; setting it here keeps the result independent of which test ran before.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Stat;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // The model is loaded, saved and loaded again, so every assertion below checks values
             // that survived a full save round trip, not only the first parse.
             DeserializeHelper.DeserializeSerializeDeserialize(p_xml);
@@ -213,7 +213,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             p_xml.AppendLine("    </Layers>");
             p_xml.AppendLine("  </Data>");
 
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Stat;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             DeserializeHelper.DeserializeSerializeDeserialize(p_xml);
 
             DeserializeHelper.CheckGeometryValidity();

@@ -96,7 +96,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // before deserializing, or thermal conditions may be read under whatever type a
             // previous test left behind. Tests in this class therefore depend on setting it
             // themselves.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThermalAnalysis;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
             
             // Loads the XML, saves it and loads the result again, so every assertion below checks
             // values that survived a full save and reload, not just the first parse.
@@ -213,7 +213,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // Fluid flow analysis is required for AmVelocity to be loaded; it is set before
             // deserializing for the same reason as in the temperature test, since the setting
             // persists across tests.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.FluidFlow;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Dynamic;
             
             DeserializeHelper.DeserializeSerializeDeserialize(data);
             DeserializeHelper.CheckGeometryValidity();

@@ -75,7 +75,7 @@ public partial class DeserializeAmConditions
 
         // The analysis type is a process-wide singleton setting made before loading; it stays set
         // for any later test in the same run.
-        ProjectSettings.Instance.AnalysisType = AnalysisType.Nonlinear;
+        ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
         // Loading, saving and loading again means the checks run against data that passed through
         // serialization, not just the first parse of this text.

@@ -364,7 +364,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             xmlString.AppendLine(@"  </Data>");
 
             // Setting up.
-            Prep.Settings.ProjectSettings.Instance.AnalysisType = Prep.Common.AnalysisType.Thermomechanical;
+            Prep.Settings.ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Transport;
 
             // Test.
             DeserializeHelper.DeserializeSerializeDeserialize(xmlString);

@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // shared across tests; this test expects the moisture and temperature condition to
             // load under the thermo-mechanic analysis type, so the setting must be in place before
             // any deserialization runs.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThermoMechanic;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
             // The project is loaded, saved and loaded again, so the assertions below read values
             // that have passed through one full save and reload cycle rather than values taken
             // straight from the first parse.

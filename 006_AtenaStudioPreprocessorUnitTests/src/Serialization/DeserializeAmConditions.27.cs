@@ -342,7 +342,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // AmMaster mode, and which element types are read can depend on this setting. Because
             // ProjectSettings.Instance is shared, other tests in the same run see this value
             // unless they set their own.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.AmMaster;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // The model is loaded, written out and loaded again. The assertions below then run
             // against the second load, so they cover the writer as well as the reader. A value the
             // writer drops fails here even if the first read was correct. The result lands in

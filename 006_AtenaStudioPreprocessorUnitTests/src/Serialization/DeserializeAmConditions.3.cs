@@ -114,7 +114,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // The model is read as an analytic model, so the analysis type has to be set before
             // deserializing; the condition collections checked below belong to the analytic side.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Analytic;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // load analytic model
             DeserializeHelper.DeserializeSerializeDeserialize(model);

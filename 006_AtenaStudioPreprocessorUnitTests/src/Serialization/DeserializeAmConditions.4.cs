@@ -93,7 +93,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
 			// Set before loading the model, so deserialization runs under the finite-element
 			// analysis type.
-			ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.FiniteElements;
+			ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
 			// The model is read, written back out and read again, so the assertions below check
 			// the state after a full round trip and not only the first read.

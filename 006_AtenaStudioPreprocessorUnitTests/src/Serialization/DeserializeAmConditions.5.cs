@@ -74,7 +74,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			sb.AppendLine("   </Layers>");
 			sb.AppendLine(" </Data>");
 
-			((SharedSettingsObject)ProjectSettings.Instance).AnalysisType = AnalysisType.Moisture;
+			((SharedSettingsObject)ProjectSettings.Instance).AnalysisType = AnalysisType.Transport;
 			// Reading, saving and reading again means every assertion below checks data that went
 			// through the serializer once, not only the first parse.
 			DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -104,7 +104,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			// must resolve to the same stored load case. A copy carrying only the same id does not
 			// count.
 			Assert.AreEqual(dd.LoadCase, DataCenter.Instance.AmLoadCases[4]);
-			Assert.AreEqual(dd.SubjectType, ConditionSubject.Curves);
+			Assert.AreEqual(dd.SubjectType, ConditionSubject.Curve);
 
 			// The expected value is 30 converted from the read-back unit into default units, not
 			// the raw 30. The check therefore holds whatever scale "%" maps to, as long as loading
@@ -171,7 +171,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			sb.AppendLine("    </Layers>");
 			sb.AppendLine("  </Data>");
 
-			((SharedSettingsObject)ProjectSettings.Instance).AnalysisType = AnalysisType.Moisture;
+			((SharedSettingsObject)ProjectSettings.Instance).AnalysisType = AnalysisType.Transport;
 			// Same round trip as above, so the temperature assertions also check data that went
 			// through one save.
 			DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -192,7 +192,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			Assert.AreEqual(dd.AutomaticName, true);
 			Assert.AreEqual(dd.LoadCase, DataCenter.Instance.AmLoadCases[4]);
 			// The test sets SubjectType="Surface" and expects ConditionSubject.Surface (singular),
-			// while the humidity test expects ConditionSubject.Curves for SubjectType="Curve"; the
+			// while the humidity test expects ConditionSubject.Curve for SubjectType="Curve"; the
 			// enum members differ in number, so each assertion must name the exact member.
 			Assert.AreEqual(dd.SubjectType, ConditionSubject.Surface);
 

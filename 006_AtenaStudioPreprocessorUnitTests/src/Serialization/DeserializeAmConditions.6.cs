@@ -93,7 +93,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is set on the shared settings singleton before loading.
             // AmDisplacement functions and the nonlinear solution parameters belong to a nonlinear
             // model, and this state stays in place for any tests that run later.
-            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Nonlinear;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // Act
             DeserializeHelper.DeserializeSerializeDeserialize( builder );

@@ -109,7 +109,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // THERMAL analyses were disabled in defaults of this project,
             // but Main View Models are serializing Thermal pages.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Thermal;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
 
             // Loading, saving and loading again means the assertions below check what the
             // serializer writes, not just what the test XML contains.
@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // compared with the raw number.
             Assert.AreEqual(
                 testing.Convection,
-                Common.UnitsConverter.ConvertToDefaultUnits(testing.ConvectionUnit, 45.4));
+                Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(testing.ConvectionUnit, 45.4));
             Assert.AreEqual(testing.ConvectionUnit, "J/sec/K/m^2");
             // Emissivity has no unit attribute, so it is compared directly with the value in the
             // file.
@@ -160,10 +160,10 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // mismatch here means the unit was lost or applied twice during the round trip.
             Assert.AreEqual(
                 testing.TemperatureMax,
-                Common.UnitsConverter.ConvertToDefaultUnits(testing.TemperatureUnit, 393.55));
+                Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(testing.TemperatureUnit, 393.55));
             Assert.AreEqual(
                 testing.TemperatureMin,
-                Common.UnitsConverter.ConvertToDefaultUnits(testing.TemperatureUnit, 300.4));
+                Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(testing.TemperatureUnit, 300.4));
             Assert.AreEqual(testing.TemperatureUnit, "K");
             // Equality against the entry in the data center shows that Function1 resolves to the
             // same reloaded function object.

@@ -69,7 +69,7 @@ public partial class DeserializeAmConditions
     xml.AppendLine(" </Data>");
     // ProjectSettings.Instance is a shared singleton, so the analysis type is set here before
     // loading. Without it, the outcome would depend on what an earlier test left behind.
-    ProjectSettings.Instance.AnalysisType = AnalysisType.Analytical;
+    ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
     // The checks below run against the data from the second load. This proves that saving wrote
     // every attribute, not just that the first load read them.
     DeserializeHelper.DeserializeSerializeDeserialize(xml);
@@ -168,7 +168,7 @@ public partial class DeserializeAmConditions
     xml.AppendLine("    <Layer Id = \"1\" Name=\"Layer 1\" Flag=\"1\" OrderIndex=\"1\" IsTransparent=\"False\" IsActive=\"True\" Points=\"1, 2, 3, 4\" Curves=\"1, 2, 3, 4\" Surfaces=\"1\" Color=\"#FF008000\" />");
     xml.AppendLine("  </Layers>");
     xml.AppendLine("</Data>");
-    ProjectSettings.Instance.AnalysisType = AnalysisType.Analytical;
+    ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
     // As in the first test, all checks below apply to the state after save and reload.
     DeserializeHelper.DeserializeSerializeDeserialize(xml);
     DeserializeHelper.CheckGeometryValidity();

@@ -89,7 +89,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is set on the shared settings before loading. The loaded model may
             // depend on it, and because ProjectSettings.Instance is shared it carries over to any
             // test that runs after this one in the same process.
-            ProjectSettings.Instance.AnalysisType = Common.AnalysisType.Dynamic;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Dynamic;
 
             // The model is loaded, saved and loaded again before any check, so every assertion
             // below tests the reloaded copy and a setting dropped on save fails here even though

@@ -131,7 +131,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is set before loading because it is a global singleton setting
             // that the load and check may depend on. It also carries over between tests, so each
             // test that relies on it sets it itself.
-            Settings.ProjectSettings.Instance.AnalysisType = Common.AnalysisType.PlaneStrain;
+            Settings.ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // The model is loaded, saved and loaded again, so the asserts below look at data that
             // has passed through the serializer. They are not checking the hand-written XML

@@ -91,7 +91,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
 
             // Set before loading so the data is read under a deformation analysis; load cases are
             // checked against this project type.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Deformation;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // The XML is loaded, saved and loaded again, so the assertions below check values that
             // survived a full save and reload, not just the first parse.
@@ -120,7 +120,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             // The expected colour is parsed with the same helper the loader is assumed to use, so
             // the check compares colour values rather than their text form.
             Color loadCase1Color = default(Color);
-            ParserHelper.TryParse("#FF008000", ref loadCase1Color);
+            ParserHelper.TryParse("#FF008000", out loadCase1Color);
             // Color is a struct, so == compares its channel values; Assert.AreEqual would box both
             // operands instead.
             Assert.IsTrue(amLoadCase1.Color == loadCase1Color);
@@ -141,7 +141,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(amLoadCase4.ApplyInAllSubsteps, true);
             // The variable is named for the second case checked, but it holds case 4's colour.
             Color loadCase2Color = default(Color);
-            ParserHelper.TryParse("#FFFFFF00", ref loadCase2Color);
+            ParserHelper.TryParse("#FFFFFF00", out loadCase2Color);
             Assert.IsTrue(amLoadCase4.Color == loadCase2Color);
 
         }

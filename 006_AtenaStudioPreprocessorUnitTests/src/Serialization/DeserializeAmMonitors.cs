@@ -128,7 +128,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             s.AppendLine("  </Data>");
             // Set before the load so the document is read as an analytic model project. The
             // monitors under test are analytic-model monitors.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.AnalyticModel;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // This is a round trip: the text is loaded, saved and loaded again. Every assertion
             // below therefore checks data that went through saving, not just the first parse.
             DeserializeHelper.DeserializeSerializeDeserialize(s);

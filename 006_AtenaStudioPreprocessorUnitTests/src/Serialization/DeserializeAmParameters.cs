@@ -136,7 +136,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			testOutputData.AppendLine(@"  </Data>");
 
 			//	set analysis type
-			Settings.ProjectSettings.Instance.AnalysisType = AnalysisType._2D;
+			Settings.ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
 			//	process helper
 			DeserializeHelper.DeserializeSerializeDeserialize(testOutputData);

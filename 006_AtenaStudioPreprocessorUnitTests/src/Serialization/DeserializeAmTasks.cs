@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sb.AppendLine("  </Data>");
             // The analysis type is set before the round trip so that loading runs under the type
             // matching the task element in the XML.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.DYNAMICKA_ANALYZA;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Dynamic;
 
             // Provedení deserializace, serializace a deserializace
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -163,7 +163,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sb.AppendLine("    </Layers>");
             sb.AppendLine("  </Data>");
             // The thermal analysis type matches the AmTaskTransport element.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.TEPELNA_ANALYZA;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
 
             // Provedení deserializace, serializace a deserializace
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -221,7 +221,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sb.AppendLine("    </Layers>");
             sb.AppendLine("  </Data>");
             // This analysis type is used with AmTaskCreep in both creep tests.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.TEPELNO_NAPETOSTNI_ANALYZA;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Creep;
 
             // Provedení deserializace, serializace a deserializace
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -319,7 +319,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sb.AppendLine("      <Layer Id=\"1\" Name=\"Layer 1\" Flag=\"1\" OrderIndex=\"1\" IsTransparent=\"False\" Color=\"#FF008000\" IsActive=\"True\" />");
             sb.AppendLine("    </Layers>");
             sb.AppendLine("  </Data>");
-            ProjectSettings.Instance.AnalysisType = AnalysisType.DYNAMICKA_ANALYZA;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Dynamic;
 
             // Provedení deserializace, serializace a deserializace
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -478,7 +478,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sb.AppendLine("      <Layer Id=\"1\" Name=\"Layer 1\" Flag=\"1\" OrderIndex=\"1\" IsTransparent=\"False\" Color=\"#FF008000\" IsActive=\"True\" />");
             sb.AppendLine("    </Layers>");
             sb.AppendLine("  </Data>");
-            ProjectSettings.Instance.AnalysisType = AnalysisType.TEPELNO_NAPETOSTNI_ANALYZA;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Creep;
 
             // Provedení deserializace, serializace a deserializace
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -708,7 +708,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sb.AppendLine("    </Layers>");
             sb.AppendLine("  </Data>");
             // This analysis type is used with AmTaskStatic in the static tests.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.NELINEARNI_ANALYZA;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // Provedení deserializace, serializace a deserializace
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -848,7 +848,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sb.AppendLine("      <Layer Id=\"1\" Name=\"Layer 1\" Flag=\"1\" OrderIndex=\"1\" IsTransparent=\"False\" Color=\"#FF008000\" IsActive=\"True\" />");
             sb.AppendLine("    </Layers>");
             sb.AppendLine("  </Data>");
-            ProjectSettings.Instance.AnalysisType = AnalysisType.DYNAMICKA_ANALYZA;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Dynamic;
 
             // Provedení deserializace, serializace a deserializace
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -969,7 +969,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sb.AppendLine("      <Layer Id=\"1\" Name=\"Layer 1\" Flag=\"1\" OrderIndex=\"1\" IsTransparent=\"False\" Color=\"#FF008000\" IsActive=\"True\" />");
             sb.AppendLine("    </Layers>");
             sb.AppendLine("  </Data>");
-            ProjectSettings.Instance.AnalysisType = AnalysisType.NELINEARNI_ANALYZA;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // Provedení deserializace, serializace a deserializace
             DeserializeHelper.DeserializeSerializeDeserialize(sb);

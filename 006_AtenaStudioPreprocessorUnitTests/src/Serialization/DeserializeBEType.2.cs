@@ -173,7 +173,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // ProjectSettings.Instance is process-wide state that other tests also read. The
             // analysis and space type are set before loading so the project is read as a
             // structural axisymmetric model, matching IdealisationType="Axisymmetric".
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Structural;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             ProjectSettings.Instance.SpaceType = SpaceType.Axisymmetric;
 
             // The XML is loaded, saved and loaded again, so every assertion below sees the state
@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // does not depend on how the hex string maps to channels. "#FF008000" is ARGB: alpha
             // FF, red 00, green 80, blue 00.
             System.Windows.Media.Color color = default;
-            ParserHelper.TryParse("#FF008000", ref color, MessageDisplayType.Log, true);
+            ParserHelper.TryParse("#FF008000", out color, MessageDisplayType.MLCenter, true);
             Assert.AreEqual(column.Color, color);
             Assert.AreEqual(column.TargetGmType, GmObjectType.Surface);
             // The column links to exactly one surface, and it has to be the very object stored
@@ -242,7 +242,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // Puts the space type back to Planar for later tests in the same process. It runs only
             // if every assertion above passes.
-            ProjectSettings.Instance.SpaceType = SpaceType.Planar;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
         }
     }
 }

@@ -372,7 +372,7 @@ public partial class DeserializeBEType
 
         // This is process-wide settings state, set before the load so it is in effect during the
         // whole round trip. It stays set after this test ends.
-        ProjectSettings.Instance.AnalysisType = AnalysisType.Calculation;
+        ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
         // Everything asserted below is read from DataCenter.Instance. This is the state left by
         // the last load in this call.
@@ -402,7 +402,7 @@ public partial class DeserializeBEType
         // attribute. This keeps the comparison independent of how the hex string maps onto a
         // Color.
         Color myColor = default;
-        ParserHelper.TryParse("#FF0000FF", ref myColor, MessageDisplayType.Log, true);
+        ParserHelper.TryParse("#FF0000FF", out myColor, MessageDisplayType.MLCenter, true);
         Assert.AreEqual(bewt.Color, myColor);
 
         // The XML value "Solid" is expected to come back as GmObjectType.GmSolid.

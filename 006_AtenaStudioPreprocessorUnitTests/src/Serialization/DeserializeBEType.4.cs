@@ -367,7 +367,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
 			// ProjectSettings.Instance is a shared singleton. This value is set before loading and
 			// stays in place for any test that runs afterwards.
-			ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Atena3D;
+			ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
 			// The data is loaded, saved and loaded again, so every assertion below checks the
 			// second load. A property that is read but not written back would fail here.
@@ -390,7 +390,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			// fixture uses keeps the expectation tied to the parser rather than to a hand-built
 			// value.
 			Color colorTest = new Color();
-			ParserHelper.TryParse("#FF008000", ref colorTest);
+			ParserHelper.TryParse("#FF008000", out colorTest);
 			Assert.AreEqual(beamType.Color, colorTest);
 			Assert.AreEqual(beamType.TargetGmType, GmObjectType.Curve);
 			Assert.AreEqual(beamType.Curves.Count(), 2);

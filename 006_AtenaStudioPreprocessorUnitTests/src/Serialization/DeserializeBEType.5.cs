@@ -180,7 +180,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is a project-wide singleton setting, so it is assigned before any
             // XML is read. It stays set after this test ends, so later tests in the same run see
             // 3D unless they set it again.
-            Settings.ProjectSettings.Instance.AnalysisType = Common.AnalysisType.Analysis3D;
+            Settings.ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // The project is read, written back and read a second time. The assertions below run
             // on the state after the second read, so a beam property that the writer drops or

@@ -354,7 +354,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             System.Windows.Media.Color testColor = default;
             // The expected colour is parsed with the same helper the loader uses, so both sides
             // come from the same parse of "#FF0000FF".
-            ParserHelper.TryParse<System.Windows.Media.Color>("#FF0000FF", ref testColor);
+            ParserHelper.TryParse<System.Windows.Media.Color>("#FF0000FF", out testColor);
             Assert.AreEqual(ettype.Color, testColor);
 
             // element type 1 - surfaces

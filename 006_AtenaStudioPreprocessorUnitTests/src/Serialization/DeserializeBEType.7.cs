@@ -457,7 +457,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			// This is a process-wide singleton, so the setting stays in place for later tests in
 			// the same run. It is set before the round trip so that loading and saving see this
 			// analysis type.
-			ProjectSettings.Instance.AnalysisType = AnalysisType.Material3DGeomNonLin;
+			ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
 			// This call loads the XML, saves it, then loads again. Everything below reads the
 			// second load through DataCenter.Instance.
@@ -479,7 +479,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			// The expected colour is parsed with the same ParserHelper the loader uses, so both
 			// sides go through one conversion.
 			System.Windows.Media.Color compareColor = default(System.Windows.Media.Color);
-			ParserHelper.TryParse<System.Windows.Media.Color>("#FF0000FF", ref compareColor, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Dialog, true);
+			ParserHelper.TryParse<System.Windows.Media.Color>("#FF0000FF", out compareColor, AtenaStudio.Preprocessor.Messaging.MessageDisplayType.Box, true);
 			Assert.AreEqual(beamType.Color, compareColor);
 
 			Assert.IsTrue(beamType.Solids.Contains(DataCenter.Instance.GmSolids[1]));

@@ -414,7 +414,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             xml.AppendLine("  </Data>");
 
             // Set analysis type
-            ProjectSettings.Instance.AnalysisType = AnalysisType.NonLinear;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // Deserialize and Serialize the xml, and check if this obtains the same xml
             DeserializeHelper.DeserializeSerializeDeserialize(xml);
@@ -434,7 +434,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Color expected_Color = default;
             // The expected colour is parsed with the same helper and the same string as the XML,
             // so the comparison does not depend on how a Color value is written out.
-            ParserHelper.TryParse("#FF0000FF", ref expected_Color);
+            ParserHelper.TryParse("#FF0000FF", out expected_Color);
             Assert.AreEqual(beShell3DElementType.Color, expected_Color);
             // Both sides of the solid-to-type link are checked: the type holds each solid, and
             // each solid points back to the type.

@@ -232,8 +232,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // a two-dimensional plane analysis before loading. Without this, the later cast to
             // Geometry2D could yield null and the idealisation check would throw instead of
             // failing cleanly.
-            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Mode2D;
-            ProjectSettings.Instance.SpaceType = Settings.SpaceType.Plane;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
+            ProjectSettings.Instance.SpaceType = Settings.SpaceType.Atena2D;
 
             // The text is loaded, saved and loaded again, so every assertion below checks the
             // state after a full round trip. A property that is read correctly but never written
@@ -261,7 +261,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // does not depend on how the hex string maps to channels. The returned flag is not
             // checked; if parsing failed, color would stay at its default value and the assertion
             // below would fail.
-            var parserResult = ParserHelper.TryParse<Color>("#FFA52A2A", ref color);
+            var parserResult = ParserHelper.TryParse<Color>("#FFA52A2A", out color);
             Assert.AreEqual(beType.Color, color);
             Assert.AreEqual(beType.TargetGmType, Data.GeometricModel.GmObjectType.Surface);
             Assert.AreEqual(beType.Surfaces.Count(), 1);
@@ -310,7 +310,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // ProjectSettings is a shared singleton that outlives this test, so the space type is
             // put back to Solid at the end. This line runs only if every assertion above passes,
             // so a failing assertion leaves the setting at Plane for any later test.
-            ProjectSettings.Instance.SpaceType = Settings.SpaceType.Solid;
+            ProjectSettings.Instance.SpaceType = Settings.SpaceType.Atena3D;
         }
     }
 }

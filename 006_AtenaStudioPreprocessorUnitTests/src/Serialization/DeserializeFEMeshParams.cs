@@ -193,7 +193,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             // The expected colour is parsed by the same helper from the same text as in the
             // document. The comparison therefore tests only that the colour survives the round
             // trip, not how the hex text maps to channels.
-            ParserHelper.TryParse("#FFFF00FF", ref femsParamsColor);
+            ParserHelper.TryParse("#FFFF00FF", out femsParamsColor);
             Assert.AreEqual(femsParams.Color, femsParamsColor);
             Assert.AreEqual(femsParams.IsAssignedToGeometry, true);
             // Both directions of the link are checked: the set lists the entity, and the entity
@@ -219,7 +219,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(fecsParams.IsVisible, true);
             Assert.AreEqual(fecsParams.AutomaticName, false);
             Color fecsParamsColor = default(Color);
-            ParserHelper.TryParse("#FFADFF2F", ref fecsParamsColor);
+            ParserHelper.TryParse("#FFADFF2F", out fecsParamsColor);
             Assert.AreEqual(fecsParams.Color, fecsParamsColor);
             Assert.AreEqual(fecsParams.IsAssignedToGeometry, true);
             // Curves 3, 4 and 12 each carry MeshSize="2". Each must refer back to curve set 2
@@ -244,7 +244,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(fefSizeParams.IsVisible, true);
             Assert.AreEqual(fefSizeParams.AutomaticName, false);
             Color fefSizeParamsColor = default(Color);
-            ParserHelper.TryParse("#FFD3D3D3", ref fefSizeParamsColor);
+            ParserHelper.TryParse("#FFD3D3D3", out fefSizeParamsColor);
             Assert.AreEqual(fefSizeParams.Color, fefSizeParamsColor);
             Assert.AreEqual(fefSizeParams.IsAssignedToGeometry, true);
             Assert.IsTrue(fefSizeParams.GeometryEntities.Contains(DataCenter.Instance.GmSurfaces[5]));
@@ -263,7 +263,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(fefsbParams.IsVisible, true);
             Assert.AreEqual(fefsbParams.AutomaticName, false);
             Color fefsbParamsColor = default(Color);
-            ParserHelper.TryParse("#FF008000", ref fefsbParamsColor);
+            ParserHelper.TryParse("#FF008000", out fefsbParamsColor);
             Assert.AreEqual(fefsbParams.Color, fefsbParamsColor);
             Assert.AreEqual(fefsbParams.IsAssignedToGeometry, true);
             Assert.IsTrue(fefsbParams.GeometryEntities.Contains(DataCenter.Instance.GmSolids[1]));
@@ -282,7 +282,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(femtsParams.IsVisible, true);
             Assert.AreEqual(femtsParams.AutomaticName, false);
             Color femtsParamsColor = default(Color);
-            ParserHelper.TryParse("#FFBDB76B", ref femtsParamsColor);
+            ParserHelper.TryParse("#FFBDB76B", out femtsParamsColor);
             Assert.AreEqual(femtsParams.Color, femtsParamsColor);
             Assert.AreEqual(femtsParams.IsAssignedToGeometry, true);
             Assert.IsTrue(femtsParams.GeometryEntities.Contains(DataCenter.Instance.GmSurfaces[4]));
@@ -307,7 +307,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(fetsbParams.IsVisible, true);
             Assert.AreEqual(fetsbParams.AutomaticName, false);
             Color fetsbParamsColor = default(Color);
-            ParserHelper.TryParse("#FFFFFF00", ref fetsbParamsColor);
+            ParserHelper.TryParse("#FFFFFF00", out fetsbParamsColor);
             Assert.AreEqual(fetsbParams.Color, fetsbParamsColor);
             // There are no geometry checks for this set, because nothing refers to it.
             Assert.AreEqual(fetsbParams.IsAssignedToGeometry, false);
@@ -330,7 +330,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(feapParams.IsVisible, true);
             Assert.AreEqual(feapParams.AutomaticName, false);
             Color feapParamsColor = default(Color);
-            ParserHelper.TryParse("#FFC71585", ref feapParamsColor);
+            ParserHelper.TryParse("#FFC71585", out feapParamsColor);
             Assert.AreEqual(feapParams.Color, feapParamsColor);
             Assert.AreEqual(feapParams.IsAssignedToGeometry, true);
             Assert.IsTrue(feapParams.GeometryEntities.Contains(DataCenter.Instance.GmPoints[6]));
@@ -345,7 +345,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(feacParams.IsVisible, true);
             Assert.AreEqual(feacParams.AutomaticName, false);
             Color feacParamsColor = default(Color);
-            ParserHelper.TryParse("#FFF5F5DC", ref feacParamsColor);
+            ParserHelper.TryParse("#FFF5F5DC", out feacParamsColor);
             Assert.AreEqual(feacParams.Color, feacParamsColor);
             Assert.AreEqual(feacParams.IsAssignedToGeometry, true);
             Assert.IsTrue(feacParams.GeometryEntities.Contains(DataCenter.Instance.GmCurves[5]));
@@ -367,7 +367,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(feafParams.IsVisible, true);
             Assert.AreEqual(feafParams.AutomaticName, false);
             Color feafParamsColor = default(Color);
-            ParserHelper.TryParse("#FF00CED1", ref feafParamsColor);
+            ParserHelper.TryParse("#FF00CED1", out feafParamsColor);
             Assert.AreEqual(feafParams.Color, feafParamsColor);
             Assert.AreEqual(feafParams.IsAssignedToGeometry, true);
             Assert.IsTrue(feafParams.GeometryEntities.Contains(DataCenter.Instance.GmSurfaces[6]));
@@ -393,7 +393,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.AreEqual(feesbParams.IsVisible, true);
             Assert.AreEqual(feesbParams.AutomaticName, false);
             Color feesbParamsColor = default(Color);
-            ParserHelper.TryParse("#FF808080", ref feesbParamsColor);
+            ParserHelper.TryParse("#FF808080", out feesbParamsColor);
             Assert.AreEqual(feesbParams.Color, feesbParamsColor);
             Assert.AreEqual(feesbParams.IsAssignedToGeometry, false);
             Assert.AreEqual(feesbParams.ExtrusionDefinition, FEMeshExtrusionDefinition.SurfaceNumber);

@@ -441,7 +441,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is set to 3D before loading, because this project contains an
             // extruded solid. The setting is a global singleton, so it stays in effect for later
             // code in the same run unless the common cleanup resets it.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThreeD;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // The load cases and solution parameters in the XML are not asserted. They are loaded
             // alongside the geometry so that the round trip runs over a whole project section.
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -667,7 +667,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     </Layers>
  </Data>");
             // 3D analysis must be set before the load, as in the other solid tests.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThreeD;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // No validity check follows here. The test relies on the explicit counts and links
             // below.
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -884,7 +884,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
   </Layers>
 </Data>");
             // 3D analysis is set before the load, because solids are present.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThreeD;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
             // 2 solids: the outer one and its nested hole. The hole solid must also be registered
             // in GmSolids, not only attached to its parent.
@@ -1266,7 +1266,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
  </Layers>
 </Data>");
             // 3D analysis is set before the load, as in the other solid tests.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThreeD;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // No validity check is run. Only counts and the hole links of three of the four solids
             // with holes are asserted.
             DeserializeHelper.DeserializeSerializeDeserialize(sb);

@@ -21,7 +21,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// </summary>
     public static void CheckGeometryTopology()
     {
-      Log log = LoggingCenter.Instance.CreateLog(LogType.TopologyValidation);
+      Log log = LoggingCenter.Instance.CreateLog(LogType.GeometryControl);
       ActiveState.Log = log;
 
       string eventHeader = "Start validating geometry topology...";      
@@ -64,8 +64,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       int Interfaces3dCount = DataCenter.Instance.GmInterfaces3d.Count;
 
       //change some settings in order to check deserialization of them.
-      UserPreferences.Instance.SetDefault();
-      ProjectSettings.Instance.SetDefault();
+      UserPreferences.Instance.SetDefault(false);
+      ProjectSettings.Instance.SetDefault(false);
 
       //clear data center and deserialize:
       DataCenter.Instance.Clear(createDefaultLayer);
@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
       XDocument xmlDoc = XDocument.Parse(xmlText.ToString());
 
-      ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Default);
+      ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing);
       ActiveState.Deserializing = true;
       // Input is expected to have "Data" as its document element; any other root yields null here.
       DataCenter.Instance.Deserialize(xmlDoc.Element("Data"), null);
@@ -139,7 +139,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
       XDocument xmlDoc = XDocument.Parse(xmlText.ToString());
 
-      ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Default);
+      ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing);
       ActiveState.Deserializing = true;
 
       //deserialize project data and settings:
@@ -165,7 +165,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       xmlWriter.WriteEndDocument();
       xmlWriter.Flush();
 
-      LoggingCenter.Instance.CreateLog(LogType.Default);
+      LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing);
       ActiveState.Deserializing = true;
       // Project and data are reset before the second load so the re-read values come only from the
       // serialized text.
@@ -210,7 +210,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
       // Resetting between the two loads ensures the final preferences depend on the serialized XML
       // alone.
-      UserPreferences.Instance.SetDefault();
+      UserPreferences.Instance.SetDefault(false);
 
       xmlDoc = XDocument.Parse(sb.ToString());
       userPreferenceElm = xmlDoc.Element("UserPreferences");

@@ -168,8 +168,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       dataString.AppendLine("  </Data>");
       // Analysis and space type are set before parsing, because a two-dimensional interface type
       // is read against the current project settings.
-      ProjectSettings.Instance.AnalysisType = AnalysisType.TwoDimensional;
-      ProjectSettings.Instance.SpaceType = SpaceType.PlaneStrain;
+      ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
+      ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
       // The data is read, serialized and read again, so every assertion below checks the re-read
       // copy; a property the writer drops fails here even when the first read was correct.
       DeserializeHelper.DeserializeSerializeDeserialize(dataString);
@@ -188,7 +188,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Color color;
       // The expected colour goes through the same parser the reader uses, so the comparison does
       // not depend on how the string maps to a Color value.
-      ParserHelper.TryParse("#FF808080", out color, MessageDisplayType.ErrorMessageBox);
+      ParserHelper.TryParse("#FF808080", out color, MessageDisplayType.Box);
       Assert.AreEqual(interface2DType.Color, color);
       Assert.AreEqual(interface2DType.Interfaces2d.Count(), 1);
       // The interface is looked up in the data centre by its Id of 1, so the element type must

@@ -251,8 +251,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // The project settings are set before deserializing, so the data is read under these
             // analysis and space types.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Space;
-            ProjectSettings.Instance.SpaceType = SpaceType.Plane;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
 
             // The data is deserialized, serialized and deserialized again. The asserts below
             // therefore check what survives a save and reload, not just the first load.
@@ -280,7 +280,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The expected colour is parsed with the same ParserHelper the loader is expected to
             // use, so the comparison does not depend on how the hex string is written.
             Color color = default(Color);
-            ParserHelper.TryParse("#FF808080", ref color);
+            ParserHelper.TryParse("#FF808080", out color);
             Assert.IsTrue(layer.Color == color);
 
             int[] ids;
@@ -335,7 +335,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(layer.IsActive, false);
 
             // The same color variable is overwritten for each layer. TryParse takes it by ref.
-            ParserHelper.TryParse("#FF008000", ref color);
+            ParserHelper.TryParse("#FF008000", out color);
             Assert.IsTrue(layer.Color == color);
 
             if (ParserHelper.TryParseArraySeparatedByComma("32, 33, 34, 35", out ids))
@@ -483,7 +483,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // SpaceType is not set in this test, so it keeps whatever value the shared
             // initialisation left.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Space;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
             DeserializeHelper.CheckGeometryValidity();
@@ -569,7 +569,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sb.AppendLine("    </Layers>");
             sb.AppendLine("  </Data>");
 
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Space;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
             DeserializeHelper.CheckGeometryValidity();

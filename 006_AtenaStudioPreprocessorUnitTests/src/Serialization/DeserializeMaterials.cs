@@ -253,7 +253,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             
             // The analysis type is set before the read, so the data is loaded under
             // three-dimensional settings.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThreeDimensional;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // The data is read, written back and read again. Every assertion below checks the
             // state after the second read, so a value that the writer drops or renames makes the
             // test fail even when the first read got it right.
@@ -468,7 +468,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sbData.AppendLine("  </Data>");
             
             // The analysis type is set before the read, as in the concrete test.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThreeDimensional;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             DeserializeHelper.DeserializeSerializeDeserialize(sbData);
             // Beyond the material assertions, the loaded model has to pass the shared geometry
             // check as well.
@@ -661,7 +661,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             sbData.AppendLine(" </Data>");
 
             // The analysis type is set before the template is changed and before the data is read.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.ThreeDimensional;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // The steel template does not define "Grid 2" or "MyVector", but the stored data
             // contains both. They are added to the template before the data is read, so the loader

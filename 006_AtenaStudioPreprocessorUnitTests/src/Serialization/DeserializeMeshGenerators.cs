@@ -196,7 +196,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // Deserialization reports into ActiveState.Log, so a log must exist before
             // DeserializeFrom runs.
-            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Deserialization, null);
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing, null);
             // Set again so the helper does not depend on the caller's setup. It is not cleared
             // here, so the flag stays true after the method returns.
             ActiveState.Deserializing = true;

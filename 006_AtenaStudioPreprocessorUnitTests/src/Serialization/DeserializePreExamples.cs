@@ -231,7 +231,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             LoggingCenter.Instance.Clear();
             // A new analytical log is created after the clear, so the error and warning counts
             // below reflect only this load.
-            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Analytical);
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing);
 
             PreProject.Instance.LoadFromFile(filePath, DataCenter.Instance.Deserialize, T3dGlobalOptions.Instance.DeserializeFrom, null, ScriptManager.Instance.DeserializeFrom,
                 null);
@@ -284,7 +284,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
                 DataCenter.Instance.Clear(true, true);
                 MessageCenter.Instance.Clear();
                 LoggingCenter.Instance.Clear();
-                ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Analytical);
+                ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing);
 
                 PreProject.Instance.LoadFromFile(fi, DataCenter.Instance.Deserialize, T3dGlobalOptions.Instance.DeserializeFrom, null, ScriptManager.Instance.DeserializeFrom,
                     null);

@@ -196,8 +196,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // These singleton settings are set before loading, so both deserialization passes run
             // for a 2D space and this analysis type. They are not reset afterwards, so later tests
             // in the same process see these values.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space2;
-            ProjectSettings.Instance.AnalysisType = AnalysisType.AtenaN;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // Runs deserialize, serialize and deserialize again. All asserts below inspect the
             // state after the second load in the DataCenter singleton.
@@ -216,7 +216,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The colour is parsed with the same helper the loader uses, so the comparison does
             // not depend on how the hex string maps to channels.
             System.Windows.Media.Color color = default(System.Windows.Media.Color);
-            ParserHelper.TryParse("#FFA52A2A", ref color, MessageDisplayType.None);
+            ParserHelper.TryParse("#FFA52A2A", out color, MessageDisplayType.None);
             Assert.AreEqual(RE1.Color, color);
             // The count guards against a curve being attached twice. Contains alone would not
             // catch that.

@@ -178,8 +178,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // These are global settings on a shared singleton. They are set before the round trip
             // so the model is read as a 2D calculation model. They also stay in effect for any
             // test that runs afterwards in the same process.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space2D;
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Calculation;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // The data is read, written back and read again. The assertions that follow therefore
             // fail if the writer drops or changes any attribute, not only if the reader does.
@@ -202,7 +202,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The expected colour goes through the same parser the loader uses. The comparison
             // therefore depends on the parser's reading of the ARGB string, not on a hand-built
             // Color.
-            ParserHelper.TryParse<Color>("#FFA52A2A", ref expectedColor, MessageDisplayType.Gui, true);
+            ParserHelper.TryParse<Color>("#FFA52A2A", out expectedColor, MessageDisplayType.Box, true);
             Assert.AreEqual(re1.Color, expectedColor);
             Assert.AreEqual(re1.Curves.Count(), 1);
             // The index used here is the Id given in the XML. The link is checked in both
@@ -226,7 +226,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(re1.MinimumFESegmentLengthUnit, "cm");
             // The stored length is expected to be in default units. The unit string itself is kept
             // so the value can be shown in cm again. This comparison is exact, with no tolerance.
-            Assert.AreEqual(re1.MinimumFESegmentLength, re1.MinimumFESegmentLengthUnit.ConvertToDefaultUnits(0.2));
+            Assert.AreEqual(re1.MinimumFESegmentLength, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(re1.MinimumFESegmentLengthUnit, 0.2));
 
             // This cast gives null if the geometry is not a GeometryTruss. The next line would
             // then fail with an exception rather than an assertion message.
@@ -235,13 +235,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // Unlike the other unit checks, this one allows a tolerance. Converting an area
             // applies the length factor squared to a long fraction, so exact equality is not
             // required.
-            Assert.AreEqual(truss.CrossSectionArea, truss.CrossSectionAreaUnit.ConvertToDefaultUnits(2.65464579228338), CALMENO.GeometryLibrary.CcSettings.ZeroTolerance);
+            Assert.AreEqual(truss.CrossSectionArea, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(truss.CrossSectionAreaUnit, 2.65464579228338), CALMENO.GeometryLibrary.CcSettings.ZeroTolerance);
 
             Assert.AreEqual(re1.NumProfiles, 2);
             Assert.AreEqual(re1.ProfileDiameterUnit, "cm");
             // The diameter is converted the same way as the segment length and compared exactly.
             // It is independent of the cross-section area, which is stored and checked on its own.
-            Assert.AreEqual(re1.ProfileDiameter, re1.ProfileDiameterUnit.ConvertToDefaultUnits(1.3));
+            Assert.AreEqual(re1.ProfileDiameter, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(re1.ProfileDiameterUnit, 1.3));
             Assert.AreEqual(re1.IsEmbeddedReinforcement, false);
             Assert.AreEqual(re1.IsEmbedShortBars, false);
         }

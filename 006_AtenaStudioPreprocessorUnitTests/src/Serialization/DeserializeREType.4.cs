@@ -132,7 +132,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             stringBuilder.AppendLine("  </Data>");
             // Set before loading so the whole round trip runs under one known analysis type,
             // whatever an earlier test left in the shared project settings.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Deterministic;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // The project is read, written back and read again, so every assertion below checks
             // the second read and passes only if saving kept the value.
             DeserializeHelper.DeserializeSerializeDeserialize(stringBuilder);
@@ -151,7 +151,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             System.Windows.Media.Color colorValue = default(System.Windows.Media.Color);
             // The expected colour comes from the same parser the loader uses, so the check does
             // not depend on how that parser maps the hex string to channels.
-            ParserHelper.TryParse<System.Windows.Media.Color>("#FFA52A2A", ref colorValue, MessageDisplayType.LogOnly, true);
+            ParserHelper.TryParse<System.Windows.Media.Color>("#FFA52A2A", out colorValue, MessageDisplayType.MLCenter, true);
             Assert.AreEqual(item.Color, colorValue);
             Assert.AreEqual(item.Curves.Count(), 2);
             // Curves are looked up by their Id values from the data, 1 and 2, not by position in a

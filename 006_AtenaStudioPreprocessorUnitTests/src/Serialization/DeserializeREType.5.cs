@@ -159,11 +159,11 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             xmlFileContent.AppendLine(@"  </Data>");
 
             // Arrange
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Elastoplastic;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             // The bar type is read while the project is set to 3D and elastoplastic analysis.
             // These settings are assigned before deserializing because they live on the shared
             // ProjectSettings singleton, which the load and save round trip runs under.
-            ProjectSettings.Instance.SpaceType = SpaceType.Is3D;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
 
             // Act
             DeserializeHelper.DeserializeSerializeDeserialize(xmlFileContent);
@@ -191,7 +191,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The expected color is parsed from the same string as the Color attribute, using the
             // project's own parser. This keeps the comparison independent of how the Color struct
             // is built by hand.
-            ParserHelper.TryParse("#FFF0E68C", ref color, MessageDisplayType.Msg, true);
+            ParserHelper.TryParse("#FFF0E68C", out color, MessageDisplayType.Box, true);
             Assert.AreEqual(elementType.Color, color);
 
             // Exactly two points are expected, matching Points="1, 2" in the XML. A duplicate
@@ -234,7 +234,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // converter rather than written as a literal. The assertion checks that the unit
             // string survives the round trip and that the value is not converted twice or left
             // raw.
-            Assert.AreEqual(elementType.ProfileDiameter, Common.UnitsConverter.ConvertToDefaultUnits(elementType.ProfileDiameterUnit, 12));
+            Assert.AreEqual(elementType.ProfileDiameter, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(elementType.ProfileDiameterUnit, 12));
 
             Assert.AreEqual(elementType.IsEmbeddedReinforcement, false);
             Assert.AreEqual(elementType.IsEmbedShortBars, false);
@@ -252,13 +252,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The area comes in as 0.11 "cm^2" and is compared after the same conversion to
             // default units. This catches a round trip that saves the converted number while
             // keeping the original unit label, which would scale the area on reload.
-            Assert.AreEqual(geometryTruss.CrossSectionArea, Common.UnitsConverter.ConvertToDefaultUnits(geometryTruss.CrossSectionAreaUnit, 0.11));
+            Assert.AreEqual(geometryTruss.CrossSectionArea, Preprocessor.Common.UnitsConverter.ConvertToDefaultUnits(geometryTruss.CrossSectionAreaUnit, 0.11));
 
             // ProjectSettings is a shared singleton, so the space type set for this test is put
             // back to 2D to keep it from leaking into later tests. This reset only runs when every
             // assertion above passes; a failed assertion throws first and leaves the 3D setting in
             // place.
-            ProjectSettings.Instance.SpaceType = SpaceType.Is2D;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
         }
     }
 }

@@ -148,8 +148,8 @@ public partial class DeserializeREType
         // The settings are set before deserializing because loading reads them from the shared
         // singleton; a 3D space type with the FE2_5D analysis type is the setting this element
         // type is loaded under in this test.
-        ProjectSettings.Instance.AnalysisType = AnalysisType.FE2_5D;
-        ProjectSettings.Instance.SpaceType = SpaceType.Space3D;
+        ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
+        ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
 
         // Loading, saving and loading again means every assertion below checks the second load, so
         // a setting the writer drops or alters fails here even when the first load reads it
@@ -172,7 +172,7 @@ public partial class DeserializeREType
         // The expected colour is parsed from the same text that appears in the XML, so the test
         // does not depend on how the colour type stores its channels.
         System.Windows.Media.Color color = default;
-        ParserHelper.TryParse("#FFA52A2A", ref color);
+        ParserHelper.TryParse("#FFA52A2A", out color);
         Assert.AreEqual(elementType.Color, color);
         Assert.AreEqual(elementType.Curves.Count(), 1);
         // The curve and material indexers take the Id written in the XML (curve 1, material 2), so
@@ -212,6 +212,6 @@ public partial class DeserializeREType
         // The settings live on a shared singleton, so the space type is put back to Space2D for
         // tests that run after this one; an assertion failure above skips this line and leaves
         // Space3D in place.
-        ProjectSettings.Instance.SpaceType = SpaceType.Space2D;
+        ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
     }
 }

@@ -126,8 +126,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The deserializer reads project-wide singleton settings, so analysis and space type
             // are set before loading; they persist across tests, which is why space type is reset
             // at the end.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.AnalysisHeat;
-            ProjectSettings.Instance.SpaceType = SpaceType.Plane;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
 
             // Act
             // And back
@@ -155,7 +155,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Color color = default( Color );
             // The expected colour is parsed with the same helper the loader uses, so the
             // comparison does not depend on how the hex string maps to channel values.
-            ParserHelper.TryParse<Color>( "#FFA52A2A", ref color );
+            ParserHelper.TryParse<Color>( "#FFA52A2A", out color );
             Assert.AreEqual( radial.Color, color );
 
             Assert.AreEqual( radial.Curves.Count() , 2 );
@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // ProjectSettings is a singleton shared by every test in the run, so the space type is
             // put back to Space here; AnalysisType is left as set above. This line only runs when
             // all asserts pass, because a failing assert throws before reaching it.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
         }
     }
 }

@@ -190,7 +190,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is a process-wide singleton and is set before loading because the
             // loader may read it; other tests sharing the instance can leave it changed, so it is
             // set explicitly rather than relied on.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.FEM;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // The text is loaded, saved and loaded again, so the assertions below see only what
             // survived a full save cycle; a value that loads correctly but is dropped on save

@@ -171,7 +171,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // Sets the analysis type before loading. It is a global singleton that loading and the
             // geometry check may read, so it has to be set first, and it leaks into tests that run
             // later.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Type2D;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // Loads, saves and loads again. The asserts then look at DataCenter.Instance after the
             // second load, so a property lost on the write side fails here too.

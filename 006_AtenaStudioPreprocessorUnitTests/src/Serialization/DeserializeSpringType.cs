@@ -239,9 +239,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The space and analysis type are set after the XML is built but before it is
             // deserialized. They are therefore in effect for the whole load, save and reload
             // cycle.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space3D;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
             // The analysis type is set to mechanical before the data is loaded.
-            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Mechanical;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // deserialize, serialize with model builder, deserialize to compare
             DeserializeHelper.DeserializeSerializeDeserialize(data);
@@ -268,7 +268,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // The expected color is parsed with the same helper from the same string used in the
             // XML. The comparison then does not depend on how the color text is converted.
-            ParserHelper.TryParse("#FFFF00FF", out Color color, MessageDisplayType.Error, true);
+            ParserHelper.TryParse("#FFFF00FF", out Color color, MessageDisplayType.MLCenter, true);
             Assert.AreEqual(springPointType.Color, color);
 
             // Check links
@@ -477,8 +477,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             data.AppendLine(@"  </Data>");
 
             // The settings are applied before loading, just as in the point test.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space3D;
-            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Mechanical;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // deserialize, serialize with model builder, deserialize to compare
             DeserializeHelper.DeserializeSerializeDeserialize(data);
@@ -501,7 +501,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // The expected color is parsed from the same string as the XML attribute, using the
             // same helper.
-            ParserHelper.TryParse("#FF008000", out Color color, MessageDisplayType.Error, true);
+            ParserHelper.TryParse("#FF008000", out Color color, MessageDisplayType.MLCenter, true);
             Assert.AreEqual(springCurveType.Color, color);
 
             // Check links
@@ -697,8 +697,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             data.AppendLine(@"  </Data>");
 
             // The settings are applied before loading, as in the other tests.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space3D;
-            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Mechanical;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // deserialize, serialize with model builder, deserialize to compare
             DeserializeHelper.DeserializeSerializeDeserialize(data);
@@ -721,7 +721,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(springSurfaceType.AutomaticName, false);
 
             // The expected color is parsed from the same string as the XML attribute.
-            ParserHelper.TryParse("#FF0000FF", out Color color, MessageDisplayType.Error, true);
+            ParserHelper.TryParse("#FF0000FF", out Color color, MessageDisplayType.MLCenter, true);
             Assert.AreEqual(springSurfaceType.Color, color);
 
             // Check links

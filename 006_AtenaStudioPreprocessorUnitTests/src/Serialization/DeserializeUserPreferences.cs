@@ -124,13 +124,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(file.UndoRedoMaxItemsCount, 5);
 
             // boundary conditions
-            Assert.AreEqual(file.AmFixedContactsDistanceUnit, "cm");
+            Assert.AreEqual(file.AmFixedContactsUnit, "cm");
             // The stored distance is in default units, so the expected value is the raw 2
             // converted from "cm" by the same converter, not 2 itself.
-            Assert.AreEqual(file.AmFixedContactsDistance, UnitsConverter.ConvertToDefaultUnits(file.AmFixedContactsDistanceUnit, 2, null));
-            Assert.AreEqual(file.AmFixed1d2dContactsDistanceUnit, "dm");
+            Assert.AreEqual(file.AmFixedContactsDistance, UnitsConverter.ConvertToDefaultUnits(file.AmFixedContactsUnit, 2, null));
+            Assert.AreEqual(file.AmFixed1d2dContactsUnit, "dm");
             // Same rule as above: 0.3 in "dm" is converted before comparing.
-            Assert.AreEqual(file.AmFixed1d2dContactsDistance, UnitsConverter.ConvertToDefaultUnits(file.AmFixed1d2dContactsDistanceUnit, 0.3, null));
+            Assert.AreEqual(file.AmFixed1d2dContactsDistance, UnitsConverter.ConvertToDefaultUnits(file.AmFixed1d2dContactsUnit, 0.3, null));
 
             // viewport settings
             ViewportSettings viewportSettings = file.ViewportSettings;
@@ -155,62 +155,62 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // every expected value comes from the same parser the loader uses and not a hand-built
             // colour.
             OpenTK.Graphics.Color4 color = default(OpenTK.Graphics.Color4);
-            Helpers.ParserHelper.TryParse("#FFFFFF00", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFFFF00", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.SelectedEntityColor, color);
-            Helpers.ParserHelper.TryParse("#FFFFCCFF", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFFCCFF", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.HighlightedEntityColor, color);
-            Helpers.ParserHelper.TryParse("#FFC8C8FF", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFC8C8FF", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.FrozenColor, color);
             Assert.AreEqual(viewportSettings.FontSize, 6);
             // Background shares its text with SelectedEntityColor but is parsed again so the check
             // does not depend on the order of the asserts above.
-            Helpers.ParserHelper.TryParse("#FFFFFF00", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFFFF00", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.BackgroundColor4, color);
 
             Assert.AreEqual(viewportSettings.ShowPoints, false);
             // Float literals make the expected value match the float property; an int or double
             // expected value would make AreEqual compare across types and fail.
             Assert.AreEqual(viewportSettings.PointSize, 6f);
-            Helpers.ParserHelper.TryParse("#FFFF8B8B", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFF8B8B", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.PointColor, color);
 
             Assert.AreEqual(viewportSettings.ShowCurves, false);
-            Helpers.ParserHelper.TryParse("#FFFF94FF", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFF94FF", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.CurveColor, color);
             Assert.AreEqual(viewportSettings.LineWidth, 2f);
             Assert.AreEqual(viewportSettings.ShowCurveDirections, true);
             Assert.AreEqual(viewportSettings.ShowControlPolygons, true);
-            Helpers.ParserHelper.TryParse("#FF8080FF", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FF8080FF", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.ControlPolygonColor, color);
 
             Assert.AreEqual(viewportSettings.ShowSurfaces, false);
-            Helpers.ParserHelper.TryParse("#FFFFD8E6", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFFD8E6", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.SurfaceColor, color);
-            Helpers.ParserHelper.TryParse("#FF0000FF", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FF0000FF", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.SurfaceMeshColor, color);
-            Helpers.ParserHelper.TryParse("#FFA400FF", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFA400FF", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.SurfaceSelectionLineColor, color);
             Assert.AreEqual(viewportSettings.SurfaceSelectionLineWidth, 2f);
             Assert.AreEqual(viewportSettings.ShowNormals, true);
 
             Assert.AreEqual(viewportSettings.ShowSolids, false);
-            Helpers.ParserHelper.TryParse("#FFFFFFD4", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFFFFD4", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.SolidColor, color);
-            Helpers.ParserHelper.TryParse("#FF36D1FF", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FF36D1FF", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.SolidSelectionLineColor, color);
             Assert.AreEqual(viewportSettings.SolidSelectionLineWidth, 2f);
 
             Assert.AreEqual(viewportSettings.ShowInterfaces2d, false);
-            Helpers.ParserHelper.TryParse("#FFFF80DF", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFF80DF", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.Interface2dColor, color);
-            Helpers.ParserHelper.TryParse("#FFFF80FF", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFF80FF", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.Interface2dSelectionLineColor, color);
             Assert.AreEqual(viewportSettings.Interface2dSelectionLineWidth, 3f);
 
             Assert.AreEqual(viewportSettings.ShowInterfaces3d, false);
-            Helpers.ParserHelper.TryParse("#FFFF80FD", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFF80FD", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.Interface3dColor, color);
-            Helpers.ParserHelper.TryParse("#FFFF80DD", ref color, Messaging.MessageDisplayType.MessageBox, true);
+            Helpers.ParserHelper.TryParse("#FFFF80DD", out color, Messaging.MessageDisplayType.Box, true);
             Assert.AreEqual(viewportSettings.Interface3dSelectionLineColor, color);
             Assert.AreEqual(viewportSettings.Interface3dSelectionLineWidth, 4f);
 

@@ -92,52 +92,52 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // Each Apply is one undo step, so each Undo removes only the most recently created
             // point: 6 becomes 5, then 4, down to 1.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             Assert.AreEqual(DataCenter.Instance.GmPoints.Count, 5);
             DeserializeHelper.CheckGeometryTopology();
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             Assert.AreEqual(DataCenter.Instance.GmPoints.Count, 4);
             DeserializeHelper.CheckGeometryTopology();
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             Assert.AreEqual(DataCenter.Instance.GmPoints.Count, 3);
             DeserializeHelper.CheckGeometryTopology();
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             Assert.AreEqual(DataCenter.Instance.GmPoints.Count, 2);
             DeserializeHelper.CheckGeometryTopology();
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             Assert.AreEqual(1, DataCenter.Instance.GmPoints.Count);
             DeserializeHelper.CheckGeometryTopology();
 
             // Redo re-creates points in the same order they were undone, so two redos bring the
             // count from 1 back to 3.
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             DeserializeHelper.CheckGeometryTopology();
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             Assert.AreEqual(3, DataCenter.Instance.GmPoints.Count);
             DeserializeHelper.CheckGeometryTopology();
 
             // The order of the assert and the topology check is swapped here on purpose. The
             // topology check must pass whatever the count is.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
 
             // RedoAll replays every step still on the redo stack, no matter how the earlier single
             // redos and undos were mixed. So the full 6 points come back, not just the ones undone
             // last.
-            RedoAllCommand.Instance.Execute();
+            RedoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(DataCenter.Instance.GmPoints.Count, 6);
 
             // UndoAll goes past the first Apply as well, so the model ends with 0 points. A plain
             // undo sequence stopped at 1.
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             // UndoAll must clear the model completely. It must not leave behind points that were
             // created indirectly.
@@ -188,7 +188,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // Undoing the closing segment removes only the curve. Its two end points belong to
             // earlier steps, so the point count stays at 5.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             
             DeserializeHelper.CheckGeometryTopology();
 
@@ -196,7 +196,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             Assert.AreEqual(DataCenter.Instance.GmCurves.Count, 4);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
 
             DeserializeHelper.CheckGeometryTopology();
 
@@ -206,15 +206,15 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // The first undo removes the closing segment again. Together with the next two undos
             // it gets back to the state after the second segment was applied: 3 points, 2 curves.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
 
             DeserializeHelper.CheckGeometryTopology();
            
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             
             DeserializeHelper.CheckGeometryTopology();
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
 
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(DataCenter.Instance.GmPoints.Count, 3);
@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             // It is 5 curves minus three, giving 2.
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
 
-            RedoAllCommand.Instance.Execute();
+            RedoAllCommand.Instance.Execute(null);
 
             DeserializeHelper.CheckGeometryTopology();
 
@@ -233,7 +233,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // UndoAll also removes the two points made by the first segment. Chaining must not
             // leave any end point shared with an undone curve.
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
 
             DeserializeHelper.CheckGeometryTopology();
 
@@ -256,23 +256,23 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             // curve, as asserted after the third undo.
             CircularArcsCreateCommand.Instance.SecondPoint.SetLocation(new CcPoint3d(0.9, -2.5, 0.0));
             CircularArcsCreateCommand.Instance.ThirdPoint.SetLocation(new CcPoint3d(-0.2, -1.3, 0.0));
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.THREE_POINTS;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.StartInteriorEnd;
             CircularArcsCreateCommand.Instance.Apply();
 
             // CircularArc 2 3 point - joined
             CircularArcsCreateCommand.Instance.FirstPoint.SetGmPoint(DataCenter.Instance.GmPoints[2]);
             CircularArcsCreateCommand.Instance.SecondPoint.SetLocation(new CcPoint3d(1.7, -3.7, 0.0));
             CircularArcsCreateCommand.Instance.ThirdPoint.SetLocation(new CcPoint3d(2.6, -2.7, 0.0));
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.THREE_POINTS;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.StartInteriorEnd;
             CircularArcsCreateCommand.Instance.Apply();
 
             // CircularArc 3
             CircularArcsCreateCommand.Instance.FirstPoint.SetGmPoint(DataCenter.Instance.GmPoints[3]);
             CircularArcsCreateCommand.Instance.SecondPoint.SetLocation(new CcPoint3d(4.1, -4.9, 0.0));
             CircularArcsCreateCommand.Instance.ThirdPoint.SetLocation(new CcPoint3d(2.8, -5.9, 0.0));
-            // With VECTOR_END_POINT the three locations are read as a start point, a direction
+            // With StartDirectionAtStartEnd the three locations are read as a start point, a direction
             // point and an end point. Only the start and end points become model points.
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.VECTOR_END_POINT;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.StartDirectionAtStartEnd;
             CircularArcsCreateCommand.Instance.Apply();
 
             // CircularArc 4 first point, second point, third point start vector
@@ -281,7 +281,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             // The third location is the existing point 1, so this arc closes the loop. It adds a
             // curve but no point, giving 4 points and 4 curves.
             CircularArcsCreateCommand.Instance.ThirdPoint.SetGmPoint(DataCenter.Instance.GmPoints[1]);
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.VECTOR_START_POINT;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.StartEndDirectionAtStart;
             CircularArcsCreateCommand.Instance.Apply();
 
             DeserializeHelper.CheckGeometryTopology();
@@ -290,17 +290,17 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // Undoing the closing arc keeps all 4 points, since none of them was created by that
             // step.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(3, DataCenter.Instance.GmCurves.Count);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(3, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
@@ -308,35 +308,35 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             // The topology is checked before this undo. The asserts after it show that undoing the
             // first arc removes both of its end points, so the model is empty.
             DeserializeHelper.CheckGeometryTopology();
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
 
             // Redo after a full manual undo re-creates the first arc together with both of its end
             // points.
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(3, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
 
             // RedoAll is expected to restore the joined arcs in their original order, so the joins
             // to points 2, 3 and 4 and the closing join to point 1 are rebuilt.
-            RedoAllCommand.Instance.Execute();
+            RedoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(4, DataCenter.Instance.GmCurves.Count);
 
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
         }
@@ -347,9 +347,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
         private void createTwoJoinedNurbsCurve()
         {
             // NurbsCurve through sample points - 1
-            ValueOrExpressionCmdData xIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(2.0));
-            ValueOrExpressionCmdData yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0));
-            ValueOrExpressionCmdData zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0));
+            ValueOrExpressionCmdData xIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(2.0, null));
+            ValueOrExpressionCmdData yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0, null));
+            ValueOrExpressionCmdData zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0, null));
             PointExpressionsCmdData point1 = new PointExpressionsCmdData(xIntval1, yIntval1, zIntval1);
             // The command object is a shared Instance, so sample points left from an earlier use
             // must be cleared before adding new ones.
@@ -357,25 +357,25 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             NurbsCurvesThroughSPsCreateCommand.Instance.SamplePoints.Add(point1);
 
             // Point 2
-            ValueOrExpressionCmdData xIntval2 = new ValueOrExpressionCmdData(new ValueOrExpression(1.9));
+            ValueOrExpressionCmdData xIntval2 = new ValueOrExpressionCmdData(new ValueOrExpression(1.9, null));
             // yIntval1 and zIntval1 are reassigned to new objects rather than edited, so point1
             // keeps its own coordinates.
-            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(-2.0));
-            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0));
+            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(-2.0, null));
+            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0, null));
             PointExpressionsCmdData point2 = new PointExpressionsCmdData(xIntval2, yIntval1, zIntval1);
             NurbsCurvesThroughSPsCreateCommand.Instance.SamplePoints.Add(point2);
 
             // Point 3
-            ValueOrExpressionCmdData xIntval3 = new ValueOrExpressionCmdData(new ValueOrExpression(0.6));
-            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(-2.5));
-            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0));
+            ValueOrExpressionCmdData xIntval3 = new ValueOrExpressionCmdData(new ValueOrExpression(0.6, null));
+            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(-2.5, null));
+            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0, null));
             PointExpressionsCmdData point3 = new PointExpressionsCmdData(xIntval3, yIntval1, zIntval1);
             NurbsCurvesThroughSPsCreateCommand.Instance.SamplePoints.Add(point3);
 
             // Point 4
-            ValueOrExpressionCmdData xIntval4 = new ValueOrExpressionCmdData(new ValueOrExpression(-0.3));
-            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(-2.1));
-            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0));
+            ValueOrExpressionCmdData xIntval4 = new ValueOrExpressionCmdData(new ValueOrExpression(-0.3, null));
+            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(-2.1, null));
+            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0, null));
             PointExpressionsCmdData point4 = new PointExpressionsCmdData(xIntval4, yIntval1, zIntval1);
             NurbsCurvesThroughSPsCreateCommand.Instance.SamplePoints.Add(point4);
             // Four sample points are given for degree 3, the smallest number of points that a
@@ -391,16 +391,16 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             NurbsCurvesThroughSPsCreateCommand.Instance.SamplePoints.Add(point5);
 
             // Point 6
-            ValueOrExpressionCmdData xIntval6 = new ValueOrExpressionCmdData(new ValueOrExpression(-0.5));
-            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(-0.6));
-            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0));
+            ValueOrExpressionCmdData xIntval6 = new ValueOrExpressionCmdData(new ValueOrExpression(-0.5, null));
+            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(-0.6, null));
+            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0, null));
             PointExpressionsCmdData point6 = new PointExpressionsCmdData(xIntval6, yIntval1, zIntval1);
             NurbsCurvesThroughSPsCreateCommand.Instance.SamplePoints.Add(point6);
 
             // Point 7
-            ValueOrExpressionCmdData xIntval7 = new ValueOrExpressionCmdData(new ValueOrExpression(0.5));
-            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.5));
-            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0));
+            ValueOrExpressionCmdData xIntval7 = new ValueOrExpressionCmdData(new ValueOrExpression(0.5, null));
+            yIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.5, null));
+            zIntval1 = new ValueOrExpressionCmdData(new ValueOrExpression(0.0, null));
             PointExpressionsCmdData point7 = new PointExpressionsCmdData(xIntval7, yIntval1, zIntval1);
             NurbsCurvesThroughSPsCreateCommand.Instance.SamplePoints.Add(point7);
 
@@ -439,7 +439,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             Assert.AreEqual(CcSurfaceType.Nurbs, DataCenter.Instance.GmSurfaces[1].CcSurfaceType);
 
             // Undoing the surface must leave its boundary curves and points untouched.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
@@ -447,7 +447,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // This undo removes the second, closing curve. Its end points belong to the first
             // curve, so the point count stays at 2.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
@@ -455,13 +455,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // After the first curve is undone, both of its end points go with it, leaving the
             // model empty.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
@@ -469,26 +469,26 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // The surface is not expected back after this redo. The two redos only replay the two
             // curves.
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
 
             // RedoAll must also bring back the surface, the last step on the redo stack.
-            RedoAllCommand.Instance.Execute();
+            RedoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
 
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
@@ -505,28 +505,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             CircularArcsCreateCommand.Instance.FirstPoint.SetLocation(new CcPoint3d(1.3, -0.7, 0.0));
             CircularArcsCreateCommand.Instance.SecondPoint.SetLocation(new CcPoint3d(0.9, -2.5, 0.0));
             CircularArcsCreateCommand.Instance.ThirdPoint.SetLocation(new CcPoint3d(-0.2, -1.3, 0.0));
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.THREE_POINTS;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.StartInteriorEnd;
             CircularArcsCreateCommand.Instance.Apply();
 
             // CircularArc 2 3 point - joined
             CircularArcsCreateCommand.Instance.FirstPoint.SetGmPoint(DataCenter.Instance.GmPoints[2]);
             CircularArcsCreateCommand.Instance.SecondPoint.SetLocation(new CcPoint3d(1.7, -3.7, 0.0));
             CircularArcsCreateCommand.Instance.ThirdPoint.SetLocation(new CcPoint3d(2.6, -2.7, 0.0));
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.THREE_POINTS;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.StartInteriorEnd;
             CircularArcsCreateCommand.Instance.Apply();
 
             // CircularArc 3
             CircularArcsCreateCommand.Instance.FirstPoint.SetGmPoint(DataCenter.Instance.GmPoints[3]);
             CircularArcsCreateCommand.Instance.SecondPoint.SetLocation(new CcPoint3d(4.1, -4.9, 0.0));
             CircularArcsCreateCommand.Instance.ThirdPoint.SetLocation(new CcPoint3d(2.8, -5.9, 0.0));
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.VECTOR_END_POINT;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.StartDirectionAtStartEnd;
             CircularArcsCreateCommand.Instance.Apply();
 
             // CircularArc 4 first point, second point, third point start vector
             CircularArcsCreateCommand.Instance.FirstPoint.SetGmPoint(DataCenter.Instance.GmPoints[4]);
             CircularArcsCreateCommand.Instance.SecondPoint.SetLocation(new CcPoint3d(4.7, -1.9, 0.0));
             CircularArcsCreateCommand.Instance.ThirdPoint.SetGmPoint(DataCenter.Instance.GmPoints[1]);
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.VECTOR_START_POINT;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.StartEndDirectionAtStart;
             CircularArcsCreateCommand.Instance.Apply();
 
             // select all curves
@@ -542,13 +542,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
             Assert.AreEqual(CcSurfaceType.Nurbs, DataCenter.Instance.GmSurfaces[1].CcSurfaceType);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(4, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(4, DataCenter.Instance.GmCurves.Count);
@@ -556,22 +556,22 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // The first undo removes the surface. The second removes the closing arc, which leaves
             // 4 points and 3 curves.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(3, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
 
-            RedoAllCommand.Instance.Execute();
+            RedoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(4, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
 
             // There is no topology check after this last UndoAll, only the counts are asserted.
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
@@ -604,17 +604,17 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             CircularArcsCreateCommand.Instance.FirstPoint.SetLocation(new CcPoint3d(-1.6, 1.5, 0.0));
             CircularArcsCreateCommand.Instance.SecondPoint.SetLocation(new CcPoint3d(-0.6, 1.8, 0.0));
             CircularArcsCreateCommand.Instance.ThirdPoint.SetLocation(new CcPoint3d(-2.0, 0.3, 0.0));
-            // With the ANGLE method an explicit angle value is used. This arc creates points 7 and
+            // With the CenterStartAngle method an explicit angle value is used. This arc creates points 7 and
             // 8 and curve 4.
             CircularArcsCreateCommand.Instance.Angle.Value = 125.13;
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.ANGLE;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.CenterStartAngle;
             CircularArcsCreateCommand.Instance.Apply();
 
             // CircularArc 4 3 point 3-0
             CircularArcsCreateCommand.Instance.FirstPoint.SetGmPoint(DataCenter.Instance.GmPoints[7]);
             CircularArcsCreateCommand.Instance.SecondPoint.SetLocation(new CcPoint3d(0.0, 2.2, 0.0));
             CircularArcsCreateCommand.Instance.ThirdPoint.SetLocation(new CcPoint3d(0.7, 2.0, 0.0));
-            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.VECTOR_START_POINT;
+            CircularArcsCreateCommand.Instance.Method = CircularArcsCreateMethods.StartEndDirectionAtStart;
             CircularArcsCreateCommand.Instance.Apply();
 
             // Curve 0-1 and Curve 1-2
@@ -647,35 +647,35 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // Undoing one ruled surface removes that surface and its two edge curves, 13 becomes
             // 11. All 9 points stay.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
             Assert.AreEqual(9, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(11, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(3, DataCenter.Instance.GmSurfaces.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
             Assert.AreEqual(9, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(13, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(4, DataCenter.Instance.GmSurfaces.Count);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
             Assert.AreEqual(9, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(11, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(3, DataCenter.Instance.GmSurfaces.Count);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
             Assert.AreEqual(9, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(9, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmSurfaces.Count);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
             Assert.AreEqual(9, DataCenter.Instance.GmPoints.Count);
@@ -684,21 +684,21 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // After four undos only the five drawn curves remain. The ruled-surface steps never
             // add points, so the count stays at 9 throughout.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
             Assert.AreEqual(9, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(5, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
             Assert.AreEqual(9, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(7, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
             Assert.AreEqual(9, DataCenter.Instance.GmPoints.Count);
@@ -707,7 +707,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // RedoAll replays the two remaining ruled-surface steps, so the counts return to 13
             // curves and 4 surfaces.
-            RedoAllCommand.Instance.Execute();
+            RedoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
             Assert.AreEqual(9, DataCenter.Instance.GmPoints.Count);
@@ -716,7 +716,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // UndoAll also goes past the curve-creation steps, so the points and curves are
             // removed as well as the surfaces.
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
@@ -754,7 +754,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             // and 2 copied curves. Two vertical edges join the old and new points: 4 points and 6
             // curves. Each original curve sweeps one side surface, giving 2 surfaces.
             EntitiesTranslateCommand.Instance.CopiesCount = 1;
-            EntitiesTranslateCommand.Instance.Method = EntitiesTranslateMethods.DIRECTION_ON_OFFSET;
+            EntitiesTranslateCommand.Instance.Method = EntitiesTranslateMethods.StartAndEndPoint;
             // Apply runs while the command is registered as the active interactive command. It is
             // cleared right after, so later undo, redo or commands do not see it as active.
             ActiveState.ActiveInteractiveCommand = EntitiesTranslateCommand.Instance;
@@ -768,19 +768,19 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // The whole extrusion is one undo step. A single undo returns to the 2 points and 2
             // curves made by createTwoJoinedNurbsCurve.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(6, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmSurfaces.Count);
 
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
@@ -814,7 +814,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             EntitiesTranslateCommand.Instance.StartDirectionVectorPoint.SetLocation(new CcPoint3d(0.0, 0.0, 0.0));
             EntitiesTranslateCommand.Instance.EndPoint.SetLocation(new CcPoint3d(0.0, 0.0, 1.0));
             EntitiesTranslateCommand.Instance.IsExtruding = true;
-            EntitiesTranslateCommand.Instance.Method = EntitiesTranslateMethods.DIRECTION_ON_OFFSET;
+            EntitiesTranslateCommand.Instance.Method = EntitiesTranslateMethods.StartAndEndPoint;
             EntitiesTranslateCommand.Instance.IsCreatingSurfacesAfterExtruding = true;
             // With solids enabled, the swept sides plus the original surface and its top copy give
             // 4 surfaces, and these close 1 solid.
@@ -831,21 +831,21 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // Undo removes the solid, the three new surfaces, the new curves and the new points in
             // one step. The original surface stays.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSolids.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(6, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(4, DataCenter.Instance.GmSurfaces.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSolids.Count);
 
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
@@ -887,7 +887,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             // points: 2 + 2 × 2 = 6 points, 2 + 2 × 2 = 6 curves, 1 + 2 = 3 surfaces. No joining
             // edges are made because extrusion is off.
             EntitiesTranslateCommand.Instance.CopiesCount = 2;
-            EntitiesTranslateCommand.Instance.Method = EntitiesTranslateMethods.DIRECTION_ON_OFFSET;
+            EntitiesTranslateCommand.Instance.Method = EntitiesTranslateMethods.StartAndEndPoint;
             ActiveState.ActiveInteractiveCommand = EntitiesTranslateCommand.Instance;
             EntitiesTranslateCommand.Instance.Apply();
             ActiveState.ActiveInteractiveCommand = null;
@@ -898,25 +898,25 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             Assert.AreEqual(3, DataCenter.Instance.GmSurfaces.Count);
 
             // Both copies are removed by one undo, since they come from a single Apply.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(6, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(6, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(3, DataCenter.Instance.GmSurfaces.Count);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
 
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
@@ -941,7 +941,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             EntitiesTranslateCommand.Instance.StartDirectionVectorPoint.SetLocation(new CcPoint3d(0.0, 0.0, 0.0));
             EntitiesTranslateCommand.Instance.EndPoint.SetLocation(new CcPoint3d(0.0, 0.0, 1.0));
-            EntitiesTranslateCommand.Instance.Method = EntitiesTranslateMethods.DIRECTION_ON_OFFSET;
+            EntitiesTranslateCommand.Instance.Method = EntitiesTranslateMethods.StartAndEndPoint;
             EntitiesTranslateCommand.Instance.IsExtruding = true;
             EntitiesTranslateCommand.Instance.IsCreatingSurfacesAfterExtruding = true;
             // CopiesCount is reset because the shared Instance may still hold a value from earlier
@@ -988,28 +988,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             Assert.AreEqual(5, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
 
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(6, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(5, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
 
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(5, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(5, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
 
             // Two undos reverse both collapse steps and return to the plain extruded state.
-            UndoCommand.Instance.Execute();
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(4, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
 
             // Undoing the extrusion leaves only the first segment: 2 points and 1 curve.
-            UndoCommand.Instance.Execute();
+            UndoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(2, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
@@ -1017,8 +1017,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // Two redos replay the extrusion and the first collapse only, so the state matches the
             // one after the first collapse.
-            RedoCommand.Instance.Execute();
-            RedoCommand.Instance.Execute();
+            RedoCommand.Instance.Execute(null);
+            RedoCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
             Assert.AreEqual(6, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(5, DataCenter.Instance.GmCurves.Count);
@@ -1026,11 +1026,11 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             // A full UndoAll followed by RedoAll must rebuild the whole history, including both
             // collapses, with consistent topology.
-            UndoAllCommand.Instance.Execute();
-            RedoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
+            RedoAllCommand.Instance.Execute(null);
             DeserializeHelper.CheckGeometryTopology();
 
-            UndoAllCommand.Instance.Execute();
+            UndoAllCommand.Instance.Execute(null);
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);

@@ -121,7 +121,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is set before loading because the conditions in this project are
             // moisture and temperature ones; changing it could change what the load keeps or how
             // it reads them.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.MoistureTemperature;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
             // The project is loaded, saved and loaded again, so every check below reads the state
             // after the reload rather than after the first load.
             DeserializeHelper.DeserializeSerializeDeserialize(sb);

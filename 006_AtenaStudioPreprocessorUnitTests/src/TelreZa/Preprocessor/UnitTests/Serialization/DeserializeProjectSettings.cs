@@ -361,12 +361,12 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // after the deserialize call.
             ProjectSettings projectSettings = ProjectSettings.Instance;
 
-            Assert.AreEqual(projectSettings.SpaceType, SpaceType.Dralaren2D);
+            Assert.AreEqual(projectSettings.SpaceType, SpaceType.Atena2D);
             // The expected units system is not the literal UnitsBaseSystem text in the document
             // ("SI_MN_m_day"). This asserts the value the settings hold after loading, not the raw
             // attribute text.
             Assert.AreEqual(projectSettings.UnitsBaseSystem, "SI_MN_m_kton_day_°C");
-            Assert.AreEqual(projectSettings.AnalysisType, AnalysisType.Dynamic);
+            Assert.AreEqual(projectSettings.AnalysisType, AtenaStudio.Common.AnalysisType.Dynamic);
             Assert.AreEqual(projectSettings.SaveScriptHistory, false);
 
             Assert.AreEqual(projectSettings.AutoSaveEnabled, true);
@@ -399,15 +399,15 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             Assert.AreEqual(projectSettings.UndoRedoMaxItemsCount, 40);
 
-            Assert.AreEqual(projectSettings.AmFixedContactsDistanceUnit, "mm");
-            Assert.AreEqual(projectSettings.AmFixed1d2dContactsDistanceUnit, "cm");
+            Assert.AreEqual(projectSettings.AmFixedContactsUnit, "mm");
+            Assert.AreEqual(projectSettings.AmFixed1d2dContactsUnit, "cm");
 
             // The expected distances go through the same converter with the unit that was loaded.
             // A change in the default unit therefore does not break the test, but a wrong unit
             // attribute does. If the default length unit is metres, 2 cm becomes 0.02 and 2.1 mm
             // becomes 0.0021.
-            Assert.AreEqual(projectSettings.AmFixed1d2dContactsDistance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixed1d2dContactsDistanceUnit, 2.0));
-            Assert.AreEqual(projectSettings.AmFixedContactsDistance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixedContactsDistanceUnit, 2.1));
+            Assert.AreEqual(projectSettings.AmFixed1d2dContactsDistance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixed1d2dContactsUnit, 2.0));
+            Assert.AreEqual(projectSettings.AmFixedContactsDistance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixedContactsUnit, 2.1));
 
             // The order of the list follows the element order in the document. Index 0 is the
             // first FixedContact element, index 1 the second.
@@ -418,18 +418,18 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(projectSettings.AmFixedContactNames[0].OnlyNearestNode, true);
             // Each FixedContact Distance is read in the group unit FixedContactsDistanceUnit
             // ("mm"), not in its own unit. For example, 200 is taken as 200 mm before conversion.
-            Assert.AreEqual(projectSettings.AmFixedContactNames[0].Distance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixedContactsDistanceUnit, 200));
+            Assert.AreEqual(projectSettings.AmFixedContactNames[0].Distance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixedContactsUnit, 200));
             Assert.AreEqual(projectSettings.AmFixedContactNames[1].Name, $"ssdf");
             Assert.AreEqual(projectSettings.AmFixedContactNames[1].OnlyNearestNode, false);
-            Assert.AreEqual(projectSettings.AmFixedContactNames[1].Distance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixedContactsDistanceUnit, 100));
+            Assert.AreEqual(projectSettings.AmFixedContactNames[1].Distance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixedContactsUnit, 100));
 
             Assert.AreEqual(projectSettings.AmFixed1d2dContactNames.Count, 2);
             Assert.AreEqual(projectSettings.AmFixed1d2dContactNames[0].Name, $"Contact#");
             // 1d-2d contact distances use the separate Fixed1d2dContactsDistanceUnit ("cm"). The
             // value 1 means 1 cm, so the two contact groups must not share a unit.
-            Assert.AreEqual(projectSettings.AmFixed1d2dContactNames[0].Distance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixed1d2dContactsDistanceUnit, 1.0));
+            Assert.AreEqual(projectSettings.AmFixed1d2dContactNames[0].Distance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixed1d2dContactsUnit, 1.0));
             Assert.AreEqual(projectSettings.AmFixed1d2dContactNames[1].Name, $"MyCo");
-            Assert.AreEqual(projectSettings.AmFixed1d2dContactNames[1].Distance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixed1d2dContactsDistanceUnit, 1.1));
+            Assert.AreEqual(projectSettings.AmFixed1d2dContactNames[1].Distance, UnitsConverter.ConvertToDefaultUnits(projectSettings.AmFixed1d2dContactsUnit, 1.1));
 
             // AmConditions is indexed here with the condition Id from the document. Id 6 is "Fixed
             // contact (3)", whose ContactName is "ssdf". There are only six conditions, so a
