@@ -259,7 +259,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
             runPreviewInp(previewInpFinished);
          };
 
-         InpGenerator.Instance.CreateInp(T3dMeshModes.FEMesh, T3dGeometryFilter.All, invokeFinished);
+         InpGenerator.Instance.CreateInp(T3dMeshModes.FEMesh, T3dGeometryFilter.All, invokeFinished, T3dGlobalOptions.Instance.IncludeReinforcements.Value);
       }
 
       private static void testAnalysis()

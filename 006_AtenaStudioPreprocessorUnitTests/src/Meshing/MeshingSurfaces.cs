@@ -92,7 +92,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Meshing
             ScriptExecuteCommand.Instance.Execute(cmdBuilder.ToString());
 
             ManualResetEvent autoEvent = new ManualResetEvent(false);
-            T3dPreviewCommand.Instance.Execute(new Tuple<T3dMeshModes, T3dGeometryFilter>(T3dMeshModes.Surface, T3dGeometryFilter.ElementTypeManager));
+            T3dPreviewCommand.Instance.Execute(new Tuple<T3dMeshModes, T3dGeometryFilter>(T3dMeshModes.FEMesh, T3dGeometryFilter.All));
             autoEvent.WaitOne();
 
             // The test passes if no error message that mentions t3d was raised during meshing.

@@ -1,5 +1,6 @@
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UnitTests.Common;
@@ -111,7 +112,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
       sb.AppendLine("selectionEdit(name = \"Nearest node\", parameter = \"SelectionType\", value = \"InsideQuad\")");
       sb.AppendLine("selectionEdit(name = \"Nearest node\", parameter = \"Name\", value = \"Within quad surface\")");
       sb.AppendLine("selectionToGeometryAssign(name = \"Within quad surface\", surfaces = [1])");
-      sb.AppendLine($"condition(name = \"Weight\", subjectType = \"Surface\", conditionType = \"Weight\", loadCase = \"{LoadType.Load_1.GetName()}\")");
+      sb.AppendLine($"condition(name = \"Weight\", subjectType = \"Surface\", conditionType = \"Weight\", loadCase = \"{LoadType.BodyForce.GetName()}\")");
       // CanAssignOnlyToSelection is set before the condition is assigned, and the surface already
       // has a selection, so the assignment is accepted.
       sb.AppendLine("conditionEdit(name = \"Weight\", parameter = \"CanAssignOnlyToSelection\", value = \"True\")");
@@ -156,7 +157,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
       sb.AppendLine("selectionEdit(name = \"Distance from plane\", parameter = \"Distance\", value = 0.012)");
       sb.AppendLine("selectionEdit(name = \"Distance from plane\", parameter = \"DistanceUnit\", value = \"dm\")");
       sb.AppendLine("selectionToGeometryAssign(name = \"Distance from plane\", surfaces = [1])");
-      sb.AppendLine($"condition(name = \"Weight\", subjectType = \"Surface\", conditionType = \"Weight\", loadCase = \"{LoadType.Load_1.GetName()}\")");
+      sb.AppendLine($"condition(name = \"Weight\", subjectType = \"Surface\", conditionType = \"Weight\", loadCase = \"{LoadType.BodyForce.GetName()}\")");
       sb.AppendLine("conditionEdit(name = \"Weight\", parameter = \"CanAssignOnlyToSelection\", value = \"True\")");
       sb.AppendLine("conditionEdit(name = \"Weight\", parameter = \"ActivateWeightZ\", value = \"True\")");
       sb.AppendLine("conditionEdit(name = \"Weight\", parameter = \"WeightZ\", value = -100000)");

@@ -308,7 +308,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(retEtype.IgnoreNegativeJacobian, true);
             Assert.AreEqual(retEtype.IgnoreElementTypeException, true);
             Assert.AreEqual(retEtype.MinimumFESegmentLength, 0.003);
-            Assert.AreEqual(retEtype.Subtype, RETendonSubtype.Prestressing);
+            Assert.AreEqual(retEtype.Subtype, RETendonSubtype.UserDefined);
             Assert.AreEqual(retEtype.UserDefinedSubtype, "adfsa");
             Assert.AreEqual(retEtype.Description, "assss");
             Assert.AreEqual(retEtype.Material, DataCenter.Instance.Materials[2]);

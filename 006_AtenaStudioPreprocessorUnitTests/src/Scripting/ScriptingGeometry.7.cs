@@ -25,7 +25,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             // Clears default materials and load cases and then adds the defaults back, so the
             // "Forces" and "Body force" load cases named below exist and ids start from a known
             // state.
-            DataCenter.Instance.Clear(deleteDefaultMats: true, deleteDefaultLoadCases: true);
+            DataCenter.Instance.Clear(true, true);
             DataHelper.AddDefaultItemsToDataCenter(true);
 
             script.AppendLine("line(startPoint = [1, -1, 0], endPoint = [0, -1, 0]) # id = 1");

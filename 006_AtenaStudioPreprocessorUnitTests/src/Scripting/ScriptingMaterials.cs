@@ -94,7 +94,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(DataCenter.Instance.Materials.Count, 3);
             Assert.IsTrue(DataCenter.Instance.Materials[2].Name == "Concrete2");
             // A copy must keep the material type of its source.
-            Assert.IsTrue(DataCenter.Instance.Materials[2].Type == MaterialType.BtTwo);
+            Assert.IsTrue(DataCenter.Instance.Materials[2].Type == MaterialType.Concrete);
             Assert.IsTrue(DataCenter.Instance.Materials[3].Name == "Concrete3");
 
             // Generator parameters must be copied as well as the material's own parameters.

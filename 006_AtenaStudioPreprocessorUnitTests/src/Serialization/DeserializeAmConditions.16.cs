@@ -87,7 +87,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       // fails.
       Assert.AreEqual(DataCenter.Instance.GmSurfaces[1], loadForce.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].AmConditions.Contains(loadForce));
-      Assert.AreEqual(BcCoordinateSystem.GLOBAL_CONST, loadForce.CoordinateSystem);
+      Assert.AreEqual(BcCoordinateSystem.GlobalConstant, loadForce.CoordinateSystem);
       Assert.AreEqual(true, loadForce.ActivateForceX);
       Assert.AreEqual(true, loadForce.ActivateForceY);
       Assert.AreEqual(true, loadForce.ActivateForceZ);
@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(ConditionSubject.Surface, loadForce2.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmSurfaces[1], loadForce2.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].AmConditions.Contains(loadForce2));
-      Assert.AreEqual(BcCoordinateSystem.GLOBAL_LINEAR, loadForce2.CoordinateSystem);
+      Assert.AreEqual(BcCoordinateSystem.GlobalLinear, loadForce2.CoordinateSystem);
       Assert.AreEqual(false, loadForce2.ActivateCalculator);
       Assert.AreEqual(true, loadForce2.ActivateForceX);
       Assert.AreEqual(true, loadForce2.ActivateForceY);
@@ -137,7 +137,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(ConditionSubject.Surface, loadForce3.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmSurfaces[1], loadForce3.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].AmConditions.Contains(loadForce3));
-      Assert.AreEqual(BcCoordinateSystem.GLOBAL_LINEAR, loadForce3.CoordinateSystem);
+      Assert.AreEqual(BcCoordinateSystem.GlobalLinear, loadForce3.CoordinateSystem);
       // With ActivateCalculator="True", the force is described by two points A and B with a value
       // at each instead of FX, FY and FZ. No F attributes are given in the XML for this force, so
       // only the point and value fields are checked.
@@ -174,7 +174,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(ConditionSubject.Curve, loadForce4.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmCurves[1], loadForce4.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmCurves[1].AmConditions.Contains(loadForce4));
-      Assert.AreEqual(BcCoordinateSystem.LOCAL, loadForce4.CoordinateSystem);
+      Assert.AreEqual(BcCoordinateSystem.Local, loadForce4.CoordinateSystem);
       Assert.AreEqual(false, loadForce4.ActivateForceX);
       Assert.AreEqual(true, loadForce4.ActivateForceY);
       Assert.AreEqual(false, loadForce4.ActivateForceZ);
@@ -187,7 +187,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].AmConditions.Contains(loadForce5));
       // The Local system with only Z active on a surface checks that a single active component
       // survives the round trip while X and Y stay false.
-      Assert.AreEqual(BcCoordinateSystem.LOCAL, loadForce5.CoordinateSystem);
+      Assert.AreEqual(BcCoordinateSystem.Local, loadForce5.CoordinateSystem);
       Assert.AreEqual(false, loadForce5.ActivateForceX);
       Assert.AreEqual(false, loadForce5.ActivateForceY);
       Assert.AreEqual(true, loadForce5.ActivateForceZ);
@@ -198,7 +198,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(ConditionSubject.Surface, loadForce6.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmSurfaces[1], loadForce6.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].AmConditions.Contains(loadForce6));
-      Assert.AreEqual(BcCoordinateSystem.LOCAL_LINEAR, loadForce6.CoordinateSystem);
+      Assert.AreEqual(BcCoordinateSystem.LocalLinear, loadForce6.CoordinateSystem);
       Assert.AreEqual(true, loadForce6.ActivateCalculator);
       Assert.AreEqual(loadForce6.PointUnit, "in");
       Assert.AreEqual(loadForce6.ValueAtPointUnit, "MN/m");
@@ -232,7 +232,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(ConditionSubject.Curve, loadForce7.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmCurves[2], loadForce7.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmCurves[2].AmConditions.Contains(loadForce7));
-      Assert.AreEqual(BcCoordinateSystem.LOCAL_LINEAR, loadForce7.CoordinateSystem);
+      Assert.AreEqual(BcCoordinateSystem.LocalLinear, loadForce7.CoordinateSystem);
       Assert.AreEqual(true, loadForce7.ActivateCalculator);
       Assert.AreEqual(loadForce7.PointUnit, "mm");
       Assert.AreEqual(loadForce7.ValueAtPointUnit, "MN/m");
@@ -261,10 +261,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       Assert.AreEqual(ConditionSubject.Curve, loadForce8.SubjectType);
       Assert.AreEqual(DataCenter.Instance.GmCurves[2], loadForce8.AssignedGeometry.First());
       Assert.IsTrue(DataCenter.Instance.GmCurves[2].AmConditions.Contains(loadForce8));
-      // The "Projection" string in the XML maps to BcCoordinateSystem.XYZ, not to an enum member
-      // of the same name; the other forces map GlobalConstant to GLOBAL_CONST, GlobalLinear to
-      // GLOBAL_LINEAR, Local to LOCAL and LocalLinear to LOCAL_LINEAR.
-      Assert.AreEqual(BcCoordinateSystem.XYZ, loadForce8.CoordinateSystem);
+      // Each CoordinateSystem string in the XML is read as the BcCoordinateSystem member of that name.
+      Assert.AreEqual(BcCoordinateSystem.Projection, loadForce8.CoordinateSystem);
       Assert.AreEqual(true, loadForce8.ActivateForceX);
       Assert.AreEqual(true, loadForce8.ActivateForceY);
       Assert.AreEqual(true, loadForce8.ActivateForceZ);

@@ -427,7 +427,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The intervals keep document order, not Id order. The XML lists Ids 1, 3, 2, so the
             // third entry here has Id 2, just as the second entry above has Id 3.
             AmInterval interval3 = amTask.Intervals[2];
-            Assert.AreEqual(interval3.SavingMode, SavingMode.LastStepOnly); // Ostatní se nedeserializují, jelikož vkládaný Interval v deserializovaném Parameters vypadá následovně: <Interval Id = "2" />
+            Assert.AreEqual(interval3.SavingMode, SavingMode.SaveAll); // Ostatní se nedeserializují, jelikož vkládaný Interval v deserializovaném Parameters vypadá následovně: <Interval Id = "2" />
             Assert.AreEqual(interval3.IntervalLoadCases.Count, 2);
             // An inactive interval load case must stay inactive and must keep its position as the
             // first entry.

@@ -231,7 +231,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The "as" cast yields null when Geometry is not a Geometry2D, so the next line would
             // throw a NullReferenceException rather than fail with an assertion message.
             Geometry2D geometry = column.Geometry as Geometry2D;
-            Assert.AreEqual(geometry.Idealisation, IdealisationType.Axisymmetric);
+            Assert.AreEqual(geometry.Idealisation, IdealisationType.AXISYMMETRIC);
             // The unit string survives the round trip unchanged as "m", independently of the
             // stored value.
             Assert.AreEqual(geometry.ThicknessUnit, "m");

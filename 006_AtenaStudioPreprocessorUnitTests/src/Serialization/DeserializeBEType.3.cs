@@ -219,7 +219,7 @@ public partial class DeserializeBEType
         // show a setting was actually stored rather than left unset.
         sb.AppendLine("      <WallType Id=\"1\" Name=\"MyWalls\" Flag=\"1\" AutomaticName=\"False\" Description=\"Polygonal solids\" Color=\"#FF0000FF\" Solids=\"1, 2, 3, 4\" Material=\"2\" Linearity=\"Seminonlinear\" IgnoreNegativeJacobian=\"True\" IgnoreElementTypeException=\"True\" FEMeshStructured=\"False\" FEMeshQuadratic=\"True\" GammaRef=\"0\" GammaCoef=\"0\" PrepareCalculation=\"False\" InitialStrain=\"Default\" InitialStress=\"Default\" SubtypeInt=\"9\" TargetGmType=\"Solid\" >");
         // The empty Geometry3D child is what the test expects to read back as
-        // ElementGeometryType.Solid.
+        // ElementGeometryType.Geometry3D.
         sb.AppendLine("        <Geometry3D />");
         sb.AppendLine("      </WallType>");
         sb.AppendLine("    </ElementTypes>");
@@ -405,8 +405,8 @@ public partial class DeserializeBEType
         ParserHelper.TryParse("#FF0000FF", out myColor, MessageDisplayType.MLCenter, true);
         Assert.AreEqual(bewt.Color, myColor);
 
-        // The XML value "Solid" is expected to come back as GmObjectType.GmSolid.
-        Assert.AreEqual(bewt.TargetGmType, GmObjectType.GmSolid);
+        // The XML value "Solid" is expected to come back as GmObjectType.Solid.
+        Assert.AreEqual(bewt.TargetGmType, GmObjectType.Solid);
 
         // Both link directions are checked: the wall type holds each solid, and each solid points
         // back to the same wall type instance. Reference equality here shows that ids were
@@ -451,7 +451,7 @@ public partial class DeserializeBEType
         Assert.AreEqual(bewt.SubtypeInt, 9);
         // The geometry kind comes from the Geometry3D child element, not from any attribute on the
         // wall type.
-        Assert.AreEqual(bewt.Geometry.GeometryType, ElementGeometryType.Solid);
+        Assert.AreEqual(bewt.Geometry.GeometryType, ElementGeometryType.Geometry3D);
 
 
         #endregion

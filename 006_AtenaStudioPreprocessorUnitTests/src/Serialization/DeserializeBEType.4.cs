@@ -415,7 +415,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			// This is checked as a raw number, exactly as written in the XML.
 			Assert.AreEqual(beamType.SubtypeInt, 7);
 			GeometryBeam1D geometryBeam = beamType.Geometry as GeometryBeam1D;
-			Assert.AreEqual(geometryBeam.GeometryType, ElementGeometryType.Beam1D);
+			Assert.AreEqual(geometryBeam.GeometryType, ElementGeometryType.GeometryBeam1D);
 			Assert.AreEqual(geometryBeam.IsFiberRaster, false);
 			// Sizes are stored converted from ReferenceUnit. The expectation goes through the same
 			// converter, so it follows whatever default unit UnitsConverter uses.

@@ -296,7 +296,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // An "as" cast is used, so a geometry of another kind becomes null and the next line
             // throws a NullReferenceException instead of giving an assertion message.
             var geometry = beType.Geometry as Geometry2D;
-            Assert.AreEqual(geometry.Idealisation, IdealisationType.PlaneStrain);
+            Assert.AreEqual(geometry.Idealisation, IdealisationType.PLANE_STRAIN);
             // The unit text must survive the round trip unchanged, so the file is written back
             // with "dm" and not re-expressed in the default unit.
             Assert.AreEqual(geometry.ThicknessUnit, "dm");

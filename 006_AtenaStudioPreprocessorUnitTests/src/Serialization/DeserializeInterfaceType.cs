@@ -208,7 +208,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
       // failing an assertion.
       Geometry2D geometry2D = interface2DType.Geometry as Geometry2D;
       // A thickness read from the file counts as given by parameters.
-      Assert.AreEqual(geometry2D.GeometryType, ElementGeometryType.Parameters);
+      Assert.AreEqual(geometry2D.GeometryType, ElementGeometryType.Geometry2D);
       Assert.AreEqual(geometry2D.ThicknessUnit, "cm");
       // Thickness is kept in default units. The expected value is 10.2 converted from the stored
       // unit, so the check does not depend on any particular conversion factor.

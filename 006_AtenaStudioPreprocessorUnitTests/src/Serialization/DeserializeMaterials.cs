@@ -678,7 +678,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // The first string is the default value, and the rest are the allowed values. "Second"
             // and "Third" in the stored grid must be among them, or the read would not match.
-            EnumTemplateParameter<Material> enumus = new EnumTemplateParameter<Material>("Enum", null, m, null, "First", "First", "Second", "Third");
+            EnumTemplateParameter<Material> enumus = new EnumTemplateParameter<Material>("Enum", null, m, null, "First", new[] { "First", "Second", "Third" });
             enumus.AddValue("First");
 
             LinkTemplateParameter<Material> useBase = new LinkTemplateParameter<Material>("Use_Base_Material", null, m, null);

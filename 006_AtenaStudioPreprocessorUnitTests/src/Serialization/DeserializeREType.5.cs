@@ -214,9 +214,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // element type.
             Assert.IsTrue(DataCenter.Instance.Materials[1].ElementTypes.Contains(elementType));
 
-            // The XML spells the value "Nonlinear" while the enum member is NonLinear, so the
-            // parse has to match it regardless of case.
-            Assert.AreEqual(elementType.Linearity, GeometricalLinearity.NonLinear);
+            // The XML value "Nonlinear" is read as GeometricalLinearity.Nonlinear.
+            Assert.AreEqual(elementType.Linearity, GeometricalLinearity.Nonlinear);
             Assert.AreEqual(elementType.IgnoreNegativeJacobian, true);
             Assert.AreEqual(elementType.IgnoreElementTypeException, true);
             Assert.AreEqual(elementType.SubtypeInt, 1);

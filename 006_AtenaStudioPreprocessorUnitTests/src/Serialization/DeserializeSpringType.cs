@@ -148,7 +148,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             data.AppendLine(@"    <ElementTypes>");
             // The Points list is written as "2, 1", in reverse Id order. The test checks
             // membership only, so the order is not asserted. No PreferredFeType is written here,
-            // so the later check for AmConcentratedSpring checks the value the point type gets
+            // so the later check for CCSpring checks the value the point type gets
             // without this attribute.
             data.AppendLine(@"      <SpringPointType Id=""1"" Name=""My spring"" Flag=""1"" AutomaticName=""False"" Color=""#FFFF00FF"" Points=""2, 1"" Linearity=""Nonlinear"" IgnoreNegativeJacobian=""True"" IgnoreElementTypeException=""True"">");
             data.AppendLine(@"        <GeometryPointSpring VectorLengthUnit=""dm"" CrossSectionAreaUnit=""dm^2"">");
@@ -288,7 +288,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(DataCenter.Instance.GmPoints[1].SpringType, springPointType);
 
             // Check extended properties
-            Assert.AreEqual(springPointType.PreferredFeType, FeType.AmConcentratedSpring);
+            Assert.AreEqual(springPointType.PreferredFeType, FeType.CCSpring);
             // Point, curve and surface tests use Nonlinear, Seminonlinear and Linear respectively,
             // so each of the three linearity values is exercised once.
             Assert.AreEqual(springPointType.Linearity, GeometricalLinearity.Nonlinear);

@@ -210,8 +210,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // present.
             Assert.IsTrue(DataCenter.Instance.AmFunctions[3].ParentAmConditions.Contains(amMoistureTemperatureBoundary));
 
-            // Zalnetec calculator
-            Assert.AreEqual(amMoistureTemperatureBoundary.ActivateMoistureZalnetecCalc, false);
+            // Cement-stone calculator
+            Assert.AreEqual(amMoistureTemperatureBoundary.ActivateMoistureCemstoneCalc, false);
         }
     }
 }

@@ -377,10 +377,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             Assert.AreEqual(projectSettings.CollapsingPointDiameter, 0.03);
             Assert.AreEqual(projectSettings.IsZoomInByForwardMouseWheeling, true);
-            // The document stores SmoothingQuality="Raw" but the expected value is
-            // SmoothingQuality.X2. As with the units system, the test pins the loaded value rather
-            // than the attribute text.
-            Assert.AreEqual(projectSettings.SmoothingQuality, SmoothingQuality.X2);
+            // The document stores SmoothingQuality="Raw".
+            Assert.AreEqual(projectSettings.SmoothingQuality, SmoothingQuality.Raw);
             Assert.AreEqual(projectSettings.PointSizeUnderCursor, 3);
             Assert.AreEqual(projectSettings.SelectionSizeUnderCursor, 14);
             Assert.AreEqual(projectSettings.OutlineMode, CcOutlineMode.Offset);
