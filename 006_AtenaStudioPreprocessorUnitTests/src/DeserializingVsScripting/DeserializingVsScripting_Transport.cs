@@ -55,7 +55,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.DeserializingVsScripting
         /// The analysis type defaults to TRANSPORT; examples that hold a static analysis pass
         /// STATIC instead.
         /// </summary>
-        private void checkPreTransportExample(string fileName, AtenaStudio.Common.AnalysisType type = AtenaStudio.Common.AnalysisType.TRANSPORT)
+        private void checkPreTransportExample(string fileName, AtenaStudio.Common.AnalysisType type = AtenaStudio.Common.AnalysisType.Transport)
         {
             // The user preference is set before SetDefault, so the project settings take it as
             // their default analysis type.
@@ -84,7 +84,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.DeserializingVsScripting
         [TestMethod]
         public void Check_4PointBendingBeam_Stat()
         {
-            checkPreTransportExample("4PointBendingBeam_stat", AtenaStudio.Common.AnalysisType.STATIC);
+            checkPreTransportExample("4PointBendingBeam_stat", AtenaStudio.Common.AnalysisType.Static);
         }
 
         [TestMethod]
@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.DeserializingVsScripting
         [TestMethod]
         public void Check_ContainerRadwaste_Stat()
         {
-            checkPreTransportExample("containerRadwaste_stat", AtenaStudio.Common.AnalysisType.STATIC);
+            checkPreTransportExample("containerRadwaste_stat", AtenaStudio.Common.AnalysisType.Static);
         }
 
         [TestMethod]

@@ -1,8 +1,4 @@
 using Microsoft.VisualStudio.TestTools.UnitTesting;
-using AtenaStudio.Preprocessor.Data.Analysis;
-using AtenaStudio.Preprocessor.Data.Meshing;
-using AtenaStudio.Preprocessor.Gui;
-using AtenaStudio.Preprocessor.Gui.Wizard;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor;
@@ -10,7 +6,6 @@ using AtenaStudio.Preprocessor.Graphics;
 using System;
 using System.Linq;
 using System.Text;
-using View = AtenaStudio.Preprocessor.Graphics.View;
 using System.Threading;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Commands;
@@ -97,7 +92,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Meshing
             ScriptExecuteCommand.Instance.Execute(cmdBuilder.ToString());
 
             ManualResetEvent autoEvent = new ManualResetEvent(false);
-            T3dPreviewCommand.Instance.Execute(new Tuple<T3dMeshModes, T3dGeometryFilter>(T3dMeshModes.Surface, T3dGeometryFilter.ElementTypeManager));
+            T3dPreviewCommand.Instance.Execute(new Tuple<T3dMeshModes, T3dGeometryFilter>(T3dMeshModes.FEMesh, T3dGeometryFilter.All));
             autoEvent.WaitOne();
 
             // The test passes if no error message that mentions t3d was raised during meshing.

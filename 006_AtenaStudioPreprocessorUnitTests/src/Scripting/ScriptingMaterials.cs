@@ -1,16 +1,11 @@
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Converters;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.Analysis;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Meshing;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Templating;
-using AtenaStudio.Preprocessor.Gui;
-using AtenaStudio.Preprocessor.Gui.Wizard;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.UnitTests.Common;
@@ -99,7 +94,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(DataCenter.Instance.Materials.Count, 3);
             Assert.IsTrue(DataCenter.Instance.Materials[2].Name == "Concrete2");
             // A copy must keep the material type of its source.
-            Assert.IsTrue(DataCenter.Instance.Materials[2].Type == MaterialType.BtTwo);
+            Assert.IsTrue(DataCenter.Instance.Materials[2].Type == MaterialType.Concrete);
             Assert.IsTrue(DataCenter.Instance.Materials[3].Name == "Concrete3");
 
             // Generator parameters must be copied as well as the material's own parameters.

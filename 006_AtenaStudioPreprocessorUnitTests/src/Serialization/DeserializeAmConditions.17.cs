@@ -15,7 +15,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
   /// checks one condition type. Each test also sets the shared ProjectSettings singleton before
   /// loading, so the tests do not depend on the order they run in.
   /// </summary>
-  [TestClass]
   public partial class DeserializeAmConditions
   {
     /// <summary>
@@ -234,7 +233,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
       // Unlike the other two tests, this one loads the model with a dynamic analysis type set. The
       // setting stays on the singleton after the test ends.
-      ProjectSettings.Instance.AnalysisType = AnalysisType.DynamicImplicit;
+      ProjectSettings.Instance.AnalysisType = AnalysisType.Dynamic;
       DeserializeHelper.DeserializeSerializeDeserialize(stringBuilder);
       DeserializeHelper.CheckGeometryValidity();
 

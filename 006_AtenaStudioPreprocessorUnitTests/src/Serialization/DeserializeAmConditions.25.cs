@@ -8,7 +8,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// and carbonation conditions keep both their stored values and their units through a load,
     /// save and reload cycle.
     /// </summary>
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         /// <summary>
@@ -365,7 +364,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             xmlString.AppendLine(@"  </Data>");
 
             // Setting up.
-            Prep.Settings.ProjectSettings.Instance.AnalysisType = Prep.Common.AnalysisType.Thermomechanical;
+            Prep.Settings.ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Transport;
 
             // Test.
             DeserializeHelper.DeserializeSerializeDeserialize(xmlString);

@@ -4,18 +4,11 @@ using System.Text;
 
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Common.Localization;
-using AtenaStudio.Preprocessor.Common.Messages;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.StructureManager;
 using AtenaStudio.Preprocessor.Gid;
-using AtenaStudio.Preprocessor.Ifc.Geometry;
-using AtenaStudio.Preprocessor.MeshSizing;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Settings.Geometry;
-using AtenaStudio.Preprocessor.Settings.TreeView;
 
 using CALMENO.GeometryLibrary;
 
@@ -100,7 +93,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
 			// Set before loading the model, so deserialization runs under the finite-element
 			// analysis type.
-			ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.FiniteElements;
+			ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
 			// The model is read, written back out and read again, so the assertions below check
 			// the state after a full round trip and not only the first read.

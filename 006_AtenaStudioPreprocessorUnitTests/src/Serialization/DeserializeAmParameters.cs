@@ -1,7 +1,6 @@
 using AtenaStudio.Common;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.Geometry;
 using AtenaStudio.Preprocessor.Data.Storage;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System.Text;
@@ -137,7 +136,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			testOutputData.AppendLine(@"  </Data>");
 
 			//	set analysis type
-			Settings.ProjectSettings.Instance.AnalysisType = AnalysisType._2D;
+			Settings.ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
 			//	process helper
 			DeserializeHelper.DeserializeSerializeDeserialize(testOutputData);

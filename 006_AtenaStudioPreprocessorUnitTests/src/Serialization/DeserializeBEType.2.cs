@@ -1,20 +1,10 @@
 using AtenaStudio.Common;
-using AtenaStudio.Localization.Enums;
-using AtenaStudio.Localization.Extensions;
-using AtenaStudio.Preprocessor.Bc;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.FiniteElementModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.Loads;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Parameters;
-using AtenaStudio.Preprocessor.Data.ShellConnections;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Vectors;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.IO.Export;
-using AtenaStudio.Preprocessor.IO.Import;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
@@ -183,7 +173,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // ProjectSettings.Instance is process-wide state that other tests also read. The
             // analysis and space type are set before loading so the project is read as a
             // structural axisymmetric model, matching IdealisationType="Axisymmetric".
-            ProjectSettings.Instance.AnalysisType = AnalysisType.Structural;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
             ProjectSettings.Instance.SpaceType = SpaceType.Axisymmetric;
 
             // The XML is loaded, saved and loaded again, so every assertion below sees the state
@@ -208,7 +198,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // does not depend on how the hex string maps to channels. "#FF008000" is ARGB: alpha
             // FF, red 00, green 80, blue 00.
             System.Windows.Media.Color color = default;
-            ParserHelper.TryParse("#FF008000", ref color, MessageDisplayType.Log, true);
+            ParserHelper.TryParse("#FF008000", out color, MessageDisplayType.MLCenter, true);
             Assert.AreEqual(column.Color, color);
             Assert.AreEqual(column.TargetGmType, GmObjectType.Surface);
             // The column links to exactly one surface, and it has to be the very object stored
@@ -241,7 +231,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The "as" cast yields null when Geometry is not a Geometry2D, so the next line would
             // throw a NullReferenceException rather than fail with an assertion message.
             Geometry2D geometry = column.Geometry as Geometry2D;
-            Assert.AreEqual(geometry.Idealisation, IdealisationType.Axisymmetric);
+            Assert.AreEqual(geometry.Idealisation, IdealisationType.AXISYMMETRIC);
             // The unit string survives the round trip unchanged as "m", independently of the
             // stored value.
             Assert.AreEqual(geometry.ThicknessUnit, "m");
@@ -252,7 +242,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // Puts the space type back to Planar for later tests in the same process. It runs only
             // if every assertion above passes.
-            ProjectSettings.Instance.SpaceType = SpaceType.Planar;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
         }
     }
 }

@@ -1,12 +1,9 @@
-using AtenaStudio.Localization.Keys;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Common;
-using AtenaStudio.Preprocessor.Controllers;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Settings;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Gid;
 using AtenaStudio.Preprocessor.Iges;
@@ -14,7 +11,6 @@ using AtenaStudio.Preprocessor.Ifc;
 using AtenaStudio.Preprocessor.Utilities;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Validations;
 using AtenaStudio.Preprocessor.Messaging;
 using System;
 using System.Linq;
@@ -371,7 +367,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
 			// ProjectSettings.Instance is a shared singleton. This value is set before loading and
 			// stays in place for any test that runs afterwards.
-			ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Atena3D;
+			ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
 			// The data is loaded, saved and loaded again, so every assertion below checks the
 			// second load. A property that is read but not written back would fail here.
@@ -394,7 +390,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			// fixture uses keeps the expectation tied to the parser rather than to a hand-built
 			// value.
 			Color colorTest = new Color();
-			ParserHelper.TryParse("#FF008000", ref colorTest);
+			ParserHelper.TryParse("#FF008000", out colorTest);
 			Assert.AreEqual(beamType.Color, colorTest);
 			Assert.AreEqual(beamType.TargetGmType, GmObjectType.Curve);
 			Assert.AreEqual(beamType.Curves.Count(), 2);
@@ -419,7 +415,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			// This is checked as a raw number, exactly as written in the XML.
 			Assert.AreEqual(beamType.SubtypeInt, 7);
 			GeometryBeam1D geometryBeam = beamType.Geometry as GeometryBeam1D;
-			Assert.AreEqual(geometryBeam.GeometryType, ElementGeometryType.Beam1D);
+			Assert.AreEqual(geometryBeam.GeometryType, ElementGeometryType.GeometryBeam1D);
 			Assert.AreEqual(geometryBeam.IsFiberRaster, false);
 			// Sizes are stored converted from ReferenceUnit. The expectation goes through the same
 			// converter, so it follows whatever default unit UnitsConverter uses.

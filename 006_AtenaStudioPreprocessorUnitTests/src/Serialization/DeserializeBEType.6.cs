@@ -18,7 +18,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// Round-trip test for the slab element type: the project is loaded, saved and loaded again,
     /// and the asserts check what came back.
     /// </summary>
-    [TestClass]
     public partial class DeserializeBEType
     {
         /// <summary>
@@ -355,7 +354,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             System.Windows.Media.Color testColor = default;
             // The expected colour is parsed with the same helper the loader uses, so both sides
             // come from the same parse of "#FF0000FF".
-            ParserHelper.TryParse<System.Windows.Media.Color>("#FF0000FF", ref testColor);
+            ParserHelper.TryParse<System.Windows.Media.Color>("#FF0000FF", out testColor);
             Assert.AreEqual(ettype.Color, testColor);
 
             // element type 1 - surfaces

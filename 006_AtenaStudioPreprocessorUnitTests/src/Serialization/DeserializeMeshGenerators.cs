@@ -1,15 +1,7 @@
 using AtenaStudio.Common;
-using AtenaStudio.Preprocessor.Common.GUI.Dialogs;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Commands.CommandsModifySolution;
-using AtenaStudio.Preprocessor.Commands.CommandsRunAnalysis;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.T3d;
-using AtenaStudio.Preprocessor.Geometry;
-using AtenaStudio.Preprocessor.Geometry.BezierCurves;
-using AtenaStudio.Preprocessor.Geometry.BezierSurfaces;
-using AtenaStudio.Preprocessor.Geometry.BezierSolids;
-using AtenaStudio.Preprocessor.Geometry.Points;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Settings;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -21,7 +13,6 @@ using System.Windows;
 using System.Windows.Media.Media3D;
 using System.Xml;
 using System.Xml.Linq;
-using AtenaStudio.Preprocessor.Geometry.Layers;
 using AtenaStudio.Preprocessor.Common;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
@@ -205,7 +196,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // Deserialization reports into ActiveState.Log, so a log must exist before
             // DeserializeFrom runs.
-            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Deserialization, null);
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.ProjectDeserializing, null);
             // Set again so the helper does not depend on the caller's setup. It is not cleared
             // here, so the flag stays true after the method returns.
             ActiveState.Deserializing = true;

@@ -2,26 +2,12 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.ElementLoads;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data.ElementTypes.Functions;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data.Labels;
-using AtenaStudio.Preprocessor.Data.Layers;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data.Materials.Functions;
-using AtenaStudio.Preprocessor.Data.Materials.MultistageMaterials;
-using AtenaStudio.Preprocessor.Data.Materials.MultistageMaterials.CeBuMaterials;
-using AtenaStudio.Preprocessor.Data.Mathematics;
-using AtenaStudio.Preprocessor.Data.NodalLoads;
-using AtenaStudio.Preprocessor.Data.Prescribed;
-using AtenaStudio.Preprocessor.Data.Selection;
-using AtenaStudio.Preprocessor.Data.Sets;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data.Supports;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.View.Labels;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System;
 using System.Linq;
@@ -30,7 +16,6 @@ using System.Windows.Media;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeREType
     {
         [TestMethod]
@@ -141,8 +126,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The deserializer reads project-wide singleton settings, so analysis and space type
             // are set before loading; they persist across tests, which is why space type is reset
             // at the end.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.AnalysisHeat;
-            ProjectSettings.Instance.SpaceType = SpaceType.Plane;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
 
             // Act
             // And back
@@ -170,7 +155,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Color color = default( Color );
             // The expected colour is parsed with the same helper the loader uses, so the
             // comparison does not depend on how the hex string maps to channel values.
-            ParserHelper.TryParse<Color>( "#FFA52A2A", ref color );
+            ParserHelper.TryParse<Color>( "#FFA52A2A", out color );
             Assert.AreEqual( radial.Color, color );
 
             Assert.AreEqual( radial.Curves.Count() , 2 );
@@ -213,7 +198,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // ProjectSettings is a singleton shared by every test in the run, so the space type is
             // put back to Space here; AnalysisType is left as set above. This line only runs when
             // all asserts pass, because a failing assert throws before reaching it.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
         }
     }
 }

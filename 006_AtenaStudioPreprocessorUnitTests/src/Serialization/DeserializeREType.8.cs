@@ -11,7 +11,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
     /// <summary>
     /// Round-trip test for reinforcing bar types whose bond law comes from a sub-generator.
     /// </summary>
-    [TestClass]
     public partial class DeserializeREType
     {
         [TestMethod]
@@ -191,7 +190,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is a process-wide singleton and is set before loading because the
             // loader may read it; other tests sharing the instance can leave it changed, so it is
             // set explicitly rather than relied on.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.FEM;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
 
             // The text is loaded, saved and loaded again, so the assertions below see only what
             // survived a full save cycle; a value that loads correctly but is dropped on save

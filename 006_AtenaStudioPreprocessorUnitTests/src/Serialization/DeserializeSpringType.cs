@@ -9,10 +9,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
     using AtenaStudio.Preprocessor.Collections;
     using AtenaStudio.Preprocessor.Common;
-    using AtenaStudio.Preprocessor.Data.Analyses;
     using AtenaStudio.Preprocessor.Data.ElementTypes;
-    using AtenaStudio.Preprocessor.Data.Functions;
-    using AtenaStudio.Preprocessor.Data.Loads;
     using AtenaStudio.Preprocessor.Data.Materials;
     using AtenaStudio.Preprocessor.Helpers;
     using AtenaStudio.Preprocessor.Messaging;
@@ -151,7 +148,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             data.AppendLine(@"    <ElementTypes>");
             // The Points list is written as "2, 1", in reverse Id order. The test checks
             // membership only, so the order is not asserted. No PreferredFeType is written here,
-            // so the later check for AmConcentratedSpring checks the value the point type gets
+            // so the later check for CCSpring checks the value the point type gets
             // without this attribute.
             data.AppendLine(@"      <SpringPointType Id=""1"" Name=""My spring"" Flag=""1"" AutomaticName=""False"" Color=""#FFFF00FF"" Points=""2, 1"" Linearity=""Nonlinear"" IgnoreNegativeJacobian=""True"" IgnoreElementTypeException=""True"">");
             data.AppendLine(@"        <GeometryPointSpring VectorLengthUnit=""dm"" CrossSectionAreaUnit=""dm^2"">");
@@ -242,9 +239,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The space and analysis type are set after the XML is built but before it is
             // deserialized. They are therefore in effect for the whole load, save and reload
             // cycle.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space3D;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
             // The analysis type is set to mechanical before the data is loaded.
-            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Mechanical;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // deserialize, serialize with model builder, deserialize to compare
             DeserializeHelper.DeserializeSerializeDeserialize(data);
@@ -271,7 +268,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // The expected color is parsed with the same helper from the same string used in the
             // XML. The comparison then does not depend on how the color text is converted.
-            ParserHelper.TryParse("#FFFF00FF", out Color color, MessageDisplayType.Error, true);
+            ParserHelper.TryParse("#FFFF00FF", out Color color, MessageDisplayType.MLCenter, true);
             Assert.AreEqual(springPointType.Color, color);
 
             // Check links
@@ -291,7 +288,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(DataCenter.Instance.GmPoints[1].SpringType, springPointType);
 
             // Check extended properties
-            Assert.AreEqual(springPointType.PreferredFeType, FeType.AmConcentratedSpring);
+            Assert.AreEqual(springPointType.PreferredFeType, FeType.CCSpring);
             // Point, curve and surface tests use Nonlinear, Seminonlinear and Linear respectively,
             // so each of the three linearity values is exercised once.
             Assert.AreEqual(springPointType.Linearity, GeometricalLinearity.Nonlinear);
@@ -480,8 +477,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             data.AppendLine(@"  </Data>");
 
             // The settings are applied before loading, just as in the point test.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space3D;
-            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Mechanical;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // deserialize, serialize with model builder, deserialize to compare
             DeserializeHelper.DeserializeSerializeDeserialize(data);
@@ -504,7 +501,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
             // The expected color is parsed from the same string as the XML attribute, using the
             // same helper.
-            ParserHelper.TryParse("#FF008000", out Color color, MessageDisplayType.Error, true);
+            ParserHelper.TryParse("#FF008000", out Color color, MessageDisplayType.MLCenter, true);
             Assert.AreEqual(springCurveType.Color, color);
 
             // Check links
@@ -700,8 +697,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             data.AppendLine(@"  </Data>");
 
             // The settings are applied before loading, as in the other tests.
-            ProjectSettings.Instance.SpaceType = SpaceType.Space3D;
-            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Mechanical;
+            ProjectSettings.Instance.SpaceType = SpaceType.Atena3D;
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
 
             // deserialize, serialize with model builder, deserialize to compare
             DeserializeHelper.DeserializeSerializeDeserialize(data);
@@ -724,7 +721,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(springSurfaceType.AutomaticName, false);
 
             // The expected color is parsed from the same string as the XML attribute.
-            ParserHelper.TryParse("#FF0000FF", out Color color, MessageDisplayType.Error, true);
+            ParserHelper.TryParse("#FF0000FF", out Color color, MessageDisplayType.MLCenter, true);
             Assert.AreEqual(springSurfaceType.Color, color);
 
             // Check links

@@ -10,7 +10,6 @@ using AtenaStudio.Common;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
-    [TestClass]
     public partial class DeserializeAmConditions
     {
         /// <summary>
@@ -122,7 +121,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The analysis type is set before loading because the conditions in this project are
             // moisture and temperature ones; changing it could change what the load keeps or how
             // it reads them.
-            ProjectSettings.Instance.AnalysisType = AnalysisType.MoistureTemperature;
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
             // The project is loaded, saved and loaded again, so every check below reads the state
             // after the reload rather than after the first load.
             DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -211,8 +210,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // present.
             Assert.IsTrue(DataCenter.Instance.AmFunctions[3].ParentAmConditions.Contains(amMoistureTemperatureBoundary));
 
-            // Zalnetec calculator
-            Assert.AreEqual(amMoistureTemperatureBoundary.ActivateMoistureZalnetecCalc, false);
+            // Cement-stone calculator
+            Assert.AreEqual(amMoistureTemperatureBoundary.ActivateMoistureCemstoneCalc, false);
         }
     }
 }
