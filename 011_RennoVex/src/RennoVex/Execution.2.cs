@@ -48,10 +48,11 @@ namespace RennoVex
         {
         }
 
-        /// <summary>Loads the kernel's module libraries: none here, so it fails.</summary>
+        /// <summary>Loads the kernel's module libraries: the kernel stand-in is what stands in for them, so
+        /// loading succeeds; the runs themselves still end through the error path above.</summary>
         public static bool LoadAtenaDLLs(string moduleName)
         {
-            return false;
+            return true;
         }
 
         /// <summary>The kernel fills the monitors during a run; nothing is added without it.</summary>

@@ -27,9 +27,11 @@ namespace RennoVex
             IsPreprocessorMode = isPreprocessor;
         }
 
+        /// <summary>The post-process object of the kernel's loaded FE model: without the kernel no model is
+        /// loaded (FEModelIsSet is false), so there is none, and the callers keep their scene without one.</summary>
         public static PostProcess CreateNew(bool isPreprocessor)
         {
-            return new PostProcess(isPreprocessor);
+            return FEModelIsSet() ? new PostProcess(isPreprocessor) : null;
         }
 
         /// <summary>A new object with the settings groups of the source copied over.</summary>
@@ -384,8 +386,11 @@ namespace RennoVex
         {
         }
 
+        /// <summary>The export writes the kernel's drawn model: without the kernel nothing is written, so it
+        /// fails with an exception, which the caller reports.</summary>
         public void ExportTo3dPrinterFormat(string fileName, string format)
         {
+            throw new InvalidOperationException("The analysis kernel is not available: no 3D printer file was written.");
         }
 
         public void FixEvolution1DDisplacements()
