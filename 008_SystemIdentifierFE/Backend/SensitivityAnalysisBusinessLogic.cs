@@ -144,7 +144,8 @@ namespace SystemIdentifier.Impl
                     return sxx == 0 ? 0.0 : ok.Sum(k => (vals[k] - mv) * (ms[k] - mm)) / sxx;
                 }).ToArray();
             }).ToArray();
-            // Normal equations (JᵀJ + μI) Δ = Jᵀr, μ small so that inputs without influence keep their value.
+            // Normal equations (JᵀJ + μI) Δ = Jᵀr, μ small so that inputs without influence keep their value;
+            // with nothing to fit (no samples or no target points) JᵀJ is zero, μ is 1 and every step is 0.
             int n = vars.Length;
             var a = new double[n, n + 1];
             for (int i = 0; i < n; i++)
@@ -153,7 +154,8 @@ namespace SystemIdentifier.Impl
                     a[i, j] = Enumerable.Range(0, points.Length).Sum(p => slopes[i][p] * slopes[j][p]);
                 a[i, n] = Enumerable.Range(0, points.Length).Sum(p => slopes[i][p] * points[p].r);
             }
-            double mu = 1e-9 * Math.Max(Enumerable.Range(0, n).Sum(i => a[i, i]) / Math.Max(n, 1), double.Epsilon);
+            double meanDiagonal = Enumerable.Range(0, n).Sum(i => a[i, i]) / Math.Max(n, 1);
+            double mu = meanDiagonal > 0 ? 1e-9 * meanDiagonal : 1.0;
             for (int i = 0; i < n; i++) a[i, i] += mu;
             var step = Solve(a, n);
             var values = current.inputs.parameters.ToDictionary(p => p.Item1, p => p.Item2);

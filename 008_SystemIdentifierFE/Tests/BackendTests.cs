@@ -51,6 +51,9 @@ namespace SystemIdentifier.Tests
             var next = SensitivityAnalysisBusinessLogic.NextInputs(Run(1), sa, samples, Line(2, 3));
 
             Assert.AreEqual(2.0, next.values[0], 1e-6);
+            // A sensitivity analysis that never finished has no samples: the inputs stay as they are.
+            var unchanged = SensitivityAnalysisBusinessLogic.NextInputs(Run(1), sa, new Tuple<string, FSharpList<ModelResults>>[0], Line(2, 3));
+            Assert.AreEqual(1.0, unchanged.values[0]);
         }
 
         [TestMethod]

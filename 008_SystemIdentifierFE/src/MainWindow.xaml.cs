@@ -248,13 +248,13 @@ namespace SystemIdentifier.FE {
             string examples = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), ExamplesDirectoryPath);
 
             if(Directory.Exists(examples)) {
-                Process.Start(examples);
+                Process.Start(new ProcessStartInfo(examples) { UseShellExecute = true });
             }
         }
 
         void ClickUserManual(object sender, System.Windows.RoutedEventArgs e) {
             if(File.Exists(UserManualFilePath)) {
-                Process.Start(UserManualFilePath);
+                Process.Start(new ProcessStartInfo(UserManualFilePath) { UseShellExecute = true });
             }
         }
         #endregion

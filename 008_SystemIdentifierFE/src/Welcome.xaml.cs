@@ -112,7 +112,7 @@ namespace SystemIdentifier.FE
             string examples = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), ExamplesDirectoryPath);
 
             if(Directory.Exists(examples)) {
-                Process.Start(examples);
+                Process.Start(new ProcessStartInfo(examples) { UseShellExecute = true });
             }
         }
 
@@ -134,7 +134,7 @@ namespace SystemIdentifier.FE
 
         private void ClickUserManual(object sender, RoutedEventArgs e) {
             if(File.Exists(UserManualFilePath)) {
-                Process.Start(UserManualFilePath);
+                Process.Start(new ProcessStartInfo(UserManualFilePath) { UseShellExecute = true });
             }
         }
 

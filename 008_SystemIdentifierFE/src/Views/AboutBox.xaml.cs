@@ -75,7 +75,7 @@ namespace SystemIdentifier.FE.Views {
             // started.
             if ((null != e.Uri) && !string.IsNullOrEmpty(e.Uri.OriginalString)) {
                 // The absolute URI is passed to the shell, which opens it in the default browser.
-                ProcessStartInfo stInfo = new ProcessStartInfo(e.Uri.AbsoluteUri);
+                ProcessStartInfo stInfo = new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true };
                 Process.Start(stInfo);
                 e.Handled = true;
             }
