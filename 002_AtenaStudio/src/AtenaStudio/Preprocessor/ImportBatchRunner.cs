@@ -111,12 +111,18 @@ namespace AtenaStudio.Preprocessor
             ProjectSettings.Instance.ProjectName = Path.GetFileNameWithoutExtension(projectFileName);
             ProjectSettings.Instance.ProjectDirectoryPath = projectDirectoryPath;
 
-            // The project must be saved before saveFilesAndClear, because that clears the model
-            // once the task files are written.
+            // The project is saved first; saveFilesAndClear then writes its task files from this
+            // model and only after that reopens the saved project.
             PreProject.Instance.SaveToFile(projectDirectoryPath + @"\" + projectFileName, DataCenter.Instance.Serialize, PreWindowManager.Instance.SerializeScenes, T3dGlobalOptions.Instance.Serialize,
                             PreWindowManager.Instance.SaveLayout, AtenaStudio.Preprocessor.Data.Scripting.ScriptManager.Instance.Serialize);
             saveFilesAndClear();
+        }
 
+        /// <summary>
+        /// Reopens the project just saved, once its task files are written from its own model.
+        /// </summary>
+        private void reopenProject()
+        {
             string prjDeserMsg = String.Format("Loading project \"{0}\" started...", ProjectSettings.Instance.ProjectName);
             Messaging.MessageCenter.Instance.StartEventMessage(prjDeserMsg);
             // Opens the project file just saved, so the project deserializing log for this
@@ -231,10 +237,11 @@ namespace AtenaStudio.Preprocessor
             // Takes a fresh snapshot on each step of the chain.
             var tasks = DataCenter.Instance.AmTasks.ToList();
 
-            // After the last task has been saved, the model is cleared instead of saving again.
+            // After the last task has been saved, the project is reopened (opening discards the
+            // model itself, and keeps the logs the report is written from).
             if (tasks.Count == _activeTaskToSaveIndex)
             {
-                ProjectHelper.ClearAll(false, true);
+                reopenProject();
                 return;
             }
 
@@ -254,7 +261,7 @@ namespace AtenaStudio.Preprocessor
                 saveRecursiveNextTaskInp();
             }
             else
-                ProjectHelper.ClearAll(true, true);
+                reopenProject();
         }
     }
 }

@@ -489,7 +489,8 @@ namespace AtenaStudio.ObjectModel
 
         /// <summary>
         /// Runs one output command on the kernel, on the given step's model, else on the active
-        /// step's; the end comes through CommandExecutionFinished. saveToDB asks the kernel to keep the
+        /// step's; the end comes through CommandExecutionFinished, at once with false when no step model
+        /// is loaded. saveToDB asks the kernel to keep the
         /// command's results (replacing earlier ones); the execution parameters carry no such
         /// field, so it is not passed on.
         /// </summary>
@@ -501,6 +502,12 @@ namespace AtenaStudio.ObjectModel
                 CurrentStepFEModel = feModelCache ?? (ActiveStep != null ? ActiveStep.FEModelCache : null),
                 CatchFPInstructs = catchFPInstructs
             };
+            // Without a loaded step model there is nothing to run the command on: it fails at once.
+            if (parameters.CurrentStepFEModel == null)
+            {
+                command_Finished(false);
+                return;
+            }
             Execution exe = Execution.CreateNew(parameters);
             if (exe != null)
             {

@@ -379,8 +379,10 @@ namespace AtenaStudio.Preprocessor.Commands
 					// chech and accept analysis type and space type
 					if (!CheckAnalysisAndSpaceType(importer, missingFiles, fileAnalysisType, fileSpaceType))
 					{
-						// When the check is refused, the completion handler runs here, but the
-						// import below is not skipped, because executeImport stays true.
+						// A refused check ends the import as a cancelled one, like the DXF layer
+						// dialog below: the completion handler runs once and the import is not started.
+						executeImport = false;
+						ActiveState.CancellingImportDeserialization = true;
 						Importer_RunWorkerCompleted();
 					}
 				}

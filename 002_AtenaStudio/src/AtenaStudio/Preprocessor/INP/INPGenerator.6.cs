@@ -340,7 +340,7 @@ namespace AtenaStudio.Preprocessor.INP
 
         /// <summary>
         /// This closes the fatigue commands opened by WriteFatigueStepBefore for the same step,
-        /// then moves the automatic cycle to its next phase. With FatigueMode.Top the order is
+        /// then moves the automatic cycle to its next phase. With FatigueMode.Bottom (applied when unloaded) the order is
         /// load, unload, apply, load and so on. Otherwise the order is load, apply, unload, load
         /// and so on.
         /// </summary>
@@ -415,7 +415,7 @@ namespace AtenaStudio.Preprocessor.INP
                     sb.FormatAppendLine("//   AUTOMATIC FATIGUE - END OF LOAD SUBINTERVAL");
                     sb.AppendLine("");
 
-                    if (interval.FatigueApply == FatigueMode.Top)
+                    if (interval.FatigueApply == FatigueMode.Bottom)
                     {
                         sb.AppendLine("");
                         sb.FormatAppendLine("//   AUTOMATIC FATIGUE - START OF UNLOAD SUBINTERVAL ({0} steps)",
@@ -444,7 +444,7 @@ namespace AtenaStudio.Preprocessor.INP
                     sb.FormatAppendLine("//   AUTOMATIC FATIGUE - END OF UNLOAD SUBINTERVAL");
                     sb.AppendLine("");
 
-                    if (interval.FatigueApply == FatigueMode.Top)
+                    if (interval.FatigueApply == FatigueMode.Bottom)
                     {
                         sb.AppendLine("");
                         sb.FormatAppendLine("//   AUTOMATIC FATIGUE - START OF APPLY SUBINTERVAL ({0} steps)",
@@ -474,7 +474,7 @@ namespace AtenaStudio.Preprocessor.INP
                     sb.FormatAppendLine("//   AUTOMATIC FATIGUE - END OF apply SUBINTERVAL");
                     sb.AppendLine("");
 
-                    if (interval.FatigueApply == FatigueMode.Top)
+                    if (interval.FatigueApply == FatigueMode.Bottom)
                     {
                         sb.AppendLine("");
                         sb.FormatAppendLine("//   AUTOMATIC FATIGUE - START OF LOAD SUBINTERVAL ({0} steps)",

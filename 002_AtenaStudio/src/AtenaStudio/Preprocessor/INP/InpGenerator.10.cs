@@ -27,16 +27,15 @@ public sealed partial class InpGenerator : ObservableObject
     #region private region
 
     /// <summary>
-    /// Fills the curve-to-host maps with the surfaces (axisymmetric 2D and 3D) or solids that
-    /// contain each reinforcement curve, and in DIM3A also maps reinforcement points to one
-    /// surface. Only the value sets of existing keys are filled, so the maps must already hold
+    /// Fills the curve-to-host maps with the surfaces (2D and axisymmetric) or solids (3D) that
+    /// contain each reinforcement curve, and in axisymmetric space also maps reinforcement points
+    /// to one surface. Only the value sets of existing keys are filled, so the maps must already hold
     /// every reinforcement curve id.
     /// </summary>
     private void AddReinforcedSolids(BackgroundWorker worker)
     {
-        // Axisymmetric spaces use surfaces as hosts even in DIM3A; every other space type uses
-        // solids.
-        if (ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric || ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric)
+        // 2D and axisymmetric spaces use surfaces as hosts; 3D uses solids.
+        if (ProjectSettings.Instance.SpaceType == SpaceType.Atena2D || ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric)
         {
             var surfacesCount = DataCenter.Instance.GmSurfaces.Count;
             if (surfacesCount != 0)
@@ -72,8 +71,8 @@ public sealed partial class InpGenerator : ObservableObject
         else
         {
             var solidsCount = DataCenter.Instance.GmSolids.Count;
-            // With no solids this returns at once, so the DIM3A point section below is never
-            // reached; that cannot happen here, because DIM3A takes the surface branch.
+            // With no solids this returns at once, so the axisymmetric point section below is never
+            // reached; that cannot happen here, because axisymmetric space takes the surface branch.
             if (solidsCount == 0)
                 return;
             var curvesCount = _reinforcedSolids.Count;

@@ -417,7 +417,7 @@ namespace AtenaStudio.Preprocessor.INP {
                     continue;
                 }
 
-                if (cp.Action == ConstructionProcessType.ChangeElementType || cp.Action == ConstructionProcessType.ChangeElementType) {
+                if (cp.Action == ConstructionProcessType.ChangeElementType || cp.Action == ConstructionProcessType.ChangeElementTypeAndReset) {
                     var anotherET = cp.AnotherElementType;
 
                     if (anotherET.Geometry is GeometryBeam || anotherET.Geometry is GeometryShell) {
@@ -473,12 +473,12 @@ namespace AtenaStudio.Preprocessor.INP {
                     continue;
                 }
 
-                if (cp.Action == ConstructionProcessType.Inactivate) {
+                if (cp.Action == ConstructionProcessType.Reset) {
                     foreach (var groupId in groups) {
                         sb.FormatInvariantAppend("\nDELETE MATERIAL_POINTS GROUP {0} ; ", groupId);
                         if (isSlip) {
-                            // In the Delete branch the slip reset uses the group id as the
-                            // geometry id, whereas ChangeShell below uses the new geometry id.
+                            // In the Reset branch the slip reset uses the group id as the
+                            // geometry id, whereas ChangeElementTypeAndReset below uses the new geometry id.
                             sb.FormatInvariantAppendLine("GEOMETRY ID {0} RESET_SLIPS; ", groupId);
                         }
                     }
@@ -518,7 +518,7 @@ namespace AtenaStudio.Preprocessor.INP {
                     sb.FormatInvariantAppendLine("ELEMENT GROUP ID {0} MATERIAL {1} ; ", groupId, materiId);
                     sb.FormatInvariantAppendLine("ELEMENT GROUP ID {0} GEOMETRY {1} ; ", groupId, geometryId);
 
-                    if (cp.Action == ConstructionProcessType.ChangeElementType) {
+                    if (cp.Action == ConstructionProcessType.ChangeElementTypeAndReset) {
                         sb.FormatInvariantAppendLine("DELETE MATERIAL_POINTS GROUP {0} ; ", groupId);
                         if (isSlip) {
                             sb.FormatInvariantAppendLine("GEOMETRY ID {0} RESET_SLIPS; ", geometryId);

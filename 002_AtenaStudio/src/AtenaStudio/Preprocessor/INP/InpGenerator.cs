@@ -419,7 +419,8 @@ namespace AtenaStudio.Preprocessor.INP
 				// The export stops before any log, busy state or worker is created.
 				if (!DataCenter.Instance.ElementTypes.Any(e => e.IsAssignedToGeometry))
 				{
-					RegularMessages.MessageToMLCenterOrShowBox("Element type is not assigned to geometry", "No geometry entity with element type found. Assign the element type to the geometry and repeat.", MessageDisplayType.Box);
+					RegularMessages.MessageToMLCenterOrShowBox("Element type is not assigned to geometry", "No geometry entity with element type found. Assign the element type to the geometry and repeat.",
+						ActiveState.BatchImporting || ActiveState.ImportSilentMode ? MessageDisplayType.MLCenter : MessageDisplayType.Box);
 					return;
 				}
 

@@ -12,9 +12,8 @@ using System.Text;
 namespace AtenaStudio.Preprocessor.INP
 {
     /// <summary>
-    /// Runs a task's analysis: writes the task's INP file, the batch files that run the solver on it,
-    /// and starts the run. The ATENA Studio calculator runs in this process through the solver
-    /// interface (RennoVex.Execution); AtenaWin and ATENA Console run as programs through the batch file.
+    /// Runs a task's analysis: writes the task's INP file, the batch files that run the calculator on it,
+    /// and starts the calculator program (ATENA Studio, AtenaWin or ATENA Console) through the batch file.
     /// </summary>
     public sealed class InpRunner
     {
@@ -48,7 +47,7 @@ namespace AtenaStudio.Preprocessor.INP
             InpGenerator.Instance.SaveInp(task, () =>
             {
                 CreateBatFiles(task, task.InpDirectoryPath);
-                start(task);
+                startProgram(task);
             });
         }
 
@@ -77,61 +76,6 @@ namespace AtenaStudio.Preprocessor.INP
         }
 
         #region Private methods
-
-        private void start(AmTask task)
-        {
-            if (task.CalculationSettings.Calculator == CalculatorEnum.AtenaStudio)
-            {
-                startExecution(task);
-            }
-            else
-            {
-                startProgram(task);
-            }
-        }
-
-        /// <summary>
-        /// Runs the analysis in this process through the solver interface. Failures end in the error
-        /// message and the exit event.
-        /// </summary>
-        private void startExecution(AmTask task)
-        {
-            var settings = task.CalculationSettings;
-            var parameters = new ExecutionInpParameters
-            {
-                ModelName = GetStructuresModule(),
-                InpFile = task.InpFilePath,
-                CatchFPInstructs = settings.CatchFPInstructs,
-                NumberOfThreads = getNumberOfThreads(settings.NumberOfThreads)
-            };
-
-            var execution = Execution.CreateNew(parameters);
-            string error = null;
-            execution.ErrorOccured += (message, isUrgent) => error = message;
-            execution.Finished += (s, e) => onUiThread(() =>
-            {
-                if (execution.FinishedThroughError || error != null)
-                {
-                    MessageCenter.Instance.ErrorMessage($"Analysis of the task \"{task.Name}\" failed", error, !settings.RunInSilentMode);
-                }
-                else
-                {
-                    MessageCenter.Instance.SuccessMessage($"Analysis of the task \"{task.Name}\" finished");
-                }
-                CalculationWasExited?.Invoke(task);
-            });
-
-            try
-            {
-                MessageCenter.Instance.InfoMessage($"Analysis of the task \"{task.Name}\" started", task.InpFilePath);
-                execution.Start(true);
-            }
-            catch (Exception ex)
-            {
-                MessageCenter.Instance.ErrorMessage($"Analysis of the task \"{task.Name}\" could not be started", ex.Message, !settings.RunInSilentMode);
-                CalculationWasExited?.Invoke(task);
-            }
-        }
 
         /// <summary>
         /// Runs the task's batch file, which starts the calculator program.
@@ -178,22 +122,34 @@ namespace AtenaStudio.Preprocessor.INP
 
         /// <summary>
         /// The command line of the calculator, as the studio reads it: module, run switches and the
-        /// input, output, message and error files named after the INP file.
+        /// input, output, message and error files named after the INP file (or, for the studio, the
+        /// task's existing project).
         /// </summary>
         private static string getArguments(AmTask task, string name, bool close, bool silent)
         {
             var settings = task.CalculationSettings;
             var sb = new StringBuilder();
+            bool studio = settings.Calculator == CalculatorEnum.AtenaStudio;
             sb.Append($"/M {GetStructuresModule()}");
-            sb.Append(close ? " /batch_execute" : " /execute");
+            // The studio starts the analysis only when the task asks for it; the other calculators always run it.
+            if (close)
+                sb.Append(" /batch_execute");
+            else if (!studio || settings.Execute)
+                sb.Append(" /execute");
             if (settings.OverwriteProtocolFiles)
                 sb.Append(" /o");
             if (settings.CatchFPInstructs)
                 sb.Append(" /catch_fp_instructs");
             if (silent)
                 sb.Append(" /silent");
+            if (studio && settings.RunInTurboMode)
+                sb.Append(" /turbo");
             sb.Append($" /threads {getNumberOfThreads(settings.NumberOfThreads)}");
-            sb.Append($" /inp \"{name}.inp\" \"{name}.out\" \"{name}.msg\" \"{name}.err\"");
+            // The studio can open the task's existing project instead of making one from the INP file.
+            if (studio && settings.UseExistingCcsFile && !string.IsNullOrEmpty(settings.ExistingCcsFilePath))
+                sb.Append($" \"{settings.ExistingCcsFilePath}\"");
+            else
+                sb.Append($" /inp \"{name}.inp\" \"{name}.out\" \"{name}.msg\" \"{name}.err\"");
             return sb.ToString();
         }
 

@@ -11,5 +11,10 @@ namespace AtenaStudio.Preprocessor.UserInterface
         {
             InitializeComponent();
         }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
     }
 }

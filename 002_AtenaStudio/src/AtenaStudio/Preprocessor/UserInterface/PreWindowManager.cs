@@ -859,6 +859,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                         // Dialog_Closed, so their data context is not disposed and shownDialog is
                         // not cleared when they close.
                         shownDialog = AtenaCustomCommandDialog = new CustomCommandWindow();
+                        AtenaCustomCommandDialog.DataContext = viewModel;
                         AtenaCustomCommandDialog.Closed += (s, e) =>
                         {
                             AtenaCustomCommandDialog = null;
