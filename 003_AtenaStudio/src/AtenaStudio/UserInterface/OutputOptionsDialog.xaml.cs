@@ -19,5 +19,15 @@ namespace AtenaStudio.UserInterface
 			MainWindow.SetOwnerAndIconOf(this);
 			this.DataContext = new OutputOptionsViewModel();
 		}
+
+		/// <summary>
+		/// The view model listens to the analysis; disposing it on close stops a later output
+		/// command from setting the result of this closed dialog.
+		/// </summary>
+		protected override void OnClosed(System.EventArgs e)
+		{
+			(this.DataContext as OutputOptionsViewModel)?.Dispose();
+			base.OnClosed(e);
+		}
 	}
 }

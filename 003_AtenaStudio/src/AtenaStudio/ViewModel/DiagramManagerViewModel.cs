@@ -231,7 +231,7 @@ namespace AtenaStudio.ViewModel
                 return;
             }
 
-            DiagramWindow newDiagramWindow = this.windowManager.AddNewDiagramWindow(DocumentWindows.GeneralDiagram, true);
+            DiagramWindow newDiagramWindow = this.windowManager.AddNewDiagramWindow(DocumentWindows.GeneralDiagram, false);
             this.SelectedDiagram = newDiagramWindow.Diagram;
 
             // Passed as the pre-close action of the properties dialog, so the new diagram and its
