@@ -105,9 +105,9 @@ namespace AtenaStudio.UserInterface
         {
             if (e.Uri != null && !string.IsNullOrEmpty(e.Uri.OriginalString))
             {
-                // UseShellExecute defaults to true here, so the URI opens in the default handler.
+                // With UseShellExecute the URI opens in the default handler.
                 // The event is marked handled only when a launch was attempted.
-                ProcessStartInfo psi = new ProcessStartInfo(e.Uri.AbsoluteUri);
+                ProcessStartInfo psi = new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true };
                 Process.Start(psi);
                 e.Handled = true;
             }

@@ -2168,7 +2168,7 @@ namespace AtenaStudio.ViewModel
             }
             try
             {
-                System.Diagnostics.Process.Start(OutputFilename);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(OutputFilename) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

@@ -1398,7 +1398,7 @@ namespace AtenaStudio.ViewModel
             {
                 // The document is opened by the shell with the default application for its file
                 // type.
-                Process.Start(fullDocumentPath);
+                Process.Start(new ProcessStartInfo(fullDocumentPath) { UseShellExecute = true });
             }
             catch (Exception)
             {
@@ -1422,7 +1422,7 @@ namespace AtenaStudio.ViewModel
             try
             {
                 // Starting a directory path opens it in the shell's file browser.
-                Process.Start(fullDocumentPath);
+                Process.Start(new ProcessStartInfo(fullDocumentPath) { UseShellExecute = true });
             }
             catch (Exception)
             {

@@ -2255,7 +2255,7 @@ namespace AtenaStudio.ViewModel
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(this.OutputFilename);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(this.OutputFilename) { UseShellExecute = true });
                 }
                 catch (Exception ex)
                 {
@@ -2281,7 +2281,7 @@ namespace AtenaStudio.ViewModel
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(Evolution1dFullPath);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Evolution1dFullPath) { UseShellExecute = true });
                 }
                 catch (Exception ex)
                 {
