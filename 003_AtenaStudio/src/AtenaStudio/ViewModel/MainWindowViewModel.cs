@@ -136,8 +136,11 @@ namespace AtenaStudio.ViewModel
             availableCommands["DefaultLayoutCommand"] = new RelayCommand(defaultLayoutExecute, defaultLayoutCanExecute);
             availableCommands["SaveLayoutCommand"] = new RelayCommand(saveLayoutExecute);
             availableCommands["LoadLayoutCommand"] = new RelayCommand(loadLayoutExecute, loadLayoutCanExecute);
+            availableCommands["SetLayoutAsDefaultCommand"] = new RelayCommand(setLayoutAsDefaultExecute);
+            availableCommands["ResetDefaultLayoutCommand"] = new RelayCommand(resetDefaultLayoutExecute, resetDefaultLayoutCanExecute);
             availableCommands["OpenProjectCommand"] = new RelayCommand(openProjectExecute, executionIsNotRunningOrPaused);
             availableCommands["SaveProjectCommand"] = new RelayCommand(saveProjectExecute, saveProjectCanExecute);
+            availableCommands["SaveProjectAsCommand"] = new RelayCommand(saveProjectAsExecute, saveProjectCanExecute);
 
             // The initial name and title match the fallback in updateStartPauseResumeUIItems.
             availableCommands["StartPauseAnalysisCommand"] = new RichCommand(startPauseAnalysisExecute, startPauseAnalysisCanExecute) { Name = "Start", Title = "Start analysis" };
