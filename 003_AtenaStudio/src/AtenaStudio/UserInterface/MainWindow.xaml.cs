@@ -55,6 +55,18 @@ namespace AtenaStudio.UserInterface
 			MainWindowViewModel viewModel = new MainWindowViewModel(this, windowManager);
 			this.DataContext = viewModel;
 
+			// The tool bar tray's own buttons do what the view model's commands of the same kind do.
+			toolBarTray.NewStructureCommand += (s, e) => windowManager.AddNewStructureWindow(null);
+			toolBarTray.NewDiagramCommand += (s, e) => windowManager.AddNewDiagramWindow(DocumentWindows.GeneralDiagram, true);
+			toolBarTray.PropertiesCommand += (s, e) => windowManager.OpenPropertiesDialog();
+			windowManager.PropertyChanged += (s, e) =>
+				{
+					if (e.PropertyName == "ActiveDocument")
+					{
+						updateToolBarTray();
+					}
+				};
+
 			windowManager.Loaded += (s, e) =>
 				{
 					processCommandLineArgs();
@@ -91,6 +103,25 @@ namespace AtenaStudio.UserInterface
 				};
 
 			bg.RunWorkerAsync();
+		}
+
+		/// <summary>
+		/// Enables the tool bar of the active document's kind; document names start with their
+		/// DocumentWindows member ("Structure_<guid>").
+		/// </summary>
+		private void updateToolBarTray()
+		{
+			AvalonDock.ManagedContent document = windowManager.ActiveDocument;
+			DocumentWindows documentType;
+
+			if (document != null && Enum.TryParse(document.Name?.Split('_')[0], out documentType))
+			{
+				toolBarTray.SetLayoutForActiveDocument(documentType, document);
+			}
+			else
+			{
+				toolBarTray.ResetLayout();
+			}
 		}
 
 		#region Command line parameters

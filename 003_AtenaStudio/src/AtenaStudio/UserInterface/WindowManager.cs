@@ -2377,7 +2377,8 @@ namespace AtenaStudio.UserInterface
 
         private void startAnalysis()
         {
-            if (!File.Exists(currentProject.InpFileName))
+            // With no project (the new-project dialog was cancelled), there is no input file either.
+            if (currentProject == null || !File.Exists(currentProject.InpFileName))
             {
                 ReportMessage("Input file was not specified or doesn't exist!", "Can not start analysis", MessageBoxButton.OK, 
                     MessageBoxImage.Information, MessageBoxResult.OK);

@@ -10,7 +10,7 @@ namespace AtenaStudio.UserInterface
     public partial class AnalysisControlView : UserControl
     {
         /// <summary>
-        /// Only loads the XAML; the interrupt toggle has no handler here.
+        /// Only loads the XAML; its controls bind to the main window's view model it inherits.
         /// </summary>
         public AnalysisControlView()
         {

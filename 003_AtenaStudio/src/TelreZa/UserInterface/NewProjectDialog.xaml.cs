@@ -18,7 +18,15 @@ namespace AtenaStudio.UserInterface
             InitializeComponent();
             MainWindow.SetOwnerAndIconOf(this);
 
-            DataContext = new NewProjectViewModel();
+            NewProjectViewModel viewModel = new NewProjectViewModel();
+            // The view model asks for the name to be selected when the user declines to overwrite
+            // an existing project of that name.
+            viewModel.SelectAllTextInTextBox += (sender) =>
+            {
+                projectNameTextBox.Focus();
+                projectNameTextBox.SelectAll();
+            };
+            DataContext = viewModel;
         }
 
         /// <summary>

@@ -60,11 +60,29 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Activities.
+        /// </summary>
+        public static string Activities {
+            get {
+                return ResourceManager.GetString("Activities", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Analysis.
         /// </summary>
         public static string Analysis {
             get {
                 return ResourceManager.GetString("Analysis", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Apply.
+        /// </summary>
+        public static string Apply {
+            get {
+                return ResourceManager.GetString("Apply", resourceCulture);
             }
         }
         
@@ -141,6 +159,15 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Check for updates.
+        /// </summary>
+        public static string CheckForUpdates {
+            get {
+                return ResourceManager.GetString("CheckForUpdates", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Circular Arc.
         /// </summary>
         public static string CircularArc {
@@ -177,6 +204,15 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Clear workspace.
+        /// </summary>
+        public static string ClearWorkspace {
+            get {
+                return ResourceManager.GetString("ClearWorkspace", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Command Settings.
         /// </summary>
         public static string CommandSettings {
@@ -200,6 +236,15 @@ namespace AtenaStudio.Localization {
         public static string Concrete {
             get {
                 return ResourceManager.GetString("Concrete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Convergence summary diagram.
+        /// </summary>
+        public static string ConvergenceSummaryDiagram {
+            get {
+                return ResourceManager.GetString("ConvergenceSummaryDiagram", resourceCulture);
             }
         }
         
@@ -276,11 +321,29 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Custom output command.
+        /// </summary>
+        public static string CustomOutputCommand {
+            get {
+                return ResourceManager.GetString("CustomOutputCommand", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Data.
         /// </summary>
         public static string Data {
             get {
                 return ResourceManager.GetString("Data", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Data request.
+        /// </summary>
+        public static string DataRequest {
+            get {
+                return ResourceManager.GetString("DataRequest", resourceCulture);
             }
         }
         
@@ -312,6 +375,33 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Diagram manager.
+        /// </summary>
+        public static string DiagramManager {
+            get {
+                return ResourceManager.GetString("DiagramManager", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Diagrams.
+        /// </summary>
+        public static string Diagrams {
+            get {
+                return ResourceManager.GetString("Diagrams", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drag.
+        /// </summary>
+        public static string Drag {
+            get {
+                return ResourceManager.GetString("Drag", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to DXF.
         /// </summary>
         public static string DXF {
@@ -335,6 +425,33 @@ namespace AtenaStudio.Localization {
         public static string Elastic {
             get {
                 return ResourceManager.GetString("Elastic", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to E-mail notifications.
+        /// </summary>
+        public static string EmailNotifications {
+            get {
+                return ResourceManager.GetString("EmailNotifications", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Error protocol.
+        /// </summary>
+        public static string ErrorProtocol {
+            get {
+                return ResourceManager.GetString("ErrorProtocol", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Examples.
+        /// </summary>
+        public static string Examples {
+            get {
+                return ResourceManager.GetString("Examples", resourceCulture);
             }
         }
         
@@ -510,6 +627,15 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Find.
+        /// </summary>
+        public static string Find {
+            get {
+                return ResourceManager.GetString("Find", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Fix To Geometry.
         /// </summary>
         public static string FixToGeometry {
@@ -524,6 +650,15 @@ namespace AtenaStudio.Localization {
         public static string ForVisibleGeometryOnly {
             get {
                 return ResourceManager.GetString("ForVisibleGeometryOnly", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Full model outline.
+        /// </summary>
+        public static string FullModelOutline {
+            get {
+                return ResourceManager.GetString("FullModelOutline", resourceCulture);
             }
         }
         
@@ -645,6 +780,33 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Input file.
+        /// </summary>
+        public static string InputFile {
+            get {
+                return ResourceManager.GetString("InputFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Input file format.
+        /// </summary>
+        public static string InputFileFormat {
+            get {
+                return ResourceManager.GetString("InputFileFormat", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The input file is not in the project location..
+        /// </summary>
+        public static string InputFileNotInLocation {
+            get {
+                return ResourceManager.GetString("InputFileNotInLocation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Interface.
         /// </summary>
         public static string Interface {
@@ -735,6 +897,42 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Interrupt analysis.
+        /// </summary>
+        public static string InterruptAnalysis {
+            get {
+                return ResourceManager.GetString("InterruptAnalysis", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Interrupt after iteration.
+        /// </summary>
+        public static string InterruptAnalysisAfterIteration {
+            get {
+                return ResourceManager.GetString("InterruptAnalysisAfterIteration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Interrupt after step.
+        /// </summary>
+        public static string InterruptAnalysisAfterStep {
+            get {
+                return ResourceManager.GetString("InterruptAnalysisAfterStep", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Interrupt as soon as possible.
+        /// </summary>
+        public static string InterruptAnalysisASAP {
+            get {
+                return ResourceManager.GetString("InterruptAnalysisASAP", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Intersect Geometry by Geometry.
         /// </summary>
         public static string IntersectGeometryByGeometry {
@@ -744,11 +942,56 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Iteration.
+        /// </summary>
+        public static string Iteration {
+            get {
+                return ResourceManager.GetString("Iteration", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Iteration convergence diagram.
+        /// </summary>
+        public static string IterationConvergenceDiagram {
+            get {
+                return ResourceManager.GetString("IterationConvergenceDiagram", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Labels and signal.
+        /// </summary>
+        public static string LabelsSignal {
+            get {
+                return ResourceManager.GetString("LabelsSignal", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Layers.
         /// </summary>
         public static string Layers {
             get {
                 return ResourceManager.GetString("Layers", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Layouts.
+        /// </summary>
+        public static string Layouts {
+            get {
+                return ResourceManager.GetString("Layouts", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Light position.
+        /// </summary>
+        public static string LightPosition {
+            get {
+                return ResourceManager.GetString("LightPosition", resourceCulture);
             }
         }
         
@@ -789,6 +1032,33 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Load-displacement diagram.
+        /// </summary>
+        public static string LoadDisplacementDiagram {
+            get {
+                return ResourceManager.GetString("LoadDisplacementDiagram", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Load layout.
+        /// </summary>
+        public static string LoadLayout {
+            get {
+                return ResourceManager.GetString("LoadLayout", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Location.
+        /// </summary>
+        public static string Location {
+            get {
+                return ResourceManager.GetString("Location", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Make Extrudable.
         /// </summary>
         public static string MakeExtrudable {
@@ -825,11 +1095,29 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Message protocol.
+        /// </summary>
+        public static string MessageProtocol {
+            get {
+                return ResourceManager.GetString("MessageProtocol", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Model Views.
         /// </summary>
         public static string ModelViews {
             get {
                 return ResourceManager.GetString("ModelViews", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Monitor request.
+        /// </summary>
+        public static string MonitorRequest {
+            get {
+                return ResourceManager.GetString("MonitorRequest", resourceCulture);
             }
         }
         
@@ -843,6 +1131,24 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to New convergence diagram.
+        /// </summary>
+        public static string NewConvergenceDiagram {
+            get {
+                return ResourceManager.GetString("NewConvergenceDiagram", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New diagram.
+        /// </summary>
+        public static string NewDiagram {
+            get {
+                return ResourceManager.GetString("NewDiagram", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to New Project.
         /// </summary>
         public static string NewProject {
@@ -852,11 +1158,47 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to New project from input file.
+        /// </summary>
+        public static string NewProjectFromInputFile {
+            get {
+                return ResourceManager.GetString("NewProjectFromInputFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New project from result files.
+        /// </summary>
+        public static string NewProjectFromResultFiles {
+            get {
+                return ResourceManager.GetString("NewProjectFromResultFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to New structure window.
+        /// </summary>
+        public static string NewStructureWindow {
+            get {
+                return ResourceManager.GetString("NewStructureWindow", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to NURBS Through Points.
         /// </summary>
         public static string NURBSThrPoints {
             get {
                 return ResourceManager.GetString("NURBSThrPoints", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OK.
+        /// </summary>
+        public static string OK {
+            get {
+                return ResourceManager.GetString("OK", resourceCulture);
             }
         }
         
@@ -915,6 +1257,51 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Output.
+        /// </summary>
+        public static string Output {
+            get {
+                return ResourceManager.GetString("Output", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Output options.
+        /// </summary>
+        public static string OutputOptions {
+            get {
+                return ResourceManager.GetString("OutputOptions", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Output protocol.
+        /// </summary>
+        public static string OutputProtocol {
+            get {
+                return ResourceManager.GetString("OutputProtocol", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Pan.
+        /// </summary>
+        public static string Pan {
+            get {
+                return ResourceManager.GetString("Pan", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Paste.
+        /// </summary>
+        public static string Paste {
+            get {
+                return ResourceManager.GetString("Paste", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Plugins.
         /// </summary>
         public static string Plugins {
@@ -969,6 +1356,15 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Predefined view.
+        /// </summary>
+        public static string PredefinedView {
+            get {
+                return ResourceManager.GetString("PredefinedView", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to 3D Printer_Model.
         /// </summary>
         public static string Printer3DModel {
@@ -987,11 +1383,38 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Project name.
+        /// </summary>
+        public static string ProjectName {
+            get {
+                return ResourceManager.GetString("ProjectName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Project Settings.
         /// </summary>
         public static string ProjectSettings {
             get {
                 return ResourceManager.GetString("ProjectSettings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Project type.
+        /// </summary>
+        public static string ProjectType {
+            get {
+                return ResourceManager.GetString("ProjectType", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Properties.
+        /// </summary>
+        public static string Properties {
+            get {
+                return ResourceManager.GetString("Properties", resourceCulture);
             }
         }
         
@@ -1028,6 +1451,15 @@ namespace AtenaStudio.Localization {
         public static string RedoMultiple {
             get {
                 return ResourceManager.GetString("RedoMultiple", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Refresh structure windows.
+        /// </summary>
+        public static string RefreshStructureWindows {
+            get {
+                return ResourceManager.GetString("RefreshStructureWindows", resourceCulture);
             }
         }
         
@@ -1086,6 +1518,15 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Remove monitors.
+        /// </summary>
+        public static string RemoveMonitors {
+            get {
+                return ResourceManager.GetString("RemoveMonitors", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Renumber Project Entity Ids.
         /// </summary>
         public static string RenumberProjectEntityIds {
@@ -1104,11 +1545,29 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Reset default layout.
+        /// </summary>
+        public static string ResetDefaultLayout {
+            get {
+                return ResourceManager.GetString("ResetDefaultLayout", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Reverse.
         /// </summary>
         public static string Reverse {
             get {
                 return ResourceManager.GetString("Reverse", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Rotate.
+        /// </summary>
+        public static string Rotate {
+            get {
+                return ResourceManager.GetString("Rotate", resourceCulture);
             }
         }
         
@@ -1131,6 +1590,24 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Save layout.
+        /// </summary>
+        public static string SaveLayout {
+            get {
+                return ResourceManager.GetString("SaveLayout", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Mouse mode.
+        /// </summary>
+        public static string SceneTools {
+            get {
+                return ResourceManager.GetString("SceneTools", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Script History.
         /// </summary>
         public static string ScriptHistory {
@@ -1140,11 +1617,29 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Select.
+        /// </summary>
+        public static string Select {
+            get {
+                return ResourceManager.GetString("Select", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Selection.
         /// </summary>
         public static string Selection {
             get {
                 return ResourceManager.GetString("Selection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Selection manager.
+        /// </summary>
+        public static string SelectionManager {
+            get {
+                return ResourceManager.GetString("SelectionManager", resourceCulture);
             }
         }
         
@@ -1163,6 +1658,15 @@ namespace AtenaStudio.Localization {
         public static string SelectOnlyGeometryDuplicities {
             get {
                 return ResourceManager.GetString("SelectOnlyGeometryDuplicities", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Set layout as default.
+        /// </summary>
+        public static string SetLayoutAsDefault {
+            get {
+                return ResourceManager.GetString("SetLayoutAsDefault", resourceCulture);
             }
         }
         
@@ -1266,11 +1770,56 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Start page.
+        /// </summary>
+        public static string StartPage {
+            get {
+                return ResourceManager.GetString("StartPage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Steel.
         /// </summary>
         public static string Steel {
             get {
                 return ResourceManager.GetString("Steel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Step convergence diagram.
+        /// </summary>
+        public static string StepConvergenceDiagram {
+            get {
+                return ResourceManager.GetString("StepConvergenceDiagram", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Analysis steps manager.
+        /// </summary>
+        public static string StepsManager {
+            get {
+                return ResourceManager.GetString("StepsManager", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Analysis steps manager (all steps checked).
+        /// </summary>
+        public static string StepsManagerAllSteps {
+            get {
+                return ResourceManager.GetString("StepsManagerAllSteps", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Structure toolbox.
+        /// </summary>
+        public static string StructureToolbox {
+            get {
+                return ResourceManager.GetString("StructureToolbox", resourceCulture);
             }
         }
         
@@ -1356,6 +1905,24 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Theme color.
+        /// </summary>
+        public static string ThemeColor {
+            get {
+                return ResourceManager.GetString("ThemeColor", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Theory.
+        /// </summary>
+        public static string TheoryManual {
+            get {
+                return ResourceManager.GetString("TheoryManual", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Transport.
         /// </summary>
         public static string Transport {
@@ -1370,6 +1937,15 @@ namespace AtenaStudio.Localization {
         public static string Trim {
             get {
                 return ResourceManager.GetString("Trim", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Troubleshooting.
+        /// </summary>
+        public static string Troubleshooting {
+            get {
+                return ResourceManager.GetString("Troubleshooting", resourceCulture);
             }
         }
         
@@ -1410,6 +1986,24 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Update monitor history.
+        /// </summary>
+        public static string UpdateMonitorHistory {
+            get {
+                return ResourceManager.GetString("UpdateMonitorHistory", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to User's manual.
+        /// </summary>
+        public static string UserManual {
+            get {
+                return ResourceManager.GetString("UserManual", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to User Preferences.
         /// </summary>
         public static string UserPreferences {
@@ -1424,6 +2018,60 @@ namespace AtenaStudio.Localization {
         public static string View {
             get {
                 return ResourceManager.GetString("View", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Back.
+        /// </summary>
+        public static string ViewBack {
+            get {
+                return ResourceManager.GetString("ViewBack", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Bottom.
+        /// </summary>
+        public static string ViewBottom {
+            get {
+                return ResourceManager.GetString("ViewBottom", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Front.
+        /// </summary>
+        public static string ViewFront {
+            get {
+                return ResourceManager.GetString("ViewFront", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Isometric.
+        /// </summary>
+        public static string ViewIsometric {
+            get {
+                return ResourceManager.GetString("ViewIsometric", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Left.
+        /// </summary>
+        public static string ViewLeft {
+            get {
+                return ResourceManager.GetString("ViewLeft", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to View manager.
+        /// </summary>
+        public static string ViewManager {
+            get {
+                return ResourceManager.GetString("ViewManager", resourceCulture);
             }
         }
         
@@ -1455,6 +2103,42 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Right.
+        /// </summary>
+        public static string ViewRight {
+            get {
+                return ResourceManager.GetString("ViewRight", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to View settings.
+        /// </summary>
+        public static string ViewSettings {
+            get {
+                return ResourceManager.GetString("ViewSettings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Top.
+        /// </summary>
+        public static string ViewTop {
+            get {
+                return ResourceManager.GetString("ViewTop", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Visible domain.
+        /// </summary>
+        public static string VisibleDomain {
+            get {
+                return ResourceManager.GetString("VisibleDomain", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Whole Geometry.
         /// </summary>
         public static string WholeGeometry {
@@ -1469,6 +2153,33 @@ namespace AtenaStudio.Localization {
         public static string WholeProject {
             get {
                 return ResourceManager.GetString("WholeProject", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Windows.
+        /// </summary>
+        public static string Windows {
+            get {
+                return ResourceManager.GetString("Windows", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Zoom to fit.
+        /// </summary>
+        public static string ZoomToFit {
+            get {
+                return ResourceManager.GetString("ZoomToFit", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Zoom window.
+        /// </summary>
+        public static string ZoomWindow {
+            get {
+                return ResourceManager.GetString("ZoomWindow", resourceCulture);
             }
         }
     }
