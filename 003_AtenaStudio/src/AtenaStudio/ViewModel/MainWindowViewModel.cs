@@ -136,8 +136,11 @@ namespace AtenaStudio.ViewModel
             availableCommands["DefaultLayoutCommand"] = new RelayCommand(defaultLayoutExecute, defaultLayoutCanExecute);
             availableCommands["SaveLayoutCommand"] = new RelayCommand(saveLayoutExecute);
             availableCommands["LoadLayoutCommand"] = new RelayCommand(loadLayoutExecute, loadLayoutCanExecute);
+            availableCommands["SetLayoutAsDefaultCommand"] = new RelayCommand(setLayoutAsDefaultExecute);
+            availableCommands["ResetDefaultLayoutCommand"] = new RelayCommand(resetDefaultLayoutExecute, resetDefaultLayoutCanExecute);
             availableCommands["OpenProjectCommand"] = new RelayCommand(openProjectExecute, executionIsNotRunningOrPaused);
             availableCommands["SaveProjectCommand"] = new RelayCommand(saveProjectExecute, saveProjectCanExecute);
+            availableCommands["SaveProjectAsCommand"] = new RelayCommand(saveProjectAsExecute, saveProjectCanExecute);
 
             // The initial name and title match the fallback in updateStartPauseResumeUIItems.
             availableCommands["StartPauseAnalysisCommand"] = new RichCommand(startPauseAnalysisExecute, startPauseAnalysisCanExecute) { Name = "Start", Title = "Start analysis" };
@@ -1398,7 +1401,7 @@ namespace AtenaStudio.ViewModel
             {
                 // The document is opened by the shell with the default application for its file
                 // type.
-                Process.Start(fullDocumentPath);
+                Process.Start(new ProcessStartInfo(fullDocumentPath) { UseShellExecute = true });
             }
             catch (Exception)
             {
@@ -1422,7 +1425,7 @@ namespace AtenaStudio.ViewModel
             try
             {
                 // Starting a directory path opens it in the shell's file browser.
-                Process.Start(fullDocumentPath);
+                Process.Start(new ProcessStartInfo(fullDocumentPath) { UseShellExecute = true });
             }
             catch (Exception)
             {
