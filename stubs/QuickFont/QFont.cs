@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Drawing.Text;
+using System.IO;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
@@ -85,6 +86,9 @@ namespace QuickFont
 
         public QFont(string fileName, float size, FontStyle style, QFontBuilderConfiguration config)
         {
+            // A font file the program does not ship is taken, under the same name, from the system fonts folder.
+            if (!File.Exists(fileName))
+                fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), Path.GetFileName(fileName));
             fontCollection = new PrivateFontCollection();
             fontCollection.AddFontFile(fileName);
             font = new Font(fontCollection.Families[0], size, style, GraphicsUnit.Pixel);

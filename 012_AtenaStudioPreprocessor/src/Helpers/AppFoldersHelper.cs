@@ -268,17 +268,17 @@ namespace AtenaStudio.Preprocessor.Helpers
         [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
         private static extern bool FreeLibrary(IntPtr hModule);
 
-        public static IntPtr LoadPython39Library()
+        public static IntPtr LoadPython311Library()
         {
             // The path relies on ApplicationFolder already ending in a backslash.
-            IntPtr hModule = LoadLibrary(ApplicationFolder + @"Python\python39.dll");
+            IntPtr hModule = LoadLibrary(ApplicationFolder + @"Python\python311.dll");
 
             if (hModule == IntPtr.Zero)
             {
                 int errorCode = Marshal.GetLastWin32Error();
                 // On failure the main window is closed, but IntPtr.Zero is still returned, so
                 // callers must check the handle.
-                MessageBoxStd.Fatal($"Failed to load library \"python39.dll\" (ErrorCode: {errorCode}).\n\nApplication will be closed.");
+                MessageBoxStd.Fatal($"Failed to load library \"python311.dll\" (ErrorCode: {errorCode}).\n\nApplication will be closed.");
                 Application.Current.MainWindow.Close();
             }
             return hModule;

@@ -158,7 +158,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             // against the current working directory.
             if (!_initialized)
             {
-                Runtime.PythonDLL = "Python\\python39.dll";
+                Runtime.PythonDLL = "Python\\python311.dll";
             }
 
             IntPtr gs = IntPtr.Zero;

@@ -41,7 +41,7 @@ namespace AtenaStudio.Preprocessor
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 
             // Loaded in the constructor, before any startup handler runs.
-            AppFoldersHelper.LoadPython39Library();
+            AppFoldersHelper.LoadPython311Library();
         }
 
         #endregion
@@ -289,14 +289,20 @@ namespace AtenaStudio.Preprocessor
             if (e.Args.Length > 0)
             {
                 string arg;
-                foreach (var strLng in e.Args)
+                for (int i = 0; i < e.Args.Length; i++)
                 {
-                    arg = strLng.ToLower();
+                    arg = e.Args[i].ToLower();
                     // The argument is lower-cased before matching, and the code after the prefix
                     // is upper-cased, so any letter case is accepted.
                     if (arg.StartsWith(LanguageSelector.ArgumentBase))
                     {
                         lngCode = arg.Substring(LanguageSelector.ArgumentBase.Length).ToUpper();
+                        break;
+                    }
+                    // "/lang CSY", the form /help prints: the code is the next argument.
+                    if (arg == LanguageSelector.ArgumentBase.TrimEnd(':') && i + 1 < e.Args.Length)
+                    {
+                        lngCode = e.Args[i + 1].ToUpper();
                         break;
                     }
                 }

@@ -449,7 +449,7 @@ namespace AtenaStudio.Preprocessor
               this.parameters |= CommandLineParameters.GiDBatch;
               break;
             case "/d":
-              this.parameters |= CommandLineParameters.OpenProject;
+              this.parameters |= CommandLineParameters.DefaultDirectory;
               break;
             case "/config":
               this.parameters |= CommandLineParameters.ConfigFile;

@@ -12,7 +12,8 @@ namespace AtenaStudio.Localization
     {
         static LanguageSelector()
         {
-            // Prefix for a language command-line argument, e.g. "/lang:ENU".
+            // Prefix for a language command-line argument, e.g. "/lang:ENU"; the pre-processor also takes
+            // "/lang ENU", the form its /help prints.
             ArgumentBase = "/lang:";
             SupportedLanguageCodes = new SortedList<string, string>
             {
