@@ -7,6 +7,7 @@ using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
@@ -36,6 +37,11 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
       /// </summary>
       public static void TestClassInitialize()
       {
+         // As the program starts (App.OnStartup, MainWindow): the folders beside it, Scripts among
+         // them, are copied to the roaming folder, and the start-up scripts register the proxies.
+         AppFoldersHelper.VerifyOrCreateFolders();
+         AppFoldersHelper.CopyFoldersFromCommonToRoaming();
+         ScriptManager.Instance.Initialize();
          App.Initialize(true, false);
       }
 

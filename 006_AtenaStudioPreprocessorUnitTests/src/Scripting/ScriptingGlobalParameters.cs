@@ -1,5 +1,6 @@
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using System.Linq;
 using System.Text;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -72,6 +73,23 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
       ScriptingCommon.UndoLastAndAsserts(true);
     }
 
+
+    /// <summary>
+    /// The command line hands typed text such as "x=5" to the command as a string
+    /// (CommandLineViewModel.Apply); the start-up scripts compute the expression of a parameter
+    /// that uses an earlier one.
+    /// </summary>
+    [TestMethod]
+    public void CreateGlobalParametersFromCommandLineText()
+    {
+      GlobalParameterCreateCommand.Instance.Execute("x=5");
+      GlobalParameterCreateCommand.Instance.Execute("y=x*2");
+
+      Assert.AreEqual(2, DataCenter.Instance.GlobalParameters.Count);
+      var y = DataCenter.Instance.GlobalParameters.First(g => g.Name == "y");
+      Assert.IsTrue(y.IsValid);
+      Assert.AreEqual(10.0, y.ExpressionResult);
+    }
 
     [TestMethod]
     public void DeleteGlobalParameterIncludedInOtherParameters()
