@@ -4,7 +4,8 @@
 # A command reads its script arguments by position (its TryParseScript) and its history line names
 # only those that are set (its ToScript), so each function below takes the keywords the command
 # writes, in the order the command reads them, and passes every one left out as None.
-# The keywords are those of the commands' ToScript; a key not listed passes its arguments as given.
+# The keywords are those the commands' ToScript writes (where it writes none, what TryParseScript
+# reads); a key not listed, whose command reads any or no arguments, passes them as given.
 from AtenaStudio.Preprocessor.Commands import CommandMap
 
 _keywords = {
