@@ -247,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Helpers
 
 
         // Check https://stackoverflow.com/questions/793761/c-sharp-parsing-enums-on-a-generic-way
-        private static MethodInfo enumTryParse = typeof(Enum).GetMethods(BindingFlags.Public | BindingFlags.Static).Where(m => m.Name == "TryParse" && m.GetParameters().Length == 3).First();
+        private static MethodInfo enumTryParse = typeof(Enum).GetMethods(BindingFlags.Public | BindingFlags.Static).Where(m => m.Name == "TryParse" && m.IsGenericMethodDefinition && m.GetParameters().Length == 3 && m.GetParameters()[0].ParameterType == typeof(string)).First();
 
         /// <summary>
         /// Try parse array 
