@@ -34,6 +34,11 @@ namespace AtenaStudio.Preprocessor
         private string _importPath;
 
         private int _activeTaskToSaveIndex;
+
+        /// <summary>
+        /// The number of INP logs before the active importer's task files are written.
+        /// </summary>
+        private int _inpLogsBeforeActiveImporter;
         
         /// <summary>
         /// Maps an importer's position in the batch to the number of task input files written for
@@ -247,7 +252,17 @@ namespace AtenaStudio.Preprocessor
 
             // Each save calls this method back when done, so tasks are written strictly one at a
             // time in list order.
-            InpGenerator.Instance.SaveInp(tasks[_activeTaskToSaveIndex], saveRecursiveNextTaskInp);
+            InpGenerator.Instance.SaveInp(tasks[_activeTaskToSaveIndex], saveRecursiveNextTaskInp, inpNotWritten);
+        }
+
+        /// <summary>
+        /// A task file that could not be written ends this file's task files: the report counts the
+        /// INP logs written so far, and the batch goes on with the reopen.
+        /// </summary>
+        private void inpNotWritten()
+        {
+            _inpFilesForOneImporter[_activeIndex] = LoggingCenter.Instance.InpLogs.Count - _inpLogsBeforeActiveImporter;
+            reopenProject();
         }
 
         private void saveFilesAndClear()
@@ -257,6 +272,7 @@ namespace AtenaStudio.Preprocessor
                 // Records the task count before saving so the report knows how many input logs
                 // belong to this importer.
                 _inpFilesForOneImporter[_activeIndex] = DataCenter.Instance.AmTasks.Count;
+                _inpLogsBeforeActiveImporter = LoggingCenter.Instance.InpLogs.Count;
                 _activeTaskToSaveIndex = -1;
                 saveRecursiveNextTaskInp();
             }

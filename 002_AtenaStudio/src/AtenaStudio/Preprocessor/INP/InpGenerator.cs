@@ -410,7 +410,8 @@ namespace AtenaStudio.Preprocessor.INP
 		/// Creates the inp file with all the settings like Import from atena to preprocessor
 		/// </summary>
 		/// <param name="task">Atena task of the analysis</param>
-		public void CreateInp(AmTask task, Action callbackAction)
+		/// <param name="failedAction">Run instead of the callback when no INP is made.</param>
+		public void CreateInp(AmTask task, Action callbackAction, Action failedAction = null)
 		{
 			if (DataCenter.CheckDemoModeLimits(0))
 
@@ -421,6 +422,7 @@ namespace AtenaStudio.Preprocessor.INP
 				{
 					RegularMessages.MessageToMLCenterOrShowBox("Element type is not assigned to geometry", "No geometry entity with element type found. Assign the element type to the geometry and repeat.",
 						ActiveState.BatchImporting || ActiveState.ImportSilentMode ? MessageDisplayType.MLCenter : MessageDisplayType.Box);
+					failedAction?.Invoke();
 					return;
 				}
 
@@ -497,11 +499,19 @@ namespace AtenaStudio.Preprocessor.INP
 						{
 							callbackAction?.Invoke();
 						}
+						else
+						{
+							failedAction?.Invoke();
+						}
 					};
 
 					ActiveState.StartBusyState();
 					worker?.RunWorkerAsync();
 				}
+			}
+			else
+			{
+				failedAction?.Invoke();
 			}
 		}
 
@@ -549,7 +559,8 @@ namespace AtenaStudio.Preprocessor.INP
 		/// Creates the inp file for the task and saves it to the task's inp file path
 		/// </summary>
 		/// <param name="task">Atena task of the analysis</param>
-		public void SaveInp(AmTask task, Action callbackAction)
+		/// <param name="failedAction">Run instead of the callback when the file is not written.</param>
+		public void SaveInp(AmTask task, Action callbackAction, Action failedAction = null)
 		{
 			// Generation is asynchronous outside unit testing. The file is written from the
 			// completion callback, not when this method returns.
@@ -560,7 +571,11 @@ namespace AtenaStudio.Preprocessor.INP
 					{
 						callbackAction?.Invoke();
 					}
-				}));
+					else
+					{
+						failedAction?.Invoke();
+					}
+				}), failedAction);
 		}
 
 		/// <summary>
