@@ -1,6 +1,7 @@
 // Stand-in for AvalonDock's DockingManager: one control carrying the 4.x layout API (Layout, AnchorablesSource,
-// LayoutUpdateStrategy, item template/style selectors) and the 1.3 content API (Documents, DockableContents,
-// MainDocumentPane, ActiveDocument, SaveLayout/RestoreLayout). It shows its panes as tab controls side by side.
+// LayoutUpdateStrategy, item template and container style/selectors, ActiveContent) and the 1.3 content API (Documents,
+// DockableContents, MainDocumentPane, ActiveDocument, SaveLayout/RestoreLayout). It shows its panes as tab controls side
+// by side; each content's layout item (styled by LayoutItemContainerStyle) shows, hides, selects and activates its tab.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Xml.Linq;
+using AvalonDock.Controls;
 using AvalonDock.Layout;
 
 namespace AvalonDock
@@ -139,15 +141,57 @@ namespace AvalonDock
 
         private void OnActiveContentChanged()
         {
-            var model = FindModel(ActiveContent);
-            if (model != null && model.Parent is LayoutPane pane && paneViews.TryGetValue(pane, out var tabs))
-            {
-                foreach (TabItem tab in tabs.Items)
-                    if (tab.Tag == model) tabs.SelectedItem = tab;
-            }
+            var active = ActiveContent;
+            foreach (var item in layoutItems.Values.ToList())
+                item.SetCurrentValue(LayoutItem.IsActiveProperty, active != null && item.Model == active);
+            var model = FindModel(active);
+            if (model != null && layoutItems.TryGetValue(model, out var activeItem))
+                activeItem.SetCurrentValue(LayoutItem.IsSelectedProperty, true);
         }
 
         private readonly Dictionary<LayoutPane, TabControl> paneViews = new Dictionary<LayoutPane, TabControl>();
+        // A shown content keeps its layout item and its tab (with the view built once) across rebuilds.
+        private readonly Dictionary<LayoutContent, LayoutItem> layoutItems = new Dictionary<LayoutContent, LayoutItem>();
+        private readonly Dictionary<LayoutContent, TabItem> tabItems = new Dictionary<LayoutContent, TabItem>();
+        private bool syncingSelection;
+
+        /// <summary>Gives a content its layout item, styled by LayoutItemContainerStyleSelector or LayoutItemContainerStyle.</summary>
+        private LayoutItem GetLayoutItem(LayoutContent model)
+        {
+            if (layoutItems.TryGetValue(model, out var item) && item.Model == model.Content) return item;
+            item?.Detach();
+            tabItems.Remove(model);
+            item = model is LayoutDocument ? new LayoutDocumentItem() : (LayoutItem)new LayoutAnchorableItem();
+            item.Attach(this, model);
+            var style = LayoutItemContainerStyleSelector?.SelectStyle(model.Content, item) ?? LayoutItemContainerStyle;
+            if (style != null) item.Style = style;
+            item.SetDefaultBindings();
+            layoutItems[model] = item;
+            return item;
+        }
+
+        private TabItem GetTab(LayoutContent model, LayoutItem item)
+        {
+            if (tabItems.TryGetValue(model, out var tab)) return tab;
+            var host = new ContentControl
+            {
+                Content = model.Content,
+                ContentTemplate = LayoutItemTemplate,
+                ContentTemplateSelector = LayoutItemTemplate == null ? LayoutItemTemplateSelector : null
+            };
+            var title = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
+            title.SetBinding(TextBlock.TextProperty, new Binding("Title") { Source = item });
+            var close = new Button { Content = "\u00D7", Padding = new Thickness(3, 0, 3, 0), Margin = new Thickness(4, 0, 0, 0), BorderThickness = new Thickness(0), Background = null };
+            close.Click += (s, e) => item.CloseOrHide();
+            var header = new StackPanel { Orientation = Orientation.Horizontal };
+            header.Children.Add(title);
+            header.Children.Add(close);
+            tab = new TabItem { Tag = model, Header = header, Content = host };
+            tabItems[model] = tab;
+            return tab;
+        }
+
+        private static bool IsShown(LayoutItem item) => item.Visibility == Visibility.Visible;
 
         /// <summary>Rebuilds the visual tree from the layout: panels become grids, panes tab controls.</summary>
         public void RefreshLayout()
@@ -156,8 +200,17 @@ namespace AvalonDock
             refreshing = true;
             try
             {
+                // Items of contents no longer in the layout are let go.
+                var contents = layout.Descendents().OfType<LayoutContent>().ToList();
+                foreach (var gone in layoutItems.Keys.Except(contents).ToList())
+                {
+                    layoutItems[gone].Detach();
+                    layoutItems.Remove(gone);
+                    tabItems.Remove(gone);
+                }
+                foreach (var tabs in paneViews.Values) tabs.Items.Clear();
                 paneViews.Clear();
-                bool hasLayoutContent = layout.Descendents().OfType<LayoutContent>().Any();
+                bool hasLayoutContent = contents.Any();
                 var root = new DockPanel();
                 DetachFromParent(dockablePane);
                 DockPanel.SetDock(dockablePane, Dock.Left);
@@ -211,31 +264,94 @@ namespace AvalonDock
             {
                 var tabs = new TabControl();
                 paneViews[layoutPane] = tabs;
-                foreach (var content in layoutPane.Children)
+                TabItem selected = null, first = null, remembered = null;
+                foreach (var content in layoutPane.Children.Where(c => c.Content != null))
                 {
-                    var tab = new TabItem
-                    {
-                        Tag = content,
-                        Content = content.Content,
-                        ContentTemplate = LayoutItemTemplate,
-                        ContentTemplateSelector = LayoutItemTemplate == null ? LayoutItemTemplateSelector : null,
-                        IsSelected = content.IsSelected
-                    };
-                    tab.SetBinding(HeaderedContentControl.HeaderProperty, new Binding("Title") { Source = content });
+                    bool wasSelected = content.IsSelected;
+                    var item = GetLayoutItem(content);
+                    var tab = GetTab(content, item);
+                    (tab.Parent as ItemsControl)?.Items.Remove(tab);
+                    tab.Visibility = IsShown(item) ? Visibility.Visible : Visibility.Collapsed;
                     tabs.Items.Add(tab);
+                    if (!IsShown(item)) continue;
+                    first = first ?? tab;
+                    if (item.IsSelected) selected = selected ?? tab;
+                    if (wasSelected) remembered = remembered ?? tab;
                 }
+                // The pane shows the selected content, else the one the layout selected, else its first.
+                var show = selected ?? remembered ?? first;
+                tabs.SelectedItem = show;
+                if (show != null) SelectInPane(tabs, show);
+                tabs.Visibility = first != null ? Visibility.Visible : Visibility.Collapsed;
                 tabs.SelectionChanged += (s, e) =>
                 {
-                    if (e.OriginalSource != tabs) return;
-                    if (tabs.SelectedItem is TabItem selected && selected.Tag is LayoutContent model)
-                    {
-                        foreach (var c in layoutPane.Children) c.IsSelected = c == model;
+                    if (e.OriginalSource != tabs || !(tabs.SelectedItem is TabItem tab)) return;
+                    SelectInPane(tabs, tab);
+                    // A tab the user picks becomes the active content.
+                    if (!refreshing && (tabs.IsMouseOver || tabs.IsKeyboardFocusWithin) && tab.Tag is LayoutContent model)
                         ActiveContent = model.Content;
-                    }
+                };
+                tabs.PreviewMouseLeftButtonUp += (s, e) =>
+                {
+                    if (tabs.SelectedItem is TabItem tab && tab.Tag is LayoutContent model && ActiveContent != model.Content)
+                        ActiveContent = model.Content;
                 };
                 return tabs;
             }
             return new Grid();
+        }
+
+        /// <summary>Marks the given tab's item selected and the other items of the pane unselected.</summary>
+        private void SelectInPane(TabControl tabs, TabItem selected)
+        {
+            if (syncingSelection) return;
+            syncingSelection = true;
+            try
+            {
+                foreach (TabItem tab in tabs.Items)
+                    if (tab.Tag is LayoutContent model && layoutItems.TryGetValue(model, out var item))
+                        item.SetCurrentValue(LayoutItem.IsSelectedProperty, tab == selected);
+            }
+            finally
+            {
+                syncingSelection = false;
+            }
+        }
+
+        private TabControl PaneOf(LayoutItem item, out TabItem tab)
+        {
+            tab = null;
+            if (item.LayoutElement?.Parent is LayoutPane pane && paneViews.TryGetValue(pane, out var tabs) && tabItems.TryGetValue(item.LayoutElement, out tab))
+                return tabs;
+            return null;
+        }
+
+        /// <summary>A view model's IsSelected (through the style) brings its tab to the front, showing it if hidden.</summary>
+        internal void OnItemSelected(LayoutItem item)
+        {
+            if (syncingSelection || refreshing) return;
+            var tabs = PaneOf(item, out var tab);
+            if (tabs == null) return;
+            if (!IsShown(item)) item.SetCurrentValue(VisibilityProperty, Visibility.Visible);
+            tabs.SelectedItem = tab;
+            SelectInPane(tabs, tab);
+        }
+
+        /// <summary>A view model's IsVisible (through the style) shows or hides its tab.</summary>
+        internal void OnItemVisibilityChanged(LayoutItem item)
+        {
+            var tabs = PaneOf(item, out var tab);
+            if (tabs == null) return;
+            bool shown = IsShown(item);
+            tab.Visibility = shown ? Visibility.Visible : Visibility.Collapsed;
+            if (!shown && tabs.SelectedItem == tab)
+            {
+                var next = tabs.Items.OfType<TabItem>().FirstOrDefault(t => t.Visibility == Visibility.Visible);
+                tabs.SelectedItem = next;
+                if (next != null) SelectInPane(tabs, next);
+                if (ActiveContent == item.Model) ActiveContent = null;
+            }
+            tabs.Visibility = tabs.Items.OfType<TabItem>().Any(t => t.Visibility == Visibility.Visible) ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private static void AddCell(Grid grid, UIElement child, bool horizontal, int index, GridLength length)

@@ -546,6 +546,15 @@ namespace AtenaStudio.Localization {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to G-code.
+        /// </summary>
+        public static string GCode {
+            get {
+                return ResourceManager.GetString("GCode", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Geometry.
         /// </summary>
         public static string Geometry {
@@ -974,6 +983,15 @@ namespace AtenaStudio.Localization {
         public static string Printer3DModel {
             get {
                 return ResourceManager.GetString("Printer3DModel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Pre-processor project.
+        /// </summary>
+        public static string PreProject {
+            get {
+                return ResourceManager.GetString("PreProject", resourceCulture);
             }
         }
         

@@ -207,6 +207,15 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
         }
 
+        private void ViewportsMenu_SubmenuOpened(object sender, System.Windows.RoutedEventArgs e)
+        {
+            // The viewport commands act on the viewport the other commands refer to, read when the
+            // submenu opens: the settings dialog takes its view model, the tab toggle its Id.
+            var viewport = PreWindowManager.Instance?.GetReferencedModelViewVM();
+            ViewportsSettingsItem.CommandParameter = viewport;
+            ViewportsTabToggleItem.CommandParameter = viewport?.Id;
+        }
+
         private void CreateRecentMenuItem(MenuItem parentItem, int id, RecentFileRecord rp)
         {
             var newItem = new MenuItem();
@@ -214,7 +223,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             if (rp.Exists)
             {
                 newItem.Command = ProjectOpenRecentCommand.Instance;
-                newItem.CommandParameter = rp.FullPath;
+                newItem.CommandParameter = rp;
             }
             // Ids below 10 are padded to width 3 so that single-digit and double-digit numbers
             // line up, for example "  7  path" next to "12  path".
