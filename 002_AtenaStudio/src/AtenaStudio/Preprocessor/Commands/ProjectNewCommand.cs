@@ -66,14 +66,17 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (dlg.ShowDialog() != true)
                     return;
 
-                // All data is cleared only after the dialog is confirmed. The windows are then
-                // reinitialized, and the project is marked unchanged before the redraw.
-                ProjectHelper.ClearAll();
+                // All data is cleared only after the dialog is confirmed, keeping the project
+                // settings the dialog set (name, folder, analysis, space, units). The windows are
+                // then reinitialized, the new project is saved over the file the dialog wrote, and
+                // it is marked unchanged before the redraw.
+                ProjectHelper.ClearAll(false, false);
 
                 PreWindowManager.Instance.Initialize();
                 if (PreWindowManager.Instance.CollectionVM != null)
                     PreWindowManager.Instance.CollectionVM.UpdateAllSwitches();
 
+                ProjectSaveCommand.Instance.Execute(null);
                 PreProject.Instance.NeedToSave = false;
 
                 PreWindowManager.Instance.RedrawAllViewports(true, true);

@@ -12,7 +12,14 @@ namespace AtenaStudio.Preprocessor.UserInterface
         {
             InitializeComponent();
             MainWindow.SetOwnerAndIconOf(this);
-            DataContext = new NewPreProjectViewModel();
+            var viewModel = new NewPreProjectViewModel();
+            // A declined overwrite hands the name back to the user, selected for retyping.
+            viewModel.SelectAllTextInTextBox += sender =>
+            {
+                projectNameTextBox.Focus();
+                projectNameTextBox.SelectAll();
+            };
+            DataContext = viewModel;
         }
     }
 }
