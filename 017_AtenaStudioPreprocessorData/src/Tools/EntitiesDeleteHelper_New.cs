@@ -86,6 +86,7 @@ namespace AtenaStudio.Preprocessor.Data.Tools
             addElementTypesToDelete(group);
             addMaterialsToDelete(group);
             addFunctionsToDelete(group);
+            addProfilesToDelete(group);
             // Geometry goes last and does not depend on the other lists. The two flags arrive in
             // the opposite order to the parameter list of addGeometryToDelete, so they are passed
             // swapped on purpose to match it.
@@ -416,6 +417,15 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                     return true;
                 });
                 group.Functions.AddRange(functions);
+            }
+        }
+
+        private static void addProfilesToDelete(EntitiesGroup group)
+        {
+            if (DataCenter.Instance.SelectedProfiles.Count() > 0)
+            {
+                initializeListIfNot(ref group.Profiles);
+                group.Profiles.AddRange(DataCenter.Instance.SelectedProfiles);
             }
         }
 
@@ -982,6 +992,7 @@ namespace AtenaStudio.Preprocessor.Data.Tools
             deleteConstructionProcesses(group, stamp);
             deleteMaterials(group, stamp);
             deleteElementTypes(group, stamp);
+            deleteProfiles(group, stamp);
             deleteInterfaces2d(group, stamp);
             deleteInterfaces3d(group, stamp);
             deleteSolids(group, stamp);
@@ -1184,6 +1195,17 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                 foreach (AmLoadCase lc in group.LoadCases)
                 {
                     DataCenter.Instance.AmLoadCases.Remove(lc.Id, stamp != null, stamp);
+                }
+            }
+        }
+
+        private static void deleteProfiles(EntitiesGroup group, CommandStamp stamp)
+        {
+            if (group.Profiles != null)
+            {
+                foreach (var profile in group.Profiles)
+                {
+                    DataCenter.Instance.Profiles.Remove(profile.Id, stamp != null, stamp);
                 }
             }
         }

@@ -209,6 +209,8 @@ public static class CommandGestures
             gestureDictionary.Add("Ctrl+Shift+D", GeometryDuplicitiesSelectCommand.Instance);
             // Measure Lenght
             gestureDictionary.Add("Ctrl+O, M", LengthMeasureCommand.Instance);
+            // Ray Cast
+            gestureDictionary.Add("Ctrl+O, Y", RayCastCommand.Instance);
             // Geometry Information Get
             gestureDictionary.Add("Ctrl+O, I", GeometryInformationGetCommand.Instance);
             // Geometry By Geometry Subdivide

@@ -79,6 +79,8 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Apply()
         {
             base.Apply();
+            NewStamp();
+            bool converted = false;
 
             // ToList snapshots the selection so adding new curves inside the loop cannot disturb
             // the enumeration; curves that are not GmSimpleCurve are skipped silently.
@@ -103,9 +105,15 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // The new curve is added alongside the source, so converting two curves leaves
                 // four in the model.
-                var nurbsCurve = GmSimpleCurve.Create(nurbs) as GmNurbsCurve;
-                DataCenter.Instance.GmCurves.Add(nurbsCurve);
+                var nurbsCurve = GmSimpleCurve.Create(nurbs, null, Stamp) as GmNurbsCurve;
+                DataCenter.Instance.GmCurves.Add(nurbsCurve, true, Stamp);
+                converted = true;
                 MessageCenter.Instance.SuccessMessage($"Curve {curve.Id} was converted to a nurbs curve.");
+            }
+            // One undo step per Apply, as the siblings record theirs.
+            if (converted)
+            {
+                SendUndoAdded(this);
             }
 
 

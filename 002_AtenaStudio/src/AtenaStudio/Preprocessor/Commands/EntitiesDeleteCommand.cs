@@ -86,6 +86,10 @@ namespace AtenaStudio.Preprocessor.Commands
 				// From script
 				deleteEntitiesFromScript(parameter as Tuple<EntitiesGroup, bool, bool>);
 			}
+			else if (parameter is int || parameter is List<int>) // From the profile views
+			{
+				deleteProfiles(parameter as List<int> ?? new List<int> { (int)parameter });
+			}
 			else if (parameter is List<AtenaStudio.Preprocessor.Interfaces.IProjectEntity>) // From exchange
 			{
 				// The exchange list replaces the pending group. The old selection is cleared
@@ -929,6 +933,26 @@ namespace AtenaStudio.Preprocessor.Commands
 			// cannot use the result to detect success.
 			return false;
 		}
+		/// <summary>
+		/// Deletes the profiles with the given ids as one undo step; the script names them as the
+		/// selected profiles of the group.
+		/// </summary>
+		private void deleteProfiles(List<int> ids)
+		{
+			if (!FindHelper.TryFindEntities(ids.ToArray(), DataCenter.Instance.Profiles, out List<AtenaStudio.Preprocessor.Data.Profiles.Profile> profiles))
+			{
+				Exit();
+				return;
+			}
+			DataCenter.Instance.UnselectAll(new AtenaStudio.Preprocessor.Interfaces.IPreprocessorCollection[] { });
+			profiles.ForEach(p => p.Select());
+			var group = new EntitiesGroup { Profiles = profiles };
+			ScriptManager.Instance.ScriptHistory.AddScript(this.ToScript(new Tuple<EntitiesGroup, bool, bool>(group, false, false)));
+			AtenaStudio.Preprocessor.Data.Tools.EntitiesDeleteHelper_New.DeleteEntities(group, this.Stamp);
+			this.SendUndoRemoved(this);
+			Exit();
+		}
+
 		private void deleteEntitiesFromScript(Tuple<EntitiesGroup, bool, bool> group)
 		{
             // unselect all gm objects

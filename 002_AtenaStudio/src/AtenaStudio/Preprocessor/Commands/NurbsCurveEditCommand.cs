@@ -118,6 +118,19 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 start(parameter as GmNurbsCurve);
             }
+            else if (parameter == null)
+            {
+                // Keyword or chord: the selected NURBS curve is edited.
+                var selected = DataCenter.Instance.SelectedGmCurves.OfType<GmNurbsCurve>().FirstOrDefault();
+                if (selected != null)
+                {
+                    start(selected);
+                }
+                else
+                {
+                    MessageCenter.Instance.WarningMessage("Select a NURBS curve to edit.");
+                }
+            }
             else if (parameter is CcPoint3d)
             {
                 processPointFromMouseClick();

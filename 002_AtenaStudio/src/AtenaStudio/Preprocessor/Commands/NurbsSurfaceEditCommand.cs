@@ -155,6 +155,19 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 start(surfaceToEdit);
             }
+            else if (parameter == null)
+            {
+                // Keyword or chord: the selected NURBS surface is edited.
+                var selected = DataCenter.Instance.SelectedGmSurfaces.OfType<GmNurbsSurface>().FirstOrDefault();
+                if (selected != null)
+                {
+                    start(selected);
+                }
+                else
+                {
+                    MessageCenter.Instance.WarningMessage("Select a NURBS surface to edit.");
+                }
+            }
             else if (parameter is CcPoint3d)
             {
                 processPointFromMouseClick();

@@ -101,12 +101,11 @@ namespace AtenaStudio.Preprocessor.Commands
 			{
 				var data = parameter as Tuple<string, List<GmPoint>>;
 
-				// Script path: name and points arrive together and the polyline is finished at
-				// once; Exit alone keeps the command open when points were collected, so base.Exit
-				// also runs.
-				_polylineName = data.Item1;
-				addPoints(data.Item2);
-				Exit();
+				// Script path: name and points arrive together and the polyline is created at once
+				// under the script's stamp; base.Exit closes the command.
+				createPolyline(data.Item2, data.Item1, Settings.ActiveState.StampOfScriptExecuteCommand);
+				_points.Clear();
+				_polylineName = null;
 				base.Exit();
 			}
 		}
@@ -129,7 +128,20 @@ namespace AtenaStudio.Preprocessor.Commands
 		/// <summary>
 		/// Escapes execution.
 		/// </summary>
-		public override void Escape() => throw new NotImplementedException();
+		public override void Escape() => Exit();
+
+		/// <summary>
+		/// Creates the polyline through the collected points (Enter) and starts the next one.
+		/// </summary>
+		public override void Apply()
+		{
+			NewStamp();
+			if (createPolyline(_points, _polylineName, Stamp))
+			{
+				SendUndoAdded(this);
+			}
+			Exit();
+		}
 
 
 		/// <summary>
@@ -184,6 +196,16 @@ namespace AtenaStudio.Preprocessor.Commands
 
 		public string ToScript(object parameter)
 		{
+			if (parameter is Tuple<string, List<GmPoint>> data)
+			{
+				// The order matches TryParseScript: point ids, then the optional name.
+				string args = "points = [" + string.Join(", ", data.Item2.Select(p => p.Id)) + "]";
+				if (!string.IsNullOrEmpty(data.Item1))
+				{
+					args += ", name = \"" + data.Item1 + "\"";
+				}
+				return Data.Scripting.ScriptManager.CreateScript(GetType().Name, args);
+			}
 			throw new NotImplementedException();
 		}
 
@@ -296,6 +318,47 @@ namespace AtenaStudio.Preprocessor.Commands
 			}
 
 			RaiseForceToRedraw();
+		}
+
+		/// <summary>
+		/// Adds the placed points to the model (existing ones are saved), creates the polyline
+		/// curve whose ends are the first and last point and writes its script line, as lines are
+		/// created.
+		/// </summary>
+		private bool createPolyline(List<GmPoint> points, string name, CommandStamp stamp)
+		{
+			if (points.Count < 2)
+			{
+				Messaging.RegularMessages.ErrorEntityWasNotPlaced("Polyline");
+				return false;
+			}
+			foreach (var point in points)
+			{
+				if (point.Id == 0)
+				{
+					if (DataCenter.Instance.GmPoints.Add(point, true, stamp) == 0) return false;
+				}
+				else
+				{
+					DataCenter.Instance.GmPoints.Save(point, stamp);
+				}
+			}
+
+			var polyline = new CcPolyline();
+			foreach (var point in points)
+			{
+				polyline.Add(point.Location);
+			}
+			var ccCurve = CcPolylineCurve.Create(polyline);
+			// The ends are the model's points, so the curve links to them instead of new ones.
+			ccCurve.ReplaceStartPoint(points.First().CcPoint);
+			ccCurve.ReplaceEndPoint(points.Last().CcPoint);
+			var curve = new GmPolylineCurve(ccCurve, name, stamp, true);
+			DataCenter.Instance.GmCurves.Add(curve, stamp != null, stamp);
+
+			Data.Scripting.ScriptManager.Instance.ScriptHistory.AddScript(ToScript(Tuple.Create(name, points.ToList())), true, true);
+			Messaging.RegularMessages.SuccEntityWasAdded(curve.ToString());
+			return true;
 		}
 
 		private void GmPoint_SelectedChanged(object sender, EventArgs e)

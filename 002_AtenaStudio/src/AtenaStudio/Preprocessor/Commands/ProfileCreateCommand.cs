@@ -19,8 +19,8 @@ using AtenaStudio.Preprocessor.Extensions;
 namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
-    /// Singleton command that opens the profile dialog for a chosen profile type; it records no
-    /// script of its own.
+    /// Singleton command that opens the profile dialog for a chosen profile type and adds the
+    /// profile on OK ("profile" in scripts).
     /// </summary>
     public sealed class ProfileCreateCommand : UndoableCommand, IScriptable
     {
@@ -55,6 +55,16 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Create a new profile
                 CcProfileType profileType = GetProfileFromEntityDataType(entityDataType);
                 CreateNewProfile(profileType);
+            }
+            else if (parameter == null)
+            {
+                // The "profile" keyword: the dialog of the default profile type.
+                CreateNewProfile(GetProfileFromEntityDataType(EntityDataTypes.Profile));
+            }
+            else if (parameter is Profile profile)
+            {
+                // Script: the parsed profile is added under the script's stamp.
+                AddProfile(profile, ActiveState.StampOfScriptExecuteCommand);
             }
             else
                 throw new NotImplementedException();
@@ -92,21 +102,83 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseForceToRedraw();
         }
 
-        /// <summary>
-        /// Returns null, so a script line added from this command carries no content.
-        /// </summary>
         public String ToScript(Object parameter)
         {
-            return null;
+            if (parameter is Profile profile)
+            {
+                return ScriptManager.CreateScript(GetType().Name, ScriptBody(profile));
+            }
+            throw new ArgumentException("Unsupported parameter type.", nameof(parameter));
         }
 
         /// <summary>
-        /// Never parses, so this command cannot be replayed from a script.
+        /// Arguments: type, name, resultingType, radius, originX, originY, angle.
         /// </summary>
         public Boolean TryParseScript(Object[] args, out Object result)
         {
             result = null;
-            return false;
+            if (!TryParseProfile(args, 0, out ParametrizedProfile profile))
+                return false;
+            result = profile;
+            return true;
+        }
+
+        /// <summary>
+        /// Script arguments of a profile, in the order TryParseProfile reads them.
+        /// </summary>
+        internal static string ScriptBody(Profile profile)
+        {
+            var position = profile.ProfileDef.Position;
+            double angle = Math.Atan2(position.XAxis.Y, position.XAxis.X) * 180.0 / Math.PI;
+            double radius = (profile.ProfileDef as CcCircleProfile)?.Radius ?? 0.0;
+            return ConvertHelper.ToStringSeparatedByComma(
+                new object[] { profile.ProfileType, profile.Name, profile.ResultingType, radius, position.OriginX, position.OriginY, angle },
+                new[] { "type", "name", "resultingType", "radius", "originX", "originY", "angle" });
+        }
+
+        /// <summary>
+        /// Builds a profile from the script arguments starting at the given index. Only circle
+        /// profiles have parameters here.
+        /// </summary>
+        internal static bool TryParseProfile(Object[] args, int start, out ParametrizedProfile profile)
+        {
+            profile = null;
+            if (args.Length < start + 7 || args[start] == null)
+                return false;
+            if (!ParserHelper.TryParse(args[start].ToString(), out CcProfileType type) || type != CcProfileType.Circle)
+                return false;
+            string name = args[start + 1]?.ToString();
+            if (args[start + 2] == null || !ParserHelper.TryParse(args[start + 2].ToString(), out CcProfileResultingType resultingType))
+                return false;
+            var values = new double[4];
+            for (int i = 0; i < 4; i++)
+            {
+                if (args[start + 3 + i] == null || !ParserHelper.TryParse(args[start + 3 + i].ToString(), out values[i]))
+                    return false;
+            }
+            profile = CreateCircleProfile(name, resultingType, values[0], values[1], values[2], values[3]);
+            return true;
+        }
+
+        /// <summary>
+        /// Builds the profile the dialog's view model describes.
+        /// </summary>
+        internal static ParametrizedProfile CreateProfile(ParametrizedProfileViewModel viewModel)
+        {
+            if (viewModel is CircleProfileViewModel circle)
+            {
+                return CreateCircleProfile(circle.Name, circle.ResultingType, circle.Radius, circle.OriginX, circle.OriginY, circle.AngleDegrees);
+            }
+            return null;
+        }
+
+        private static ParametrizedProfile CreateCircleProfile(string name, CcProfileResultingType resultingType, double radius,
+            double originX, double originY, double angleDegrees)
+        {
+            double angle = angleDegrees * Math.PI / 180.0;
+            var position = new CcPlane(new CcPoint3d(originX, originY, 0.0),
+                new CcVector3d(Math.Cos(angle), Math.Sin(angle), 0.0), new CcVector3d(-Math.Sin(angle), Math.Cos(angle), 0.0));
+            return new CircleProfile(new CcCircleProfile(resultingType, position, radius, name), resultingType, name);
         }
 
         private void CreateNewProfile(CcProfileType type)
@@ -120,15 +192,27 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             PreWindowManager.Instance.ShowDialog(DialogTypes.Profile, true, _viewModel, _previewControl, null);
+
+            // The dialog is modal: on OK the profile it describes is added as one undo step.
+            if (_viewModel != null && _viewModel.DialogResult.GetValueOrDefault())
+            {
+                var profile = CreateProfile(_viewModel);
+                if (profile != null && AddProfile(profile, Stamp))
+                {
+                    SendUndoAdded(this);
+                }
+            }
         }
 
-        private void AddProfile(Profile profile)
+        private bool AddProfile(Profile profile, CommandStamp stamp)
         {
-            DataCenter.Instance.Profiles.Add(profile);
+            if (DataCenter.Instance.Profiles.Add(profile, stamp != null, stamp) == 0)
+                return false;
 
             // Add a command to command history
             String script = this.ToScript(profile);
             ScriptManager.Instance.ScriptHistory.AddScript(script, true);
+            return true;
         }
 
         /// <summary>

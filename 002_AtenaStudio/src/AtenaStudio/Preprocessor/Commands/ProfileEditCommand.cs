@@ -51,6 +51,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (parameter is ParametrizedProfile profile)
                 EditProfile(profile);
+            else if (parameter is Tuple<Profile, ParametrizedProfile> edit)
+                // Script: the profile takes the parsed parameters under the script's stamp.
+                ApplyEdit(edit.Item1, edit.Item2, Settings.ActiveState.StampOfScriptExecuteCommand);
             else
                 throw new NotImplementedException();
         }
@@ -81,6 +84,13 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public String ToScript(Object parameter)
         {
+            if (parameter is Tuple<Profile, ParametrizedProfile> edit)
+            {
+                // The edited profile by its old name, then its new parameters as "profile" writes them.
+                string parameters = ConvertHelper.ToStringSeparatedByComma(new object[] { edit.Item1.Name }, new string[] { "name" })
+                    + ", " + ProfileCreateCommand.ScriptBody(edit.Item2);
+                return ScriptManager.CreateScript(this.GetType().Name, parameters);
+            }
             if (parameter is Profile profile)
             {
                 string parameters = ConvertHelper.ToStringSeparatedByComma(new object[] { profile.Name }, new string[] { "name" });
@@ -90,16 +100,24 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         /// <summary>
-        /// One argument, the profile name.
+        /// The profile name alone opens its dialog; followed by the arguments of "profile" it
+        /// edits the profile at once.
         /// </summary>
         public Boolean TryParseScript(Object[] args, out Object result)
         {
             result = null;
-            if (args.Length != 1)
+            if (args.Length < 1 || args[0] == null)
                 return false;
             if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.Profiles, out Profile profile))
                 return false;
-            result = profile;
+            if (args.Length == 1)
+            {
+                result = profile;
+                return true;
+            }
+            if (!ProfileCreateCommand.TryParseProfile(args, 1, out ParametrizedProfile edited))
+                return false;
+            result = Tuple.Create(profile, edited);
             return true;
         }
 
@@ -113,6 +131,33 @@ namespace AtenaStudio.Preprocessor.Commands
             }
 
             PreWindowManager.Instance.ShowDialog(DialogTypes.Profile, true, _viewModel, _previewControl, null);
+
+            // The dialog is modal: on OK the profile takes the edited parameters as one undo step.
+            if (_viewModel != null && _viewModel.DialogResult.GetValueOrDefault())
+            {
+                var edited = ProfileCreateCommand.CreateProfile(_viewModel);
+                if (edited != null && ApplyEdit(profile, edited, Stamp))
+                {
+                    SendUndoSaved(this);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Puts the edited profile in place of the old one under the same id; the old one is saved
+        /// for undo.
+        /// </summary>
+        private bool ApplyEdit(Profile profile, ParametrizedProfile edited, CommandStamp stamp)
+        {
+            string script = ToScript(Tuple.Create(profile, edited));
+            edited.IdLock = Collections.AccessLocks.EntityIdLock;
+            edited.SetId(profile.Id);
+            edited.IdLock = Collections.AccessLocks.None;
+            DataCenter.Instance.Profiles.Save(profile, stamp);
+            if (!DataCenter.Instance.Profiles.Update(edited))
+                return false;
+            ScriptManager.Instance.ScriptHistory.AddScript(script, true);
+            return true;
         }
     }
 }

@@ -78,6 +78,8 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Apply()
         {
             base.Apply();
+            NewStamp();
+            bool converted = false;
 
             // ToList snapshots the selection because new surfaces are added to the model inside
             // the loop.
@@ -109,9 +111,15 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 // The original surface stays in the model next to its NURBS copy.
-                var nurbsSurface = GmSurface.Create(nurbs) as GmNurbsSurface;
-                DataCenter.Instance.GmSurfaces.Add(nurbsSurface);
+                var nurbsSurface = GmSurface.Create(nurbs, null, Stamp) as GmNurbsSurface;
+                DataCenter.Instance.GmSurfaces.Add(nurbsSurface, true, Stamp);
+                converted = true;
                 MessageCenter.Instance.SuccessMessage($"Surface {surface.Id} was converted to a nurbs surface.");
+            }
+            // One undo step per Apply, as the siblings record theirs.
+            if (converted)
+            {
+                SendUndoAdded(this);
             }
 
 

@@ -90,6 +90,10 @@ namespace AtenaStudio.Preprocessor.Commands
             // A fresh stamp per Apply keeps each confirmation a separate undo step.
             rotateSurfacesBoundary(surfaces, RotationShift, Stamp);
             _rotatesSurfacesCount += surfaces.Count;
+            if (surfaces.Count > 0)
+            {
+                SendUndoSaved(this);
+            }
 
             RaiseUnmarkedAll();
             RaiseForceToRedraw();

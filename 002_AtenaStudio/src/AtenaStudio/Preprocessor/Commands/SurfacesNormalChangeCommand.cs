@@ -78,6 +78,10 @@ namespace AtenaStudio.Preprocessor.Commands
             // A fresh stamp per Apply makes every confirmation a separate undo step.
             changeNormals(surfaces, Stamp);
             _normalsChangedCount += surfaces.Count;
+            if (surfaces.Count > 0)
+            {
+                SendUndoSaved(this);
+            }
 
             RaiseUnmarkedAll();
             RaiseForceToRedraw();

@@ -232,10 +232,11 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             IsSelectingStartPoint = true;
 
-            // Cursor drawing is switched off and the scene goes to navigation on every phase
-            // change, so both phases start from the same view state.
+            // Cursor drawing is switched off and the scene goes to placing (clicks pick the point,
+            // as in line creation) on every phase change, so both phases start from the same view
+            // state.
             ActiveState.DrawPointUnderCursor = false;
-            Scene.ControlMode = SceneControlMode.None;
+            Scene.ControlMode = SceneControlMode.Place;
 
             base.RaiseUnfocusAll();
             base.RaiseForceToRedraw();
@@ -247,7 +248,7 @@ namespace AtenaStudio.Preprocessor.Commands
             IsSelectingStartPoint = false;
 
             ActiveState.DrawPointUnderCursor = false;
-            Scene.ControlMode = SceneControlMode.None;
+            Scene.ControlMode = SceneControlMode.Place;
 
             base.RaiseUnfocusAll();
             base.RaiseForceToRedraw();

@@ -230,7 +230,7 @@ namespace AtenaStudio.Preprocessor.Commands
             IsSelectingStartPoint = true;
 
             ActiveState.DrawPointUnderCursor = false;
-            Scene.ControlMode = SceneControlMode.None;
+            Scene.ControlMode = SceneControlMode.Place;
 
             base.RaiseUnfocusAll();
             base.RaiseForceToRedraw();
@@ -242,7 +242,7 @@ namespace AtenaStudio.Preprocessor.Commands
             IsSelectingStartPoint = false;
 
             ActiveState.DrawPointUnderCursor = false;
-            Scene.ControlMode = SceneControlMode.None;
+            Scene.ControlMode = SceneControlMode.Place;
 
             base.RaiseUnfocusAll();
             base.RaiseForceToRedraw();
