@@ -5,11 +5,27 @@ namespace AtenaStudio.Preprocessor.UserInterface
   public partial class GeometryTreeView : UserControl
   {
     /// <summary>
-    /// Code-behind only loads the XAML; the tree has no logic here.
+    /// The tree's items carry their entity type: selecting one shows its data table.
     /// </summary>
     public GeometryTreeView()
     {
       InitializeComponent();
+    }
+
+    private void Tree_SelectedItemChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<object> e)
+    {
+      if ((e.NewValue as TreeViewItem)?.Tag is AtenaStudio.Preprocessor.Collections.EntityDataTypes type)
+      {
+        PreWindowManager.Instance.CollectionVM.ShowContent(type);
+      }
+    }
+
+    private void Add_Click(object sender, System.Windows.RoutedEventArgs e)
+    {
+      if ((tree.SelectedItem as TreeViewItem)?.Tag is AtenaStudio.Preprocessor.Collections.EntityDataTypes type)
+      {
+        PreWindowManager.Instance.ElementsTreeVM?.StartCreatingNewEntity(type);
+      }
     }
   }
 }

@@ -16,5 +16,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // there.
             this.DataContext = DataCenter.Instance;
         }
+
+        private void Tree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            // The node or a profile shows the profiles table, whose buttons edit and delete.
+            PreWindowManager.Instance.CollectionVM.ShowContent(Collections.EntityDataTypes.Profile);
+        }
     }
 }

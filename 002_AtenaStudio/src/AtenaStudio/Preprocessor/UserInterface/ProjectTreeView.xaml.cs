@@ -10,7 +10,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
     public partial class ProjectTreeView : UserControl
     {
         /// <summary>
-        /// The XAML holds only an empty Grid, so this panel has no tree content of its own.
+        /// Shows the model's geometry tree and its profiles.
         /// </summary>
         public ProjectTreeView()
         {

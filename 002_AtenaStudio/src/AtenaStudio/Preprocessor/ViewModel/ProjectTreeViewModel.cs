@@ -19,6 +19,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 		}
 
+		/// <summary>
+		/// Counts of the model's geometry shown in the project tree.
+		/// </summary>
+		public GeometryTreeViewModel GeometryTreeVM { get; } = new GeometryTreeViewModel();
+
 		
 	}
 }
