@@ -198,5 +198,47 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 
             ScriptingCommon.UndoLastAndAsserts(true);
         }
+
+        /// <summary>
+        /// A polyline through four existing points ends on the first and last of them.
+        /// </summary>
+        [TestMethod]
+        public void CreatePolyline()
+        {
+            var lines = new StringBuilder();
+            lines.AppendLine("point(location = [0, 0, 0]) # id = 1");
+            lines.AppendLine("point(location = [1, 0, 0]) # id = 2");
+            lines.AppendLine("point(location = [1, 1, 0]) # id = 3");
+            lines.AppendLine("point(location = [2, 1, 0]) # id = 4");
+            lines.AppendLine("polyline(points = [1, 2, 3, 4], name = \"P1\")");
+            ScriptExecuteCommand.Instance.Execute(lines.ToString());
+
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            var polyline = DataCenter.Instance.GmCurves[1] as GmPolylineCurve;
+            Assert.IsNotNull(polyline);
+            Assert.AreEqual("P1", polyline.Name);
+            Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count);
+            Assert.AreSame(DataCenter.Instance.GmPoints[1], polyline.StartPoint);
+            Assert.AreSame(DataCenter.Instance.GmPoints[4], polyline.EndPoint);
+
+            ScriptingCommon.UndoLastAndAsserts(true);
+        }
+
+        /// <summary>
+        /// A circle profile created by script carries its parameters and is undone with the script.
+        /// </summary>
+        [TestMethod]
+        public void CreateCircleProfile()
+        {
+            ScriptExecuteCommand.Instance.Execute("profile(type = \"Circle\", name = \"C1\", resultingType = \"Area\", radius = 0.25, originX = 0, originY = 0, angle = 0)");
+
+            Assert.AreEqual(1, DataCenter.Instance.Profiles.Count);
+            var profile = DataCenter.Instance.Profiles[1] as AtenaStudio.Preprocessor.Data.Profiles.CircleProfile;
+            Assert.IsNotNull(profile);
+            Assert.AreEqual("C1", profile.Name);
+            Assert.AreEqual(0.25, (profile.ProfileDef as CcCircleProfile).Radius);
+
+            ScriptingCommon.UndoLastAndAsserts(true);
+        }
     }
 }

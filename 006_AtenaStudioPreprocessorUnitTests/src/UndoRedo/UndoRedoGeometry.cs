@@ -1036,5 +1036,24 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             Assert.AreEqual(0, DataCenter.Instance.GmSurfaces.Count);
         }
         #endregion
+
+        /// <summary>
+        /// Converting a curve to a NURBS curve is its own undo step, and the line created before
+        /// it can still be undone afterwards.
+        /// </summary>
+        [TestMethod]
+        public void ConvertCurveToNurbsCurveIsUndoable()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0.5, 0])");
+            DataCenter.Instance.GmCurves[1].Select();
+            CurveToNurbsCurveConvertCommand.Instance.Apply();
+            Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
+            Assert.IsInstanceOfType(DataCenter.Instance.GmCurves[2], typeof(GmNurbsCurve));
+
+            UndoCommand.Instance.Execute(null);
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+
+            Scripting.ScriptingCommon.UndoLastAndAsserts(true);
+        }
     }
 }
