@@ -78,6 +78,12 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (parameter == null ||
 				string.IsNullOrWhiteSpace(parameter.ToString()))
 			{
+				// An empty command line (Enter) confirms the collected points, as the prompt says.
+				if (parameter != null && _points.Count > 0)
+				{
+					Apply();
+					return;
+				}
 				//starts an interaction
 				start();
 				return;
@@ -136,7 +142,7 @@ namespace AtenaStudio.Preprocessor.Commands
 		public override void Apply()
 		{
 			NewStamp();
-			if (createPolyline(_points, _polylineName, Stamp))
+			if (_points.Count > 0 && createPolyline(_points, _polylineName, Stamp))
 			{
 				SendUndoAdded(this);
 			}
