@@ -87,13 +87,13 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter is Tuple<Profile, ParametrizedProfile> edit)
             {
                 // The edited profile by its old name, then its new parameters as "profile" writes them.
-                string parameters = ConvertHelper.ToStringSeparatedByComma(new object[] { edit.Item1.Name }, new string[] { "name" })
+                string parameters = ConvertHelper.ToStringSeparatedByComma(new object[] { edit.Item1.Name }, new string[] { "profile" })
                     + ", " + ProfileCreateCommand.ScriptBody(edit.Item2);
                 return ScriptManager.CreateScript(this.GetType().Name, parameters);
             }
             if (parameter is Profile profile)
             {
-                string parameters = ConvertHelper.ToStringSeparatedByComma(new object[] { profile.Name }, new string[] { "name" });
+                string parameters = ConvertHelper.ToStringSeparatedByComma(new object[] { profile.Name }, new string[] { "profile" });
                 return ScriptManager.CreateScript(this.GetType().Name, parameters);
             }
             throw new ArgumentException("Unsupported parameter type.", "parameter");
@@ -110,7 +110,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 return false;
             if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.Profiles, out Profile profile))
                 return false;
-            if (args.Length == 1)
+            if (args.Length == 1 || args[1] == null)
             {
                 result = profile;
                 return true;
