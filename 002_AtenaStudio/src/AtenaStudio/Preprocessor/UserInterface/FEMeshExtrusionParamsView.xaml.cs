@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             editButton.CommandParameter = new Tuple<int, FEMeshParamsType>((int)editButton.CommandParameter,
                 FEMeshParamsType.Extrusion);
 
-            if (WpfHelper.SelectIfRowsSelectionWasChanged(DataCenter.Instance.FEMeshSizeParams, e))
+            if (WpfHelper.SelectIfRowsSelectionWasChanged(DataCenter.Instance.FEMeshExtrusionParams, e))
             {
                 RaiseSelectedRowsChanged(e.AddedItems);
             }
