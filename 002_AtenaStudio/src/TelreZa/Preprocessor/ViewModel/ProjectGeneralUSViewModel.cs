@@ -21,9 +21,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public ProjectGeneralUSViewModel( bool isUserPreferences )
             : base( isUserPreferences )
         {
-            // GCode is passed to the enum helper and so is kept out of the choices offered
-            // here.
-            AvailableAnalysisTypes = HelperFunctions.GetValuesOfEnum<AnalysisType>( AnalysisType.GCode );
+            // Every analysis type is offered here; the licence checks the one chosen.
+            AvailableAnalysisTypes = HelperFunctions.GetValuesOfEnum<AnalysisType>();
             AvailableSpaceTypes = ActiveState.AvailableSpaceTypes;
 
             // Properties are loaded before the unit list is built, so the list matches the stored
