@@ -66,10 +66,17 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (dlg.ShowDialog() != true)
                     return;
 
-                // All data is cleared only after the dialog is confirmed, keeping the project
-                // settings the dialog set (name, folder, analysis, space, units). The windows are
-                // then reinitialized, the new project is saved over the file the dialog wrote, and
-                // it is marked unchanged before the redraw.
+                // All data is cleared only after the dialog is confirmed. The project settings go
+                // back to their defaults first and then take the dialog's name, folder, analysis,
+                // space and units. The windows are then reinitialized, the new project is saved
+                // over the file the dialog wrote, and it is marked unchanged before the redraw.
+                var dialogVM = (ViewModel.NewPreProjectViewModel)dlg.DataContext;
+                ProjectSettings.Instance.SetDefault(false);
+                ProjectSettings.Instance.ProjectName = dialogVM.ProjectName;
+                ProjectSettings.Instance.ProjectDirectoryPath = dialogVM.ProjectDirectoryPath;
+                ProjectSettings.Instance.AnalysisType = dialogVM.AnalysisType;
+                ProjectSettings.Instance.SpaceType = dialogVM.SpaceType;
+                ProjectSettings.Instance.UnitsBaseSystem = dialogVM.UnitsBaseSystem;
                 ProjectHelper.ClearAll(false, false);
 
                 PreWindowManager.Instance.Initialize();
