@@ -89,8 +89,22 @@ namespace AtenaStudio.Preprocessor.UserInterface
 			updateProjectionButtons();
 		}
 
+		private System.Drawing.Point rightMouseDownLocation;
+
+		/// <summary>
+		/// The GL control takes the right button, so its release without a drag opens the context
+		/// menu of the host; not while selecting, where a right click focuses the next entity under
+		/// the cursor.
+		/// </summary>
 		private void modelViewControl_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
+			if (e.Button == System.Windows.Forms.MouseButtons.Right && e.Location == rightMouseDownLocation
+				&& !(AtenaStudio.Graphics.Scene.ControlMode == AtenaStudio.Graphics.SceneControlMode.SelectPre && SelectionManager.Instance.CanFocusNextEntity()))
+			{
+				modelViewContextMenu.PlacementTarget = modelViewHost;
+				modelViewContextMenu.DataContext = DataContext;
+				modelViewContextMenu.IsOpen = true;
+			}
 		}
 
 		private void WindowsFormsHost_Initialized(object sender, EventArgs e)
@@ -100,6 +114,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 			ModelViewControl.MakeCurrent();
 			(sender as System.Windows.Forms.Integration.WindowsFormsHost).Child = ModelViewControl;
 			ModelViewControl.MouseClick += new System.Windows.Forms.MouseEventHandler(this.modelViewControl_MouseClick);
+			ModelViewControl.MouseDown += (s, e) => { if (e.Button == System.Windows.Forms.MouseButtons.Right) rightMouseDownLocation = e.Location; };
 			// Marks this view as an enhanced focus scope for keyboard focus handling.
 			EnhancedFocusScope.SetIsEnhancedFocusScope(this, true);
 		}
