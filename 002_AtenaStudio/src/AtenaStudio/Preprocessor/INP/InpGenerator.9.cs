@@ -221,7 +221,7 @@ namespace AtenaStudio.Preprocessor.INP
                             grStart + c,
                             elType.Name,
                             typStart + c,
-                            mat.GetInpId(IdealisationType.BEAM_3D),
+                            mat.GetInpId(IdealisationType.THREE_D),
                             id);
                     }
 
@@ -333,7 +333,7 @@ namespace AtenaStudio.Preprocessor.INP
                     }
 
                     // A beam 1d geometry gets a single group at offset 1, and its material id
-                    // follows the geometry's own idealisation rather than the fixed ATENABeam one
+                    // follows the geometry's own idealisation rather than the fixed 3D one
                     // used for 3d beams.
                     sb.FormatAppendLine(
                         "ELEMENT GROUP ID {0} NAME \"{1}\" TYPE {2} MATERIAL {3} GEOMETRY {4} ;",
