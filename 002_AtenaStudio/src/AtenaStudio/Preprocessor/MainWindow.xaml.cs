@@ -711,7 +711,9 @@ namespace AtenaStudio.Preprocessor
             foreach (var name in fileNames)
             {
               var importer = ImportCommand.Instance.Import(importToolName, name, name, false);
-              importers.Add(new Tuple<Importer, string, string>(importer, name, ImportCommand.Instance.ActiveImportArgument));
+              // A file whose import was refused or ended at once hands back no importer and is left out.
+              if (importer != null)
+                importers.Add(new Tuple<Importer, string, string>(importer, name, ImportCommand.Instance.ActiveImportArgument));
             }
           }
 

@@ -379,11 +379,11 @@ namespace AtenaStudio.Preprocessor.Commands
 					// chech and accept analysis type and space type
 					if (!CheckAnalysisAndSpaceType(importer, missingFiles, fileAnalysisType, fileSpaceType))
 					{
-						// A refused check ends the import as a cancelled one, like the DXF layer
-						// dialog below: the completion handler runs once and the import is not started.
-						executeImport = false;
+						// A refused check ends the import as a cancelled one: the completion handler
+						// runs once, and no importer is handed back, so a batch cannot start it.
 						ActiveState.CancellingImportDeserialization = true;
 						Importer_RunWorkerCompleted();
+						return null;
 					}
 				}
 
