@@ -1,7 +1,10 @@
+using System;
 using System.Xml;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Base;
+using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
+using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.Data.Profiles
 {
@@ -19,7 +22,8 @@ namespace AtenaStudio.Preprocessor.Data.Profiles
         }
 
         /// <summary>
-        /// Writes the profile under the SerializeName of its runtime type.
+        /// Writes the profile under the SerializeName of its runtime type, with the radius of a
+        /// circle and the origin and angle (degrees) of its position, as "profile" scripts give them.
         /// </summary>
         public virtual void Serialize(XmlWriter writer)
         {
@@ -28,6 +32,13 @@ namespace AtenaStudio.Preprocessor.Data.Profiles
             writer.WriteAttributeString(nameof(Id), Id.ToString());
             writer.WriteAttributeString(nameof(Name), Name);
             writer.WriteAttributeString(nameof(ResultingType), ResultingType.ToString());
+            if (ProfileDef is CcCircleProfile circle)
+            {
+                writer.WriteAttributeString("Radius", circle.Radius.ToInvariantString());
+            }
+            var position = ProfileDef.Position;
+            writer.WriteAttributeString("Origin", new double[] { position.OriginX, position.OriginY }.ToStringSeparatedByComma());
+            writer.WriteAttributeString("Angle", (Math.Atan2(position.XAxis.Y, position.XAxis.X) * 180.0 / Math.PI).ToInvariantString());
             writer.WriteEndElement();
         }
     }

@@ -343,6 +343,12 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             // If the PRE name is not mapped, the TryGetKey result decides the prefix, and the
             // script may then have no function name.
             CommandMap.TryGetKey(commandInPre, out command);
+            // A body built to follow other arguments begins with ", "; the comma is dropped so
+            // the call is valid Python.
+            if (scriptBody != null && scriptBody.StartsWith(","))
+            {
+                scriptBody = scriptBody.Substring(1).TrimStart();
+            }
             return command + "(" + scriptBody + ")" + scriptComment;
         }
 

@@ -740,7 +740,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ShowPrompt(_locateStartPointPrompt);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.Pan;
+            Scene.ControlMode = SceneControlMode.Place;
 
             RaiseUnfocusAll();
             RaiseForceToRedraw();
@@ -756,7 +756,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             ShowPrompt(_locateEndPointPrompt);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.Pan;
+            Scene.ControlMode = SceneControlMode.Place;
 
             RaiseUnfocusAll();
             RaiseForceToRedraw();

@@ -327,7 +327,7 @@ namespace AtenaStudio.Preprocessor.Commands
 		}
 
 		/// <summary>
-		/// Adds the placed points to the model (existing ones are saved), creates the polyline
+		/// Adds the placed points to the model, each with its script line (existing ones are saved), creates the polyline
 		/// curve whose ends are the first and last point and writes its script line, as lines are
 		/// created.
 		/// </summary>
@@ -343,6 +343,8 @@ namespace AtenaStudio.Preprocessor.Commands
 				if (point.Id == 0)
 				{
 					if (DataCenter.Instance.GmPoints.Add(point, true, stamp) == 0) return false;
+					// The new point gets its own line ahead of the polyline's, which names it by id.
+					Data.Scripting.ScriptManager.Instance.ScriptHistory.AddScript(PointsCreateCommand.Instance.ToScript(point), true, true);
 				}
 				else
 				{

@@ -172,7 +172,7 @@ namespace AtenaStudio.Preprocessor.Commands
             return null;
         }
 
-        private static ParametrizedProfile CreateCircleProfile(string name, CcProfileResultingType resultingType, double radius,
+        internal static ParametrizedProfile CreateCircleProfile(string name, CcProfileResultingType resultingType, double radius,
             double originX, double originY, double angleDegrees)
         {
             double angle = angleDegrees * Math.PI / 180.0;

@@ -1,3 +1,4 @@
+using System;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.Profiles;
 using CALMENO.GeometryLibrary;
@@ -16,7 +17,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         { }
 
         /// <summary>
-        /// Copies identity fields from the profile; origin and angle keep their defaults of zero. A
+        /// Copies identity fields and the origin and angle (degrees) of the profile's position. A
         /// null profile throws on the name read.
         /// </summary>
         protected ParametrizedProfileViewModel(ParametrizedProfile profile)
@@ -27,6 +28,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // Assigns the field, not the property, so no change notification fires while the view
             // model is being built.
             _resultingType = profile.ResultingType;
+            var position = profile.ProfileDef.Position;
+            _originX = position.OriginX;
+            _originY = position.OriginY;
+            _angleDegrees = Math.Atan2(position.XAxis.Y, position.XAxis.X) * 180.0 / Math.PI;
         }
 
         public ParametrizedProfile Profile { get; set; }

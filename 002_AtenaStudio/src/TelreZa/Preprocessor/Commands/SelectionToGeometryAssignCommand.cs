@@ -261,8 +261,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
-            // Scene navigation is turned off for the duration of the pick.
-            Scene.ControlMode = SceneControlMode.None;
+            // Clicks in the view pick the geometry for the duration of the assignment.
+            Scene.ControlMode = SceneControlMode.SelectPre;
 
             _isAssigning = true;
 
