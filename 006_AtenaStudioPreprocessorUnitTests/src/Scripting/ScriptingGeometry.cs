@@ -9,6 +9,9 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Localization;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.T3d;
+using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
@@ -239,6 +242,60 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(0.25, (profile.ProfileDef as CcCircleProfile).Radius);
 
             ScriptingCommon.UndoLastAndAsserts(true);
+        }
+
+        /// <summary>
+        /// A project holding a circle profile is saved and opened again as the save and open
+        /// commands do it: the profile comes back with its radius, origin and angle.
+        /// </summary>
+        [TestMethod]
+        public void SaveAndReopenCircleProfile()
+        {
+            ScriptExecuteCommand.Instance.Execute("profile(type = \"Circle\", name = \"C1\", resultingType = \"Area\", radius = 0.25, originX = 1, originY = 2, angle = 30)");
+
+            var stream = new System.IO.MemoryStream();
+            using (var writer = System.Xml.XmlWriter.Create(stream))
+            {
+                PreProject.Instance.SaveToWriter(writer, DataCenter.Instance.Serialize, null,
+                    T3dGlobalOptions.Instance.Serialize, null, ScriptManager.Instance.Serialize);
+            }
+            stream.Position = 0;
+
+            DataCenter.Instance.Clear(false, true);
+            ActiveState.Deserializing = true;
+            PreProject.Instance.LoadFromXDocument(System.Xml.Linq.XDocument.Load(stream), DataCenter.Instance.Deserialize,
+                T3dGlobalOptions.Instance.DeserializeFrom, null, ScriptManager.Instance.DeserializeFrom, null);
+            ActiveState.Deserializing = false;
+
+            Assert.AreEqual(1, DataCenter.Instance.Profiles.Count);
+            var profile = DataCenter.Instance.Profiles[1] as AtenaStudio.Preprocessor.Data.Profiles.CircleProfile;
+            Assert.IsNotNull(profile);
+            Assert.AreEqual("C1", profile.Name);
+            var position = profile.ProfileDef.Position;
+            Assert.AreEqual(0.25, (profile.ProfileDef as CcCircleProfile).Radius);
+            Assert.AreEqual(1.0, position.OriginX, 1e-9);
+            Assert.AreEqual(2.0, position.OriginY, 1e-9);
+            Assert.AreEqual(30.0, Math.Atan2(position.XAxis.Y, position.XAxis.X) * 180.0 / Math.PI, 1e-9);
+        }
+
+        /// <summary>
+        /// The history a curve reversal leaves replays into an empty model: the line comes back
+        /// reversed.
+        /// </summary>
+        [TestMethod]
+        public void ReplayRecordedCurvesReverse()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])");
+            DataCenter.Instance.GmCurves[1].Select();
+            CurvesReverseCommand.Instance.Apply();
+            var history = string.Join(Environment.NewLine, ScriptManager.Instance.ScriptHistory.History);
+
+            CommonUnitTestsClass.TestInitialize(true);
+            ScriptExecuteCommand.Instance.Execute(history);
+
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            Assert.AreSame(DataCenter.Instance.GmPoints[2], DataCenter.Instance.GmCurves[1].StartPoint);
+            Assert.AreSame(DataCenter.Instance.GmPoints[1], DataCenter.Instance.GmCurves[1].EndPoint);
         }
     }
 }

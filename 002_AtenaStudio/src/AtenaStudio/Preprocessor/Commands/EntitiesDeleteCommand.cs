@@ -538,6 +538,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
 				// Select general geometric entity's group in script
 				ScriptHelper.FillGeometryGroupAccordingToScriptArguments(group, args, ref arg);
+				// The helper leaves arg at the interfaces3d slot.
+				arg++;
 
 				// Profiles
 				if (args[arg] != null && args[arg].ToString() == AtenaStudio.Preprocessor.Data.Scripting.ScriptManager.AllItemsKeyword)
