@@ -327,9 +327,9 @@ namespace AtenaStudio.Preprocessor.Commands
 		}
 
 		/// <summary>
-		/// Adds the placed points to the model, each with its script line (existing ones are saved), creates the polyline
-		/// curve whose ends are the first and last point and writes its script line, as lines are
-		/// created.
+		/// Adds the placed points to the model, each with its script line (existing ones are
+		/// saved), creates the polyline curve whose ends are the first and last point and writes
+		/// its script line, as lines are created.
 		/// </summary>
 		private bool createPolyline(List<GmPoint> points, string name, CommandStamp stamp)
 		{
