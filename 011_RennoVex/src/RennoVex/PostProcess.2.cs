@@ -88,9 +88,12 @@ namespace RennoVex
             return string.Empty;
         }
 
-        /// <summary>The kernel's update check; nothing to check without it.</summary>
+        /// <summary>The kernel's update check; nothing to check without it. The silent start-up check stays
+        /// quiet; asked for, it fails with an exception, which the caller reports.</summary>
         public static void RunUpdateCheck(bool silent)
         {
+            if (!silent)
+                throw new NotSupportedException("No update check is available here: the analysis kernel is not available.");
         }
 
         public static string GetProductVersionString()

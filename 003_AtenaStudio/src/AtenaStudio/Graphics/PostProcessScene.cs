@@ -306,12 +306,14 @@ namespace AtenaStudio.Graphics
             }
 
             // Without an object of its own, a scene gets a copy restricted to the chosen groups.
-            // Otherwise only those groups of the existing one are updated.
+            // Otherwise only those groups of the existing one are updated. A source without a
+            // result model has no object, and so nothing to copy.
             if(postProcessObject == null)
             {
-                postProcessObject = PostProcess.CreateCopy(scene.PostProcessObject, groups);
+                if (scene.PostProcessObject != null)
+                    postProcessObject = PostProcess.CreateCopy(scene.PostProcessObject, groups);
             }
-            else
+            else if (scene.PostProcessObject != null)
             {
                 postProcessObject.UpdatePostProcess(scene.PostProcessObject, groups);
             }
@@ -321,12 +323,13 @@ namespace AtenaStudio.Graphics
             if (groups.HasFlag(SceneViewGroups.Activities))
             {
                 this.CurrentActivity = scene.CurrentActivity;
-                ActivityControlViewModel.SetVisibleActivity(this.CurrentActivity, postProcessObject, this);
+                if (postProcessObject != null)
+                    ActivityControlViewModel.SetVisibleActivity(this.CurrentActivity, postProcessObject, this);
             }
 
             // The legends are rebuilt after the post-process update so that they are not
             // overwritten by the copied state.
-            if (groups.HasFlag(SceneViewGroups.Results))
+            if (groups.HasFlag(SceneViewGroups.Results) && postProcessObject != null)
             {
                 foreach (var type in AtenaStudio.Utils.HelperFunctions.GetValuesOfEnum<ResultType>())
                 {

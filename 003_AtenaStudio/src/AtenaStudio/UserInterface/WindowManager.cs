@@ -1617,6 +1617,12 @@ namespace AtenaStudio.UserInterface
                                 }
                             }
                         }
+                        else
+                        {
+                            // No result model is loaded in the window, so there is no drawn structure to write.
+                            ReportMessage("The structure window shows no result model: no 3d printer file was written.", "Export 3d printer file",
+                                MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                        }
                     }
                 }
             } while (messageBoxResult == MessageBoxResult.Cancel); 

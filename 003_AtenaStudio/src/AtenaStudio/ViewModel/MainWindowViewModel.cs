@@ -312,7 +312,14 @@ namespace AtenaStudio.ViewModel
 
         private void updateCheckExecute(object param)
         {
-            PostProcess.RunUpdateCheck(false);
+            try
+            {
+                PostProcess.RunUpdateCheck(false);
+            }
+            catch (Exception ex)
+            {
+                WindowManager.ReportMessage(ex.Message, "Check for updates", MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
+            }
         }
 
         private void showWindowExecute(object param)

@@ -489,8 +489,8 @@ namespace AtenaStudio.ObjectModel
 
         /// <summary>
         /// Runs one output command on the kernel, on the given step's model, else on the active
-        /// step's; the end comes through CommandExecutionFinished, at once with false when no step model
-        /// is loaded. saveToDB asks the kernel to keep the
+        /// step's; the end comes through CommandExecutionFinished, with false when no step model
+        /// is loaded (queued on the dispatcher, so it comes after the caller has opened its progress window). saveToDB asks the kernel to keep the
         /// command's results (replacing earlier ones); the execution parameters carry no such
         /// field, so it is not passed on.
         /// </summary>
@@ -502,10 +502,10 @@ namespace AtenaStudio.ObjectModel
                 CurrentStepFEModel = feModelCache ?? (ActiveStep != null ? ActiveStep.FEModelCache : null),
                 CatchFPInstructs = catchFPInstructs
             };
-            // Without a loaded step model there is nothing to run the command on: it fails at once.
+            // Without a loaded step model there is nothing to run the command on: it fails.
             if (parameters.CurrentStepFEModel == null)
             {
-                command_Finished(false);
+                dispatcher.BeginInvoke(DispatcherPriority.Background, new Action<bool>(command_Finished), false);
                 return;
             }
             Execution exe = Execution.CreateNew(parameters);
