@@ -483,4 +483,37 @@ namespace AtenaStudio.UserInterface
             return parameter;
         }
     }
+
+    /// <summary>
+    /// Shows a GDI+ bitmap (the animation's frame preview) in an Image: the bitmap is copied into a
+    /// frozen bitmap image, so the source may change the bitmap afterwards.
+    /// </summary>
+    [ValueConversion(typeof(System.Drawing.Bitmap), typeof(System.Windows.Media.ImageSource))]
+    public class BitmapToImageSourceConverter : IValueConverter
+    {
+        public static readonly BitmapToImageSourceConverter Instance = new BitmapToImageSourceConverter();
+
+        private BitmapToImageSourceConverter() { }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            var bitmap = value as System.Drawing.Bitmap;
+            if (bitmap == null) return null;
+            var stream = new System.IO.MemoryStream();
+            bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Bmp);
+            stream.Position = 0;
+            var image = new System.Windows.Media.Imaging.BitmapImage();
+            image.BeginInit();
+            image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+            image.StreamSource = stream;
+            image.EndInit();
+            image.Freeze();
+            return image;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
 }
