@@ -2438,7 +2438,14 @@ namespace AtenaStudio.UserInterface
         {
             using (DialogViewModel dialogViewModel = createViewModelForPropertyDialog(forContent, resultType))
             {
-                if (dialogViewModel != null)
+                // A structure window without a result model has no post-process settings to show.
+                if (dialogViewModel == null)
+                {
+                    ReportMessage("The structure window shows no result model: there are no properties to set.", "Structure properties",
+                        MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
+                    return;
+                }
+                else
                 {
                     dialogViewModel.HasApplyButton = hasApplyButton;
                     dialogViewModel.SelectedTabIndex = selectedTabIndex;
