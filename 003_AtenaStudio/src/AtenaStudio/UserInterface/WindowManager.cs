@@ -1617,6 +1617,12 @@ namespace AtenaStudio.UserInterface
                                 }
                             }
                         }
+                        else
+                        {
+                            // No result model is loaded in the window, so there is no drawn structure to write.
+                            ReportMessage("The structure window shows no result model: no 3d printer file was written.", "Export 3d printer file",
+                                MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                        }
                     }
                 }
             } while (messageBoxResult == MessageBoxResult.Cancel); 
@@ -2432,7 +2438,14 @@ namespace AtenaStudio.UserInterface
         {
             using (DialogViewModel dialogViewModel = createViewModelForPropertyDialog(forContent, resultType))
             {
-                if (dialogViewModel != null)
+                // A structure window without a result model has no post-process settings to show.
+                if (dialogViewModel == null)
+                {
+                    ReportMessage("The structure window shows no result model: there are no properties to set.", "Structure properties",
+                        MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
+                    return;
+                }
+                else
                 {
                     dialogViewModel.HasApplyButton = hasApplyButton;
                     dialogViewModel.SelectedTabIndex = selectedTabIndex;
