@@ -37,6 +37,31 @@ namespace AtenaStudio.Preprocessor.ViewModel
         private RelayCommand _setVectorYCommand;
         private RelayCommand _setVectorZCommand;
 
+        public CurvesBeamVectorChangeCSViewModel()
+        {
+            _cadCommand = CurvesBeamVectorChangeCommand.Instance;
+
+            // Only the curves selector is shown; both selection events are removed in Dispose.
+            _geometrySelectTemplateViewModel = new GeometrySelectTemplateViewModel(_cadCommand);
+            _geometrySelectTemplateViewModel.SelectPointsVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.SelectCurvesVisibility = Visibility.Visible;
+            _geometrySelectTemplateViewModel.SelectSurfacesVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.SelectSolidsVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.SelectInterfaces2dVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.SelectInterfaces3dVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.GeometrySelectionWasChanged += CurvesBeamVectorChangeCommand_GeometrySelectionWasChanged;
+            InteractiveCommand.GeometrySelectionWasChanged += CurvesBeamVectorChangeCommand_GeometrySelectionWasChanged;
+
+            _setVectorXCommand = new RelayCommand(setVectorXExecute);
+            _setVectorYCommand = new RelayCommand(setVectorYExecute);
+            _setVectorZCommand = new RelayCommand(setVectorZExecute);
+
+            AvailableModes = new CcVectorVxDef[] { CcVectorVxDef.ElementType, CcVectorVxDef.UserDefined };
+            AvailableReverseVectorV1Directions = new CcDirection[] { CcDirection.Identical, CcDirection.Opposite, CcDirection.Reversed };
+            ElementTypesVectorsV3Items = new ObservableCollection<CurvesVector3Item>();
+            updateVectorV3Items();
+        }
+
         private void CurvesBeamVectorChangeCommand_GeometrySelectionWasChanged(object sender, EventArgs e)
         {
             updateVectorV3Items();

@@ -40,6 +40,31 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         #endregion
 
+        public SurfacesShellVectorChangeCSViewModel()
+        {
+            _cadCommand = SurfacesShellVectorChangeCommand.Instance;
+
+            // Only the surfaces selector is shown; both selection events are removed in Dispose.
+            _geometrySelectTemplateViewModel = new GeometrySelectTemplateViewModel(_cadCommand);
+            _geometrySelectTemplateViewModel.SelectPointsVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.SelectCurvesVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.SelectSurfacesVisibility = Visibility.Visible;
+            _geometrySelectTemplateViewModel.SelectSolidsVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.SelectInterfaces2dVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.SelectInterfaces3dVisibility = Visibility.Collapsed;
+            _geometrySelectTemplateViewModel.GeometrySelectionWasChanged += SurfacesShellVectorChangeCommand_GeometrySelectionWasChanged;
+            InteractiveCommand.GeometrySelectionWasChanged += SurfacesShellVectorChangeCommand_GeometrySelectionWasChanged;
+
+            _setVectorXCommand = new RelayCommand(setVectorXExecute);
+            _setVectorYCommand = new RelayCommand(setVectorYExecute);
+            _setVectorZCommand = new RelayCommand(setVectorZExecute);
+
+            AvailableModes = new CcVectorVxDef[] { CcVectorVxDef.ElementType, CcVectorVxDef.UserDefined };
+            AvailableReverseNormalDirections = new CcDirection[] { CcDirection.Identical, CcDirection.Opposite, CcDirection.Reversed };
+            ElementTypesVectorsV1Items = new ObservableCollection<SurfacesVectorV1Item>();
+            updateVectorV1Items();
+        }
+
         #region Events
 
         private void SurfacesShellVectorChangeCommand_GeometrySelectionWasChanged(object sender, EventArgs e)
