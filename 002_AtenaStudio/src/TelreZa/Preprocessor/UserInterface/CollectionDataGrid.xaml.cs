@@ -38,8 +38,8 @@ namespace AtenaStudio.Preprocessor.UserInterface {
             if (e.Key == Key.Delete) {
                 var entitiesDeleteCommand = (BaseCommand)EntitiesDeleteCommand.Instance;
                 // Only selected rows that are IProjectEntity are passed to the delete command;
-                // OfType drops any other row objects.
-                entitiesDeleteCommand.Execute(this.SelectedItems.OfType<IProjectEntity>());
+                // OfType drops any other row objects, and the list is the form the command takes.
+                entitiesDeleteCommand.Execute(this.SelectedItems.OfType<IProjectEntity>().ToList());
             }
 
             base.OnKeyDown(e);
