@@ -1054,6 +1054,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         private void InsertSolidInFiberCoords(object obj)
         {
+            // A table row's button passes its row, which then is the selected one.
+            if (obj is BeamCellViewModel row) SelectedFiberCoords = row;
             AddSolidRow();
             SelectedFiberCoords = SolidCell.Last();
             var script = ElementGeometrySolidCoordsAddCommand.Instance.ToScript(
@@ -1072,6 +1074,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         private void InsertRebar(object obj)
         {
+            // A table row's button passes its row, which then is the selected one.
+            if (obj is BeamCellViewModel row) SelectedFiberCoords = row;
             AddRebarRow();
             SelectedFiberCoords = ReinforcementBars.Last();
             var script = ElementGeometryRebarCoordsAddCommand.Instance.ToScript(
@@ -1097,6 +1101,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         private void DeleteSolidFromFiberCoords(object obj)
         {
+            // A table row's button passes its row, which then is the selected one.
+            if (obj is BeamCellViewModel row) SelectedFiberCoords = row;
             var id = SelectedFiberCoords.Id;
             SolidCell.Remove(SelectedFiberCoords);
             if (ElementGeometrySolidCoordsDeleteCommand.Instance.DeleteSolid(Geometry, id))
@@ -1120,6 +1126,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         private void DeleteRebar(object obj)
         {
+            // A table row's button passes its row, which then is the selected one.
+            if (obj is BeamCellViewModel row) SelectedFiberCoords = row;
             var id = SelectedFiberCoords.Id;
             ReinforcementBars.Remove(SelectedFiberCoords);
             if (ElementGeometryRebarCoordsDeleteCommand.Instance.DeleteRebar(Geometry, id))

@@ -749,6 +749,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         private void DeleteLayerButton(object obj)
         {
+            // The layer table's row button passes its row, which then is the selected one.
+            if (obj is ShellReinfLayerViewModel row) this.SelectedReinforcementLayers = row;
             // Requires a selected layer; with none selected this throws a NullReferenceException.
             // The id is read before removal, because the script refers to the layer by id.
             int id = this.SelectedReinforcementLayers.Id;
