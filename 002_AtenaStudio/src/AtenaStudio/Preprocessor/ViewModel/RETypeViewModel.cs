@@ -1688,7 +1688,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// <summary>
         /// Fills the choice lists for the current main type: the main types RETypeHelper can
         /// create, the bond types the main type offers (null when it offers none), and every
-        /// region type, bar end and anchor type but None.
+        /// region type, bar end and anchor type but None, and the reinforcing materials (tendon
+        /// materials first for a tendon type).
         /// </summary>
         private void SetAllAvailableTypes()
         {
@@ -1698,6 +1699,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             AvailableRegionTypes = new[] { RERegionType.DiscreteReinforcement, RERegionType.SmearedReinforcement };
             AvailableBarEnds = (REBarEnd[])Enum.GetValues(typeof(REBarEnd));
             AvailableAnchorTypes = (REAnchorType[])Enum.GetValues(typeof(REAnchorType));
+            AvailableMaterials = ElementType.GetAvailableReMaterials(out _, _selectedREMainType != REMainType.TendonType);
         }
 
         /// <summary>
