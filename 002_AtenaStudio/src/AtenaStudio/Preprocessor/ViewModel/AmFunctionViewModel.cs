@@ -208,6 +208,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public bool CanChangeFunctionType { get { return Function.CanChangeFunctionType; } }
 
+        /// <summary>
+        /// The kinds offered in the dialog: those the INP writer names (TOTAL, INCREMENT).
+        /// </summary>
+        public AmFunctionType[] AvailableFunctionTypes { get; } = ((AmFunctionType[])Enum.GetValues(typeof(AmFunctionType)))
+            .Where(t => AtenaStudio.Preprocessor.Extensions.EnumExtensions.GetInpName(t) != null).ToArray();
+
         public bool IsDefinedByListOfCoords
         {
             get { return Function.IsDefinedByListOfCoords; }
