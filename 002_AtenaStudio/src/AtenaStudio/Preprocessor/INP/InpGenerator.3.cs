@@ -49,11 +49,11 @@ namespace AtenaStudio.Preprocessor.INP
                 new Dictionary<Material, HashSet<IdealisationType>>();
             foreach (var material in mats)
             {
-                // In 3D every material gets exactly one block: ONE_D for reinforcement materials,
-                // THREE_D otherwise.
+                // In 3D every material gets exactly one block: ONE_D for reinforcement and spring
+                // materials (the id spring element groups name), THREE_D otherwise.
                 if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                 {
-                    if (material.Type == MaterialType.Reinforcement)
+                    if (material.Type == MaterialType.Reinforcement || material.Type == MaterialType.Spring)
                     {
                         ActiveState.Idealisation = IdealisationType.ONE_D;
                     }
