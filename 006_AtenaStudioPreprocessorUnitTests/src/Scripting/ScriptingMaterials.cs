@@ -159,20 +159,16 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         public void DeleteTwoMaterials()
         {
             StringBuilder script = new StringBuilder();
-            script.AppendLine("material(name = \"Concrete1\", prototype = \"CC3DNonLinCementitious2\", generator = \"EuroCode 2\")");
-            script.AppendLine("materialGeneratorRun(material = \"Concrete1\")");
-            script.AppendLine("material(name = \"Reinforcement1\", prototype = \"CCReinforcement\", generator = \"EuroCode 2\")");
-            script.AppendLine("materialGeneratorEdit(material = \"Reinforcement1\", parameter = \"Epsilon u_k\", value = 0.025)");
-            script.AppendLine("materialGeneratorEdit(material = \"Reinforcement1\", parameter = \"Parameter k\", value = 1.05)");
-            script.AppendLine("materialGeneratorRun(material = \"Reinforcement1\")");
-            script.AppendLine("material(name = \"Interface1\", prototype = \"Interface\", generator = \"Main\")");
-            script.AppendLine("materialGeneratorRun(material = \"Interface1\")");
+            // Elastic is a prototype the program ships (Templates/Materials).
+            script.AppendLine("material(name = \"Concrete1\", prototype = \"Elastic\", generator = \"Main\")");
+            script.AppendLine("material(name = \"Concrete2\", prototype = \"Elastic\", generator = \"Main\")");
+            script.AppendLine("material(name = \"Concrete3\", prototype = \"Elastic\", generator = \"Main\")");
             // The ids are listed in descending order. Deleting id 3 first leaves id 2 unchanged
             // while it is removed.
             script.AppendLine("delete(materials = [3, 2])");
             ScriptExecuteCommand.Instance.Execute(script.ToString());
-            Assert.AreEqual(DataCenter.Instance.Materials.Count, 1);
-            Assert.IsNotNull(DataCenter.Instance.Materials[1]);
+            Assert.AreEqual(1, DataCenter.Instance.Materials.Count);
+            Assert.AreEqual("Concrete1", DataCenter.Instance.Materials[1].Name);
             ScriptingCommon.UndoLastAndAsserts(true);
         }
         
