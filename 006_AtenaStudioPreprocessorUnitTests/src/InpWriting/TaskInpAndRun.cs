@@ -2,9 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Settings;
@@ -14,7 +17,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
 {
     /// <summary>
     /// The task's INP file as the analysis run writes it (InpGenerator.CreateInp, synchronous in
-    /// unit tests), and the batch file that starts the calculator on it.
+    /// unit tests), the element groups naming materials it writes, and the batch file that starts
+    /// the calculator on it.
     /// </summary>
     [TestClass]
     public class TaskInpAndRun
@@ -46,6 +50,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             // The second element type of the same kind is what each process changes to: the base
             // type's setter picks it as AnotherElementType.
             script.AppendLine(@"elementType(name = ""Hardened concrete"", type = ""ProxyType"", material = ""Concrete"")");
+            script.AppendLine(@"elementGeometryChange(name = ""Hardened concrete"", geometryType = ""Geometry3D"")");
             script.AppendLine(@"intervalEdit(task = ""Task"", interval = ""Interval 1"", parameter = ""ConstructionProcess"", value = ""True"")");
             // Processes 1 to 3 are written in this order; ChangeElementType comes last, so its part
             // of the output runs to the end of the file.
@@ -94,6 +99,58 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void Beam3dGroups_NameAWrittenMaterial()
+        {
+            // Assigning the 3D beam type sets the solid's beam vectors from the type's local axes X and Z.
+            string inp = writeInp(modelScript(
+                "elementType(name = \"Beam\", type = \"BeamType\", material = \"Concrete\")\n" +
+                "elementGeometryChange(name = \"Beam\", geometryType = \"GeometryBeam3D\")\n" +
+                "elementTypeToGeometryAssign(name = \"Beam\", solids = [1])\n"));
+
+            var groupMaterials = Regex.Matches(inp, @"ELEMENT GROUP ID \d+ NAME ""Beam"" TYPE \d+ MATERIAL (\d+) ")
+                .Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToList();
+            Assert.AreEqual(1, groupMaterials.Count, "The 3D beam's groups must be written, all with the one material of the type.");
+            StringAssert.Contains(inp, $"MATERIAL ID {groupMaterials[0]} NAME \"Concrete\"",
+                "The beam groups name a material id that no material definition writes.");
+        }
+
+        [TestMethod]
+        public void SpringType_FromShippedSpringMaterial_ItsGroupNamesTheWrittenSpringMaterial()
+        {
+            // A point spring at point 1; its material is set as the spring type dialog records it.
+            string inp = writeInp(modelScript(YoungConcrete +
+                "material(name = \"Spring\", prototype = \"Spring\", generator = \"Main\")\n" +
+                "elementType(name = \"Point spring\", type = \"SpringPointType\", material = \"Spring\")\n" +
+                "elementGeometryMaterialSet(name = \"Point spring\", parameter = \"Material1\", material = \"Spring\")\n" +
+                "elementTypeToGeometryAssign(name = \"Point spring\", points = [1])\n"));
+
+            // The spring type menu refuses without a spring material.
+            Assert.AreEqual(1, DataCenter.Instance.Materials.OfType<SpringMaterial>().Count());
+            Match group = Regex.Match(inp, @"ELEMENT GROUP ID \d+ NAME ""Point spring"" TYPE \d+ MATERIAL (\d+) ");
+            Assert.IsTrue(group.Success, "The point spring's element group must be written.");
+            StringAssert.Contains(inp, $"MATERIAL ID {group.Groups[1].Value} NAME \"Spring\"\n TYPE \"CCSpringMaterial\"",
+                "The spring group names a material id that no material definition writes.");
+        }
+
+        [TestMethod]
+        public void InterfaceType_FromShippedInterfaceMaterial_IsCreatedAndTheMaterialWritesItsInp()
+        {
+            ScriptExecuteCommand.Instance.Execute(
+                "material(name = \"Interface\", prototype = \"Interface\", generator = \"Main\")\n" +
+                "elementType(name = \"Joint\", type = \"Interface3D\", material = \"Interface\")");
+
+            ElementType joint = DataCenter.Instance.ElementTypes.InterfaceTypes.Single();
+            InterfaceMaterial material = DataCenter.Instance.Materials.OfType<InterfaceMaterial>().Single();
+            // As the INP writer writes an interface material in 3D; the joint's element groups
+            // name the id for its geometry's idealisation.
+            ActiveState.TemplatedObject = material;
+            ActiveState.Idealisation = IdealisationType.THREE_D;
+            string inp = material.InpString();
+            StringAssert.Contains(inp, $"MATERIAL ID {material.GetInpId(joint.Geometry.Idealisation)} NAME \"Interface\"\n TYPE \"CC3DInterface\"");
+            StringAssert.Contains(inp, " KNN ");
+        }
+
+        [TestMethod]
         public void StudioBatchFile_CarriesTurboAndExistingProject_AndExecutesOnlyWhenAsked()
         {
             ScriptExecuteCommand.Instance.Execute(@"task(name = ""Task"")");
@@ -127,25 +184,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             }
         }
 
-        /// <summary>
-        /// A 2D square surface with a concrete element type, and a task whose one interval uses a
-        /// solution parameter set. Points and curves are numbered in creation order.
-        /// </summary>
-        private static StringBuilder modelScript()
-        {
-            ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
+        private const string YoungConcrete =
+            "elementType(name = \"Young concrete\", type = \"ProxyType\", material = \"Concrete\")\n" +
+            "elementGeometryChange(name = \"Young concrete\", geometryType = \"Geometry3D\")\n" +
+            "elementTypeToGeometryAssign(name = \"Young concrete\", solids = [1])\n";
 
+        /// <summary>
+        /// A 2 x 0.4 x 0.3 box along X (solid 1, points 1 to 4 at its base; tests start as 3D
+        /// static projects, as the demo licence allows) of elastic concrete with the given element
+        /// types, and a task whose one interval uses a solution parameter set.
+        /// </summary>
+        private static StringBuilder modelScript(string elementTypes = YoungConcrete)
+        {
             StringBuilder script = new StringBuilder();
-            script.AppendLine(@"projectEdit(parameter = ""SpaceType"", value = ""Atena2D"")");
-            script.AppendLine(@"line(startPoint = [0, 0], endPoint = [1, 0])");
-            script.AppendLine(@"line(startPoint = 2, endPoint = [1, 1])");
-            script.AppendLine(@"line(startPoint = 3, endPoint = [0, 1])");
+            script.AppendLine(@"line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
+            script.AppendLine(@"line(startPoint = 2, endPoint = [2, 0.4, 0])");
+            script.AppendLine(@"line(startPoint = 3, endPoint = [0, 0.4, 0])");
             script.AppendLine(@"line(startPoint = 4, endPoint = 1)");
             script.AppendLine(@"surfaceByEdges(edges = [1, 2, 3, 4])");
-            script.AppendLine(@"material(name = ""Concrete"", prototype = ""CC3DNonLinCementitious2"", generator = ""General"")");
+            script.AppendLine(@"translate(startPoint = [0, 0, 0], endPoint = [0, 0, 0.3], copies = 1, collapse = ""False"", extrude = ""True"", keepParametric = ""False"", createSurfaces = ""True"", createSolids = ""True"", points = [1, 2, 3, 4], curves = [1, 2, 3, 4], surfaces = [1])");
+            script.AppendLine(@"material(name = ""Concrete"", prototype = ""Elastic"", generator = ""Main"")");
             script.AppendLine(@"materialGeneratorRun(material = ""Concrete"")");
-            script.AppendLine(@"elementType(name = ""Young concrete"", type = ""ProxyType"", material = ""Concrete"")");
-            script.AppendLine(@"elementTypeToGeometryAssign(name = ""Young concrete"", surfaces = [1])");
+            script.Append(elementTypes);
             script.AppendLine(@"solutionParameters(name = ""Newton-Raphson"")");
             script.AppendLine(@"task(name = ""Task"")");
             script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 1"")");
