@@ -239,6 +239,7 @@ namespace AtenaStudio.ViewModel
             {
                 WindowManager.ReportMessage(ExecutionCancelledMessage + Environment.NewLine + "Monitor data might be incomplete.",
                 "Command execution has finished", MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
+                DialogResult = true;
                 return;
             }
 
@@ -271,6 +272,8 @@ namespace AtenaStudio.ViewModel
                         MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
                 }
             }
+            // The monitor exists now, so the request dialog closes as OK.
+            DialogResult = true;
           }
           else
           {
