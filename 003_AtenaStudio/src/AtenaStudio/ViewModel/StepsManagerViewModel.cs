@@ -804,6 +804,14 @@ namespace AtenaStudio.ViewModel
 
 					// If there is no WindowManager instance, sceneControl stays null and is passed
 					// to the animation view model as null.
+					// Without a result model the window has no post-process settings to animate.
+					if (structureWindow.Scene.PostProcessObject == null)
+					{
+						WindowManager.ReportMessage("The structure window shows no result model: there is nothing to animate.",
+							"Can not create animation", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
+						return;
+					}
+
 					sceneControl = structureWindow.structureView.SceneControl;
 				}
                 //Sorting steps in ascending order
