@@ -72,6 +72,8 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 BeamViewModel.NeedToRenderFiberRaster += RenderFiberRaster;
                 BeamViewModel.NeedToRenderFiberCoords -= RenderFiberCoords;
                 BeamViewModel.NeedToRenderFiberCoords += RenderFiberCoords;
+                // The raster radio is bound to IsFiberRaster; a type in coordinates mode checks the other one.
+                if (!BeamViewModel.IsFiberRaster) fiberCoordsRadioButton.IsChecked = true;
                 // This forces the first render now that the handlers are attached, because a
                 // render request raised before Loaded had no subscriber.
                 BeamViewModel.Render();
