@@ -49,11 +49,12 @@ namespace AtenaStudio.Preprocessor.INP
                 new Dictionary<Material, HashSet<IdealisationType>>();
             foreach (var material in mats)
             {
-                // In 3D every material gets exactly one block: ONE_D for reinforcement materials,
-                // THREE_D otherwise.
-                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
+                // In 3D every material gets exactly one block: ONE_D for reinforcement and spring
+                // materials (the id their element groups name), THREE_D otherwise. A material of a
+                // beam or shell type takes the blocks of its fibres, bars and layers below.
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D && !material.ElementTypes.Any(e => e.Geometry is GeometryBeam || e.Geometry is GeometryShell))
                 {
-                    if (material.Type == MaterialType.Reinforcement)
+                    if (material.Type == MaterialType.Reinforcement || material.Type == MaterialType.Spring)
                     {
                         ActiveState.Idealisation = IdealisationType.ONE_D;
                     }
@@ -75,7 +76,7 @@ namespace AtenaStudio.Preprocessor.INP
                     }
                     else if (material.Type == MaterialType.Spring)
                     {
-                        ActiveState.Idealisation = IdealisationType.ONE_D;
+                        ActiveState.Idealisation = PreProject.Instance.SpaceType == SpaceType.Axisymmetric ? IdealisationType.AXISYMMETRIC : IdealisationType.ONE_D;
                         ActiveState.TemplatedObject = material;
                         sb.AppendLine(material.InpString());
                     }
