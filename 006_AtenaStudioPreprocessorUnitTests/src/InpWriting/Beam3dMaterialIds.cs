@@ -68,5 +68,38 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             StringAssert.Contains(inp, $"MATERIAL ID {groupMaterials[0]} NAME \"Concrete\"",
                 "The beam groups name a material id that no material definition writes.");
         }
+
+        [TestMethod]
+        public void BeamFibresAndBars_NameWrittenMaterials()
+        {
+            // A beam type on a curve in fibre-coordinates mode with a fibre row and two bars of
+            // a second material: every MATERIAL its groups, fibres and bars name is written.
+            var script = new StringBuilder();
+            script.AppendLine(@"line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
+            script.AppendLine(@"material(name = ""Concrete"", prototype = ""Elastic"", generator = ""Main"")");
+            script.AppendLine(@"materialGeneratorRun(material = ""Concrete"")");
+            script.AppendLine(@"material(name = ""Steel"", prototype = ""Elastic"", generator = ""Main"")");
+            script.AppendLine(@"materialGeneratorRun(material = ""Steel"")");
+            script.AppendLine(@"elementType(name = ""Beam"", type = ""BeamType"", material = ""Concrete"")");
+            script.AppendLine(@"elementGeometryIsFiberRasterSet(name = ""Beam"", value = ""False"", solidMaterial = ""Concrete"", rebarMaterial = ""Steel"")");
+            script.AppendLine(@"elementGeometrySolidCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.12, s = 0, t = 0, enabled = ""True"")");
+            script.AppendLine(@"elementGeometryRebarCoordsAdd(name = ""Beam"", material = ""Steel"", area = 0.0002, s = -0.1, t = -0.15, enabled = ""True"")");
+            script.AppendLine(@"elementGeometryRebarCoordsAdd(name = ""Beam"", material = ""Steel"", area = 0.0002, s = 0.1, t = -0.15, enabled = ""True"")");
+            script.AppendLine(@"elementTypeToGeometryAssign(name = ""Beam"", curves = [1])");
+            script.AppendLine(@"solutionParameters(name = ""Newton-Raphson"")");
+            script.AppendLine(@"task(name = ""Task"")");
+            script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 1"")");
+            script.AppendLine(@"intervalParametersSet(task = ""Task"", interval = ""Interval 1"", parameters = ""Newton-Raphson"")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
+            string inp = InpGenerator.Instance.Output;
+
+            Assert.IsTrue(Regex.Matches(inp, @"MATERIAL \d+ ST_AREA .*// Steel").Count >= 2, "The beam's bars must be written.");
+            var named = Regex.Matches(inp, @"MATERIAL (\d+) ").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToList();
+            Assert.IsTrue(named.Count >= 2);
+            foreach (var id in named)
+                StringAssert.Contains(inp, $"MATERIAL ID {id} NAME", $"Material {id} is named by the beam but not written.");
+        }
     }
 }

@@ -61,6 +61,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             string inp = material.InpString();
             StringAssert.Contains(inp, "TYPE \"CC3DInterface\"");
             StringAssert.Contains(inp, " KNN ");
+            // The ATENA importers set these two by name on every interface material they read.
+            Assert.AreEqual("CC3DInterface", material.Parameters["Material_Prototype"].GetValue());
+            Assert.AreEqual(false, material.Parameters["User defined softening hardening"].GetValue());
         }
     }
 }
