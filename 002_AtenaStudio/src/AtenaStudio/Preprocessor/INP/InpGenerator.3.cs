@@ -50,9 +50,11 @@ namespace AtenaStudio.Preprocessor.INP
             foreach (var material in mats)
             {
                 // In 3D every material gets exactly one block: ONE_D for reinforcement and spring
-                // materials (the id their element groups name), THREE_D otherwise. A material of a
-                // beam or shell type takes the blocks of its fibres, bars and layers below.
-                if (PreProject.Instance.SpaceType == SpaceType.Atena3D && !material.ElementTypes.Any(e => e.Geometry is GeometryBeam || e.Geometry is GeometryShell))
+                // materials (the id their element groups name), THREE_D otherwise. An interface
+                // material (plane stress for 2D interfaces) and a material of a beam or shell type
+                // (the blocks of its fibres, bars and layers) are written below.
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D && material.Type != MaterialType.Interface
+                    && !material.ElementTypes.Any(e => e.Geometry is GeometryBeam || e.Geometry is GeometryShell))
                 {
                     if (material.Type == MaterialType.Reinforcement || material.Type == MaterialType.Spring)
                     {
