@@ -50,8 +50,11 @@ namespace AtenaStudio.Preprocessor.INP
             foreach (var material in mats)
             {
                 // In 3D every material gets exactly one block: ONE_D for reinforcement and spring
-                // materials (the id spring element groups name), THREE_D otherwise.
-                if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
+                // materials (the id their element groups name), THREE_D otherwise. An interface
+                // material (plane stress for 2D interfaces) and a material of a beam or shell type
+                // (the blocks of its fibres, bars and layers) are written below.
+                if (PreProject.Instance.SpaceType == SpaceType.Atena3D && material.Type != MaterialType.Interface
+                    && !material.ElementTypes.Any(e => e.Geometry is GeometryBeam || e.Geometry is GeometryShell))
                 {
                     if (material.Type == MaterialType.Reinforcement || material.Type == MaterialType.Spring)
                     {
@@ -75,7 +78,7 @@ namespace AtenaStudio.Preprocessor.INP
                     }
                     else if (material.Type == MaterialType.Spring)
                     {
-                        ActiveState.Idealisation = IdealisationType.ONE_D;
+                        ActiveState.Idealisation = PreProject.Instance.SpaceType == SpaceType.Axisymmetric ? IdealisationType.AXISYMMETRIC : IdealisationType.ONE_D;
                         ActiveState.TemplatedObject = material;
                         sb.AppendLine(material.InpString());
                     }
