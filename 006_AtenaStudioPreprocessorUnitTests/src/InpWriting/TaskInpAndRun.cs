@@ -145,6 +145,26 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void ReinforcementBar_OfElasticMaterial_NamesAWrittenMaterial()
+        {
+            // A bar along the box inside the concrete, of the shipped elastic material (the RE
+            // type dialog offers elastic materials beside reinforcement and steel).
+            ScriptExecuteCommand.Instance.Execute(modelScript().ToString());
+            int bar = DataCenter.Instance.GmCurves.Count + 1;
+            var script = new StringBuilder();
+            script.AppendLine(@"line(startPoint = [0.1, 0.2, 0.1], endPoint = [1.9, 0.2, 0.1])");
+            script.AppendLine(@"material(name = ""Steel"", prototype = ""Elastic"", generator = ""Main"")");
+            script.AppendLine(@"elementType(name = ""Bar"", type = ""BarType"", material = ""Steel"")");
+            script.AppendLine($"elementTypeToGeometryAssign(name = \"Bar\", curves = [{bar}])");
+            string inp = writeInp(script);
+
+            Match group = Regex.Match(inp, @"ELEMENT GROUP ID \d+ NAME ""Bar"" TYPE \d+ MATERIAL (\d+) ");
+            Assert.IsTrue(group.Success, "The bar's element group must be written.");
+            StringAssert.Contains(inp, $"MATERIAL ID {group.Groups[1].Value} NAME \"Steel\"",
+                "The bar group names a material id that no material definition writes.");
+        }
+
+        [TestMethod]
         public void SpringType_FromShippedSpringMaterial_ItsGroupNamesTheWrittenSpringMaterial()
         {
             // A point spring at point 1; its material is set as the spring type dialog records it.
