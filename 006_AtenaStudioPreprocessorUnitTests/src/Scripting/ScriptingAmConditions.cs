@@ -1,9 +1,14 @@
+using System;
 using System.Linq;
 using System.Text;
+using System.Xml;
+using System.Xml.Linq;
 using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.ViewModel;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
@@ -281,6 +286,70 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 			Assert.AreEqual(DataCenter.Instance.AmConditions.Count, 1);
 			Assert.AreEqual(DataCenter.Instance.AmConditions[1].Name, "Constraint - BC 1");
 			ScriptingCommon.UndoLastAndAsserts();
+		}
+
+		/// <summary>
+		/// A box (a solid extruded from its base surface) on the default layer, a point on a
+		/// second, active layer and a support on the base, saved and opened again as the program
+		/// opens a project (clear, which makes the default layer 1, then read): every object
+		/// comes back under its id, of its kind and on its layer, with the support on its surface
+		/// and the second layer active.
+		/// </summary>
+		[TestMethod]
+		public void SurfaceSupportOnLayeredBox_SavedAndOpened_ComesBackWhole()
+		{
+			StringBuilder scriptText = new StringBuilder();
+			scriptText.AppendLine("line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
+			scriptText.AppendLine("line(startPoint = 2, endPoint = [2, 0.4, 0])");
+			scriptText.AppendLine("line(startPoint = 3, endPoint = [0, 0.4, 0])");
+			scriptText.AppendLine("line(startPoint = 4, endPoint = 1)");
+			scriptText.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4])");
+			scriptText.AppendLine("translate(startPoint = [0, 0, 0], endPoint = [0, 0, 0.3], copies = 1, collapse = \"True\", extrude = \"True\", keepParametric = \"True\", createSurfaces = \"True\", createSolids = \"True\", surfaces = [1])");
+			scriptText.AppendLine("layer(name = \"Layer 2\")");
+			scriptText.AppendLine("point(location = [3, 0, 0])");
+			scriptText.AppendLine("loadCase(name = \"Supports - LC 1\", loadType = \"Supports\", loadCategory = \"Undefined\")");
+			scriptText.AppendLine("condition(name = \"Base\", subjectType = \"Surface\", conditionType = \"Constraint\", loadCase = \"Supports - LC 1\")");
+			scriptText.AppendLine("conditionToGeometryAssign(name = \"Base\", surfaces = [1])");
+			ScriptExecuteCommand.Instance.Execute(scriptText.ToString());
+			Assert.IsInstanceOfType(DataCenter.Instance.GmSolids[1], typeof(GmExtrudedSolid));
+			Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].HasCondition(DataCenter.Instance.AmConditions[1]));
+
+			Func<string> model = () => string.Join("\n",
+				DataCenter.Instance.Layers.Select(l => $"{l.Id} {l.Name} {l.IsActive}")
+				.Concat(DataCenter.Instance.GmPoints.Cast<GmObject>().Concat(DataCenter.Instance.GmCurves).Concat(DataCenter.Instance.GmSurfaces).Concat(DataCenter.Instance.GmSolids)
+					.Select(g => $"{g.GetType().Name} {g.Id} layer {g.Layer?.Id}"))
+				.Concat(DataCenter.Instance.AmConditions.Select(c => $"{c.GetType().Name} {c.Id} {c.Name} {c.LoadCase?.Name} on {string.Join(", ", c.AssignedGeometry.Select(g => g.GetType().Name + " " + g.Id))}")));
+			string saved = model();
+
+			StringBuilder file = new StringBuilder();
+			using (XmlWriter writer = XmlWriter.Create(file))
+			{
+				writer.WriteStartDocument();
+				DataCenter.Instance.Serialize(writer);
+				writer.WriteEndDocument();
+			}
+
+			ActiveState.Deserializing = true;
+			DataCenter.Instance.Clear();
+			DataCenter.Instance.Deserialize(XDocument.Parse(file.ToString()).Root, null);
+			DataCenter.Instance.FinalizeImportingOrDeserializing();
+
+			Assert.AreEqual(saved, model());
+			Assert.AreSame(DataCenter.Instance.Layers[2], ActiveState.Layer);
+			Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].HasCondition(DataCenter.Instance.AmConditions[1]));
+		}
+
+		/// <summary>
+		/// The condition dialog for a surface in a Supports load case offers a support.
+		/// </summary>
+		[TestMethod]
+		public void SurfaceConditionDialog_InSupportsLoadCase_OffersConstraint()
+		{
+			ScriptExecuteCommand.Instance.Execute("loadCase(name = \"Supports - LC 1\", loadType = \"Supports\", loadCategory = \"Undefined\")");
+
+			var viewModel = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases.Single());
+
+			Assert.IsTrue(viewModel.ConditionTypes.Any(t => (ConditionType)t.EnumItem == ConditionType.Constraint));
 		}
 	}
 }

@@ -1042,6 +1042,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// though, it is passed through as it stands.
 		/// </summary>
 		public static readonly List<int> ConditionTypeFilterCurveStatic = new List<int> {
+			(int)ConditionType.Constraint,
 			(int)ConditionType.Displacement,
 			(int)ConditionType.Rotation,
 			(int)ConditionType.LoadForce,
@@ -1077,6 +1078,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// types.
 		/// </summary>
 		public static readonly List<int> ConditionTypeFilterCurveDynamic = new List<int> {
+			(int)ConditionType.Constraint,
 			(int)ConditionType.Displacement,
 			(int)ConditionType.Rotation,
 			(int)ConditionType.LoadForce,
@@ -1117,6 +1119,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// InitialGapLoad and the prestressing types.
 		/// </summary>
 		public static readonly List<int> ConditionTypeFilterCurveCreep = new List<int> {
+			(int)ConditionType.Constraint,
 			(int)ConditionType.Displacement,
 			(int)ConditionType.Rotation,
 			(int)ConditionType.LoadForce,
@@ -1153,6 +1156,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		};
 
 		public static readonly List<int> ConditionTypeFilterSurfaceStatic = new List<int> {
+			(int)ConditionType.Constraint,
 			(int)ConditionType.Fixed1dBeamToSolid,
 			(int)ConditionType.Fixed2dShellToSolid,
 			(int)ConditionType.FixedContact,
@@ -1188,6 +1192,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// Unlike the static surface list, this one also includes LoadForce and LoadMoment.
 		/// </summary>
 		public static readonly List<int> ConditionTypeFilterSurfaceDynamic = new List<int> {
+			(int)ConditionType.Constraint,
 			(int)ConditionType.Fixed1dBeamToSolid,
 			(int)ConditionType.Fixed2dShellToSolid,
 			(int)ConditionType.FixedContact,
@@ -1232,6 +1237,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// Weight, InitialGapLoad and the prestressing types.
 		/// </summary>
 		public static readonly List<int> ConditionTypeFilterSurfaceCreep = new List<int> {
+			(int)ConditionType.Constraint,
 			(int)ConditionType.Fixed1dBeamToSolid,
 			(int)ConditionType.Fixed2dShellToSolid,
 			(int)ConditionType.FixedContact,
@@ -1276,6 +1282,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// include both.
 		/// </summary>
 		public static readonly List<int> ConditionTypeFilterSolidStatic = new List<int> {
+			(int)ConditionType.Constraint,
 			(int)ConditionType.Displacement,
 			(int)ConditionType.Rotation,
 			(int)ConditionType.Temperature,
@@ -1303,6 +1310,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		};
 
 		public static readonly List<int> ConditionTypeFilterSolidDynamic = new List<int> {
+			(int)ConditionType.Constraint,
 			(int)ConditionType.Displacement,
 			(int)ConditionType.Rotation,
 			(int)ConditionType.LoadForce,
@@ -1338,6 +1346,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		};
 
 		public static readonly List<int> ConditionTypeFilterSolidCreep = new List<int> {
+			(int)ConditionType.Constraint,
 			(int)ConditionType.Displacement,
 			(int)ConditionType.Rotation,
 			(int)ConditionType.LoadForce,

@@ -49,6 +49,15 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public static readonly EntityDataTypes[] GmCurveTypes_2d_3d_Axisymmetric = new EntityDataTypes[]
         {
             EntityDataTypes.GmCurve,
+            EntityDataTypes.GmLineCurve,
+            EntityDataTypes.GmCircleCurve,
+            EntityDataTypes.GmCircularArcCurve,
+            EntityDataTypes.GmEllipseCurve,
+            EntityDataTypes.GmEllipticArcCurve,
+            EntityDataTypes.GmRoundedPolylineCurve,
+            EntityDataTypes.GmPolyCurve,
+            EntityDataTypes.GmNurbsCurve,
+            EntityDataTypes.GmPolylineCurve,
         };
 
         /// <summary>
@@ -58,16 +67,47 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public static readonly EntityDataTypes[] GmSurfaceTypes_2d_Axisymmetric = new EntityDataTypes[]
         {
             EntityDataTypes.GmSurface,
+            EntityDataTypes.GmCircularSurface,
+            EntityDataTypes.GmEllipticSurface,
+            EntityDataTypes.GmExtrudedSurface,
+            EntityDataTypes.GmNurbsSurface,
+            EntityDataTypes.GmPlanarSurface,
+            EntityDataTypes.GmPolygonalSurface,
+            EntityDataTypes.GmRectangularSurface,
+            EntityDataTypes.GmRegularPolygonalSurface,
+            EntityDataTypes.GmRevolvedSurface,
+            EntityDataTypes.GmRuledSurface,
+            EntityDataTypes.GmTrimSurface,
+            EntityDataTypes.GmHoleSurface,
         };
 
         public static readonly EntityDataTypes[] GmSurfaceTypes_3d = new EntityDataTypes[]
         {
             EntityDataTypes.GmSurface,
+            EntityDataTypes.GmCircularSurface,
+            EntityDataTypes.GmEllipticSurface,
+            EntityDataTypes.GmExtrudedSurface,
+            EntityDataTypes.GmNurbsSurface,
+            EntityDataTypes.GmPlanarSurface,
+            EntityDataTypes.GmPolygonalSurface,
+            EntityDataTypes.GmRectangularSurface,
+            EntityDataTypes.GmRegularPolygonalSurface,
+            EntityDataTypes.GmRevolvedSurface,
+            EntityDataTypes.GmRuledSurface,
+            EntityDataTypes.GmTrimSurface,
+            EntityDataTypes.GmHoleSurface,
         };
 
         public static readonly EntityDataTypes[] GmSolidTypes_3d = new EntityDataTypes[]
         {
             EntityDataTypes.GmSolid,
+            EntityDataTypes.GmBlockSolid,
+            EntityDataTypes.GmFacetedBrepSolid,
+            EntityDataTypes.GmMacroElementSolid,
+            EntityDataTypes.GmGeneralBrepSolid,
+            EntityDataTypes.GmExtrudedSolid,
+            EntityDataTypes.GmRevolvedSolid,
+            EntityDataTypes.GmRuledSolid,
         };
 
         public static readonly EntityDataTypes[] GmInterface2dTypes_2d_3d_Axisymmetric = new EntityDataTypes[]

@@ -391,7 +391,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // cannot take.
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
 
-            Scene.ControlMode = SceneControlMode.ZoomWindow;
+            Scene.ControlMode = SceneControlMode.SelectPre;
 
             // Save gm object into a list
             _savedOriginGeometry = _condition.AssignedGeometry.ToList();

@@ -1215,7 +1215,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.Drag;
+            Scene.ControlMode = SceneControlMode.Place;
 
             if (_method != EntitiesTranslateMethods.StartAndEndPoint)
             {
@@ -1249,7 +1249,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             SelectionManager.Instance.SelectOnly(SelectionEntityType.Points);
-            Scene.ControlMode = SceneControlMode.Drag;
+            Scene.ControlMode = SceneControlMode.Place;
 
             DataCenter.Instance.SaveSelectedOnlyTheHighestGeometry();
 

@@ -177,8 +177,11 @@ namespace AtenaStudio.Preprocessor.Collections
 
 			if (instance.Id != 0)
 			{
+                                // An item already under this id (the default layer of a cleared store, when a
+                                // project is loaded) is replaced by the given one.
+                                if (ContainsKey(id) && base[id].IsVisibleInCollection) { _isVisibleInCollectionCount--; }
                                 if (instance.IsVisibleInCollection) { _isVisibleInCollectionCount++; }
-				base.Add(id, instance);
+				base[id] = instance;
 
 				if (!ActiveState.Deserializing && !ActiveState.Importing && !ActiveState.UndoRedoInProcess)
 				{
