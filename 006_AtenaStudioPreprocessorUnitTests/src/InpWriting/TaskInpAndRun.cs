@@ -5,12 +5,14 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Preprocessor.UnitTests.Common;
 
 namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
@@ -77,6 +79,41 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             string change = processOutput(inp, "ChangeElementType");
             StringAssert.Contains(change, "INACTIVE");
             Assert.IsFalse(change.Contains("DELETE MATERIAL_POINTS"), "A change without reset keeps the material points.");
+        }
+
+        [TestMethod]
+        public void ConstructionProcess_InactivatingTheOnlyTypeOfItsKind_WritesItsGroupsInactive()
+        {
+            StringBuilder script = modelScript();
+            script.AppendLine(@"intervalEdit(task = ""Task"", interval = ""Interval 1"", parameter = ""ConstructionProcess"", value = ""True"")");
+            // No other 3D type exists, so the process has no second type.
+            script.AppendLine(@"intervalConstructionProcessAdd(task = ""Task"", interval = ""Interval 1"", baseElementType = ""Young concrete"")");
+            script.AppendLine(@"intervalConstructionProcessEdit(task = ""Task"", interval = ""Interval 1"", constructionProcess = 1, parameter = ""Action"", value = ""Inactivate"")");
+
+            string inp = writeInp(script);
+
+            Assert.IsNull(DataCenter.Instance.AmTasks[1].Intervals[0].ConstructionProcesses.Single().AnotherElementType);
+            StringAssert.Matches(processOutput(inp, "Inactivate"), new Regex(@"ELEMENT GROUP ID \d+ INACTIVE"));
+        }
+
+        [TestMethod]
+        public void TaskDialog_AddLoadCaseWithTheSelectedLoadCase_IntervalGetsIt_AndTheTaskValidates()
+        {
+            ScriptExecuteCommand.Instance.Execute(
+                "solutionParameters(name = \"Newton-Raphson\")\n" +
+                "loadCase(name = \"Supports\", loadType = \"Supports\", loadCategory = \"Undefined\")\n" +
+                "loadCase(name = \"Forces\", loadType = \"Forces\", loadCategory = \"LiveLoad\")");
+            // As Task > Create opens the dialog: a new task with its first interval selected.
+            var taskVM = new AmTaskViewModel(AmTaskHelper.CreateTask(PreProject.Instance.AnalysisType), false);
+            AmIntervalViewModel intervalVM = taskVM.SelectedIntervalVM;
+            Assert.IsFalse(taskVM.OKCommand.CanExecute(null), "An interval without a load case must keep OK disabled.");
+
+            // The Add button passes the load case selected in the combo beside it.
+            intervalVM.SelectedLoadCase = intervalVM.LoadCaseList.Single(lc => lc.Name == "Forces");
+            intervalVM.AddLoadCaseCommand.Execute(intervalVM.SelectedLoadCase);
+
+            Assert.AreEqual("Forces", intervalVM.Interval.IntervalLoadCases.Single().LoadCase.Name);
+            Assert.IsTrue(taskVM.OKCommand.CanExecute(null), taskVM.ErrorMessage);
         }
 
         [TestMethod]

@@ -463,7 +463,7 @@ namespace AtenaStudio.Preprocessor.INP {
                 }
 
 
-                sb.FormatInvariantAppendLine("\n// Construction process - From {0} - To {1} before step {2} - {3}", cp.BaseElementType.Name, cp.AnotherElementType.Name, cp.DoBeforeStep,
+                sb.FormatInvariantAppendLine("\n// Construction process - From {0} - To {1} before step {2} - {3}", cp.BaseElementType.Name, cp.AnotherElementType?.Name, cp.DoBeforeStep,
                     cp.Action.ToString());
                 if (cp.Action == ConstructionProcessType.Inactivate) {
                     foreach (var groupId in groups) {

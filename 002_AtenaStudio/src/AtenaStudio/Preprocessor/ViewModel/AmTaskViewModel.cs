@@ -1892,7 +1892,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
     {
       GenerateCourseFunction();
       // The graph is only redrawn when the task dialog is open. The data is rebuilt either way.
-      if (PreWindowManager.Instance.TaskDialogIsOpen)
+      if (PreWindowManager.Instance?.TaskDialogIsOpen == true)
         PreWindowManager.Instance.TaskDialog.graphView.Refresh();
     }
 

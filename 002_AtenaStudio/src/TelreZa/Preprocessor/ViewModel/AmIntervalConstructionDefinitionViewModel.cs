@@ -81,7 +81,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get { return ConstructionDefinition.BaseConstructionProcess; }
             set
             {
-                if (ConstructionDefinition.BaseConstructionProcess != value)
+                if ((ConstructionDefinition.BaseConstructionProcess != value) && (value != null))
                 {
                     ConstructionDefinition.BaseConstructionProcess = value;
                     string script = IntervalConstructionDefinitionEditCommand.Instance.ToScript(

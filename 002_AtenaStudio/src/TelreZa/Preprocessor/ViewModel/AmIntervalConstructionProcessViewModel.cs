@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get { return ConstructionProcess.BaseElementType; }
             set
             {
-                if (ConstructionProcess.BaseElementType != value)
+                if ((ConstructionProcess.BaseElementType != value) && (value != null))
                 {
                     ConstructionProcess.BaseElementType = value;
                     // Both lists are rebuilt before the script is written so the dependent choices
@@ -153,7 +153,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             get { return ConstructionProcess.AnotherElementType; }
             set
             {
-                if (ConstructionProcess.AnotherElementType != value)
+                if ((ConstructionProcess.AnotherElementType != value) && (value != null))
                 {
                     ConstructionProcess.AnotherElementType = value;
                     string script = IntervalConstructionProcessEditCommand.Instance.ToScript(
@@ -189,14 +189,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
         }
 
         /// <summary>
-        /// The second element type only applies to Replace and SetupRst; every other action hides
-        /// it.
+        /// The second element type only applies to ChangeElementType and ChangeElementTypeAndReset
+        /// (the actions the INP writer takes it for); every other action hides it.
         /// </summary>
         public Visibility AnotherElementTypeVisibility
         {
             get
             {
-                if ((Action == ConstructionProcessType.ChangeElementTypeAndReset) || (Action == ConstructionProcessType.Reset))
+                if ((Action == ConstructionProcessType.ChangeElementType) || (Action == ConstructionProcessType.ChangeElementTypeAndReset))
                     return Visibility.Visible;
                 else
                     return Visibility.Collapsed;
