@@ -1802,7 +1802,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     var rotation = new AmLoadCase(LoadType.PrescribedDeformation, loadCase);
                     rotation.ImportedId = importedId + 20_000;
-                    rotation.Name = $"LC Int {importedId} {LoadType.PrescribedDeformation.GetName()}";
+                    rotation.Name = $"LC Int {importedId} Rotation";
                     DataCenter.Instance.AmLoadCases.Add(rotation);
                 }
             }

@@ -11,6 +11,8 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Common;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types;
+using AtenaStudio.Preprocessor.Logging;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
@@ -757,6 +759,33 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.IsNotNull(vect1);
             // A single vector is stored as a bare "3, 2, 1" without parentheses.
             Assert.IsTrue(vect1.Value == new CcVector3d(3, 2, 1));
+        }
+
+        /// <summary>
+        /// ATENA 3D import of a concrete material, whose template is not shipped, and then of an
+        /// elastic one, as TATBaseMaterial.Read adds them: the concrete is reported with the
+        /// missing template and skipped, and the elastic one is still imported.
+        /// </summary>
+        [TestMethod]
+        public void ImportAtena3dMaterialWithoutTemplate()
+        {
+            ActiveState.Deserializing = false;
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.Atena3dImport);
+            int materialsCount = DataCenter.Instance.Materials.Count;
+            try
+            {
+                new TATMaterial3DCementitiousBasic { FName = "Concrete" }.AddMaterial(1, "CC3DNonLinCementitious2");
+                var elastic = new TATMaterialBasicParam { FName = "Elastic" };
+                elastic.AddMaterial(2, "Elastic", elastic.CreateMaterial(2, MaterialType.Elastic, ""));
+
+                Assert.IsTrue(ActiveState.Log.Errors.Any(m => m.ShortMessage.Contains("Unknown template prototype \"Concrete\" in entity \"Concrete\"")));
+                Assert.AreEqual(materialsCount + 1, DataCenter.Instance.Materials.Count);
+                Assert.AreEqual(2, DataCenter.Instance.Materials.Last().ImportedId);
+            }
+            finally
+            {
+                ActiveState.Log = null;
+            }
         }
     }
 }

@@ -142,9 +142,18 @@ namespace AtenaStudio.Preprocessor.Commands
 		public override void Apply()
 		{
 			NewStamp();
+			// The new points' lines and the polyline's are recorded as one batch, so one undo
+			// takes back the whole polyline.
+			var scriptHistory = Data.Scripting.ScriptManager.Instance.ScriptHistory;
+			scriptHistory.BeginBatchScript();
 			if (_points.Count > 0 && createPolyline(_points, _polylineName, Stamp))
 			{
+				scriptHistory.EndBatchScript();
 				SendUndoAdded(this);
+			}
+			else
+			{
+				scriptHistory.CancelBatchScript();
 			}
 			Exit();
 		}

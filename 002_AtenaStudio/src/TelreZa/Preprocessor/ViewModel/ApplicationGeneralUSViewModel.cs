@@ -20,7 +20,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
             // An empty exclusion array offers every start mode.
             AvailableStartModes = HelperFunctions.GetValuesOfEnum<ApplicationStartMode>( Array.Empty<ApplicationStartMode>() );
-            AvailableAnalysisTypes = HelperFunctions.GetValuesOfEnum<AnalysisType>();
+            AvailableAnalysisTypes = HelperFunctions.GetValuesOfEnum<AnalysisType>( AnalysisType.GCode, AnalysisType.CalculixFractureMechanics, AnalysisType.BlockFall );
             AvailableSpaceTypes = ActiveState.AvailableSpaceTypes;
             // English is the only language offered.
             AvailableLanguageTypes = new LanguageType[1] { LanguageType.English };

@@ -21,8 +21,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public ProjectGeneralUSViewModel( bool isUserPreferences )
             : base( isUserPreferences )
         {
-            // Every analysis type is offered here; the licence checks the one chosen.
-            AvailableAnalysisTypes = HelperFunctions.GetValuesOfEnum<AnalysisType>();
+            // The types without a units system are kept out of the choices offered here; the
+            // licence checks the one chosen.
+            AvailableAnalysisTypes = HelperFunctions.GetValuesOfEnum<AnalysisType>( AnalysisType.GCode, AnalysisType.CalculixFractureMechanics, AnalysisType.BlockFall );
             AvailableSpaceTypes = ActiveState.AvailableSpaceTypes;
 
             // Properties are loaded before the unit list is built, so the list matches the stored

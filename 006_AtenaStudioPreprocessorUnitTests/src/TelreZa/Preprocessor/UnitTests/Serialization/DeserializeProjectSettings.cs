@@ -6,6 +6,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.ViewModel;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 
@@ -438,6 +439,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // the 1d-2d contact "MyCo". Together with the line above, this checks that conditions
             // keep their link to contact names defined in the settings section.
             Assert.AreEqual((DataCenter.Instance.AmConditions[3] as AmFixed1dBeamToSolid).ContactName, $"MyCo");
+        }
+
+        /// <summary>
+        /// Each analysis type the project and application settings pages offer can be chosen: its
+        /// units list is built and holds the default units that choice sets.
+        /// </summary>
+        [TestMethod]
+        public void SettingsAnalysisTypes_HaveUnitsBaseSystem()
+        {
+            var projectPage = new ProjectGeneralUSViewModel(false);
+            foreach (var analysisType in projectPage.AvailableAnalysisTypes)
+            {
+                projectPage.AnalysisType = analysisType;
+                CollectionAssert.Contains(projectPage.AvailableUnitsBaseSystems, projectPage.UnitsBaseSystem, analysisType.ToString());
+            }
+
+            var applicationPage = new ApplicationGeneralUSViewModel(true);
+            foreach (var analysisType in applicationPage.AvailableAnalysisTypes)
+            {
+                applicationPage.AnalysisType = analysisType;
+                CollectionAssert.Contains(applicationPage.AvailableUnitsBaseSystems, applicationPage.UnitsBaseSystem, analysisType.ToString());
+            }
         }
     }
 }

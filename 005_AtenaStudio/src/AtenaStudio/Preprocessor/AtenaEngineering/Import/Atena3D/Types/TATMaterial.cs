@@ -4,6 +4,7 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Templating;
+using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
@@ -108,8 +109,15 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                     }).OrderBy(g => -g.DisplayPriority).FirstOrDefault();
             }
 
-            // The prototype is taken from the chosen generator. If no generator matched either
-            // pass, generator is null here.
+            // With no template of this type for the analysis type, the material is reported and
+            // skipped.
+            if (generator == null)
+            {
+                RegularMessages.ErrorNotFoundTemplatePrototype(prototype != "" ? prototype : materialType.ToString(), FName);
+                return null;
+            }
+
+            // The prototype is taken from the chosen generator.
             if (prototype == "")
             {
                 prototype = generator.Prototype;
@@ -173,6 +181,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             if (material == null)
             {
                 material = CreateMaterial(ID, materialType);
+            }
+            if (material == null)
+            {
+                return;
             }
 
             DataCenter.Instance.Materials.Add(material);

@@ -18,6 +18,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public void AddMaterial(int ID, string type)
         {
             Material steel = CreateMaterial(ID, MaterialType.Steel);
+            if (steel == null)
+            {
+                return;
+            }
 
             // The stored stress values are multiplied by 1e6 on import, e.g. a stored 500 becomes
             // 500000000.

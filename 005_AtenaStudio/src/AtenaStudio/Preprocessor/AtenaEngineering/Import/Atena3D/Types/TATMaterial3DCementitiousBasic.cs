@@ -52,6 +52,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             // Ft, Fc and Gf are scaled by 1e6. Wd, the plastic and crushing parameters and the
             // spacing values are passed unscaled.
             Material mat = CreateMaterial(ID, MaterialType.Concrete);
+            if (mat == null)
+            {
+                return;
+            }
 
             TATMaterial.SetValue(mat, "Tension strength Ft", FFt * 1000000);
             TATMaterial.SetValue(mat, "Compression strength Fc", FFc * 1000000);

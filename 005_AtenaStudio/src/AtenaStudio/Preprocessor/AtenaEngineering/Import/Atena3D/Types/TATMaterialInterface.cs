@@ -26,6 +26,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             // stored. Young's modulus and the base constants are not applied because this class
             // does not derive from TATMaterialBasicParam.
             Material mat = CreateMaterial(ID, MaterialType.Interface);
+            if (mat == null)
+            {
+                return;
+            }
 
             // The prototype is forced by a parameter, in addition to the template chosen in
             // CreateMaterial.

@@ -25,6 +25,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public void AddMaterial(int ID, string type)
         {
             Material mat = CreateMaterial(ID, MaterialType.Spring);
+            if (mat == null)
+            {
+                return;
+            }
 
             TATMaterial.SetValue(mat,"Initial stiffness K", FK * 1000000);
 

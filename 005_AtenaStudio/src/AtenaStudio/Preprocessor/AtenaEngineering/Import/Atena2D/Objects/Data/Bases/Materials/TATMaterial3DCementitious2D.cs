@@ -38,6 +38,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 			{
 				material = CreateMaterial(MaterialType.Concrete, "");
 			}
+			if (material == null) return;
 
 			// Stresses and modulus are scaled by 1e6, so 30000 stored becomes 3e10.
 			MaterialValue.Set(material, "Young's modulus", ch_E * 1000000.0, true);

@@ -53,6 +53,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 		public void AddMaterial(string type)
 		{
 			Material material = CreateMaterial(MaterialType.Concrete, "");
+			if (material == null) return;
 			MaterialValue.Set(material, "Activate crack spacing", ch_Crack_Spacing_Smax, true);
 			// Each value is hidden when its activation flag is off, while the value itself is
 			// still stored.

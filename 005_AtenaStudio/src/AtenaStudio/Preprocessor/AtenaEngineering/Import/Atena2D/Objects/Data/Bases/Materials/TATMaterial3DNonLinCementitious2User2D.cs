@@ -47,6 +47,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         public void AddMaterial(string type)
         {
             Material material = CreateMaterial(MaterialType.Concrete, "");
+            if (material == null) return;
             // Stresses and modulus are scaled by 1e6 and density by 1e5, as in the base concrete
             // import.
             MaterialValue.Set(material, "Young's modulus", ch_E * 1000000.0, true);

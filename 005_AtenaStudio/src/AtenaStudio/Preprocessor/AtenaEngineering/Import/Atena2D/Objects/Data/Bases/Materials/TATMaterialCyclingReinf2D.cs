@@ -17,6 +17,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
 		public void AddMaterial(string type)
 		{
 			Material material = CreateMaterial(MaterialType.Reinforcement, "");
+			if (material == null) return;
 			MaterialValue.Set(material, "Material_Prototype", "CCCyclingReinforcement", true);
 			MaterialValue.Set(material, "Bauschinger exp R", ch_R, true);
 			// Only C1 is scaled by 1e6, while R and C2 are copied unchanged.

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using AtenaStudio.Preprocessor.Data.Templating;
+using AtenaStudio.Preprocessor.Messaging;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Bases.Materials {
     /// <summary>
@@ -28,6 +29,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             // A material passed in is filled as given; only when none is passed is a new elastic
             // one built from the best matching template.
             if (material == null) material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Elastic);  //it executes functions OnChange
+            if (material == null) return;
 
             // Stored values are scaled by 1.0e6 on the way out, so 30000 becomes 3.0e10.
             MaterialValue.Set(material, "Young's modulus", ch_E * 1.0e6, true, true);
@@ -81,6 +83,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         public void AddMaterial(string type)
         {
             var material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Interface);  //it executes functions OnChange
+            if (material == null) return;
 
             // The prototype is forced to the 2D interface one whatever template was picked.
             MaterialValue.Set(material, "Material_Prototype", "CC2DInterface", true, true);
@@ -241,6 +244,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         public void AddMaterial(string type, AtenaStudio.Preprocessor.Data.Materials.Material material = null)
         {
             if (material == null) material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Reinforcement);  //it executes functions OnChange
+            if (material == null) return;
 
             MaterialValue.Set(material, "Young's modulus E_s", ch_E * 1.0E6, true, true);
             MaterialValue.Set(material, "Rho density", ch_Rho * (100.0 * 1000.0), true, true); //[kN.m^-3]
@@ -412,6 +416,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         public void AddMaterial(string type)
         {
             var material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Concrete);  //it executes functions OnChange
+            if (material == null) return;
 
             MaterialValue.Set(material, "Young's modulus", ch_E * 1.0e6, true, true);
             MaterialValue.Set(material, "Poisson's ratio", ch_Mu, true, true);
@@ -496,6 +501,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         public void AddMaterial(string type)
         {
             var material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Reinforcement);  //it executes functions OnChange
+            if (material == null) return;
 
             MaterialValue.Set(material, "Young's modulus", ch_E * 1.0e6, true, true);
             MaterialValue.Set(material, "Rho density", ch_Rho * (100.0 * 1000.0), true, true); //[kN.m^-3]
@@ -649,8 +655,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
                     .FirstOrDefault();
             }
 
-            // An empty prototype means the chosen template's own one; with no matching template at
-            // all, reading generator fails here.
+            // With no matching template at all, the material is reported and skipped.
+            if (generator == null)
+            {
+                RegularMessages.ErrorNotFoundTemplatePrototype(prototype != "" ? prototype : materialType.ToString(), ch_nazev);
+                return null;
+            }
+
+            // An empty prototype means the chosen template's own one.
             if (prototype == "")
                 prototype = generator.Prototype;
 
@@ -697,6 +709,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
         {
             if (material == null)
                 material = CreateMaterial(materialType);  //it executes functions OnChange
+            if (material == null)
+                return;
 
 
             // Any material passed in is added as is; a new one is created only when null is
