@@ -616,8 +616,16 @@ namespace RennoVex
 			return true;
 		}
 
+		/// <summary>
+		/// Default colours of ten thresholds, bottom to top from blue over green to red; white
+		/// above the maximum, black below the minimum.
+		/// </summary>
 		static ColorScaleSettings()
 		{
+			defaultRedThresholds = new double[] { 0, 0, 0, 0, 0, 1.0 / 9, 3.0 / 9, 5.0 / 9, 7.0 / 9, 1 };
+			defaultGreenThresholds = new double[] { 0, 2.0 / 9, 4.0 / 9, 6.0 / 9, 8.0 / 9, 8.0 / 9, 6.0 / 9, 4.0 / 9, 2.0 / 9, 0 };
+			defaultBlueThresholds = new double[] { 1, 7.0 / 9, 5.0 / 9, 3.0 / 9, 1.0 / 9, 0, 0, 0, 0, 0 };
+			defaultRedAbsMax = defaultGreenAbsMax = defaultBlueAbsMax = 1;
 		}
 	}
 }

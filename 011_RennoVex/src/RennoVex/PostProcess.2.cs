@@ -728,12 +728,16 @@ namespace RennoVex
         {
         }
 
+        /// <summary>One label per threshold: fixed or exponential with the given decimals, otherwise the
+        /// shortest text that reads back to the value; in the invariant culture, in which the colour
+        /// scale parses its labels.</summary>
         public static List<string> valueThresholdsToStrings(int count, double[] values, int valueFormat, bool autoPrecision, int precision, out int usedPrecision, out int valueLength, out int forcedValueLength)
         {
-            usedPrecision = default;
-            valueLength = default;
-            forcedValueLength = default;
-            return new List<string>();
+            string format = valueFormat == (int)ValueFormatTypes.Fixed ? "F" + precision : valueFormat == (int)ValueFormatTypes.Exponential ? "E" + precision : "R";
+            List<string> texts = values.Take(count).Select(v => v.ToString(format, System.Globalization.CultureInfo.InvariantCulture)).ToList();
+            usedPrecision = precision;
+            valueLength = forcedValueLength = texts.Count == 0 ? 0 : texts.Max(t => t.Length);
+            return texts;
         }
     }
 }

@@ -554,15 +554,14 @@ namespace AtenaStudio.ViewModel
 			if (fileName.CompareTo("") != 0)
 			{
                 ColorScale colorScale;
-                // The failure message does not stop the steps below; the object returned through
-                // out is used in any case.
-                if (!ColorScale.LoadFromFile(fileName, out colorScale))
+                if (!ColorScale.LoadFromFile(fileName, out colorScale, ResultType))
                 {
                     WindowManager.ReportMessage(
                         "Color scale file has invalid format." + Environment.NewLine +
                         "Color scale was not loaded properly.",
                         "XML Exception while loading color scale file",
                         MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
+                    return;
                 }
 
                 colorScale.UpdateColorRelativePositions();

@@ -413,8 +413,8 @@ namespace AtenaStudio.Graphics.ColorScale
             writer.WriteAttributeString("AbsMinColor", AbsMinColor.ToString());
             writer.WriteAttributeString("AbsMaxColor", AbsMaxColor.ToString());
 
-            writer.WriteAttributeString("TrueMaxValue", settings.ValueTrueMax.ToString());
-            writer.WriteAttributeString("TrueMinValue", settings.ValueTrueMin.ToString());
+            writer.WriteAttributeString("TrueMaxValue", XmlConvert.ToString(settings.ValueTrueMax));
+            writer.WriteAttributeString("TrueMinValue", XmlConvert.ToString(settings.ValueTrueMin));
 
             // Items are written only for user colour scales, top item first. Values are written as
             // their formatted text, so only the displayed precision is stored.
@@ -437,7 +437,7 @@ namespace AtenaStudio.Graphics.ColorScale
         /// <summary>
         /// Load color scale from file
         /// </summary>
-        public static bool LoadFromFile(string filePath, out ColorScale colorScale)
+        public static bool LoadFromFile(string filePath, out ColorScale colorScale, ResultType resultType = ResultType.XY_ChartType)
         {
             colorScale = null;
             try
@@ -445,7 +445,7 @@ namespace AtenaStudio.Graphics.ColorScale
                 // Any parse or cast failure, including bad numbers, booleans or colour strings, is
                 // reported as a false return with colorScale left null.
                 XElement xElement = XDocument.Load(filePath).Element("ColorScale");
-                colorScale = DeserializeFrom(xElement);
+                colorScale = DeserializeFrom(xElement, null, resultType);
                 return true;
             }
             catch (XmlException)
