@@ -237,6 +237,36 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             }
         }
 
+        [TestMethod]
+        public void SurfaceLineAndMomentLoads_WriteTheirValuesInTheProjectUnits()
+        {
+            // Values in the pre-processor's internal units (N/m^2, N/m, N*m); the project's units
+            // system is the static default, MN and m.
+            StringBuilder script = modelScript();
+            script.AppendLine(@"loadCase(name = ""Loads"", loadType = ""Forces"", loadCategory = ""Undefined"")");
+            script.AppendLine(@"condition(name = ""Surface load"", subjectType = ""Surface"", conditionType = ""LoadForce"", loadCase = ""Loads"")");
+            script.AppendLine(@"conditionEdit(name = ""Surface load"", parameter = ""ActivateForceZ"", value = ""True"")");
+            script.AppendLine(@"conditionEdit(name = ""Surface load"", parameter = ""ForceZ"", value = -10000)");
+            script.AppendLine(@"conditionToGeometryAssign(name = ""Surface load"", surfaces = [1])");
+            script.AppendLine(@"condition(name = ""Line load"", subjectType = ""Curve"", conditionType = ""LoadForce"", loadCase = ""Loads"")");
+            script.AppendLine(@"conditionEdit(name = ""Line load"", parameter = ""ActivateForceZ"", value = ""True"")");
+            script.AppendLine(@"conditionEdit(name = ""Line load"", parameter = ""ForceZ"", value = -5000)");
+            script.AppendLine(@"conditionToGeometryAssign(name = ""Line load"", curves = [1])");
+            script.AppendLine(@"intervalLoadCasesAdd(task = ""Task"", interval = ""Interval 1"", loadCases = ""Loads"")");
+            string inp = writeInp(script);
+
+            // A new load takes its units from the project's units system.
+            Assert.AreEqual("MN/m^2", DataCenter.Instance.AmConditions.OfType<AmLoadForce>().First(c => c.Name == "Surface load").FZUnit);
+            StringAssert.Contains(conditionOutput(inp, "Surface load"), "VALUE Z -0.01 NODES");
+            StringAssert.Contains(conditionOutput(inp, "Line load"), "VALUE Z -0.005 NODES");
+
+            // A moment takes only a point that is selected when it is assigned (the assign
+            // predicate), so it is given its point as the assign command does.
+            var moment = new AmLoadMoment(ConditionSubject.Point) { ActivateMomentX = true, MomentX = 2000 };
+            moment.AddGeometrySubject(DataCenter.Instance.GmPoints[1], false);
+            StringAssert.Contains(moment.InpString(), "dof 4 VALUE 0.002");
+        }
+
         private const string YoungConcrete =
             "elementType(name = \"Young concrete\", type = \"ProxyType\", material = \"Concrete\")\n" +
             "elementGeometryChange(name = \"Young concrete\", geometryType = \"Geometry3D\")\n" +
@@ -271,6 +301,17 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             ScriptExecuteCommand.Instance.Execute(script.ToString());
             InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
             return InpGenerator.Instance.Output;
+        }
+
+        /// <summary>
+        /// The lines a condition writes: from its comment line to the next condition or the end
+        /// of its load case.
+        /// </summary>
+        private static string conditionOutput(string inp, string name)
+        {
+            Match condition = Regex.Match(inp, "// Condition \"" + name + "\"[^;]*?(?=// Condition|;)");
+            Assert.IsTrue(condition.Success, $"Condition \"{name}\" not written.");
+            return condition.Value;
         }
 
         /// <summary>

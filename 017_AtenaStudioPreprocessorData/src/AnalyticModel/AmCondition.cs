@@ -68,6 +68,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // SubGenerators must exist before SetDefault runs, since defaults may register
             // sub-generators.
             SubGenerators = new Dictionary<string, TemplateGenerator<AmCondition>>();
+            // The unit entries of the defaults follow the project's current units system.
+            AmConditionConstants.UpdateUnitsBaseSystems();
             SetDefault();
         }
 

@@ -2085,7 +2085,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// UCUnit entries, exist only after this runs. Callers that read the defaults must
 		/// therefore call it first, and call it again after the unit system changes.
 		/// </summary>
-		private static void updateUnitsBaseSystems() {
+		public static void UpdateUnitsBaseSystems() {
 			// The unit system is read once, so every entry written in this call uses the same
 			// system.
 			string unitsSystem = ProjectSettings.Instance.UnitsBaseSystem;
