@@ -267,6 +267,32 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             StringAssert.Contains(moment.InpString(), "dof 4 VALUE 0.002");
         }
 
+        [TestMethod]
+        public void PrescribedDisplacement_InTwoDirections_WritesASupportLineForEach()
+        {
+            // 1 mm in X and 2 mm in Y on point 1 of the box, Y with its function; given its point
+            // as the assign command does (see the moment above).
+            ScriptExecuteCommand.Instance.Execute(modelScript().ToString());
+            var displacement = new AmDisplacement(ConditionSubject.Point)
+            {
+                ActivateDisplacementX = true,
+                DisplacementX = 0.001,
+                ActivateDisplacementY = true,
+                DisplacementY = 0.002,
+                ActivateFunction2 = true
+            };
+            displacement.AddGeometrySubject(DataCenter.Instance.GmPoints[1], false);
+
+            string[] lines = displacement.InpString().Split('\n').Select(l => l.Trim())
+                .Where(l => l.Contains("SIMPLE SELECTION")).ToArray();
+            Assert.AreEqual(2, lines.Length);
+            StringAssert.StartsWith(lines[0], "SUPPORT SIMPLE SELECTION ");
+            StringAssert.EndsWith(lines[0], " dof 1 VALUE 0.001");
+            StringAssert.StartsWith(lines[1], "SUPPORT ");
+            StringAssert.Contains(lines[1], " FUNCTION ");
+            StringAssert.EndsWith(lines[1], " dof 2 VALUE 0.002");
+        }
+
         private const string YoungConcrete =
             "elementType(name = \"Young concrete\", type = \"ProxyType\", material = \"Concrete\")\n" +
             "elementGeometryChange(name = \"Young concrete\", geometryType = \"Geometry3D\")\n" +

@@ -531,10 +531,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         }
                     }
                     
-                    sb.FormatInvariantAppend("   SUPPORT ");
-
                     if (ActivateDisplacementX)
                     {
+                        sb.FormatInvariantAppend("   SUPPORT ");
                         // The function prefix is written only when that direction's function is
                         // active. Function1 must already be linked here, because it is
                         // dereferenced without a null check.
@@ -549,6 +548,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     if (ActivateDisplacementY)
                     {
+                        sb.FormatInvariantAppend("   SUPPORT ");
                         if (ActivateFunction2)
                         {
                             sb.FormatInvariantAppend("{0} FUNCTION {1} ", Function2.FunctionType.GetInpName(), Function2.Id);
@@ -558,6 +558,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                     if (ActivateDisplacementZ)
                     {
+                        sb.FormatInvariantAppend("   SUPPORT ");
                         if (ActivateFunction3)
                         {
                             sb.FormatInvariantAppend("{0} FUNCTION {1} ", Function3.FunctionType.GetInpName(), Function3.Id);
