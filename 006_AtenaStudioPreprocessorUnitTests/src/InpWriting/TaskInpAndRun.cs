@@ -12,6 +12,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.UnitTests.Serialization;
 
 namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
 {
@@ -126,6 +127,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             script.AppendLine(@"material(name = ""Steel"", prototype = ""Elastic"", generator = ""Main"")");
             script.AppendLine(@"materialGeneratorRun(material = ""Steel"")");
             script.AppendLine(@"elementType(name = ""Beam"", type = ""BeamType"", material = ""Concrete"")");
+            script.AppendLine(@"elementTypeEdit(name = ""Beam"", parameter = ""TargetGmType"", value = ""Curve"")");
+            script.AppendLine(@"elementGeometryChange(name = ""Beam"", geometryType = ""GeometryBeam1D"")");
             script.AppendLine(@"elementGeometryIsFiberRasterSet(name = ""Beam"", value = ""False"", solidMaterial = ""Concrete"", rebarMaterial = ""Steel"")");
             script.AppendLine(@"elementGeometrySolidCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.12, s = 0, t = 0, enabled = ""True"")");
             script.AppendLine(@"elementGeometryRebarCoordsAdd(name = ""Beam"", material = ""Steel"", area = 0.0002, s = -0.1, t = -0.15, enabled = ""True"")");
@@ -162,6 +165,74 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             Assert.IsTrue(group.Success, "The bar's element group must be written.");
             StringAssert.Contains(inp, $"MATERIAL ID {group.Groups[1].Value} NAME \"Steel\"",
                 "The bar group names a material id that no material definition writes.");
+        }
+
+        [TestMethod]
+        public void BeamTypeMaterialAndMonitor_SurviveSaveAndOpen_AndAreWritten()
+        {
+            // A beam type on a curve of the shipped elastic material and a monitor at the beam's
+            // end, saved and opened again, then written.
+            var script = new StringBuilder();
+            script.AppendLine(@"line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
+            script.AppendLine(@"material(name = ""Concrete"", prototype = ""Elastic"", generator = ""Main"")");
+            script.AppendLine(@"materialGeneratorRun(material = ""Concrete"")");
+            script.AppendLine(@"elementType(name = ""Beam"", type = ""BeamType"", material = ""Concrete"")");
+            script.AppendLine(@"elementTypeEdit(name = ""Beam"", parameter = ""TargetGmType"", value = ""Curve"")");
+            script.AppendLine(@"elementGeometryChange(name = ""Beam"", geometryType = ""GeometryBeam1D"")");
+            script.AppendLine(@"elementTypeToGeometryAssign(name = ""Beam"", curves = [1])");
+            script.AppendLine(@"monitor(name = ""Deflection"", subjectType = ""Point"")");
+            script.AppendLine(@"monitorToGeometryAssign(name = ""Deflection"", points = [2])");
+            script.AppendLine(@"solutionParameters(name = ""Newton-Raphson"")");
+            script.AppendLine(@"task(name = ""Task"")");
+            script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 1"")");
+            script.AppendLine(@"intervalParametersSet(task = ""Task"", interval = ""Interval 1"", parameters = ""Newton-Raphson"")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            DeserializeHelper.SerializeDeserialize(false);
+
+            BEBeamType beam = DataCenter.Instance.ElementTypes.BEBeamTypes.Single();
+            Assert.IsTrue(beam.Curves.Contains(DataCenter.Instance.GmCurves[1]));
+            Assert.AreEqual("Concrete", DataCenter.Instance.Materials.OfType<ElasticMaterial>().Single().Name);
+            AmMonitor monitor = DataCenter.Instance.AmMonitors.Single();
+            Assert.AreEqual("Deflection", monitor.Name);
+            Assert.IsTrue(monitor.AssignedGeometry.Contains(DataCenter.Instance.GmPoints[2]));
+
+            InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
+            string inp = InpGenerator.Instance.Output;
+            Assert.IsTrue(Regex.IsMatch(inp, @"ELEMENT GROUP ID \d+ NAME ""Beam"" TYPE "), "The beam's element group must be written.");
+            StringAssert.Contains(inp, "OUTPUT NAME \"Deflection\"");
+            var named = Regex.Matches(inp, @"MATERIAL (\d+) ").Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToList();
+            Assert.IsTrue(named.Count >= 1, "The beam must name its material.");
+            foreach (var id in named)
+                StringAssert.Contains(inp, $"MATERIAL ID {id} NAME \"Concrete\"", $"Material {id} is named by the beam but not written.");
+        }
+
+        [TestMethod]
+        public void WallTypeOnSurface_In3D_ItsGroupNamesThePlaneStressMaterialBlock()
+        {
+            // A wall of 2D geometry on a free surface in a 3D project: a plane-stress member.
+            var script = new StringBuilder();
+            script.AppendLine(@"line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
+            script.AppendLine(@"line(startPoint = 2, endPoint = [2, 0, 1])");
+            script.AppendLine(@"line(startPoint = 3, endPoint = [0, 0, 1])");
+            script.AppendLine(@"line(startPoint = 4, endPoint = 1)");
+            script.AppendLine(@"surfaceByEdges(edges = [1, 2, 3, 4])");
+            script.AppendLine(@"material(name = ""Concrete"", prototype = ""Elastic"", generator = ""Main"")");
+            script.AppendLine(@"materialGeneratorRun(material = ""Concrete"")");
+            script.AppendLine(@"elementType(name = ""Wall"", type = ""WallType"", material = ""Concrete"")");
+            script.AppendLine(@"elementTypeEdit(name = ""Wall"", parameter = ""TargetGmType"", value = ""Surface"")");
+            script.AppendLine(@"elementGeometryChange(name = ""Wall"", geometryType = ""Geometry2D"")");
+            script.AppendLine(@"elementTypeToGeometryAssign(name = ""Wall"", surfaces = [1])");
+            script.AppendLine(@"solutionParameters(name = ""Newton-Raphson"")");
+            script.AppendLine(@"task(name = ""Task"")");
+            script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 1"")");
+            script.AppendLine(@"intervalParametersSet(task = ""Task"", interval = ""Interval 1"", parameters = ""Newton-Raphson"")");
+            string inp = writeInp(script);
+
+            Match group = Regex.Match(inp, @"ELEMENT GROUP ID \d+ NAME ""Wall"" TYPE \d+ MATERIAL (\d+) ");
+            Assert.IsTrue(group.Success, "The wall's element group must be written.");
+            StringAssert.Contains(inp, $"MATERIAL ID {group.Groups[1].Value} NAME \"Concrete\"\n TYPE \"CCPlaneStressElastIsotropic\"",
+                "The wall group names a material id that no plane-stress material definition writes.");
         }
 
         [TestMethod]

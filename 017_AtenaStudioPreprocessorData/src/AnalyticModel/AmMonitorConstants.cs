@@ -267,7 +267,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		#endregion
 
 		#region Validation Rules
-		public static RulesCollection Rules;
+		public static RulesCollection Rules = new RulesCollection();
 		#endregion
 
 		#region Assigment Predicates

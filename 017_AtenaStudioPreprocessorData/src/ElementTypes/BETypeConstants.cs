@@ -14,7 +14,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
     {
         #region Fields
 
-        public static readonly Dictionary<string, object> DefaultValues;
+        public static readonly Dictionary<string, object> DefaultValues =
+            new Dictionary<string, object> {
+            };
 
         #endregion
 
@@ -22,22 +24,58 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
         #region Eidos Types
 
-        public static EntityDataTypes[] BETypes_2d_3d_Axisymmetric;
+        public static EntityDataTypes[] BETypes_2d_3d_Axisymmetric = {
+            EntityDataTypes.BEBeamType,
+            EntityDataTypes.BEChimneyType,
+            EntityDataTypes.BEColumnType,
+            EntityDataTypes.BECoveringType,
+            EntityDataTypes.BECurtainWallType,
+            EntityDataTypes.BEFootingType,
+            EntityDataTypes.BEMemberType,
+            EntityDataTypes.BEPileType,
+            EntityDataTypes.BEPlateType,
+            EntityDataTypes.BEProxyType,
+            EntityDataTypes.BERailingType,
+            EntityDataTypes.BERampFlightType,
+            EntityDataTypes.BESlabType,
+            EntityDataTypes.BEStairFlightType,
+            EntityDataTypes.BEWallType,
+        };
 
-        public static ElementGeometryType[] ElementGeometryTypes_3d;
+        /// <summary>
+        /// A 1D beam on curves, a plate or a layered shell on surfaces, and a solid, a 3D beam or
+        /// a 3D shell on solids; the 2D spaces have no solids.
+        /// </summary>
+        public static ElementGeometryType[] ElementGeometryTypes_3d = {
+            ElementGeometryType.GeometryBeam1D,
+            ElementGeometryType.Geometry2D,
+            ElementGeometryType.GeometryShell2D,
+            ElementGeometryType.Geometry3D,
+            ElementGeometryType.GeometryBeam3D,
+            ElementGeometryType.GeometryShell3D,
+        };
 
-        public static ElementGeometryType[] ElementGeometryTypes_2d;
+        public static ElementGeometryType[] ElementGeometryTypes_2d = {
+            ElementGeometryType.GeometryBeam1D,
+            ElementGeometryType.Geometry2D,
+            ElementGeometryType.GeometryShell2D,
+        };
 
-        public static ElementGeometryType[] ElementGeometryTypes_Axisymmetric;
+        public static ElementGeometryType[] ElementGeometryTypes_Axisymmetric = {
+            ElementGeometryType.GeometryBeam1D,
+            ElementGeometryType.Geometry2D,
+            ElementGeometryType.GeometryShell2D,
+        };
 
-        public static GmObjectType[] GeometryTargetTypes_2d;
-        public static GmObjectType[] GeometryTargetTypes_3d;
+        public static GmObjectType[] GeometryTargetTypes_2d = { GmObjectType.Curve, GmObjectType.Surface };
+        public static GmObjectType[] GeometryTargetTypes_3d = { GmObjectType.Curve, GmObjectType.Surface, GmObjectType.Solid };
 
         #endregion
 
         #region Rules
 
-        public static RulesCollection Rules;
+        public static RulesCollection Rules = new RulesCollection() {
+        };
 
         #endregion
 

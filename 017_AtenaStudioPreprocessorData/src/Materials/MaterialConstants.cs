@@ -17,13 +17,40 @@ namespace AtenaStudio.Preprocessor.Data.Materials
     {
 
         /// <summary>
-        /// Public static fields with no initializer here, so they stay null until they are
-        /// assigned.
+        /// The material kinds of each analysis type: the mechanical ones (creep analysis adds the
+        /// creep material), and only the transport material in a transport analysis.
         /// </summary>
-        public static EntityDataTypes[] MaterialTypes_Static;
-        public static EntityDataTypes[] MaterialTypes_Dynamic;
-        public static EntityDataTypes[] MaterialTypes_Creep;
-        public static EntityDataTypes[] MaterialTypes_Transport;
+        public static EntityDataTypes[] MaterialTypes_Static = {
+            EntityDataTypes.ConcreteMaterial,
+            EntityDataTypes.ElasticMaterial,
+            EntityDataTypes.InterfaceMaterial,
+            EntityDataTypes.ReinforcementMaterial,
+            EntityDataTypes.SoilRockMaterial,
+            EntityDataTypes.SpringMaterial,
+            EntityDataTypes.SteelMaterial,
+        };
+        public static EntityDataTypes[] MaterialTypes_Dynamic = {
+            EntityDataTypes.ConcreteMaterial,
+            EntityDataTypes.ElasticMaterial,
+            EntityDataTypes.InterfaceMaterial,
+            EntityDataTypes.ReinforcementMaterial,
+            EntityDataTypes.SoilRockMaterial,
+            EntityDataTypes.SpringMaterial,
+            EntityDataTypes.SteelMaterial,
+        };
+        public static EntityDataTypes[] MaterialTypes_Creep = {
+            EntityDataTypes.ConcreteMaterial,
+            EntityDataTypes.CreepMaterial,
+            EntityDataTypes.ElasticMaterial,
+            EntityDataTypes.InterfaceMaterial,
+            EntityDataTypes.ReinforcementMaterial,
+            EntityDataTypes.SoilRockMaterial,
+            EntityDataTypes.SpringMaterial,
+            EntityDataTypes.SteelMaterial,
+        };
+        public static EntityDataTypes[] MaterialTypes_Transport = {
+            EntityDataTypes.TransportMaterial,
+        };
 
         /// <summary>
         /// Returns the shared array and not a copy, so a caller that changes it changes it for

@@ -51,11 +51,11 @@ namespace AtenaStudio.Preprocessor.INP
             {
                 // In 3D every material gets exactly one block: ONE_D for reinforcement and spring
                 // materials (the id their element groups name), THREE_D otherwise. An interface
-                // material (plane stress for 2D interfaces) and a material of a beam, shell or
-                // reinforcement type (the blocks of its fibres, bars, layers and reinforcement)
-                // are written below.
+                // material (plane stress for 2D interfaces) and a material of a beam, shell, 2D or
+                // reinforcement type (the blocks of its fibres, bars, layers, idealisations and
+                // reinforcement) are written below.
                 if (PreProject.Instance.SpaceType == SpaceType.Atena3D && material.Type != MaterialType.Interface
-                    && !material.ElementTypes.Any(e => e.Geometry is GeometryBeam || e.Geometry is GeometryShell || e is REType))
+                    && !material.ElementTypes.Any(e => e.Geometry is GeometryBeam || e.Geometry is GeometryShell || e.Geometry is Geometry2D || e is REType))
                 {
                     if (material.Type == MaterialType.Reinforcement || material.Type == MaterialType.Spring)
                     {

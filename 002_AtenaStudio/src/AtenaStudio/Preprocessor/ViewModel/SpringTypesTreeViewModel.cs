@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (ProjectSettings.Instance.AnalysisType == AnalysisType.Static)
+                if (ProjectSettings.Instance.AnalysisType == AnalysisType.GCode)
                 {
                     return Visibility.Collapsed;
                 }
