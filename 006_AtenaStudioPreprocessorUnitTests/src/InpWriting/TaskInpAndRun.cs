@@ -245,6 +245,44 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void SupportedAndLoadedBox_SavedAndOpened_WritesTheSameInp()
+        {
+            // The box with a support on its bottom face and a surface load on its top face, each
+            // in its own load case of the task's interval, written, saved and opened again (the
+            // store cleared with its default layer, as Open does), then written again.
+            ScriptExecuteCommand.Instance.Execute(modelScript().ToString());
+            int top = DataCenter.Instance.GmSurfaces.Single(s => s.OuterBoundary.Vertices.All(p => p.Z > 0.2)).Id;
+            var script = new StringBuilder();
+            script.AppendLine(@"loadCase(name = ""Supports"", loadType = ""Supports"", loadCategory = ""Undefined"")");
+            script.AppendLine(@"condition(name = ""Base"", subjectType = ""Surface"", conditionType = ""Constraint"", loadCase = ""Supports"")");
+            foreach (char axis in "XYZ")
+                script.AppendLine($@"conditionEdit(name = ""Base"", parameter = ""ActivateConstraint{axis}"", value = ""True"")");
+            script.AppendLine(@"conditionToGeometryAssign(name = ""Base"", surfaces = [1])");
+            script.AppendLine(@"loadCase(name = ""Loads"", loadType = ""Forces"", loadCategory = ""Undefined"")");
+            script.AppendLine(@"condition(name = ""Top load"", subjectType = ""Surface"", conditionType = ""LoadForce"", loadCase = ""Loads"")");
+            script.AppendLine(@"conditionEdit(name = ""Top load"", parameter = ""ActivateForceZ"", value = ""True"")");
+            script.AppendLine(@"conditionEdit(name = ""Top load"", parameter = ""ForceZ"", value = -10000)");
+            script.AppendLine($@"conditionToGeometryAssign(name = ""Top load"", surfaces = [{top}])");
+            script.AppendLine(@"intervalLoadCasesAdd(task = ""Task"", interval = ""Interval 1"", loadCases = ""Supports"")");
+            script.AppendLine(@"intervalLoadCasesAdd(task = ""Task"", interval = ""Interval 1"", loadCases = ""Loads"")");
+            string saved = writeInp(script);
+            StringAssert.Contains(conditionOutput(saved, "Base"), "SUPPORT SIMPLE SELECTION");
+            StringAssert.Contains(conditionOutput(saved, "Top load"), "VALUE Z -0.01 NODES");
+            Assert.IsTrue(Regex.IsMatch(saved, @"ELEMENT GROUP ID \d+ NAME ""Young concrete"" TYPE "));
+
+            DeserializeHelper.SerializeDeserialize(true);
+
+            // Output keeps the last INP when none is made (no element type on geometry), so the
+            // callback tells that this one was written.
+            bool written = false;
+            InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], () => written = true);
+            Assert.IsTrue(written, "The opened project must write its INP.");
+            // The header's generating time is the clock's, the only line that may differ.
+            Func<string, string> withoutTime = inp => string.Join("\n", inp.Split('\n').Where(l => !l.Contains("Generating starting time:")));
+            Assert.AreEqual(withoutTime(saved), withoutTime(InpGenerator.Instance.Output));
+        }
+
+        [TestMethod]
         public void WallTypeOnSurface_In3D_ItsGroupNamesThePlaneStressMaterialBlock()
         {
             // A wall of 2D geometry on a free surface in a 3D project: a plane-stress member.

@@ -1688,6 +1688,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmNeumannTemperature,
 			EntityDataTypes.AmNeumannHumidity,
 			EntityDataTypes.AmInternalTemperatureSource,
+			EntityDataTypes.AmLoadMoment,
+			EntityDataTypes.AmMoistureTemperatureBoundary,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmLoadForce
@@ -1725,6 +1727,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmNeumannTemperature,
 			EntityDataTypes.AmNeumannHumidity,
 			EntityDataTypes.AmInternalTemperatureSource,
+			EntityDataTypes.AmLoadMoment,
+			EntityDataTypes.AmMoistureTemperatureBoundary,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmLoadForce,
@@ -1762,6 +1766,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmNeumannTemperature,
 			EntityDataTypes.AmNeumannHumidity,
 			EntityDataTypes.AmInternalTemperatureSource,
+			EntityDataTypes.AmLoadMoment,
+			EntityDataTypes.AmMoistureTemperatureBoundary,
+			EntityDataTypes.AmASR,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmLoadForce,
 			EntityDataTypes.AmLoadForce
@@ -1779,7 +1786,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			EntityDataTypes.AmInitialHumidity,
 			EntityDataTypes.AmDirichletTemperature,
 			EntityDataTypes.AmDirichletHumidity,
-			EntityDataTypes.AmInternalTemperatureSource
+			EntityDataTypes.AmInternalTemperatureSource,
+			EntityDataTypes.AmMoistureTemperatureBoundary,
+			EntityDataTypes.AmNeumannTemperature,
+			EntityDataTypes.AmNeumannHumidity,
+			EntityDataTypes.AmFireBoundary
 		};
 		#endregion
 
