@@ -309,12 +309,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         }
 
         /// <summary>
-        /// Entries whose load case is of function type are never written, so they are missing after
-        /// a reload. The load case must not be null here.
+        /// Entries of NATM and spring load cases are never written. The spring load case is not
+        /// written either; on loading, AddLoadCaseForSpring makes it again with its entry in every
+        /// interval. The load case must not be null here.
         /// </summary>
         public override void Serialize(XmlWriter writer)
         {
-            if (LoadCase.LoadType == LoadType.NATMSupportForces || LoadCase.LoadType == LoadType.NATMSupport)
+            if (LoadCase.LoadType == LoadType.NATMSupportForces || LoadCase.LoadType == LoadType.NATMSupport || LoadCase.LoadType == LoadType.Spring)
                 return;
 
             var attrib = AttributeHelper.GetAttribute<SerializeNameAttribute>(GetType(), true);
