@@ -118,6 +118,22 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void TaskDialog_AddAllLoadCasesWithTheOnlyLoadCase_TheTaskValidates()
+        {
+            ScriptExecuteCommand.Instance.Execute(
+                "solutionParameters(name = \"Newton-Raphson\")\n" +
+                "loadCase(name = \"Forces\", loadType = \"Forces\", loadCategory = \"LiveLoad\")");
+            var taskVM = new AmTaskViewModel(AmTaskHelper.CreateTask(PreProject.Instance.AnalysisType), false);
+            AmIntervalViewModel intervalVM = taskVM.SelectedIntervalVM;
+
+            // The Add all button passes a boxed true: the added rows are active.
+            intervalVM.AddAllLoadCasesCommand.Execute(true);
+
+            Assert.AreEqual("Forces", intervalVM.Interval.IntervalLoadCases.Single().LoadCase.Name);
+            Assert.IsTrue(taskVM.OKCommand.CanExecute(null), taskVM.ErrorMessage);
+        }
+
+        [TestMethod]
         public void AutomaticFatigue_AppliedAtBottom_UnloadsBeforeApplying()
         {
             StringBuilder script = modelScript();

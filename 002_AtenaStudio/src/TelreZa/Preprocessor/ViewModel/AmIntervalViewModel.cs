@@ -1877,10 +1877,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
 
 			
-			// Last() throws if LoadCaseList was empty, because then nothing was added.
-			SelectedIntervalLoadCaseVM = IntervalLoadCaseVMs.Last();
+			SelectedIntervalLoadCaseVM = IntervalLoadCaseVMs.LastOrDefault();
 			UpdateLoadCaseList();
-			
+			// Each row was validated before its load case reached the interval, so the last one is
+			// checked here, as a single add does.
+			TaskVM.ValidateIntervals();
 		}
 		/// <summary>
 		/// Adding all load cases at once is allowed only while the interval has none, so no
