@@ -201,6 +201,65 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void Beam3dTypeOnTwoSolidsWithOtherVectors_EachGeometryGroupsItsOwnSolid()
+        {
+            // A copy of the box beside it (solid 2), both under one 3D beam type; solid 2's beam
+            // vectors are then turned, so the type has two beam geometries.
+            string inp = writeInp(modelScript(
+                "translate(startPoint = [0, 0, 0], endPoint = [0, 1, 0], copies = 1, collapse = \"False\", extrude = \"False\", solids = [1])\n" +
+                "elementType(name = \"Beam\", type = \"BeamType\", material = \"Concrete\")\n" +
+                "elementGeometryChange(name = \"Beam\", geometryType = \"GeometryBeam3D\")\n" +
+                "elementTypeToGeometryAssign(name = \"Beam\", solids = [1, 2])\n" +
+                "solidsBeamVectorsChange(solids = [2], modeV1 = \"UserDefined\", vectorV1 = [0, 1, 0], modeV3 = \"UserDefined\", vectorV3 = [0, 0, 1], frontSurfaces = None, topSurfaces = None)\n"));
+
+            var geometries = Regex.Matches(inp, @"ELEMENT GROUP ID \d+ NAME ""Beam"" TYPE \d+ MATERIAL \d+ GEOMETRY (\d+) ")
+                .Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToList();
+            Assert.AreEqual(2, geometries.Count, "Each beam geometry writes its own element groups.");
+            Assert.AreEqual(2, ElementType.ElementGroupSolidDictionary.Count);
+            Assert.AreEqual(2, ElementType.ElementGroupSolidDictionary.Values.Distinct().Count(), "Each solid is in the group of its own geometry.");
+        }
+
+        [TestMethod]
+        public void BeamRows_DeletedFromTheMiddle_ThenAdded_KeepTheirOwnIds()
+        {
+            var script = beam1dScript();
+            for (int i = 0; i < 3; i++)
+            {
+                script.AppendLine(@"elementGeometrySolidCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.01, s = 0, t = 0, enabled = ""True"")");
+                script.AppendLine(@"elementGeometryRebarCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.0002, s = 0, t = 0, enabled = ""True"")");
+            }
+            script.AppendLine(@"elementGeometrySolidCoordsDelete(name = ""Beam"", id = 2)");
+            script.AppendLine(@"elementGeometrySolidCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.02, s = 0, t = 0, enabled = ""True"")");
+            script.AppendLine(@"elementGeometryRebarCoordsDelete(name = ""Beam"", id = 2)");
+            script.AppendLine(@"elementGeometryRebarCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.0003, s = 0, t = 0, enabled = ""True"")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            var beam = (GeometryBeam)DataCenter.Instance.ElementTypes.BEBeamTypes.Single().Geometry;
+            CollectionAssert.AreEqual(new[] { 1, 3, 4 }, beam.SolidCell.Select(c => c.Id).ToArray());
+            CollectionAssert.AreEqual(new[] { 1, 3, 4 }, beam.ReinforcementBars.Select(c => c.Id).ToArray());
+        }
+
+        [TestMethod]
+        public void BeamRows_Disabled_AreNotWritten()
+        {
+            var script = beam1dScript();
+            script.AppendLine(@"elementGeometrySolidCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.12, s = 0, t = 0, enabled = ""True"")");
+            script.AppendLine(@"elementGeometrySolidCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.05, s = 0, t = 0.1, enabled = ""False"")");
+            script.AppendLine(@"elementGeometryRebarCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.0002, s = -0.1, t = -0.15, enabled = ""True"")");
+            script.AppendLine(@"elementGeometryRebarCoordsAdd(name = ""Beam"", material = ""Concrete"", area = 0.0003, s = 0.1, t = -0.15, enabled = ""False"")");
+            script.AppendLine(@"elementTypeToGeometryAssign(name = ""Beam"", curves = [1])");
+            script.AppendLine(@"solutionParameters(name = ""Newton-Raphson"")");
+            script.AppendLine(@"task(name = ""Task"")");
+            script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 1"")");
+            script.AppendLine(@"intervalParametersSet(task = ""Task"", interval = ""Interval 1"", parameters = ""Newton-Raphson"")");
+            string inp = writeInp(script);
+
+            StringAssert.Contains(inp, "BARS NUMBER 2 ");
+            StringAssert.Contains(inp, "ST_AREA 0.0002 ");
+            Assert.IsFalse(inp.Contains("ST_AREA 0.0003 ") || Regex.IsMatch(inp, @"ST_AREA 0\.05\s"), "A disabled fibre or bar was written.");
+        }
+
+        [TestMethod]
         public void ReinforcementBar_OfElasticMaterial_NamesAWrittenMaterial()
         {
             // A bar along the box inside the concrete, of the shipped elastic material (the RE
@@ -481,6 +540,23 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             script.AppendLine(@"task(name = ""Task"")");
             script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 1"")");
             script.AppendLine(@"intervalParametersSet(task = ""Task"", interval = ""Interval 1"", parameters = ""Newton-Raphson"")");
+            return script;
+        }
+
+        /// <summary>
+        /// A line (curve 1) of elastic concrete and a beam type of 1D geometry in fibre-coordinates
+        /// mode, with no fibre or bar yet.
+        /// </summary>
+        private static StringBuilder beam1dScript()
+        {
+            var script = new StringBuilder();
+            script.AppendLine(@"line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
+            script.AppendLine(@"material(name = ""Concrete"", prototype = ""Elastic"", generator = ""Main"")");
+            script.AppendLine(@"materialGeneratorRun(material = ""Concrete"")");
+            script.AppendLine(@"elementType(name = ""Beam"", type = ""BeamType"", material = ""Concrete"")");
+            script.AppendLine(@"elementTypeEdit(name = ""Beam"", parameter = ""TargetGmType"", value = ""Curve"")");
+            script.AppendLine(@"elementGeometryChange(name = ""Beam"", geometryType = ""GeometryBeam1D"")");
+            script.AppendLine(@"elementGeometryIsFiberRasterSet(name = ""Beam"", value = ""False"", solidMaterial = ""Concrete"", rebarMaterial = ""Concrete"")");
             return script;
         }
 

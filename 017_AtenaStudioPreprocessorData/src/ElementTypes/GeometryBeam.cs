@@ -600,6 +600,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
 			#endregion Geometry metadata information
 
+			// Only enabled fibres and bars are written, as validation and drawing take them.
+			var solids = SolidCell.Where(c => c.Enabled).ToList();
+			var bars = ReinforcementBars.Where(b => b.Enabled).ToList();
+
 			#region SolidEnum in Fiber Raster
 			if (this.IsFiberRaster)
 			{
@@ -638,9 +642,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 			else
 			{
 				// In fiber mode the bar count includes both solid fibers and reinforcement bars.
-				sb.FormatInvariantAppendLine($"   BARS NUMBER { ReinforcementBars.Count + SolidCell.Count } ");
+				sb.FormatInvariantAppendLine($"   BARS NUMBER { bars.Count + solids.Count } ");
 
-				if (SolidCell.Count > 0)
+				if (solids.Count > 0)
 				{
 					sb.AppendLine($"      SOLID");
 
@@ -650,7 +654,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 					int maxSCoordLength = 0;
 					int maxTCoordLength = 0;
 
-					foreach (BeamCell cell in this.SolidCell)
+					foreach (BeamCell cell in solids)
 					{
 						int areaStLength = UnitsConverter.ConvertToInp("AREA", cell.AreaST).ToInvariantString("G4").Length;
 						int sCoordLength = UnitsConverter.ConvertToInp("LENGTH", cell.CoordS).ToInvariantString("G4").Length;
@@ -661,7 +665,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 						maxTCoordLength = tCoordLength > maxTCoordLength ? tCoordLength : maxTCoordLength;
 					}
 
-					foreach (BeamCell cell in this.SolidCell)
+					foreach (BeamCell cell in solids)
 					{
 					    string areaStString = UnitsConverter.ConvertToInp("AREA", cell.AreaST).ToInvariantString("G4").PadRight(maxAreaStLength);
 						
@@ -685,14 +689,14 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 			#endregion SolidFibers
 
 			#region REBars
-			if (this.ReinforcementBars.Count > 0)
+			if (bars.Count > 0)
 			{
 				if (IsFiberRaster)
 				{
 					sb.AppendLine($"   REINFORCEMENT");
-					sb.FormatInvariantAppendLine($"      BARS    NUMBER {this.ReinforcementBars.Count} ");
+					sb.FormatInvariantAppendLine($"      BARS    NUMBER {bars.Count} ");
 
-					foreach (BeamCell bar in this.ReinforcementBars) 
+					foreach (BeamCell bar in bars) 
 					{
 						string sCoordDivisor, tCoordDivisor;
 						// Positive coordinates get a leading space to line up with negative ones.
@@ -707,7 +711,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 				else
 				{
 					sb.AppendLine($"      REINFORCEMENT");
-					foreach (BeamCell bar in this.ReinforcementBars)
+					foreach (BeamCell bar in bars)
 					{
 						string sCoordDivisor, tCoordDivisor;
 						sCoordDivisor = (bar.CoordS <= 0) ? "" : " ";

@@ -383,7 +383,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             StringBuilder inpString = new StringBuilder();
             string format = ProjectSettings.Instance.InpValuesFormat;
             int matPostfix = 1;
-            foreach (ShellReinfLayer layer in ReinforcementLayers)
+            foreach (ShellReinfLayer layer in ReinforcementLayers.Where(l => l.Enabled))
             {
                 int rebarMatId = layer.Material.GetInpId(IdealisationType.ONE_D);
                 string name = $"R{layer.Id}";
@@ -448,13 +448,15 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             }
 
             // Reinforcement layers
-            if (ReinforcementLayers.Count > 0)
+            // Only enabled layers are written, as validation and drawing take them.
+            var layers = ReinforcementLayers.Where(l => l.Enabled).ToList();
+            if (layers.Count > 0)
             {
                 inpString.AppendLine("   REINFORCEMENT");
 
                 // Conver to inp and find max lenght of strings for layers
                 int lenA = 0, lenP = 0, lenD = 0;
-                foreach (ShellReinfLayer r in ReinforcementLayers)
+                foreach (ShellReinfLayer r in layers)
                 {
                     int tempLen = UnitsConverter.ConvertToInp("AREA", r.CrossSectionArea).ToString(format).Length;
                     lenA = tempLen > lenA ? tempLen : lenA;
@@ -467,7 +469,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 }
                 layerId = 1;
                 int matPostfix = 1;
-                foreach (ShellReinfLayer r in ReinforcementLayers)
+                foreach (ShellReinfLayer r in layers)
                 {
                     int rebarMatId = r.Material.GetInpId(IdealisationType.ONE_D);
                     int matId = 1000 * rebarMatId + matPostfix;

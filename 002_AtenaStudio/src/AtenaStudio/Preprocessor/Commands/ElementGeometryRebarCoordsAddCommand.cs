@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Materials;
@@ -135,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Commands
             AddRebarCoords(geometryBeam, material, area, s, t, enabled);
 
             // The script line holds the values, not the new Id, so replaying it appends a bar
-            // again with an Id taken from the list length at that time.
+            // again with an Id taken from the highest Id at that time.
             string script = ToScript(new Tuple<GeometryBeam, Material, double, double, double, bool>(geometryBeam, material, area, s, t, enabled));
             ScriptManager.Instance.ScriptHistory.AddScript(script);
         }
@@ -145,9 +146,8 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         public void AddRebarCoords(GeometryBeam geometryBeam, Material material, double area, double s, double t, bool enabled)
         {
-            // The new Id is count plus one, so three bars give Id 4. If a bar from the middle was
-            // deleted, this Id can equal one still in the list.
-            int id = geometryBeam.ReinforcementBars.Count;
+            // The new Id is one above the highest, so no two bars share it after a delete.
+            int id = geometryBeam.ReinforcementBars.Select(c => c.Id).DefaultIfEmpty().Max();
             // The true argument marks the cell as a reinforcement bar.
             BeamCell rebarCoords = new BeamCell(geometryBeam, true, id + 1, material, area, s, t, enabled);
             geometryBeam.ReinforcementBars.Add(rebarCoords);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Materials;
@@ -135,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Commands
             AddSolidCoord(geometryBeam, material, area, s, t, enabled);
 
             // The script holds the values rather than an Id; replaying appends a new cell numbered
-            // from the list length at that time.
+            // from the highest Id at that time.
             string script = ToScript(new Tuple<GeometryBeam, Material, double, double, double, bool>(geometryBeam, material, area, s, t, enabled));
             ScriptManager.Instance.ScriptHistory.AddScript(script);
         }
@@ -145,8 +146,8 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         public void AddSolidCoord(GeometryBeam beam, Material material, double area, double s, double t, bool enabled)
         {
-            // The new Id is count plus one, so two cells give Id 3.
-            int id = beam.SolidCell.Count;
+            // The new Id is one above the highest, so no two cells share it after a delete.
+            int id = beam.SolidCell.Select(c => c.Id).DefaultIfEmpty().Max();
             // The false argument marks the cell as a solid cell rather than a reinforcement bar.
             BeamCell rebarCoords = new BeamCell(beam, false, id + 1, material, area, s, t, enabled);
             beam.SolidCell.Add(rebarCoords);

@@ -77,11 +77,10 @@ namespace AtenaStudio.Preprocessor.INP
                 // geometry 3 yields groups 301 to 304.
                 var groupId = geomId * ElementType.GroupIdMultiplier;
                 foreach (var elOid in elType.Solids
-                                            .Where(t => t.CcSolid.ShellProperties.VectorV1Normalized == geom.Value.V1)
+                                            .Where(t => t.ElementGeometryId == geomId)
                                             .Select(i => i.Id))
                 {
-                    // Add throws if an element id is already mapped, so a solid matching the V1 of
-                    // two geometries stops generation here.
+                    // Only the solids that carry this geometry.
                     ElementType.ElementGroupSolidDictionary.Add(elOid, groupId);
                 }
 

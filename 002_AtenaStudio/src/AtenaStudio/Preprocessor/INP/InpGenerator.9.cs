@@ -202,10 +202,9 @@ namespace AtenaStudio.Preprocessor.INP
                     int grStart = id * ElementType.GroupIdMultiplier;
                     int typStart = elType.Id * ElementType.TypeIdMultiplier;
 
-                    foreach (var compId in elType.Solids.Where(solid => solid.Id >= 1).Select(x => x.Id))
+                    foreach (var compId in elType.Solids.Where(solid => solid.Id >= 1 && solid.ElementGeometryId == id).Select(x => x.Id))
                     {
-                        // Dictionary.Add throws on a duplicate key, so a solid met again under
-                        // another geometry stops generation here. The dictionary is static on
+                        // Only the solids that carry this geometry. The dictionary is static on
                         // ElementType, so it has to be emptied between runs.
                         ElementType.ElementGroupSolidDictionary.Add(compId, grStart);
                     }

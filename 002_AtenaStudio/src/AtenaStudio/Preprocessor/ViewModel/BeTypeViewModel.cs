@@ -463,6 +463,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     if (_elementType.AutomaticName)
                         setupAutomaticName(true);
                     this.ElementSubtypeViewModel = new BeSubtypeViewModel(this);
+                    // The new type's geometry holds copies of the rows: the tabs edit those.
+                    TabBeamViewModel?.ReloadRows();
+                    TabShellViewModel?.ReloadRows();
                     UpdateAllProperties();
                 }
             }

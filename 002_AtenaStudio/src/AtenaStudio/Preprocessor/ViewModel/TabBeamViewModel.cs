@@ -117,10 +117,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
             SetLabels();
             ValidateAll();
 
-            // The saved size goes through the ReferenceWidth and ReferenceHeight setters. When it
-            // differs from the current size, that writes to Geometry and adds a script entry, and
-            // PropertyChanged has no handler attached yet.
-            if (_savedState)
+            // The saved size seeds a new type only (Id 0) and goes through the ReferenceWidth and
+            // ReferenceHeight setters. When it differs from the current size, that writes to
+            // Geometry and adds a script entry, and PropertyChanged has no handler attached yet.
+            if (_savedState && ElementType.Id == 0)
             {
                 ReferenceWidth = _previousReferenceWidth;
                 ReferenceHeight = _previousReferenceHeight;
@@ -1270,6 +1270,15 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// This replaces both collections with new instances that wrap the geometry's current
         /// cells, and never edits them in place. Solids are flagged false and bars true.
         /// </summary>
+        /// <summary>
+        /// Wraps the rows of the element type's present geometry, e.g. after its main type changed.
+        /// </summary>
+        public void ReloadRows()
+        {
+            setupAvailableSolidAndRebarCells();
+            Render();
+        }
+
         private void setupAvailableSolidAndRebarCells()
         {
             SolidCell = new ObservableCollection<BeamCellViewModel>();

@@ -69,11 +69,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             // Each view model wraps the same ShellReinfLayer object as the geometry list, in the
             // same order. Edit, cancel and delete depend on both lists having matching indexes.
-            this.ReinforcementLayers = new ObservableCollection<ShellReinfLayerViewModel>();
-            foreach (ShellReinfLayer shellReinfLayer in Geometry.ReinforcementLayers)
-            {
-                this.ReinforcementLayers.Add(new ShellReinfLayerViewModel(shellReinfLayer));
-            }
+            ReloadRows();
 
             // Working copies of the axes. The axis setters change one component here and then
             // assign the whole vector back to the geometry.
@@ -86,7 +82,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // the ReferenceThickness setter with its rule check and script record.
             ValidateAll();
 
-            if (_savedState)
+            // The saved thickness seeds a new type only (Id 0).
+            if (_savedState && Geometry.ElementType.Id == 0)
             {
                 this.ReferenceThickness = _previousReferenceThickness;
             }
@@ -745,6 +742,21 @@ namespace AtenaStudio.Preprocessor.ViewModel
             
             RaisePropertyChanged(() => this.ReinforcementLayers);
             RaisePropertyChanged(() => this.ReinforcementLayersHeader);
+        }
+
+        /// <summary>
+        /// Wraps the layers of the element type's present geometry, e.g. after its main type
+        /// changed.
+        /// </summary>
+        public void ReloadRows()
+        {
+            this.ReinforcementLayers = new ObservableCollection<ShellReinfLayerViewModel>();
+            foreach (ShellReinfLayer shellReinfLayer in Geometry.ReinforcementLayers)
+            {
+                this.ReinforcementLayers.Add(new ShellReinfLayerViewModel(shellReinfLayer));
+            }
+            RaisePropertyChanged(() => this.ReinforcementLayers);
+            this.NeedToRenderShell?.Invoke();
         }
 
         private void DeleteLayerButton(object obj)
