@@ -1510,16 +1510,8 @@ namespace AtenaStudio.Preprocessor.Iges
             {
                 return 0.0;
             }
-            // IGES double exponents use D. "1.5D3" becomes "1.5E3". A string that starts with "1D"
-            // has every D replaced instead, so "1D3" becomes "1E3".
-            if (!s.StartsWith("1D") && s.Contains("1D"))
-            {
-                s = s.Replace("1D", "E");
-            }
-            else if (s.Contains("D"))
-            {
-                s = s.Replace("D", "E");
-            }
+            // IGES double exponents use D: "2.1D0" becomes "2.1E0".
+            s = s.Replace("D", "E");
             double value;
             if (!ParserHelper.TryParse(s, out value, MessageDisplayType.None))
             {

@@ -423,15 +423,17 @@ namespace AtenaStudio.Preprocessor.Dxf
             // Polyline2D assumes at least one vertex. With a single vertex no segments are made,
             // and an empty segment list goes to SetCoumpoundCurve.
             GmPoint startpoint = AddPoint(dxfPolyline.Vertexes[0].Position, dxfPolyline.Normal, dxfPolyline.Elevation);
+            GmPoint firstpoint = startpoint;
 
             double bulge;
             // The normal here is multiplied by Scale, but it is only used for direction after
             // ToUnitVector, so the scale has no effect on the result.
             CcVector3d normvec = new CcVector3d(dxfPolyline.Normal.X * Scale, dxfPolyline.Normal.Y * Scale, dxfPolyline.Normal.Z * Scale);
             List<CcSimpleCurve> ccCurveSegments = new List<CcSimpleCurve>();
-            for (int i = 1; i < dxfPolyline.Vertexes.Count; i++)
+            // A closed polyline gets one more segment, from the last vertex back to the first.
+            for (int i = 1; i < dxfPolyline.Vertexes.Count + (dxfPolyline.IsClosed ? 1 : 0); i++)
             {
-                GmPoint endpoint = AddPoint(dxfPolyline.Vertexes[i].Position, dxfPolyline.Normal, dxfPolyline.Elevation);
+                GmPoint endpoint = i < dxfPolyline.Vertexes.Count ? AddPoint(dxfPolyline.Vertexes[i].Position, dxfPolyline.Normal, dxfPolyline.Elevation) : firstpoint;
 
                 // The bulge belongs to the segment that starts at the previous vertex. Zero means
                 // a straight segment.
@@ -469,9 +471,10 @@ namespace AtenaStudio.Preprocessor.Dxf
             GmPoint startpoint = AddPoint(dxfPolyline.Vertexes[0]);
             GmPoint endpoint;
             List<CcSimpleCurve> ccCurveSegments = new List<CcSimpleCurve>();
-            for (int i = 1; i < dxfPolyline.Vertexes.Count(); i++)
+            // A closed polyline gets one more segment, from the last vertex back to the first.
+            for (int i = 1; i < dxfPolyline.Vertexes.Count() + (dxfPolyline.IsClosed ? 1 : 0); i++)
             {
-                endpoint = AddPoint(dxfPolyline.Vertexes[i]);
+                endpoint = AddPoint(dxfPolyline.Vertexes[i % dxfPolyline.Vertexes.Count()]);
 
                 GmLineCurve gmLineCurve = new GmLineCurve(startpoint, endpoint);
                 DataCenter.Instance.GmCurves.Add(gmLineCurve);

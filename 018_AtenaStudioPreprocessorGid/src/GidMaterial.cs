@@ -207,8 +207,8 @@ namespace AtenaStudio.Preprocessor.Gid
                     return false;
                 }
                 // Null means either that no generator matches the prototype or that
-                // CheckMaterialType rejected the type for the current analysis. In the second case
-                // the error has already been logged.
+                // CheckMaterialType rejected the type for the current analysis; both have been
+                // reported, and the material is skipped.
                 preMaterial = GenerateMaterial(PrePrototype);
                 if (preMaterial == null)
                 {
@@ -454,6 +454,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     case "CCSmearedReinf":
                         this.preMaterial = GenerateMaterial("CCReinforcement", suffix);
+                        if (preMaterial == null) { return; }
                         this.CreateReinforcementMaterial(preMaterial, prefix);
                         // This is set after CreateReinforcementMaterial, which writes GidPrototype
                         // ("CCShellMaterial" or "CCBeam3DMaterial") into the same parameter.
@@ -462,21 +463,25 @@ namespace AtenaStudio.Preprocessor.Gid
                         break;
                     case "CCCyclingSmearedReinf":
                         this.preMaterial = GenerateMaterial("CCReinforcement", suffix);
+                        if (preMaterial == null) { return; }
                         this.CreateReinforcementMaterial(preMaterial, prefix);
                         this.SetValue(preMaterial, "Material_Prototype", "CCCyclingReinforcement");
                         break;
                     case "CCSmearedSteelDRC":
                         this.preMaterial = GenerateMaterial("CCReinforcement", suffix);
+                        if (preMaterial == null) { return; }
                         this.CreateReinforcementMaterial(preMaterial, prefix);
                         this.SetValue(preMaterial, "Material_Prototype", "CCSteelDRC");
                         break;
                     case "CC3DBiLinearSteelVonMises":
                         this.preMaterial = GenerateMaterial("BiLinearSteelVonMises", suffix);
+                        if (preMaterial == null) { return; }
                         this.CreateSteelMaterial(prefix);
                         this.SetValue(preMaterial, "Material_Prototype", "CC3DBiLinearSteelVonMises");
                         break;
                     case "CC3DElastIsotropic":
                         this.preMaterial = GenerateMaterial("Elastic", suffix);
+                        if (preMaterial == null) { return; }
                         // The elastic case stores no prototype name.
                         this.CreateElasticMaterial(prefix);
                         break;
@@ -496,9 +501,13 @@ namespace AtenaStudio.Preprocessor.Gid
         private Material GenerateMaterial(string prePrototype, string suffix = null)
         {
             // Returns the first generator whose parent prototype matches. If none matches, the
-            // result is null and no material is created.
+            // missing template is reported, the result is null and no material is created.
             var generator = TemplatesManager.MaterialGenerators.Where(p => p.ParentObject.Prototype == prePrototype).FirstOrDefault();
-            if (generator == null) { return null; }
+            if (generator == null)
+            {
+                RegularMessages.ErrorNotFoundTemplatePrototype(prePrototype, this.DataFromFile["MaterialName"] + suffix);
+                return null;
+            }
             // The name is the record name plus the optional suffix. A null suffix concatenates as
             // nothing.
             Material preMat = TemplatesManager.CreateFromTemplate<Material>(this.DataFromFile["MaterialName"] + suffix, generator.Prototype, generator.Name);

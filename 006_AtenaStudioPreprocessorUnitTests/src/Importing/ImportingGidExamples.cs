@@ -3,11 +3,13 @@ using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Templating;
 using AtenaStudio.Preprocessor.Gid;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UnitTests;
+using AtenaStudio.Preprocessor.UnitTests.Common;
 using AtenaStudio.Preprocessor.UnitTests.Serialization;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System.ComponentModel;
@@ -38,6 +40,17 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         {
             get { return testContextInstance; }
             set { testContextInstance = value; }
+        }
+
+        [ClassInitialize]
+        public static void TestClassInitialize(TestContext testContext)
+        {
+            // The program's folders are copied to the roaming folder and the material templates
+            // loaded, as at the program's start; the user's own template folder (which nothing
+            // else makes) is made empty where it is missing.
+            CommonUnitTestsClass.TestClassInitialize();
+            Directory.CreateDirectory(TemplatesManager.GetMaterialGeneratorDirectoryPath(true));
+            TemplatesManager.LoadMaterialTemplates();
         }
 
         [TestCleanup]
@@ -126,6 +139,45 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             DeserializeHelper.SerializeDeserialize(false);
             return;
         }
+        /// <summary>
+        /// GiD > Only materials: a shell whose smeared reinforcement has no template in the
+        /// program is reported and skipped, the material after it is still read, and it stays in
+        /// the project although no geometry uses it yet.
+        /// </summary>
+        [TestMethod]
+        public void ImportMaterials_MissingReinforcementTemplateIsReported_AndTheNextMaterialKept()
+        {
+            string matFile = Path.Combine(Path.GetTempPath(), "ImportingGidMaterials.mat");
+            File.WriteAllLines(matFile, new[]
+            {
+                "NUMBER: 1 MATERIAL: Slab",
+                "QUESTION: Material_Prototype",
+                "VALUE: CCShellMaterial",
+                "QUESTION: Activate_Reinforcement_01",
+                "VALUE: 1",
+                "QUESTION: Reinf_01_Material_Prototype",
+                "VALUE: CCSmearedReinf",
+                "END MATERIAL",
+                "NUMBER: 2 MATERIAL: Wall concrete",
+                "QUESTION: Material_Prototype",
+                "VALUE: CC3DElastIsotropic",
+                "QUESTION: Idealisation",
+                "VALUE: 3D",
+                "END MATERIAL",
+            });
+            LoggingCenter.Instance.Clear();
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.GIDmaterialsImport);
+
+            var importer = new GidImporterManager(ActiveState.Log);
+            importer.SetPath(matFile);
+            importer.BackgroundWorker_DoWork(null, new DoWorkEventArgs("oneFile"));
+            DataCenter.Instance.FinalizeImportingOrDeserializing();
+            File.Delete(matFile);
+
+            Assert.IsTrue(ActiveState.Log.Errors.Any(msg => msg.ShortMessage.Contains("\"CCReinforcement\" in entity \"Slab_Reinf_01\"")));
+            Assert.IsTrue(DataCenter.Instance.Materials.Any(m => m.Name == "Wall concrete" && m.ImportedId == 2));
+        }
+
         #region Static3D
         /// <summary>
         /// Each wrapper sets SpaceType before importGidExample is called, because importGidExample

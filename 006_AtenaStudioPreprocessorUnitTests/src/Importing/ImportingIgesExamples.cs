@@ -33,13 +33,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         public void TestCleanup()
         {
             // Clears the shared singletons so state from one test never leaks into the next; the
-            // settings below are put back to a static 2D project.
+            // settings below are put back to a static 3D project, which the demo licence allows.
             Data.Storage.DataCenter.Instance.Clear(true, true);
 
             Settings.ActiveState.Importing = false;
             Settings.ActiveState.BatchImporting = false;
             Settings.ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Static;
-            Settings.ProjectSettings.Instance.SpaceType = Settings.SpaceType.Atena2D;
+            Settings.ProjectSettings.Instance.SpaceType = Settings.SpaceType.Atena3D;
         }
 
         [TestInitialize]
@@ -76,7 +76,11 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             // importer error.
             if (!File.Exists(filePath))
                 Assert.IsTrue(false, System.String.Format("File not found: {0}", filePath));
+            importIges(filePath);
+        }
 
+        private void importIges(string filePath)
+        {
             // Data, messages and logs are cleared again here, so the method does not rely on
             // TestInitialize having left them empty.
             Data.Storage.DataCenter.Instance.Clear(true, true);
@@ -103,6 +107,31 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             // Saves the imported model and loads it again; any exception thrown there fails the
             // test.
             Serialization.DeserializeHelper.SerializeDeserialize(false);
+        }
+
+        /// <summary>
+        /// A number whose mantissa ends in 1 before the D exponent keeps that digit: the point
+        /// 2.1D0, 0.1D1 lands at (2.1, 1).
+        /// </summary>
+        [TestMethod]
+        public void Import_PointWithDExponents()
+        {
+            string filePath = Path.Combine(Path.GetTempPath(), "ImportingIgesPoint.igs");
+            File.WriteAllLines(filePath, new[]
+            {
+                "One point".PadRight(72) + "S      1",
+                "1H,,1H;;".PadRight(72) + "G      1",
+                "     116       1       0       0       0       0       0       000000000D      1",
+                "     116       0       0       1       0                               0D      2",
+                "116,2.1D0,0.1D1,0.;".PadRight(64) + "       1P      1",
+                "S      1G      1D      2P      1".PadRight(72) + "T      1",
+            });
+            importIges(filePath);
+            File.Delete(filePath);
+
+            var point = Data.Storage.DataCenter.Instance.GmPoints.Single();
+            Assert.AreEqual(2.1, point.X, 1e-12);
+            Assert.AreEqual(1.0, point.Y, 1e-12);
         }
 
         [TestMethod]

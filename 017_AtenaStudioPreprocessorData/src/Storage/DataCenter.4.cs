@@ -39,10 +39,11 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             EntitiesDeleteHelper_New.DeleteInvalidGeometry();
 
             // delete unused entities after importing
-            if (ActiveState.Log != null && ActiveState.Log.LogType != LogType.GeometryControl && ActiveState.Log.LogType != LogType.GeometryRepair && ActiveState.Importing)
+            if (ActiveState.Log != null && ActiveState.Log.LogType != LogType.GeometryControl && ActiveState.Log.LogType != LogType.GeometryRepair && ActiveState.Log.LogType != LogType.GIDmaterialsImport && ActiveState.Importing)
             {
                 // The unused-entity cleanup below runs only while importing and only when the log
-                // type is neither verification nor general output.
+                // type is neither verification nor general output, nor a materials-only import,
+                // whose materials and element types no geometry uses yet.
                 var unusedEntities = new EntitiesGroup()
                 {
                     ElementTypes = Instance.ElementTypes.Where(e => !e.IsUsed).ToList(),
@@ -119,8 +120,8 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             #endregion
 
             // Captured before the flags are cleared; it decides below whether interfaces are made
-            // extrudable.
-            var wasImporting = ActiveState.Importing;
+            // extrudable (not after a materials-only import, which brings no geometry).
+            var wasImporting = ActiveState.Importing && ActiveState.Log?.LogType != LogType.GIDmaterialsImport;
             ActiveState.Importing = false;
             ActiveState.Deserializing = false;
             ActiveState.DeserializingImportingWorker = null;

@@ -191,14 +191,15 @@ namespace AtenaStudio.Preprocessor
                     {
                         
                         int inpLogIndex = 0;
-                        // Iterates per import log; deserializing logs are paired by the same index
-                        // and skipped when fewer exist.
-                        for (int i = 0; i < LoggingCenter.Instance.GiDImportLogs.Count; i++)
+                        // Iterates the import logs of this batch's importers (GiD or ATENA);
+                        // deserializing logs are paired by the same index and skipped when fewer
+                        // exist.
+                        for (int i = 0; i < _importers.Count; i++)
                         {
                             file.WriteLine("==============================================================================================================================================");
                             file.WriteLine("==============================================================================================================================================");
                             file.WriteLine();
-                            writeLog(LoggingCenter.Instance.GiDImportLogs[i], file);
+                            writeLog(_importers[i].Item1.Log, file);
                             if(i < LoggingCenter.Instance.ProjectDeserializingLogs.Count)
                             {
                                 file.WriteLine();

@@ -387,6 +387,15 @@ namespace AtenaStudio.Preprocessor.Commands
 					}
 				}
 
+				// An ATENA file sets its own space type (".cc2" is 2D, as the importer reads it); the
+				// licence is checked here, on the UI thread, and a refusal cancels the import.
+				if ((fileType == "ATENA 2D" || fileType == "ATENA 3D") && !HaspHelper.CheckSpaceTypeAndReportError(Path.GetExtension(fileName) == ".cc2" ? SpaceType.Atena2D : SpaceType.Atena3D))
+				{
+					ActiveState.CancellingImportDeserialization = true;
+					Importer_RunWorkerCompleted();
+					return null;
+				}
+
 				// only for .dxf file types to choose layers before loading an .dxf file
 				if (importer is ILayersImporter)
 				{
@@ -453,9 +462,10 @@ namespace AtenaStudio.Preprocessor.Commands
 			return importer;
 		}
 		/// <summary>
-		/// Returns false when GiD files are missing or the user cancels either question. Returns
-		/// true after the project's entities have been adjusted. In batch or silent mode, no
-		/// questions are asked and the file's analysis and space type are accepted.
+		/// Returns false when GiD files are missing, the licence refuses the file's analysis or
+		/// space type, or the user cancels either question. Returns true after the project's
+		/// entities have been adjusted. In batch or silent mode, no questions are asked and the
+		/// file's analysis and space type are accepted.
 		/// </summary>
 		private bool CheckAnalysisAndSpaceType(Importer importer, List<string> missingFiles, AnalysisType fileAnalysisType, SpaceType fileSpaceType)
 		{
@@ -529,6 +539,11 @@ namespace AtenaStudio.Preprocessor.Commands
 			// no longer match.
 			if (ActiveState.BatchImporting || ActiveState.ImportSilentMode == true || (msgRes == MessageBoxResult.OK && msgRes2 == MessageBoxResult.Yes))
 			{
+				// The licence is asked first, so a refused type deletes nothing.
+				if (!HaspHelper.CheckAnalysisTypeAndReportError(fileAnalysisType) || !HaspHelper.CheckSpaceTypeAndReportError(fileSpaceType))
+				{
+					return false;
+				}
 				// delete conditions from project and change geometry
 				EntitiesDeleteHelper_New.DeleteEntities(
 					EntitiesDeleteHelper_New.GetEntitiesToDelete(PreProject.Instance.AnalysisType, PreProject.Instance.SpaceType, fileAnalysisType, fileSpaceType),

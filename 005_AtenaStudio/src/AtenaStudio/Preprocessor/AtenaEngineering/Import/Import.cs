@@ -51,12 +51,6 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import
                 ActiveState.Deserializing = true;
                 ProjectSettings.Instance.SpaceType = SpaceType.Atena2D;
                 ActiveState.Deserializing = false;
-                // A space the licence refused (the setter has reported it) stops the import.
-                if (ProjectSettings.Instance.SpaceType != SpaceType.Atena2D)
-                {
-                    fs.Close();
-                    return false;
-                }
                 cc2.Read(new FineBinaryReader(fs), inputFilename);
             }
             else
