@@ -36,8 +36,6 @@ namespace CALMENO.GeometryLibrary
         [Display(Name = "Isometric North-East underneath", GroupName = "IsoExtended")] IsoUnderneathNE = 18,
         [Display(Name = "Isometric North-West underneath", GroupName = "IsoExtended")] IsoUnderneathNW = 19,
         [Display(Name = "Isometric South-East underneath", GroupName = "IsoExtended")] IsoUnderneathSE = 20,
-        [Display(Name = "Isometric South-West underneath", GroupName = "IsoExtended")] IsoUnderneathSW = 21,
-        Dim,
-        Iso
+        [Display(Name = "Isometric South-West underneath", GroupName = "IsoExtended")] IsoUnderneathSW = 21
     }
 }

@@ -297,5 +297,27 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreSame(DataCenter.Instance.GmPoints[2], DataCenter.Instance.GmCurves[1].StartPoint);
             Assert.AreSame(DataCenter.Instance.GmPoints[1], DataCenter.Instance.GmCurves[1].EndPoint);
         }
+
+        /// <summary>
+        /// Geometry information (hovering while the command runs) on a face of a box, a polygonal
+        /// surface, shows the general surface lines.
+        /// </summary>
+        [TestMethod]
+        public void GeometryInformationOnBoxFace()
+        {
+            var script = new StringBuilder();
+            script.AppendLine("line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
+            script.AppendLine("line(startPoint = 2, endPoint = [2, 0.4, 0])");
+            script.AppendLine("line(startPoint = 3, endPoint = [0, 0.4, 0])");
+            script.AppendLine("line(startPoint = 4, endPoint = 1)");
+            script.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4])");
+            script.AppendLine("translate(startPoint = [0, 0, 0], endPoint = [0, 0, 0.3], copies = 1, collapse = \"True\", extrude = \"True\", keepParametric = \"True\", createSurfaces = \"True\", createSolids = \"True\", surfaces = [1])");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+            var face = DataCenter.Instance.GmSurfaces[1];
+            Assert.AreEqual(CcSurfaceType.Polygonal, face.CcSurface.SurfaceType);
+
+            Assert.IsTrue(GeometryInformationGetCommand.Instance.Predicate(face));
+            StringAssert.Contains(ActiveState.CursorMessage.Item2, "Area: 0.8");
+        }
     }
 }

@@ -1,5 +1,11 @@
 using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Threading;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using AtenaStudio.Preprocessor.Messaging;
+using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Preprocessor.Utilities;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
@@ -1055,5 +1061,54 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             Scripting.ScriptingCommon.UndoLastAndAsserts(true);
         }
+
+        #region Layers
+        /// <summary>
+        /// Activating a layer in the Layers pane saves it and the active layer; its Undo restores
+        /// both, and only the one that was active becomes the current layer again.
+        /// </summary>
+        [TestMethod]
+        public void LayerActivationUndoKeepsActiveLayer()
+        {
+            ScriptExecuteCommand.Instance.Execute("layer(name = \"Layer 2\")");
+            new LayerNode(DataCenter.Instance.Layers[1]).IsActive = true;
+            Assert.AreSame(DataCenter.Instance.Layers[1], ActiveState.Layer);
+
+            UndoCommand.Instance.Execute(null);
+            var active = DataCenter.Instance.Layers.Single(l => l.IsActive);
+            Assert.AreEqual("Layer 2", active.Name);
+            Assert.AreSame(active, ActiveState.Layer);
+        }
+
+        /// <summary>
+        /// Deleting the active layer from the Layers pane and closing the question (Cancel) leaves
+        /// the layers as they were and records nothing; Undo of a confirmed delete restores the
+        /// deleted layer as the only active one, and the layer's creation is undone after it.
+        /// </summary>
+        [STATestMethod]
+        public void LayerDeleteCancelAndUndoKeepOneActiveLayer()
+        {
+            ScriptExecuteCommand.Instance.Execute("layer(name = \"Layer 2\")");
+            var layer2 = DataCenter.Instance.Layers[2];
+
+            // Runs inside the question's dialog loop, once it is shown.
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() =>
+                PresentationSource.CurrentSources.OfType<HwndSource>().Select(s => s.RootVisual).OfType<MessageBoxStd>().Single().Close()));
+            LayersDeleteCommand.Instance.Execute(new[] { layer2 });
+            Assert.IsTrue(layer2.IsActive && !DataCenter.Instance.Layers[1].IsActive);
+            Assert.AreSame(layer2, ActiveState.Layer);
+
+            ScriptExecuteCommand.Instance.Execute("layersDelete(layers = [\"Layer 2\"])");
+            Assert.AreEqual(1, DataCenter.Instance.Layers.Count);
+            UndoCommand.Instance.Execute(null);
+            var active = DataCenter.Instance.Layers.Single(l => l.IsActive);
+            Assert.AreEqual("Layer 2", active.Name);
+            Assert.AreSame(active, ActiveState.Layer);
+
+            UndoCommand.Instance.Execute(null);
+            Assert.AreEqual(1, DataCenter.Instance.Layers.Count);
+            Assert.AreSame(DataCenter.Instance.Layers.Single(l => l.IsActive), ActiveState.Layer);
+        }
+        #endregion
     }
 }

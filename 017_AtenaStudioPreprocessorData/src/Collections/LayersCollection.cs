@@ -55,11 +55,11 @@ namespace AtenaStudio.Preprocessor.Data.Collections
 
         public override bool Update(Layer instance)
         {
-            // A successfully updated layer becomes the active one, so new curves and solids are
-            // attached to it.
+            // A successfully updated layer that is active becomes the current one, so new curves
+            // and solids are attached to it.
             bool result = base.Update(instance);
 
-            if (result)
+            if (result && instance.IsActive)
             {
                 ActiveState.Layer = instance;
             }

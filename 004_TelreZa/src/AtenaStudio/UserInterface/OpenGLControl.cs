@@ -22,6 +22,19 @@ namespace AtenaStudio.UserInterface
         protected abstract void Draw(bool swapBuffers = true);
 
         /// <summary>
+        /// Sets the GL viewport to the whole control whenever its size changes.
+        /// </summary>
+        protected override void OnResize(System.EventArgs e)
+        {
+            base.OnResize(e);
+            if (IsHandleCreated && Context != null)
+            {
+                MakeCurrent();
+                GL.Viewport(0, 0, ClientSize.Width, ClientSize.Height);
+            }
+        }
+
+        /// <summary>
         /// Draws the scene into the back buffer and returns it as a picture of width x height pixels
         /// (the control's own size when either is not positive).
         /// </summary>

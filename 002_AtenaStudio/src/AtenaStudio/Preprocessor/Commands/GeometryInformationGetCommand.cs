@@ -694,8 +694,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 surface.CcSurface.NormalAtCentroid.ToString()
                 );
 
-            // Polygonal and triangular surfaces throw here. Unknown surface types show only the
-            // general lines above.
+            // Polygonal surfaces and unknown surface types show only the general lines above.
             switch (surface.CcSurface.SurfaceType)
             {
                 case CcSurfaceType.Circular:
@@ -804,7 +803,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     break;
                 case CcSurfaceType.Polygonal:
                 case CcSurfaceType.Hole:
-                    throw new NotImplementedException();
+                    break;
                 case CcSurfaceType.Revolved:
                     GmRevolvedSurface revolvedSurface = (GmRevolvedSurface)surface;
                     sb.FormatAppendLine(

@@ -276,9 +276,6 @@ namespace AtenaStudio.Preprocessor.Commands
             // fetch active layer
             var activeLayer = DataCenter.Instance.Layers.First(l => l.IsActive);
 
-            // SAVE BEFORE
-            DataCenter.Instance.Layers.Save(activeLayer, stamp);
-
             // find items to delete
             HashSet<Layer> removedLayers = new HashSet<Layer>();
             // Walk the tree depth-first so that every descendant of a chosen layer is deleted too.
@@ -329,18 +326,16 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // if should remove active layer, find new active layer
             Layer newActiveLayer = activeLayer;
-            // The first remaining layer becomes active. Its IsActive is set here, before the
-            // prompt, so it stays set even if the user cancels.
+            // The first remaining layer becomes active. It is only chosen here and set active
+            // after the prompt, so Cancel leaves the layers as they were.
             if (removedLayers.Contains(activeLayer))
             {
-                DataCenter.Instance.Layers.Save(activeLayer, stamp);
                 newActiveLayer = null;
                 foreach(var l in DataCenter.Instance.Layers)
                 {
                     if(l != newActiveLayer && !removedLayers.Contains(l))
                     {
                         newActiveLayer = l;
-                        newActiveLayer.IsActive = true;
                         break;
                     }
                 }
@@ -349,19 +344,27 @@ namespace AtenaStudio.Preprocessor.Commands
             // ASK
             if (!scripting)
             {
-                // Cancelling returns before anything is deleted. The Save calls already made under
-                // the stamp remain.
+                // Cancelling returns before anything is saved or deleted.
                 if (askToDeleteLayers(removedLayers, newActiveLayer, group, movedGeometry) == false)
                 {
                     return;
                 }
             }
 
+            // SAVE BEFORE
+            DataCenter.Instance.Layers.Save(activeLayer, stamp);
+
             // create root layer if not found
             if (newActiveLayer == null)
             {
                 newActiveLayer = new Layer(null, stamp: null) { Name = "Layer 1", IsActive = true };
                 DataCenter.Instance.Layers.Add(newActiveLayer, commandStamp: stamp);
+            }
+            else if (newActiveLayer != activeLayer)
+            {
+                // Saved inactive, so Undo leaves the restored layer the only active one.
+                DataCenter.Instance.Layers.Save(newActiveLayer, stamp);
+                newActiveLayer.IsActive = true;
             }
 
             // move geometry to active layer

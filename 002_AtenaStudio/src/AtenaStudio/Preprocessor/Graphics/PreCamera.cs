@@ -131,9 +131,9 @@ namespace AtenaStudio.Preprocessor.Graphics
             double viewport_height = Viewport[3];
 
             // Frame handling applies when zooming into a framed area, in post selection, and in
-            // Select or Focus with a drawn pick pass; frustum culling draws nothing and falls
-            // through to the stored zoom-in-frame matrix.
-            if (is_zoom_in_frame || rendering.Mode == RenderingMode.SelectPost || (rendering.Mode == RenderingMode.Select || rendering.Mode == RenderingMode.Focus) && SelectionManager.Instance.SelectionMethod != SelectionMethod.FrustumCulling)
+            // Select or Focus with a pick frame; colour picking reads the pixels under the frame
+            // and falls through to the stored zoom-in-frame matrix.
+            if (is_zoom_in_frame || rendering.Mode == RenderingMode.SelectPost || (rendering.Mode == RenderingMode.Select || rendering.Mode == RenderingMode.Focus) && SelectionManager.Instance.SelectionMethod != SelectionMethod.ColorPicking)
             {
                 double mid_x = (SelectionManager.Instance.PointClick1.X + SelectionManager.Instance.PointClick2.X) / 2;
                 // Window Y grows downward while OpenGL viewport Y grows upward, so the frame
@@ -394,9 +394,9 @@ namespace AtenaStudio.Preprocessor.Graphics
             SelectionManager.Instance.PointClick1 = p1;
             SelectionManager.Instance.PointClick2 = p2;
 
-            // Only Focus zooms into the frame. The other modes use the frame only for picking on
+            // Only Render zooms into the frame. The other modes use the frame only for picking on
             // the next render.
-            if (mode == RenderingMode.Focus)
+            if (mode == RenderingMode.Render)
             {
                 is_zoom_in_frame = true;
             }

@@ -24,7 +24,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
             switch (projection)
             {
-                case CcPredefinedProjection.Dim:
+                case CcPredefinedProjection.DimSW:
                     // Each of the seven main projections has a second icon drawn for an inverted Z
                     // axis; the setting is read on every call, so a binding only picks up a change
                     // when it is evaluated again.
@@ -36,7 +36,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     {
                         return Application.Current.Resources["__Projection_1_InversedDrawingImage"];
                     }
-                case CcPredefinedProjection.Iso:
+                case CcPredefinedProjection.IsoSW:
                     if (!(ProjectSettings.Instance.IsInvertedZAxis))
                     {
                         return Application.Current.Resources["__Projection_2DrawingImage"];
@@ -96,8 +96,6 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     return Application.Current.Resources["ProjectionDimNWIcon"];
                 case CcPredefinedProjection.DimSE:
                     return Application.Current.Resources["ProjectionDimSEIcon"];
-                case CcPredefinedProjection.DimSW:
-                    return Application.Current.Resources["ProjectionDimSWIcon"];
                 case CcPredefinedProjection.DimUnderneathNE:
                     return Application.Current.Resources["ProjectionDimUnderNEIcon"];
                 case CcPredefinedProjection.DimUnderneathNW:
@@ -112,8 +110,6 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     return Application.Current.Resources["ProjectionIsoNWIcon"];
                 case CcPredefinedProjection.IsoSE:
                     return Application.Current.Resources["ProjectionIsoSEIcon"];
-                case CcPredefinedProjection.IsoSW:
-                    return Application.Current.Resources["ProjectionIsoSWIcon"];
                 case CcPredefinedProjection.IsoUnderneathNE:
                     return Application.Current.Resources["ProjectionIsoUnderNEIcon"];
                 case CcPredefinedProjection.IsoUnderneathNW:
