@@ -8,6 +8,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
@@ -350,6 +351,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 			var viewModel = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases.Single());
 
 			Assert.IsTrue(viewModel.ConditionTypes.Any(t => (ConditionType)t.EnumItem == ConditionType.Constraint));
+		}
+
+		/// <summary>
+		/// The conditions table's Show point conditions hides the others; Restore (Esc) brings
+		/// back every condition that was visible.
+		/// </summary>
+		[TestMethod]
+		public void TempShowPointConditions_ThenRestore_ShowsWhatWasVisible()
+		{
+			ScriptExecuteCommand.Instance.Execute(
+				"loadCase(name = \"Supports\", loadType = \"Supports\", loadCategory = \"Undefined\")\n" +
+				"condition(name = \"Pin\", subjectType = \"Point\", conditionType = \"Constraint\", loadCase = \"Supports\")\n" +
+				"condition(name = \"Edge\", subjectType = \"Curve\", conditionType = \"Constraint\", loadCase = \"Supports\")");
+			// The command shows in the window manager's viewports (none here).
+			if (PreWindowManager.Instance == null)
+				new PreWindowManager(null, null);
+
+			BoundaryConditionsTempShowCommand.Instance.Execute(new Tuple<ConditionSubject, bool>(ConditionSubject.Point, true));
+			Assert.IsFalse(DataCenter.Instance.AmConditions.Single(c => c.Name == "Edge").IsVisible);
+			BoundaryConditionsTempShowCommand.Instance.Escape();
+
+			Assert.IsTrue(DataCenter.Instance.AmConditions.All(c => c.IsVisible));
 		}
 	}
 }

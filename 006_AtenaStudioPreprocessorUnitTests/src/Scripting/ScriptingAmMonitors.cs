@@ -11,6 +11,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.UserInterface;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
@@ -238,6 +239,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 			Assert.AreEqual(ScriptManager.Instance.ScriptHistory.History.Count, 1);
 
 			ScriptingCommon.UndoLastAndAsserts(true);
+		}
+
+		/// <summary>
+		/// The monitors table's Show all, then Restore (Esc): the monitor that was visible is
+		/// visible again and the hidden one stays hidden.
+		/// </summary>
+		[TestMethod]
+		public void TempShowAllMonitors_ThenRestore_ShowsWhatWasVisible()
+		{
+			ScriptExecuteCommand.Instance.Execute(
+				"monitor(name = \"Top\", subjectType = \"Point\")\n" +
+				"monitor(name = \"Edge\", subjectType = \"Curve\")");
+			DataCenter.Instance.AmMonitors.Single(m => m.Name == "Edge").IsVisible = false;
+			// The command shows in the window manager's viewports (none here).
+			if (PreWindowManager.Instance == null)
+				new PreWindowManager(null, null);
+
+			MonitorsTempShowCommand.Instance.Execute(new Tuple<MonitorSubject, bool>(MonitorSubject.All, true));
+			MonitorsTempShowCommand.Instance.Escape();
+
+			Assert.IsTrue(DataCenter.Instance.AmMonitors.Single(m => m.Name == "Top").IsVisible);
+			Assert.IsFalse(DataCenter.Instance.AmMonitors.Single(m => m.Name == "Edge").IsVisible);
 		}
 	}
 }

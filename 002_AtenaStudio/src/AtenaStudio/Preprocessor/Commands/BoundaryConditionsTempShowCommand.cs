@@ -27,6 +27,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public event Action<bool, ConditionSubject> ConditionsShowRaised;
 
         private ConditionSubject _conditionSubject;
+        private bool _isFirstShow;
 
         static BoundaryConditionsTempShowCommand()
         {
@@ -49,6 +50,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter is Tuple<ConditionSubject, bool>)
             {
                 var param = parameter as Tuple<ConditionSubject, bool>;
+                _isFirstShow = _conditionSubject == ConditionSubject.None;
                 if (param.Item2)
                 {
                     // A tuple toggles one category on or off inside the remembered set, while a
@@ -64,6 +66,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else if (parameter is ConditionSubject)
             {
+                _isFirstShow = _conditionSubject == ConditionSubject.None;
                 _conditionSubject = (ConditionSubject)parameter;
                 ActiveState.TempShowCommand = this;
                 showHideConditions(true);
@@ -126,13 +129,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (show)
             {
-                // Only the radiating surface subjects hide every other condition first, saving
-                // each drawing state so it can be restored on exit.
-                if (_conditionSubject == ConditionSubject.Surface
-                    || _conditionSubject == ConditionSubject.Surface
-                    || _conditionSubject == ConditionSubject.Surface
-                    || _conditionSubject == ConditionSubject.Surface
-                    || _conditionSubject == ConditionSubject.Surface)
+                // The first show of a session, whatever its subject, hides every condition first,
+                // saving each drawing state so that Restore brings back what was visible.
+                if (_isFirstShow)
                 {
                     foreach (var condition in DataCenter.Instance.AmConditions)
                     {

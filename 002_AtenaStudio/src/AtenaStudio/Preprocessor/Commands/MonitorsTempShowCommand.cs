@@ -24,6 +24,7 @@ namespace AtenaStudio.Preprocessor.Commands
         private static readonly MonitorsTempShowCommand _instance;
 
         private MonitorSubject _monitorSubject;
+        private bool _isFirstShow;
 
         static MonitorsTempShowCommand()
         {
@@ -60,6 +61,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter is Tuple<MonitorSubject, bool>)
             {
                 Tuple<MonitorSubject, bool> t = parameter as Tuple<MonitorSubject, bool>;
+                _isFirstShow = _monitorSubject == MonitorSubject.None;
                 // The tuple form toggles one flag in the accumulated mask. For example, Force
                 // shown and then Moment shown gives Force|Moment. Hiding Force afterwards leaves
                 // Moment.
@@ -73,6 +75,7 @@ namespace AtenaStudio.Preprocessor.Commands
             else if (parameter is MonitorSubject)
             {
                 // A bare subject replaces the whole mask.
+                _isFirstShow = _monitorSubject == MonitorSubject.None;
                 _monitorSubject = (MonitorSubject)parameter;
                 ActiveState.TempShowCommand = this;
                 showHideMonitors(true);
@@ -122,10 +125,10 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (show)
             {
-                // State is saved and all monitors are hidden only when the mask equals exactly one
-                // of these single kinds. Combined masks, such as a second kind added later, skip
-                // the save and keep the earlier saved state.
-                if ((_monitorSubject == MonitorSubject.Point || _monitorSubject == MonitorSubject.Curve || _monitorSubject == MonitorSubject.Surface || _monitorSubject == MonitorSubject.Solid))
+                // State is saved and all monitors are hidden on the first show of a session,
+                // whatever its subject (Show all too). A kind added later skips the save and keeps
+                // the earlier saved state.
+                if (_isFirstShow)
                 {
                     foreach (AmMonitor monitor in DataCenter.Instance.AmMonitors)
                     {

@@ -12,14 +12,6 @@ namespace AtenaStudio.Preprocessor.UserInterface
       InitializeComponent();
     }
 
-    private void Tree_SelectedItemChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<object> e)
-    {
-      if ((e.NewValue as TreeViewItem)?.Tag is AtenaStudio.Preprocessor.Collections.EntityDataTypes type)
-      {
-        PreWindowManager.Instance.CollectionVM.ShowContent(type);
-      }
-    }
-
     private void Add_Click(object sender, System.Windows.RoutedEventArgs e)
     {
       if ((tree.SelectedItem as TreeViewItem)?.Tag is AtenaStudio.Preprocessor.Collections.EntityDataTypes type)
