@@ -12,6 +12,7 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.UnitTests.Common;
 using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.ViewModel;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
@@ -261,6 +262,30 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 
 			Assert.IsTrue(DataCenter.Instance.AmMonitors.Single(m => m.Name == "Top").IsVisible);
 			Assert.IsFalse(DataCenter.Instance.AmMonitors.Single(m => m.Name == "Edge").IsVisible);
+		}
+
+		/// <summary>
+		/// A point monitor at the nearest integration point opened for edit (as Edit opens its
+		/// dialog) keeps its quantity, records no edit in the history and writes its data item.
+		/// </summary>
+		[TestMethod]
+		public void EditPointMonitorAtNearestIP_KeepsItsQuantity()
+		{
+			ScriptExecuteCommand.Instance.Execute(
+				"point(location = [0, 0, 0])\n" +
+				"monitor(name = \"Gauge\", subjectType = \"Point\")\n" +
+				"monitorEdit(name = \"Gauge\", parameter = \"NearestElement\", value = \"IP\")\n" +
+				"monitorEdit(name = \"Gauge\", parameter = \"OutputDataType\", value = \"Stress\")\n" +
+				"monitorEdit(name = \"Gauge\", parameter = \"Component1\", value = \"True\")\n" +
+				"monitorToGeometryAssign(name = \"Gauge\", points = [1])");
+			AmMonitor monitor = DataCenter.Instance.AmMonitors.Single();
+			int historyLines = ScriptManager.Instance.ScriptHistory.History.Count;
+
+			new AmMonitorViewModel(monitor);
+
+			Assert.AreEqual(OutputDataType.Stress, monitor.OutputDataType);
+			Assert.AreEqual(historyLines, ScriptManager.Instance.ScriptHistory.History.Count);
+			StringAssert.Contains(monitor.InpString(), "\"STRESS\" ITEM AT 1");
 		}
 	}
 }

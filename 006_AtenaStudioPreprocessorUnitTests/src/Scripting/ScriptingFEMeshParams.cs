@@ -4,6 +4,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.UnitTests.Serialization;
 using System.Text;
 using System.Linq;
 
@@ -114,6 +115,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             // Undoes the script and asserts through the shared helper. This keeps each test's
             // geometry and parameter sets out of the next test.
             ScriptingCommon.UndoLastAndAsserts();
+        }
+
+        /// <summary>
+        /// A user-defined point mesh size of 0.1 m is saved and opened with its unit, and the
+        /// point writes it to the mesher input.
+        /// </summary>
+        [TestMethod]
+        public void UserDefinedMeshSize_SavedAndOpened_KeepsItsUnitAndIsWritten()
+        {
+            ScriptExecuteCommand.Instance.Execute(
+                "point(location = [0, 0, 0])\n" +
+                "feMeshParams(name = \"Fine\", type = \"Size\", gmType = \"Point\")\n" +
+                "feMeshParamsEdit(name = \"Fine\", parameter = \"SizeDefinition\", value = \"UserDefined\")\n" +
+                "feMeshParamsEdit(name = \"Fine\", parameter = \"Size\", value = 0.1)\n" +
+                "feMeshParamsToGeometryAssign(name = \"Fine\", points = [1])");
+
+            DeserializeHelper.SerializeDeserialize(true);
+
+            FEMeshSizeParams sizeParams = DataCenter.Instance.FEMeshSizeParams.Single();
+            Assert.AreEqual("m", sizeParams.SizeUnit);
+            Assert.AreEqual(0.1, sizeParams.Size, 1e-12);
+            StringAssert.Contains(DataCenter.Instance.GmPoints[1].T3dString(true), " size 0.100");
         }
 
         [TestMethod]

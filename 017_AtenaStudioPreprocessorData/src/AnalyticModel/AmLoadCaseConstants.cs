@@ -59,7 +59,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         };
 
         /// <summary>
-        /// Static and creep analyses share this list, so editing it changes both.
+        /// Static and creep analyses share this list, so editing it changes both. The program's own
+        /// Spring and Transport load cases are not offered: Save skips the one and Open removes
+        /// the other outside transport.
         /// </summary>
         private readonly static List<int> LoadTypesFilterCS = new List<int>()
         {
@@ -67,11 +69,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             (int)LoadType.Supports,
             (int)LoadType.Wind,
             (int)LoadType.Forces,
-            (int)LoadType.Transport,
             (int)LoadType.Snow,
             (int)LoadType.Shrinkage,
             (int)LoadType.InitialCondition,
-            (int)LoadType.Spring,
             (int)LoadType.PrescribedDeformation,
             (int)LoadType.General,
             (int)LoadType.Fire,
@@ -86,7 +86,6 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             (int)LoadType.Supports,
             (int)LoadType.Wind,
             (int)LoadType.Forces,
-            (int)LoadType.Transport,
             (int)LoadType.Snow,
             (int)LoadType.Shrinkage,
             (int)LoadType.PrescribedDeformation,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AtenaStudio.Common.Validation;
 using AtenaStudio.Preprocessor.Collections;
+using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -169,6 +170,8 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             // This overwrites the entry in place, so code that holds the dictionary sees the new
             // value.
             DefaultValuesSizeParams["Size"] = T3dGlobalOptions.Instance.DefaultMeshSize.Value;
+            // The size is held in the default length units, which Save writes as its unit.
+            DefaultValuesSizeParams["SizeUnit"] = UnitsConverter.GetDefaultUnitsFor("LENGTH");
         }
 
         public static void UpdateDefaultValuesAdvancedParams()
@@ -181,9 +184,8 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         /// </summary>
         public static void UpdateRulesFEMeshAdvancedCurveParams()
         {
-            // Max throws InvalidOperationException when there are no curves. Ids must be positive
-            // for the rules to be added.
-            int maxId = DataCenter.Instance.GmCurves.Max(c => c.Id);
+            // With no curves maxId is 0. Ids must be positive for the rules to be added.
+            int maxId = DataCenter.Instance.GmCurves.Select(c => c.Id).DefaultIfEmpty().Max();
 
             // When maxId is 0 or less, the rules from an earlier call stay in place unchanged.
             if (maxId > 0)
@@ -207,9 +209,8 @@ namespace AtenaStudio.Preprocessor.Data.T3d
         /// </summary>
         public static void UpdateRulesFEMeshAdvancedSurfaceParams()
         {
-            // This works the same way as the curve version, but over surfaces. Max throws when
-            // there are no surfaces.
-            int maxId = DataCenter.Instance.GmSurfaces.Max(s => s.Id);
+            // This works the same way as the curve version, but over surfaces.
+            int maxId = DataCenter.Instance.GmSurfaces.Select(s => s.Id).DefaultIfEmpty().Max();
 
             if (maxId > 0)
             {

@@ -883,6 +883,8 @@ namespace AtenaStudio.Preprocessor.Data.Tools
             foreach (AmLoadCase loadCase in DataCenter.Instance.AmLoadCases)
             {
                 if (targetAnalysisType == AnalysisType.Dynamic && loadCase.LoadType == LoadType.BodyForce) { continue; }
+                // The spring load case goes with the last spring type (springLC), not by the offered types.
+                if (loadCase.LoadType == LoadType.Spring) { continue; }
 
                 if (!allowedLoadTypes.Contains((int)loadCase.LoadType) || !allowedLoadCategories.Contains((int)loadCase.LoadCategory))
                 {

@@ -611,12 +611,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
         }
 
         /// <summary>
-        /// The reset goes through the OutputDataType setter, so it is recorded and the labels are
-        /// rebuilt from inside PrepareEnums.
+        /// A quantity the nearest-point list does not offer is reset to None; one it offers is
+        /// kept. The reset goes through the OutputDataType setter, so it is recorded and the
+        /// labels are rebuilt from inside PrepareEnums.
         /// </summary>
         private void SetOutputDataType()
         {
-            if (AmMonitorConstants.OutputDataTypesExcludedPointNearestIP.Contains(OutputDataType))
+            if (!_outputDataTypes.Any(t => t.EnumItem.Equals(OutputDataType)))
             {
                 OutputDataType = OutputDataType.None;
             }
