@@ -11,6 +11,8 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.ViewModel;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
@@ -238,6 +240,52 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 			Assert.AreEqual(ScriptManager.Instance.ScriptHistory.History.Count, 1);
 
 			ScriptingCommon.UndoLastAndAsserts(true);
+		}
+
+		/// <summary>
+		/// The monitors table's Show all, then Restore (Esc): the monitor that was visible is
+		/// visible again and the hidden one stays hidden.
+		/// </summary>
+		[TestMethod]
+		public void TempShowAllMonitors_ThenRestore_ShowsWhatWasVisible()
+		{
+			ScriptExecuteCommand.Instance.Execute(
+				"monitor(name = \"Top\", subjectType = \"Point\")\n" +
+				"monitor(name = \"Edge\", subjectType = \"Curve\")");
+			DataCenter.Instance.AmMonitors.Single(m => m.Name == "Edge").IsVisible = false;
+			// The command shows in the window manager's viewports (none here).
+			if (PreWindowManager.Instance == null)
+				new PreWindowManager(null, null);
+
+			MonitorsTempShowCommand.Instance.Execute(new Tuple<MonitorSubject, bool>(MonitorSubject.All, true));
+			MonitorsTempShowCommand.Instance.Escape();
+
+			Assert.IsTrue(DataCenter.Instance.AmMonitors.Single(m => m.Name == "Top").IsVisible);
+			Assert.IsFalse(DataCenter.Instance.AmMonitors.Single(m => m.Name == "Edge").IsVisible);
+		}
+
+		/// <summary>
+		/// A point monitor at the nearest integration point opened for edit (as Edit opens its
+		/// dialog) keeps its quantity, records no edit in the history and writes its data item.
+		/// </summary>
+		[TestMethod]
+		public void EditPointMonitorAtNearestIP_KeepsItsQuantity()
+		{
+			ScriptExecuteCommand.Instance.Execute(
+				"point(location = [0, 0, 0])\n" +
+				"monitor(name = \"Gauge\", subjectType = \"Point\")\n" +
+				"monitorEdit(name = \"Gauge\", parameter = \"NearestElement\", value = \"IP\")\n" +
+				"monitorEdit(name = \"Gauge\", parameter = \"OutputDataType\", value = \"Stress\")\n" +
+				"monitorEdit(name = \"Gauge\", parameter = \"Component1\", value = \"True\")\n" +
+				"monitorToGeometryAssign(name = \"Gauge\", points = [1])");
+			AmMonitor monitor = DataCenter.Instance.AmMonitors.Single();
+			int historyLines = ScriptManager.Instance.ScriptHistory.History.Count;
+
+			new AmMonitorViewModel(monitor);
+
+			Assert.AreEqual(OutputDataType.Stress, monitor.OutputDataType);
+			Assert.AreEqual(historyLines, ScriptManager.Instance.ScriptHistory.History.Count);
+			StringAssert.Contains(monitor.InpString(), "\"STRESS\" ITEM AT 1");
 		}
 	}
 }
