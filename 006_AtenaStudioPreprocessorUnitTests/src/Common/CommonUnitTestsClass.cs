@@ -6,6 +6,7 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
+using AtenaStudio.Preprocessor.Data.Templating;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.INP;
@@ -41,6 +42,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
          // them, are copied to the roaming folder, and the start-up scripts register the proxies.
          AppFoldersHelper.VerifyOrCreateFolders();
          AppFoldersHelper.CopyFoldersFromCommonToRoaming();
+         // and the folders of the user's own templates are made, as App.OnStartup makes them.
+         foreach (var folder in TemplatesManager.GetAllSubFolders())
+            Directory.CreateDirectory(folder);
          ScriptManager.Instance.Initialize();
          App.Initialize(true, false);
       }

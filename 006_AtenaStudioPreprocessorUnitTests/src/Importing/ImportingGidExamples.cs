@@ -46,10 +46,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         public static void TestClassInitialize(TestContext testContext)
         {
             // The program's folders are copied to the roaming folder and the material templates
-            // loaded, as at the program's start; the user's own template folder (which nothing
-            // else makes) is made empty where it is missing.
+            // loaded, as at the program's start.
             CommonUnitTestsClass.TestClassInitialize();
-            Directory.CreateDirectory(TemplatesManager.GetMaterialGeneratorDirectoryPath(true));
             TemplatesManager.LoadMaterialTemplates();
         }
 
