@@ -545,7 +545,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
 
         /// <summary>
         /// A line (curve 1) of elastic concrete and a beam type of 1D geometry in fibre-coordinates
-        /// mode, with no fibre or bar yet.
+        /// mode, with no fibre or bar yet (the geometry change's first fibre is deleted).
         /// </summary>
         private static StringBuilder beam1dScript()
         {
@@ -557,6 +557,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             script.AppendLine(@"elementTypeEdit(name = ""Beam"", parameter = ""TargetGmType"", value = ""Curve"")");
             script.AppendLine(@"elementGeometryChange(name = ""Beam"", geometryType = ""GeometryBeam1D"")");
             script.AppendLine(@"elementGeometryIsFiberRasterSet(name = ""Beam"", value = ""False"", solidMaterial = ""Concrete"", rebarMaterial = ""Concrete"")");
+            script.AppendLine(@"elementGeometrySolidCoordsDelete(name = ""Beam"", id = 1)");
             return script;
         }
 
