@@ -351,6 +351,12 @@ namespace AvalonDock
                 if (next != null) SelectInPane(tabs, next);
                 if (ActiveContent == item.Model) ActiveContent = null;
             }
+            // A tab shown again in a pane with none selected (its last visible tab was hidden) is selected.
+            else if (shown && tabs.SelectedItem == null)
+            {
+                tabs.SelectedItem = tab;
+                SelectInPane(tabs, tab);
+            }
             tabs.Visibility = tabs.Items.OfType<TabItem>().Any(t => t.Visibility == Visibility.Visible) ? Visibility.Visible : Visibility.Collapsed;
         }
 

@@ -203,6 +203,58 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             #endregion
         }
 
+        /// <summary>
+        /// An interfaces2dAuto history line replays in a 3D project, whose geometry kinds list the
+        /// 2d interface: curve 3 of one surface and curve 5 of the other get one interface.
+        /// </summary>
+        [TestMethod]
+        public void ReplayInterfaces2dAuto()
+        {
+            var script = new StringBuilder();
+            script.AppendLine("line(startPoint = [1.1, -0.9, 0], endPoint = [0.6, -1.9, 0]) # id = 1");
+            script.AppendLine("line(startPoint = 2, endPoint = [-0.7, -1, 0]) # id = 2");
+            script.AppendLine("line(startPoint = 3, endPoint = [0.4, 0.1, 0]) # id = 3");
+            script.AppendLine("line(startPoint = 1, endPoint = 4) # id = 4");
+            script.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4]) # id = 1");
+            script.AppendLine("line(startPoint = [-0.9, -0.7, 0], endPoint = [0.3, 0.6, 0]) # id = 5");
+            script.AppendLine("line(startPoint = 6, endPoint = [-1.7, 2, 0]) # id = 6");
+            script.AppendLine("line(startPoint = 7, endPoint = [-2.6, 0.9, 0]) # id = 7");
+            script.AppendLine("line(startPoint = 5, endPoint = 8) # id = 8");
+            script.AppendLine("surfaceByEdges(edges = [5, 6, 7, 8]) # id = 2");
+            script.AppendLine("interfaces2dAuto(curvePairs = [[3, 5]])");
+
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            Assert.AreEqual(1, DataCenter.Instance.GmInterfaces2d.Count);
+        }
+
+        /// <summary>
+        /// After a swap both curves of the interface still belong to it, so collapsing them
+        /// leaves the two sides apart: the 7 points and 7 curves stay.
+        /// </summary>
+        [TestMethod]
+        public void SwapInterface2dThenCollapse()
+        {
+            var script = new StringBuilder();
+            script.AppendLine("line(startPoint = [1.7, -1.9, 0], endPoint = [0.6, -2.1, 0]) # id = 1");
+            script.AppendLine("line(startPoint = 2, endPoint = [0.4, 0.1, 0]) # id = 2");
+            script.AppendLine("line(startPoint = 3, endPoint = [1.7, 0.5, 0]) # id = 3");
+            script.AppendLine("line(startPoint = 4, endPoint = 1) # id = 4");
+            script.AppendLine("line(startPoint = 1, endPoint = [3.4, -0.8, 0]) # id = 5");
+            script.AppendLine("line(startPoint = 5, endPoint = 4) # id = 6");
+            script.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4]) # id = 1");
+            script.AppendLine("surfaceByEdges(edges = [5, 6, 4]) # id = 2");
+            script.AppendLine("interface2d(curves = 4)");
+            script.AppendLine("interfaces2dSwap(interfaces2d = [1])");
+            script.AppendLine("collapse(curves = [4, 7])");
+
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            Assert.AreEqual(7, DataCenter.Instance.GmPoints.Count);
+            Assert.AreEqual(7, DataCenter.Instance.GmCurves.Count);
+            Assert.AreEqual(1, DataCenter.Instance.GmInterfaces2d.Count);
+        }
+
         #endregion
         #region Interfaces (3d)
 

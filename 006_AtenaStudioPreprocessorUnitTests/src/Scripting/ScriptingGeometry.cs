@@ -228,6 +228,23 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
+        /// A ruled surface between two coplanar lines is built as a plain surface and keeps the
+        /// name it was given.
+        /// </summary>
+        [TestMethod]
+        public void CreateNamedPlanarRuledSurface()
+        {
+            var lines = new StringBuilder();
+            lines.AppendLine("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0]) # id = 1");
+            lines.AppendLine("line(startPoint = [0, 1, 0], endPoint = [1, 1, 0]) # id = 2");
+            lines.AppendLine("ruledSurface(curve1 = 1, curve2 = 2, collapse = \"False\", name = \"R1\")");
+            ScriptExecuteCommand.Instance.Execute(lines.ToString());
+
+            Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
+            Assert.AreEqual("R1", DataCenter.Instance.GmSurfaces[1].Name);
+        }
+
+        /// <summary>
         /// A circle profile created by script carries its parameters and is undone with the script.
         /// </summary>
         [TestMethod]

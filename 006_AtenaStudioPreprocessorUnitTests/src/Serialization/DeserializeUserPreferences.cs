@@ -55,7 +55,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // The values in this document differ from the likely defaults, so an attribute that is
             // silently skipped shows up as a failed assertion.
             sb.AppendLine(@"<UserPreferences Version=""0.5"">");
-            sb.AppendLine(@"  <Application StartMode=""DefaultEmptyProject"" ProjectName=""SuperProject"" ProjectDirectoryPath=""C:\Users\testuser\AppData\Roaming\EvsaNex\AtenaStudio\MyPreprocessor"" SpaceType=""Axisymmetric"" UnitsBaseSystem=""Imperial_lbf_in_lb_day_°F"" AnalysisType=""Transport"" SaveScriptHistory=""False"" />");
+            sb.AppendLine(@"  <Application StartMode=""OpenLastProject"" ProjectName=""SuperProject"" ProjectDirectoryPath=""C:\Users\testuser\AppData\Roaming\EvsaNex\AtenaStudio\MyPreprocessor"" SpaceType=""Axisymmetric"" UnitsBaseSystem=""Imperial_lbf_in_lb_day_°F"" AnalysisType=""Transport"" SaveScriptHistory=""False"" />");
             sb.AppendLine(@"  <AutoSave IsEnabled=""False"" IntervalMinutes=""2"" IntervalSeconds=""3"" SnapshotsCount=""4"" SendReport=""False"" />");
             sb.AppendLine(@"  <Modelling CollapsingPointDiameter=""0.04"" IsZoomInByForwardMouseWheeling=""True"" SmoothingQuality=""Fine"" PointSizeUnderCursor=""3"" SelectionSizeUnderCursor=""12"" OutlineMode=""Offset"" OutlineOffset=""0.3"" OutlineRatio=""0.2"" />");
             sb.AppendLine(@"  <Tolerances AngleTolerance=""2E-05"" CoordinateTolerance=""0.00056"" PlanarityTolerance=""0.0012"" ZeroTolerance=""1E-10"" />");
@@ -89,7 +89,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             UserPreferences file = UserPreferences.Instance;
 
             // application
-            Assert.AreEqual(file.ApplicationStartMode, ApplicationStartMode.DefaultEmptyProject);
+            Assert.AreEqual(file.ApplicationStartMode, ApplicationStartMode.OpenLastProject);
             Assert.AreEqual(file.ProjectName, "SuperProject");
             Assert.AreEqual(file.ProjectDirectoryPath, @"C:\Users\testuser\AppData\Roaming\EvsaNex\AtenaStudio\MyPreprocessor");
             Assert.AreEqual(file.SpaceType, SpaceType.Axisymmetric);

@@ -490,8 +490,9 @@ namespace AtenaStudio.Preprocessor.Settings
             writer.WriteStartElement(application);
             if (_isUserPreferences)
             {
-                // Language, project name and project directory are written only for preferences. A
-                // project file does not record its own name or path here.
+                // Start mode, language, project name and project directory are written only for
+                // preferences. A project file does not record its own name or path here.
+                writer.WriteAttributeString("StartMode", ApplicationStartMode.ToString());
                 writer.WriteAttributeString("LanguageType", LanguageType.ToString());
                 writer.WriteAttributeString("ProjectName", ProjectName);
                 writer.WriteAttributeString("ProjectDirectoryPath", ProjectDirectoryPath);
@@ -655,6 +656,8 @@ namespace AtenaStudio.Preprocessor.Settings
 
             if (setting != null)
             {
+                if (SerializeHelper.TryLoadAttribProperty(setting, "StartMode", out ApplicationStartMode startMode, false))
+                    ApplicationStartMode = startMode;
                 if (SerializeHelper.TryLoadAttribProperty(setting, "LanguageType", out LanguageType apptest, false))
                     LanguageType = apptest;
                 AnalysisType analysis;

@@ -24,7 +24,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
     {
         /// <summary>
         /// Index order within these arrays may drive the order in which object kinds are listed.
-        /// Keep point, curve, surface and solid in that sequence.
+        /// Keep point, curve, surface and solid in that sequence, then the interface kinds.
         /// </summary>
         public static readonly GmObjectType[] GmObjectTypes_3d = new GmObjectType[]
         {
@@ -32,6 +32,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             GmObjectType.Curve,
             GmObjectType.Surface,
             GmObjectType.Solid,
+            GmObjectType.Interface2d,
+            GmObjectType.Interface3d,
         };
 
         public static readonly GmObjectType[] GmObjectTypes_2d_Axisymmetric = new GmObjectType[]
@@ -39,6 +41,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             GmObjectType.Point,
             GmObjectType.Curve,
             GmObjectType.Surface,
+            GmObjectType.Interface2d,
         };
 
         public static readonly EntityDataTypes[] GmPointTypes_2d_3d_Axisymmetric = new EntityDataTypes[]
@@ -123,7 +126,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         #region Available GmObject types
 
         /// <summary>
-        /// The two 2D spaces share one list, which has no solids. Any other space type throws.
+        /// The two 2D spaces share one list, which has no solids nor 3D interfaces. Any other space
+        /// type throws.
         /// </summary>
         public static GmObjectType[] GetAvailableGmObjectTypes(SpaceType spaceType)
         {

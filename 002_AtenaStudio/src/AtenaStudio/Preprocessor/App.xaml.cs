@@ -161,9 +161,6 @@ namespace AtenaStudio.Preprocessor
             }
             else
             {
-                System.Diagnostics.Process.GetCurrentProcess().StartInfo.RedirectStandardError = true;
-                System.Diagnostics.Process.GetCurrentProcess().StartInfo.RedirectStandardInput = true;
-                System.Diagnostics.Process.GetCurrentProcess().StartInfo.RedirectStandardOutput = true;
                 // Starts the help on a new line after the prompt already shown in the parent
                 // console.
                 Console.WriteLine();
@@ -453,9 +450,6 @@ namespace AtenaStudio.Preprocessor
             }
             else
             {
-                System.Diagnostics.Process.GetCurrentProcess().StartInfo.RedirectStandardError = true;
-                System.Diagnostics.Process.GetCurrentProcess().StartInfo.RedirectStandardInput = true;
-                System.Diagnostics.Process.GetCurrentProcess().StartInfo.RedirectStandardOutput = true;
                 Console.WriteLine();
             }
 

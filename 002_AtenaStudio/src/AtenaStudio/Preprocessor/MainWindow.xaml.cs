@@ -380,9 +380,9 @@ namespace AtenaStudio.Preprocessor
     }
 
     /// <summary>
-    /// A token starting with '/' is a switch; a token without it is a value for the last switch
-    /// seen. Unknown switches still become the current one, so their values go to the default
-    /// branch, which only accepts a .pre project file.
+    /// A token starting with '/' is a switch; a token without it is a value for the switch just
+    /// before it, or else a .pre project file. Unknown switches still become the current one, so
+    /// their values go to the default branch, which only accepts a .pre project file.
     /// </summary>
     private void processCommandLineArgs()
     {
@@ -516,6 +516,9 @@ namespace AtenaStudio.Preprocessor
               }
               break;
           }
+
+          // A switch takes one value, so a later token is the project file again.
+          currentArgument = String.Empty;
         }
       }
       #endregion
@@ -575,10 +578,15 @@ namespace AtenaStudio.Preprocessor
         ProjectSettings.Instance.UnitsBaseSystem = unitsBaseSystem;
       }
 
-      // The project opens before any import, so imported models go into it.
+      // The project (the given one, or else the last one when the start mode asks for it) opens
+      // before any import, so imported models go into it.
       if (this.parameters.HasFlag(CommandLineParameters.OpenProject))
       {
         ProjectOpenCommand.OpenProject(projectFilePath, true, false);
+      }
+      else if (UserPreferences.Instance.ApplicationStartMode == ApplicationStartMode.OpenLastProject)
+      {
+        ProjectOpenRecentCommand.Instance.Execute(null);
       }
 
       if (this.parameters.HasFlag(CommandLineParameters.SilentImport))

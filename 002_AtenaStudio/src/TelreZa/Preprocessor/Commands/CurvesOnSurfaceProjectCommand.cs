@@ -182,6 +182,15 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 processCmdText(parameter.ToString());
             }
+            else if (parameter is CcPoint3d)
+            {
+                // A click in empty space keeps the start or end point Update took from the cursor
+                // and goes on, as selecting a snapped point does in ReactOnSelectionChange.
+                if (Phase == CurvesOnSurfaceProjectPhases.LocatingProjectStartPoint)
+                    StartLocatingProjectEndPoint();
+                else if (Phase == CurvesOnSurfaceProjectPhases.LocatingProjectEndPoint)
+                    StartSelectingCurves();
+            }
             else if (parameter is Tuple<GmSurface, IEnumerable<GmSimpleCurve>, CcProjectingMethods, PointExpressionsCmdData, PointExpressionsCmdData>)
             {
                 processScriptParams(parameter as Tuple<GmSurface, IEnumerable<GmSimpleCurve>, CcProjectingMethods, PointExpressionsCmdData, PointExpressionsCmdData>);

@@ -543,7 +543,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     s.RemoveParent(ruledSurface);
                 }
                 
-                surface = GmSurface.Create(ruledSurface.SurfaceBrep.OuterBoundary.Edges, null, stamp);
+                surface = GmSurface.Create(ruledSurface.SurfaceBrep.OuterBoundary.Edges, surfaceName, stamp);
             }
             else
             {

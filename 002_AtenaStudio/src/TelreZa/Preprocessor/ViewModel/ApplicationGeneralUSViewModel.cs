@@ -18,8 +18,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public ApplicationGeneralUSViewModel( bool isUserPreferences )
 			: base( isUserPreferences )
 		{
-            // An empty exclusion array offers every start mode.
-            AvailableStartModes = HelperFunctions.GetValuesOfEnum<ApplicationStartMode>( Array.Empty<ApplicationStartMode>() );
+            // Showing the recent projects at start is not offered: nothing carries it out.
+            AvailableStartModes = HelperFunctions.GetValuesOfEnum<ApplicationStartMode>( ApplicationStartMode.ShowRecentProjects );
             AvailableAnalysisTypes = HelperFunctions.GetValuesOfEnum<AnalysisType>( AnalysisType.GCode, AnalysisType.CalculixFractureMechanics, AnalysisType.BlockFall );
             AvailableSpaceTypes = ActiveState.AvailableSpaceTypes;
             // English is the only language offered.
