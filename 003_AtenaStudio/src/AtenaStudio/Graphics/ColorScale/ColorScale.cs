@@ -927,10 +927,11 @@ namespace AtenaStudio.Graphics.ColorScale
                     cs.toLinearMode(true);
                 }
 
-                // Items skipped while reading are filled by interpolation before the rich list is
-                // built.
+                // Items skipped while reading are filled by interpolation, and their labels made
+                // again, before the rich list is built.
                 cs.InterpolateColorsBetweenChecked();
                 cs.InterpolateValuesBetweenChecked();
+                cs.UpdateValuesAsText();
                 cs.UpdateRichColorScaleItems();
 
                 return cs;
