@@ -33,6 +33,9 @@ namespace Swordfish.WPF.Charts
 
 		private string title, xAxisLabel, yAxisLabel;
 		private string[] subNotes;
+		private bool switchYValuesOrientation, drawBorder, drawBorderArroundWindow;
+		private double gridLineThickness, pointSize;
+		private int? highlightedPoint;
 
 		public XYLineChart()
 		{
@@ -58,16 +61,16 @@ namespace Swordfish.WPF.Charts
 		public bool FlipXAxis { get; set; }
 		public bool FlipYAxis { get; set; }
 		/// <summary>Writes the y-axis values turned upright along the axis.</summary>
-		public bool SwitchYValuesOrientation { get; set; }
+		public bool SwitchYValuesOrientation { get => switchYValuesOrientation; set { switchYValuesOrientation = value; InvalidateVisual(); } }
 		/// <summary>Draws a frame round the plot area.</summary>
-		public bool DrawBorder { get; set; }
+		public bool DrawBorder { get => drawBorder; set { drawBorder = value; InvalidateVisual(); } }
 		/// <summary>Draws a frame round the whole chart.</summary>
-		public bool DrawBorderArroundWindow { get; set; }
-		public double GridLineThickness { get; set; }
+		public bool DrawBorderArroundWindow { get => drawBorderArroundWindow; set { drawBorderArroundWindow = value; InvalidateVisual(); } }
+		public double GridLineThickness { get => gridLineThickness; set { gridLineThickness = value; InvalidateVisual(); } }
 		/// <summary>Size of the marks drawn at each point; 0 draws none.</summary>
-		public double PointSize { get; set; }
+		public double PointSize { get => pointSize; set { pointSize = value; InvalidateVisual(); } }
 		/// <summary>Index of the point marked on every line, or null.</summary>
-		public int? HighlightedPoint { get; set; }
+		public int? HighlightedPoint { get => highlightedPoint; set { highlightedPoint = value; InvalidateVisual(); } }
 		/// <summary>Draws each legend row's line sample before its label.</summary>
 		public bool ShowRowPrefix { get; set; } = true;
 
@@ -83,11 +86,11 @@ namespace Swordfish.WPF.Charts
 		public double XAutoUnitDistance => xAutoUnit;
 		public double YAutoUnitDistance => yAutoUnit;
 
-		/// <summary>Reads the limit shown; writing sets the manual limit.</summary>
-		public double XManualMinValue { get => xMin; set => xManualMin = value; }
-		public double XManualMaxValue { get => xMax; set => xManualMax = value; }
-		public double YManualMinValue { get => yMin; set => yManualMin = value; }
-		public double YManualMaxValue { get => yMax; set => yManualMax = value; }
+		/// <summary>Reads the limit shown; writing sets the manual limit and draws again.</summary>
+		public double XManualMinValue { get => xMin; set { xManualMin = value; RedrawPlotLines(); } }
+		public double XManualMaxValue { get => xMax; set { xManualMax = value; RedrawPlotLines(); } }
+		public double YManualMinValue { get => yMin; set { yManualMin = value; RedrawPlotLines(); } }
+		public double YManualMaxValue { get => yMax; set { yManualMax = value; RedrawPlotLines(); } }
 
 		/// <summary>
 		/// Recomputes the limits and the grid spacing from the lines and the manual settings, tells

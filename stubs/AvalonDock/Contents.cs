@@ -88,6 +88,7 @@ namespace AvalonDock
             if (args.Cancel) return false;
             ContainerPane?.Items.Remove(this);
             IsActiveContent = false;
+            Manager?.hiddenContents.Remove(this as DockableContent);
             Manager?.OnContentClosed(this);
             OnClosed();
             return true;
@@ -96,7 +97,11 @@ namespace AvalonDock
         public void Hide()
         {
             ContainerPane?.Items.Remove(this);
-            if (this is DockableContent dockable) dockable.State = DockableContentState.Hidden;
+            if (this is DockableContent dockable)
+            {
+                dockable.State = DockableContentState.Hidden;
+                Manager?.hiddenContents.Add(dockable);
+            }
             Manager?.OnContentClosed(this);
         }
 
@@ -119,7 +124,7 @@ namespace AvalonDock
         public DockableStyle DockableStyle { get; set; } = DockableStyle.Default;
     }
 
-    /// <summary>Shows its contents as tabs titled by their Title.</summary>
+    /// <summary>Shows its contents as tabs titled by their Title, each with a close button.</summary>
     public abstract class Pane : TabControl
     {
         public DockingManager Manager { get; internal set; }
@@ -142,7 +147,14 @@ namespace AvalonDock
         {
             base.PrepareContainerForItemOverride(element, item);
             if (element is TabItem tab && item is ManagedContent content)
-                tab.SetBinding(HeaderedContentControl.HeaderProperty, new Binding("Title") { Source = content });
+            {
+                // The tab shows the title and a close button: documents close, dockable contents hide.
+                var title = new TextBlock { VerticalAlignment = VerticalAlignment.Center };
+                title.SetBinding(TextBlock.TextProperty, new Binding("Title") { Source = content });
+                var close = new Button { Content = "\u00D7", Padding = new Thickness(3, 0, 3, 0), Margin = new Thickness(4, 0, 0, 0), BorderThickness = new Thickness(0), Background = null };
+                close.Click += (s, e) => { if (content is DockableContent) content.Hide(); else content.Close(); };
+                tab.Header = new StackPanel { Orientation = Orientation.Horizontal, Children = { title, close } };
+            }
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)

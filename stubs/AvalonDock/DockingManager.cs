@@ -394,8 +394,11 @@ namespace AvalonDock
         /// <summary>Every document shown, docked or floating.</summary>
         public ReadOnlyCollection<DocumentContent> Documents => AllContents().OfType<DocumentContent>().ToList().AsReadOnly();
 
-        /// <summary>Every dockable content shown.</summary>
-        public ReadOnlyCollection<DockableContent> DockableContents => AllContents().OfType<DockableContent>().ToList().AsReadOnly();
+        // Dockable contents hidden by their tab's close button, kept until they are shown or closed again.
+        internal readonly List<DockableContent> hiddenContents = new List<DockableContent>();
+
+        /// <summary>Every dockable content shown or hidden.</summary>
+        public ReadOnlyCollection<DockableContent> DockableContents => AllContents().OfType<DockableContent>().Concat(hiddenContents).ToList().AsReadOnly();
 
         public FloatingWindow[] FloatingWindows => floatingWindows.ToArray();
 
@@ -432,6 +435,7 @@ namespace AvalonDock
         internal void Show(ManagedContent content, bool floating)
         {
             if (content.ContainerPane != null) content.ContainerPane.Items.Remove(content);
+            hiddenContents.Remove(content as DockableContent);
             if (floating)
             {
                 var window = new DocumentFloatingWindow(this);
@@ -466,7 +470,7 @@ namespace AvalonDock
         {
             new XElement("DockingManager",
                 new XElement("Documents", Documents.Select(d => new XElement("Document", new XAttribute("Name", d.Name ?? string.Empty)))),
-                new XElement("Dockables", DockableContents.Select(d => new XElement("Dockable", new XAttribute("Name", d.Name ?? string.Empty)))))
+                new XElement("Dockables", AllContents().OfType<DockableContent>().Select(d => new XElement("Dockable", new XAttribute("Name", d.Name ?? string.Empty)))))
                 .Save(filename);
         }
 

@@ -1,13 +1,17 @@
 using AtenaStudio.Graphics.ColorScale;
+using AtenaStudio.ObjectModel;
+using AtenaStudio.Utils;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using RennoVex;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
     /// <summary>
-    /// Files the studio writes and reads again: colour scales (.acs).
+    /// Files the studio writes and reads again: colour scales (.acs), diagrams and projects (.ccs).
     /// </summary>
     [TestClass]
     public class StudioFiles {
@@ -24,6 +28,64 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
             Assert.IsTrue(ColorScale.LoadFromFile(file, out ColorScale loaded, ResultType.Scalar));
             Assert.AreEqual("10", loaded.ColorScaleItems.First().ScaleValueString);
             Assert.AreEqual(">10", loaded.RichColorScaleItems.First().ScaleValueString);
+        }
+
+        /// <summary>
+        /// Diagram properties' Cancel copies the state saved at open back onto the diagram (DiagramPropertiesViewModel.SaveState/RestoreState).
+        /// </summary>
+        [TestMethod]
+        public void DiagramPropertiesCancelKeepsTheSeries() {
+            var diagram = new Diagram();
+            diagram.DiagramSeries.Add(new DiagramSeries("S1"));
+            var backupDiagram = new Diagram();
+            ObjectMirror.CopyProperties(diagram, backupDiagram);
+            diagram.DiagramSeries.Clear();
+
+            ObjectMirror.CopyProperties(backupDiagram, diagram);
+            Assert.AreEqual("S1", diagram.DiagramSeries.Single().Label);
+        }
+
+        /// <summary>
+        /// A project with a diagram is saved and opened under a culture whose decimal separator is a comma.
+        /// </summary>
+        [TestMethod]
+        public void DiagramNumbersReadBackUnderCommaDecimalCulture() {
+            var culture = CultureInfo.CurrentCulture;
+            try {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var diagram = new Diagram { PointSize = 1.5, UseXAutoMinValue = false, XMinValue = 0.25 };
+                var document = new XDocument();
+                using (var writer = document.CreateWriter()) {
+                    diagram.Serialize(writer);
+                }
+
+                var opened = new Diagram();
+                opened.DeserializeFrom(document.Root);
+                Assert.AreEqual(1.5, opened.PointSize);
+                Assert.AreEqual(0.25, opened.XMinValue);
+            }
+            finally {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>
+        /// Save As into another folder keeps the input file that the project named relative to its own folder.
+        /// </summary>
+        [TestMethod]
+        public void SaveAsIntoAnotherFolderKeepsTheInputFile() {
+            string inpFolder = Directory.CreateDirectory(tempFile(string.Empty)).FullName;
+            string otherFolder = Directory.CreateDirectory(tempFile(string.Empty)).FullName;
+            string inpFile = Path.Combine(inpFolder, "model.inp");
+            File.WriteAllText(inpFile, string.Empty);
+            var project = Project.CreateFromINP(inpFile, AtenaModule.Statics);
+            // As the New project dialog names an input file in the project folder.
+            project.InpFileName = Path.GetFileName(inpFile);
+
+            string projectFile = Path.Combine(otherFolder, "model.ccs");
+            project.SaveToFile(projectFile);
+            Assert.AreEqual(inpFile, project.InpFileFullPath);
+            Assert.AreEqual(inpFile, Project.LoadFromFile(projectFile).InpFileFullPath);
         }
     }
 }

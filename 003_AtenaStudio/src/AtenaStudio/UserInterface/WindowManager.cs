@@ -781,6 +781,7 @@ namespace AtenaStudio.UserInterface
             {
                 dockingManager.CloseAll();
                 dockingManager.RestoreLayout(filename);
+                createViewModelsForOpenWindows();
                 activateMainDocument();
                 return true;
             }
@@ -1157,6 +1158,12 @@ namespace AtenaStudio.UserInterface
         {
             DiagramWindow diagramWindow = createNewDocument(DocumentWindows.GeneralDiagram) as DiagramWindow;
             ObjectMirror.CopyProperties(originalDiagram, diagramWindow.Diagram);
+            // A complex series takes its expression only once it knows its diagram, as in DiagramPropertiesViewModel.SaveState.
+            for (int i = 0; i < originalDiagram.DiagramComplexSeries.Count; ++i)
+            {
+                diagramWindow.Diagram.DiagramComplexSeries[i].SetDiagram(diagramWindow.Diagram);
+                diagramWindow.Diagram.DiagramComplexSeries[i].Expression = originalDiagram.DiagramComplexSeries[i].Expression;
+            }
             // The check avoids "X - Copy - Copy" when a copy is copied. The later numbering from
             // adjustDocumentTitle still keeps the titles distinct.
             if (!originalDiagram.Title.EndsWith(" - Copy"))

@@ -1182,7 +1182,7 @@ namespace AtenaStudio.ViewModel
                         // Output commands write into the shared output window. It is cleared first
                         // so that only this command's text is captured.
                         WindowManager.CurrentInstance.OutputWindow.textEditor.Clear();
-                        Analysis.Current.ExecuteOutputCommand(cp.Item2, MainWindow.Parameters.HasFlag(CommandLineParameters.CatchFPInstructs), false, this.initialActiveStep.FEModelCache);
+                        Analysis.Current.ExecuteOutputCommand(cp.Item2, MainWindow.Parameters.HasFlag(CommandLineParameters.CatchFPInstructs), false, this.initialActiveStep.FEModelCache, false);
 
                         var inputBlock = new ReportInputBlock(cp.Item1, WindowManager.CurrentInstance.OutputWindow.textEditor.Text);
                         inputBlocks.Add(inputBlock);
@@ -1321,7 +1321,7 @@ namespace AtenaStudio.ViewModel
                             if (!string.IsNullOrEmpty(outputDataItem.OutputCommand))
                             {
                                 WindowManager.CurrentInstance.OutputWindow.textEditor.Clear();
-                                Analysis.Current.ExecuteOutputCommand(outputDataItem.OutputCommand.ToString(), MainWindow.Parameters.HasFlag(CommandLineParameters.CatchFPInstructs), false, stepToActivate.FEModelCache);
+                                Analysis.Current.ExecuteOutputCommand(outputDataItem.OutputCommand.ToString(), MainWindow.Parameters.HasFlag(CommandLineParameters.CatchFPInstructs), false, stepToActivate.FEModelCache, false);
 
                                 // The output window text is treated as CSV. Lines split on '\n'
                                 // and cells split on ';', and empty lines and empty cells are
@@ -1657,10 +1657,10 @@ namespace AtenaStudio.ViewModel
 
             cell = table.cell(0, 1);
             cell.Width += diff;
-            var abpage = new AboutBox(null);
+            var about = new AboutCommonContent();
             p = cell.addParagraph();
             p.Alignment = Align.Left;
-            p.setText($"ATENA {abpage.contentName.Version}\n{abpage.contentName.CoreVersion}");
+            p.setText($"ATENA {about.Version}\n{about.CoreVersion}");
 
             cell = table.cell(1, 0);
             cell.Width = 100;

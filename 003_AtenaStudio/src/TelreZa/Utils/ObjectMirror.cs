@@ -38,7 +38,7 @@ namespace AtenaStudio.Utils
 
                     for (int i = 0; i < collection1.Count; i++)
                     {
-                        if (!ObjectsAreEqual(typeof(ObjectMirror), collection1[i], collection2[i]))
+                        if (!ObjectsAreEqual(collection1[i].GetType(), collection1[i], collection2[i]))
                             return false;
                     }
                 }
@@ -79,7 +79,7 @@ namespace AtenaStudio.Utils
                         // the item's runtime type, not the list's element type.
                         var serializedItem = Activator.CreateInstance(item.GetType());
                         collection2.Add(serializedItem);
-                        CopyProperties(typeof(ObjectMirror), item, serializedItem);
+                        CopyProperties(item.GetType(), item, serializedItem);
                     }
                 }
                 else if (propertyInfo.CanWrite)

@@ -492,9 +492,10 @@ namespace AtenaStudio.ObjectModel
         /// step's; the end comes through CommandExecutionFinished, with false when no step model
         /// is loaded (queued on the dispatcher, so it comes after the caller has opened its progress window). saveToDB asks the kernel to keep the
         /// command's results (replacing earlier ones); the execution parameters carry no such
-        /// field, so it is not passed on.
+        /// field, so it is not passed on. Without newThread the command runs on the caller's
+        /// thread, so its output is written when the call returns.
         /// </summary>
-        public void ExecuteOutputCommand(string outputCommand, bool catchFPInstructs, bool saveToDB = false, FEModelCache feModelCache = null)
+        public void ExecuteOutputCommand(string outputCommand, bool catchFPInstructs, bool saveToDB = false, FEModelCache feModelCache = null, bool newThread = true)
         {
             var parameters = new ExecutionCommandParameters()
             {
@@ -512,7 +513,7 @@ namespace AtenaStudio.ObjectModel
             if (exe != null)
             {
                 registerEventHandlersForCommandExecution(exe);
-                exe.Start(true);
+                exe.Start(newThread);
             }
         }
 

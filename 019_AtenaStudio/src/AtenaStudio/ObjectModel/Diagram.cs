@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Media;
 using System.Xml;
@@ -1305,24 +1306,23 @@ namespace AtenaStudio.ObjectModel
             writer.WriteAttributeString("MonitorType", monitorType.ToString());
             writer.WriteAttributeString("AddZeroPoint", AddZeroPoint.ToString());
 
-            // Numbers are formatted with the current culture, and DeserializeFrom parses them with
-            // XmlConvert (via the XAttribute casts) or current-culture TryParse, so files
-            // round-trip only under compatible number formats.
-            writer.WriteAttributeString("FontSize", FontSize.ToString());            
+            // Numbers are written with XmlConvert, as DeserializeFrom reads them (through the
+            // XAttribute casts, or invariant TryParse), so files round-trip under every culture.
+            writer.WriteAttributeString("FontSize", XmlConvert.ToString(FontSize));            
             writer.WriteAttributeString("FontWeight", FontWeight.ToString());
-            writer.WriteAttributeString("PointSize", PointSize.ToString());
-            writer.WriteAttributeString("LineThickness", LineThickness.ToString());
-            writer.WriteAttributeString("GridLineThickness", GridLineThickness.ToString());
+            writer.WriteAttributeString("PointSize", XmlConvert.ToString(PointSize));
+            writer.WriteAttributeString("LineThickness", XmlConvert.ToString(LineThickness));
+            writer.WriteAttributeString("GridLineThickness", XmlConvert.ToString(GridLineThickness));
             writer.WriteAttributeString("ShowLegend", ShowLegend.ToString());
 
             writer.WriteAttributeString("SwitchYValuesOrientation", SwitchYValuesOrientation.ToString());        
-            writer.WriteAttributeString("HorizontalAxisValueMultiplier", HorizontalAxisValueMultiplier.ToString());
+            writer.WriteAttributeString("HorizontalAxisValueMultiplier", XmlConvert.ToString(HorizontalAxisValueMultiplier));
 
             //serializace minimalnich a maximalnich hodnot
             writer.WriteAttributeString("UseXAutoUnitDistance", UseXAutoUnitDistance.ToString());
             writer.WriteAttributeString("UseYAutoUnitDistance", UseYAutoUnitDistance.ToString());
-            writer.WriteAttributeString("XUnitDistance", XUnitDistance.ToString());
-            writer.WriteAttributeString("YUnitDistance", YUnitDistance.ToString());
+            writer.WriteAttributeString("XUnitDistance", XmlConvert.ToString(XUnitDistance));
+            writer.WriteAttributeString("YUnitDistance", XmlConvert.ToString(YUnitDistance));
 
             writer.WriteAttributeString("UseXAutoMinValue", UseXAutoMinValue.ToString());
             writer.WriteAttributeString("UseYAutoMinValue", UseYAutoMinValue.ToString());
@@ -1334,22 +1334,22 @@ namespace AtenaStudio.ObjectModel
             // maxima).
             if (!UseXAutoMinValue)
             {
-                writer.WriteAttributeString("XMinValue", XMinValue.ToString());
+                writer.WriteAttributeString("XMinValue", XmlConvert.ToString(XMinValue));
             }
 
             if (!UseYAutoMinValue)
             {
-                writer.WriteAttributeString("YMinValue", YMinValue.ToString());
+                writer.WriteAttributeString("YMinValue", XmlConvert.ToString(YMinValue));
             }
 
             if (!UseXAutoMaxValue)
             {
-                writer.WriteAttributeString("XMaxValue", XMaxValue.ToString());
+                writer.WriteAttributeString("XMaxValue", XmlConvert.ToString(XMaxValue));
             }
 
             if (!UseYAutoMaxValue)
             {
-                writer.WriteAttributeString("YMaxValue", YMaxValue.ToString());
+                writer.WriteAttributeString("YMaxValue", XmlConvert.ToString(YMaxValue));
             }
 
             writer.WriteAttributeString("SwitchHorizontalAxisOrientation", SwitchHorizontalAxisOrientation.ToString());
@@ -1381,7 +1381,7 @@ namespace AtenaStudio.ObjectModel
                 // Label is written, and on load it overrides the numbered default label generated
                 // for the series.
                 writer.WriteAttributeString("Label", series.Label.ToString());
-                writer.WriteAttributeString("Multiplier", series.Multiplier.ToString());
+                writer.WriteAttributeString("Multiplier", XmlConvert.ToString(series.Multiplier));
                 writer.WriteAttributeString("Show", series.Show.ToString());
                 writer.WriteAttributeString("Title", series.Title);
                 // Colour is written as #AARRGGBB with two hex digits per channel, for example
@@ -1663,27 +1663,27 @@ namespace AtenaStudio.ObjectModel
 
                     double tempValue;
                     attribute = diagramElement.Attribute("XMinValue");
-                    // Uses current-culture parsing to match how Serialize wrote the value;
-                    // unparsable or NaN text leaves the previous limit.
-                    if (attribute != null && double.TryParse(attribute.Value, out tempValue) && !double.IsNaN(tempValue))
+                    // Uses invariant parsing to match how Serialize wrote the value; unparsable
+                    // or NaN text leaves the previous limit.
+                    if (attribute != null && double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue) && !double.IsNaN(tempValue))
                     {
                         XMinValue = tempValue;
                     }
 
                     attribute = diagramElement.Attribute("YMinValue");
-                    if (attribute != null && double.TryParse(attribute.Value, out tempValue) && !double.IsNaN(tempValue))
+                    if (attribute != null && double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue) && !double.IsNaN(tempValue))
                     {
                         YMinValue = tempValue;
                     }
 
                     attribute = diagramElement.Attribute("XMaxValue");
-                    if (attribute != null && double.TryParse(attribute.Value, out tempValue) && !double.IsNaN(tempValue))
+                    if (attribute != null && double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue) && !double.IsNaN(tempValue))
                     {
                         XMaxValue = tempValue;
                     }
 
                     attribute = diagramElement.Attribute("YMaxValue");
-                    if (attribute != null && double.TryParse(attribute.Value, out tempValue) && !double.IsNaN(tempValue))
+                    if (attribute != null && double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out tempValue) && !double.IsNaN(tempValue))
                     {
                         YMaxValue = tempValue;
                     }

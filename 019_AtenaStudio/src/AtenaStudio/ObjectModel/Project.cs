@@ -639,8 +639,9 @@ namespace AtenaStudio.ObjectModel
 
       using (XmlWriter writer = XmlWriter.Create (filename, settings))
       {
-        // The filename and directory are updated before the result files are written, so names are
-        // made relative to the new location.
+        // The filename and directory are updated before the input and result files are written, so
+        // names are made relative to the new location.
+        string inpFileFullPath = InpFileFullPath;
         ProjectFilename = filename;
         ProjectDirectory = Path.GetDirectoryName (filename);
 
@@ -664,6 +665,8 @@ namespace AtenaStudio.ObjectModel
 
         if (!string.IsNullOrEmpty (InpFileName))
         {
+          // As a result file: the name alone inside the project directory, else the full path.
+          InpFileName = Path.GetDirectoryName (inpFileFullPath) == ProjectDirectory ? Path.GetFileName (inpFileFullPath) : inpFileFullPath;
           writer.WriteStartElement ("InpFile");
           writer.WriteString (InpFileName);
           writer.WriteEndElement ();
