@@ -139,6 +139,9 @@ namespace AtenaStudio.Preprocessor.Data
 
                 #endregion
 
+                case ConditionType.ShellSolidContact:
+                    return new AmShellSolidContact(subject);
+
                 case ConditionType.GlobalShellNodes:
                     return new AmGlobalShellNodes(subject);
                 case ConditionType.ImportTemperature:

@@ -4,7 +4,9 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UnitTests.Common;
@@ -291,7 +293,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 		/// <summary>
 		/// A box (a solid extruded from its base surface) on the default layer, a point on a
 		/// second, active layer and a support on the base, saved and opened again as the program
-		/// opens a project (clear, which makes the default layer 1, then read): every object
+		/// opens a project (clear without a default layer, then read): every object
 		/// comes back under its id, of its kind and on its layer, with the support on its surface
 		/// and the second layer active.
 		/// </summary>
@@ -330,7 +332,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 			}
 
 			ActiveState.Deserializing = true;
-			DataCenter.Instance.Clear();
+			DataCenter.Instance.Clear(false);
 			DataCenter.Instance.Deserialize(XDocument.Parse(file.ToString()).Root, null);
 			DataCenter.Instance.FinalizeImportingOrDeserializing();
 
@@ -350,6 +352,48 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 			var viewModel = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases.Single());
 
 			Assert.IsTrue(viewModel.ConditionTypes.Any(t => (ConditionType)t.EnumItem == ConditionType.Constraint));
+		}
+
+		/// <summary>
+		/// The condition dialog's history: a name edited and then another load case picked keep
+		/// the one create line, the edit and a load case line, which replay into one condition of
+		/// that name in that load case.
+		/// </summary>
+		[TestMethod]
+		public void ConditionDialog_NameEditThenLoadCase_HistoryReplaysOneCondition()
+		{
+			ScriptExecuteCommand.Instance.Execute(
+				"loadCase(name = \"Supports 1\", loadType = \"Supports\", loadCategory = \"Undefined\")\n" +
+				"loadCase(name = \"Supports 2\", loadType = \"Supports\", loadCategory = \"Undefined\")");
+			var viewModel = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases[1]);
+			viewModel.Name = "Base";
+			viewModel.LoadCase = DataCenter.Instance.AmLoadCases[2];
+			string history = string.Join(Environment.NewLine, ScriptManager.Instance.ScriptHistory.History);
+
+			CommonUnitTestsClass.TestInitialize(true);
+			ScriptExecuteCommand.Instance.Execute(history);
+
+			var condition = DataCenter.Instance.AmConditions.Single();
+			Assert.AreEqual("Base", condition.Name);
+			Assert.AreEqual("Supports 2", condition.LoadCase.Name);
+		}
+
+		/// <summary>
+		/// Shell-solid contact, offered for surfaces under a general load case, is made when picked;
+		/// the next condition dialog opens on it again.
+		/// </summary>
+		[TestMethod]
+		public void ConditionDialog_ShellSolidContact_IsMadeAndRemembered()
+		{
+			ScriptExecuteCommand.Instance.Execute("loadCase(name = \"General - LC 1\", loadType = \"General\", loadCategory = \"Undefined\")");
+			AmLoadCase loadCase = DataCenter.Instance.AmLoadCases[1];
+			var viewModel = new AmConditionsViewModel(ConditionSubject.Surface, loadCase);
+			viewModel.ConditionType = ConditionType.ShellSolidContact;
+			Assert.IsInstanceOfType(viewModel.Condition, typeof(AmShellSolidContact));
+
+			// Cancelled; the next dialog starts on the type picked last.
+			viewModel = new AmConditionsViewModel(ConditionSubject.Surface, loadCase);
+			Assert.IsInstanceOfType(viewModel.Condition, typeof(AmShellSolidContact));
 		}
 	}
 }

@@ -1005,6 +1005,24 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(rlayer.Location, ReinforcementLocation.Bottom);
             ScriptingCommon.UndoLastAndAsserts(true);
         }
+
+        /// <summary>
+        /// The building element type dialog (opened by a Data > Building element types item)
+        /// offers only main types it can switch to: each one picked in its combo makes the type of
+        /// that kind.
+        /// </summary>
+        [TestMethod]
+        public void BeTypeDialog_EveryOfferedMainType_MakesATypeOfThatKind()
+        {
+            ScriptExecuteCommand.Instance.Execute("material(name = \"Concrete\", prototype = \"Elastic\", generator = \"Main\")");
+            var dialog = new AtenaStudio.Preprocessor.ViewModel.BETypeViewModel(BEMainType.ProxyType, null);
+
+            foreach (BEMainType kind in dialog.AvailableMainTypes)
+            {
+                dialog.SelectedBEType = kind;
+                Assert.AreEqual(kind, ((BEType)dialog.ElementType).BEMainType);
+            }
+        }
         #endregion Public 方法
 
         #region Tests management

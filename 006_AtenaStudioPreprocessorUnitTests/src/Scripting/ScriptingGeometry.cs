@@ -297,5 +297,65 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreSame(DataCenter.Instance.GmPoints[2], DataCenter.Instance.GmCurves[1].StartPoint);
             Assert.AreSame(DataCenter.Instance.GmPoints[1], DataCenter.Instance.GmCurves[1].EndPoint);
         }
+
+        /// <summary>
+        /// Coordinates typed on the command line while Points is active (the command line hands
+        /// the text, spaces removed, to the active command) create the point and its line, which
+        /// replays.
+        /// </summary>
+        [TestMethod]
+        public void PointTypedOnCommandLine_IsCreatedWithItsLine()
+        {
+            PointsCreateCommand.Instance.Execute("1,2,3");
+            PointsCreateCommand.Instance.Exit();
+
+            Assert.AreEqual(new CcPoint3d(1, 2, 3), DataCenter.Instance.GmPoints.Single().Location);
+
+            string line = ScriptManager.Instance.ScriptHistory.History.Last();
+            CommonUnitTestsClass.TestInitialize(true);
+            ScriptExecuteCommand.Instance.Execute(line);
+            Assert.AreEqual(new CcPoint3d(1, 2, 3), DataCenter.Instance.GmPoints.Single().Location);
+        }
+
+        /// <summary>
+        /// Translate by start and end point: a click on an existing point while the start point is
+        /// located (the model view selects the point under the cursor, unfocuses it and tells the
+        /// command) takes that point and goes on to the end point.
+        /// </summary>
+        [TestMethod]
+        public void TranslateByPoints_ClickedPoint_IsTheStartPoint()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])");
+            var command = EntitiesTranslateCommand.Instance;
+            command.Method = Enums.EntitiesTranslateMethods.StartAndEndPoint;
+            DataCenter.Instance.GmCurves[1].Select();
+            command.StartLocatingStartPoint();
+
+            GmPoint clicked = DataCenter.Instance.GmPoints[1];
+            clicked.Focus();
+            DataCenter.Instance.ChangeSelectionStatusOfFocusedGeometryAndUnfocus(true);
+            command.ReactOnSelectionChange();
+
+            Assert.AreSame(clicked, command.StartDirectionVectorPoint.GmPoint);
+            Assert.AreEqual(Enums.EntitiesTranslatePhases.LocatingEndPoint, command.TranslationPhase);
+            command.Exit();
+        }
+
+        /// <summary>
+        /// A rotation with element types unticked writes the FE mesh parameters and the analysis
+        /// items it keeps, each once, so its line replays with both.
+        /// </summary>
+        [TestMethod]
+        public void RotateWithoutElementTypes_WritesItsAssignItems()
+        {
+            ScriptExecuteCommand.Instance.Execute("point(location = [1, 0, 0])\n" +
+                "rotate(startPoint = [0, 0, 0], endPoint = [0, 0, 1], angle = 90, collapse = \"False\", points = [1], assignItems = [\"Analysis\", \"FEMeshParams\"])");
+
+            string rotate = ScriptManager.Instance.ScriptHistory.History.Last();
+            StringAssert.StartsWith(rotate, "rotate(");
+            StringAssert.Contains(rotate, "FEMeshParams");
+            Assert.AreEqual(2, rotate.Split(new[] { "Analysis" }, StringSplitOptions.None).Length);
+            Assert.IsFalse(rotate.Contains("ElementTypes"));
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text;
 using System.Windows.Media;
+using System.Xml.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Common;
 using AtenaStudio.Localization;
@@ -644,6 +645,24 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // Layer 10 is the only active layer in the data, and it is nested under a hidden,
             // frozen root.
             Assert.AreEqual(layer_10.IsActive, true);
+        }
+
+        /// <summary>
+        /// A project saved after its Layer 1 was deleted, read as Open reads it (the model is
+        /// cleared without a default layer, then read and finished): its own layer comes back
+        /// alone and active, so no stray Layer 1 is active or saved next time.
+        /// </summary>
+        [TestMethod]
+        public void DeserializeLayers_WithoutLayer1_OpenKeepsTheSavedActiveLayer()
+        {
+            var project = XDocument.Parse("<Data><Geometry /><Layers><Layer Id=\"2\" Name=\"Layer 2\" Flag=\"1\" OrderIndex=\"0\" IsTransparent=\"False\" Color=\"#FF008000\" IsActive=\"True\" /></Layers></Data>");
+
+            DataCenter.Instance.Clear(false);
+            DataCenter.Instance.Deserialize(project.Root, null);
+            DataCenter.Instance.FinalizeImportingOrDeserializing();
+
+            Assert.AreEqual("Layer 2", DataCenter.Instance.Layers.Single().Name);
+            Assert.AreSame(DataCenter.Instance.Layers[2], ActiveState.Layer);
         }
     }
 }

@@ -253,7 +253,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 pointData.SetGmPoint(targetPoint);
                 actionWasSet?.Invoke();
                 actionAfterSet?.Invoke();
-                PreWindowManager.Instance.RedrawAllViewports(false, true);
+                PreWindowManager.Instance?.RedrawAllViewports(false, true);
             }
         }
 

@@ -735,9 +735,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     {
                         strAssignItems.Add(AssignItemsEnum.Analysis.ToString());
                     }
-                    if (assignItems.HasFlag(AssignItemsEnum.Analysis))
+                    if (assignItems.HasFlag(AssignItemsEnum.FEMeshParams))
                     {
-                        strAssignItems.Add(AssignItemsEnum.Analysis.ToString());
+                        strAssignItems.Add(AssignItemsEnum.FEMeshParams.ToString());
                     }
                     if (assignItems.HasFlag(AssignItemsEnum.ElementTypes))
                     {

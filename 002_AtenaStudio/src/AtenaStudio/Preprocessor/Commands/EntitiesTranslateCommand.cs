@@ -531,6 +531,31 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         /// <summary>
+        /// A point clicked while the start or end point is located (selected through the place and
+        /// select switch) becomes that point, as a click does.
+        /// </summary>
+        public override void ReactOnSelectionChange()
+        {
+            if (DontReactOnSelectionChange)
+                return;
+
+            GmPoint p = SelectionManager.Instance.LastFocusedEntity as GmPoint;
+            if (p == null)
+                return;
+
+            if (_translationPhase == EntitiesTranslatePhases.LocatingStartPoint && Method == EntitiesTranslateMethods.StartAndEndPoint)
+            {
+                CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, StartDirectionVectorPoint, StartPointWasSet,
+                                                          StartLocatingEndPoint, StartPointWasSelected);
+            }
+            else if (_translationPhase == EntitiesTranslatePhases.LocatingEndPoint)
+            {
+                CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, EndPoint, EndPointWasSet,
+                                                          Apply, EndPointWasSelected);
+            }
+        }
+
+        /// <summary>
         /// Since points can be selected, geometry that does not have dependent points will be skipped,
         /// so the transition there will not happen.
         /// </summary>

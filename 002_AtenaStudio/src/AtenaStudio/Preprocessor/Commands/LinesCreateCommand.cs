@@ -414,6 +414,19 @@ namespace AtenaStudio.Preprocessor.Commands
             StartPlacingStartPoint();
         }
 
+        /// <summary>
+        /// Typed coordinates, a relative entry or an id set the point of the current phase, as a
+        /// click does (the end phase takes a vector, or a distance before the direction, by the
+        /// method); Apply moves on to the end point or creates the line.
+        /// </summary>
+        protected override void processCommandLine(string text)
+        {
+            bool start = _linesCreatePhase == LinesCreatePhases.PlacingStartPoint;
+            CmdHelperFunctions.ReactOnCommandLine(this, text, ref _previousPoint, start ? StartPoint : EndVectorDirectionPoint,
+                start ? StartPointWasSet : EndPointWasSet, Apply,
+                !start && _linesCreateMethod == LinesCreateMethods.StartPointAndDistanceDirection ? Distance : null);
+        }
+
         protected override void processMouseClick()
         {
             if (_linesCreatePhase == LinesCreatePhases.PlacingStartPoint)

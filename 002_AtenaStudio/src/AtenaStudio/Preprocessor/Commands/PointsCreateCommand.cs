@@ -294,6 +294,15 @@ namespace AtenaStudio.Preprocessor.Commands
 
 		#region protected override methods
 
+		/// <summary>
+		/// Coordinates, a relative entry or an id typed on the command line place the point, as a
+		/// click does; an empty line applies.
+		/// </summary>
+		protected override void processCommandLine(string text)
+		{
+			CmdHelperFunctions.ReactOnCommandLine(this, text, ref _previousPoint, CurrentPoint, CurrentPointLocationWasSet, Apply);
+		}
+
 		protected override void processMouseClick()
 		{
 			//evaluate if coordinates can be set

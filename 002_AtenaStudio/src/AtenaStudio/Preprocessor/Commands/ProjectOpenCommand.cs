@@ -148,7 +148,8 @@ namespace AtenaStudio.Preprocessor.Commands
             if (!openingOrImporting)
             {
                 T3dManager.Instance.DisposeAll();
-                DataCenter.Instance.Clear();
+                // No default layer: the project's own layers and active layer are read in.
+                DataCenter.Instance.Clear(false);
                 PreWindowManager.Instance.Clear();
                 PreProject.Instance.SetDefault();
                 T3dGlobalOptions.Instance.SetDefault();

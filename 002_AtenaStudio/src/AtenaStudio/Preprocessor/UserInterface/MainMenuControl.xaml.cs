@@ -149,6 +149,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     isFirstItem = false;
                     continue;
                 }
+                // Only the kinds BETypeHelper makes a record for are offered.
+                if (BETypeHelper.CreateBEType((BEMainType)enumItem.EnumItem) == null)
+                    continue;
                 var itemName = enumItem.ItemDisplayName ?? "";
 
                 var menuItem = new MenuItem

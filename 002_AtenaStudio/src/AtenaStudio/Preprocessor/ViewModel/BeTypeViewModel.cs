@@ -71,8 +71,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         private void commonInit(BEMainType mainType)
         {
-            // The unknown main type is excluded from the selectable main types.
-            AvailableMainTypes = HelperFunctions.GetValuesOfEnum<BEMainType>(BEMainType.None);
+            // The unknown main type and the kinds BETypeHelper makes no record for are excluded
+            // from the selectable main types.
+            AvailableMainTypes = HelperFunctions.GetValuesOfEnum<BEMainType>(BEMainType.None).Where(t => BETypeHelper.CreateBEType(t) != null).ToArray();
             _selectedBEType = mainType;
 
             SetEnabledButton();
@@ -754,8 +755,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         /// <summary>
         /// A type already assigned to curves, surfaces or solids can only keep that target kind. An
-        /// unassigned type gets the curve and surface buttons enabled, and the solid button only
-        /// when the space type is Space2D.
+        /// unassigned type gets the curve and surface buttons enabled, and the solid button where
+        /// the space has solids (where the button is shown).
         /// </summary>
         private void SetEnabledButton()
         {
@@ -779,7 +780,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             else
             {
                 CurveButtonEnabled = SurfaceButtonEnabled = true;
-                SolidButtonEnabled = PreProject.Instance.SpaceType == SpaceType.Atena2D;
+                SolidButtonEnabled = SolidButtonVisibility == Visibility.Visible;
             }
         }
 

@@ -323,6 +323,20 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         /// <summary>
+        /// Typed coordinates, a relative entry or an id set the point of the current phase and move
+        /// on, as a click does.
+        /// </summary>
+        protected override void processCommandLine(string text)
+        {
+            if (_phase == CircularArcsCreatePhases.PlacingFirstPoint)
+                CmdHelperFunctions.ReactOnCommandLine(this, text, ref _previousPoint, FirstPoint, FirstPointWasSet, StartPlacingSecondPoint);
+            else if (_phase == CircularArcsCreatePhases.PlacingSecondPoint)
+                CmdHelperFunctions.ReactOnCommandLine(this, text, ref _previousPoint, SecondPoint, SecondPointWasSet, StartPlacingThirdPoint);
+            else if (_phase == CircularArcsCreatePhases.PlacingThirdPoint)
+                CmdHelperFunctions.ReactOnCommandLine(this, text, ref _previousPoint, ThirdPoint, ThirdPointWasSet, Apply);
+        }
+
+        /// <summary>
         /// Base set-up runs first; the placing state is then reset so no point from an earlier run
         /// carries over.
         /// </summary>
