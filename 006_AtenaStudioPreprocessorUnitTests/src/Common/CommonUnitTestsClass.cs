@@ -101,6 +101,15 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
          ActiveState.Importing = false;
          ActiveState.UnitTesting = false;
 
+         // A window manager made by a test for its command (tests run without one) goes after
+         // that command's exit, so later tests run without one again.
+         if (UserInterface.PreWindowManager.Instance != null)
+         {
+            ActiveState.ActiveInteractiveCommand?.Exit();
+            UserInterface.PreWindowManager.Instance.Dispose();
+            typeof(UserInterface.PreWindowManager).GetProperty(nameof(UserInterface.PreWindowManager.Instance)).SetValue(null, null);
+         }
+
          // Unsubscribe necessary events.
          if (_runTestType == UnitTestType.CompleteAnalysis)
          {

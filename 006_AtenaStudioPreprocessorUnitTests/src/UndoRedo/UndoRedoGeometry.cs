@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.Utilities;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
@@ -1071,6 +1072,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
         public void LayerActivationUndoKeepsActiveLayer()
         {
             ScriptExecuteCommand.Instance.Execute("layer(name = \"Layer 2\")");
+            // The layer commands refresh the window manager's layers pane (none here).
+            new PreWindowManager(null, null);
             new LayerNode(DataCenter.Instance.Layers[1]).IsActive = true;
             Assert.AreSame(DataCenter.Instance.Layers[1], ActiveState.Layer);
 
@@ -1090,6 +1093,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
         {
             ScriptExecuteCommand.Instance.Execute("layer(name = \"Layer 2\")");
             var layer2 = DataCenter.Instance.Layers[2];
+            new PreWindowManager(null, null);
 
             // Runs inside the question's dialog loop, once it is shown.
             Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() =>
