@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Windows.Data;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
@@ -11,7 +15,9 @@ using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.INP;
+using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Preprocessor.UnitTests.Common;
 using AtenaStudio.Preprocessor.UnitTests.Serialization;
@@ -221,6 +227,40 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void ReinforcementBarDialog_AreaTypedInMm2_IsKeptThroughEditSaveAndOpen_AndWrittenInTheProjectUnits()
+        {
+            // Reinforcement > Bar opens the dialog on a new bar (its subtype list made with it);
+            // 201 is typed beside the area's unit, mm^2, and OK adds the bar as the create command
+            // does once its dialog is confirmed.
+            ScriptExecuteCommand.Instance.Execute(modelScript().ToString());
+            int curve = DataCenter.Instance.GmCurves.Count + 1;
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0.1, 0.2, 0.1], endPoint = [1.9, 0.2, 0.1])");
+            var create = new RETypeViewModel(REMainType.BarType, ElementTypeCreateCommand.Instance.Stamp);
+            Assert.AreEqual("mm^2", create.CrossSectionAreaUnit);
+            typeWithUnits(create, nameof(RETypeViewModel.CrossSectionArea), "201");
+            create.OKCommand.Execute(null);
+            Assert.AreEqual(true, create.DialogResult);
+            REType bar = create.REType;
+            DataCenter.Instance.ElementTypes.Add(bar, true, ElementTypeCreateCommand.Instance.Stamp);
+            ElementTypeCreateCommand.AddActivatedFunctionsToDatabase(bar, ElementTypeCreateCommand.Instance.Stamp);
+            bar.SetMaterial(create.Material, ElementTypeCreateCommand.Instance.Stamp);
+            ScriptExecuteCommand.Instance.Execute($"elementTypeToGeometryAssign(name = \"{bar.Name}\", curves = [{curve}])");
+
+            // Its edit dialog shows the area in mm^2 again, and a subtype is chosen in it.
+            var edit = new RETypeViewModel(bar, ElementTypeEditCommand.Instance.Stamp);
+            Assert.AreEqual(201, typeWithUnits(edit, nameof(RETypeViewModel.CrossSectionArea), "201"), 1e-9);
+            edit.ReSubtypeViewModel.SelectedSubtype = REBarSubtype.Main;
+            edit.OKCommand.Execute(null);
+            Assert.AreEqual(true, edit.DialogResult);
+
+            DeserializeHelper.SerializeDeserialize(true);
+            Assert.AreEqual(REBarSubtype.Main, ((REBarType)DataCenter.Instance.ElementTypes.RETypes.Single()).Subtype);
+            InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
+            StringAssert.Matches(InpGenerator.Instance.Output, new Regex(@"TYPE ""Cable""\s+AREA 0\.000201\s"),
+                "201 mm^2 is written in the project's m^2.");
+        }
+
+        [TestMethod]
         public void BeamTypeMaterialAndMonitor_SurviveSaveAndOpen_AndAreWritten()
         {
             // A beam type on a curve of the shipped elastic material and a monitor at the beam's
@@ -345,6 +385,18 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void SpringTypeDialog_InStaticProject_TakesTheSpringMaterial()
+        {
+            ScriptExecuteCommand.Instance.Execute("material(name = \"Spring\", prototype = \"Spring\", generator = \"Main\")");
+
+            // As Spring > Point spring opens its dialog in the static project the tests start in.
+            var spring = new SpringTypeViewModel(SpringMainType.SpringPointType, ElementTypeCreateCommand.Instance.Stamp);
+            Assert.AreSame(DataCenter.Instance.Materials.OfType<SpringMaterial>().Single(), spring.Material1);
+            spring.OKCommand.Execute(null);
+            Assert.AreEqual(true, spring.DialogResult);
+        }
+
+        [TestMethod]
         public void InterfaceType_FromShippedInterfaceMaterial_IsCreatedAndTheMaterialWritesItsInp()
         {
             ScriptExecuteCommand.Instance.Execute(
@@ -363,6 +415,31 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             // The ATENA importers set these two by name on every interface material they read.
             Assert.AreEqual("CC3DInterface", material.Parameters["Material_Prototype"].GetValue());
             Assert.AreEqual(false, material.Parameters["User defined softening hardening"].GetValue());
+        }
+
+        [TestMethod]
+        public void CopiesOfAssignedTypes_KeepMaterialAndBondFunction_WithoutTheSourcesGeometry()
+        {
+            // The box's concrete on solid 1 and a bar (with its bond-strength function) copied as
+            // the Copy button of their tables does; then the copies are deleted.
+            ScriptExecuteCommand.Instance.Execute(modelScript(YoungConcrete +
+                "elementType(name = \"Bar\", type = \"BarType\", material = \"Concrete\")\n").ToString());
+            ElementType concrete = DataCenter.Instance.ElementTypes[1];
+            var bar = (REType)DataCenter.Instance.ElementTypes[2];
+            ElementTypesCopyCommand.Instance.Execute(new List<IProjectEntity> { concrete, bar });
+            ElementType concreteCopy = DataCenter.Instance.ElementTypes[3];
+            var barCopy = (REType)DataCenter.Instance.ElementTypes[4];
+
+            Assert.IsFalse(concreteCopy.IsAssignedToGeometry);
+            Assert.AreSame(concrete.Material, concreteCopy.Material);
+            Assert.AreSame(bar.Material, barCopy.Material);
+            Assert.AreSame(bar.GeometryCable.FunctionForBondStrength, barCopy.GeometryCable.FunctionForBondStrength);
+            InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
+            StringAssert.DoesNotMatch(InpGenerator.Instance.Output, new Regex("NAME \"" + Regex.Escape(concreteCopy.Name) + "\""),
+                "The copy has no geometry to write.");
+
+            ScriptExecuteCommand.Instance.Execute("delete(elementTypes = [3, 4])");
+            Assert.AreSame(concrete, DataCenter.Instance.GmSolids[1].ElementType, "Deleting the copy keeps the source's solid.");
         }
 
         [TestMethod]
@@ -482,6 +559,20 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 1"")");
             script.AppendLine(@"intervalParametersSet(task = ""Task"", interval = ""Interval 1"", parameters = ""Newton-Raphson"")");
             return script;
+        }
+
+        /// <summary>
+        /// The number a dialog's text box bound through BindingWithUnits to a value and its unit
+        /// shows, after which the given text is typed in it (written back on losing focus).
+        /// </summary>
+        private static double typeWithUnits(object viewModel, string property, string text)
+        {
+            IMultiValueConverter converter = ((MultiBinding)new BindingWithUnits().ProvideValue(null)).Converter;
+            PropertyInfo value = viewModel.GetType().GetProperty(property);
+            object unit = viewModel.GetType().GetProperty(property + "Unit").GetValue(viewModel);
+            double shown = (double)converter.Convert(new[] { value.GetValue(viewModel), unit }, typeof(string), null, CultureInfo.CurrentCulture);
+            value.SetValue(viewModel, converter.ConvertBack(text, new[] { typeof(double), typeof(string) }, null, CultureInfo.CurrentCulture)[0]);
+            return shown;
         }
 
         private static string writeInp(StringBuilder script)

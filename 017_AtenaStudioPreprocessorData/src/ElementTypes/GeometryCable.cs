@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         }
 
         /// <summary>
-        /// A WithLinks copy shares the same function instances as the source;
+        /// A WithLinks or WithoutLinks copy shares the same function instances as the source;
         /// WithLinkIds stores only their ids, and Link must run later to resolve them.
         /// A missing function is stored as id 0.
         /// </summary>
@@ -133,9 +133,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
             this._dampingFactor = cable.DampingFactor;
 
-            // Any other clone type leaves all function references and link ids empty.
             switch (cloneType) {
                 case CloneTypes.WithLinks:
+                case CloneTypes.WithoutLinks:
                     this.FunctionForBondStrength = cable.FunctionForBondStrength;
                     this.FunctionForTemperature = cable.FunctionForTemperature;
                     this.FunctionForCorrosion = cable.FunctionForCorrosion;

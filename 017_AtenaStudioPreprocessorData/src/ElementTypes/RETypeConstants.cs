@@ -92,50 +92,51 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 		};
 
         /// <summary>
-        /// Each calculator field passes only while the validated curve type has IsCalculator set;
-        /// otherwise it reports EnabledUnchecked.
+        /// Calculator fields count only while the calculator is on (isCalculatorChecked is also
+        /// their condition, as for the shell layers' calculator fields), so a bar or mesh typed
+        /// without the calculator is not refused for the fields it does not use.
         /// </summary>
         public static RulesCollection RulesBar = new RulesCollection() {
 			{ "UseVariableCrossSection", new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ nameof(RECurveType.NumProfiles), new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ "MinCrossSectionArea", new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,			
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,			
 			} },
 			{ "MaxCrossSectionArea", new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ nameof(RECurveType.ProfileArea), new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ nameof(RECurveType.ProfileDiameter), new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 		};
         public static RulesCollection RulesMesh = new RulesCollection() {
 			{ "UseVariableCrossSection", new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ "MCRotationAngle", new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ "MinCrossSectionArea", new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ "MaxCrossSectionArea", new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ "ReinforcingPercent", new HashSet<RuleRecord>() {
-				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				Rule.RecordMethodCall(ErrorType.Error, (t, p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ nameof(RECurveType.ProfileArea), new HashSet<RuleRecord> () {
-				 Rule.RecordMethodCall(ErrorType.Error, (t,p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				 Rule.RecordMethodCall(ErrorType.Error, (t,p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 			{ nameof(RECurveType.ProfileDiameter), new HashSet<RuleRecord> () {
-				 Rule.RecordMethodCall(ErrorType.Error, (t,p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked) ,
+				 Rule.RecordMethodCall(ErrorType.Error, (t,p) => isCalculatorChecked(t, p), Validation.EnabledUnchecked, isCalculatorChecked) ,
 			} },
 		};
         public static RulesCollection RulesTendon = new RulesCollection() {
@@ -207,8 +208,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         #region Validations
 
         /// <summary>
-        /// Returns false when the validated object is not an RECurveType, so every mesh rule using
-        /// this check fails for REMeshType unless it derives from RECurveType.
+        /// Acts as a rule condition. Returns false when the validated object is not an RECurveType,
+        /// so the mesh rules using it are skipped for REMeshType.
         /// </summary>
         static bool isCalculatorChecked(ErrorType errorType, object param) {
             var parentObject = (ActiveState.ValidatedObject as RECurveType);

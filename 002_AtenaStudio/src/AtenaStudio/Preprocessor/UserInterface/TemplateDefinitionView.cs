@@ -1304,6 +1304,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             if (!string.IsNullOrWhiteSpace(realParameter.Unit))
             {
                 realParameterView.unitName.ItemsSource = realParameter.ValuesWithUnitCollection;
+                realParameterView.unitName.DisplayMemberPath = nameof(Common.ValueWithUnit.Unit);
                 realParameterView.unitName.SelectedValue = realParameter.SelectedValueWithUnit;
                 realParameterView.unitName.Margin = margin;
                 var selectionBinding = new Binding();

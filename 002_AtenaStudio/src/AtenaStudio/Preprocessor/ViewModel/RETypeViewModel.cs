@@ -1586,6 +1586,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // material is chosen, because the create command takes the element type and the
                 // material together.
                 _elementType = RETypeHelper.CreateREType(mainType);
+                ReSubtypeViewModel = new ReSubtypeViewModel(this);
                 // In create mode the name is written straight into the element type, with no Name
                 // setter and no script of its own. The create script recorded below already
                 // carries this name.
@@ -1657,6 +1658,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                         setupAutomaticName(setProperty: true);
                     }
                 }
+                ReSubtypeViewModel = new ReSubtypeViewModel(this);
                 SetAllAvailableTypes();
 
                 // UnboundedTendon and EmbeddedBeam always get Isolated. Other types keep their

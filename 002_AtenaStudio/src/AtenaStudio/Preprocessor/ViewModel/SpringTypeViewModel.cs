@@ -1206,10 +1206,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
         private List<Material> GetAvailableMaterials()
         {
             // The list always starts with one placeholder entry, so it is never empty even when
-            // the project defines no materials. Two-dimensional section analysis uses transport
-            // materials, and every other analysis type uses spring materials.
+            // the project defines no materials. Transport analysis uses transport materials, and
+            // every other analysis type uses spring materials.
             List<Material> materials = new List<Material>();
-            if (ProjectSettings.Instance.AnalysisType != AnalysisType.Static)
+            if (ProjectSettings.Instance.AnalysisType != AnalysisType.Transport)
             {
                 materials.Add(new SpringMaterial("__/Spring/__", false));
                 materials.AddRange(DataCenter.Instance.Materials.OfType<SpringMaterial>().ToList());

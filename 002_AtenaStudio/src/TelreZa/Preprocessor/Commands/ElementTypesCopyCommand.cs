@@ -74,7 +74,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     // The clone is named and validated before it is added, so the collection never
                     // holds a copy under the source's name.
-                    ElementType newEl = el.CreateClone(CloneTypes.WithLinks);
+                    ElementType newEl = el.CreateClone(CloneTypes.WithoutLinks);
                     newEl.Name = newName;
                     newEl.ValidateAllAndUpdateHasProperties();
                     // The script records the actual new name, so replaying it yields the same name
@@ -98,7 +98,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Replay matches by exact name against all element types, whatever their main
                 // type.
                 var elType = DataCenter.Instance.ElementTypes.FirstOrDefault(m => m.Name == elTypeName);
-                Data.ElementTypes.ElementType newEl = elType.CreateClone(CloneTypes.WithLinks);
+                Data.ElementTypes.ElementType newEl = elType.CreateClone(CloneTypes.WithoutLinks);
                 newEl.Name = newElTypeName;
                 string script = this.ToScript(new Tuple<string, string>(elType.Name, newEl.Name));
                 ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
