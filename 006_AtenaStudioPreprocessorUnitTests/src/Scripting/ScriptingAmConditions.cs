@@ -356,7 +356,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 		}
 
 		/// <summary>
-<<<<<<< HEAD
 		/// The conditions table's Show point conditions hides the others; Restore (Esc) brings
 		/// back every condition that was visible.
 		/// </summary>
@@ -376,7 +375,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 			BoundaryConditionsTempShowCommand.Instance.Escape();
 
 			Assert.IsTrue(DataCenter.Instance.AmConditions.All(c => c.IsVisible));
-=======
+		}
+
+		/// <summary>
 		/// The condition dialog's history: a name edited and then another load case picked keep
 		/// the one create line, the edit and a load case line, which replay into one condition of
 		/// that name in that load case.
@@ -416,7 +417,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 			// Cancelled; the next dialog starts on the type picked last.
 			viewModel = new AmConditionsViewModel(ConditionSubject.Surface, loadCase);
 			Assert.IsInstanceOfType(viewModel.Condition, typeof(AmShellSolidContact));
->>>>>>> i45
 		}
 	}
 }

@@ -16,6 +16,8 @@ using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UnitTests.Common;
 using AtenaStudio.Preprocessor.Helpers;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.UserInterface;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 {
@@ -648,8 +650,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
         }
 
         /// <summary>
-        /// A project saved after its Layer 1 was deleted, read as Open reads it (the model is
-        /// cleared without a default layer, then read and finished): its own layer comes back
+        /// A project saved after its Layer 1 was deleted, opened (Open clears the model, then its
+        /// worker, run here in its place, reads the file and finishes): its own layer comes back
         /// alone and active, so no stray Layer 1 is active or saved next time.
         /// </summary>
         [TestMethod]
@@ -657,9 +659,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
         {
             var project = XDocument.Parse("<Data><Geometry /><Layers><Layer Id=\"2\" Name=\"Layer 2\" Flag=\"1\" OrderIndex=\"0\" IsTransparent=\"False\" Color=\"#FF008000\" IsActive=\"True\" /></Layers></Data>");
 
-            DataCenter.Instance.Clear(false);
+            // Open also resets the window manager's views (none here).
+            if (PreWindowManager.Instance == null)
+                new PreWindowManager(null, null);
+            ProjectOpenCommand.OpenProject("Layer 2.pre", false);
             DataCenter.Instance.Deserialize(project.Root, null);
             DataCenter.Instance.FinalizeImportingOrDeserializing();
+            ActiveState.Log = null;
 
             Assert.AreEqual("Layer 2", DataCenter.Instance.Layers.Single().Name);
             Assert.AreSame(DataCenter.Instance.Layers[2], ActiveState.Layer);
