@@ -134,6 +134,16 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void TaskDialog_AddAllLoadCasesWithNoLoadCaseToAdd_IsDisabled()
+        {
+            ScriptExecuteCommand.Instance.Execute("solutionParameters(name = \"Newton-Raphson\")");
+            var taskVM = new AmTaskViewModel(AmTaskHelper.CreateTask(PreProject.Instance.AnalysisType), false);
+
+            // With no load case to add, its script line would have no load case to name.
+            Assert.IsFalse(taskVM.SelectedIntervalVM.AddAllLoadCasesCommand.CanExecute(true));
+        }
+
+        [TestMethod]
         public void AutomaticFatigue_AppliedAtBottom_UnloadsBeforeApplying()
         {
             StringBuilder script = modelScript();

@@ -1,4 +1,5 @@
 using System;
+using AtenaStudio.Preprocessor.Data.Scripting;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Utilities;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -1038,21 +1039,26 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
         #endregion
 
         /// <summary>
-        /// Converting a curve to a NURBS curve is its own undo step, and the line created before
-        /// it can still be undone afterwards.
+        /// Converting a curve to a NURBS curve is its own undo step and history group, which
+        /// replays to the NURBS curve, and the curve created before it can still be undone.
         /// </summary>
         [TestMethod]
         public void ConvertCurveToNurbsCurveIsUndoable()
         {
-            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0.5, 0])");
+            ScriptExecuteCommand.Instance.Execute("circularArc(method = \"CenterStartAngle\", centerPoint = [0, 0, 0], startPoint = [1.5, 0, 0], angleInDegrees = 77.005, anglePoint = [0.3, 1.3, 0], createCircle = \"False\", createCircularSurface = \"False\")");
             DataCenter.Instance.GmCurves[1].Select();
             CurveToNurbsCurveConvertCommand.Instance.Apply();
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
             Assert.IsInstanceOfType(DataCenter.Instance.GmCurves[2], typeof(GmNurbsCurve));
+            string history = string.Join(Environment.NewLine, ScriptManager.Instance.ScriptHistory.History);
 
             UndoCommand.Instance.Execute(null);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            Assert.AreEqual(1, ScriptManager.Instance.ScriptHistory.History.Count);
 
+            UndoCommand.Instance.Execute(null);
+            ScriptExecuteCommand.Instance.Execute(history);
+            Assert.IsInstanceOfType(DataCenter.Instance.GmCurves[2], typeof(GmNurbsCurve));
             Scripting.ScriptingCommon.UndoLastAndAsserts(true);
         }
     }

@@ -204,7 +204,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                     this.batchScript.RemoveAt(this.batchScript.Count - 1);
                 }
             }
-            else if (this.history.Count > 0 && this.historyUndoNumbers.Count > 0)
+            else if (this.historyUndoNumbers.Count > 0)
             {
                 // Clamps the stored group size to the range 0..history.Count so RemoveRange cannot
                 // go out of range. For example, a group of 5 with only 3 lines left removes 3.
@@ -263,7 +263,8 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         /// </summary>
         public void UndoLast()
         {
-            if (this.history.Count > 0 && this.historyUndoNumbers.Count > 0)
+            // A group of zero lines (a step without a script line) is moved too.
+            if (this.historyUndoNumbers.Count > 0)
             {
                 int scriptLinesNumber = this.historyUndoNumbers.Last();
                 for (int index = 0; index < scriptLinesNumber; index++)
@@ -285,7 +286,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         /// </summary>
         public void RedoLast()
         {
-            if (this.historyRedo.Count > 0 && this.historyRedoNumbers.Count > 0)
+            if (this.historyRedoNumbers.Count > 0)
             {
                 int scriptLinesNumber = this.historyRedoNumbers.Last();
                 for (int index = 0; index < scriptLinesNumber; index++)

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Messaging;
@@ -80,7 +81,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             base.Apply();
             NewStamp();
-            bool converted = false;
+            string script = string.Empty;
 
             // ToList snapshots the selection so adding new curves inside the loop cannot disturb
             // the enumeration; curves that are not GmSimpleCurve are skipped silently.
@@ -95,8 +96,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 // A null result means the geometry library could not convert this curve; the loop
-                // reports it and moves on instead of failing the whole batch.
-                var nurbs = (curve as GmCurve).CcSimpleCurve.ToCcNurbsCurve(true);
+                // reports it and moves on instead of failing the whole batch. The NURBS curve
+                // shares the source's end points, which the model already holds.
+                var nurbs = (curve as GmCurve).CcSimpleCurve.ToCcNurbsCurve(false);
                 if (nurbs == null)
                 {
                     MessageCenter.Instance.WarningMessage($"Curve {curve.Id} was not converted to a nurbs curve.");
@@ -107,13 +109,14 @@ namespace AtenaStudio.Preprocessor.Commands
                 // four in the model.
                 var nurbsCurve = GmSimpleCurve.Create(nurbs, null, Stamp) as GmNurbsCurve;
                 DataCenter.Instance.GmCurves.Add(nurbsCurve, true, Stamp);
-                converted = true;
+                script += NurbsCurvesUsingCPsCreateCommand.Instance.ToScript(nurbsCurve) + Environment.NewLine;
                 MessageCenter.Instance.SuccessMessage($"Curve {curve.Id} was converted to a nurbs curve.");
             }
-            // One undo step per Apply, as the siblings record theirs.
-            if (converted)
+            // One undo step and one history group per Apply, as the siblings record theirs.
+            if (script.Length > 0)
             {
                 SendUndoAdded(this);
+                ScriptManager.Instance.ScriptHistory.AddScript(script);
             }
 
 

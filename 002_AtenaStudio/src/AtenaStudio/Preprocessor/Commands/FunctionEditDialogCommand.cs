@@ -473,7 +473,10 @@ namespace AtenaStudio.Preprocessor.Commands
             if (!editFunction(function, true, true, applyEquation))
             {
                 oldFunction = oldFunction ?? DataCenter.Instance.AmFunctions[function.Id];
-                parentInterval.FunctionForTime = oldFunction;
+                // Slots by type: 1 time, 2 multiplier, 3 cycles.
+                if (type == 1) parentInterval.FunctionForTime = oldFunction;
+                if (type == 2) parentInterval.FunctionForMultiplier = oldFunction;
+                if (type == 3) parentInterval.FunctionForCycles = oldFunction;
                 // Only the interval overload marks the command as failed on cancel.
                 this.ExecuteSuccess = false;
             }
@@ -481,13 +484,17 @@ namespace AtenaStudio.Preprocessor.Commands
 
         /// <summary>
         /// Runs the modal dialog and returns true on OK. Functions with Id &gt; 0 are saved under
-        /// this command's stamp before editing, so that Cancel can roll back and OK can be undone.
+        /// this command's stamp before editing, so that Cancel can roll back and OK can be undone
+        /// (with the enclosing command's step when the edit is part of an enclosing batch).
         /// Unsaved (Id 0) functions take part in neither.
         /// </summary>
         private bool editFunction(AmFunction function, bool innerBatchScript, bool hasParent, bool applyEquation = false)
         {
             if (function.Id > 0)
             {
+                // Inside an enclosing dialog the enclosing command's undo step restores the
+                // function; this command's save below serves Cancel only.
+                if (innerBatchScript) DataCenter.Instance.AmFunctions.Save(function, (_lastCommand as UndoableCommand)?.Stamp, false);
                 DataCenter.Instance.AmFunctions.Save(function, this.Stamp);
             }
             // EditedEntity is set for the whole time the dialog is open and cleared on both exits.
@@ -511,8 +518,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (function.Id > 0)
                 {
                     // Commits the step to the undo history and clears redo, because a new edit
-                    // makes the redo chain invalid.
-                    SendUndoSaved(_instance);
+                    // makes the redo chain invalid. An edit inside an enclosing batch is undone
+                    // with the enclosing step, which alone records the script group, so this
+                    // command's save is dropped (while EditedEntity is set, without a redo record)
+                    // and the edited function put back.
+                    if (!innerBatchScript) SendUndoSaved(_instance);
+                    else if (DataCenter.Instance.AmFunctions.UndoCommand(this.Stamp)) DataCenter.Instance.AmFunctions.Update(function);
                     PreProject.Instance.NeedToSave = true;
                     UndoRedo.Instance.ClearRedo();
                 }

@@ -199,6 +199,9 @@ namespace AtenaStudio.Preprocessor.Commands
 				// Create returns null when the degree, points, knots and weights do not form a
 				// valid curve, and the parse then fails.
 				if (curve == null) return false;
+				// This factory leaves the parent links to its caller, so the end points know the curve.
+				curve.VertexAtStart.AddParent(curve);
+				curve.VertexAtEnd.AddParent(curve);
 
 				// gmCurve
 				GmNurbsCurve gmCurve = GmSimpleCurve.Create(curve, name, ActiveState.StampOfScriptExecuteCommand) as GmNurbsCurve;

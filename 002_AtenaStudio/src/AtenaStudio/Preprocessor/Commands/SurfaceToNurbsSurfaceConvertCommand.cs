@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Messaging;
@@ -110,16 +111,19 @@ namespace AtenaStudio.Preprocessor.Commands
                     continue;
                 }
 
-                // The original surface stays in the model next to its NURBS copy.
-                var nurbsSurface = GmSurface.Create(nurbs, null, Stamp) as GmNurbsSurface;
+                // The original surface stays in the model next to its NURBS copy, whose new
+                // boundary points and curves are added with it.
+                var nurbsSurface = GmSurface.Create(nurbs, null, Stamp, true) as GmNurbsSurface;
                 DataCenter.Instance.GmSurfaces.Add(nurbsSurface, true, Stamp);
                 converted = true;
                 MessageCenter.Instance.SuccessMessage($"Surface {surface.Id} was converted to a nurbs surface.");
             }
-            // One undo step per Apply, as the siblings record theirs.
+            // One undo step per Apply, as the siblings record theirs, with the history group
+            // of a step without a script line (no script command makes a NURBS surface).
             if (converted)
             {
                 SendUndoAdded(this);
+                ScriptManager.Instance.ScriptHistory.AddScript(string.Empty);
             }
 
 
@@ -184,9 +188,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Undo(CommandStamp stamp)
         {
-            // Undo covers surfaces, solids and layers only, and Redo must pass the same set so the
-            // two stay symmetric.
-            UndoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
+            // Undo covers the copy's points and curves, surfaces, solids and layers, and Redo must
+            // pass the same set so the two stay symmetric.
+            UndoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
             RaiseForceToRedraw();
         }
@@ -195,7 +199,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Redo(CommandStamp stamp)
         {
-            RedoAndLink(stamp, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
+            RedoAndLink(stamp, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids,
                 DataCenter.Instance.Layers);
             RaiseForceToRedraw();
         }

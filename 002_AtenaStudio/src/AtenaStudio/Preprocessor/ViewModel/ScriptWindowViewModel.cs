@@ -842,9 +842,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
             ScriptManager.Instance.ScriptHistory.EnabledAddingScript = true;
 
             // Failed executions are not recorded, and the editor text is kept so the user can
-            // correct it.
-            if (ActiveState.ResultOfScriptExecution)
+            // correct it. A recorded run replaces the run's empty group, so it stays one group; a
+            // blank script runs nothing and records nothing.
+            if (ActiveState.ResultOfScriptExecution && !string.IsNullOrWhiteSpace(scriptToExecute))
             {
+                ScriptManager.Instance.ScriptHistory.RemoveLastScript();
                 ScriptManager.Instance.ScriptHistory.AddScript(scriptToExecute, true, false);
                 OutputScript = ScriptManager.Instance.ScriptHistory.PythonOutput.ToString();
 

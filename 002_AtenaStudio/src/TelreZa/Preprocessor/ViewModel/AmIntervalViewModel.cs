@@ -1744,7 +1744,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 		private void functionMultiplierExecute(object param)
 		{
-			FunctionEditDialogCommand.Instance.Execute(Tuple.Create(FunctionForMultiplier, Interval, 1, false));
+			FunctionEditDialogCommand.Instance.Execute(Tuple.Create(FunctionForMultiplier, Interval, 2, false));
 			if (FunctionEditDialogCommand.Instance.ExecuteSuccess == false)
 				SetAvailableFunctions();
 			else
@@ -1753,7 +1753,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 		private void functionCyclesExecute(object param)
 		{
-			FunctionEditDialogCommand.Instance.Execute(Tuple.Create(FunctionForCycles, Interval, 1, false));
+			FunctionEditDialogCommand.Instance.Execute(Tuple.Create(FunctionForCycles, Interval, 3, false));
 			// A successful edit of the cycles function can change its number of points, so the
 			// step count is derived again.
 			if (FunctionEditDialogCommand.Instance.ExecuteSuccess == false)
@@ -1885,9 +1885,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		}
 		/// <summary>
 		/// Adding all load cases at once is allowed only while the interval has none, so no
-		/// duplicates can arise.
+		/// duplicates can arise, and there is a load case to add.
 		/// </summary>
-		public Boolean AddAllLoadCasesCanExecute(object param) => (IntervalLoadCaseVMs.Count == 0);
+		public Boolean AddAllLoadCasesCanExecute(object param) => (IntervalLoadCaseVMs.Count == 0 && LoadCaseList.Count > 0);
 
 		#endregion
 		
