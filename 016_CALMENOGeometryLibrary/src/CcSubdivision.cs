@@ -197,7 +197,7 @@ namespace CALMENO.GeometryLibrary
                 double interval;
                 if (method == CcSubdivisionMethod_Curves.StepLength)
                 {
-                    n = (int)(curve.Length / parameters.StepLength);
+                    n = (int)Math.Ceiling(curve.Length / parameters.StepLength - CcSettings.ZeroTolerance) - 1; // inner points only
                     interval = parameters.StepLength;
                 }
                 else if (method == CcSubdivisionMethod_Curves.Length)

@@ -1,5 +1,6 @@
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System.Linq;
@@ -179,6 +180,34 @@ public partial class ScriptingGeometry
         // adds nothing.
         Assert.AreEqual(12, DataCenter.Instance.GmSurfaces.Count); // no new surface created
         Assert.AreEqual(1, DataCenter.Instance.GmSolids.Count);
+
+        ScriptingCommon.UndoLastAndAsserts(true);
+    }
+
+    [TestMethod]
+    public void SubdivideCurveByStepThatDividesItsLength()
+    {
+        ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])\ncurvesSubdivide(curves = [1], stepLength = 0.25)");
+
+        // 1 m in steps of 0.25 m gives four segments, none of length zero, and the history
+        // records the step, not the curve's length.
+        Assert.AreEqual(4, DataCenter.Instance.GmCurves.Count);
+        Assert.IsTrue(DataCenter.Instance.GmCurves.Values.All(c => System.Math.Abs(c.CcCurve.Length - 0.25) < 1e-9));
+        StringAssert.Contains(ScriptManager.Instance.ScriptHistory.History.Last(), "stepLength = 0.25");
+
+        ScriptingCommon.UndoLastAndAsserts(true);
+    }
+
+    [TestMethod]
+    public void ScaleScripted_HistoryReplaysTheScaleDone()
+    {
+        ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])\nscale(center = [1, 0, 0], factor = [2, 2, 2], curves = [1])");
+        string history = string.Join(System.Environment.NewLine, ScriptManager.Instance.ScriptHistory.History);
+        UndoCommand.Instance.Execute(null);
+
+        // Scaled twice about x = 1, the start point goes from x = 0 to x = -1.
+        ScriptExecuteCommand.Instance.Execute(history);
+        Assert.AreEqual(-1, DataCenter.Instance.GmPoints[1].Location.X, 1e-9);
 
         ScriptingCommon.UndoLastAndAsserts(true);
     }

@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Interfaces;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Utilities;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -1060,6 +1062,68 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             ScriptExecuteCommand.Instance.Execute(history);
             Assert.IsInstanceOfType(DataCenter.Instance.GmCurves[2], typeof(GmNurbsCurve));
             Scripting.ScriptingCommon.UndoLastAndAsserts(true);
+        }
+
+        /// <summary>
+        /// Undo all then Redo redoes the oldest step, in the model and in the history alike, and
+        /// Redo all brings back the rest in their order.
+        /// </summary>
+        [TestMethod]
+        public void UndoAllThenRedo_HistoryKeepsTheModelsOrder()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])");
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 1, 0], endPoint = [1, 1, 0])");
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 2, 0], endPoint = [1, 2, 0])");
+            var lines = ScriptManager.Instance.ScriptHistory.History.ToList();
+
+            UndoAllCommand.Instance.Execute(null);
+            RedoCommand.Instance.Execute(null);
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            CollectionAssert.AreEqual(lines.Take(1).ToList(), ScriptManager.Instance.ScriptHistory.History.ToList());
+
+            RedoAllCommand.Instance.Execute(null);
+            Assert.AreEqual(3, DataCenter.Instance.GmCurves.Count);
+            CollectionAssert.AreEqual(lines, ScriptManager.Instance.ScriptHistory.History.ToList());
+        }
+
+        /// <summary>
+        /// Undo to mark undoes one history group per step it undoes.
+        /// </summary>
+        [TestMethod]
+        public void UndoToMark_UndoesTheHistoryGroupsOfItsSteps()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])");
+            UndoRedoSetMarkCommand.Instance.Execute(null);
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 1, 0], endPoint = [1, 1, 0])");
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 2, 0], endPoint = [1, 2, 0])");
+
+            UndoToMarkCommand.Instance.Execute(null);
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            Assert.AreEqual(1, ScriptManager.Instance.ScriptHistory.History.Count);
+        }
+
+        /// <summary>
+        /// Two Applies of the Delete panel are two undo steps, each undone with its history line.
+        /// </summary>
+        [TestMethod]
+        public void TwoDeleteApplies_AreUndoneOneAtATime()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])\nline(startPoint = [0, 1, 0], endPoint = [1, 1, 0])");
+            foreach (int id in new[] { 1, 2 })
+            {
+                // The panel's list of entities to delete, as it follows the selection.
+                EntitiesDeleteCommand.Instance.Group = new EntitiesGroup(new IProjectEntity[] { DataCenter.Instance.GmCurves[id] });
+                EntitiesDeleteCommand.Instance.Apply();
+            }
+            Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
+
+            UndoCommand.Instance.Execute(null);
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            Assert.AreEqual(3, ScriptManager.Instance.ScriptHistory.History.Count);
+
+            UndoCommand.Instance.Execute(null);
+            Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
+            Assert.AreEqual(2, ScriptManager.Instance.ScriptHistory.History.Count);
         }
     }
 }

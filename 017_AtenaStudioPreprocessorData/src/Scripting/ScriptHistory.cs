@@ -301,17 +301,16 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             }
         }
         /// <summary>
-        /// Copies lines in their current order, not in reverse as UndoLast does. After UndoLast,
-        /// RedoAll therefore appends lines in reverse, so mixing the single-step and bulk forms
-        /// changes the line order.
+        /// Moves lines and groups in reverse, as repeated UndoLast calls do, so RedoLast and
+        /// RedoAll take the oldest undone group first, as the model redoes its records.
         /// </summary>
         public void UndoAll()
         {
-            foreach (var item in this.history)
+            foreach (var item in Enumerable.Reverse(this.history))
             {
                 this.historyRedo.Add(item);
             }
-            foreach (var item in this.historyUndoNumbers)
+            foreach (var item in Enumerable.Reverse(this.historyUndoNumbers))
             {
                 this.historyRedoNumbers.Add(item);
             }
@@ -321,11 +320,11 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         }
         public void RedoAll()
         {
-            foreach (var item in this.historyRedo)
+            foreach (var item in Enumerable.Reverse(this.historyRedo))
             {
                 this.history.Add(item);
             }
-            foreach (var item in this.historyRedoNumbers)
+            foreach (var item in Enumerable.Reverse(this.historyRedoNumbers))
             {
                 this.historyUndoNumbers.Add(item);
             }

@@ -228,6 +228,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Apply()
         {
+            NewStamp();
             // The near point is resolved, or created, even when the method does not use it,
             // because it is passed on for script recording. If it cannot be resolved, nothing is
             // applied.
@@ -368,7 +369,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         break;
 
                     case CcSubdivisionMethod_Curves.StepLength:
-                        parameters += ", " + new object[] { p.Item2.Length }.ToStringSeparatedByComma(new[] { "stepLength" }, new[] { false });
+                        parameters += ", " + new object[] { p.Item2.StepLength }.ToStringSeparatedByComma(new[] { "stepLength" }, new[] { false });
                         break;
 
                     case CcSubdivisionMethod_Curves.Length:
@@ -471,8 +472,6 @@ namespace AtenaStudio.Preprocessor.Commands
                         return false;
                     }
 
-                    // StepLength is read here, while ToScript writes Length for both the
-                    // step-length and length methods.
                     parameters.StepLength = stepLength;
                     parameters.Method = CcSubdivisionMethod_Curves.StepLength;
                 }

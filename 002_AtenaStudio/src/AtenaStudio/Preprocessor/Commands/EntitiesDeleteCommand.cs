@@ -186,6 +186,8 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 				this.settingsViewModel.RestoreState();
 			}
+			// Each Apply is its own undo step, as Copy and Collapse take theirs.
+			this.NewStamp();
 
 			// Before
 			AtenaStudio.Preprocessor.Data.GeometricModel.EntitiesGroup copy = new AtenaStudio.Preprocessor.Data.GeometricModel.EntitiesGroup(this.Group);

@@ -476,7 +476,7 @@ namespace AtenaStudio.Preprocessor.Commands
             ShowPrompt(_selectGeometryPrompt);
 
             Graphics.SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
-            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
+            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.SelectPre;
             this.SelectAccordingToSavedSelectionType();
             RaiseUnfocusAll();
             RaiseForceToRedraw();
@@ -500,7 +500,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             Graphics.SelectionManager.Instance.SetCanChangeSelectionEntityType(false);
             Graphics.SelectionManager.Instance.SelectOnly(Graphics.SelectionEntityType.Points, true);
-            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Rotate;
+            AtenaStudio.Graphics.Scene.ControlMode = AtenaStudio.Graphics.SceneControlMode.Place;
             RaiseUnfocusAll();
             RaiseForceToRedraw();
             ScaleCenterLocatingWasStarted?.Invoke(this, null);
@@ -508,10 +508,10 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public string ToScript(object parameter)
         {
-            if (parameter is Tuple<Data.GeometricModel.EntitiesGroup, int, bool, bool, Base.AssignItemsEnum>)
+            if (parameter is Tuple<Data.GeometricModel.EntitiesGroup, int, bool, bool, Base.AssignItemsEnum, Data.GeometricModel.GmPoint, Data.GeometricModel.GmPoint>)
             {
                 var groupInstruction = (parameter
-                    as Tuple<Data.GeometricModel.EntitiesGroup, int, bool, bool, Base.AssignItemsEnum>);
+                    as Tuple<Data.GeometricModel.EntitiesGroup, int, bool, bool, Base.AssignItemsEnum, Data.GeometricModel.GmPoint, Data.GeometricModel.GmPoint>);
                 var entitiesGroup = groupInstruction.Item1;
                 var copiesCount = groupInstruction.Item2;
                 var canCollapse = groupInstruction.Item3;
@@ -520,9 +520,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // Points without an id are written inline. Points with an id of 1 or more are
                 // written by reference, which the flags below control.
-                ScaleCenter.TryFindOrCreateGmPoint(null, false, out var scaleCenterGmPoint, true);
+                var scaleCenterGmPoint = groupInstruction.Item6;
                 var scaleCenterScript = Data.Scripting.ScriptHelper.CreateScriptFromGmPoint(scaleCenterGmPoint, true);
-                ScaleFactor.TryFindOrCreateGmPoint(null, false, out var scaleFactorGmPoint);
+                var scaleFactorGmPoint = groupInstruction.Item7;
                 var scaleFactorScript = Data.Scripting.ScriptHelper.CreateScriptFromGmPoint(scaleFactorGmPoint, true);
 
                 var arguments = Helpers.ConvertHelper.ToStringSeparatedByComma(
@@ -770,8 +770,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // Creating script
             if (_scaledCount > 0 || _duplicatedCount > 0 || _collapsedCount > 0)
             {
-                var scaleCommandScript = ToScript(new Tuple<Data.GeometricModel.EntitiesGroup, int, bool, bool, Base.AssignItemsEnum>(
-                        transformedGeometry, canCopy ? copiesCount : 0, canCollapse, respectLayers, assignItems
+                var scaleCommandScript = ToScript(new Tuple<Data.GeometricModel.EntitiesGroup, int, bool, bool, Base.AssignItemsEnum, Data.GeometricModel.GmPoint, Data.GeometricModel.GmPoint>(
+                        transformedGeometry, canCopy ? copiesCount : 0, canCollapse, respectLayers, assignItems, scaleCenter, scaleFactor
                     ));
 
                 Data.Scripting.ScriptManager.Instance.ScriptHistory.AddScript(scaleCommandScript);

@@ -262,15 +262,17 @@ namespace AtenaStudio.Preprocessor.Commands
             base.Update();
         }
         /// <summary>
-        /// Fields are cleared and undo is saved whether or not the split succeeded, so the user
-        /// starts the next pick from scratch either way.
+        /// Fields are cleared whether or not the split succeeded, so the user starts the next pick
+        /// from scratch either way; undo is saved only for a split, which alone writes a script line.
         /// </summary>
         public override void Apply()
         {
+            NewStamp();
             // Uses the current SubdividePair. A null entity reaches TopologyModifier through the
             // as casts in subdivideGeometry.
             if (subdivideGeometry(SubdividePair, FirstGeometry, SecondGeometry, CreateOnlyIntersection, Stamp))
             {
+                SendUndoSaved(this);
                 if (CreateOnlyIntersection)
                     MessageCenter.Instance.SuccessMessage(Localization.Commands.GeometryByGeometrySubdivideIntersectionCreated);
                 else
@@ -284,9 +286,6 @@ namespace AtenaStudio.Preprocessor.Commands
             FirstGeometry = null;
             SecondGeometry = null;
             UpdateDBO();
-            // Undo is saved after the fields are cleared, so the saved state holds no half-chosen
-            // pair.
-            SendUndoSaved(this);
             RaiseUnselectAll();
             RaiseWasApplied();
         }

@@ -84,13 +84,13 @@ namespace AtenaStudio.Preprocessor.Commands
                 TopologyValidator.CheckCompleteGeometryValidity(true);
             }
 
-            // Each Information record written during the repair counts as one repaired error, so
-            // the log must be empty of other Information records from this run.
-            int repaired = log.Records.Count(r => r.MessageType == MessageType.Information);
-            int unrepaired = log.Records.Count(r => r.MessageType == MessageType.Warning);
-            // Any single Error record marks the whole run as fatal; repaired and unrepaired counts
-            // are still reported alongside it.
-            string fatal = log.Records.Count(r => r.MessageType == MessageType.Error) > 0 ? " with fatal error" : string.Empty;
+            // The validator logs a Success record for each repaired item and an Error record for
+            // each item it could not repair.
+            int repaired = log.Records.Count(r => r.MessageType == MessageType.Success);
+            int unrepaired = log.Records.Count(r => r.MessageType == MessageType.Error);
+            // Any single FatalError record marks the whole run as fatal; repaired and unrepaired
+            // counts are still reported alongside it.
+            string fatal = log.Records.Count(r => r.MessageType == MessageType.FatalError) > 0 ? " with fatal error" : string.Empty;
 
             string resultMessage =
                 string.Format("Repairing data topology finished{0}. {1} repaired, {2} unrepaired.", fatal, repaired, unrepaired);

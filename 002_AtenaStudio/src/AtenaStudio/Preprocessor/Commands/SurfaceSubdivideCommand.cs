@@ -147,6 +147,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         public override void Apply()
         {
+            NewStamp();
             if (subdivideSurface(SurfaceToSubdivide, FirstCurve, SecondCurve, Divisions, true, Stamp))
             {
                 MessageCenter.Instance.SuccessMessage($"Surface Id={SurfaceToSubdivide.Id} was subdivided to {Divisions} parts.");

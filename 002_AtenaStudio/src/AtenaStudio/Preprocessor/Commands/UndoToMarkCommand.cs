@@ -1,3 +1,4 @@
+using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Commands
@@ -24,8 +25,11 @@ namespace AtenaStudio.Preprocessor.Commands
 
         protected override void DoExecute(object parameter)
         {
-            // Only the model history is undone here; the script history is left unchanged.
+            // One script group is undone per model record undone, as UndoCommand pairs them.
+            int undoCount = UndoRedo.Instance.UndoStackCount;
             UndoRedo.Instance.UndoToMark();
+            for (; undoCount > UndoRedo.Instance.UndoStackCount; undoCount--)
+                ScriptManager.Instance.ScriptHistory.UndoLast();
         }
 
         public override bool CanExecute(object parameter)

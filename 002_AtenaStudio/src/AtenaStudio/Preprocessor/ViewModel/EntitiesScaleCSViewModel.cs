@@ -38,7 +38,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             _geometrySelectTemplateViewModel = new GeometrySelectTemplateViewModel(_cadCommand);
             // In these space types the solid and 3D interface selectors are hidden from the
             // selection template.
-            if (PreProject.Instance.SpaceType == SpaceType.Atena3D || PreProject.Instance.SpaceType == SpaceType.Atena3D)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
             {
                 _geometrySelectTemplateViewModel.SelectSolidsVisibility = System.Windows.Visibility.Collapsed;
                 _geometrySelectTemplateViewModel.SelectInterfaces3dVisibility = System.Windows.Visibility.Collapsed;

@@ -45,7 +45,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             _geometrySelectTemplateViewModel = new GeometrySelectTemplateViewModel(_cadCommand);
             // In the 3D space types, the solid and 3D-interface selection options of the template
             // are hidden.
-            if (PreProject.Instance.SpaceType == SpaceType.Atena3D || PreProject.Instance.SpaceType == SpaceType.Atena3D)
+            if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
             {
                 _geometrySelectTemplateViewModel.SelectSolidsVisibility = Visibility.Collapsed;
                 _geometrySelectTemplateViewModel.SelectInterfaces3dVisibility = Visibility.Collapsed;
