@@ -3,6 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Interfaces;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.ViewModel;
@@ -1045,21 +1047,26 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
         #endregion
 
         /// <summary>
-        /// Converting a curve to a NURBS curve is its own undo step, and the line created before
-        /// it can still be undone afterwards.
+        /// Converting a curve to a NURBS curve is its own undo step and history group, which
+        /// replays to the NURBS curve, and the curve created before it can still be undone.
         /// </summary>
         [TestMethod]
         public void ConvertCurveToNurbsCurveIsUndoable()
         {
-            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0.5, 0])");
+            ScriptExecuteCommand.Instance.Execute("circularArc(method = \"CenterStartAngle\", centerPoint = [0, 0, 0], startPoint = [1.5, 0, 0], angleInDegrees = 77.005, anglePoint = [0.3, 1.3, 0], createCircle = \"False\", createCircularSurface = \"False\")");
             DataCenter.Instance.GmCurves[1].Select();
             CurveToNurbsCurveConvertCommand.Instance.Apply();
             Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
             Assert.IsInstanceOfType(DataCenter.Instance.GmCurves[2], typeof(GmNurbsCurve));
+            string history = string.Join(Environment.NewLine, ScriptManager.Instance.ScriptHistory.History);
 
             UndoCommand.Instance.Execute(null);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            Assert.AreEqual(1, ScriptManager.Instance.ScriptHistory.History.Count);
 
+            UndoCommand.Instance.Execute(null);
+            ScriptExecuteCommand.Instance.Execute(history);
+            Assert.IsInstanceOfType(DataCenter.Instance.GmCurves[2], typeof(GmNurbsCurve));
             Scripting.ScriptingCommon.UndoLastAndAsserts(true);
         }
 
@@ -1114,5 +1121,67 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             Assert.AreSame(DataCenter.Instance.Layers.Single(l => l.IsActive), ActiveState.Layer);
         }
         #endregion
+
+        /// <summary>
+        /// Undo all then Redo redoes the oldest step, in the model and in the history alike, and
+        /// Redo all brings back the rest in their order.
+        /// </summary>
+        [TestMethod]
+        public void UndoAllThenRedo_HistoryKeepsTheModelsOrder()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])");
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 1, 0], endPoint = [1, 1, 0])");
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 2, 0], endPoint = [1, 2, 0])");
+            var lines = ScriptManager.Instance.ScriptHistory.History.ToList();
+
+            UndoAllCommand.Instance.Execute(null);
+            RedoCommand.Instance.Execute(null);
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            CollectionAssert.AreEqual(lines.Take(1).ToList(), ScriptManager.Instance.ScriptHistory.History.ToList());
+
+            RedoAllCommand.Instance.Execute(null);
+            Assert.AreEqual(3, DataCenter.Instance.GmCurves.Count);
+            CollectionAssert.AreEqual(lines, ScriptManager.Instance.ScriptHistory.History.ToList());
+        }
+
+        /// <summary>
+        /// Undo to mark undoes one history group per step it undoes.
+        /// </summary>
+        [TestMethod]
+        public void UndoToMark_UndoesTheHistoryGroupsOfItsSteps()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])");
+            UndoRedoSetMarkCommand.Instance.Execute(null);
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 1, 0], endPoint = [1, 1, 0])");
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 2, 0], endPoint = [1, 2, 0])");
+
+            UndoToMarkCommand.Instance.Execute(null);
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            Assert.AreEqual(1, ScriptManager.Instance.ScriptHistory.History.Count);
+        }
+
+        /// <summary>
+        /// Two Applies of the Delete panel are two undo steps, each undone with its history line.
+        /// </summary>
+        [TestMethod]
+        public void TwoDeleteApplies_AreUndoneOneAtATime()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])\nline(startPoint = [0, 1, 0], endPoint = [1, 1, 0])");
+            foreach (int id in new[] { 1, 2 })
+            {
+                // The panel's list of entities to delete, as it follows the selection.
+                EntitiesDeleteCommand.Instance.Group = new EntitiesGroup(new IProjectEntity[] { DataCenter.Instance.GmCurves[id] });
+                EntitiesDeleteCommand.Instance.Apply();
+            }
+            Assert.AreEqual(0, DataCenter.Instance.GmCurves.Count);
+
+            UndoCommand.Instance.Execute(null);
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+            Assert.AreEqual(3, ScriptManager.Instance.ScriptHistory.History.Count);
+
+            UndoCommand.Instance.Execute(null);
+            Assert.AreEqual(2, DataCenter.Instance.GmCurves.Count);
+            Assert.AreEqual(2, ScriptManager.Instance.ScriptHistory.History.Count);
+        }
     }
 }
