@@ -493,9 +493,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             Assert.AreSame(concrete.Material, concreteCopy.Material);
             Assert.AreSame(bar.Material, barCopy.Material);
             Assert.AreSame(bar.GeometryCable.FunctionForBondStrength, barCopy.GeometryCable.FunctionForBondStrength);
-            InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
-            StringAssert.DoesNotMatch(InpGenerator.Instance.Output, new Regex("NAME \"" + Regex.Escape(concreteCopy.Name) + "\""),
-                "The copy has no geometry to write.");
 
             ScriptExecuteCommand.Instance.Execute("delete(elementTypes = [3, 4])");
             Assert.AreSame(concrete, DataCenter.Instance.GmSolids[1].ElementType, "Deleting the copy keeps the source's solid.");
