@@ -229,6 +229,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
+        /// Separating surface 2 gives it curve 7, a copy of the shared curve 4 on two new points.
         /// After a swap both curves of the interface still belong to it, so collapsing them
         /// leaves the two sides apart: the 7 points and 7 curves stay.
         /// </summary>
@@ -244,7 +245,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             script.AppendLine("line(startPoint = 5, endPoint = 4) # id = 6");
             script.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4]) # id = 1");
             script.AppendLine("surfaceByEdges(edges = [5, 6, 4]) # id = 2");
-            script.AppendLine("interface2d(curves = 4)");
+            script.AppendLine("separate(surfaces = [2])");
+            script.AppendLine("interface2d(curves = [4, 7])");
             script.AppendLine("interfaces2dSwap(interfaces2d = [1])");
             script.AppendLine("collapse(curves = [4, 7])");
 

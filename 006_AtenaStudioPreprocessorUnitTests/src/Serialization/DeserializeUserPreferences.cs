@@ -92,9 +92,10 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(file.ApplicationStartMode, ApplicationStartMode.OpenLastProject);
             Assert.AreEqual(file.ProjectName, "SuperProject");
             Assert.AreEqual(file.ProjectDirectoryPath, @"C:\Users\testuser\AppData\Roaming\EvsaNex\AtenaStudio\MyPreprocessor");
-            Assert.AreEqual(file.SpaceType, SpaceType.Axisymmetric);
+            // The demo licence offers 3D static only, so Axisymmetric and Transport fall back to it.
+            Assert.AreEqual(file.SpaceType, SpaceType.Atena3D);
             Assert.AreEqual(file.UnitsBaseSystem, "Imperial_lbf_in_lb_day_°F");
-            Assert.AreEqual(file.AnalysisType, AtenaStudio.Common.AnalysisType.Transport);
+            Assert.AreEqual(file.AnalysisType, AtenaStudio.Common.AnalysisType.Static);
             Assert.AreEqual(file.SaveScriptHistory, false);
 
             // autosave
