@@ -106,7 +106,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 return false;
             }
 
-            var i2d = new GmInterface2d(ccInterface2d, name, true, stamp);
+            // The duplicate a one-curve interface makes is added with its points, as the
+            // automatic interfaces add theirs.
+            var i2d = new GmInterface2d(ccInterface2d, name, true, stamp, true);
             DataCenter.Instance.GmInterfaces2d.Add(i2d, stamp != null, stamp);
             SendUndoAdded(this);
 
