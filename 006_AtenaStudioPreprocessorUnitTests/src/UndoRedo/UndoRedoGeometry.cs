@@ -1162,8 +1162,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
         /// <summary>
         /// Two Applies of the Delete panel are two undo steps, each undone with its history line.
+        /// Apply shows the wait cursor, which needs an STA thread.
         /// </summary>
-        [TestMethod]
+        [STATestMethod]
         public void TwoDeleteApplies_AreUndoneOneAtATime()
         {
             ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])\nline(startPoint = [0, 1, 0], endPoint = [1, 1, 0])");
