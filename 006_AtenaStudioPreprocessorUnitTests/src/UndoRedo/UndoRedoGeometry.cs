@@ -1063,6 +1063,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             UndoCommand.Instance.Execute(null);
             Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
             Assert.AreEqual(1, ScriptManager.Instance.ScriptHistory.History.Count);
+            DeserializeHelper.CheckGeometryTopology();
 
             UndoCommand.Instance.Execute(null);
             ScriptExecuteCommand.Instance.Execute(history);

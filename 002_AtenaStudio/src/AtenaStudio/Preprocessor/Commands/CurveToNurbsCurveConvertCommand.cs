@@ -107,6 +107,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // The new curve is added alongside the source, so converting two curves leaves
                 // four in the model.
+                // The shared end points are saved first, so Undo gives them back their parents.
+                DataCenter.Instance.GmPoints.Save(curve.StartPoint, Stamp);
+                DataCenter.Instance.GmPoints.Save(curve.EndPoint, Stamp);
                 var nurbsCurve = GmSimpleCurve.Create(nurbs, null, Stamp) as GmNurbsCurve;
                 DataCenter.Instance.GmCurves.Add(nurbsCurve, true, Stamp);
                 script += NurbsCurvesUsingCPsCreateCommand.Instance.ToScript(nurbsCurve) + Environment.NewLine;

@@ -199,7 +199,10 @@ namespace AtenaStudio.Preprocessor.Commands
 				// Create returns null when the degree, points, knots and weights do not form a
 				// valid curve, and the parse then fails.
 				if (curve == null) return false;
-				// This factory leaves the parent links to its caller, so the end points know the curve.
+				// This factory leaves the parent links to its caller, so the end points know the curve;
+				// existing end points are saved first, so Undo gives them back their parents.
+				if (startPoint.Id > 0) DataCenter.Instance.GmPoints.Save(startPoint, ActiveState.StampOfScriptExecuteCommand);
+				if (endPoint.Id > 0) DataCenter.Instance.GmPoints.Save(endPoint, ActiveState.StampOfScriptExecuteCommand);
 				curve.VertexAtStart.AddParent(curve);
 				curve.VertexAtEnd.AddParent(curve);
 
