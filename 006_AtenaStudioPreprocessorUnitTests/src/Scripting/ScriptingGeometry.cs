@@ -243,6 +243,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 
             Assert.AreEqual(1, DataCenter.Instance.GmSurfaces.Count);
             Assert.AreEqual("R1", DataCenter.Instance.GmSurfaces[1].Name);
+            // Without collapse the two ruling lines join the model as its edges.
+            Assert.AreEqual(4, DataCenter.Instance.GmCurves.Count);
         }
 
         /// <summary>

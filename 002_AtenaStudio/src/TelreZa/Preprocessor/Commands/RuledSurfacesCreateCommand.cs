@@ -532,6 +532,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.GmInterfaces3d.Where((i) => !i.IsSelected && !i.Layer.IsFrozen));
             }
 
+            // Without collapse the surface's new edges and points are added with it; a collapse
+            // adds them after merging.
             GmSurface surface;
             if (ruledSurface.IsPlanar)
             {
@@ -543,11 +545,11 @@ namespace AtenaStudio.Preprocessor.Commands
                     s.RemoveParent(ruledSurface);
                 }
                 
-                surface = GmSurface.Create(ruledSurface.SurfaceBrep.OuterBoundary.Edges, surfaceName, stamp);
+                surface = GmSurface.Create(ruledSurface.SurfaceBrep.OuterBoundary.Edges, surfaceName, stamp, !collapse);
             }
             else
             {
-                surface = new GmRuledSurface(ruledSurface, surfaceName, stamp);
+                surface = new GmRuledSurface(ruledSurface, surfaceName, stamp, !collapse);
             }
             
             // A plain surface can fail to build from the edges; nothing is added or scripted then.
