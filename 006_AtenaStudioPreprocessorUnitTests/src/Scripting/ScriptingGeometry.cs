@@ -248,6 +248,23 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
+        /// With collapse (the default) the two ruling lines are in the model as the surface's
+        /// edges too, and the step undoes to an empty model.
+        /// </summary>
+        [TestMethod]
+        public void CreateCollapsedRuledSurface()
+        {
+            var lines = new StringBuilder();
+            lines.AppendLine("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0]) # id = 1");
+            lines.AppendLine("line(startPoint = [0, 1, 0], endPoint = [1, 1, 0]) # id = 2");
+            lines.AppendLine("ruledSurface(curve1 = 1, curve2 = 2, collapse = \"True\")");
+            ScriptExecuteCommand.Instance.Execute(lines.ToString());
+
+            Assert.AreEqual(4, DataCenter.Instance.GmCurves.Count);
+            ScriptingCommon.UndoLastAndAsserts(true);
+        }
+
+        /// <summary>
         /// A circle profile created by script carries its parameters and is undone with the script.
         /// </summary>
         [TestMethod]

@@ -532,8 +532,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.GmInterfaces3d.Where((i) => !i.IsSelected && !i.Layer.IsFrozen));
             }
 
-            // Without collapse the surface's new edges and points are added with it; a collapse
-            // adds them after merging.
+            // The surface's new edges and points are added with it, before any collapse merges
+            // them into existing geometry (a collapse only removes or relinks registered items).
             GmSurface surface;
             if (ruledSurface.IsPlanar)
             {
@@ -545,11 +545,11 @@ namespace AtenaStudio.Preprocessor.Commands
                     s.RemoveParent(ruledSurface);
                 }
                 
-                surface = GmSurface.Create(ruledSurface.SurfaceBrep.OuterBoundary.Edges, surfaceName, stamp, !collapse);
+                surface = GmSurface.Create(ruledSurface.SurfaceBrep.OuterBoundary.Edges, surfaceName, stamp, true);
             }
             else
             {
-                surface = new GmRuledSurface(ruledSurface, surfaceName, stamp, !collapse);
+                surface = new GmRuledSurface(ruledSurface, surfaceName, stamp, true);
             }
             
             // A plain surface can fail to build from the edges; nothing is added or scripted then.
