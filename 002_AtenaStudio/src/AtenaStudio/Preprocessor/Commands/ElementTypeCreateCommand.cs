@@ -464,6 +464,8 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else
             {
+                // A stored function confirmed inside the dialog was saved under this stamp; Cancel puts it back.
+                UndoAfterCancel(Stamp);
                 ScriptManager.Instance.ScriptHistory.CancelBatchScript();
             }
         }
