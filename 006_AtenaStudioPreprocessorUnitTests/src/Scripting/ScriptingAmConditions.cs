@@ -356,8 +356,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 		}
 
 		/// <summary>
-		/// The conditions table's Show point conditions hides the others; Restore (Esc) brings
-		/// back every condition that was visible.
+		/// The conditions table's Show point conditions hides the others, the menu's Show curve
+		/// conditions then shows those alone; Restore (Esc) brings back every condition that was
+		/// visible.
 		/// </summary>
 		[TestMethod]
 		public void TempShowPointConditions_ThenRestore_ShowsWhatWasVisible()
@@ -372,6 +373,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 
 			BoundaryConditionsTempShowCommand.Instance.Execute(new Tuple<ConditionSubject, bool>(ConditionSubject.Point, true));
 			Assert.IsFalse(DataCenter.Instance.AmConditions.Single(c => c.Name == "Edge").IsVisible);
+			BoundaryConditionsTempShowCommand.Instance.Execute(ConditionSubject.Curve);
+			Assert.IsFalse(DataCenter.Instance.AmConditions.Single(c => c.Name == "Pin").IsVisible);
 			BoundaryConditionsTempShowCommand.Instance.Escape();
 
 			Assert.IsTrue(DataCenter.Instance.AmConditions.All(c => c.IsVisible));

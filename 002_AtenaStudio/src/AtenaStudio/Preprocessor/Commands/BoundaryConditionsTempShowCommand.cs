@@ -129,18 +129,16 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (show)
             {
-                // The first show of a session, whatever its subject, hides every condition first,
-                // saving each drawing state so that Restore brings back what was visible.
-                if (_isFirstShow)
+                // Every show hides all conditions before showing its set; the first show of a
+                // session, whatever its subject, saves each drawing state so that Restore brings
+                // back what was visible.
+                foreach (var condition in DataCenter.Instance.AmConditions)
                 {
-                    foreach (var condition in DataCenter.Instance.AmConditions)
+                    if (_isFirstShow) condition.SaveDrawableState();
+                    condition.IsVisible = false;
+                    foreach (var item in condition.AssignedGeometry)
                     {
-                        condition.SaveDrawableState();
-                        condition.IsVisible = false;
-                        foreach (var item in condition.AssignedGeometry)
-                        {
-                            item.Color = null;
-                        }
+                        item.Color = null;
                     }
                 }
 

@@ -125,18 +125,15 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (show)
             {
-                // State is saved and all monitors are hidden on the first show of a session,
-                // whatever its subject (Show all too). A kind added later skips the save and keeps
+                // All monitors are hidden before the mask is shown; their state is saved on the
+                // first show of a session, whatever its subject (Show all too). A later show keeps
                 // the earlier saved state.
-                if (_isFirstShow)
+                foreach (AmMonitor monitor in DataCenter.Instance.AmMonitors)
                 {
-                    foreach (AmMonitor monitor in DataCenter.Instance.AmMonitors)
-                    {
-                        monitor.SaveDrawableState();
-                        monitor.IsVisible = false;
-                        foreach (GmObject geometry in monitor.AssignedGeometry)
-                            geometry.Color = null;
-                    }
+                    if (_isFirstShow) monitor.SaveDrawableState();
+                    monitor.IsVisible = false;
+                    foreach (GmObject geometry in monitor.AssignedGeometry)
+                        geometry.Color = null;
                 }
 
                 // HasFlag is true for a None subject type, so such monitors are shown with any
