@@ -1267,10 +1267,6 @@ namespace AtenaStudio.Preprocessor.ViewModel
         }
 
         /// <summary>
-        /// This replaces both collections with new instances that wrap the geometry's current
-        /// cells, and never edits them in place. Solids are flagged false and bars true.
-        /// </summary>
-        /// <summary>
         /// Wraps the rows of the element type's present geometry, e.g. after its main type changed.
         /// </summary>
         public void ReloadRows()
@@ -1278,6 +1274,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
             setupAvailableSolidAndRebarCells();
             Render();
         }
+
+        /// <summary>
+        /// This replaces both collections with new instances that wrap the geometry's current
+        /// cells, and never edits them in place. Solids are flagged false and bars true.
+        /// </summary>
 
         private void setupAvailableSolidAndRebarCells()
         {
