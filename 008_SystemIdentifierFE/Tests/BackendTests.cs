@@ -18,7 +18,7 @@ namespace SystemIdentifier.Tests
 
         private static Tuple<double, double>[] Line(double slope, double maxX) => new[] { Tuple.Create(0.0, 0.0), Tuple.Create(maxX, slope * maxX) };
 
-        private static string TempDir()
+        internal static string TempDir()
         {
             var dir = Path.Combine(Path.GetTempPath(), "sysid-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);

@@ -225,7 +225,7 @@ namespace SystemIdentifier.FE.Views
                 var initialResults = Project.ModelIterations[startIdx];
                 var iterName       = IterationLabel(++startIdx, initialResults.errorEval.Value);
                 LoadDisplacementModel.UpdateLastSeries(MonitorValues(initialResults, dSelector.SelectedIndex), MonitorValues(initialResults, lSelector.SelectedIndex), iterName);
-                CrackDisplacementModel.UpdateLastSeries(MonitorValues(initialResults, dSelector.SelectedIndex), MonitorValues(initialResults, cSelector.SelectedIndex), iterName);
+                CrackDisplacementModel.UpdateLastSeries(MonitorValues(initialResults, dSelector.SelectedIndex), MonitorValues(initialResults, cSelector.SelectedIndex).Select(Math.Abs), iterName);
             }
             Project.ModelIterations.Skip(startIdx).ToList().ForEach(i => {
                 var iterName = IterationLabel(++startIdx, i.errorEval.Value);
@@ -258,9 +258,10 @@ namespace SystemIdentifier.FE.Views
             {
                 var newRes = FrcBusinessLogic.GetProjectState(ProjectModel.Configuration(Project), FrcConfig(), startIdx);
                 // Keeps iterations before `startIdx` and replaces the rest with the fresh state.
-                // An exception or an empty result leaves the views untouched.
+                // An exception or an empty result leaves the iterations and the views untouched.
+                if (newRes.Length == 0) { return false; }
                 Project.ModelIterations = Project.ModelIterations.Take(startIdx).Concat(newRes).ToArray();
-                return newRes.Length != 0;
+                return true;
             }
             catch (Exception)
             {
