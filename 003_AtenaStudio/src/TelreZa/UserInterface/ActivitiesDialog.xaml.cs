@@ -53,6 +53,35 @@ namespace AtenaStudio.UserInterface
 		/// Keeps CheckedGroups in step with the ticked check boxes and spreads a tick across all
 		/// selected group rows.
 		/// </summary>
+		// The highlighted rows of each list are the view model's Selected* rows, which the
+		// check handlers and the "Invert highlighted" commands act on.
+		private void listBoxGroups_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			if (this.DataContext is ActivitiesViewModel vm)
+				syncHighlighted(vm.SelectedGroups, e);
+		}
+
+		private void listBoxSelections_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			if (this.DataContext is ActivitiesViewModel vm)
+				syncHighlighted(vm.SelectedSelections, e);
+		}
+
+		private void listBoxLayers_SelectionChanged(object sender, SelectionChangedEventArgs e)
+		{
+			if (this.DataContext is ActivitiesViewModel vm)
+				syncHighlighted(vm.SelectedLayers, e);
+		}
+
+		private static void syncHighlighted<T>(System.Collections.ObjectModel.ObservableCollection<T> highlighted, SelectionChangedEventArgs e)
+		{
+			foreach (T item in e.RemovedItems)
+				highlighted.Remove(item);
+			foreach (T item in e.AddedItems)
+				if (!highlighted.Contains(item))
+					highlighted.Add(item);
+		}
+
 		private void checkOrUncheckSelectedGroups(object sender, bool check)
 		{
 			var cb = sender as CheckBox;
