@@ -18,6 +18,24 @@ namespace AtenaStudio.UserInterface
         }
 
         /// <summary>
+        /// The highlighted rows are the view model's SelectedSteps, which check changes spread to
+        /// and "Invert highlighted" flips.
+        /// </summary>
+        private void OnListViewSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            StepsManagerViewModel stepsManagerViewModel = DataContext as StepsManagerViewModel;
+
+            if (stepsManagerViewModel != null)
+            {
+                foreach (StepsManagerViewModel.AnalysisStepView removed in e.RemovedItems)
+                    stepsManagerViewModel.SelectedSteps.Remove(removed);
+                foreach (StepsManagerViewModel.AnalysisStepView added in e.AddedItems)
+                    if (!stepsManagerViewModel.SelectedSteps.Contains(added))
+                        stepsManagerViewModel.SelectedSteps.Add(added);
+            }
+        }
+
+        /// <summary>
         /// A double-click leaves exactly one step checked: all available steps are cleared, then
         /// the clicked one is checked.
         /// </summary>
