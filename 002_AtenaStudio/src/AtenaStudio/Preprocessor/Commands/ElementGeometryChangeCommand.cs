@@ -1,5 +1,6 @@
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -7,6 +8,7 @@ using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
+using CALMENO.GeometryLibrary;
 using System;
 
 namespace AtenaStudio.Preprocessor.Commands
@@ -52,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, new IPreprocessorCollection[] {
-                DataCenter.Instance.ElementTypes
+                DataCenter.Instance.ElementTypes, DataCenter.Instance.GmSolids
             }
             );
             // Restoring data alone does not update the view, so a redraw is requested after undo
@@ -63,7 +65,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp, new IPreprocessorCollection[] {
-                DataCenter.Instance.ElementTypes
+                DataCenter.Instance.ElementTypes, DataCenter.Instance.GmSolids
             }
             );
             RaiseForceToRedraw(null);
@@ -104,6 +106,27 @@ namespace AtenaStudio.Preprocessor.Commands
             return false;
         }
 
+        /// <summary>
+        /// The solids of a type take its geometry kind: a 3D shell or 3D beam set-up following
+        /// the type's axes where they have none, and no shell or beam set-up for other kinds.
+        /// </summary>
+        internal static void UpdateSolidsOfType(ElementType elType, CommandStamp stamp)
+        {
+            foreach (GmSolid solid in elType.Solids)
+            {
+                bool shell = elType.Geometry is GeometryShell3D, beam = elType.Geometry is GeometryBeam3D;
+                if (shell ? solid.HasShellProperties : beam ? solid.HasBeamProperties : !solid.HasShellBeamProperties)
+                    continue;
+                if (stamp != null) DataCenter.Instance.GmSolids.Save(solid, stamp);
+                if (solid.HasShellProperties) solid.DeleteShell(stamp);
+                if (solid.HasBeamProperties) solid.DeleteBeam(stamp);
+                if (elType.Geometry is GeometryShell3D gs3d)
+                    solid.SetShellVectors(CcVectorVxDef.ElementType, gs3d.LocalAxisX, CcVectorVxDef.ElementType, gs3d.LocalAxisZ, stamp);
+                else if (elType.Geometry is GeometryBeam3D gb3d)
+                    solid.SetBeamVectors(CcVectorVxDef.ElementType, gb3d.LocalAxisX, CcVectorVxDef.ElementType, gb3d.LocalAxisZ, stamp);
+            }
+        }
+
         private void changeGeometryType(ElementType elType, ElementGeometryType geomType)
         {            
             // The old geometry is saved under the script stamp before it is replaced, so undo can
@@ -116,6 +139,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // The new geometry starts from defaults; previous geometry properties are not carried
             // over.
             elType.Geometry = ElementGeometryHelper.CreateGeometry(geomType, elType);
+            UpdateSolidsOfType(elType, ActiveState.StampOfScriptExecuteCommand);
 
             // Beam and shell geometries are filled from the first available material; beams also
             // get their first solid coordinates.

@@ -418,6 +418,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                 }
                 e.UpdateAllMaterials();
+                // Solids whose type changed its geometry kind (e.g. solid to 3D shell) take the
+                // new kind, so the loops below update them as solids following the type's axes.
+                ElementGeometryChangeCommand.UpdateSolidsOfType(e, Stamp);
                 if (e.Geometry is GeometryBeam1D)
                 {
                     foreach (GmSimpleCurve curve in e.Curves.OfType<GmSimpleCurve>())

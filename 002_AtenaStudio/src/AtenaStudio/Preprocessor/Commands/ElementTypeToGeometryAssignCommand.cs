@@ -509,6 +509,10 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void applyAssigning(ElementType elType, IEnumerable<GmObject> geometryToAssign, bool calledFromScript)
         {
+            // A curve spring type is assigned to a polyline's simple curves, which carry springs.
+            if (elType is SpringCurveType)
+                geometryToAssign = geometryToAssign.SelectMany(o => o is GmCompoundCurve cc ? cc.SegmentCurves.Cast<GmObject>() : new[] { o }).ToList();
+
             // store origin geometry
             List<GmObject> originGeometryList = elType.GeometryEntities.ToList();
 

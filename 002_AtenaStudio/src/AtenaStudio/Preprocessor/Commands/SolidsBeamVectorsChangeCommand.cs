@@ -147,6 +147,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             if (parameter == null)
             {
+                _availableElTypes = null;
                 startInteraction();
 
                 return;

@@ -157,6 +157,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // string is typed command-line input.
             if (parameter == null)
             {
+                _availableElTypes = null;
                 startInteraction();
             }
             else if (parameter is List<ElementType>)

@@ -667,7 +667,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         #region Private methods
         /// <summary>
         /// The geometries a building element can take on the given target kind: a 1D beam on
-        /// curves, a plate or a layered shell on surfaces, and a solid, a 3D beam or a 3D shell on
+        /// curves, a plate or a layered shell on surfaces (in 3D only the layered shell, whose
+        /// shell elements a 3D model is meshed with), and a solid, a 3D beam or a 3D shell on
         /// solids. Other kinds offer none.
         /// </summary>
         private static ElementGeometryType[] GetGeometryTypes(GmObjectType targetGmType)
@@ -677,6 +678,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 case GmObjectType.Curve:
                     return new[] { ElementGeometryType.GeometryBeam1D };
                 case GmObjectType.Surface:
+                    if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
+                        return new[] { ElementGeometryType.GeometryShell2D };
                     return new[] { ElementGeometryType.Geometry2D, ElementGeometryType.GeometryShell2D };
                 case GmObjectType.Solid:
                     return new[] { ElementGeometryType.Geometry3D, ElementGeometryType.GeometryBeam3D, ElementGeometryType.GeometryShell3D };

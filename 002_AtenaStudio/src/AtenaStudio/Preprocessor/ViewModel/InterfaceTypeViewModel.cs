@@ -418,14 +418,15 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         private void SetEnabledButton()
         {
-            // A type already assigned to surfaces can only stay surface, and one assigned to
-            // solids can only stay solid. An unassigned type may become solid only in 3D projects.
-            if (_elementType.Surfaces.Count() > 0)
+            // A type already assigned to 2D interfaces or surfaces can only stay 2D (surface), and
+            // one assigned to 3D interfaces or solids can only stay 3D (solid). An unassigned type
+            // may become 3D only in 3D projects.
+            if (_elementType.Interfaces2d.Count() > 0 || _elementType.Surfaces.Count() > 0)
             {
                 SurfaceButtonEnabled = true;
                 SolidButtonEnabled = false;
             }
-            else if (_elementType.Solids.Count() > 0)
+            else if (_elementType.Interfaces3d.Count() > 0 || _elementType.Solids.Count() > 0)
             {
                 SurfaceButtonEnabled = false;
                 SolidButtonEnabled = true;
