@@ -82,6 +82,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                     // Colour is copied from the RGB channels only; visibility and lock state are
                     // taken over as they are.
                     Layer l = new Layer(null, true);
+                    l.ImportedId = layers.Count;
                     l.Name = layer.Name;
                     l.Color = Color.FromRgb(layer.Color.R, layer.Color.G, layer.Color.B);
                     l.IsVisible = layer.IsVisible;
@@ -93,6 +94,16 @@ namespace AtenaStudio.Preprocessor.Dxf
 
             return null;
         }
+        /// <summary>
+        /// The layer chosen in the import dialog for a layer of the file, found by its place in
+        /// the file's layer table, so a layer renamed in the dialog still takes its entities.
+        /// </summary>
+        private Layer importedLayer(netDxf.Tables.Layer fileLayer)
+        {
+            int index = dxf.Layers.ToList().IndexOf(fileLayer);
+            return Layers.FirstOrDefault(l => l.ImportedId == index);
+        }
+
         /// <summary>
         /// Entity kinds are imported in a fixed order: points, lines, 2D polylines, 3D polylines,
         /// circles, arcs, splines, then 3D faces. Any exception stops the rest of the import and is
@@ -125,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                     // ActiveState.Layer is set before each Load call because the created geometry
                     // is presumably placed on the active layer; the Load methods take no layer
                     // argument.
-                    ActiveState.Layer = DataCenter.Instance.Layers.FirstOrDefault(l => l.Name == point.Layer.Name);
+                    ActiveState.Layer = importedLayer(point.Layer);
 
                     // Check if the geometry type should be loaded
                     if (ActiveState.Layer != null)
@@ -138,7 +149,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                 {
                     entityNumber++;
                     SetProgressReporter(DxfGeometryType.Line, entityNumber);
-                    ActiveState.Layer = DataCenter.Instance.Layers.FirstOrDefault(l => l.Name == line.Layer.Name);
+                    ActiveState.Layer = importedLayer(line.Layer);
 
                     if (ActiveState.Layer != null)
                     {
@@ -150,7 +161,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                 {
                     entityNumber++;
                     SetProgressReporter(DxfGeometryType.Polyline2D, entityNumber);
-                    ActiveState.Layer = DataCenter.Instance.Layers.FirstOrDefault(l => l.Name == polyline2d.Layer.Name);
+                    ActiveState.Layer = importedLayer(polyline2d.Layer);
 
                     if (ActiveState.Layer != null)
                     {
@@ -162,7 +173,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                 {
                     entityNumber++;
                     SetProgressReporter(DxfGeometryType.Polyline3D, entityNumber);
-                    ActiveState.Layer = DataCenter.Instance.Layers.FirstOrDefault(l => l.Name == polyline3d.Layer.Name);
+                    ActiveState.Layer = importedLayer(polyline3d.Layer);
 
                     if (ActiveState.Layer != null)
                     {
@@ -174,7 +185,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                 {
                     entityNumber++;
                     SetProgressReporter(DxfGeometryType.Circle, entityNumber);
-                    ActiveState.Layer = DataCenter.Instance.Layers.FirstOrDefault(l => l.Name == circle.Layer.Name);
+                    ActiveState.Layer = importedLayer(circle.Layer);
 
                     if (ActiveState.Layer != null)
                     {
@@ -186,7 +197,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                 {
                     entityNumber++;
                     SetProgressReporter(DxfGeometryType.Arc, entityNumber);
-                    ActiveState.Layer = DataCenter.Instance.Layers.FirstOrDefault(l => l.Name == arc.Layer.Name);
+                    ActiveState.Layer = importedLayer(arc.Layer);
 
                     if (ActiveState.Layer != null)
                     {
@@ -198,7 +209,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                 {
                     entityNumber++;
                     SetProgressReporter(DxfGeometryType.Spline, entityNumber);
-                    ActiveState.Layer = DataCenter.Instance.Layers.FirstOrDefault(l => l.Name == spline.Layer.Name);
+                    ActiveState.Layer = importedLayer(spline.Layer);
 
                     if (ActiveState.Layer != null)
                     {
@@ -210,7 +221,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                 {
                     entityNumber++;
                     SetProgressReporter(DxfGeometryType.Face3D, entityNumber);
-                    ActiveState.Layer = DataCenter.Instance.Layers.FirstOrDefault(l => l.Name == face3D.Layer.Name);
+                    ActiveState.Layer = importedLayer(face3D.Layer);
 
                     if (ActiveState.Layer != null)
                     {

@@ -43,11 +43,13 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             {
                 // The unused-entity cleanup below runs only while importing and only when the log
                 // type is neither verification nor general output, nor a materials-only import,
-                // whose materials and element types no geometry uses yet.
+                // whose materials and element types no geometry uses yet. After a merge it deletes
+                // only what the merge brought in; the project's own entities stay.
+                Func<IProjectEntity, bool> cameIn = e => _mergedEntities == null || _mergedEntities.Contains(e);
                 var unusedEntities = new EntitiesGroup()
                 {
-                    ElementTypes = Instance.ElementTypes.Where(e => !e.IsUsed).ToList(),
-                    LoadCases = Instance.AmLoadCases.Where(lc => lc.AllConditions.Count() == 0 && lc.LoadType != LoadType.Spring).ToList(),
+                    ElementTypes = Instance.ElementTypes.Where(e => !e.IsUsed && cameIn(e)).ToList(),
+                    LoadCases = Instance.AmLoadCases.Where(lc => lc.AllConditions.Count() == 0 && lc.LoadType != LoadType.Spring && cameIn(lc)).ToList(),
                 };
                 // Iterates a snapshot because the loop appends to LoadCases; each unused interval
                 // load case also takes its connected load case with it.
@@ -75,16 +77,17 @@ namespace AtenaStudio.Preprocessor.Data.Storage
 
                 // Solution parameters are collected only after the load cases are deleted, so
                 // parameters used only by deleted load cases count as unused.
-                unusedEntities.SolutionParameters = Instance.AmParameters.Where(p => !p.IsUsed).ToList();
+                unusedEntities.SolutionParameters = Instance.AmParameters.Where(p => !p.IsUsed && cameIn(p)).ToList();
                 EntitiesDeleteHelper_New.DeleteEntities(unusedEntities);
                 // Materials are snapshotted with ToArray because deletion changes the collection
                 // while it is enumerated.
-                var unusedMaterialsGroup = new EntitiesGroup() { Materials = Instance.Materials.ToArray().Where(e => !e.IsUsed).ToList() };
+                var unusedMaterialsGroup = new EntitiesGroup() { Materials = Instance.Materials.ToArray().Where(e => !e.IsUsed && cameIn(e)).ToList() };
                 EntitiesDeleteHelper_New.DeleteEntities(unusedMaterialsGroup);
                 // A second pass catches materials that became unused only after the first
                 // deletion.
-                unusedMaterialsGroup.Materials = Instance.Materials.ToArray().Where(e => !e.IsUsed).ToList();
+                unusedMaterialsGroup.Materials = Instance.Materials.ToArray().Where(e => !e.IsUsed && cameIn(e)).ToList();
                 EntitiesDeleteHelper_New.DeleteEntities(unusedMaterialsGroup);
+                _mergedEntities = null;
 
                 // Restores default items that the deletions may have removed.
                 DataHelper.AddDefaultItemsToDataCenter(false);

@@ -283,6 +283,8 @@ namespace AtenaStudio.Preprocessor.Data.Storage {
             }
         }
 
+        private static HashSet<IProjectEntity> _mergedEntities;
+
         public static void ActivateHelpingInstance() {
             _isHelpingInstanceActive = true;
         }
@@ -298,6 +300,9 @@ namespace AtenaStudio.Preprocessor.Data.Storage {
         /// </summary>
         public static void PushHelpingDataToInstanceAndDeactivate(CommandStamp stamp) {
             DeactivateHelpingInstance();
+            // What the merge brings in, which alone the import's clean-up may delete.
+            _mergedEntities = new HashSet<IProjectEntity>(_helpingInstance.ElementTypes.Cast<IProjectEntity>().Concat(_helpingInstance.Materials)
+                .Concat(_helpingInstance.AmLoadCases).Concat(_helpingInstance.AmParameters));
 
             // Staged layers are marked inactive so that merging them does not change which layer
             // is active in the live model.
@@ -321,6 +326,9 @@ namespace AtenaStudio.Preprocessor.Data.Storage {
             pushHelpingDataToInstance(_helpingInstance.GmInterfaces2d, _instance.GmInterfaces2d, stamp);
             pushHelpingDataToInstance(_helpingInstance.GmInterfaces3d, _instance.GmInterfaces3d, stamp);
             ActiveState.Deserializing = false;
+            // The merged layers have new ids in the live model; their geometry's layer id follows.
+            foreach (var layer in _helpingInstance.Layers)
+                foreach (var gmObject in layer.AllGeometry) gmObject.CcGeometry.LayerId = layer.Id;
             #endregion with dependencies
 
             // Materials go before element types because element types refer to material ids, which

@@ -589,149 +589,160 @@ namespace AtenaStudio.Preprocessor
         ProjectOpenRecentCommand.Instance.Execute(null);
       }
 
-      if (this.parameters.HasFlag(CommandLineParameters.SilentImport))
-      {
-        ActiveState.ImportSilentMode = true;
-      }
+      // An import on the command line starts once the project's open has finished, so it goes
+      // into the opened project.
+      BackgroundWorker opening = ActiveState.DeserializingImportingWorker;
+      if (opening != null && opening.IsBusy)
+        opening.RunWorkerCompleted += (s, e) => startImport();
+      else
+        startImport();
 
-      if (this.parameters.HasFlag(CommandLineParameters.ExecuteAfterImport))
+      void startImport()
       {
-        ActiveState.ExecuteAfterImport = true;
-      }
-
-      if (atena2dImportPath != null)
-      {
-        string importToolName;
-        bool batch = false;
-        // When several import flags are set, the first one in this order decides the tool and
-        // whether it runs as a batch.
-        if (this.parameters.HasFlag(CommandLineParameters.GiDProject))
+        if (this.parameters.HasFlag(CommandLineParameters.SilentImport))
         {
-          importToolName = "GIDproject";
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.GiDFile))
-        {
-          importToolName = "GIDfile";
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.GiDCondition))
-        {
-          importToolName = "GIDcondition";
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.Atena2d))
-        {
-          importToolName = "ATENA 2D";
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.Atena3d))
-        {
-          importToolName = "ATENA 3D";
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.Ifc))
-        {
-          importToolName = "IFC";
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.Iges))
-        {
-          importToolName = "IGES";
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.Dxf))
-        {
-          importToolName = "DXF";
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.GiDBatch))
-        {
-          importToolName = "GIDproject";
-          batch = true;
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.Atena2dBatch))
-        {
-          importToolName = "ATENA 2D";
-          batch = true;
-        }
-        else if (this.parameters.HasFlag(CommandLineParameters.Atena3dBatch))
-        {
-          importToolName = "ATENA 3D";
-          batch = true;
-        }
-        else
-        {
-          // An import path can come from /cad, which sets no flag, and then this exception is
-          // thrown.
-          throw new NotSupportedException("Unsupported import type.");
+          ActiveState.ImportSilentMode = true;
         }
 
-        if (!batch)
+        if (this.parameters.HasFlag(CommandLineParameters.ExecuteAfterImport))
         {
-          if (!File.Exists(atena2dImportPath))
+          ActiveState.ExecuteAfterImport = true;
+        }
+
+        if (atena2dImportPath != null)
+        {
+          string importToolName;
+          bool batch = false;
+          // When several import flags are set, the first one in this order decides the tool and
+          // whether it runs as a batch.
+          if (this.parameters.HasFlag(CommandLineParameters.GiDProject))
           {
-            MessageBoxStd.ShowBox(MessageType.Error, "File doesn't exist", $"File import path \"{atena2dImportPath}\" doesn't exist.", MessageBoxButton.OK);
-            return;
+            importToolName = "GIDproject";
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.GiDFile))
+          {
+            importToolName = "GIDfile";
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.GiDCondition))
+          {
+            importToolName = "GIDcondition";
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.Atena2d))
+          {
+            importToolName = "ATENA 2D";
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.Atena3d))
+          {
+            importToolName = "ATENA 3D";
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.Ifc))
+          {
+            importToolName = "IFC";
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.Iges))
+          {
+            importToolName = "IGES";
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.Dxf))
+          {
+            importToolName = "DXF";
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.GiDBatch))
+          {
+            importToolName = "GIDproject";
+            batch = true;
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.Atena2dBatch))
+          {
+            importToolName = "ATENA 2D";
+            batch = true;
+          }
+          else if (this.parameters.HasFlag(CommandLineParameters.Atena3dBatch))
+          {
+            importToolName = "ATENA 3D";
+            batch = true;
           }
           else
           {
-            string name = Path.GetFileName(atena2dImportPath);
-            ImportCommand.Instance.Import(importToolName, name, atena2dImportPath, true);
-          }
-        }
-        else //batch
-        {
-          if (!Directory.Exists(atena2dImportPath))
-          {
-            MessageBoxStd.ShowBox(MessageType.Error, "Directory doesn't exist", $"Directory import path \"{atena2dImportPath}\" doesn't exist.", MessageBoxButton.OK);
-            return;
+            // An import path can come from /cad, which sets no flag, and then this exception is
+            // thrown.
+            throw new NotSupportedException("Unsupported import type.");
           }
 
-          var importers = new List<Tuple<Importer, string, string>>();
-          bool gidBatchFlag = this.parameters.HasFlag(CommandLineParameters.GiDBatch);
-          bool atena2dBatchFlag = this.parameters.HasFlag(CommandLineParameters.Atena2dBatch);
-          bool atena3dBatchFlag = this.parameters.HasFlag(CommandLineParameters.Atena3dBatch);
-
-          string batchExt = null;
-          if (gidBatchFlag)
+          if (!batch)
           {
-            batchExt = ".geo";
-          }
-          else if (atena2dBatchFlag)
-          {
-            batchExt = ".cc2";
-          }
-          else if (atena3dBatchFlag)
-          {
-            batchExt = ".jalbera";
-          }
-          else
-          {
-            throw new NotSupportedException("Unsupported batch import type.");
-          }
-
-          // Only files inside subfolders are imported; files directly in the batch folder are
-          // skipped. Extensions are matched case-sensitively, so "x.CC2" is not taken.
-          foreach (var directories in Directory.GetDirectories(atena2dImportPath))
-          {
-            DirectoryInfo di = new DirectoryInfo(directories);
-            List<string> fileNames = Directory.EnumerateFiles(directories, "*", SearchOption.AllDirectories).Where(s =>
-              // including case sensitive extension
-              s.EndsWith(batchExt)).ToList();
-
-            // Every importer is created first, each with its argument captured at once because
-            // ActiveImportArgument changes on the next Import call; the runner then runs them all
-            // together.
-            ActiveState.BatchImporting = true;
-            foreach (var name in fileNames)
+            if (!File.Exists(atena2dImportPath))
             {
-              var importer = ImportCommand.Instance.Import(importToolName, name, name, false);
-              // A file whose import was refused or ended at once hands back no importer and is left out.
-              if (importer != null)
-                importers.Add(new Tuple<Importer, string, string>(importer, name, ImportCommand.Instance.ActiveImportArgument));
+              MessageBoxStd.ShowBox(MessageType.Error, "File doesn't exist", $"File import path \"{atena2dImportPath}\" doesn't exist.", MessageBoxButton.OK);
+              return;
+            }
+            else
+            {
+              string name = Path.GetFileName(atena2dImportPath);
+              ImportCommand.Instance.Import(importToolName, name, atena2dImportPath, true);
             }
           }
+          else //batch
+          {
+            if (!Directory.Exists(atena2dImportPath))
+            {
+              MessageBoxStd.ShowBox(MessageType.Error, "Directory doesn't exist", $"Directory import path \"{atena2dImportPath}\" doesn't exist.", MessageBoxButton.OK);
+              return;
+            }
 
-          ImportBatchRunner runner = new ImportBatchRunner(importers, atena2dImportPath);
-          runner.StartRunImporters();
+            var importers = new List<Tuple<Importer, string, string>>();
+            bool gidBatchFlag = this.parameters.HasFlag(CommandLineParameters.GiDBatch);
+            bool atena2dBatchFlag = this.parameters.HasFlag(CommandLineParameters.Atena2dBatch);
+            bool atena3dBatchFlag = this.parameters.HasFlag(CommandLineParameters.Atena3dBatch);
+
+            string batchExt = null;
+            if (gidBatchFlag)
+            {
+              batchExt = ".geo";
+            }
+            else if (atena2dBatchFlag)
+            {
+              batchExt = ".cc2";
+            }
+            else if (atena3dBatchFlag)
+            {
+              batchExt = ".jalbera";
+            }
+            else
+            {
+              throw new NotSupportedException("Unsupported batch import type.");
+            }
+
+            // Only files inside subfolders are imported; files directly in the batch folder are
+            // skipped. Extensions are matched case-sensitively, so "x.CC2" is not taken.
+            foreach (var directories in Directory.GetDirectories(atena2dImportPath))
+            {
+              DirectoryInfo di = new DirectoryInfo(directories);
+              List<string> fileNames = Directory.EnumerateFiles(directories, "*", SearchOption.AllDirectories).Where(s =>
+                // including case sensitive extension
+                s.EndsWith(batchExt)).ToList();
+
+              // Every importer is created first, each with its argument captured at once because
+              // ActiveImportArgument changes on the next Import call; the runner then runs them all
+              // together.
+              ActiveState.BatchImporting = true;
+              foreach (var name in fileNames)
+              {
+                var importer = ImportCommand.Instance.Import(importToolName, name, name, false);
+                // A file whose import was refused or ended at once hands back no importer and is left out.
+                if (importer != null)
+                  importers.Add(new Tuple<Importer, string, string>(importer, name, ImportCommand.Instance.ActiveImportArgument));
+              }
+            }
+
+            ImportBatchRunner runner = new ImportBatchRunner(importers, atena2dImportPath);
+            runner.StartRunImporters();
+          }
         }
+        // Silent mode lasts only for the start-up import and is not reset when a missing path
+        // returns early.
+        ActiveState.ImportSilentMode = false;
       }
-      // Silent mode lasts only for the start-up import and is not reset when a missing path
-      // returns early.
-      ActiveState.ImportSilentMode = false;
       #endregion
     }
 

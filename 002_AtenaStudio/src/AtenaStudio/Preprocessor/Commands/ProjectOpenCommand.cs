@@ -318,8 +318,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     PreWindowManager.Instance.SaveRecentImports();
                 }
                 
-                // The project is marked unchanged even after an import.
-                PreProject.Instance.NeedToSave = false;
+                // An opened project is unchanged; a merged one has changed and asks to be saved.
+                PreProject.Instance.NeedToSave = import;
             };
 
 

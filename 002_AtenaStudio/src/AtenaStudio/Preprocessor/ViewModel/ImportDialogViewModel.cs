@@ -21,12 +21,15 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public LayerViewModel(Layer layer)
         {
             IsImported = true;
+            _importedId = layer.ImportedId;
             Name = layer.Name;
             Color = layer.Color;
             IsVisible = layer.IsVisible;
             IsLocked = layer.IsLocked;
             IsTransparent = layer.IsTransparent;
         }
+
+        private readonly int _importedId;
 
         public bool IsImported { get; set; }
         public string Name { get; set; }
@@ -39,9 +42,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public Layer ToLayer()
         {
             // Builds a new Layer object from the edited values and leaves the source layer
-            // untouched.
+            // untouched. It keeps the file layer's place, by which the importer finds its
+            // entities under an edited name.
             return new Layer(null, true, null)
             {
+                ImportedId = _importedId,
                 Name = Name,
                 Color = Color,
                 IsVisible = IsVisible,

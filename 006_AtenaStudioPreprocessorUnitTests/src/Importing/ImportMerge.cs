@@ -1,0 +1,111 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Dxf;
+using AtenaStudio.Preprocessor.Logging;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.UnitTests.Common;
+
+namespace AtenaStudio.Preprocessor.UnitTests.Importing
+{
+    /// <summary>
+    /// A DXF import into an open project as ImportCommand runs it: the import dialog's layers,
+    /// the importer filling the staging instance, the merge into the live model and the
+    /// finalizing of the import.
+    /// </summary>
+    [TestClass]
+    public class ImportMerge
+    {
+        [ClassInitialize]
+        public static void TestClassInitialize(TestContext testContext)
+        {
+            CommonUnitTestsClass.TestClassInitialize();
+        }
+
+        [TestInitialize]
+        public void TestInitialize()
+        {
+            CommonUnitTestsClass.TestInitialize(true);
+        }
+
+        [TestCleanup]
+        public void TestCleanup()
+        {
+            CommonUnitTestsClass.TestCleanup();
+        }
+
+        [TestMethod]
+        public void DxfLayerRenamedInTheImportDialog_TakesItsEntitiesUnderTheNewName()
+        {
+            importDxf(dialog => dialog.Layers.Single(l => l.Name == "A").Name = "Walls");
+
+            Layer walls = DataCenter.Instance.Layers.Single(l => l.Name == "Walls");
+            Assert.AreEqual(1, walls.Curves.Count, "The line of file layer A lands on the renamed layer.");
+        }
+
+        [TestMethod]
+        public void MergedLayer_ItsGeometryCarriesTheLayersNewId()
+        {
+            // Two layers in the project, so the merged layer's id differs from its staging id.
+            ScriptExecuteCommand.Instance.Execute("layer(name = \"Layer 2\")");
+            importDxf(null);
+
+            Layer a = DataCenter.Instance.Layers.Single(l => l.Name == "A");
+            GmCurve line = a.Curves.Values.Single();
+            Assert.AreEqual(a.Id, line.CcGeometry.LayerId, "Respect layers reads the geometry's layer id.");
+        }
+
+        [TestMethod]
+        public void ImportCleanUp_KeepsTheProjectsOwnUnusedTypesAndMaterials()
+        {
+            ScriptExecuteCommand.Instance.Execute(
+                "material(name = \"Concrete\", prototype = \"Elastic\", generator = \"Main\")\n" +
+                "elementType(name = \"Not yet assigned\", type = \"ProxyType\", material = \"Concrete\")");
+
+            importDxf(null);
+
+            Assert.IsTrue(DataCenter.Instance.ElementTypes.Any(t => t.Name == "Not yet assigned"));
+            Assert.IsTrue(DataCenter.Instance.Materials.Any(m => m.Name == "Concrete"));
+        }
+
+        /// <summary>
+        /// Imports a line on file layer A: the dialog's layers (edited by the test, all kept,
+        /// scale 1), the importer's work in the staging instance, then the merge and the
+        /// finalizing, as ImportCommand does when the importer completes.
+        /// </summary>
+        private static void importDxf(Action<ImportDialogViewModel> editDialog)
+        {
+            string filePath = Path.Combine(Path.GetTempPath(), "ImportMergeLine.dxf");
+            File.WriteAllLines(filePath, new[]
+            {
+                "0", "SECTION", "2", "HEADER", "9", "$ACADVER", "1", "AC1032", "0", "ENDSEC",
+                "0", "SECTION", "2", "ENTITIES",
+                "0", "LINE", "8", "A", "10", "0", "20", "0", "30", "0", "11", "2", "21", "0", "31", "0",
+                "0", "ENDSEC", "0", "EOF",
+            });
+            ActiveState.Importing = true;
+            ActiveState.DataCenterBatchMode = true;
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.DxfImport);
+            DataCenter.ActivateHelpingInstance();
+            var importer = new DxfImporter(ActiveState.Log);
+            importer.SetPath(filePath);
+            Assert.IsTrue(importer.CheckVersion());
+            var dialog = new ImportDialogViewModel(importer.LoadLayers());
+            editDialog?.Invoke(dialog);
+            importer.Scale = dialog.Scale;
+            importer.Layers = dialog.Layers.Where(vm => vm.IsImported).Select(vm => vm.ToLayer()).ToList();
+            importer.BackgroundWorker_DoWork(null, new DoWorkEventArgs(null));
+            DataCenter.PushHelpingDataToInstanceAndDeactivate(null);
+            DataCenter.Instance.FinalizeImportingOrDeserializing();
+            ActiveState.Log = null;
+            File.Delete(filePath);
+        }
+    }
+}
