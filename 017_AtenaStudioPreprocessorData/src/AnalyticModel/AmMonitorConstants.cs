@@ -176,14 +176,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		public static List<int> OutputDataTypesFilterReinforcement => OutputDataTypesFilterReinf;
 
 		/// <summary>
-		/// Max, Min and their per-load-factor variants are the operations offered for LSS output.
+		/// Maximum, Minimum, Summation and Average are the operations offered for every output.
 		/// </summary>
 		public static List<int> MathOperationFilterCommon => MathOperationFilterLSS;
 
 		private static readonly List<int> OutputDataTypesFilterCS = new List<int> { (int)OutputDataType.CrackWidth, (int)OutputDataType.Stress,
 			(int)OutputDataType.PrincipalStress, (int)OutputDataType.PrincipalStrain, (int)OutputDataType.CrackWidth, (int)OutputDataType.PrincipalStress,
-			(int)OutputDataType.Displacements, (int)OutputDataType.Displacements, (int)OutputDataType.Reinforcement, (int)OutputDataType.Reinforcement,
-			(int)OutputDataType.InternalForces, (int)OutputDataType.InterfaceDisplacement, (int)OutputDataType.Displacements, (int)OutputDataType.InterfaceStress, (int)OutputDataType.Displacements };
+			(int)OutputDataType.Displacements, (int)OutputDataType.Reactions, (int)OutputDataType.Reinforcement, (int)OutputDataType.Reinforcement,
+			(int)OutputDataType.InternalForces, (int)OutputDataType.InterfaceDisplacement, (int)OutputDataType.Strain, (int)OutputDataType.InterfaceStress, (int)OutputDataType.Displacements };
 		/// <summary>
 		/// Starts as a copy of the CS filter and appends point-only kinds, so every CS entry is
 		/// also in this list; a kind added to the CS list appears here too.
@@ -212,7 +212,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		OutputDataType.PrincipalStress, OutputDataType.PrincipalStrain, OutputDataType.CrackWidth, OutputDataType.SpringStress, OutputDataType.PrincipalStress, OutputDataType.PrincipalStrain, OutputDataType.Reactions,
 		OutputDataType.InternalForces, OutputDataType.InterfaceDisplacement, OutputDataType.PrincipalPlasticStrain, OutputDataType.Reinforcement, OutputDataType.Reinforcement, OutputDataType.InterfaceStress};
 
-		private static readonly List<int> MathOperationFilterLSS = new List<int> { (int)MathOperation.Maximum, (int)MathOperation.Maximum, (int)MathOperation.Minimum, (int)MathOperation.Minimum };
+		private static readonly List<int> MathOperationFilterLSS = new List<int> { (int)MathOperation.Maximum, (int)MathOperation.Summation, (int)MathOperation.Minimum, (int)MathOperation.Average };
 		/// <summary>
 		/// 2D and axisymmetric offer the same subjects; only 3D adds Solid.
 		/// </summary>

@@ -791,6 +791,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             writer.WriteAttributeString("SolutionMethod", SolutionMethod.ToString());
             writer.WriteAttributeString("OptimizationAlgorithm", OptimizationAlgorithm.ToString());
             writer.WriteAttributeString("SolutionMethodSubtype", SolutionMethodSubtype.ToString());
+            writer.WriteAttributeString("UpdateStrategy", UpdateStrategy.ToString());
+            writer.WriteAttributeString("PredictorType", PredictorType.ToString());
             writer.WriteAttributeString("LinearSolver", LinearSolver.ToString());
             writer.WriteAttributeString("ExtendAccuracyFactor", ExtendAccuracyFactor.ToInvariantString());
             writer.WriteAttributeString("SolverIterationLimit", SolverIterationLimit.ToString());

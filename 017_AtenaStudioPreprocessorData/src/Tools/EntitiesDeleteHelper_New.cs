@@ -1071,8 +1071,9 @@ namespace AtenaStudio.Preprocessor.Data.Tools
 
         /// <summary>
         /// With a stamp, every parameter's state is saved before any of them is unregistered, so
-        /// undo can restore parameters that reference each other. Registered entities are removed
-        /// without a stamp, so that step is not separately undoable.
+        /// undo can restore parameters that reference each other. A point that uses a deleted
+        /// parameter keeps its present coordinates as plain numbers. Registered entities are
+        /// removed without a stamp, so that step is not separately undoable.
         /// </summary>
         private static void deleteGlobalParameters(EntitiesGroup group, CommandStamp stamp)
         {
@@ -1087,6 +1088,11 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                 }
                 foreach (GlobalParameter param in group.GlobalParameters)
                 {
+                    foreach (GmPoint point in param.RegisteredEntities.Keys.OfType<GmPoint>().ToList())
+                    {
+                        DataCenter.Instance.GmPoints.Save(point, stamp);
+                        point.RefreshLocationFromCcPoint(stamp);
+                    }
                     param.RemoveAllRegistredEntities(null);
                     DataCenter.Instance.GlobalParameters.Remove(param.Id, stamp != null, stamp);
                 }

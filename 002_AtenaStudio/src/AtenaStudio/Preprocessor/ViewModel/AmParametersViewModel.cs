@@ -158,9 +158,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                // Line search is hidden for nonlinear static analyses. This depends on the
-                // project, not the model, so no setter here raises it.
-                return PreProject.Instance.AnalysisType == AnalysisType.Static
+                // Line search is hidden for transport analyses, which have none. This depends on
+                // the project, not the model, so no setter here raises it.
+                return PreProject.Instance.AnalysisType == AnalysisType.Transport
                     ? Visibility.Collapsed
                     : Visibility.Visible;
             }
@@ -250,8 +250,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public bool RepeatNoConvergedStepIsEnabled
         {
-            // Repeating an unconverged step is unavailable for nonlinear static analyses.
-            get { return PreProject.Instance.AnalysisType != AnalysisType.Static; }
+            // Repeating an unconverged step is unavailable for transport analyses.
+            get { return PreProject.Instance.AnalysisType != AnalysisType.Transport; }
         }
 
         #endregion
@@ -585,11 +585,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
 
                     // Turning custom criteria off resets the values to the defaults for the
-                    // current analysis type. Nonlinear static analyses use the T set, and every
+                    // current analysis type. Transport analyses use the T set, and every
                     // other type uses the CDS set.
                     if (value == false)
                     {
-                        if (PreProject.Instance.AnalysisType == AnalysisType.Static)
+                        if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
                         {
                             this.SetDefaultValues(AmParametersConstants.DefaultBreakCriteriaT);
                         }
