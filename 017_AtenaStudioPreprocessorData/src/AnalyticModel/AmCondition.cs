@@ -636,7 +636,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// </summary>
         /// <param name="geometry">Geometry.</param>
         /// <returns>geometry</returns>
-        protected GmObject GetGeometryWithElType(GmObject geometry)
+        protected internal GmObject GetGeometryWithElType(GmObject geometry)
         {
             // A master geometry of a slave/master mesh definition is returned as it is, even if it
             // has no element type itself.
@@ -656,7 +656,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // A point looks upward in this order: parent simple curves, their surfaces, then their
             // solids. The first level that has any element type wins. The result stays null when
-            // no level has one or the geometry is a solid.
+            // no level has one. A solid with an element type is its own geometry with element type.
             if (geometry is GmPoint)
             {
                 var usingSimpleCurveList = (geometry as GmPoint).ParentCurves.OfType<GmSimpleCurve>();
@@ -673,9 +673,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     geometryWithElType = usingSimpleCurveList.Select(s => s.ParentSurfaces.Select(m => m.ParentSolids.FirstOrDefault(n => n.ElementType != null)).FirstOrDefault()).FirstOrDefault();
                 }
             }
-            else if (geometry is GmCurve)
+            else if (geometry is GmSimpleCurve simpleCurve)
             {
-                var simpleCurve = geometry as GmSimpleCurve;
                 if (simpleCurve.ElementType != null)
                 {
                     geometryWithElType = simpleCurve;
@@ -700,6 +699,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     geometryWithElType = surface.ParentSolids.FirstOrDefault(s => s.ElementType != null);
                 }
+            }
+            else if (geometry is GmSolid && geometry.ElementType != null)
+            {
+                geometryWithElType = geometry;
             }
 
             return geometryWithElType;

@@ -2339,11 +2339,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 						}
 						return true;
 					}
-					// For types in the strict list, the geometry must carry a BEType element type.
-					// Conditions that can be assigned only to a selection are exempt from this
-					// rule.
+					// For types in the strict list, the geometry or the parent the INP writer takes
+					// its element type from (a face's or vertex's solid) must carry a BEType
+					// element type. Conditions that can be assigned only to a selection are exempt
+					// from this rule.
 					if (ElTypeOnEntityStrictlyFilter.Contains((int)cond.ConditionType)) {
-						ElementType elementType = gmObject.ElementType;
+						ElementType elementType = gmObject.ElementType?.ElementMainType == ElementMainType.BEType
+							? gmObject.ElementType : cond.GetGeometryWithElType(gmObject)?.ElementType;
 						if ((elementType == null || elementType.ElementMainType != ElementMainType.BEType) && !cond.CanAssignOnlyToSelection) {
 							string message = string.Format(Analysis.CanAssignToBEType, cond.ConditionType.GetName());
 							MessageLoggingCenter.Instance.ErrorMessage(message);
