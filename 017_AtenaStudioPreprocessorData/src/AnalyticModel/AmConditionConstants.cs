@@ -2114,6 +2114,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			DefaultValuesDisplacement["DisplacementYUnit"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 			DefaultValuesDisplacement["DisplacementZUnit"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
+			DefaultValuesRotation["RotationXUnit"] = UnitsConverter.GetDefaultUnitsFor("ANGLE", unitsSystem);
+			DefaultValuesRotation["RotationYUnit"] = UnitsConverter.GetDefaultUnitsFor("ANGLE", unitsSystem);
+			DefaultValuesRotation["RotationZUnit"] = UnitsConverter.GetDefaultUnitsFor("ANGLE", unitsSystem);
+
 			DefaultValuesLoadForce["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
 			DefaultValuesLoadForcePoint["FXUnit"] = UnitsConverter.GetDefaultUnitsFor("FORCE", unitsSystem);
@@ -2151,14 +2155,21 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				UnitsConverter.GetDefaultUnitsFor("DELTA_UNIT_TEMPERATURE", unitsSystem);
 			DefaultValuesTemperature["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
+			DefaultValuesHumidity["HumidityUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 			DefaultValuesHumidity["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
+			DefaultValuesDirichletHumidity["DirichletHumidityUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 
 			DefaultValuesInitialTemperature["InitialTemperatureUnit"] = UnitsConverter.GetDefaultUnitsFor("UNIT_TEMPERATURE", unitsSystem);
 			DefaultValuesInitialTemperature["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
+			DefaultValuesInitialHumidity["InitialHumidityUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 			DefaultValuesInitialHumidity["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
+			DefaultValuesInitialStrain["InitialStrainXUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
+			DefaultValuesInitialStrain["InitialStrainYUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
+			DefaultValuesInitialStrain["InitialStrainZUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 			DefaultValuesInitialStrain["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
+			DefaultValuesPrestressingByStrain["InitialStrainUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 
 			DefaultValuesInitialStress["InitialStressXUnit"] = UnitsConverter.GetDefaultUnitsFor("STRESS", unitsSystem);
 			DefaultValuesInitialStress["InitialStressYUnit"] = UnitsConverter.GetDefaultUnitsFor("STRESS", unitsSystem);

@@ -286,7 +286,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // These attribute names must match the ones read in DeserializeFrom. A bool is written
             // as "True" or "False", and an enum as its member name.
             writer.WriteAttributeString("SolidCondition", SolidCondition.ToString());
-            writer.WriteAttributeString("ContactName", ContactName.ToString());
+            if (ContactName != null)
+                writer.WriteAttributeString("ContactName", ContactName);
             writer.WriteAttributeString("ConnectDisplacementX", ConnectDisplacementX.ToString());
             writer.WriteAttributeString("ConnectDisplacementY", ConnectDisplacementY.ToString());
             writer.WriteAttributeString("ConnectDisplacementZ", ConnectDisplacementZ.ToString());

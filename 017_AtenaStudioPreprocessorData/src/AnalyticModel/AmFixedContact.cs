@@ -179,8 +179,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             base.Serialize(writer);
 
             writer.WriteAttributeString(nameof(TypeOfCondition), TypeOfCondition.ToString());
-            // ContactName must not be null here, because ToString is called on it.
-            writer.WriteAttributeString(nameof(ContactName), ContactName.ToString());
+            // A contact without a name writes none and opens without one.
+            if (ContactName != null)
+                writer.WriteAttributeString(nameof(ContactName), ContactName);
             writer.WriteAttributeString(nameof(ConnectX), ConnectX.ToString());
             writer.WriteAttributeString(nameof(ConnectY), ConnectY.ToString());
             writer.WriteAttributeString(nameof(ConnectZ), ConnectZ.ToString());
