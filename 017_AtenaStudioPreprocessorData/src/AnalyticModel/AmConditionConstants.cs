@@ -1593,19 +1593,18 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)BcCoordinateSystem.LocalLinear
 		};
 
+		// Supports offer the systems their writers handle: a system referenced in 1D is a line,
+		// in 2D a plane.
 		public static readonly List<int> CoordinateSystemFilterConstraint3D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.GlobalConstant,
-			(int)BcCoordinateSystem.Local,
-			(int)BcCoordinateSystem.GlobalLinear,
-			(int)BcCoordinateSystem.LocalLinear
+			(int)BcCoordinateSystem.InclinedLine,
+			(int)BcCoordinateSystem.InclinedPlane
 		};
 
 		public static readonly List<int> CoordinateSystemFilterConstraint2D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.GlobalConstant,
-			(int)BcCoordinateSystem.Local,
-			(int)BcCoordinateSystem.GlobalLinear
+			(int)BcCoordinateSystem.InclinedLine,
+			(int)BcCoordinateSystem.InclinedPlane
 		};
 
 		public static readonly List<int> CoordinateSystemFilterLoadForce = new List<int> {
