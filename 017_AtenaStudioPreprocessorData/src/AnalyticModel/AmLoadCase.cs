@@ -1083,12 +1083,21 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     var selection = new StringBuilder();
                     var selectionLoad = new StringBuilder();
-                    // Every assigned curve or surface gets its own MACRO_JOINT block with
+                    // Every assigned point, curve or surface gets its own MACRO_JOINT block with
                     // coordinates keyed by point id. Ordering by Id keeps the output stable
                     // between writes.
                     sb.FormatInvariantAppendLine("MACRO_JOINT COORDINATES ");
 
-                    if (geometry.GmObjectType == GmObjectType.Curve)
+                    if (geometry is GmPoint point)
+                    {
+                        // A point gets its one force value.
+                        sb.FormatInvariantAppendLine("{0} {1} {2} {3}", point.Id, point.X, point.Y, point.Z);
+                        selection.FormatInvariantAppend("SELECTION \"LOAD_UNIVERSALLY_{0}_{1}_Interval2\" LIST {1}",
+                            geometry.GmObjectType.ToString(), geometry.Id);
+                        selectionLoad.FormatInvariantAppend("SELECTION_REAL \"LOAD_UNIVERSALLY_{0}_{1}_Interval2_Load\" LIST {2}",
+                            geometry.GmObjectType.ToString(), geometry.Id, load.ForceInpUnits);
+                    }
+                    else if (geometry.GmObjectType == GmObjectType.Curve)
                     {
                         var curve = geometry as GmCurve;
                         sb.FormatInvariantAppendLine("{0} {1} {2} {3}",
