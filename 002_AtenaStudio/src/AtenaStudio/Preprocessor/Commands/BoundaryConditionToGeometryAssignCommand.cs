@@ -352,7 +352,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     // The clone inherits the master's settings and load case; only its role and
                     // automatic name differ.
-                    var cc = tmp.CreateClone(Base.CloneTypes.WithLinks) as AmFixedContact;
+                    var cc = tmp.CreateClone(Base.CloneTypes.WithoutLinks) as AmFixedContact;
                     cc.TypeOfCondition = BcMasterSlave.Slave;
                     cc.Name = cc.GetAutomaticName();
 
