@@ -608,7 +608,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         /// static projects, as the demo licence allows) of elastic concrete with the given element
         /// types, and a task whose one interval uses a solution parameter set.
         /// </summary>
-        private static StringBuilder modelScript(string elementTypes = YoungConcrete)
+        internal static StringBuilder modelScript(string elementTypes = YoungConcrete)
         {
             StringBuilder script = new StringBuilder();
             script.AppendLine(@"line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
@@ -649,7 +649,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         /// The number a dialog's text box bound through BindingWithUnits to a value and its unit
         /// shows, after which the given text is typed in it (written back on losing focus).
         /// </summary>
-        private static double typeWithUnits(object viewModel, string property, string text)
+        internal static double typeWithUnits(object viewModel, string property, string text)
         {
             IMultiValueConverter converter = ((MultiBinding)new BindingWithUnits().ProvideValue(null)).Converter;
             PropertyInfo value = viewModel.GetType().GetProperty(property);
@@ -659,7 +659,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             return shown;
         }
 
-        private static string writeInp(StringBuilder script)
+        internal static string writeInp(StringBuilder script)
         {
             ScriptExecuteCommand.Instance.Execute(script.ToString());
             InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
@@ -670,7 +670,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         /// The lines a condition writes: from its comment line to the next condition or the end
         /// of its load case.
         /// </summary>
-        private static string conditionOutput(string inp, string name)
+        internal static string conditionOutput(string inp, string name)
         {
             Match condition = Regex.Match(inp, "// Condition \"" + name + "\"[^;]*?(?=// Condition|;)");
             Assert.IsTrue(condition.Success, $"Condition \"{name}\" not written.");
