@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
@@ -70,9 +74,15 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             Assert.IsFalse(output.Contains("Missing element type"), output);
         }
 
-        [TestMethod]
+        [STATestMethod]
         public void SelfWeight_TypedInTheShownUnits_IsWrittenAsTyped()
         {
+            // The weight panel's Z box binds the value through the unit shown beside it.
+            MultiBinding zBox = textBoxes(new BcWeightControl()).Select(t => BindingOperations.GetMultiBinding(t, TextBox.TextProperty))
+                .SingleOrDefault(m => m != null && ((Binding)m.Bindings[0]).Path.Path == "Weight.WeightZ");
+            Assert.IsNotNull(zBox, "The weight value is not bound through its unit.");
+            Assert.AreEqual("Weight.WeightZUnit", ((Binding)zBox.Bindings[1]).Path.Path);
+
             // -0.023 typed beside the dialog's MN/m^3.
             AmCondition weight = createAndAssign(ConditionSubject.Solid, "BodyForce", ConditionType.Weight, "solids", 1, vm =>
             {
@@ -164,6 +174,12 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             ScriptExecuteCommand.Instance.Execute($"conditionToGeometryAssign(name = \"{vm.Condition.Name}\", {entities} = [{id}])");
             Assert.AreEqual(1, vm.Condition.AssignedGeometry.Count, $"The {type} was refused on {entities} {id}.");
             return vm.Condition;
+        }
+
+        private static IEnumerable<TextBox> textBoxes(DependencyObject parent)
+        {
+            return LogicalTreeHelper.GetChildren(parent).OfType<DependencyObject>()
+                .SelectMany(c => c is TextBox t ? new[] { t } : textBoxes(c));
         }
 
         private static string writeLoadCases()
