@@ -649,7 +649,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         /// The number a dialog's text box bound through BindingWithUnits to a value and its unit
         /// shows, after which the given text is typed in it (written back on losing focus).
         /// </summary>
-        private static double typeWithUnits(object viewModel, string property, string text)
+        internal static double typeWithUnits(object viewModel, string property, string text)
         {
             IMultiValueConverter converter = ((MultiBinding)new BindingWithUnits().ProvideValue(null)).Converter;
             PropertyInfo value = viewModel.GetType().GetProperty(property);
@@ -670,7 +670,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         /// The lines a condition writes: from its comment line to the next condition or the end
         /// of its load case.
         /// </summary>
-        private static string conditionOutput(string inp, string name)
+        internal static string conditionOutput(string inp, string name)
         {
             Match condition = Regex.Match(inp, "// Condition \"" + name + "\"[^;]*?(?=// Condition|;)");
             Assert.IsTrue(condition.Success, $"Condition \"{name}\" not written.");

@@ -1593,19 +1593,18 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			(int)BcCoordinateSystem.LocalLinear
 		};
 
+		// Supports offer the systems their writers handle: a system referenced in 1D is a line,
+		// in 2D a plane.
 		public static readonly List<int> CoordinateSystemFilterConstraint3D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.GlobalConstant,
-			(int)BcCoordinateSystem.Local,
-			(int)BcCoordinateSystem.GlobalLinear,
-			(int)BcCoordinateSystem.LocalLinear
+			(int)BcCoordinateSystem.InclinedLine,
+			(int)BcCoordinateSystem.InclinedPlane
 		};
 
 		public static readonly List<int> CoordinateSystemFilterConstraint2D = new List<int> {
 			(int)BcCoordinateSystem.Global,
-			(int)BcCoordinateSystem.GlobalConstant,
-			(int)BcCoordinateSystem.Local,
-			(int)BcCoordinateSystem.GlobalLinear
+			(int)BcCoordinateSystem.InclinedLine,
+			(int)BcCoordinateSystem.InclinedPlane
 		};
 
 		public static readonly List<int> CoordinateSystemFilterLoadForce = new List<int> {
@@ -2114,6 +2113,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			DefaultValuesDisplacement["DisplacementYUnit"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 			DefaultValuesDisplacement["DisplacementZUnit"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
+			DefaultValuesRotation["RotationXUnit"] = UnitsConverter.GetDefaultUnitsFor("ANGLE", unitsSystem);
+			DefaultValuesRotation["RotationYUnit"] = UnitsConverter.GetDefaultUnitsFor("ANGLE", unitsSystem);
+			DefaultValuesRotation["RotationZUnit"] = UnitsConverter.GetDefaultUnitsFor("ANGLE", unitsSystem);
+
 			DefaultValuesLoadForce["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
 			DefaultValuesLoadForcePoint["FXUnit"] = UnitsConverter.GetDefaultUnitsFor("FORCE", unitsSystem);
@@ -2151,14 +2154,21 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				UnitsConverter.GetDefaultUnitsFor("DELTA_UNIT_TEMPERATURE", unitsSystem);
 			DefaultValuesTemperature["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
+			DefaultValuesHumidity["HumidityUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 			DefaultValuesHumidity["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
+			DefaultValuesDirichletHumidity["DirichletHumidityUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 
 			DefaultValuesInitialTemperature["InitialTemperatureUnit"] = UnitsConverter.GetDefaultUnitsFor("UNIT_TEMPERATURE", unitsSystem);
 			DefaultValuesInitialTemperature["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
+			DefaultValuesInitialHumidity["InitialHumidityUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 			DefaultValuesInitialHumidity["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
 
+			DefaultValuesInitialStrain["InitialStrainXUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
+			DefaultValuesInitialStrain["InitialStrainYUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
+			DefaultValuesInitialStrain["InitialStrainZUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 			DefaultValuesInitialStrain["CoordinateUnits"] = UnitsConverter.GetDefaultUnitsFor("LENGTH", unitsSystem);
+			DefaultValuesPrestressingByStrain["InitialStrainUnit"] = UnitsConverter.GetDefaultUnitsFor("PERCENT", unitsSystem);
 
 			DefaultValuesInitialStress["InitialStressXUnit"] = UnitsConverter.GetDefaultUnitsFor("STRESS", unitsSystem);
 			DefaultValuesInitialStress["InitialStressYUnit"] = UnitsConverter.GetDefaultUnitsFor("STRESS", unitsSystem);
@@ -2339,11 +2349,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 						}
 						return true;
 					}
-					// For types in the strict list, the geometry must carry a BEType element type.
-					// Conditions that can be assigned only to a selection are exempt from this
-					// rule.
+					// For types in the strict list, the geometry or the parent the INP writer takes
+					// its element type from (a face's or vertex's solid) must carry a BEType
+					// element type. Conditions that can be assigned only to a selection are exempt
+					// from this rule.
 					if (ElTypeOnEntityStrictlyFilter.Contains((int)cond.ConditionType)) {
-						ElementType elementType = gmObject.ElementType;
+						ElementType elementType = gmObject.ElementType?.ElementMainType == ElementMainType.BEType
+							? gmObject.ElementType : cond.GetGeometryWithElType(gmObject)?.ElementType;
 						if ((elementType == null || elementType.ElementMainType != ElementMainType.BEType) && !cond.CanAssignOnlyToSelection) {
 							string message = string.Format(Analysis.CanAssignToBEType, cond.ConditionType.GetName());
 							MessageLoggingCenter.Instance.ErrorMessage(message);
