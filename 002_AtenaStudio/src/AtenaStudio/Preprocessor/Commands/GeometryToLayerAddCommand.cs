@@ -78,9 +78,12 @@ namespace AtenaStudio.Preprocessor.Commands
         /// <param name="stamp">The stamp<see cref="CommandStamp"/>.</param>
         public override void Undo(CommandStamp stamp)
         {
-            // Restores layers and every geometry collection linked to this stamp; then clears the
+            // Restores layers, geometry and what SetLayer saves with it (conditions with their load
+            // cases, monitors, selections, mesh parameters) under this stamp; then clears the
             // layers tree selection because the selected nodes may now sit in different layers.
-            UndoAndLink(stamp, DataCenter.Instance.Layers, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d);
+            UndoAndLink(stamp, DataCenter.Instance.Layers, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d,
+                DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
+                DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.FEMeshAdvancedParams);
             if (PreWindowManager.Instance.LayersVM != null)
             {
                 PreWindowManager.Instance.LayersVM.SelectedNodes.Clear();
@@ -97,7 +100,9 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // Reapplies the same stamp-linked changes as Undo reverts, followed by the same tree
             // reload and redraw.
-            RedoAndLink(stamp, DataCenter.Instance.Layers, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d);
+            RedoAndLink(stamp, DataCenter.Instance.Layers, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d,
+                DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
+                DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.FEMeshAdvancedParams);
             if (PreWindowManager.Instance.LayersVM != null)
             {
                 PreWindowManager.Instance.LayersVM.SelectedNodes.Clear();
