@@ -80,7 +80,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Undo(CommandStamp stamp)
         {
-            // Geometry, conditions, monitors, selections, element types, all four mesh setting
+            // Geometry, conditions with their load cases and the tasks using them, monitors,
+            // selections, element types, all four mesh setting
             // collections and layers are restored together because assigning can change links
             // across them.
             UndoAndLink(stamp, new IPreprocessorCollection[]
@@ -91,6 +92,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.GmSolids,
                     DataCenter.Instance.ElementTypes,
                     DataCenter.Instance.AmConditions,
+                    DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks,
                     DataCenter.Instance.AmMonitors,
                     DataCenter.Instance.AmSelections,
                     DataCenter.Instance.FEMeshSizeParams,
@@ -112,6 +114,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.GmSolids,
                     DataCenter.Instance.ElementTypes,
                     DataCenter.Instance.AmConditions,
+                    DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks,
                     DataCenter.Instance.AmMonitors,
                     DataCenter.Instance.AmSelections,
                     DataCenter.Instance.FEMeshSizeParams,

@@ -66,7 +66,8 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             // Every collection the delete can touch is listed here, so geometry, layers,
-            // conditions and monitors are all restored together under one stamp.
+            // conditions with their load cases, monitors, selections and mesh parameters are all
+            // restored together under one stamp.
             base.UndoAndLink(stamp, DataCenter.Instance.GmPoints, 
                                     DataCenter.Instance.GmCurves, 
                                     DataCenter.Instance.GmSurfaces, 
@@ -75,7 +76,9 @@ namespace AtenaStudio.Preprocessor.Commands
                                     DataCenter.Instance.GmInterfaces3d, 
                                     DataCenter.Instance.Layers,
                                     DataCenter.Instance.AmConditions,
-                                    DataCenter.Instance.AmMonitors);
+                                    DataCenter.Instance.AmMonitors,
+                                    DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks, DataCenter.Instance.AmSelections,
+                                    DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.FEMeshAdvancedParams);
             
             if(PreWindowManager.Instance.LayersVM != null)
             {
@@ -98,7 +101,9 @@ namespace AtenaStudio.Preprocessor.Commands
                                     DataCenter.Instance.GmInterfaces3d,
                                     DataCenter.Instance.Layers,
                                     DataCenter.Instance.AmConditions,
-                                    DataCenter.Instance.AmMonitors);
+                                    DataCenter.Instance.AmMonitors,
+                                    DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks, DataCenter.Instance.AmSelections,
+                                    DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.FEMeshAdvancedParams);
 
             if (PreWindowManager.Instance.LayersVM != null)
             {

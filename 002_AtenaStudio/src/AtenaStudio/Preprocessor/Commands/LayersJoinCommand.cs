@@ -75,6 +75,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.Layers,
                 DataCenter.Instance.AmConditions,
                 DataCenter.Instance.AmMonitors,
+                DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks, DataCenter.Instance.AmSelections,
+                DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.FEMeshAdvancedParams,
             };
 
             // 自動的についてくる物
@@ -113,6 +115,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 DataCenter.Instance.Layers,
                 DataCenter.Instance.AmConditions,
                 DataCenter.Instance.AmMonitors,
+                DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks, DataCenter.Instance.AmSelections,
+                DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.FEMeshAdvancedParams,
             };
 
             // 自動的についてくる物
