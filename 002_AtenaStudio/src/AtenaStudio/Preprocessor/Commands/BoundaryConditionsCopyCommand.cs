@@ -104,14 +104,14 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Undo(CommandStamp stamp)
         {
-            // Conditions and load cases are reverted together so the links between them stay
-            // consistent.
-            UndoAndLink(stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases);
+            // Conditions and load cases are reverted together, and tasks relinked to the restored
+            // load cases, so the links between them stay consistent.
+            UndoAndLink(stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks);
         }
 
         public override void Redo(CommandStamp stamp)
         {
-            RedoAndLink(stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases);
+            RedoAndLink(stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks);
         }
 
         public string ToScript(object parameter)
