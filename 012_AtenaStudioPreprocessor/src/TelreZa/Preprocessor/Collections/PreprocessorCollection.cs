@@ -325,8 +325,9 @@ namespace AtenaStudio.Preprocessor.Collections
 					Remove(tmpItem.Id, false);
 					// Undoing the most recent add gives its id back. For example, items 1 to 5
 					// added and the add of 5 undone leaves NextId at 5, so the next add gets id 5
-					// again.
-					_nextId = tmpItem.Id;
+					// again. An add under a kept id (a replacement) below the last id handed out
+					// gives nothing back, so NextId stays past every id in the collection.
+					if (_nextId == tmpItem.Id + 1) _nextId = tmpItem.Id;
 
 					RedoStack.Push(new UndoRedoStackRecord<TValue>(tmpItem.Id, tmpItem, UndoRedoStatus.AddedUndone, lastItem.CommandStamp));
 					break;
@@ -340,6 +341,7 @@ namespace AtenaStudio.Preprocessor.Collections
 					// This Add keeps the stored id and does not record undo, so restoring an item
 					// leaves the history untouched.
 					Add(tmpItem.Id, tmpItem);
+					if (_nextId <= tmpItem.Id) _nextId = tmpItem.Id + 1;
 
 					if ((object)tmpItem is ObservableObject)
 					{
@@ -433,9 +435,9 @@ namespace AtenaStudio.Preprocessor.Collections
 
 					UndoStack.Push(new UndoRedoStackRecord<TValue>(tmpItem.Id, UndoRedoStatus.Added, lastUndoneItem.CommandStamp));
 					Add(tmpItem.Id, tmpItem);
-					// Redoing an add moves NextId back to one past that item's id, matching the
-					// state before it was undone.
-					_nextId = tmpItem.Id + 1;
+					// Redoing an add moves NextId back to at least one past that item's id, matching
+					// the state before it was undone.
+					_nextId = Math.Max(_nextId, tmpItem.Id + 1);
 					if ((object)tmpItem is ObservableObject)
 					{
 						((ObservableObject)(object)tmpItem).RaisePropertyChanged(null, false);
