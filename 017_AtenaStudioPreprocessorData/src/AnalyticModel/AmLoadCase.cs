@@ -781,9 +781,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     foreach (var interval in task.Intervals)
                     {
                         // Every interval that has no Spring interval load case gets one, even when
-                        // the spring load case was not created above.
+                        // the spring load case was not created above; the task is saved first so
+                        // that undo takes the entry out again.
                         if (!interval.IntervalLoadCases.Any(ilc => ilc.LoadCase?.LoadType == LoadType.Spring))
                         {
+                            if (enableUndo) DataCenter.Instance.AmTasks.Save(task, commandStamp);
                             interval.SetSpringLoadCase();
                         }
                     }

@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             // je důležité, aby to bylo v tomto pořadí - tedy material funkce, pak elementtype
-            UndoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.ElementTypes);
+            UndoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmTasks);
             RaiseForceToRedraw(null);
         }
 
@@ -277,7 +277,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // Redo passes the collections in the same order as Undo, so both directions process
             // them identically.
-            RedoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.ElementTypes);
+            RedoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmTasks);
             RaiseForceToRedraw(null);
         }
 
