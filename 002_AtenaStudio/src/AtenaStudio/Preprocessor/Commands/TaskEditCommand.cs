@@ -67,13 +67,14 @@ namespace AtenaStudio.Preprocessor.Commands
 		public override void Undo(CommandStamp stamp)
 		{
 			// Tasks, functions, element types and load cases are linked on undo and redo because a
-			// task edit can touch objects in those collections.
-			base.UndoAndLink(stamp, DataCenter.Instance.AmTasks, DataCenter.Instance.AmFunctions, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmLoadCases);
+			// task edit can touch objects in those collections; conditions and materials are relinked
+			// to a function edited inside the task dialog.
+			base.UndoAndLink(stamp, DataCenter.Instance.AmTasks, DataCenter.Instance.AmFunctions, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmConditions, DataCenter.Instance.Materials);
 		}
 
 		public override void Redo(CommandStamp stamp)
 		{
-			base.RedoAndLink(stamp, DataCenter.Instance.AmTasks, DataCenter.Instance.AmFunctions, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmLoadCases);
+			base.RedoAndLink(stamp, DataCenter.Instance.AmTasks, DataCenter.Instance.AmFunctions, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmConditions, DataCenter.Instance.Materials);
 		}
 
 		public string ToScript(object parameter)
