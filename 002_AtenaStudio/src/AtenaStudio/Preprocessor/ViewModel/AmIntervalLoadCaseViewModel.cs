@@ -293,6 +293,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // The deep clone is the snapshot used to restore the function if the edit dialog is
             // cancelled, because the dialog edits the original instance in place.
             AmFunction cloneFunction = function.CreateClone(CloneTypes.WithLinks) as AmFunction;
+            // As the function edit command does inside a dialog, the function is saved under the
+            // task's stamp, so that Undo of the task gives back the function as it was.
+            CommandStamp commandStamp = (ActiveState.ExecutingCommand as UndoableCommand)?.Stamp;
+            DataCenter.Instance.AmFunctions.Save(function, commandStamp, false);
 
             ActiveState.EditedEntity = function;
 
@@ -326,13 +330,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
             else
             {
                 // Cancel swaps the edited function out of the data center for the clone under the
-                // same id, re-links references, and points this load case at the clone; available
-                // functions are rebuilt in all interval load cases so their view models wrap the
-                // clone.
-                CommandStamp commandStamp = (ActiveState.ExecutingCommand as UndoableCommand).Stamp;
-                DataCenter.Instance.AmFunctions.Remove(function.Id, commandStamp != null, commandStamp);
-                DataCenter.Instance.AmFunctions.Add(cloneFunction.Id, cloneFunction, commandStamp != null, commandStamp);
+                // same id (no id is used up), re-links its other users as the function edit
+                // command's undo does, and points this load case at the clone; available functions
+                // are rebuilt in all interval load cases so their view models wrap the clone.
+                DataCenter.Instance.AmFunctions.Update(cloneFunction);
                 DataCenter.Instance.AmFunctions.Link();
+                DataCenter.Instance.Materials.Link();
+                DataCenter.Instance.AmConditions.Link();
+                DataCenter.Instance.ElementTypes.Link();
 
                 ScriptManager.Instance.ScriptHistory.CancelInnerBatchScript();
 
