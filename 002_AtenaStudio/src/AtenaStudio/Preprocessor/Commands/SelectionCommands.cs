@@ -352,12 +352,14 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Undo(CommandStamp stamp)
         {
-            UndoAndLink(stamp, DataCenter.Instance.AmSelections);
+            // The geometry is relinked to the restored selection, whose name supports and the INP
+            // selection blocks read from it.
+            UndoAndLink(stamp, DataCenter.Instance.AmSelections, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids);
         }
 
         public override void Redo(CommandStamp stamp)
         {
-            RedoAndLink(stamp, DataCenter.Instance.AmSelections);
+            RedoAndLink(stamp, DataCenter.Instance.AmSelections, DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids);
         }
         #endregion Overrides
 
