@@ -653,11 +653,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     newContent = new TasksView();
                     itemsSource = DataCenter.Instance.AmTasks;
                     this.Title = Analysis.Tasks;
-                    // Opening the tasks table selects the first task before the selected set is
-                    // read, so the table never opens with no task selected while any task exists.
-                    // Unlike the other branches, this case changes selection state in the model.
+                    // Opening the tasks table with no task selected selects the first task before
+                    // the selected set is read, so the table never opens with no task selected
+                    // while any task exists; tasks already selected (the rows chosen for a delete)
+                    // stay the only ones selected.
                     var firstTask = DataCenter.Instance.AmTasks.FirstOrDefault();
-                    if (firstTask != null)
+                    if (firstTask != null && !DataCenter.Instance.SelectedAmTasks.Any())
                     {
                         firstTask.Select();
                     }
