@@ -50,6 +50,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             if (parameter is List<IProjectEntity>)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (var item in parameter as List<IProjectEntity>)
                 {
                     var originalCondition = DataCenter.Instance.AmConditions[item.Id];
@@ -73,6 +75,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // One undo entry is raised for the whole list, so all copies in a single call are
                 // stamped together.
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 SendUndoAdded(_instance);
             }
             else if (parameter is Tuple<string, string>)

@@ -49,6 +49,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             if (parameter is List<IProjectEntity>)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (IProjectEntity item in parameter as List<IProjectEntity>)
                 {
                     FEMeshParams source = item as FEMeshParams;
@@ -97,6 +99,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 // One undo entry covers every copy in the list, since all clones were added with
                 // the same Stamp.
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 SendUndoAdded(_instance);
             }
             else if (parameter is Tuple<FEMeshParams, string>)

@@ -48,6 +48,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // AmLoadCases.
             if (parameter is List<IProjectEntity>)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (IProjectEntity entity in parameter as List<IProjectEntity>)
                 {
                     AmLoadCase loadCase = DataCenter.Instance.AmLoadCases[entity.Id];
@@ -72,6 +74,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // Sent once after the loop, so one undo entry covers the whole list, including an
                 // empty list.
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 SendUndoAdded(_instance);
             }
             else if (parameter is Tuple<string, string>)

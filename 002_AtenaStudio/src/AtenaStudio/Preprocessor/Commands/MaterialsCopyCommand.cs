@@ -48,6 +48,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (parameter is List<IProjectEntity>)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (IProjectEntity entity in (parameter as List<IProjectEntity>))
                 {
                     // The indexer assumes every listed entity id is a material; a different entity
@@ -66,6 +68,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 // One undo entry is raised for the whole list, so a single undo removes every copy
                 // made under Stamp.
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 SendUndoAdded(_instance);
                 return;
             }

@@ -48,6 +48,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // Interactive path. Each id in the list must exist in AmMonitors.
             if (parameter is List<IProjectEntity>)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (IProjectEntity entity in parameter as List<IProjectEntity>)
                 {
                     AmMonitor monitor = DataCenter.Instance.AmMonitors[entity.Id];
@@ -69,6 +71,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 // A single undo entry for the whole batch, sent even when the list is empty.
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 SendUndoAdded(_instance);
             }
             else if (parameter is Tuple<string, string>)

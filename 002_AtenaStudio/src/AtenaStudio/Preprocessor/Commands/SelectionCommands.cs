@@ -45,6 +45,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             if (parameter is List<IProjectEntity> entities)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (IProjectEntity entity in entities.Cast<IProjectEntity>())
                 {
                     AmSelection oldSelection = DataCenter.Instance.AmSelections[entity.Id];
@@ -66,6 +68,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 // A single undo notification covers every copy made in this call, because they all
                 // share Stamp.
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 SendUndoAdded(_instance);
             }
             else if (parameter is Tuple<string, string> namesTuple)

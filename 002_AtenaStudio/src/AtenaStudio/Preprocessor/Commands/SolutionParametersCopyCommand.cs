@@ -56,6 +56,8 @@ namespace AtenaStudio.Preprocessor.Commands
 			{
 				var parameters = parameter as List<IProjectEntity>;
 
+				// One copy is one history group, as it is one undo step.
+				ScriptManager.Instance.ScriptHistory.BeginBatchScript();
 				foreach (var item in parameters)
 				{
 					// Looked up by Id, so every selected item must still exist in AmParameters.
@@ -82,6 +84,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				}
 
 				// One undo entry covers every copy made in this call.
+				ScriptManager.Instance.ScriptHistory.EndBatchScript();
 				SendUndoAdded(_instance);
 			}
 			else if (parameter is Tuple<string, string>)

@@ -37,6 +37,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // path.
             if(parameter is System.Collections.Generic.List<IProjectEntity>)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach(var p in parameter as System.Collections.Generic.List<IProjectEntity>)
                 {
                     var el = DataCenter.Instance.ElementTypes[p.Id];
@@ -87,6 +89,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 // The undo entry is sent once after the loop, not once per copy.
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 base.SendUndoAdded(Instance);
             }
             else if(parameter is Tuple<string, string>)

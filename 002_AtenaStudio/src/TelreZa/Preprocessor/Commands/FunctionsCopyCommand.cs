@@ -37,6 +37,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             if (parameter is List<IProjectEntity>)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (var entity in parameter as List<IProjectEntity>)
                 {
                     var function = DataCenter.Instance.AmFunctions[entity.Id].CreateClone(CloneTypes.WithoutLinks) as AmFunction;
@@ -54,6 +56,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 // Undo is registered once for the whole list, not once per copy.
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 SendUndoAdded(_instance);
             }
             else if (parameter is Tuple<string, string>)

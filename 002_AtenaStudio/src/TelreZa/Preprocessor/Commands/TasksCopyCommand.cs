@@ -39,6 +39,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             if (parameter is List<IProjectEntity>)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (IProjectEntity entity in parameter as List<IProjectEntity>)
                 {
                     AmTask task = DataCenter.Instance.AmTasks[entity.Id];
@@ -69,6 +71,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 // Sent once after the loop, not per task, so one undo entry covers every copy.
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 SendUndoAdded(_instance);
             }
             else if (parameter is Tuple<string, string>)
