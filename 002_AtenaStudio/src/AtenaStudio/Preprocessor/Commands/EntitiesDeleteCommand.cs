@@ -101,11 +101,16 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // select entities to delete
                 this.Group.SelectAllEntities();
-				// A null value means the geometry is mixed or empty. In that case start keeps the
-				// current selection mode, or falls back to GmObjects when none is set. Note that
-				// All on empty geometry is true, so empty geometry is classified as Points.
+				// A null value means the geometry is mixed. In that case start keeps the
+				// current selection mode, or falls back to GmObjects when none is set. A delete
+				// without geometry is given None, which start leaves without a case, so the
+				// selection filter and mode stay as they were.
 				AtenaStudio.Preprocessor.Collections.EntityDataTypes? dataType = null; // both
-				if (this.Group.AllGeometry.All(g => g is Preprocessor.Data.GeometricModel.GmPoint))
+				if (!this.Group.AllGeometry.Any())
+				{
+					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.None;
+				}
+				else if (this.Group.AllGeometry.All(g => g is Preprocessor.Data.GeometricModel.GmPoint))
 				{
 					dataType = AtenaStudio.Preprocessor.Collections.EntityDataTypes.GmPoint;
 				}
