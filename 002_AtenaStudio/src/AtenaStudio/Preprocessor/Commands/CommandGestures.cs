@@ -462,8 +462,9 @@ public static class CommandGestures
 
             // Root Layer Add
             gestureDictionary.Add("Ctrl+L", RootLayerAddCommand.Instance);
-            // Execute Script
-            gestureDictionary.Add("Ctrl+E", (PreWindowManager.Instance.ScriptWindowVM.ExecuteScriptCommand, null));
+            // Execute Script: the script window on screen, which Open and Load default layout make anew
+            gestureDictionary.Add("Ctrl+E", (new RelayCommand(p => PreWindowManager.Instance.ScriptWindowVM.ExecuteScriptCommand.Execute(p),
+                p => PreWindowManager.Instance.ScriptWindowVM?.ExecuteScriptCommand.CanExecute(p) == true), null));
             // Zoom In
             gestureDictionary.Add("Ctrl+Z, I", ViewZoomInCommand.Instance);
             // Zoom Out
