@@ -171,14 +171,15 @@ namespace AtenaStudio.Preprocessor.ViewModel
         #region Helper methods for command history
 
         /// <summary>
-        /// Steps back one entry. Before the buffer wraps it stops at slot 0; afterwards it wraps to
+        /// Steps back one entry; from an empty input it recalls the newest entry first, however
+        /// many there are. Before the buffer wraps it stops at slot 0; afterwards it wraps to
         /// the last slot.
         /// </summary>
         public void MoveToPreviousCommand()
         {
             if (lastAddedIndex >= 0)
             {
-                if ((traverseIndex != 0) || (isHistoryFilled == true))
+                if ((traverseIndex != 0) || isCommandEmpty || (isHistoryFilled == true))
                 {
                     if (!isCommandEmpty)
                     {
