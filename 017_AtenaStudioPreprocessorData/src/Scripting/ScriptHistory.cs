@@ -35,6 +35,8 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         /// The scripts in batch.
         /// </summary>
         private List<string> batchScript;
+        // Positions in history of the lines shown first since Move parameters to start.
+        private HashSet<int> movedToStart = new HashSet<int>();
         /// <summary>
         /// The scripts in inner batch.
         /// </summary>
@@ -93,13 +95,15 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         public bool EnabledAddingScript { get; set; } = true;
 
         /// <summary>
-        /// Gets all entered scripts.
+        /// Gets all entered scripts, the lines moved to the start first. The lines stay in their
+        /// places in the history and so in their undo groups.
         /// </summary>
         public IReadOnlyCollection<string> History
         {
             get
             {
-                return this.history.AsReadOnly();
+                if (this.movedToStart.Count == 0) return this.history.AsReadOnly();
+                return this.history.Where((s, i) => this.movedToStart.Contains(i)).Concat(this.history.Where((s, i) => !this.movedToStart.Contains(i))).ToList().AsReadOnly();
             }
         }
         /// <summary>
@@ -153,7 +157,9 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
             else
             {
                 // Only lines added outside a batch are recorded as an undo group here; batched
-                // lines get their single group count when the batch ends.
+                // lines get their single group count when the batch ends. Positions freed by Undo
+                // and taken by new lines are no longer moved.
+                this.movedToStart.RemoveWhere(i => i >= this.history.Count);
                 this.history.AddRange(newLines);
                 // Counts the filtered sequence again, so the group size matches the number of
                 // lines added above. An input of only blank lines still records a group of zero.
@@ -222,20 +228,17 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         /// </summary>
         public void MoveGlobalParametersToStart()
         {
-            int worldParameterNumber = 0;
-            // Moves every line that starts with "globalParameter" to the front and keeps their
-            // relative order. Undo group sizes are not changed, so the groups can stop matching
-            // the lines they were recorded for.
+            // Every line that starts with "globalParameter" is shown first, in their relative
+            // order (History). The lines keep their places here, so each Undo still takes the
+            // lines of its own step.
             for (int index = 0; index < this.history.Count; index++)
             {
-                string script = this.history[index];
-                if (script.StartsWith("globalParameter"))
+                if (this.history[index].StartsWith("globalParameter"))
                 {
-                    this.history.RemoveAt(index);
-                    this.history.Insert(worldParameterNumber, script);
-                    worldParameterNumber++;
+                    this.movedToStart.Add(index);
                 }
             }
+            this.ScriptLinesChanged?.Invoke();
         }
 
         /// <summary>
@@ -243,6 +246,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         /// </summary>
         public void Clear()
         {
+            this.movedToStart.Clear();
             this.history.Clear();
             this.historyRedo.Clear();
             this.historyUndoNumbers.Clear();
@@ -356,6 +360,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
         /// </summary>
         public void EndBatchScript()
         {
+            this.movedToStart.RemoveWhere(i => i >= this.history.Count);
             this.history.AddRange(this.batchScript);
             this.historyUndoNumbers.Add(this.batchScript.Count);
             // The event fires before the buffer is cleared and the flag reset, so handlers still
