@@ -269,3 +269,19 @@ def projectFixed1dBeam2dShellAdd(contactName=None, distance=None, radius=None, o
     if radius is None and unit is None:
         return commandProxy.projectFixed1dBeam2dShellAdd(contactName, distance, outsideElement)
     return commandProxy.projectFixed1dBeam2dShellAdd(contactName, distance, radius, outsideElement, unit)
+
+
+# print(...) writes to sys.stdout: each line it writes goes to the script window's output box, as
+# write(...) does, through the writer ScriptManager.Initialize gives as outputWriter.
+import sys
+class _ScriptOutput(object):
+    def __init__(self):
+        self.text = ''
+    def write(self, text):
+        self.text += text
+        while '\n' in self.text:
+            line, self.text = self.text.split('\n', 1)
+            outputWriter.Write(line)
+    def flush(self):
+        pass
+sys.stdout = _ScriptOutput()

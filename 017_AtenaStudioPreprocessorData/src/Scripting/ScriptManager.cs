@@ -193,6 +193,12 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
 
             GlobalParametersProxy globalParameterProxy = new GlobalParametersProxy();
             this.scriptingEngine.SetVariable(this.globalParametersName, globalParameterProxy);
+
+            // print(...) reaches the script window's output box through this writer, which the
+            // start-up script puts behind sys.stdout, as write(...) reaches it.
+            ScriptingStreamWriter outputWriter = new ScriptingStreamWriter(Stream.Null);
+            outputWriter.StringWritten += this.OutputWriter_StringWritten;
+            this.scriptingEngine.SetVariable("outputWriter", outputWriter);
             
             // Start python pre-script file.
             this.scriptingEngine.ExecuteFile(this.pythonCommandMethodsPath, true);
