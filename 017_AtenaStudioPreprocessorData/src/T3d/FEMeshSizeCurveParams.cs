@@ -143,6 +143,8 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 
 			// Density and Count are always written, whichever definition is active, so switching
 			// definitions keeps both values.
+			writer.WriteAttributeString("DensityDefinition", DensityDefinition.ToString());
+
 			writer.WriteAttributeString("Density", Density.ToInvariantString());
 
 			writer.WriteAttributeString("Count", Count.ToString());
@@ -153,6 +155,12 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 		public override void DeserializeFrom(XElement element)
 		{
 			base.DeserializeFrom(element);
+
+			if (element.Attribute("DensityDefinition") is XAttribute densityDefinitionAttribute
+				&& densityDefinitionAttribute.Value.TryParse(out FEMeshDensityDefinition densityDefinition))
+			{
+				DensityDefinition = densityDefinition;
+			}
 
 			var xAttribute = element.Attribute("Density");
 			// A missing or unparsable attribute leaves the current value in place; parse failures

@@ -1,0 +1,89 @@
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml;
+using System.Xml.Linq;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.T3d;
+using AtenaStudio.Preprocessor.Extensions;
+using AtenaStudio.Preprocessor.INP;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.ViewModel;
+using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.UnitTests.InpWriting;
+
+namespace AtenaStudio.Preprocessor.UnitTests.Serialization
+{
+    /// <summary>
+    /// Mesh parameters and project settings as Save and Open keep them and as the INP writes them.
+    /// </summary>
+    [TestClass]
+    public class SettingsAndMeshParams
+    {
+        [ClassInitialize]
+        public static void TestClassInitialize(TestContext testContext)
+        {
+            CommonUnitTestsClass.TestClassInitialize();
+        }
+
+        [TestInitialize]
+        public void TestInitialize()
+        {
+            CommonUnitTestsClass.TestInitialize(true);
+        }
+
+        [TestCleanup]
+        public void TestCleanup()
+        {
+            CommonUnitTestsClass.TestCleanup();
+        }
+
+        [TestMethod]
+        public void CurveUserDefinedDensity_SaveAndOpen_MesherGetsTheDensity()
+        {
+            StringBuilder script = TaskInpAndRun.modelScript();
+            script.AppendLine(@"feMeshParams(name = ""FEMeshSizeCurve"", type = ""Size"", gmType = ""Curve"")");
+            script.AppendLine(@"feMeshParamsEdit(name = ""FEMeshSizeCurve"", parameter = ""FEMeshDefinition"", value = ""Density"")");
+            script.AppendLine(@"feMeshParamsEdit(name = ""FEMeshSizeCurve"", parameter = ""DensityDefinition"", value = ""UserDefined"")");
+            script.AppendLine(@"feMeshParamsEdit(name = ""FEMeshSizeCurve"", parameter = ""Density"", value = 3)");
+            script.AppendLine(@"feMeshParamsToGeometryAssign(name = ""FEMeshSizeCurve"", curves = [1])");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            saveAndOpen();
+
+            StringAssert.Contains(taskInp(), " density 3");
+        }
+
+        /// <summary>
+        /// Save writes the project as File > Save writes it; Open reads it back into an emptied
+        /// program as File > Open's worker reads it, then finishes the model.
+        /// </summary>
+        internal static void saveAndOpen()
+        {
+            var stream = new MemoryStream();
+            using (var writer = XmlWriter.Create(stream))
+            {
+                PreProject.Instance.SaveToWriter(writer, DataCenter.Instance.Serialize, null,
+                    T3dGlobalOptions.Instance.Serialize, null, ScriptManager.Instance.Serialize);
+            }
+            stream.Position = 0;
+
+            DataCenter.Instance.Clear(false, true);
+            T3dGlobalOptions.Instance.SetDefault();
+            ActiveState.Deserializing = true;
+            PreProject.Instance.LoadFromXDocument(XDocument.Load(stream), DataCenter.Instance.Deserialize,
+                T3dGlobalOptions.Instance.DeserializeFrom, null, ScriptManager.Instance.DeserializeFrom, null);
+            DataCenter.Instance.FinalizeImportingOrDeserializing();
+            ActiveState.Deserializing = false;
+        }
+
+        private static string taskInp()
+        {
+            InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
+            return InpGenerator.Instance.Output;
+        }
+    }
+}
