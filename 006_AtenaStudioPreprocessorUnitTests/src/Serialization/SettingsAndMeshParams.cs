@@ -57,6 +57,24 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             StringAssert.Contains(taskInp(), " density 3");
         }
 
+        [TestMethod]
+        public void SurfaceOriginAndEpsilon_SaveAndOpen_PatchLineCarriesThem()
+        {
+            StringBuilder script = TaskInpAndRun.modelScript();
+            script.AppendLine(@"feMeshParams(name = ""FEMeshAdvancedSurface"", type = ""Advanced"", gmType = ""Surface"")");
+            script.AppendLine(@"feMeshParamsEdit(name = ""FEMeshAdvancedSurface"", parameter = ""IsUsedOrigin"", value = ""True"")");
+            script.AppendLine(@"feMeshParamsEdit(name = ""FEMeshAdvancedSurface"", parameter = ""OriginX"", value = 1.5)");
+            script.AppendLine(@"feMeshParamsEdit(name = ""FEMeshAdvancedSurface"", parameter = ""OriginY"", value = 2)");
+            script.AppendLine(@"feMeshParamsEdit(name = ""FEMeshAdvancedSurface"", parameter = ""IsUsedEpsilon"", value = ""True"")");
+            script.AppendLine(@"feMeshParamsEdit(name = ""FEMeshAdvancedSurface"", parameter = ""Epsilon"", value = 0.001)");
+            script.AppendLine(@"feMeshParamsToGeometryAssign(name = ""FEMeshAdvancedSurface"", surfaces = [1])");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            saveAndOpen();
+
+            StringAssert.Matches(taskInp(), new Regex(@"patch \d+ normal [^\r\n]* origin 1\.5[^\r\n]* epsilon 0\.001"));
+        }
+
         /// <summary>
         /// Save writes the project as File > Save writes it; Open reads it back into an emptied
         /// program as File > Open's worker reads it, then finishes the model.

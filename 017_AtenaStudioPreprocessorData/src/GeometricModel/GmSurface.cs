@@ -3047,6 +3047,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             T3dStringCommon(sb);
 
+            if (CcSurface.T3dFaceType == T3dFaceType.Patch && _feMeshAdvancedParams is Data.T3d.FEMeshAdvancedSurfaceParams advancedSurfaceParams)
+            {
+                sb.Append(advancedSurfaceParams.T3dPatchString());
+            }
+
             if (CcSurface.T3dFaceType == T3dFaceType.Patch || CcSurface.T3dFaceType == T3dFaceType.Surface)
             {
                 // Fixed curves and vertices are written only for planar and hole faces.
