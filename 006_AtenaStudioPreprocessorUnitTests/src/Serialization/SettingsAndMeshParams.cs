@@ -75,6 +75,19 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             StringAssert.Matches(taskInp(), new Regex(@"patch \d+ normal [^\r\n]* origin 1\.5[^\r\n]* epsilon 0\.001"));
         }
 
+        [TestMethod]
+        public void MeshOptionsPane_MidNodesConflictChosenFromItsValues_WritesItsPolicy()
+        {
+            using (var meshOptions = new T3dGlobalOptionsViewModel("Mesh options"))
+            {
+                meshOptions.IsEnabledMidNodesConflict = true;
+                T3dMidNodesConflict conflict = meshOptions.AvailableMidNodesConflicts[meshOptions.AvailableMidNodesConflicts.Length - 1];
+                meshOptions.MidNodesConflict = conflict;
+
+                StringAssert.Contains(TaskInpAndRun.writeInp(TaskInpAndRun.modelScript()), "REMOVE_NLIN_NODES_POLICY " + conflict.GetInpName());
+            }
+        }
+
         /// <summary>
         /// Save writes the project as File > Save writes it; Open reads it back into an emptied
         /// program as File > Open's worker reads it, then finishes the model.

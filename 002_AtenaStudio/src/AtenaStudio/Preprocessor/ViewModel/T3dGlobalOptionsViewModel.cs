@@ -27,6 +27,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // The list of enum values is built once, in the constructor. Any value added to
             // T3dGeometryFilter is shown only in panels created after that change.
             this.AvailableGeometryFilters = HelperFunctions.GetValuesOfEnum<T3dGeometryFilter>();
+            this.AvailableMidNodesConflicts = HelperFunctions.GetValuesOfEnum<T3dMidNodesConflict>();
 
             // Both events come from long-lived sources: a singleton and a static event. They keep
             // this instance reachable until Dispose detaches them.
@@ -605,19 +606,19 @@ namespace AtenaStudio.Preprocessor.ViewModel
             }
         }
 
-        public Int32 MidNodesConflict
+        public T3dMidNodesConflict MidNodesConflict
         {
             get
             {
-                return this.Options.MidNodesConflict.Value;
+                return (T3dMidNodesConflict)this.Options.MidNodesConflict.Value;
             }
             set 
             {
-                if (this.Options.MidNodesConflict.Value != value)
+                if (this.Options.MidNodesConflict.Value != (int)value)
                 {
-                    this.Options.MidNodesConflict.Value = value;
+                    this.Options.MidNodesConflict.Value = (int)value;
                     string script = FEMeshGeneratorEditCommand.Instance.ToScript(
-                        new Tuple<string, object>("MidNodesConflict", value));
+                        new Tuple<string, object>("MidNodesConflict", (int)value));
                     ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
 
                     this.RaisePropertyChanged(() => this.MidNodesConflict);
@@ -837,6 +838,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// replaced afterwards.
         /// </summary>
         public T3dGeometryFilter[] AvailableGeometryFilters { get; private set; }
+
+        public T3dMidNodesConflict[] AvailableMidNodesConflicts { get; private set; }
 
         //EVENT METHODS
         private void ScriptManager_ScriptWasExecuted()
