@@ -86,7 +86,8 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
 		private void ProjectSettings_IsInvetedZAxisChanged(object sender, EventArgs e)
 		{
-			updateProjectionButtons();
+			// Open reads the settings on its worker thread: the buttons are set on their own.
+			Dispatcher.Invoke(updateProjectionButtons);
 		}
 
 		private System.Drawing.Point rightMouseDownLocation;
