@@ -1,7 +1,10 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
+using System.Windows.Threading;
 using System.Xml.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Commands;
@@ -10,6 +13,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.INP;
+using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Preprocessor.UnitTests.Common;
@@ -89,10 +93,48 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
         }
 
         /// <summary>
+        /// The timer runs as the program started it with auto save on; the project Open reads has
+        /// its Auto save off: a change after Open is not saved in a snapshot.
+        /// </summary>
+        [STATestMethod]
+        public void AutoSaveOffInTheOpenedProject_NoSnapshotIsTaken()
+        {
+            ProjectSettings.Instance.AutoSaveEnabled = true;
+            ProjectSettings.Instance.AutoSaveIntervalMinutes = 0;
+            ProjectSettings.Instance.AutoSaveIntervalSeconds = 1;
+            ProjectSettings.Instance.AutoSaveSendReport = true;
+            PreProject.Instance.StartAutoSave(DataCenter.Instance.Serialize, null, T3dGlobalOptions.Instance.Serialize, null, ScriptManager.Instance.Serialize);
+            try
+            {
+                ProjectSettings.Instance.AutoSaveEnabled = false;
+                saveAndOpen();
+                PreProject.Instance.NeedToSave = true;
+
+                // Two ticks of the timer.
+                var frame = new DispatcherFrame();
+                var wait = new DispatcherTimer { Interval = TimeSpan.FromSeconds(2.5) };
+                wait.Tick += (s, e) => { wait.Stop(); frame.Continue = false; };
+                wait.Start();
+                Dispatcher.PushFrame(frame);
+
+                Assert.IsFalse(MessageCenter.Instance.Messages.Any(m => m.ShortMessage.Contains("automatically saved")));
+            }
+            finally
+            {
+                PreProject.Instance.StopAutoSave();
+            }
+        }
+
+        /// <summary>
         /// Save writes the project as File > Save writes it; Open reads it back into an emptied
         /// program as File > Open's worker reads it, then finishes the model.
         /// </summary>
         internal static void saveAndOpen()
+        {
+            open(save());
+        }
+
+        private static MemoryStream save()
         {
             var stream = new MemoryStream();
             using (var writer = XmlWriter.Create(stream))
@@ -101,7 +143,11 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
                     T3dGlobalOptions.Instance.Serialize, null, ScriptManager.Instance.Serialize);
             }
             stream.Position = 0;
+            return stream;
+        }
 
+        private static void open(MemoryStream stream)
+        {
             DataCenter.Instance.Clear(false, true);
             T3dGlobalOptions.Instance.SetDefault();
             ActiveState.Deserializing = true;

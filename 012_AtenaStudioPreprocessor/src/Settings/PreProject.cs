@@ -556,9 +556,9 @@ namespace AtenaStudio.Preprocessor.Settings
 
 		private void SaveAutoSaveSnapshot(object sender, EventArgs e)
 		{
-			// Snapshots are skipped while a project is loading or importing, so a half-built model
-			// is never written out.
-			if(ActiveState.Deserializing || ActiveState.Importing)
+			// Snapshots are skipped while the open project's Auto save is off, or while a project
+			// is loading or importing, so a half-built model is never written out.
+			if(!ProjectSettings.Instance.AutoSaveEnabled || ActiveState.Deserializing || ActiveState.Importing)
 			{
 				return;
 			}

@@ -78,6 +78,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 ProjectSettings.Instance.SpaceType = dialogVM.SpaceType;
                 ProjectSettings.Instance.UnitsBaseSystem = dialogVM.UnitsBaseSystem;
                 ProjectHelper.ClearAll(false, false);
+                ViewModel.ProjectAutoSaveUSViewModel.RestartOrStopAutoSave();
 
                 PreWindowManager.Instance.Initialize();
                 if (PreWindowManager.Instance.CollectionVM != null)

@@ -293,6 +293,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     AnalysisType analysisType = PreProject.Instance.AnalysisType;
                     DataCenter.Instance.RecentProjects.Add(projectFileNameToOpenOrImport, analysisType);
+                    ProjectAutoSaveUSViewModel.RestartOrStopAutoSave();
                     
                     PreWindowManager.Instance.SaveRecentProjects();
 

@@ -88,9 +88,22 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			// takes effect right away.
 			Settings.PreProject.Instance.DeleteOldAutoSaveSnapshots();
 
-			// Autosave is restarted with the new interval; this runs on every apply, even when
-			// nothing changed.
-			if( AutoSaveEnabled )
+			// The timer follows the open project's settings; a preference takes effect in the next
+			// new project.
+			if( !IsUserPreferences )
+			{
+				RestartOrStopAutoSave();
+			}
+		}
+
+		/// <summary>
+		/// Autosave is restarted with the open project's interval when its Auto save is on, else
+		/// stopped; this runs on every project settings apply, Open and New, even when nothing
+		/// changed.
+		/// </summary>
+		public static void RestartOrStopAutoSave()
+		{
+			if( Settings.ProjectSettings.Instance.AutoSaveEnabled )
 			{
 				Settings.PreProject.Instance.RestartAutoSave( Data.Storage.DataCenter.Instance.Serialize, 
 					UserInterface.PreWindowManager.Instance.SerializeScenes, 
