@@ -126,6 +126,26 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
         }
 
         /// <summary>
+        /// A project saved with its own INP values format, opened after a restart (the project
+        /// settings are the preferences' again), writes with its format.
+        /// </summary>
+        [TestMethod]
+        public void TextFormats_SaveAndOpenAfterRestart_KeepTheProjectsFormat()
+        {
+            var textFormats = new ProjectTextFormatsUSViewModel(false);
+            textFormats.InpValuesFormatType = RennoVex.ValueFormatTypes.Fixed;
+            textFormats.InpValuesPrecision = 2;
+            textFormats.ApplyChanges();
+            Assert.AreEqual("F2", ProjectSettings.Instance.InpValuesFormat);
+
+            MemoryStream project = save();
+            ProjectSettings.Instance.SetDefault(false);
+            open(project);
+
+            Assert.AreEqual("F2", ProjectSettings.Instance.InpValuesFormat);
+        }
+
+        /// <summary>
         /// Save writes the project as File > Save writes it; Open reads it back into an emptied
         /// program as File > Open's worker reads it, then finishes the model.
         /// </summary>

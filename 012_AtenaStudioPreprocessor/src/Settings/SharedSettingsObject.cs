@@ -570,6 +570,14 @@ namespace AtenaStudio.Preprocessor.Settings
             writer.WriteAttributeString("MaxItemsCount", UndoRedoMaxItemsCount.ToString());
             writer.WriteEndElement();
 
+            writer.WriteStartElement("TextFormats");
+            writer.WriteAttributeString("RoundCursorCoordinatesToDecimalsCount", RoundCursorCoordinatesToDecimalsCount.ToString());
+            writer.WriteAttributeString("ViewCoordinatesFormat", ViewCoordinatesFormat);
+            writer.WriteAttributeString("ViewValuesFormat", ViewValuesFormat);
+            writer.WriteAttributeString("InpCoordinatesFormat", InpCoordinatesFormat);
+            writer.WriteAttributeString("InpValuesFormat", InpValuesFormat);
+            writer.WriteEndElement();
+
             writer.WriteStartElement("BoundaryConditions");
             // Values are held in default units but written in the unit named by the matching Unit
             // attribute. The loader converts them back with that same unit, so the value and its
@@ -858,6 +866,27 @@ namespace AtenaStudio.Preprocessor.Settings
                     SnapLength = intValue;
             }
             #endregion
+
+            var nodeTextFormats = element.Element("TextFormats");
+            if (nodeTextFormats != null)
+            {
+                int intValue;
+                if (SerializeHelper.TryLoadAttribProperty(nodeTextFormats, "RoundCursorCoordinatesToDecimalsCount", out intValue, false))
+                    RoundCursorCoordinatesToDecimalsCount = intValue;
+
+                string str;
+                if (SerializeHelper.TryLoadAttribProperty(nodeTextFormats, "ViewCoordinatesFormat", out str, false))
+                    ViewCoordinatesFormat = str;
+
+                if (SerializeHelper.TryLoadAttribProperty(nodeTextFormats, "ViewValuesFormat", out str, false))
+                    ViewValuesFormat = str;
+
+                if (SerializeHelper.TryLoadAttribProperty(nodeTextFormats, "InpCoordinatesFormat", out str, false))
+                    InpCoordinatesFormat = str;
+
+                if (SerializeHelper.TryLoadAttribProperty(nodeTextFormats, "InpValuesFormat", out str, false))
+                    InpValuesFormat = str;
+            }
 
             #region FixedEnd
 
