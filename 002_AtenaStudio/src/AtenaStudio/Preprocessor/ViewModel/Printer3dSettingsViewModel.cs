@@ -348,9 +348,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		}
 
 		/// <summary>
-		/// Intentionally empty: all edits were already applied to Model by the setters.
+		/// The setters already applied every edit to Model; in user preferences Model is a copy,
+		/// which is stored here, so Cancel leaves the preferences as they were.
 		/// </summary>
 		public override void ApplyChanges() {
+			if (IsUserPreferences)
+				_settingsObject.Printer3dSettings = Model;
 		}
 
 		/// <summary>

@@ -429,8 +429,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             ModellingGeneralUSViewModel = new ModellingGeneralUSViewModel(true);
             ModellingSnapsUSViewModel = new ModellingSnapsUSViewModel(true);
             ModellingTolerancesUSViewModel = new ModellingTolerancesUSViewModel(true);
-            // Printer3dGeneralUSViewModel is not created here nor listed in the array, so its
-            // property stays null and it takes no part in validation or saving.
+            // The page edits a copy of the preferred printer settings, which its ApplyChanges stores.
+            Printer3dGeneralUSViewModel = new Printer3dGeneralUSViewModel(true, new Printer3dSettings(UserPreferences.Instance.Printer3dSettings), false);
             ViewportsGeneralUSViewModel = new ViewportsGeneralUSViewModel(true, null);
             UndoRedoGeneralUSViewModel = new UndoRedoGeneralUSViewModel(true);
             AmConditionsGeneralUSViewModel = new AmConditionsGeneralUSViewModel(true);
@@ -450,6 +450,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 ModellingGeneralUSViewModel,
                 ModellingTolerancesUSViewModel,
                 ModellingSnapsUSViewModel,
+                Printer3dGeneralUSViewModel,
                 ViewportsGeneralUSViewModel,
                 UndoRedoGeneralUSViewModel,
                 AmConditionsGeneralUSViewModel,
