@@ -254,6 +254,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // the values the dialog shows now, not from the ones last saved.
                 this.ApplyChanges();
                 UserPreferences.Instance.SetUserSettings(this.ViewportsGeneralUSViewModel.Settings);
+                UserPreferences.Instance.SaveToFile();
             }
         }
 
