@@ -109,14 +109,14 @@ namespace AtenaStudio.Preprocessor.Settings
             // stored path is dropped from the output.
             if (this.UseExistingCcsFile)
             {
-                writer.WriteAttributeString("ExistingCcsFilePath", this.ExistingCcsFilePath.ToString());
+                writer.WriteAttributeString("ExistingCcsFilePath", this.ExistingCcsFilePath);
             }
 
             writer.WriteAttributeString("UseManualCalculateInPath", this.UseManualCalculateInPath.ToString());
 
             if (this.UseManualCalculateInPath)
             {
-                writer.WriteAttributeString("ManualCalculateInPath", this.ManualCalculateInPath.ToString());
+                writer.WriteAttributeString("ManualCalculateInPath", this.ManualCalculateInPath);
             }
 
             // The key is omitted when it is null, so a reload then keeps whatever key the target

@@ -1,0 +1,51 @@
+using System.Linq;
+using System.Text;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.UnitTests.Serialization;
+
+namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
+{
+    /// <summary>
+    /// Task dialog and load case dialog fields as Save, Open, interval Copy and the INP keep them.
+    /// </summary>
+    [TestClass]
+    public class TaskDialogFields
+    {
+        [ClassInitialize]
+        public static void TestClassInitialize(TestContext testContext)
+        {
+            CommonUnitTestsClass.TestClassInitialize();
+        }
+
+        [TestInitialize]
+        public void TestInitialize()
+        {
+            CommonUnitTestsClass.TestInitialize(true);
+        }
+
+        [TestCleanup]
+        public void TestCleanup()
+        {
+            CommonUnitTestsClass.TestCleanup();
+        }
+
+        [TestMethod]
+        public void ExistingCcsFileAndManualPathTickedWithoutBrowsing_SaveAndOpenKeepTheTask()
+        {
+            StringBuilder script = TaskInpAndRun.modelScript();
+            script.AppendLine(@"taskEdit(name = ""Task"", parameter = ""UseExistingCcsFile"", value = ""True"")");
+            script.AppendLine(@"taskEdit(name = ""Task"", parameter = ""UseManualCalculateInPath"", value = ""True"")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            SettingsAndMeshParams.saveAndOpen();
+
+            CalculationSettings settings = DataCenter.Instance.AmTasks[1].CalculationSettings;
+            Assert.IsTrue(settings.UseExistingCcsFile && settings.UseManualCalculateInPath);
+        }
+    }
+}
