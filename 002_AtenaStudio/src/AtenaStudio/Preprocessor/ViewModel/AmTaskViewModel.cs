@@ -1370,9 +1370,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
       {
         MessageBoxResult result = MessageBoxExt.Question("Delete interval?", "Do you really want to permanently delete selected interval?");
         if (result == MessageBoxResult.No) return;
-        // The param is the interval id, not a list index. No match would make intervalVM null and
-        // fail below.
-        AmIntervalViewModel intervalVM = this.IntervalVMs.Where(i => i.Interval.Id == (int)param).FirstOrDefault();
+        // The selected interval is deleted, as Up and Down move it: the id the button carries is
+        // the one it had when it was selected, before any renumbering.
+        AmIntervalViewModel intervalVM = this.SelectedIntervalVM;
         int index = this.IntervalVMs.IndexOf(intervalVM);
 
         string command = global::AtenaStudio.Preprocessor.Commands.IntervalDeleteCommand.Instance.ToScript(intervalVM.Interval);
