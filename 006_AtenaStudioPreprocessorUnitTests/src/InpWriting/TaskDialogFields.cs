@@ -47,5 +47,18 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             CalculationSettings settings = DataCenter.Instance.AmTasks[1].CalculationSettings;
             Assert.IsTrue(settings.UseExistingCcsFile && settings.UseManualCalculateInPath);
         }
+
+        [TestMethod]
+        public void LoadCaseRowSteps_IntervalCopyKeepsThem()
+        {
+            StringBuilder script = TaskInpAndRun.modelScript();
+            script.AppendLine(@"loadCase(name = ""Forces"", loadType = ""Forces"", loadCategory = ""LiveLoad"")");
+            script.AppendLine(@"intervalLoadCasesAdd(task = ""Task"", interval = ""Interval 1"", loadCases = ""Forces"")");
+            script.AppendLine(@"intervalLoadCaseEdit(task = ""Task"", interval = ""Interval 1"", loadCase = ""Forces"", parameter = ""StepNumbersText"", value = ""1-2"")");
+            script.AppendLine(@"intervalCopy(task = ""Task"", interval = ""Interval 1"", newInterval = ""Interval 2"")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            Assert.AreEqual("1-2", DataCenter.Instance.AmTasks[1].Intervals[1].IntervalLoadCases.Single().StepNumbersText);
+        }
     }
 }

@@ -60,12 +60,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         }
 
         /// <summary>
-        /// Clones copy state, multiplier and interval, but not the step numbers text.
+        /// Clones copy state, multiplier, step numbers text and interval.
         /// </summary>
         public AmIntervalLoadCase(AmIntervalLoadCase loadCase, CloneTypes cloneType):base(loadCase, cloneType)
         {
             _isActive = loadCase.IsActive;
             _multiplier = loadCase.Multiplier;
+            _stepNumbersText = loadCase.StepNumbersText;
             _interval = loadCase.Interval;
             switch (cloneType)
             {
