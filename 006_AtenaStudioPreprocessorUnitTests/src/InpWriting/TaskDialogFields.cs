@@ -60,5 +60,18 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
 
             Assert.AreEqual("1-2", DataCenter.Instance.AmTasks[1].Intervals[1].IntervalLoadCases.Single().StepNumbersText);
         }
+
+        [TestMethod]
+        public void ManualInpFileName_SaveAndOpenKeepIt()
+        {
+            StringBuilder script = TaskInpAndRun.modelScript();
+            script.AppendLine(@"taskEdit(name = ""Task"", parameter = ""IsManualInpFileName"", value = ""True"")");
+            script.AppendLine(@"taskEdit(name = ""Task"", parameter = ""InpManualFileNameWithoutExtension"", value = ""Beam"")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            SettingsAndMeshParams.saveAndOpen();
+
+            Assert.AreEqual("Beam.inp", DataCenter.Instance.AmTasks[1].InpFileName);
+        }
     }
 }

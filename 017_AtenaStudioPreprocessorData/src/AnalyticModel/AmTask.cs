@@ -78,6 +78,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             IsMine = task.IsMine;
             DefaultTimeUnit = task.DefaultTimeUnit;
             StartTimeUnit = task.StartTimeUnit;
+            IsManualInpFileName = task.IsManualInpFileName;
+            InpManualFileNameWithoutExtension = task.InpManualFileNameWithoutExtension;
 
             #region Clone Templates
             CalculationSettings = new CalculationSettings(task.CalculationSettings);
@@ -625,6 +627,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             //converter
             writer.WriteAttributeString("ShowPointsInCourseFunction", ShowPointsInCourseFunction.ToString());
             writer.WriteAttributeString("HasHorizontalAxisStepUnit", HasHorizontalAxisStepUnit.ToString());
+            writer.WriteAttributeString("IsManualInpFileName", IsManualInpFileName.ToString());
+            if (InpManualFileNameWithoutExtension != null)
+                writer.WriteAttributeString("InpManualFileNameWithoutExtension", InpManualFileNameWithoutExtension);
         }
 
         protected void serializeGeneratorAndSubGenerators(XmlWriter writer)
@@ -856,6 +861,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             attribute = element.Attribute("HasHorizontalAxisStepUnit");
             if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool hasHorizAxis))
                 HasHorizontalAxisStepUnit = hasHorizAxis;
+
+            attribute = element.Attribute("IsManualInpFileName");
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool isManualInpFileName))
+                IsManualInpFileName = isManualInpFileName;
+
+            attribute = element.Attribute("InpManualFileNameWithoutExtension");
+            if (attribute != null)
+                InpManualFileNameWithoutExtension = attribute.Value;
         }
         #endregion
 
