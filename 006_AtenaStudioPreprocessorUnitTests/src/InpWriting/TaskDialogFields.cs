@@ -73,5 +73,18 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
 
             Assert.AreEqual("Beam.inp", DataCenter.Instance.AmTasks[1].InpFileName);
         }
+
+        [TestMethod]
+        public void PrestressingTotal_IsDeletedAfterItsInterval()
+        {
+            StringBuilder script = TaskInpAndRun.modelScript();
+            script.AppendLine(@"loadCase(name = ""Prestress"", loadType = ""Prestressing"", loadCategory = ""Prestressing"")");
+            script.AppendLine(@"loadCaseEdit(name = ""Prestress"", parameter = ""ApplicationMethod"", value = ""Total"")");
+            script.AppendLine(@"intervalLoadCasesAdd(task = ""Task"", interval = ""Interval 1"", loadCases = ""Prestress"")");
+
+            string inp = TaskInpAndRun.writeInp(script);
+
+            StringAssert.Contains(inp, $"DELETE LOAD CASE {DataCenter.Instance.AmLoadCases.Single(lc => lc.Name == "Prestress").Id};");
+        }
     }
 }

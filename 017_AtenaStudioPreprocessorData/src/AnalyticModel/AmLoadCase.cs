@@ -200,7 +200,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get
             {
                 // && binds tighter than ||, so the Resultant check applies only to Forces,
-                // Temperature and General. The other listed types are always total.
+                // Prestressing, Temperature and General. The other listed types are always total.
                 if (LoadType == LoadType.Supports
                     || LoadType == LoadType.LumpedMass
                     || LoadType == LoadType.ASR
@@ -208,6 +208,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     || LoadType == LoadType.Fire
                     || LoadType == LoadType.TemperatureBoundary
                     || LoadType == LoadType.Forces && ApplicationMethod == ApplicationMethod.Total
+                    || LoadType == LoadType.Prestressing && ApplicationMethod == ApplicationMethod.Total
                     || LoadType == LoadType.Temperature && ApplicationMethod == ApplicationMethod.Total
                     || LoadType == LoadType.General && ApplicationMethod == ApplicationMethod.Total
                 )
