@@ -1258,6 +1258,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
          AsIProjectEntity.Serialize(writer);
 
+         if (!string.IsNullOrWhiteSpace(Description))
+            writer.WriteAttributeString("Description", Description);
+
          if (Parameters != null)
             writer.WriteAttributeString("SolutionParameters", Parameters.Id.ToString());
          writer.WriteAttributeString("IsActive", IsActive.ToString());
@@ -1948,6 +1951,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       {
          AsIProjectEntity.DeserializeFrom(element);
 
+         if (element.Attribute("Description") is XAttribute descriptionAttr)
+            Description = descriptionAttr.Value;
 
          // SolutionParameters is mandatory. Without it a message is raised and loading stops here,
          // so time, multiplier, fatigue, eigenvalue, load case and construction data all keep
