@@ -12,6 +12,7 @@ using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Preprocessor.UnitTests.Common;
+using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Importing
 {
@@ -73,6 +74,23 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
 
             Assert.IsTrue(DataCenter.Instance.ElementTypes.Any(t => t.Name == "Not yet assigned"));
             Assert.IsTrue(DataCenter.Instance.Materials.Any(m => m.Name == "Concrete"));
+        }
+
+        [TestMethod]
+        public void PointCreated_ThenImport_Undo_NextTwoPointsAreCreated()
+        {
+            PointsCreateCommand.Instance.CurrentPoint.SetLocation(new CcPoint3d(5, 5, 0));
+            PointsCreateCommand.Instance.Apply();
+            // The import's line brings points 2 and 3, with no undo step of its own.
+            importDxf(null);
+            UndoCommand.Instance.Execute(null);
+
+            PointsCreateCommand.Instance.CurrentPoint.SetLocation(new CcPoint3d(6, 5, 0));
+            PointsCreateCommand.Instance.Apply();
+            PointsCreateCommand.Instance.CurrentPoint.SetLocation(new CcPoint3d(7, 5, 0));
+            PointsCreateCommand.Instance.Apply();
+
+            Assert.AreEqual(4, DataCenter.Instance.GmPoints.Count, "The undone point's id is not handed out inside the imported ids.");
         }
 
         /// <summary>
