@@ -640,8 +640,8 @@ namespace AtenaStudio.ObjectModel
       using (XmlWriter writer = XmlWriter.Create (filename, settings))
       {
         // The filename and directory are updated before the input and result files are written, so
-        // names are made relative to the new location.
-        string inpFileFullPath = InpFileFullPath;
+        // names are made relative to the new location. A new project has no directory yet: its name stands as given.
+        string inpFileFullPath = ProjectDirectory == null ? InpFileName : InpFileFullPath;
         ProjectFilename = filename;
         ProjectDirectory = Path.GetDirectoryName (filename);
 
