@@ -471,16 +471,17 @@ namespace AvalonDock
             RefreshLayout();
         }
 
-        /// <summary>Writes the names of the contents shown.</summary>
+        /// <summary>Writes the names of the contents shown and of the dockable contents hidden.</summary>
         public void SaveLayout(string filename)
         {
             new XElement("DockingManager",
                 new XElement("Documents", Documents.Select(d => new XElement("Document", new XAttribute("Name", d.Name ?? string.Empty)))),
-                new XElement("Dockables", AllContents().OfType<DockableContent>().Select(d => new XElement("Dockable", new XAttribute("Name", d.Name ?? string.Empty)))))
+                new XElement("Dockables", DockableContents.Select(d => new XElement("Dockable", new XAttribute("Name", d.Name ?? string.Empty),
+                    d.State == DockableContentState.Hidden ? new XAttribute("Hidden", true) : null))))
                 .Save(filename);
         }
 
-        /// <summary>Shows the contents named in a layout file, each created by the DeserializationCallback.</summary>
+        /// <summary>Shows the contents named in a layout file (hides those saved hidden), each created by the DeserializationCallback.</summary>
         public void RestoreLayout(string filename)
         {
             var root = XElement.Load(filename);
@@ -488,7 +489,12 @@ namespace AvalonDock
             {
                 var args = new DeserializationCallbackEventArgs((string)element.Attribute("Name"));
                 DeserializationCallback?.Invoke(this, args);
-                args.Content?.Show(this);
+                if (args.Content != null && (bool?)element.Attribute("Hidden") == true)
+                {
+                    args.Content.Manager = this;
+                    args.Content.Hide();
+                }
+                else args.Content?.Show(this);
             }
         }
 
