@@ -79,9 +79,11 @@ namespace AtenaStudio.ViewModel
 			};
 
 			// Display options are first read from postProcess. They are held locally and written
-			// back only when results are applied.
+			// back only when results are applied. The data type lists are built for these locations
+			// here, since the restore below skips a location equal to them.
 			showScalarData = postProcess.GetResultVisible(ResultType.Scalar);
 			scalarDataLocation = postProcess.GetResultShowLocation(ResultType.Scalar);
+			AvailableScalarDataTypes = PostProcess.GetDataTypesForLocation(scalarDataLocation, DataFormat.Scalar).ToArray();
 
 			scalarDrawIsoAreas = postProcess.ScalarDrawIsoAreas;
 			scalarColorScaleType = postProcess.ScalarColorScaleType;
@@ -94,6 +96,7 @@ namespace AtenaStudio.ViewModel
 
 			showEvolution1DData = postProcess.GetResultVisible(ResultType.Evolution);
 			evolution1DDataLocation = postProcess.GetResultShowLocation(ResultType.Evolution);
+			AvailableEvolution1DDataTypes = PostProcess.GetDataTypesForLocation(evolution1DDataLocation, DataFormat.Scalar).ToArray();
 
 			evolution1DScale = postProcess.Evolution1DScale;
 			evolution1DShowLabels = postProcess.Evolution1DShowLabels;
@@ -106,6 +109,7 @@ namespace AtenaStudio.ViewModel
 
 			showVectorData = postProcess.GetResultVisible(ResultType.Vector);
 			vectorDataLocation = postProcess.GetResultShowLocation(ResultType.Vector);
+			AvailableVectorDataTypes = PostProcess.GetDataTypesForLocation(vectorDataLocation, DataFormat.Vector).ToArray();
 
 			vectorUseOnlyOneColor = postProcess.VectorUseOnlyOneColor;
 			vectorDrawIsoAreas = postProcess.VectorDrawIsoAreas;
@@ -124,6 +128,7 @@ namespace AtenaStudio.ViewModel
 
 			showTensorData = postProcess.GetResultVisible(ResultType.Tensor);
 			tensorDataLocation = postProcess.GetResultShowLocation(ResultType.Tensor);
+			AvailableTensorDataTypes = PostProcess.GetDataTypesForLocation(tensorDataLocation, DataFormat.Tensor).ToArray();
 			
 			tensorUseOnlyTwoColors = postProcess.TensorUseOnlyTwoColors;
 			tensorDrawIsoAreas = postProcess.TensorDrawIsoAreas;
