@@ -177,7 +177,7 @@ namespace RennoVex
                     {
                         PlaneDefinition current = enumerator.Current;
                         planeAnnotation2 = null;
-                        if (!postProcess.IntegrateStressOnCutPlane(current, out planeAnnotation2))
+                        if (!postProcess.IntegrateStressOnCutPlane(current, ref planeAnnotation2))
                         {
                             GC.KeepAlive(this);
                             return false;
@@ -188,7 +188,7 @@ namespace RennoVex
                 if (includeReferencePlane)
                 {
                     planeAnnotation = null;
-                    if (!postProcess.IntegrateStressOnCutPlane(planesGenerator.ReferencePlane, out planeAnnotation))
+                    if (!postProcess.IntegrateStressOnCutPlane(planesGenerator.ReferencePlane, ref planeAnnotation))
                     {
                         GC.KeepAlive(this);
                         return false;

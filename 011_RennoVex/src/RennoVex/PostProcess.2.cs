@@ -141,10 +141,10 @@ namespace RennoVex
             return new List<string>();
         }
 
-        /// <summary>Integrating stress needs the kernel's results: fails, leaving an empty annotation.</summary>
-        public bool IntegrateStressOnCutPlane(PlaneDefinition plane, out PlaneAnnotation annotation)
+        /// <summary>Integrating stress needs the kernel's results: fails, leaving the annotation given (a new empty one for none).</summary>
+        public bool IntegrateStressOnCutPlane(PlaneDefinition plane, ref PlaneAnnotation annotation)
         {
-            annotation = new PlaneAnnotation(plane);
+            annotation ??= new PlaneAnnotation(plane);
             return false;
         }
 

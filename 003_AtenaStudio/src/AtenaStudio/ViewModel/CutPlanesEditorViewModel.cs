@@ -1314,7 +1314,7 @@ namespace AtenaStudio.ViewModel
                     // whose definition changed. Otherwise the cached result is kept.
                     if (!annotation.IsShown || definition.WasDefinitionChanged)
                     {
-                        if (!postProcess.IntegrateStressOnCutPlane(definition, out annotation))
+                        if (!postProcess.IntegrateStressOnCutPlane(definition, ref annotation))
                         {
                             WindowManager.ReportMessage("Can not perform operation.", "Stress integration", MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
                             // The first failure stops the loop, and the remaining annotations are
