@@ -765,9 +765,9 @@ namespace AtenaStudio.Graphics
 
             writer.WriteAttributeString("DrawFullModelOutline", this.postProcessObject.DrawFullModelOutline.ToString());
             writer.WriteAttributeString("ViewStyle", this.postProcessObject.GetModelViewStyle().ToString());
-            // The four light components are joined with ';' in the current culture's number
-            // format, which DeserializeLightPositionFromString then parses as invariant.
-            writer.WriteAttributeString("LightPosition", string.Join(";", new object[] { this.lightPosition.X, this.lightPosition.Y, this.lightPosition.Z, this.lightPosition.W }));
+            // The four light components are joined with ';' in the invariant number format, which
+            // DeserializeLightPositionFromString parses.
+            writer.WriteAttributeString("LightPosition", string.Join(";", new float[] { this.lightPosition.X, this.lightPosition.Y, this.lightPosition.Z, this.lightPosition.W }.Select(v => v.ToString(CultureInfo.InvariantCulture))));
 
             if (sceneView != null)
             {
@@ -827,15 +827,15 @@ namespace AtenaStudio.Graphics
 
             writer.WriteStartElement("Camera");
             writer.WriteAttributeString("RotationMatrix", this.arcBall.SerializeToString());
-            writer.WriteAttributeString("ZoomInFrameMatrix", string.Join<double>(";", this.postProcessObject.GetZoomInFrameMatrix()));
-            writer.WriteAttributeString("HorizontalScrollPosition", this.postProcessObject.HorizontalScrollPosition.ToString());
-            writer.WriteAttributeString("VerticalScrollPosition", this.postProcessObject.VerticalScrollPosition.ToString());
+            writer.WriteAttributeString("ZoomInFrameMatrix", string.Join(";", this.postProcessObject.GetZoomInFrameMatrix().Select(v => v.ToString(CultureInfo.InvariantCulture))));
+            writer.WriteAttributeString("HorizontalScrollPosition", XmlConvert.ToString(this.postProcessObject.HorizontalScrollPosition));
+            writer.WriteAttributeString("VerticalScrollPosition", XmlConvert.ToString(this.postProcessObject.VerticalScrollPosition));
             writer.WriteEndElement();
 
             writer.WriteStartElement("Deformations");
             writer.WriteAttributeString("Show", this.postProcessObject.DrawDeformedModel.ToString());
             writer.WriteAttributeString("UseRelativeDeformationsScale", this.postProcessObject.UseRelativeDeformationsScale.ToString());
-            writer.WriteAttributeString("DeformationsScale", this.postProcessObject.DeformationsScale.ToString());
+            writer.WriteAttributeString("DeformationsScale", XmlConvert.ToString(this.postProcessObject.DeformationsScale));
             writer.WriteAttributeString("UndeformedModelStyle", this.postProcessObject.GetUndeformedModelStyle().ToString());
             var deformationsType = this.postProcessObject.GetCurrentDeformationsDataType();
             if (!string.IsNullOrEmpty(deformationsType))
@@ -847,9 +847,9 @@ namespace AtenaStudio.Graphics
             writer.WriteStartElement("Cracks");
             writer.WriteAttributeString("CracksStyle", this.postProcessObject.CracksStyle.ToString());
             writer.WriteAttributeString("MaxCracksLevel", this.postProcessObject.MaxCracksLevel.ToString());
-            writer.WriteAttributeString("MinCracksWidth", this.postProcessObject.MinCracksWidth.ToString());
+            writer.WriteAttributeString("MinCracksWidth", XmlConvert.ToString(this.postProcessObject.MinCracksWidth));
             writer.WriteAttributeString("UseAutoCrackWidthMultiplier", this.postProcessObject.UseAutoCrackWidthMultiplier.ToString());
-            writer.WriteAttributeString("CracksWidthMultiplier", this.postProcessObject.CracksWidthMultiplier.ToString());
+            writer.WriteAttributeString("CracksWidthMultiplier", XmlConvert.ToString(this.postProcessObject.CracksWidthMultiplier));
             writer.WriteEndElement();
 
             writer.WriteStartElement("ScalarData");
@@ -895,7 +895,7 @@ namespace AtenaStudio.Graphics
             // A null path writes no attribute. On load the current path is then kept.
             if (this.BackgroundTexturePath != null) writer.WriteAttributeString("BackgroundTexturePath", this.BackgroundTexturePath.ToString());
             writer.WriteAttributeString("KeepAspectRatioOfBackgroundTexture", this.KeepAspectRatioOfBackgroundTexture.ToString());
-            writer.WriteAttributeString("BackgroundTextureTransparency", this.BackgroundTextureTransparency.ToString());
+            writer.WriteAttributeString("BackgroundTextureTransparency", XmlConvert.ToString(this.BackgroundTextureTransparency));
             writer.WriteAttributeString("DrawLegend", this.postProcessObject.DrawLegend.ToString());
             writer.WriteAttributeString("IsLegendVertical", this.postProcessObject.IsLegendVertical.ToString());
             writer.WriteAttributeString("ShowAxes", this.postProcessObject.ShowAxes.ToString());
@@ -903,14 +903,14 @@ namespace AtenaStudio.Graphics
             writer.WriteAttributeString("ShowAxisCrossInRight", this.postProcessObject.ShowAxisCrossInRight.ToString());
             writer.WriteAttributeString("ShowHiddenFaces", this.postProcessObject.ShowHiddenFaces.ToString());
             writer.WriteAttributeString("FontSize", this.postProcessObject.FontSize.ToString());
-            writer.WriteAttributeString("LineWidth", this.postProcessObject.LineWidth.ToString());
-            writer.WriteAttributeString("LineWidth1DElements", this.postProcessObject.LineWidth1DElements.ToString());
+            writer.WriteAttributeString("LineWidth", XmlConvert.ToString(this.postProcessObject.LineWidth));
+            writer.WriteAttributeString("LineWidth1DElements", XmlConvert.ToString(this.postProcessObject.LineWidth1DElements));
             writer.WriteAttributeString("QuadraticsSize", this.postProcessObject.QuadraticsSize.ToString());
             writer.WriteAttributeString("ShowInactiveElements", this.postProcessObject.ShowInactiveElements.ToString());
             writer.WriteAttributeString("ShowGCodePath", this.postProcessObject.ShowGCodePath.ToString());
             writer.WriteAttributeString("SelectMethod", this.postProcessObject.SelectMethod.ToString());
             writer.WriteAttributeString("IsEnabledFaceTransparency", this.postProcessObject.IsEnabledFaceTransparency.ToString());
-            writer.WriteAttributeString("FaceTransparencyLevel", this.postProcessObject.FaceTransparencyLevel.ToString());
+            writer.WriteAttributeString("FaceTransparencyLevel", XmlConvert.ToString(this.postProcessObject.FaceTransparencyLevel));
             writer.WriteAttributeString("ShowHiddenSymbols", this.postProcessObject.ShowHiddenSymbols.ToString());
 
             // UseVBO is written only when VBOs can be used. On load, a missing attribute leaves
@@ -924,26 +924,26 @@ namespace AtenaStudio.Graphics
 
             writer.WriteAttributeString("RedrawMode", this.RedrawMode.ToString());
 
-            writer.WriteAttributeString("CrackOutlineRed", this.postProcessObject.CrackOutlineRed.ToString());
-            writer.WriteAttributeString("CrackOutlineGreen", this.postProcessObject.CrackOutlineGreen.ToString());
-            writer.WriteAttributeString("CrackOutlineBlue", this.postProcessObject.CrackOutlineBlue.ToString());
-            writer.WriteAttributeString("CrackOutlineAlpha", this.postProcessObject.CrackOutlineAlpha.ToString());
-            writer.WriteAttributeString("CrackSurfaceRed", this.postProcessObject.CrackSurfaceRed.ToString());
-            writer.WriteAttributeString("CrackSurfaceGreen", this.postProcessObject.CrackSurfaceGreen.ToString());
-            writer.WriteAttributeString("CrackSurfaceBlue", this.postProcessObject.CrackSurfaceBlue.ToString());
-            writer.WriteAttributeString("CrackSurfaceAlpha", this.postProcessObject.CrackSurfaceAlpha.ToString());
-            writer.WriteAttributeString("CrackInIPsRed", this.postProcessObject.CrackInIPsRed.ToString());
-            writer.WriteAttributeString("CrackInIPsGreen", this.postProcessObject.CrackInIPsGreen.ToString());
-            writer.WriteAttributeString("CrackInIPsBlue", this.postProcessObject.CrackInIPsBlue.ToString());
-            writer.WriteAttributeString("CrackInIPsAlpha", this.postProcessObject.CrackInIPsAlpha.ToString());
-            writer.WriteAttributeString("LegendBackgroundRed", this.postProcessObject.LegendBackgroundRed.ToString());
-            writer.WriteAttributeString("LegendBackgroundGreen", this.postProcessObject.LegendBackgroundGreen.ToString());
-            writer.WriteAttributeString("LegendBackgroundBlue", this.postProcessObject.LegendBackgroundBlue.ToString());
-            writer.WriteAttributeString("LegendBackgroundAlpha", this.postProcessObject.LegendBackgroundAlpha.ToString());
+            writer.WriteAttributeString("CrackOutlineRed", XmlConvert.ToString(this.postProcessObject.CrackOutlineRed));
+            writer.WriteAttributeString("CrackOutlineGreen", XmlConvert.ToString(this.postProcessObject.CrackOutlineGreen));
+            writer.WriteAttributeString("CrackOutlineBlue", XmlConvert.ToString(this.postProcessObject.CrackOutlineBlue));
+            writer.WriteAttributeString("CrackOutlineAlpha", XmlConvert.ToString(this.postProcessObject.CrackOutlineAlpha));
+            writer.WriteAttributeString("CrackSurfaceRed", XmlConvert.ToString(this.postProcessObject.CrackSurfaceRed));
+            writer.WriteAttributeString("CrackSurfaceGreen", XmlConvert.ToString(this.postProcessObject.CrackSurfaceGreen));
+            writer.WriteAttributeString("CrackSurfaceBlue", XmlConvert.ToString(this.postProcessObject.CrackSurfaceBlue));
+            writer.WriteAttributeString("CrackSurfaceAlpha", XmlConvert.ToString(this.postProcessObject.CrackSurfaceAlpha));
+            writer.WriteAttributeString("CrackInIPsRed", XmlConvert.ToString(this.postProcessObject.CrackInIPsRed));
+            writer.WriteAttributeString("CrackInIPsGreen", XmlConvert.ToString(this.postProcessObject.CrackInIPsGreen));
+            writer.WriteAttributeString("CrackInIPsBlue", XmlConvert.ToString(this.postProcessObject.CrackInIPsBlue));
+            writer.WriteAttributeString("CrackInIPsAlpha", XmlConvert.ToString(this.postProcessObject.CrackInIPsAlpha));
+            writer.WriteAttributeString("LegendBackgroundRed", XmlConvert.ToString(this.postProcessObject.LegendBackgroundRed));
+            writer.WriteAttributeString("LegendBackgroundGreen", XmlConvert.ToString(this.postProcessObject.LegendBackgroundGreen));
+            writer.WriteAttributeString("LegendBackgroundBlue", XmlConvert.ToString(this.postProcessObject.LegendBackgroundBlue));
+            writer.WriteAttributeString("LegendBackgroundAlpha", XmlConvert.ToString(this.postProcessObject.LegendBackgroundAlpha));
             writer.WriteEndElement();
 
             writer.WriteStartElement("VectorProperties");
-            writer.WriteAttributeString("LineWidth", this.postProcessObject.VectorLineWidth.ToString());
+            writer.WriteAttributeString("LineWidth", XmlConvert.ToString(this.postProcessObject.VectorLineWidth));
             writer.WriteAttributeString("UseOnlyOneColor", this.postProcessObject.VectorUseOnlyOneColor.ToString());
             if (this.postProcessObject.VectorUseOnlyOneColor)
             {
@@ -964,21 +964,21 @@ namespace AtenaStudio.Graphics
             // them whenever they are present.
             if (!this.postProcessObject.VectorShowAllVectors)
             {
-                writer.WriteAttributeString("ShowVectorsMin", this.postProcessObject.VectorShowVectorsMin.ToString());
-                writer.WriteAttributeString("ShowVectorsMax", this.postProcessObject.VectorShowVectorsMax.ToString());
+                writer.WriteAttributeString("ShowVectorsMin", XmlConvert.ToString(this.postProcessObject.VectorShowVectorsMin));
+                writer.WriteAttributeString("ShowVectorsMax", XmlConvert.ToString(this.postProcessObject.VectorShowVectorsMax));
                 writer.WriteAttributeString("ShowVectorsInverse", this.postProcessObject.VectorShowVectorsInverse.ToString());
             }
 
-            writer.WriteAttributeString("LengthScale", this.postProcessObject.VectorLengthScale.ToString());
-            writer.WriteAttributeString("ArrowScale", this.postProcessObject.VectorArrowScale.ToString());
+            writer.WriteAttributeString("LengthScale", XmlConvert.ToString(this.postProcessObject.VectorLengthScale));
+            writer.WriteAttributeString("ArrowScale", XmlConvert.ToString(this.postProcessObject.VectorArrowScale));
             writer.WriteAttributeString("ShowLabels", this.postProcessObject.VectorShowLabels.ToString());
 
             writer.WriteAttributeString("ShowValuesRange", this.postProcessObject.VectorShowValuesRange.ToString());
             writer.WriteAttributeString("ShowAllValues", this.postProcessObject.VectorShowAllValues.ToString());
             if (!this.postProcessObject.VectorShowAllValues)
             {
-                writer.WriteAttributeString("ShowValuesMinRange", this.postProcessObject.VectorShowValuesMinRange.ToString());
-                writer.WriteAttributeString("ShowValuesMaxRange", this.postProcessObject.VectorShowValuesMaxRange.ToString());
+                writer.WriteAttributeString("ShowValuesMinRange", XmlConvert.ToString(this.postProcessObject.VectorShowValuesMinRange));
+                writer.WriteAttributeString("ShowValuesMaxRange", XmlConvert.ToString(this.postProcessObject.VectorShowValuesMaxRange));
                 writer.WriteAttributeString("ShowValuesInverse", this.postProcessObject.VectorShowValuesInverse.ToString());
             }
 
@@ -990,7 +990,7 @@ namespace AtenaStudio.Graphics
             writer.WriteEndElement();
 
             writer.WriteStartElement("TensorProperties");
-            writer.WriteAttributeString("LineWidth", this.postProcessObject.TensorLineWidth.ToString());
+            writer.WriteAttributeString("LineWidth", XmlConvert.ToString(this.postProcessObject.TensorLineWidth));
 
             writer.WriteAttributeString("UseOnlyTwoColors", this.postProcessObject.TensorUseOnlyTwoColors.ToString());
             if (this.postProcessObject.TensorUseOnlyTwoColors)
@@ -1016,21 +1016,21 @@ namespace AtenaStudio.Graphics
             writer.WriteAttributeString("ShowAllTensors", this.postProcessObject.TensorShowAllTensors.ToString());
             if (!this.postProcessObject.TensorShowAllTensors)
             {
-                writer.WriteAttributeString("ShowTensorsMin", this.postProcessObject.TensorShowTensorsMin.ToString());
-                writer.WriteAttributeString("ShowTensorsMax", this.postProcessObject.TensorShowTensorsMax.ToString());
+                writer.WriteAttributeString("ShowTensorsMin", XmlConvert.ToString(this.postProcessObject.TensorShowTensorsMin));
+                writer.WriteAttributeString("ShowTensorsMax", XmlConvert.ToString(this.postProcessObject.TensorShowTensorsMax));
                 writer.WriteAttributeString("ShowTensorsInverse", this.postProcessObject.TensorShowTensorsInverse.ToString());
             }
 
-            writer.WriteAttributeString("LengthScale", this.postProcessObject.TensorLengthScale.ToString());
-            writer.WriteAttributeString("ArrowScale", this.postProcessObject.TensorArrowScale.ToString());
+            writer.WriteAttributeString("LengthScale", XmlConvert.ToString(this.postProcessObject.TensorLengthScale));
+            writer.WriteAttributeString("ArrowScale", XmlConvert.ToString(this.postProcessObject.TensorArrowScale));
             writer.WriteAttributeString("ShowLabels", this.postProcessObject.TensorShowLabels.ToString());
 
             writer.WriteAttributeString("ShowValuesRange", this.postProcessObject.TensorShowValuesRange.ToString());
             writer.WriteAttributeString("ShowAllValues", this.postProcessObject.TensorShowAllValues.ToString());
             if (!this.postProcessObject.TensorShowAllValues)
             {
-                writer.WriteAttributeString("ShowValuesMinRange", this.postProcessObject.TensorShowValuesMinRange.ToString());
-                writer.WriteAttributeString("ShowValuesMaxRange", this.postProcessObject.TensorShowValuesMaxRange.ToString());
+                writer.WriteAttributeString("ShowValuesMinRange", XmlConvert.ToString(this.postProcessObject.TensorShowValuesMinRange));
+                writer.WriteAttributeString("ShowValuesMaxRange", XmlConvert.ToString(this.postProcessObject.TensorShowValuesMaxRange));
                 writer.WriteAttributeString("ShowValuesInverse", this.postProcessObject.TensorShowValuesInverse.ToString());
             }
 
@@ -1042,41 +1042,41 @@ namespace AtenaStudio.Graphics
             writer.WriteEndElement();
 
             writer.WriteStartElement("Evolution1DProperties");
-            writer.WriteAttributeString("Scale", this.postProcessObject.Evolution1DScale.ToString());
+            writer.WriteAttributeString("Scale", XmlConvert.ToString(this.postProcessObject.Evolution1DScale));
             writer.WriteAttributeString("ShowLabels", this.postProcessObject.Evolution1DShowLabels.ToString());
             writer.WriteAttributeString("ShowGuidingLines", this.postProcessObject.Evolution1DShowGuidingLines.ToString());
             writer.WriteAttributeString("DrawArea", this.postProcessObject.Evolution1DDrawArea.ToString());
-            writer.WriteAttributeString("LineWidth", this.postProcessObject.Evolution1DLineWidth.ToString());
+            writer.WriteAttributeString("LineWidth", XmlConvert.ToString(this.postProcessObject.Evolution1DLineWidth));
             writer.WriteAttributeString("UseAutoAxis", this.postProcessObject.Evolution1DUseAutoDisplacementAxis.ToString());
-            writer.WriteAttributeString("ManualAxisX", this.postProcessObject.Evolution1DDisplacementAxisX.ToString());
-            writer.WriteAttributeString("ManualAxisY", this.postProcessObject.Evolution1DDisplacementAxisY.ToString());
-            writer.WriteAttributeString("ManualAxisZ", this.postProcessObject.Evolution1DDisplacementAxisZ.ToString());
-            writer.WriteAttributeString("PossitiveRed", this.postProcessObject.Evolution1DAboveRed.ToString());
-            writer.WriteAttributeString("PossitiveGreen", this.postProcessObject.Evolution1DAboveGreen.ToString());
-            writer.WriteAttributeString("PossitiveBlue", this.postProcessObject.Evolution1DAboveBlue.ToString());
-            writer.WriteAttributeString("NegativeRed", this.postProcessObject.Evolution1DBelowRed.ToString());
-            writer.WriteAttributeString("NegativeGreen", this.postProcessObject.Evolution1DBelowGreen.ToString());
-            writer.WriteAttributeString("NegativeBlue", this.postProcessObject.Evolution1DBelowBlue.ToString());
+            writer.WriteAttributeString("ManualAxisX", XmlConvert.ToString(this.postProcessObject.Evolution1DDisplacementAxisX));
+            writer.WriteAttributeString("ManualAxisY", XmlConvert.ToString(this.postProcessObject.Evolution1DDisplacementAxisY));
+            writer.WriteAttributeString("ManualAxisZ", XmlConvert.ToString(this.postProcessObject.Evolution1DDisplacementAxisZ));
+            writer.WriteAttributeString("PossitiveRed", XmlConvert.ToString(this.postProcessObject.Evolution1DAboveRed));
+            writer.WriteAttributeString("PossitiveGreen", XmlConvert.ToString(this.postProcessObject.Evolution1DAboveGreen));
+            writer.WriteAttributeString("PossitiveBlue", XmlConvert.ToString(this.postProcessObject.Evolution1DAboveBlue));
+            writer.WriteAttributeString("NegativeRed", XmlConvert.ToString(this.postProcessObject.Evolution1DBelowRed));
+            writer.WriteAttributeString("NegativeGreen", XmlConvert.ToString(this.postProcessObject.Evolution1DBelowGreen));
+            writer.WriteAttributeString("NegativeBlue", XmlConvert.ToString(this.postProcessObject.Evolution1DBelowBlue));
             writer.WriteAttributeString("ValueFormat", this.postProcessObject.Evolution1DValueFormat.ToString());
             writer.WriteAttributeString("ValuePrecision", this.postProcessObject.Evolution1DValuePrecision.ToString());
             writer.WriteEndElement();
 
             writer.WriteStartElement("PlanesProperties");
-            writer.WriteAttributeString("CutPlanesFontSize", this.postProcessObject.CutPlanesFontSize.ToString());
+            writer.WriteAttributeString("CutPlanesFontSize", XmlConvert.ToString(this.postProcessObject.CutPlanesFontSize));
             writer.WriteAttributeString("ClippingAutomaticUpdatePosition", this.postProcessObject.ClippingAutomaticUpdatePosition.ToString());
             writer.WriteAttributeString("CutsAutomaticUpdatePosition", this.postProcessObject.CutsAutomaticUpdatePosition.ToString());
             writer.WriteAttributeString("CutPlaneViewStyle", this.postProcessObject.CutPlaneViewStyle.ToString());
             writer.WriteAttributeString("UseRelativePlanesDelta", this.postProcessObject.UseRelativePlanesDelta.ToString());
-            writer.WriteAttributeString("RelativePlanesDelta", this.postProcessObject.RelativePlanesDelta.ToString());
-            writer.WriteAttributeString("AbsolutePlanesDeltaX", this.postProcessObject.AbsolutePlanesDeltaX.ToString());
-            writer.WriteAttributeString("AbsolutePlanesDeltaY", this.postProcessObject.AbsolutePlanesDeltaY.ToString());
-            writer.WriteAttributeString("AbsolutePlanesDeltaZ", this.postProcessObject.AbsolutePlanesDeltaZ.ToString());
-            writer.WriteAttributeString("Evolutions1DScale_Nx", this.postProcessObject.Evolutions1DScale_Nx.ToString());
-            writer.WriteAttributeString("Evolutions1DScale_Vy", this.postProcessObject.Evolutions1DScale_Vy.ToString());
-            writer.WriteAttributeString("Evolutions1DScale_Vz", this.postProcessObject.Evolutions1DScale_Vz.ToString());
-            writer.WriteAttributeString("Evolutions1DScale_Mx", this.postProcessObject.Evolutions1DScale_Mx.ToString());
-            writer.WriteAttributeString("Evolutions1DScale_My", this.postProcessObject.Evolutions1DScale_My.ToString());
-            writer.WriteAttributeString("Evolutions1DScale_Mz", this.postProcessObject.Evolutions1DScale_Mz.ToString());
+            writer.WriteAttributeString("RelativePlanesDelta", XmlConvert.ToString(this.postProcessObject.RelativePlanesDelta));
+            writer.WriteAttributeString("AbsolutePlanesDeltaX", XmlConvert.ToString(this.postProcessObject.AbsolutePlanesDeltaX));
+            writer.WriteAttributeString("AbsolutePlanesDeltaY", XmlConvert.ToString(this.postProcessObject.AbsolutePlanesDeltaY));
+            writer.WriteAttributeString("AbsolutePlanesDeltaZ", XmlConvert.ToString(this.postProcessObject.AbsolutePlanesDeltaZ));
+            writer.WriteAttributeString("Evolutions1DScale_Nx", XmlConvert.ToString(this.postProcessObject.Evolutions1DScale_Nx));
+            writer.WriteAttributeString("Evolutions1DScale_Vy", XmlConvert.ToString(this.postProcessObject.Evolutions1DScale_Vy));
+            writer.WriteAttributeString("Evolutions1DScale_Vz", XmlConvert.ToString(this.postProcessObject.Evolutions1DScale_Vz));
+            writer.WriteAttributeString("Evolutions1DScale_Mx", XmlConvert.ToString(this.postProcessObject.Evolutions1DScale_Mx));
+            writer.WriteAttributeString("Evolutions1DScale_My", XmlConvert.ToString(this.postProcessObject.Evolutions1DScale_My));
+            writer.WriteAttributeString("Evolutions1DScale_Mz", XmlConvert.ToString(this.postProcessObject.Evolutions1DScale_Mz));
             writer.WriteAttributeString("SameEvolution1DDisplacementForForces", this.postProcessObject.SameEvolution1DDisplacementForForces.ToString());
             writer.WriteAttributeString("SameEvolution1DDisplacementForMoments", this.postProcessObject.SameEvolution1DDisplacementForMoments.ToString());
             writer.WriteEndElement();
@@ -1094,8 +1094,8 @@ namespace AtenaStudio.Graphics
 
             writer.WriteStartElement("ValueLimit");
             writer.WriteAttributeString("ValueLimitsOption", this.postProcessObject.ValueLimitsOption.ToString());
-            writer.WriteAttributeString("LimitValueMin", this.postProcessObject.LimitValueMin.ToString());
-            writer.WriteAttributeString("LimitValueMax", this.postProcessObject.LimitValueMax.ToString());
+            writer.WriteAttributeString("LimitValueMin", XmlConvert.ToString(this.postProcessObject.LimitValueMin));
+            writer.WriteAttributeString("LimitValueMax", XmlConvert.ToString(this.postProcessObject.LimitValueMax));
             writer.WriteEndElement();
 
             List<PlaneDefinition> planes = this.postProcessObject.GetCutPlanes();
@@ -1108,7 +1108,7 @@ namespace AtenaStudio.Graphics
             if (planes != null && planes.Count > 0)
             {
                 writer.WriteStartElement("CutPlanes");
-                writer.WriteAttributeString("RelativeArrowSize", this.postProcessObject.CutPlaneAxisScale.ToString());
+                writer.WriteAttributeString("RelativeArrowSize", XmlConvert.ToString(this.postProcessObject.CutPlaneAxisScale));
 
                 foreach (PlaneDefinition plane in planes)
                 {
@@ -1179,48 +1179,48 @@ namespace AtenaStudio.Graphics
             // other type writes three points. The tangent and centre values follow for both forms.
             if (plane.PlaneDefinitionType == PlaneDefinitionTypes.ByTwoVectors)
             {
-                writer.WriteAttributeString("PointOnPlaneX", plane.PointOnPlaneX.ToString());
-                writer.WriteAttributeString("PointOnPlaneY", plane.PointOnPlaneY.ToString());
-                writer.WriteAttributeString("PointOnPlaneZ", plane.PointOnPlaneZ.ToString());
+                writer.WriteAttributeString("PointOnPlaneX", XmlConvert.ToString(plane.PointOnPlaneX));
+                writer.WriteAttributeString("PointOnPlaneY", XmlConvert.ToString(plane.PointOnPlaneY));
+                writer.WriteAttributeString("PointOnPlaneZ", XmlConvert.ToString(plane.PointOnPlaneZ));
 
-                writer.WriteAttributeString("NormalOriginX", plane.NormalOriginX.ToString());
-                writer.WriteAttributeString("NormalOriginY", plane.NormalOriginY.ToString());
-                writer.WriteAttributeString("NormalOriginZ", plane.NormalOriginZ.ToString());
+                writer.WriteAttributeString("NormalOriginX", XmlConvert.ToString(plane.NormalOriginX));
+                writer.WriteAttributeString("NormalOriginY", XmlConvert.ToString(plane.NormalOriginY));
+                writer.WriteAttributeString("NormalOriginZ", XmlConvert.ToString(plane.NormalOriginZ));
 
-                writer.WriteAttributeString("NormalDirectionX", plane.NormalDirectionX.ToString());
-                writer.WriteAttributeString("NormalDirectionY", plane.NormalDirectionY.ToString());
-                writer.WriteAttributeString("NormalDirectionZ", plane.NormalDirectionZ.ToString());
+                writer.WriteAttributeString("NormalDirectionX", XmlConvert.ToString(plane.NormalDirectionX));
+                writer.WriteAttributeString("NormalDirectionY", XmlConvert.ToString(plane.NormalDirectionY));
+                writer.WriteAttributeString("NormalDirectionZ", XmlConvert.ToString(plane.NormalDirectionZ));
             }
             else
             {
-                writer.WriteAttributeString("Point1X", plane.Point1X.ToString());
-                writer.WriteAttributeString("Point1Y", plane.Point1Y.ToString());
-                writer.WriteAttributeString("Point1Z", plane.Point1Z.ToString());
+                writer.WriteAttributeString("Point1X", XmlConvert.ToString(plane.Point1X));
+                writer.WriteAttributeString("Point1Y", XmlConvert.ToString(plane.Point1Y));
+                writer.WriteAttributeString("Point1Z", XmlConvert.ToString(plane.Point1Z));
 
-                writer.WriteAttributeString("Point2X", plane.Point2X.ToString());
-                writer.WriteAttributeString("Point2Y", plane.Point2Y.ToString());
-                writer.WriteAttributeString("Point2Z", plane.Point2Z.ToString());
+                writer.WriteAttributeString("Point2X", XmlConvert.ToString(plane.Point2X));
+                writer.WriteAttributeString("Point2Y", XmlConvert.ToString(plane.Point2Y));
+                writer.WriteAttributeString("Point2Z", XmlConvert.ToString(plane.Point2Z));
 
-                writer.WriteAttributeString("Point3X", plane.Point3X.ToString());
-                writer.WriteAttributeString("Point3Y", plane.Point3Y.ToString());
-                writer.WriteAttributeString("Point3Z", plane.Point3Z.ToString());
+                writer.WriteAttributeString("Point3X", XmlConvert.ToString(plane.Point3X));
+                writer.WriteAttributeString("Point3Y", XmlConvert.ToString(plane.Point3Y));
+                writer.WriteAttributeString("Point3Z", XmlConvert.ToString(plane.Point3Z));
             }
 
-            writer.WriteAttributeString("TangentOriginX", plane.TangentOriginX.ToString());
-            writer.WriteAttributeString("TangentOriginY", plane.TangentOriginY.ToString());
-            writer.WriteAttributeString("TangentOriginZ", plane.TangentOriginZ.ToString());
+            writer.WriteAttributeString("TangentOriginX", XmlConvert.ToString(plane.TangentOriginX));
+            writer.WriteAttributeString("TangentOriginY", XmlConvert.ToString(plane.TangentOriginY));
+            writer.WriteAttributeString("TangentOriginZ", XmlConvert.ToString(plane.TangentOriginZ));
 
-            writer.WriteAttributeString("TangentDirectionX", plane.TangentDirectionX.ToString());
-            writer.WriteAttributeString("TangentDirectionY", plane.TangentDirectionY.ToString());
-            writer.WriteAttributeString("TangentDirectionZ", plane.TangentDirectionZ.ToString());
+            writer.WriteAttributeString("TangentDirectionX", XmlConvert.ToString(plane.TangentDirectionX));
+            writer.WriteAttributeString("TangentDirectionY", XmlConvert.ToString(plane.TangentDirectionY));
+            writer.WriteAttributeString("TangentDirectionZ", XmlConvert.ToString(plane.TangentDirectionZ));
 
-            writer.WriteAttributeString("PlaneCenterX", plane.PlaneCenterX.ToString());
-            writer.WriteAttributeString("PlaneCenterY", plane.PlaneCenterY.ToString());
-            writer.WriteAttributeString("PlaneCenterZ", plane.PlaneCenterZ.ToString());
+            writer.WriteAttributeString("PlaneCenterX", XmlConvert.ToString(plane.PlaneCenterX));
+            writer.WriteAttributeString("PlaneCenterY", XmlConvert.ToString(plane.PlaneCenterY));
+            writer.WriteAttributeString("PlaneCenterZ", XmlConvert.ToString(plane.PlaneCenterZ));
 
-            writer.WriteAttributeString("DeformedPlaneCenterX", plane.DeformedPlaneCenterX.ToString());
-            writer.WriteAttributeString("DeformedPlaneCenterY", plane.DeformedPlaneCenterY.ToString());
-            writer.WriteAttributeString("DeformedPlaneCenterZ", plane.DeformedPlaneCenterZ.ToString());
+            writer.WriteAttributeString("DeformedPlaneCenterX", XmlConvert.ToString(plane.DeformedPlaneCenterX));
+            writer.WriteAttributeString("DeformedPlaneCenterY", XmlConvert.ToString(plane.DeformedPlaneCenterY));
+            writer.WriteAttributeString("DeformedPlaneCenterZ", XmlConvert.ToString(plane.DeformedPlaneCenterZ));
         }
 
         private static void serializePlaneAnnotation(XmlWriter writer, PlaneAnnotation annotation)
@@ -1228,16 +1228,16 @@ namespace AtenaStudio.Graphics
             writer.WriteAttributeString("IsEnabled", annotation.IsEnabled.ToString());
             writer.WriteAttributeString("IsShown", annotation.IsShown.ToString());
 
-            writer.WriteAttributeString("NormalForce", annotation.NormalForce.ToString());
-            writer.WriteAttributeString("ShearForceY", annotation.ShearForceY.ToString());
-            writer.WriteAttributeString("ShearForceZ", annotation.ShearForceZ.ToString());
+            writer.WriteAttributeString("NormalForce", XmlConvert.ToString(annotation.NormalForce));
+            writer.WriteAttributeString("ShearForceY", XmlConvert.ToString(annotation.ShearForceY));
+            writer.WriteAttributeString("ShearForceZ", XmlConvert.ToString(annotation.ShearForceZ));
 
-            writer.WriteAttributeString("MomentX", annotation.MomentX.ToString());
-            writer.WriteAttributeString("MomentY", annotation.MomentY.ToString());
-            writer.WriteAttributeString("MomentZ", annotation.MomentZ.ToString());
+            writer.WriteAttributeString("MomentX", XmlConvert.ToString(annotation.MomentX));
+            writer.WriteAttributeString("MomentY", XmlConvert.ToString(annotation.MomentY));
+            writer.WriteAttributeString("MomentZ", XmlConvert.ToString(annotation.MomentZ));
 
-            writer.WriteAttributeString("LegendX", annotation.LegendX.ToString());
-            writer.WriteAttributeString("LegendY", annotation.LegendY.ToString());
+            writer.WriteAttributeString("LegendX", XmlConvert.ToString(annotation.LegendX));
+            writer.WriteAttributeString("LegendY", XmlConvert.ToString(annotation.LegendY));
         }
 
         private static void serializePlanesGenerator(XmlWriter writer, PlanesGenerator generator)
@@ -1252,19 +1252,19 @@ namespace AtenaStudio.Graphics
             // reads the same flag first to know which set to expect.
             if (generator.GenerateOverWholeModel)
             {
-                writer.WriteAttributeString("GenerateDirectionX", generator.GenerateDirectionX.ToString());
-                writer.WriteAttributeString("GenerateDirectionY", generator.GenerateDirectionY.ToString());
-                writer.WriteAttributeString("GenerateDirectionZ", generator.GenerateDirectionZ.ToString());
+                writer.WriteAttributeString("GenerateDirectionX", XmlConvert.ToString(generator.GenerateDirectionX));
+                writer.WriteAttributeString("GenerateDirectionY", XmlConvert.ToString(generator.GenerateDirectionY));
+                writer.WriteAttributeString("GenerateDirectionZ", XmlConvert.ToString(generator.GenerateDirectionZ));
             }
             else
             {
-                writer.WriteAttributeString("GenerateStartX", generator.GenerateStartX.ToString());
-                writer.WriteAttributeString("GenerateStartY", generator.GenerateStartY.ToString());
-                writer.WriteAttributeString("GenerateStartZ", generator.GenerateStartZ.ToString());
+                writer.WriteAttributeString("GenerateStartX", XmlConvert.ToString(generator.GenerateStartX));
+                writer.WriteAttributeString("GenerateStartY", XmlConvert.ToString(generator.GenerateStartY));
+                writer.WriteAttributeString("GenerateStartZ", XmlConvert.ToString(generator.GenerateStartZ));
 
-                writer.WriteAttributeString("GenerateEndX", generator.GenerateEndX.ToString());
-                writer.WriteAttributeString("GenerateEndY", generator.GenerateEndY.ToString());
-                writer.WriteAttributeString("GenerateEndZ", generator.GenerateEndZ.ToString());
+                writer.WriteAttributeString("GenerateEndX", XmlConvert.ToString(generator.GenerateEndX));
+                writer.WriteAttributeString("GenerateEndY", XmlConvert.ToString(generator.GenerateEndY));
+                writer.WriteAttributeString("GenerateEndZ", XmlConvert.ToString(generator.GenerateEndZ));
             }
 
             writer.WriteStartElement("GeneratedPlanes");
@@ -1312,9 +1312,9 @@ namespace AtenaStudio.Graphics
         {
             writer.WriteAttributeString("Name", quantity.Quantity.ToString());
             writer.WriteAttributeString("IsEnabled", quantity.IsEnabled.ToString());
-            writer.WriteAttributeString("Red", quantity.Red.ToString());
-            writer.WriteAttributeString("Green", quantity.Green.ToString());
-            writer.WriteAttributeString("Blue", quantity.Blue.ToString());
+            writer.WriteAttributeString("Red", XmlConvert.ToString(quantity.Red));
+            writer.WriteAttributeString("Green", XmlConvert.ToString(quantity.Green));
+            writer.WriteAttributeString("Blue", XmlConvert.ToString(quantity.Blue));
         }
 
         public string DeserializeOnlyTitleFrom(XElement sceneElement)
