@@ -758,6 +758,11 @@ namespace AtenaStudio.UserInterface
             if (win == null)
             {
                 win = createNewWindow(name);
+                // A Steps or Monitors pane made here gets the view models a layout load gives it.
+                if (win is StepsWindow || win is MonitorsWindow)
+                {
+                    createViewModelsForOpenWindows();
+                }
             }
             win.Show(dockingManager);
             win.Focus();
