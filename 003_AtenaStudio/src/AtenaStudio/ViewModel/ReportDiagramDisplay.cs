@@ -46,10 +46,7 @@ namespace AtenaStudio.ViewModel
             this.belongsToPane = null;
             this.belongsToTab = -1;
             this.screenShots = new Dictionary<int, Bitmap>();
-            
-            // DiagramWindow stays null if no open window shows this diagram, and later rendering
-            // calls dereference DiagramView without a check.
-            this.DiagramWindow = WindowManager.CurrentInstance.DiagramWindows.FirstOrDefault(dw => dw.Diagram == diagram);
+
             this.AvailableDisplayTypes = HelperFunctions.GetValuesOfEnum<DiagramDisplayType>();
         }
 
@@ -109,10 +106,13 @@ namespace AtenaStudio.ViewModel
             }
         }
 
+        /// <summary>
+        /// The window that shows the diagram now (a tab closed and reopened is a new window); null
+        /// when no open window shows it.
+        /// </summary>
         public DiagramWindow DiagramWindow
         {
-            get;
-            private set;
+            get { return WindowManager.CurrentInstance.DiagramWindows.FirstOrDefault(dw => dw.Diagram == diagram); }
         }
 
         /// <summary>
