@@ -6,7 +6,7 @@ using System.IO;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
     /// <summary>
-    /// Studio projects (.ccs) made by File > New project and structure windows' settings saved in them.
+    /// Studio projects (.ccs) made by File > New project.
     /// </summary>
     [TestClass]
     public class StudioProjects {
