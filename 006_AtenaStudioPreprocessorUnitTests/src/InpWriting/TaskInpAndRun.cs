@@ -530,10 +530,16 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
                 string bat = File.ReadAllText(Path.Combine(directory, task.InpFileNameWithoutExtension + ".bat"));
 
                 StringAssert.Contains(bat, "\"%Atena2026%AtenaStudio.exe\"");
-                StringAssert.Contains(bat, " /turbo");
                 StringAssert.Contains(bat, $"\"{ccsPath}\"");
                 Assert.IsFalse(bat.Contains("/inp "), "The studio opens the existing project, not the INP file.");
                 Assert.IsFalse(bat.Contains("/execute"), "The studio must not start the analysis when the task does not ask for it.");
+                Assert.IsFalse(bat.Contains("/turbo"), "Turbo mode comes only with the run it belongs to.");
+
+                settings.Execute = true;
+                InpRunner.Instance.CreateBatFiles(task, directory);
+                bat = File.ReadAllText(Path.Combine(directory, task.InpFileNameWithoutExtension + ".bat"));
+                StringAssert.Contains(bat, " /execute");
+                StringAssert.Contains(bat, " /turbo");
             }
             finally
             {

@@ -142,7 +142,8 @@ namespace AtenaStudio.Preprocessor.INP
                 sb.Append(" /catch_fp_instructs");
             if (silent)
                 sb.Append(" /silent");
-            if (studio && settings.RunInTurboMode)
+            // Turbo mode belongs to a run: without one the studio would open with its panes closed.
+            if (studio && settings.RunInTurboMode && (close || settings.Execute))
                 sb.Append(" /turbo");
             sb.Append($" /threads {getNumberOfThreads(settings.NumberOfThreads)}");
             // The studio can open the task's existing project instead of making one from the INP file.
