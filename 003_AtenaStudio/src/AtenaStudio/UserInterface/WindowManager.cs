@@ -2402,9 +2402,10 @@ namespace AtenaStudio.UserInterface
                     MessageBoxImage.Information, MessageBoxResult.OK);
                 return;
             }
-            if (inputWindow != null)
+            // Cancel in the save question stops the start.
+            if (inputWindow != null && !inputWindow.AskToSave())
             {
-                inputWindow.AskToSave();
+                return;
             }
 
             ClearToolWindows();
