@@ -412,7 +412,7 @@ namespace AtenaStudio.UserInterface
             }
         }
 
-        private void Find_Click(object sender, RoutedEventArgs e)
+        internal void Find_Click(object sender, RoutedEventArgs e)
         {
             this.gotoBox.Visibility = Visibility.Collapsed;
 

@@ -59,6 +59,7 @@ namespace AtenaStudio.UserInterface
 			toolBarTray.NewStructureCommand += (s, e) => windowManager.AddNewStructureWindow(null);
 			toolBarTray.NewDiagramCommand += (s, e) => windowManager.AddNewDiagramWindow(DocumentWindows.GeneralDiagram, true);
 			toolBarTray.PropertiesCommand += (s, e) => windowManager.OpenPropertiesDialog();
+			toolBarTray.FindCommand += (s, e) => windowManager.InputWindow?.Find_Click(null, null);
 			windowManager.PropertyChanged += (s, e) =>
 				{
 					if (e.PropertyName == "ActiveDocument")

@@ -108,6 +108,12 @@ namespace AtenaStudio.UserInterface
 			this.PropertiesCommand?.Invoke(this, EventArgs.Empty);
 		}
 
+		public event EventHandler FindCommand;
+		private void find_Click(object sender, System.Windows.RoutedEventArgs e)
+		{
+			this.FindCommand?.Invoke(this, EventArgs.Empty);
+		}
+
 		#endregion
 	}
 }
