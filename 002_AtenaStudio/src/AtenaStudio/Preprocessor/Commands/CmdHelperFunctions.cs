@@ -132,7 +132,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 selectPointProperties.ControlMode = AtenaStudio.Graphics.Scene.ControlMode;
                 selectPointProperties.AutoSwitchPlaceAndSelect = ActiveState.AutoSwitchBetweenPlaceAndSelectPoint;
                 selectPointProperties.DrawPointUnderCursor = ActiveState.DrawPointUnderCursor;
-                AtenaStudio.Graphics.Scene.ControlMode = SceneControlMode.Place;
+                AtenaStudio.Graphics.Scene.ControlMode = SceneControlMode.SelectPre;
                 SelectionManager.Instance.SelectOnly(SelectionEntityType.Points, true);
                 SelectionManager.Instance.MaxNumberOfSelectedEntities = 1;
                 ActiveState.AutoSwitchBetweenPlaceAndSelectPoint = false;

@@ -141,6 +141,24 @@ namespace AtenaStudio.Preprocessor.Commands
             }
         }
 
+        /// <summary>
+        /// A point clicked while its pick toggle is pressed becomes the start or end point of the
+        /// current phase, as in the translate command.
+        /// </summary>
+        public override void ReactOnSelectionChange()
+        {
+            if (DontReactOnSelectionChange || !IsSelectingCoordinates)
+                return;
+
+            if (!(AtenaStudio.Preprocessor.Graphics.SelectionManager.Instance.LastFocusedEntity is GmPoint p))
+                return;
+
+            if (_linesCreatePhase == LinesCreatePhases.PlacingStartPoint)
+                CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, StartPoint, StartPointWasSet, null, StartPointWasSelected);
+            else
+                CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, EndVectorDirectionPoint, EndPointWasSet, null, EndPointWasSelected);
+        }
+
         public override void Update()
         {
             // While coordinates are being selected the cursor must not overwrite them.

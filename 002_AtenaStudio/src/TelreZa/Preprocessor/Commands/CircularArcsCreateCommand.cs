@@ -203,6 +203,27 @@ namespace AtenaStudio.Preprocessor.Commands
             Exit();
         }
 
+        /// <summary>
+        /// A point clicked while its pick toggle is pressed becomes the point of the current phase,
+        /// as in the translate command.
+        /// </summary>
+        public override void ReactOnSelectionChange()
+        {
+            if (DontReactOnSelectionChange || !IsSelectingCoordinates)
+                return;
+
+            if (!(AtenaStudio.Preprocessor.Graphics.SelectionManager.Instance.LastFocusedEntity is GmPoint p))
+                return;
+
+            var previousPoint = p.Location;
+            if (_phase == CircularArcsCreatePhases.PlacingFirstPoint)
+                CmdHelperFunctions.ReactOnSelectionChange(this, ref previousPoint, p, FirstPoint, FirstPointWasSet, null, FirstPointWasSelected);
+            else if (_phase == CircularArcsCreatePhases.PlacingSecondPoint)
+                CmdHelperFunctions.ReactOnSelectionChange(this, ref previousPoint, p, SecondPoint, SecondPointWasSet, null, SecondPointWasSelected);
+            else if (_phase == CircularArcsCreatePhases.PlacingThirdPoint)
+                CmdHelperFunctions.ReactOnSelectionChange(this, ref previousPoint, p, ThirdPoint, ThirdPointWasSet, null, ThirdPointWasSelected);
+        }
+
         public override void Update()
         {
             // While coordinates are being picked, the points must not follow the mouse.
