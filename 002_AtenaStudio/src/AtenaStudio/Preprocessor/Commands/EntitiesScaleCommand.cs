@@ -293,6 +293,22 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseWasUpdated();
         }
 
+        /// <summary>
+        /// A point clicked while the centre is located (selected through the place and select
+        /// switch) becomes the centre and the scale applies, as a click does.
+        /// </summary>
+        public override void ReactOnSelectionChange()
+        {
+            if (DontReactOnSelectionChange || _scalePhase != Enums.EntitiesScalePhases.LocatingScaleCenter)
+                return;
+
+            if (!(Graphics.SelectionManager.Instance.LastFocusedEntity is Data.GeometricModel.GmPoint p))
+                return;
+
+            CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, ScaleCenter, ScaleCenterWasSet,
+                                                      Apply, ScaleCenterWasSelected);
+        }
+
         public override void Apply()
         {
             // Enter pressed during selection only confirms the selection and moves on to locating
