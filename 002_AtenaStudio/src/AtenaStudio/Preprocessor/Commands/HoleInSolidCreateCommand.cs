@@ -94,9 +94,9 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else if (Phase == HoleInSolidPhases.SelectingHoleSolids)
             {
-                // Every solid in the model except the subject becomes a hole solid here, not just
-                // the selected ones, so this list does not follow the current selection.
-                HoleSolids = DataCenter.Instance.GmSolids.Where(s => s != SubjectSolid).ToList();
+                // The selected solids other than the subject are the hole solids, so this list
+                // follows the current selection.
+                HoleSolids = DataCenter.Instance.SelectedGmSolids.Where(s => s != SubjectSolid).ToList();
             }
             else
             {
