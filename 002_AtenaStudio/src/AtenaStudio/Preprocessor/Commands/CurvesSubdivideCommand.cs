@@ -237,6 +237,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 MessageCenter.Instance.ErrorMessage($"Near point was not found or is invalid.");
                 return;
             }
+            // The split is made at the chosen point (typed, clicked or locked), which the history
+            // line records, not where the cursor last was.
+            Parameters.NearPoint = nearPoint.Location;
 
             if (subdivideCurves(DataCenter.Instance.SelectedGmCurves.ToList(), Parameters, nearPoint, CollapseNewPoints, Stamp, true, out List<GmCurve> subdividedCurves))
             {
