@@ -27,7 +27,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             Pairs = new ObservableCollection<CurvePairItem>();
             setupCurvePairs();
 
-            PairDeleteCommand = new RelayCommand(pairDeleteExecute);
+            PairDeleteCommand = new RelayCommand(pairDeleteExecute, param => SelectedPair != null);
             RestorePairsCommand = new RelayCommand(restorePairsExecute);
 
             InteractiveCommand.GeometrySelectionWasChanged += CADCommand_GeometrySelectionWasChanged;
@@ -160,7 +160,6 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // Stops the command from reacting to each single unselect, so it processes the new
             // selection only once, below.
             _cadCommand.DontReactOnSelectionChange = true;
-            // Throws if no pair is selected, because SelectedPair is null then.
             SelectedPair.FirstCurve.Unselect();
             SelectedPair.SecondCurve.Unselect();
             _cadCommand.DontReactOnSelectionChange = false;

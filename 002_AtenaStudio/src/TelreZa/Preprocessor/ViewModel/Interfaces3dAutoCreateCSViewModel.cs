@@ -26,7 +26,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             Pairs = new ObservableCollection<SurfacePairItem>();
             setupSurfacePairs();
 
-            PairDeleteCommand = new RelayCommand(pairDeleteExecute);
+            PairDeleteCommand = new RelayCommand(pairDeleteExecute, param => SelectedPair != null);
             RestorePairsCommand = new RelayCommand(restorePairsExecute);
 
             InteractiveCommand.GeometrySelectionWasChanged += CADCommand_GeometrySelectionWasChanged;
@@ -159,7 +159,6 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // Suppresses the command's selection reaction while both surfaces are unselected, then
             // processes the remaining selection once.
             _cadCommand.DontReactOnSelectionChange = true;
-            // SelectedPair must be set; with no pair selected this dereference throws.
             SelectedPair.FirstSurface.Unselect();
             SelectedPair.SecondSurface.Unselect();
             _cadCommand.DontReactOnSelectionChange = false;
