@@ -40,6 +40,18 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		}
 
 		#region Event Handlers
+		/// <summary>
+		/// Ids typed in the template become the geometry to fix, as picking them does; the
+		/// command's reaction raises the selection change that refreshes this panel.
+		/// </summary>
+		private void GeometrySelectTemplate_GeometrySelectionWasChanged (object sender, EventArgs e)
+		{
+			if (_cadCommand.IsSelectingGeometryToFix)
+				_cadCommand.ReactOnSelectionChange ();
+			else
+				InteractiveCommand_GeometrySelectionWasChanged (sender, e);
+		}
+
 		private void InteractiveCommand_GeometrySelectionWasChanged (object sender, EventArgs e)
 		{
 			RaisePropertyChanged (() => SelectedForceMode);
@@ -484,7 +496,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
 			// This line runs only when a new template was built, because the early returns skip
 			// it; adding it for a kept template would attach the handler twice.
-			_geometrySelectTemplateViewModel.GeometrySelectionWasChanged += InteractiveCommand_GeometrySelectionWasChanged;
+			_geometrySelectTemplateViewModel.GeometrySelectionWasChanged += GeometrySelectTemplate_GeometrySelectionWasChanged;
 			RaisePropertyChanged (() => GeometrySelectTemplateViewModel);
 		}
 
@@ -494,7 +506,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 		{
 			// The template is detached and disposed first; it is never null here because the
 			// constructor builds it for the modes handled.
-			_geometrySelectTemplateViewModel.GeometrySelectionWasChanged -= InteractiveCommand_GeometrySelectionWasChanged;
+			_geometrySelectTemplateViewModel.GeometrySelectionWasChanged -= GeometrySelectTemplate_GeometrySelectionWasChanged;
 			_geometrySelectTemplateViewModel.Dispose ();
 
 			InteractiveCommand.GeometrySelectingWasStarted -= InteractiveCommand_GeometrySelectingWasStarted;

@@ -177,6 +177,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 surface.Select();
 
                 _cadCommand.SubjectSurface = surface;
+                // As after a pick, the command moves on from the subject to the hole curves or
+                // surfaces.
+                _cadCommand.ReactOnSelectionChange();
 
                 RaisePropertyChanged(() => SelectedSurface);
             }

@@ -503,8 +503,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     return;
                 }
 
-                // Selecting the surface sets off ReactOnSelectionChange, which advances the phase.
+                // Selecting the surface and reacting on it, as after a pick, advances the phase.
                 s.Select();
+                ReactOnSelectionChange();
             }
 
             else if (Phase == SurfacesHolePhases.SelectingHoleCurves)

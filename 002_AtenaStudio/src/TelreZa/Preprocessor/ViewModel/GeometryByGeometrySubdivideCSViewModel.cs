@@ -258,7 +258,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                 if (selectedGeometry != null)
                 {
+                    // The typed entity is selected as a pick selects it, so the next viewport pick
+                    // keeps it.
+                    _cadCommand.FirstGeometry?.Unselect();
                     _cadCommand.FirstGeometry = selectedGeometry;
+                    selectedGeometry.Select();
+                    _cadCommand.UpdateDBO();
                 }
 
                 // Raised even when nothing changed, so the box shows the stored id again instead
@@ -324,7 +329,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                 if (selectedGeometry != null)
                 {
+                    // The typed entity is selected as a pick selects it, so the next viewport pick
+                    // keeps it.
+                    _cadCommand.SecondGeometry?.Unselect();
                     _cadCommand.SecondGeometry = selectedGeometry;
+                    selectedGeometry.Select();
+                    _cadCommand.UpdateDBO();
                 }
 
                 // Reverts the text box to the stored id when the input was rejected.

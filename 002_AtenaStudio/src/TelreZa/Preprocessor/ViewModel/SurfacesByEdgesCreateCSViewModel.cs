@@ -170,9 +170,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 }
                 ActiveCommandSettingsViewModel.SelectEntitiesUsingIds(GmObjectType.Curve, value);
                 _cadCommand.DontReactOnSelectionChange = false;
-                // After the typed selection is in place, the curve loop is selected and
-                // highlighted once, which refreshes the complemented curves.
-                TopologySelector.SelectAndHighlightCurvesLoop(null, false);
+                // After the typed selection is in place, the command reacts once as after a pick,
+                // so the panel's Complement curves and Only planar settings complete the loop.
+                _cadCommand.ReactOnSelectionChange();
                 PreWindowManager.Instance.RedrawAllViewports(false, true);
                 RaisePropertyChanged(() => SelectedCurveIds);
                 RaisePropertyChanged(() => SelectedCurvesLabel);
