@@ -240,6 +240,10 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 #endregion
 
+                // An open cancelled before the project's layers were read gets the default layer.
+                if (!import && DataCenter.Instance.Layers.Count == 0)
+                    Data.DataHelper.AddDefaultLayer();
+
                 DataCenter.Instance.FinalizeImportingOrDeserializing();
 
                 PreWindowManager.Instance.ElementsTreeVM?.GeometryTreeVM.UpdatePropertiesCount();
