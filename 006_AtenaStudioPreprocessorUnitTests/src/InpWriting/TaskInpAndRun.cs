@@ -608,7 +608,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         /// static projects, as the demo licence allows) of elastic concrete with the given element
         /// types, and a task whose one interval uses a solution parameter set.
         /// </summary>
-        private static StringBuilder modelScript(string elementTypes = YoungConcrete)
+        internal static StringBuilder modelScript(string elementTypes = YoungConcrete)
         {
             StringBuilder script = new StringBuilder();
             script.AppendLine(@"line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");

@@ -464,8 +464,10 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else
             {
-                // A stored function confirmed inside the dialog was saved under this stamp; Cancel puts it back.
+                // A stored function confirmed inside the dialog was saved under this stamp; Cancel puts it back
+                // and relinks the tasks and conditions that use it.
                 UndoAfterCancel(Stamp);
+                UndoAndLink(Stamp, DataCenter.Instance.AmTasks, DataCenter.Instance.AmConditions);
                 ScriptManager.Instance.ScriptHistory.CancelBatchScript();
             }
         }

@@ -226,8 +226,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 else
                 {
-                    // A stored function confirmed inside the dialog was saved under this stamp; Cancel puts it back.
+                    // A stored function confirmed inside the dialog was saved under this stamp; Cancel puts it back
+                    // and relinks the conditions, materials and element types that use it.
                     UndoAfterCancel(Stamp);
+                    UndoAndLink(Stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.Materials, DataCenter.Instance.ElementTypes);
                     ScriptManager.Instance.ScriptHistory.CancelBatchScript();
                 }
             }

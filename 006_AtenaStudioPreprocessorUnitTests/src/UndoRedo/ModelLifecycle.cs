@@ -1,0 +1,124 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.GeometricModel;
+using AtenaStudio.Preprocessor.Data.Scripting;
+using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.INP;
+using AtenaStudio.Preprocessor.Settings;
+using AtenaStudio.Preprocessor.UserInterface;
+using AtenaStudio.Preprocessor.UnitTests.Common;
+using AtenaStudio.Preprocessor.UnitTests.InpWriting;
+
+namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
+{
+    /// <summary>
+    /// The model and its history kept whole through a cancelled dialog, layer Undo and Redo, and a
+    /// converted curve's history replayed.
+    /// </summary>
+    [TestClass]
+    public class ModelLifecycle
+    {
+        public TestContext TestContext { get; set; }
+
+        [ClassInitialize]
+        public static void TestClassInitialize(TestContext testContext)
+        {
+            CommonUnitTestsClass.TestClassInitialize();
+        }
+
+        [TestInitialize]
+        public void TestInitialize()
+        {
+            CommonUnitTestsClass.TestInitialize(true);
+        }
+
+        [TestCleanup]
+        public void TestCleanup()
+        {
+            CommonUnitTestsClass.TestCleanup();
+        }
+
+        /// <summary>
+        /// A new condition's dialog on a load case of the task's interval, cancelled, then the load
+        /// case's multiplier edited: the INP writes the edited multiplier.
+        /// </summary>
+        [TestMethod]
+        public void ConditionCreateCancel_ThenLoadCaseEdit_InpWritesTheEditedMultiplier()
+        {
+            var script = TaskInpAndRun.modelScript();
+            script.AppendLine(@"loadCase(name = ""Loads"", loadType = ""Forces"", loadCategory = ""Undefined"")");
+            script.AppendLine(@"intervalLoadCasesAdd(task = ""Task"", interval = ""Interval 1"", loadCases = ""Loads"")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+            AmLoadCase loads = DataCenter.Instance.AmLoadCases.Single(lc => lc.Name == "Loads");
+            double before = loadCaseCoefficient(loads.Id);
+
+            // The create command saves the load case under its stamp before the dialog opens, and
+            // the dialog's Cancel undoes that stamp with the command's Undo.
+            var stamp = new CommandStamp(0);
+            DataCenter.Instance.AmLoadCases.Save(loads, stamp);
+            BoundaryConditionCreateCommand.Instance.Undo(stamp);
+            ScriptExecuteCommand.Instance.Execute(@"loadCaseEdit(name = ""Loads"", parameter = ""Multiplier"", value = 3)");
+
+            Assert.AreEqual(3 * before, loadCaseCoefficient(loads.Id), 1e-9);
+        }
+
+        /// <summary>
+        /// Layer Add (Ctrl+L), Undo, Redo, then a line and its Undo: one active layer, the new one,
+        /// is in the list and current.
+        /// </summary>
+        [TestMethod]
+        public void LayerAddUndoRedo_ThenLineAndUndo_LeavesOneActiveLayer()
+        {
+            // The layer commands refresh the window manager's layers pane (none here).
+            new PreWindowManager(null, null);
+            RootLayerAddCommand.Instance.Execute(null);
+            Layer added = DataCenter.Instance.Layers.Single(l => l.IsActive);
+            UndoCommand.Instance.Execute(null);
+            RedoCommand.Instance.Execute(null);
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])");
+            UndoCommand.Instance.Execute(null);
+
+            Layer active = DataCenter.Instance.Layers.Single(l => l.IsActive);
+            Assert.AreEqual(added.Id, active.Id);
+            Assert.AreSame(active, ActiveState.Layer);
+        }
+
+        /// <summary>
+        /// A straight line converted to a NURBS curve (degree 1, no inner control points): the
+        /// history replays to a NURBS curve on the line's end points.
+        /// </summary>
+        [TestMethod]
+        public void LineConvertedToNurbs_HistoryReplaysToTheNurbsCurve()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
+            DataCenter.Instance.GmCurves[1].Select();
+            CurveToNurbsCurveConvertCommand.Instance.Apply();
+            string history = string.Join(Environment.NewLine, ScriptManager.Instance.ScriptHistory.History);
+            UndoCommand.Instance.Execute(null);
+            UndoCommand.Instance.Execute(null);
+
+            ScriptExecuteCommand.Instance.Execute(history);
+            var nurbs = DataCenter.Instance.GmCurves[2] as GmNurbsCurve;
+            Assert.IsNotNull(nurbs);
+            Assert.AreSame(DataCenter.Instance.GmCurves[1].StartPoint, nurbs.StartPoint);
+            Assert.AreSame(DataCenter.Instance.GmCurves[1].EndPoint, nurbs.EndPoint);
+        }
+
+        /// <summary>
+        /// The task's INP written, and the coefficient of its first step line of the load case.
+        /// </summary>
+        private static double loadCaseCoefficient(int loadCaseId)
+        {
+            InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
+            Match line = Regex.Match(InpGenerator.Instance.Output, $@"^\s*{loadCaseId} \* (\S+)\s*$", RegexOptions.Multiline);
+            Assert.IsTrue(line.Success, "The load case's step coefficient is not written.");
+            return double.Parse(line.Groups[1].Value, CultureInfo.InvariantCulture);
+        }
+    }
+}
