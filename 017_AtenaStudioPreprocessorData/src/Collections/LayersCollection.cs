@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Collections;
@@ -46,8 +47,10 @@ namespace AtenaStudio.Preprocessor.Data.Collections
 
             if (result)
             {
-                // Same rule as undo: flag the tree only when the base redo succeeded.
+                // Same rule as undo: flag the tree only when the base redo succeeded. A redone add
+                // comes back by a plain add, so the active layer in the list is made current again.
                 ActiveState.NeedToUpdateLayersTree = true;
+                ActiveState.Layer = this.FirstOrDefault(l => l.IsActive);
             }
 
             return result;
