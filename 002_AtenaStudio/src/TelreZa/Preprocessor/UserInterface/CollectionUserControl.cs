@@ -43,8 +43,10 @@ namespace AtenaStudio.Preprocessor.UserInterface {
         }
 
         protected void UpdateSelectedItemsInDataGrid(DataGrid dataGrid) {
-            if (dataGrid != null) {
-                var selectedObjects = DataCenter.Instance.GetSelectedObjects(entityType).ToArray();
+            // A table of several kinds (the Analysis table) has no one selection to mirror.
+            var selected = DataCenter.Instance.GetSelectedObjects(entityType);
+            if (dataGrid != null && selected != null) {
+                var selectedObjects = selected.ToArray();
                 // Viewport redraws are held off while rows are cleared and re-added, so a single
                 // redraw follows once the grid matches the stored selection.
                 ActiveState.CanRedrawViewports = false;
