@@ -158,8 +158,9 @@ namespace AtenaStudio.Preprocessor.Commands
 				if (!ScriptHelper.TryCreateOrFindPointFromIronPythonList(args[index], true, out GmPoint endPoint, MessageDisplayType.MLCenter)) return false;
 				index++;
 
-				// innerControlPoints
-				if (!ConvertHelper.TryIronPythonListToStandardArray(args[index], out object[] objList)) return false;
+				// innerControlPoints; a degree-1 curve has none, and its history line leaves them out (None)
+				object[] objList = new object[0];
+				if (args[index] != null && !ConvertHelper.TryIronPythonListToStandardArray(args[index], out objList)) return false;
 				List<CcControlPoint> innerControlPoints = new List<CcControlPoint>();
 
 				foreach (object obj in objList)
@@ -199,17 +200,19 @@ namespace AtenaStudio.Preprocessor.Commands
 				// Create returns null when the degree, points, knots and weights do not form a
 				// valid curve, and the parse then fails.
 				if (curve == null) return false;
-				// This factory leaves the parent links to its caller, so the end points know the curve;
-				// existing end points are saved first, so Undo gives them back their parents.
-				if (startPoint.Id > 0) DataCenter.Instance.GmPoints.Save(startPoint, ActiveState.StampOfScriptExecuteCommand);
-				if (endPoint.Id > 0) DataCenter.Instance.GmPoints.Save(endPoint, ActiveState.StampOfScriptExecuteCommand);
-				curve.VertexAtStart.AddParent(curve);
-				curve.VertexAtEnd.AddParent(curve);
 
 				// gmCurve
 				GmNurbsCurve gmCurve = GmSimpleCurve.Create(curve, name, ActiveState.StampOfScriptExecuteCommand) as GmNurbsCurve;
 				// The null check covers Create returning a curve that is not a GmNurbsCurve.
 				if (gmCurve == null) return false;
+
+				// This factory leaves the parent links to its caller, so the end points know the curve;
+				// existing end points are saved first, so Undo gives them back their parents. Nothing
+				// is changed before the parse has succeeded.
+				if (startPoint.Id > 0) DataCenter.Instance.GmPoints.Save(startPoint, ActiveState.StampOfScriptExecuteCommand);
+				if (endPoint.Id > 0) DataCenter.Instance.GmPoints.Save(endPoint, ActiveState.StampOfScriptExecuteCommand);
+				curve.VertexAtStart.AddParent(curve);
+				curve.VertexAtEnd.AddParent(curve);
 
 				result = gmCurve;
 				return true;
