@@ -1261,8 +1261,8 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
         /// <summary>
         /// Picks the viewport that commands act on: the active document if it is a viewport,
-        /// otherwise the last viewport that was active, otherwise the first viewport in the list.
-        /// Returns null only when no viewport exists and none was remembered.
+        /// otherwise the last viewport that was active while it is still open, otherwise the first
+        /// viewport in the list. Returns null only when no viewport is open.
         /// </summary>
         public ModelViewViewModel GetReferencedModelViewVM()
         {
@@ -1271,9 +1271,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 return ActiveDocument as ModelViewViewModel;
             }
 
-            // previousModelViewVM keeps pointing at a viewport after it is closed, because closing
-            // does not clear it, so this may return a view no longer in Anchorables.
-            if (previousModelViewVM != null)
+            // previousModelViewVM keeps pointing at a viewport after it is closed (a tab's x, or the
+            // layout reload of New and Open), so it is used only while it is still open.
+            if (previousModelViewVM != null && Anchorables.Contains(previousModelViewVM))
             {
                 return previousModelViewVM;
             }
