@@ -74,6 +74,17 @@ namespace AtenaStudio.Preprocessor.Commands
 		/// </summary>
 		private void openRecentProject(string fullPath)
 		{
+			// The file is checked before the open project is saved or cleared.
+			if (!File.Exists(fullPath))
+			{
+				//message
+				Messaging.MessageBoxStd.Show(Messaging.MessageType.Error, "Project loading error", "Project path does not exist.", MessageBoxButton.OK);
+
+				//removes from a collection
+				DataCenter.Instance.RecentProjects.Remove(fullPath);
+				return;
+			}
+
 			//checks if the project needs to be saved
 			bool saveGo = false;
 
@@ -114,20 +125,8 @@ namespace AtenaStudio.Preprocessor.Commands
 			//loads the project
 			if (saveGo)
 			{
-				//source for setting path to load the project from
-				if (File.Exists(fullPath))
-				{
-					//loads the project
-					ProjectOpenCommand.OpenProject(fullPath, true);
-				}
-				else
-				{
-					//message
-					Messaging.MessageBoxStd.Show(Messaging.MessageType.Error, "Project loading error", "Project path does not exist.", MessageBoxButton.OK);
-
-					//removes from a collection
-					DataCenter.Instance.RecentProjects.Remove(fullPath);
-				}
+				//loads the project
+				ProjectOpenCommand.OpenProject(fullPath, true);
 			}
 		}
 		#endregion
