@@ -1,7 +1,16 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Interop;
+using System.Windows.Threading;
+using System.Xml.Linq;
+using AtenaStudio.Common;
+using AtenaStudio.Preprocessor.Base;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
@@ -10,6 +19,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.INP;
+using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.UnitTests.Common;
@@ -108,6 +118,52 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             Assert.IsNotNull(nurbs);
             Assert.AreSame(DataCenter.Instance.GmCurves[1].StartPoint, nurbs.StartPoint);
             Assert.AreSame(DataCenter.Instance.GmCurves[1].EndPoint, nurbs.EndPoint);
+        }
+
+        /// <summary>
+        /// File > Open recent on a project file that no longer exists, answering "Don't save":
+        /// the open project keeps its model.
+        /// </summary>
+        [STATestMethod]
+        public void OpenRecentOfAMissingFile_DontSave_KeepsTheModel()
+        {
+            ScriptExecuteCommand.Instance.Execute("point(location = [0, 0, 0])");
+            PreProject.Instance.NeedToSave = true;
+            answerMessageBoxes();
+            ProjectOpenRecentCommand.Instance.Execute(new RecentProjectFileRecord(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pre"), AnalysisType.Static, false));
+            Assert.AreEqual(1, DataCenter.Instance.GmPoints.Count);
+        }
+
+        /// <summary>
+        /// An opened project's history (one group per line), one point, then Undo all: the point's
+        /// line alone is undone and the opened lines stay.
+        /// </summary>
+        [TestMethod]
+        public void UndoAllAfterOpen_UndoesOnlyTheGroupsOfItsSteps()
+        {
+            ScriptManager.Instance.DeserializeFrom(new XElement("Project", new XElement("ScriptHistory",
+                Environment.NewLine + "line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])" + Environment.NewLine + "line(startPoint = [0, 1, 0], endPoint = [1, 1, 0])" + Environment.NewLine + "  ")));
+            var opened = ScriptManager.Instance.ScriptHistory.History.ToList();
+            ScriptExecuteCommand.Instance.Execute("point(location = [0, 0, 1])");
+
+            UndoAllCommand.Instance.Execute(null);
+            Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
+            CollectionAssert.AreEqual(opened, ScriptManager.Instance.ScriptHistory.History.ToList());
+        }
+
+        /// <summary>
+        /// Each message box shown from now on is answered: "Don't save" (No) where it asks, else OK.
+        /// </summary>
+        private static void answerMessageBoxes()
+        {
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() =>
+            {
+                var box = PresentationSource.CurrentSources.OfType<HwndSource>().Select(s => s.RootVisual).OfType<MessageBoxStd>().FirstOrDefault();
+                if (box == null) return;
+                var no = (Button)box.FindName("NoButton");
+                (no.Visibility == Visibility.Visible ? no : (Button)box.FindName("OkButton")).RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+                answerMessageBoxes();
+            }));
         }
 
         /// <summary>

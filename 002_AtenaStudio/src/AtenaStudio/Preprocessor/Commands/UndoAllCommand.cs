@@ -4,7 +4,8 @@ using AtenaStudio.Preprocessor.Settings;
 namespace AtenaStudio.Preprocessor.Commands
 {
     /// <summary>
-    /// Undoes every record in both the undo history and the script history so the two stay in step.
+    /// Undoes every record of the undo history and one script history group per record, so the two
+    /// stay in step.
     /// </summary>
     public sealed class UndoAllCommand : BaseCommand
     {
@@ -25,8 +26,12 @@ namespace AtenaStudio.Preprocessor.Commands
 
         protected override void DoExecute(object parameter)
         {
+            // One script group is undone per model record undone, as UndoCommand pairs them; an
+            // opened project's history lines have no records and stay.
+            int undoCount = UndoRedo.Instance.UndoStackCount;
             UndoRedo.Instance.UndoAll();
-            ScriptManager.Instance.ScriptHistory.UndoAll();
+            for (; undoCount > 0; undoCount--)
+                ScriptManager.Instance.ScriptHistory.UndoLast();
         }
 
         public override bool CanExecute(object parameter)
