@@ -135,7 +135,15 @@ namespace AvalonDock
             }
         }
 
-        private void RemoveItem(object item) => FindModel(item)?.Close();
+        private void RemoveItem(object item)
+        {
+            var model = FindModel(item);
+            var pane = model?.Parent as LayoutPane;
+            model?.Close();
+            // When the active content closes, another shown content of its pane becomes active, as a docking manager does.
+            if (ActiveContent == item)
+                ActiveContent = pane?.Children.FirstOrDefault(c => c.Content != null && layoutItems.TryGetValue(c, out var shown) && IsShown(shown))?.Content;
+        }
 
         private void Layout_Updated(object sender, EventArgs e) => RefreshLayout();
 
