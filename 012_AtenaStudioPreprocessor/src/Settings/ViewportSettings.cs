@@ -848,6 +848,18 @@ namespace AtenaStudio.Preprocessor.Settings
         /// The setter is private, so only this class replaces the map.
         /// </summary>
         public Dictionary<int, List<int>> ShownConditionsInIntervals { get; private set; }
+        /// <summary>
+        /// Drops from ShownConditionsInIntervals the tasks and intervals no longer in the model.
+        /// </summary>
+        public void DropShownConditionsInIntervalsNotInModel()
+        {
+            var tasks = Data.Storage.DataCenter.Instance.AmTasks;
+            foreach (int taskId in ShownConditionsInIntervals.Keys.ToList())
+            {
+                if (!tasks.ContainsKey(taskId)) ShownConditionsInIntervals.Remove(taskId);
+                else ShownConditionsInIntervals[taskId].RemoveAll(id => tasks[taskId].Intervals.All(i => i.Id != id));
+            }
+        }
         public bool ShowTemporarilyConditions
         {
             get => _showTemporarilyConditions;

@@ -589,8 +589,8 @@ namespace AtenaStudio.Preprocessor.Graphics
 
             // Each ShownConditionsInIntervals entry maps a task key to interval ids. The condition
             // is shown only if some load case of a listed interval holds this exact instance,
-            // compared by reference. The indexer and First throw if a key or an interval id no
-            // longer exists.
+            // compared by reference. Tasks and intervals that left the model are dropped first.
+            Settings.DropShownConditionsInIntervalsNotInModel();
             foreach (var part in Settings.ShownConditionsInIntervals)
             {
                 var task = DataCenter.Instance.AmTasks[part.Key];

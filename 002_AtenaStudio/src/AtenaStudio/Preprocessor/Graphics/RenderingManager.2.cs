@@ -552,15 +552,14 @@ namespace AtenaStudio.Preprocessor.Graphics
             {
                 properties.IsItemVisible = false;
 
+                // Tasks and intervals that left the model are dropped from the shown set first.
+                Settings.DropShownConditionsInIntervalsNotInModel();
                 foreach (var shownConditionsForOneTask in Settings.ShownConditionsInIntervals)
                 {
-                    // The dictionary indexer throws when the task key is absent from AmTasks.
                     var task = DataCenter.Instance.AmTasks[shownConditionsForOneTask.Key];
 
                     foreach (int intervalId in shownConditionsForOneTask.Value)
                     {
-                        // First throws when an interval id listed in the settings no longer exists
-                        // in the task.
                         var interval = task.Intervals.First(r => r.Id == intervalId);
                         foreach (var loadCaseAssignment in interval.IntervalLoadCases)
                         {
