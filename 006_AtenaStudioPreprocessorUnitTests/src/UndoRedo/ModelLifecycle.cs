@@ -18,6 +18,7 @@ using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
@@ -149,6 +150,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             UndoAllCommand.Instance.Execute(null);
             Assert.AreEqual(0, DataCenter.Instance.GmPoints.Count);
             CollectionAssert.AreEqual(opened, ScriptManager.Instance.ScriptHistory.History.ToList());
+        }
+
+        /// <summary>
+        /// FE mesh > Show > Size Point, then Show > Type Surface, then Esc: every parameter set
+        /// that was visible is visible again.
+        /// </summary>
+        [TestMethod]
+        public void FEMeshShowOfTwoKinds_ThenEsc_ShowsWhatWasVisible()
+        {
+            ScriptExecuteCommand.Instance.Execute(
+                "feMeshParams(name = \"Fine\", type = \"Size\", gmType = \"Point\")\n" +
+                "feMeshParams(name = \"Bricks\", type = \"Type\", gmType = \"Surface\")");
+            // The command shows in the window manager's viewports (none here).
+            if (PreWindowManager.Instance == null)
+                new PreWindowManager(null, null);
+
+            FEMeshParamsTypeTempShowCommand.Instance.Execute(new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Point, FEMeshParamsType.Size));
+            FEMeshParamsTypeTempShowCommand.Instance.Execute(new Tuple<GmObjectType, FEMeshParamsType>(GmObjectType.Surface, FEMeshParamsType.Type));
+            Assert.IsFalse(DataCenter.Instance.FEMeshParams.Single(p => p.Name == "Fine").IsVisible);
+            FEMeshParamsTypeTempShowCommand.Instance.Escape();
+
+            Assert.IsTrue(DataCenter.Instance.FEMeshParams.All(p => p.IsVisible));
         }
 
         /// <summary>

@@ -1490,10 +1490,12 @@ namespace AtenaStudio.Preprocessor.Settings
 
         /// <summary>
         /// Snapshot of the visibility flags and geometry colours taken when a temporary mode
-        /// starts. There is a single snapshot, and restoreState writes it back.
+        /// starts. There is a single snapshot: a second mode started before restoreState keeps the
+        /// first one's, and restoreState writes it back.
         /// </summary>
         private void saveState()
         {
+            if (_savedState) return;
             _savedShowGrid = ShowGrid;
             _savedShowPoints = ShowPoints;
             _savedShowCurves = ShowCurves;

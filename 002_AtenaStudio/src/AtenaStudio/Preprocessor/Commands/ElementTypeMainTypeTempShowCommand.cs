@@ -21,6 +21,7 @@ namespace AtenaStudio.Preprocessor.Commands
 		private static readonly ElementTypeMainTypeTempShowCommand _instance;
 
 		ElementMainType _mainType;
+		bool _isFirstShow;
 
 		static ElementTypeMainTypeTempShowCommand()
 		{
@@ -56,6 +57,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (parameter is Tuple<ElementMainType, bool>)
 			{
 				var data = parameter as Tuple<ElementMainType, bool>;
+				_isFirstShow = ActiveState.TempShowCommand != this;
 				_mainType = data.Item1;
 				if (data.Item2)
 				{
@@ -69,6 +71,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			}
 			else if (parameter is ElementMainType)
 			{
+				_isFirstShow = ActiveState.TempShowCommand != this;
 				_mainType = (ElementMainType)parameter;
 				ActiveState.TempShowCommand = this;
 				this.showHideElementTypes(true);
@@ -93,6 +96,14 @@ namespace AtenaStudio.Preprocessor.Commands
 
 		public override void Exit()
 		{
+			// A session may have shown several main types; each one's viewport flag is cleared.
+			foreach (ModelViewViewModel vm in PreWindowManager.Instance.Anchorables.OfType<ModelViewViewModel>())
+			{
+				vm.PreScene.Settings.ShowTemporarilyBETypes = false;
+				vm.PreScene.Settings.ShowTemporarilyREType = false;
+				vm.PreScene.Settings.ShowTemporarilySpringTypes = false;
+				vm.PreScene.Settings.ShowTemporarilyInterfaceTypes = false;
+			}
 			this.showHideElementTypes(false);
 			ActiveState.TempShowCommand = null;
 			base.Exit();
@@ -125,17 +136,18 @@ namespace AtenaStudio.Preprocessor.Commands
 
 			if (show)
 			{
-				// The save and restore filters must select the same set. Changing _mainType
-				// between entering and leaving would restore the wrong types.
-				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != _mainType))
+				// The first show of a session saves every type's drawing state; a later show
+				// brings its own main type's types back to it and hides the others.
+				foreach (ElementType et in DataCenter.Instance.ElementTypes)
 				{
-					et.SaveDrawableState();
-					et.IsVisible = false;
+					if (_isFirstShow) et.SaveDrawableState();
+					else if (et.ElementMainType == _mainType) { et.RestoreDrawableState(); et.SaveDrawableState(); }
+					if (et.ElementMainType != _mainType) et.IsVisible = false;
 				}
 			}
 			else
 			{
-				foreach (ElementType et in DataCenter.Instance.ElementTypes.Where(et => et.ElementMainType != _mainType))
+				foreach (ElementType et in DataCenter.Instance.ElementTypes)
 				{
 					et.RestoreDrawableState();
 				}

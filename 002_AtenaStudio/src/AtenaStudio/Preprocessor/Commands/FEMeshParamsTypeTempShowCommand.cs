@@ -37,6 +37,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private FEMeshParamsType _feMeshParamsType;
 
+        private bool _isFirstShow;
+
         #endregion
 
         #region Events
@@ -85,6 +87,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter is Tuple<GmObjectType, FEMeshParamsType, bool>)
             {
                 var tuple = parameter as Tuple<GmObjectType, FEMeshParamsType, bool>;
+                _isFirstShow = _gmObjectType == GmObjectType.None;
                 if (tuple.Item3)
                 {
                     _gmObjectType |= tuple.Item1;
@@ -101,6 +104,7 @@ namespace AtenaStudio.Preprocessor.Commands
             else if(parameter is Tuple<GmObjectType, FEMeshParamsType>)
             {
                 var tuple = parameter as Tuple<GmObjectType, FEMeshParamsType>;
+                _isFirstShow = _gmObjectType == GmObjectType.None;
                 _gmObjectType = tuple.Item1;
                 _feMeshParamsType = tuple.Item2;
 
@@ -129,6 +133,14 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Exit()
         {
             _gmObjectType = 0;
+            // A session may have shown several kinds of parameters; each kind's viewport flag is cleared.
+            foreach (var viewModel in UserInterface.PreWindowManager.Instance.Anchorables.OfType<AtenaStudio.Preprocessor.ViewModel.ModelViewViewModel>())
+            {
+                viewModel.PreScene.Settings.ShowTemporarilyFEMeshSizeParams = false;
+                viewModel.PreScene.Settings.ShowTemporarilyFEMeshTypeParams = false;
+                viewModel.PreScene.Settings.ShowTemporarilyFEMeshAdvancedParams = false;
+                viewModel.PreScene.Settings.ShowTemporarilyFEMeshExtrusionParams = false;
+            }
             showHideFEMeshParams(false);
             Settings.ActiveState.TempShowCommand = null;
             base.Exit();
@@ -204,19 +216,13 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (show)
             {
-                // The drawable state is saved only when exactly one basic kind is chosen. With
-                // combined flags the earlier saved state is kept, so restore returns to the state
-                // from before the first show.
-                if(_gmObjectType == GmObjectType.Point ||
-                    _gmObjectType == GmObjectType.Curve ||
-                    _gmObjectType == GmObjectType.Surface ||
-                    _gmObjectType == GmObjectType.Solid)
-                { 
-                    foreach (var feMeshParam in DataCenter.Instance.FEMeshParams)
-                    {//Make all meshes invisible: basic geometric objects
-                        feMeshParam.SaveDrawableState();
-                        feMeshParam.IsVisible = false;
-                    }
+                // Every show hides all parameter sets before showing its own; the first show of a
+                // session, whatever its kinds, saves each drawing state, so Esc returns to the
+                // state from before it.
+                foreach (var feMeshParam in DataCenter.Instance.FEMeshParams)
+                {//Make all meshes invisible
+                    if (_isFirstShow) feMeshParam.SaveDrawableState();
+                    feMeshParam.IsVisible = false;
                 }
                 // HasFlag(None) is true, so a set whose target type is None is always shown.
                 foreach(var feMeshParam in DataCenter.Instance.FEMeshParams.Where(f=>_gmObjectType.HasFlag(f.TargetGmType)))

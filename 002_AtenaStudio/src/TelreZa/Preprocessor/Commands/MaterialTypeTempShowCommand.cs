@@ -23,6 +23,7 @@ namespace AtenaStudio.Preprocessor.Commands
         #region Fields - - - - - - - - - - - - - - - - - - - - - - - - - -
 
         private MaterialType _materialType;
+        private bool _isFirstShow;
 
         #endregion Fields - - - - - - - - - - - - - - - - - - - - - - - - -
 
@@ -73,6 +74,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter is Tuple<MaterialType, bool>)
             {
                 Tuple<MaterialType, bool> tp = parameter as Tuple<MaterialType, bool>;
+                _isFirstShow = ActiveState.TempShowCommand != this;
                 _materialType = tp.Item1;
                 if (tp.Item2)
                 {
@@ -86,6 +88,7 @@ namespace AtenaStudio.Preprocessor.Commands
             }
             else if (parameter is MaterialType)
             {
+                _isFirstShow = ActiveState.TempShowCommand != this;
                 _materialType = (MaterialType)parameter;
                 ActiveState.TempShowCommand = this;
                 showHideMaterials(true);
@@ -126,19 +129,19 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 if (show)
                 {
-                    // Each hidden material saves its drawable state first, so a later restore
-                    // brings back its own visibility rather than forcing it on.
-                    foreach (Material material in DataCenter.Instance.Materials.Where(m => !(m.Type == _materialType)))
+                    // The first show of a session saves every material's drawable state, so the
+                    // restore brings back its own visibility rather than forcing it on; a later
+                    // show brings its own type's materials back to it and hides the others.
+                    foreach (Material material in DataCenter.Instance.Materials)
                     {
-                        material.SaveDrawableState();
-                        material.IsVisible = false;
+                        if (_isFirstShow) material.SaveDrawableState();
+                        else if (material.Type == _materialType) { material.RestoreDrawableState(); material.SaveDrawableState(); }
+                        if (!(material.Type == _materialType)) material.IsVisible = false;
                     }
                 }
                 else
                 {
-                    // This restores the same filter as the hide pass; if the type or the material
-                    // list changes in between, the saved states no longer match.
-                    foreach (Material material in DataCenter.Instance.Materials.Where(m => !(m.Type == _materialType)))
+                    foreach (Material material in DataCenter.Instance.Materials)
                     {
                         material.RestoreDrawableState();
                     }
