@@ -45,11 +45,10 @@ namespace AtenaStudio.Preprocessor.Commands {
                 return;
 
             var viewElem = windowVM.ModelViewView;
-            // Converts device-independent units to pixels at the primary monitor's DPI; for
-            // example, 800 units at 144 DPI gives 800 * 144 / 96 = 1200 pixels. The result is
-            // truncated to an integer.
-            int origWidth = (int)(viewElem.ActualWidth * HelperFunctions.GetDpiOfPrimaryMonitor() / 96);
-            int origHeight = (int)(viewElem.ActualHeight * HelperFunctions.GetDpiOfPrimaryMonitor() / 96);
+            // The window's size is that of the GL control the frame is drawn in (in pixels),
+            // without the view's toolbar.
+            int origWidth = viewElem.ModelViewControl.ClientSize.Width;
+            int origHeight = viewElem.ModelViewControl.ClientSize.Height;
 
             var dialog = new CopyToClipboardDialog(origWidth, origHeight);
             if ( dialog.ShowDialog() == true ) {

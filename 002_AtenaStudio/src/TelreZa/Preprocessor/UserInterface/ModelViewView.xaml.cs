@@ -125,7 +125,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
 		public void CopyToClipboard(int width, int height)
 		{
-			var clone = ModelViewControl.TakeScreenshot(width, height);
+			// The frame is drawn at the GL control's size; it keeps the viewport's proportions,
+			// scaled to the largest size within the one asked.
+			var size = ModelViewControl.ClientSize;
+			double scale = Math.Min((double)width / size.Width, (double)height / size.Height);
+			var clone = ModelViewControl.TakeScreenshot((int)Math.Round(size.Width * scale), (int)Math.Round(size.Height * scale));
 
 			var clipdata = new DataObject();
 			clipdata.SetData(DataFormats.Bitmap, clone);
