@@ -230,7 +230,8 @@ namespace AtenaStudio.Preprocessor
           DataCenter.Instance.UnfocusAll();
           DataCenter.Instance.UnhighlightAll();
           DataCenter.Instance.UnselectAll();
-          Scene.ControlMode = SceneControlMode.Rotate;
+          // The neutral mode (dynamic rotation), from which View > Rotate enters rotating.
+          Scene.ControlMode = SceneControlMode.None;
           SelectionManager.Instance.SetCanChangeSelectionEntityType(true);
 
           PreWindowManager.Instance.RedrawAllViewports(false, true);
