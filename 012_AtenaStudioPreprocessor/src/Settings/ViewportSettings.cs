@@ -848,6 +848,18 @@ namespace AtenaStudio.Preprocessor.Settings
         /// The setter is private, so only this class replaces the map.
         /// </summary>
         public Dictionary<int, List<int>> ShownConditionsInIntervals { get; private set; }
+        /// <summary>
+        /// Drops from ShownConditionsInIntervals the tasks and intervals no longer in the model.
+        /// </summary>
+        public void DropShownConditionsInIntervalsNotInModel()
+        {
+            var tasks = Data.Storage.DataCenter.Instance.AmTasks;
+            foreach (int taskId in ShownConditionsInIntervals.Keys.ToList())
+            {
+                if (!tasks.ContainsKey(taskId)) ShownConditionsInIntervals.Remove(taskId);
+                else ShownConditionsInIntervals[taskId].RemoveAll(id => tasks[taskId].Intervals.All(i => i.Id != id));
+            }
+        }
         public bool ShowTemporarilyConditions
         {
             get => _showTemporarilyConditions;
@@ -1478,10 +1490,12 @@ namespace AtenaStudio.Preprocessor.Settings
 
         /// <summary>
         /// Snapshot of the visibility flags and geometry colours taken when a temporary mode
-        /// starts. There is a single snapshot, and restoreState writes it back.
+        /// starts. There is a single snapshot: a second mode started before restoreState keeps the
+        /// first one's, and restoreState writes it back.
         /// </summary>
         private void saveState()
         {
+            if (_savedState) return;
             _savedShowGrid = ShowGrid;
             _savedShowPoints = ShowPoints;
             _savedShowCurves = ShowCurves;
