@@ -598,7 +598,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             StringAssert.EndsWith(lines[1], " dof 2 VALUE 0.002");
         }
 
-        private const string YoungConcrete =
+        internal const string YoungConcrete =
             "elementType(name = \"Young concrete\", type = \"ProxyType\", material = \"Concrete\")\n" +
             "elementGeometryChange(name = \"Young concrete\", geometryType = \"Geometry3D\")\n" +
             "elementTypeToGeometryAssign(name = \"Young concrete\", solids = [1])\n";
@@ -608,7 +608,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         /// static projects, as the demo licence allows) of elastic concrete with the given element
         /// types, and a task whose one interval uses a solution parameter set.
         /// </summary>
-        private static StringBuilder modelScript(string elementTypes = YoungConcrete)
+        internal static StringBuilder modelScript(string elementTypes = YoungConcrete)
         {
             StringBuilder script = new StringBuilder();
             script.AppendLine(@"line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
@@ -659,7 +659,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             return shown;
         }
 
-        private static string writeInp(StringBuilder script)
+        internal static string writeInp(StringBuilder script)
         {
             ScriptExecuteCommand.Instance.Execute(script.ToString());
             InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);

@@ -251,16 +251,14 @@ namespace AtenaStudio.Preprocessor.Settings
         /// <returns>The <see cref="double"/>.</returns>
         public double GetFixed1d2dContactDistanceToInp(string name)
         {
-            double distance = 0.005;
+            double distance;
             
             if (AmFixed1d2dContactNames != null)
             {
                 var fixedContactName = Instance.AmFixed1d2dContactNames.FirstOrDefault(c => c.Name == name);
                 if (fixedContactName != null)
                 {
-                    // When a named 1D-2D contact exists, the value converted here is the local
-                    // distance variable, not a field of the matched entry.
-                    return UnitsConverter.ConvertToInp("LENGTH", distance);
+                    return UnitsConverter.ConvertToInp("LENGTH", fixedContactName.Distance);
                 }
             }
             // Without a matching name, the shared 1D-2D distance is converted with its stored

@@ -283,6 +283,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			_elementMainType = elType.ElementMainType;
 			_color = elType.Color;
 			_geometry = elType.Geometry.CreateClone(cloneType);
+			_geometry.SetNewParent(this);
 			SubGenerators = new Dictionary<string, TemplateGenerator<ElementType>>();
 			foreach (var sg in elType.SubGenerators) {
 				SubGenerators[sg.Key] = sg.Value.Clone(this);

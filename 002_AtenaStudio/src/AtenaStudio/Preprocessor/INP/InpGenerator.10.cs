@@ -240,7 +240,7 @@ public sealed partial class InpGenerator : ObservableObject
         foreach (var reinf in rETypes)
         {
             foreach (var item in _reinforcementCurves
-                         .Where(item => item.Value.Any(v => reinfMacroJoints.ContainsKey(v.id))))
+                         .Where(item => DataCenter.Instance.GmCurves[item.Key].ElementType == reinf && item.Value.Any(v => reinfMacroJoints.ContainsKey(v.id))))
             {
                 if (reinf.Id == groupID)
                 {
@@ -252,8 +252,7 @@ public sealed partial class InpGenerator : ObservableObject
                 }
 
                 groupID = reinf.Id;
-                // Add throws if the same curve id is recorded twice, for example when the curve
-                // loop runs again for a second RE type.
+                // Each curve is written once, under the RE type assigned to it.
                 ElementType.ElementGroupCurveDictionary.Add(item.Key, counter);
 
                 sb.FormatAppend(
