@@ -3,6 +3,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
+using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.UnitTests.Common;
 
@@ -83,6 +85,147 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             string inp = TaskInpAndRun.writeInp(script);
 
             StringAssert.Contains(inp, "MAX_DISTANCE 0.02 ");
+        }
+
+        [TestMethod]
+        public void Beam1dTypeInTwoDirections_EachGeometryGroupsItsOwnCurve()
+        {
+            string inp = TaskInpAndRun.writeInp(beamsOnTwoLines(
+                "curvesBeamVectorChange(curves = 2, mode = \"UserDefined\", manualV3 = [0, 1, 0])\n"));
+
+            var geometries = Regex.Matches(inp, @"ELEMENT GROUP ID \d+ NAME ""Beam"" TYPE \d+ MATERIAL \d+ GEOMETRY (\d+) ")
+                .Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToList();
+            Assert.AreEqual(2, geometries.Count);
+        }
+
+        [TestMethod]
+        public void Two3dBeamTypesWithEdgesFromSurfaces_EachNamesItsOwnWrittenSelections()
+        {
+            // The box and its copy beside it (solid 2), each under its own 3D beam type, oriented
+            // by its front face (at its least y) and its top face.
+            ScriptExecuteCommand.Instance.Execute(TaskInpAndRun.modelScript(
+                "translate(startPoint = [0, 0, 0], endPoint = [0, 1, 0], copies = 1, collapse = \"False\", extrude = \"False\", solids = [1])\n").ToString());
+            int face(double y0, bool top) => DataCenter.Instance.GmSurfaces.Single(s => s.OuterBoundary.Vertices.All(p =>
+                top ? p.Z > 0.2 && p.Y >= y0 - 1e-9 && p.Y <= y0 + 0.4 + 1e-9 : System.Math.Abs(p.Y - y0) < 1e-9)).Id;
+            var script = new StringBuilder();
+            foreach (var (name, solid) in new[] { ("Beam A", 1), ("Beam B", 2) })
+            {
+                script.AppendLine($"elementType(name = \"{name}\", type = \"BeamType\", material = \"Concrete\")");
+                script.AppendLine($"elementGeometryChange(name = \"{name}\", geometryType = \"GeometryBeam3D\")");
+                script.AppendLine($"elementTypeToGeometryAssign(name = \"{name}\", solids = [{solid}])");
+            }
+            script.AppendLine($"solidsBeamVectorsChange(solids = [1, 2], modeV1 = None, vectorV1 = None, modeV3 = None, vectorV3 = None, frontSurfaces = [{face(0, false)}, {face(1, false)}], topSurfaces = [{face(0, true)}, {face(1, true)}])");
+            string inp = TaskInpAndRun.writeInp(script);
+
+            foreach (var type in DataCenter.Instance.ElementTypes.BEBeamTypes)
+            {
+                StringAssert.Contains(inp, $"R_EDGE_TOP_FRONT_NODES_SELECTION \"SelectionBeamCurvesRT{type.Id}\"");
+                StringAssert.Matches(inp, new Regex($"(?m)^SELECTION \"SelectionBeamCurvesRT{type.Id}\""));
+                StringAssert.Matches(inp, new Regex($"(?m)^SELECTION \"SelectionBeamCurvesRB{type.Id}\""));
+            }
+        }
+
+        [TestMethod]
+        public void SpringOnABeamsCurve_TheCurveIsMeshedInTheBeamGroup()
+        {
+            string inp = TaskInpAndRun.writeInp(beamsOnTwoLines(
+                "material(name = \"Spring\", prototype = \"Spring\", generator = \"Main\")\n" +
+                "elementType(name = \"Line spring\", type = \"SpringCurveType\", material = \"Spring\")\n" +
+                "elementGeometryMaterialSet(name = \"Line spring\", parameter = \"Material1\", material = \"Spring\")\n" +
+                "elementTypeToGeometryAssign(name = \"Line spring\", curves = [1, 2])\n"));
+
+            Match beam = Regex.Match(inp, @"ELEMENT GROUP ID (\d+) NAME ""Beam"" ");
+            Assert.IsTrue(beam.Success);
+            StringAssert.Contains(inp, $" elemgroup {beam.Groups[1].Value} output yes");
+        }
+
+        [TestMethod]
+        public void InterfaceMaterialOfAnUnassigned2dType_IsWrittenIn3d()
+        {
+            string inp = TaskInpAndRun.writeInp(TaskInpAndRun.modelScript(TaskInpAndRun.YoungConcrete +
+                "material(name = \"Interface\", prototype = \"Interface\", generator = \"Main\")\n" +
+                "elementType(name = \"Joint\", type = \"Interface2D\", material = \"Interface\")\n"));
+
+            Material material = DataCenter.Instance.Materials.Single(m => m.Name == "Interface");
+            StringAssert.Contains(inp, $"MATERIAL ID {material.GetInpId(IdealisationType.THREE_D)} NAME \"Interface\"");
+            Assert.IsFalse(inp.Contains($"MATERIAL ID {material.GetInpId(IdealisationType.PLANE_STRESS)} "), "No assigned type names the plane-stress block.");
+        }
+
+        [TestMethod]
+        public void Unassigned3dBeamType_IsNotPrepared()
+        {
+            string inp = TaskInpAndRun.writeInp(TaskInpAndRun.modelScript(TaskInpAndRun.YoungConcrete +
+                "elementType(name = \"Beam\", type = \"BeamType\", material = \"Concrete\")\n" +
+                "elementGeometryChange(name = \"Beam\", geometryType = \"GeometryBeam3D\")\n"));
+
+            Assert.IsFalse(inp.Contains("PREPARE_CALCULATION"));
+        }
+
+        [TestMethod]
+        public void UnassignedBondedBarType_IsNotWritten()
+        {
+            string inp = TaskInpAndRun.writeInp(TaskInpAndRun.modelScript(TaskInpAndRun.YoungConcrete +
+                "elementType(name = \"Bar\", type = \"BarType\", material = \"Concrete\")\n" +
+                "elementTypeEdit(name = \"Bar\", parameter = \"ReBondType\", value = \"Bond\")\n"));
+
+            Assert.IsFalse(inp.Contains("FUNCTION SLIP"), "The bar's bond function is not written.");
+        }
+
+        [TestMethod]
+        public void LoadCaseWithStepNumbersInTheSecondInterval_IsWritten()
+        {
+            string inp = TaskInpAndRun.writeInp(loadInSecondInterval(
+                "intervalLoadCaseEdit(task = \"Task\", interval = \"Interval 2\", loadCase = \"Load\", parameter = \"StepNumbersText\", value = \"1\")\n"));
+
+            StringAssert.Matches(inp, new Regex(@"Load CASE ID \d+ NAME ""Load"" "));
+        }
+
+        [TestMethod]
+        public void LoadCaseInactiveInTheFirstInterval_IsWrittenForTheSecond()
+        {
+            string inp = TaskInpAndRun.writeInp(loadInSecondInterval(
+                "intervalLoadCasesAdd(task = \"Task\", interval = \"Interval 1\", loadCases = \"Load\")\n" +
+                "intervalLoadCaseEdit(task = \"Task\", interval = \"Interval 1\", loadCase = \"Load\", parameter = \"IsActive\", value = \"False\")\n"));
+
+            StringAssert.Matches(inp, new Regex(@"Load CASE ID \d+ NAME ""Load"" "));
+        }
+
+        /// <summary>
+        /// Lines 1 and 2 along X under one 1D beam type "Beam" of elastic concrete, the given
+        /// lines, and a task whose one interval uses a solution parameter set.
+        /// </summary>
+        private static StringBuilder beamsOnTwoLines(string more)
+        {
+            var script = new StringBuilder();
+            script.AppendLine(@"line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])");
+            script.AppendLine(@"line(startPoint = [0, 1, 0], endPoint = [2, 1, 0])");
+            script.AppendLine(@"material(name = ""Concrete"", prototype = ""Elastic"", generator = ""Main"")");
+            script.AppendLine(@"materialGeneratorRun(material = ""Concrete"")");
+            script.AppendLine(@"elementType(name = ""Beam"", type = ""BeamType"", material = ""Concrete"")");
+            script.AppendLine(@"elementTypeEdit(name = ""Beam"", parameter = ""TargetGmType"", value = ""Curve"")");
+            script.AppendLine(@"elementGeometryChange(name = ""Beam"", geometryType = ""GeometryBeam1D"")");
+            script.AppendLine(@"elementTypeToGeometryAssign(name = ""Beam"", curves = [1, 2])");
+            script.Append(more);
+            script.AppendLine(@"solutionParameters(name = ""Newton-Raphson"")");
+            script.AppendLine(@"task(name = ""Task"")");
+            script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 1"")");
+            script.AppendLine(@"intervalParametersSet(task = ""Task"", interval = ""Interval 1"", parameters = ""Newton-Raphson"")");
+            return script;
+        }
+
+        /// <summary>
+        /// The box of TaskInpAndRun whose task has a second interval (each of the default five
+        /// steps) with the load case "Load", then the given lines.
+        /// </summary>
+        private static StringBuilder loadInSecondInterval(string more)
+        {
+            StringBuilder script = TaskInpAndRun.modelScript();
+            script.AppendLine(@"loadCase(name = ""Load"", loadType = ""Forces"", loadCategory = ""Undefined"")");
+            script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 2"")");
+            script.AppendLine(@"intervalParametersSet(task = ""Task"", interval = ""Interval 2"", parameters = ""Newton-Raphson"")");
+            script.AppendLine(@"intervalLoadCasesAdd(task = ""Task"", interval = ""Interval 2"", loadCases = ""Load"")");
+            script.Append(more);
+            return script;
         }
 
         /// <summary>

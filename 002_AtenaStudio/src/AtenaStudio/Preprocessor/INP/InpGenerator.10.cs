@@ -227,7 +227,7 @@ public sealed partial class InpGenerator : ObservableObject
         worker?.ReportProgress(0, msg);
 
         var rETypes = DataCenter.Instance.ElementTypes.RETypes
-            .Where(item => item.ElementMainType == ElementMainType.REType);
+            .Where(item => item.ElementMainType == ElementMainType.REType && item.IsAssignedToGeometry);
 
         WriteRETypes(rETypes, sb);
 

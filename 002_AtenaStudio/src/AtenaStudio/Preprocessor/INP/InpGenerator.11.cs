@@ -48,7 +48,7 @@ namespace AtenaStudio.Preprocessor.INP
                                                                 ref geom.Value.V1,
                                                                 ref refVector,
                                                                 true,
-                                                                SelectionNameShellTops);
+                                                                SelectionNameShellTops + elType.Id);
                         }
                         else
                         {
@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.INP
             }
         }
 
-        private void CreateShell3dSelections(StringBuilder sb, BackgroundWorker worker)
+        private void CreateShell3dSelections(StringBuilder sb, BackgroundWorker worker, int typeId)
         {
             // The selection is written only when top surfaces exist, so the name referenced by
             // top-defined geometries appears only in that case.
@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.INP
                 var msg = "Creating shell 3d selections";
                 worker?.ReportProgress(0, msg);
 
-                sb.FormatAppendLine($"SELECTION \"{SelectionNameShellTops}\"");
+                sb.FormatAppendLine($"SELECTION \"{SelectionNameShellTops}{typeId}\"");
 
                 var k = 0;
                 var count = _topShellSurfaces.Count;

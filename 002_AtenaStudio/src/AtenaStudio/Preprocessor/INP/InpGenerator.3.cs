@@ -85,25 +85,16 @@ namespace AtenaStudio.Preprocessor.INP
                     }
                     else if (material.Type == MaterialType.Interface)
                     {
-                        ActiveState.Idealisation = IdealisationType.THREE_D;
                         ActiveState.TemplatedObject = material;
-                        var bes = material.ElementTypes.Where(b => b.GeometryEntities.Count() >= 0).OfType<Interface2DType>();
-                        // When several interface types are assigned, the last one examined decides
-                        // between PLANE_STRESS and THREE_D. With none assigned, THREE_D from above stays.
-                        foreach (var be in bes)
+                        // Written under each idealisation the groups of its assigned interface
+                        // types name (their geometry's); with none assigned, in THREE_D.
+                        var idealisations = material.ElementTypes.Where(b => b.GeometryEntities.Count() > 0).OfType<InterfaceType>()
+                            .Select(b => b.Geometry.Idealisation).DefaultIfEmpty(IdealisationType.THREE_D).Distinct();
+                        foreach (var idealisation in idealisations)
                         {
-                            if (be.Geometry is Geometry2D)
-                            {
-                                ActiveState.Idealisation = IdealisationType.PLANE_STRESS;
-                            }
-
-                            if (be.Geometry is Geometry3D)
-                            {
-                                ActiveState.Idealisation = IdealisationType.THREE_D;
-                            }
+                            ActiveState.Idealisation = idealisation;
+                            sb.AppendLine(material.InpString());
                         }
-
-                        sb.AppendLine(material.InpString());
                     }
                     else
                     {
@@ -484,6 +475,7 @@ namespace AtenaStudio.Preprocessor.INP
                     // shell collection records the top surfaces used by those geometries.
                     InpGeneratorHelper.CollectBeam3dGeometries(elementType, out _beam3DGeometries,
                         out _rightTopBeamCurves, out _rightBottomBeamCurves);
+                    _beamCurvesOfTypes[elementType.Id] = (_rightTopBeamCurves, _rightBottomBeamCurves);
                     AppendBeam3dGeometriesAndGroups(sb, elementType);
                     continue;
                 }
@@ -493,6 +485,7 @@ namespace AtenaStudio.Preprocessor.INP
                 if (elementType.Geometry is GeometryShell3D)
                 {
                     InpGeneratorHelper.CollectShell3DGeometries(elementType, out _shell3DGeometries, out _topShellSurfaces);
+                    _shellTopsOfTypes[elementType.Id] = _topShellSurfaces;
                     AppendShell3dGeometriesAndGroups(sb, elementType);
                     continue;
                 }
@@ -508,18 +501,18 @@ namespace AtenaStudio.Preprocessor.INP
                     point.ElementGeometryId = elementId;
                 }
 
-                foreach (GmCurve curve in elementType.Curves)
+                // A curve or surface keeps the id of its own element type, not of a spring type on
+                // it, for its mesh line names its element type's group.
+                foreach (GmCurve curve in elementType.Curves.Where(c => c.ElementType == elementType))
                 {
                     curve.ElementGeometryId = elementId;
                 }
 
-                foreach (GmSurface surf in elementType.Surfaces)
+                foreach (GmSurface surf in elementType.Surfaces.Where(s => s.ElementType == elementType))
                 {
                     surf.ElementGeometryId = elementId;
                 }
 
-                // Every entity kind is stamped. An entity assigned to several element types keeps
-                // the id of the last one written.
                 foreach (GmSolid soli in elementType.Solids)
                 {
                     soli.ElementGeometryId = elementId;

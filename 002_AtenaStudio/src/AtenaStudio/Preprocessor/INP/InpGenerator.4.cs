@@ -84,8 +84,9 @@ namespace AtenaStudio.Preprocessor.INP
                 }
                 else if (elType.Geometry is GeometryBeam3D)
                 {
+                    var baseType = elType.ConstructionProcesses.FirstOrDefault(e => e.AnotherElementType.Id == elType.Id).BaseElementType;
                     InpGeneratorHelper.CollectBeam3dGeometries(
-                        elType.ConstructionProcesses.FirstOrDefault(e => e.AnotherElementType.Id == elType.Id).BaseElementType,
+                        baseType,
                         out this._beam3DGeometries, out this._rightTopBeamCurves, out this._rightBottomBeamCurves);
 
                     CcVector3d prevScale = CcVector3d.Unset;
@@ -99,7 +100,7 @@ namespace AtenaStudio.Preprocessor.INP
                             // Curve-defined beams take their shape from the right top and right
                             // bottom curve selections instead of the stored vectors.
                             if (pair.Value.DefinedByCurves)
-                                inpString = geometryBeam3D.InpString(elType.GeometryInpId + 1, ref prevScale, ref prevScale, true, SelectionNameBeamCurvesRT, SelectionNameBeamCurvesRB);
+                                inpString = geometryBeam3D.InpString(elType.GeometryInpId + 1, ref prevScale, ref prevScale, true, SelectionNameBeamCurvesRT + baseType.Id, SelectionNameBeamCurvesRB + baseType.Id);
                             else
                                 inpString = geometryBeam3D.InpString(elType.GeometryInpId + 1, ref pair.Value.V1, ref pair.Value.V3, false, null, null);
                             sb.Append(inpString);
@@ -108,8 +109,9 @@ namespace AtenaStudio.Preprocessor.INP
                 }
                 else if (elType.Geometry is GeometryShell3D)
                 {
+                    var baseType = elType.ConstructionProcesses.FirstOrDefault(e => e.AnotherElementType.Id == elType.Id).BaseElementType;
                     InpGeneratorHelper.CollectShell3DGeometries(
-                        elType.ConstructionProcesses.FirstOrDefault(e => e.AnotherElementType.Id == elType.Id).BaseElementType,
+                        baseType,
                         out this._shell3DGeometries, out this._topShellSurfaces);
 
                     CcVector3d prevScale = CcVector3d.Unset;
@@ -123,7 +125,7 @@ namespace AtenaStudio.Preprocessor.INP
                             // Top-defined shells reference the shell tops selection; otherwise
                             // both stored vectors define the geometry.
                             if (pair.Value.DefinedByTop)
-                                inpString = geometryShell.InpString(elType.GeometryInpId + 1, ref pair.Value.V1, ref prevScale, true, SelectionNameShellTops);
+                                inpString = geometryShell.InpString(elType.GeometryInpId + 1, ref pair.Value.V1, ref prevScale, true, SelectionNameShellTops + baseType.Id);
                             else
                                 inpString = geometryShell.InpString(elType.GeometryInpId + 1, ref pair.Value.V1, ref pair.Value.V3, false, null);
                             sb.Append(inpString);
@@ -165,8 +167,17 @@ namespace AtenaStudio.Preprocessor.INP
                 sb.FormatAppendLine("T3D_EXPAND_SELECTIONS ALL");
                 sb.AppendLine("");
             }
-            this.CreateBeam3dSelections(sb, worker);
-            this.CreateShell3dSelections(sb, worker);
+            // Each 3D beam or shell type's selections, from the sets its writing collected.
+            foreach (var type in _beamCurvesOfTypes)
+            {
+                (_rightTopBeamCurves, _rightBottomBeamCurves) = type.Value;
+                this.CreateBeam3dSelections(sb, worker, type.Key);
+            }
+            foreach (var type in _shellTopsOfTypes)
+            {
+                _topShellSurfaces = type.Value;
+                this.CreateShell3dSelections(sb, worker, type.Key);
+            }
 
             return sb.ToString();
         }
@@ -177,21 +188,17 @@ namespace AtenaStudio.Preprocessor.INP
             {
                 AmLoadCase selfweigthTotalLoadcase = (ilc.LoadCase.LoadType == LoadType.BodyForce && ilc.LoadCase.IsTotal) ? ilc.LoadCase : null;
 
-                // Total selfweight load cases are rewritten in every step even after first being
-                // written; others are written once, in the first step whose StepNumbers contain
-                // stepId, or in the first step at all when StepNumbers is null.
+                // Total selfweight load cases are rewritten in every interval even after first
+                // being written; others are written once. Every active row is listed in each step
+                // of its interval (WriteLoadStepCoeff) whatever its step numbers, which are local
+                // to the interval, so its block is written before the interval's first step; a
+                // load case counts as written only when its block is.
                 if (!writtenLoadCases.Contains(ilc.LoadCase) || selfweigthTotalLoadcase != null)
                 {
-                    if (ilc.StepNumbers == null)
-                    {
-                        sb.AppendLine(this.CreateLoadCases(ilc));
+                    string loadCase = this.CreateLoadCases(ilc);
+                    sb.AppendLine(loadCase);
+                    if (loadCase.Length > 0)
                         writtenLoadCases.Add(ilc.LoadCase);
-                    }
-                    else if (ilc.StepNumbers.Any(a => a == stepId))
-                    {
-                        sb.AppendLine(this.CreateLoadCases(ilc));
-                        writtenLoadCases.Add(ilc.LoadCase);
-                    }
                 }
             }
         }
@@ -224,8 +231,7 @@ namespace AtenaStudio.Preprocessor.INP
 
         private string CreateLoadCases(AmIntervalLoadCase ilc)
         {
-            // Inactive cases and condition-only cases produce an empty string, yet the caller
-            // still records them as written.
+            // Inactive cases and condition-only cases produce an empty string.
             if (!ilc.IsActive || ilc.LoadCase.LoadType == LoadType.ConditionsOnly)
                 return string.Empty;
 

@@ -274,8 +274,8 @@ namespace AtenaStudio.Preprocessor.INP
 
             #region Preparation element type
             // These commands go after the generator block is closed and before the macro joint
-            // selections, and they are written only when 3D beam element types exist.
-            var elementTypes = DataCenter.Instance.ElementTypes.BETypes.Where(w => w.Geometry.GeometryType == ElementGeometryType.GeometryBeam3D).ToArray();
+            // selections, and they are written only for 3D beam element types that are written.
+            var elementTypes = DataCenter.Instance.ElementTypes.BETypes.Where(w => w.Geometry.GeometryType == ElementGeometryType.GeometryBeam3D && w.IsAssignedToGeometry).ToArray();
 
             if (elementTypes.Length != 0)
             {

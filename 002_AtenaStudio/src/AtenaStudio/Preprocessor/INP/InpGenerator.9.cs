@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.INP
                     // variable is passed for both refs, which means any write through one is seen
                     // through the other.
                     if (geom.Value.DefinedByCurves)
-                        geomString = geomBeam.InpString(id, ref dummyStartPoint, ref dummyStartPoint, true, SelectionNameBeamCurvesRT, SelectionNameBeamCurvesRB);
+                        geomString = geomBeam.InpString(id, ref dummyStartPoint, ref dummyStartPoint, true, SelectionNameBeamCurvesRT + elType.Id, SelectionNameBeamCurvesRB + elType.Id);
                     else
                         geomString = geomBeam.InpString(id, ref geom.Value.V1, ref geom.Value.V3, false, null, null);
 
@@ -229,7 +229,7 @@ namespace AtenaStudio.Preprocessor.INP
             }
         }
 
-        private void CreateBeam3dSelections(StringBuilder sb, BackgroundWorker worker)
+        private void CreateBeam3dSelections(StringBuilder sb, BackgroundWorker worker, int typeId)
         {
             // Both selections are written only when both curve lists have entries; if either is
             // missing or empty, neither selection appears.
@@ -244,7 +244,7 @@ namespace AtenaStudio.Preprocessor.INP
                 int countAll = _rightTopBeamCurves.Count + _rightBottomBeamCurves.Count;
                 int i = 0;
 
-                sb.FormatAppendLine("SELECTION \"{0}\"", SelectionNameBeamCurvesRT);
+                sb.FormatAppendLine("SELECTION \"{0}\"", SelectionNameBeamCurvesRT + typeId);
                 int j = 0;
                 foreach (var curvId in _rightTopBeamCurves)
                 {
@@ -268,7 +268,7 @@ namespace AtenaStudio.Preprocessor.INP
                 sb.AppendLine();
 
                 j = 0;
-                sb.FormatAppendLine("SELECTION \"{0}\"", SelectionNameBeamCurvesRB);
+                sb.FormatAppendLine("SELECTION \"{0}\"", SelectionNameBeamCurvesRB + typeId);
                 foreach (var curvId in _rightBottomBeamCurves)
                 {
                     var stringCurvId = "$N$C" + curvId.ToString();
@@ -324,9 +324,9 @@ namespace AtenaStudio.Preprocessor.INP
                     int grStart = id * ElementType.GroupIdMultiplier;
                     int typStart = elType.Id * ElementType.TypeIdMultiplier;
 
-                    // Only curves with CurveOrder 0 are mapped to the group. As with the 3d case,
-                    // Add throws if a curve id is already present.
-                    foreach (var curveId in elType.Curves.Where(c => c.CurveOrder == 0).Select(x => x.Id))
+                    // Only the curves with CurveOrder 0 that carry this geometry are mapped to
+                    // its group.
+                    foreach (var curveId in elType.Curves.Where(c => c.CurveOrder == 0 && c.ElementGeometryId == id).Select(x => x.Id))
                     {
                         ElementType.ElementGroupCurveDictionary.Add(curveId, grStart);
                     }

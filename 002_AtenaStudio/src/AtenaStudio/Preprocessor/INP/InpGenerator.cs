@@ -121,6 +121,10 @@ namespace AtenaStudio.Preprocessor.INP
 		Dictionary<int, CcVector3d> _shell2DGeometries;
 		Dictionary<int, Shell3DParams> _shell3DGeometries = new Dictionary<int, Shell3DParams>();
 		HashSet<int> _topShellSurfaces = new HashSet<int>();
+		// Each 3D beam or shell type's edges or tops under its id: its GEOMETRY names the
+		// selections of its own, whose names end with its id.
+		Dictionary<int, (HashSet<int> top, HashSet<int> bottom)> _beamCurvesOfTypes = new Dictionary<int, (HashSet<int> top, HashSet<int> bottom)>();
+		Dictionary<int, HashSet<int>> _shellTopsOfTypes = new Dictionary<int, HashSet<int>>();
 
 		#endregion
 
@@ -679,6 +683,8 @@ namespace AtenaStudio.Preprocessor.INP
 						_rightTopBeamCurves.Clear();
 						_rightBottomBeamCurves.Clear();
 						_topShellSurfaces.Clear();
+						_beamCurvesOfTypes.Clear();
+						_shellTopsOfTypes.Clear();
 
 						// reinforcements
 						_reinforcedSolids.Clear();
