@@ -126,6 +126,45 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void TwoShellTypesOnOneSteel_EachSmearedReinforcementHasItsOwnId()
+        {
+            // Two squares side by side, one under a slab and one under a wall of 2D shell
+            // geometry, each with a reinforcement layer of the same steel.
+            var script = new StringBuilder();
+            foreach (int x in new[] { 0, 3 })
+            {
+                // Points and curves 1 to 4, then 5 to 8.
+                int n = x > 0 ? 4 : 0;
+                script.AppendLine($"line(startPoint = [{x}, 0, 0], endPoint = [{x + 1}, 0, 0])");
+                script.AppendLine($"line(startPoint = {n + 2}, endPoint = [{x + 1}, 1, 0])");
+                script.AppendLine($"line(startPoint = {n + 3}, endPoint = [{x}, 1, 0])");
+                script.AppendLine($"line(startPoint = {n + 4}, endPoint = {n + 1})");
+                script.AppendLine($"surfaceByEdges(edges = [{n + 1}, {n + 2}, {n + 3}, {n + 4}])");
+            }
+            script.AppendLine(@"material(name = ""Concrete"", prototype = ""Elastic"", generator = ""Main"")");
+            script.AppendLine(@"materialGeneratorRun(material = ""Concrete"")");
+            script.AppendLine(@"material(name = ""Steel"", prototype = ""Elastic"", generator = ""Main"")");
+            foreach (var (name, surface) in new[] { ("Slab", 1), ("Wall", 2) })
+            {
+                script.AppendLine($"elementType(name = \"{name}\", type = \"{name}Type\", material = \"Concrete\")");
+                script.AppendLine($"elementTypeEdit(name = \"{name}\", parameter = \"TargetGmType\", value = \"Surface\")");
+                script.AppendLine($"elementGeometryChange(name = \"{name}\", geometryType = \"GeometryShell2D\")");
+                script.AppendLine($"elementGeometryReinfLayerAdd(name = \"{name}\", material = \"Steel\")");
+                script.AppendLine($"elementTypeToGeometryAssign(name = \"{name}\", surfaces = [{surface}])");
+            }
+            script.AppendLine(@"solutionParameters(name = ""Newton-Raphson"")");
+            script.AppendLine(@"task(name = ""Task"")");
+            script.AppendLine(@"interval(task = ""Task"", interval = ""Interval 1"")");
+            script.AppendLine(@"intervalParametersSet(task = ""Task"", interval = ""Interval 1"", parameters = ""Newton-Raphson"")");
+            string inp = TaskInpAndRun.writeInp(script);
+
+            var ids = Regex.Matches(inp, @"MATERIAL ID (\d+) NAME ""R\d+"" TYPE ""CCSmearedReinf""")
+                .Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            Assert.AreEqual(2, ids.Count);
+            Assert.AreEqual(2, ids.Distinct().Count(), "One smeared-reinforcement id is defined twice.");
+        }
+
+        [TestMethod]
         public void SpringOnABeamsCurve_TheCurveIsMeshedInTheBeamGroup()
         {
             string inp = TaskInpAndRun.writeInp(beamsOnTwoLines(

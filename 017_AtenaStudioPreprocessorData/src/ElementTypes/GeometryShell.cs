@@ -388,11 +388,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 int rebarMatId = layer.Material.GetInpId(IdealisationType.ONE_D);
                 string name = $"R{layer.Id}";
 
-                // The material id is 1000 times the rebar material's 1D inp id plus the 1-based
-                // position of the layer. InpString builds the same id, so both loops must walk
-                // ReinforcementLayers in the same order. Example: the second layer with inp id 5
-                // gets 5002.
-                inpString.FormatInvariantAppendLine("\nMATERIAL ID {0} NAME \"{1}\" TYPE \"CCSmearedReinf\"", 1000 * rebarMatId + matPostfix, name);
+                // The material id is 1000 times the geometry id plus the 1-based position of the
+                // layer, so each shell geometry writes its own. InpString builds the same id, so
+                // both loops must walk ReinforcementLayers in the same order. Example: the second
+                // layer of geometry 3001 gets 3001002.
+                inpString.FormatInvariantAppendLine("\nMATERIAL ID {0} NAME \"{1}\" TYPE \"CCSmearedReinf\"", 1000 * id + matPostfix, name);
 
                 if (layer.Material.Parameters.TryGetValue("Young's modulus", out var tempPar))
                 {
@@ -471,8 +471,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 int matPostfix = 1;
                 foreach (ShellReinfLayer r in layers)
                 {
-                    int rebarMatId = r.Material.GetInpId(IdealisationType.ONE_D);
-                    int matId = 1000 * rebarMatId + matPostfix;
+                    int matId = 1000 * geometryId + matPostfix;
                     string areaStr = UnitsConverter.ConvertToInp("AREA", r.CrossSectionArea).ToString(format).PadRight(lenA);
                     string posStr = UnitsConverter.ConvertToInp("LENGHT", r.Position(_referenceThickness)).ToString(format).PadRight(lenP);
                     string diamStr = UnitsConverter.ConvertToInp("LENGHT", r.Diameter).ToString(format).PadRight(lenD);
