@@ -77,7 +77,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             // of that name on the box's base (the static surface list offers it).
             StringBuilder script = TaskInpAndRun.modelScript();
             script.AppendLine(@"projectFixed1dBeam2dShellAdd(contactName = ""Near"", distance = 0.02, radius = 0.5, outsideElement = 0.01, unit = ""m"")");
-            script.AppendLine(@"loadCase(name = ""Contacts"", loadType = ""Supports"", loadCategory = ""Undefined"")");
+            script.AppendLine(@"loadCase(name = ""Contacts"", loadType = ""General"", loadCategory = ""Undefined"")");
             script.AppendLine(@"condition(name = ""Beam contact"", subjectType = ""Surface"", conditionType = ""Fixed1dBeamToSolid"", loadCase = ""Contacts"")");
             script.AppendLine(@"conditionEdit(name = ""Beam contact"", parameter = ""ContactName"", value = ""Near"")");
             script.AppendLine(@"conditionToGeometryAssign(name = ""Beam contact"", surfaces = [1])");
