@@ -1282,6 +1282,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             ActiveState.BoundaryCondition = null;
 
+            // A face or vertex of a solid is linked before its solid and that solid's element
+            // type, so its own link refused a strict condition; linked here after all geometry,
+            // the condition gives it back its link.
+            foreach (var geometry in _assignedGeometry.Where(g => !g.HasCondition(this)))
+                geometry.AddCondition(this, false);
+
             // An id of 0 or an unknown id leaves the condition without a load case.
             if (FindHelper.TryFindEntity(_loadCaseLinkId, DataCenter.Instance.AmLoadCases, out AmLoadCase loadCase))
             {
