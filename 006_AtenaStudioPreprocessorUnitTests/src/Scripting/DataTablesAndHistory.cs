@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
@@ -12,7 +13,6 @@ using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.UnitTests.Common;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.ViewModel;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
@@ -31,7 +31,14 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         public void TestInitialize() => CommonUnitTestsClass.TestInitialize(true);
 
         [TestCleanup()]
-        public void TestCleanup() => CommonUnitTestsClass.TestCleanup();
+        public void TestCleanup()
+        {
+            PreWindowManager manager = PreWindowManager.Instance;
+            CommonUnitTestsClass.TestCleanup();
+            // The manager stays subscribed to command exits; the delete's settings pane, made on
+            // this test's STA thread, goes with it, so a later exit on another thread makes none.
+            if (manager != null) typeof(PreWindowManager).GetField("activeCommandSettingsVM", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, null);
+        }
 
         /// <summary>
         /// Delete of rows from a table, as its Delete button runs it, up to the question, which is
@@ -93,23 +100,27 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
-        /// Move parameters to start shows the parameter first in the script window; Undo of the
-        /// parameter's step then takes the parameter's line.
+        /// Move parameters to start shows the parameter first where the script window reads it
+        /// when told the lines changed (its view model needs the program's icons, which tests do
+        /// not load); Undo of the parameter's step then takes the parameter's line.
         /// </summary>
-        [STATestMethod]
-        public void ScriptWindow_MoveParametersToStart_UndoTakesTheMovedLine()
+        [TestMethod]
+        public void MoveParametersToStart_ShowsTheParameterFirst_UndoTakesItsLine()
         {
             ScriptExecuteCommand.Instance.Execute("point(location = [0, 0, 0])\npoint(location = [1, 0, 0])");
             ScriptExecuteCommand.Instance.Execute("globalParameter(equation = \"a = 1\")");
-            var scriptWindow = new ScriptWindowViewModel("Script");
+            ScriptHistory history = ScriptManager.Instance.ScriptHistory;
+            string shown = null;
+            Action refresh = () => shown = string.Join(Environment.NewLine, history.History);
+            history.ScriptLinesChanged += refresh;
 
-            scriptWindow.MoveParametersToStartCommand.Execute(null);
-            StringAssert.StartsWith(scriptWindow.History, "globalParameter");
+            history.MoveGlobalParametersToStart();
+            history.ScriptLinesChanged -= refresh;
+            StringAssert.StartsWith(shown, "globalParameter");
             UndoCommand.Instance.Execute(null);
 
-            Assert.AreEqual(2, ScriptManager.Instance.ScriptHistory.History.Count);
-            Assert.IsTrue(ScriptManager.Instance.ScriptHistory.History.All(l => l.StartsWith("point")));
-            scriptWindow.Dispose();
+            Assert.AreEqual(2, history.History.Count);
+            Assert.IsTrue(history.History.All(l => l.StartsWith("point")));
         }
     }
 }
