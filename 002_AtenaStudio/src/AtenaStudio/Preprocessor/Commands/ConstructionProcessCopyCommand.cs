@@ -44,6 +44,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // exist in AmConstructionProcesses.
             if (parameter is List<IProjectEntity>)
             {
+                // One copy is one history group, as it is one undo step.
+                ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (var item in parameter as List<IProjectEntity>)
                 {
                     AmConstructionProcess constructionProcess = DataCenter.Instance.AmConstructionProcesses[item.Id];
@@ -66,6 +68,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // together.
                     DataCenter.Instance.AmConstructionProcesses.Add(constructionProcessClone, true, Stamp);
                 }
+                ScriptManager.Instance.ScriptHistory.EndBatchScript();
                 SendUndoAdded(_instance);
             }
             else if (parameter is Tuple<string, string>)
