@@ -120,7 +120,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp,
-                       DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConstructionProcesses, DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
+                       DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConstructionProcesses, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
                        DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshAdvancedParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.Layers);
 
             RaiseForceToRedraw();
@@ -129,7 +129,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Redo(CommandStamp stamp)
         {
             RedoAndLink(stamp,
-                       DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConstructionProcesses, DataCenter.Instance.AmConditions, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
+                       DataCenter.Instance.GmPoints, DataCenter.Instance.GmCurves, DataCenter.Instance.GmSurfaces, DataCenter.Instance.GmSolids, DataCenter.Instance.GmInterfaces2d, DataCenter.Instance.GmInterfaces3d, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmConstructionProcesses, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmTasks, DataCenter.Instance.AmMonitors, DataCenter.Instance.AmSelections,
                        DataCenter.Instance.FEMeshSizeParams, DataCenter.Instance.FEMeshTypeParams, DataCenter.Instance.FEMeshAdvancedParams, DataCenter.Instance.FEMeshExtrusionParams, DataCenter.Instance.Layers);
 
             RaiseForceToRedraw();
