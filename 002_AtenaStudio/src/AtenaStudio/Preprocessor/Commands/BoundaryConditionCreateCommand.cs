@@ -163,14 +163,15 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Undo(CommandStamp stamp)
         {
-            // Undo and redo act on conditions, load cases, functions and materials together, so
-            // the links between them stay consistent.
-            base.UndoAndLink(stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmFunctions, DataCenter.Instance.Materials);
+            // Undo and redo act on conditions, load cases, functions and materials together, and
+            // relink the tasks and element types to them, so the links between them stay
+            // consistent.
+            base.UndoAndLink(stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmFunctions, DataCenter.Instance.Materials, DataCenter.Instance.AmTasks, DataCenter.Instance.ElementTypes);
         }
 
         public override void Redo(CommandStamp stamp)
         {
-            base.RedoAndLink(stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmFunctions, DataCenter.Instance.Materials);
+            base.RedoAndLink(stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.AmFunctions, DataCenter.Instance.Materials, DataCenter.Instance.AmTasks, DataCenter.Instance.ElementTypes);
         }
         #endregion
 

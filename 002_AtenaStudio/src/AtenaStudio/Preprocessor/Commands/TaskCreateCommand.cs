@@ -61,14 +61,16 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         /// <summary>
-        /// Undo and redo cover tasks and functions only, although interval parameters are added to
-        /// AmParameters with the same stamp.
+        /// Undo and redo cover tasks and functions, and relink the conditions, materials and
+        /// element types to a function edited in the dialog, although interval parameters are
+        /// added to AmParameters with the same stamp.
         /// </summary>
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, new IPreprocessorCollection[] {
                 DataCenter.Instance.AmTasks,
-                DataCenter.Instance.AmFunctions
+                DataCenter.Instance.AmFunctions,
+                DataCenter.Instance.AmConditions, DataCenter.Instance.Materials, DataCenter.Instance.ElementTypes
             }
             );
         }
@@ -77,7 +79,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             RedoAndLink(stamp, new IPreprocessorCollection[] {
                 DataCenter.Instance.AmTasks,
-                DataCenter.Instance.AmFunctions
+                DataCenter.Instance.AmFunctions,
+                DataCenter.Instance.AmConditions, DataCenter.Instance.Materials, DataCenter.Instance.ElementTypes
             }
             );
         }

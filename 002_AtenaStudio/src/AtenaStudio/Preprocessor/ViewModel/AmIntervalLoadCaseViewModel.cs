@@ -335,6 +335,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // are rebuilt in all interval load cases so their view models wrap the clone.
                 DataCenter.Instance.AmFunctions.Update(cloneFunction);
                 DataCenter.Instance.AmFunctions.Link();
+                DataCenter.Instance.AmTasks.Link();
                 DataCenter.Instance.Materials.Link();
                 DataCenter.Instance.AmConditions.Link();
                 DataCenter.Instance.ElementTypes.Link();
