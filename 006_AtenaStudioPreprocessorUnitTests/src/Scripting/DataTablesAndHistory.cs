@@ -35,9 +35,12 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         {
             PreWindowManager manager = PreWindowManager.Instance;
             CommonUnitTestsClass.TestCleanup();
-            // The manager stays subscribed to command exits; the delete's settings pane, made on
-            // this test's STA thread, goes with it, so a later exit on another thread makes none.
-            if (manager != null) typeof(PreWindowManager).GetField("activeCommandSettingsVM", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, null);
+            // The delete's settings pane, made on this test's STA thread, is let go by the manager
+            // (still subscribed to command exits) and by the command, so later exits and Applies
+            // on other threads use none.
+            if (manager == null) return;
+            typeof(PreWindowManager).GetField("activeCommandSettingsVM", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, null);
+            typeof(EntitiesDeleteCommand).GetField("settingsViewModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EntitiesDeleteCommand.Instance, null);
         }
 
         /// <summary>
