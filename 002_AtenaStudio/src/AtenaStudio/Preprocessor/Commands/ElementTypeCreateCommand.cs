@@ -465,9 +465,9 @@ namespace AtenaStudio.Preprocessor.Commands
             else
             {
                 // A stored function confirmed inside the dialog was saved under this stamp; Cancel puts it back
-                // and relinks the tasks and conditions that use it.
+                // and relinks the tasks (the undo list) and conditions that use it.
                 UndoAfterCancel(Stamp);
-                UndoAndLink(Stamp, DataCenter.Instance.AmTasks, DataCenter.Instance.AmConditions);
+                UndoAndLink(Stamp, DataCenter.Instance.AmConditions);
                 ScriptManager.Instance.ScriptHistory.CancelBatchScript();
             }
         }
