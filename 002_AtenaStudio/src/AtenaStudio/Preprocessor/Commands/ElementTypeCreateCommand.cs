@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Commands
         public override void Undo(CommandStamp stamp)
         {
             // je důležité, aby to bylo v tomto pořadí - tedy material funkce, pak elementtype
-            UndoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmTasks);
+            UndoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmTasks, DataCenter.Instance.AmConditions);
             RaiseForceToRedraw(null);
         }
 
@@ -277,7 +277,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // Redo passes the collections in the same order as Undo, so both directions process
             // them identically.
-            RedoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmTasks);
+            RedoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions, DataCenter.Instance.AmLoadCases, DataCenter.Instance.ElementTypes, DataCenter.Instance.AmTasks, DataCenter.Instance.AmConditions);
             RaiseForceToRedraw(null);
         }
 
@@ -467,7 +467,6 @@ namespace AtenaStudio.Preprocessor.Commands
                 // A stored function confirmed inside the dialog was saved under this stamp; Cancel puts it back
                 // and relinks the tasks and conditions that use it.
                 UndoAfterCancel(Stamp);
-                UndoAndLink(Stamp, DataCenter.Instance.AmTasks, DataCenter.Instance.AmConditions);
                 ScriptManager.Instance.ScriptHistory.CancelBatchScript();
             }
         }

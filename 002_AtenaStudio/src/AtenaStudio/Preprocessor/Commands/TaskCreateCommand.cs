@@ -62,13 +62,15 @@ namespace AtenaStudio.Preprocessor.Commands
 
         /// <summary>
         /// Undo and redo cover tasks and functions only, although interval parameters are added to
-        /// AmParameters with the same stamp.
+        /// AmParameters with the same stamp; the conditions, materials and element types that use
+        /// a function put back are relinked to it.
         /// </summary>
         public override void Undo(CommandStamp stamp)
         {
             UndoAndLink(stamp, new IPreprocessorCollection[] {
                 DataCenter.Instance.AmTasks,
-                DataCenter.Instance.AmFunctions
+                DataCenter.Instance.AmFunctions,
+                DataCenter.Instance.AmConditions, DataCenter.Instance.Materials, DataCenter.Instance.ElementTypes
             }
             );
         }
@@ -77,7 +79,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             RedoAndLink(stamp, new IPreprocessorCollection[] {
                 DataCenter.Instance.AmTasks,
-                DataCenter.Instance.AmFunctions
+                DataCenter.Instance.AmFunctions,
+                DataCenter.Instance.AmConditions, DataCenter.Instance.Materials, DataCenter.Instance.ElementTypes
             }
             );
         }
@@ -229,7 +232,6 @@ namespace AtenaStudio.Preprocessor.Commands
                     // A stored function confirmed inside the dialog was saved under this stamp; Cancel puts it back
                     // and relinks the conditions, materials and element types that use it.
                     UndoAfterCancel(Stamp);
-                    UndoAndLink(Stamp, DataCenter.Instance.AmConditions, DataCenter.Instance.Materials, DataCenter.Instance.ElementTypes);
                     ScriptManager.Instance.ScriptHistory.CancelBatchScript();
                 }
             }
