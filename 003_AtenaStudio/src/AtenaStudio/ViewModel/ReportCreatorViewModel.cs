@@ -2516,7 +2516,8 @@ namespace AtenaStudio.ViewModel
             {
                 writer.WriteStartElement("Diagrams");
                 writer.WriteAttributeString("DisplayType", selectedDisplayType.ToString());
-                foreach (var dd in diagramDisplays)
+                // A display whose diagram has no open window is left out: its name would find no window on Open.
+                foreach (var dd in diagramDisplays.Where(d => d.DiagramWindow != null))
                 {
                     writer.WriteStartElement("Diagram");
                     writer.WriteAttributeString("Name", dd.DiagramWindow.Name);
