@@ -49,10 +49,6 @@ namespace AtenaStudio.UserInterface
 			checkOrUncheckSelectedLayers(sender, false);
 		}
 
-		/// <summary>
-		/// Keeps CheckedGroups in step with the ticked check boxes and spreads a tick across all
-		/// selected group rows.
-		/// </summary>
 		// The highlighted rows of each list are the view model's Selected* rows, which the
 		// check handlers and the "Invert highlighted" commands act on.
 		private void listBoxGroups_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -82,6 +78,10 @@ namespace AtenaStudio.UserInterface
 					highlighted.Add(item);
 		}
 
+		/// <summary>
+		/// Keeps CheckedGroups in step with the ticked check boxes and spreads a tick across all
+		/// selected group rows.
+		/// </summary>
 		private void checkOrUncheckSelectedGroups(object sender, bool check)
 		{
 			var cb = sender as CheckBox;
