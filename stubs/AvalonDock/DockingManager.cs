@@ -166,6 +166,8 @@ namespace AvalonDock
             var style = LayoutItemContainerStyleSelector?.SelectStyle(model.Content, item) ?? LayoutItemContainerStyle;
             if (style != null) item.Style = style;
             item.SetDefaultBindings();
+            // A content restored hidden stays hidden (its view model hears it through the style's bindings).
+            if (model.IsHidden) item.SetCurrentValue(VisibilityProperty, Visibility.Hidden);
             layoutItems[model] = item;
             return item;
         }

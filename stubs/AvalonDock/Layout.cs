@@ -168,6 +168,9 @@ namespace AvalonDock.Layout
 
         public object Content { get; set; }
 
+        /// <summary>Whether the content's tab is hidden; the layout keeps it, and a saved layout restores it hidden.</summary>
+        public bool IsHidden { get; internal set; }
+
         public void Close()
         {
             (Parent as ILayoutGroupRemover)?.RemoveChild(this);

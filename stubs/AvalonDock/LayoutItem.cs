@@ -85,6 +85,7 @@ namespace AvalonDock.Controls
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
+            if (e.Property == VisibilityProperty && LayoutElement != null) LayoutElement.IsHidden = Visibility != Visibility.Visible;
             if (e.Property == VisibilityProperty) Manager?.OnItemVisibilityChanged(this);
         }
 

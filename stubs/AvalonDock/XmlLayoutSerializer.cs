@@ -116,6 +116,7 @@ namespace AvalonDock.Layout.Serialization
                 content.Title = (string)e.Attribute("Title");
                 content.ContentId = (string)e.Attribute("ContentId");
                 content.IsSelected = (string)e.Attribute("IsSelected") == "True";
+                content.IsHidden = (string)e.Attribute("IsHidden") == "True";
                 return content;
             }
             return null;
@@ -159,6 +160,7 @@ namespace AvalonDock.Layout.Serialization
                     if (content.Title != null) contentElement.Add(new XAttribute("Title", content.Title));
                     if (content.ContentId != null) contentElement.Add(new XAttribute("ContentId", content.ContentId));
                     if (content.IsSelected) contentElement.Add(new XAttribute("IsSelected", "True"));
+                    if (content.IsHidden) contentElement.Add(new XAttribute("IsHidden", "True"));
                     return contentElement;
             }
             return new XElement("Unknown");
