@@ -126,7 +126,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
-        public void TwoShellTypesOnOneSteel_EachSmearedReinforcementHasItsOwnId()
+        public void TwoShellTypesOnOneSteel_EachSmearedReinforcementHasItsOwnIdAndAWrittenFunction()
         {
             // Two squares side by side, one under a slab and one under a wall of 2D shell
             // geometry, each with a reinforcement layer of the same steel.
@@ -162,6 +162,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
                 .Cast<Match>().Select(m => m.Groups[1].Value).ToList();
             Assert.AreEqual(2, ids.Count);
             Assert.AreEqual(2, ids.Distinct().Count(), "One smeared-reinforcement id is defined twice.");
+            Match function = Regex.Match(inp, @"\n   FUNCTION (\d+)\s");
+            Assert.IsTrue(function.Success);
+            StringAssert.Contains(inp, $"FUNCTION ID {function.Groups[1].Value} ", "The smeared reinforcement's stress-strain law is not written.");
         }
 
         [TestMethod]
@@ -203,9 +206,10 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         [TestMethod]
         public void UnassignedBondedBarType_IsNotWritten()
         {
-            string inp = TaskInpAndRun.writeInp(TaskInpAndRun.modelScript(TaskInpAndRun.YoungConcrete +
-                "elementType(name = \"Bar\", type = \"BarType\", material = \"Concrete\")\n" +
-                "elementTypeEdit(name = \"Bar\", parameter = \"ReBondType\", value = \"Bond\")\n"));
+            // Beside two assigned bars, so that the reinforcement section is written.
+            string inp = TaskInpAndRun.writeInp(barsInBox("elementType(name = \"Bar 2\", type = \"BarType\", material = \"Steel\")")
+                .AppendLine("elementType(name = \"Bar\", type = \"BarType\", material = \"Concrete\")")
+                .AppendLine("elementTypeEdit(name = \"Bar\", parameter = \"ReBondType\", value = \"Bond\")"));
 
             Assert.IsFalse(inp.Contains("FUNCTION SLIP"), "The bar's bond function is not written.");
         }
