@@ -414,8 +414,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 {
                     inpString.FormatInvariantAppendLine("   COMPRESSION {0}", (tempPar as BoolTemplateParameter<Material>).Value ? "1" : "0");
                 }
-                // This is the function id 10000 times the inp id plus 1. It is the same for every
-                // layer that uses the same material.
+                // The steel's stress-strain law, which its 1D material block writes under 10000
+                // times that inp id plus 1; every layer of the same steel names the same one.
                 inpString.FormatInvariantAppendLine("   FUNCTION {0}", 10000 * rebarMatId + 1);
                 inpString.FormatInvariantAppendLine("   DIRECTION {0} {1} {2}", layer.Vector.X, layer.Vector.Y, layer.Vector.Z);
                 matPostfix++;
