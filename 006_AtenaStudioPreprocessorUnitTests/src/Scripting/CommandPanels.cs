@@ -52,7 +52,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         [STATestMethod]
         public void ScaleCentreClickedOnAPoint_ScalesAboutIt()
         {
-            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])\npoint(location = [4, 0, 0])");
+            // The scale line (point 3 about itself, unchanged) makes the command's preview
+            // buffers, which Apply clears, as starting the command does.
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [2, 0, 0])\npoint(location = [4, 0, 0])\nscale(center = 3, factor = [1, 1, 1], points = [3])");
             var command = EntitiesScaleCommand.Instance;
             command.CanCopy = false;
             command.ScaleFactor.SetLocation(new CcPoint3d(0.5, 0.5, 0.5));
@@ -139,6 +141,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             command.ReactOnSelectionChange();
             command.Apply();
             viewModel.Dispose();
+            command.Exit();
 
             Assert.AreEqual(4, DataCenter.Instance.GmCurves.Count);
         }
@@ -171,6 +174,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             viewModel.SelectedCurveIds = "5,6,7,8";
             command.Apply();
             viewModel.Dispose();
+            command.Exit();
 
             Assert.IsTrue(DataCenter.Instance.GmSurfaces[1].HasHoleSurfaces);
         }
@@ -213,6 +217,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 
             viewModel.GeometrySelectTemplateViewModel.SelectedPointIds = "3";
             viewModel.Dispose();
+            command.Exit();
 
             CollectionAssert.AreEqual(new[] { DataCenter.Instance.GmPoints[3] }, command.GeometryToFix);
         }

@@ -134,6 +134,9 @@ namespace AtenaStudio.Preprocessor.Commands
             ActiveState.SelectPredicate = null;
             ActiveState.CursorInteracting = false;
             ActiveState.TemplatedObject = null;
+            // A point pick still on at exit ends with the command, so its next start follows the
+            // cursor again.
+            IsSelectingCoordinates = false;
             UnregisterComand();
 
             // Listeners are not told of exits made during scripting.

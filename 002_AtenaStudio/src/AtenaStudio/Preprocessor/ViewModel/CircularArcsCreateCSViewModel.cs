@@ -183,20 +183,35 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// </summary>
         private void CircularArcsCreateCommand_FirstPointPlacingWasStarted(object sender, EventArgs e)
         {
+            endPointPick();
             updatePhases();
             updateFirstPoint();
         }
 
         private void CircularArcsCreateCommand_SecondPointPlacingWasStarted(object sender, EventArgs e)
         {
+            endPointPick();
             updatePhases();
             updateSecondPoint();
         }
 
         private void CircularArcsCreateCommand_ThirdPointPlacingWasStarted(object sender, EventArgs e)
         {
+            endPointPick();
             updatePhases();
             updateThirdPoint();
+        }
+
+        /// <summary>
+        /// A phase entered while a pick toggle is still pressed (Escape steps back one phase)
+        /// releases it and restores the saved selection settings, as the lines panel does.
+        /// </summary>
+        private void endPointPick()
+        {
+            if (!_cadCommand.IsSelectingCoordinates)
+                return;
+            SelectFirstPointCommand.IsChecked = SelectSecondPointCommand.IsChecked = SelectThirdPointCommand.IsChecked = false;
+            selectStartPointExecute(null);
         }
 
         /// <summary>
