@@ -185,6 +185,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         private void CADCommand_GeometrySelectingWasStarted(object sender, EventArgs e)
         {
+            // Back to selection (Escape, Apply) with a point pick still pressed: the pick ends and
+            // its one-point limit goes; selection sets its own mode and filter.
+            if (_cadCommand.IsSelectingCoordinates)
+            {
+                _selectFirstPointCommand.IsChecked = _selectSecondPointCommand.IsChecked = _selectThirdPointCommand.IsChecked = _cadCommand.IsSelectingCoordinates = false;
+                Graphics.SelectionManager.Instance.MaxNumberOfSelectedEntities = _savedSelectPointProperties.MaxNumberOfSelectedEntities;
+            }
             RaisePropertyChanged(() => CanSelectOtherPoint);
             updateRotatePhases();
         }

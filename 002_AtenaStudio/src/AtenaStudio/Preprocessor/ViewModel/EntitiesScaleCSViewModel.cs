@@ -104,6 +104,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         private void CADCommand_GeometrySelectingWasStarted(object sender, EventArgs e)
         {
+            // Back to selection (Escape, Apply) with a point pick still pressed: the pick ends and
+            // its one-point limit goes; selection sets its own mode and filter.
+            if (_cadCommand.IsSelectingCoordinates)
+            {
+                _selectScaleCenterCommand.IsChecked = _cadCommand.IsSelectingCoordinates = false;
+                Graphics.SelectionManager.Instance.MaxNumberOfSelectedEntities = _savedSelectPointProperties.MaxNumberOfSelectedEntities;
+            }
             updateScalePhases();
         }
 
