@@ -94,20 +94,20 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         }
 
         /// <summary>
-        /// Imports a line on file layer A: the dialog's layers (edited by the test, all kept,
-        /// scale 1), the importer's work in the staging instance, then the merge and the
-        /// finalizing, as ImportCommand does when the importer completes.
+        /// Imports the given entities (by default a line on file layer A): the dialog's layers
+        /// (edited by the test, all kept, scale 1), the importer's work in the staging instance,
+        /// then the merge and the finalizing, as ImportCommand does when the importer completes.
         /// </summary>
-        private static void importDxf(Action<ImportDialogViewModel> editDialog)
+        internal static void importDxf(Action<ImportDialogViewModel> editDialog, params string[] entities)
         {
             string filePath = Path.Combine(Path.GetTempPath(), "ImportMergeLine.dxf");
+            if (entities.Length == 0)
+                entities = new[] { "0", "LINE", "8", "A", "10", "0", "20", "0", "30", "0", "11", "2", "21", "0", "31", "0" };
             File.WriteAllLines(filePath, new[]
             {
                 "0", "SECTION", "2", "HEADER", "9", "$ACADVER", "1", "AC1032", "0", "ENDSEC",
                 "0", "SECTION", "2", "ENTITIES",
-                "0", "LINE", "8", "A", "10", "0", "20", "0", "30", "0", "11", "2", "21", "0", "31", "0",
-                "0", "ENDSEC", "0", "EOF",
-            });
+            }.Concat(entities).Concat(new[] { "0", "ENDSEC", "0", "EOF" }));
             ActiveState.Importing = true;
             ActiveState.DataCenterBatchMode = true;
             ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.DxfImport);

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -10,9 +8,7 @@ using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Dxf;
 using AtenaStudio.Preprocessor.INP;
-using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Preprocessor.UnitTests.Common;
@@ -107,25 +103,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         public void CurveSpringType_AssignedToAPolyline_GoesOnItsSimpleCurves()
         {
             // An open LWPOLYLINE of two sides comes in as one compound curve.
-            string filePath = Path.Combine(Path.GetTempPath(), "ElementTypeDialogs3dPolyline.dxf");
-            File.WriteAllLines(filePath, new[]
-            {
-                "0", "SECTION", "2", "HEADER", "9", "$ACADVER", "1", "AC1032", "0", "ENDSEC",
-                "0", "SECTION", "2", "ENTITIES",
+            Importing.ImportMerge.importDxf(null,
                 "0", "LWPOLYLINE", "8", "0", "90", "3", "70", "0",
-                "10", "0", "20", "0", "10", "2", "20", "0", "10", "2", "20", "1",
-                "0", "ENDSEC", "0", "EOF",
-            });
-            ActiveState.Importing = true;
-            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.DxfImport);
-            var importer = new DxfImporter(ActiveState.Log);
-            importer.SetPath(filePath);
-            Assert.IsTrue(importer.CheckVersion());
-            importer.Scale = 1;
-            importer.Layers = importer.LoadLayers();
-            importer.BackgroundWorker_DoWork(null, new DoWorkEventArgs(null));
-            DataCenter.Instance.FinalizeImportingOrDeserializing();
-            File.Delete(filePath);
+                "10", "0", "20", "0", "10", "2", "20", "0", "10", "2", "20", "1");
             GmCompoundCurve polyline = DataCenter.Instance.GmCurves.OfType<GmCompoundCurve>().Single();
 
             ScriptExecuteCommand.Instance.Execute(
