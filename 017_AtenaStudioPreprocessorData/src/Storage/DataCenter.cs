@@ -299,10 +299,12 @@ namespace AtenaStudio.Preprocessor.Data.Storage {
         /// place.
         /// </summary>
         public static void PushHelpingDataToInstanceAndDeactivate(CommandStamp stamp) {
+            // What an import's merge brings in, which alone its clean-up may delete. None is kept
+            // after a script's merge, nor after an import that went straight into the live model
+            // (a later file of a batch), whose clean-up then looks at the whole model as before.
+            _mergedEntities = _isHelpingInstanceActive && ActiveState.Importing ? new HashSet<IProjectEntity>(_helpingInstance.ElementTypes.Cast<IProjectEntity>()
+                .Concat(_helpingInstance.Materials).Concat(_helpingInstance.AmLoadCases).Concat(_helpingInstance.AmParameters)) : null;
             DeactivateHelpingInstance();
-            // What the merge brings in, which alone the import's clean-up may delete.
-            _mergedEntities = new HashSet<IProjectEntity>(_helpingInstance.ElementTypes.Cast<IProjectEntity>().Concat(_helpingInstance.Materials)
-                .Concat(_helpingInstance.AmLoadCases).Concat(_helpingInstance.AmParameters));
 
             // Staged layers are marked inactive so that merging them does not change which layer
             // is active in the live model.
