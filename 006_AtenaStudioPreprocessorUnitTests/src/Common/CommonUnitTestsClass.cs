@@ -21,6 +21,7 @@ using AtenaStudio.Common;
 using System.IO;
 using System.Text;
 using System.Linq;
+using System.Reflection;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Common
@@ -66,6 +67,11 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
          CultureInfo.CurrentCulture = new CultureInfo("en-US");
          CultureInfo.CurrentUICulture = new CultureInfo("en-US");
 
+         // A command's selection filter and limits, left by a test that stopped before its exit.
+         ActiveState.SelectPredicate = null;
+         Graphics.SelectionManager.Instance.MaxNumberOfSelectedEntities = -1;
+         Graphics.SelectionManager.Instance.MaxNumberOfSelectedEntitiesOfOneType = -1;
+
          // Clear program.
          DataCenter.Instance.Clear(addDefaultLayer, true);
          MessageCenter.Instance.Clear();
@@ -104,6 +110,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
          ActiveState.BatchImporting = false;
          ActiveState.Importing = false;
          ActiveState.UnitTesting = false;
+         // An import stopped midway: its staging model is emptied and let go, with its batch mode
+         // and log.
+         DataCenter.ActivateHelpingInstance();
+         DataCenter.Instance.Clear(false, false);
+         DataCenter.DeactivateHelpingInstance();
+         ActiveState.DataCenterBatchMode = false;
+         ActiveState.Log = null;
 
          // A window manager made by a test for its command (tests run without one) goes after
          // that command's exit, so later tests run without one again.
@@ -113,6 +126,11 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
             UserInterface.PreWindowManager.Instance.Dispose();
             typeof(UserInterface.PreWindowManager).GetProperty(nameof(UserInterface.PreWindowManager.Instance)).SetValue(null, null);
          }
+
+         // Data tables a test's commands showed (no window closes them) and the lambdas of its
+         // window manager stop following selections: later tests run on other threads.
+         typeof(DataCenter).GetField(nameof(DataCenter.SelectOrUnselectAllWasDone), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+         typeof(UserInterface.CollectionUserControl).GetField(nameof(UserInterface.CollectionUserControl.SelectedRowsChanged), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
          // Unsubscribe necessary events.
          if (_runTestType == UnitTestType.CompleteAnalysis)

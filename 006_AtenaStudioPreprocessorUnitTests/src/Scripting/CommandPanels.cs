@@ -34,10 +34,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         public void TestInitialize()
         {
             CommonUnitTestsClass.TestInitialize(true);
-            // Left by other tests' commands; typed ids and selections below pass through them.
-            ActiveState.SelectPredicate = null;
-            Graphics.SelectionManager.Instance.MaxNumberOfSelectedEntities = -1;
-            Graphics.SelectionManager.Instance.MaxNumberOfSelectedEntitiesOfOneType = -1;
             new PreWindowManager(null, null);
         }
 
