@@ -127,9 +127,12 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
             typeof(UserInterface.PreWindowManager).GetProperty(nameof(UserInterface.PreWindowManager.Instance)).SetValue(null, null);
          }
 
-         // Data tables a test's commands showed (no window closes them) and the lambdas of its
-         // window manager stop following selections: later tests run on other threads.
-         typeof(DataCenter).GetField(nameof(DataCenter.SelectOrUnselectAllWasDone), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+         // The data tables a test's commands showed are let go, as the program's table pane lets
+         // an outgoing table go (tests have none), and the lambdas of the test's window manager
+         // stop following selections: later tests run on other threads.
+         var tables = (Delegate)typeof(DataCenter).GetField(nameof(DataCenter.SelectOrUnselectAllWasDone), BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+         foreach (Delegate table in tables?.GetInvocationList() ?? new Delegate[0])
+            (table.Target as UserInterface.CollectionUserControl)?.Dispose();
          typeof(UserInterface.CollectionUserControl).GetField(nameof(UserInterface.CollectionUserControl.SelectedRowsChanged), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
          // Unsubscribe necessary events.
