@@ -110,10 +110,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.Common
          ActiveState.BatchImporting = false;
          ActiveState.Importing = false;
          ActiveState.UnitTesting = false;
-         // An import stopped midway: its staging model is emptied and let go, with its batch mode
-         // and log.
-         DataCenter.ActivateHelpingInstance();
-         DataCenter.Instance.Clear(false, false);
+         // An import stopped midway (still in batch mode): its staging model is emptied and let
+         // go, with its batch mode and log.
+         if (ActiveState.DataCenterBatchMode)
+         {
+            DataCenter.ActivateHelpingInstance();
+            DataCenter.Instance.Clear(false, false);
+         }
          DataCenter.DeactivateHelpingInstance();
          ActiveState.DataCenterBatchMode = false;
          ActiveState.Log = null;
