@@ -2366,7 +2366,8 @@ namespace AtenaStudio.UserInterface
 
         private void restartAnalysis()
         {
-            if (currentProject != null)
+            // Cancel in the save question keeps the finished analysis and its results.
+            if (currentProject != null && (inputWindow == null || inputWindow.AskToSave()))
             {
                 using (WaitCursor wc = new WaitCursor())
                 {
@@ -2388,12 +2389,12 @@ namespace AtenaStudio.UserInterface
                     RefreshAllStructureWindows(redrawReason: StructureWindowRedrawMode.Manual);
                     Project.ExecutionInProcess = false;
                     Analysis.CreateNewFromProject(CurrentProject, Application.Current.Dispatcher);
-                    startAnalysis();
+                    startAnalysis(false);
                 }
             }
         }
 
-        private void startAnalysis()
+        private void startAnalysis(bool askToSave = true)
         {
             // With no project (the new-project dialog was cancelled), there is no input file either.
             if (currentProject == null || !File.Exists(currentProject.InpFileName))
@@ -2402,8 +2403,8 @@ namespace AtenaStudio.UserInterface
                     MessageBoxImage.Information, MessageBoxResult.OK);
                 return;
             }
-            // Cancel in the save question stops the start.
-            if (inputWindow != null && !inputWindow.AskToSave())
+            // Cancel in the save question stops the start (a restart has asked already).
+            if (askToSave && inputWindow != null && !inputWindow.AskToSave())
             {
                 return;
             }
