@@ -145,6 +145,22 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         /// <summary>
+        /// INP values format Automatic, chosen on the Text formats page: the elastic material
+        /// writes its values as the other INP writers do with no format (every digit).
+        /// </summary>
+        [TestMethod]
+        public void ShippedElasticMaterial_UnderAutomaticInpValuesFormat_WritesEveryDigit()
+        {
+            var textFormats = new ProjectTextFormatsUSViewModel(false);
+            textFormats.InpValuesFormatType = RennoVex.ValueFormatTypes.Automatic;
+            textFormats.ApplyChanges();
+            StringBuilder script = modelScript();
+            script.AppendLine(@"materialEdit(name = ""Concrete"", parameter = ""Poisson's ratio"", value = 0.1234567)");
+
+            StringAssert.Contains(writeInp(script), "\n MU 0.1234567\n");
+        }
+
+        /// <summary>
         /// The box model with a load case of the given type in the task's interval, and one
         /// condition of the given kind made in its dialog, confirmed and assigned to one entity.
         /// </summary>

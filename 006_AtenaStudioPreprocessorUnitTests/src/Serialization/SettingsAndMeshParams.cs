@@ -146,6 +146,24 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
         }
 
         /// <summary>
+        /// INP values format Automatic, chosen on the Text formats page, saved and opened after a
+        /// restart: the page opens again and shows Automatic.
+        /// </summary>
+        [TestMethod]
+        public void TextFormats_AutomaticSavedAndOpened_ThePageShowsAutomatic()
+        {
+            var textFormats = new ProjectTextFormatsUSViewModel(false);
+            textFormats.InpValuesFormatType = RennoVex.ValueFormatTypes.Automatic;
+            textFormats.ApplyChanges();
+
+            MemoryStream project = save();
+            ProjectSettings.Instance.SetDefault(false);
+            open(project);
+
+            Assert.AreEqual(RennoVex.ValueFormatTypes.Automatic, new ProjectTextFormatsUSViewModel(false).InpValuesFormatType);
+        }
+
+        /// <summary>
         /// Save writes the project as File > Save writes it; Open reads it back into an emptied
         /// program as File > Open's worker reads it, then finishes the model.
         /// </summary>

@@ -220,12 +220,18 @@ namespace AtenaStudio.Preprocessor.ViewModel
     #region Methods
 
     /// <summary>
-    /// Any leading letter other than G, F or E falls back to General. The text after the first
-    /// character must be an integer, or Int32.Parse throws; a one-character format such as "G"
-    /// throws too.
+    /// An empty format is Automatic. Any leading letter other than G, F or E falls back to
+    /// General. The text after the first character must be an integer, or Int32.Parse throws; a
+    /// one-character format such as "G" throws too.
     /// </summary>
     private void parseFormat(string format, out ValueFormatTypes formatType, out int precision)
     {
+      if (format == "")
+      {
+        formatType = ValueFormatTypes.Automatic;
+        precision = 0;
+        return;
+      }
       if (format.StartsWith("G"))
         formatType = ValueFormatTypes.General;
       else if (format.StartsWith("F"))
@@ -257,10 +263,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
           result = "E";
           break;
 
-        // Returns null for an unknown type, and that null would be stored in the settings by
-        // ApplyChanges.
+        // Automatic is the empty format: numbers are written as with no format at all.
         default:
-          return null;
+          return "";
       }
 
       result += precision.ToString();
