@@ -101,6 +101,25 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
         }
 
         /// <summary>
+        /// Script window > Options > Execute on an independent copy, with points 1 and 2 on the
+        /// layer: the layer lists each point once under its id, after the run and after its Undo.
+        /// </summary>
+        [TestMethod]
+        public void PointOnAnIndependentCopy_ThenUndo_LayerListsEachPointUnderItsId()
+        {
+            // The merge refreshes the window manager's viewports (none here).
+            new PreWindowManager(null, null);
+            ScriptExecuteCommand.Instance.Execute("point(location = [0, 0, 0])\npoint(location = [1, 0, 0])");
+            ScriptExecuteCommand.Instance.Execute(Tuple.Create("point(location = [5, 0, 0])", true));
+
+            Layer layer = DataCenter.Instance.Layers.Single();
+            Assert.IsTrue(layer.Points.All(p => p.Key == p.Value.Id));
+            CollectionAssert.AreEquivalent(new[] { 1, 2, 3 }, layer.Points.Keys.ToArray());
+            UndoCommand.Instance.Execute(null);
+            CollectionAssert.AreEquivalent(new[] { 1, 2 }, DataCenter.Instance.Layers.Single().Points.Keys.ToArray());
+        }
+
+        /// <summary>
         /// A straight line converted to a NURBS curve (degree 1, no inner control points): the
         /// history replays to a NURBS curve on the line's end points.
         /// </summary>

@@ -331,6 +331,9 @@ namespace AtenaStudio.Preprocessor.Data.Storage {
             // The merged layers have new ids in the live model; their geometry's layer id follows.
             foreach (var layer in _helpingInstance.Layers)
                 foreach (var gmObject in layer.AllGeometry) gmObject.CcGeometry.LayerId = layer.Id;
+            // Every layer, the active one that took the copy's geometry as well, is keyed again by
+            // its geometry's model ids, which the copy's ids were until now.
+            foreach (var layer in _instance.Layers) { layer.LoadGeometryCollectionsFromDatabase(true); layer.UpdateLinkIds(); }
             #endregion with dependencies
 
             // Materials go before element types because element types refer to material ids, which

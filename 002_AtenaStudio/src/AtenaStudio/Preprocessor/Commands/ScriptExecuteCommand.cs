@@ -79,6 +79,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 ActiveState.StampOfScriptExecuteCommand = Stamp;
 
                 // Push helping data //
+                // The copy's geometry joins the active layer, so the layer as it was before the
+                // run is kept for the Undo of this command.
+                if (executeIndependent && ActiveState.Layer is Data.Layer layer) DataCenter.Instance.Layers.Save(layer, Stamp);
                 if (executeIndependent) DataCenter.ActivateHelpingInstance();
 
                 // Execute //
