@@ -233,6 +233,22 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             StringAssert.Matches(inp, new Regex(@"Load CASE ID \d+ NAME ""Load"" "));
         }
 
+        [TestMethod]
+        public void TotalPrestressingInBothIntervals_IsWrittenBeforeAndDeletedAfterEach()
+        {
+            string inp = TaskInpAndRun.writeInp(loadInSecondInterval(
+                "loadCase(name = \"Prestress\", loadType = \"Prestressing\", loadCategory = \"Prestressing\")\n" +
+                "loadCaseEdit(name = \"Prestress\", parameter = \"ApplicationMethod\", value = \"Total\")\n" +
+                "intervalLoadCasesAdd(task = \"Task\", interval = \"Interval 1\", loadCases = \"Prestress\")\n" +
+                "intervalLoadCasesAdd(task = \"Task\", interval = \"Interval 2\", loadCases = \"Prestress\")\n"));
+
+            int id = DataCenter.Instance.AmLoadCases.Single(lc => lc.Name == "Prestress").Id;
+            // W for its block, D for its delete, in the order of the file.
+            string order = string.Concat(Regex.Matches(inp, $@"Load CASE ID {id} NAME ""Prestress"" |DELETE LOAD CASE {id};")
+                .Cast<Match>().Select(m => m.Value.StartsWith("DELETE") ? "D" : "W"));
+            Assert.AreEqual("WDWD", order);
+        }
+
         /// <summary>
         /// Lines 1 and 2 along X under one 1D beam type "Beam" of elastic concrete, the given
         /// lines, and a task whose one interval uses a solution parameter set.

@@ -100,5 +100,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             DeserializeHelper.SerializeDeserialize(true);
             Assert.AreEqual(5.0, DataCenter.Instance.GmPoints.Single().X);
         }
+
+        [TestMethod]
+        public void GlobalParameterUsedByAPointsX_Deleted_ItsZFollowsTheOtherParameterThroughUndoAndSaveAndOpen()
+        {
+            ScriptExecuteCommand.Instance.Execute(
+                "globalParameter(equation = \"a = 5\")\n" +
+                "globalParameter(equation = \"b = 2\")\n" +
+                "point(location = [\"a\", 0, \"b\"])");
+            ScriptExecuteCommand.Instance.Execute("delete(globalParameters = [1])");
+            UndoCommand.Instance.Execute(null);
+            var point = DataCenter.Instance.GmPoints.Single();
+            Assert.AreEqual("a", point.ValueOrExpressionX.ValueOrExpressionText);
+            Assert.IsTrue(DataCenter.Instance.GlobalParameters.All(p => p.RegisteredEntities.ContainsKey(point)), "Undo must register the restored point with both parameters.");
+
+            ScriptExecuteCommand.Instance.Execute("delete(globalParameters = [1])");
+            DeserializeHelper.SerializeDeserialize(true);
+
+            point = DataCenter.Instance.GmPoints.Single();
+            Assert.IsFalse(point.ValueOrExpressionX.IsDefinedExpression);
+            Assert.AreEqual(5.0, point.X);
+            Assert.AreEqual("b", point.ValueOrExpressionZ.ValueOrExpressionText);
+            Assert.IsTrue(DataCenter.Instance.GlobalParameters.Single().RegisteredEntities.ContainsKey(point));
+        }
     }
 }

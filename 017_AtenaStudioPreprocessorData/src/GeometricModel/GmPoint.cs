@@ -648,6 +648,32 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         }
 
         /// <summary>
+        /// Turns into a plain number, where it is, each coordinate whose expression uses the
+        /// parameter, and unregisters from that expression's parameters. The other coordinates
+        /// keep following theirs; with a stamp those parameters are saved too, so an undo links
+        /// them to the restored point again.
+        /// </summary>
+        public void FreeCoordinatesUsing(GlobalParameter parameter, CommandStamp stamp)
+        {
+            foreach (ValueOrExpression coordinate in new[] { ValueOrExpressionX, ValueOrExpressionY, ValueOrExpressionZ })
+            {
+                if (coordinate.ExpressionObject == null || coordinate.ExpressionObject.IncludedParameters == null) continue;
+                if (!coordinate.ExpressionObject.IncludedParameters.Contains(parameter))
+                {
+                    foreach (GlobalParameter p in coordinate.ExpressionObject.IncludedParameters) DataCenter.Instance.GlobalParameters.Save(p, stamp, true);
+                    continue;
+                }
+                unregisterFromGlobalParameter(coordinate, stamp);
+                coordinate.Value = coordinate.Result;
+                coordinate.ExpressionObject = null;
+            }
+
+            RaisePropertyChanged(() => ValueOrExpressionXText);
+            RaisePropertyChanged(() => ValueOrExpressionYText);
+            RaisePropertyChanged(() => ValueOrExpressionZText);
+        }
+
+        /// <summary>
         /// With a stamp the point is saved before the change, so undo restores the previous
         /// parents. The kernel point's parents are updated together with _parentCurves so both stay
         /// the same. The set ignores a curve that is already present.

@@ -1072,8 +1072,9 @@ namespace AtenaStudio.Preprocessor.Data.Tools
         /// <summary>
         /// With a stamp, every parameter's state is saved before any of them is unregistered, so
         /// undo can restore parameters that reference each other. A point that uses a deleted
-        /// parameter keeps its present coordinates as plain numbers. Registered entities are
-        /// removed without a stamp, so that step is not separately undoable.
+        /// parameter keeps its place: the coordinates that use it become plain numbers, the others
+        /// still follow their parameters. Registered entities are removed without a stamp, so that
+        /// step is not separately undoable.
         /// </summary>
         private static void deleteGlobalParameters(EntitiesGroup group, CommandStamp stamp)
         {
@@ -1091,7 +1092,7 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                     foreach (GmPoint point in param.RegisteredEntities.Keys.OfType<GmPoint>().ToList())
                     {
                         DataCenter.Instance.GmPoints.Save(point, stamp);
-                        point.RefreshLocationFromCcPoint(stamp);
+                        point.FreeCoordinatesUsing(param, stamp);
                     }
                     param.RemoveAllRegistredEntities(null);
                     DataCenter.Instance.GlobalParameters.Remove(param.Id, stamp != null, stamp);

@@ -188,11 +188,13 @@ namespace AtenaStudio.Preprocessor.INP {
 
 
                     // Total prestress load cases are deleted after all steps of the interval, so
-                    // they act only within this interval.
+                    // they act only within this interval; a deleted one no longer counts as
+                    // written, so a later interval that lists it writes its block again.
                     foreach (var ilc in interval.IntervalLoadCases) {
                         var loadCase = ilc.LoadCase.LoadType == LoadType.Prestressing && ilc.LoadCase.IsTotal ? ilc.LoadCase : null;
                         if (loadCase != null) {
                             sb.FormatInvariantAppendLine("DELETE LOAD CASE {0};\n", loadCase.Id);
+                            loadCasesToDelete.Remove(loadCase);
                         }
                     }
 
