@@ -71,6 +71,36 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
+        /// Lines, "Start, vector", end placed: a point clicked with the start's pick toggle pressed
+        /// fills the start, not the vector, and releases that toggle.
+        /// </summary>
+        [STATestMethod]
+        public void LineStartToggledWhileTheEndIsPlaced_FillsTheStart()
+        {
+            ScriptExecuteCommand.Instance.Execute("point(location = [5, 0, 0])");
+            var command = LinesCreateCommand.Instance;
+            command.StartPoint.SetLocation(new CcPoint3d(1, 1, 0));
+            command.EndVectorDirectionPoint.SetLocation(new CcPoint3d(1, 0, 0));
+            command.StartPoint.UnlockAll();
+            command.EndVectorDirectionPoint.UnlockAll();
+            var viewModel = new LinesCreateCSViewModel();
+            viewModel.Method = LinesCreateMethods.StartAndVector;
+            viewModel.IsPlacingEndPoint = true;
+
+            viewModel.SelectStartPointCommand.IsChecked = true;
+            viewModel.SelectStartPointCommand.Execute(null);
+            DataCenter.Instance.GmPoints[1].Focus();
+            DataCenter.Instance.ChangeSelectionStatusOfFocusedGeometryAndUnfocus(true);
+            command.ReactOnSelectionChange();
+            viewModel.Dispose();
+            command.Exit();
+
+            Assert.AreEqual(5.0, command.StartPoint.Location.X, 1e-9);
+            Assert.AreEqual(1.0, command.EndVectorDirectionPoint.Location.X, 1e-9);
+            Assert.IsFalse(viewModel.SelectStartPointCommand.IsChecked);
+        }
+
+        /// <summary>
         /// Hole in solid with "Select hole solids": only the selected solids, not every other
         /// solid, become the hole solids that Apply cuts and writes.
         /// </summary>

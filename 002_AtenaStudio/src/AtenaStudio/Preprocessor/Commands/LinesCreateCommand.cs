@@ -142,8 +142,13 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         /// <summary>
-        /// A point clicked while its pick toggle is pressed becomes the start or end point of the
-        /// current phase, as in the translate command.
+        /// The point whose pick toggle was pressed last (StartPoint or EndVectorDirectionPoint).
+        /// </summary>
+        public PointExpressionsCmdData PickedPoint;
+
+        /// <summary>
+        /// A point clicked while a pick toggle is pressed becomes the point of that toggle, in
+        /// either phase.
         /// </summary>
         public override void ReactOnSelectionChange()
         {
@@ -153,7 +158,7 @@ namespace AtenaStudio.Preprocessor.Commands
             if (!(AtenaStudio.Preprocessor.Graphics.SelectionManager.Instance.LastFocusedEntity is GmPoint p))
                 return;
 
-            if (_linesCreatePhase == LinesCreatePhases.PlacingStartPoint)
+            if (PickedPoint == StartPoint)
                 CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, StartPoint, StartPointWasSet, null, StartPointWasSelected);
             else
                 CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, EndVectorDirectionPoint, EndPointWasSet, null, EndPointWasSelected);

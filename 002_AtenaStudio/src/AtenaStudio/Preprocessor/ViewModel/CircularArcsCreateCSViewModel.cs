@@ -74,9 +74,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // needs its cases in the label and visibility getters.
             AvailableMethods = typeof(CircularArcsCreateMethods).GetLocalized().ToList();
 
-            _selectFirstPointCommand = new RichCommand(selectStartPointExecute);
-            _selectSecondPointCommand = new RichCommand(selectSecondPointExecute);
-            _selectThirdPointCommand = new RichCommand(selectEndPointExecute);
+            // While one toggle picks, the others cannot be pressed: a click fills one point.
+            _selectFirstPointCommand = new RichCommand(selectStartPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectFirstPointCommand.IsChecked);
+            _selectSecondPointCommand = new RichCommand(selectSecondPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectSecondPointCommand.IsChecked);
+            _selectThirdPointCommand = new RichCommand(selectEndPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectThirdPointCommand.IsChecked);
             _setAngleCommand = new RelayCommand(setAngleExecute);
 
             // These are static events on the command types, so each subscription keeps this view
@@ -731,21 +732,28 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         /// <summary>
         /// First point picking uses the first select command; the third point uses the third,
-        /// despite the start and end method names.
+        /// despite the start and end method names. Each toggle names its own point to the command;
+        /// a pick made in the viewport asks the toggles again whether they can be pressed.
         /// </summary>
         private void selectStartPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.FirstPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectFirstPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         private void selectEndPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.ThirdPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectThirdPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         private void selectSecondPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.SecondPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectSecondPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         /// <summary>

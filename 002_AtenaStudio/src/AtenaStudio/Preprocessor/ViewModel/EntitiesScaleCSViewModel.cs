@@ -64,7 +64,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             _scaleFactorZViewModel.ValueOrExpressionWasChanged += scaleFactorZViewModel_ValueOrExpressionWasChanged;
             // This holds the point-picking settings across repeated picks of the centre.
             _savedSelectPointProperties = new SelectPointProperties();
-            _selectScaleCenterCommand = new RichCommand(selectScaleCenterExecute);
+            // The centre is picked only while it is located, so its toggle is pressed only then.
+            _selectScaleCenterCommand = new RichCommand(selectScaleCenterExecute, o => IsSelectingScaleCenter);
             // These are static events, so they keep a reference to this instance until Dispose
             // removes each handler. Anything subscribed here must also be unsubscribed there.
             InteractiveCommand.GeometrySelectingWasStarted += CADCommand_GeometrySelectingWasStarted;
@@ -217,6 +218,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             this.RaisePropertyChanged("IsSelectingGeometry", true);
             this.RaisePropertyChanged("IsSelectingScaleCenter", true);
+            _selectScaleCenterCommand.RaiseCanExecuteChanged();
         }
 
         #region public methods

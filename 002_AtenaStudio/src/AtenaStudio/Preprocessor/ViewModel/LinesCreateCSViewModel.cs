@@ -64,8 +64,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // ref, so the start and end pickers save and restore the same state.
             _savedSelectPointProperties = new SelectPointProperties();
 
-            _selectStartPointCommand = new RichCommand(selectStartPointExecute);
-            _selectEndPointCommand = new RichCommand(selectEndPointExecute);
+            // While one toggle picks, the other cannot be pressed: a click fills one point.
+            _selectStartPointCommand = new RichCommand(selectStartPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectStartPointCommand.IsChecked);
+            _selectEndPointCommand = new RichCommand(selectEndPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectEndPointCommand.IsChecked);
 
             AvailableMethods = typeof(LinesCreateMethods).GetLocalized().ToList();
 
@@ -445,14 +446,22 @@ namespace AtenaStudio.Preprocessor.ViewModel
             base.CancelExecute();
         }
         
+        /// <summary>
+        /// The toggle names its own point to the command; a pick made in the viewport asks the
+        /// toggles again whether they can be pressed.
+        /// </summary>
         private void selectStartPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.StartPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectStartPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         private void selectEndPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.EndVectorDirectionPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectEndPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         /// <summary>

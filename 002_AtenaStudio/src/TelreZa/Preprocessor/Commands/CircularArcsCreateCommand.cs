@@ -204,8 +204,13 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         /// <summary>
-        /// A point clicked while its pick toggle is pressed becomes the point of the current phase,
-        /// as in the translate command.
+        /// The point whose pick toggle was pressed last (FirstPoint, SecondPoint or ThirdPoint).
+        /// </summary>
+        public PointExpressionsCmdData PickedPoint;
+
+        /// <summary>
+        /// A point clicked while a pick toggle is pressed becomes the point of that toggle, in any
+        /// phase.
         /// </summary>
         public override void ReactOnSelectionChange()
         {
@@ -216,11 +221,11 @@ namespace AtenaStudio.Preprocessor.Commands
                 return;
 
             var previousPoint = p.Location;
-            if (_phase == CircularArcsCreatePhases.PlacingFirstPoint)
+            if (PickedPoint == FirstPoint)
                 CmdHelperFunctions.ReactOnSelectionChange(this, ref previousPoint, p, FirstPoint, FirstPointWasSet, null, FirstPointWasSelected);
-            else if (_phase == CircularArcsCreatePhases.PlacingSecondPoint)
+            else if (PickedPoint == SecondPoint)
                 CmdHelperFunctions.ReactOnSelectionChange(this, ref previousPoint, p, SecondPoint, SecondPointWasSet, null, SecondPointWasSelected);
-            else if (_phase == CircularArcsCreatePhases.PlacingThirdPoint)
+            else if (PickedPoint == ThirdPoint)
                 CmdHelperFunctions.ReactOnSelectionChange(this, ref previousPoint, p, ThirdPoint, ThirdPointWasSet, null, ThirdPointWasSelected);
         }
 
