@@ -25,6 +25,7 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.UnitTests.Common;
 using AtenaStudio.Preprocessor.UnitTests.InpWriting;
+using AtenaStudio.Preprocessor.UnitTests.Serialization;
 
 namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 {
@@ -77,6 +78,29 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             ScriptExecuteCommand.Instance.Execute(@"loadCaseEdit(name = ""Loads"", parameter = ""Multiplier"", value = 3)");
 
             Assert.AreEqual(3 * before, loadCaseCoefficient(loads.Id), 1e-9);
+        }
+
+        /// <summary>
+        /// The interval's multiplier given by its function, the function's values edited, then a new
+        /// condition's dialog cancelled: after Save and Open the INP writes the edited function.
+        /// </summary>
+        [TestMethod]
+        public void TaskMultiplierFunctionEdited_ThenConditionCreateCancel_InpWritesTheEditedFunction()
+        {
+            var script = TaskInpAndRun.modelScript();
+            script.AppendLine(@"loadCase(name = ""Loads"", loadType = ""Forces"", loadCategory = ""Undefined"")");
+            script.AppendLine(@"intervalLoadCasesAdd(task = ""Task"", interval = ""Interval 1"", loadCases = ""Loads"")");
+            script.AppendLine(@"intervalEdit(task = ""Task"", interval = ""Interval 1"", parameter = ""MultiplierDefinitionByFunction"", value = ""True"")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+            // Step 1 of the interval's 5 steps over 1 s ends at 0.2 s, the function's second row.
+            string function = DataCenter.Instance.AmTasks[1].Intervals[0].FunctionForMultiplier.Name;
+            ScriptExecuteCommand.Instance.Execute($"functionRecordEdit(name = \"{function}\", row = 2, col = 2, value = 0.5)");
+
+            // The dialog's Cancel undoes the command's stamp with its Undo, which relinks the tasks.
+            BoundaryConditionCreateCommand.Instance.Undo(new CommandStamp(0));
+            DeserializeHelper.SerializeDeserialize(true);
+
+            Assert.AreEqual(0.5, loadCaseCoefficient(DataCenter.Instance.AmLoadCases.Single(lc => lc.Name == "Loads").Id), 1e-9);
         }
 
         /// <summary>

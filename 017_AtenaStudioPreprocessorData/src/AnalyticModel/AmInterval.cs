@@ -2064,13 +2064,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             _parameters = null;
          }
 
+         // A function made in the task dialog and not stored yet (id 0) has no id to be found by
+         // and is kept as it is; one not found in the store is replaced by a default.
          AmFunction function;
          if (FindHelper.TryFindEntity<AmFunction>(_functionForTimeLinkId, DataCenter.Instance.AmFunctions, out function,
             Messaging.MessageDisplayType.MLCenter, false))
          {
             FunctionForTime = function;
          }
-         else
+         else if (FunctionForTime == null || FunctionForTime.Id != 0)
          {
             SetupFunctionForTime();
          }
@@ -2081,7 +2083,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
          {
             FunctionForMultiplier = functionM;
          }
-         else
+         else if (FunctionForMultiplier == null || FunctionForMultiplier.Id != 0)
          {
             SetupFunctionForMultiplier();
          }
@@ -2092,7 +2094,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
          {
             FunctionForCycles = functionC;
          }
-         else
+         else if (FunctionForCycles == null || FunctionForCycles.Id != 0)
          {
             SetupFunctionForCycles();
          }

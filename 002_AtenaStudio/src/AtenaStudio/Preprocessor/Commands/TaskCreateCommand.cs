@@ -221,6 +221,9 @@ namespace AtenaStudio.Preprocessor.Commands
                             DataCenter.Instance.AmParameters.Add(idInterval.Parameters, true, Stamp);
                         }
                     }
+                    // The intervals link to the functions and parameter sets by the ids just given, so
+                    // a relink (a Cancel, an Undo) keeps them.
+                    task.UpdateLinkIds();
 
 
                     // Undo is announced before the batch is ended, and only on the success path.
@@ -271,6 +274,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     DataCenter.Instance.AmParameters.Add(idInterval.Parameters, true, ActiveState.StampOfScriptExecuteCommand);
                 }
             }
+            task.UpdateLinkIds();
 
             // Here the script is added after the data, because the task arrives already built from
             // a parsed line.

@@ -225,6 +225,8 @@ namespace AtenaStudio.Preprocessor.Commands
 							DataCenter.Instance.AmFunctions.Add(interval.FunctionForCycles, true, Stamp);
 						}
 					}
+					// The intervals link to the functions by the ids just given, so a relink keeps them.
+					task.UpdateLinkIds();
 				}
 				else
 				{

@@ -188,6 +188,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     DataCenter.Instance.AmFunctions.Add(interval.FunctionForCycles, true, ActiveState.StampOfScriptExecuteCommand);
                 }
+                // The interval links to the function set or just stored by its id, so a relink keeps it.
+                interval.UpdateLinkIds();
             }
         }
     }

@@ -923,6 +923,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 				if ((Interval.FunctionForTime != value) && (value != null))
 				{
 					Interval.FunctionForTime = value;
+					Interval.UpdateLinkIds();
 
 					var script = IntervalEditCommand.Instance.ToScript(Tuple.Create(this.Interval, "FunctionForTime", value));
 					ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
@@ -942,6 +943,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 				if ((Interval.FunctionForMultiplier != value) && (value != null))
 				{
 					Interval.FunctionForMultiplier = value;
+					Interval.UpdateLinkIds();
 
 					var script = IntervalEditCommand.Instance.ToScript(Tuple.Create(this.Interval, "FunctionForMultiplier", value));
 					ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
@@ -961,6 +963,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 				if ((Interval.FunctionForCycles != value) && (value != null))
 				{
 					Interval.FunctionForCycles = value;
+					Interval.UpdateLinkIds();
 
 					var script = IntervalEditCommand.Instance.ToScript(Tuple.Create(this.Interval, "FunctionForCycles", value));
 					ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
