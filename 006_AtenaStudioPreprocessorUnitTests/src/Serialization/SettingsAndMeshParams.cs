@@ -146,6 +146,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
         }
 
         /// <summary>
+        /// Settings > User preferences, the auto save interval changed, OK (its handler's calls):
+        /// the preferred printer settings have no trajectory path, yet the preferences are valid,
+        /// applied and saved for the next start.
+        /// </summary>
+        [TestMethod]
+        public void UserPreferences_OkOnDefaults_AppliesAndSaves()
+        {
+            using (var preferences = new UserPreferencesViewModel(false, null))
+            {
+                preferences.ProjectAutoSaveUSViewModel.AutoSaveIntervalMinutes = 7;
+                Assert.IsFalse(preferences.HasTrueErrors, string.Join("\n", preferences.Errors));
+                Assert.IsTrue(preferences.ValidateAllAndShowMessage());
+                preferences.ApplyChanges();
+            }
+            Assert.AreEqual(7, UserPreferences.Instance.AutoSaveIntervalMinutes);
+
+            UserPreferences.Instance.SetDefault(false);
+            UserPreferences.Instance.LoadFromFile();
+            Assert.AreEqual(7, UserPreferences.Instance.AutoSaveIntervalMinutes);
+        }
+
+        /// <summary>
         /// Save writes the project as File > Save writes it; Open reads it back into an emptied
         /// program as File > Open's worker reads it, then finishes the model.
         /// </summary>

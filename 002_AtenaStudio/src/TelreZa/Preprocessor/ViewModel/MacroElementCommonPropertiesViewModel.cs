@@ -578,8 +578,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             // A construction process that is assignable to a macro element, does not overwrite its
             // properties and has no macro element yet gets no path error, so the path may stay
-            // empty until an element is attached.
-            if (propertyName == nameof(TrajectoryPath) && ConstructionProcess is { AssignableToMacroElement: true, OverwriteMacroElementProperties: false, MacroElement: null })
+            // empty until an element is attached; the preferred printer settings of the user
+            // preferences have no trajectory path, and their page offers none.
+            if (propertyName == nameof(TrajectoryPath) && (ConstructionProcess is { AssignableToMacroElement: true, OverwriteMacroElementProperties: false, MacroElement: null } || _parentPrinter3dVM is { IsUserPreferences: true }))
             {
                 ClearErrors(propertyName);
                 return true;
