@@ -234,7 +234,9 @@ namespace AtenaStudio.ViewModel
 
             setupAvailableActivities();
             setupAvailableGroupColumns();
-            // Setting this loads the lists and check marks of the scene's current activity.
+            // Setting this loads the lists and check marks and runs revertActivity with no
+            // previous activity. That is safe because null is ignored before the backup dictionary
+            // is used.
             SelectedActivity = scene.CurrentActivity;
             // Material is assigned after the activity is set, so the first group filtering runs
             // with the column's default value.
@@ -279,10 +281,11 @@ namespace AtenaStudio.ViewModel
         }
 
         /// <summary>
-        /// Changing the activity runs in a fixed order. The activity being left keeps its edits:
-        /// OK and Apply keep them, Cancel reverts them. The group, selection and layer views are
-        /// rebuilt for the new activity. Filters are applied to the new arrays, check marks are
-        /// loaded, and only then is the scene told about the change.
+        /// Changing the activity runs in a fixed order. The activity being left is first reset to
+        /// its saved copy, so edits made to it since the last save are replaced. The group,
+        /// selection and layer views are then rebuilt for the new activity. Filters are applied to
+        /// the new arrays, check marks are loaded, and only then is the scene told about the
+        /// change.
         /// </summary>
         public Activity SelectedActivity
         {
@@ -291,6 +294,9 @@ namespace AtenaStudio.ViewModel
             {
                 if (selectedActivity != value)
                 {
+                    // This must run before the field is reassigned, because it works on the
+                    // activity being left.
+                    revertActivity(selectedActivity);
                     selectedActivity = value;
                     // Each GroupView keeps the activity it was created with. The groups must
                     // therefore be rebuilt after the field is set, or ShowOnlyLines edits would go
@@ -532,8 +538,7 @@ namespace AtenaStudio.ViewModel
 
         /// <summary>
         /// Restoring runs in order. Every listed activity is reset first. Activities added in the
-        /// dialog are then taken out of the project, and removed ones are reset and put back at
-        /// its end.
+        /// dialog are then taken out of the project, and removed ones are put back at its end.
         /// Finally the list and selection are rebuilt from the project.
         /// </summary>
         protected override void RestoreState()
@@ -549,7 +554,6 @@ namespace AtenaStudio.ViewModel
             addedActivities.Clear();
             foreach (Activity activity in removedActivities)
             {
-                revertActivity(activity);
                 Analysis.Current.ParentProject.Activities.Add(activity);
             }
             removedActivities.Clear();
