@@ -101,6 +101,37 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
+        /// Translate by start and end point, end located: a point clicked with the start's pick
+        /// toggle pressed fills the start, not the end, and releases that toggle.
+        /// </summary>
+        [STATestMethod]
+        public void TranslateStartToggledWhileTheEndIsLocated_FillsTheStart()
+        {
+            ScriptExecuteCommand.Instance.Execute("point(location = [5, 0, 0])");
+            var command = EntitiesTranslateCommand.Instance;
+            command.Method = EntitiesTranslateMethods.StartAndEndPoint;
+            command.StartDirectionVectorPoint.SetLocation(new CcPoint3d(1, 1, 0));
+            command.EndPoint.SetLocation(new CcPoint3d(2, 0, 0));
+            command.StartDirectionVectorPoint.UnlockAll();
+            command.EndPoint.UnlockAll();
+            var viewModel = new EntitiesTranslateCSViewModel();
+            viewModel.IsSelectingEndPoint = true;
+
+            viewModel.SelectStartPointCommand.IsChecked = true;
+            viewModel.SelectStartPointCommand.Execute(null);
+            DataCenter.Instance.GmPoints[1].Focus();
+            DataCenter.Instance.ChangeSelectionStatusOfFocusedGeometryAndUnfocus(true);
+            command.ReactOnSelectionChange();
+            viewModel.Dispose();
+            command.Exit();
+            command.StartDirectionVectorPoint.UnlockAll();
+
+            Assert.AreEqual(5.0, command.StartDirectionVectorPoint.Location.X, 1e-9);
+            Assert.AreEqual(2.0, command.EndPoint.Location.X, 1e-9);
+            Assert.IsFalse(viewModel.SelectStartPointCommand.IsChecked);
+        }
+
+        /// <summary>
         /// Hole in solid with "Select hole solids": only the selected solids, not every other
         /// solid, become the hole solids that Apply cuts and writes.
         /// </summary>

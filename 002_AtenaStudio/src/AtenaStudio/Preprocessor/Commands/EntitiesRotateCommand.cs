@@ -409,6 +409,15 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseWasUpdated();
         }
         //---
+        /// <summary>
+        /// The point whose pick toggle was pressed last (FirstPoint, SecondPoint or ThirdPoint).
+        /// </summary>
+        public PointExpressionsCmdData PickedPoint;
+
+        /// <summary>
+        /// A point clicked while a pick toggle is pressed becomes the point of that toggle, in any
+        /// point phase; otherwise it becomes the point of the phase.
+        /// </summary>
         public override void ReactOnSelectionChange()
         {
             if (DontReactOnSelectionChange)
@@ -422,17 +431,17 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (p == null)
                     return;
 
-                if (_rotationPhase == EntitiesRotatePhases.LocatingFirstPoint)
+                if (IsSelectingCoordinates ? PickedPoint == FirstPoint : _rotationPhase == EntitiesRotatePhases.LocatingFirstPoint)
                 {
                     CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, FirstPoint, FirstPointWasSet,
                                                               switchToNextPhase, FirstPointWasSelected);
                 }
-                else if (_rotationPhase == EntitiesRotatePhases.LocatingSecondPoint)
+                else if (IsSelectingCoordinates ? PickedPoint == SecondPoint : _rotationPhase == EntitiesRotatePhases.LocatingSecondPoint)
                 {
                     CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, SecondPoint, SecondPointWasSet,
                                                               switchToNextPhase, SecondPointWasSelected);
                 }
-                else if (_rotationPhase == EntitiesRotatePhases.LocatingThirdPoint)
+                else if (IsSelectingCoordinates ? PickedPoint == ThirdPoint : _rotationPhase == EntitiesRotatePhases.LocatingThirdPoint)
                 {
                     CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, ThirdPoint, ThirdPointWasSet,
                                                               switchToNextPhase, ThirdPointWasSelected);

@@ -531,8 +531,14 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         /// <summary>
-        /// A point clicked while the start or end point is located (selected through the place and
-        /// select switch) becomes that point, as a click does.
+        /// The point whose pick toggle was pressed last (StartDirectionVectorPoint or EndPoint).
+        /// </summary>
+        public PointExpressionsCmdData PickedPoint;
+
+        /// <summary>
+        /// A point clicked while a pick toggle is pressed becomes the point of that toggle, in
+        /// either phase; otherwise a point clicked while the start or end point is located
+        /// (selected through the place and select switch) becomes that point, as a click does.
         /// </summary>
         public override void ReactOnSelectionChange()
         {
@@ -543,12 +549,12 @@ namespace AtenaStudio.Preprocessor.Commands
             if (p == null)
                 return;
 
-            if (_translationPhase == EntitiesTranslatePhases.LocatingStartPoint && Method == EntitiesTranslateMethods.StartAndEndPoint)
+            if (IsSelectingCoordinates ? PickedPoint == StartDirectionVectorPoint : _translationPhase == EntitiesTranslatePhases.LocatingStartPoint && Method == EntitiesTranslateMethods.StartAndEndPoint)
             {
                 CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, StartDirectionVectorPoint, StartPointWasSet,
                                                           StartLocatingEndPoint, StartPointWasSelected);
             }
-            else if (_translationPhase == EntitiesTranslatePhases.LocatingEndPoint)
+            else if (IsSelectingCoordinates ? PickedPoint == EndPoint : _translationPhase == EntitiesTranslatePhases.LocatingEndPoint)
             {
                 CmdHelperFunctions.ReactOnSelectionChange(this, ref _previousPoint, p, EndPoint, EndPointWasSet,
                                                           Apply, EndPointWasSelected);

@@ -84,9 +84,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             _savedSelectPointProperties = new SelectPointProperties();
 
-            _selectFirstPointCommand = new RichCommand(selectFirstPointExecute);
-            _selectSecondPointCommand = new RichCommand(selectSecondPointExecute);
-            _selectThirdPointCommand = new RichCommand(selectThirdPointExecute);
+            // A toggle can be pressed only while a point is located, and not while another picks.
+            _selectFirstPointCommand = new RichCommand(selectFirstPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectFirstPointCommand.IsChecked));
+            _selectSecondPointCommand = new RichCommand(selectSecondPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectSecondPointCommand.IsChecked));
+            _selectThirdPointCommand = new RichCommand(selectThirdPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectThirdPointCommand.IsChecked));
 
             _setAngleCommand = new RelayCommand(setAngleExecute);
             _negateAngleCommand = new RelayCommand(negateAngleExecute);
@@ -271,17 +272,27 @@ namespace AtenaStudio.Preprocessor.ViewModel
             base.CancelExecute();
         }
 
+        /// <summary>
+        /// Each toggle names its own point to the command; a pick made in the viewport asks the
+        /// toggles again whether they can be pressed.
+        /// </summary>
         private void selectFirstPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.FirstPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectFirstPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
         private void selectSecondPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.SecondPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectSecondPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
         private void selectThirdPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.ThirdPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectThirdPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         /// <summary>
@@ -314,6 +325,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             RaisePropertyChanged(() => IsSelectingFirstPoint);
             RaisePropertyChanged(() => IsSelectingSecondPoint);
             RaisePropertyChanged(() => IsSelectingThirdPoint);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
         private void updateFirstPoint()
         {

@@ -78,8 +78,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             _savedSelectPointProperties = new SelectPointProperties();
 
-            _selectStartPointCommand = new RichCommand(selectStartPointExecute);
-            _selectEndPointCommand = new RichCommand(selectEndPointExecute);
+            // A toggle can be pressed only while a point is located, and not while the other picks.
+            _selectStartPointCommand = new RichCommand(selectStartPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectStartPointCommand.IsChecked));
+            _selectEndPointCommand = new RichCommand(selectEndPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectEndPointCommand.IsChecked));
 
             AvailableMethods = LocalizedEnumExtensions.GetLocalized(typeof(EntitiesTranslateMethods)).ToList();
 
@@ -235,16 +236,21 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         /// <summary>
         /// The saved pick settings are passed by reference so they carry over between start and end
-        /// picks.
+        /// picks. The toggle names its own point to the command; a pick made in the viewport asks
+        /// the toggles again whether they can be pressed.
         /// </summary>
         private void selectStartPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.StartDirectionVectorPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectStartPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         private void selectEndPointExecute(object param)
         {
+            _cadCommand.PickedPoint = _cadCommand.EndPoint;
             CmdHelperFunctions.SelectPointCoordinates(_cadCommand, SelectEndPointCommand, ref _savedSelectPointProperties);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         private void updateVisibilitiesAccordingToSelectedMethod()
@@ -281,6 +287,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             RaisePropertyChanged(() => IsSelectingGeometry);
             RaisePropertyChanged(() => IsSelectingStartPoint);
             RaisePropertyChanged(() => IsSelectingEndPoint);
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
 
         #endregion methods
