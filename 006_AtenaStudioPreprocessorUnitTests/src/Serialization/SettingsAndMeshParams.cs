@@ -147,7 +147,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 
         /// <summary>
         /// INP values format Automatic, chosen on the Text formats page, saved and opened after a
-        /// restart: the page opens again and shows Automatic.
+        /// restart: the page opens again and shows Automatic; the opened history, run again on the
+        /// default settings, chooses Automatic again.
         /// </summary>
         [TestMethod]
         public void TextFormats_AutomaticSavedAndOpened_ThePageShowsAutomatic()
@@ -157,9 +158,14 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             textFormats.ApplyChanges();
 
             MemoryStream project = save();
+            ScriptManager.Instance.ClearHistory();
             ProjectSettings.Instance.SetDefault(false);
             open(project);
 
+            Assert.AreEqual(RennoVex.ValueFormatTypes.Automatic, new ProjectTextFormatsUSViewModel(false).InpValuesFormatType);
+            string history = string.Join(Environment.NewLine, ScriptManager.Instance.ScriptHistory.History);
+            ProjectSettings.Instance.SetDefault(false);
+            ScriptExecuteCommand.Instance.Execute(history);
             Assert.AreEqual(RennoVex.ValueFormatTypes.Automatic, new ProjectTextFormatsUSViewModel(false).InpValuesFormatType);
         }
 

@@ -548,7 +548,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
         /// <summary>
         /// Expects exactly two arguments, the ProjectSettings property name and its value. The
-        /// value is parsed into that property's type.
+        /// value is parsed into that property's type; a value left out (ToScript leaves out an
+        /// empty one, such as the Automatic text format) is the empty text.
         /// </summary>
         public bool TryParseScript(object[] args, out object result)
         {
@@ -564,7 +565,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 return false;
             }
             idx++;
-            if (ParserHelper.TryParse(args[idx].ToInvariantString(), settingProp.PropertyType, out object newValue))
+            if (ParserHelper.TryParse((args[idx] ?? "").ToInvariantString(), settingProp.PropertyType, out object newValue))
             {
                 result = new Tuple<PropertyInfo, object>(settingProp, newValue);
                 return true;
