@@ -1025,8 +1025,9 @@ namespace AtenaStudio.Preprocessor.Data
             return layer;
         }
         /// <summary>
-        /// Scans the global object lists and takes every object whose Layer points to this layer;
-        /// without clearFirst, objects that have since left the layer stay in the collections.
+        /// Scans the global object lists and takes every object whose Layer is this layer or an
+        /// earlier state of it (the same id: a layer Undo swaps in a saved copy and relinks no
+        /// geometry); without clearFirst, objects that have since left the layer stay in the collections.
         /// </summary>
         public void LoadGeometryCollectionsFromDatabase(bool clearFirst)
         {
@@ -1042,42 +1043,42 @@ namespace AtenaStudio.Preprocessor.Data
 
             foreach (var gmObject in DataCenter.Instance.GmPoints)
             {
-                if (gmObject.Layer == this)
+                if (gmObject.Layer?.Id == Id)
                 {
                     _points[gmObject.Id] = gmObject;
                 }
             }
             foreach (var gmObject in DataCenter.Instance.GmCurves)
             {
-                if (gmObject.Layer == this)
+                if (gmObject.Layer?.Id == Id)
                 {
                     _curves[gmObject.Id] = gmObject;
                 }
             }
             foreach (var gmObject in DataCenter.Instance.GmSurfaces)
             {
-                if (gmObject.Layer == this)
+                if (gmObject.Layer?.Id == Id)
                 {
                     _surfaces[gmObject.Id] = gmObject;
                 }
             }
             foreach (var gmObject in DataCenter.Instance.GmSolids)
             {
-                if (gmObject.Layer == this)
+                if (gmObject.Layer?.Id == Id)
                 {
                     _solids[gmObject.Id] = gmObject;
                 }
             }
             foreach (var gmObject in DataCenter.Instance.GmInterfaces2d)
             {
-                if (gmObject.Layer == this)
+                if (gmObject.Layer?.Id == Id)
                 {
                     _interfaces2d[gmObject.Id] = gmObject;
                 }
             }
             foreach (var gmObject in DataCenter.Instance.GmInterfaces3d)
             {
-                if (gmObject.Layer == this)
+                if (gmObject.Layer?.Id == Id)
                 {
                     _interfaces3d[gmObject.Id] = gmObject;
                 }

@@ -126,7 +126,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
         /// <summary>
         /// Script window > Options > Execute on an independent copy, with points 1 and 2 on the
-        /// layer: the layer lists each point once under its id, after the run and after its Undo.
+        /// layer (after a layer Add and its Undo, which put back the layer's saved copy): the layer
+        /// lists each point once under its id, after the run, its Undo and its Redo.
         /// </summary>
         [TestMethod]
         public void PointOnAnIndependentCopy_ThenUndo_LayerListsEachPointUnderItsId()
@@ -134,6 +135,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             // The merge refreshes the window manager's viewports (none here).
             new PreWindowManager(null, null);
             ScriptExecuteCommand.Instance.Execute("point(location = [0, 0, 0])\npoint(location = [1, 0, 0])");
+            RootLayerAddCommand.Instance.Execute(null);
+            UndoCommand.Instance.Execute(null);
             ScriptExecuteCommand.Instance.Execute(Tuple.Create("point(location = [5, 0, 0])", true));
 
             Layer layer = DataCenter.Instance.Layers.Single();
@@ -141,6 +144,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             CollectionAssert.AreEquivalent(new[] { 1, 2, 3 }, layer.Points.Keys.ToArray());
             UndoCommand.Instance.Execute(null);
             CollectionAssert.AreEquivalent(new[] { 1, 2 }, DataCenter.Instance.Layers.Single().Points.Keys.ToArray());
+            RedoCommand.Instance.Execute(null);
+            CollectionAssert.AreEquivalent(new[] { 1, 2, 3 }, DataCenter.Instance.Layers.Single().Points.Keys.ToArray());
         }
 
         /// <summary>
