@@ -94,6 +94,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             command.ReactOnSelectionChange();
             viewModel.Dispose();
             command.Exit();
+            // One command instance serves every test; UndoRedoGeometry applies lines by end point.
+            command.Method = LinesCreateMethods.StartAndEndPoint;
 
             Assert.AreEqual(5.0, command.StartPoint.Location.X, 1e-9);
             Assert.AreEqual(1.0, command.EndVectorDirectionPoint.Location.X, 1e-9);
