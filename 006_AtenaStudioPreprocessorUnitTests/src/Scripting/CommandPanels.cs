@@ -103,6 +103,33 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
+        /// Lines: the start's pick toggle pressed twice, as the button does it (checked state
+        /// flipped first, the command run only where it can execute), leaves no pick running and
+        /// the end's toggle can be pressed again.
+        /// </summary>
+        [STATestMethod]
+        public void LineStartToggledTwice_EndsThePick()
+        {
+            var command = LinesCreateCommand.Instance;
+            var viewModel = new LinesCreateCSViewModel();
+            void press(AtenaStudio.UserInterface.RichCommand toggle)
+            {
+                toggle.IsChecked = !toggle.IsChecked;
+                if (toggle.CanExecute(null)) toggle.Execute(null);
+            }
+
+            press(viewModel.SelectStartPointCommand);
+            press(viewModel.SelectStartPointCommand);
+            bool picking = command.IsSelectingCoordinates;
+            bool endCanBePressed = viewModel.SelectEndPointCommand.CanExecute(null);
+            viewModel.Dispose();
+            command.Exit();
+
+            Assert.IsFalse(picking);
+            Assert.IsTrue(endCanBePressed);
+        }
+
+        /// <summary>
         /// Translate by start and end point, end located: a point clicked with the start's pick
         /// toggle pressed fills the start, not the end, and releases that toggle.
         /// </summary>

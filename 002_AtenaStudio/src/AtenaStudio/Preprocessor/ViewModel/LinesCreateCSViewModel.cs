@@ -65,8 +65,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             _savedSelectPointProperties = new SelectPointProperties();
 
             // While one toggle picks, the other cannot be pressed: a click fills one point.
-            _selectStartPointCommand = new RichCommand(selectStartPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectStartPointCommand.IsChecked);
-            _selectEndPointCommand = new RichCommand(selectEndPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectEndPointCommand.IsChecked);
+            _selectStartPointCommand = new RichCommand(selectStartPointExecute, o => !_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.StartPoint);
+            _selectEndPointCommand = new RichCommand(selectEndPointExecute, o => !_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.EndVectorDirectionPoint);
 
             AvailableMethods = typeof(LinesCreateMethods).GetLocalized().ToList();
 
