@@ -75,9 +75,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
             AvailableMethods = typeof(CircularArcsCreateMethods).GetLocalized().ToList();
 
             // While one toggle picks, the others cannot be pressed: a click fills one point.
-            _selectFirstPointCommand = new RichCommand(selectStartPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectFirstPointCommand.IsChecked);
-            _selectSecondPointCommand = new RichCommand(selectSecondPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectSecondPointCommand.IsChecked);
-            _selectThirdPointCommand = new RichCommand(selectEndPointExecute, o => !_cadCommand.IsSelectingCoordinates || SelectThirdPointCommand.IsChecked);
+            _selectFirstPointCommand = new RichCommand(selectStartPointExecute, o => !_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.FirstPoint);
+            _selectSecondPointCommand = new RichCommand(selectSecondPointExecute, o => !_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.SecondPoint);
+            _selectThirdPointCommand = new RichCommand(selectEndPointExecute, o => !_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.ThirdPoint);
             _setAngleCommand = new RelayCommand(setAngleExecute);
 
             // These are static events on the command types, so each subscription keeps this view
