@@ -79,8 +79,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             _savedSelectPointProperties = new SelectPointProperties();
 
             // A toggle can be pressed only while a point is located, and not while the other picks.
-            _selectStartPointCommand = new RichCommand(selectStartPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectStartPointCommand.IsChecked));
-            _selectEndPointCommand = new RichCommand(selectEndPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectEndPointCommand.IsChecked));
+            _selectStartPointCommand = new RichCommand(selectStartPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.StartDirectionVectorPoint));
+            _selectEndPointCommand = new RichCommand(selectEndPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.EndPoint));
 
             AvailableMethods = LocalizedEnumExtensions.GetLocalized(typeof(EntitiesTranslateMethods)).ToList();
 
