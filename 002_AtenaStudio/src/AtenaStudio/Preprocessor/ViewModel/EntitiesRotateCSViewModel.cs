@@ -85,9 +85,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
             _savedSelectPointProperties = new SelectPointProperties();
 
             // A toggle can be pressed only while a point is located, and not while another picks.
-            _selectFirstPointCommand = new RichCommand(selectFirstPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectFirstPointCommand.IsChecked));
-            _selectSecondPointCommand = new RichCommand(selectSecondPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectSecondPointCommand.IsChecked));
-            _selectThirdPointCommand = new RichCommand(selectThirdPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || SelectThirdPointCommand.IsChecked));
+            _selectFirstPointCommand = new RichCommand(selectFirstPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.FirstPoint));
+            _selectSecondPointCommand = new RichCommand(selectSecondPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.SecondPoint));
+            _selectThirdPointCommand = new RichCommand(selectThirdPointExecute, o => !IsSelectingGeometry && (!_cadCommand.IsSelectingCoordinates || _cadCommand.PickedPoint == _cadCommand.ThirdPoint));
 
             _setAngleCommand = new RelayCommand(setAngleExecute);
             _negateAngleCommand = new RelayCommand(negateAngleExecute);
