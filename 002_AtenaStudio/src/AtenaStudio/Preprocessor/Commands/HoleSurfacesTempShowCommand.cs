@@ -49,8 +49,15 @@ namespace AtenaStudio.Preprocessor.Commands
             // A bool parameter chooses show or hide; anything else turns the mode on.
             if (parameter is bool)
             {
-                ActiveState.TempShowCommand = this;
-                showHideHoleSurfaces((bool)parameter);
+                if ((bool)parameter)
+                {
+                    ActiveState.TempShowCommand = this;
+                    showHideHoleSurfaces(true);
+                }
+                else
+                {
+                    Exit();
+                }
             }
             else
             {

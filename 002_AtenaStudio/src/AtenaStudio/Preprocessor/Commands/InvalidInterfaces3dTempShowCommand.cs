@@ -50,8 +50,15 @@ namespace AtenaStudio.Preprocessor.Commands
             // the mode on.
             if (parameter is bool)
             {
-                ActiveState.TempShowCommand = this;
-                showHideInvalidInterfaces3d((bool)parameter);
+                if ((bool)parameter)
+                {
+                    ActiveState.TempShowCommand = this;
+                    showHideInvalidInterfaces3d(true);
+                }
+                else
+                {
+                    Exit();
+                }
             }
             else
             {
