@@ -195,7 +195,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         parSet.Item1.Name,
                         parSet.Item1.SubjectType.ToString(),
                         parSet.Item1.ConditionType.ToString(),
-                        parSet.Item2.Name
+                        parSet.Item2?.Name
                     },
                     new string[] { "name", "subjectType", "conditionType", "loadCase" });
 
@@ -229,8 +229,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (!ParserHelper.TryParse(args[2].ToString(), out type))
                     return false;
 
-                AmLoadCase ltc;
-                if (!FindHelper.TryFindEntity(args[3].ToString(), DataCenter.Instance.AmLoadCases, out ltc))
+                AmLoadCase ltc = null;
+                if (args[3] != null && !FindHelper.TryFindEntity(args[3].ToString(), DataCenter.Instance.AmLoadCases, out ltc))
                     return false;
 
                 result = new Tuple<string, ConditionSubject, ConditionType, AmLoadCase>(name, subject, type, ltc);
@@ -358,7 +358,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             AddActivatedFunctionsToDatabase(condition, ActiveState.StampOfScriptExecuteCommand);
 
-            parSet.Item4.UpdateLinkIds();
+            parSet.Item4?.UpdateLinkIds();
 
             string script = ToScript(new Tuple<AmCondition, AmLoadCase>(condition, parSet.Item4));
             ScriptManager.Instance.ScriptHistory.AddScript(script, true);

@@ -101,7 +101,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					new object[]
 					{
 						tuple.Item1.Name,
-						tuple.Item2.Name,
+						tuple.Item2?.Name,
 					}.ToStringSeparatedByComma(
 					new string[]
 					{
@@ -133,8 +133,9 @@ namespace AtenaStudio.Preprocessor.Commands
 				if (!FindHelper.TryFindEntity(args[0].ToString(), DataCenter.Instance.AmConditions, out boundaryCondition))
 					return false;
 
-				AmLoadCase loadCase;
-				if (!FindHelper.TryFindEntity(args[1].ToString(), DataCenter.Instance.AmLoadCases, out loadCase))
+				// A missing load case is the line written for a cleared load case.
+				AmLoadCase loadCase = null;
+				if (args[1] != null && !FindHelper.TryFindEntity(args[1].ToString(), DataCenter.Instance.AmLoadCases, out loadCase))
 					return false;
 
 				result = new Tuple<AmCondition, AmLoadCase>(boundaryCondition, loadCase);
