@@ -117,5 +117,23 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
 
             Assert.AreEqual(loadCasesBefore, DataCenter.Instance.AmTasks[1].Intervals[0].IntervalLoadCases.Count);
         }
+
+        /// <summary>
+        /// A construction process edited from a script; Undo of that step gives back the value
+        /// from before the edit.
+        /// </summary>
+        [TestMethod]
+        public void ConstructionProcessEditByScript_Undo_RestoresTheValue()
+        {
+            ScriptExecuteCommand.Instance.Execute("constructionProcess(name = \"Printing\")");
+            double before = DataCenter.Instance.AmConstructionProcesses[1].Velocity;
+            ScriptExecuteCommand.Instance.Execute(FormattableString.Invariant(
+                $"constructionProcessEdit(name = \"Printing\", parameter = \"Velocity\", value = {before + 1})"));
+            Assert.AreEqual(before + 1, DataCenter.Instance.AmConstructionProcesses[1].Velocity);
+
+            UndoCommand.Instance.Execute(null);
+
+            Assert.AreEqual(before, DataCenter.Instance.AmConstructionProcesses[1].Velocity);
+        }
     }
 }

@@ -222,6 +222,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             object pTemp = propertyInfo.GetValue(targetInstance);
 
+            DataCenter.Instance.AmConstructionProcesses.Save(targetObject, ActiveState.StampOfScriptExecuteCommand, false);
+
             propertyInfo.SetValue(targetInstance, value);
             // As with the layer command, this is a reference comparison of boxed values, so
             // value-type properties are always recorded.
