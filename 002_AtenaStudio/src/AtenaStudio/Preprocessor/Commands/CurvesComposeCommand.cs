@@ -285,8 +285,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (ScriptHelper.TryConvertParameterToGeometryCollection(args[i], out List<GmCurve> curves))
                 {
                     // Curves that fail the compose rule are dropped without an error, so the
-                    // resulting list may be shorter than the input or even empty.
+                    // resulting list may be shorter than the input; an empty list fails the parse.
                     composeCurveGeometry = curves.Where(c => GmObjectConstants.Curve_ComposePredicate(c)).OfType<GmSimpleCurve>().ToList();
+                    if (composeCurveGeometry.Count == 0)
+                        return false;
                 }
                 else
                 {
