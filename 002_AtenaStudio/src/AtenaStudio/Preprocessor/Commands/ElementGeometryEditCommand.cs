@@ -70,9 +70,9 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter is Tuple<ElementType, PropertyInfo, object>)
             {
                 var paramSet = parameter as Tuple<ElementType, PropertyInfo, object>;
-                // The value is written with ToString, so it must be parseable back by
+                // The value is written in invariant culture, so it must be parseable back by
                 // ParserHelper.TryParse for the property type.
-                string strParams = new object[] { paramSet.Item1.Name, paramSet.Item2.Name, paramSet.Item3.ToString() }
+                string strParams = new object[] { paramSet.Item1.Name, paramSet.Item2.Name, paramSet.Item3.ToInvariantString() }
                                     .ToStringSeparatedByComma(new string[] { "name", "parameter", "value" });
                 return ScriptManager.CreateScript(GetType().Name, strParams);
             }

@@ -87,8 +87,8 @@ namespace AtenaStudio.Preprocessor.Commands
 				// again by name.
 				object newPropertyValue = tuple.Item3 is AmConstructionProcess ? (tuple.Item3 as AmConstructionProcess).Name : tuple.Item3;
 
-				// newPropertyValue.ToString() throws when the new value is null.
-				string arguments = ConvertHelper.ToStringSeparatedByComma(new object[] { constructionDefinition.Interval.Task.Name, constructionDefinition.Interval.Name, constructionDefinition.Id, property.Name, newPropertyValue.ToString() },
+				// newPropertyValue.ToInvariantString() throws when the new value is null.
+				string arguments = ConvertHelper.ToStringSeparatedByComma(new object[] { constructionDefinition.Interval.Task.Name, constructionDefinition.Interval.Name, constructionDefinition.Id, property.Name, newPropertyValue.ToInvariantString() },
 						["task", "interval", "constructionDefinition", "parameter", "value"]);
 
 				string script = ScriptManager.CreateScript(GetType().Name, arguments);
