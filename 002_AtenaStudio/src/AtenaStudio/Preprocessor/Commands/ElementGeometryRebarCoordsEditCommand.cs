@@ -125,7 +125,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // active.
             if (Settings.ActiveState.StampOfScriptExecuteCommand != null)
                 DataCenter.Instance.ElementTypes.Save(geometryBeam.ElementType, Settings.ActiveState.StampOfScriptExecuteCommand);
-            var rebarProperty = rebar.GetType().GetProperty(parameter, BindingFlags.Public | BindingFlags.Instance);
+            var rebarProperty = rebar.GetType().GetProperty(parameter, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
             var oldValue = rebarProperty.GetValue(rebar);
             rebarProperty.SetValue(rebar, value);
             // The value is compared after setting, as read back from the bar, so a setter that
