@@ -1007,6 +1007,33 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
+        /// A shell reinf layer added after layer 1 of layers 1 and 2 is deleted gets id 3, not
+        /// the id 2 of the layer that is left.
+        /// </summary>
+        [TestMethod]
+        public void AddShellReinfLayerAfterDelete_GetsANewId()
+        {
+            var script = new System.Text.StringBuilder();
+            script.AppendLine("material(name = \"Concrete 1\", prototype = \"CC3DNonLinCementitious2\", generator = \"EuroCode 2\")");
+            script.AppendLine("materialGeneratorRun(material = \"Concrete 1\")");
+            script.AppendLine("material(name = \"Reinforcement 1\", prototype = \"CCReinforcement\", generator = \"EuroCode 2\")");
+            script.AppendLine("materialGeneratorRun(material = \"Reinforcement 1\")");
+            script.AppendLine("elementType(name = \"Beam 1\", type = \"BeamType\", material = \"Concrete 1\")");
+            script.AppendLine("elementTypeEdit(name = \"Beam 1\", parameter = \"TargetGmType\", value = \"Surface\")");
+            script.AppendLine("elementGeometryChange(name = \"Beam 1\", geometryType = \"Geometry2D\")");
+            script.AppendLine("elementGeometryChange(name = \"Beam 1\", geometryType = \"GeometryShell2D\")");
+            script.AppendLine("elementGeometryReinfLayerAdd(name = \"Beam 1\", material = \"Reinforcement 1\")");
+            script.AppendLine("elementGeometryReinfLayerAdd(name = \"Beam 1\", material = \"Reinforcement 1\")");
+            script.AppendLine("elementGeometryReinfLayerDelete(name = \"Beam 1\", id = 1)");
+            script.AppendLine("elementGeometryReinfLayerAdd(name = \"Beam 1\", material = \"Reinforcement 1\")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+            var geom = DataCenter.Instance.ElementTypes[1].Geometry as GeometryShell;
+            Assert.IsNotNull(geom);
+            CollectionAssert.AreEqual(new[] { 2, 3 }, geom.ReinforcementLayers.Select(l => l.Id).ToArray());
+            ScriptingCommon.UndoLastAndAsserts(true);
+        }
+
+        /// <summary>
         /// The building element type dialog (opened by a Data > Building element types item)
         /// offers only main types it can switch to: each one picked in its combo makes the type of
         /// that kind.

@@ -83,10 +83,11 @@ namespace AtenaStudio.Preprocessor.Commands
 
 		public void AddReinfLayer(GeometryShell geometryShell, Material material)
 		{
-			// The new Id is list count plus one, for example 4 when three layers exist. After a
-			// deletion an Id can repeat: with layers 1, 2, 3 and layer 1 deleted, the next add
-			// gets Id 3 again.
-			int nextId = geometryShell.ReinforcementLayers.Count;
+			// The new Id is the largest existing Id plus one, for example 4 when layers 1, 2, 3
+			// exist, so Ids stay unique after a deletion.
+			int nextId = 0;
+			foreach (var layer in geometryShell.ReinforcementLayers)
+				if (layer.Id > nextId) nextId = layer.Id;
 			geometryShell.ReinforcementLayers.Add(new ShellReinfLayer(geometry: geometryShell, id: nextId + 1, material: material));
 		}
 	}

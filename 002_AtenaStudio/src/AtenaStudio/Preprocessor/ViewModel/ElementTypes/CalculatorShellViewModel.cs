@@ -50,8 +50,9 @@ namespace AtenaStudio.Preprocessor.ViewModel.ElementTypes
             }
             else
             {
-                // The new layer gets the id count plus one, for example 4 when three layers exist.
-                _shellReinfElement = new ShellReinfLayer(viewModel.Geometry, viewModel.ReinforcementLayers.Count() + 1, viewModel.FirstReMaterial);
+                // The new layer gets the largest id plus one, as a replayed add does, so ids stay
+                // unique after a deletion.
+                _shellReinfElement = new ShellReinfLayer(viewModel.Geometry, viewModel.Geometry.ReinforcementLayers.Select(l => l.Id).DefaultIfEmpty(0).Max() + 1, viewModel.FirstReMaterial);
                 SelectedReinforcementLocation = _prevSelectedLocation;
 
                 if (_prevSelectedMaterial != null)
