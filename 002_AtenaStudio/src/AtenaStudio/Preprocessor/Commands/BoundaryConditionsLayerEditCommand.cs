@@ -141,7 +141,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // This assumes TryParseScript already confirmed that the property exists; an unknown
             // name here would leave propertyInfo null.
-            PropertyInfo propertyInfo = layer.GetType().GetProperty(parameter, BindingFlags.Instance | BindingFlags.Public);
+            PropertyInfo propertyInfo = layer.GetType().GetProperty(parameter, BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase);
             object propertValue = propertyInfo.GetValue(layer);
             propertyInfo.SetValue(layer, value);
             // The values are compared as objects, so boxed value types never compare equal and are

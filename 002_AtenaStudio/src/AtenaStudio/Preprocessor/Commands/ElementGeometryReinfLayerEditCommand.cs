@@ -110,8 +110,8 @@ namespace AtenaStudio.Preprocessor.Commands
 				DataCenter.Instance.ElementTypes.Save(geometryShell.ElementType, ActiveState.StampOfScriptExecuteCommand);
 
 			// Uses the same property name as the parse step, restricted to public instance
-			// properties.
-			PropertyInfo propertyInfo = layer.GetType().GetProperty(parameter, BindingFlags.Public | BindingFlags.Instance);
+			// properties and matched regardless of case.
+			PropertyInfo propertyInfo = layer.GetType().GetProperty(parameter, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
 			object valueBefore = propertyInfo.GetValue(layer);
 			propertyInfo.SetValue(layer, value);
 
