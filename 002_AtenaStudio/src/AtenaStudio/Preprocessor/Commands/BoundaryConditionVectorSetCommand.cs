@@ -209,9 +209,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
             property.SetValue(condition, vec);
 
-            // The old and new values are compared as objects, by reference, so this test does not
-            // compare the coordinates themselves.
-            if (oldValue != property.GetValue(condition))
+            // The old and new values are compared by their coordinates.
+            if (!Equals(oldValue, property.GetValue(condition)))
             {
                 #region Script history
                 // The lowercased axis is recorded, so a script that used Y is written back to

@@ -142,6 +142,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // The value read is changed in place and then written back through the setter, so any
             // setter logic still runs.
             CcVector3d newVector = (CcVector3d)current;
+            double oldX = newVector.X, oldY = newVector.Y, oldZ = newVector.Z;
 
             string lowerCoord = coord.ToLower();
             switch (lowerCoord)
@@ -161,9 +162,10 @@ namespace AtenaStudio.Preprocessor.Commands
 
             propertyInfo.SetValue(layer, newVector);
 
-            // Compares references: the script line is recorded only when the property now holds a
-            // different object from the one read.
-            if (current != propertyInfo.GetValue(layer))
+            // Compares coordinates: the script line is recorded only when the property now holds a
+            // vector that differs from the one read.
+            CcVector3d stored = (CcVector3d)propertyInfo.GetValue(layer);
+            if (stored.X != oldX || stored.Y != oldY || stored.Z != oldZ)
             {
                 var script = this.ToScript(Tuple.Create(elType, layer.Id, parameter, lowerCoord, value));
                 ScriptManager.Instance.ScriptHistory.AddScript(script, true);

@@ -138,9 +138,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
             propertyInfo.SetValue(elType.Geometry, newVector);
 
-            // A reference comparison; the script is recorded only when the getter now returns a
-            // different object than before.
-            if (current != propertyInfo.GetValue(elType.Geometry))
+            // The coordinates are compared; the script is recorded only when the getter now returns
+            // a different vector than before.
+            if (!Equals(current, propertyInfo.GetValue(elType.Geometry)))
             {
                 var script = this.ToScript(Tuple.Create(elType, parameter, lowerCoord, value));
                 ScriptManager.Instance.ScriptHistory.AddScript(script, true);
