@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // The property is looked up again by name with public instance binding; this relies on
             // the name having passed parsing.
-            var solidProperty = solidCell.GetType().GetProperty(parameter, BindingFlags.Public | BindingFlags.Instance);
+            var solidProperty = solidCell.GetType().GetProperty(parameter, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
             var oldValue = solidProperty.GetValue(solidCell);
             solidProperty.SetValue(solidCell, value);
             // The value is compared after setting, as read back from the cell, so a setter that
