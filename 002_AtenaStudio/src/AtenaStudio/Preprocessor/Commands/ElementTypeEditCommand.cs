@@ -376,7 +376,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     ScriptManager.Instance.ScriptHistory.AddScript(rescript);
                 }
                 UndoRedo.Instance.ClearRedo(); // Drop Redo
-                ElementTypeCreateCommand.AddActivatedFunctionsToDatabase(elType, Stamp);
+                ElementTypeCreateCommand.AddActivatedFunctionsToDatabase(e, Stamp);
 
                 // nejprve drzim zakladni typ, odkud prislo zadani
                 // pokud ID instance uz existuje, prepisu jej
@@ -553,9 +553,10 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // The old type's geometry is removed before it is added to the new type, so that no
             // entity belongs to both types at once.
+            var entities = oldElType.GeometryEntities.ToArray();
             oldElType.RemoveAllGeometry(true, Stamp);
 
-            newElType.AddGmObjects(oldElType.GeometryEntities.ToArray(), true, Stamp);
+            newElType.AddGmObjects(entities, true, Stamp);
         }
 
         #endregion Veřejné metody
