@@ -224,7 +224,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 // The previous locating phase is restored only if the phase actually changed while
                 // Ctrl was held.
-                if (_rotationPhase != _savedRotationPhase)
+                if (_savedRotationPhase != EntitiesRotatePhases.None && _rotationPhase != _savedRotationPhase)
                 {
                     cleanDBOsAndTempDBOs();
 
@@ -244,6 +244,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             break;
                     }
                 }
+                _savedRotationPhase = EntitiesRotatePhases.None;
             }
 
             base.OnKeyUp(key);
@@ -992,7 +993,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             a = polygon.Angles[0] + Math.PI;
                             break;
                         case CcAngleRange.Minus360Zero:
-                            a = 2 * Math.PI;
+                            a = polygon.Angles[0] - 2 * Math.PI;
                             break;
                         default:
                             throw new NotImplementedException();
