@@ -179,6 +179,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     default:
                         break;
                 }
+                _savedScalePhase = Enums.EntitiesScalePhases.SelectingGeometry;
             }
 
             base.OnKeyUp(key);
