@@ -261,7 +261,10 @@ namespace AtenaStudio.Preprocessor.Commands
             // On release of Ctrl, return to mesh selection only if Ctrl had switched the phase
             // away from the saved one.
             if (MainWindow.ControlDown == false && IsSelectingGeometryToFix != _savedIsSelectingGeometryToFix)
+            {
                 StartSelectingGeometryMesh();
+                _savedIsSelectingGeometryToFix = true;
+            }
 
             base.OnKeyUp(key);
         }
