@@ -332,6 +332,8 @@ namespace AtenaStudio.Preprocessor.Commands
                             StartLocatingEndPoint();
                             break;
                     }
+
+                    _savedTranslationPhase = EntitiesTranslatePhases.None;
                 }
             }
 

@@ -216,6 +216,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         StartLocatingEndPoint();
                         break;
                 }
+                _savedPhase = NurbsSurfaceEditPhases.None;
             }
 
             base.OnKeyUp(key);
