@@ -118,14 +118,14 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 var paramSet = parameter as Tuple<FEMeshParams, PropertyInfo, object>;
 
-                // The value is written with ToString, and TryParseScript parses it back against
+                // The value is written invariantly, and TryParseScript parses it back against
                 // the property type, so the two must stay symmetric.
                 string structure = ConvertHelper.ToStringSeparatedByComma(
                     new object[]
                     {
                         paramSet.Item1.Name,
                         paramSet.Item2.Name,
-                        paramSet.Item3.ToString()
+                        paramSet.Item3.ToInvariantString()
                     },
                     new[]
                     {
