@@ -104,6 +104,11 @@ namespace AtenaStudio.Preprocessor.Commands
             else if(parameter is Tuple<GmObjectType, FEMeshParamsType>)
             {
                 var tuple = parameter as Tuple<GmObjectType, FEMeshParamsType>;
+                if (Settings.ActiveState.TempShowCommand == this)
+                {
+                    _gmObjectType = GmObjectType.None;
+                    showHideFEMeshParams(false);
+                }
                 _isFirstShow = _gmObjectType == GmObjectType.None;
                 _gmObjectType = tuple.Item1;
                 _feMeshParamsType = tuple.Item2;
