@@ -491,8 +491,9 @@ namespace AtenaStudio.Preprocessor.Commands
                                         // A curve result is shown together with its start and end
                                         // points.
                                         var trimmedCurve = ccCurve.ResultCurveIntersection.TrimmedCurve;
-                                        if (trimmedCurve != null)
-                                            curves.Add(trimmedCurve);
+                                        if (trimmedCurve == null)
+                                            continue;
+                                        curves.Add(trimmedCurve);
                                         points.Add(trimmedCurve.PointAtStart);
                                         points.Add(trimmedCurve.PointAtEnd);
                                     }
