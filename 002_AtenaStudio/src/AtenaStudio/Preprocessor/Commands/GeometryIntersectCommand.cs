@@ -295,6 +295,8 @@ namespace AtenaStudio.Preprocessor.Commands
             int newIntersections = 0;
             // Apply can run with null entities. intersectGeometry dereferences both, so both must
             // be selected first.
+            if (FirstGeometry == null || SecondGeometry == null)
+                return;
             if (intersectGeometry(IntersectPair, FirstGeometry, SecondGeometry, Subdivide, Stamp, out newIntersections))
             {
                 // The selection is cleared before the undo save and the events, so the preview is
@@ -348,10 +350,10 @@ namespace AtenaStudio.Preprocessor.Commands
             DontReactOnSelectionChange = false;
             if (selectedGeos.Count() == 2)
             {
-                // Whichever entity was already first stays first. Otherwise the order is taken
-                // reversed from the selection list, and in that case which entity counts as first
-                // depends on the order DataCenter returns them in.
-                if (FirstGeometry == selectedGeos.ElementAt(0))
+                // Whichever entity was already first stays first. Otherwise an entity that is not
+                // of the first type of the pair goes second, and between entities of the same type
+                // the order is taken reversed from the selection list.
+                if (FirstGeometry == selectedGeos.ElementAt(0) || selectedGeos.ElementAt(1).GmObjectType != getFirstGeometryType(IntersectPair))
                 {
                     FirstGeometry = selectedGeos.ElementAt(0);
                     SecondGeometry = selectedGeos.ElementAt(1);
@@ -624,8 +626,8 @@ namespace AtenaStudio.Preprocessor.Commands
                             break;
                         case GeometryIntersectPairs.SurfaceVsSolid:
                         case GeometryIntersectPairs.SolidVsSolid:
-                        // Surface/solid and solid/solid pairs throw here once a preview
-                        // intersection is found.
+                            // Surface/solid and solid/solid pairs have no preview.
+                            break;
                         default:
                             throw new NotImplementedException();
                     }
@@ -829,8 +831,8 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             newIntersections = 0;
             object intersection;
-            // False is returned, and no script entry is recorded, only when there is no
-            // intersection at all. An empty or unsupported result still returns true.
+            // False is returned, and no script entry is recorded, when there is no intersection at
+            // all or the pair is unsupported. An empty result still returns true.
             if (!CcIntersection.GeometryGeometry(firstGeometry.CcGeometry, secondGeometry.CcGeometry, out intersection))
                 return false;
             // The HashSet counts distinct created geometry. This count becomes newIntersections
@@ -1069,9 +1071,9 @@ namespace AtenaStudio.Preprocessor.Commands
                     newIntersections = ccGeometry.Count;
                     break;
                 case GeometryIntersectPairs.SurfaceVsSolid:
-                    break;
+                    return false;
                 case GeometryIntersectPairs.SolidVsSolid:
-                    break;
+                    return false;
                 default:
                     break;
             }
