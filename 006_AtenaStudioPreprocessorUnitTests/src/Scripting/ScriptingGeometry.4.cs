@@ -104,6 +104,31 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         [TestMethod]
+        public void Interfaces2dAutoCreate_UndoRemovesTheInterface()
+        {
+            // The two surfaces of SeparateInterface2dFromCurves; the interface joins curves 3 and 5.
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("line(startPoint = [1.1, -0.9, 0], endPoint = [0.6, -1.9, 0]) # id = 1");
+            sb.AppendLine("line(startPoint = 2, endPoint = [-0.7, -1, 0]) # id = 2");
+            sb.AppendLine("line(startPoint = 3, endPoint = [0.4, 0.1, 0]) # id = 3");
+            sb.AppendLine("line(startPoint = 1, endPoint = 4) # id = 4");
+            sb.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4]) # id = 1");
+            sb.AppendLine("line(startPoint = [-0.9, -0.7, 0], endPoint = [0.3, 0.6, 0]) # id = 5");
+            sb.AppendLine("line(startPoint = 6, endPoint = [-1.7, 2, 0]) # id = 6");
+            sb.AppendLine("line(startPoint = 7, endPoint = [-2.6, 0.9, 0]) # id = 7");
+            sb.AppendLine("line(startPoint = 5, endPoint = 8) # id = 8");
+            sb.AppendLine("surfaceByEdges(edges = [5, 6, 7, 8]) # id = 2");
+            ScriptExecuteCommand.Instance.Execute(sb.ToString());
+
+            Interfaces2dAutoCreateCommand.Instance.Pairs.Add(new System.Tuple<GmCurve, GmCurve>(DataCenter.Instance.GmCurves[3], DataCenter.Instance.GmCurves[5]));
+            Interfaces2dAutoCreateCommand.Instance.Apply();
+            Assert.AreEqual(1, DataCenter.Instance.GmInterfaces2d.Count);
+
+            UndoCommand.Instance.Execute(null);
+            Assert.AreEqual(0, DataCenter.Instance.GmInterfaces2d.Count);
+        }
+
+        [TestMethod]
         public void SeparateSurfacesFromSolid()
         {
             StringBuilder sb = new StringBuilder();

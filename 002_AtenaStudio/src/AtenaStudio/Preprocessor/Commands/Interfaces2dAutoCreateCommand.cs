@@ -177,15 +177,15 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Undo(CommandStamp stamp)
         {
-            // The collections restored here hold no 2d interface collection, so interface creation
-            // is undone only through whatever these collections link back to.
-            UndoAndLink(stamp, Data.Storage.DataCenter.Instance.GmPoints, Data.Storage.DataCenter.Instance.GmCurves, Data.Storage.DataCenter.Instance.GmSurfaces, Data.Storage.DataCenter.Instance.GmSolids, Data.Storage.DataCenter.Instance.GmInterfaces3d, Data.Storage.DataCenter.Instance.Layers);
+            // The collections restored here include the 2d interface collection, so interface
+            // creation is undone together with the curve changes.
+            UndoAndLink(stamp, Data.Storage.DataCenter.Instance.GmPoints, Data.Storage.DataCenter.Instance.GmCurves, Data.Storage.DataCenter.Instance.GmSurfaces, Data.Storage.DataCenter.Instance.GmSolids, Data.Storage.DataCenter.Instance.GmInterfaces2d, Data.Storage.DataCenter.Instance.GmInterfaces3d, Data.Storage.DataCenter.Instance.Layers);
             RaiseForceToRedraw();
         }
 
         public override void Redo(CommandStamp stamp)
         {
-            RedoAndLink(stamp, Data.Storage.DataCenter.Instance.GmPoints, Data.Storage.DataCenter.Instance.GmCurves, Data.Storage.DataCenter.Instance.GmSurfaces, Data.Storage.DataCenter.Instance.GmSolids, Data.Storage.DataCenter.Instance.GmInterfaces3d, Data.Storage.DataCenter.Instance.Layers);
+            RedoAndLink(stamp, Data.Storage.DataCenter.Instance.GmPoints, Data.Storage.DataCenter.Instance.GmCurves, Data.Storage.DataCenter.Instance.GmSurfaces, Data.Storage.DataCenter.Instance.GmSolids, Data.Storage.DataCenter.Instance.GmInterfaces2d, Data.Storage.DataCenter.Instance.GmInterfaces3d, Data.Storage.DataCenter.Instance.Layers);
             RaiseForceToRedraw();
         }
 
