@@ -215,7 +215,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 // Types other than bool, Color and string are always treated as changed, so they
                 // are always recorded and refreshed.
                 areEqual = false;
-                Debugger.Break();
+                if (Debugger.IsAttached)
+                {
+                    Debugger.Break();
+                }
             }
 
             // Only a real change is added to the script history and triggers the UI refresh.
