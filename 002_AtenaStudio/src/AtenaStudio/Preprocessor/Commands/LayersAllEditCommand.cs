@@ -98,11 +98,11 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (parameter is System.Tuple<PropertyInfo, object> paramSet2)
             {
-                // The value is written with ToString, and TryParseScript parses it back with the
+                // The value is written in invariant form, and TryParseScript parses it back with the
                 // property's type.
                 string lst = new object[] {
                     paramSet2.Item1.Name,
-                    paramSet2.Item2.ToString(),
+                    paramSet2.Item2.ToInvariantString(),
                 }.ToStringSeparatedByComma(new string[] {
                         nameof(parameter), "value",
                     });
