@@ -233,6 +233,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // The script is built before the value is applied, so it records the requested value.
             string script = ToScript(paramSet);
             object originalValue = paramProperty.GetValue(amLc);
+            DataCenter.Instance.AmLoadCases.Save(amLc, ActiveState.StampOfScriptExecuteCommand, false);
             paramProperty.SetValue(amLc, paramValue);
             // Only a real change is recorded. Setting a property to its current value adds no
             // script and touches no connected case.
@@ -245,7 +246,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 {
                     if (oldType == LoadType.ManualTemperatureWithHeating && amLc.LoadType != LoadType.ManualTemperatureWithHeating)//stopped being a heating superposition load
                     {
-                        DataCenter.Instance.AmLoadCases.Remove(amLc.ConnectedLoadCase.Id, true, Stamp);
+                        DataCenter.Instance.AmLoadCases.Remove(amLc.ConnectedLoadCase.Id, ActiveState.StampOfScriptExecuteCommand != null, ActiveState.StampOfScriptExecuteCommand);
                         amLc.SetConnectedLoadCase(null, ActiveState.StampOfScriptExecuteCommand);
                     }
                     else if (oldType != LoadType.ManualTemperatureWithHeating && amLc.LoadType == LoadType.ManualTemperatureWithHeating)//got new heating superpositions laod
