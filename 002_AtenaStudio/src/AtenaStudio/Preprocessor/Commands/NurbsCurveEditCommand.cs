@@ -79,8 +79,8 @@ namespace AtenaStudio.Preprocessor.Commands
         public double NewWeight { get; set; } = 1.0;
 
         /// <summary>
-        /// This is the phase to return to when Ctrl is released. OnKeyDown also checks it so that a
-        /// held Ctrl does not save the selecting phase over the real one.
+        /// This is the phase to return to when Ctrl is released. OnKeyDown saves it only outside the
+        /// selecting phase so that a held Ctrl does not save the selecting phase over the real one.
         /// </summary>
         private NurbsCurveEditPhases _savedPhase;
 
@@ -152,7 +152,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         public override void OnKeyDown(Key key)
         {
-            if (MainWindow.ControlDown && _savedPhase != NurbsCurveEditPhases.SelectingControlPoints)
+            if (MainWindow.ControlDown && _phase != NurbsCurveEditPhases.SelectingControlPoints)
             {
                 cleanDBOsAndTempDBOs();
                 _savedPhase = _phase;
@@ -166,7 +166,7 @@ namespace AtenaStudio.Preprocessor.Commands
         {
             // This runs on release only if Ctrl actually switched the phase. Any saved phase other
             // than the two locating phases leaves the command in selection.
-            if (!MainWindow.ControlDown && _phase != _savedPhase)
+            if (!MainWindow.ControlDown && _savedPhase != NurbsCurveEditPhases.None && _phase != _savedPhase)
             {
                 cleanDBOsAndTempDBOs();
 
@@ -175,6 +175,8 @@ namespace AtenaStudio.Preprocessor.Commands
                     case NurbsCurveEditPhases.LocatingStartPoint: StartLocatingStartPoint(); break;
                     case NurbsCurveEditPhases.LocatingEndPoint: StartLocatingEndPoint(); break;
                 }
+
+                _savedPhase = NurbsCurveEditPhases.None;
             }
 
             base.OnKeyUp(key);

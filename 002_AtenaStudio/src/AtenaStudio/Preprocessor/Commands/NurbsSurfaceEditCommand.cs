@@ -202,9 +202,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void OnKeyUp(Key key)
         {
-            // On Ctrl release, only a saved locating phase is restarted. If selection was the
-            // saved phase, the previews are cleaned and the command stays in selection.
-            if (!MainWindow.ControlDown && _phase != _savedPhase)
+            // On Ctrl release, only a phase that Ctrl actually saved is restarted, and it is then
+            // reset, so a later key release does not jump back to it.
+            if (!MainWindow.ControlDown && _savedPhase != NurbsSurfaceEditPhases.None && _phase != _savedPhase)
             {
                 cleanDBOsAndTempDBOs();
                 switch (_savedPhase)
@@ -216,6 +216,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         StartLocatingEndPoint();
                         break;
                 }
+
                 _savedPhase = NurbsSurfaceEditPhases.None;
             }
 
