@@ -161,6 +161,11 @@ namespace AtenaStudio.Preprocessor.Commands
                 SamplePoints.Add(data);
             }
             CurveName = samplePointTuple.Item3;
+            if (SamplePoints.Count < 2)
+            {
+                Exit();
+                return;
+            }
             // The script execution stamp is used so the replayed curve undoes together with the
             // rest of the script.
             addGmNurbsCurve(ActiveState.StampOfScriptExecuteCommand);
