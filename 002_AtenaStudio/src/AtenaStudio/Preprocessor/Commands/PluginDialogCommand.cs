@@ -134,6 +134,9 @@ namespace AtenaStudio.Preprocessor.Commands
             addFunctionsAfterEditting(plugin);
             
             SendUndoAdded(this);
+
+            ActiveState.StampOfScriptExecuteCommand = null;
+            ActiveState.PluginObject = null;
         }
 
         private void editCreatedPlugin(TemplateEditViewModel<Plugin> editVM)
