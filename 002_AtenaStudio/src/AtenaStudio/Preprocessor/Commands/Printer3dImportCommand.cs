@@ -112,6 +112,11 @@ namespace AtenaStudio.Preprocessor.Commands
             PreWindowManager.Instance.ElementsTreeVM?.GeometryTreeVM.UpdatePropertiesCount();
             PreWindowManager.Instance.ElementsTreeVM?.BETypesTreeVM.UpdateProperties();
             ProgressReporter.Stop();
+            if (e.Error is object)
+            {
+                PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.DebugView);
+                PreWindowManager.Instance.DebugViewerVM.Text = e.Error.ToString();
+            }
             PreWindowManager.Instance.RedrawAllViewports(false, true);
         }
 

@@ -212,6 +212,11 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // should be called after finalizing of xtrf project is done
             ProgressReporter.Stop();
+            if (e.Error is object)
+            {
+                PreWindowManager.Instance.ShowAnchorableWindow(AnchorableWindows.DebugView);
+                PreWindowManager.Instance.DebugViewerVM.Text = e.Error.ToString();
+            }
 
             PreWindowManager.Instance.UpdateAllRenderingProperties();
             PreWindowManager.Instance.RedrawAllViewports(false, true);
