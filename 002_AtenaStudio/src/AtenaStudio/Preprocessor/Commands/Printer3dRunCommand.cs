@@ -430,7 +430,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             foreach (var b in _savedAmObjects)
                             {
                                 int j = b.Key;
-                                if (j < hierCount - 1)
+                                if (j < hierCount)
                                 {
                                     var gmObj = gmObjs.ElementAt(j);
                                     foreach (var amObj in b.Value)
@@ -453,6 +453,9 @@ namespace AtenaStudio.Preprocessor.Commands
                         }
                     }
 
+                    // The saved solid is taken over by one set only.
+                    if (isPrinter && solid != null)
+                        break;
                 }
             }
         }
