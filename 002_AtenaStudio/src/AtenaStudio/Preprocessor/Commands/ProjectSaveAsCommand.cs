@@ -129,6 +129,7 @@ namespace AtenaStudio.Preprocessor.Commands
                             if (!File.Exists(newFile) ||
                                 MessageBoxStd.Question($"Do you want to override an existing g-code file: \"{newFile}\"?") == MessageBoxResult.Yes)
                             {
+                                Directory.CreateDirectory(Path.GetDirectoryName(newFile));
                                 File.Copy(oldFile, newFile, true);
                             }
                         }
