@@ -183,6 +183,9 @@ namespace AtenaStudio.Preprocessor.Commands
             RaiseUnmarkedAll();
             DontReactOnSelectionChange = false;
 
+            Surface1 = null;
+            Surface2 = null;
+
             RaiseForceToRedraw();
         }
 
