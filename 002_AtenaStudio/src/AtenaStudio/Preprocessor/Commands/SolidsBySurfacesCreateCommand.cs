@@ -422,6 +422,16 @@ namespace AtenaStudio.Preprocessor.Commands
                     return;
                 }
 
+                if (solid == null)
+                {
+                    MessageLoggingCenter.Instance.ErrorMessage(
+                        "Unable to create a solid from given surfaces",
+                        null,
+                        !ActiveState.Scripting,
+                        default(Log));
+                    return;
+                }
+
                 DataCenter.Instance.GmSolids.Add(solid, stamp != null, stamp);
 
                 // Create script
