@@ -124,6 +124,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 if (!FindHelper.TryFindEntities(parents, DataCenter.Instance.Layers, out List<Layer> parentLayers))
                     return false;
 
+                if (names.Length < parentLayers.Count)
+                    return false;
+
                 result = new Tuple<IEnumerable<string>, List<Layer>>(names, parentLayers);
                 return true;
             }
