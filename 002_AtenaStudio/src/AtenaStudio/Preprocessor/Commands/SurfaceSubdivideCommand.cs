@@ -546,8 +546,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 // When both curves are already set, a typed Id replaces the second; when only the
-                // first is set, the first is replaced, so the second slot only fills through mouse
-                // selection.
+                // first is set, the typed Id fills the second.
                 if (FirstCurve != null)
                 {
                     if (SecondCurve != null)
@@ -559,10 +558,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     }
                     else
                     {
-                        DontReactOnSelectionChange = true;
-                        FirstCurve.Unselect();
-                        DontReactOnSelectionChange = false;
-                        FirstCurve = curve;
+                        SecondCurve = curve;
                     }
                 }
                 else
