@@ -211,4 +211,22 @@ public partial class ScriptingGeometry
 
         ScriptingCommon.UndoLastAndAsserts(true);
     }
+
+    [TestMethod]
+    public void SurfacesByEdgesManyAtOnce_NamesEachSurface()
+    {
+        // Two unit squares sharing the edge x = 1 give two loops of four edges.
+        var script = new StringBuilder();
+        script.AppendLine("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])");
+        script.AppendLine("line(startPoint = 2, endPoint = [1, 1, 0])");
+        script.AppendLine("line(startPoint = 3, endPoint = [0, 1, 0])");
+        script.AppendLine("line(startPoint = 4, endPoint = 1)");
+        script.AppendLine("line(startPoint = 2, endPoint = [2, 0, 0])");
+        script.AppendLine("line(startPoint = 5, endPoint = [2, 1, 0])");
+        script.AppendLine("line(startPoint = 6, endPoint = 3)");
+        script.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4, 5, 6, 7], name = \"Deck\", moreSurfacesAtOnce = \"True\", maxEdgesCount = 4, onlyPlanar = \"False\")");
+        ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+        CollectionAssert.AreEquivalent(new[] { "Deck_1", "Deck_2" }, DataCenter.Instance.GmSurfaces.Values.Select(s => s.Name).ToArray());
+    }
 }

@@ -426,7 +426,10 @@ namespace AtenaStudio.Preprocessor.Commands
                     if (CmdHelperFunctions.TryToReportErrorsOfCcErrorLog()) continue;
 
                     if (surface != null && surface.IsValid)
+                    {
                         DataCenter.Instance.GmSurfaces.Add(surface, true, stamp);
+                        j++;
+                    }
                 }
 
                 var script = ToScript(new Tuple<IEnumerable<GmCurve>, string, int, bool, int, bool>(curves, name, 0, moreSurfacesAtOnce, maxEdgesCount, onlyPlanarSurfaces));
