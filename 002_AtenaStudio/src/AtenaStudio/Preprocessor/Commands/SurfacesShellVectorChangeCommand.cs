@@ -115,9 +115,10 @@ namespace AtenaStudio.Preprocessor.Commands
         protected override void DoExecute(Object parameter)
         {
             // Null starts interactive selection without element-type filtering; a previous
-            // _availableElTypes value is not cleared here and still applies.
+            // _availableElTypes value is cleared here.
             if (parameter == null)
             {
+                _availableElTypes = null;
                 startInteraction();
                 return;
             }
