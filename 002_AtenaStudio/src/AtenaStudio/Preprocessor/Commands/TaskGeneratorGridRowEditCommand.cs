@@ -196,12 +196,16 @@ namespace AtenaStudio.Preprocessor.Commands
                 string value = null;
                 object[] listValue = null;
                 
-                // The value is accepted only when it converts from a list, whose items are joined
-                // with commas. Any other non-null value leaves value null.
+                // A value that converts from a list has its items joined with commas. Any other
+                // non-null value is used as its string form.
                 if (args[4] != null &&
                     ConvertHelper.TryIronPythonListToStandardArray(args[4], out listValue))
                 {
                     value = ConvertHelper.ToStringSeparatedByComma(listValue, null, null, false);
+                }
+                else
+                {
+                    value = args[4]?.ToInvariantString();
                 }
                 
                 // The unit may be absent, so a null argument gives a null unit rather than
