@@ -57,12 +57,18 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override void Undo(CommandStamp stamp)
         {
-            UndoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions);
+            if (typeof(T).IsAssignableFrom(typeof(Plugin)))
+                UndoAndLink(stamp, DataCenter.Instance.Plugins, DataCenter.Instance.AmFunctions);
+            else
+                UndoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions);
         }
 
         public override void Redo(CommandStamp stamp)
         {
-            RedoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions);
+            if (typeof(T).IsAssignableFrom(typeof(Plugin)))
+                RedoAndLink(stamp, DataCenter.Instance.Plugins, DataCenter.Instance.AmFunctions);
+            else
+                RedoAndLink(stamp, DataCenter.Instance.Materials, DataCenter.Instance.AmFunctions);
         }
 
         private void processScript(Tuple<TemplateParameter<T>, string, string> parameterSet)
