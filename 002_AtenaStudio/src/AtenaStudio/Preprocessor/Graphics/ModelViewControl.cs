@@ -594,6 +594,10 @@ namespace AtenaStudio.Preprocessor.Graphics
                     delayTimer.Stop();
                     delayTimer.Start();
                 }
+                else
+                {
+                    delayTimer.Start();
+                }
             }
 
             // Hover focusing under the cursor runs only while no left drag is in progress and no
@@ -1083,6 +1087,11 @@ namespace AtenaStudio.Preprocessor.Graphics
             Scene.ControlModeChanged -= Scene_ControlModeChanged;
             SelectionManager.SelectionEntityTypeChanged -= SelectionManager_SelectionEntityChanged;
             SelectionManager.SelectionModeChanged -= SelectionManager_SelectionModeChanged;
+            if (disposing)
+            {
+                delayTimer.Dispose();
+            }
+            base.Dispose(disposing);
         }
     }
 }
