@@ -342,8 +342,9 @@ namespace AtenaStudio.Preprocessor.Graphics
                     // This type test must match the branches above that push names. Otherwise a
                     // pop without a push, or a push without a pop, would corrupt the name stack. A
                     // condition that matches neither the load case check nor the boundary
-                    // condition check still reaches this pop without having pushed.
-                    if (projectObject is AmCondition || projectObject is AmMonitor || projectObject is ElementType
+                    // condition check pushed nothing, so it is not popped.
+                    if ((projectObject is AmCondition && (canSelectLoadCase() || canSelectBoundaryCondition()))
+                        || projectObject is AmMonitor || projectObject is ElementType
                         || projectObject is GmCurve || projectObject is GmSurface)
                     {
                         OpenTK.Graphics.OpenGL.GL.PopName();
