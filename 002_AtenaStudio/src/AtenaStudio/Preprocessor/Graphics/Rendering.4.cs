@@ -227,12 +227,12 @@ namespace AtenaStudio.Preprocessor.Graphics
                     var color = solid.Color;
                     GL.Color4(color.Value);
                     foreach (var trias in solid.OuterBoundary.Faces)
-                        trias.RBO.DrawTrias(true);
+                        trias.RBO?.DrawTrias(true);
                     if (solid.HasHoleSolids)
                     {
                         foreach (var subSolid in solid.HoleSolids)
                             foreach (var trias in subSolid.OuterBoundary.Faces)
-                                trias.RBO.DrawTrias(true);
+                                trias.RBO?.DrawTrias(true);
                     }
                 }
             }
@@ -377,11 +377,11 @@ namespace AtenaStudio.Preprocessor.Graphics
                 foreach (var solid in selectedSolids)
                 {
                     GL.Color4(solid.Color.Value);
-                    solid.RBO.DrawSelectionLines();
+                    solid.RBO?.DrawSelectionLines();
                     if (solid.HasHoleSolids)
                     {
                         foreach (var subSolid in solid.HoleSolids)
-                            subSolid.RBO.DrawSelectionLines();
+                            subSolid.RBO?.DrawSelectionLines();
                     }
                 }
             }
