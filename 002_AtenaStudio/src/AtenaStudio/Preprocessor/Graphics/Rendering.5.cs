@@ -89,7 +89,7 @@ public partial class Rendering
 			// User-coloured surfaces are filled with their own colour before the normal batch and
 			// never during a selection pass, because any extra colour there would spoil colour
 			// picking.
-			foreach (GmSurface coloredSurface in DataCenter.Instance.GmSurfaces.Where((GmSurface p) => p.Color.HasValue))
+			foreach (GmSurface coloredSurface in DataCenter.Instance.GmSurfaces.Where((GmSurface p) => p.Color.HasValue && p.RBO != null))
 			{
 				GL.Color4(coloredSurface.Color.Value);
 				coloredSurface.RBO.DrawTrias(true);
@@ -192,8 +192,8 @@ public partial class Rendering
 		if (!IsSelectionMode)
 		{
 			GL.LineWidth(Settings.SelectedLineWidth);
-			// This loop does not check RBO for null, unlike the other surface loops in this class.
-			foreach (GmSurface coloredSurface in DataCenter.Instance.GmSurfaces.Where((GmSurface p) => p.Color.HasValue))
+			// Like the other surface loops in this class, this loop skips surfaces without an RBO.
+			foreach (GmSurface coloredSurface in DataCenter.Instance.GmSurfaces.Where((GmSurface p) => p.Color.HasValue && p.RBO != null))
 			{
 				GL.Color4(coloredSurface.Color.Value);
 				coloredSurface.RBO.DrawSelectionLines();
