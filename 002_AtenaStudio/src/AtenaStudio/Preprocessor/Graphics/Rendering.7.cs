@@ -251,6 +251,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             bool focus = (Mode == RenderingMode.Focus);
 
             // Back to rendering
+            var previousMode = Mode;
             Mode = RenderingMode.Render;
 
             switch (SelectionManager.Instance.SelectionMethod)
@@ -266,8 +267,9 @@ namespace AtenaStudio.Preprocessor.Graphics
                         // buffer; the buffer is doubled and the whole model is redrawn, which runs
                         // initSelection and this method again, repeating until every record fits.
                         selectBuffer = new uint[selectBuffer.Length * 2];
-                        // Mode was already set to Render above, so a focus pick that overflows is
-                        // processed in the redraw as an ordinary selection.
+                        // The mode from before this pass is restored, so the redraw runs the same
+                        // selection or focus pick again.
+                        Mode = previousMode;
                         DrawModel();
                     }
                     // i > 0 record count in select buffer

@@ -743,6 +743,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             }
             // The focus flag is read before Mode is reset to Render.
             bool collectToFocusList = Mode == RenderingMode.Focus;
+            var previousMode = Mode;
             Mode = RenderingMode.Render;
 
             switch (SelectionManager.Instance.SelectionMethod)
@@ -750,10 +751,12 @@ namespace AtenaStudio.Preprocessor.Graphics
                 case SelectionMethod.OpenGL:
                     int hits = GL.RenderMode(OpenTK.Graphics.OpenGL.RenderingMode.Render);
                     // A negative count means the select buffer overflowed. The buffer is doubled
-                    // and the model redrawn, and no hits are processed this pass.
+                    // and the model redrawn in the mode from before this pass, so the redraw runs
+                    // the same pick again; no hits are processed this pass.
                     if (hits < 0)
                     {
                         selectBuffer = new uint[selectBuffer.Length * 2];
+                        Mode = previousMode;
                         DrawModel_BeforePostModel();
                         break;
                     }
