@@ -246,6 +246,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
             GL.MatrixMode(MatrixMode.Projection);
             GL.PopMatrix();
+            GL.MatrixMode(MatrixMode.Modelview);
 
             #endregion otherChangesToViewMatrix
         }
