@@ -106,7 +106,8 @@ namespace AtenaStudio.Preprocessor.Graphics
         {
             // Mesh lines are never drawn in selection mode, so they cannot be picked. They show
             // only in the two wireframe styles.
-            if (cannotDrawEntityType(SelectionEntityType.Interfaces2d) || IsSelectionMode)
+            if (cannotDrawEntityType(SelectionEntityType.Interfaces2d) || IsSelectionMode ||
+                !Settings.ShowInterfaces2d)
                 return;
 
             if (Settings.DisplayStyle != ViewportDisplayStyle.WireframeSurfaceFeatures &&

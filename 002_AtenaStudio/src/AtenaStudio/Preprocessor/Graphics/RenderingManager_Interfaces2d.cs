@@ -179,7 +179,7 @@ namespace AtenaStudio.Preprocessor.Graphics
         private void drawInterfaces2dMesh()
         {
             //選択時はメッシュは表示しない
-            if (cannotDrawEntityType(SelectionEntityType.Interfaces2d) || IsSelectionMode)
+            if (cannotDrawEntityType(SelectionEntityType.Interfaces2d) || IsSelectionMode || !Settings.ShowInterfaces2d)
             {
                 return;
             }
