@@ -119,10 +119,11 @@ namespace AtenaStudio.Preprocessor.Graphics
 
 
             var rowHeight = getLegendRowHeight();
-            // Height counts every drawable type once plus two rows per header less one, since each
+            // Height counts every drawable type once, each type in the invalid group once more, plus
+            // two rows per header less one, since each
             // group after the first adds a blank gap row above its header. Example: 3 BE and 2 RE
             // types with two headers give 5 + 3 = 8 rows.
-            var legendHeight = drawableElementTypes.Count() * rowHeight + (2 * headers.Count - 1) * rowHeight;
+            var legendHeight = (drawableElementTypes.Count() + elementsWithInvalidGeometry.Count()) * rowHeight + (2 * headers.Count - 1) * rowHeight;
 
             // Only the names that can be drawn before the cut-off are measured, so a long list
             // does not widen the legend. Header strings are always measured in full.
