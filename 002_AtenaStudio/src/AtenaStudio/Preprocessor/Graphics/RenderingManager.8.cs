@@ -122,7 +122,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 }
 
                 // outer boundary
-                IEnumerable<GmSurface> parentSurfaces = s.OuterBoundary.Faces.Where(f => invalidSurface(f));
+                IEnumerable<GmSurface> parentSurfaces = s.OuterBoundary.Faces.Where(f => invalidSurface(f) && f.RBO != null);
                 drawSurfacesInteriorOfSolid(ps, parentSurfaces);
 
                 // inner boundary
@@ -130,7 +130,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 {
                     foreach (var hole in s.HoleSolids)
                     {
-                        var surfaces = hole.OuterBoundary.Faces.Where(f => invalidSurface(f));
+                        var surfaces = hole.OuterBoundary.Faces.Where(f => invalidSurface(f) && f.RBO != null);
                         drawSurfacesInteriorOfSolid(ps, surfaces);
                     }
                 }
@@ -305,7 +305,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
         private void drawSolidLabels()
         {
-            if (cannotDrawEntityType(SelectionEntityType.Solids) || !Settings.ShowSolids)
+            if (IsSelectionMode || cannotDrawEntityType(SelectionEntityType.Solids) || !Settings.ShowSolids)
                 return;
 
             Color4 clr = Settings.Font.Options.Colour;
@@ -591,12 +591,12 @@ namespace AtenaStudio.Preprocessor.Graphics
 
             foreach (KeyValuePair<GmSurface, RenderingProperties> ps in Surfaces)
             {
-                if (!ps.Value.IsVisible)
+                if (!ps.Value.IsVisible || ps.Key.RBO == null)
                     continue;
 
                 GL.LineWidth(Settings.SurfaceMeshLineWidth);
                 GL.Color4(ps.Value.PointOrLineColor);
-                // This call has no null check on RBO, unlike the other surface loops.
+                // Surfaces without a built RBO are skipped above, as in the other surface loops.
                 ps.Key.RBO.DrawMeshLines();
             }
         }
