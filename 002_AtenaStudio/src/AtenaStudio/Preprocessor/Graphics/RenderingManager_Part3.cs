@@ -471,10 +471,10 @@ namespace AtenaStudio.Preprocessor.Graphics
                     GL.DisableClientState(ArrayCap.VertexArray);
 
                     // The pops must match the pushes above exactly. A condition pushes two names
-                    // only when a load case or a boundary condition can be selected, yet two are
-                    // popped here for every condition, so these branches and this test have to
+                    // only when a load case or a boundary condition can be selected, and only then
+                    // are two popped here for it, so these branches and this test have to
                     // change together.
-                    if (projectObject is AmCondition || projectObject is AmMonitor || projectObject is ElementType || projectObject is GmCurve || projectObject is GmSurface)
+                    if ((projectObject is AmCondition && (canSelectLoadCase() || canSelectBoundaryCondition())) || projectObject is AmMonitor || projectObject is ElementType || projectObject is GmCurve || projectObject is GmSurface)
                     {
                         GL.PopName();
                         GL.PopName();
