@@ -1130,11 +1130,11 @@ namespace AtenaStudio.Preprocessor.Graphics
             if (curve != null)
             {
                 // Returns how many vertices lie inside the frustum. The edge-crossing test is
-                // needed only when some, but not all, vertices are inside. If none are inside, the
-                // crossing test is skipped, so geometry whose vertices all lie outside while it
-                // still passes through the box is not gathered.
+                // needed whenever not all vertices are inside. This includes the case where none
+                // are inside, so geometry whose vertices all lie outside while it still passes
+                // through the box is gathered.
                 int howManyVerticesAreBehind = gatherSelectableGeometry(geometry, curve.CcCurve.CurveMesh.LinesVertices, frustumPolygons, mvpMatrix, ref selectableGeometry);
-                if (howManyVerticesAreBehind > 0 && howManyVerticesAreBehind < curve.CcCurve.CurveMesh.LinesVertices.Count)
+                if (howManyVerticesAreBehind < curve.CcCurve.CurveMesh.LinesVertices.Count)
                 {
                     this.gatherSelectableGeometry(geometry, curve.CcCurve.CurveMesh.LineSegments, frustumPolygonMeshes, frustumNearPolygon, mvpMatrix, ref selectableGeometry);
                 }
@@ -1153,7 +1153,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 if (displayStyle == ViewportDisplayStyle.Wireframe)
                 {
                     int howManyVerticesAreBehind = gatherSelectableGeometry(geometry, surfaceOriginal.CcSurface.SurfaceMesh.LinesSelectionVertices, frustumPolygons, mvpMatrix, ref selectableGeometry);
-                    if (howManyVerticesAreBehind > 0 && howManyVerticesAreBehind < surfaceOriginal.CcSurface.SurfaceMesh.LinesSelectionVertices.Count)
+                    if (howManyVerticesAreBehind < surfaceOriginal.CcSurface.SurfaceMesh.LinesSelectionVertices.Count)
                     {
                         this.gatherSelectableGeometry(geometry, surfaceOriginal.CcSurface.SurfaceMesh.LinesSelection, frustumPolygonMeshes, frustumNearPolygon, mvpMatrix, ref selectableGeometry);
                     }
@@ -1162,7 +1162,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 {
                     var vertices = surfaceOriginal.CcSurface.SurfaceMesh.TriasVertices;
                     int howManyVerticesAreBehind = gatherSelectableGeometry(geometry, vertices, frustumPolygons, mvpMatrix, ref selectableGeometry);
-                    if (howManyVerticesAreBehind > 0 && howManyVerticesAreBehind < vertices.Count)
+                    if (howManyVerticesAreBehind < vertices.Count)
                     {
                         this.gatherSelectableGeometry(geometry, surfaceOriginal.CcSurface.SurfaceMesh.Triangles, frustumPolygonMeshes, frustumNearPolygon, mvpMatrix, ref selectableGeometry);
                     }
@@ -1180,7 +1180,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 if (displayStyle == ViewportDisplayStyle.Wireframe)
                 {
                     int howManyVerticesAreBehind = gatherSelectableGeometry(geometry, solidOriginal.CcSolid.SolidMesh.LinesSelectionVertices, frustumPolygons, mvpMatrix, ref selectableGeometry);
-                    if (howManyVerticesAreBehind > 0 && howManyVerticesAreBehind < solidOriginal.CcSolid.SolidMesh.LinesSelectionVertices.Count)
+                    if (howManyVerticesAreBehind < solidOriginal.CcSolid.SolidMesh.LinesSelectionVertices.Count)
                     {
                         this.gatherSelectableGeometry(geometry, solidOriginal.CcSolid.SolidMesh.LinesSelection, frustumPolygonMeshes, frustumNearPolygon, mvpMatrix, ref selectableGeometry);
                     }
@@ -1189,7 +1189,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 {
                     var vertices = solidOriginal.CcSolid.SolidMesh.TriasVertices;
                     int howManyVerticesAreBehind = gatherSelectableGeometry(geometry, vertices, frustumPolygons, mvpMatrix, ref selectableGeometry);
-                    if (howManyVerticesAreBehind > 0 && howManyVerticesAreBehind < vertices.Count)
+                    if (howManyVerticesAreBehind < vertices.Count)
                     {
                         this.gatherSelectableGeometry(geometry, solidOriginal.CcSolid.SolidMesh.Triangles, frustumPolygonMeshes, frustumNearPolygon, mvpMatrix, ref selectableGeometry);
                     }
@@ -1208,7 +1208,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 if (displayStyle == ViewportDisplayStyle.Wireframe)
                 {
                     int howManyVerticesAreBehind = gatherSelectableGeometry(geometry, interface2dOriginal.CcInterface2d.SurfaceMesh.LinesSelectionVertices, frustumPolygons, mvpMatrix, ref selectableGeometry);
-                    if (howManyVerticesAreBehind > 0 && howManyVerticesAreBehind < interface2dOriginal.CcInterface2d.SurfaceMesh.LinesSelectionVertices.Count)
+                    if (howManyVerticesAreBehind < interface2dOriginal.CcInterface2d.SurfaceMesh.LinesSelectionVertices.Count)
                     {
                         this.gatherSelectableGeometry(geometry, interface2dOriginal.CcInterface2d.SurfaceMesh.LinesSelection, frustumPolygonMeshes, frustumNearPolygon, mvpMatrix, ref selectableGeometry);
                     }
@@ -1217,7 +1217,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 {
                     var vertices = interface2dOriginal.CcInterface2d.SurfaceMesh.TriasVertices;
                     int howManyVerticesAreBehind = gatherSelectableGeometry(geometry, vertices, frustumPolygons, mvpMatrix, ref selectableGeometry);
-                    if (howManyVerticesAreBehind > 0 && howManyVerticesAreBehind < vertices.Count)
+                    if (howManyVerticesAreBehind < vertices.Count)
                     {
                         this.gatherSelectableGeometry(geometry, interface2dOriginal.CcInterface2d.SurfaceMesh.Triangles, frustumPolygonMeshes, frustumNearPolygon, mvpMatrix, ref selectableGeometry);
                     }
@@ -1236,7 +1236,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 if (displayStyle == ViewportDisplayStyle.Wireframe)
                 {
                     int howManyVerticesAreBehind = gatherSelectableGeometry(geometry, interface3dOriginal.CcInterface3d.SolidMesh.LinesSelectionVertices, frustumPolygons, mvpMatrix, ref selectableGeometry);
-                    if (howManyVerticesAreBehind > 0 && howManyVerticesAreBehind < interface3dOriginal.CcInterface3d.SolidMesh.LinesSelectionVertices.Count)
+                    if (howManyVerticesAreBehind < interface3dOriginal.CcInterface3d.SolidMesh.LinesSelectionVertices.Count)
                     {
                         this.gatherSelectableGeometry(geometry, interface3dOriginal.CcInterface3d.SolidMesh.LinesSelection, frustumPolygonMeshes, frustumNearPolygon, mvpMatrix, ref selectableGeometry);
                     }
@@ -1245,7 +1245,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 {
                     var vertices = interface3dOriginal.CcInterface3d.SolidMesh.TriasVertices;
                     int howManyVerticesAreBehind = gatherSelectableGeometry(geometry, vertices, frustumPolygons, mvpMatrix, ref selectableGeometry);
-                    if (howManyVerticesAreBehind > 0 && howManyVerticesAreBehind < vertices.Count)
+                    if (howManyVerticesAreBehind < vertices.Count)
                     {
                         this.gatherSelectableGeometry(geometry, interface3dOriginal.CcInterface3d.SolidMesh.Triangles, frustumPolygonMeshes, frustumNearPolygon, mvpMatrix, ref selectableGeometry);
                     }
