@@ -169,6 +169,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void FatigueApply_UnderCommaDecimalCulture_WritesTheMultiplierWithADot()
+        {
+            StringBuilder script = modelScript();
+            script.AppendLine(@"intervalEdit(task = ""Task"", interval = ""Interval 1"", parameter = ""FatigueInterval"", value = ""Apply"")");
+            script.AppendLine(@"intervalEdit(task = ""Task"", interval = ""Interval 1"", parameter = ""NumberOfSteps"", value = 4)");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                InpGenerator.Instance.CreateInp(DataCenter.Instance.AmTasks[1], null);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            StringAssert.Contains(InpGenerator.Instance.Output, "SET FATIGUE_MAX_FRACT_STRAIN_MULT 0.25" + Environment.NewLine);
+        }
+
+        [TestMethod]
         public void Beam3dGroups_NameAWrittenMaterial()
         {
             // Assigning the 3D beam type sets the solid's beam vectors from the type's local axes X and Z.

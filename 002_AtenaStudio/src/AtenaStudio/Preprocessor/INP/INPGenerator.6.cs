@@ -208,7 +208,7 @@ namespace AtenaStudio.Preprocessor.INP
                     sb.AppendLine("SET FATIGUE_TASK 8");
                     // This sets the multiplier to the reciprocal of the step count. For example,
                     // with 10 steps the value is 0.1.
-                    sb.FormatAppendLine("SET FATIGUE_MAX_FRACT_STRAIN_MULT {0}", 1.0 / interval.NumberOfSteps);
+                    sb.FormatInvariantAppendLine("SET FATIGUE_MAX_FRACT_STRAIN_MULT {0}", 1.0 / interval.NumberOfSteps);
                 }
             }
 
@@ -220,7 +220,7 @@ namespace AtenaStudio.Preprocessor.INP
                 {
                     sb.AppendLine("SET FATIGUE_TASK 4");
                     sb.FormatAppendLine("SET FATIGUE_CYCLES {0}", interval.NumberOfFatigueCycles);
-                    sb.FormatAppendLine("SET FATIGUE_COD_LOAD_COEFF {0}", interval.FatigueCodLoadCoeff);
+                    sb.FormatInvariantAppendLine("SET FATIGUE_COD_LOAD_COEFF {0}", interval.FatigueCodLoadCoeff);
                 }
             }
 
@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.INP
                     else if (fatLoadType == 3)
                     {
                         sb.AppendLine("SET FATIGUE_TASK 8");
-                        sb.FormatAppendLine("SET FATIGUE_MAX_FRACT_STRAIN_MULT {0}", 1.0 / interval.NumStepApply);
+                        sb.FormatInvariantAppendLine("SET FATIGUE_MAX_FRACT_STRAIN_MULT {0}", 1.0 / interval.NumStepApply);
                     }
 
                 }
@@ -329,7 +329,7 @@ namespace AtenaStudio.Preprocessor.INP
 
                     sb.AppendLine("SET FATIGUE_TASK 4");
                     sb.FormatAppendLine("SET FATIGUE_CYCLES {0}", fatCyclesLoad);
-                    sb.FormatAppendLine("SET FATIGUE_COD_LOAD_COEFF {0}", interval.FatigueCodLoadCoeff);
+                    sb.FormatInvariantAppendLine("SET FATIGUE_COD_LOAD_COEFF {0}", interval.FatigueCodLoadCoeff);
                 }
             }
             return;

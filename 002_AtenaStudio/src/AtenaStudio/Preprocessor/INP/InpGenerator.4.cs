@@ -466,7 +466,7 @@ namespace AtenaStudio.Preprocessor.INP
                                 // Two passes on purpose: every ELEMENT_CONSTRUCT_TIME line of this
                                 // group comes before any CONSTRUCT_TIME_DEPENDENT_ACTIVE line;
                                 // each selection is repeated for every group id it covers.
-                                sb.FormatAppendLine("SELECTION \"{0}\" ELEMENT_CONSTRUCT_TIME {1} GROUP {2}", selectionName, _constrTime, grId);
+                                sb.FormatInvariantAppendLine("SELECTION \"{0}\" ELEMENT_CONSTRUCT_TIME {1} GROUP {2}", selectionName, _constrTime, grId);
                             }
                         }
                         foreach (var selectionName in selectionNames)
