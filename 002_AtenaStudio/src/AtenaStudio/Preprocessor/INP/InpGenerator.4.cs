@@ -135,9 +135,8 @@ namespace AtenaStudio.Preprocessor.INP
                 }
                 else if (elType is REType)
                 {
-                    // Every reinforcement type in the list is written on each reinforcement entry,
-                    // not only elType.
-                    var rETypes = assignedElementTypes.OfType<REType>();
+                    // Only the reinforcement type of this entry is written here.
+                    var rETypes = new[] { (REType)elType };
                     this.WriteRETypes(rETypes, sb, true);
 
                     var functionsWithThisRetype = DataCenter.Instance.AmFunctions.Where(f =>
