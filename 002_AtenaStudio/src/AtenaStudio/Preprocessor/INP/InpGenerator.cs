@@ -655,12 +655,15 @@ namespace AtenaStudio.Preprocessor.INP
 						_verticesFixedOnVerticesIds.Clear();
 						_verticesFixedOnCurvesIds.Clear();
 						_verticesFixedOnSurfacesIds.Clear();
+						_verticesFixedOnPatchesShellsIds.Clear();
+						_verticesFixedOnRegionsIds.Clear();
 						_verticesVirtualIds.Clear();
 
 						_curvesIds.Clear();
 						_curvesPostVerticesIds.Clear();
 						_curvesFixedOnCurvesIds.Clear();
 						_curvesFixedOnSurfacesIds.Clear();
+						_curvesFixedOnPatchesShellsIds.Clear();
 						_curvesVirtualIds.Clear();
 						_facesIds.Clear();
 						_facesFixedIds.Clear();
