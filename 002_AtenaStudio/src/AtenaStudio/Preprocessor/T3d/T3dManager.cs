@@ -214,10 +214,13 @@ namespace AtenaStudio.Preprocessor.T3d
 
             if (!Execution.LoadAtenaDLLs(Analysis.GetAtenaModelNameString(Analysis.AtenaModule)))
             {
-                // The message says the program will terminate, but execution goes on to Start
-                // after the box is closed.
+                // The message says the program will terminate; the run is abandoned and the busy
+                // state is cleared after the box is closed.
                 System.Windows.MessageBox.Show("Following DLL coudn't be found: " + Analysis.GetAtenaModelNameString(Analysis.AtenaModule) + System.Environment.NewLine + System.Environment.NewLine + "The program is going to be terminated.", 
                     "Can't load dynamic library", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
+                ActiveState.StopBusyState();
+                finishAnalysis();
+                return;
             }
 
             if (DebugEvents)
