@@ -287,7 +287,7 @@ namespace AtenaStudio.Preprocessor.Tests
                 }
                 anotherSimpleCurve = curve;
             }
-            if (anotherSimpleCurve == null)
+            if (lastSimpleCurve == null || anotherSimpleCurve == null)
             {
                 return;
             }
