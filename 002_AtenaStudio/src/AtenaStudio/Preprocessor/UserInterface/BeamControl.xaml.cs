@@ -66,7 +66,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // Loaded can fire more than once, for example when the control is re-parented or a tab
             // is re-shown. Removing each handler before adding it keeps only one subscription, so
             // every render request runs once.
-            if (BeamViewModel != null)
+            if (ViewModel != null && BeamViewModel != null)
             {
                 BeamViewModel.NeedToRenderFiberRaster -= RenderFiberRaster;
                 BeamViewModel.NeedToRenderFiberRaster += RenderFiberRaster;
