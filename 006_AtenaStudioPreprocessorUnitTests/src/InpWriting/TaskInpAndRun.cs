@@ -352,6 +352,26 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void ReinforcementBarDialog_AreaTypedWithDecimalPointUnderGermanCulture_IsKeptAsTyped()
+        {
+            // The point of "2.5" is a group separator under de-DE; typed beside mm^2 it is still
+            // 2.5 mm^2, not 25.
+            ScriptExecuteCommand.Instance.Execute(modelScript().ToString());
+            var create = new RETypeViewModel(REMainType.BarType, ElementTypeCreateCommand.Instance.Stamp);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                typeWithUnits(create, nameof(RETypeViewModel.CrossSectionArea), "2.5");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.AreEqual(2.5e-6, create.CrossSectionArea, 1e-12);
+        }
+
+        [TestMethod]
         public void BeamTypeMaterialAndMonitor_SurviveSaveAndOpen_AndAreWritten()
         {
             // A beam type on a curve of the shipped elastic material and a monitor at the beam's

@@ -99,7 +99,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             {
                 // Commas become points so that both decimal separators parse, for example "2,5"
                 // gives 2.5.
-                if (double.TryParse(value.ToString().Replace(",", "."), out double convertedValue ))
+                if (double.TryParse(value.ToString().Replace(",", "."), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double convertedValue ))
                 {
                     if (lastConverterParameter != null)
                     {
