@@ -196,15 +196,15 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
         /// <summary>
         /// Returns the first non-null result, in this order: the selectors' text boxes, then the
-        /// radius box, then the angle box.
+        /// radius box if focused, then the angle box if focused.
         /// </summary>
         protected override TextBox GetFocusedParametricTextBox( )
         {
             return selectFirstPointName.GetFocusedParametricTextBox( )
                     ?? selectSecondPointName.GetFocusedParametricTextBox( )
                     ?? selectThirdPointName.GetFocusedParametricTextBox( )
-                    ?? parametricRadiusName.textBoxName
-                    ?? parametricAngleName.textBoxName;
+                    ?? ( parametricRadiusName.textBoxName.IsFocused ? parametricRadiusName.textBoxName : null )
+                    ?? ( parametricAngleName.textBoxName.IsFocused ? parametricAngleName.textBoxName : null );
         }
 
         /// <summary>
