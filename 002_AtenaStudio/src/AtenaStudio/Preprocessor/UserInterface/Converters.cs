@@ -63,9 +63,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // ConvertBack walks the converters in reverse but still calls each one's Convert
-            // method, not ConvertBack.
-            return Converters.Reverse().Aggregate(value, (current, converter) => converter.Convert(current, targetType, parameter, culture));
+            // ConvertBack walks the converters in reverse and calls each one's ConvertBack
+            // method.
+            return Converters.Reverse().Aggregate(value, (current, converter) => converter.ConvertBack(current, targetType, parameter, culture));
         }
     }
 
