@@ -187,7 +187,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 }
             }
 
-            else if ( parametricAngleName.IsFocused || parametricRadiusName.IsFocused ) {
+            else if ( parametricAngleName.IsFocusedTextBox || parametricRadiusName.IsFocusedTextBox ) {
                 viewModel.IsPlacingSecondPoint = true;
                 selectSecondPointName.FocusLastElement( );
             }

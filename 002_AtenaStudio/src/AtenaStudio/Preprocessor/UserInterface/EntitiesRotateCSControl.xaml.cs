@@ -192,12 +192,12 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // angle text box or point picker before stepping through the picker below.
             if (!selectAnglePointName.IsFocusedAnyElement)
             {
-              if (!parametricAngleName.IsFocusedTextBox)
-                parametricAngleName.textBoxName.Focus();
+              if (!parametricAnglePointName.IsFocusedTextBox)
+                parametricAnglePointName.textBoxName.Focus();
               else
                 selectAnglePointName.FocusFirstElement();
             }
-            if (!selectAnglePointName.FocusNextElement())
+            else if (!selectAnglePointName.FocusNextElement())
               moveApplyButonToFocus = true;
             break;
           case EntitiesRotateMethods.StartEndRadius:
@@ -312,17 +312,19 @@ namespace AtenaStudio.Preprocessor.UserInterface
       // point template holds a focused text box. Null means no numeric input has focus.
       TextBox textBox = selectFirstPointName.GetFocusedParametricTextBox() ??
                         selectSecondPointName.GetFocusedParametricTextBox() ??
-                        selectThirdPointName.GetFocusedParametricTextBox();
+                        selectThirdPointName.GetFocusedParametricTextBox() ??
+                        selectAnglePointName.GetFocusedParametricTextBox() ??
+                        selectRadiusPointName.GetFocusedParametricTextBox();
       if (textBox != null)
         return textBox;
 
-      if (parametricAngleName.IsFocused)
+      if (parametricAngleName.IsFocusedTextBox)
         return parametricAngleName.textBoxName;
 
-      if (parametricAnglePointName.IsFocused)
+      if (parametricAnglePointName.IsFocusedTextBox)
         return parametricAnglePointName.textBoxName;
 
-      if (parametricRadiusName.IsFocused)
+      if (parametricRadiusName.IsFocusedTextBox)
         return parametricRadiusName.textBoxName;
 
       return null;
