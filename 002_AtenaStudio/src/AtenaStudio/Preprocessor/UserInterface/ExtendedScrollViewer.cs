@@ -16,5 +16,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
             if (ComputedVerticalScrollBarVisibility == Visibility.Visible)
                 base.OnMouseWheel(e);
         }
+
+        protected override void OnMouseWheel(MouseWheelEventArgs e)
+        {
+            if (ComputedVerticalScrollBarVisibility == Visibility.Visible)
+                base.OnMouseWheel(e);
+        }
     }
 }
