@@ -88,17 +88,16 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 return;
 
             }
-            // Backward search needs room behind the caret; when start minus length reaches zero or
-            // below, the caret wraps to the last character so the search restarts from the end of
-            // the text.
-            if (textEditor.SelectionStart - textEditor.SelectionLength <= 0)
+            // Backward search needs room behind the caret; when the selection starts at zero, the
+            // caret wraps to the end so the search restarts from the end of the text.
+            if (textEditor.SelectionStart <= 0)
             {
                 textEditor.SelectionLength = 0;
-                textEditor.SelectionStart = textEditor.Text.Length - 1;
+                textEditor.SelectionStart = textEditor.Text.Length;
             }
-            // Starting at SelectionStart minus SelectionLength skips the current match. With a
-            // 5-character hit at offset 20, the next backward search begins at 15.
-            searchText(this.searchTextBox.Text, textEditor.SelectionStart - textEditor.SelectionLength, true);
+            // Starting one character before SelectionStart skips the current match. With a
+            // 5-character hit at offset 20, the next backward search begins at 19.
+            searchText(this.searchTextBox.Text, textEditor.SelectionStart - 1, true);
         }
 
         private void OnCloseSearchBoxClick(object sender, RoutedEventArgs e)
