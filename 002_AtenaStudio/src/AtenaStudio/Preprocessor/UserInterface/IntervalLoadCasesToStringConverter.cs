@@ -32,9 +32,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     // Entries without interval, task or function are skipped, but their separator
                     // is still added, so three cases with the middle one skipped give "(a), ,
                     // (c)".
-                    if (intervalLoadCase.Interval != null && intervalLoadCase.Interval.Task != null && intervalLoadCase.Function != null)
+                    if (intervalLoadCase.Interval != null && intervalLoadCase.Interval.Task != null && intervalLoadCase.Function != null && intervalLoadCase.LoadCase != null)
                     {
-                        // LoadCase is not checked for null here.
+                        // LoadCase is also checked for null above.
                         text += $"({intervalLoadCase.Interval.Task.Name}, {intervalLoadCase.Interval.Name}, {intervalLoadCase.LoadCase.Name})";
                     }
                     if(i != intervalLoadCases.Count() -1)
