@@ -38,9 +38,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 }
             }
             else if ( applyCommandName.IsFocused ) {
-                // From the apply button, the selection mode goes back to the start point without
-                // moving focus.
+                // From the apply button, the selection mode and focus go back to the start point.
                 viewModel.IsSelectingStartPoint = true;
+                selectStartPointName.FocusFirstElement( );
             }
         }
 
