@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
     {
         /// <summary>
         /// Lists load cases and, while exactly one is selected, enables the boundary-condition
-        /// buttons whose subject some load case allows.
+        /// buttons whose subject the selected load case allows.
         /// </summary>
         public LoadCasesView() : base(Collections.EntityDataTypes.AmLoadCase)
         {
@@ -96,8 +96,8 @@ namespace AtenaStudio.Preprocessor.UserInterface
             else
                 bcButtons.IsEnabled = true;
 
-            // Every subject button starts disabled and is re-enabled below only if some load case
-            // allows it, so stale state never survives.
+            // Every subject button starts disabled and is re-enabled below only if the selected load
+            // case allows it, so stale state never survives.
             bcPointButton.IsEnabled = false;
             bcCurveButton.IsEnabled = false;
             bcSurfaceButton.IsEnabled = false;
@@ -105,9 +105,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
             bcReinfButton.IsEnabled = false;
 
             var selectedMathModelId = (selected.First() as AmObject).Id;
-            // Iterates all load cases, not just the selected one, so a subject is enabled if any
-            // case allows it; the id passed is still the selected one.
-            foreach (AmLoadCase loadCase in Data.Storage.DataCenter.Instance.AmLoadCases)
+            // Iterates only the selected load case, so a subject is enabled only if that case
+            // allows it; the id passed is the selected one.
+            foreach (AmLoadCase loadCase in selected)
             {
                 if (AmConditionConstants.IsSubjectEnabled(Settings.ConditionSubject.Point, loadCase))
                 {
