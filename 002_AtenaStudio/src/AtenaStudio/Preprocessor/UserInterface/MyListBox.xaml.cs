@@ -83,17 +83,24 @@ namespace AtenaStudio.Preprocessor.UserInterface
         {
             var listBox = (MyListBox)depObj;
 
-            // A handler is attached to each new observable list and never removed, so a list that
-            // was replaced still drives the selection when it changes.
+            // A handler is attached to each new observable list and removed from the list it
+            // replaces, so only the current list drives the selection when it changes.
+            if (e.OldValue is INotifyCollectionChanged oldObservable)
+            {
+                oldObservable.CollectionChanged -= listBox.OnSelectedItemsListCollectionChanged;
+            }
+
             if (e.NewValue is INotifyCollectionChanged observable)
             {
-                observable.CollectionChanged += (s, args) =>
-                {
-                    listBox.UpdateInternalSelection(s as IList);
-                };
+                observable.CollectionChanged += listBox.OnSelectedItemsListCollectionChanged;
             }
 
             listBox.UpdateInternalSelection(e.NewValue as IList);
+        }
+
+        private void OnSelectedItemsListCollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
+        {
+            UpdateInternalSelection(sender as IList);
         }
 
         private void UpdateInternalSelection(IList list)
