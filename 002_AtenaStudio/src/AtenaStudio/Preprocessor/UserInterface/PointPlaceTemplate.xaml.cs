@@ -283,7 +283,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         }
         /// <summary>
         /// Returns false when focus is on the first box. If no coordinate box is focused, the index
-        /// stays -1 and the box before it is the last one.
+        /// starts past the end and the box before it is the last one.
         /// </summary>
         public bool FocusPrevElement()
         {
@@ -293,7 +293,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             }
             var currentFocucusedElement = FocusedElement;
             var focusableElements = FocusableElements;
-            int indexOfFocus = -1;
+            int indexOfFocus = focusableElements.Count();
             if (currentFocucusedElement != null)
             {
                 indexOfFocus = focusableElements.IndexOf(currentFocucusedElement);
