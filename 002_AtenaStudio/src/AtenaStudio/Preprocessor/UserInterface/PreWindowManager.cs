@@ -600,8 +600,8 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// </summary>
         public void ShowAnchorableWindow(AnchorableWindows type)
         {
-            // When no viewport exists this branch creates and adds nothing, so a first viewport
-            // has to come from CreateModelViewVM or a layout restore.
+            // When no viewport exists this branch creates and adds a new one through
+            // CreateModelViewVM.
             if (type == AnchorableWindows.ModelView)
             {
                 ModelViewViewModel vm = GetReferencedModelViewVM();
@@ -611,6 +611,8 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     FocusAnchorableWindow(vm);
                     return;
                 }
+
+                FocusAnchorableWindow(CreateModelViewVM());
             }
             else
             {
@@ -1236,8 +1238,8 @@ namespace AtenaStudio.Preprocessor.UserInterface
         }
 
         /// <summary>
-        /// Disposes and drops every panel before a layout is rebuilt. Setting ActiveDocument to
-        /// null last stores any active viewport as previousModelViewVM.
+        /// Disposes and drops every panel before a layout is rebuilt. ActiveDocument is set to
+        /// null last and no disposed viewport is kept as previousModelViewVM.
         /// </summary>
         private void closeAll()
         {
@@ -1253,6 +1255,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             catch (Exception) { }
 
             ActiveDocument = null;
+            previousModelViewVM = null;
         }
 
         #endregion
@@ -1577,10 +1580,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // Each restored layout entry is rebuilt from its ContentId and appended to
             // Anchorables, so closeAll must empty the list before deserializing or views would be
             // duplicated. An unrecognised ContentId makes createWindow return null, and that null
-            // is still added to Anchorables.
+            // is not added to Anchorables.
             object result = createWindow(e.Model.ContentId);
             e.Content = result;
-            Anchorables.Add(result as AnchorableViewModel);
+            if (result != null)
+                Anchorables.Add(result as AnchorableViewModel);
         }
 
         /// <summary>
