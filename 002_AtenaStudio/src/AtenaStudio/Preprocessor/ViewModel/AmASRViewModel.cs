@@ -84,9 +84,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                     if (!FindHelper.TryFindEntity<TemplateGenerator<AmCondition>>(subKey, vm.ParentObjectWithSubGenerators.SubGenerators, out subGenerator))
                     {
-                        // This early return leaves the inner batch neither ended nor cancelled,
-                        // and the sub-generators are not restored. TemplatedObject is also left
-                        // set, because the return skips the line that clears it.
+                        // No generator for the rebuilt key: the inner batch is cancelled, the
+                        // sub-generators are restored and TemplatedObject is cleared before returning.
+                        ScriptManager.Instance.ScriptHistory.CancelInnerBatchScript();
+                        vm.RestoreAvailableSubGenerators();
+                        AtenaStudio.Preprocessor.Settings.ActiveState.TemplatedObject = null;
                         return;
                     }
 

@@ -730,11 +730,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // picked a different sub-generator. This time it uses the parent object's
                     // prototype, not the view model's.
                     key = TemplatesManager.GetGenOrSubGenKey(vm.ParentObject.Prototype, vm.SelectedSubGenerator);
-                    // If the key is not found, no message is shown and the method returns at this
-                    // point.
+                    // If the key is not found, no message is shown; the batch is cancelled, the
+                    // sub-generators are restored and the templated object is cleared.
                     if (FindHelper.TryFindEntity(key, vm.ParentObjectWithSubGenerators.SubGenerators, out generator,
                         errorDisplay: MessageDisplayType.None) == false)
                     {
+                        ScriptManager.Instance.ScriptHistory.CancelInnerBatchScript();
+                        vm.RestoreAvailableSubGenerators();
+                        ActiveState.TemplatedObject = null;
                         return;
                     }
 

@@ -999,6 +999,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     if(!FindHelper.TryFindEntity(subGenKey, subGenViewModel.ParentObjectWithSubGenerators.SubGenerators,
                        out subGenerator, MessageDisplayType.MLCenter))
                     {
+                        ScriptManager.Instance.ScriptHistory.CancelInnerBatchScript();
+                        subGenViewModel.RestoreAvailableSubGenerators();
+                        ActiveState.TemplatedObject = null;
                         return;
                     }
 

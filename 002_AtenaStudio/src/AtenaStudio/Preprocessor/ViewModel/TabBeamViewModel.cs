@@ -1232,13 +1232,18 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     subgeneratorCode = TemplatesManager.GetGenOrSubGenKey(generateVM.ParentObject.Prototype,
                                                                               generateVM.SelectedSubGenerator);
-                    // If the selected generator cannot be found, this returns without ending or
-                    // cancelling the batch, and without clearing ActiveState.TemplatedObject.
+                    // If the selected generator cannot be found, the batch is cancelled, the
+                    // generators are restored and ActiveState.TemplatedObject is cleared.
                     if (!FindHelper.TryFindEntity<TemplateGenerator<ElementType>>(
                                                     subgeneratorCode,
                                                     generateVM.ParentObjectWithSubGenerators.SubGenerators,
                                                     out generator))
+                    {
+                        ScriptManager.Instance.ScriptHistory.CancelInnerBatchScript();
+                        generateVM.RestoreAvailableSubGenerators();
+                        ActiveState.TemplatedObject = null;
                         return;
+                    }
                     // The generator's name is stored on the parameter before the run.
                     generateFunction.GeneratorName = generator.Name;
                     ElementTypeSubGeneratorRunCommand.Instance.Execute(

@@ -1665,11 +1665,15 @@ namespace AtenaStudio.Preprocessor.ViewModel
 				if (w.ShowDialog() == true)
 				{
 					key = TemplatesManager.GetGenOrSubGenKey(cycleGenVM.ParentObject.Prototype, cycleGenVM.SelectedSubGenerator);
-					// If the chosen sub-generator is not found, the method returns early. The
-					// inner batch is then neither ended nor cancelled, and TemplatedObject is not
-					// cleared.
+					// If the chosen sub-generator is not found, the inner batch is cancelled, the
+					// sub-generators are restored and TemplatedObject is cleared before returning.
 					if (FindHelper.TryFindEntity(key, cycleGenVM.ParentObjectWithSubGenerators.SubGenerators, out subgen, MessageDisplayType.MLCenter) == false)
+					{
+						ScriptManager.Instance.ScriptHistory.CancelInnerBatchScript();
+						cycleGenVM.RestoreAvailableSubGenerators();
+						ActiveState.TemplatedObject = null;
 						return;
+					}
 
 					Interval.GenerateIntervalParameter.GeneratorName = subgen.Name;
 					IntervalSubGeneratorRunCommand.Instance.Execute(Tuple.Create(cycleGenVM.ParentObject, subgen));
