@@ -700,8 +700,10 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     key = TemplatesManager.GetGenOrSubGenKey(subGeneratorWrapper.ParentObject.Prototype, subGeneratorWrapper.SelectedSubGenerator);
                     if (!FindHelper.TryFindEntity(key, subGeneratorWrapper.ParentObjectWithSubGenerators.SubGenerators, out generator, MessageDisplayType.MLCenter))
                     {
-                        // If no generator matches the key, the method returns here without running
-                        // a generator, closing the batch or clearing the templated object.
+                        // If no generator matches the key, the method closes the batch, clears the
+                        // templated object and returns without running a generator.
+                        ScriptManager.Instance.ScriptHistory.EndInnerBatchScript();
+                        ActiveState.TemplatedObject = null;
                         return;
                     }
 
