@@ -266,7 +266,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
       {
         // Script order is removals first, then additions, then edits, all matched by name; a
         // renamed contact is scripted as a removal plus an addition.
-        List<AmFixed1d2dContactName> oldContacts = (_settingsObject as ProjectSettings).AmFixed1d2dContactNames;
+        List<AmFixed1d2dContactName> oldContacts = (_settingsObject as ProjectSettings).AmFixed1d2dContactNames ?? new List<AmFixed1d2dContactName>();
         List<AmFixed1d2dContactName> newContacts = DataGridContacts.ToList();
 
         // --- 1/ Remove contacts
