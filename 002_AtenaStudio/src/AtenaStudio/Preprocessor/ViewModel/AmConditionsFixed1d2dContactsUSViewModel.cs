@@ -157,6 +157,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
         OutsideElement = 0.025;
         ContactsUnit = "m";
       }
+      RaisePropertyChanged(() => Distance);
+      RaisePropertyChanged(() => Radius);
+      RaisePropertyChanged(() => OutsideElement);
     }
 
     private void addSelectedContactExecute(object param)

@@ -136,6 +136,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 this.OutsideElement = 0.025;
                 this.ContactsUnit = "m";
             }
+            RaisePropertyChanged(() => Distance);
+            RaisePropertyChanged(() => Radius);
+            RaisePropertyChanged(() => OutsideElement);
         }
 
         private void addSelectedContactExecute(object param)
