@@ -123,6 +123,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // The distance is looked up by contact name, so it must be refreshed after the
                     // name changes.
                     RaisePropertyChanged(() => ContactDistance);
+                    RaisePropertyChanged(() => ContactRadius);
+                    RaisePropertyChanged(() => ContactOutsideElement);
                     RaisePropertyChanged(() => ContactName);
                     RaisePropertyChanged(() => SelectedUsedContactName);
                 }
@@ -382,9 +384,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
             var dialog = new ProjectSettingsDialog();
             var projectSettings = new ProjectSettingsViewModel("AmConditionsFixed1d2dContacts", null);
             // True when the name is absent from the settings, meaning a new entry must be created.
-            // The flag is true when an entry needs adding, not when one exists. This line throws
-            // if the project's contact list is null.
-            var contactModify = ProjectSettings.Instance.AmFixed1d2dContactNames.FirstOrDefault(n => n.Name == ContactName) == null;
+            // The flag is true when an entry needs adding, not when one exists. A null project
+            // contact list counts as the name being absent.
+            var contactModify = ProjectSettings.Instance.AmFixed1d2dContactNames?.FirstOrDefault(n => n.Name == ContactName) == null;
             AmFixed1d2dContactName contact = null;
             if (contactModify)
             {
