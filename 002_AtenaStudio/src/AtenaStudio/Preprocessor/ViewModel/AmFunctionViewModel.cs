@@ -1343,6 +1343,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     }
                 }
                 registerAllFunctionRecordHandlers();
+                updateRecordNumbers();
                 CheckSimplicity();
                 setParentMaterialsAsModified();
                 graph.UpdateLines();
