@@ -171,7 +171,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                if (!this.IntervalVM.MultiplierDefinitionByFunction && this.FunctionILCVM.Function == null)
+                if (!this.IntervalVM.MultiplierDefinitionByFunction && (this.FunctionILCVM?.Function ?? this.IntervalLoadCase.Function) == null)
                 {
                     return FinalMultiplierResult().ToInvariantString();
                 }
@@ -355,7 +355,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     RaisePropertyChanged(() => this.FunctionILCVM);
                     
                 }));
-                this.FunctionILCVM.RaisePropertyChanged(() => this.FunctionILCVM.Name);
+                this.FunctionILCVM?.RaisePropertyChanged(() => this.FunctionILCVM.Name);
             }
         }
 

@@ -1798,7 +1798,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
               if (step_j_notexcluded)
               {
                 double increment = intervalVM.Interval.GetIncrement(loadCaseForSerie.IntervalLoadCase, j);
-                if (loadCaseForSerie.FunctionILCVM.Function != null)
+                if (loadCaseForSerie.FunctionILCVM?.Function != null)
                 {
                   AmFunction f = loadCaseForSerie.FunctionILCVM.Function;
                   // When the load function is time based, the current and previous times are

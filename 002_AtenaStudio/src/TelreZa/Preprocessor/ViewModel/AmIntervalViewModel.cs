@@ -1782,7 +1782,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 			foreach (var item in IntervalLoadCaseVMs)
 			{
 				// Updates the function names shown in every load case of this interval.
-				item.FunctionILCVM.RaisePropertyChanged("Name");
+				item.FunctionILCVM?.RaisePropertyChanged("Name");
 			}
 		}
 
