@@ -298,6 +298,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     RaisePropertyChanged(() => ApplicationMethod);
                     RaisePropertyChanged(() => ApplicationMethodEnabled);
                     RaisePropertyChanged(() => InitialConditionsVisibility);
+                    RaisePropertyChanged(() => MultiplierVisibility);
                     RaisePropertyChanged(() => ApplyInAllSubsteps);
                     RaisePropertyChanged(() => ApplyInSubstepEnabled);
                     RaisePropertyChanged(() => Multiplier);
