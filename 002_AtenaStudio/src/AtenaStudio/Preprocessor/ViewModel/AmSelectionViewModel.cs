@@ -94,7 +94,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         if (Selection.Name != value)
         {
           // An invalid name is dropped silently, with no script line and no change to the model.
-          if (!ValidateName(value, DataCenter.Instance.AmParameters))
+          if (!ValidateName(value, DataCenter.Instance.AmSelections))
           {
             return;
           }
