@@ -150,6 +150,21 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void TaskDialog_InsertRegressionWithNoneSelected_AddsIt()
+        {
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Dynamic;
+            // A new dynamic task has its two preset regressions; a Ctrl+click in the grid leaves
+            // none selected.
+            var taskVM = new AmTaskViewModel(AmTaskHelper.CreateTask(PreProject.Instance.AnalysisType), false);
+            taskVM.SelectedRegressionVM = null;
+
+            taskVM.RegressionInsertCommand.Execute(null);
+
+            Assert.AreEqual(3, taskVM.Task.Regressions.Count);
+            Assert.AreSame(taskVM.RegressionVMs.Last(), taskVM.SelectedRegressionVM);
+        }
+
+        [TestMethod]
         public void AutomaticFatigue_AppliedAtBottom_UnloadsBeforeApplying()
         {
             StringBuilder script = modelScript();

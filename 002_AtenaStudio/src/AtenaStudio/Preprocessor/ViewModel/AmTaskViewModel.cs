@@ -1310,6 +1310,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
       // The new interval takes the selected one's position, and the items from there on shift
       // down. Ids are then renumbered so they match the order again.
       int selectedIndex = this.IntervalVMs.IndexOf(this.SelectedIntervalVM);
+      if (selectedIndex < 0)
+        selectedIndex = this.IntervalVMs.Count;
       // The constructor is passed the selected index, and the renumbering below then fixes the id.
       AmInterval newInterval = new AmInterval(Task, selectedIndex);
       newInterval.Name = NamesHelper.GetSuitableName("Inserted interval", this.IntervalVMs.Select(i => i.Interval.Name));
@@ -1501,6 +1503,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
     public void RegressionInsertExecute(object param)
     {
       int selectedIndex = this.RegressionVMs.IndexOf(this.SelectedRegressionVM);
+      if (selectedIndex < 0)
+        selectedIndex = this.RegressionVMs.Count;
       // The new regression takes the selected index as its id, and the renumbering below then
       // assigns ids by position.
       AmRegression newRegression = new AmRegression(Task, selectedIndex);
@@ -1771,10 +1775,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
           double preStepIncrement;
           double intervalStart;
           double time;
+          // Step numbers of the static step axis carry no unit, so they are not converted back.
+          string plotUnit = null;
 
           // for step, (preStepIncrement == 1 && HasHorizontalAxisStepUnit) => ignored
           if (!(HasHorizontalAxisStepUnit && PreProject.Instance.AnalysisType == AnalysisType.Static))
           {
+            plotUnit = Function.HorizontalSeries.Unit;
             preStepIncrement = UnitsConverter.ConvertToUserUnits(
               Function.HorizontalSeries.Unit, (intervalVM.EndTime - intervalVM.StartTime) / intervalVM.NumberOfSteps);
             intervalStart = UnitsConverter.ConvertToUserUnits(
@@ -1802,18 +1809,20 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                   AmFunction f = loadCaseForSerie.FunctionILCVM.Function;
                   // When the load function is time based, the current and previous times are
-                  // converted into that function's own unit before the lookup.
+                  // converted from the plot's unit into that function's own unit before the lookup.
+                  double fStart = intervalStart;
+                  double fTime = time;
                   if (f.HorizontalSeries.Quantity == "TIME")
                   {
-                    intervalStart = UnitsConverter.ConvertToUserUnits(f.HorizontalSeries.Unit, intervalStart);
-                    time = UnitsConverter.ConvertToUserUnits(f.HorizontalSeries.Unit, time);
+                    fStart = UnitsConverter.ConvertToUserUnits(f.HorizontalSeries.Unit, UnitsConverter.ConvertToDefaultUnits(plotUnit, intervalStart));
+                    fTime = UnitsConverter.ConvertToUserUnits(f.HorizontalSeries.Unit, UnitsConverter.ConvertToDefaultUnits(plotUnit, time));
                   }
 
-                  double value = AmFunction.GetVerticalValueOnHorizontalMonotoneFunction(time, loadCaseForSerie.FunctionILCVM.Function);
+                  double value = AmFunction.GetVerticalValueOnHorizontalMonotoneFunction(fTime, loadCaseForSerie.FunctionILCVM.Function);
                   // A cumulative function gives a total value, so the value at the previous step
                   // time is subtracted to get only this step's share.
                   if (loadCaseForSerie.FunctionILCVM.Function.FunctionType == AmFunctionType.Total)
-                    value -= AmFunction.GetVerticalValueOnHorizontalMonotoneFunction(intervalStart, loadCaseForSerie.FunctionILCVM.Function);
+                    value -= AmFunction.GetVerticalValueOnHorizontalMonotoneFunction(fStart, loadCaseForSerie.FunctionILCVM.Function);
                   increment *= value;
                 }
                 accumulatedValue += increment;
