@@ -356,6 +356,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             if (IsExecutionRunning)
             {
                 CloudStatus = "Interrupting analysis...";
+                IsExecutionRunning = false;
                 // If stopTask fails, reportExceptionMessage calls finishAnalysis(true) again; by
                 // then the status is already set to "Analysis was interrupted" right after.
                 stopTask(_taskId);
