@@ -68,6 +68,7 @@ namespace AtenaStudio.Preprocessor.ViewModel.ElementTypes
                 // layer with the same material.
                 string script = ElementGeometryReinfLayerAddCommand.Instance.ToScript(new Tuple<GeometryShell, Material>(viewModel.Geometry, SelectedMaterial));
                 ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
+                addEditScript("Location", SelectedReinforcementLocation);
             }
 
             // Vector setters change this copy, then assign it back to the layer.
