@@ -385,13 +385,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
 					// The setting flag and the DRAW_FE entity type are kept in step here.
 					// IsDrawnFEModel changes only the entity type.
 					PreScene.Settings.ShowFEModel = value;
-					// No HasModel check is made here, so PostProcessObject must exist before this
-					// runs.
-					if (value)
+					// The entity type is changed only while a model exists.
+					if (value && HasModel)
 					{
 						PostProcessObject.AddDrawEntityType(DrawEntityTypes.DRAW_FE);
 					}
-					else
+					else if (HasModel)
 					{
 						PostProcessObject.RemoveDrawEntityType(DrawEntityTypes.DRAW_FE);
 					}
