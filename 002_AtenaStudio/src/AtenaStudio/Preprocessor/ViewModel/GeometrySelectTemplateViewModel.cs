@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             _selectInterfaces3dCommand = new RichCommand(selectInterfaces3dExecute);
 
             // The toggle states start from the current selection type; afterwards, type changes
-            // only raise notifications for the command properties.
+            // refresh them in udateSelectCommands.
             _selectPointsCommand.IsChecked = SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Points);
             _selectCurvesCommand.IsChecked = SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Curves);
             _selectSurfacesCommand.IsChecked = SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Surfaces);
@@ -160,6 +160,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         private void udateSelectCommands()
         {
+            _selectPointsCommand.IsChecked = SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Points);
+            _selectCurvesCommand.IsChecked = SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Curves);
+            _selectSurfacesCommand.IsChecked = SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Surfaces);
+            _selectSolidsCommand.IsChecked = SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Solids);
+            _selectInterfaces2dCommand.IsChecked = SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Interfaces2d);
+            _selectInterfaces3dCommand.IsChecked = SelectionManager.Instance.SelectionEntityType.HasFlag(SelectionEntityType.Interfaces3d);
             RaisePropertyChanged(() => SelectPointsCommand);
             RaisePropertyChanged(() => SelectCurvesCommand);
             RaisePropertyChanged(() => SelectSurfacesCommand);
