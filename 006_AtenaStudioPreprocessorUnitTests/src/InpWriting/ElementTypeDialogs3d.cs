@@ -100,6 +100,15 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void InterfaceTypeDialog_WithNoInterfaceMaterial_OpensOnThePlaceholder()
+        {
+            // A new project has no interface material yet.
+            var dialog = new InterfaceTypeViewModel(InterfaceMainType.Interface3D, ElementTypeCreateCommand.Instance.Stamp);
+
+            Assert.AreSame(dialog.AvailableMaterials[0], dialog.SelectedMaterial);
+        }
+
+        [TestMethod]
         public void CurveSpringType_AssignedToAPolyline_GoesOnItsSimpleCurves()
         {
             // An open LWPOLYLINE of two sides comes in as one compound curve.

@@ -76,8 +76,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 setupAutomaticName(false);
                 // Index 0 of AvailableMaterials is always the placeholder built in
                 // GetAvailableMaterials, so the first real material is taken. If the project has
-                // no material of the matching kind, First() throws InvalidOperationException.
-                SelectedMaterial = AvailableMaterials.Skip(1).First(); //skip macro element material
+                // no material of the matching kind, the placeholder is kept.
+                SelectedMaterial = AvailableMaterials.Skip(1).FirstOrDefault() ?? AvailableMaterials[0]; //skip macro element material
 
                 // Vytvori se script pro vytvoreni noveho interface typu se zvolenym materialem
 
