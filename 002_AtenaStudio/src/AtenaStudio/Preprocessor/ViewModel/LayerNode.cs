@@ -597,6 +597,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // The cast yields null if the data is not a node array; only LayerNode items are
             // moved, and they go into this node's layer.
             var nodes = e.Data.GetData(DataFormats.FileDrop) as SharpTreeNode[];
+            if (nodes == null)
+            {
+                return;
+            }
+
             LayersMoveInCommand.Instance.Execute(new Tuple<IEnumerable<Layer>, Layer>(
                 from n in nodes.OfType<LayerNode>() select n.Layer, Layer));
         }
