@@ -91,12 +91,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
 				{
 					ParentVM.PreScene.Camera.SendUndo();
 				}
+				bool projectionChanged = _settings.Projection != value;
 				_settings.Projection = value;
 				if (!ActiveState.Importing && !ActiveState.Deserializing)
 				{
 					FastRedraw();
 				}
-				if (_settings.Projection != value)
+				if (projectionChanged)
 				{
 					RaisePropertyChanged(() => Projection);
 				}
