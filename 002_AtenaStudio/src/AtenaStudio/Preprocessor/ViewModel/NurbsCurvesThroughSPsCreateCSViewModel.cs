@@ -66,6 +66,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // change is announced.
                     PreWindowManager.Instance.RedrawAllViewports(false, true);
                     RaisePropertyChanged(() => Degree);
+                    updateInformationText();
                 }
             }
         }
