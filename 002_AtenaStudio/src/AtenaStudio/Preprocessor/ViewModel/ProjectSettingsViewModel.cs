@@ -321,7 +321,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     bool deleteEntities = false;
                     // if is only one load case and is locked, deleting of all group entities is allowed
-                    if (entitiesGroup.EntitiesCount == 1 && entitiesGroup.LoadCases != null && entitiesGroup.LoadCases.All(l => l.IsLocked))
+                    if (entitiesGroup.EntitiesCount == 1 && entitiesGroup.LoadCases != null && entitiesGroup.LoadCases.Any() && entitiesGroup.LoadCases.All(l => l.IsLocked))
                         deleteEntities = true;
                     else
                         deleteEntities = askToDeleteEntities(entitiesGroup, projectGeneralVM.AnalysisType, projectGeneralVM.SpaceType);
