@@ -478,6 +478,8 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
                         if (!FindHelper.TryFindEntity(subKey, vm.ParentObjectWithSubGenerators.SubGenerators, out subGenerator))
                         {
+                            ScriptManager.Instance.ScriptHistory.CancelInnerBatchScript();
+                            vm.RestoreAvailableSubGenerators();
                             return;
                         }
 

@@ -1885,7 +1885,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // have chosen a different generator.
                     key = TemplatesManager.GetGenOrSubGenKey(window_ViewModel.ParentObject.Prototype, window_ViewModel.SelectedSubGenerator);
                     if (!FindHelper.TryFindEntity(key, window_ViewModel.ParentObjectWithSubGenerators.SubGenerators, out TemplateGenerator<ElementType> gen))
+                    {
+                        ScriptManager.Instance.ScriptHistory.CancelInnerBatchScript();
+                        window_ViewModel.RestoreAvailableSubGenerators();
+                        ActiveState.TemplatedObject = null;
                         return;
+                    }
 
                     // The chosen generator's name is stored on the bond-law parameter before the
                     // generator runs.
