@@ -1024,7 +1024,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
             resultInterfaces2d = new List<GmInterface2d>();
 
             foreach (var i in interfaces2d)
+            {
                 resultInterfaces2d.Add(i);
+                // The curves of an accepted interface are kept too, so the interface command can
+                // reference them.
+                addCurveWithPoints(i.FirstCurve, resultCurves, resultPoints);
+                addCurveWithPoints(i.SecondCurve, resultCurves, resultPoints);
+            }
 
             var interfaces3d = DataCenter.Instance.GmInterfaces3d.Where(
                 i => geometryFilterPredicate((i, null))
@@ -1032,7 +1038,52 @@ namespace AtenaStudio.Preprocessor.ViewModel
             resultInterfaces3d = new List<GmInterface3d>();
 
             foreach (var i in interfaces3d)
+            {
                 resultInterfaces3d.Add(i);
+                // The surfaces of an accepted interface are kept too, as for 2D interfaces.
+                addSurfaceWithEdges(i.FirstSurface, resultSurfaces, resultCurves, resultPoints);
+                addSurfaceWithEdges(i.SecondSurface, resultSurfaces, resultCurves, resultPoints);
+            }
+        }
+        /// <summary>
+        /// Adds the surface, the surfaces its script needs and its edges when it is not yet listed.
+        /// </summary>
+        private static void addSurfaceWithEdges(GmSurface surface, List<GmSurface> surfaces, List<GmCurve> curves, List<GmPoint> points)
+        {
+            if (surfaces.Contains(surface))
+                return;
+            surfaces.Add(surface);
+
+            if (surface is GmTrimSurface)
+                addSurfaceWithEdges((surface as GmTrimSurface).BackgroundSurface, surfaces, curves, points);
+            if (surface.IsHoleSurface)
+                addSurfaceWithEdges(surface.ParentHoleSurface, surfaces, curves, points);
+
+            foreach (var e in surface.OuterBoundary.Edges)
+                addCurveWithPoints(e, curves, points);
+        }
+        /// <summary>
+        /// Adds the curve and the end points of its simple curves when the curve is not yet listed.
+        /// </summary>
+        private static void addCurveWithPoints(GmCurve curve, List<GmCurve> curves, List<GmPoint> points)
+        {
+            if (curves.Contains(curve))
+                return;
+            curves.Add(curve);
+
+            List<GmSimpleCurve> segments = new List<GmSimpleCurve>();
+            if (curve is GmSimpleCurve)
+                segments.Add((GmSimpleCurve)curve);
+            else
+                segments.AddRange(((GmCompoundCurve)curve).SegmentCurves);
+
+            foreach (var seg in segments)
+            {
+                if (!points.Contains(seg.StartPoint))
+                    points.Add(seg.StartPoint);
+                if (!points.Contains(seg.EndPoint))
+                    points.Add(seg.EndPoint);
+            }
         }
         /// <summary>
         /// Temporarily gives the curve's end points their new script ids so that ToScript writes
@@ -1152,8 +1203,21 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // Segments take consecutive numbers before the compound itself. For example, a
                     // compound with 3 segments reached at i = 4 gives its segments 4, 5 and 6, the
                     // compound 7, and the next curve 8.
+                    var segmentIds = cc.SegmentCurves.Select(seg => seg.Id).ToArray();
+                    foreach (var seg in cc.SegmentCurves)
+                    {
+                        seg.IdLock = AccessLocks.EntityIdLock;
+                        seg.SetId(geometryMap[seg]);
+                    }
                     geometryMap[c] = i;
                     sb.AppendLine(CurvesComposeCommand.Instance.ToScript(new Tuple<IEnumerable<GmSimpleCurve>, string>(cc.SegmentCurves, c.Name)));
+                    int k = 0;
+                    foreach (var seg in cc.SegmentCurves)
+                    {
+                        seg.SetId(segmentIds[k]);
+                        seg.IdLock = AccessLocks.None;
+                        k++;
+                    }
                 }
                 i++;
             }
@@ -1205,6 +1269,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                     parentSurface.SetId(parentId);
                     holeSurface.SetId(holeId);
+                    parentSurface.IdLock = AccessLocks.None;
+                    holeSurface.IdLock = AccessLocks.None;
                 }
             }
 
@@ -1297,6 +1363,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                     parentSolid.SetId(parentId);
                     holeSolid.SetId(holeId);
+                    parentSolid.IdLock = AccessLocks.None;
+                    holeSolid.IdLock = AccessLocks.None;
                 }
             }
 
