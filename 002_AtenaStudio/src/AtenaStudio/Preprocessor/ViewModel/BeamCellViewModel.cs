@@ -61,9 +61,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             }
             set
             {
-                // The new value is applied only when the cell already has a material; a cell with
-                // a null material ignores this setter and writes no script.
-                if (_cell.Material != null)
+                // The setter records and redraws only when the material changes.
+                if (_cell.Material != value)
                 {
                     _cell.Material = value;
                     writeScript("Material", value);

@@ -44,9 +44,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
             }
             set
             {
-                // As with beam cells, a layer whose material is null keeps it; the setter does
-                // nothing and records nothing.
-                if (Layer.Material != null)
+                // As with the other fields, the setter records and redraws only when the material
+                // changes.
+                if (Layer.Material != value)
                 {
                     Layer.Material = value;
                     writeScript("Material", value);
