@@ -666,10 +666,12 @@ namespace AtenaStudio.Preprocessor.ViewModel
             ElementTypesVectorsV3Items.Clear();
 
             // Solids are grouped by their current axis so the list shows one row per distinct
-            // direction. A null key collects the solids whose axis is unset, shown as "Not
+            // direction. A separate list collects the solids whose axis is unset, shown as "Not
             // defined".
             Dictionary<CcVector3d?, List<GmSolid>> dictionaryV1 = new Dictionary<CcVector3d?, List<GmSolid>>();
             Dictionary<CcVector3d?, List<GmSolid>> dictionaryV3 = new Dictionary<CcVector3d?, List<GmSolid>>();
+            List<GmSolid> undefinedV1 = new List<GmSolid>();
+            List<GmSolid> undefinedV3 = new List<GmSolid>();
 
             // The source rule here looks only at IsSelectingSolids, not at IsChangingBeamVectors
             // as the labels do. While changing vectors, the groups are built from highlighted
@@ -684,23 +686,23 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     CcVector3d? key1 = geom3D.LocalAxisX;
 
-                    if (!dictionaryV1.ContainsKey(key1))
+                    if (key1.HasValue && !dictionaryV1.ContainsKey(key1))
                         dictionaryV1[key1] = new List<GmSolid>();
 
-                    dictionaryV1[key1].Add(solid);
+                    (key1.HasValue ? dictionaryV1[key1] : undefinedV1).Add(solid);
 
                     CcVector3d? key2 = ((GeometryBeam)geom3D).LocalAxisZ;
 
-                    if (!dictionaryV3.ContainsKey(key2))
+                    if (key2.HasValue && !dictionaryV3.ContainsKey(key2))
                         dictionaryV3[key2] = new List<GmSolid>();
 
-                    dictionaryV3[key2].Add(solid);
+                    (key2.HasValue ? dictionaryV3[key2] : undefinedV3).Add(solid);
                 }
             }
 
             //  Popunam Pick lokalne ose 1:
 
-            foreach (KeyValuePair<CcVector3d?, List<GmSolid>> item in dictionaryV1)
+            foreach (KeyValuePair<CcVector3d?, List<GmSolid>> item in dictionaryV1.Concat(new[] { new KeyValuePair<CcVector3d?, List<GmSolid>>(null, undefinedV1) }).Where(i => i.Value.Count > 0))
             {
                 // The components are printed with "G4". Two keys that differ only past four
                 // significant digits get separate rows that can read the same.
@@ -713,7 +715,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             //  Popunam Pick lokalne ose 3:
 
-            foreach (KeyValuePair<CcVector3d?, List<GmSolid>> item in dictionaryV3)
+            foreach (KeyValuePair<CcVector3d?, List<GmSolid>> item in dictionaryV3.Concat(new[] { new KeyValuePair<CcVector3d?, List<GmSolid>>(null, undefinedV3) }).Where(i => i.Value.Count > 0))
             {
                 string data = !item.Key.HasValue ? "Not defined" : new double[] { item.Key.Value.X, item.Key.Value.Y, item.Key.Value.Z }.ToStringSeparatedByComma(format: "G4");
                 string count = String.Format("({0}): {1}", item.Value.Count, item.Value.Select(c => c.Id).OrderBy(id => id).ToArray().ToStringSeparatedByComma());
