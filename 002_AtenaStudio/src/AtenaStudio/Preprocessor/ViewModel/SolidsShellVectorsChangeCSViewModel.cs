@@ -185,6 +185,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 RaisePropertyChanged(() => this.TopSurfacesVisibility);
                 RaisePropertyChanged(() => this.ChangeVectorV3Visibility);
                 RaisePropertyChanged(() => this.SetVectorV3Visibility);
+                RaisePropertyChanged(() => this.ElementTypesVectorsV3Visibility);
                 RaisePropertyChanged(() => this.IsChangingV3);
             }
         }
@@ -212,6 +213,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     // with this flag.
                     RaisePropertyChanged(() => this.IsChangingV3);
                     RaisePropertyChanged(() => this.ChangeVectorV3Visibility);
+                    RaisePropertyChanged(() => this.SetVectorV3Visibility);
                 }
             }
         }
