@@ -77,9 +77,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                 // Index 0 is always the placeholder material built first in GetAvailableMaterials,
                 // so Skip(1) picks the first real spring or transport material. If the project has
-                // no such material, First() throws InvalidOperationException and the dialog cannot
-                // open for a new spring.
-                Material material = AvailableMaterials.Skip(1).First();
+                // no such material, the placeholder at index 0 is used instead.
+                Material material = AvailableMaterials.Skip(1).DefaultIfEmpty(AvailableMaterials[0]).First();
                 // The creation script is recorded before Material1..3 are assigned, so replaying
                 // the history creates the type first and then applies the three material-set
                 // commands in the same order as here.
