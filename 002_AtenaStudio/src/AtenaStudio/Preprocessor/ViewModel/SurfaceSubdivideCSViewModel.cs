@@ -227,6 +227,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     safetySetSelectionStatus(gmSurface, true);
                     _cadCommand.SurfaceToSubdivide = gmSurface;
                     _cadCommand.UpdateDBO();
+                    RaisePropertyChanged(() => CanSelectOppositeCurves);
                 }
                 // The notice is raised even when the value did not change, so text such as "007"
                 // is shown again in its canonical form.
