@@ -76,11 +76,15 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     return "Sub-generate boundary condition";
                 }
+                else if (IsAmTask)
+                {
+                    return "Sub-generate task";
+                }
                 else if (IsPlugin)
                 {
                     return "Sub-generate plugin";
                 }
-                // Reached for any entity kind without a title, including tasks.
+                // Reached for any entity kind without a title.
                 throw new NotImplementedException();
             }
         }
