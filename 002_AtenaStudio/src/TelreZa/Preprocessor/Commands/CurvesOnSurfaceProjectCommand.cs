@@ -541,6 +541,8 @@ namespace AtenaStudio.Preprocessor.Commands
             // Passes end minus start as the direction, e.g. start (0,0,0) and end (0,0,-1) give
             // (0,0,-1). It sets createScript to false because this overload records its own script
             // with both points, so the step is not recorded twice.
+            if (projectionStart == null || projectionEnd == null)
+                return false;
             var result = ProjectCurvesOnSurface(surface, method, projectionEnd.Location - projectionStart.Location, curves, stamp, createScript: false);
             if (result)
             {
