@@ -211,9 +211,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 function.InsertRecord(record.RecordNumber - 1, record.HorizontalValue, record.VerticalValues,
                     function.HorizontalSeries.Unit, function.VerticalSeries.Select(fs => fs.Unit).ToArray());
 
-                // ToScript only accepts the six-item tuple, so this call throws
-                // NotImplementedException for this parameter shape.
-                string creatingScript = ToScript(parameter);
+                // The record is written in the same six-item form that ToScript accepts.
+                string creatingScript = ToScript(new Tuple<AmFunction, int, double, double[], string, string[]>(function,
+                    record.RecordNumber, record.HorizontalValue, record.VerticalValues,
+                    function.HorizontalSeries.Unit, function.VerticalSeries.Select(fs => fs.Unit).ToArray()));
                 ScriptManager.Instance.ScriptHistory.AddScript(creatingScript);
             }
             else
