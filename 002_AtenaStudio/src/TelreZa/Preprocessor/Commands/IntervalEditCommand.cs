@@ -75,10 +75,10 @@ namespace AtenaStudio.Preprocessor.Commands
                 var propertyInfo = args.Item2;
                 var value = args.Item3;
 
-                // Value is written with ToString, and replay parses it back with invariant
+                // Value is written with invariant culture, and replay parses it back with invariant
                 // culture. Both must agree for the value to round-trip.
                 var strParams = ConvertHelper.ToStringSeparatedByComma(
-                    new object[] { interval.Task.Name, interval.Name, propertyInfo.Name, value.ToString() },
+                    new object[] { interval.Task.Name, interval.Name, propertyInfo.Name, value.ToInvariantString() },
                     new[] { "task", "interval", "parameter", "value" });
 
                 return ScriptManager.CreateScript(GetType().Name, strParams);
