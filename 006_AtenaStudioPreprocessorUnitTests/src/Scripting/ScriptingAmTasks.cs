@@ -504,4 +504,18 @@ public class ScriptingAmTasks
 
         ScriptingCommon.UndoLastAndAsserts(true);
     }
+
+    [TestMethod]
+    public void InsertIntervalRecordsItsIndex()
+    {
+        ScriptExecuteCommand.Instance.Execute("task(name = \"Task 1\")\ninterval(task = \"Task 1\", interval = \"Interval 1\")\nintervalInsert(task = \"Task 1\", interval = \"Interval 0\", index = 0)");
+
+        // The inserted interval goes first, and the history records the index it was inserted at,
+        // so the line replays to the same place.
+        var task1 = DataCenter.Instance.AmTasks[1];
+        Assert.AreEqual("Interval 0", task1.Intervals[0].Name);
+        Assert.AreEqual("Interval 1", task1.Intervals[1].Name);
+        StringAssert.Contains(ScriptManager.Instance.ScriptHistory.History.Last(), "index = 0");
+    }
+
 }

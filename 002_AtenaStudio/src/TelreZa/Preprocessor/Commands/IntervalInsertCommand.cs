@@ -60,6 +60,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 AmInterval interval = new AmInterval(task, index);
                 interval.Name = intervalName;
+                // Recorded before the renumbering, while the id still holds the zero-based index,
+                // as the task dialog records it.
+                string cmd = ToScript(interval);
                 // The index must lie between 0 and the interval count or Insert throws; the name
                 // is set before the interval enters the list.
                 task.Intervals.Insert(index, interval);
@@ -76,7 +79,6 @@ namespace AtenaStudio.Preprocessor.Commands
                     renum_id++;
                 }
 
-                string cmd = ToScript(interval);
                 ScriptManager.Instance.ScriptHistory.AddScript(cmd);
             }
             else
