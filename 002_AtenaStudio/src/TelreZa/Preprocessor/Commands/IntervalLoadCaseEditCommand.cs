@@ -4,6 +4,7 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using System;
+using System.Globalization;
 using System.Reflection;
 
 namespace AtenaStudio.Preprocessor.Commands
@@ -74,7 +75,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         intervalLoadCase.Interval.Name,
                         intervalLoadCase.Name,
                         paramSet.Item2.Name,
-                        paramSet.Item3.ToString() },
+                        Convert.ToString(paramSet.Item3, CultureInfo.InvariantCulture) },
                     new string[] { "task", "interval", "loadCase", "parameter", "value" });
 
                 return ScriptManager.CreateScript(this.GetType().Name, args);
