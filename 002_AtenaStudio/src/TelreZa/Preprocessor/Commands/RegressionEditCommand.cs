@@ -65,11 +65,12 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter is Tuple<AmRegression, PropertyInfo, object>)
             {
                 var param = parameter as Tuple<AmRegression, PropertyInfo, object>;
-                // Item3 is converted with ToString, so a null value throws here.
+                // Item3 is written with invariant culture, as replay parses it; a null value is
+                // written as an empty string.
                 string atr = ConvertHelper.ToStringSeparatedByComma(new object[] { param.Item1.Task.Name,
                                                                                    param.Item1.Id,
                                                                                    param.Item2.Name,
-                                                                                   param.Item3.ToString() },
+                                                                                   param.Item3?.ToInvariantString() ?? string.Empty },
                                                                     new[] { "task", "id", "parameter", "value" });
 
                 return ScriptManager.CreateScript(GetType().Name, atr, "");
