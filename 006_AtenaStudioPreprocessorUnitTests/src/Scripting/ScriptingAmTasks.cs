@@ -518,4 +518,13 @@ public class ScriptingAmTasks
         StringAssert.Contains(ScriptManager.Instance.ScriptHistory.History.Last(), "index = 0");
     }
 
+    [TestMethod]
+    public void InsertRegressionFromScript()
+    {
+        // Index 0, as the task dialog records an insert before the first regression.
+        ScriptExecuteCommand.Instance.Execute("task(name = \"Task 1\")\nregression(task = \"Task 1\")\nregressionInsert(task = \"Task 1\", regression = \"Regression 1\", index = 0)");
+
+        Assert.AreEqual(2, DataCenter.Instance.AmTasks[1].Regressions.Count);
+        StringAssert.Contains(ScriptManager.Instance.ScriptHistory.History.Last(), "index = 0");
+    }
 }

@@ -32,8 +32,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
         protected override void DoExecute(object parameter)
         {
-            // Only a Tuple<AmTask, int> is executed; TryParseScript below yields a Tuple<AmTask,
-            // string, int>, which this check does not accept.
+            // Only a Tuple<AmTask, int> is executed; TryParseScript below yields the same
+            // Tuple<AmTask, int>, with the zero-based insert position.
             if (parameter is Tuple<AmTask, int>)
             {
                 var param = parameter as Tuple<AmTask, int>;
@@ -47,6 +47,9 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
 
                 AmRegression regression = new AmRegression(task, index);
+                // Recorded before the renumbering, while the id still holds the zero-based index,
+                // as the task dialog records it.
+                string cmd = ToScript(regression);
                 // The index must lie between 0 and the regression count, or List-style Insert
                 // throws before anything is renumbered or recorded.
                 task.Regressions.Insert(index, regression);
@@ -63,9 +66,6 @@ namespace AtenaStudio.Preprocessor.Commands
                     renum_id++;
                 }
 
-                // Recorded after renumbering so the script's index is the new regression's final
-                // id, which is one more than the zero-based insert position.
-                string cmd = ToScript(regression);
                 ScriptManager.Instance.ScriptHistory.AddScript(cmd);
             }
             else
@@ -107,7 +107,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     return false;
                 }
 
-                result = new Tuple<AmTask, string, int>(amTask, args[1].ToString(), index);
+                result = new Tuple<AmTask, int>(amTask, index);
                 return true;
             }
             return false;
