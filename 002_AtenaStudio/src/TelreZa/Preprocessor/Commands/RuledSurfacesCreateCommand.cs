@@ -299,9 +299,11 @@ namespace AtenaStudio.Preprocessor.Commands
             Tuple<string, GmCurve, GmCurve, bool> param = parameter as Tuple<string, GmCurve, GmCurve, bool>;
             string name = param.Item1;
 
-            // Non-simple curves become null through the cast, and createSurface then dereferences
-            // them.
-            createSurface(param.Item2 as GmSimpleCurve, param.Item3 as GmSimpleCurve, name, param.Item4, ActiveState.StampOfScriptExecuteCommand);
+            // Non-simple curves become null through the cast; no surface is created for them.
+            GmSimpleCurve curve1 = param.Item2 as GmSimpleCurve;
+            GmSimpleCurve curve2 = param.Item3 as GmSimpleCurve;
+            if (curve1 != null && curve2 != null)
+                createSurface(curve1, curve2, name, param.Item4, ActiveState.StampOfScriptExecuteCommand);
             Exit();
         }
 
