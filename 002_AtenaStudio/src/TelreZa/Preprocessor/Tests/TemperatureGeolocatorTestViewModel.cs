@@ -438,11 +438,20 @@ namespace AtenaStudio.Preprocessor.Tests
                 string[] dateDecomposed = this.Date.Split(new char[] { '.' });
                 if (dateDecomposed.Length != 3)
                 {
-                    System.Diagnostics.Debugger.Break();
+                    MessageBoxStd.Error("Date must be given in the form d.M.yyyy");
                     return;
                 }
 
-                DateTime curDate = new DateTime(int.Parse(dateDecomposed[2]), int.Parse(dateDecomposed[1]), int.Parse(dateDecomposed[0]));
+                DateTime curDate;
+                try
+                {
+                    curDate = new DateTime(int.Parse(dateDecomposed[2]), int.Parse(dateDecomposed[1]), int.Parse(dateDecomposed[0]));
+                }
+                catch (Exception e)
+                {
+                    MessageBoxStd.Error($"Invalid date:\n\n{e.Message}");
+                    return;
+                }
                 for (int dayNumber = 0; dayNumber < numDays; dayNumber++)
                 {
                     TimeSpan day = TimeSpan.FromDays(dayNumber);
@@ -483,10 +492,21 @@ namespace AtenaStudio.Preprocessor.Tests
 
                 double[] temperatures_typical = tmyDataMoy.Select((v) => (double)v.Hour).ToArray();
                 double[] temperatures_typical_series = tmyDataMoy.Select((v) => v.TypicalTemperature).ToArray();
+                if (temperatures_typical.Length == 0)
+                {
+                    MessageBoxStd.Error("No typical temperature data found for the given date");
+                    return;
+                }
 
                 // Both instants share the same date, so their difference is the casting time of
                 // day; 12:00 gives delta = 43200 / 3600 = 12 hours.
-                long big = new DateTimeOffset(DateTime.ParseExact("01.01.1990" + " " + this.TimeForCasting, "d.M.yyyy H:m", System.Globalization.CultureInfo.InvariantCulture)).ToUnixTimeSeconds();
+                DateTime castingTime;
+                if (!DateTime.TryParseExact("01.01.1990" + " " + this.TimeForCasting, "d.M.yyyy H:m", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out castingTime))
+                {
+                    MessageBoxStd.Error("Time for casting must be given in the form H:m");
+                    return;
+                }
+                long big = new DateTimeOffset(castingTime).ToUnixTimeSeconds();
                 long small = new DateTimeOffset(DateTime.ParseExact("01.01.1990" + " " + "00:00", "d.M.yyyy H:m", System.Globalization.CultureInfo.InvariantCulture)).ToUnixTimeSeconds();
                 double delta = big - small;
                 delta /= 3600;
@@ -501,7 +521,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
                 // corrigee is the offset from the previous data hour to the casting time; 12:30
                 // gives 0.5.
-                double corrigee = delta - temperatures_typical[k - 1];
+                double corrigee = delta - (k > 0 ? temperatures_typical[k - 1] : temperatures_typical[0] - (temperatures_typical[1] - temperatures_typical[0]));
 
                 List<double> T_temperature_series_1year = new List<double>(28);
                 // The day is rotated so that it starts at the first hour after casting and wraps
@@ -535,10 +555,10 @@ namespace AtenaStudio.Preprocessor.Tests
                 }
 
                 AmFunction func = this.FunctionForDailyTemperature;
+                func.RemoveAllRecords();
                 for (int i = 0; i < TimeHeur.Count; i++)
                 {
-                    // Records are appended to the selected function as they stand, without
-                    // clearing it first.
+                    // Records are added to the selected function after clearing it first.
                     func.AddRecord(TimeHeur[i], new double[] { longCourbe_Ts_Finale[i] });
                 }
 
@@ -602,9 +622,10 @@ namespace AtenaStudio.Preprocessor.Tests
             {
                 valF.Add((x_array[i], y_array[i]));
             }
-            // y values are reordered by x descending, while x_array keeps its own order; lookups
+            // x and y values are reordered together by x ascending; lookups
             // below index both arrays by the same position.
-            y_array = valF.OrderByDescending(value => value.Item1).Select(a => a.Item2).ToArray();
+            x_array = valF.OrderBy(value => value.Item1).Select(a => a.Item1).ToArray();
+            y_array = valF.OrderBy(value => value.Item1).Select(a => a.Item2).ToArray();
             double res;
             // x outside the range of the first and last x values returns the end value, without
             // extrapolating.
