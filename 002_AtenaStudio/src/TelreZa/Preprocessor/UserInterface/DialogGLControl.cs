@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
         {
             GL.Color4(_outlineColor);
             GL.LineWidth(_outlineLineWidth);
-            GL.Begin(PrimitiveType.Lines);
+            GL.Begin(PrimitiveType.LineStrip);
             for (int i = 0; i < pLine.Count; i++)
             {
                 GL.Vertex2(pLine[i].X, pLine[i].Y);
