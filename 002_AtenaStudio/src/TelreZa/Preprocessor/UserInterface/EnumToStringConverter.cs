@@ -45,7 +45,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
             // Display name wins, then the Display description, then the member name. A member
             // without a DisplayAttribute shows its own identifier.
-            return getDisplayStringValue(enumValue.GetType().GetField(enumValue.ToString()).GetCustomAttributes(typeof(DisplayAttribute), false).FirstOrDefault() as DisplayAttribute)
+            return getDisplayStringValue(enumValue.GetType().GetField(enumValue.ToString())?.GetCustomAttributes(typeof(DisplayAttribute), false).FirstOrDefault() as DisplayAttribute)
                 ?? enumValue.ToString();
         }
 
