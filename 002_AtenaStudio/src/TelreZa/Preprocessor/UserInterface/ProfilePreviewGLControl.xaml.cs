@@ -44,6 +44,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
         public override void Draw()
         {
+            UpdateProfileBox(_profileType);
 
             // Fits the larger side of the stored box to 1.5 of the 2-unit view, which spans -1..1
             // when no projection is set. The default box -1..1 gives size 2 and factor 0.75.
@@ -67,6 +68,17 @@ namespace AtenaStudio.Preprocessor.UserInterface
             _glControl.SwapBuffers();
         }
 
+        private void UpdateProfileBox(CcProfileType type)
+        {
+            if (type != CcProfileType.Circle)
+                return;
+            CircleProfileViewModel circle = _profile as CircleProfileViewModel;
+            CcCircle cc = new CcCircle(new CcPoint3d(_profile.OriginX, _profile.OriginY, 0.0), circle.Radius);
+            _minPoint = cc.BoundingBox.Min.ToVector3();
+            _maxPoint = cc.BoundingBox.Max.ToVector3();
+            _centerPoint = cc.BoundingBox.Center.ToVector3();
+        }
+
         private void DrawProfile(CcProfileType type)
         {
             if(type == CcProfileType.Circle)
@@ -78,7 +90,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             // A Circle type requires a CircleProfileViewModel.
             CircleProfileViewModel circle = _profile as CircleProfileViewModel;
             CcCircle cc = new CcCircle(new CcPoint3d(_profile.OriginX, _profile.OriginY, 0.0), circle.Radius);
-            // The box is stored for the next Draw's scale and offset.
+            // The box is stored for the scale and offset.
             _minPoint = cc.BoundingBox.Min.ToVector3();
             _maxPoint = cc.BoundingBox.Max.ToVector3();
             _centerPoint = cc.BoundingBox.Center.ToVector3();
