@@ -355,7 +355,14 @@ namespace AtenaStudio.Preprocessor.ViewModel
         public int SelectedTabIndex
         {
             get { return _selectedTabIndex; }
-            set { SetProperty(ref _selectedTabIndex, value, nameof(SelectedTabIndex)); }
+            set
+            {
+                if (SetProperty(ref _selectedTabIndex, value, nameof(SelectedTabIndex)))
+                {
+                    RaisePropertyChanged(() => SelectedShortMessage);
+                    RaisePropertyChanged(() => SelectedDetailedMessage);
+                }
+            }
         }
         #endregion
 
@@ -537,6 +544,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
             if (SelectedLog == null)
             {
+                SelectedLogMessage = null;
                 return;
             }
 
@@ -597,6 +605,15 @@ namespace AtenaStudio.Preprocessor.ViewModel
             if (selectedMessage == null || targetMessages.Contains(selectedMessage) == false)
             {
                 selectedMessage = targetMessages.LastOrDefault();
+
+                if (targetMessages == AvailableMessages)
+                {
+                    SelectedMessage = selectedMessage;
+                }
+                else
+                {
+                    SelectedLogMessage = selectedMessage;
+                }
             }
 
             // Refreshed after every rebuild, because the filter may have hidden the message whose
