@@ -422,6 +422,14 @@ namespace AtenaStudio.Graphics
                     case SceneControlMode.ZoomWindow:
                         drawSelectionRectangleFlag = true;
                         break;
+
+                    case SceneControlMode.Drag:
+                        if (drawDragRectangleFlag)
+                        {
+                            // The legend moves once per mouse move by that move's delta.
+                            translateDragRectangle();
+                        }
+                        break;
                 }
 
                 // Redraw post's selection
@@ -553,13 +561,6 @@ namespace AtenaStudio.Graphics
                 DrawSelectionRectangle(getSelectionRectangle(), color, Width, Height);
             }
 
-            if (drawDragRectangleFlag)
-            {
-                // The legend moves inside Draw, so each paint during a drag applies the latest
-                // mouse delta.
-                translateDragRectangle();
-            }
-
             if (swapBuffers)
             {
                 SwapBuffers();
@@ -571,6 +572,12 @@ namespace AtenaStudio.Graphics
         {
             scene.RedrawNeeded -= Scene_RedrawNeeded;
             AtenaStudio.Graphics.Scene.ControlModeChanged -= Scene_ControlModeChanged;
+            if (disposing)
+            {
+                delayTimer.Stop();
+                delayTimer.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
     }
