@@ -179,6 +179,7 @@ namespace AtenaStudio.UserInterface
                     {
                         this.textEditor.Load(filename);
                         TextChanged = false;
+                        result = System.Windows.Forms.DialogResult.Cancel;
                     }
                     catch (IOException)
                     {
