@@ -758,18 +758,22 @@ namespace AtenaStudio.Preprocessor
 
     /// <summary>
     /// Size is kept only when the window is not maximized, so restoring goes back to the last
-    /// normal size; state and position are always saved.
+    /// normal size; a minimized window is saved as normal and keeps the last size and position.
     /// </summary>
     private void saveAppSettings()
     {
-      Properties.Settings.Default.MainWindowState = this.WindowState;
-      if (this.WindowState != WindowState.Maximized)
+      bool minimized = this.WindowState == WindowState.Minimized;
+      Properties.Settings.Default.MainWindowState = minimized ? WindowState.Normal : this.WindowState;
+      if (!minimized)
       {
-        Properties.Settings.Default.MainWindowWidth = this.Width;
-        Properties.Settings.Default.MainWindowHeight = this.Height;
+        if (this.WindowState != WindowState.Maximized)
+        {
+          Properties.Settings.Default.MainWindowWidth = this.Width;
+          Properties.Settings.Default.MainWindowHeight = this.Height;
+        }
+        Properties.Settings.Default.MainWindowPositionLeft = this.Left;
+        Properties.Settings.Default.MainWindowPositionTop = this.Top;
       }
-      Properties.Settings.Default.MainWindowPositionLeft = this.Left;
-      Properties.Settings.Default.MainWindowPositionTop = this.Top;
 
       // apply all changes
       Properties.Settings.Default.Save();

@@ -846,16 +846,29 @@ namespace AtenaStudio.UserInterface
 
 		private void saveAppSettings()
 		{
-			Properties.Settings.Default.MainWindowState = this.WindowState;
+			bool minimized = this.WindowState == WindowState.Minimized;
+			Rect bounds = this.RestoreBounds;
 
-			if (this.WindowState != WindowState.Maximized)
+			Properties.Settings.Default.MainWindowState = minimized ? WindowState.Normal : this.WindowState;
+
+			if (minimized && !bounds.IsEmpty)
 			{
-				Properties.Settings.Default.MainWindowWidth = this.Width;
-				Properties.Settings.Default.MainWindowHeight = this.Height;
+				Properties.Settings.Default.MainWindowWidth = bounds.Width;
+				Properties.Settings.Default.MainWindowHeight = bounds.Height;
+				Properties.Settings.Default.MainWindowPositionLeft = bounds.Left;
+				Properties.Settings.Default.MainWindowPositionTop = bounds.Top;
 			}
+			else if (!minimized)
+			{
+				if (this.WindowState != WindowState.Maximized)
+				{
+					Properties.Settings.Default.MainWindowWidth = this.Width;
+					Properties.Settings.Default.MainWindowHeight = this.Height;
+				}
 
-			Properties.Settings.Default.MainWindowPositionLeft = this.Left;
-			Properties.Settings.Default.MainWindowPositionTop = this.Top;
+				Properties.Settings.Default.MainWindowPositionLeft = this.Left;
+				Properties.Settings.Default.MainWindowPositionTop = this.Top;
+			}
 
 			AtenaStudio.Properties.Settings.Default.Save();
 		}
