@@ -255,10 +255,10 @@ namespace AtenaStudio.UserInterface
             // four significant digits, so 12345.678 shows "1.235E+04" and 0.5 shows "0.5".
             if (dValue % 1 == 0 && Math.Abs(dValue) < 10)
             {
-                return string.Format("{0:0.00}", dValue);
+                return string.Format(CultureInfo.InvariantCulture, "{0:0.00}", dValue);
             }
 
-            return string.Format("{0:G4}", dValue);
+            return string.Format(CultureInfo.InvariantCulture, "{0:G4}", dValue);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -314,10 +314,11 @@ namespace AtenaStudio.UserInterface
             object parameter,
             System.Globalization.CultureInfo culture)
         {
-            // Gives true for any value other than Visible, the opposite of the plain Convert
-            // mapping.
-            return !((value is System.Windows.Visibility) && ((System.Windows.Visibility)value)
+            // Gives true for Visible and false otherwise, inverted for parameters "ic" and "ih",
+            // matching the Convert mapping.
+            bool isVisible = ((value is System.Windows.Visibility) && ((System.Windows.Visibility)value)
                 == System.Windows.Visibility.Visible);
+            return (parameter?.ToString() == "ic" || parameter?.ToString() == "ih") ? !isVisible : isVisible;
         }
     }
 
@@ -420,8 +421,8 @@ namespace AtenaStudio.UserInterface
             }
             if (!string.IsNullOrEmpty(s))
             {
-                // Text with no non-zero digit, such as "0", "0.0" or "-", is held back.
-                if (s.All(c => c == '0' || !Char.IsNumber(c)))
+                // Text with no digit, such as "-", is held back.
+                if (!s.Any(c => Char.IsNumber(c)))
                     return Binding.DoNothing;
                 if (s.EndsWith(".") || s.EndsWith("e") || s.EndsWith("E"))
                     return Binding.DoNothing;
@@ -478,9 +479,9 @@ namespace AtenaStudio.UserInterface
             object parameter,
             System.Globalization.CultureInfo culture)
         {
-            // Used for radio buttons: checking one writes back its own domain type, whatever the
-            // bool value.
-            return parameter;
+            // Used for radio buttons: checking one writes back its own domain type; unchecking
+            // writes nothing.
+            return (value is bool && (bool)value) ? parameter : Binding.DoNothing;
         }
     }
 
