@@ -1067,7 +1067,7 @@ namespace AtenaStudio.UserInterface
                     return false;
                 }
 
-                tabIndex = previousPane.Items.IndexOf(diagramWindow);
+                tabIndex = previousPane != null ? previousPane.Items.IndexOf(diagramWindow) : -1;
                 diagramWindow.Close();
                 diagramWindows.Add(diagramWindow);
                 // The true argument shows the window floating, so it can be rendered outside the
@@ -1093,9 +1093,11 @@ namespace AtenaStudio.UserInterface
             if (subWindow != null)
             {
                 subWindow.Close();
+                // A window that had no document pane before rendering goes to the main one.
+                destPane = destPane ?? dockingManager.MainDocumentPane;
                 // A tabIndex of -1 or one past the end both fall into Add, so the window goes
                 // last.
-                if (destPane.Items.Count <= tabIndex)
+                if (tabIndex < 0 || destPane.Items.Count <= tabIndex)
                 {
                     destPane.Items.Add(diagramWindow);
                 }
