@@ -151,10 +151,10 @@ namespace AtenaStudio.ViewModel
                     if (elementGroup.ShowOnlyLines != value)
                     {
                         elementGroup.ShowOnlyLines = value;
-                        ActivityGroup actGrp = activity.Groups.FirstOrDefault(g => g.Id == elementGroup.ID);
+                        ActivityGroup actGrp = activity?.Groups.FirstOrDefault(g => g.Id == elementGroup.ID);
                         if (actGrp != null)
                         {
-                            actGrp.ShowOnlyLines = value;
+                            activity.Groups = activity.Groups.Select(g => g == actGrp ? new ActivityGroup(g.Id, value) : g).ToList();
                         }
                         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ShowOnlyLines)));
                     }
@@ -627,6 +627,10 @@ namespace AtenaStudio.ViewModel
             // An empty or null filter shows every group. A whitespace filter is not treated as
             // empty here, unlike the selection and layer filters, so " " matches only values
             // containing a space.
+            if (AvailableGroups == null)
+            {
+                return;
+            }
             if (string.IsNullOrEmpty(GroupFilter))
             {
                 FilteredGroups = AvailableGroups.ToArray();
@@ -674,6 +678,10 @@ namespace AtenaStudio.ViewModel
 
         private void updateFilteredSelections()
         {
+            if (AvailableSelections == null)
+            {
+                return;
+            }
             if (string.IsNullOrWhiteSpace(SelectionFilter))
             {
                 FilteredSelections = AvailableSelections.ToArray();
@@ -696,6 +704,10 @@ namespace AtenaStudio.ViewModel
 
         private void updateFilteredLayers()
         {
+            if (AvailableLayers == null)
+            {
+                return;
+            }
             if (string.IsNullOrWhiteSpace(LayerFilter))
             {
                 FilteredLayers = AvailableLayers.ToArray();
