@@ -96,7 +96,7 @@ namespace AtenaStudio.ViewModel
 			}
 			set
 			{
-				if (postProcess.DrawFullModelOutline != value)
+				if (postProcess != null && postProcess.DrawFullModelOutline != value)
 				{
 					postProcess.DrawFullModelOutline = value;
 					scene.InvokeRedraw(true, false);
@@ -128,7 +128,7 @@ namespace AtenaStudio.ViewModel
 					nodes = selections[0].SelectedNodes;
 					// The dictionary is copied so that adding IP ids below does not change the
 					// selection's own element map, but the node list is not copied.
-					elements = new Dictionary<int, List<int>>(selections[0].SelectedElements);
+					elements = selections[0].SelectedElements.ToDictionary(kv => kv.Key, kv => new List<int>(kv.Value));
 					if (selections[0].SelectedElementIps.Count > 0)
 					{
 						var elemnentIps = selections[0].SelectedElementIps;
@@ -222,7 +222,8 @@ namespace AtenaStudio.ViewModel
 		{
 			scene.CurrentActivity = activity;
 			// Reads the activity back from the scene after setting it, so both always agree.
-			SetVisibleActivity(CurrentActivity, postProcess, scene);
+			if (postProcess != null)
+				SetVisibleActivity(CurrentActivity, postProcess, scene);
 			if (!dontForceToRedraw)
 			{
 				scene.InvokeRedraw(true, false);
