@@ -70,6 +70,29 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
         }
 
         /// <summary>
+        /// The animation settings saved with a project under a comma decimal culture are read again when it is opened.
+        /// </summary>
+        [TestMethod]
+        public void AnimationFpsReadBackUnderCommaDecimalCulture() {
+            var culture = CultureInfo.CurrentCulture;
+            try {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                AtenaStudio.ViewModel.AnimationCreatorViewModel.DeserializeFrom(new XElement("AnimationSettings", new XAttribute("FpsValue", "12.5")), null);
+                var document = new XDocument();
+                using (var writer = document.CreateWriter()) {
+                    AtenaStudio.ViewModel.AnimationCreatorViewModel.Serialize(writer);
+                }
+
+                AtenaStudio.ViewModel.AnimationCreatorViewModel.DeserializeFrom(document.Root, null);
+                Assert.AreEqual("12.5", (string)document.Root.Attribute("FpsValue"));
+            }
+            finally {
+                CultureInfo.CurrentCulture = culture;
+                AtenaStudio.ViewModel.AnimationCreatorViewModel.DeserializeFrom(new XElement("AnimationSettings", new XAttribute("FpsValue", "10")), null);
+            }
+        }
+
+        /// <summary>
         /// Save As into another folder keeps the input file that the project named relative to its own folder.
         /// </summary>
         [TestMethod]

@@ -50,7 +50,7 @@ namespace AtenaStudio.ViewModel
             writer.WriteStartElement("AnimationSettings");
 
             writer.WriteAttributeString("QualityValue", defaultQualityValue.ToString());
-            writer.WriteAttributeString("FpsValue", defaultFpsValue.ToString());
+            writer.WriteAttributeString("FpsValue", XmlConvert.ToString(defaultFpsValue));
             writer.WriteAttributeString("EnableCompression", defaultEnableCompression.ToString());
 
             if (defaultVideoWidth.HasValue)
@@ -1482,7 +1482,7 @@ namespace AtenaStudio.ViewModel
                     sceneControlToGrab.Scene.InvokeRedraw(true);
             }
 
-            initialActiveStep.Deactivate(false);
+            initialActiveStep?.Deactivate(false);
 
             string filename = OutputFilename;
             bool compress = EnableCompression;
@@ -2221,7 +2221,7 @@ namespace AtenaStudio.ViewModel
             //reset the layout to the state before the animation
             RestoreState();
             bool refreshScene = true;
-            if (initialActiveStep.IsActive && initialActiveStep.ModelInMemory)
+            if (initialActiveStep != null && initialActiveStep.IsActive && initialActiveStep.ModelInMemory)
             {
                 refreshScene = false;
             }
