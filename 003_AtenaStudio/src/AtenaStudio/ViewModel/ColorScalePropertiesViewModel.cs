@@ -569,7 +569,9 @@ namespace AtenaStudio.ViewModel
 
                 // The loaded scale replaces the working scale for the current result type only;
                 // the other result types keep their own scales.
+                selectedColorScale[ResultType].ColorChanged -= new Action(colorScale_ColorWasChanged);
                 selectedColorScale[ResultType] = colorScale;
+                selectedColorScale[ResultType].ColorChanged += new Action(colorScale_ColorWasChanged);
                 selectedColorScale[ResultType].UpdateColorsInColorPickers();
                 updateColorScaleProperties();
 			}
