@@ -45,9 +45,8 @@ namespace AtenaStudio.ViewModel
         protected override void ApplyExecute()
         {
             this.waitCursor = new Utils.WaitCursor();
-            // The result of Replace is discarded, so the command is sent with its line breaks
-            // unchanged.
-            this.OutputCommand.Replace(Environment.NewLine, " ");
+            // Line breaks are replaced with spaces, so the command is sent on a single line.
+            this.OutputCommand = this.OutputCommand.Replace(Environment.NewLine, " ");
 
             try
             {
