@@ -230,6 +230,7 @@ namespace AtenaStudio.ViewModel
                     selectedGroup = value;
                     // Changing the group resets element stepping to that group's first element.
                     setupElementIDs();
+                    setAvailableElementIpIDs();
                     OnPropertyChanged(nameof(SelectedGroup));
                 }
             }
@@ -261,6 +262,7 @@ namespace AtenaStudio.ViewModel
                     // Same as for NodeID: a typed ID outside AvailableElementIDs gives index -1,
                     // so the next Up step lands on the first element.
                     currentElementIDIndex = AvailableElementIDs.IndexOf(elementID);
+                    setAvailableElementIpIDs();
                     OnPropertyChanged(nameof(ElementID));
                 }
             }
@@ -802,9 +804,11 @@ namespace AtenaStudio.ViewModel
             }
             else
             {
-                ElementID = 0;
-                currentElementIDIndex = -1;
+                AvailableElementIDs = new List<int>();
             }
+
+            ElementID = 0;
+            currentElementIDIndex = -1;
         }
 
         private void addSingleNodeExecute(object param)
