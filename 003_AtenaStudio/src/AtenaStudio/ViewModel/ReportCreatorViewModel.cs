@@ -1084,12 +1084,13 @@ namespace AtenaStudio.ViewModel
             }
 
             // The color scales and the view-center flag are saved in the order of structureWindows
-            // that have a PostProcessObject. RunWorkerCompleted indexes these lists by position
-            // over other collections, so the orders must match.
+            // that have a PostProcessObject. RunWorkerCompleted restores them per window using
+            // savedStructureWindows, which keeps the same order.
             List<ColorScaleSettings> savedScalarColorScales = new List<RennoVex.ColorScaleSettings>();
             List<ColorScaleSettings> savedVectorColorScales = new List<RennoVex.ColorScaleSettings>();
             List<ColorScaleSettings> savedTensorColorScales = new List<RennoVex.ColorScaleSettings>();
             List<bool> savedFixViewCenterCoords = new List<bool>();
+            List<StructureWindow> savedStructureWindows = new List<StructureWindow>();
             foreach (var sw in this.structureWindows.Where(s => s.Scene.PostProcessObject != null))
             {
                 var pp = sw.Scene.PostProcessObject;
@@ -1102,6 +1103,7 @@ namespace AtenaStudio.ViewModel
                 savedVectorColorScales.Add(csPrevV);
                 savedTensorColorScales.Add(csPrevT);
                 savedFixViewCenterCoords.Add(frozenView);
+                savedStructureWindows.Add(sw);
 
                 if (pp.AreDisplayedScalars)
                 {
@@ -1366,7 +1368,7 @@ namespace AtenaStudio.ViewModel
                                 retValReportStepBlock.StructureImages.Add(sh.Value);
 
                         foreach (var evolution1dStructureDisplay in shownsEvolution1dStructureDefinitions)
-                            foreach (var evolution1dDefinition in evolution1dStructureDisplay.AvailableEvolution1dDefinitions)
+                            foreach (var evolution1dDefinition in evolution1dStructureDisplay.AvailableEvolution1dDefinitions.Where(e1d => e1d.IsEnabled))
                                 retValReportStepBlock.Evolutions1dOfForcesAndMoments.Add((evolution1dStructureDisplay.StructureWindow.Title, $"Plane " + evolution1dDefinition.Generator.ReferencePlane.ID, evolution1dDefinition.Evolution1dOfForcesMomentsText_CSV));
 
                         // Models not marked to be kept are unloaded after each step so memory does
@@ -1440,22 +1442,20 @@ namespace AtenaStudio.ViewModel
 
                 this.ActivateInitialStep();
 
-                var shownStepStructureDisplays3 = this.AvailableStepStructureDisplays.Where(d => d.IsEnabled);
+                var shownStepStructureDisplays3 = savedStructureWindows;
                 int j = 0;
                 foreach (var ss in shownStepStructureDisplays3)
                 {
-                    var pp = ss.StructureWindow.Scene.PostProcessObject;
+                    var pp = ss.Scene.PostProcessObject;
                     pp.ResetVisibleGroups();
-                    // Index j walks enabled step displays, but the saved lists were filled per
-                    // structure window with a PostProcessObject. The restored settings line up
-                    // only while both sequences match one to one.
+                    // Index j walks the structure windows in the order their settings were saved.
                     pp.FixViewCenterCoords = savedFixViewCenterCoords[j];
                     pp.SetColorScaleSettings(savedScalarColorScales[j]);
                     pp.SetColorScaleSettings(savedVectorColorScales[j]);
                     pp.SetColorScaleSettings(savedTensorColorScales[j]);
 
                     j++;
-                    ss.StructureWindow.Scene.InvokeRedraw(true, true);
+                    ss.Scene.InvokeRedraw(true, true);
                 }
 
                 var shownsEvolution1dStructureDefinitions3 = this.AvailableEvolution1dStructureDefinitions.Where(d => d.IsEnabled);
@@ -1464,12 +1464,15 @@ namespace AtenaStudio.ViewModel
                 {
                     var pp = ss.StructureWindow.Scene.PostProcessObject;
                     pp.ResetVisibleGroups();
-                    pp.FixViewCenterCoords = savedFixViewCenterCoords[j];
-                    pp.SetColorScaleSettings(savedScalarColorScales[j]);
-                    pp.SetColorScaleSettings(savedVectorColorScales[j]);
-                    pp.SetColorScaleSettings(savedTensorColorScales[j]);
+                    j = savedStructureWindows.IndexOf(ss.StructureWindow);
+                    if (j > -1)
+                    {
+                        pp.FixViewCenterCoords = savedFixViewCenterCoords[j];
+                        pp.SetColorScaleSettings(savedScalarColorScales[j]);
+                        pp.SetColorScaleSettings(savedVectorColorScales[j]);
+                        pp.SetColorScaleSettings(savedTensorColorScales[j]);
+                    }
 
-                    j++;
                     ss.StructureWindow.Scene.InvokeRedraw(true, true);
                 }
 
@@ -1741,9 +1744,10 @@ namespace AtenaStudio.ViewModel
 
                                 int colCount = showUnits ? 3 : 2;
                                 // Two title rows come on top of one row per quantity. An empty
-                                // first or last quantity drops one row. The loop below still reads
-                                // quantities from index 0, so the dropped row is the last one.
+                                // first or last quantity drops one row. The loop below skips an
+                                // empty first quantity, so the dropped rows are the empty ones.
                                 int rowsCount = inputBlock.Quantities.Length + 2;
+                                int skip = firstValueEmpty ? 1 : 0;
                                 if (firstValueEmpty)
                                     rowsCount--;
                                 if(lastValueEmpty)
@@ -1788,12 +1792,12 @@ namespace AtenaStudio.ViewModel
 
                                 for (int line = 2; line < rowsCount; line++)
                                 {
-                                    var quantity = inputBlock.Quantities[line - 2];
+                                    var quantity = inputBlock.Quantities[line - 2 + skip];
                                     quantity = StringToNicerStringConverter.Instance.Convert(quantity);
 
-                                    var value = values[line - 2];
+                                    var value = values[line - 2 + skip];
 
-                                    var units = showUnits ? inputBlock.Units[line - 2] : null;
+                                    var units = showUnits ? inputBlock.Units[line - 2 + skip] : null;
 
                                     if (units != null)
                                     {
@@ -1912,8 +1916,7 @@ namespace AtenaStudio.ViewModel
 
                         // The table keeps 2 title rows plus the lines after the separator. With 10
                         // lines and the separator at index 3, the table gets 10 - 4 + 2 = 8 rows.
-                        if (myDataStartLine > -1)
-                            rowsCount = rowsCount - (myDataStartLine + 1) + 2;
+                        rowsCount = rowsCount - (myDataStartLine + 1) + 2;
 
                         int columnNumber = od.Value.Max(d => d.Length);
                         // A trailing column that is never filled, or is blank in every full-length
@@ -1972,10 +1975,8 @@ namespace AtenaStudio.ViewModel
                                     col++;
                                     continue;
                                 }
-                                // Data line numbers are shifted by 2 to rows. This matches the two
-                                // title rows only when the separator is on line 1, so a different
-                                // separator index puts rows at other offsets.
-                                cell = t.cell(line - 2, col);
+                                // Data lines are placed from row 2 on, below the two title rows.
+                                cell = t.cell(line - start + 2, col);
                                 cell.AlignmentVertical = AlignVertical.Middle;
                                 p = cell.addParagraph();
 
@@ -2140,14 +2141,14 @@ namespace AtenaStudio.ViewModel
 
             // This is evaluated before ActivateInitialStep changes the step state, so it tells
             // whether the scenes need a redraw afterwards.
-            bool needsRedraw = !this.initialActiveStep.IsActive || !this.initialActiveStep.ModelInMemory;
+            bool needsRedraw = this.initialActiveStep == null || !this.initialActiveStep.IsActive || !this.initialActiveStep.ModelInMemory;
             ActivateInitialStep();
 
             if (needsRedraw)
             {
                 foreach (var sw in this.structureWindows)
                 {
-                    sw.Scene.PostProcessObject.ResetVisibleGroups();
+                    sw.Scene.PostProcessObject?.ResetVisibleGroups();
                     sw.Scene.InvokeRedraw(true, false);
                 }
             }
