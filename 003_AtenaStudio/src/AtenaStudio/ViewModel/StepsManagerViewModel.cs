@@ -648,10 +648,10 @@ namespace AtenaStudio.ViewModel
 							CheckedSteps.Where(step => !step.IsActive && step.HasResultFile).Select(step => step.ResultFile)
 							.ToArray();
 
-						// This enumerates CheckedSteps lazily while the steps are being deleted.
-						// Removing steps from the analysis raises CollectionChanged, and that
-						// handler rebuilds the views and edits checkedSteps.
-						Analysis.Current.DeleteStepsExceptActive(CheckedSteps.Select(s => s.Step));
+						// The steps are copied before deletion starts. Removing steps from the
+						// analysis raises CollectionChanged, and that handler rebuilds the views
+						// and edits checkedSteps.
+						Analysis.Current.DeleteStepsExceptActive(CheckedSteps.Select(s => s.Step).ToArray());
 
 						if (DeleteResultFileAfterRemoveStep)
 							deleteFiles(filesToDelete);
@@ -872,8 +872,10 @@ namespace AtenaStudio.ViewModel
 		{
 			base.Dispose(disposing);
 
-			// This does not clear checkedSteps, and it does not detach
+			// This does not clear checkedSteps. It detaches
 			// AnalysisSteps_CollectionChanged from Analysis.Current.Steps.
+			if (Analysis.Current != null)
+				Analysis.Current.Steps.CollectionChanged -= AnalysisSteps_CollectionChanged;
 			if (availableSteps != null)
 			{
 				//free resources
