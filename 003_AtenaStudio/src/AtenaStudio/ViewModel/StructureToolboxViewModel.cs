@@ -202,6 +202,7 @@ namespace AtenaStudio.ViewModel
 			selectedDeformationsDataType = string.Empty;
 			AvailableDeformationsDataTypes = new string[0]; 
 			deformationsDataTypePanelVisibility = Visibility.Collapsed;
+			setupDeformationDataPanel();
 
 			// The static propertyChanged event is shared by every toolbox instance. Each instance
 			// listens to it and also forwards its own PropertyChanged into it, so a change made in
@@ -1468,7 +1469,7 @@ namespace AtenaStudio.ViewModel
 
 			// The matching structure window is activated first, so the properties dialog opens for
 			// this toolbox's structure.
-			if (!(windowManager.ActiveDocument is StructureWindow)) {
+			if (!ReferenceEquals(windowManager.ActiveDocument, structureWindow)) {
 				windowManager.ActivateStructureWindow(structureWindow);
 			}
 
@@ -1484,7 +1485,7 @@ namespace AtenaStudio.ViewModel
 
 		private void colorScalePropertiesExecute(object param)
 		{
-			if(!(windowManager.ActiveDocument is StructureWindow)) {
+			if(!ReferenceEquals(windowManager.ActiveDocument, structureWindow)) {
 				windowManager.ActivateStructureWindow(structureWindow);
 			}
 			
