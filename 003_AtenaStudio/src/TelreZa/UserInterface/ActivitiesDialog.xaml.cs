@@ -109,10 +109,11 @@ namespace AtenaStudio.UserInterface
 					}
 					else if (!check)
 					{
-						// The match is by ID but Remove uses the instance, so a different instance
-						// with the same ID stays in the list.
-						if (vm.CheckedGroups.Select(g => g.ID).Contains(edv.ID))
-							vm.CheckedGroups.Remove(edv);
+						// The match is by ID, so the entry with the same ID is removed even when it
+						// is a different instance.
+						var existing = vm.CheckedGroups.FirstOrDefault(g => Equals(g.ID, edv.ID));
+						if (existing != null)
+							vm.CheckedGroups.Remove(existing);
 					}
 				}
 			}
@@ -142,8 +143,9 @@ namespace AtenaStudio.UserInterface
 					}
 					else if (!check)
 					{
-						if (vm.CheckedSelections.Select(s => s.ID).Contains(edv.ID))
-							vm.CheckedSelections.Remove(edv);
+						var existing = vm.CheckedSelections.FirstOrDefault(s => Equals(s.ID, edv.ID));
+						if (existing != null)
+							vm.CheckedSelections.Remove(existing);
 					}
 				}
 			}
@@ -175,8 +177,9 @@ namespace AtenaStudio.UserInterface
 					}
 					else if (!check)
 					{
-						if (vm.CheckedLayers.Select(l => l.ID).Contains(edv.ID))
-							vm.CheckedLayers.Remove(edv);
+						var existing = vm.CheckedLayers.FirstOrDefault(l => Equals(l.ID, edv.ID));
+						if (existing != null)
+							vm.CheckedLayers.Remove(existing);
 					}
 				}
 			}
