@@ -70,7 +70,16 @@ namespace AtenaStudio.UserInterface
             // Every file is tried even when an earlier one fails, and the result is false if any
             // file returned false.
             foreach (var file in files)            
-                result &= ImportView(file.FullName, SceneViewGroups.All);                         
+            {
+                try
+                {
+                    result &= ImportView(file.FullName, SceneViewGroups.All);
+                }
+                catch (Exception ex) when (ex is System.Xml.XmlException || ex is IOException || ex is UnauthorizedAccessException)
+                {
+                    result = false;
+                }
+            }
 
             // after default import the old project views we must set SelectedSceneView = first in addition
             if (SceneViews != null)
