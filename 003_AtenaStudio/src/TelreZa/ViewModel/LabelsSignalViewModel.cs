@@ -80,6 +80,8 @@ namespace AtenaStudio.ViewModel
             // FirstOrDefault gives null when there are no groups. In that case
             // setAvailableElementIDs leaves an empty list and ID 0.
             SelectedElementGroupToSignal = AvailableElementGroups.FirstOrDefault();
+            if (SelectedElementGroupToSignal == null)
+                setAvailableElementIDs();
             setupNodeIDs();
             setupMacroNodeIDs();
             SelectAreaBoxVisibility = Visibility.Collapsed;
