@@ -326,12 +326,13 @@ namespace AtenaStudio.Common.Validation
         }
 
         /// <summary>
-        /// Two intervals overlap when either holds a bound of the other, so touching closed ends
-        /// such as [0;1] and [1;2] count as overlapping.
+        /// Two intervals overlap when either holds a bound of the other or their interiors meet, so
+        /// touching closed ends such as [0;1] and [1;2] count as overlapping.
         /// </summary>
         public static bool Overlap(ref Interval<T> interval1, ref Interval<T> interval2)
         {
-            if (interval1.Contains(interval2.Min) || interval1.Contains(interval2.Max) || interval2.Contains(interval1.Min) || interval2.Contains(interval1.Max))
+            if (interval1.Contains(interval2.Min) || interval1.Contains(interval2.Max) || interval2.Contains(interval1.Min) || interval2.Contains(interval1.Max)
+                || (interval1.Comparer.Compare(interval1.Min, interval2.Max) < 0 && interval1.Comparer.Compare(interval2.Min, interval1.Max) < 0))
             {
                 return true;
             }
