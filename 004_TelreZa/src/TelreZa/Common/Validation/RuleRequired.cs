@@ -16,7 +16,7 @@ namespace AtenaStudio.Common.Validation
 		/// <summary>
 		/// Rule constructor, error type is always error (MyErrorType.Error).
 		/// </summary>
-		public RuleRequired(Func<ErrorType, object, bool> condition = null) : base(RuleType.Required, null) { }
+		public RuleRequired(Func<ErrorType, object, bool> condition = null) : base(RuleType.Required, condition) { }
 		#endregion
 	}
 }
