@@ -114,9 +114,9 @@ namespace AtenaStudio.Common.Validation
 				}
 
 				// Warnings are only checked after every Error rule has passed; the multiplier and
-				// unit are not forwarded, so warning intervals use their own bounds.
+				// unit are forwarded, so warning intervals use the same scaled bounds.
 				if (runIsRecommended == true)
-					return IsRecommended<T>(propertyName, value);
+					return IsRecommended<T>(propertyName, value, intervalMultiplier, intervalUnit);
 			}
 
 			return true;
