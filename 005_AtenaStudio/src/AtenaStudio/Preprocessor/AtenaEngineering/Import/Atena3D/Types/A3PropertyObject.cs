@@ -66,6 +66,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public bool CompareA3Load(TBsFastObject<TA3Load> B)
         {
             TBsFastObject<TA3Load> A = this.GetA3Load();
+            if (A.count != B.count)
+            {
+                return false;
+            }
             for (int Index = 0; Index < A.count; Index++)
             {
                 if (A.IDs[Index] != B.IDs[Index])

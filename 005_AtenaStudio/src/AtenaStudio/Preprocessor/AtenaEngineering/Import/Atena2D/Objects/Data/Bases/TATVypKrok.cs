@@ -76,6 +76,11 @@ internal class TATVypKrok : TATBase2D
     public bool CompareA2Load(TLongintList B)
     {
         var longintList = ch_zatstavy.LongintList;
+        if (longintList.FCount != B.FCount)
+        {
+            return false;
+        }
+
         for (var i = 0; i < longintList.FCount; i++)
         {
             if (longintList.FItems[i] != B.FItems[i])
