@@ -1,4 +1,7 @@
+using System.IO;
+using System.Text;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Bases;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Lists;
@@ -22,6 +25,34 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             var nextLoadCases = new TLongintList { FCount = 2, FItems = new[] { 0, 1 } };
 
             Assert.IsFalse(step.CompareA2Load(nextLoadCases));
+        }
+
+        /// <summary>
+        /// A record tagged "TExtendedList" (one item of 10 bytes) is read whole, so the stream
+        /// stands at the next record.
+        /// </summary>
+        [TestMethod]
+        public void ObjectStream_ExtendedList_IsReadToItsEnd()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            var ms = new MemoryStream();
+            using (var writer = new BinaryWriter(ms, Encoding.ASCII, true))
+            {
+                writer.Write("TExtendedList".Length);
+                writer.Write(Encoding.ASCII.GetBytes("TExtendedList"));
+                writer.Write(0u);               // object version
+                writer.Write(0u);               // vector version
+                writer.Write(1);                // count
+                writer.Write(1);                // capacity
+                writer.Write(10);               // item size
+                writer.Write(0);                // base index
+                writer.Write(new byte[10]);     // the item
+                writer.Write(0u);               // list version
+            }
+            ms.Position = 0;
+
+            Assert.IsTrue(new TFineObjectStream().Read(new FineBinaryReader(ms)));
+            Assert.AreEqual(ms.Length, ms.Position);
         }
     }
 }

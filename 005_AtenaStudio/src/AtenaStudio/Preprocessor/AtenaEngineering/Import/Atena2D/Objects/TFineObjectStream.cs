@@ -133,9 +133,9 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects
 			// the latest record.
 			Name = ar.ReadLongString();
 
-			// "TExtendedList" is treated as if the tag were "TFloatList", so both tags take the
+			// "TExtendedList" is treated as if the tag were "TDoubleList", so both tags take the
 			// same branch below.
-			if (Name == "TExtendedList") Name = "TFloatList";
+			if (Name == "TExtendedList") Name = "TDoubleList";
 
 			// Each branch replaces its field with a fresh instance. A later record of the same tag
 			// overwrites the earlier one, so each field holds only the last record of its kind.
