@@ -550,7 +550,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public int[] IDs;
         public bool Add(int LoadCaseId)
         {
-            for (int i = 0; i < this.count; i++)
+            for (int i = 0; this.Object != null && i < this.count; i++)
             {
                 if(this.Object[i] != null)
                 {
