@@ -140,9 +140,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                     foreach (var faceId in face.FBorderEdges.A3MacroLineID)
                     {
                         // Border edge ids are used as indexes into this element's edge list; a
-                        // pre-version-2 file has an empty FEdges here.
-                        TA3MacroLine line = FEdges.A3MacroLine[faceId];
-                        var curve = (GmLineCurve)DataCenter.Instance.GmCurves.Where(p => p.ImportedId == line.FNumber).Last();
+                        // pre-version-2 file has no edge list, and its curves carry the border
+                        // edge id as imported id.
+                        var curve = ObjectVersion < 2
+                            ? (GmLineCurve)DataCenter.Instance.GmCurves.Where(p => p.ImportedId == faceId).Last()
+                            : (GmLineCurve)DataCenter.Instance.GmCurves.Where(p => p.ImportedId == FEdges.A3MacroLine[faceId].FNumber).Last();
                         curves.Add(curve);
                     }
 
@@ -164,9 +166,9 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                 {
                     solid.ImportedId = i;
                     solid.Name = "Macroelement " + i.ToString();
+                    // The solid is added only when Create returned one.
+                    DataCenter.Instance.GmSolids.Add(solid);
                 }
-                // The solid is added even when Create returned null.
-                DataCenter.Instance.GmSolids.Add(solid);
             }
 
             // These trailing fields must be read even though they are not used, so the stream
