@@ -20,9 +20,9 @@ internal class TA3AttrMacroelement : TA3Attr, IBsFastObject
   private TA3MacroelementPlateReinforcementLayer[] PA3MacroelementPlateReinforcementLayer;
 
   /// <summary>
-  /// Returns false only when a standard basic material index is set but no material with the
-  /// matching imported id exists; the element type has already been added and assigned to the solid
-  /// by then.
+  /// Returns false only when no material with the imported id of the standard basic material, or
+  /// else of the first plate basic layer, exists; the element type has already been added and
+  /// assigned to the solid by then.
   /// </summary>
   public override bool Add(int MacroelementId)
   {
@@ -45,11 +45,13 @@ internal class TA3AttrMacroelement : TA3Attr, IBsFastObject
       Data.Materials.Material material = ((IEnumerable<Data.Materials.Material>) Data.Storage.DataCenter.Instance.Materials).Where<Data.Materials.Material>((Func<Data.Materials.Material, bool>) (m => m.ImportedId == this.FStandardBasicMaterial + 1)).Last<Data.Materials.Material>();
       ((Data.ElementTypes.ElementType) beProxyType).SetMaterial(material, (Commands.CommandStamp) null);
     }
-    else if ((long) this.FPlateBasicLayers.Count > 0L && this.PA3MacroelementPlateBasicLayer[0] != null)
+    else if (this.FPlateBasicLayers != null && (long) this.FPlateBasicLayers.Count > 0L && this.PA3MacroelementPlateBasicLayer[0] != null)
     {
-      // This branch matches on Id rather than ImportedId, still with the +1 offset, and Last()
-      // throws when nothing matches.
-      Data.Materials.Material material = ((IEnumerable<Data.Materials.Material>) Data.Storage.DataCenter.Instance.Materials).Where<Data.Materials.Material>((Func<Data.Materials.Material, bool>) (m => m.Id == this.PA3MacroelementPlateBasicLayer[0].Material + 1)).Last<Data.Materials.Material>();
+      // This branch also matches on ImportedId with the +1 offset, and returns false when nothing
+      // matches.
+      if (((IEnumerable<Data.Materials.Material>) Data.Storage.DataCenter.Instance.Materials).Where<Data.Materials.Material>((Func<Data.Materials.Material, bool>) (m => m.ImportedId == this.PA3MacroelementPlateBasicLayer[0].Material + 1)).Count<Data.Materials.Material>() < 1)
+        return false;
+      Data.Materials.Material material = ((IEnumerable<Data.Materials.Material>) Data.Storage.DataCenter.Instance.Materials).Where<Data.Materials.Material>((Func<Data.Materials.Material, bool>) (m => m.ImportedId == this.PA3MacroelementPlateBasicLayer[0].Material + 1)).Last<Data.Materials.Material>();
       ((Data.ElementTypes.ElementType) beProxyType).SetMaterial(material, (Commands.CommandStamp) null);
     }
     return true;
