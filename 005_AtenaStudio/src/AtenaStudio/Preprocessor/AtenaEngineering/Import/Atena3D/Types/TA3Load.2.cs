@@ -156,14 +156,13 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
                         // This lookup uses TA3Macroelement unshifted, while the loop above uses
                         // the macroelementID argument.
                         GmFacetedBrepSolid macroelementByMacroelementID = (GmFacetedBrepSolid)DataCenter.Instance.GmSolids.Where(p => p.ImportedId == this.TA3Macroelement).Last();
-                        // Last() throws when nothing matches, so the null check below is reached
-                        // only for a found point.
-                        GmPoint lastPointByImportedId = DataCenter.Instance.GmPoints.Where(p => p.ImportedId == importedId).Last();
-
-                        this.FixOnGeometryMesh(lastPointByImportedId, macroelementByMacroelementID.Id);
+                        // LastOrDefault() gives null when nothing matches, and the point is fixed
+                        // only when found.
+                        GmPoint lastPointByImportedId = DataCenter.Instance.GmPoints.Where(p => p.ImportedId == importedId).LastOrDefault();
 
                         if (lastPointByImportedId != null)
                         {
+                            this.FixOnGeometryMesh(lastPointByImportedId, macroelementByMacroelementID.Id);
                             return lastPointByImportedId;
                         }
                     }
