@@ -1,3 +1,4 @@
+using System.IO;
 using AtenaStudio.Preprocessor.Data.Materials;
 
 namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
@@ -57,7 +58,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             Size = ar.ReadInt64();
 
             // Only the matching parameter set is read. Types with no case, and the three plane and
-            // axisymmetric types, read no parameters, so the stream is left before their data.
+            // axisymmetric types, read no parameters; their data is skipped by its size.
             switch (Type)
             {
                 case TATMaterialType.atmt_3DElastIsotropic:
@@ -136,14 +137,22 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
                 case TATMaterialType.atmt_PlaneStressElastIsotropic:
                     {
+                        ar.BaseStream.Seek(Size, SeekOrigin.Current);
                         break;
                     }
                 case TATMaterialType.atmt_PlaneStrainElastIsotropic:
                     {
+                        ar.BaseStream.Seek(Size, SeekOrigin.Current);
                         break;
                     }
                 case TATMaterialType.atmt_AsymElastIsotropic:
                     {
+                        ar.BaseStream.Seek(Size, SeekOrigin.Current);
+                        break;
+                    }
+                default:
+                    {
+                        ar.BaseStream.Seek(Size, SeekOrigin.Current);
                         break;
                     }
             }
