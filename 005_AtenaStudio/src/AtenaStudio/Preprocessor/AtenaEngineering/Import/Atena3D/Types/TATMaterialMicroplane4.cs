@@ -40,7 +40,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         {
             Material mat = CreateMaterial(ID, MaterialType.Concrete);
 
-            AddMaterial(ID, type, null);
+            AddMaterial(ID, type, mat);
         }
 
         /// <summary>
