@@ -96,7 +96,15 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         }
         public override int GetHashCode()
         {
-            return (((((D1.GetHashCode() * 41) ^ D2.GetHashCode()) * 41) ^ D3.GetHashCode()) * 41) ^ D4.GetHashCode();
+            int d4Hash = 0;
+            if (D4 != null)
+            {
+                for (int i = 0; i < Math.Min(8, D4.Length); i++)
+                {
+                    d4Hash = d4Hash * 31 + D4[i];
+                }
+            }
+            return (((((D1.GetHashCode() * 41) ^ D2.GetHashCode()) * 41) ^ D3.GetHashCode()) * 41) ^ d4Hash;
         }
         public TATMaterialType GetMaterialType()
         {
