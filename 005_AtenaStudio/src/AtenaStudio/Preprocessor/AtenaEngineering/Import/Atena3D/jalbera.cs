@@ -58,8 +58,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D
 
             // The mesh is added before the load data, presumably because the load data needs the
             // mesh to exist first.
-            Mesh.Add();
-            LoadData.Add();
+            if (Mesh != null) Mesh.Add();
+            if (LoadData != null) LoadData.Add();
 
             return true;
         }
