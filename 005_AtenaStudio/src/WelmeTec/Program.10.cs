@@ -453,11 +453,13 @@ namespace WelmeTec
                         if (importedId > 0)
                         {
                             DataCenter.Instance.GmPoints.Where(x => x.ImportedId == importedIdBak);
-                            GmFacetedBrepSolid refSolid = (GmFacetedBrepSolid)DataCenter.Instance.GmSolids.Where(sol => sol.MacroelementId == macroelementID).Last();
-                            GmPoint point = DataCenter.Instance.GmPoints.Where(x => x.ImportedId == importedIdBak).Last();
-                            FixOnGeometryMesh(point, refSolid.Id);
-                            if (point != null)
+                            GmFacetedBrepSolid refSolid = (GmFacetedBrepSolid)DataCenter.Instance.GmSolids.Where(sol => sol.MacroelementId == macroelementID).LastOrDefault();
+                            GmPoint point = DataCenter.Instance.GmPoints.Where(x => x.ImportedId == importedIdBak).LastOrDefault();
+                            if (point != null && refSolid != null)
+                            {
+                                FixOnGeometryMesh(point, refSolid.Id);
                                 return point;
+                            }
                         }
                         break;
                     case TBsObject.TATDataKind.dk_Line:
@@ -475,7 +477,7 @@ namespace WelmeTec
                         }
                         break;
                     case TBsObject.TATDataKind.dk_Macroelement:
-                        return (GmFacetedBrepSolid)DataCenter.Instance.GmSolids.Where(sol => sol.ImportedId == macroelementID).Last();
+                        return (GmFacetedBrepSolid)DataCenter.Instance.GmSolids.Where(sol => sol.ImportedId == FATBase).Last();
                 }
                 return null;
             }
