@@ -422,8 +422,9 @@ namespace WelmeTec
                     .FirstOrDefault();
                 }
 
-                // If no generator matches in either pass, generator is null at this point and both
-                // dereferences below throw.
+                // If no generator matches in either pass, generator is null at this point and null
+                // is returned to the caller.
+                if (generator == null) return null;
                 if(prototype == "" )
                     prototype = generator.Prototype;
                 // CreateFromTemplate may return null. In that case nothing is tagged and null is
@@ -859,7 +860,8 @@ namespace WelmeTec
             {
                 // This overload does not call the basic-parameter AddMaterial, so E, Mu, Rho and
                 // Alpha are not applied to this material here.
-                Material material = CreateMaterial(ID, MaterialType.Nonlinear3DCementitious);
+                Material? material = CreateMaterial(ID, MaterialType.Nonlinear3DCementitious);
+                if (material == null) return;
                 // Stresses and fracture energy are multiplied by 1E6 in the same way as the
                 // modulus. For example, FFt = 3 becomes 3.0E6.
                 SetValue(material, "Tension strength Ft", FFt * 1E6);
