@@ -60,10 +60,9 @@ namespace WelmeTec
                 AmCondition.ActivateConstraintZ = FSupportZ;
                 AmCondition.CoordinateSystem = GetCoordSystemType();
                 // The name joins the caller's name, the geometry id and the load case id. For
-                // example "Wall", id 12 and load case 3 give "Wall 12 Support LC3". Geometry is
-                // dereferenced here, so a null Geometry throws at this line, before the null check
-                // further down.
-                AmCondition.Name = Name + " " + Geometry.Id.ToString() + " Support LC" + LoadCaseId.ToString();
+                // example "Wall", id 12 and load case 3 give "Wall 12 Support LC3". A null
+                // Geometry leaves the id empty in the name.
+                AmCondition.Name = Name + " " + Geometry?.Id.ToString() + " Support LC" + LoadCaseId.ToString();
 
                 if (AmCondition.Name == null) return false;
 
@@ -124,8 +123,8 @@ namespace WelmeTec
             private double FDeformationZ;       //; 強制変位Z.
             /// <summary>
             /// Builds a displacement condition in the same steps as the support condition, with the
-            /// same lookup rule. If no load case matches, Last throws, and a null Geometry throws
-            /// when the name is built.
+            /// same lookup rule. If no load case matches, Last throws; a null Geometry leaves the
+            /// id empty in the name.
             /// </summary>
             public override bool Add(ConditionSubject subjectType, int LoadCaseId, GmObject Geometry, string Name)
             {
@@ -142,7 +141,7 @@ namespace WelmeTec
                 AmCondition.DisplacementZ = FDeformationZ;
                 AmCondition.CoordinateSystem = GetCoordSystemType();
                 // For example "Wall", id 12 and load case 3 give "Wall 12 Displacement LC3".
-                AmCondition.Name = Name + " " + Geometry.Id.ToString() + " Displacement LC" + LoadCaseId.ToString();
+                AmCondition.Name = Name + " " + Geometry?.Id.ToString() + " Displacement LC" + LoadCaseId.ToString();
 
                 if (AmCondition.Name == null) return false;
 
