@@ -151,9 +151,13 @@ namespace WelmeTec
                 }
                 else if (FPlateBasicLayers != null && FPlateBasicLayers.Count > 0 && PA3MacroelementPlateBasicLayer[0] != null)
                 {
-                    // This branch matches on Id, not ImportedId, and still adds one to the layer's
-                    // material index. Last() throws if nothing matches.
-                    Material mat2 = DataCenter.Instance.Materials.Where(m => m.Id == PA3MacroelementPlateBasicLayer[0].Material + 1).Last();
+                    // Like the standard branch, this matches on ImportedId and adds one to the
+                    // layer's material index. If no material matches, the method returns false.
+                    if (DataCenter.Instance.Materials.Where(m => m.ImportedId == PA3MacroelementPlateBasicLayer[0].Material + 1).Count() < 1)
+                    {
+                        return false;
+                    }
+                    Material mat2 = DataCenter.Instance.Materials.Where(m => m.ImportedId == PA3MacroelementPlateBasicLayer[0].Material + 1).Last();
                     beProxyType.SetMaterial(mat2);
                 }
                 return true;
