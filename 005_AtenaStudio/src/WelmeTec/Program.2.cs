@@ -110,7 +110,7 @@ namespace WelmeTec
                 // point's ImportedId is its zero-based position in the collection, which is the
                 // index that lines store in tp_stycnik1 and tp_stycnik2.
                 TFineObjectStream[] stycnikyItems = tp_stycniky.PDCollection.FItems;
-                for (int a = 0; a < stycnikyItems.Length; a++)
+                for (int a = 0; stycnikyItems != null && a < stycnikyItems.Length; a++)
                 {
                     stycnikyItems[a].ATStycnik.Add(a);
                 }

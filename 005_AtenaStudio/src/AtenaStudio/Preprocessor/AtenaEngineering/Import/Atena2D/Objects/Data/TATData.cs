@@ -168,7 +168,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data
             // Each node is numbered by its position in the list, so numbering starts at 0 and
             // follows file order.
             TFineObjectStream[] items = tp_stycniky.PDCollection.FItems;
-            for (int i = 0; i < items.Length; i++)
+            for (int i = 0; items != null && i < items.Length; i++)
             {
                 items[i].ATStycnik.Add(i);
             }
