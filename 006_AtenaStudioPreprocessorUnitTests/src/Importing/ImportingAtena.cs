@@ -34,7 +34,6 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         [TestMethod]
         public void ObjectStream_ExtendedList_IsReadToItsEnd()
         {
-            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             var ms = new MemoryStream();
             using (var writer = new BinaryWriter(ms, Encoding.ASCII, true))
             {

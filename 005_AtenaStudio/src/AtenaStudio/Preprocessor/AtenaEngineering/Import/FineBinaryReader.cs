@@ -7,6 +7,12 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import
 {
     public class FineBinaryReader : BinaryReader
     {
+        // Code page 1250, which the strings are read with, is served once the code pages provider is registered.
+        static FineBinaryReader()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         public FineBinaryReader(FileStream fs) : base(fs)
         {
         }
