@@ -602,7 +602,7 @@ namespace WelmeTec
             protected uint LVersion;
             public override bool Read(FineBinaryReader ar)
             {
-                base.Read(ar, TATDataKind.dk_Cable);
+                base.Read(ar, TATDataKind.dk_PlaneReinforcement);
                 LVersion = ar.ReadVLI();
                 return true;
             }

@@ -5,11 +5,12 @@ using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Bases;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Lists;
+using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Importing
 {
     /// <summary>
-    /// Parts of the ATENA 2D import (.cc2) that need no model.
+    /// Parts of the ATENA 2D import (.cc2) and 3D import that need no model.
     /// </summary>
     [TestClass]
     public class ImportingAtena
@@ -51,6 +52,25 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             ms.Position = 0;
 
             Assert.IsTrue(new TFineObjectStream().Read(new FineBinaryReader(ms)));
+            Assert.AreEqual(ms.Length, ms.Position);
+        }
+
+        /// <summary>
+        /// A 3D plane reinforcement record with one attribute is read with its own property block,
+        /// so the stream stands at the record's end.
+        /// </summary>
+        [TestMethod]
+        public void PlaneReinforcement_WithOneAttribute_IsReadToItsEnd()
+        {
+            var ms = new MemoryStream(new byte[] {
+                0, 0, 0, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 0,   // TATBase: object header, version, index, number 1, selected, CCID
+                0,                                              // TA3Base version
+                0, 0, 0, 0,                                     // property: object header, version
+                0, 0, 0, 0, 1,                                  // attribute list: object header, version, count 1
+                0, 0, 0, 0, 1, 0,                               // the attribute: object header, version, used, own version
+                0, 0, 0, 0, 0, 0 });                            // property version, trailing integer, record version
+
+            Assert.IsTrue(new TA3PlaneReinforcement().Read(new FineBinaryReader(ms)));
             Assert.AreEqual(ms.Length, ms.Position);
         }
     }

@@ -9,9 +9,9 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
         public override bool Read(FineBinaryReader ar)
         {
-            // The base record is read with the cable kind, so the cable property reader consumes
-            // this block.
-            Read(ar, TATDataKind.dk_Cable);
+            // The base record is read with the plane reinforcement kind, so that property block is
+            // consumed.
+            Read(ar, TATDataKind.dk_PlaneReinforcement);
             LVersion = ar.ReadVLI();
             return true;
         }
