@@ -162,8 +162,8 @@ namespace WelmeTec
 
                 if (FStandardBasicMaterial >= 0)
                 {
-                    var mat = DataCenter.Instance.Materials.Where(m => m.Id == FStandardBasicMaterial + 1).Last();
-                    type.SetMaterial(mat);
+                    var mat = DataCenter.Instance.Materials.Where(m => m.Id == FStandardBasicMaterial + 1).LastOrDefault();
+                    if (mat != null) type.SetMaterial(mat);
                 }
                 return true;
             }

@@ -102,8 +102,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             // is zero-based, so index 0 maps to material id 1.
             if (FStandardBasicMaterial >= 0)
             {
-                Material mat = DataCenter.Instance.Materials.Where(m => m.Id == (this.ch_material + 1)).Last();
-                bet.SetMaterial(mat);
+                Material mat = DataCenter.Instance.Materials.Where(m => m.Id == (this.ch_material + 1)).LastOrDefault();
+                if (mat != null) bet.SetMaterial(mat);
             }
             FEMeshSizeSurfaceParams msp = new FEMeshSizeSurfaceParams("MeshSizeSurfaceParams " + gmp.Name);
             // si_delka, a length, is the user-defined element size.
