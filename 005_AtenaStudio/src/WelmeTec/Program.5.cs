@@ -101,8 +101,8 @@ namespace WelmeTec
 
                 // The last point with this imported id is used, so duplicates resolve to the most
                 // recently added one.
-                GmPoint node = DataCenter.Instance.GmPoints.Where(p => p.ImportedId == prvek).Last();
-                item.Name = "Point " + node.Id.ToString() + " Support LC" + LoadCaseId.ToString();
+                GmPoint node = DataCenter.Instance.GmPoints.Where(p => p.ImportedId == prvek).LastOrDefault();
+                item.Name = "Point " + (node != null ? node.Id.ToString() : "") + " Support LC" + LoadCaseId.ToString();
 
                 if (item.Name == null) return false;
 

@@ -51,10 +51,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             PodporaBod.ActivateConstraintX = ch_podepreni_X == TATZatizeni.TTypPodepreni.tpPevne;
             PodporaBod.ActivateConstraintY = ch_podepreni_Y == TATZatizeni.TTypPodepreni.tpPevne;
 
-            // Throws if no point matches, because Last fails on an empty sequence.
-            var item = DataCenter.Instance.GmPoints.Where(p => p.ImportedId == prvek ).Last();
+            // When no point matches, item is null and the support is added without a point.
+            var item = DataCenter.Instance.GmPoints.Where(p => p.ImportedId == prvek ).LastOrDefault();
 
-            PodporaBod.Name = "Point " + item.Id.ToString() + " Support LC" + LoadCaseId.ToString();
+            PodporaBod.Name = "Point " + (item != null ? item.Id.ToString() : "") + " Support LC" + LoadCaseId.ToString();
             if (PodporaBod.Name == null) return false;
 
             if (item != null)
