@@ -664,12 +664,11 @@ namespace WelmeTec
             public bool Read(FineBinaryReader ar, bool active = true)
             {
                 Name = ar.ReadLongString();
-                // Streams may name this list type "TExtendedList". It is renamed to "TFloatList"
-                // before dispatch, but no branch below matches "TFloatList", so such an object
-                // still ends in the final return false.
+                // Streams may name this list type "TExtendedList". It is renamed to "TDoubleList"
+                // before dispatch, so it is read by the TDoubleList branch below.
                 if (Name == "TExtendedList")
                 {
-                    Name = "TFloatList";
+                    Name = "TDoubleList";
                 }
 
                 if (Name == "TATData")
