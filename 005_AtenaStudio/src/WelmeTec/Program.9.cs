@@ -214,9 +214,11 @@ namespace WelmeTec
                     var result = D1.GetHashCode();
                     result = (result * 41) ^ D2.GetHashCode();
                     result = (result * 41) ^ D3.GetHashCode();
-                    // D4 contributes its array reference hash, not its contents, so equal GUIDs
-                    // held in different arrays can hash differently.
-                    result = (result * 41) ^ D4.GetHashCode();
+                    // D4 contributes its contents, so equal GUIDs held in different arrays hash
+                    // alike; a missing D4 contributes nothing.
+                    if (D4 != null)
+                        foreach (var b in D4)
+                            result = (result * 41) ^ b.GetHashCode();
                     return result;
                 }
             }

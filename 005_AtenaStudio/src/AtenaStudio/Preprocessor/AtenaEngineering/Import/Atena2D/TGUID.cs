@@ -139,9 +139,13 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 
 		public override int GetHashCode()
 		{
-			// D4 uses the array's reference hash, so two equal GUIDs in separate arrays usually
-			// hash differently.
-			return (((D1.GetHashCode() * 41) ^ D2.GetHashCode()) * 41 ^ D3.GetHashCode()) * 41 ^ D4.GetHashCode();
+			// D4 contributes its contents, so equal GUIDs held in different arrays hash alike; a
+			// missing D4 contributes nothing.
+			int d4Hash = 0;
+			if (D4 != null)
+				foreach (var b in D4)
+					d4Hash = d4Hash * 31 + b;
+			return (((D1.GetHashCode() * 41) ^ D2.GetHashCode()) * 41 ^ D3.GetHashCode()) * 41 ^ d4Hash;
 		}
 
 		/// <summary>
