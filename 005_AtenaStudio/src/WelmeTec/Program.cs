@@ -115,6 +115,7 @@ namespace WelmeTec
                 for (int i = 0; i < Length; i++)
                 {
                     buf = this.ReadBytes((int)ItemSize);
+                    Array.Resize(ref buf, Math.Max(buf.Length, 4));
                     result[i] = BitConverter.ToInt32(buf, 0);
                 }
                 return result;
@@ -122,8 +123,8 @@ namespace WelmeTec
 
             public int[] ReadIntegerDynArray()
             {
-                // A size other than 4 still goes through BitConverter.ToInt32, which needs at
-                // least four bytes starting at index 0.
+                // A size below 4 is zero-extended to four bytes before BitConverter.ToInt32,
+                // which needs at least four bytes starting at index 0.
                 byte _el = this.ReadByte();// element size in bytes - default is 4 bytes
                 uint _l = this.ReadVLI();
                 return this.ReadInt32Buffer(_l, _el);
@@ -767,10 +768,10 @@ namespace WelmeTec
             ProgressReporter.Value((int)ar.BaseStream.Position);
             ProgressReporter.Update();
             ProgressReporter.Update();
-            // mesh and load stay null when their block is missing, and these calls then throw a
-            // NullReferenceException. The mesh is added before the load data.
-            mesh.Add();
-            load.Add();
+            // mesh and load stay null when their block is missing, and are then skipped. The
+            // mesh is added before the load data.
+            if (mesh != null) mesh.Add();
+            if (load != null) load.Add();
             return result;
         }
 

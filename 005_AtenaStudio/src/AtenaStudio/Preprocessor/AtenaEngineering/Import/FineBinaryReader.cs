@@ -88,8 +88,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import
         }
 
         /// <summary>
-        /// ItemSize is only the step through the stream; BitConverter still reads four bytes, so an
-        /// ItemSize below 4 makes it throw.
+        /// ItemSize is only the step through the stream; an item below 4 bytes is zero-extended to
+        /// the four bytes BitConverter reads.
         /// </summary>
         public int[] ReadInt32Buffer(uint Length, byte ItemSize = 4)
         {
@@ -98,6 +98,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import
             for (int i = 0; i < Length; i++)
             {
                 bytes = ReadBytes(ItemSize);
+                if (ItemSize < 4) Array.Resize(ref bytes, 4);
                 v[i] = BitConverter.ToInt32(bytes, 0);
             }
             return v;
