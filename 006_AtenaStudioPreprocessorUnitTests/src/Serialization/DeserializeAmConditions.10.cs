@@ -233,10 +233,10 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 				Assert.AreEqual(humidities3.LoadCase, DataCenter.Instance.AmLoadCases[4]);
 				Assert.AreEqual(humidities3.SubjectType, ConditionSubject.Curve);
 				// The input gives condition 3 GeometryIds="3", and curve 3 lists Conditions="3".
-				// Even so, this test expects no assigned geometry after the round trip. Any change
-				// that keeps this link will make this assertion and the next one fail.
-				Assert.AreEqual(humidities3.AssignedGeometry.FirstOrDefault(), null);
-				Assert.AreEqual(DataCenter.Instance.GmCurves[3].AmConditions.FirstOrDefault(), null);
+				// This assertion and the next one check that the link survives the round trip on
+				// both sides and points to the same instances.
+				Assert.AreEqual(humidities3.AssignedGeometry.First(), DataCenter.Instance.GmCurves[3]);
+				Assert.AreEqual(DataCenter.Instance.GmCurves[3].AmConditions.First(), humidities3);
 			}
 
 			// checks
