@@ -156,7 +156,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(amChlorides2.FTChUnit, "Pa");
             Assert.AreEqual(amChlorides2.FTCh, UnitsConverter.ConvertToDefaultUnits(amChlorides2.FTChUnit, 4.5, null));
             Assert.AreEqual(amChlorides2.DxCorrDtSpallingUnit, "in/day");
-            Assert.AreEqual(amChlorides2.DxCorrDtSpalling, UnitsConverter.ConvertToDefaultUnits(amChlorides2.DxCorrDtSpallingUnit, 0.299999999633, null));
+            Assert.AreEqual(amChlorides2.DxCorrDtSpalling, UnitsConverter.ConvertToDefaultUnits(amChlorides2.DxCorrDtSpallingUnit, 0.2999999996337, null));
             Assert.AreEqual(amChlorides2.RCorr, 4);
             Assert.AreEqual(amChlorides2.ActivateFunction1, true);
             // Function 1 is linked both ways. The condition points at the function, and the
