@@ -597,8 +597,8 @@ namespace AtenaStudio.Preprocessor.Dxf
 
             //create lines or check in cache id line already exists
             List<GmSimpleCurve> curves = new List<GmSimpleCurve>(4);
-            // Only open edges between consecutive points are made here. The closing edge from the
-            // last point back to the first is not created in this loop.
+            // CcPolygon stores its first point again at the end, so the last pair of consecutive
+            // points here is the closing edge from the last corner back to the first.
             for (int i = 0; i < polygon.Count() - 1; i++) //minus 1 because then last point connection to first needs to get a line too
             {
                 GmLineCurve lineCurve = new GmLineCurve(points[i], points[i + 1]);
