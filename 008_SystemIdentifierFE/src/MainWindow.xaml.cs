@@ -50,7 +50,7 @@ namespace SystemIdentifier.FE {
         void Init() {
             // Init also serves "New project", so it resets every input, hides the run and FRC
             // views and disables the FRC button until inputs are ready again.
-            Logo.Source = new BitmapImage(new Uri(@"\Resources\eurostars_logo.png"));
+            Logo.Source = new BitmapImage(new Uri(@"/Resources/eurostars_logo.png", UriKind.Relative));
             Project = new ProjectModel() { ProjectType = ProjectType.FRC };
             DataContext = Project;
             general.Visibility = Visibility.Visible;
@@ -207,7 +207,11 @@ namespace SystemIdentifier.FE {
             run.Content = " Running initial model";
             Project.MonitorsPath = "Please wait";
             run.IsEnabled = false;
-            await RunAtenaTask();
+            try {
+                await RunAtenaTask();
+            } catch(Exception ex) {
+                error.Text = String.Format("Error: {0}", ex.Message);
+            }
             CheckMonitors();
         }
         #endregion
@@ -221,7 +225,7 @@ namespace SystemIdentifier.FE {
             if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
                 string dest = fbd.SelectedPath;
 
-                string[] iterations = Directory.GetDirectories(Path.GetDirectoryName(Project.InpPath), "Iteration*");
+                string[] iterations = String.IsNullOrEmpty(Project.InpPath) ? new string[0] : Directory.GetDirectories(Path.GetDirectoryName(Project.InpPath), "Iteration*");
 
                 if (iterations.Length == 0) {
                     System.Windows.MessageBox.Show("Run FRC analysis before exporting results", "No variants found", MessageBoxButton.OK, MessageBoxImage.Exclamation);

@@ -79,9 +79,9 @@ namespace SystemIdentifier.FE
             if(fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
                 string dest = fbd.SelectedPath;
 
-                // Variants are the "Iteration*" folders next to the imported input file, so this
-                // needs InpPath set first.
-                string[] iterations = Directory.GetDirectories(Path.GetDirectoryName(Project.InpPath), "Iteration*");
+                // Variants are the "Iteration*" folders next to the imported input file; before an
+                // import there are none.
+                string[] iterations = String.IsNullOrEmpty(Project.InpPath) ? new string[0] : Directory.GetDirectories(Path.GetDirectoryName(Project.InpPath), "Iteration*");
 
                 // With no variants the loop below runs zero times; the message is the only
                 // feedback.

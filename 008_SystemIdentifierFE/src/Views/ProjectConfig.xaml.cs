@@ -246,7 +246,14 @@ namespace SystemIdentifier.FE.Views
             this.run.Content = " Running initial model";
             Project.MonitorsPath = "Please wait";
             this.run.IsEnabled = false;
-            await this.RunAtenaTask();
+            try
+            {
+                await this.RunAtenaTask();
+            }
+            catch (Exception err)
+            {
+                error.Text = $"Error: {err.Message}";
+            }
             // Runs again after the model finishes, so the page picks up the new monitors.csv and
             // hides the Run button. If none was produced, Run is enabled again.
             this.CheckMonitors();
