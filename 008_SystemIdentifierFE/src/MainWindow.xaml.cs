@@ -137,10 +137,7 @@ namespace SystemIdentifier.FE {
         }
 
         void EnableFrc() {
-            // The button is only ever enabled here; it is disabled again only by Init.
-            if (Project.IsReady) {
-                frcButton.IsEnabled = true;
-            }
+            frcButton.IsEnabled = Project.IsReady;
         }
 
         void ClickImportInpButton(object sender, System.Windows.RoutedEventArgs e) {

@@ -176,10 +176,7 @@ namespace SystemIdentifier.FE.Views
 
         private void EnableLaunchButton()
         {
-            if (Project.IsReady)
-            {
-                this.launchButton.IsEnabled = true;
-            }
+            this.launchButton.IsEnabled = Project.IsReady;
         }
 
         private void ClickImportInpButton(object sender, RoutedEventArgs e)
