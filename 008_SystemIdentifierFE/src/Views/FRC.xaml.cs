@@ -418,10 +418,11 @@ namespace SystemIdentifier.FE.Views
             WriteToTable(Project.ModelIterations.Length + 1, FrcBusinessLogic.SuggestNextMlf(ProjectModel.Configuration(Project), FrcConfig()));
             table.UpdateLayout();
             // Only the newly suggested row pair stays editable. UpdateLayout comes first, so the
-            // row containers exist before they are disabled.
+            // visible row containers exist before they are disabled; rows the grid has not realized
+            // have no container and are skipped.
             while (0 <= --rowCount) 
             {
-                (table.ItemContainerGenerator.ContainerFromIndex(rowCount) as DataGridRow).IsEnabled = false;
+                if (table.ItemContainerGenerator.ContainerFromIndex(rowCount) is DataGridRow row) row.IsEnabled = false;
             }
             table.IsReadOnly = false;
         }

@@ -127,13 +127,13 @@ namespace SystemIdentifier.FE.Views
             return Task.Run(() => SensitivityAnalysisBusinessLogic.GetSaState(ProjectModel.Configuration(Project), config).ToArray());
         }
 
-        private Task<ModelResults[]> RetreiveLatestData(int startIdx)
+        private async Task<ModelResults[]> RetreiveLatestData(int startIdx)
         {
             // This is built on the UI thread for the same reason as in SafeSaState.
             var saConfig = SaConfig();
             try
             {
-                return Task.Run(() => SensitivityAnalysisBusinessLogic.GetProjectState(ProjectModel.Configuration(Project), saConfig, startIdx));
+                return await Task.Run(() => SensitivityAnalysisBusinessLogic.GetProjectState(ProjectModel.Configuration(Project), saConfig, startIdx));
             }
             catch (Exception)
             {
@@ -392,7 +392,6 @@ namespace SystemIdentifier.FE.Views
                 refreshButton.IsEnabled = false;
                 RefreshToken.Cancel();
                 await TaskRefresh();
-                EnableRunOptions();
                 var count = Project.ModelIterations.Length;
                 var lastErr = Project.ModelIterations.LastOrDefault()?.errorEval.Value;
                 // Run options stay available only while iterations remain and the last error is
@@ -450,7 +449,7 @@ namespace SystemIdentifier.FE.Views
             WriteToTable(Table, idx, suggestion.values);
             // Invalidate other rows to prevent user from changing gap or given values
             while (0 <= --idx)
-                (table.ItemContainerGenerator.ContainerFromIndex(idx) as DataGridRow).IsEnabled = false;
+                if (table.ItemContainerGenerator.ContainerFromIndex(idx) is DataGridRow row) row.IsEnabled = false;
             table.IsReadOnly = false;
         }
 
