@@ -90,6 +90,7 @@ namespace AtenaStudio.Preprocessor.GCode {
                     while ((line = reader.ReadLine()) != null) {
                         if (ActiveState.DeserializingImportingWorker != null && ActiveState.DeserializingImportingWorker.CancellationPending) {
                             args.Cancel = true;
+                            resultPath.Clear();
                             break;
                         }
 
@@ -127,7 +128,9 @@ namespace AtenaStudio.Preprocessor.GCode {
                                         break;
                                     }
 
-                                    prevResultPoint = new CcPoint(possiblePoint);                                    
+                                    prevResultPoint = new CcPoint(incremental && prevResultPoint != null
+                                                                      ? prevResultPoint.Location + possiblePoint
+                                                                      : possiblePoint);
                                     prevTime = time;
 
                                     break;
@@ -178,6 +181,7 @@ namespace AtenaStudio.Preprocessor.GCode {
                             // Only the inner exception message is logged. When there is none, the
                             // detail passed is null.
                             Log.Record(MessageType.Error, string.Format("Fatal error was occured on line {0}.", i), ex.InnerException?.Message);
+                            resultPath.Clear();
                             break;
                         }
 
