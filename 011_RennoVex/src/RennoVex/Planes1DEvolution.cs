@@ -195,7 +195,7 @@ namespace RennoVex
                     }
                     // The spacing between the first two generated planes is the step used to
                     // decide where the reference plane falls in the sequence.
-                    if (planesGenerator.IsEnabled && planesGenerator.GeneratedPlanes.Count >= 2)
+                    if (planesGenerator.IsEnabled && planesGenerator.IsValid && planesGenerator.GeneratedPlanes.Count >= 2)
                     {
                         // This assumes evenly spaced planes: only the gap between planes 0 and 1
                         // is measured.
