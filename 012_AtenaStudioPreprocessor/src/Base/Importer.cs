@@ -74,7 +74,16 @@ namespace AtenaStudio.Preprocessor.Base
 
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // The event carries no arguments, so subscribers see neither e.Error nor e.Cancelled.
+            // The event carries no arguments, so a failed import is reported here. Subscribers
+            // still run to finish the import; a cancel reaches them through
+            // ActiveState.CancellingImportDeserialization.
+            if (e.Error != null)
+            {
+                Log.FatalError("Error processing file.", e.Error.Message);
+
+                MessageBoxExt.Error("Error processing file", e.Error.Message);
+            }
+
             RunWorkerCompleted?.Invoke();
         }
 
