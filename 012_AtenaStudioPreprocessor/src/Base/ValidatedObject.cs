@@ -42,9 +42,9 @@ namespace AtenaStudio.Preprocessor.Base
 
         protected ValidatedObject(ValidatedObject cloneObject)
         {
-            // This copies the dictionary but shares the inner lists, so clearing one property's
-            // errors on either object also clears them on the other.
-            _propertyErrors = new Dictionary<string, List<string>>(cloneObject.PropertyErrors);
+            // This copies the dictionary and each inner list, so clearing one property's
+            // errors on either object leaves the other untouched.
+            _propertyErrors = cloneObject.PropertyErrors.ToDictionary(kvp => kvp.Key, kvp => new List<string>(kvp.Value));
         }
 
         #endregion Constructor
@@ -198,8 +198,8 @@ namespace AtenaStudio.Preprocessor.Base
             if (_rules.ContainsKey(propertyName))
             {
                 ClearErrors(propertyName);
-                // With no value given, the current property value is validated; a null value makes
-                // the unit check below throw.
+                // With no value given, the current property value is validated; a null value skips
+                // the unit lookup below.
                 var valueString = propertyValue ?? this.ValueOf(propertyName); // get object and value from this
                 // now find a property with the same name + Unit;, if there is one we give that property to the validator here
                 var unitPropertyName = propertyName + "Unit";
@@ -210,7 +210,7 @@ namespace AtenaStudio.Preprocessor.Base
                 string unitName = null;
                 double s;
                 // If there is a corresponding UnitName property, e.g., DeltaXUnit for DeltaX, then validate by converting the DeltaX from the given to the default units
-                if (unitProperty != null && double.TryParse(valueString.ToString(), out s) && (this.ValueOf(unitProperty.Name) != null))
+                if (unitProperty != null && valueString != null && double.TryParse(valueString.ToString(), out s) && (this.ValueOf(unitProperty.Name) != null))
                 {
                     unitName = this.ValueOf(unitProperty.Name).ToString();
                     ratio = UnitsConverter.GetRatioBetweenGivenAndDefaultUnits(unitName);
@@ -388,9 +388,8 @@ namespace AtenaStudio.Preprocessor.Base
                 _propertyErrors[propertyName].Clear();
             }
 
-            // Only HasErrors is re-notified; ErrorsChanged is not raised, so bindings that listen
-            // to it keep showing the cleared messages.
-            RaisePropertyChanged(nameof(HasErrors), true);
+            // ErrorsChanged is raised for the property, and HasErrors is re-notified with it.
+            OnPropertyErrorsChanged(propertyName);
         }
 
         public virtual void ClearAllErrors()
