@@ -1162,6 +1162,19 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
         }
 
         /// <summary>
+        /// Undo to a mark set after the last step undoes nothing, with an empty redo stack.
+        /// </summary>
+        [TestMethod]
+        public void UndoToMark_RightAfterTheMark_UndoesNothing()
+        {
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])");
+            UndoRedoSetMarkCommand.Instance.Execute(null);
+
+            UndoToMarkCommand.Instance.Execute(null);
+            Assert.AreEqual(1, DataCenter.Instance.GmCurves.Count);
+        }
+
+        /// <summary>
         /// Two Applies of the Delete panel are two undo steps, each undone with its history line.
         /// Apply shows the wait cursor, which needs an STA thread.
         /// </summary>

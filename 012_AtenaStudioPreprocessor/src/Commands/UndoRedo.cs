@@ -125,9 +125,10 @@ namespace AtenaStudio.Preprocessor.Commands
             // Read before Push, because a push onto a full stack drops the oldest record, which is
             // then reported.
             bool wasMaxSize = UndoStack.HasMaxSize;
+            var dropped = wasMaxSize ? UndoStack.InnerLinkedList.Last.Value : null;
             UndoStack.Push(record);
             if (wasMaxSize)
-                SizeOfUndoStackLimited?.Invoke(UndoStack.InnerLinkedList.Last.Value);
+                SizeOfUndoStackLimited?.Invoke(dropped);
             UndoText = record.Command.UndoRedoText;
             RaisePropertyChanged("UndoStackCount", true);
             RaisePropertyChanged("UndoText", true);
@@ -137,9 +138,10 @@ namespace AtenaStudio.Preprocessor.Commands
         private void AddRedo(UndoRedoGlobalStackRecord record)
         {
             bool wasMaxSize = RedoStack.HasMaxSize;
+            var dropped = wasMaxSize ? RedoStack.InnerLinkedList.Last.Value : null;
             RedoStack.Push(record);
             if (wasMaxSize)
-                SizeOfRedoStackLimited?.Invoke(RedoStack.InnerLinkedList.Last.Value);
+                SizeOfRedoStackLimited?.Invoke(dropped);
             RedoText = record.Command.UndoRedoText;
             RaisePropertyChanged("RedoStackCount", true);
             RaisePropertyChanged("RedoText", true);
@@ -271,9 +273,12 @@ namespace AtenaStudio.Preprocessor.Commands
                 UndoText = "";
             RaisePropertyChanged("UndoStackCount", true);
             RaisePropertyChanged("UndoText", true);
-            // Assumes at least one record was undone; if the mark equals the current count, the
-            // redo stack may be empty here.
-            RedoText = RedoStack.Peek().Command.UndoRedoText;
+            // If the mark equals the current count, nothing was undone and the redo stack may be
+            // empty here.
+            if (RedoStack.Count > 0)
+                RedoText = RedoStack.Peek().Command.UndoRedoText;
+            else
+                RedoText = "";
             RaisePropertyChanged("RedoStackCount", true);
             RaisePropertyChanged("RedoText", true);
             UndoRedoWasDone?.Invoke();
