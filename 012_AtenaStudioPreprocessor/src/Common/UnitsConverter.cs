@@ -232,7 +232,7 @@ namespace AtenaStudio.Preprocessor.Common
 				}
 				else if (toUnits == "°F")
 				{
-					return value * toConvCoeffs.Item1 + toConvCoeffs.Item2;
+					return condensedValue * toConvCoeffs.Item1 + toConvCoeffs.Item2;
 				}
 				return condensedValue;
 			}
@@ -277,11 +277,11 @@ namespace AtenaStudio.Preprocessor.Common
 			string unit = value.Remove(0, number.Length);
 			// The degree sign goes before the first C, or failing that the first F, so "20C" gives
 			// "°C".
-			if (unit.Contains('C'))
+			if (unit.Contains('C') && !unit.Contains('°'))
 			{
 				unit = unit.Insert(unit.IndexOf('C'), "°");
 			}
-			else if(unit.Contains('F'))
+			else if(unit.Contains('F') && !unit.Contains('°'))
 			{
 				unit = unit.Insert(unit.IndexOf('F'), "°");
 			}
