@@ -14,7 +14,7 @@ namespace AtenaStudio.Preprocessor.Extensions
 		/// </summary>
 		public static double ToBaseUnit(this object value, string userUnit, MessageDisplayType errorDisplay)
 		{
-			if(!ParserHelper.TryParse(value.ToString().Replace(",", "."), out double resultValue, errorDisplay, true)) return (double)value;
+			if(!ParserHelper.TryParse(value.ToString().Replace(",", "."), out double resultValue, errorDisplay, true)) return resultValue;
 
 			string quantity = UnitsConverter.GetQuantityFor(userUnit);
 
