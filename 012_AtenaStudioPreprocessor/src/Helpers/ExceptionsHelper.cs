@@ -37,7 +37,10 @@ namespace AtenaStudio.Preprocessor.Helpers
         {
             // Breaks into the debugger only when one is attached. Otherwise the call has no effect
             // for the user.
-            Debugger.Break();
+            if (Debugger.IsAttached)
+            {
+                Debugger.Break();
+            }
         }
     }
 }
