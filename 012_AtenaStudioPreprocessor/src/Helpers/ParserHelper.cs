@@ -177,9 +177,11 @@ namespace AtenaStudio.Preprocessor.Helpers
                     typeof(Color),
                     () => {
                         // ColorConverter.ConvertFromString throws FormatException on unrecognised
-                        // text instead of returning null, so that exception propagates out of
-                        // TryParse.
-                        var parsed = ColorConverter.ConvertFromString(text);
+                        // text instead of returning null, so that exception is caught and treated
+                        // as a parse error.
+                        object parsed;
+                        try { parsed = ColorConverter.ConvertFromString(text); }
+                        catch (FormatException) { parsed = null; }
                         if (parsed is null)
                             errorType = _colorText;
                         else
@@ -189,7 +191,9 @@ namespace AtenaStudio.Preprocessor.Helpers
                 {
                     typeof(Color4),
                     () => {
-                        var parsed = ColorConverter.ConvertFromString(text);
+                        object parsed;
+                        try { parsed = ColorConverter.ConvertFromString(text); }
+                        catch (FormatException) { parsed = null; }
                         if (parsed is null)
                             errorType = _colorText;
                         else
