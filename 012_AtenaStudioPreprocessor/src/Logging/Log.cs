@@ -229,19 +229,19 @@ namespace AtenaStudio.Preprocessor.Logging
         public void EndEvent(string shortMessage, string detailedMessage = null, int decimals = 1, MessageType messageType = MessageType.Event)
         {
             TimeSpan elapsedTimeSpan;
-            // The outer stopwatch is stopped first whenever it runs, so with nested events the
-            // first EndEvent reports the outer time and the second the inner one.
-            if (_stopWatch.IsRunning)
-            {
-                _stopWatch.Stop();
-                elapsedTimeSpan = _stopWatch.Elapsed;
-                _stopWatch.Reset();
-            }
-            else if (_innerStopWatch.IsRunning)
+            // The inner stopwatch is stopped first whenever it runs, so with nested events the
+            // first EndEvent reports the inner time and the second the outer one.
+            if (_innerStopWatch.IsRunning)
             {
                 _innerStopWatch.Stop();
                 elapsedTimeSpan = _innerStopWatch.Elapsed;
                 _innerStopWatch.Reset();
+            }
+            else if (_stopWatch.IsRunning)
+            {
+                _stopWatch.Stop();
+                elapsedTimeSpan = _stopWatch.Elapsed;
+                _stopWatch.Reset();
             }
             else
             {
