@@ -217,16 +217,16 @@ namespace AtenaStudio.Preprocessor.Scripting
             for (int i = 0; i < lines.Length; i++)
             {
                 // An empty array trims all white space, so indented '#' lines are converted too,
-                // and the indentation is dropped.
+                // and the indentation is kept in front of the call.
                 string line = lines[i].TrimStart(Array.Empty<char>());
                 if (line.StartsWith("#"))
                 {
-                    line = line.Substring(1, line.Length - 1);
-                    // For example "# Step 1" becomes "comment(text=' Step 1')"; a quote inside the
-                    // comment text ends the Python string early.
+                    line = line.Substring(1, line.Length - 1).Replace("\\", "\\\\").Replace("'", "\\'");
+                    // For example "# Step 1" becomes "comment(text=' Step 1')"; backslashes and
+                    // quotes inside the comment text are escaped.
                     line = line.Insert(0, "comment(text='");
                     line = line.Insert(line.Length, "')");
-                    lines[i] = line;
+                    lines[i] = lines[i].Substring(0, lines[i].Length - lines[i].TrimStart(Array.Empty<char>()).Length) + line;
                 }
             }
 
