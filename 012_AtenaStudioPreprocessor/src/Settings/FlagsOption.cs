@@ -108,7 +108,7 @@ namespace AtenaStudio.Preprocessor.Settings
         {
             get
             {
-                return _value;
+                return (T)Enum.ToObject(typeof(T), _intValue);
             }
         }
         
@@ -159,8 +159,8 @@ namespace AtenaStudio.Preprocessor.Settings
 
             foreach (var item in names)
             {
-                // Only the member whose name exactly equals the default value is checked at start.
-                if (item == typeof(T).GetEnumName(_defaultValue))
+                // A member is checked at start when any of its bits is set in the default mask.
+                if (((int)Enum.Parse(typeof(T), item) & _defaultIntValue) != 0)
                 {
                     Selected.Add(true);
                 }
