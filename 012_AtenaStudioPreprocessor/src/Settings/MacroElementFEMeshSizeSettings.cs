@@ -152,6 +152,8 @@ namespace AtenaStudio.Preprocessor.Settings
             TDirectionSize = properties.TDirectionSize;
             TDirectionSizeUnit = properties.TDirectionSizeUnit;
             TDirectionDivisions = properties.TDirectionDivisions;
+
+            SetRules();
         }
 
         public bool UseRDirectionSize { get; set; }
