@@ -507,7 +507,7 @@ namespace AtenaStudio.Preprocessor.Settings
 
             //add only those files that come from PRE (and do not consider other garbage files)
             string[] autoSaveFiles = Directory.GetFiles(AutoSaveDirectoryPath)
-                                              .Where(f => f.Contains(AutoSaveNameWithoutTime))
+                                              .Where(f => Path.GetFileName(f).StartsWith(AutoSaveNameWithoutTime + "_"))
                                               .ToArray();
 			var numOfSavedFiles = autoSaveFiles.Length;
 
