@@ -1526,17 +1526,17 @@ namespace AtenaStudio.Preprocessor.Settings
             _savedShowShellBeamLCSs = ShowShellBeamLCSs;
             _savedShowAxisymmetricPreview = ShowAxisymmetricPreview;
 
-            // Colours are read through their getters. The snapshot therefore holds style-adjusted
-            // values: alpha per the current display style, the contrast colour for points and
-            // curves in outline styles, and the background colour for surfaces and 2D interfaces
-            // in HiddenLines.
-            _savedPointColor = PointColor;
-            _savedCurveColor = CurveColor;
-            _savedSurfaceColor = SurfaceColor;
+            // Points, curves, surfaces and 2D interfaces are read from their backing fields, so
+            // the snapshot holds the stored colours rather than the contrast or background colour
+            // that the outline and hidden-line styles substitute. The other colours are read
+            // through their getters.
+            _savedPointColor = _pointColor;
+            _savedCurveColor = _curveColor;
+            _savedSurfaceColor = _surfaceColor;
             _savedSurfaceSelectionLineColor = SurfaceSelectionLineColor;
             _savedSolidColor = SolidColor;
             _savedSolidSelectionLineColor = SolidSelectionLineColor;
-            _savedInterface2dColor = Interface2dColor;
+            _savedInterface2dColor = _interface2dColor;
             _savedInterface2dSelectionLineColor = Interface2dSelectionLineColor;
             _savedInterface3dColor = Interface3dColor;
             _savedInterface3dSelectionLineColor = Interface3dSelectionLineColor;
