@@ -69,10 +69,11 @@ namespace SARA_Science.Utils
             public static extern void SetSeed(Int32 seed);
 
             /// <summary>
-            /// Returns false when the file cannot be loaded; the value is marshalled as a 4-byte
-            /// Win32 BOOL.
+            /// Returns false when the file cannot be loaded; the value is marshalled as a 1-byte
+            /// C++ bool.
             /// </summary>
             [DllImport("Freet.dll", CharSet = CharSet.Ansi, EntryPoint = "?LHSLoadFile@@YA_NPEBD@Z")]
+            [return: MarshalAs(UnmanagedType.I1)]
             public static extern bool LoadFile([MarshalAs(UnmanagedType.LPStr)] string name);
 
             [DllImport("Freet.dll", CharSet = CharSet.Ansi, EntryPoint = "?LHSSaveFile@@YAXPEBD@Z")]
