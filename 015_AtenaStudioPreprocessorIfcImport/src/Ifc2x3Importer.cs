@@ -183,7 +183,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                         if (ifcBE is IfcWallStandardCase)
                         {
                             SolveWallStandardCase((IfcWallStandardCase)ifcBE);
-                            return;
+                            continue;
                         }
                         eType = new BEWallType(BEWallSubtype.Phantom, ifcBE.Name);
                     }
@@ -302,9 +302,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
         private CcPoint3d GetOrigin(IfcObjectPlacement placement, IfcCartesianTransformationOperator3D transOperator)
         {
-            // The placement must be an IfcLocalPlacement, because the cast result is used
-            // directly. A relative placement that is not 3D leaves the location part at zero.
-            IfcAxis2Placement3D ifcPlacement = (placement as IfcLocalPlacement).RelativePlacement as IfcAxis2Placement3D;
+            // A placement that is not an IfcLocalPlacement, or a relative placement that is not
+            // 3D, leaves the location part at zero.
+            IfcAxis2Placement3D ifcPlacement = placement is IfcLocalPlacement ? ((IfcLocalPlacement)placement).RelativePlacement as IfcAxis2Placement3D : null;
 
             double xStart = ifcPlacement == null ? 0 : ifcPlacement.Location.X * LengthFactor;
             double yStart = ifcPlacement == null ? 0 : ifcPlacement.Location.Y * LengthFactor;
@@ -343,8 +343,13 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         /// <returns>The IFCShapeModel.</returns>
         private IfcShapeModel GetShapeModel(IfcBuildingElement bElement)
         {
-            // The element must have a Representation. Only its shape models are taken into
-            // account.
+            // An element without a Representation has no geometry. Only its shape models are taken
+            // into account.
+            if (bElement.Representation == null)
+            {
+                Log.Error("No geometry found");
+                return null;
+            }
             var shapeModels = bElement.Representation.Representations.OfType<IfcShapeModel>();
             var shapeModelsCount = shapeModels.Count();
             if (shapeModelsCount == 0)

@@ -203,9 +203,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
         CcPoint3d GetOrigin(IfcObjectPlacement placement, IfcCartesianTransformationOperator3D transOperator)
         {
-            // The placement must be an IfcLocalPlacement, or this line throws. A relative
-            // placement that is not an IfcAxis2Placement3D contributes a zero offset.
-            var rp = (placement as IfcLocalPlacement).RelativePlacement as IfcAxis2Placement3D;
+            // A placement that is not an IfcLocalPlacement, or a relative placement that is not
+            // an IfcAxis2Placement3D, contributes a zero offset.
+            var rp = placement is IfcLocalPlacement ? ((IfcLocalPlacement)placement).RelativePlacement as IfcAxis2Placement3D : null;
             double x = rp == null ? 0 : rp.Location.X * LengthFactor;
             double y = rp == null ? 0 : rp.Location.Y * LengthFactor;
             double z = rp == null ? 0 : rp.Location.Z * LengthFactor;
