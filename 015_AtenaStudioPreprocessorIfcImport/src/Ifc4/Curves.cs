@@ -94,9 +94,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import.Ifc4
                 return CcCompoundCurveCreator.Create(curveList);
             }
 
-            // A single line segment uses only its first two indices, so any further indices in
-            // that segment are ignored.
-            if (segments.Count == 1)
+            // A single line segment with exactly two indices gives one line; any other case is
+            // built as a polyline below.
+            if (segments.Count == 1 && (segments[0].Value as IList<IfcPositiveInteger>).Count == 2)
             {
                 IIfcSegmentIndexSelect segment = segments[0];
                 var values = segment.Value as IList<IfcPositiveInteger>;
