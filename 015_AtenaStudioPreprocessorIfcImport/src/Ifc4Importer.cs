@@ -266,7 +266,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
         private IfcShapeModel GetShapeModel(IfcBuildingElement bElement)
         {
-            // The element must have a Representation, or this line throws.
+            // An element without a Representation has no geometry and is skipped.
+            if (bElement.Representation == null)
+                return null;
             IEnumerable<IfcShapeModel> shapeModels = bElement.Representation.Representations.OfType<IfcShapeModel>();
 
             int count = shapeModels.Count();
