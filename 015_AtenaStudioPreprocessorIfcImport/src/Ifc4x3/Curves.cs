@@ -95,10 +95,10 @@ namespace AtenaStudio.Preprocessor.Ifc.Import.Ifc4x3
 
             // there are no arcs
             // simplest line
-            if (segments.Count == 1)
+            if (segments.Count == 1 && (segments[0].Value as System.Collections.Generic.IList<Xbim.Ifc4.MeasureResource.IfcPositiveInteger>).Count == 2)
             {
-                // A single segment is treated as one line through its first two indices; any
-                // further indices are ignored.
+                // A single segment of two indices is treated as one line through them; longer
+                // segments are grouped into a polyline below.
                 var ind = (segments[0].Value as System.Collections.Generic.IList<Xbim.Ifc4.MeasureResource.IfcPositiveInteger>);
                 int ind1 = (int)ind[0] - 1;
                 int ind2 = (int)ind[1] - 1;
