@@ -75,11 +75,11 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             string msg = String.Format("IFC geometric set ID={0} cannot be imported.", geomSet.EntityLabel);
             foreach (IIfcGeometricSetSelect shape in geomSet.Elements)
             {
-                // Unsupported elements ahead of a supported one break into the debugger and the
+                // Unsupported elements ahead of a supported one are logged and the
                 // loop moves on to the next element.
                 if ((shape as IIfcSurfaceOfLinearExtrusion) != null) return ImportIfcSurfaceOfLinearExtrusion(shape as IIfcSurfaceOfLinearExtrusion, ref tMatrix);
                 else if ((shape as IIfcSurfaceOfRevolution) != null) return ImportIfcSurfaceOfRevolution(shape as IIfcSurfaceOfRevolution, ref tMatrix);
-                else Debugger.Break();
+                else ActiveState.Log.Error(msg);
             }
             return null;
         }
