@@ -208,10 +208,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 if (materialProfiles != null)
                 {
                     var firstMaterialProfile = materialProfiles.FirstOrDefault();
-                    if (firstMaterialProfile != null)
+                    if (firstMaterialProfile != null && firstMaterialProfile.Material != null)
                     {
-                        // Unlike the layer branches, this one does not check the profile's
-                        // Material for null before the cast.
+                        // Like the layer branches, a profile without a material leaves ifcId at 0.
                         ifcId = ((IPersistEntity)(firstMaterialProfile.Material)).EntityLabel;
                     }
 
@@ -312,7 +311,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 if (materialProfiles != null)
                 {
                     var firstMaterialProfile = materialProfiles.FirstOrDefault();
-                    if (firstMaterialProfile != null)
+                    if (firstMaterialProfile != null && firstMaterialProfile.Material != null)
                     {
                         ifcId = ((IPersistEntity)(firstMaterialProfile.Material)).EntityLabel;
                     }
