@@ -204,7 +204,8 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 				}
 				else if (IfcLocalPlacements.Count == 1)
 				{
-					GlobalPlacements.Add(IfcLocalPlacements[0].EntityLabel, ((IIfcAxis2Placement3D)IfcLocalPlacements[0].RelativePlacement).ToCcLocalPlacement());
+					var singlePlacement = IfcLocalPlacements.Values.First();
+					GlobalPlacements.Add(singlePlacement.EntityLabel, ((IIfcAxis2Placement3D)singlePlacement.RelativePlacement).ToCcLocalPlacement());
 				}
 				else
 				{
@@ -248,13 +249,13 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 				}
 				else
 				{
-					// The child's own axes form a rotation about the zero point; applying it to
-					// each parent axis gives the composed world orientation, and the results are
+					// The parent's axes form a rotation about the zero point; applying it to
+					// each child axis gives the composed world orientation, and the results are
 					// rescaled to unit length.
-					var matrix = CcTMatrix.Create(CcPoint3d.Zero, localPlacementChild.XAxis, localPlacementChild.YAxis, localPlacementChild.ZAxis);
-					localPlacementChild.XAxis = matrix.Transform(globalPlacement.XAxis).ToUnitVector();
-					localPlacementChild.YAxis = matrix.Transform(globalPlacement.YAxis).ToUnitVector();
-					localPlacementChild.ZAxis = matrix.Transform(globalPlacement.ZAxis).ToUnitVector();
+					var matrix = CcTMatrix.Create(CcPoint3d.Zero, globalPlacement.XAxis, globalPlacement.YAxis, globalPlacement.ZAxis);
+					localPlacementChild.XAxis = matrix.Transform(localPlacementChild.XAxis).ToUnitVector();
+					localPlacementChild.YAxis = matrix.Transform(localPlacementChild.YAxis).ToUnitVector();
+					localPlacementChild.ZAxis = matrix.Transform(localPlacementChild.ZAxis).ToUnitVector();
 				}
 				// Add throws on a repeated entity label, so a placement reached along two paths
 				// stops the import here.
