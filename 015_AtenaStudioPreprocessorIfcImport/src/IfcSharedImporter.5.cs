@@ -298,9 +298,8 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     if (IfcImportSettings.CreateSurfacesInsteadOfInvalidSolids)
                     {
                         AtnSettings.ActiveState.Log.Information(string.Format("Trying to create surfaces of IfcFaceteBrep ID={0}.", solid.EntityLabel));
-                        // The fallback is given all faces without holes, not only those of the
-                        // failed group, so it runs once for every group that fails.
-                        ImportSurfaces(noHolegSurfaces, ref tMatrix);
+                        // The fallback is given only the faces of the failed group.
+                        ImportSurfaces(surfaceGroup.OfType<CcPolygonalSurface>().ToList(), ref tMatrix);
                     }
                 }
             }
