@@ -230,6 +230,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 				if(ccPolygon.IsValid)
 				{
 					ccSurface = CcPolygonalSurface.Create(ccPolygon);
+					if(ccSurface != null && !tMatrix.IsIdentity) ccSurface.Transform(ref tMatrix);
 				}
 			}
 
