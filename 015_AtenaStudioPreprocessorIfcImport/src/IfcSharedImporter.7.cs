@@ -147,7 +147,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
             if (IfcImportSettings.RemoveUnassignedElementTypes)
             {
-                foreach (var id in ids)
+                foreach (var id in ids.ToList())
                 {
                     DataCenter.Instance.ElementTypes.Remove(id, false);
                 }
@@ -505,6 +505,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                                                             {
                                                                 foreach (var reinforcingShape in reinforcingItems) 
                                                                 {
+                                                                    reinforcingCurve = null;
                                                                     // Each supported swept shape gives a curve along its
                                                                     // directrix, not a solid. The bar is then modelled
                                                                     // as a line.
