@@ -45,12 +45,11 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         }
         GmCurve ImportIfcExtrudedAreaSolidDirectrix(IIfcExtrudedAreaSolid solid, ref CcTMatrix tMatrix, int importedId = 0)
         {
-            // The directrix runs from the placement origin along ExtrudedDirection exactly as
-            // given. Its length therefore follows the direction vector's magnitude, not the
-            // solid's Depth.
+            // The directrix runs from the placement origin along ExtrudedDirection, scaled by
+            // the solid's Depth in model units.
             var startPt = ((IIfcPlacement)solid.Position).Location.ToCcPoint3d();
             var dirVec = solid.ExtrudedDirection.ToCcVector3d();
-            var endPt = startPt + dirVec;
+            var endPt = startPt + dirVec * (double)solid.Depth * IfcImportParams.LengthFactor;
 
             // Translate and rotate wrt placement.
             startPt.Transform(ref tMatrix);
