@@ -414,7 +414,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
       if (byType.BendingParameters != null && byType.BendingParameters.Any())
       {
         // The bending parameter values are the dictionary keys, so two parameters with the same
-        // numeric value make Add throw an ArgumentException.
+        // numeric value share one entry.
         barProps.BendingParameters = new Dictionary<Double, String>(byType.BendingParameters.Count);
         foreach (var p in byType.BendingParameters)
         {
@@ -450,7 +450,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             }
             else { System.Diagnostics.Debugger.Break(); }
           }
-          barProps.BendingParameters.Add(value, units);
+          barProps.BendingParameters[value] = units;
         }
       }
     }
