@@ -184,9 +184,10 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
                             CcMessageLog.EndBatch();
                             
                             if(!res) {
-                                // Only the local variable is restored; the list still holds the
-                                // instance that was added before the hole attempt.
+                                // The copy replaces both the local variable and the list entry
+                                // added before the hole attempt.
                                 tempSurface = originalTempSurface;
+                                surfaces[surfaces.Count - 1] = tempSurface;
                                 string details = CcMessageLog.BatchErrorDetails();
                                 ActiveState.Log.Error(errMsg, "Cannot add hole to surface" + "\nGL ERROR: " + details);
                                 Debugger.Break();

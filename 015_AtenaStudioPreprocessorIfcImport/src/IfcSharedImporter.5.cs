@@ -201,10 +201,10 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     {
                         if (!faceWithoutHole.AddHoleSurfaceAndUpdateMesh(holeSurface, CcSurfaceMeshLevel.All))
                         {
-                            // Reassigning the local variable does not change the entry already
-                            // added to noHolegSurfaces, which keeps the object that received the
-                            // holes before the failure.
+                            // The backup replaces both the local variable and the entry already
+                            // added to noHolegSurfaces.
                             faceWithoutHole = backupSurface;
+                            noHolegSurfaces[noHolegSurfaces.Count - 1] = backupSurface as CcPolygonalSurface;
                             break;
                         }
                     }

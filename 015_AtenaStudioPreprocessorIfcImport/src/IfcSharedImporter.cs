@@ -75,9 +75,8 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                         {
                             foreach (var holeSurface in polygonalSurface.HoleSurfaces)
                             {
-                                if (holeSurface is not CcPolygonalSurface)
+                                if (holeSurface is CcPolygonalSurface)
                                 {
-                                    Debugger.Break();
                                     var pSurface = holeSurface as CcPolygonalSurface;
                                     if (pSurface == null)
                                     {
@@ -86,6 +85,10 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                                     foreach (var vertex in pSurface.Polygon)
                                         points3d.Add(vertex);
                                     lineSegments.AddRange(pSurface.Polygon.GetSegments());
+                                }
+                                else
+                                {
+                                    Debugger.Break();
                                 }
                             }
                         }
@@ -226,6 +229,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                                 {
                                     //In cazul in care integrarea nu reuseste, renuntam complet la noua suprafata plana cu contururi interioare
                                     surface = backupSurface; // Nu folositi surface.DuplicateSurface(); inseamna ca trebuie sa stergeti si refaceti
+                                    outerPolygonalSurfaces[outerPolygonalSurfaces.Count - 1] = backupSurface as CcPolygonalSurface;
                                     break;
                                 }
                             }
@@ -394,7 +398,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 // the same coordinates use the same CcPoint.
                 var startVertex = points.Where(v => v.Location ==line.StartPoint).FirstOrDefault();
                 var endVertex = points.Where(v => v.Location == line.EndPoint).FirstOrDefault();
-                curves.Add(CcLineCurve.Create(startVertex, endVertex));
+                var lineCurve = CcLineCurve.Create(startVertex, endVertex);
+                if (lineCurve != null)
+                    curves.Add(lineCurve);
             }
             //Pentru fiecare suprafata plana, construim explicit suprafata, utilizand curbele convertite anterior
             foreach (var polySurface in polygonalSurfaces)
