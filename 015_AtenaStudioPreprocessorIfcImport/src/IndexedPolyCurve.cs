@@ -116,9 +116,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
 					if (IndexList.Count == 0) {
 						return CcPolylineCurve.Create(new CcPolyline(points));
 					}
-					else if (IndexList.Count == 1) {
-						// A single line segment uses only its first two indices, so any further
-						// points in it are dropped.
+					else if (IndexList.Count == 1 && IndexList[0].Indices.Count == 2) {
+						// A single line segment with exactly two indices becomes a straight line;
+						// longer segments are built as a polyline below.
 						var e = IndexList[0].Indices;
 						int i1 = e[0];
 						int i2 = e[1];
