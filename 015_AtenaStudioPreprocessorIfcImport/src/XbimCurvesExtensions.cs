@@ -207,7 +207,8 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     // Nested composite curves are flattened into this list using the same tMatrix,
                     // so their segments take part in the tiny-segment pass and the joining pass.
                     var compCurve = ToCcPolyCurve(curveSegment.ParentCurve as IIfcCompositeCurve, ref tMatrix);
-                    curves.AddRange(compCurve.SegmentCurves);
+                    if (compCurve != null)
+                        curves.AddRange(compCurve.SegmentCurves);
                 }
                 else
                 {
@@ -223,7 +224,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 var indexToRemove = new List<int>();
                 for (int i = 0; i < curves.Count; i++)
                 {
-                    if (curves[i].IsTiny())
+                    if (curves[i].IsTiny() && curves.Count > 1)
                         indexToRemove.Add(i);
                 }
 
@@ -234,7 +235,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     // indexToRemove for this pass.
                     for (int i = (curves.Count - 1); i >= 0; i--)
                     {
-                        if (indexToRemove.Contains(i))
+                        if (indexToRemove.Contains(i) && curves.Count > 1)
                         {
                             if (i == (curves.Count - 1))
                             {
@@ -320,6 +321,9 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 CcMessageLog.BatchErrorDetails();
                 Debugger.Break();
             }
+
+            if (compoundCurve == null)
+                return null;
 
             // A vertex shared by more than two parents still references curves that were replaced
             // or dropped while tiny segments were merged. Only parents that belong to the final
@@ -512,10 +516,15 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             CcEllipse ellipse = ifcEllipse.ToCcEllipse();
 
-            // The interval is taken as computed, with no unwrap across 2π, unlike the circle
-            // overload.
+            // Unwraps the end parameter past 2π, as in the circle overload, so the interval
+            // stays increasing.
             if (ellipse.ClosestParameter(pnt1, out double t1) && ellipse.ClosestParameter(pnt2, out double t2))
+            {
+                if (t1 > t2)
+                    t2 += CcAngle.DoublePI;
+
                 return new CcEllipticArc(ellipse, new CcInterval(t1, t2));
+            }
 
             return CcEllipticArc.Unset;
         }
@@ -548,10 +557,10 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         {
             var line = ifcLine.ToCcLine();
 
-            // IFC line parameters are scaled by the direction's magnitude, so they are divided by
-            // it here. For example, with |Dir| = 2 and t = 4, the point lies 2 units along the
-            // unit direction, assuming CcLine normalizes Dir.
-            var magnitude = 1 / ifcLine.Dir.Magnitude;
+            // IFC line parameters are scaled by the direction's magnitude, so they are multiplied
+            // by it and the length factor here. For example, with |Dir| = 2 and t = 4, the point
+            // lies 8 file units along the unit direction, assuming CcLine normalizes Dir.
+            var magnitude = ifcLine.Dir.Magnitude * IfcImportParams.LengthFactor;
                 
             var pnt1 = line.PointAt(t1 * magnitude);
             var pnt2 = line.PointAt(t2 * magnitude);
