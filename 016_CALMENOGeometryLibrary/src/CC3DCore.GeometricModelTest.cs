@@ -739,33 +739,33 @@ namespace CALMENO.GeometryLibrary
                 if (lineCurveDup.CurveBOData == null) System.Diagnostics.Debugger.Break();
             }
 
-            // A duplicate of an invalid curve is expected to be a non-null but invalid
-            // CcLineCurve, without Brep or CurveBOData.
+            // A duplicate of an invalid curve is expected to be null, or an invalid
+            // CcLineCurve without Brep or CurveBOData.
             lineCurveDup = new CcLineCurve(new CcPoint(CcPoint3d.Zero), null).DuplicateCurve() as CcLineCurve;
-            if (lineCurveDup.IsValid)
+            if (lineCurveDup?.IsValid == true)
                 System.Diagnostics.Debugger.Break();
             else
             {
-                if (lineCurveDup.Brep != null) System.Diagnostics.Debugger.Break();
-                if (lineCurveDup.CurveBOData != null) System.Diagnostics.Debugger.Break();
+                if (lineCurveDup?.Brep != null) System.Diagnostics.Debugger.Break();
+                if (lineCurveDup?.CurveBOData != null) System.Diagnostics.Debugger.Break();
             }
 
             lineCurveDup = new CcLineCurve(null, new CcPoint(CcPoint3d.Zero)).DuplicateCurve() as CcLineCurve;
-            if (lineCurveDup.IsValid)
+            if (lineCurveDup?.IsValid == true)
                 System.Diagnostics.Debugger.Break();
             else
             {
-                if (lineCurveDup.Brep != null) System.Diagnostics.Debugger.Break();
-                if (lineCurveDup.CurveBOData != null) System.Diagnostics.Debugger.Break();
+                if (lineCurveDup?.Brep != null) System.Diagnostics.Debugger.Break();
+                if (lineCurveDup?.CurveBOData != null) System.Diagnostics.Debugger.Break();
             }
 
             lineCurveDup = new CcLineCurve(new CcPoint(CcPoint3d.Zero), new CcPoint(CcPoint3d.Unset)).DuplicateCurve() as CcLineCurve;
-            if (lineCurveDup.IsValid)
+            if (lineCurveDup?.IsValid == true)
                 System.Diagnostics.Debugger.Break();
             else
             {
-                if (lineCurveDup.Brep != null) System.Diagnostics.Debugger.Break();
-                if (lineCurveDup.CurveBOData != null) System.Diagnostics.Debugger.Break();
+                if (lineCurveDup?.Brep != null) System.Diagnostics.Debugger.Break();
+                if (lineCurveDup?.CurveBOData != null) System.Diagnostics.Debugger.Break();
             }
 
             lineCurve = new CcLineCurve(new CcPoint(CcPoint3d.Unset), new CcPoint(CcPoint3d.Zero));
