@@ -182,8 +182,8 @@ namespace CALMENO.GeometryLibrary
         /// <returns>True if the angle is right, false otherwise.</returns>
         public static bool IsRight(double angle, double tolerance)
         {
-            // Correct keeps the sign of the angle, so -π/2 is not seen as a right angle here.
-            return Math.Abs(Correct(angle) - Deg90) <= tolerance;
+            // Correct keeps the sign of the angle, so its magnitude is compared, and -π/2 is seen as a right angle here.
+            return Math.Abs(Math.Abs(Correct(angle)) - Deg90) <= tolerance;
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace CALMENO.GeometryLibrary
         /// <returns>True if the angle is straight, false otherwise.</returns>
         public static bool IsStraight(double angle, double tolerance)
         {
-            return Math.Abs(Correct(angle) - Deg180) <= tolerance;
+            return Math.Abs(Math.Abs(Correct(angle)) - Deg180) <= tolerance;
         }
 
         /// <summary>
@@ -240,7 +240,7 @@ namespace CALMENO.GeometryLibrary
         /// <returns>True if the angle is right-reflex, false otherwise.</returns>
         public static bool IsRightReflex(double angle, double tolerance)
         {
-            return Math.Abs(Correct(angle) - Deg270) <= tolerance;
+            return Math.Abs(Math.Abs(Correct(angle)) - Deg270) <= tolerance;
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace CALMENO.GeometryLibrary
         /// <returns>True if the angle is full, false otherwise.</returns>
         public static bool IsFull(double angle, double tolerance)
         {
-            return Math.Abs(Correct(angle) - Deg360) <= tolerance;
+            return Math.Abs(Math.Abs(Correct(angle)) - Deg360) <= tolerance;
         }
 
         /// <summary>
