@@ -110,9 +110,10 @@ namespace CALMENO.GeometryLibrary
 
             if (!IsValid) return null;
 
-            // The outer surface is built by the base class. It can be null, and a later
-            // AddHoleSurfaceAndUpdateMesh call on it would then throw.
+            // The outer surface is built by the base class. It can be null, and then null is
+            // returned with the errors.
             CcSurface newSurface = base.CreateSurface(ref tMatrix, out errors);
+            if (newSurface == null) return null;
 
             if ((HolesCurves != null) && (HolesCurves.Any()))
             {
