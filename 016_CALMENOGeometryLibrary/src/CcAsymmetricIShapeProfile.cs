@@ -83,8 +83,8 @@ namespace CALMENO.GeometryLibrary
         #region Methods
 
         /// <summary>
-        /// Only the seven dimensions passed to the constructor are scaled and carried over. The top
-        /// fillet radius, both edge radii and both slopes keep their default of zero on the copy.
+        /// The seven dimensions passed to the constructor, the top fillet radius and both edge radii
+        /// are scaled and carried over. Both slopes are carried over unscaled.
         /// </summary>
         internal override CcProfile CreateDerived(CcPlane plane, double scale)
         {
@@ -96,7 +96,14 @@ namespace CALMENO.GeometryLibrary
             double rbf = BottomFlangeFilletRadius * scale;
             double tfw = TopFlangeWidth * scale;
             double tf = TopFlangeThickness * scale;
-            return new CcAsymmetricIShapeProfile(ResultingType, derivedPlane, bfw, hw, tw, tbf, rbf, tfw, tf, Name);
+            return new CcAsymmetricIShapeProfile(ResultingType, derivedPlane, bfw, hw, tw, tbf, rbf, tfw, tf, Name)
+            {
+                TopFlangeFilletRadius = TopFlangeFilletRadius * scale,
+                BottomFlangeEdgeRadius = BottomFlangeEdgeRadius * scale,
+                BottomFlangeSlope = BottomFlangeSlope,
+                TopFlangeEdgeRadius = TopFlangeEdgeRadius * scale,
+                TopFlangeSlope = TopFlangeSlope
+            };
         }
 
         /// <summary>
