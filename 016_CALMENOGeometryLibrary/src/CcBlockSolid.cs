@@ -348,6 +348,15 @@ public sealed class CcBlockSolid : CcSolid
         // Scale properties
         base.ScaleObject(scaleCenter, scaleVector);
 
+        // Scale plane origin about the scale center
+        CcPlane plane = this.BasePlane;
+        CcPoint3d origin = plane.Origin;
+        plane.Origin = new CcPoint3d(
+            scaleCenter.X + (origin.X - scaleCenter.X) * scaleVector.X,
+            scaleCenter.Y + (origin.Y - scaleCenter.Y) * scaleVector.Y,
+            scaleCenter.Z + (origin.Z - scaleCenter.Z) * scaleVector.Z);
+        this.BasePlane = plane;
+
         // Scale dims
         this.DimU *= scaleVector.X;
         this.DimV *= scaleVector.Y;
