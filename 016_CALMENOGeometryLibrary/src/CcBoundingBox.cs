@@ -934,14 +934,16 @@ namespace CALMENO.GeometryLibrary
                 return Unset;
 
             // The intersection takes the larger min and the smaller max on each axis. For disjoint
-            // boxes these cross, and the constructor sorts them again, so the result is the gap
-            // between the boxes rather than an empty box.
+            // boxes these cross, and Empty is returned instead.
             CcPoint3d minPoint = new CcPoint3d(a._min._x >= b._min._x ? a._min._x : b._min._x,
                                                a._min._y >= b._min._y ? a._min._y : b._min._y,
                                                a._min._z >= b._min._z ? a._min._z : b._min._z);
             CcPoint3d maxPoint = new CcPoint3d(a._max._x <= b._max._x ? a._max._x : b._max._x,
                                                a._max._y <= b._max._y ? a._max._y : b._max._y,
                                                a._max._z <= b._max._z ? a._max._z : b._max._z);
+
+            if (minPoint._x > maxPoint._x || minPoint._y > maxPoint._y || minPoint._z > maxPoint._z)
+                return Empty;
 
             return new CcBoundingBox(minPoint, maxPoint);
         }
@@ -1090,14 +1092,12 @@ namespace CALMENO.GeometryLibrary
             if (!box.IsValid || !rotationAxis.IsValid || !rotationCenter.IsValid)
                 return box;
 
-            // Only the two limit corners are rotated, and the result is their sorted span. That is
-            // not the bounds of the rotated box: rotating 90 degrees about an axis through the
-            // centre can collapse it to a thinner box.
-            CcPoint3d min = box.Min;
-            min.Rotate(angleRadians, rotationAxis, rotationCenter);
-            CcPoint3d max = box.Max;
-            max.Rotate(angleRadians, rotationAxis, rotationCenter);
-            return new CcBoundingBox(min, max);
+            // All eight corners are rotated, and the result is their bounds, so it encloses the
+            // rotated box.
+            CcPoint3d[] corners = box.GetCorners();
+            for (int i = 0; i < corners.Length; i++)
+                corners[i].Rotate(angleRadians, rotationAxis, rotationCenter);
+            return new CcBoundingBox(corners);
         }
 
         /// <summary>
@@ -1141,13 +1141,12 @@ namespace CALMENO.GeometryLibrary
             if (!box.IsValid || !tMatrix.IsValid)
                 return box;
 
-            // As with Rotate, only the min and max corners are mapped, so any transform other than
-            // a translation or an axis scale may fail to enclose the transformed box.
-            CcPoint3d min = box.Min;
-            min.Transform(ref tMatrix);
-            CcPoint3d max = box.Max;
-            max.Transform(ref tMatrix);
-            return new CcBoundingBox(min, max);
+            // As with Rotate, all eight corners are mapped, and the result is their bounds, so it
+            // encloses the transformed box.
+            CcPoint3d[] corners = box.GetCorners();
+            for (int i = 0; i < corners.Length; i++)
+                corners[i].Transform(ref tMatrix);
+            return new CcBoundingBox(corners);
         }
 
         /// <summary>

@@ -148,6 +148,10 @@ namespace CALMENO.GeometryLibrary.UnitTests
             Assert.IsTrue(box.Center.EpsilonEquals(new CcPoint3d(-0.5, 2.5, 1.5), Tol));
             Assert.IsTrue(box.Contains(new CcPoint3d(0, 1, 1)));
             Assert.IsFalse(box.Contains(new CcPoint3d(0, 6, 1)));
+
+            // A unit box turned 45 degrees about its centre line spans the square's diagonal.
+            var turned = CcBoundingBox.Rotate(new CcBoundingBox(new[] { CcPoint3d.Zero, new CcPoint3d(1, 1, 1) }), Math.PI / 4, CcVector3d.ZAxis, new CcPoint3d(0.5, 0.5, 0));
+            Assert.AreEqual(Math.Sqrt(2), turned.Diagonal.X, 1e-9);
         }
 
         [TestMethod]
