@@ -261,9 +261,9 @@ namespace CALMENO.GeometryLibrary
         /// <param name="newOwner"></param>
         public void SetOwnerIfInconsintencyExists(CcGeometryBase newOwner)
         {
-            // Owner is replaced only when the current owner no longer points back to this brep and
-            // the new one does, so a correct link is never overwritten.
-            if (!ReferenceEquals(Owner.Brep, this) && ReferenceEquals(newOwner.Brep, this))
+            // Owner is replaced only when there is no current owner or it no longer points back to
+            // this brep, and the new one does, so a correct link is never overwritten.
+            if ((Owner == null || !ReferenceEquals(Owner.Brep, this)) && ReferenceEquals(newOwner.Brep, this))
                 Owner = newOwner;
         }
         #endregion
