@@ -264,6 +264,11 @@ namespace CALMENO.GeometryLibrary
 					// Position is informational only; the split index already comes from the
 					// partition.
 					pos = node.Box.Center[axis];
+					// A split that leaves every triangle on one side is replaced by the object median.
+					if (split == node.Last || split == node.First - 1)
+					{
+						split = SortTrianglesObjectMedian(node, axis);
+					}
 					break;
 				case CcBvhSplitType.ObjectMedian:
 					split = SortTrianglesObjectMedian(node, axis);
@@ -353,12 +358,12 @@ namespace CALMENO.GeometryLibrary
 
 			while (true)
 			{
-				while (firstIndex < Triangles.Length && Triangles[firstIndex].Center[axis] < position)
+				while (firstIndex <= leaf.Last && Triangles[firstIndex].Center[axis] < position)
 				{
 					firstIndex++;
 				}
 
-				while (secondIndex > -1 && position < Triangles[secondIndex].Center[axis])
+				while (secondIndex >= leaf.First && position < Triangles[secondIndex].Center[axis])
 				{
 					secondIndex--;
 				}
@@ -644,8 +649,8 @@ namespace CALMENO.GeometryLibrary
 				var currentNode = nodes.Pop();
 				if (CcIntersection.LineBoundingBox(line, currentNode.Box, tolerance, out var rI))
 				{
-					// cut off if t0 is smaller than 0 and t1 is smaller than 0 or greater than 1
-					if (rI.T0 < -eps && (rI.T1 < -eps || rI.T1 > 1 + eps))
+					// cut off if t1 is smaller than 0 or t0 is greater than 1
+					if (rI.T1 < -eps || rI.T0 > 1 + eps)
 					{
 						continue;
 					}
