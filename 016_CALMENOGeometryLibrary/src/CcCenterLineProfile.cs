@@ -107,7 +107,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (!Curve.Is2d)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 return null;
             }
 
@@ -194,7 +194,7 @@ namespace CALMENO.GeometryLibrary
                 }
                 else
                 {
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                     intersections.Add(null);
                 }
             }
