@@ -139,9 +139,9 @@ namespace CALMENO.GeometryLibrary
             }
 
             CcMessageLog.EndBatch();
-            // Here the global HasErrors is checked, not BatchHasErrors as in the
+            // Here BatchHasErrors is checked, not the global HasErrors, as in the
             // profile-with-voids class.
-            if ((addedHole) && (!CcMessageLog.HasErrors)) return profileSurface;
+            if ((addedHole) && (!CcMessageLog.BatchHasErrors)) return profileSurface;
             else
             {
                 var msg = CcMessageLog.BatchErrorDetails();
