@@ -337,7 +337,8 @@ namespace CALMENO.GeometryLibrary
             {
                 var details = CcMessageLog.BatchErrorDetails();
                 errors += System.Environment.NewLine + details;
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                    System.Diagnostics.Debugger.Break();
                 return null;
             }
 
@@ -362,7 +363,8 @@ namespace CALMENO.GeometryLibrary
             {
                 var details = CcMessageLog.BatchErrorDetails();
                 errors += System.Environment.NewLine + details;
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                    System.Diagnostics.Debugger.Break();
                 return null;
             }
 

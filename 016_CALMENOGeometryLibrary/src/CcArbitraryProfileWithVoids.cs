@@ -128,7 +128,8 @@ namespace CALMENO.GeometryLibrary
                     {
                         var msg = CcMessageLog.BatchErrorDetails();
                         errors += Environment.NewLine + msg;
-                        System.Diagnostics.Debugger.Break();
+                        if (System.Diagnostics.Debugger.IsAttached)
+                            System.Diagnostics.Debugger.Break();
                         // A hole that cannot be built is skipped with its errors noted, and the
                         // surface is still returned.
                         continue;
@@ -155,7 +156,8 @@ namespace CALMENO.GeometryLibrary
                     {
                         var msg = CcMessageLog.BatchErrorDetails();
                         errors += Environment.NewLine + msg;
-                        System.Diagnostics.Debugger.Break();
+                        if (System.Diagnostics.Debugger.IsAttached)
+                            System.Diagnostics.Debugger.Break();
                         return null;
                     }
                 }

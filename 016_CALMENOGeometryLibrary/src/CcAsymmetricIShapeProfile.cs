@@ -355,7 +355,8 @@ namespace CALMENO.GeometryLibrary
 
                 // When a debugger is attached, a failed surface stops execution here. Without one,
                 // the method returns null and the collected details are in errors.
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                    System.Diagnostics.Debugger.Break();
                 return null;
             }
             surface.ProfilePlane = profilePlane;
@@ -463,7 +464,8 @@ namespace CALMENO.GeometryLibrary
             {
                 string errDetails = CcMessageLog.BatchErrorDetails();
                 errors += Environment.NewLine + errDetails;
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                    System.Diagnostics.Debugger.Break();
                 return null;
             }
             surface.ProfilePlane = profilePlane;
@@ -572,7 +574,8 @@ namespace CALMENO.GeometryLibrary
             {
                 string errDetails = CcMessageLog.BatchErrorDetails();
                 errors += Environment.NewLine + errDetails;
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                    System.Diagnostics.Debugger.Break();
                 return null;
             }
             surface.ProfilePlane = profilePlane;

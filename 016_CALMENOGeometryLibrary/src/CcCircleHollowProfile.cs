@@ -146,7 +146,8 @@ namespace CALMENO.GeometryLibrary
             {
                 var msg = CcMessageLog.BatchErrorDetails();
                 errors += Environment.NewLine + msg;
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                    System.Diagnostics.Debugger.Break();
                 return null;
             }
         }

@@ -101,7 +101,8 @@ namespace CALMENO.GeometryLibrary
             }
             string batchDetails = CcMessageLog.BatchErrorDetails();
             errors += Environment.NewLine + batchDetails;
-            System.Diagnostics.Debugger.Break();
+            if (System.Diagnostics.Debugger.IsAttached)
+                System.Diagnostics.Debugger.Break();
             return null;
         }
     }
