@@ -786,8 +786,12 @@ namespace CALMENO.GeometryLibrary
 
         public bool Transform(ref CcTMatrix tMatrix)
         {
-            // Only the plane is transformed; _radius keeps its value.
-            bool res = _plane.Transform(ref tMatrix);
+            // The plane and a point on the circle are transformed; the plane axes are made unit
+            // again and the radius becomes the new distance of that point from the centre.
+            CcPoint3d rim = _plane.PointAt(_radius, 0d);
+            bool res = _plane.Transform(ref tMatrix) && rim.Transform(ref tMatrix);
+            _plane = new CcPlane(_plane._origin, _plane._xAxis, _plane._yAxis);
+            _radius = _plane._origin.DistanceTo(rim);
             NeedToValidate = true;
 
             return res && IsValid;

@@ -179,6 +179,14 @@ namespace CALMENO.GeometryLibrary
                     return tmpNurbsCurve;
                 }
             }
+            else if (IsCircle)
+            {
+                // A full circle is left to the Rhino Arc, and its domain is set to run from 0 to 1
+                // like the other branches.
+                NurbsCurve tmpNurbsCurve = ((Arc)this).ToNurbsCurve();
+                tmpNurbsCurve.Domain = new Interval(0d, 1d);
+                return tmpNurbsCurve;
+            }
             else
             {
                 // A general arc is built as two rational spans with a shared interior knot at 0.5.
@@ -1069,9 +1077,14 @@ namespace CALMENO.GeometryLibrary
                 return false;
             }
 
-            // Atan2 returns a value in (-π, π] and does not take the angle domain into account. A
-            // parameter outside the domain makes PointAt and ClosestPoint return Unset.
+            // Atan2 returns a value in (-π, π], so it is shifted by a full turn when only the
+            // shifted value lies in the angle domain. A parameter outside the domain makes PointAt
+            // and ClosestPoint return Unset.
             t = Math.Atan2(point._y, point._x);
+            if (!_angleDomain.IncludesParameter(t) && _angleDomain.IncludesParameter(t + (2.0 * Math.PI)))
+            {
+                t += 2.0 * Math.PI;
+            }
 
             return true;
         }
@@ -1265,8 +1278,18 @@ namespace CALMENO.GeometryLibrary
         /// <returns>True if transformation was successful.</returns>
         public bool Transform(ref CcTMatrix tMatrix)
         {
-            // Only the plane is transformed; the radius is left as it is.
-            return _plane.Transform(ref tMatrix);
+            // The plane and a point on the circle are transformed; the plane axes are made unit
+            // again and the radius becomes the new distance of that point from the centre.
+            CcPoint3d rim = _plane.PointAt(_radius, 0d);
+            if (!_plane.Transform(ref tMatrix) || !rim.Transform(ref tMatrix))
+            {
+                return false;
+            }
+
+            _plane = new CcPlane(_plane._origin, _plane._xAxis, _plane._yAxis);
+            _radius = _plane._origin.DistanceTo(rim);
+            NeedToValidate = true;
+            return true;
         }
 
         /// <summary>

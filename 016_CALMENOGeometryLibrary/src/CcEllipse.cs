@@ -383,7 +383,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
         {
             // The struct caches validity and refreshes it lazily after any setter marks it stale.
             // On a copy, the refreshed cache is written only to that copy. Changes made through
-            // _plane methods such as Rotate or Transform do not clear the flag.
+            // _plane methods such as Rotate do not clear the flag.
             if (NeedToValidate)
             {
                 _isValid = GetIsValid();
@@ -652,7 +652,16 @@ public struct CcEllipse : IEquatable<CcEllipse>,
 
     public bool Transform(ref CcTMatrix tMatrix)
     {
-        return _plane.Transform(ref tMatrix);
+        // The plane and the ends of both semiaxes are transformed; the plane axes are made unit
+        // again and the semiaxes become the new distances of those points from the centre.
+        CcPoint3d xPoint = _plane.PointAt(_semiaxisX, 0d), yPoint = _plane.PointAt(0d, _semiaxisY);
+        if (!_plane.Transform(ref tMatrix) || !xPoint.Transform(ref tMatrix) || !yPoint.Transform(ref tMatrix))
+            return false;
+        _plane = new CcPlane(_plane._origin, _plane._xAxis, _plane._yAxis);
+        _semiaxisX = _plane._origin.DistanceTo(xPoint);
+        _semiaxisY = _plane._origin.DistanceTo(yPoint);
+        NeedToValidate = true;
+        return true;
     }
 
     public CcEllipse CopyParallel(CcVector3d vec)

@@ -665,7 +665,16 @@ namespace CALMENO.GeometryLibrary
 
         public bool Transform(ref CcTMatrix tMatrix)
         {
-            return _plane.Transform(ref tMatrix);
+            // The plane and the ends of both semiaxes are transformed; the plane axes are made unit
+            // again and the semiaxes become the new distances of those points from the centre.
+            CcPoint3d xPoint = _plane.PointAt(_semiaxisX, 0d), yPoint = _plane.PointAt(0d, _semiaxisY);
+            if (!_plane.Transform(ref tMatrix) || !xPoint.Transform(ref tMatrix) || !yPoint.Transform(ref tMatrix))
+                return false;
+            _plane = new CcPlane(_plane._origin, _plane._xAxis, _plane._yAxis);
+            _semiaxisX = _plane._origin.DistanceTo(xPoint);
+            _semiaxisY = _plane._origin.DistanceTo(yPoint);
+            NeedToValidate = true;
+            return true;
         }
 
         public void Reverse()

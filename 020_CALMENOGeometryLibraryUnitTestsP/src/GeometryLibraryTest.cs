@@ -138,6 +138,13 @@ namespace CALMENO.GeometryLibrary.UnitTests
             var polyline = new CcPolyline(new CcPoint3d(0, 0, 0), new CcPoint3d(1, 0, 0));
             Assert.IsTrue(polyline.Transform(ref rotation));
             Assert.IsTrue(polyline[1].EpsilonEquals(new CcPoint3d(0, 1, 0), 1e-12));
+
+            // A uniform scale scales an arc's radius along with its points.
+            var arc = new CcCircularArc(new CcPoint3d(1, 0, 0), new CcPoint3d(0, 1, 0), new CcPoint3d(-1, 0, 0));
+            var scale = CcTMatrix.CreateScale(2.0);
+            Assert.IsTrue(arc.Transform(ref scale));
+            Assert.AreEqual(2.0, arc.Radius, 1e-12);
+            Assert.IsTrue(arc.EndPoint.EpsilonEquals(new CcPoint3d(-2, 0, 0), 1e-12));
         }
 
         [TestMethod]
