@@ -25,9 +25,9 @@ namespace CALMENO.GeometryLibrary
 
         public override CcProfileResultingType ResultingType
         {
-            // Always returns Area. The getter assigns ResultingType, which has no setter here, so
+            // Returns the first profile's type when valid, otherwise Area. The getter assigns ResultingType, which has no setter here, so
             // that assignment depends on a setter in the base class.
-            get { if (IsValid) ResultingType = Profiles[0].ResultingType; return CcProfileResultingType.Area; }  //All profiles should have the same resulting value.
+            get { if (IsValid) { ResultingType = Profiles[0].ResultingType; return Profiles[0].ResultingType; } return CcProfileResultingType.Area; }  //All profiles should have the same resulting value.
         }
 
         public override bool IsValid
