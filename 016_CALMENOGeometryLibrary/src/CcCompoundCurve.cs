@@ -120,13 +120,13 @@ namespace CALMENO.GeometryLibrary
         {
             get
             {
-                // A reversed first segment starts the compound curve at its own end. The compound
-                // Domain bounds are passed here as the segment parameters.
+                // A reversed first segment starts the compound curve at its own end. The
+                // segment's own Domain bounds are passed here as the segment parameters.
                 if (!SegmentOrientations.First())
                 {
-                    return SegmentCurves.First().PointAt(Domain.T1);
+                    return SegmentCurves.First().PointAt(SegmentCurves.First().Domain.T1);
                 }
-                return SegmentCurves.First().PointAt(Domain.T0);
+                return SegmentCurves.First().PointAt(SegmentCurves.First().Domain.T0);
             }
         }
 
@@ -137,9 +137,9 @@ namespace CALMENO.GeometryLibrary
                 // A reversed last segment ends the compound curve at its own start.
                 if (!SegmentOrientations.Last())
                 {
-                    return SegmentCurves.Last().PointAt(Domain.T0);
+                    return SegmentCurves.Last().PointAt(SegmentCurves.Last().Domain.T0);
                 }
-                return SegmentCurves.Last().PointAt(Domain.T1);
+                return SegmentCurves.Last().PointAt(SegmentCurves.Last().Domain.T1);
             }
         }
 
@@ -149,9 +149,9 @@ namespace CALMENO.GeometryLibrary
             {
                 if (!SegmentOrientations.First())
                 {
-                    return SegmentCurves.First().TangentAt(Domain.T1);
+                    return -SegmentCurves.First().TangentAt(SegmentCurves.First().Domain.T1);
                 }
-                return SegmentCurves.First().TangentAt(Domain.T0);
+                return SegmentCurves.First().TangentAt(SegmentCurves.First().Domain.T0);
             }
         }
 
@@ -161,9 +161,9 @@ namespace CALMENO.GeometryLibrary
             {
                 if (!SegmentOrientations.Last())
                 {
-                    return SegmentCurves.Last().TangentAt(Domain.T0);
+                    return -SegmentCurves.Last().TangentAt(SegmentCurves.Last().Domain.T0);
                 }
-                return SegmentCurves.Last().TangentAt(Domain.T1);
+                return SegmentCurves.Last().TangentAt(SegmentCurves.Last().Domain.T1);
             }
         }
 
@@ -256,8 +256,10 @@ namespace CALMENO.GeometryLibrary
                 Debugger.Break();
                 return CcPoint3d.Unset;
             }
-            // Evaluates with the segment's own normalized parameter, so the orientation flag is
-            // not applied here.
+            // Evaluates with the segment's own normalized parameter, mirrored when the segment
+            // runs against the compound direction.
+            if (!SegmentOrientations[segmentIndex])
+            { t = 1 - t; }
             return SegmentCurves[segmentIndex].PointAtNormalized(t);
         }
 
@@ -387,7 +389,7 @@ namespace CALMENO.GeometryLibrary
             // segment adds only its far end, giving n + 1 vertices.
             SegmentVertices.Clear();
             var isLast = true;
-            for (int i = 0; i < newOrientations.Count; i++)
+            for (int i = 0; i < SegmentCurves.Count; i++)
             {
                 var curve = SegmentCurves[i];
                 if (SegmentOrientations[i])
@@ -420,6 +422,7 @@ namespace CALMENO.GeometryLibrary
         {
             SegmentCurves.Reverse();
             SegmentOrientations.Reverse();
+            SegmentVertices.Reverse();
             for (int i = 0; i < SegmentOrientations.Count; i++)
             {
                 SegmentOrientations[i] = !SegmentOrientations[i];
@@ -600,7 +603,7 @@ namespace CALMENO.GeometryLibrary
         {
             // The null-conditional operator keeps this working for instances built with null end
             // vertices.
-            return string.Format(CultureInfo.InvariantCulture, "Compound curve ID={0} (start={1}, end={2}, segment curves={3})", Id, VertexAtStart.Id, VertexAtEnd.Id, SegmentCurves?.Count);
+            return string.Format(CultureInfo.InvariantCulture, "Compound curve ID={0} (start={1}, end={2}, segment curves={3})", Id, VertexAtStart?.Id, VertexAtEnd?.Id, SegmentCurves?.Count);
         }
 
         #endregion

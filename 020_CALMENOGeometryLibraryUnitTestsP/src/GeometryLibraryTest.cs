@@ -81,6 +81,16 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void CompoundCurveFollowsSegmentOrientation()
+        {
+            // The middle line runs against the chain, the closing half circle with it.
+            var p = new[] { new CcPoint(new CcPoint3d(0, 0, 0)), new CcPoint(new CcPoint3d(4, 0, 0)), new CcPoint(new CcPoint3d(4, 4, 0)), new CcPoint(new CcPoint3d(0, 4, 0)) };
+            var curve = CcCompoundCurveCreator.Create(new CcLineCurve(p[0], p[1]), new CcLineCurve(p[2], p[1]), CcCircularArcCurve.Create(p[2], new CcPoint3d(2, 6, 0), p[3]));
+            Assert.IsTrue(curve.PointAt(1.25).EpsilonEquals(new CcPoint3d(4, 1, 0), Tol));
+            Assert.IsTrue(curve.PointAtEnd.EpsilonEquals(new CcPoint3d(0, 4, 0), Tol));
+        }
+
+        [TestMethod]
         public void LineIntersections()
         {
             var s1 = new CcLineSegment(new CcPoint3d(0, 0, 0), new CcPoint3d(2, 2, 0));
