@@ -254,6 +254,8 @@ namespace CALMENO.GeometryLibrary
                     return false;
                 }
 
+                isCurveFirstDetected = false;
+
                 // Of two loop candidates, the first in input order is taken; the other is reached
                 // later.
                 var sCurve = nextCurves.First();
