@@ -22,7 +22,7 @@ namespace CALMENO.GeometryLibrary
         public static implicit operator Cone(CcCone other)
         {
             return new Cone(
-                new Plane((Point3d)other.Apex, (Vector3d)other._placement._xAxis, (Vector3d)other._placement._yAxis), other._height,
+                new Plane((Point3d)other.Apex, (Vector3d)other._placement._xAxis, -(Vector3d)other._placement._yAxis), other._height,
                 other._radius);
         }
 
@@ -30,7 +30,9 @@ namespace CALMENO.GeometryLibrary
         {
             // Height is taken as an absolute value so a negative kernel height still gives a cone
             // that passes the positive-height validity check.
-            return new CcCone((CcPlane) other.Plane, (CcPoint3d) other.BasePoint, other.Radius, Math.Abs(other.Height));
+            Plane plane = other.Plane;
+            if (other.Height > 0) { plane = new Plane(plane.Origin, plane.XAxis, -plane.YAxis); }
+            return new CcCone((CcPlane) plane, (CcPoint3d) other.BasePoint, other.Radius, Math.Abs(other.Height));
         }
 
         public CcCone(double radius, double height)
