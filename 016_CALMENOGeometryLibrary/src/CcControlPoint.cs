@@ -14,7 +14,7 @@ namespace CALMENO.GeometryLibrary
         #region Conversions
         public static implicit operator CcControlPoint(Rhino.Geometry.ControlPoint point) => new CcControlPoint() { X = point.X, Y = point.Y, Z = point.Z, Weight = point.Weight };
         public static implicit operator Rhino.Geometry.ControlPoint(CcControlPoint point) => new Rhino.Geometry.ControlPoint() { X = point.X, Y = point.Y, Z = point.Z, Weight = point.Weight };
-        public static explicit operator CcPoint3d(CcControlPoint point) => new CcPoint3d(point.X, point.Y, point.Z);
+        public static explicit operator CcPoint3d(CcControlPoint point) => point.Location;
         #endregion
         #region Constructors
         /// <summary>
@@ -64,6 +64,7 @@ namespace CALMENO.GeometryLibrary
                 _vertex._x = value._x * w;
                 _vertex._y = value._y * w;
                 _vertex._z = value._z * w;
+                NeedToValidate = true;
             }
         }
 
@@ -85,16 +86,18 @@ namespace CALMENO.GeometryLibrary
         #endregion Operators
         public void Translate(double x, double y, double z)
         {
-            _vertex.X += x;
-            _vertex.Y += y;
-            _vertex.Z += z;
+            double w = _vertex._w == 1 || _vertex._w == 0 ? 1 : _vertex._w; // If invalid weight, considered w = 1;
+            _vertex.X += x * w;
+            _vertex.Y += y * w;
+            _vertex.Z += z * w;
         }
 
         public void Translate(CcVector3d vector)
         {
-            _vertex.X += vector._x;
-            _vertex.Y += vector._y;
-            _vertex.Z += vector._z;
+            double w = _vertex._w == 1 || _vertex._w == 0 ? 1 : _vertex._w; // If invalid weight, considered w = 1;
+            _vertex.X += vector._x * w;
+            _vertex.Y += vector._y * w;
+            _vertex.Z += vector._z * w;
         }
         #region CcIValidable
         /// <summary>
