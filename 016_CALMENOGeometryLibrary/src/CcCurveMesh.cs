@@ -334,7 +334,9 @@ namespace CALMENO.GeometryLibrary
                     {
                         rayParameters = new List<double>();
                     }
-                    rayParameters.Add(param1);
+                    // param2 runs over the 1e9-long segment, so it is scaled back to the ray's own
+                    // parameter.
+                    rayParameters.Add(param2 * 1e9);
 
                     // A hit counts as Boundary when either closest-point parameter is below the
                     // tolerance. The parameter is compared with a length tolerance, so whether
@@ -364,13 +366,14 @@ namespace CALMENO.GeometryLibrary
             out CcHighlightMesh intersectionMesh)
         {
             var pointsBag = new ConcurrentBag<CcPoint3d>();
+            var otherSegments = mesh.LineSegments;
             // Reading LineSegments on both meshes before the loops fills their caches. This
             // matters when mesh is this, because the loops then enumerate the same list.
             Parallel.ForEach(LineSegments, line1 =>
             {
                 if (line1.IsValid)
                 {
-                    Parallel.ForEach(mesh.LineSegments, line2 =>
+                    Parallel.ForEach(otherSegments, line2 =>
                     {
                         double enrich1;
                         double enrich2;
