@@ -53,7 +53,7 @@ namespace CALMENO.GeometryLibrary
             // the number of orientations this method produces.
             orientations = new List<bool>(curves.Count());
 
-            var startVertex = doubledJointCurve.VertexAtStart;
+            var startVertex = doubledJointCurve.VertexAtEnd;
             vertices.Add(startVertex);
             orientations.Add(true);
 
@@ -140,9 +140,9 @@ namespace CALMENO.GeometryLibrary
 
             curvesCopy.Remove(doubledJointCurve);
 
-            // The chain now continues from the doubled curve's end. That curve is appended in
+            // The chain now continues from the doubled curve's start. That curve is appended in
             // reverse, which is why its orientation here is false.
-            var endVertex = doubledJointCurve.VertexAtEnd;
+            var endVertex = doubledJointCurve.VertexAtStart;
             vertices.Add(endVertex);
             orientations.Add(false);
 
