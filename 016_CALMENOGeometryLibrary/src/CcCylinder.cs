@@ -235,7 +235,7 @@ namespace CALMENO.GeometryLibrary
         /// Returns a new circle placed on cylinders circle plane,
         /// translated by a parameter along the planes normal. If normalized is false, the new circles
         /// translation factor equals the parameter itself. Otherwise, if true, the parameter
-        /// will be multiplied by a factor of 1 / this cylinders height.
+        /// will be multiplied by this cylinders height.
         /// </summary>
         /// <param name="parameter"></param>
         /// <param name="normalized"></param>
@@ -247,7 +247,7 @@ namespace CALMENO.GeometryLibrary
 
             if (parameter != 0)
             {
-                double para = normalized ? (1f / _height) * parameter : parameter;
+                double para = normalized ? _height * parameter : parameter;
                 var delta = circle._plane._zAxis * para;
                 circle.Translate(ref delta);
             }
@@ -277,7 +277,7 @@ namespace CALMENO.GeometryLibrary
 
         /// <summary>
         /// Returns a world point on the cylinders surface from a given angle and height parameter.
-        /// If normalized is true, the height parameter is multiplied by a factor of 1 / this cylinders height.
+        /// If normalized is true, the height parameter is multiplied by this cylinders height.
         /// </summary>
         /// <param name="angleRadians"></param>
         /// <param name="heightParameter"></param>
@@ -286,7 +286,7 @@ namespace CALMENO.GeometryLibrary
         public CcPoint3d PointAt(double angleRadians, double heightParameter, bool normalized)
         {
             if (!IsValid) return CcPoint3d.Unset;
-            double z = normalized ? (1f / _height) * heightParameter : heightParameter;
+            double z = normalized ? _height * heightParameter : heightParameter;
             var planeCs = new CcPoint3d(Math.Cos(angleRadians) * _radius, Math.Sin(angleRadians) * _radius, z);
             return _placement.ToWorld(planeCs);
         }
