@@ -943,7 +943,7 @@ namespace CALMENO.GeometryLibrary
             return obj is CcCircle c && this == c;
         }
 
-        public override int GetHashCode() => _plane.GetHashCode() ^ Radius.GetHashCode();
+        public override int GetHashCode() => Origin.GetHashCode() ^ Plane.Normal.GetHashCode() ^ Radius.GetHashCode();
 
         public override string ToString()
             => $"O = {Origin.ToString()}, r = {Radius.ToString()}, N = {Plane.Normal.ToString()}";

@@ -70,9 +70,9 @@ public struct CcEllipse : IEquatable<CcEllipse>,
         double angleDiff = range / numSegment;
         for (int i = 0; i < numSegment; ++i)
         {
-            // Parameters are taken as i * angleDiff counted from 0, not from t0. Only the span |t1
-            // - t0| affects the output, and t1 itself is not sampled.
-            var normal = NormalAt(i * angleDiff);
+            // Parameters are taken as t0 + i * angleDiff, counted from t0, and t1 itself is not
+            // sampled.
+            var normal = NormalAt(t0 + i * angleDiff);
             if (normal.IsValid)
                 normals.Add(normal.ToVector3h());
             else
@@ -547,7 +547,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
         if (plane.DistanceTo(_plane._origin) > tolerance)
             return false;
         //check axis points
-        foreach(var point in QuarterPoints)
+        foreach(var point in QuarterPoints ?? Array.Empty<CcPoint3d>())
         {
             if(plane.DistanceTo(point) > tolerance)
                 return false;
@@ -731,7 +731,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
     public static bool operator ==(CcEllipse a, CcEllipse b)
     {
         // Plane x-axis direction is not compared, so two ellipses rotated within the same plane
-        // count as equal. GetHashCode uses the whole plane, so equal values may hash differently.
+        // count as equal. GetHashCode uses only the compared parts, so equal values hash alike.
         return a.SemiaxisX == b.SemiaxisX && a.SemiaxisY == b.SemiaxisY && a.Origin == b.Origin && a.Plane.Normal == b.Plane.Normal;
     }
     public static bool operator !=(CcEllipse a, CcEllipse b)
@@ -740,7 +740,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
     }
     public override int GetHashCode()
     {
-        return _plane.GetHashCode() ^ _semiaxisX.GetHashCode() ^ _semiaxisY.GetHashCode();
+        return Origin.GetHashCode() ^ Plane.Normal.GetHashCode() ^ _semiaxisX.GetHashCode() ^ _semiaxisY.GetHashCode();
     }
     public override bool Equals(object? obj)
     {
