@@ -65,7 +65,8 @@ namespace CALMENO.GeometryLibrary {
       CcMessageLog.EndBatch();
       if (CcMessageLog.HasErrors) {
         string errorDetails = CcMessageLog.BatchErrorDetails();
-        System.Diagnostics.Debugger.Break();
+        if (System.Diagnostics.Debugger.IsAttached)
+          System.Diagnostics.Debugger.Break();
       }
 
       List<CcSimpleCurve> edges = new List<CcSimpleCurve> {
@@ -91,7 +92,8 @@ namespace CALMENO.GeometryLibrary {
 
       string errorDetails = CcMessageLog.BatchErrorDetails();
       errors += System.Environment.NewLine + errorDetails;
-      System.Diagnostics.Debugger.Break();
+      if (System.Diagnostics.Debugger.IsAttached)
+        System.Diagnostics.Debugger.Break();
       return null;
     }
   }
