@@ -203,7 +203,7 @@ namespace CALMENO.GeometryLibrary
             var baseCurveIndex = SurfaceBrep.OuterBoundary.Edges.IndexOf(BaseCurve);
 
             var baseReplaceAllOuterBoundaryEdges = base.ReplaceAllOuterBoundaryEdges(newEdges, newOrientations);
-            if (baseReplaceAllOuterBoundaryEdges)
+            if (baseReplaceAllOuterBoundaryEdges && baseCurveIndex >= 0)
                 BaseCurve = SurfaceBrep.OuterBoundary.Edges[baseCurveIndex] as CcCircleCurve;
 
             return baseReplaceAllOuterBoundaryEdges;

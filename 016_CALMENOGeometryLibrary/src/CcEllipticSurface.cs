@@ -276,15 +276,15 @@ namespace CALMENO.GeometryLibrary
         {
             int isBaseCurveEdgeIndex = SurfaceBrep.OuterBoundary.Edges.IndexOf(BaseCurve);
             bool ok = base.ReplaceAllOuterBoundaryEdges(newEdges, newOrientations);
-            if (ok)
+            if (ok && isBaseCurveEdgeIndex >= 0)
             {
                 // The index was taken before replacement, so the new base curve is whatever edge
                 // now sits at the old base curve's position; if the base curve was not an outer
                 // edge the index is -1.
                 BaseCurve = SurfaceBrep.OuterBoundary.Edges[isBaseCurveEdgeIndex] as CcEllipseCurve;
             }
-            // True is returned whether or not the base call succeeded.
-            return true;
+            // The result of the base call is returned.
+            return ok;
         }
 
         #region CreateBrep and UpdateBrep
@@ -465,8 +465,8 @@ namespace CALMENO.GeometryLibrary
         /// </returns>
         public override string ToString()
         {
-            // This reads BaseCurve.Id, so it throws when the base curve is null.
-            return string.Format(CultureInfo.InvariantCulture, "Elliptic surface {0}  (BaseCurve={1})", Id, BaseCurve.Id);
+            // This reads BaseCurve.Id, which is left empty when the base curve is null.
+            return string.Format(CultureInfo.InvariantCulture, "Elliptic surface {0}  (BaseCurve={1})", Id, BaseCurve?.Id);
         }
         #endregion
     }
