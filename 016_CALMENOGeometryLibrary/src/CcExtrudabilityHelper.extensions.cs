@@ -261,7 +261,7 @@ namespace CALMENO.GeometryLibrary
                 }
                 // A curve of any other type makes the whole result null instead of a partial
                 // count.
-                Debugger.Break();
+                if (Debugger.IsAttached) Debugger.Break();
                 return null;
             }
 
@@ -274,6 +274,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         private static bool EdgesTopologyMatch(Dictionary<CcCurveType, int> curvesTypes1, Dictionary<CcCurveType, int> curvesTypes2)
         {
+            if (curvesTypes1 == null || curvesTypes2 == null) { return false; }
             if (curvesTypes1.Count != curvesTypes2.Count) { return false; }
 
             foreach (KeyValuePair<CcCurveType, int> curveType in curvesTypes1)
