@@ -658,7 +658,7 @@ namespace CALMENO.GeometryLibrary
 		/// This method cuts the given solid into two smaller parts where both parts are completelly enclosed surfaces and form a meshable solid
 		/// even on the face where they were cut.
 		/// </remarks>
-		/// <returns>False if the base surface is not polygonal, otherwise true.</returns>
+		/// <returns>False if the base surface is not polygonal or the plane does not cross every vertex line, otherwise true.</returns>
 		public override bool Cut(CcPlane cuttingPlane, out IEnumerable<CcSolid> lowerSolids, out IEnumerable<CcSolid> upperSolids)
 		{
 			lowerSolids = null;
@@ -703,8 +703,8 @@ namespace CALMENO.GeometryLibrary
 			foreach (CcLineSegment translateLine in translateLines)
 			{
 				double intersectionFraction;
-				// A vertex line that does not reach the plane adds no point, and then the
-				// intersection polygon has fewer vertices than the side loops below expect.
+				// A vertex line that does not reach the plane adds no point; the intersection polygon
+				// then has fewer vertices than the side loops below expect, so the cut is refused.
 				if (CcIntersection.LinePlane(translateLine, cuttingPlane, false, out intersectionFraction))
 				{
 					intersectionPoints.Add(translateLine.PointAt(intersectionFraction));
@@ -712,6 +712,10 @@ namespace CALMENO.GeometryLibrary
 			}
 			// Define a polygon using the new intersection points
 			CcPolygonalSurface newIntersectionPolygonSurface = CcPolygonalSurface.Create(intersectionPoints);
+			if (intersectionPoints.Count < pointCount || newIntersectionPolygonSurface == null)
+			{
+				return false;
+			}
 
 			// Create connectors between the base surface and the cutting plane
 			List<CcLineCurve> connectorAbovePlane = new List<CcLineCurve>();
