@@ -433,12 +433,13 @@ namespace CALMENO.GeometryLibrary
         {
             var i = SurfaceBrep.OuterBoundary.Edges.IndexOf(BaseCurve);
 
-            // BaseCurve is re-pointed to the new edge in the same slot. This method returns true
-            // even when the base replacement fails.
-            if (base.ReplaceAllOuterBoundaryEdges(newEdges, newOrientations))
+            // BaseCurve is re-pointed to the new edge in the same slot. This method returns the
+            // result of the base replacement.
+            var res = base.ReplaceAllOuterBoundaryEdges(newEdges, newOrientations);
+            if (res)
                 BaseCurve = SurfaceBrep.OuterBoundary.Edges[i];
 
-            return true;
+            return res;
         }
 
         internal override CcBrep CreateBrep()
