@@ -227,8 +227,13 @@ namespace CALMENO.GeometryLibrary
 				IEnumerable<CcSurface> upperSurface;
 
 				// Only the first piece on each side is kept, and a cut that returns an empty
-				// result makes First throw.
+				// result makes the method return false.
 				intersectedSurface.Cut(cuttingPlane, out lowerSurface, out upperSurface);
+
+				if (lowerSurface == null || upperSurface == null || !lowerSurface.Any() || !upperSurface.Any())
+				{
+					return false;
+				}
 
 				outIntersectionPolygons.Add(lowerSurface.First() as CcPolygonalSurface);
 
