@@ -144,7 +144,7 @@ namespace CALMENO.GeometryLibrary
             // retrace it.
             if (!is360Rev)
             {
-                bp.AddRange(midcrv); // complete loop
+                bp.AddRange(midcrv.ToArray().Reverse()); // complete loop
             }
             res.LinesContourVertices = bp;
             res.LinesContourIndices = BOHelper.CreateContinuosLinesIndices(bp.Count, 0, false).ToList();
@@ -153,6 +153,8 @@ namespace CALMENO.GeometryLibrary
             // create selection outline
 
             d = c1.DistanceTo(axisOfRevolution.ClosestPoint(c1));
+            if (d < CcSettings.ZeroTolerance)
+                d = Math.Max(c2.DistanceTo(pl2), c3.DistanceTo(pl3));
 
             double theta;
             if (CcSettings.OutlineMode == CcOutlineMode.Offset)

@@ -1271,11 +1271,16 @@ namespace CALMENO.GeometryLibrary
             var angle = loftSurf.Angle;
             var tempPoint = loftSurf.BaseCurve.VertexAtStart.Location;
             double axisDistance = tempPoint.DistanceTo(axis.ClosestPoint(tempPoint));
+            if (axisDistance < CcSettings.ZeroTolerance)
+            {
+                tempPoint = loftSurf.BaseCurve.PointAtMid;
+                axisDistance = tempPoint.DistanceTo(axis.ClosestPoint(tempPoint));
+            }
             double trimParameter = 0.0;
 
             // The trim amount is a rotation angle. In offset mode it is the offset divided by the
             // profile start's distance from the axis, giving the angle of an arc of that length. A
-            // profile start on the axis divides by zero.
+            // profile start on the axis takes the profile midpoint's distance instead.
             if (CcSettings.OutlineMode == CcOutlineMode.Offset)
                 trimParameter = CcSettings.OutlineOffset / axisDistance;
             else
