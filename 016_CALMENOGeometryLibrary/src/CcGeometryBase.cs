@@ -1063,7 +1063,7 @@ namespace CALMENO.GeometryLibrary
 
         public override string ToString()
         {
-            return $"Curve ID={Id} (S={VertexAtStart.Id}, E={VertexAtEnd.Id})";
+            return $"Curve ID={Id} (S={VertexAtStart?.Id}, E={VertexAtEnd?.Id})";
         }
 
         #endregion Boolean Methods
