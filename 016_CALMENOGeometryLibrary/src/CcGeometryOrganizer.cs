@@ -76,16 +76,15 @@ public static class CcGeometryOrganizer
                             modified.Add(geometryKeep);
                         }
                     }
-                    // Unlike the pairs above, this does not check that this interface is the
-                    // curve's parent. Any non-shared 2d interface in the changed set clears the
-                    // curve's interface link.
-                    if (geometryKeep is CcSimpleCurve && parentToChange is CcInterface2d)
+                    // Like the pairs above, the interface link of a curve or surface is cleared only
+                    // when this non-shared 2d or 3d interface is its parent.
+                    if (geometryKeep is CcSimpleCurve && parentToChange is CcInterface2d && (geometryKeep as CcSimpleCurve)!.ParentInterface == parentToChange)
                     {
                         RaiseGeometryIsGoingToBeModified(geometryKeep);
                         (geometryKeep as CcSimpleCurve)!.ParentInterface = null;
                         modified.Add(geometryKeep);
                     }
-                    if (geometryKeep is CcSurface && parentToChange is CcInterface3d)
+                    if (geometryKeep is CcSurface && parentToChange is CcInterface3d && (geometryKeep as CcSurface)!.ParentInterface == parentToChange)
                     {
                         RaiseGeometryIsGoingToBeModified(geometryKeep);
                         (geometryKeep as CcSurface)!.ParentInterface = null;
@@ -154,9 +153,8 @@ public static class CcGeometryOrganizer
                         if (duplicated.ContainsKey(tmpSurface.ParentInterface))
                         {
                             RaiseGeometryIsGoingToBeModified(tmpSurface);
-                            // The surface takes the interface of its own duplicate, not the
-                            // duplicate of its current interface.
-                            tmpSurface.ParentInterface = (duplicated[tmpSurface] as CcSurface)!.ParentInterface;
+                            // The surface takes the duplicate of its current interface.
+                            tmpSurface.ParentInterface = (duplicated[tmpSurface.ParentInterface] as CcInterface3d)!;
                             modified.Add(tmpSurface.ParentInterface);
                         }
                     }
@@ -202,7 +200,7 @@ public static class CcGeometryOrganizer
                         if (duplicated.ContainsKey(tmpSimpleCurve.ParentInterface))
                         {
                             RaiseGeometryIsGoingToBeModified(tmpCurve);
-                            tmpSimpleCurve.ParentInterface = (duplicated[tmpCurve] as CcSimpleCurve)!.ParentInterface;
+                            tmpSimpleCurve.ParentInterface = (duplicated[tmpSimpleCurve.ParentInterface] as CcInterface2d)!;
                             modified.Add(tmpSimpleCurve.ParentInterface);
                         }
                     }
