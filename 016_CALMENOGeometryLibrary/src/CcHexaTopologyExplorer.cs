@@ -256,8 +256,7 @@ namespace CALMENO.GeometryLibrary
                 return false;
             }
 
-            // Only the count is checked. The returned dictionary still holds all three pairs, not
-            // just the extrudable ones.
+            // The returned dictionary holds only the extrudable pairs.
             if (getExtrudableSurfaces(oppositeSurfaces, solid).Count == 0)
             {
                 CcMessageLog.AddError(
@@ -266,7 +265,7 @@ namespace CALMENO.GeometryLibrary
                 return false;
             }
 
-            availableTopBottomSurfaces = new Dictionary<CcSurface, CcSurface>(oppositeSurfaces);
+            availableTopBottomSurfaces = getExtrudableSurfaces(oppositeSurfaces, solid);
 
             return true;
         }
@@ -596,7 +595,7 @@ namespace CALMENO.GeometryLibrary
             {
                 CcLineSegment ls = (CcLineSegment)r;
 
-                if (!CcIntersection.LinePlane(ls, surface.Plane, false, out double t)) return RayIntersectionRelation.Outside;
+                if (!CcIntersection.LinePlane(ls, surface.Plane, false, out double t) || t < 0) return RayIntersectionRelation.Outside;
 
                 CcPoint3d point = ls.PointAt(t);
 

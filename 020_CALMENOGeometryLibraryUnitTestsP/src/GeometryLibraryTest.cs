@@ -183,6 +183,14 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void Shell3dTopLiesAlongVectorV3()
+        {
+            var box = CcBlockSolid.Create(CcPlane.WorldXY, 4, 3, 1);
+            Assert.IsTrue(CcHexaTopologyExplorer.ExploreShell3d(box, CcVector3d.XAxis, CcVector3d.ZAxis, out CcSurface[] ordered, out _));
+            Assert.AreEqual(1.0, ordered[0].Centroid.Z, Tol);
+        }
+
+        [TestMethod]
         public void InvalidInputGivesNullAndLogsError()
         {
             CcMessageLog.Active = true;
