@@ -363,6 +363,8 @@ public class CcInterface2d : CcInterface
 
             firstBasis.Translate(vector1);
             secondBasis.Translate(vector2);
+
+            surfaceBrep.BoundingBox = CcBoundingBox.Union(firstBasis.BoundingBox, secondBasis.BoundingBox);
         }
 
         // Edge loop order: first curve, then the end connector, then the second curve, then the
@@ -442,7 +444,7 @@ public class CcInterface2d : CcInterface
         else
         {
             surfaceBrep.SurfaceBrepType = CcSurfaceBrepType.Ruled02;
-            surfaceBrep.NormalAtCentroid = this.GetNormal(firstBasis, secondBasis, surfaceBrep.OuterBoundary.EdgesOrientations[3]);
+            surfaceBrep.NormalAtCentroid = this.GetNormal(firstBasis, secondBasis, surfaceBrep.OuterBoundary.EdgesOrientations[2]);
         }
 
         return surfaceBrep;
