@@ -71,7 +71,10 @@ namespace CALMENO.GeometryLibrary
                         // of them was built.
                         surfaceACompoundCurve?.ResolveLinksAfterDecomposing();
                         surfaceBCompoundCurve?.ResolveLinksAfterDecomposing();
-                        System.Diagnostics.Debugger.Break();
+                        if (System.Diagnostics.Debugger.IsAttached)
+                        {
+                            System.Diagnostics.Debugger.Break();
+                        }
                         return false;
                     }
                     bool aOnB = CurveSurface(surfaceACompoundCurve, surfaceB,
@@ -1320,7 +1323,7 @@ namespace CALMENO.GeometryLibrary
                     {
                         foreach (double segCurParam in segCurveParameters)
                         {
-                            double curveParam = ccIndex + ((segCurParam - curve.Domain.T0) / curve.Domain.Length);
+                            double curveParam = ccIndex + ((segCurParam - segment.Domain.T0) / segment.Domain.Length);
                             curParam.Add(curveParam);
                         }
                         usL.AddRange(segUs);
@@ -1683,7 +1686,7 @@ namespace CALMENO.GeometryLibrary
                     {
                         // Segment index plus the position along that segment, so the integer part
                         // tells which segment of curveB was hit.
-                        ptsB.Add(i + (item / segmentCurve.Domain.Length));
+                        ptsB.Add(i + ((item - segmentCurve.Domain.T0) / segmentCurve.Domain.Length));
                     }
                 }
             }
@@ -1988,16 +1991,15 @@ namespace CALMENO.GeometryLibrary
         {
             double area2;
 
-            // Twice the signed area of triangle abc. The ±0.5 band is in absolute units, so points
-            // off the line by less than that count as collinear. Example: a(0,0), b(1,0),
-            // c(0.4,0.4) gives 0.4, which is collinear here.
+            // Twice the signed area of triangle abc. Values within ZeroTolerance of zero count as
+            // collinear. Example: a(0,0), b(1,0), c(0.4,0.4) gives 0.4, which is not collinear.
             area2 = (b[0] - a[0]) * (double)(c[1] - a[1]) - (c[0] - a[0]) * (double)(b[1] - a[1]);
 
-            if (area2 > 0.5)
+            if (area2 > CcSettings.ZeroTolerance)
             {
                 return 1;
             }
-            else if (area2 < -0.5)
+            else if (area2 < -CcSettings.ZeroTolerance)
             {
                 return -1;
             }
@@ -2230,6 +2232,13 @@ namespace CALMENO.GeometryLibrary
             double matchTolerance = tolerance < 0 ? CcSettings.ZeroTolerance : tolerance;
 
             if (interSection1.DistanceTo(interSection2) > matchTolerance)
+            {
+                relation = RayIntersectionRelation.Outside;
+                return false;
+            }
+
+            double segmentTestParameter = lineSegment.ClosestParameter(interSection1);
+            if (segmentTestParameter < 0 || segmentTestParameter > 1)
             {
                 relation = RayIntersectionRelation.Outside;
                 return false;
