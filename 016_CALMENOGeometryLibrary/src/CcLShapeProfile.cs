@@ -124,13 +124,12 @@ namespace CALMENO.GeometryLibrary
         /// <returns></returns>
         internal override CcProfile CreateDerived(CcPlane plane, double scale)
         {
-            // FilletRadius is not passed on, so the derived L section always has a zero radius and
-            // is therefore polygonal.
+            // FilletRadius is scaled like the other sizes, so the derived L section keeps its fillet.
             var derivedPlane = GetDerivedPlane(plane);
             var width = Width * scale;
             var depth = Depth * scale;
             var thickness = Thickness * scale;
-            return new CcLShapeProfile(this.ResultingType, derivedPlane, width, depth, thickness, this.Name);
+            return new CcLShapeProfile(this.ResultingType, derivedPlane, width, depth, thickness, this.Name) { FilletRadius = FilletRadius * scale };
         }
 
         /// <summary>
