@@ -245,18 +245,22 @@ namespace CALMENO.GeometryLibrary
                 return false;
 
             var pos = Position;
+            var end = pos + Direction;
 
-            // Only the position is scaled; the unit direction is left unchanged.
+            // The position and a second point along the direction are scaled; the direction is
+            // rebuilt from them.
             pos.Scale(
               center,
               scaleFactor
                 );
+            end.Scale(center, scaleFactor);
 
-            if (!pos.IsValid)
+            if (!pos.IsValid || !end.IsValid)
                 return false;
 
             NeedToValidate = true;
             Position = pos;
+            Direction = end - pos;
             return true;
         }
 
