@@ -727,7 +727,12 @@ namespace CALMENO.GeometryLibrary
             var angle = CcVector3d.Angle(fVector, sVector);
 
             var rotationAxis = CcVector3d.CrossProduct(fVector, sVector);
-            rotationAxis.Unitize();
+            if (!rotationAxis.Unitize())
+            {
+                // Any axis perpendicular to the first vector turns it onto the opposite direction.
+                rotationAxis.PerpendiculateTo(fVector);
+                rotationAxis.Unitize();
+            }
 
             Rotate(angle, rotationAxis, centerOfRotation);
         }
