@@ -67,10 +67,10 @@ namespace CALMENO.GeometryLibrary
 
 
         /// <summary>
-        /// PointAtEnd returns VertexAtStart and PointAtStart returns VertexAtEnd.
+        /// PointAtEnd returns VertexAtEnd and PointAtStart returns VertexAtStart.
         /// </summary>
-        public override CcPoint3d PointAtEnd => VertexAtStart.Location;
-        public override CcPoint3d PointAtStart => VertexAtEnd.Location;
+        public override CcPoint3d PointAtEnd => VertexAtEnd.Location;
+        public override CcPoint3d PointAtStart => VertexAtStart.Location;
 
         public override CcVector3d TangentAtEnd => throw new NotImplementedException();
         public override CcVector3d TangentAtStart => throw new NotImplementedException();
