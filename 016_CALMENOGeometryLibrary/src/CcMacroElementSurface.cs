@@ -86,7 +86,9 @@ namespace CALMENO.GeometryLibrary
         /// </param>
         private CcMacroElementSurface(CcMacroElementSurface other, bool copyHoles)
             : base(other, copyHoles)
-        { }
+        {
+            InternalSurfaces = other.InternalSurfaces?.Select(s => s.DuplicateSurface(copyHoles)).ToList();
+        }
         #endregion
 
         // **************************************************************************************************
