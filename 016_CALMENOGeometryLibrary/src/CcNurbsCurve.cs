@@ -427,8 +427,8 @@ namespace CALMENO.GeometryLibrary
             if (ns == null) { return null; }
 
             int pointsCount = ns.ControlPoints.Count;
-            // The GShark curve's knots are discarded, and a uniform vector on [0, 1] is set
-            // instead. That replaces the parameterization used in the fit.
+            // The GShark curve's knots are copied and rescaled to [0, 1]. That keeps the
+            // parameterization used in the fit.
             var curve = new CcNurbsCurve(degree, pointsCount);
 
             int i = 0;
@@ -438,7 +438,9 @@ namespace CALMENO.GeometryLibrary
                 i++;
             }
 
-            curve.SetUniformKnotVector();
+            for (int k = 1; k < ns.Knots.Count - 1; k++)
+                curve.SetKnot(k - 1, ns.Knots[k]);
+            curve.NormalizeKnotVector();
 
             // Only the interior samples are stored, not the vertices. The transform methods move
             // them along with the control points.
@@ -911,7 +913,7 @@ namespace CALMENO.GeometryLibrary
                 // only if its control points do.
                 Point3d point = _nurbsCurve.Points[i].Location;
                 CcPoint3d pt = plane.ClosestPoint(point);
-                _nurbsCurve.Points.SetPoint(i, pt);
+                _nurbsCurve.Points.SetPoint(i, pt, _nurbsCurve.Points[i].Weight);
             }
         }
 
@@ -1047,17 +1049,15 @@ namespace CALMENO.GeometryLibrary
         /// <returns>True on success, false on failure.</returns>
         public override bool IsArc(double tolerance)
         {
-            // Closed and straight curves are never arcs. A convex polygon of control points that
-            // does not intersect itself is taken as an arc without Rhino's test. For example,
-            // three control points with degree 2 pass right away.
+            // Closed and straight curves are never arcs. An invalid or self-intersecting polygon
+            // of control points rules out an arc; otherwise Rhino's test decides.
             if (IsClosed || IsLinear(tolerance)) { return false; }
-            if (ControlPointsCount == 3 && Order == 3) { return true; }
+            if (ControlPointsCount == 3 && Order == 3) { return _nurbsCurve.IsArc(tolerance); }
 
             var polygon = new CcPolygon(this.ControlPoints.Select(cp => cp.Location), false);
             
             if (!polygon.IsValid) { return false; }
             if (polygon.SelfIntersects()) { return false; }
-            if (polygon.IsConvex) { return true; }
 
             return _nurbsCurve.IsArc(tolerance);
         }
@@ -1288,9 +1288,9 @@ namespace CALMENO.GeometryLibrary
                 var pt = (CcPoint3d)_nurbsCurve.Points[i].Location;
                 pt.Transform(ref tMatrix);
                 
-                // The weight is not passed here, unlike RotateObject and ScaleObject. Sample
+                // The weight is passed here, as in RotateObject and ScaleObject. Sample
                 // points are not transformed either.
-                _nurbsCurve.Points.SetPoint(i, pt);
+                _nurbsCurve.Points.SetPoint(i, pt, _nurbsCurve.Points[i].Weight);
             }
             UpdateGeometry();
             return true;
