@@ -990,9 +990,9 @@ namespace CALMENO.GeometryLibrary
             var ymax = bBox.Max.Y;
             uvs.u = (xmin + xmax) / 2.0;
             uvs.v = (ymin + ymax) / 2.0;
-            // The seed is passed as (v, u), the reverse of the point overload. The refinement is
-            // also toward the ray origin, not toward the hit point.
-            var parameter = GShark.Analyze.Surface.ClosestParameter(gs, new GShark.Geometry.Point3(point.X, point.Y, point.Z), uvs.v, uvs.u, out var result);
+            // The seed is passed as (u, v), like the point overload. The refinement is toward the
+            // hit point on the mesh.
+            var parameter = GShark.Analyze.Surface.ClosestParameter(gs, new GShark.Geometry.Point3(nearestIntersection.X, nearestIntersection.Y, nearestIntersection.Z), uvs.u, uvs.v, out var result);
 
              if (result)
              {
@@ -1059,6 +1059,7 @@ namespace CALMENO.GeometryLibrary
                 }
             }
             retVal[0] = crv.IsValid && success ? crv : null;
+            if (retVal[0] == null) { return null; }
             if (retVal[0] != null)
             {
                 retVal[0].VertexAtStart = CcPoint.Create(retVal[0].PointAtStart);
@@ -1090,6 +1091,7 @@ namespace CALMENO.GeometryLibrary
                 }
             }
             retVal[1] = crv.IsValid && success ? crv : null;
+            if (retVal[1] == null) { return null; }
             if (retVal[1] != null)
             {
                 retVal[1].VertexAtStart = retVal[0].VertexAtEnd;
@@ -1122,6 +1124,7 @@ namespace CALMENO.GeometryLibrary
                 }
             }
             retVal[2] = crv.IsValid && success ? crv : null;
+            if (retVal[2] == null) { return null; }
             if (retVal[2] != null)
             {
                 retVal[2].VertexAtStart = CcPoint.Create(retVal[2].PointAtStart);
@@ -1155,8 +1158,8 @@ namespace CALMENO.GeometryLibrary
             retVal[3] = crv.IsValid && success ? crv : null;
             if (retVal[3] != null)
             {
-                // This dereferences retVal[0] and retVal[2], so a failure on an earlier edge
-                // throws here instead of returning null.
+                // This dereferences retVal[0] and retVal[2], which are not null here because an
+                // earlier failure already returned null.
                 retVal[3].VertexAtStart = retVal[0].VertexAtStart;
                 retVal[3].VertexAtEnd = retVal[2].VertexAtStart;
                 retVal[3].Id = CcGlobals.NewEdgeId();
