@@ -334,12 +334,12 @@ namespace CALMENO.GeometryLibrary
                 return CcOrthonormalXYZ.Unset;
             }
 
-            var zVec = CcVector3d.CrossProduct(yDirection, xDirection);
+            var zVec = CcVector3d.CrossProduct(xDirection, yDirection);
 
             if (!zVec.IsValid)
                 return CcOrthonormalXYZ.Unset;
 
-            var xVec = CcVector3d.CrossProduct(zVec, yDirection);
+            var xVec = CcVector3d.CrossProduct(yDirection, zVec);
 
             if (!xVec.IsValid)
                 return CcOrthonormalXYZ.Unset;
