@@ -43,10 +43,11 @@ namespace CALMENO.GeometryLibrary
             if (!polygon.IsValid)
                 return null;
             TransformPolygon(polygon, ref tMatrix, out profilePlane);
-            // If the polygonal surface cannot be built the surface is null, and the property
-            // assignment below then throws.
+            // If the polygonal surface cannot be built the surface is null, and null is returned
+            // with the error text.
             var surface = CreatePolygonalSurface(polygon, profilePlane, out errors);
-            surface.ProfilePlane = profilePlane;
+            if (surface != null)
+                surface.ProfilePlane = profilePlane;
             return surface;
         }
 
@@ -59,7 +60,8 @@ namespace CALMENO.GeometryLibrary
                 return null;
             TransformPolygon(polygon, ref tMatrix, out profilePlane);
             var surface = CreatePolygonalSurface(polygon, profilePlane, out errors);
-            surface.ProfilePlane = profilePlane;
+            if (surface != null)
+                surface.ProfilePlane = profilePlane;
             return surface;
         }
 
@@ -74,7 +76,8 @@ namespace CALMENO.GeometryLibrary
             {
                 string detailedLog = CcMessageLog.BatchErrorDetails();
                 errors += System.Environment.NewLine + detailedLog;
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached)
+                    System.Diagnostics.Debugger.Break();
                 return null;
             }
 
