@@ -138,10 +138,10 @@ namespace CALMENO.GeometryLibrary
 		public CcPlane(double a, double b, double c, double d)
 		{
 			CcOrthonormalXYZ orthonormalXyz = new CcOrthonormalXYZ(new CcVector3d(a, b, c));
-			// The origin is the world origin moved back by d along the unit normal. For a=0, b=0,
-			// c=1, d=4 the origin is (0,0,-4), which satisfies z + 4 = 0. The example assumes the
-			// orthonormal Z axis keeps the direction of (a,b,c).
-			_origin = CcPoint3d.Origin - orthonormalXyz._zAxis * d;
+			// The origin is the world origin moved back by d divided by the normal length along the
+			// unit normal. For a=0, b=0, c=1, d=4 the origin is (0,0,-4), which satisfies z + 4 = 0.
+			// The example assumes the orthonormal Z axis keeps the direction of (a,b,c).
+			_origin = CcPoint3d.Origin - orthonormalXyz._zAxis * (d / Math.Sqrt(a * a + b * b + c * c));
 			_xAxis = orthonormalXyz._xAxis;
 			_yAxis = orthonormalXyz._yAxis;
 			_zAxis = orthonormalXyz._zAxis;
@@ -708,6 +708,7 @@ namespace CALMENO.GeometryLibrary
 			_yAxis = tMatrix * _yAxis;
 			_zAxis = tMatrix * _zAxis;
 			_origin = tMatrix * _origin;
+			NeedToValidate = true;
 			return true;
 		}
 
@@ -1198,10 +1199,10 @@ namespace CALMENO.GeometryLibrary
 			}
 			resultDir.Unitize();
 
-			// Unlike the other fits, the origin here is the first point, not the centroid, and the
-			// X direction comes from the first two points. If those two points coincide, the X
-			// direction is tiny and CreateFromZX returns Unset.
-			plane = CreateFromZX(points.First(), resultDir, points.ElementAt(1) - points.ElementAt(0));
+			// As in the other fits, the origin here is the centroid, and the X direction comes
+			// from the first two points. If those two points coincide, the X direction is tiny
+			// and CreateFromZX returns Unset.
+			plane = CreateFromZX(centerPoint, resultDir, points.ElementAt(1) - points.ElementAt(0));
 
 			if (!plane.IsValid)
 			{
