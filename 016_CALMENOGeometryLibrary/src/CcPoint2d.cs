@@ -68,11 +68,11 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         public bool IsValid
         {
-            // The result is cached until the next write through the indexer. Because this is a
+            // A valid result is cached until the next write through the indexer. Because this is a
             // struct, reading IsValid through a copy does not update the cache on the original.
             get
             {
-                if (NeedToValidate)
+                if (NeedToValidate || !_isValid)
                 {
                     _isValid = GetIsValid();
                     NeedToValidate = false;

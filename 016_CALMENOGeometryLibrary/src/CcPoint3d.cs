@@ -173,9 +173,9 @@ namespace CALMENO.GeometryLibrary
                 // With the global no-validity fast mode, every point reports valid without
                 // computing anything. The cached flag is also left stale in that mode.
                 if (CcGlobals.FastMode == CcFastMode.NoValidity) return true;
-                // The result is cached and only recomputed after a setter, constructor or mutating
-                // method has raised NeedToValidate.
-                if (NeedToValidate)
+                // A valid result is cached and only recomputed after a setter, constructor or
+                // mutating method has raised NeedToValidate.
+                if (NeedToValidate || !_isValid)
                 {
                     _isValid = GetIsValid();
                     NeedToValidate = false;

@@ -77,7 +77,7 @@ namespace CALMENO.GeometryLibrary
         /// the exact unset values.
         /// </summary>
         public bool IsUnset => this == Unset;
-        public bool IsValid { get { if (NeedToValidate) { _isValid = GetIsValid(); NeedToValidate = false; } return _isValid; } }
+        public bool IsValid { get { if (NeedToValidate || !_isValid) { _isValid = GetIsValid(); NeedToValidate = false; } return _isValid; } }
         public bool NeedToValidate { get; private set; }
         public bool Is2d => _z == 0.0;
 
