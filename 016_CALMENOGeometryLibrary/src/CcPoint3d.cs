@@ -450,6 +450,8 @@ namespace CALMENO.GeometryLibrary
             _x /= d;
             _y /= d;
             _z /= d;
+
+            NeedToValidate = true;
         }
 
         /// <summary>
@@ -1190,7 +1192,7 @@ namespace CALMENO.GeometryLibrary
         }
 
         /// <summary>
-        /// Rotates this point in an infinite plane in a clockwise manner and updates it position accordingly. 
+        /// Rotates this point in an infinite plane in a counter-clockwise manner and updates it position accordingly. 
         /// </summary>
         /// <param name="plane">The plane of rotation.</param>
         /// <param name="angle">The angle, in degrees, to rotate this point.</param>
@@ -1200,8 +1202,9 @@ namespace CALMENO.GeometryLibrary
             if (IsValid == false) return false;
             // ROTATE ABOUT ORIGIN
             var vector = new OpenTK.Vector4d(X, Y, 0, 1);
-            // Subtracting from 360 turns the requested clockwise angle into the counter-clockwise
-            // angle the matrix below expects. Example: 90 becomes 270 degrees, which equals -90.
+            // The matrix below rotates clockwise under OpenTK's row-vector transform, so
+            // subtracting from 360 makes the rotation counter-clockwise. Example: 90 becomes 270
+            // degrees, which equals -90.
             double radianAngle = CcAngle.ToRadians(360 - angle);
             double cosine = Math.Cos(radianAngle), sine = Math.Sin(radianAngle);
             // This is a rotation about the local Z axis. The sine signs are placed for OpenTK's
