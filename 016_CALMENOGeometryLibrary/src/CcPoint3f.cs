@@ -17,6 +17,8 @@ namespace CALMENO.GeometryLibrary
 
         private bool _isValid;
 
+        private bool _validated;
+
         #region constructor
 
         /// <summary>
@@ -45,6 +47,7 @@ namespace CALMENO.GeometryLibrary
             _z = z;
             // Validity starts unknown. It is computed on the first read of IsValid.
             _isValid = false;
+            _validated = false;
             NeedToValidate = true;
         }
 
@@ -59,6 +62,7 @@ namespace CALMENO.GeometryLibrary
             _y = y;
             _z = 0;
             _isValid = false;
+            _validated = false;
             NeedToValidate = true;
         }
         #endregion
@@ -118,7 +122,21 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Returns true if the IsValid property should recalculate its value.
         /// </summary>
-        public bool NeedToValidate { get; private set; }
+        public bool NeedToValidate
+        {
+            get { return !_validated; }
+            private set { _validated = !value; }
+        }
+
+        /// <summary>
+        /// Returns true if the other object is a point with the same coordinates.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            if (!(obj is CcPoint3f)) return false;
+            var other = (CcPoint3f)obj;
+            return _x.Equals(other._x) && _y.Equals(other._y) && _z.Equals(other._z);
+        }
 
         /// <summary>
         ///     Gets the hash code for this point. 
