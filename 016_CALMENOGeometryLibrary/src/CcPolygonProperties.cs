@@ -207,11 +207,11 @@ namespace CALMENO.GeometryLibrary
           }
 
           double angle = rnd.Next(15, 45) * (Math.PI / 180);
-          // The rotation is applied to the end point taken as a position vector, so it turns about
-          // the line through the global origin along the normal.
-          CcVector3d newTest = new CcVector3d(p2);
+          // The rotation is applied to the ray direction, so the end point turns about the line
+          // through the test point along the normal.
+          CcVector3d newTest = _polygon.Plane.XAxis * radiusOfBBox;
           newTest.Rotate(angle, _polygon.Normal);
-          testLine.EndPoint = new CcPoint3d(newTest);
+          testLine.EndPoint = testPoint + newTest;
         }
       }
       while (cnt < 0);
