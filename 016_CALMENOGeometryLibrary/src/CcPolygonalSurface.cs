@@ -397,13 +397,17 @@ namespace CALMENO.GeometryLibrary
       {
         if (lowerIntactCurves[j].PointAtStart == p)
         {
-          lowerPoints.Add(lowerIntactCurves[j].PointAtEnd);
-          break;
+          p = lowerIntactCurves[j].PointAtEnd;
+          lowerPoints.Add(p);
+          lowerIntactCurves.RemoveAt(j);
+          j = -1;
         }
         else if (lowerIntactCurves[j].PointAtEnd == p)
         {
-          lowerPoints.Add(lowerIntactCurves[j].PointAtStart);
-          break;
+          p = lowerIntactCurves[j].PointAtStart;
+          lowerPoints.Add(p);
+          lowerIntactCurves.RemoveAt(j);
+          j = -1;
         }
       }
 
@@ -424,7 +428,7 @@ namespace CALMENO.GeometryLibrary
       lowerPoints.Add(endPoint);
 
       CcPolygonalSurface polySurface = Create(new CcPolygon(lowerPoints, false));
-      lowerSurfaces = new List<CcSurface> { polySurface };
+      lowerSurfaces = polySurface != null ? new List<CcSurface> { polySurface } : null;
 
       // Create upper part of surface (if any)
 
@@ -448,13 +452,17 @@ namespace CALMENO.GeometryLibrary
       {
         if (upperIntactCurves[j].PointAtStart == p)
         {
-          upperPoints.Add(upperIntactCurves[j].PointAtEnd);
-          break;
+          p = upperIntactCurves[j].PointAtEnd;
+          upperPoints.Add(p);
+          upperIntactCurves.RemoveAt(j);
+          j = -1;
         }
         else if (upperIntactCurves[j].PointAtEnd == p)
         {
-          upperPoints.Add(upperIntactCurves[j].PointAtStart);
-          break;
+          p = upperIntactCurves[j].PointAtStart;
+          upperPoints.Add(p);
+          upperIntactCurves.RemoveAt(j);
+          j = -1;
         }
       }
 
@@ -475,7 +483,7 @@ namespace CALMENO.GeometryLibrary
       upperPoints.Add(endPoint);
 
       polySurface = Create(new CcPolygon(upperPoints, false));
-      upperSurfaces = new List<CcSurface> { polySurface };
+      upperSurfaces = polySurface != null ? new List<CcSurface> { polySurface } : null;
 
       return lowerSurfaces != null && upperSurfaces != null;
     }

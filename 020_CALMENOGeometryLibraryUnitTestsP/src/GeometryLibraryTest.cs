@@ -124,6 +124,17 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void CutPieceKeepsEveryWholeEdge()
+        {
+            // Pentagon of area 20 cut near a corner; the upper piece keeps three whole edges.
+            var pentagon = CcPolygonalSurface.Create(new CcPolygon(false, new CcPoint3d(0, 0, 0), new CcPoint3d(4, 0, 0),
+                new CcPoint3d(4, 4, 0), new CcPoint3d(2, 6, 0), new CcPoint3d(0, 4, 0)));
+            Assert.IsTrue(pentagon.Cut(new CcPlane(new CcPoint3d(1, 0, 0), new CcVector3d(1, 1, 0)), out var lower, out var upper));
+            Assert.AreEqual(0.5, lower.Single().Area, 1e-9);
+            Assert.AreEqual(19.5, upper.Single().Area, 1e-9);
+        }
+
+        [TestMethod]
         public void TriangulationOfConcavePolygon()
         {
             // L shape of area 3.
