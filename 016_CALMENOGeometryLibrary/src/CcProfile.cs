@@ -137,10 +137,12 @@ namespace CALMENO.GeometryLibrary
                 }
                 string err = CcMessageLog.BatchErrorDetails();
                 errors += System.Environment.NewLine + err;
-                Debugger.Break();
+                if (Debugger.IsAttached)
+                    Debugger.Break();
 
             }
-            Debugger.Break();
+            if (Debugger.IsAttached)
+                Debugger.Break();
             return null;
         }
 

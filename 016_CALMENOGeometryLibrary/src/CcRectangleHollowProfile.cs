@@ -299,7 +299,7 @@ namespace CALMENO.GeometryLibrary
                 {
                     string err = CcMessageLog.BatchErrorDetails();
                     errors += Environment.NewLine + err;
-                    System.Diagnostics.Debugger.Break(); ;
+                    if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 }
 
                 CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
@@ -309,7 +309,7 @@ namespace CALMENO.GeometryLibrary
                 {
                     string err = CcMessageLog.BatchErrorDetails();
                     errors += Environment.NewLine + err;
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 }
 
                 // A failure in either part leaves the errors string holding every message gathered
@@ -325,10 +325,10 @@ namespace CALMENO.GeometryLibrary
                         return surface;
                     string err = CcMessageLog.BatchErrorDetails();
                     errors += Environment.NewLine + err;
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 }
             }
-            System.Diagnostics.Debugger.Break();
+            if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
             return null;
         }
 
