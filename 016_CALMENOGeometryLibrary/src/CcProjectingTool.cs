@@ -250,30 +250,36 @@ namespace CALMENO.GeometryLibrary
                     CcPoint3d p0 = cm.LinesVertices[id];
                     CcPoint3d p1 = cm.LinesVertices[nextId];
 
+                    bool ok0, ok1;
+                    CcPoint3d q0, q1;
                     if (direction != null)
                     {
-                        // A point whose closest-parameter search fails is skipped. The list can
-                        // then hold fewer than two points per segment.
-                        if (ns.GetClosestParameter(gs, p0, direction.Value, out (double, double) uv, out double _, out CcPoint3d p))
-                            curvePoints.Add(p);
+                        // A segment with a point whose closest-parameter search fails is skipped,
+                        // so the list keeps exactly two points per added segment.
+                        ok0 = ns.GetClosestParameter(gs, p0, direction.Value, out (double, double) uv, out double _, out q0);
                     }
                     else
                     {
                         // Without a direction, the point is the surface evaluated at the closest
                         // (u, v) found.
-                        if (ns.GetClosestParameter(gs, p0, out (double, double) uv, out double _))
-                            curvePoints.Add(ns.PointAt(uv.Item1, uv.Item2));
+                        ok0 = ns.GetClosestParameter(gs, p0, out (double, double) uv, out double _);
+                        q0 = ok0 ? ns.PointAt(uv.Item1, uv.Item2) : default;
                     }
 
                     if (direction != null)
                     {
-                        if (ns.GetClosestParameter(gs, p1, direction.Value, out (double, double) uv, out double _, out CcPoint3d p))
-                            curvePoints.Add(p);
+                        ok1 = ns.GetClosestParameter(gs, p1, direction.Value, out (double, double) uv, out double _, out q1);
                     }
                     else
                     {
-                        if (ns.GetClosestParameter(gs, p1, out (double, double) uv, out double _))
-                            curvePoints.Add(ns.PointAt(uv.Item1, uv.Item2));
+                        ok1 = ns.GetClosestParameter(gs, p1, out (double, double) uv, out double _);
+                        q1 = ok1 ? ns.PointAt(uv.Item1, uv.Item2) : default;
+                    }
+
+                    if (ok0 && ok1)
+                    {
+                        curvePoints.Add(q0);
+                        curvePoints.Add(q1);
                     }
                 }
             }
