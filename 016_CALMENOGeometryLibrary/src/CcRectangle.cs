@@ -137,8 +137,8 @@ namespace CALMENO.GeometryLibrary
             _height = Math.Abs(cornerAPlaneAligned._y - cornerBPlaneAligned._y);
             double ox = Math.Min(cornerAPlaneAligned._x, cornerBPlaneAligned._x);
             double oy = Math.Min(cornerAPlaneAligned._y, cornerBPlaneAligned._y);
-            var delta = new CcVector3d(ox, oy, 0);
-            plane.Translate(ref delta);
+            var origin = plane.PointToWorld(new CcPoint3d(ox, oy, 0));
+            plane.Origin = origin;
             _plane = plane;
             _isValid = false;
             NeedToValidate = true;
@@ -153,7 +153,7 @@ namespace CALMENO.GeometryLibrary
         public CcPlane Plane
         {
             get => _plane;
-            set { _plane = value; }
+            set { _plane = value; NeedToValidate = true; }
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace CALMENO.GeometryLibrary
         public double Width
         {
             get => _width;
-            set { _width = value; }
+            set { _width = value; NeedToValidate = true; }
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace CALMENO.GeometryLibrary
         public double Height
         {
             get => _height;
-            set { _height = value; }
+            set { _height = value; NeedToValidate = true; }
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace CALMENO.GeometryLibrary
         public CcPoint3d Origin
         {
             get => _plane._origin;
-            set => _plane._origin = value;
+            set { _plane._origin = value; NeedToValidate = true; }
         }
 
         /// <summary>
@@ -497,6 +497,7 @@ namespace CALMENO.GeometryLibrary
             if (scale < CcSettings.ZeroTolerance) return false;
             _width *= scale;
             _height *= scale;
+            NeedToValidate = true;
             return true;
         }
 
@@ -515,13 +516,13 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Returns a new equidistant rectangle, being offset inwards on each side by a given offset.
         /// A positive offset will reduce the rectangles size, while a negative offset will cobuild
-        /// a larger copy. Negative offsets exceeding half of the width or height will result to Unset.
+        /// a larger copy. Positive offsets exceeding half of the width or height will result to Unset.
         /// </summary>
         /// <param name="offset">Euclidean distance</param>
         /// <returns></returns>
         public CcRectangle Offset(double offset)
         {
-            if (offset < -(_width / 2) || offset < -(_height / 2)) return Unset;
+            if (offset > _width / 2 || offset > _height / 2) return Unset;
             var delta = new CcPoint3d(offset, offset, 0);
             var tp = _plane.PointToWorld(delta);
             CcPlane plane = _plane;
