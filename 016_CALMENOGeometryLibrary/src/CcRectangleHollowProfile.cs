@@ -384,9 +384,10 @@ namespace CALMENO.GeometryLibrary
             var hEdges = CreateHoleEdges(ref tMatrix);
 
             CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
-            // Unlike the other builders, this batch is not closed before the next StartBatch
+            // As in the other builders, this batch is closed before the next StartBatch
             // below.
             var surface = CcSurfaceCreator.Create(oEdges);
+            CcMessageLog.EndBatch();
             if (surface != null)
                 surface.ProfilePlane = profilePlane;
             else
@@ -434,6 +435,7 @@ namespace CALMENO.GeometryLibrary
 
             CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             var surface = CcSurfaceCreator.Create(oEdges);
+            CcMessageLog.EndBatch();
             if (surface != null)
                 surface.ProfilePlane = profilePlane;
             else
@@ -481,6 +483,7 @@ namespace CALMENO.GeometryLibrary
 
             CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
             var surface = CcPolygonalSurface.Create(oPolygon);
+            CcMessageLog.EndBatch();
             if (surface != null)
                 surface.ProfilePlane = profilePlane;
             else
