@@ -19,6 +19,9 @@ namespace CALMENO.GeometryLibrary
             bool copyHoles)
             : base(surface, copyHoles)
         {
+            BasePlane = surface.BasePlane;
+            CircumRadius = surface.CircumRadius;
+            NumberOfVertices = surface.NumberOfVertices;
         }
 
         public static CcRegularPolygonalSurface Create(CcPlane plane, double radius, int numberOfVertices)
