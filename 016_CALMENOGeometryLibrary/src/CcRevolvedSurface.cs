@@ -221,7 +221,7 @@ namespace CALMENO.GeometryLibrary
             }
 
             // Arc angle has to be same as input angle (between base curve and target curve)
-            double arcAngle = (arc as CcCircularArcCurve)!.AngleRadians;
+            double arcAngle = (arc as CcCircularArcCurve)?.AngleRadians ?? angleRadians;
             if (!CcMath.EpsilonEquals(arcAngle, angleRadians, CcSettings.AngleTolerance) &&
                     !CcMath.EpsilonEquals(arcAngle, -angleRadians, CcSettings.AngleTolerance))
             {
@@ -501,8 +501,9 @@ namespace CALMENO.GeometryLibrary
             if (base.ReplaceAllOuterBoundaryEdges(newEdges, newOrientations))   // Attempt replacement
             {
                 BaseCurve = SurfaceBrep.OuterBoundary.Edges[cachedIndex];   // Update BaseCurve
+                return true;
             }
-            return true;
+            return false;
         }
 
         #endregion
@@ -1004,7 +1005,7 @@ namespace CALMENO.GeometryLibrary
                     }
                     for (int i = 0; i < targetCurve.ControlPointsCount; i++)
                     {
-                        isBaseHorizontal.Points.SetControlPoint(isBaseHorizontal.Points.CountV - 1, i, targetCurve.ControlPoints[targetCurve.ControlPointsCount - i - 1]);
+                        isBaseHorizontal.Points.SetControlPoint(isBaseHorizontal.Points.CountU - 1, i, targetCurve.ControlPoints[targetCurve.ControlPointsCount - i - 1]);
                     }
                     for (int i = 0; i < midCurve1.ControlPointsCount; i++)
                     {
@@ -1012,7 +1013,7 @@ namespace CALMENO.GeometryLibrary
                     }
                     for (int i = 0; i < midCurve2.ControlPointsCount; i++)
                     {
-                        isBaseHorizontal.Points.SetControlPoint(i, isBaseHorizontal.Points.CountU - 1, midCurve2.ControlPoints[i]);
+                        isBaseHorizontal.Points.SetControlPoint(i, isBaseHorizontal.Points.CountV - 1, midCurve2.ControlPoints[i]);
                     }
                 }
             };
