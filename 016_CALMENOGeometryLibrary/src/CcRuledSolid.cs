@@ -331,7 +331,8 @@ namespace CALMENO.GeometryLibrary
                                            "Zero or different count of curves on opposite boundaries.");
                   }
 
-                  Debugger.Break();
+                  if (Debugger.IsAttached)
+                     Debugger.Break();
 
                   return null;
                }
@@ -391,6 +392,8 @@ namespace CALMENO.GeometryLibrary
 
          // CreateGeometry builds the brep through CreateBrep, which bridges the two surfaces.
          ruledSolid.CreateGeometry();
+         if (ruledSolid.Brep == null || !ruledSolid.IsValid)
+            return null;
 
          return ruledSolid;
       }

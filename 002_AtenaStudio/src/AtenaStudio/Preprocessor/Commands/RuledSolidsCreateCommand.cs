@@ -96,7 +96,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // On reported errors or an invalid solid, nothing is added. The surfaces stay selected
             // so the user can retry.
-            if (CmdHelperFunctions.TryToReportErrorsOfCcErrorLog() || !ruledSolid.IsValid)
+            if (CmdHelperFunctions.TryToReportErrorsOfCcErrorLog() || ruledSolid?.IsValid != true)
             {
                 return;
             }
@@ -286,9 +286,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
             CcMessageLog.Active = false;
 
-            // Unlike Apply, this path does not check ruledSolid.IsValid, and it does not clear
-            // ErrorBOData before the creation.
-            if (CmdHelperFunctions.TryToReportErrorsOfCcErrorLog()) { return; }
+            // Unlike Apply, this path does not clear ErrorBOData before the creation. A failed
+            // creation gives null, also when it logged no error, and adds nothing.
+            if (CmdHelperFunctions.TryToReportErrorsOfCcErrorLog() || newRuledSolid == null) { return; }
 
             EntitiesGroup solidIntersectionEges = collapse
                 ? TopologyExplorer.GetOnlyTheHighestGeometry(
