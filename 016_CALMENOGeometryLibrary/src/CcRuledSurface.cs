@@ -71,8 +71,8 @@ namespace CALMENO.GeometryLibrary
 			// the edge order.
 			int indexOfDirectrix1 = other.SurfaceBrep.OuterBoundary.Edges.IndexOf(other.FirstDirectrix);
 			int indexOfDirectrix2 = other.SurfaceBrep.OuterBoundary.Edges.IndexOf(other.SecondDirectrix);
-			this.FirstDirectrix = SurfaceBrep.OuterBoundary.Edges[indexOfDirectrix1];
-			this.SecondDirectrix = SurfaceBrep.OuterBoundary.Edges[indexOfDirectrix2];
+			this.FirstDirectrix = indexOfDirectrix1 >= 0 ? SurfaceBrep.OuterBoundary.Edges[indexOfDirectrix1] : null;
+			this.SecondDirectrix = indexOfDirectrix2 >= 0 ? SurfaceBrep.OuterBoundary.Edges[indexOfDirectrix2] : null;
 		}
 
 		#endregion
@@ -171,11 +171,11 @@ namespace CALMENO.GeometryLibrary
 				bool curveBottomAligned = brep.OuterBoundary.EdgesOrientations[indexBottom];
 
 				// If curve orientations are already consistent, leave them unchanged.
-				if (sameOrientation && curveTopAligned != curveBottomAligned)
+				if (sameOrientation && curveTopAligned == curveBottomAligned)
 				{
 					brep.OuterBoundary.EdgesOrientations[indexBottom] = !brep.OuterBoundary.EdgesOrientations[indexBottom];
 				}
-				else if (!sameOrientation && curveTopAligned == curveBottomAligned)
+				else if (!sameOrientation && curveTopAligned != curveBottomAligned)
 				{
 					brep.OuterBoundary.EdgesOrientations[indexBottom] = !brep.OuterBoundary.EdgesOrientations[indexBottom];
 				}
