@@ -104,16 +104,15 @@ namespace CALMENO.GeometryLibrary
             OutlineOffset = DefaultOutlineOffset;
             OutlineMode = DefaultOutlineMode;
             SmoothingQuality = DefaultSmoothingQuality;
-            // These assignments share the default arrays instead of copying them. An element
-            // changed through a public array also changes the default, and the change survives a
-            // later SetDefaultValues.
-            Beam3dLCSsAtNormT = DefaultBeam3dLCSsAtNormT;
-            Beam3dLCSsAtNormU = DefaultBeam3dLCSsAtNormU;
-            Beam3dLCSsAtNormV = DefaultBeam3dLCSsAtNormV;
-            Shell2dLCSsAtNormU = DefaultShell2dLCSsAtNormU;
-            Shell2dLCSsAtNormV = DefaultShell2dLCSsAtNormV;
-            Shell3dLCSsAtNormU = DefaultShell3dLCSsAtNormU;
-            Shell3dLCSsAtNormV = DefaultShell3dLCSsAtNormV;
+            // These assignments copy the default arrays. An element changed through a public
+            // array does not change the default, so a later SetDefaultValues restores it.
+            Beam3dLCSsAtNormT = (double[])DefaultBeam3dLCSsAtNormT.Clone();
+            Beam3dLCSsAtNormU = (double[])DefaultBeam3dLCSsAtNormU.Clone();
+            Beam3dLCSsAtNormV = (double[])DefaultBeam3dLCSsAtNormV.Clone();
+            Shell2dLCSsAtNormU = (double[])DefaultShell2dLCSsAtNormU.Clone();
+            Shell2dLCSsAtNormV = (double[])DefaultShell2dLCSsAtNormV.Clone();
+            Shell3dLCSsAtNormU = (double[])DefaultShell3dLCSsAtNormU.Clone();
+            Shell3dLCSsAtNormV = (double[])DefaultShell3dLCSsAtNormV.Clone();
             // Unlike the other tolerances, this is stored in radians, so it holds one degree,
             // about 0.01745.
             VectorAngleTolerance = CcAngle.ToRadians(1);
