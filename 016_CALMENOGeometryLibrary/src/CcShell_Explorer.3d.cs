@@ -35,9 +35,8 @@ namespace CALMENO.GeometryLibrary
             const double degrees15 = CcAngle.Deg30 / 2;
             var v1 = nonQuads[0].Plane.Normal;
 
-            // This compares the first normal with itself, so it does not test the relation between
-            // the two faces.
-            if (v1.IsParallelTo(nonQuads[0].Plane.Normal, degrees15) != (int)CcDirection.Identical)
+            // This compares the normals of the two faces, which must be parallel within 15 degrees.
+            if (v1.IsParallelTo(nonQuads[1].Plane.Normal, degrees15) != (int)CcDirection.Identical)
                 return false;
 
             var result = GetShortLines(solid, nonQuads);
@@ -212,6 +211,8 @@ namespace CALMENO.GeometryLibrary
             }
                 
             var nonQuads = solid.SolidBrep.GetAllSurfacesExceptConnectedToHoles().Where(s => !s.IsQuad).ToList();
+            if (nonQuads.Count != 2)
+                return;
             var normal = nonQuads[0].NormalAtCentroid + nonQuads[1].NormalAtCentroid;
             double angle = double.NaN;
             if (shellProperties.TopSurface != null)
