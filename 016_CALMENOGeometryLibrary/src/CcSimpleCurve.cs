@@ -90,19 +90,22 @@ namespace CALMENO.GeometryLibrary
 
                     // The maximum length takes precedence over the angle rule. The point is placed
                     // at the start of the current run plus maxSegmentLength. For example, with min
-                    // 1, max 2.5 and len 10, the first hit is at t=3, giving (3 - 3 + 1 + 2.5)/10
-                    // = 0.35.
+                    // 1, max 2.5 and len 10, the first hit is at t=3, giving (3 - 3 + 2.5)/10
+                    // = 0.25.
                     if (limitedByMaxSegmentLength && actualLength > maxSegmentLength)
                     {
                         // Length-based t values are converted to normalized t by dividing by len.
                         // This assumes t is proportional to arc length, which holds only for
                         // parameterisations close to arc length.
-                        var normalizedT = (t - actualLength + minSegmentLength + (double)maxSegmentLength) / len;
+                        var normalizedT = reversed
+                            ? (t + actualLength - (double)maxSegmentLength) / len
+                            : (t - actualLength + (double)maxSegmentLength) / len;
                         var nPt = PointAtNormalized(normalizedT);
                         dir = TangentAtNormalized(normalizedT);
                         var vxId = InpExport.NewVertexId();
                         resultLocations.Add((vxId, nPt));
-                        actualLength = 0.0;
+                        // The next run starts at the new point, which lies behind t.
+                        actualLength -= (double)maxSegmentLength;
                     }
                     else if (limitedByMaxSegmentsAngle)
                     {
@@ -594,9 +597,8 @@ namespace CALMENO.GeometryLibrary
 
                 for (var i = 0; i < numSegments; i++)
                 {
-                    // t starts at 0, not Domain.T0, so the samples are exact only for domains that
-                    // start at 0.
-                    var t = i * segLength;
+                    // t starts at Domain.T0.
+                    var t = Domain.T0 + i * segLength;
                     if (beamProperties.VectorV3.IsParallelTo(TangentAt(t), CcSettings.AngleTolerance) != 0)
                     {
                         isValid = false;

@@ -49,6 +49,18 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void ReinforcementPointsOnArcStayWithinMaxLength()
+        {
+            // Half circle of length pi, steps of 0.5, segments up to 1.2: interior points at 1.2 and 2.4.
+            var arc = CcCircularArcCurve.Create(new CcPoint3d(1, 0, 0), new CcPoint3d(0, 1, 0), new CcPoint3d(-1, 0, 0));
+            var points = arc.ApproximateReinforcement(true, 0.5, 1.2, null);
+            Assert.AreEqual(4, points.Count);
+            Assert.IsTrue(points.All(p => p.Item2.IsValid));
+            Assert.IsTrue(points[1].Item2.EpsilonEquals(new CcPoint3d(Math.Cos(1.2), Math.Sin(1.2), 0), 1e-9));
+            Assert.IsTrue(points[2].Item2.EpsilonEquals(new CcPoint3d(Math.Cos(2.4), Math.Sin(2.4), 0), 1e-9));
+        }
+
+        [TestMethod]
         public void PolylineEvaluationLengthAndTrim()
         {
             var polyline = new CcPolyline(new CcPoint3d(0, 0, 0), new CcPoint3d(4, 0, 0), new CcPoint3d(4, 3, 0));
