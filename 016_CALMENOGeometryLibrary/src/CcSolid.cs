@@ -456,6 +456,7 @@ namespace CALMENO.GeometryLibrary
             // Create outer boundary face to face mesh and test if any highlight mesh is created.
             // Then add hole solids, create a new solid mesh, and replace it.
 
+            var addedHoles = new List<CcSolid>();
             foreach (var holeSolid in solids)
             {
                 var solidSurfaces = new List<CcSurface>();
@@ -496,12 +497,14 @@ namespace CALMENO.GeometryLibrary
                         CcMessageLog.AddError("Cannot create a hole in the solid. Hole surfaces intersect an outer boundary of the solid.");
                     }
 
-                    // Holes accepted before the failing one stay attached; only the mesh-failure
-                    // path below removes them.
+                    // Holes accepted before the failing one in this call are detached again.
+                    foreach (var addedHole in addedHoles)
+                        RemoveHoleSolid(addedHole);
                     return false;
                 }
 
                 AddHoleSolid(holeSolid);
+                addedHoles.Add(holeSolid);
             }
 
             // Update solid mesh.
