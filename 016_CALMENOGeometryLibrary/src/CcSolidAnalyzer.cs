@@ -23,7 +23,7 @@ namespace CALMENO.GeometryLibrary
             {
                 // This query is lazy, so it is re-evaluated against the current visited set on
                 // every pass.
-                var surfToProcess = surfaces.Where(s => !allVisitedSurfaces.Contains(s));
+                var surfToProcess = surfaces.Where(s => !allVisitedSurfaces.Contains(s) && !s.IsHoleSurface);
 
                 if (surfToProcess.Count() == 0) { break; }
                 // The first unvisited surface must have at least one outer edge to seed the group.
@@ -693,7 +693,7 @@ namespace CALMENO.GeometryLibrary
                     }
                     if (neighbourSurface.IsHoleSurface && neighbourSurface.T3dFaceType == T3dFaceType.Patch)
                     {
-                        if (!neighbourSurface.SurfaceBrep.OuterBoundary.EdgesOrientations[0]) { EdgeOrientationInNeighS = !EdgeOrientationInRefS; }
+                        if (!neighbourSurface.SurfaceBrep.OuterBoundary.EdgesOrientations[0]) { EdgeOrientationInNeighS = !EdgeOrientationInNeighS; }
                     }
                     // For a four-sided T3d Surface face, the edge direction comes from the corner
                     // geometry and not from the stored flag.
