@@ -429,6 +429,11 @@ namespace CALMENO.GeometryLibrary
                 CreateReorderedFacesOrientations();
             }
 
+            if (baseSurface.SurfaceBrep.Reorder != null)
+            {
+                return;
+            }
+
             topSurface.SurfaceBrep.Reorder = new CcSurfaceReorder();
             // Both surfaces must belong to OuterBoundary; IndexOf gives -1 otherwise and the
             // orientation lookups throw.
@@ -439,7 +444,7 @@ namespace CALMENO.GeometryLibrary
             List<CcPoint> topVertices = new List<CcPoint>();
 
             // Vertices are only gathered when the base face has no reorder of its own; otherwise
-            // topVertices stays empty and indexing [0] below throws.
+            // the method has already returned above without changing the top face.
             if (baseSurface.SurfaceBrep.Reorder == null)
             {
                 var baseOrientation = OuterBoundary.FacesOrientations[indexOfBaseSurface];
