@@ -364,8 +364,12 @@ namespace CALMENO.GeometryLibrary
         {
             SurfaceBOData retVal = new SurfaceBOData();
 
-            // This throws when OuterSurfaceMeshes is null, unlike CreateBOData, which checks for
+            // Without surfaces, empty surface data is returned, as CreateBOData also checks for
             // that.
+            if (this.OuterSurfaceMeshes == null)
+            {
+                return retVal;
+            }
             foreach (var os in this.OuterSurfaceMeshes)
             {
                 retVal.Join(os.CreateBOData() as SurfaceBOData);
