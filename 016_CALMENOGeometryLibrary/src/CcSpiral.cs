@@ -638,6 +638,11 @@ namespace CALMENO.GeometryLibrary
 
             var qPoints = QuarterPoints;
 
+            if (qPoints == null)
+            {
+                return false;
+            }
+
             foreach (var pt in qPoints)
             {
                 if (Math.Abs(plane.DistanceTo(pt)) > tolerance)
@@ -647,9 +652,14 @@ namespace CALMENO.GeometryLibrary
             }
 
             // Points from Approximate rise along the normal, so a spiral with nonzero pitch and
-            // turns fails this test. A turn count of zero can give a null array, and foreach then
-            // throws.
+            // turns fails this test. A turn count of zero can give a null array, and then only the
+            // quarter points are tested.
             var apPoints = Approximate(SmoothingQuality.Rawest, false);
+
+            if (apPoints == null)
+            {
+                return true;
+            }
 
             foreach (var pt in apPoints)
             {
@@ -983,9 +993,8 @@ namespace CALMENO.GeometryLibrary
 
         public override int GetHashCode()
         {
-            // Uses the whole plane while == compares only origin and normal, so two equal spirals
-            // whose x axes differ can hash differently.
-            return _plane.GetHashCode() ^ Radius.GetHashCode();
+            // Uses origin, normal and radius, the same values that == compares.
+            return Origin.GetHashCode() ^ Plane.Normal.GetHashCode() ^ Radius.GetHashCode();
         }
 
         public override string ToString()
