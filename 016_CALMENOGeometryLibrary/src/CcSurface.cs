@@ -377,8 +377,8 @@ namespace CALMENO.GeometryLibrary
 			}
 			_holeSurfaces.Add(holeSurface);
 			holeSurface.ParentHoleSurface = this;
-			// Here the normal of a plain hole is reversed before meshing. Unlike
-			// AddHoleSurfacesAndUpdateMesh, a failed mesh leaves the hole attached.
+			// Here the normal of a plain hole is reversed before meshing. As in
+			// AddHoleSurfacesAndUpdateMesh, a failed mesh detaches the hole again.
 			if (!(holeSurface is CcHoleSurface))
 			{
 				ReverseHoleNormalIfSameDirection(holeSurface);
@@ -388,6 +388,11 @@ namespace CALMENO.GeometryLibrary
 			if (result && holeSurface is CcHoleSurface)
 			{
 				CcTrimHoleTool.FixEdgeOrientationsBetweenHoleAndBgSurfaces(holeSurface as CcHoleSurface);
+			}
+			if (!result)
+			{
+				_holeSurfaces.Remove(holeSurface);
+				holeSurface.ParentHoleSurface = null;
 			}
 
 			return result;
@@ -586,8 +591,8 @@ namespace CALMENO.GeometryLibrary
 			// lies on an outer edge aborts the meshing with a null result.
 			if (HasHoleSurfaces)
 			{
-				// A non-planar surface with holes uses nurbsSurface, which is assigned only in the
-				// trim branch above.
+				// A non-planar surface with holes uses nurbsSurface, which the trim branch above
+				// assigns. Otherwise the NURBS form of this surface is used.
 				if (!Plane.IsUnset)
 				{
 					bool edgesOverlap = true;
@@ -628,6 +633,7 @@ namespace CALMENO.GeometryLibrary
 				}
 				else
 				{
+					nurbsSurface = nurbsSurface ?? (this as CcNurbsSurface) ?? (this as IToCcNurbsSurface<CcSurface>)?.ToNurbsSurface(true);
 					surfaceMesh = CcSurfaceMeshCreator.CreateHoleNurbsSurfaceMesh(nurbsSurface,
 																				  SurfaceBrep.OuterBoundary.Edges,
 																				  _holeSurfaces.Select(h => h.SurfaceBrep.OuterBoundary.Edges).ToList(),
@@ -662,7 +668,7 @@ namespace CALMENO.GeometryLibrary
 			{
 				if (!SurfaceBrep.OuterBoundary.Edges[i].IsGeometricallySameAs(newEdges[i], true))
 				{
-					Debugger.Break();
+					if (Debugger.IsAttached) Debugger.Break();
 					return false;
 				}
 			}
@@ -688,7 +694,7 @@ namespace CALMENO.GeometryLibrary
 		{
 			if (!SurfaceBrep.OuterBoundary.Edges[index].IsGeometricallySameAs(newEdge, true))
 			{
-				Debugger.Break();
+				if (Debugger.IsAttached) Debugger.Break();
 				return false;
 			}
 			SurfaceBrep.OuterBoundary.Edges[index].RemoveParent(this);
@@ -702,7 +708,7 @@ namespace CALMENO.GeometryLibrary
 		{
 			if (!_holeSurfaces[holeSurfaceIndex].SurfaceBrep.OuterBoundary.Edges[edgeIndex].IsGeometricallySameAs(newEdge, true))
 			{
-				Debugger.Break();
+				if (Debugger.IsAttached) Debugger.Break();
 				return false;
 			}
 			// The parent link here belongs to the hole surface, not to this surface.
@@ -717,7 +723,7 @@ namespace CALMENO.GeometryLibrary
 		{
 			if (!SurfaceBrep.OuterBoundary.Vertices[index].IsGeometricallySameAs(newVertex, true))
 			{
-				Debugger.Break();
+				if (Debugger.IsAttached) Debugger.Break();
 				return false;
 			}
 			SurfaceBrep.OuterBoundary.Vertices[index] = newVertex;
@@ -727,7 +733,7 @@ namespace CALMENO.GeometryLibrary
 		{
 			if (!_holeSurfaces[holeSurfaceIndex].SurfaceBrep.OuterBoundary.Vertices[vertexIndex].IsGeometricallySameAs(newVertex, true))
 			{
-				Debugger.Break();
+				if (Debugger.IsAttached) Debugger.Break();
 				return false;
 			}
 			_holeSurfaces[holeSurfaceIndex].SurfaceBrep.OuterBoundary.Vertices[vertexIndex] = newVertex;
@@ -736,14 +742,15 @@ namespace CALMENO.GeometryLibrary
 		public virtual void RefreshVerticesFromEdges()
 		{
 			// A HashSet removes the shared vertex between neighbouring edges. Vertices are added
-			// start-then-end for each edge, so the list comes out in insertion order without
-			// duplicates.
+			// for each edge in the direction the boundary runs along it, so the list comes out in
+			// boundary order without duplicates.
 			HashSet<CcPoint> vertices = new HashSet<CcPoint>();
 			for (int i = 0; i < SurfaceBrep.OuterBoundary.Edges.Count; i++)
 			{
 				var edge = SurfaceBrep.OuterBoundary.Edges[i];
-				vertices.Add(edge.VertexAtStart);
-				vertices.Add(edge.VertexAtEnd);
+				bool forward = SurfaceBrep.OuterBoundary.EdgesOrientations[i];
+				vertices.Add(forward ? edge.VertexAtStart : edge.VertexAtEnd);
+				vertices.Add(forward ? edge.VertexAtEnd : edge.VertexAtStart);
 			}
 			SurfaceBrep.OuterBoundary.Vertices = vertices.ToList();
 
@@ -1245,11 +1252,11 @@ namespace CALMENO.GeometryLibrary
             sbCurve.Append(" knotvector_u ");
             // The first and last knots are written once more around the full list, so each end
             // knot appears one extra time in the record.
-            sbCurve.AppendFormat("{0}", knotsU.First());
+            sbCurve.AppendFormat(CultureInfo.InvariantCulture, "{0}", knotsU.First());
 			foreach (var knot in knotsU) {
-				sbCurve.AppendFormat(" {0}", knot);
+				sbCurve.AppendFormat(CultureInfo.InvariantCulture, " {0}", knot);
 			}
-			sbCurve.AppendFormat(" {0}", knotsU.Last());
+			sbCurve.AppendFormat(CultureInfo.InvariantCulture, " {0}", knotsU.Last());
 
 			// The same test is run for the V direction, using the second edge against the first
 			// and the fourth edge.
@@ -1263,11 +1270,11 @@ namespace CALMENO.GeometryLibrary
 			}
 			var knotsV = uvReversed ? ReverseKnotVector(ns.KnotsV) : ns.KnotsV;
 			sbCurve.Append(" knotvector_v ");
-			sbCurve.AppendFormat("{0}", knotsV.First());
+			sbCurve.AppendFormat(CultureInfo.InvariantCulture, "{0}", knotsV.First());
 			foreach (var knot in knotsV) {
-				sbCurve.AppendFormat(" {0}", knot);
+				sbCurve.AppendFormat(CultureInfo.InvariantCulture, " {0}", knot);
 			}
-			sbCurve.AppendFormat(" {0}", knotsV.Last());
+			sbCurve.AppendFormat(CultureInfo.InvariantCulture, " {0}", knotsV.Last());
 
 			if (IsT3dVirtual)
             {
