@@ -63,9 +63,8 @@ namespace CALMENO.GeometryLibrary
 
                 Stack<CcSimpleCurve> next = new Stack<CcSimpleCurve>();
 
-                // Seeds the walk with every curve that uses the start vertex. This can include
-                // curves that are not in the given set.
-                foreach (CcSimpleCurve crv in currentVertexStart.Parents.OfType<CcSimpleCurve>())
+                // Seeds the walk with every given curve that uses the start vertex.
+                foreach (CcSimpleCurve crv in currentVertexStart.Parents.OfType<CcSimpleCurve>().Where(c => curves.Contains(c)))
                 {
                     next.Push(crv);
                 }
@@ -88,7 +87,7 @@ namespace CALMENO.GeometryLibrary
                             visitedVertices.Add(point);
                             foreach (CcSimpleCurve crv in point.Parents.OfType<CcSimpleCurve>())
                             {
-                                if (!allVisitedCurves.Contains(crv))
+                                if (!allVisitedCurves.Contains(crv) && curves.Contains(crv))
                                 {
                                     next.Push(crv);
                                 }
@@ -99,8 +98,7 @@ namespace CALMENO.GeometryLibrary
 
                 output.Add(visitedCurves.ToList());
 
-                // Ends early once every curve is in some group. It compares counts, so visiting a
-                // curve from outside the input would affect this check.
+                // Ends early once every curve is in some group.
                 if (allVisitedCurves.Count == curves.Count())
                 {
                     break;
@@ -261,8 +259,7 @@ namespace CALMENO.GeometryLibrary
             // self-intersection test.
             CcCurveMesh nurbsMesh = nurbs.CurveMesh ?? nurbs.CreateCurveMesh(CcCurveMeshLevel.Lines);
 
-            // A self-intersection is only logged with a highlight. The analysis still continues
-            // and still succeeds.
+            // A self-intersection is logged with a highlight, and the analysis stops.
             if (nurbsMesh != null && nurbsMesh.SelfIntersects(CcSettings.ZeroTolerance,
                 out CcHighlightMesh curveHighlights))
             {
@@ -273,6 +270,8 @@ namespace CALMENO.GeometryLibrary
                     CcMessageLog.ErrorBOData.Clear();
                     CcMessageLog.ErrorBOData.Add(curveHighlights.CreateBOData() as HighlightBOData);
                 }
+
+                return;
             }
 
             SortedCurves.Add(nurbs);
