@@ -49,10 +49,10 @@ namespace CALMENO.GeometryLibrary
     {
       if (Edges.Count > 1)
       {
-        CcVector3d tan0 = Edges[0].TangentAtEnd;
-        CcVector3d tan1 = EdgesOrientations[1] ? Edges[1].TangentAtStart : Edges[1].TangentAtEnd;
+        CcVector3d tan0 = EdgesOrientations[0] ? Edges[0].TangentAtEnd : -Edges[0].TangentAtStart;
+        CcVector3d tan1 = EdgesOrientations[1] ? Edges[1].TangentAtStart : -Edges[1].TangentAtEnd;
 
-        return new CcPlane(Edges[0].PointAtEnd, tan0, tan1);
+        return new CcPlane(EdgesOrientations[0] ? Edges[0].PointAtEnd : Edges[0].PointAtStart, tan0, tan1);
       }
 
       // only one edge in brep
@@ -268,7 +268,7 @@ namespace CALMENO.GeometryLibrary
       // Now, walk this list. Maintain the order ...
 
       Tuple<CcPoint, CcPoint> firstTuple = tuples[0];
-      Tuple<CcPoint, CcPoint> secondTuple = tuples[1];
+      Tuple<CcPoint, CcPoint> secondTuple = tuples.Count > 1 ? tuples[1] : tuples[0];
 
       int indexOfReferencePoint = other.Vertices.IndexOf(firstTuple.Item2);
       bool isIncreasing = other.Vertices.IndexOf(secondTuple.Item2) > indexOfReferencePoint;
@@ -277,7 +277,10 @@ namespace CALMENO.GeometryLibrary
       {
         if (tuples[i].Item2 != other.Vertices[indexOfReferencePoint])
         {
-          System.Diagnostics.Debugger.Break();
+          if (System.Diagnostics.Debugger.IsAttached)
+          {
+            System.Diagnostics.Debugger.Break();
+          }
           return false;
         }
         if (isIncreasing)
