@@ -40,7 +40,10 @@ namespace CALMENO.GeometryLibrary
                 }
                 else
                 {
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached)
+                    {
+                        System.Diagnostics.Debugger.Break();
+                    }
                     return null;
                 }
             }
@@ -115,7 +118,10 @@ namespace CALMENO.GeometryLibrary
                 {
                     // Debugger.Break only stops when a debugger is attached; otherwise an analysed
                     // but invalid brep simply yields null.
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached)
+                    {
+                        System.Diagnostics.Debugger.Break();
+                    }
                     return null;
                 }
             }
