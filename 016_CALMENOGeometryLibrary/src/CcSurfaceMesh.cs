@@ -379,6 +379,11 @@ public sealed class CcSurfaceMesh : CcMesh
                 {
                     TriasIndices = [.. mesh.TriasIndices];
                 }
+
+                if (mesh.LinesMeshIndices is not null)
+                {
+                    LinesMeshIndices = [.. mesh.LinesMeshIndices];
+                }
             }
             else
             {
@@ -404,6 +409,8 @@ public sealed class CcSurfaceMesh : CcMesh
 
                 TriasVertices = vertices;
                 TriasIndices = indices;
+                _triangles = null;
+                _needToUpdateBvh = true;
             }
 
             if (mesh.TriasNormals is not null)
