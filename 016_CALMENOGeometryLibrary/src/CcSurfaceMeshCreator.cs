@@ -417,7 +417,7 @@ namespace CALMENO.GeometryLibrary
                     {
                         triasIndices.Add(index + lastIndex);
                     }
-                    lastIndex += surface.SurfaceMesh.TriasIndices.Count;
+                    lastIndex += surface.SurfaceMesh.TriasVertices.Count;
                 }
 
                 mesh.TriasVertices = triasVertices;
@@ -879,6 +879,9 @@ namespace CALMENO.GeometryLibrary
                 return;
 
             if (!HasTriangleVertices(level))
+                return;
+
+            if (mesh.LinesContourVertices == null || mesh.LinesContourVertices.Count == 0)
                 return;
 
             int countPoints = mesh.LinesContourVertices.Count;
