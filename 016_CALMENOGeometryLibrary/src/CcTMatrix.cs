@@ -746,6 +746,7 @@ namespace CALMENO.GeometryLibrary
 							break;
 					}
 				}
+				_isKnownToBeIdentity = false;
 				NeedToValidate = true;
 			}
 		}
@@ -1756,12 +1757,23 @@ namespace CALMENO.GeometryLibrary
 			// The cross product gives an axis perpendicular to both directions. Its sign makes the
 			// rotation turn start toward end.
 			CcVector3d rotationAxis = CcVector3d.CrossProduct(startDirection, endDirection);
-			rotationAxis.Unitize();
-			startDirection.Unitize();
-			endDirection.Unitize();
+			if (!startDirection.Unitize() || !endDirection.Unitize())
+				return Unset;
 			// The dot product of the unitized directions is cos θ. sin θ is taken from acos, so
 			// the angle is in [0, π] and sin is never negative.
-			double dotProduct = CcVector3d.DotProduct(startDirection, endDirection);
+			double dotProduct = Math.Max(-1.0, Math.Min(1.0, CcVector3d.DotProduct(startDirection, endDirection)));
+			if (!rotationAxis.Unitize())
+			{
+				if (dotProduct > 0.0)
+					return Identity;
+				rotationAxis = CcVector3d.CrossProduct(startDirection, new CcVector3d(1.0, 0.0, 0.0));
+				if (!rotationAxis.Unitize())
+				{
+					rotationAxis = CcVector3d.CrossProduct(startDirection, new CcVector3d(0.0, 1.0, 0.0));
+					rotationAxis.Unitize();
+				}
+				return CreateRotation(0.0, -1.0, rotationAxis);
+			}
 			return CreateRotation(Math.Sin(Math.Acos(dotProduct)), dotProduct, rotationAxis);
 		}
 
