@@ -145,13 +145,13 @@ namespace CALMENO.GeometryLibrary
         /// <returns></returns>
         internal override CcProfile CreateDerived(CcPlane plane, double scale)
         {
-            // FilletRadius is not copied, so the derived T section is always polygonal.
+            // FilletRadius is scaled along with the other dimensions.
             var derivedPlane = GetDerivedPlane(plane);
             var width = FlangeWidth * scale;
             var depth = Depth * scale;
             var webThickness = WebThickness * scale;
             var flangeThickness = FlangeThickness * scale;
-            return new CcTShapeProfile(this.ResultingType, derivedPlane, width, depth, webThickness, flangeThickness, this.Name);
+            return new CcTShapeProfile(this.ResultingType, derivedPlane, width, depth, webThickness, flangeThickness, this.Name) { FilletRadius = FilletRadius * scale };
         }
 
         /// <summary>
