@@ -27,8 +27,8 @@ namespace CALMENO.GeometryLibrary
         {
             get
             {
-                // The one-triangle mesh is created lazily and cached. It is not rebuilt after
-                // Translate, so it keeps the points from when it was first read.
+                // The one-triangle mesh is created lazily and cached. Translate clears the cache,
+                // so it is rebuilt from the current points on the next read.
                 if (_mesh == null)
                 {
                     _mesh = new CcSurfaceMesh();
@@ -51,7 +51,7 @@ namespace CALMENO.GeometryLibrary
             {
                 if (_boData == null)
                 {
-                    // Cached like Mesh, so it too reflects the points from when it was first read.
+                    // Cached like Mesh, and likewise cleared by Translate.
                     // The cast gives null if CreateBOData returns something other than a
                     // SurfaceBOData.
                     _boData = (Mesh.CreateBOData() as SurfaceBOData);
@@ -851,7 +851,9 @@ namespace CALMENO.GeometryLibrary
         public void Translate(ref CcVector3d transVector)
         {
             // The translation moves the points, then center and box are refreshed; Area does not
-            // change. The cached Mesh and BOData are not updated.
+            // change. The cached Mesh and BOData are cleared and rebuilt on their next read.
+            _mesh = null;
+            _boData = null;
             _p0_x += transVector.X;
             _p0_y += transVector.Y;
             _p0_z += transVector.Z;
