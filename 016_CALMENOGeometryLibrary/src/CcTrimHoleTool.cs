@@ -155,6 +155,8 @@ namespace CALMENO.GeometryLibrary
                             }
                         }
                     }
+
+                    return false;
                 }
 
                 UpdateBrepFromCells( surface );
@@ -627,7 +629,7 @@ namespace CALMENO.GeometryLibrary
                     optimMutualOuterPointInPlane.V );
 
             ( CcPoint3d V, int I ) optHolePoint = potentMutualHolePoint;
-            double minDist = 0;
+            double minDist = double.MaxValue;
 
             foreach( var holeEdge in holePoly.GetSegments() )
             {
@@ -635,8 +637,9 @@ namespace CALMENO.GeometryLibrary
                         CcSettings.CoordinateTolerance, true ) )
                 {
                     double thisDist = ( potentMutualHolePoint.Item1 - holeEdge.PointAt( holeEdgeParam ) ).Length;
-                    if( minDist < thisDist )
+                    if( thisDist > 0 && thisDist < minDist )
                     {
+                        minDist = thisDist;
                         CcPoint3d optimMutPoint = holeEdge.StartPoint.X != holeEdge.EndPoint.X
                             ? holeEdge.StartPoint.X > holeEdge.EndPoint.X
                                 ? holeEdge.StartPoint
@@ -832,7 +835,7 @@ namespace CALMENO.GeometryLibrary
 
                 resultPolyPoints.Add( lastOuterPoint );
 
-                prevOutInd = mutPoint.outID;
+                prevOutInd = mutPoint.outID + 1;
             }
 
             // Add the rest of outer polygon points

@@ -136,6 +136,16 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void HoleOutsideSurfaceIsRefused()
+        {
+            static List<CcSimpleCurve> Loop(double x0, double y0, double x1, double y1) => new CcPolyline(new CcPoint3d(x0, y0, 0),
+                new CcPoint3d(x1, y0, 0), new CcPoint3d(x1, y1, 0), new CcPoint3d(x0, y1, 0), new CcPoint3d(x0, y0, 0)).GetSegmentCurves().ToList();
+            var surface = CcSurfaceCreator.Create(Loop(0, 0, 10, 10));
+            Assert.IsFalse(CcTrimHoleTool.Hole(surface, Loop(20, 4, 26, 6), CcSurfaceMeshLevel.All, out _));
+            Assert.IsFalse(surface.HasHoleSurfaces);
+        }
+
+        [TestMethod]
         public void CutPieceKeepsEveryWholeEdge()
         {
             // Pentagon of area 20 cut near a corner; the upper piece keeps three whole edges.
