@@ -149,7 +149,7 @@ namespace CALMENO.GeometryLibrary
                 bool hasEdgesOnLocationLimits2;
                 // This mesh replaces the one built above, so the new trim carries both the trim
                 // cut and the hole cuts.
-                nurbsMesh = CcSurfaceMeshCreator.CreateHoleNurbsSurfaceMesh(backgroundAsNurbs, (parentTrimSurface).SurfaceBrep.OuterBoundary.Edges, holeBounds, holeBoundsOrientations, level, out hasEdgesOnLocationLimits2);
+                nurbsMesh = CcSurfaceMeshCreator.CreateHoleNurbsSurfaceMesh(backgroundAsNurbs, shellBoundary.Edges, holeBounds, holeBoundsOrientations, level, out hasEdgesOnLocationLimits2);
                 if (nurbsMesh == null)
                 {
                     return null;
