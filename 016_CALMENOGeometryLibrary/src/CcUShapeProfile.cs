@@ -130,13 +130,13 @@ namespace CALMENO.GeometryLibrary
         /// <returns></returns>
         internal override CcProfile CreateDerived(CcPlane plane, double scale)
         {
-            // FilletRadius is not passed on, so the derived U section is always polygonal.
+            // FilletRadius is scaled and passed on, so the derived U section keeps its fillets.
             var derivedPlane = GetDerivedPlane(plane);
             var flangeWidth = FlangeWidth * scale;
             var depth = Depth * scale;
             var webThickness = WebThickness * scale;
             var flangeThickness = FlangeThickness * scale;
-            return new CcUShapeProfile(this.ResultingType, derivedPlane, flangeWidth, depth, webThickness, flangeThickness, this.Name);
+            return new CcUShapeProfile(this.ResultingType, derivedPlane, flangeWidth, depth, webThickness, flangeThickness, this.Name) { FilletRadius = FilletRadius * scale };
         }
 
         /// <summary>
