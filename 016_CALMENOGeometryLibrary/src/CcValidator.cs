@@ -37,7 +37,7 @@ namespace CALMENO.GeometryLibrary
         {
             // The params array is copied to a list so that the IEnumerable overload does all the
             // checking and logging.
-            return CcValidator.ListNullOrEmpty(objects.ToList<object>());
+            return CcValidator.ListNullOrEmpty(objects == null ? null : objects.ToList<object>());
         }
         /// <summary>
         /// Test whether an IEnumerable&lt;object&gt; includes any objects
@@ -178,7 +178,7 @@ namespace CALMENO.GeometryLibrary
         /// <returns>True if there are any duplicate objects</returns>
         public static bool IncludesDuplicates(double tolerance, params CcGeometryBase[] gbObjects)
         {
-            return CcValidator.IncludesDuplicates(CcSettings.CoordinateTolerance, gbObjects.ToList<CcGeometryBase>());
+            return CcValidator.IncludesDuplicates(tolerance, gbObjects.ToList<CcGeometryBase>());
         }
         /// <summary>
         /// Tests an IEnumerable&lt;T&gt; to see if it contains duplicate objects, using the specified
@@ -279,7 +279,7 @@ namespace CALMENO.GeometryLibrary
         /// <returns>True if there are any duplicate objects</returns>
         public static bool IncludesGeometricDuplicates(double tolerance, params CcGeometryBase[] gbObjects)
         {
-            return CcValidator.IncludesGeometricDuplicates(CcSettings.CoordinateTolerance, gbObjects.ToList<CcGeometryBase>());
+            return CcValidator.IncludesGeometricDuplicates(tolerance, gbObjects.ToList<CcGeometryBase>());
         }
         /// <summary>
         /// Tests a list (variable arguments) to see if it contains geometrically
