@@ -72,7 +72,7 @@ namespace CALMENO.GeometryLibrary
             // The lazy cache works as in CcPoint2d; a struct copy keeps its own cached value.
             get
             {
-                if (NeedToValidate)
+                if (NeedToValidate || !_isValid)
                 {
                     _isValid = GetIsValid();
                     NeedToValidate = false;

@@ -198,14 +198,14 @@ namespace CALMENO.GeometryLibrary
         }
 
         /// <summary>
-        /// The result is cached until a setter marks the vector dirty again; the arithmetic methods
-        /// such as Add, Multiply and Unitize write the fields directly and do not mark it.
+        /// A valid result is cached until a setter marks the vector dirty again; the arithmetic
+        /// methods such as Add, Multiply and Unitize write the fields directly and do not mark it.
         /// </summary>
         public bool IsValid
         {
             get
             {
-                if (NeedToValidate)
+                if (NeedToValidate || !_isValid)
                 {
                     _isValid = GetIsValid();
                     NeedToValidate = false;
