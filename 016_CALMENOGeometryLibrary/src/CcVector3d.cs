@@ -767,13 +767,16 @@ namespace CALMENO.GeometryLibrary
             if (counterclockwise)
             {
                 // In counterclockwise mode the result is moved into [0, 2π). Otherwise its
-                // absolute value is taken, which can be as large as 2π rather than being folded to
-                // at most π.
+                // absolute value is taken and folded to at most π.
                 if (angle < 0.0)
                     angle += 2.0 * Math.PI;
             }
             else
+            {
                 angle = Math.Abs(angle);
+                if (angle > Math.PI)
+                    angle = 2.0 * Math.PI - angle;
+            }
 
             return angle;
         }
