@@ -73,8 +73,7 @@ namespace CALMENO.GeometryLibrary
         #region Methods
 
         /// <summary>
-        /// The fillet and edge radii are not passed to the copy, so a derived Z section always has
-        /// sharp corners.
+        /// The fillet and edge radii are passed to the copy, scaled like the other dimensions.
         /// </summary>
         internal override CcProfile CreateDerived(CcPlane plane, double scale)
         {
@@ -83,7 +82,10 @@ namespace CALMENO.GeometryLibrary
             double w = FlangeWidth * scale;
             double t = WebThickness * scale;
             double f = FlangeThickness * scale;
-            return new CcZShapeProfile(ResultingType, derivedPlane, d, w, t, f, Name);
+            CcZShapeProfile derived = new CcZShapeProfile(ResultingType, derivedPlane, d, w, t, f, Name);
+            derived.FilletRadius = FilletRadius * scale;
+            derived.EdgeRadius = EdgeRadius * scale;
+            return derived;
         }
 
         /// <summary>
