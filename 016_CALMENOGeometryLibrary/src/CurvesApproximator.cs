@@ -31,7 +31,7 @@ namespace CALMENO.GeometryLibrary
             // Uses the same angular step as a full circle at this quality. For example, with a
             // factor of 36 the step is 2π/36 rad, so a quarter arc gets 9 segments.
             double length = 2 * Math.PI / CircleSmoothFactor(smoothingQuality);
-            double count = Math.Ceiling(arc.Length / length);
+            double count = Math.Ceiling(arc.Angle / length);
 
             return Approximate(ref arc, (int)count);
         }
