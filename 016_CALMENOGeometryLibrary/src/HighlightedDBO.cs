@@ -131,6 +131,7 @@ namespace CALMENO.GeometryLibrary
                     GL.DrawElements(PrimitiveType.Triangles, _trianglesIndicesBuffer[_drawCycle].Length,
                         DrawElementsType.UnsignedInt, IntPtr.Zero);
                     GL.DisableClientState(ArrayCap.VertexArray);
+                    GL.DisableClientState(ArrayCap.NormalArray);
 
                     // Both targets are unbound afterwards, so later client-side calls do not read
                     // from these buffers by accident.
