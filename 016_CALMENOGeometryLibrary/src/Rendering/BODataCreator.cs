@@ -23,13 +23,13 @@ namespace CALMENO.GeometryLibrary.Rendering
         /// </summary>
         public static CurveBOData CreateCurveBOData (CcPoint3d[] vertices, bool closed)
         {
-            if (vertices == null)
+            if (vertices == null || vertices.Length == 0)
                 return null;
 
             CurveBOData data = new CurveBOData();
 
-            // One point still yields indices 0 and 0, and an empty array makes the capacity below
-            // negative, which throws.
+            // One point still yields indices 0 and 0, and an empty array has already returned null
+            // above.
             int numVertices = vertices.Count();
             data.LinesVertices = new Vector3[numVertices];
             for (int i = 0; i < numVertices; i++)
