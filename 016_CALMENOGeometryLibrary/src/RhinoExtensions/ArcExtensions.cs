@@ -62,7 +62,7 @@ namespace CALMENO.GeometryLibrary.RhinoExtensions
             // at the same quality.
             for (var i = 0; i <= numSegments; i++)
             {
-                vectors.Add(arc.NormalAt(arc.StartAngle + i*angleBetweenPoints).ToVector3h());
+                vectors.Add(arc.NormalAt(i == numSegments ? arc.EndAngle : arc.StartAngle + i*angleBetweenPoints).ToVector3h());
             }
 
             return vectors.ToArray();
