@@ -24,14 +24,14 @@ namespace CALMENO.GeometryLibrary.RhinoExtensions {
 
     /// <summary>
     /// Requires 0 &lt;= capHeight &lt;= 2 * radius for Acos to be defined. Example: radius 5,
-    /// height 1 gives side 4 and radius 4 * tan(acos(0.8)) = 3.
+    /// height 1 gives side 4 and radius 5 * sin(acos(0.8)) = 3.
     /// </summary>
     public static double GetCapRadius(this Sphere sphere, double capHeight) {
       double capSideLength = sphere.Radius - capHeight;
       double capAngle = Math.Acos(capSideLength / sphere.Radius);
-      // Side length times tan of the angle equals sqrt(r^2 - side^2), so a height of exactly the
-      // radius gives side 0 and a cap radius of 0.
-      return capSideLength * Math.Tan(capAngle);
+      // Radius times sin of the angle equals sqrt(r^2 - side^2), so a height of exactly the
+      // radius gives side 0 and a cap radius equal to the sphere radius.
+      return sphere.Radius * Math.Sin(capAngle);
     }
 
     /// <summary>
