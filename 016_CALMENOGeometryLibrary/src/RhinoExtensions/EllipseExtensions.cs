@@ -80,9 +80,9 @@ namespace CALMENO.GeometryLibrary.RhinoExtensions
 
       double angle = Rhino.Geometry.Vector3d.VectorAngle(v1, v2);
 
-      // The turning sense depends on which plane axis carries the foci, so that v1 turns toward v2
+      // The turning sense depends on which side of v1 the vector v2 lies, so that v1 turns toward v2
       // rather than away from it.
-      if (ellipse.Radius1 > ellipse.Radius2)
+      if (Vector3d.CrossProduct(v1, v2) * ellipse.Plane.ZAxis < 0)
       {
 
         v1.Rotate(-angle / 2, ellipse.Plane.ZAxis);
