@@ -225,7 +225,7 @@ namespace CALMENO.GeometryLibrary
 
         #region Protected Override Methods
         /// <summary>
-        /// The surface buffers are not reset here and keep their previous metadata.
+        /// All line buffers, including the surface buffers, are reset here.
         /// </summary>
         protected override void ResetValues()
         {
@@ -238,6 +238,10 @@ namespace CALMENO.GeometryLibrary
                                                                    _linesContourVerticesBuffer.Usage);
             this._linesContourIndicesBuffer = new BufferMetadata(_linesContourIndicesBuffer.Target,
                                                                   _linesContourIndicesBuffer.Usage);
+            this._linesSurfaceVerticesBuffer = new BufferMetadata(_linesSurfaceVerticesBuffer.Target,
+                                                                   _linesSurfaceVerticesBuffer.Usage);
+            this._linesSurfaceIndicesBuffer = new BufferMetadata(_linesSurfaceIndicesBuffer.Target,
+                                                                  _linesSurfaceIndicesBuffer.Usage);
 
         }
         #endregion
