@@ -151,6 +151,7 @@ namespace CALMENO.GeometryLibrary
                     // must be non-null whenever its TriasVertices is, or ToArray throws.
                     TriasVertices = boData.TriasVertices.ToArray();
                     TriasIndices = boData.TriasIndices.ToArray();
+                    if (boData.LinesMeshIndices != null) LinesMeshIndices = boData.LinesMeshIndices.ToArray();
                 }
                 else
                 {
