@@ -535,9 +535,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             string format = ProjectSettings.Instance.InpValuesFormat;
             // Used only to decide whether a trailing blank line follows a group; it compares
-            // against the last item in assignment order, not in the Id order used by the loop
-            // below.
-            GmObject lastObj = AssignedGeometry.LastOrDefault();
+            // against the last item in the Id order used by the loop below.
+            GmObject lastObj = AssignedGeometry.OrderBy(g => g.Id).LastOrDefault();
             // Objects are written sorted by Id so the generated input is stable regardless of the
             // order geometry was assigned.
             foreach (GmObject obj in AssignedGeometry.OrderBy(g => g.Id))
@@ -599,7 +598,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         stringBuilder.FormatInvariantAppendLine("      ASR_MODE APPLY_ALL ");
                         break;
                     case ASRMode.Define:
-                        stringBuilder.FormatInvariantAppendLine("      ASR_MODE ");
+                        stringBuilder.FormatInvariantAppend("      ASR_MODE ");
                         // Flags are appended on the same line after "ASR_MODE", each with its own
                         // leading spaces, so the order of these checks is the order the solver
                         // reads them.
@@ -610,10 +609,6 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         if (InitStresses)
                         {
                             stringBuilder.FormatInvariantAppend("      APPLY_INIT_STRESSES ");
-                        }
-                        if (InitStressesDirect)
-                        {
-                            stringBuilder.FormatInvariantAppend("      APPLY_INIT_STRESSES_DIRECT ");
                         }
                         if (InitStressesDirect)
                         {

@@ -354,7 +354,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 			string format = ProjectSettings.Instance.InpValuesFormat;
 
 			// Used to put a blank line between geometry blocks but not after the final one.
-			GmObject lastGmObject = AssignedGeometry.LastOrDefault();
+			GmObject lastGmObject = AssignedGeometry.OrderBy(g => g.Id).LastOrDefault();
 
 			// Sorted by id so the exported order is stable between runs.
 			foreach (var element in AssignedGeometry.OrderBy(g => g.Id))

@@ -868,7 +868,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             InpStringHeader(ConditionType, result);
 
             string format = ProjectSettings.Instance.InpValuesFormat;
-            GmObject lastGeom = AssignedGeometry.LastOrDefault();
+            GmObject lastGeom = AssignedGeometry.OrderBy(g => g.Id).LastOrDefault();
 
             foreach (GmObject geom in AssignedGeometry.OrderBy(g => g.Id))
             {
@@ -1007,8 +1007,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     result.FormatInvariantAppend("      NO_ELEM_OUTPUT MULTIPLE YES");
                 }
 
-                // lastGeom is taken from AssignedGeometry in its own order, while the loop runs in
-                // id order.
+                // lastGeom is the last geometry in the id order the loop runs in.
                 if (geom != lastGeom)
                 {
                     result.AppendLine();
