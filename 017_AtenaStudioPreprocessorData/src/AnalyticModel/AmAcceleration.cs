@@ -296,9 +296,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
       // regardless of assignment order.
       foreach (var geometry in AssignedGeometry.OrderBy(g => g.Id))
       {
-        // Only strictly positive values produce a line; zero or negative accelerations are left
-        // out of the solver input, and the Activate flags are not consulted here.
-        if(AccelerationX > 0)
+        // Only activated axes produce a line; the Activate flags decide which accelerations go
+        // into the solver input.
+        if(ActivateAccelerationX)
         {
           // Each line has the form "SUPPORT TYPE ACCELERATION [<type> FUNCTION <id>] SIMPLE
           // SELECTION "<name>" dof 1 VALUE <v>", where the optional part appears only when the X
@@ -313,7 +313,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             geometry.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("ACCELERATION", AccelerationX));
         }
 
-        if(AccelerationY > 0)
+        if(ActivateAccelerationY)
         {
           builder.FormatInvariantAppend("   SUPPORT TYPE ACCELERATION ");
           if (ActivateFunction2)
@@ -325,7 +325,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             geometry.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("ACCELERATION", AccelerationY));
         }
 
-        if(AccelerationZ > 0)
+        if(ActivateAccelerationZ)
         {
           builder.FormatInvariantAppend("   SUPPORT TYPE ACCELERATION ");
           if (ActivateFunction3)

@@ -269,7 +269,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
         /// <summary>
         /// The directions are built from both the activation flags and the constants, unlike
-        /// InpString, which looks only at the sign of the constants.
+        /// InpString, which looks only at the activation flags.
         /// </summary>
         public override List<CcVector3d> VectorDirections => SetupVectorDirections(ActivateVelocityX, ActivateVelocityY, ActivateVelocityZ, VelocityX, VelocityY, VelocityZ);
 
@@ -365,10 +365,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // assignment never depends on the order of the assigned-geometry collection.
             foreach (var geo in AssignedGeometry.OrderBy(g => g.Id))
             {
-                // An axis is written only when its constant is strictly positive. A zero or
-                // negative value writes no line for that axis, whatever ActivateVelocityX says, so
-                // the activation flag has no effect on the solver input here.
-                if (VelocityX > 0)
+                // An axis is written only when its activation flag is set, whatever the sign of
+                // its constant.
+                if (ActivateVelocityX)
                 {
                     stringBuilder.FormatInvariantAppend("   SUPPORT TYPE VELOCITY ");
                     // The function clause is inserted between "SUPPORT TYPE VELOCITY" and "SIMPLE
@@ -386,7 +385,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     stringBuilder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}\" dof 1 VALUE {1:" + fmt + "}", geo.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("VELOCITY", VelocityX));
                 }
 
-                if (VelocityY > 0)
+                if (ActivateVelocityY)
                 {
                     stringBuilder.FormatInvariantAppend("   SUPPORT TYPE VELOCITY ");
                     if (ActivateFunction2)
@@ -397,7 +396,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     stringBuilder.FormatInvariantAppendLine("SIMPLE SELECTION \"{0}\" dof 2 VALUE {1:" + fmt + "}", geo.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("VELOCITY", VelocityY));
                 }
 
-                if (VelocityZ > 0)
+                if (ActivateVelocityZ)
                 {
                     stringBuilder.FormatInvariantAppend("   SUPPORT TYPE VELOCITY ");
                     if (ActivateFunction3)
