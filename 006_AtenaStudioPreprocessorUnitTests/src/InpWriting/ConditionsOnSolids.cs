@@ -110,6 +110,17 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void CarbonationImmediateCorrosionUpdate_IsSavedAndOpened_AndWritten()
+        {
+            AmCondition carbonation = createAndAssign(ConditionSubject.Surface, "Corrosion", ConditionType.Carbonation, "surfaces", 1,
+                vm => vm.Carbonation.ActivateImmediateUpdateCorrosion = true);
+
+            DeserializeHelper.SerializeDeserialize(true);
+
+            StringAssert.Contains(conditionOutput(writeLoadCases(), carbonation.Name), "IMMEDIATE_UPDATE_CORROSION_ON");
+        }
+
+        [TestMethod]
         public void SupportDialog_EverySystemItOffers_WritesASupport()
         {
             AmCondition support = createAndAssign(ConditionSubject.Surface, "Supports", ConditionType.Constraint, "surfaces", 1,

@@ -424,7 +424,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
                 if (geomSegment != null || CanAssignOnlyToSelection) {
                     // The group selection name is the element selection name with the "_&G" suffix
                     // added.
-                    sb.FormatInvariantAppendLine("   LOAD CARBONATION GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" ", geomSegment.T3dSelectionName());
+                    sb.FormatInvariantAppendLine("   LOAD CARBONATION GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" ", geomSegment != null ? geomSegment.T3dSelectionName() : reference.T3dSelectionName());
 
                     // TIME_FNC_ID is written only when the function is activated. The function
                     // itself is still saved and linked either way.
@@ -526,6 +526,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             writer.WriteAttributeString("DxCorrDtSpallingUnit", DxCorrDtSpallingUnit);
 
             writer.WriteAttributeString("RCorr", RCorr.ToInvariantString());
+
+            writer.WriteAttributeString("ActivateImmediateUpdateCorrosion", ActivateImmediateUpdateCorrosion.ToInvariantString());
 
             writer.WriteAttributeString("ActivateAdvancedParameters", ActivateAdvancedParameters.ToString());
 
@@ -690,6 +692,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
             attr = element.Attribute("RCorr");
             if (attr != null && attr.Value.TryParse(out double rCorr, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
                 RCorr = rCorr;
+            }
+
+            attr = element.Attribute("ActivateImmediateUpdateCorrosion");
+            if (attr != null && attr.Value.TryParse(out bool activateImmediateUpdateCorrosion, (MessageDisplayType.MLCenter | MessageDisplayType.Box))) {
+                ActivateImmediateUpdateCorrosion = activateImmediateUpdateCorrosion;
             }
 
             attr = element.Attribute("ActivateAdvancedParameters");

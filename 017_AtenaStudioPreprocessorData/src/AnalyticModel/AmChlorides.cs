@@ -474,7 +474,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 if (CanAssignOnlyToSelection || entityHigherInHierarchy != null)
                 {
-                    text.FormatInvariantAppendLine("   LOAD CHLORIDES GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" ", entityHigherInHierarchy.T3dSelectionName());
+                    text.FormatInvariantAppendLine("   LOAD CHLORIDES GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" ", (entityHigherInHierarchy ?? geometry).T3dSelectionName());
                     if (ActivateFunction1)
                         text.FormatInvariantAppendLine("      TIME_FNC_ID {0} ", Function1.Id);
 
