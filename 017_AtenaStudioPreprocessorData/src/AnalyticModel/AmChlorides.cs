@@ -564,8 +564,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             writer.WriteAttributeString("CementMassUnit", CementMassUnit);
             writer.WriteAttributeString("TAverOffset", UnitsConverter.ConvertToUserUnits(TAverOffsetUnit, TAverOffset).ToInvariantString());
             writer.WriteAttributeString("TAverOffsetUnit", TAverOffsetUnit);
-            // The boolean is written with ToString, while the other boolean uses
-            // ToInvariantString. DeserializeFrom reads both through ParserHelper.TryParse.
+            writer.WriteAttributeString("ActivateImmediateUpdateCorrosion", ActivateImmediateUpdateCorrosion.ToInvariantString());
+            // The boolean is written with ToString, while the other booleans use
+            // ToInvariantString. DeserializeFrom reads all of them through ParserHelper.TryParse.
             writer.WriteAttributeString("ActivateAdvancedParameters", ActivateAdvancedParameters.ToString());
             writer.WriteAttributeString("ParameterA1", UnitsConverter.ConvertToUserUnits(ParameterA1Unit, ParameterA1).ToInvariantString());
             writer.WriteAttributeString("ParameterA1Unit", ParameterA1Unit);
@@ -737,6 +738,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             double tAverOffset;
             if ((attrib != null) && (ParserHelper.TryParse(attrib.Value, out tAverOffset)))
                 TAverOffset = UnitsConverter.ConvertToDefaultUnits(TAverOffsetUnit, tAverOffset);
+
+            attrib = element.Attribute("ActivateImmediateUpdateCorrosion");
+            bool activateImmediateUpdateCorrosion;
+            if ((attrib != null) && (ParserHelper.TryParse(attrib.Value, out activateImmediateUpdateCorrosion)))
+                ActivateImmediateUpdateCorrosion = activateImmediateUpdateCorrosion;
 
             attrib = element.Attribute("ActivateAdvancedParameters");
             bool activateAdvancedParameters;
