@@ -666,11 +666,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 else if (usingSimpleCurveList.Any(s => s.ParentSurfaces.Any(m => m.ElementType != null)))
                 {
-                    geometryWithElType = usingSimpleCurveList.Select(s => s.ParentSurfaces.FirstOrDefault(m => m.ElementType != null)).FirstOrDefault();
+                    geometryWithElType = usingSimpleCurveList.SelectMany(s => s.ParentSurfaces).FirstOrDefault(m => m.ElementType != null);
                 }
                 else if (usingSimpleCurveList.Any(s => s.ParentSurfaces.Any(m => m.ParentSolids.Any(n => n.ElementType != null))))
                 {
-                    geometryWithElType = usingSimpleCurveList.Select(s => s.ParentSurfaces.Select(m => m.ParentSolids.FirstOrDefault(n => n.ElementType != null)).FirstOrDefault()).FirstOrDefault();
+                    geometryWithElType = usingSimpleCurveList.SelectMany(s => s.ParentSurfaces).SelectMany(m => m.ParentSolids).FirstOrDefault(n => n.ElementType != null);
                 }
             }
             else if (geometry is GmSimpleCurve simpleCurve)
@@ -685,7 +685,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 }
                 else if (simpleCurve.ParentSurfaces.Any(s => s.ParentSolids.Any(m => m.ElementType != null)))
                 {
-                    geometryWithElType = simpleCurve.ParentSurfaces.Select(s => s.ParentSolids.FirstOrDefault(m => m.ElementType != null)).FirstOrDefault();
+                    geometryWithElType = simpleCurve.ParentSurfaces.SelectMany(s => s.ParentSolids).FirstOrDefault(m => m.ElementType != null);
                 }
             }
             else if (geometry is GmSurface)
@@ -1158,7 +1158,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             // The base attributes are written first; derived classes add theirs after calling this
             // method.
             base.Serialize(writer);
-            writer.WriteAttributeString("LoadCase", LoadCase.Id.ToString());
+            writer.WriteAttributeString("LoadCase", (LoadCase != null ? LoadCase.Id : 0).ToString());
             writer.WriteAttributeString("SubjectType", SubjectType.ToString());
             if (_assignedGeometry.Count > 0)
             {
