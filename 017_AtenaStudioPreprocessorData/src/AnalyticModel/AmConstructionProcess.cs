@@ -694,10 +694,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // the cast gives null and the Printer3dSettings access below fails.
                 _macroElement = macroElement as GmMacroElementSolid;
 
-                // When overwrite is on, common properties are replaced with a copy of the macro
-                // element's properties. When it is off, only the trajectory path is taken from the
+                // When overwrite is off, common properties are replaced with a copy of the macro
+                // element's properties. When it is on, only the trajectory path is taken from the
                 // macro element, so locally stored properties are kept.
-                if (OverwriteMacroElementProperties)
+                if (!OverwriteMacroElementProperties)
                     CommonProperties = new MacroElementCommonProperties(_macroElement.Printer3dSettings.CommonProperties);
                 else
                     CommonProperties.TrajectoryPath = _macroElement.Printer3dSettings.CommonProperties.TrajectoryPath;
@@ -884,10 +884,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     sb.FormatAppendLine("   EQUATION_Y \"y\"");
                     // The interface node layer is lowered by half a print layer (scaled by
                     // simplify_vert) and half the interface thickness before the construct-time
-                    // update; line 883 raises it by the full print layer afterwards. For example,
-                    // print_thick 0.01, simplify_vert 1 and ifc_thick 0.002 shift z by -0.006 here
-                    // and leave a net shift of -0.001 after both. The two equations must stay
-                    // paired.
+                    // update; the transform after it raises it by half a print layer and lowers it
+                    // by half the interface thickness again. For example, print_thick 0.01,
+                    // simplify_vert 1 and ifc_thick 0.002 shift z by -0.006 here and leave a net
+                    // shift of -0.002 after both. The two equations must stay paired.
                     sb.FormatAppendLine("   EQUATION_Z \"z-print_thick/simplify_vert/2.-ifc_thick/2.\"");
                     sb.FormatAppendLine("   EXECUTE");
                     sb.FormatAppendLine("   ;");
@@ -955,7 +955,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 sb.FormatAppendLine("   EQUATION_X \"x\"");
                 sb.FormatAppendLine("   EQUATION_Y \"y\"");
                 // This reverses the print-layer part of the earlier shift. The ifc_thick/2 term is
-                // subtracted in both equations, so the nodes end up half an interface thickness
+                // subtracted in both equations, so the nodes end up one interface thickness
                 // below their starting height.
                 sb.FormatAppendLine("   EQUATION_Z \"z+print_thick/simplify_vert/2.-ifc_thick/2.\"");
                 sb.FormatAppendLine("   EXECUTE");
@@ -973,7 +973,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // The HashSet writes each element type's groups only once, even when several
                 // geometry entities share the same type.
                 foreach (var geom in _geometry)
-                    elTypes.Add(geom.ElementType);
+                    if (geom.ElementType != null)
+                        elTypes.Add(geom.ElementType);
                 foreach (var elType in elTypes)
                 {
                     // A reinforcement element type contributes one group per geometry entity.
