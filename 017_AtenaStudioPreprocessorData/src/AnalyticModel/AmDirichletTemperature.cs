@@ -128,7 +128,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 // The value is shown in the user's unit. Unlike the humidity unit, the unit text
                 // is shown unchanged.
-                String value = UnitsConverter.ConvertToUserUnits(DirichletTemperatureUnit, DirichletTemperature).ToInvariantString(ProjectSettings.Instance.ViewValuesFormat) + " " + DirichletTemperatureUnit;
+                String value = UnitsConverter.ConvertToUserUnits(DirichletTemperatureUnit, DirichletTemperature, "DELTA_UNIT_TEMPERATURE").ToInvariantString(ProjectSettings.Instance.ViewValuesFormat) + " " + DirichletTemperatureUnit;
                 return "ΔT=" + value;
             }
         }
