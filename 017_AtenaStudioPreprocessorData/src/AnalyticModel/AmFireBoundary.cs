@@ -366,7 +366,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				if (CanAssignOnlyToSelection || geometry != null)
 				{
 					// Header (every geometry has separate header)
-					stringBuilder.FormatInvariantAppendLine("   LOAD FIRE_BOUNDARY GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" ", geometry.T3dSelectionName(false));
+					stringBuilder.FormatInvariantAppendLine("   LOAD FIRE_BOUNDARY GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" ", (geometry ?? element).T3dSelectionName(false));
 
 					if (FireType == FireType.UserCurve)
 					{
