@@ -95,8 +95,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 				else if (geometry is GmCurve)
 				{
 					// This checks GmCurve but casts to GmSimpleCurve, so any other curve type
-					// gives null here.
-					if ((geometry as GmSimpleCurve).ParentSurfaces.Any(s => s.ElementType?.Geometry.GeometryType == ElementGeometryType.GeometryShell2D))
+					// gives null here and falls through to the warning branch.
+					if ((geometry as GmSimpleCurve)?.ParentSurfaces.Any(s => s.ElementType?.Geometry.GeometryType == ElementGeometryType.GeometryShell2D) == true)
 					{
 						// Points use SelectionName and curves and surfaces use SelectionNameT, so
 						// the selection names differ by geometry kind.
