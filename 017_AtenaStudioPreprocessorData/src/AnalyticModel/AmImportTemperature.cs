@@ -445,7 +445,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 builder.FormatAppendLine("      RESULTS  \"{0}\"", this.PathToResultFile);
                 // Both time values are in TimeUnit, which is also echoed in the trailing solver
                 // comment.
-                builder.FormatAppendLine("      TIME REFERENCE {0} TARGET {1}     // units: {2}", startTime, endTime, this.TimeUnit);
+                builder.FormatAppendLine("      TIME REFERENCE {0} TARGET {1}     // units: {2}", startTime.ToInvariantString(format), endTime.ToInvariantString(format), this.TimeUnit);
             }
             else
             {
@@ -461,7 +461,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 builder.AppendLine("      HISTORY IMPORT");
                 builder.FormatAppendLine("      GEOMETRY \"{0}\"", this.PathToGeometryFile);
                 builder.FormatAppendLine("      RESULTS  \"{0}\"", this.PathToResultFile);
-                builder.FormatAppendLine("      TIME REFERENCE {0} TARGET {1}     // units: {2}", startTime, endTime, this.TimeUnit);
+                builder.FormatAppendLine("      TIME REFERENCE {0} TARGET {1}     // units: {2}", startTime.ToInvariantString(format), endTime.ToInvariantString(format), this.TimeUnit);
             }
 
             return builder.ToString();
