@@ -74,14 +74,16 @@ namespace AtenaStudio.Preprocessor.Base
 
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // The event carries no arguments, so a failed import is reported here. Subscribers
-            // still run to finish the import; a cancel reaches them through
+            // The event carries no arguments, so a failed import is reported here, in a batch or
+            // silent import only to the log, so an unattended run does not wait on a dialog.
+            // Subscribers still run to finish the import; a cancel reaches them through
             // ActiveState.CancellingImportDeserialization.
             if (e.Error != null)
             {
                 Log.FatalError("Error processing file.", e.Error.Message);
 
-                MessageBoxExt.Error("Error processing file", e.Error.Message);
+                if (!ActiveState.BatchImporting && !ActiveState.ImportSilentMode)
+                    MessageBoxExt.Error("Error processing file", e.Error.Message);
             }
 
             RunWorkerCompleted?.Invoke();
