@@ -1323,7 +1323,7 @@ namespace CALMENO.GeometryLibrary
                     {
                         foreach (double segCurParam in segCurveParameters)
                         {
-                            double curveParam = ccIndex + ((segCurParam - segment.Domain.T0) / segment.Domain.Length);
+                            double curveParam = ccIndex + ((ccc.SegmentOrientations[ccIndex] ? segCurParam - segment.Domain.T0 : segment.Domain.T1 - segCurParam) / segment.Domain.Length);
                             curParam.Add(curveParam);
                         }
                         usL.AddRange(segUs);
@@ -1684,9 +1684,9 @@ namespace CALMENO.GeometryLibrary
 
                     foreach (var item in curveBs)
                     {
-                        // Segment index plus the position along that segment, so the integer part
-                        // tells which segment of curveB was hit.
-                        ptsB.Add(i + ((item - segmentCurve.Domain.T0) / segmentCurve.Domain.Length));
+                        // Segment index plus the position along that segment in curveB's direction,
+                        // so the integer part tells which segment of curveB was hit.
+                        ptsB.Add(i + ((curveB.SegmentOrientations[i] ? item - segmentCurve.Domain.T0 : segmentCurve.Domain.T1 - item) / segmentCurve.Domain.Length));
                     }
                 }
             }
@@ -1776,13 +1776,13 @@ namespace CALMENO.GeometryLibrary
                         foreach (var item in curveAitems)
                         {
                             // Each hit becomes segment index plus its fraction within that
-                            // segment. Example: in segment 2 with domain [1,3], t = 2.5 gives 2 +
-                            // 0.75 = 2.75.
-                            curveAparams.Add(z + ((item - curveAsegment.Domain.T0) / curveAsegment.Domain.Length));
+                            // segment, in the compound direction. Example: in forward segment 2
+                            // with domain [1,3], t = 2.5 gives 2 + 0.75 = 2.75 (2.25 if reversed).
+                            curveAparams.Add(z + ((curveA.SegmentOrientations[z] ? item - curveAsegment.Domain.T0 : curveAsegment.Domain.T1 - item) / curveAsegment.Domain.Length));
                         }
                         foreach (var item in curveBitems)
                         {
-                            curveBparams.Add(v + ((item - curveBsegment.Domain.T0) / curveBsegment.Domain.Length));
+                            curveBparams.Add(v + ((curveB.SegmentOrientations[v] ? item - curveBsegment.Domain.T0 : curveBsegment.Domain.T1 - item) / curveBsegment.Domain.Length));
                         }
                     }
                 }
