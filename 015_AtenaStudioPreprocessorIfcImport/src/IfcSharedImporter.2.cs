@@ -184,10 +184,10 @@ namespace AtenaStudio.Preprocessor.Ifc.Import {
                             CcMessageLog.EndBatch();
                             
                             if(!res) {
-                                // The copy replaces both the local variable and the list entry
-                                // added before the hole attempt.
+                                // A failed AddHoleSurfaceAndUpdateMesh leaves the face as it was, so the
+                                // list keeps it with the edges it shares with its neighbours; only the
+                                // local variable takes the copy.
                                 tempSurface = originalTempSurface;
-                                surfaces[surfaces.Count - 1] = tempSurface;
                                 string details = CcMessageLog.BatchErrorDetails();
                                 ActiveState.Log.Error(errMsg, "Cannot add hole to surface" + "\nGL ERROR: " + details);
                                 Debugger.Break();

@@ -192,19 +192,16 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                 if (validHolesSurface.Any())
                 {
                     holeSurfaces.AddRange(validHolesSurface);
-                    // A copy without holes is taken first so that a failed hole insertion can fall
-                    // back to the face without any of its holes rather than a face with only some
-                    // of them.
-                    CcSurface backupSurface = faceWithoutHole.DuplicateSurface(false);
                     CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                     foreach (var holeSurface in validHolesSurface)
                     {
                         if (!faceWithoutHole.AddHoleSurfaceAndUpdateMesh(holeSurface, CcSurfaceMeshLevel.All))
                         {
-                            // The backup replaces both the local variable and the entry already
-                            // added to noHolegSurfaces.
-                            faceWithoutHole = backupSurface;
-                            noHolegSurfaces[noHolegSurfaces.Count - 1] = backupSurface as CcPolygonalSurface;
+                            // The holes added before this one are taken out again, so the face
+                            // falls back to none of its holes and keeps the edges it shares with
+                            // its neighbours (a copy would not, and the solid could not close).
+                            foreach (var added in validHolesSurface.TakeWhile(h => h != holeSurface))
+                                faceWithoutHole.RemoveHoleSurfaceAndUpdateMesh(added, CcSurfaceMeshLevel.All);
                             break;
                         }
                     }

@@ -220,16 +220,16 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                         // Se incearca integrarea suprafetelor plane cu contururi interioare
                         if (holeSurfaces.Any())
                         {
-                            //Backup pentru suprafata veche
-                            CcSurface backupSurface = surface.DuplicateSurface(false);
                             CcMessageLog.StartBatch(CcLogMode.ErrorsOnly);
                             foreach (var holeSurface in holeSurfaces)
                             {
                                 if (!surface.AddHoleSurfaceAndUpdateMesh(holeSurface, CcSurfaceMeshLevel.All))
                                 {
                                     //In cazul in care integrarea nu reuseste, renuntam complet la noua suprafata plana cu contururi interioare
-                                    surface = backupSurface; // Nu folositi surface.DuplicateSurface(); inseamna ca trebuie sa stergeti si refaceti
-                                    outerPolygonalSurfaces[outerPolygonalSurfaces.Count - 1] = backupSurface as CcPolygonalSurface;
+                                    // The holes added before this one are taken out of the surface itself; a copy
+                                    // would not share its edges with the neighbouring faces, so the solid could not close.
+                                    foreach (var added in holeSurfaces.TakeWhile(h => h != holeSurface))
+                                        surface.RemoveHoleSurfaceAndUpdateMesh(added, CcSurfaceMeshLevel.All);
                                     break;
                                 }
                             }
