@@ -267,12 +267,16 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             dCoefX,
                             dCoefY);
 
-                        // coeff_z is written only in 3D, and that is where the line is terminated.
+                        // coeff_z is written only in 3D. The line is terminated in either case.
                         if (PreProject.Instance.SpaceType == SpaceType.Atena3D)
                         {
                             double dCoefZ = (units * initTemp) * UnitsConverter.ConvertToInp("UNIT_TEMPERATURE", CoefficientZ);
                             sb.FormatInvariantAppendLine("coeff_z {0:" + format + "}",
                                 dCoefZ);
+                        }
+                        else
+                        {
+                            sb.AppendLine();
                         }
                     }
                     else
