@@ -201,11 +201,10 @@ public sealed class AmInitialVelocity : AmCondition
     protected override void SetLabels()
     {
         base.SetLabels();
-        // All three directions are given the X label here, so Y and Z show the same display string
-        // as X.
+        // Each direction is given its own label here, so X, Y and Z show distinct display strings.
         _propertyLabels[nameof(InitialVelocityX)] = Analysis.InitialVelocityX;
-        _propertyLabels[nameof(InitialVelocityY)] = Analysis.InitialVelocityX;
-        _propertyLabels[nameof(InitialVelocityZ)] = Analysis.InitialVelocityX;
+        _propertyLabels[nameof(InitialVelocityY)] = Analysis.InitialVelocityY;
+        _propertyLabels[nameof(InitialVelocityZ)] = Analysis.InitialVelocityZ;
     }
 
     /// <summary>
