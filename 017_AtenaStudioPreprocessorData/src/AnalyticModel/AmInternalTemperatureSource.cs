@@ -200,13 +200,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             foreach (var assGeo in AssignedGeometry.OrderBy(g => g.Id))
             {
-                stringBuilder.FormatInvariantAppendLine("   LOAD BODY GROUP SELECTION \"{0}\" ELEMENT SELECTION \"{1}\" VALUE Y {2:" + valueFormat + "}", assGeo.SelectionNameG(CanAssignOnlyToSelection), assGeo.SelectionNameE(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("C_TEMP_T", InternalTemperatureSource));
+                stringBuilder.FormatInvariantAppend("   LOAD BODY GROUP SELECTION \"{0}\" ELEMENT SELECTION \"{1}\" VALUE Y {2:" + valueFormat + "}", assGeo.SelectionNameG(CanAssignOnlyToSelection), assGeo.SelectionNameE(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("C_TEMP_T", InternalTemperatureSource));
                 if (ActivateFunction1)
                 {
                     // Appended without a line break, so the function clause continues the LOAD
                     // BODY line written just above.
                     stringBuilder.FormatInvariantAppend(" {0} FUNCTION {1} ", Function1.FunctionType.GetInpName(), Function1.Id);
                 }
+                stringBuilder.AppendLine();
             }
             return stringBuilder.ToString();
         }
