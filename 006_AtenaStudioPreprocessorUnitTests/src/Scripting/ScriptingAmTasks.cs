@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Preprocessor.Commands;
+using Preprocessor.Data.AnalyticModel;
 using Preprocessor.Data.Scripting;
 using Preprocessor.Data.Storage;
 using Preprocessor.Messaging;
@@ -526,5 +527,26 @@ public class ScriptingAmTasks
 
         Assert.AreEqual(2, DataCenter.Instance.AmTasks[1].Regressions.Count);
         StringAssert.Contains(ScriptManager.Instance.ScriptHistory.History.Last(), "index = 0");
+    }
+
+    [TestMethod]
+    public void IncrementalMultiplierFunction_StartingAfterThePreviousStepTime_GivesTheIncrement()
+    {
+        ScriptExecuteCommand.Instance.Execute("loadCase(name = \"Forces - LC 1\", loadType = \"Forces\", loadCategory = \"LiveLoad\")\ntask(name = \"Task 1\")\ninterval(task = \"Task 1\", interval = \"Interval 1\")");
+        var interval = DataCenter.Instance.AmTasks[1].Intervals.First(i => i.Name == "Interval 1");
+        interval.Duration = 1;
+        interval.NumberOfSteps = 2;
+        interval.MultiplierDefinitionByFunction = true;
+        // Step 2 ends at time 1, inside the segment 0.6..2; the previous step time 0.5 lies before
+        // the first abscissa.
+        var function = interval.FunctionForMultiplier;
+        function.FunctionType = AmFunctionType.Incremental;
+        function.HorizontalSeries.Values.Clear();
+        function.HorizontalSeries.Values.AddRange(new[] { 0.6, 2.0 });
+        function.VerticalSeries[0].Values.Clear();
+        function.VerticalSeries[0].Values.AddRange(new[] { 1.0, 2.0 });
+        var intervalLoadCase = new AmIntervalLoadCase(interval, DataCenter.Instance.AmLoadCases[1]) { Multiplier = 1 };
+
+        Assert.AreEqual(0.5 / 1.4, interval.GetIncrement(intervalLoadCase, 2), 1e-12);
     }
 }

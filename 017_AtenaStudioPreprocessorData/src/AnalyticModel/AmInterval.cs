@@ -1208,8 +1208,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                   if (FunctionForMultiplier.FunctionType == AmFunctionType.Incremental && timeTo > StepDuration)
                   {
                      double prevTimeStep = timeTo - StepDuration;
-                     // Unlike the exact-hit branch, this one has no fallback for -1.
+                     // As in the exact-hit branch, -1 falls back to index 0.
                      int first = FunctionForMultiplier.HorizontalSeries.Values.FindLastIndex(value => { return value < prevTimeStep; });
+                     if (first == -1)
+                        first = 0;
 
                      double xx0 = FunctionForMultiplier.HorizontalSeries.Values[first];
                      double yy0 = FunctionForMultiplier.VerticalSeries[0].Values[first];
