@@ -1366,9 +1366,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 sb.FormatAppendLine("   LIST_SOLID_NODES \"{0}_Solid\" ", contactName);
                 double maxDistance = ProjectSettings.Instance.GetFixed1d2dContactDistanceToInp(contactName);
                 sb.FormatAppendLine("   MAX_DISTANCE {0} ", maxDistance.ToInvariantString());
-                double searchRadius = ProjectSettings.Instance.GetFixed1d2dContactRadius(contactName);
+                double searchRadius = ProjectSettings.Instance.GetFixed1d2dContactRadiusToInp(contactName);
                 sb.FormatAppendLine("   SEARCH_RADIUS {0} ", searchRadius.ToInvariantString());
-                double outsideElement = ProjectSettings.Instance.GetFixed1d2dContactOutsideElement(contactName);
+                double outsideElement = ProjectSettings.Instance.GetFixed1d2dContactOutsideElementToInp(contactName);
                 sb.FormatAppendLine("   ACCEPT_OUTSIDE_ELEMENT {0} ", outsideElement.ToInvariantString());
 
                 foreach (var condition in DataCenter.Instance.AmConditions)
@@ -1686,13 +1686,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             var loadCase = new AmLoadCase();
             loadCase.DeserializeFrom(element);
 
-            var att = element.Attribute("Multiplier");
-            if (att != null && att.Value.TryParse(out double m))
-            {
-                loadCase.Multiplier = m;
-            }
-
-            att = element.Attribute("LoadType");
+            var att = element.Attribute("LoadType");
             if (att != null && att.Value.TryParse(out LoadType loadType))
             {
                 // LoadType is restored before ApplicationMethod and Multiplier. Its setter resets
@@ -1703,6 +1697,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 {
                     loadCase.IsLocked = true;
                 }
+            }
+
+            att = element.Attribute("Multiplier");
+            if (att != null && att.Value.TryParse(out double m))
+            {
+                loadCase.Multiplier = m;
             }
 
             att = element.Attribute("LoadCategory");
