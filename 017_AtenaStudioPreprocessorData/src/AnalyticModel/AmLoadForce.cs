@@ -1103,10 +1103,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 double y12 = _byPoint - _ayPoint;
                 double z12 = _bzPoint - _azPoint;
                 // xyz1Sum and xyz2Sum are the projections of A and B onto B−A. Their difference is
-                // −|B−A|², so it is zero when A and B coincide. The division below then yields NaN
-                // or infinity, and that result is stored in the coefficients and the force.
+                // −|B−A|², so it is zero when A and B coincide. No slope can be fitted then, so the
+                // coefficients and the force keep their previous values.
                 double xyz1Sum = _axPoint * x12 + _ayPoint * y12 + _azPoint * z12;
                 double xyz2Sum = _bxPoint * x12 + _byPoint * y12 + _bzPoint * z12;
+                if (xyz1Sum - xyz2Sum == 0)
+                {
+                    return;
+                }
 
                 if (ActivateForceX)
                 {
