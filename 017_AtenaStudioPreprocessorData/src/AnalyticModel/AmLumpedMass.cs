@@ -316,20 +316,20 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 // only the header.
                 if (SubjectType == ConditionSubject.Point)
                 {
-                    // A zero value writes no line. dof 1, 2 and 3 correspond to X, Y and Z.
-                    if (LumpedMassX != default)
+                    // An inactive axis or a zero value writes no line. dof 1, 2 and 3 correspond to X, Y and Z.
+                    if (ActivateLumpedMassX && LumpedMassX != default)
                     {
                         // The stored value is in default MASS units, so it is converted with the
                         // MASS quantity and not with the per-axis unit.
                         sb.FormatInvariantAppendLine("   LOAD TYPE LUMPED_MASS SIMPLE SELECTION \"{0}\" dof 1 VALUE {1:" + format + "}", element.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("MASS", LumpedMassX));
                     }
 
-                    if (LumpedMassY != default)
+                    if (ActivateLumpedMassY && LumpedMassY != default)
                     {
                         sb.FormatInvariantAppendLine("   LOAD TYPE LUMPED_MASS SIMPLE SELECTION \"{0}\" dof 2 VALUE {1:" + format + "}", element.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("MASS", LumpedMassY));
                     }
 
-                    if (LumpedMassZ != default)
+                    if (ActivateLumpedMassZ && LumpedMassZ != default)
                     {
                         sb.FormatInvariantAppendLine("   LOAD TYPE LUMPED_MASS SIMPLE SELECTION \"{0}\" dof 3 VALUE {1:" + format + "}", element.SelectionName(CanAssignOnlyToSelection), UnitsConverter.ConvertToInp("MASS", LumpedMassZ));
                     }
