@@ -214,5 +214,18 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         #endregion
+
+        [TestMethod]
+        public void TransportParameters_WriteEachMainCriterionUnderItsLabel()
+        {
+            ProjectSettings.Instance.AnalysisType = AtenaStudio.Common.AnalysisType.Transport;
+            var parameters = new AmParameters { ConvergenceMainCriteria_2 = 0.02, ConvergenceMainCriteria_3 = 0.03 };
+
+            string inp = parameters.InpString();
+
+            // Criterion 2 is labelled absolute temperature error, criterion 3 relative humidity error.
+            StringAssert.Contains(inp, string.Format(System.Globalization.CultureInfo.InvariantCulture, "SET absolute TEMPERATURE Error {0:E}", 0.02));
+            StringAssert.Contains(inp, string.Format(System.Globalization.CultureInfo.InvariantCulture, "SET relative HUMIDITY Error {0:E}", 0.03));
+        }
     }
 }

@@ -1256,8 +1256,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (PreProject.Instance.AnalysisType == AnalysisType.Transport)
             {
                 str.FormatInvariantAppendLine("SET relative TEMPERATURE Error {0:E}", ConvergenceMainCriteria_1);
-                str.FormatInvariantAppendLine("SET relative HUMIDITY Error {0:E}", ConvergenceMainCriteria_2);
-                str.FormatInvariantAppendLine("SET absolute TEMPERATURE Error {0:E}", ConvergenceMainCriteria_3);
+                str.FormatInvariantAppendLine("SET relative HUMIDITY Error {0:E}", ConvergenceMainCriteria_3);
+                str.FormatInvariantAppendLine("SET absolute TEMPERATURE Error {0:E}", ConvergenceMainCriteria_2);
                 str.FormatInvariantAppendLine("SET absolute HUMIDITY Error {0:E}", ConvergenceMainCriteria_4);
                 str.FormatInvariantAppendLine("SET relative STEP_STOP_TEMPERATURE error factor {0:E}", ConvergenceStepCriteria_1);
                 str.FormatInvariantAppendLine("SET relative ITER_STOP_TEMPERATURE error factor {0:E}", ConvergenceIterCriteria_1);
