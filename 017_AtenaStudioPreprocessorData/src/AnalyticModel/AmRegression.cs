@@ -138,7 +138,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         }
 
         /// <summary>
-        /// IsActive is not written, so after a save and load it keeps its field default.
+        /// Writes the regression settings, including IsActive, as attributes of one element.
         /// </summary>
         public override void Serialize(XmlWriter writer)
         {
@@ -149,6 +149,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // Invariant culture keeps the decimal separator independent of the user's locale, so
             // files read back the same everywhere.
+            writer.WriteAttributeString("IsActive", XmlConvert.ToString(IsActive));
             writer.WriteAttributeString("AngularVelocity", AngularVelocity.ToInvariantString());
             writer.WriteAttributeString("Damping", Damping.ToInvariantString());
             writer.WriteAttributeString("Weight", Weight.ToInvariantString());
@@ -175,7 +176,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // A missing or unparsable attribute leaves the field unchanged; parse failures are
             // written to the log, not thrown.
-            XAttribute attr = element.Attribute("AngularVelocity");
+            XAttribute attr = element.Attribute("IsActive");
+            if (attr != null && bool.TryParse(attr.Value, out bool isActive))
+            {
+                _isActive = isActive;
+            }
+
+            attr = element.Attribute("AngularVelocity");
             if (attr != null && ParserHelper.TryParse(attr.Value, out double angularVelocity, MessageDisplayType.MLCenter, true))
             {
                 // Fields are set directly, so loading raises no property-change notifications.
