@@ -464,6 +464,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             writer.WriteAttributeString("F1Coefficient", F1Coefficient.ToInvariantString());
             writer.WriteAttributeString("F2Coefficient", F2Coefficient.ToInvariantString());
             writer.WriteAttributeString("F3Coefficient", F3Coefficient.ToInvariantString());
+            writer.WriteAttributeString("DisplacementDirection", DisplacementDirection.ToString());
 
             writer.WriteEndElement();
         }
@@ -528,6 +529,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if ((attr = element.Attribute("F3Coefficient")) != null &&
                 attr.Value.TryParse(out double f3C))
                 F3Coefficient = f3C;
+            if ((attr = element.Attribute("DisplacementDirection")) != null &&
+                attr.Value.TryParse(out RotationDisplacementDirection dispDir))
+                DisplacementDirection = dispDir;
         }
 
         #endregion Copy, Create , Serialization, Inp
