@@ -244,9 +244,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             get { return _startTime; }
             set
             {
-                // EndTime depends on StartTime, so its change is raised here too.
+                // EndTime depends on StartTime, so its change is raised here too, and the
+                // interval chain is re-based on the new start time.
                 if (SetProperty(ref _startTime, value))
+                {
+                    UpdateStepsAndTime();
                     RaisePropertyChanged("EndTime");
+                }
             }
         }
 
@@ -691,13 +695,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     {
                         string subGenName = nameAttr.Value;
                         string subGenKey = TemplatesManager.GetGenOrSubGenKey(Prototype, subGenName);
-                        // The parameter takes the saved name even if the sub-generator fails to
-                        // deserialize, and the default registered entry is then kept under that
-                        // key.
-                        templateData.Item1.GeneratorName = subGenName;
+                        // The parameter takes the saved name only when an entry exists under that
+                        // key. If the sub-generator fails to deserialize, the default registered
+                        // entry is kept under that key.
                         var subGen = TemplateGenerator<AmTask>.DeserializeFromProject(sGenElement, this);
                         if (subGen != null)
                             SubGenerators[subGenKey] = subGen;
+                        if (SubGenerators.ContainsKey(subGenKey))
+                            templateData.Item1.GeneratorName = subGenName;
                     }
                 }
             }
