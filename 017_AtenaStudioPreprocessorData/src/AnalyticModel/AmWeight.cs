@@ -407,8 +407,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 // The body load covers four consecutive groups above the element type's base
                 // group; for example, a base of 100 gives groups 101 to 104.
-                int fromGroupId = go.ElementType.BaseInpGroupId + 1;
-                int toGroupId = go.ElementType.BaseInpGroupId + 4;
+                int fromGroupId = go.ElementType != null ? go.ElementType.BaseInpGroupId + 1 : 0;
+                int toGroupId = go.ElementType != null ? go.ElementType.BaseInpGroupId + 4 : 0;
                 // Objects with a construction process load only inside the current time step,
                 // which prefixes VALUE with this keyword.
                 string insideString = go.ConstructionProcess != null ? "INSIDE_T_TDT_ONLY " : string.Empty;
