@@ -459,9 +459,8 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
         #region Serializable
 
         /// <summary>
-        /// Returns null when the expression or the Name attribute is missing. Extra data is read
-        /// only when the expression is valid, so an invalid parameter loads without its id and
-        /// links.
+        /// Returns null when the expression or the Name attribute is missing. Extra data such as
+        /// the id and links is read whether or not the expression can be computed yet.
         /// </summary>
         public static GlobalParameter DeserializeFromProject(XElement element)
         {
@@ -488,7 +487,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
             // No cross-linking here; the links come from the stored ids when Link() runs.
             var param = new GlobalParameter(name, expressionObject, unit, false, null);
 
-            if (param != null && param.IsValid)
+            if (param != null)
                 param.DeserializeFrom(element);
 
             return param;
