@@ -37,47 +37,53 @@ namespace AtenaStudio.Preprocessor.Data.Collections
 
         /// <summary>
         /// Profiles of other kinds are kept only in the main list; unlike materials, no exception
-        /// is thrown for them.
+        /// is thrown for them. RectangleHollowProfile derives from RectangleProfile, so it is
+        /// tested first.
         /// </summary>
         protected override void OnMainColectionItemAdded(object item)
         {
             int id = ((Preprocessor.Interfaces.IProjectEntity)item).Id;
 
-            if (item is RectangleProfile)
-            {
-                this.AddOrInsert<RectangleProfile>(id, item, _rectangleProfiles);
-            }
-            else if (item is RectangleHollowProfile)
+            if (item is RectangleHollowProfile)
             {
                 this.AddOrInsert<RectangleHollowProfile>(id, item, _rectangleHollowProfiles);
+            }
+            else if (item is RectangleProfile)
+            {
+                this.AddOrInsert<RectangleProfile>(id, item, _rectangleProfiles);
             }
         }
 
         protected override void OnMainColectionItemRemoved(object item)
         {
-            if (item is RectangleProfile)
-            {
-                _rectangleProfiles.Remove(item as RectangleProfile);
-            }
-            else if (item is RectangleHollowProfile)
+            if (item is RectangleHollowProfile)
             {
                 _rectangleHollowProfiles.Remove(item as RectangleHollowProfile);
+            }
+            else if (item is RectangleProfile)
+            {
+                _rectangleProfiles.Remove(item as RectangleProfile);
             }
         }
 
         /// <summary>
-        /// The branch is chosen by the old item's type, and the generic Update does the in-place
-        /// swap in that sub-list.
+        /// When both items share a type, the generic Update does the in-place swap in that sub-list;
+        /// otherwise the old item is removed from its sub-list and the new item is added to its own.
         /// </summary>
         protected override void OnMainColectionItemReplaced(object newItem, object oldItem)
         {
-            if (oldItem is RectangleProfile)
+            if (oldItem.GetType() != newItem.GetType())
             {
-                this.Update<RectangleProfile>(newItem, oldItem, _rectangleProfiles);
+                this.OnMainColectionItemRemoved(oldItem);
+                this.OnMainColectionItemAdded(newItem);
             }
             else if (oldItem is RectangleHollowProfile)
             {
                 this.Update<RectangleHollowProfile>(newItem, oldItem, _rectangleHollowProfiles);
+            }
+            else if (oldItem is RectangleProfile)
+            {
+                this.Update<RectangleProfile>(newItem, oldItem, _rectangleProfiles);
             }
         }
 
