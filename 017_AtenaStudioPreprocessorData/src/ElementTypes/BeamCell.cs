@@ -165,8 +165,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             var attribute = GetType().GetAttribute<SerializeNameAttribute>(true);
             writer.WriteStartElement(attribute.Name);
             writer.WriteAttributeString("Id", Id.ToString());
-            // This needs a material to be set; without one there is no id to write.
-            writer.WriteAttributeString("MaterialId", Material.Id.ToString());
+            // Without a material the id written is 0.
+            writer.WriteAttributeString("MaterialId", (Material != null ? Material.Id : 0).ToString());
             writer.WriteAttributeString("CoordS", UnitsConverter.ConvertToUserUnits(Geometry.ReferenceUnit, CoordS).ToInvariantString("G15"));
             writer.WriteAttributeString("CoordT", UnitsConverter.ConvertToUserUnits(Geometry.ReferenceUnit, CoordT).ToInvariantString("G15"));
             // The coordinates are written in the beam's reference unit and the area in its square,
