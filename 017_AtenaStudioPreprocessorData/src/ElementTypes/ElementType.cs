@@ -646,7 +646,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			# region switch geometry
 			switch (elType.Geometry.GeometryType) {
 			case ElementGeometryType.GeometryPointSpring:
-				if (ElementGroupPointDictionary.TryGetValue(elType.Id, out a)) {
+				GmPoint gmPointForGroup = elType.Points.FirstOrDefault();
+				if (gmPointForGroup != null && ElementGroupPointDictionary.TryGetValue(gmPointForGroup.Id, out a)) {
 					return $"GROUP {a + 1}";
 				}
 
@@ -655,7 +656,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			case ElementGeometryType.GeometryCable:
 			case ElementGeometryType.GeometryCurveSpring:
 			case ElementGeometryType.GeometryTruss:
-				if (ElementGroupCurveDictionary.TryGetValue(elType.Id, out a)) {
+				GmCurve gmCurveForGroup = elType.Curves.FirstOrDefault();
+				if (gmCurveForGroup != null && ElementGroupCurveDictionary.TryGetValue(gmCurveForGroup.Id, out a)) {
 					return $"GROUP {a + 1}";
 				}
 
@@ -663,7 +665,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			case ElementGeometryType.Geometry2D:
 			case ElementGeometryType.GeometryShell2D:
 			case ElementGeometryType.GeometrySurfaceSpring:
-				if (ElementGroupSurfaceDictionary.TryGetValue(elType.Id, out a)) {
+				GmSurface gmSurfaceForGroup = elType.Surfaces.FirstOrDefault();
+				if (gmSurfaceForGroup != null && ElementGroupSurfaceDictionary.TryGetValue(gmSurfaceForGroup.Id, out a)) {
 					return $"GROUP_FROM {a + 1} GROUP_TO {a + 2}";
 				}
 
@@ -854,8 +857,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			else if (this.Geometry is GeometryBeam1D || this.Geometry is GeometryBeam3D || this.Geometry is GeometryShell2D || this.Geometry is GeometryShell3D) {
 				switch (TargetGmType) {
 				case GmObjectType.Surface:
-					foreach (var c in Curves) {
-						ElementGroupSolidDictionary.Add(c.Id, BaseInpGroupId);
+					foreach (var s in Surfaces) {
+						ElementGroupSurfaceDictionary.Add(s.Id, BaseInpGroupId);
 					}
 					break;
 				case GmObjectType.Solid:
@@ -1321,7 +1324,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 			elType.AddGmObjects(this.GeometryEntities.ToArray(), true, stamp);
 			elType.SubGenerators.Clear();
 			foreach (var sg in this.SubGenerators) {
-				elType.SubGenerators[sg.Key] = sg.Value.Clone(this);
+				elType.SubGenerators[sg.Key] = sg.Value.Clone(elType);
 			}
 		}
 		#endregion
