@@ -620,14 +620,16 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 				sb.AppendLine("");
 
 				//DOMAINS NUMBER <pocet nenulovych domen>
-				sb.FormatInvariantAppendLine($"      DOMAINS NUMBER {SolidDomains.Where(m => m.Key != 0).Count()} ");
+				sb.FormatInvariantAppendLine($"      DOMAINS NUMBER {SolidDomains.Where(m => m.Key != 0 && DataCenter.Instance.Materials.Any(x => x.Id == m.Key)).Count()} ");
 
 				//MATERIAL <material> QUAD_IDS LIST <number of quad in raster in consecutive order>
 				foreach (int domain in SolidMaterialIds.Where(m => m!=0).Distinct().OrderBy(s => s))
 				{
-					// If no material has this id, FirstOrDefault returns null, and the next line
-					// dereferences it.
+					// If no material has this id, FirstOrDefault returns null, and the domain is
+					// skipped.
 					var material = DataCenter.Instance.Materials.Where(m => m.Id == domain).FirstOrDefault();
+					if (material == null)
+						continue;
 					sb.AppendFormat("      MATERIAL {0} QUAD_IDS LIST ", material.GetInpId(this.ElementType.Geometry.Idealisation));
 					for (int i = 0; i < SolidMaterialIds.Count; i++)
 					{
@@ -992,8 +994,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 				GeometryBeam geometry = elGeometry as GeometryBeam;
 
 				// Fields are copied directly so the target's setters do not resize its raster.
-				// Cells and bars are appended to the target's existing collections rather than
-				// replacing them.
+				// Cells and bars replace those already in the target's collections.
 				geometry._isFiberRaster = this._isFiberRaster;
 				geometry._numberOfIPsInR = this._numberOfIPsInR;
 				geometry._referenceWidth = this._referenceWidth;
@@ -1003,6 +1004,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 				geometry._localAxisZ = this._localAxisZ;
 				geometry.ReduceTau_XY = this.ReduceTau_XY;
 				geometry.ReduceTau_XZ = this.ReduceTau_XZ;
+				geometry.SolidCell.Clear();
+				geometry.ReinforcementBars.Clear();
 				foreach(var cell in this.SolidCell)
 				{
 					geometry.SolidCell.Add(new BeamCell(cell, geometry));
