@@ -74,7 +74,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             _localAxisX = geometry._localAxisX;
             _referenceThickness = geometry.ReferenceThickness;
             SolidThickness = new List<double>(geometry.SolidThickness);
-            SolidThicknessUserEdited = new List<bool>(geometry.SolidThicknessUserEdited);
+            SolidThicknessUserEdited = geometry.SolidThicknessUserEdited == null ? null : new List<bool>(geometry.SolidThicknessUserEdited);
             SolidMaterialIds = new List<int>(geometry.SolidMaterialIds);
             ReduceTau_XY = geometry.ReduceTau_XY;
             ReduceTau_XZ_YZ = geometry.ReduceTau_XZ_YZ;
@@ -472,9 +472,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 foreach (ShellReinfLayer r in layers)
                 {
                     int matId = 1000 * geometryId + matPostfix;
-                    string areaStr = UnitsConverter.ConvertToInp("AREA", r.CrossSectionArea).ToString(format).PadRight(lenA);
-                    string posStr = UnitsConverter.ConvertToInp("LENGHT", r.Position(_referenceThickness)).ToString(format).PadRight(lenP);
-                    string diamStr = UnitsConverter.ConvertToInp("LENGHT", r.Diameter).ToString(format).PadRight(lenD);
+                    string areaStr = UnitsConverter.ConvertToInp("AREA", r.CrossSectionArea).ToInvariantString(format).PadRight(lenA);
+                    string posStr = UnitsConverter.ConvertToInp("LENGHT", r.Position(_referenceThickness)).ToInvariantString(format).PadRight(lenP);
+                    string diamStr = UnitsConverter.ConvertToInp("LENGHT", r.Diameter).ToInvariantString(format).PadRight(lenD);
 
                     string space1 = layerId < 10 ? " " : "";
                     inpString.FormatInvariantAppendLine($"      LAYER {layerId}{space1} MATERIAL {matId} THICKNESS {areaStr} POSITION  {posStr} DIAMETER {diamStr}");
@@ -502,7 +502,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             }
 
             // Vector V1
-            inpString.FormatInvariantAppendLine($"   REF_V1_VECTOR {v1.X} {v1.Y} {v1.Z}");
+            inpString.FormatInvariantAppendLine("   REF_V1_VECTOR {0} {1} {2}", v1.X, v1.Y, v1.Z);
 
             // Vector V3
             if (this is GeometryShell2D)
@@ -521,7 +521,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             }
 
             // Reference Thickness
-            inpString.FormatInvariantAppendLine($"   REF_THICK {UnitsConverter.ConvertToInp("LENGHT", SolidThickness.Sum())}");
+            inpString.FormatInvariantAppendLine("   REF_THICK {0}", UnitsConverter.ConvertToInp("LENGHT", SolidThickness.Sum()));
             inpString.AppendLine("   ;");
             return inpString.ToString();
         }
@@ -624,7 +624,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         public override void CopyPropertiesTo(ElementGeometry elGeometry)
         {
             base.CopyPropertiesTo(elGeometry);
-            // Reinforcement layers are appended to those already in the target geometry.
+            // Reinforcement layers replace those already in the target geometry.
             if (elGeometry is GeometryShell)
             {
                 GeometryShell g = elGeometry as GeometryShell;
@@ -636,6 +636,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 g.SolidMaterialIds = new List<int>(SolidMaterialIds);
                 g.ReduceTau_XY = ReduceTau_XY;
                 g.ReduceTau_XZ_YZ = ReduceTau_XZ_YZ;
+                g.ReinforcementLayers.Clear();
                 foreach (var layer in ReinforcementLayers)
                 {
                     g.ReinforcementLayers.Add(new ShellReinfLayer(layer));
