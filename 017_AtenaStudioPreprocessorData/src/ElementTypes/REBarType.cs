@@ -48,6 +48,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             _numProfiles = reBarType.NumProfiles;
             _profileDiameter = reBarType.ProfileDiameter;
             _subtype = reBarType._subtype;
+            _barSurface = reBarType._barSurface;
         }
 
         public override double ProfileArea
