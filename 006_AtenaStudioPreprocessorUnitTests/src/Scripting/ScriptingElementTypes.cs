@@ -1034,6 +1034,31 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
+        /// A bar type read with a bond law that has no template keeps a bond law it holds, so it
+        /// can be saved again.
+        /// </summary>
+        [TestMethod]
+        public void BarTypeReadWithUnknownBondLaw_CanBeSavedAgain()
+        {
+            var script = new System.Text.StringBuilder();
+            script.AppendLine("material(name = \"Reinforcement 1\", prototype = \"CCReinforcement\", generator = \"EuroCode 2\")");
+            script.AppendLine("materialGeneratorRun(material = \"Reinforcement 1\")");
+            script.AppendLine("elementType(name = \"Bar 1\", type = \"BarType\", material = \"Reinforcement 1\")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+            var saved = new System.Text.StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(saved))
+                DataCenter.Instance.ElementTypes[1].Serialize(writer);
+            var element = System.Xml.Linq.XDocument.Parse(saved.ToString()).Root;
+            element.Element("BondLawGenerator")?.Remove();
+            element.Add(new System.Xml.Linq.XElement("BondLawGenerator", new System.Xml.Linq.XAttribute("Name", "No_such_bond_law"),
+                new System.Xml.Linq.XAttribute("Prototype", "CCReinforcement"), new System.Xml.Linq.XAttribute("SubName", "Bond")));
+            var loaded = REBarType.DeserializeFromProject(element);
+            Assert.AreNotEqual("No_such_bond_law", loaded.GenerateBondLawParameter.GeneratorName);
+            using (var writer = System.Xml.XmlWriter.Create(new System.Text.StringBuilder()))
+                loaded.Serialize(writer);
+        }
+
+        /// <summary>
         /// The building element type dialog (opened by a Data > Building element types item)
         /// offers only main types it can switch to: each one picked in its combo makes the type of
         /// that kind.

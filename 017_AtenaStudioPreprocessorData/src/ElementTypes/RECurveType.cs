@@ -218,13 +218,14 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                     {
                         var genName = genNameAttribute.Value;
                         var genKey = TemplatesManager.GetGenOrSubGenKey(Prototype, genName);
-                        // The generator name is taken from the file even when the generator body
-                        // cannot be read; in that case the sub-generator already set up for that
-                        // key stays in place.
-                        genParam.Item1.GeneratorName = genName;
+                        // The generator name is taken from the file when the generator body can be
+                        // read or a sub-generator is already set up for that key; in the latter
+                        // case that sub-generator stays in place.
                         var generator = TemplateGenerator<ElementType>.DeserializeFromProject(genElem, this);
                         if (generator != null)
                             SubGenerators[genKey] = generator;
+                        if (SubGenerators.ContainsKey(genKey))
+                            genParam.Item1.GeneratorName = genName;
                     }
                 }
             }
