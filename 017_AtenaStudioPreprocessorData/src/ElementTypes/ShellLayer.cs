@@ -119,8 +119,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
         public virtual void Serialize(XmlWriter writer)
         {
-            // This needs a material to be set; without one there is no id to write.
-            writer.WriteAttributeString("Material", Material.Id.ToString());
+            // Without a material there is no id to write, so the attribute is left out.
+            if (Material != null)
+                writer.WriteAttributeString("Material", Material.Id.ToString());
         }
 
         public virtual void DeserializeFrom(XElement element)
