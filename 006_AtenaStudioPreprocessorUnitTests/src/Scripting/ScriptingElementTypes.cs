@@ -1034,6 +1034,34 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
         }
 
         /// <summary>
+        /// With the calculator off, editing the number of bars or the cover keeps the distance and
+        /// area entered directly.
+        /// </summary>
+        [TestMethod]
+        public void EditShellReinfLayerWithoutCalculator_KeepsEnteredDistanceAndArea()
+        {
+            var script = new System.Text.StringBuilder();
+            script.AppendLine("material(name = \"Concrete 1\", prototype = \"CC3DNonLinCementitious2\", generator = \"EuroCode 2\")");
+            script.AppendLine("materialGeneratorRun(material = \"Concrete 1\")");
+            script.AppendLine("material(name = \"Reinforcement 1\", prototype = \"CCReinforcement\", generator = \"EuroCode 2\")");
+            script.AppendLine("materialGeneratorRun(material = \"Reinforcement 1\")");
+            script.AppendLine("elementType(name = \"Beam 1\", type = \"BeamType\", material = \"Concrete 1\")");
+            script.AppendLine("elementTypeEdit(name = \"Beam 1\", parameter = \"TargetGmType\", value = \"Surface\")");
+            script.AppendLine("elementGeometryChange(name = \"Beam 1\", geometryType = \"Geometry2D\")");
+            script.AppendLine("elementGeometryChange(name = \"Beam 1\", geometryType = \"GeometryShell2D\")");
+            script.AppendLine("elementGeometryReinfLayerAdd(name = \"Beam 1\", material = \"Reinforcement 1\")");
+            script.AppendLine("elementGeometryReinfLayerEdit(name = \"Beam 1\", id = 1, parameter = \"IsCalculator\", value = \"False\")");
+            script.AppendLine("elementGeometryReinfLayerEdit(name = \"Beam 1\", id = 1, parameter = \"Distance\", value = 0.05)");
+            script.AppendLine("elementGeometryReinfLayerEdit(name = \"Beam 1\", id = 1, parameter = \"CrossSectionArea\", value = 0.001)");
+            script.AppendLine("elementGeometryReinfLayerEdit(name = \"Beam 1\", id = 1, parameter = \"NumberOfProfiles\", value = 7)");
+            script.AppendLine("elementGeometryReinfLayerEdit(name = \"Beam 1\", id = 1, parameter = \"Cover\", value = 0.01)");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+            var rlayer = (DataCenter.Instance.ElementTypes[1].Geometry as GeometryShell).ReinforcementLayers[0];
+            Assert.AreEqual(0.05, rlayer.Distance);
+            Assert.AreEqual(0.001, rlayer.CrossSectionArea);
+        }
+
+        /// <summary>
         /// A bar type read with a bond law that has no template keeps a bond law it holds, so it
         /// can be saved again.
         /// </summary>

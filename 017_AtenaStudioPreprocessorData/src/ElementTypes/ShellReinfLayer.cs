@@ -135,9 +135,10 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 if (_numberOfProfiles != value)
                 {
                     _numberOfProfiles = value;
-                    // Unlike Diameter, a change here recomputes the distance and area even when
-                    // the calculator is off.
-                    UpdateDistanceAndArea();
+                    // Like Diameter, a change here recomputes the distance and area only in
+                    // calculator mode.
+                    if (IsCalculator)
+                        UpdateDistanceAndArea();
                     RaisePropertyChanged();
                 }
             }
@@ -185,8 +186,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 {
                     _cover = value;
 
-                    // The cover always recomputes the values, whatever the calculator mode.
-                    UpdateDistanceAndArea();
+                    // The cover recomputes the values only in calculator mode.
+                    if (IsCalculator)
+                        UpdateDistanceAndArea();
 
                     RaisePropertyChanged();
                 }
