@@ -134,13 +134,14 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
             int macroId = 1;
             StringBuilder sb = new StringBuilder();
-            // Declared outside the loop, so an entity that finds no parent with an element type
-            // reuses the parent found for the previous entity; for the first entity it stays null.
+            // Declared outside the loop and reset for each entity; it stays null when the entity
+            // finds no parent with an element type.
             GmObject parentGeometry = null;
             // Each geometry entity gets its own block of up to three macro elements; macroId keeps
             // counting across entities, so ids stay unique within the whole output string.
             foreach (var geometry in this.GeometryEntities)
             {
+                parentGeometry = null;
 
                 if (geometry.GmObjectType == GmObjectType.Point)
                 {
@@ -201,6 +202,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                 // One comment header is written per entity even when no spring is activated, so
                 // the entity still shows in the output.
                 sb.FormatAppendLine("// {0} spring (id: {1})", macroType, geometry.Id);
+                if (parentGeometry == null)
+                {
+                    sb.AppendLine("");
+                    continue;
+                }
                 //Generate Spring 1
                 if (geometrySpring.ActivateSpring1)
                 {
