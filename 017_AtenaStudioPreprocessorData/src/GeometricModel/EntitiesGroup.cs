@@ -221,6 +221,7 @@ public class EntitiesGroup
                           + SelectionsCount
                           + MonitorsCount
                           + MaterialsCount
+                          + ProfilesCount
                           + FunctionsCount
                           + ElementTypesCount
                           + Interfaces2dCount
