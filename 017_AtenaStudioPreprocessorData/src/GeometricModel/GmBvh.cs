@@ -434,11 +434,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {
                 // Move the left alement to the right until the center axis
                 // is hit.
-                while (left < Leafs.Length && Leafs[left].Center[axis] < position) ++left;
+                while (left <= leaf.Last && Leafs[left].Center[axis] < position) ++left;
 
                 // Move the right alement to the left until the center axis
                 // is hit.
-                while (right > -1 && position < Leafs[right].Center[axis]) --right;
+                while (right >= leaf.First && position < Leafs[right].Center[axis]) --right;
 
                 // If the elements are on the wrong sides, swap.
                 if (left < right)
