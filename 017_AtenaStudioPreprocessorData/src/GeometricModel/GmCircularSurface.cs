@@ -62,7 +62,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// </summary>
         /// <param name="surface">Preprocessor circular surface.</param>
         /// <param name="cloneType">Clone type.</param>
-        public GmCircularSurface(GmCircularSurface surface, CloneTypes cloneType) : base(surface, cloneType) { }
+        public GmCircularSurface(GmCircularSurface surface, CloneTypes cloneType) : base(surface, cloneType)
+        {
+            BaseCurve = surface.BaseCurve;
+            _baseCurveLinkId = surface._baseCurveLinkId;
+        }
         #endregion // Constructors
 
         #region // Properties and Indexers
