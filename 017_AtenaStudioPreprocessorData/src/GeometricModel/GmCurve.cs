@@ -727,7 +727,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 							DynamicMesh = new CcCurveMesh()
 							{
 								LinesVertices = surfaceMesh.LinesContourVertices,
-								LinesIndices = surfaceMesh.LinesControlIndices,
+								LinesIndices = surfaceMesh.LinesContourIndices,
 							};
 
 							DBOData = DynamicMesh.CreateBOData() as CurveBOData;
