@@ -20,7 +20,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 return null;
             }
             var s = new GmMacroElementSurface(ms);
-            // Internal surfaces are set only here, so other constructors leave them null.
+            // Internal surfaces are set here and copied by the cloning constructor; other constructors leave them null.
             s.InternalSurfaces = internalSurfaces.ToList();
             return s;
         }
@@ -30,7 +30,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public GmMacroElementSurface(CcMacroElementSurface surface, string name = null, CommandStamp stamp = null, bool convertBrep = false)
             : base(surface, name, stamp, convertBrep) { }
 
-        public GmMacroElementSurface(GmMacroElementSurface surface, CloneTypes cloneType) : base(surface, cloneType) { }
+        public GmMacroElementSurface(GmMacroElementSurface surface, CloneTypes cloneType) : base(surface, cloneType)
+        {
+            InternalSurfaces = surface.InternalSurfaces?.ToList();
+        }
 
         public override GmSurface CreateClone(CloneTypes cloneType)
         {
