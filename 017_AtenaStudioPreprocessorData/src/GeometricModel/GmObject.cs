@@ -669,8 +669,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		}
 
 		/// <summary>
-		/// Each link is added here before being removed from the source, so the shared object never
-		/// ends up with neither geometry attached.
+		/// Each link except the construction process is added here before being removed from the
+		/// source, so the shared object never ends up with neither geometry attached.
 		/// </summary>
 		public virtual void TakeAllNonGeometryLinks(GmObject geometry, CommandStamp stamp)
 		{
@@ -707,8 +707,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			// Catch construction process.
 			if (geometry.ConstructionProcess != null)
 			{
-				SetConstructionProcess(geometry.ConstructionProcess, true, true, stamp);
+				var process = geometry.ConstructionProcess;
 				geometry.SetConstructionProcess(null, true, false, stamp);
+				SetConstructionProcess(process, true, true, stamp);
 			}
 
 			// Catch FE size parameters.
