@@ -341,11 +341,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     }
                 }
 
-                // The negative result is returned only together with the message. While the cursor
-                // is interacting, this branch is skipped and execution reaches the final return.
-                if (!inSpace && !ActiveState.CursorInteracting)
+                // No message is logged while the cursor is interacting, but the negative result
+                // is still returned.
+                if (!inSpace)
                 {
-                    MessageLoggingCenter.Instance.ErrorMessage(string.Format("Point: ({0:G4}, {1:G4}, {2:G4}) cannot be in space {3}", point.X, point.Y, point.Z, spaceType));
+                    if (!ActiveState.CursorInteracting)
+                    {
+                        MessageLoggingCenter.Instance.ErrorMessage(string.Format("Point: ({0:G4}, {1:G4}, {2:G4}) cannot be in space {3}", point.X, point.Y, point.Z, spaceType));
+                    }
                     return false;
                 }
             }
