@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.UnitTests.Common;
@@ -418,6 +419,23 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             StringAssert.Contains(rotate, "FEMeshParams");
             Assert.AreEqual(2, rotate.Split(new[] { "Analysis" }, StringSplitOptions.None).Length);
             Assert.IsFalse(rotate.Contains("ElementTypes"));
+        }
+
+        /// <summary>
+        /// A point extruded with a position offset (as each later copy of a translation is) gets
+        /// its new end point where the preview segment ends: the moved point plus the translation.
+        /// </summary>
+        [TestMethod]
+        public void ExtrudePointWithPositionOffset_EndsAtPreviewedSegmentEnd()
+        {
+            ScriptExecuteCommand.Instance.Execute("point(location = [0, 0, 0])");
+            GmPoint point = DataCenter.Instance.GmPoints[1];
+
+            point.Translate(new TranslationParameters(null, false, new CcVector3d(1, 0, 0), new CcVector3d(0, 2, 0), true, false, false, false, AssignItemsEnum.All));
+
+            CcPoint3d end = DataCenter.Instance.GmPoints.Single(p => p != point).Location;
+            Assert.AreEqual(1.0, end.X, 1e-9);
+            Assert.AreEqual(2.0, end.Y, 1e-9);
         }
     }
 }

@@ -902,7 +902,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         CcPoint.Translate(parameters.PositionDelta);
                         // This copy has id 0 and no parents, so the new end point starts unlinked.
                         CcPoint tcPoint = new CcPoint(CcPoint.Location, 0, null);
-                        tcPoint.Translate(parameters.PositionDelta + parameters.TranslationDelta);
+                        tcPoint.Translate(parameters.TranslationDelta);
 
                         GmPoint ed = new GmPoint(tcPoint);
                         DataCenter.Instance.GmPoints.Add(ed, parameters.Stamp != null, parameters.Stamp);
