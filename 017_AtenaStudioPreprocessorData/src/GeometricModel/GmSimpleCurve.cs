@@ -230,9 +230,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 }
                 else
                 {
-                    // A parent interface id with no matching entity stops in the debugger.
+                    // A parent interface id with no matching entity stops in an attached debugger.
                     // _parentInterface stays null.
-                    Debugger.Break();
+                    if (Debugger.IsAttached)
+                        Debugger.Break();
                 }
             }
 
