@@ -96,10 +96,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             {
                 _outerSurfacesLinkIds = solid.OuterBoundary.Faces.Select(s => s.Id).ToArray();
                 _holeSolidsLinkIds = solid.HasHoleSolids ? solid.HoleSolids.Select(h => h.Id).ToArray() : null;
-                _shellTopSurfaceLinkId = (ShellTopSurface != null) ? ShellTopSurface.Id : 0;
-                _beamFrontSurfaceLinkId = (BeamFrontSurface != null) ? BeamFrontSurface.Id : 0;
-                _beamTopSurfaceLinkId = (BeamTopSurface != null) ? BeamTopSurface.Id : 0;
-                _parentHoleSolidLinkId = (ParentHoleSolid != null) ? ParentHoleSolid.Id : 0;
+                _shellTopSurfaceLinkId = (solid.ShellTopSurface != null) ? solid.ShellTopSurface.Id : 0;
+                _beamFrontSurfaceLinkId = (solid.BeamFrontSurface != null) ? solid.BeamFrontSurface.Id : 0;
+                _beamTopSurfaceLinkId = (solid.BeamTopSurface != null) ? solid.BeamTopSurface.Id : 0;
+                _parentHoleSolidLinkId = (solid.ParentHoleSolid != null) ? solid.ParentHoleSolid.Id : 0;
             }
         }
         #endregion
