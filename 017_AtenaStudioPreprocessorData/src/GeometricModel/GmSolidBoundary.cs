@@ -56,7 +56,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public void ReplaceSurface<T>(T oldSurface, T newSurface, CommandStamp stamp = null) where T : GmSurface
         {
             // The parent solid is detached from the old surface and attached to the new one before
-            // the boundary is rebuilt, and this link change is kept even when analysis later
+            // the boundary is rebuilt, and this link change is undone when analysis later
             // fails.
             oldSurface.RemoveParentSolid(_parentSolid, stamp);
             newSurface.AddParentSolid(_parentSolid, stamp);
@@ -71,9 +71,15 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             // is touched.
             var boundaryAnalyzer = new CcSolidAnalyzer();
             boundaryAnalyzer.AnalyzeSurfaces(_faces.Select(s => s.CcSurface));
-            // On failure the face list already holds the new surface while the geometric boundary
-            // still holds the old faces, so the two lists disagree until the next reload.
-            if (!boundaryAnalyzer.Succeeded) return;
+            // On failure the old surface and its parent link are restored, so the face list
+            // matches the geometric boundary again.
+            if (!boundaryAnalyzer.Succeeded)
+            {
+                newSurface.RemoveParentSolid(_parentSolid, stamp);
+                oldSurface.AddParentSolid(_parentSolid, stamp);
+                _faces[ind] = oldSurface;
+                return;
+            }
 
             // Faces and orientations are cleared and refilled together, so each orientation stays
             // paired with the face at the same index.
@@ -108,6 +114,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             oldSurface.RemoveParentSolid(_parentSolid, stamp);
             var ind = _faces.IndexOf(oldSurface);
             _faces.RemoveAt(ind);
+            var firstInd = ind;
 
             // An empty sequence only removes the old face, and the analysis then decides whether
             // the boundary is still closed.
@@ -120,9 +127,17 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             var boundaryAnalyzer = new CcSolidAnalyzer();
             boundaryAnalyzer.AnalyzeSurfaces(_faces.Select(s => s.CcSurface));
-            // On failure the parent links and face list are already changed, and the geometric
+            // On failure the parent links and face list are restored, and the geometric
             // boundary keeps its previous faces.
-            if (!boundaryAnalyzer.Succeeded) return;
+            if (!boundaryAnalyzer.Succeeded)
+            {
+                foreach (var addedSurface in _faces.GetRange(firstInd, ind - firstInd))
+                    addedSurface.RemoveParentSolid(_parentSolid, stamp);
+                _faces.RemoveRange(firstInd, ind - firstInd);
+                _faces.Insert(firstInd, oldSurface);
+                oldSurface.AddParentSolid(_parentSolid, stamp);
+                return;
+            }
 
             CcSolidBoundary.Faces.Clear();
             CcSolidBoundary.FacesOrientations.Clear();
