@@ -970,7 +970,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         public void RemoveTrimSurface(GmTrimSurface surface, Boolean removeFromCcSurface)
         {
             _trimSurfaces.Remove(surface);
-            surface._parentHoleSurface = null;
+            surface.BackgroundSurface = null;
 
             if (removeFromCcSurface && CcSurface != null)
             {
