@@ -121,6 +121,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// </summary>
         public void UpdateGmVertices()
         {
+            if (_vertices == null)
+                _vertices = new List<GmPoint>();
             _vertices.Clear();
             if (_edges.Count == 0)
             {
