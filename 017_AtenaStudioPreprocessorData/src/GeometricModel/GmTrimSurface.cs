@@ -106,6 +106,11 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
         public override void Link()
         {
+            // During undo or redo, the background link is restored first so that trimming can use it.
+            if (ActiveState.UndoRedoInProcess &&
+                FindHelper.TryFindEntity(_backgroundSurfaceLinkId, DataCenter.Instance.GmSurfaces, out var restoredBackgroundSurface, MessageDisplayType.None))
+                this.BackgroundSurface = restoredBackgroundSurface;
+
             // Trimming needs the background surface, so it must already be linked before boundary
             // curves are used.
             if (CanDeserializeLink() &&
@@ -127,9 +132,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 FindHelper.TryFindEntity(_backgroundSurfaceLinkId, DataCenter.Instance.GmSurfaces, out var backgroundSurface))
             {
                 this.BackgroundSurface = backgroundSurface;
-                // Assumes geometry exists; if the trim above failed or was skipped, CcTrimSurface
-                // is null here.
-                this.CcTrimSurface.BackgroundSurface = backgroundSurface.CcSurface;
+                // If the trim above failed or was skipped, CcTrimSurface is null and is left as is.
+                if (this.CcTrimSurface != null)
+                    this.CcTrimSurface.BackgroundSurface = backgroundSurface.CcSurface;
             }
 
             this.UpdateProperties(RBO == null);
