@@ -64,7 +64,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 double t = normalizedParameters[i];
                 // A parameter that coincides with an end of the remaining piece would produce a
                 // zero-length subcurve, so it is skipped.
-                if (remainingCurve.CcSimpleCurve.Domain.T0 != t && remainingCurve.CcSimpleCurve.Domain.T1 != t)
+                if (t != 0d && t != 1d)
                 {
                     List<GmCurve> subCurves;
                     if (remainingCurve.Subdivide(new CcSubdivisionParameters_Curves { Method = CcSubdivisionMethod_Curves.NormalizedParameter, NormalizedParameter = t }, false, stamp, out subCurves))
@@ -91,10 +91,10 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                         // remainder that the next parameter cuts.
                         resultSubCurves.Add(subCurves.First() as GmSimpleCurve);
                         remainingCurve = subCurves.Last();
-                        // The remainder is added to the results only after the final cut. Because
-                        // of that, the result list holds every piece exactly once, in order from
-                        // the curve start.
-                        if (i == normalizedParameters.Count - 1)
+                        // The remainder is added to the results only after the last cut that
+                        // splits it. Because of that, the result list holds every piece exactly
+                        // once, in order from the curve start.
+                        if (normalizedParameters.Skip(i + 1).All(p => p == 0d || p == 1d))
                         {
                             resultSubCurves.Add(subCurves.Last() as GmSimpleCurve);
                         }
@@ -1373,7 +1373,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             Dictionary<GmSimpleCurve, List<GmSimpleCurve>> dictionaryCurveToSubCurves = new Dictionary<GmSimpleCurve, List<GmSimpleCurve>>();
 
             //Subdivide all closed curves, that's all that model needed (circle to be in 2 parts).
-            foreach (GmCurve closedCurve in DataCenter.Instance.GmCurves.Where(c => c.IsClosed))
+            foreach (GmCurve closedCurve in DataCenter.Instance.GmCurves.Where(c => c.IsClosed).ToList())
             {
                 var gmCurve = closedCurve as GmSimpleCurve;
                 List<GmCurve> subGmSimpleCurves;
@@ -1384,18 +1384,19 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
 
             var subdividedSurfaces = new List<GmSurface>();
-            foreach (var ruledSurface in DataCenter.Instance.GmSurfaces.OfType<GmRuledSurface>())
+            foreach (var ruledSurface in DataCenter.Instance.GmSurfaces.OfType<GmRuledSurface>().ToList())
             {
                 // Only ruled surfaces with more than four outline edges are split. This covers
                 // surfaces whose guide curves were closed and have just been halved.
-                if (ruledSurface.OuterBoundary.Edges.Count > 4)
+                if (ruledSurface.OuterBoundary.Edges.Count > 4 &&
+                    ruledSurface.FirstCurve is GmSimpleCurve firstGuideCurve && dictionaryCurveToSubCurves.ContainsKey(firstGuideCurve) &&
+                    ruledSurface.SecondCurve is GmSimpleCurve secondGuideCurve && dictionaryCurveToSubCurves.ContainsKey(secondGuideCurve))
                 {
                     var newSubSurfaces = new List<GmSurface>();
 
-                    // Both guide curves must have been split above, otherwise this dictionary
-                    // lookup throws.
-                    var curvesL = dictionaryCurveToSubCurves[ruledSurface.FirstCurve as GmSimpleCurve];
-                    var curvesR = dictionaryCurveToSubCurves[ruledSurface.SecondCurve as GmSimpleCurve];
+                    // Both guide curves were split above, which the condition has checked.
+                    var curvesL = dictionaryCurveToSubCurves[firstGuideCurve];
+                    var curvesR = dictionaryCurveToSubCurves[secondGuideCurve];
                     if (curvesL.Count == curvesR.Count)
                     {
                         CcPoint3d l1StartPoint = curvesL[0].CenterPoint;
@@ -1496,7 +1497,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
             var subdividedInterfaces2d = new List<GmInterface2d>();
             //Interfaces 2d of subdivided curves are subdivided as well and inherit links of the original ones
-            foreach (var interface2d in DataCenter.Instance.GmInterfaces2d)
+            foreach (var interface2d in DataCenter.Instance.GmInterfaces2d.ToList())
             {
                 // An interface is split only when both of its curves were halved, so that the
                 // pieces can be paired by index.
