@@ -1016,7 +1016,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (!checkItem(surface,
                             s => s.CcSurface.Parents != null && s.CcSurface.Parents.Count == s.ParentSolids.Count(),
                             string.Format("Surface {0} has synchronized Cc and Gm parent solids count.", surface.Id),
-                            string.Format("Surface {0} has in Gm ({1}): {2} parent solids but in Cc ({3}): {4} parent solids", surface.Id, surface.ParentSolids.Count(), surface.ParentSolids.Select(c => c.Id).ToArray().ToStringSeparatedByComma(), surface.CcSurface.Parents.Count, surface.CcSurface.Parents.Select(cc => cc.Id).ToArray().ToStringSeparatedByComma()),
+                            string.Format("Surface {0} has in Gm ({1}): {2} parent solids but in Cc ({3}): {4} parent solids", surface.Id, surface.ParentSolids.Count(), surface.ParentSolids.Select(c => c.Id).ToArray().ToStringSeparatedByComma(), surface.CcSurface.Parents != null ? surface.CcSurface.Parents.Count : 0, surface.CcSurface.Parents != null ? surface.CcSurface.Parents.Select(cc => cc.Id).ToArray().ToStringSeparatedByComma() : string.Empty),
                             s =>
                             {
                                 s.LoadLinksFromCcGeometry();
@@ -1135,7 +1135,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                     string.Format("Surface hole {0} is not in a database.", hole.Id),
                                     s =>
                                     {
-                                        addItemToDatabase(s, DataCenter.Instance.GmSurfaces);
+                                        addItemToDatabase(s.ParentHoleSurface, DataCenter.Instance.GmSurfaces);
                                     }))
 
 
@@ -1207,7 +1207,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                                 string.Format("Parent surface {0} of hole {1} is not in a database.", surface.ParentHoleSurface.Id, surface.Id),
                                 s =>
                                 {
-                                    addItemToDatabase(s, DataCenter.Instance.GmSurfaces);
+                                    addItemToDatabase(s.ParentHoleSurface, DataCenter.Instance.GmSurfaces);
                                 }))
                     return false;
 
@@ -1262,7 +1262,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 // setting background surface
                 if (!checkItem(surface,
                                 s => (s as GmTrimSurface).BackgroundSurface != null,
-                                string.Format("Trim surface {0} has assigned background surface {1}", trim.Id, trim.BackgroundSurface.Id),
+                                string.Format("Trim surface {0} has assigned background surface {1}", trim.Id, trim.BackgroundSurface != null ? trim.BackgroundSurface.Id : 0),
                                 string.Format("Trim surface {0} doesn't contain a background surface in Gm", trim.Id),
                                 s =>
                                 {
@@ -1492,7 +1492,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (curve is GmSimpleCurve)
             {
                 if (!checkItem(curve,
-                                c => c.CcCurve.Parents.Count == (c is GmSimpleCurve ? ((curve as GmSimpleCurve).ParentSurfaces.Count()) : 0),
+                                c => (c.CcCurve.Parents != null ? c.CcCurve.Parents.Count : 0) == (c is GmSimpleCurve ? ((curve as GmSimpleCurve).ParentSurfaces.Count()) : 0),
                                 string.Format("Curve {0} has synchronized number of parent surface in Gm and Cc", curve.Id),
                                 string.Format("Curve {0} has in Gm ({1}): {2} parent surfaces but in Cc is no parent surface", curve.Id, (curve as GmSimpleCurve).ParentSurfaces.Count(), (curve as GmSimpleCurve).ParentSurfaces.Select(c => c.Id).ToArray().ToStringSeparatedByComma()),
                                 c =>
