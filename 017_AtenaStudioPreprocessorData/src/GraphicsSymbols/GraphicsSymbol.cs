@@ -95,6 +95,11 @@ namespace AtenaStudio.Preprocessor.Data.GraphicsSymbols
                 var vertices = new List<float>();
                 var normals = new List<float>();
 
+                // Maps an OBJ position to the first output vertex that uses it, so line ends can
+                // be pointed at the remapped buffer.
+                var firstPositionIndex = new Dictionary<int, int>();
+                var lineIndices = new List<int>();
+
                 int currentIndex = 0;
                 foreach (var face in obj.FaceList)
                 {
@@ -118,6 +123,10 @@ namespace AtenaStudio.Preprocessor.Data.GraphicsSymbols
                             vtnIndex = currentIndex;
                             firstTupleIndex[t] = vtnIndex;
                             currentIndex++;
+                            if (!firstPositionIndex.ContainsKey(vertexIndex))
+                            {
+                                firstPositionIndex[vertexIndex] = vtnIndex;
+                            }
 
                             vertices.Add((float)obj.VertexList[vertexIndex].X);
                             vertices.Add((float)obj.VertexList[vertexIndex].Y);
@@ -134,6 +143,29 @@ namespace AtenaStudio.Preprocessor.Data.GraphicsSymbols
                     }
                 }
 
+                // Line ends reuse a remapped vertex at the same position, or get a new vertex with
+                // a zero normal when no face uses that position.
+                foreach (var line in obj.LineList)
+                {
+                    foreach (var p in new[] { line.StartVertexIndex, line.EndVertexIndex })
+                    {
+                        if (!firstPositionIndex.TryGetValue(p, out vtnIndex))
+                        {
+                            vtnIndex = currentIndex++;
+                            firstPositionIndex[p] = vtnIndex;
+
+                            vertices.Add((float)obj.VertexList[p].X);
+                            vertices.Add((float)obj.VertexList[p].Y);
+                            vertices.Add((float)obj.VertexList[p].Z);
+
+                            normals.Add(0f);
+                            normals.Add(0f);
+                            normals.Add(0f);
+                        }
+                        lineIndices.Add(vtnIndex);
+                    }
+                }
+
                 GL.GenBuffers(1, out vertexBufferId);
                 GL.BindBuffer(BufferTarget.ArrayBuffer, vertexBufferId);
                 GL.BufferData(BufferTarget.ArrayBuffer, new IntPtr(vertices.Count * sizeof(float)), vertices.ToArray(), BufferUsageHint.StaticDraw);
@@ -147,17 +179,10 @@ namespace AtenaStudio.Preprocessor.Data.GraphicsSymbols
                 GL.BufferData(BufferTarget.ElementArrayBuffer, new IntPtr(vtnIndices.Count * sizeof(int)), vtnIndices.ToArray(), BufferUsageHint.StaticDraw);
                 triangleIBOCount = vtnIndices.Count;
 
-                // Line indices point at the original OBJ positions, but the vertex buffer here is
-                // in the remapped order. They match the drawn positions only where the remapping
-                // happens to keep the same order.
+                // Line indices were remapped above to point into the remapped vertex buffer.
                 if (obj.LineList.Count > 0)
                 {
-                    var indices = new List<int>();
-                    foreach (var line in obj.LineList)
-                    {
-                        indices.Add(line.StartVertexIndex);
-                        indices.Add(line.EndVertexIndex);
-                    }
+                    var indices = lineIndices;
 
                     GL.GenBuffers(1, out lineIndexBufferId);
                     GL.BindBuffer(BufferTarget.ElementArrayBuffer, lineIndexBufferId);
