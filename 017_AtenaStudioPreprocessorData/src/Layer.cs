@@ -137,6 +137,8 @@ namespace AtenaStudio.Preprocessor.Data
             _isValid = layer.IsValid;
             _isVisible = layer.IsVisible;
             _isFrozen = layer.IsFrozen;
+            _isTransparent = layer.IsTransparent;
+            _isExpanded = layer.IsExpanded;
             _isShownLabel = layer.IsShownLabel;
             _color = layer.Color;
             // The copied OrderIndex keeps the clone's position among siblings, for undo restores
