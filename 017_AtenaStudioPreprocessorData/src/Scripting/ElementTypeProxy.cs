@@ -175,9 +175,8 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
 
       PropertyInfo determinedRecProp = recordsProp ?? recordsElTypeProp;
       if (determinedRecProp != null) {
-        // GetValue is always called on Geometry, even when the property came from the element type
-        // itself, so an element-type-only property is read against the wrong target object.
-        object recordsPropObject = determinedRecProp.GetValue(elType.Geometry);
+        // GetValue is called on Geometry when it has the property, otherwise on the element type.
+        object recordsPropObject = determinedRecProp.GetValue(recordsProp != null ? (object)elType.Geometry : elType);
         if (recordsPropObject is Data.AnalyticModel.AmFunction) {
           // Analytic function records case
           (recordsPropObject as Data.AnalyticModel.AmFunction).RemoveAllRecords();
@@ -206,9 +205,9 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       PropertyInfo recordsProp = tryGetProperty(elType, recordsName);
 
       if (recordsProp != null) {
-        // The property may come from the element type when Geometry lacks it, yet it is still read
-        // from Geometry, as in removeAllRecords.
-        object recordsPropObject = recordsProp.GetValue(elType.Geometry);
+        // The property may come from the element type when Geometry lacks it, so it is read from
+        // whichever object declares it.
+        object recordsPropObject = recordsProp.GetValue(recordsProp.DeclaringType.IsInstanceOfType(elType.Geometry) ? (object)elType.Geometry : elType);
 
         if (recordsPropObject is Data.AnalyticModel.AmFunction && args.Length == 3) {
           Data.AnalyticModel.AmFunction amf = recordsPropObject as Data.AnalyticModel.AmFunction;
