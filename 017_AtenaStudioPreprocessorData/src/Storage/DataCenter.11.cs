@@ -320,9 +320,8 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             // Reindex only if values are now big enough - prevention against 'id overflow'
             if (nextId_ <= 10000) return;
             queueMaterialsIndices();
-            // Materials are renumbered on their own above 10000, while every other entity still
-            // holds its old id. New ids start again from 1 and can collide with ids already held
-            // by geometry or analytic entities, because only materials are reassigned.
+            // Materials are renumbered on their own above 10000 from the ids they already hold,
+            // while every other entity keeps its id.
             reindexMaterials(null);
         }
 
@@ -341,6 +340,8 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             reindexGmCurves();
             reindexGmSurfaces();
             reindexGmSolids();
+            reindexGmInterfaces2d();
+            reindexGmInterfaces3d();
             reindexGmControlPoints();
             reindexFeMeshSizeParamses();
             reindexFeMeshTypeParamses();
@@ -814,9 +815,10 @@ namespace AtenaStudio.Preprocessor.Data.Storage
         {
             // empty queue
             while (idQueue_.TryDequeue(out _)) { }
-            // The queue is emptied, and counting starts over from 1. From this point ids come only
-            // from what reindexIndex and the collections supply. Ids the entities held before are
-            // dropped and not reused.
+            // The queue is refilled with every id below the current counter, and counting starts
+            // over from 1. Entities then take ids from the queue in order, starting at 1.
+            for (long i = 1; i < nextId_; i++)
+                idQueue_.Enqueue(i);
             nextId_ = 1;
         }
 
@@ -824,9 +826,11 @@ namespace AtenaStudio.Preprocessor.Data.Storage
         {
             // empty queue
             while (idQueue_.TryDequeue(out _)) { }
-            // The reset is the same as in queueAllIndices, but it is reached only from the
+            // Only the ids the materials already hold are queued, and the counter is kept, so
+            // materials cannot take an id held by another entity. It is reached only from the
             // materials-only path.
-            nextId_ = 1;
+            foreach (var id in Materials.Select(m => m.Id).Where(i => i > 0).OrderBy(i => i))
+                idQueue_.Enqueue(id);
         }
     }
 }
