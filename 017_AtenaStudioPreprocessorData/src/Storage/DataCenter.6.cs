@@ -238,9 +238,13 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                     // Сохранить АСА условия
                     foreach ( AmCondition condition in gmObject.AmConditions )
                     {
-                        // Here only the conditions themselves are saved, not their load cases. A
-                        // condition whose load case is not yet stored keeps a reference that the
-                        // data does not hold.
+                        // The load case is saved before the condition that refers to it, so the
+                        // referenced object is already in the data when the condition is stored.
+                        if ( condition.LoadCase != null )
+                        {
+                            AmLoadCases.Save( condition.LoadCase, stamp, true );
+                        }
+
                         AmConditions.Save( condition, stamp, true );
                     }
                 }
