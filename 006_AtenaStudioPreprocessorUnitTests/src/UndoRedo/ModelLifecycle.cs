@@ -149,6 +149,19 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
         }
 
         /// <summary>
+        /// Script window > Options > Execute on an independent copy: a construction process made
+        /// by the script joins the model with the merge.
+        /// </summary>
+        [TestMethod]
+        public void ConstructionProcessOnAnIndependentCopy_JoinsTheModel()
+        {
+            new PreWindowManager(null, null);
+            ScriptExecuteCommand.Instance.Execute(Tuple.Create("constructionProcess(name = \"Printing\")", true));
+
+            Assert.AreEqual("Printing", DataCenter.Instance.AmConstructionProcesses.Single().Name);
+        }
+
+        /// <summary>
         /// A straight line converted to a NURBS curve (degree 1, no inner control points): the
         /// history replays to a NURBS curve on the line's end points.
         /// </summary>

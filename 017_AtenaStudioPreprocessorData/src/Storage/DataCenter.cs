@@ -353,6 +353,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage {
             pushHelpingDataToInstance(_helpingInstance.AmParameters, _instance.AmParameters, stamp, true);
             pushHelpingDataToInstance(_helpingInstance.AmTasks, _instance.AmTasks, stamp, true);
             pushHelpingDataToInstance(_helpingInstance.AmFunctions, _instance.AmFunctions, stamp, true);
+            pushHelpingDataToInstance(_helpingInstance._amConstructionProcesses, _instance._amConstructionProcesses, stamp, true);
 
             // The staging copy is emptied after the merge, so it starts blank the next time it is
             // activated.
