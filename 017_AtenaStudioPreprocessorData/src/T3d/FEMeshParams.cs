@@ -596,7 +596,8 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             // collections, such as Points. Removing from the set it is enumerating would then
             // throw. The batchRemoving parameter is not read; items are always removed in batch
             // mode.
-            foreach (var gmObject in gmObjects.ToArray())
+            var removedGmObjects = gmObjects.ToArray();
+            foreach (var gmObject in removedGmObjects)
             {
                 RemoveGmObject(gmObject, crossLink, stamp, true);
             }
@@ -608,7 +609,7 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 
             UpdateLinkIds();
 
-            GeometryItemsAddedOrRemoved?.Invoke(gmObjects);
+            GeometryItemsAddedOrRemoved?.Invoke(removedGmObjects);
         }
         #endregion
 
