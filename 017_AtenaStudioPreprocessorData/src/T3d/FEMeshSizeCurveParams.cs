@@ -114,9 +114,8 @@ namespace AtenaStudio.Preprocessor.Data.T3d
 				}
 				else
 				{
-					// Density uses the current culture's ToString here, unlike the invariant form
-					// used in the XML.
-					ret += " density " + Density.ToString();
+					// Density uses the invariant form here, as in the XML.
+					ret += " density " + Density.ToInvariantString();
 				}
 			}
 
