@@ -449,6 +449,13 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 
     public GmEllipticArcCurve(GmEllipticArcCurve curve, CloneTypes type) : base(curve, type)
     {
+      if (type == CloneTypes.WithLinks || type == CloneTypes.WithoutLinks)
+      {
+        StartPoint.AddParentCurve(this);
+        EndPoint.AddParentCurve(this);
+        UpdateLinkIds();
+        UpdateProperties();
+      }
     }
 
     #endregion
