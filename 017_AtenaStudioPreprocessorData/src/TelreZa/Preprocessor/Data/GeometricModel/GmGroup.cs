@@ -80,10 +80,16 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             _name = gmGroup.Name;
             _isLocked = gmGroup.IsLocked;
             _isFrozen = gmGroup.IsFrozen;
+            Points = new List<GmPoint>();
+            Curves = new List<GmCurve>();
+            Surfaces = new List<GmSurface>();
+            Solids = new List<GmSolid>();
+            Interfaces2d = new List<GmInterface2d>();
+            Interfaces3d = new List<GmInterface3d>();
             switch (cloneType)
             {
                 case CloneTypes.WithLinkIds:
-                    // Only ids are captured here. The member lists are not built, so this clone
+                    // Only ids are captured here. The member lists start empty, so this clone
                     // holds no objects until Link resolves the ids against the DataCenter
                     // collections.
                     _pointsLinkIds = gmGroup.Points.Select(s => s.Id).ToArray();
@@ -395,7 +401,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 switch (gmObjectType)
                 {
                     case GmObjectType.All:
-                        continue;
+                        foreach (var geom in AllGeometry)
+                            setSelected(selectedStatus, geom, predicate);
+                        break;
                     case GmObjectType.Point:
                         Points.ForEach(i => setSelected(selectedStatus, i, predicate));
                         break;
@@ -512,27 +520,27 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             AsIProjectEntity.DeserializeFrom(element); // ID and Name
 
-            var attribute = element.Attribute("Points");
+            var attribute = element.Element("Points")?.Attribute("Ids");
             if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] pointsLinkIds))
                 _pointsLinkIds = pointsLinkIds;
 
-            attribute = element.Attribute("Curves");
+            attribute = element.Element("Curves")?.Attribute("Ids");
             if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] curvesLinkIds))
                 _curvesLinkIds = curvesLinkIds;
 
-            attribute = element.Attribute("Surfaces");
+            attribute = element.Element("Surfaces")?.Attribute("Ids");
             if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] surfacesLinkIds))
                 _surfacesLinkIds = surfacesLinkIds;
 
-            attribute = element.Attribute("Solids");
+            attribute = element.Element("Solids")?.Attribute("Ids");
             if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] solidsLinkIds))
                 _solidsLinkIds = solidsLinkIds;
 
-            attribute = element.Attribute("Interfaces2d");
+            attribute = element.Element("Interfaces2d")?.Attribute("Ids");
             if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] interfaces2dLinkIds))
                 _interfaces2dLinkIds = interfaces2dLinkIds;
 
-            attribute = element.Attribute("Interfaces3d");
+            attribute = element.Element("Interfaces3d")?.Attribute("Ids");
             if (attribute != null && ParserHelper.TryParseArraySeparatedByComma(attribute.Value, out int[] interfaces3dLinkIds))
                 _interfaces3dLinkIds = interfaces3dLinkIds;
         }
