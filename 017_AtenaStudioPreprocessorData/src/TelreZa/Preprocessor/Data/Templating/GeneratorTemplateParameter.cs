@@ -32,11 +32,11 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         }
 
         /// <summary>
-        /// The base gets null as the parent generator, not the given one.
+        /// The base gets the given parent generator.
         /// </summary>
         public GeneratorTemplateParameter(GeneratorTemplateParameter<T> parameter, string newName, T newParentObject,
             TemplateGenerator<T> newParentGenOrSubGen) : 
-            base(parameter, newName, newParentObject, null)
+            base(parameter, newName, newParentObject, newParentGenOrSubGen)
         {
             this.GeneratorSubName = parameter.GeneratorSubName;
             this.GeneratorName = parameter.GeneratorName;
