@@ -31,11 +31,12 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
 		#region Constructors
 		/// <summary>
-		/// Sets no rule, so a parameter built here validates as always valid.
+		/// Sets up the rule without assigning a value.
 		/// </summary>
 		private IntegerTemplateParameter(string name, string key, T parentObject, TemplateGenerator<T> parentGenOrSubGen)
             : base(name, key, parentObject, parentGenOrSubGen)
         {
+            setupRule();
         }
 
         public IntegerTemplateParameter(string name, string key, int value, T parentObject, TemplateGenerator<T> parentGenOrSubGen) : base(name, key, parentObject, parentGenOrSubGen)
