@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using AtenaStudio.Preprocessor.Data.Storage;
+using AtenaStudio.Preprocessor.GlobalParameters;
+using AtenaStudio.Preprocessor.Messaging;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
@@ -115,6 +117,16 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 
       // --------------------
       ScriptingCommon.UndoLastAndAsserts(true);
+    }
+
+    /// <summary>
+    /// Names after "math." are math functions and constants, not global parameters.
+    /// </summary>
+    [TestMethod]
+    public void MathFunctionsAreNotParameterNames()
+    {
+      Assert.IsTrue(ExpressionObject.TryFindParameterNamesInExpression("2*math.sqrt(a)+math.pi", out var names, MessageDisplayType.None));
+      CollectionAssert.AreEqual(new[] { "a" }, names);
     }
   }
 }

@@ -80,12 +80,13 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
             {
                 var matches = Regex.Matches(expression, expressionParameterNamesFinderPattern);
                 includedParameterNames = new List<string>();
-                foreach (var match in matches)
+                foreach (Match match in matches)
                 {
                     string match_stringValue = match.ToString();
                     // These names belong to the script's math functions, not to parameters, so
                     // they are not looked up.
-                    if (match_stringValue == "math" || match_stringValue == "cos" || match_stringValue == "sin")
+                    if (match_stringValue == "math" || match_stringValue == "cos" || match_stringValue == "sin"
+                        || (match.Index >= 5 && expression.Substring(match.Index - 5, 5) == "math." && !match_stringValue.StartsWith("_")))
                     {
                         continue;
                     }
