@@ -91,7 +91,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             get 
             {
-                if (File.Exists(this.value))
+                if (File.Exists(this.value) || Path.IsPathRooted(this.value))
                     return this.value;
 
                 // A relative value is resolved against the project directory by joining the two
