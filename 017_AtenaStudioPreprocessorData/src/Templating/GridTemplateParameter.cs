@@ -195,7 +195,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             if (onChangeScript == null)
                 onChangeScript = string.Empty;
 
-            return onChangeScript + '\n' + this.OnSelectionChangeFunction +
+            return onChangeScript + '\n' + onChangeFunction +
                      '(' + selectedRowIndex.ToString() + ')' + '\n';
         }
 
