@@ -71,8 +71,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         public MultiLinkTemplateParameter(MultiLinkTemplateParameter<T> parameter, string newName, T parentObject, TemplateGenerator<T> parentGenOrSubGen)
             : base(parameter, newName, parentObject, parentGenOrSubGen)
         {
-            // Throws if the source parameter has null Prototypes.
-            Prototypes = parameter.Prototypes.ToArray();
+            Prototypes = parameter.Prototypes?.ToArray();
             // Goes through the setter, so change notifications fire unless the new instance is
             // deserializing.
             LinkedItems = parameter.LinkedItems;
@@ -438,8 +437,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         /// <summary>
         /// Sets grid cell index to a single entity, a name list, an entity array, or an empty array
         /// for null. Other types throw. During import, a name list is stored only for an existing
-        /// row index and leaves the cell untouched. An ElementType value is not in the entity
-        /// checks, so it throws.
+        /// row index and leaves the cell untouched.
         /// </summary>
         public override void SetValue(object? value, int index, bool isBaseValue = true)
         {
@@ -469,6 +467,10 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             else if (value is AmCondition amc)
             {
                 foundObject = amc;
+            }
+            else if (value is ElementType el)
+            {
+                foundObject = el;
             }
 
             if (foundObject is not null)
@@ -806,6 +808,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             if ((_gridLinkedItemLinkIds is null || _gridLinkedItemLinkIds.Count == 0) &&
                 (_linkedItemLinkIds is null || _linkedItemLinkIds.Length == 0) &&
+                (_gridLinkedItemLinkNames is null || _gridLinkedItemLinkNames.Count == 0) &&
                 _linkedItemLinkNames is null)
             {
                 return;
@@ -824,11 +827,45 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             {
                 if (ActiveState.Importing == true)
                 {
-                    // Imported names are looked up only among materials, whatever kind this
-                    // parameter links.
+                    if (_gridLinkedItemLinkNames is not null && GridValues is not null)
+                    {
+                        for (int i = 0; i < _gridLinkedItemLinkNames.Count && i < GridValues.Count; i++)
+                        {
+                            List<IProjectEntity> rowObjects = new();
+                            foreach (string name in _gridLinkedItemLinkNames[i])
+                            {
+                                if (DataHelper.TryFindEntity(name, out IProjectEntity? projObject) == true)
+                                {
+                                    rowObjects.Add(projObject!);
+                                }
+                            }
+
+                            GridValues[i] = new GridTemplateCell<T>(this, rowObjects.ToArray());
+                        }
+                    }
+
+                    // Imported names of a material parameter are looked up among materials;
+                    // other kinds are looked up by name among all entities.
                     if (_linkedItemLinkNames is not null)
                     {
-                        if (FindHelper.TryFindEntities(_linkedItemLinkNames.ToArray(),
+                        if (IsMaterialParameter() == false)
+                        {
+                            List<IProjectEntity> objects = new();
+                            foreach (string name in _linkedItemLinkNames)
+                            {
+                                if (DataHelper.TryFindEntity(name, out IProjectEntity? projObject) == true)
+                                {
+                                    objects.Add(projObject!);
+                                }
+                            }
+
+                            if (objects.Count == _linkedItemLinkNames.Count)
+                            {
+                                _linkedItems = objects.ToArray();
+                                return;
+                            }
+                        }
+                        else if (FindHelper.TryFindEntities(_linkedItemLinkNames.ToArray(),
                                                        DataCenter.Instance.Materials,
                                                        out List<Material>? foundItems) == true)
                         {
@@ -840,7 +877,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 else
                 {
                     // A single selection wins over per-row ids. If lookup fails, _linkedItems
-                    // keeps its old value. Conditions have no branch here and stay unresolved.
+                    // keeps its old value.
                     if (_linkedItemLinkIds is not null &&
                         _linkedItemLinkIds.Length > 0)
                     {
@@ -899,6 +936,16 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                             if (FindHelper.TryFindEntities(_linkedItemLinkIds,
                                                            DataCenter.Instance.AmMonitors,
                                                            out List<AmMonitor>? foundItems) == true)
+                            {
+                                _linkedItems = foundItems.ToArray();
+                                return;
+                            }
+                        }
+                        else if (IsAmConditionParameter() == true)
+                        {
+                            if (FindHelper.TryFindEntities(_linkedItemLinkIds,
+                                                           DataCenter.Instance.AmConditions,
+                                                           out List<AmCondition>? foundItems) == true)
                             {
                                 _linkedItems = foundItems.ToArray();
                                 return;
@@ -968,6 +1015,15 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                                     linkedObjects = foundItems.OfType<object>();
                                 }
                             }
+                            else if (IsAmConditionParameter() == true)
+                            {
+                                if (FindHelper.TryFindEntities(linkedIds,
+                                                               DataCenter.Instance.AmConditions,
+                                                               out List<AmCondition>? foundItems) == true)
+                                {
+                                    linkedObjects = foundItems.OfType<object>();
+                                }
+                            }
 
                             if (linkedObjects is not null)
                             {
@@ -984,8 +1040,8 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         }
 
         /// <summary>
-        /// True when any prototype matches a material generator. The second check ignores p: it is
-        /// true for every prototype when any material sub-generator template has a null Prototype.
+        /// True when any prototype matches a material generator or a material sub-generator
+        /// template.
         /// </summary>
         public bool IsMaterialParameter()
         {
@@ -994,7 +1050,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 return Prototypes.Any(p =>
                 {
                     return TemplatesManager.MaterialGenerators.FirstOrDefault(m => m.Prototype == p) is not null ||
-                          TemplatesManager.MaterialSubGeneratorTemplates.Values.FirstOrDefault(m => m.Prototype is null) is not null;
+                          TemplatesManager.MaterialSubGeneratorTemplates.Values.FirstOrDefault(m => m.Prototype == p) is not null;
                 });
             }
             return false;
