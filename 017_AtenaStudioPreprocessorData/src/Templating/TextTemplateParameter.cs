@@ -225,10 +225,10 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 bool setGridRowOrderNumber;
 
                 attr = element.Attribute("SetGridRowOrderNumber");
-                if (attr != null && ParserHelper.TryParse(attr.Value, out setGridRowOrderNumber))
+                if (attr != null && ParserHelper.TryParse(attr.Value, out setGridRowOrderNumber) && setGridRowOrderNumber)
                 {
-                    // The older SetGridRowOrderNumber flag turns on plain numbering whenever it
-                    // parses, whatever its parsed value.
+                    // The older SetGridRowOrderNumber flag turns on plain numbering when it
+                    // parses as true.
                     parameter.AutoPrefix = string.Empty;
                 }
 
