@@ -48,10 +48,9 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             _value = parameter.Value;
             CanBeZeroVector = parameter.CanBeZeroVector;
-            // The rule is shared rather than rebuilt. Its lambda reads the parameter through its
-            // argument, but isValidVector and Name still refer to the source instance, so the
-            // clone uses the source's CanBeZeroVector and name in messages.
-            Rule = parameter.Rule;
+            // The rule is rebuilt so that isValidVector and Name refer to this instance, and the
+            // clone uses its own CanBeZeroVector and name in messages.
+            setupRule();
         }
 
         #endregion
