@@ -1140,7 +1140,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 }
 
 
-                if (elType.Geometry is GeometryShell3D)
+                if (elType.Geometry is GeometryShell3D && gmObject is GmSolid)
                 {
                     GmSolid gmSolid = gmObject as GmSolid;
                     CcShell3dProperties shell3d = gmSolid.CcSolid.ShellProperties;
@@ -1157,7 +1157,7 @@ namespace AtenaStudio.Preprocessor.Gid
                     }
                 }
 
-                if (elType.Geometry is GeometryBeam3D)
+                if (elType.Geometry is GeometryBeam3D && gmObject is GmSolid)
                 {
                     GmSolid gmSolid = gmObject as GmSolid;
                     CcBeam3dProperties beam3d = gmSolid.CcSolid.BeamProperties;
@@ -1423,13 +1423,15 @@ namespace AtenaStudio.Preprocessor.Gid
                     {
                         for (int j = i; j < strings.Length; j++)
                         {
-                            if (strings[j][strings[j].Length - 1] == '"')
+                            // A lone opening quote (text starting with a space) does not close itself.
+                            if (strings[j][strings[j].Length - 1] == '"' && (j > i || strings[j].Length > 1))
                             {
                                 string[] beforeQuotation = strings.Take(i).ToArray();
                                 string[] conditionInfo = strings.Skip(i).Take(j + 1 - i).ToArray();
                                 string[] afterQuotation = strings.Skip(j + 1).ToArray();
 
                                 strings = beforeQuotation.Concat(new string[] { String.Join(" ", conditionInfo) }).Concat(afterQuotation).ToArray();
+                                break;
                             }
                         }
                     }
