@@ -2,6 +2,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace AtenaStudio.Preprocessor.Gid
@@ -116,11 +117,11 @@ namespace AtenaStudio.Preprocessor.Gid
                 if (importer.Points.TryGetValue(StartPointId, out GmPoint startPoint) &&
                     importer.Points.TryGetValue(EndPointId, out GmPoint endPoint))
                 {
-                    XCenter = float.Parse(str[2]);
-                    YCenter = float.Parse(str[3]);
-                    Radius = float.Parse(str[4]);
-                    StartAngle = float.Parse(str[5]);
-                    EndAngle = float.Parse(str[6]);
+                    XCenter = float.Parse(str[2], CultureInfo.InvariantCulture);
+                    YCenter = float.Parse(str[3], CultureInfo.InvariantCulture);
+                    Radius = float.Parse(str[4], CultureInfo.InvariantCulture);
+                    StartAngle = float.Parse(str[5], CultureInfo.InvariantCulture);
+                    EndAngle = float.Parse(str[6], CultureInfo.InvariantCulture);
 
                     // Text form compares against a literal slightly above 2π, whereas the binary
                     // form compares against Math.PI * 2.
@@ -141,6 +142,16 @@ namespace AtenaStudio.Preprocessor.Gid
 
                     return CreateArcCurve(importer, startPoint, endPoint);
                 }
+
+                ActiveState.Log.Error("Create arc curve error", string.Format("Unable to create arc curve (id={0}) because the start point (id={1}) or end points (id={2}) were not found.",
+                    this.geometryHeader.ImportedId, StartPointId, EndPointId));
+
+                // Skips the four matrix lines so the next record starts on the right line.
+                for (int i = 0; i < 4; i++)
+                {
+                    importer.stream.ReadLine();
+                }
+                lineNumber += 4;
             }
 
 
@@ -236,7 +247,7 @@ namespace AtenaStudio.Preprocessor.Gid
 
         private double GetValue(string str)
         {
-            double value = double.Parse(str);
+            double value = double.Parse(str, CultureInfo.InvariantCulture);
 
             if (Math.Abs(value) < 1e-15)
             {
