@@ -1020,7 +1020,7 @@ namespace AtenaStudio.Preprocessor.Gid
             new Dictionary<string, Tuple<string, string, Type>>
             {
                 {"Humidity",
-                    Tuple.Create(nameof(AmNeumannHumidity.HumidityFlux), nameof(AmNeumannHumidity.HumidityFlux), typeof(double))},
+                    Tuple.Create(nameof(AmNeumannHumidity.HumidityFlux), nameof(AmNeumannHumidity.HumidityFluxUnit), typeof(double))},
             };
 
         private static Dictionary<string, Tuple<string, string, Type>> AmMoistureTemperatureBoundaryPropertyMap =
