@@ -36,8 +36,8 @@ namespace AtenaStudio.Preprocessor.Gid
         /// <returns></returns>
         public override CcGeometryBase ReadBinary(GeometryAndConditionImporter importer, ref int byteNumber)
         {
-            // The count is read first; when it is not 2, nothing further is read or skipped, only
-            // 4 bytes are counted.
+            // The count is read first; when it is not 2, the rest of the record is read and
+            // discarded.
             NumSolids = importer.binary.ReadInt32();
             byteNumber += 4;
 
@@ -66,10 +66,22 @@ namespace AtenaStudio.Preprocessor.Gid
                 importer.binary.ReadInt32();
 
                 // Covers the center's three doubles, 24 bytes, plus the trailing integer, 4 bytes.
-                byteNumber += 32;
+                byteNumber += 28;
 
                 return CreateInterface3D(importer, SurfaceIds[0], SurfaceIds[1]);
             }
+
+            // Ids and orientations, then the center and the trailing integer, keep the stream aligned.
+            for (int i = 0; i < 2 * NumSolids; i++)
+            {
+                importer.binary.ReadInt32();
+                byteNumber += 4;
+            }
+            importer.binary.ReadDouble();
+            importer.binary.ReadDouble();
+            importer.binary.ReadDouble();
+            importer.binary.ReadInt32();
+            byteNumber += 28;
 
             ActiveState.Log.Error("Create interface3D error", string.Format("Error loading interface3D (id={0}).", this.geometryHeader.ImportedId));
 
@@ -105,6 +117,13 @@ namespace AtenaStudio.Preprocessor.Gid
 
                 return CreateInterface3D(importer, SurfaceIds[0], SurfaceIds[1]);
             }
+
+            // Ids, orientations, center and the line after it are skipped, as above.
+            for (int i = 0; i < 4; i++)
+            {
+                importer.stream.ReadLine();
+            }
+            lineNumber += 4;
 
             ActiveState.Log.Error("Create interface3D error", string.Format("Error loading interface3D (id={0}).", this.geometryHeader.ImportedId));
 
