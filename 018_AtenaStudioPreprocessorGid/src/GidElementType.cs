@@ -251,8 +251,9 @@ namespace AtenaStudio.Preprocessor.Gid
             // The solid cell grid holds SolidHeightsNumber times SolidWidthsNumber cells, and each
             // starts with the base material id. For example, 4 cells in t and 3 in s gives 12
             // entries. The cell counts must therefore be parsed before this step. If no material
-            // has that name, material is null and reading material.Id throws.
-            if (this.DataFromFile.TryGetValue("Use_Base_Material", out string baseMaterial))
+            // has that name, the grid and reference sizes are not read and an error is logged.
+            if (this.DataFromFile.TryGetValue("Use_Base_Material", out string baseMaterial) &&
+                DataCenter.Instance.Materials.Any(m => m.Name == baseMaterial))
             {
                 Material material = DataCenter.Instance.Materials.Where(m => m.Name == baseMaterial).FirstOrDefault();
                 int size = beam.SolidHeightsNumber * beam.SolidWidthsNumber;

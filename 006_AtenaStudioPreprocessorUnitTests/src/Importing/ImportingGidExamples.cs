@@ -176,6 +176,36 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             Assert.IsTrue(DataCenter.Instance.Materials.Any(m => m.Name == "Wall concrete" && m.ImportedId == 2));
         }
 
+        /// <summary>
+        /// GiD > Only materials: a 3D beam whose base material is not in the file still gets its
+        /// element type.
+        /// </summary>
+        [TestMethod]
+        public void ImportMaterials_BeamWithUnknownBaseMaterial_KeepsItsElementType()
+        {
+            string matFile = Path.Combine(Path.GetTempPath(), "ImportingGidBeam.mat");
+            File.WriteAllLines(matFile, new[]
+            {
+                "NUMBER: 1 MATERIAL: Beam",
+                "QUESTION: Material_Prototype",
+                "VALUE: CCBeam3DMaterial",
+                "QUESTION: Idealisation",
+                "VALUE: Beam3D",
+                "QUESTION: Use_Base_Material",
+                "VALUE: Concrete",
+                "END MATERIAL",
+            });
+            LoggingCenter.Instance.Clear();
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.GIDmaterialsImport);
+
+            var importer = new GidImporterManager(ActiveState.Log);
+            importer.SetPath(matFile);
+            importer.BackgroundWorker_DoWork(null, new DoWorkEventArgs("oneFile"));
+            File.Delete(matFile);
+
+            Assert.IsTrue(DataCenter.Instance.ElementTypes.Any(t => t.Name == "Beam" && t.ImportedId == 1));
+        }
+
         #region Static3D
         /// <summary>
         /// Each wrapper sets SpaceType before importGidExample is called, because importGidExample
