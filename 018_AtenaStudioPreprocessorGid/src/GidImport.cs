@@ -166,9 +166,9 @@ namespace AtenaStudio.Preprocessor.Gid
         }
 
         /// <summary>
-        /// The data line is split on single spaces. The first two tokens are skipped, and the rest
-        /// must alternate x y pairs; an odd count runs past the array. Values are converted from
-        /// the given units into user units.
+        /// The data line is split on spaces, a run of spaces counting as one. The first two tokens
+        /// are skipped, and the rest must alternate x y pairs; an odd count runs past the array.
+        /// Values are converted from the given units into user units.
         /// </summary>
         protected AmFunction CreateFunction(string functionName, string data, string labelX = "", string unitX = "", string labelY = "", string unitY = "", bool monotone = true)
         {
@@ -182,15 +182,15 @@ namespace AtenaStudio.Preprocessor.Gid
             function.VerticalSeries[0].Quantity = UnitsConverter.GetQuantityFor(unitY);
             function.VerticalSeries[0].Values.Clear();
             function.HorizontalSeries.MustBeMonotone = monotone;
-            string[] lineParts = data.Trim().Split(' ');
+            string[] lineParts = data.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             int lineSectionCount = lineParts.Count();
             double horizontalValue, verticalValue;
             for (int ii = 2; ii < lineSectionCount; )
             {
-                horizontalValue = Convert.ToDouble(lineParts[ii++]);
+                ParserHelper.TryParse(lineParts[ii++], out horizontalValue);
                 function.HorizontalSeries.Values.Add(UnitsConverter.ConvertToUserUnits(unitX, horizontalValue, function.HorizontalSeries.Quantity));
 
-                verticalValue = Convert.ToDouble(lineParts[ii++]);
+                ParserHelper.TryParse(lineParts[ii++], out verticalValue);
                 function.VerticalSeries[0].Values.Add(UnitsConverter.ConvertToUserUnits(unitY, verticalValue, function.VerticalSeries[0].Quantity));
             }
             function.CheckSimplicity();
