@@ -32,6 +32,7 @@ namespace AtenaStudio.Preprocessor.Gid
         {
             Dictionary<int, Layer> result = new Dictionary<int, Layer>();
             List<GidLayer> subList = new List<GidLayer>();
+            Dictionary<string, Layer> byPath = new Dictionary<string, Layer>();
             // Depth of the deepest nested name, which bounds the passes below; stays 1 when every
             // name is top-level.
             int maxSplit = 1;
@@ -43,6 +44,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     Layer newLayer = AddNewLayer(layer);
                     result.Add(layer.ImportedId, newLayer);
+                    byPath[layer.Name] = newLayer;
                 }
                 else
                 {
@@ -61,13 +63,13 @@ namespace AtenaStudio.Preprocessor.Gid
                     string[] names = layer.Name.Split(new string[] { "//" }, StringSplitOptions.None);
                     if (i == names.Length)
                     {
-                        // The parent is matched by its last name segment only, so two layers with
-                        // the same short name resolve to the first found; null when no parent was
+                        // The parent is matched by its full "//" path; null when no parent was
                         // created.
-                        Layer parent = result.Values.Where(l => l.Name == names[i - 2]).FirstOrDefault();
+                        byPath.TryGetValue(string.Join("//", names, 0, i - 1), out Layer parent);
                         Layer newLayer = AddNewLayer(layer, parent);
                         // Dictionary.Add throws if two layers share an ImportedId.
                         result.Add(layer.ImportedId, newLayer);
+                        byPath[layer.Name] = newLayer;
                     }
                 }
             }
