@@ -7,6 +7,7 @@ using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -60,7 +61,7 @@ namespace AtenaStudio.Preprocessor.Gid
         {
             var str1 = str;
             var ratio = GetUnitMultiplier(ref str1);
-            return Convert.ToDouble(str1) * ratio;
+            return Convert.ToDouble(str1, CultureInfo.InvariantCulture) * ratio;
         }
 
         /// <summary>
@@ -114,6 +115,7 @@ namespace AtenaStudio.Preprocessor.Gid
             while ((line = sr.ReadLine()) != null)
             {
                 lineNumber++;
+                line = line.TrimStart();
                 while (line != "")
                 {
                     switch (ReadLine(ref line))
