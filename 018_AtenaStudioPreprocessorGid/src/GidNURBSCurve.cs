@@ -106,8 +106,8 @@ namespace AtenaStudio.Preprocessor.Gid
             var controlPoints = new List<CcPoint3d>();
             for (int i = 0; i < ControlPointsCount; i++)
             {
-                // Unlike the other lines, control point lines are not trimmed.
-                string[] pointLines = importer.stream.ReadLine().Split(' ');
+                // Like the other lines, control point lines are trimmed.
+                string[] pointLines = importer.stream.ReadLine().Trim().Split(' ');
                 lineNumber++;
                 double x = double.Parse(pointLines[0]);
                 double y = double.Parse(pointLines[1]);
