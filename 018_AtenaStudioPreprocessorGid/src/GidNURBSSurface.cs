@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using CC = CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Data;
@@ -132,9 +133,9 @@ namespace AtenaStudio.Preprocessor.Gid
 			ControlPoints = new CC.CcControlPoint[numControlPoints];
 			for (int i = 0; i < numControlPoints; i++) {
 				string[] values = importer.stream.ReadLine().Trim().Split(' '); lineNumber++;
-				double x = double.Parse(values[0]);
-				double y = double.Parse(values[1]);
-				double z = double.Parse(values[2]);
+				double x = double.Parse(values[0], CultureInfo.InvariantCulture);
+				double y = double.Parse(values[1], CultureInfo.InvariantCulture);
+				double z = double.Parse(values[2], CultureInfo.InvariantCulture);
 				ControlPoints[i] = new CC.CcControlPoint(x, y, z);
 			}
 
@@ -143,20 +144,20 @@ namespace AtenaStudio.Preprocessor.Gid
 			string[] knotsU = importer.stream.ReadLine().Trim().Split(' '); lineNumber++;
 			KnotVectorU = new double[knotsU.Length];
 			for (int i = 0; i < KnotVectorU.Length; i++) {
-				KnotVectorU[i] = double.Parse(knotsU[i]);
+				KnotVectorU[i] = double.Parse(knotsU[i], CultureInfo.InvariantCulture);
 			}
 
 			string[] knotsV = importer.stream.ReadLine().Trim().Split(' '); lineNumber++;
 			KnotVectorV = new double[knotsV.Length];
 			for (int i = 0; i < KnotVectorV.Length; i++) {
-				KnotVectorV[i] = double.Parse(knotsV[i]);
+				KnotVectorV[i] = double.Parse(knotsV[i], CultureInfo.InvariantCulture);
 			}
 
 			string[] weights = importer.stream.ReadLine().Trim().Split(' '); lineNumber++;
 
 			IsRational = weights[0] == "1" ? true : false;
 			if (IsRational) {
-				Weights = Array.ConvertAll(weights, double.Parse);
+				Weights = Array.ConvertAll(weights, w => double.Parse(w, CultureInfo.InvariantCulture));
 				Weights = Weights.Skip(1).ToArray();
 
 				// A text weight line must hold the rational flag followed by one weight per
@@ -433,12 +434,15 @@ namespace AtenaStudio.Preprocessor.Gid
 			// Get imported edges
 			List<CC.CcSimpleCurve> edges = new List<CC.CcSimpleCurve>();
 			List<bool> orientations = new List<bool>();
+			int resolvedIds = 0;
 
 			for (int i = 0; i < NumBoundaryLines; i++) {
 				if (importer.Curves.TryGetValue(CurveIds[i], out GmCurve c)) {
 					edges.Add(c.CcCurve as CC.CcSimpleCurve);
 					orientations.Add(CurveOrientations[i]);
+					resolvedIds++;
 				} else if (importer.Polylines.TryGetValue(CurveIds[i], out List<GmCurve> cs)) {
+					resolvedIds++;
 					foreach (GmCurve cj in cs) {
 						edges.Add(cj.CcCurve as CC.CcSimpleCurve);
 						orientations.Add(CurveOrientations[i]);
@@ -446,10 +450,10 @@ namespace AtenaStudio.Preprocessor.Gid
 				}
 			}
 
-			// A polyline id expands into several curves, and an id found in neither dictionary
-			// adds none. Any count that differs from NumBoundaryLines yields null. The caller
-			// reports that as an incomplete outer boundary.
-			if (edges.Count != NumBoundaryLines || orientations.Count() != NumBoundaryLines) {
+			// A polyline id expands into several curves, so resolved ids are counted rather than
+			// curves; an id found in neither dictionary yields null. The caller reports that as an
+			// incomplete outer boundary.
+			if (resolvedIds != NumBoundaryLines) {
 				innerBoundaries = null;
 				return null;
 			}
@@ -465,9 +469,6 @@ namespace AtenaStudio.Preprocessor.Gid
 			int i0;
 			for (i0 = 0; i0 < edges.Count(); i0++) {
 				outerEdges.Add(edges[i0]);
-				if (importer.Polylines.TryGetValue(1, out List<GmCurve> cs)) {
-					return null;
-				}
 
 				endLoopPoint = orientations[i0] ? edges[i0].VertexAtStart : edges[i0].VertexAtEnd;
 
