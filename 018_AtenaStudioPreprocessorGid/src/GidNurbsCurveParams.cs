@@ -26,7 +26,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 EndPointId = int.Parse(paramsArray[1]);
                 ControlPointsCount = int.Parse(paramsArray[2]);
                 Degree = int.Parse(paramsArray[3]);
-                Length = double.Parse(paramsArray[4]);
+                Length = double.Parse(paramsArray[4], System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
