@@ -113,12 +113,13 @@ namespace AtenaStudio.Preprocessor.Gid
         }
 
         /// <summary>
-        /// A polyline id adds every segment it has, so the count check below only passes when no id
-        /// was missing and the polylines offset each other in count; any miss returns null.
+        /// A polyline id adds every segment it has, so the check below counts resolved ids rather
+        /// than curves; any missing id returns null.
         /// </summary>
         private List<CcSimpleCurve> GetBoundaryCurves(GeometryAndConditionImporter importer)
         {
             List<CcSimpleCurve> outerBoundary = new List<CcSimpleCurve>();
+            int resolvedIds = 0;
             for (int i = 0; i < NumBoundaryLines; i++)
             {
                 if (importer.Curves.TryGetValue(CurveIds[i], out GmCurve curve))
@@ -126,10 +127,12 @@ namespace AtenaStudio.Preprocessor.Gid
                     // The cast gives null for a curve that is not a simple curve, and that null
                     // still counts as an entry.
                     outerBoundary.Add(curve.CcCurve as CcSimpleCurve);
+                    resolvedIds++;
                     continue;
                 }
                 if (importer.Polylines.TryGetValue(CurveIds[i], out List<GmCurve> polyline))
                 {
+                    resolvedIds++;
                     foreach (var segment in polyline)
                     {
                         outerBoundary.Add(segment.CcCurve as CcSimpleCurve);
@@ -138,7 +141,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 }
             }
 
-            if (outerBoundary.Count != NumBoundaryLines)
+            if (resolvedIds != NumBoundaryLines)
             {
                 return null;
             }
