@@ -7,6 +7,7 @@ using AtenaStudio.Preprocessor.Gid;
 using AtenaStudio.Preprocessor.Gid;
 using CALMENO.GeometryLibrary;
 using System;
+using System.Globalization;
 using System.Reflection.Emit;
 
 namespace AtenaStudio.Preprocessor.Gid
@@ -48,12 +49,12 @@ namespace AtenaStudio.Preprocessor.Gid
       string lineRead = importer.stream.ReadLine();
       lineNumber++;
 
-      string[] data = lineRead.Trim().Split(' ');
+      string[] data = lineRead.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
       if (data.Length == 3)
       {
-        X = double.Parse(data[0]);
-        Y = double.Parse(data[1]);
-        Z = double.Parse(data[2]);
+        X = double.Parse(data[0], CultureInfo.InvariantCulture);
+        Y = double.Parse(data[1], CultureInfo.InvariantCulture);
+        Z = double.Parse(data[2], CultureInfo.InvariantCulture);
 
 				if(importer.Layers.TryGetValue(geometryHeader.LayerId, out var layer) && layer.IsFrozen)
 				{
