@@ -4,6 +4,7 @@ using AtenaStudio.Preprocessor.Gid;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace AtenaStudio.Preprocessor.Gid
 {
@@ -87,14 +88,14 @@ namespace AtenaStudio.Preprocessor.Gid
 			string lineRead = importer.stream.ReadLine();
 			lineNumber++;
 
-			string[] data = lineRead.Trim().Split(' ');
+			string[] data = lineRead.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
       if (data.Length == 6)
       {
         StartPointId = int.Parse(data[0]);
         EndPointId = int.Parse(data[1]);
         
         CurvesCount = int.Parse(data[2]);
-        Length = double.Parse(data[3]);
+        Length = double.Parse(data[3], CultureInfo.InvariantCulture);
         UsePointsInMeshing = int.Parse(data[4]);
         CheckNum = int.Parse(data[5]);
 
@@ -104,9 +105,9 @@ namespace AtenaStudio.Preprocessor.Gid
         Orientations = Array.ConvertAll(lineOrientations, s => s == "0");
 
         //читаем lengths
-        string[] lineLengths = importer.stream.ReadLine().Trim().Split(' ');
+        string[] lineLengths = importer.stream.ReadLine().Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         lineNumber++;
-        Lengths = Array.ConvertAll(lineLengths, double.Parse);
+        Lengths = Array.ConvertAll(lineLengths, l => double.Parse(l, CultureInfo.InvariantCulture));
 
         List<CcSimpleCurve> curvesList = new List<CcSimpleCurve>(CurvesCount);
 
