@@ -499,8 +499,12 @@ namespace AtenaStudio.Preprocessor.Gid
                         return false;
                     }
                 }
-                // An analysis type other than the four handled ones leaves amTask unchanged from
-                // any earlier call, or null on the first call.
+                // An analysis type other than the four handled ones is rejected.
+                else
+                {
+                    ActiveState.Log.Error($"Unknown analysis type \"{TypeAnalysis}\"", null);
+                    return false;
+                }
                 amTask.AutomaticName = false;
 
                 string taskName;
@@ -958,7 +962,7 @@ namespace AtenaStudio.Preprocessor.Gid
                 for (int i = 0; i < count; i++)
                 {
                     func.HorizontalSeries.Values.Add(i + 1);
-                    double cycle = Convert.ToDouble(splitLine[i + 2]);
+                    double cycle = ConvertToDouble(splitLine[i + 2]);
                     func.VerticalSeries[0].Values.Add(cycle);
                 }
             }
@@ -1048,10 +1052,8 @@ namespace AtenaStudio.Preprocessor.Gid
                         foreach(AmLoadCase l in List)
                         {
                             AmIntervalLoadCase loadCase = new AmIntervalLoadCase(interval, l);
-                            // double.Parse follows the current culture, unlike the ConvertToDouble
-                            // helper used elsewhere. A locale with a comma decimal separator can
-                            // read "0.5" differently or throw.
-                            loadCase.Multiplier = double.Parse(splitLine[i + 1]);
+                            // The multiplier is read with the ConvertToDouble helper used elsewhere.
+                            loadCase.Multiplier = ConvertToDouble(splitLine[i + 1]);
                             string num_steps = splitLine[i + 2] + "-" + splitLine[i + 3];
                             // A step range of exactly 1 to 9999 is stored as empty text. Any other
                             // range is kept as "first-last", for example "2-5".
