@@ -3,6 +3,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
+using System.Globalization;
 using System.Linq;
 
 namespace AtenaStudio.Preprocessor.Gid
@@ -114,7 +115,8 @@ namespace AtenaStudio.Preprocessor.Gid
                 }
                 else
                 {
-                    // Returning here leaves the center line unread.
+                    // Consume the center line before returning so the next record starts aligned.
+                    importer.stream.ReadLine();
                     return null;
                 }
             }
@@ -122,9 +124,9 @@ namespace AtenaStudio.Preprocessor.Gid
             line = importer.stream.ReadLine().Trim();
             var stringOfSolidCenter = line.Split(' ');
 
-            XCenter = double.Parse(stringOfSolidCenter[0]);
-            YCenter = double.Parse(stringOfSolidCenter[1]);
-            ZCenter = double.Parse(stringOfSolidCenter[2]);
+            XCenter = double.Parse(stringOfSolidCenter[0], CultureInfo.InvariantCulture);
+            YCenter = double.Parse(stringOfSolidCenter[1], CultureInfo.InvariantCulture);
+            ZCenter = double.Parse(stringOfSolidCenter[2], CultureInfo.InvariantCulture);
             var solidCenter = new CcPoint3d(XCenter, YCenter, ZCenter);
 
             return CreateSolid(importer, boundarySurfaces, SurfaceOrientations, solidCenter);
