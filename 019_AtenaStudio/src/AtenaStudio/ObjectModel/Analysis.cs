@@ -702,6 +702,7 @@ namespace AtenaStudio.ObjectModel
                 string resultFileName = parentProject.HasResultFiles ? Path.GetFileNameWithoutExtension(parentProject.ResultFiles.Last()) : Analysis.LastAnalysedStepName;
                 resultFile = parentProject.ProjectDirectory + @"\" + resultFileName + "." + currentStepNumber.ToString("D4");
             }
+            if (string.IsNullOrEmpty(resultFile)) return;
             current.FEModelCache.SaveFEModelToFile(resultFile);
             // The cached result file list is dropped so the next load rescans the directory and
             // picks up the new file.
