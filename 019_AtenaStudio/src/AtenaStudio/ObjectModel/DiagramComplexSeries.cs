@@ -51,12 +51,16 @@ namespace AtenaStudio.ObjectModel
                 MatchCollection founds = Regex.Matches(expression, keywordPattern);
 
                 includedLabels = new List<string>();
-                foreach (var m in founds)
+                foreach (Match m in founds)
                 {
                     string matchString = m.ToString();
-                    // Only these three words are skipped; any other function name, such as "sqrt",
-                    // is returned as a label and later fails the series lookup.
-                    if (matchString == "math" || matchString == "cos" || matchString == "sin")
+                    // Words followed by "(" are function calls, such as "sqrt", and "math" is the
+                    // function prefix; none of them is returned as a label.
+                    int next = m.Index + m.Length;
+                    while (next < expression.Length && char.IsWhiteSpace(expression[next]))
+                        next++;
+                    if (matchString == "math" || matchString == "cos" || matchString == "sin"
+                        || (next < expression.Length && expression[next] == '('))
                         continue;
 
                     // add labels that are not known keywords
