@@ -211,8 +211,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         double coefx = coefConversion * iniHum * UnitsConverter.ConvertToInp("PERCENT", CoefficientX);
                         double coefy = coefConversion * iniHum * UnitsConverter.ConvertToInp("PERCENT", CoefficientY);
                         // Append is used here, not AppendLine, so the line stays open for coeff_z
-                        // in 3D. In 2D no line break is written here, so the next text starts on
-                        // the same line.
+                        // in 3D. In 2D the line is ended below.
                         gm.FormatInvariantAppend($"const {{0:{nodalHumidityFormat}}} coeff_x {{1:{nodalHumidityFormat}}} coeff_y {{2:{nodalHumidityFormat}}} ", con, coefx, coefy);
 
                         // coeff_z is written only for 3D models, and CoefficientZ is ignored
@@ -221,6 +220,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         {
                             double coefz = coefConversion * iniHum * UnitsConverter.ConvertToInp("PERCENT", CoefficientZ);
                             gm.FormatInvariantAppendLine($"coeff_z {{0:{nodalHumidityFormat}}}", coefz);
+                        }
+                        else
+                        {
+                            gm.AppendLine();
                         }
                     }
                     else
