@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             _isResistanceInside = moistureBoundary.IsResistanceInside;
             _resistanceInside = moistureBoundary.ResistanceInside;
             _resistanceOutside = moistureBoundary.ResistanceOutside;
-            _resistanceOutside = moistureBoundary.ResistanceOutside;
+            _activateMoistureAdvancedParameters = moistureBoundary.ActivateMoistureAdvancedParameters;
             _activateHeatConvectionRadiation = moistureBoundary.ActivateHeatConvectionRadiation;
             _activateHeatAdvancedParameters = moistureBoundary.ActivateHeatAdvancedParameters;
             _emissivity = moistureBoundary.Emissivity;
