@@ -114,6 +114,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         public AmMoistureTemperatureBoundary(AmMoistureTemperatureBoundary moistureBoundary, CloneTypes cloneType)
             : base(moistureBoundary, cloneType)
         {
+            // Layers are copied first: their additions recompute the coefficient, which the copied
+            // value below then replaces.
+            InsulatingLayers.CollectionChanged += InsulatingLayers_CollectionChanged;
+            foreach (InsulatingLayer layer in moistureBoundary.InsulatingLayers)
+            {
+                InsulatingLayers.Add(new InsulatingLayer(this, layer.Id, layer.Material, layer.Conductivity, layer.Thickness, layer.Enabled));
+            }
             _activateHeat = moistureBoundary.ActivateHeat;
             _ambienceTemperature = moistureBoundary.AmbienceTemperature;
             AmbienceTemperatureUnit = moistureBoundary.AmbienceTemperatureUnit;
