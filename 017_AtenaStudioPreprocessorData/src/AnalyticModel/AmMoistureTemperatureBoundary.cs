@@ -997,7 +997,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             // Air velocity is written here as well, independently of the
                             // evaporation branch, so it can appear twice in one block.
                             result.FormatInvariantAppendLine("      AIR_VELOCITY {0:" + format + "} ", UnitsConverter.ConvertToInp("VELOCITY", AirVelocity));
-                            result.FormatInvariantAppendLine("      AIR_FUNCTION {0:" + format + "} ", Function3.Id);
+                            if (ActivateFunction3)
+                            {
+                                result.FormatInvariantAppendLine("      AIR_FUNCTION {0} ", Function3.Id);
+                            }
                         } else
                         {
                             result.FormatInvariantAppendLine("      NEGLECT GRADIENT OF HUMIDITY_CEMSTONE_CALC ");
