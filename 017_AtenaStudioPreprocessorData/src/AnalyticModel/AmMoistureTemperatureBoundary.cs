@@ -1295,6 +1295,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 return;
             }
+            double loadedCoefficient = ConvectionHeatTransferCoefficient;
             var attribute = insulatingLayerElement.Attribute("IsCalculator");
             bool _isCalculator;
 
@@ -1310,8 +1311,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 // Setting the resistance flags and values here runs UpdateHeatTransferCoefficient
                 // through their setters. Every layer added below runs it again through
-                // CollectionChanged, so the coefficient loaded earlier from
-                // HeatTransferCoefficient is replaced whenever these setters or additions fire.
+                // CollectionChanged; with the calculator off, the coefficient loaded earlier from
+                // HeatTransferCoefficient is restored afterwards.
                 IsResistanceInside = _isResistanceInside;
             }
 
@@ -1338,6 +1339,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 InsulatingLayer layer = new InsulatingLayer(this);
                 layer.DeserializeFrom(layerElement);
                 InsulatingLayers.Add(layer);
+            }
+
+            if (!IsCalculator)
+            {
+                ConvectionHeatTransferCoefficient = loadedCoefficient;
             }
         }
 
@@ -1589,8 +1595,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 AirVelocityUnit = attribute.Value;
             }
 
-            // Layers are loaded after all the plain attributes, so the coefficient is recomputed
-            // from the layers last.
+            // Layers are loaded after all the plain attributes, so with the calculator on the
+            // coefficient is recomputed from the layers last.
             DeserializeInsulatingLayerFrom(element);
 
             Tuple<GeneratorTemplateParameter<AmCondition>, string>[] templateGens = new[] {
