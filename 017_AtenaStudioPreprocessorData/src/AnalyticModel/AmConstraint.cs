@@ -638,6 +638,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             writer.WriteAttributeString("ActivateX", ActivateConstraintX.ToString());
             writer.WriteAttributeString("ActivateY", ActivateConstraintY.ToString());
             writer.WriteAttributeString("ActivateZ", ActivateConstraintZ.ToString());
+            writer.WriteAttributeString("DisplacementDirection", DisplacementDirection.ToString());
             writer.WriteEndElement();
         }
 
@@ -757,6 +758,14 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             if (attribute != null && attribute.Value.TryParse(out activateZ, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
             {
                 ActivateConstraintZ = activateZ;
+            }
+
+            // Displacement direction
+            attribute = element.Attribute("DisplacementDirection");
+            DisplacementDirection displacementDirection;
+            if (attribute != null && attribute.Value.TryParse(out displacementDirection, (MessageDisplayType.MLCenter | MessageDisplayType.Box), true))
+            {
+                DisplacementDirection = displacementDirection;
             }
         }
 
