@@ -262,5 +262,27 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.AreEqual(p_rotation7.F2Coefficient, 1);
             Assert.AreEqual(p_rotation7.F3Coefficient, 3.3);
         }
+
+        /// <summary>
+        /// An inclined rotation constraint keeps a displacement direction other than the default
+        /// ux through save and reload.
+        /// </summary>
+        [TestMethod]
+        public void AmRotationConstraintKeepsDisplacementDirection()
+        {
+            var xml = new StringBuilder();
+            xml.AppendLine("<Data>");
+            xml.AppendLine("  <Geometry><Points><Point Id=\"1\" Flag=\"1\" Conditions=\"1\" Layer=\"1\" XYZ=\"0, 0, 0\" /></Points></Geometry>");
+            xml.AppendLine("  <BoundaryConditions><AmRotationConstraint Id=\"1\" Name=\"Rotation support\" Flag=\"1\" AutomaticName=\"True\" LoadCase=\"1\" SubjectType=\"Point\" GeometryIds=\"1\" CoordinateSystem=\"InclinedLine\" DefinitionByVector=\"False\" F1Coefficient=\"1\" F2Coefficient=\"2\" F3Coefficient=\"3\" DisplacementDirection=\"uz\" /></BoundaryConditions>");
+            xml.AppendLine("  <LoadCases><AmLoadCase Id=\"1\" Name=\"Supports\" Flag=\"1\" AutomaticName=\"True\" Multiplier=\"1\" LoadType=\"Supports\" LoadCategory=\"Undefined\" ApplyInSubincrement=\"False\" Color=\"#FF0000FF\" Conditions=\"1\" /></LoadCases>");
+            xml.AppendLine("  <Layers><Layer Id=\"1\" Name=\"Layer 1\" Flag=\"1\" OrderIndex=\"1\" IsTransparent=\"False\" IsActive=\"True\" Points=\"1\" Color=\"#FF008000\" /></Layers>");
+            xml.AppendLine("</Data>");
+
+            ProjectSettings.Instance.AnalysisType = AnalysisType.Static;
+            DeserializeHelper.DeserializeSerializeDeserialize(xml);
+
+            var rotationConstraint = DataCenter.Instance.AmConditions[1] as AmRotationConstraint;
+            Assert.AreEqual(AtenaStudio.Preprocessor.Data.AnalyticModel.Conditions.RotationDisplacementDirection.uz, rotationConstraint.DisplacementDirection);
+        }
     }
 }
