@@ -1616,15 +1616,15 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     {
                         string subGenName = nameAttribute.Value;
                         string key = TemplatesManager.GetGenOrSubGenKey(Prototype, subGenName);
-                        // The generator name is set even when the generator itself fails to
-                        // deserialize, so the name may refer to the template sub-generator.
-                        tmpGen.Item1.GeneratorName = subGenName;
-
+                        // The generator name is set only when an entry exists under its key, so
+                        // the name may refer to the template sub-generator.
                         TemplateGenerator<AmCondition> subGenerator = TemplateGenerator<AmCondition>.DeserializeFromProject(mtElement, this);
                         if (subGenerator != null)
                         {
                             SubGenerators[key] = subGenerator;
                         }
+                        if (SubGenerators.ContainsKey(key))
+                            tmpGen.Item1.GeneratorName = subGenName;
                     }
                 }
             }
