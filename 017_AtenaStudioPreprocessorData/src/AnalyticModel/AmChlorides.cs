@@ -805,8 +805,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 new Tuple<GeneratorTemplateParameter<AmCondition>, string>(GenerateChloridesParameter, "ChloridesGenerator")
             };
 
-            // The generator name is set even when the sub-generator cannot be read. In that case
-            // the constructor's clone stays under the key, if one exists for that name.
+            // The generator name is set only when an entry exists under its key. If the
+            // sub-generator cannot be read, the constructor's clone stays under the key.
             foreach (var param in generatorParams)
             {
                 var generatorElement = element.Element(param.Item2);
@@ -817,11 +817,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     {
                         string generatorName = nameAttribute.Value;
                         string key = TemplatesManager.GetGenOrSubGenKey(Prototype, generatorName);
-                        param.Item1.GeneratorName = generatorName;
-
                         var subGenerator = TemplateGenerator<AmCondition>.DeserializeFromProject(generatorElement, this);
                         if (subGenerator != null)
                             SubGenerators[key] = subGenerator;
+                        if (SubGenerators.ContainsKey(key))
+                            param.Item1.GeneratorName = generatorName;
                     }
                 }
             }
