@@ -768,19 +768,20 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel {
                 Tuple.Create(GenerateCarbonationParameter, "CarbonationGenerator")}) {
 
                 // A saved generator replaces the template clone under the same key. If its
-                // deserialization returns null, the name is still set and the template clone
-                // stays.
+                // deserialization returns null, the template clone stays, and the name is set
+                // only when an entry exists under the key.
                 var genToCloneElement = element.Element(parAttr.Item2);
                 if (genToCloneElement != null) {
                     var nameToCloneAttr = genToCloneElement.Attribute("Name");
                     if (nameToCloneAttr != null) {
                         var nameToClone = nameToCloneAttr.Value;
                         var keyToClone = TemplatesManager.GetGenOrSubGenKey(Prototype, nameToClone);
-                        parAttr.Item1.GeneratorName = nameToClone;
                         var cpg = TemplateGenerator<AmCondition>.DeserializeFromProject(genToCloneElement, this);
                         if (cpg != null) {
                             SubGenerators[keyToClone] = cpg;
                         }
+                        if (SubGenerators.ContainsKey(keyToClone))
+                            parAttr.Item1.GeneratorName = nameToClone;
                     }
                 }
             }
