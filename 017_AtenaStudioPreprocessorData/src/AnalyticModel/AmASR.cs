@@ -1055,19 +1055,20 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
             {
                 XElement subGenElement = element.Element(info.Item2);
 
-                // A generator element without a Name attribute is ignored. The name is kept even
-                // if the generator itself fails to deserialize, leaving the previous entry under
-                // that key.
+                // A generator element without a Name attribute is ignored. If the generator
+                // itself fails to deserialize, the previous entry stays under that key, and the
+                // name is kept only when such an entry exists.
                 if (subGenElement != null && subGenElement.Attribute("Name") is XAttribute subGenNameAttr)
                 {
                     string subGenName = subGenNameAttr.Value;
                     string subGenKey = TemplatesManager.GetGenOrSubGenKey(Prototype, subGenName);
-                    info.Item1.GeneratorName = subGenName;
                     TemplateGenerator<AmCondition> subGenerator = TemplateGenerator<AmCondition>.DeserializeFromProject(subGenElement, this);
                     if (subGenerator != null)
                     {
                         SubGenerators[subGenKey] = subGenerator;
                     }
+                    if (SubGenerators.ContainsKey(subGenKey))
+                        info.Item1.GeneratorName = subGenName;
                 }
             }
             #endregion
