@@ -2034,10 +2034,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                   var name = attr.Value;
                   var intervalGenOrSubgenKey = TemplatesManager.GetGenOrSubGenKey(Prototype, name);
 
-                  item.Item1.GeneratorName = name;
                   var sg = TemplateGenerator<AmInterval>.DeserializeFromProject(xParameter, this);
                   if (sg != null)
                      SubGenerators[intervalGenOrSubgenKey] = sg;
+                  if (SubGenerators.ContainsKey(intervalGenOrSubgenKey))
+                     item.Item1.GeneratorName = name;
                }
             }
 
