@@ -330,16 +330,15 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
                     {
                         string genName = attr.Value;
                         string subKey = TemplatesManager.GetGenOrSubGenKey(Prototype, genName);
-                        // The parameter name is set even when DeserializeFromProject returns null,
-                        // so it can then name a key that holds the cloned default sub-generator
-                        // rather than the saved one.
-                        tpl.Item1.GeneratorName = genName;
-
+                        // The parameter name is set only when an entry exists under its key, which
+                        // can hold the cloned default sub-generator rather than the saved one.
                         var subGen = TemplateGenerator<ElementType>.DeserializeFromProject(subGenXml, this);
 						if(subGen != null)
                         {
 							SubGenerators[subKey] = subGen;
 						}
+                        if (SubGenerators.ContainsKey(subKey))
+                            tpl.Item1.GeneratorName = genName;
                     }
                 }
             }
