@@ -48,8 +48,9 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         /// <param name="cloneType">Type of the clone.</param>
         public REMeshType(REMeshType reMeshType, CloneTypes cloneType) : base(reMeshType, cloneType)
         {
-            // Only the subtype is copied here; everything else comes through the base copy.
+            // The subtype and bar surface are copied here; the rest comes through the base copy.
             _subtype=reMeshType._subtype;
+            _barSurface = reMeshType._barSurface;
         }
         #endregion
 
