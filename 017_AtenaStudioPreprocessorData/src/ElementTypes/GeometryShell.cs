@@ -600,7 +600,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             {
                 materials.AddRange(materials1);
             }
-            if (FindHelper.TryFindEntities<Material>(ReinforcementLayers.Select(r => r.Material.Id).Distinct().ToArray(), DataCenter.Instance.Materials, out List<Material> materials2, MessageDisplayType.MLCenter))
+            if (FindHelper.TryFindEntities<Material>(ReinforcementLayers.Where(r => r.Material != null).Select(r => r.Material.Id).Distinct().ToArray(), DataCenter.Instance.Materials, out List<Material> materials2, MessageDisplayType.MLCenter))
             {
                 materials.AddRange(materials2);
             }
