@@ -72,7 +72,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         /// </summary>
         /// <param name="surface">Object to clone.</param>
         /// <param name="cloneType">Create anonymous like-new instance or simple copy.</param>
-        public GmEllipticSurface(GmEllipticSurface surface, CloneTypes cloneType) : base(surface, cloneType) { }
+        public GmEllipticSurface(GmEllipticSurface surface, CloneTypes cloneType) : base(surface, cloneType) { BaseCurve = surface.BaseCurve; }
 
         #endregion // Constructors
 
