@@ -1591,7 +1591,8 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 }
                 else
                 {
-                    System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached)
+                        System.Diagnostics.Debugger.Break();
                 }
             }
 
