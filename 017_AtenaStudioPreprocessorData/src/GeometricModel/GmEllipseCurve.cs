@@ -53,7 +53,14 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		/// <param name="cloneType"></param>
 		public GmEllipseCurve(GmEllipseCurve curve, CloneTypes cloneType) : base(curve, cloneType)
         {
+			if (cloneType == CloneTypes.WithLinks || cloneType == CloneTypes.WithoutLinks)
+			{
+				StartPoint.AddParentCurve(this);
+				EndPoint.AddParentCurve(this);
 
+				UpdateLinkIds();
+				UpdateProperties();
+			}
         }
 
 		#region Public properties
