@@ -50,7 +50,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             // Copies the array, so editing the clone's prototypes does not affect the source
             // parameter.
-            Prototypes = parameter.Prototypes.ToArray();
+            Prototypes = parameter.Prototypes?.ToArray();
             LinkedItem = parameter.LinkedItem;
         }
 
@@ -259,8 +259,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         }
 
         /// <summary>
-        /// Sets a grid cell. ElementType objects are not accepted here and throw, even though a
-        /// name lookup can still resolve to one.
+        /// Sets a grid cell to an entity, or to an entity found by name.
         /// </summary>
         public override void SetValue(object value, int index, bool isBaseValue = true)
         {
@@ -277,6 +276,8 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                 projectEntity = value as AmTask;
             else if (value is AmCondition)
                 projectEntity = value as AmCondition;
+            else if (value is ElementType)
+                projectEntity = value as ElementType;
             else if (value is string)
             {
                 if (ActiveState.Importing)  // if importing, save the linked item name
@@ -558,18 +559,30 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             // Nothing is pending, so linking returns at once. A zero id counts as "no single
             // link", so entity ids are expected to be positive.
-            if ((linkedItemLinkIds == null || linkedItemLinkIds.Length == 0) && linkedItemLinkId == 0 && linkedItemLinkName == null) return;
+            if ((linkedItemLinkIds == null || linkedItemLinkIds.Length == 0) && linkedItemLinkId == 0 && linkedItemLinkName == null && linkedItemLinkNames == null) return;
             if (typeof(T).IsAssignableFrom(typeof(Material)) || typeof(T).IsAssignableFrom(typeof(ElementType))
                 || typeof(T).IsAssignableFrom(typeof(AmInterval)) || typeof(T).IsAssignableFrom(typeof(AmCondition)) || typeof(T).IsAssignableFrom(typeof(AmLoadCase)) ||
                 typeof(T).IsAssignableFrom(typeof(AmMonitor)) || typeof(T).IsAssignableFrom(typeof(AmParameters)) || typeof(T).IsAssignableFrom(typeof(AmTask)))
             {
                 // During import, links are held as names rather than ids. The single pending name
-                // is resolved against Materials only.
+                // of a material parameter is resolved against Materials, other names among all
+                // entities.
                 if (ActiveState.Importing)
                 {
+                    if (linkedItemLinkNames != null && GridValues != null)
+                    {
+                        for (int i = 0; i < linkedItemLinkNames.Count && i < GridValues.Count; i++)
+                            if (DataHelper.TryFindEntity(linkedItemLinkNames[i], out IProjectEntity rowItem))
+                                GridValues[i] = new GridTemplateCell<T>(this, rowItem);
+                    }
                     if (linkedItemLinkName != null)
                     {
-                        if (FindHelper.TryFindEntity(linkedItemLinkName, DataCenter.Instance.Materials, out Material item, Messaging.MessageDisplayType.MLCenter))
+                        if (!IsMaterialParameter())
+                        {
+                            if (DataHelper.TryFindEntity(linkedItemLinkName, out IProjectEntity entity))
+                                linkedItem = entity;
+                        }
+                        else if (FindHelper.TryFindEntity(linkedItemLinkName, DataCenter.Instance.Materials, out Material item, Messaging.MessageDisplayType.MLCenter))
                             linkedItem = item;
                     }
                 }
@@ -579,8 +592,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                     if (linkedItemLinkId > 0)
                     {
                         // The branch order decides which set is searched when the prototypes match
-                        // more than one kind. Conditions are not resolved by id here, so a
-                        // condition id leaves linkedItem unchanged.
+                        // more than one kind.
                         if (IsMaterialParameter())
                         {
                             if (FindHelper.TryFindEntity(linkedItemLinkId, DataCenter.Instance.Materials, out Material item))
@@ -609,6 +621,11 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                         else if (IsAmMonitorParameter())
                         {
                             if (FindHelper.TryFindEntity(linkedItemLinkId, DataCenter.Instance.AmMonitors, out AmMonitor item))
+                                linkedItem = item;
+                        }
+                        else if (IsAmConditionParameter())
+                        {
+                            if (FindHelper.TryFindEntity(linkedItemLinkId, DataCenter.Instance.AmConditions, out AmCondition item))
                                 linkedItem = item;
                         }
                     }
@@ -645,6 +662,11 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                             if (FindHelper.TryFindEntities(linkedItemLinkIds, DataCenter.Instance.AmMonitors, out var list))
                                 items = list.OfType<object>();
                         }
+                        else if (IsAmConditionParameter())
+                        {
+                            if (FindHelper.TryFindEntities(linkedItemLinkIds, DataCenter.Instance.AmConditions, out var list))
+                                items = list.OfType<object>();
+                        }
                         
                         // The grid is replaced only when the lookup succeeded. If it did not, any
                         // cells created earlier from ValuesCount stay in place.
@@ -662,10 +684,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
         public bool IsMaterialParameter()
         {
-            // The second condition ignores p. It is true whenever any material sub-generator
-            // template has a null Prototype, which makes every non-empty Prototypes count as
-            // material.
-            return Prototypes != null && Prototypes.Any(p => TemplatesManager.MaterialGenerators.FirstOrDefault(m => m.Prototype == p) != null || TemplatesManager.MaterialSubGeneratorTemplates.Values.FirstOrDefault(m => m.Prototype == null) != null);
+            return Prototypes != null && Prototypes.Any(p => TemplatesManager.MaterialGenerators.FirstOrDefault(m => m.Prototype == p) != null || TemplatesManager.MaterialSubGeneratorTemplates.Values.FirstOrDefault(m => m.Prototype == p) != null);
         }
         public bool IsAmTaskParameter()
         {
