@@ -46,6 +46,9 @@ namespace AtenaStudio.Preprocessor.Gid
 				return CreateInterface2D(importer, CurveIds[0], CurveIds[1]);
 			}
 
+			// Ids, orientations, center and normal are skipped so the next record is read aligned.
+			importer.binary.ReadBytes(8 * NumCurves + 48);
+			byteNumber += 8 * NumCurves + 48;
 			Settings.ActiveState.Log.Error("Create interface2D error", string.Format("Error loading interface2D (id={0}).", geometryHeader.ImportedId));
 			return null;
 		}
@@ -68,6 +71,12 @@ namespace AtenaStudio.Preprocessor.Gid
 				return CreateInterface2D(importer, CurveIds[0], CurveIds[1]);
 			}
 
+			// Ids, orientations, center and normal lines are skipped, as above.
+			for(int i = 0; i < 4; i++)
+			{
+				importer.stream.ReadLine();
+			}
+			lineNumber += 4;
 			Settings.ActiveState.Log.Error("Create interface2D error", string.Format("Error loading interface2D (id={0}).", geometryHeader.ImportedId));
 			return null;
 		}
