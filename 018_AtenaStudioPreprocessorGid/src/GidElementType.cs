@@ -2,6 +2,7 @@ namespace AtenaStudio.Preprocessor.Gid
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using AtenaStudio.Preprocessor.Data.AnalyticModel;
     using AtenaStudio.Preprocessor.Data.ElementTypes;
@@ -209,9 +210,9 @@ namespace AtenaStudio.Preprocessor.Gid
 
                 // The local X axis is set only when all three components parse. If any one is
                 // missing or malformed, the geometry keeps its default.
-                if (this.DataFromFile.TryGetValue("V1x", out var v1x) && double.TryParse(v1x, out var v1Xd) &&
-                    this.DataFromFile.TryGetValue("V1y", out var v1y) && double.TryParse(v1y, out var v1Yd) &&
-                    this.DataFromFile.TryGetValue("V1z", out var v1z) && double.TryParse(v1z, out var v1Zd))
+                if (this.DataFromFile.TryGetValue("V1x", out var v1x) && double.TryParse(v1x, CultureInfo.InvariantCulture, out var v1Xd) &&
+                    this.DataFromFile.TryGetValue("V1y", out var v1y) && double.TryParse(v1y, CultureInfo.InvariantCulture, out var v1Yd) &&
+                    this.DataFromFile.TryGetValue("V1z", out var v1z) && double.TryParse(v1z, CultureInfo.InvariantCulture, out var v1Zd))
                 {
                     (this.elementType.Geometry as GeometryBeam3D).LocalAxisX = new CALMENO.GeometryLibrary.CcVector3d(v1Xd, v1Yd, v1Zd);
                 }
@@ -225,9 +226,9 @@ namespace AtenaStudio.Preprocessor.Gid
             GeometryBeam beam = this.elementType.Geometry as GeometryBeam;
 
 
-            if (this.DataFromFile.TryGetValue("V3x", out var v3x) && double.TryParse(v3x, out var v3Xd) &&
-                this.DataFromFile.TryGetValue("V3y", out var v3y) && double.TryParse(v3y, out var v3Yd) &&
-                this.DataFromFile.TryGetValue("V3z", out var v3z) && double.TryParse(v3z, out var v3Zd))
+            if (this.DataFromFile.TryGetValue("V3x", out var v3x) && double.TryParse(v3x, CultureInfo.InvariantCulture, out var v3Xd) &&
+                this.DataFromFile.TryGetValue("V3y", out var v3y) && double.TryParse(v3y, CultureInfo.InvariantCulture, out var v3Yd) &&
+                this.DataFromFile.TryGetValue("V3z", out var v3z) && double.TryParse(v3z, CultureInfo.InvariantCulture, out var v3Zd))
             {
                 beam.LocalAxisZ = new CALMENO.GeometryLibrary.CcVector3d(v3Xd, v3Yd, v3Zd);
             }
@@ -312,9 +313,9 @@ namespace AtenaStudio.Preprocessor.Gid
                 int cellNumber = 1;
                 for (int j = 2; j < tokens.Length; j += 3)
                 {
-                    double x = double.Parse(tokens[j]);
-                    double y = double.Parse(tokens[j + 1]);
-                    double z = double.Parse(tokens[j + 2]);
+                    double x = double.Parse(tokens[j], CultureInfo.InvariantCulture);
+                    double y = double.Parse(tokens[j + 1], CultureInfo.InvariantCulture);
+                    double z = double.Parse(tokens[j + 2], CultureInfo.InvariantCulture);
                     beam.SolidCell.Add(new BeamCell(beam, false, cellNumber++, cellMaterial, x, y, z, true));
                 }
             }
@@ -333,9 +334,9 @@ namespace AtenaStudio.Preprocessor.Gid
                     int reinfNumber = 1;
                     for (int j = 2; j < tokens.Length; j += 4)
                     {
-                        double x = double.Parse(tokens[j]);
-                        double y = double.Parse(tokens[j + 1]);
-                        double z = double.Parse(tokens[j + 2]);
+                        double x = double.Parse(tokens[j], CultureInfo.InvariantCulture);
+                        double y = double.Parse(tokens[j + 1], CultureInfo.InvariantCulture);
+                        double z = double.Parse(tokens[j + 2], CultureInfo.InvariantCulture);
                         bool cable = tokens[j + 3] == "1" ? true : false;
                         beam.ReinforcementBars.Add(new BeamCell(beam, true, reinfNumber++, reinfMaterial, x, y, z, cable));
                     }
@@ -462,9 +463,9 @@ namespace AtenaStudio.Preprocessor.Gid
                     else if (def == "By_Vector")
                     {
                         shell.LocalAxisXDefinition = AxisDefinition.ByVector;
-                        if (this.DataFromFile.TryGetValue("V1x", out var v1x) && double.TryParse(v1x, out var v1Xd) &&
-                            this.DataFromFile.TryGetValue("V1y", out var v1y) && double.TryParse(v1y, out var v1Yd) &&
-                            this.DataFromFile.TryGetValue("V1z", out var v1z) && double.TryParse(v1z, out var v1Zd))
+                        if (this.DataFromFile.TryGetValue("V1x", out var v1x) && double.TryParse(v1x, CultureInfo.InvariantCulture, out var v1Xd) &&
+                            this.DataFromFile.TryGetValue("V1y", out var v1y) && double.TryParse(v1y, CultureInfo.InvariantCulture, out var v1Yd) &&
+                            this.DataFromFile.TryGetValue("V1z", out var v1z) && double.TryParse(v1z, CultureInfo.InvariantCulture, out var v1Zd))
                         {
                             shell.LocalAxisX = new CALMENO.GeometryLibrary.CcVector3d(v1Xd, v1Yd, v1Zd);
                         }
@@ -514,9 +515,9 @@ namespace AtenaStudio.Preprocessor.Gid
                     if (material != null)
                     {
                         shell.SolidMaterialIds = Enumerable.Repeat(material.Id, layers).ToList();
-                        if (this.DataFromFile.TryGetValue("V3x", out var v3x) && double.TryParse(v3x, out var v3Xd) &&
-                            this.DataFromFile.TryGetValue("V3y", out var v3y) && double.TryParse(v3y, out var v3Yd) &&
-                            this.DataFromFile.TryGetValue("V3z", out var v3z) && double.TryParse(v3z, out var v3Zd))
+                        if (this.DataFromFile.TryGetValue("V3x", out var v3x) && double.TryParse(v3x, CultureInfo.InvariantCulture, out var v3Xd) &&
+                            this.DataFromFile.TryGetValue("V3y", out var v3y) && double.TryParse(v3y, CultureInfo.InvariantCulture, out var v3Yd) &&
+                            this.DataFromFile.TryGetValue("V3z", out var v3z) && double.TryParse(v3z, CultureInfo.InvariantCulture, out var v3Zd))
                         {
                             shell.LocalAxisZ = new CALMENO.GeometryLibrary.CcVector3d(v3Xd, v3Yd, v3Zd);
                         }
