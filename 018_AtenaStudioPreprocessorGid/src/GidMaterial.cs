@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Data.Materials;
@@ -1293,39 +1294,38 @@ namespace AtenaStudio.Preprocessor.Gid
                     // The generated text is "#N#", a count, then (eps, sigma) pairs starting at
                     // (0,0). The count is 2 + 2*val; for val = 6 it is 14. SetFunction skips the
                     // first two tokens, so the count is not used as data.
-                    function = $"#N# {2d + 2 * val} 0 0 {eps2} {ys_val} {eps3} {f2}";
+                    function = FormattableString.Invariant($"#N# {2d + 2 * val} 0 0 {eps2} {ys_val} {eps3} {f2}");
                     // Each extra pair is added only when val exceeds its index. Missing values
                     // default to 1.0 through NextValue. Values of val above 7 add nothing more.
                     if (val > 2)
                     {
-                        function = $"{function} {NextValue(prefix + "eps3")} {NextValue(prefix + "f3")}";
+                        function = FormattableString.Invariant($"{function} {NextValue(prefix + "eps3")} {NextValue(prefix + "f3")}");
                     }
                     if (val > 3)
                     {
-                        function = $"{function} {NextValue(prefix + "eps4")} {NextValue(prefix + "f4")}";
+                        function = FormattableString.Invariant($"{function} {NextValue(prefix + "eps4")} {NextValue(prefix + "f4")}");
                     }
                     if (val > 4)
                     {
-                        function = $"{function} {NextValue(prefix + "eps5")} {NextValue(prefix + "f5")}";
+                        function = FormattableString.Invariant($"{function} {NextValue(prefix + "eps5")} {NextValue(prefix + "f5")}");
                     }
                     if (val > 5)
                     {
-                        function = $"{function} {NextValue(prefix + "eps6")} {NextValue(prefix + "f6")}";
+                        function = FormattableString.Invariant($"{function} {NextValue(prefix + "eps6")} {NextValue(prefix + "f6")}");
                     }
                     if (val > 6)
                     {
-                        function = $"{function} {NextValue(prefix + "eps7")} {NextValue(prefix + "f7")}";
+                        function = FormattableString.Invariant($"{function} {NextValue(prefix + "eps7")} {NextValue(prefix + "f7")}");
                     }
                 }
-                // The last two tokens must be numbers, or double.Parse throws. Parsing also
-                // follows the current culture, so a decimal comma and a decimal point are read
-                // differently.
+                // The last two tokens must be numbers, or double.Parse throws. Numbers are read
+                // and written with a decimal point, as CreateFunction reads them.
                 var s = function.Split(' ');
-                double eps = double.Parse(s[s.Length - 2]);
-                double sig = double.Parse(s[s.Length - 1]);
+                double eps = double.Parse(s[s.Length - 2], CultureInfo.InvariantCulture);
+                double sig = double.Parse(s[s.Length - 1], CultureInfo.InvariantCulture);
                 // One closing point is appended at 1.01 times the last strain and 1% of the last
                 // stress. For example, (1, 5.78E+08) adds (1.01, 5.78E+06).
-                function += $" {(eps * 1.01)} {(sig * 0.01)}";
+                function += FormattableString.Invariant($" {(eps * 1.01)} {(sig * 0.01)}");
                 // The function name combines the prefix with the record Id, so each slot of one
                 // record gets its own function.
                 AmFunction func = CreateFunction(prefix + "function_" + this.DataFromFile["Id"], function, "Eps", null, "Sigma", "MPa");
