@@ -1,5 +1,6 @@
 using AtenaStudio.Preprocessor.Helpers;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices.ComTypes;
@@ -106,19 +107,19 @@ namespace AtenaStudio.Preprocessor.Gid
                 switch (EntityCode)
                 {
                     case -1:
-                        Size = double.Parse(meshLines[meshLines.Length-1]);
+                        Size = double.Parse(meshLines[meshLines.Length-1], CultureInfo.InvariantCulture);
                         break;
                     case -2:
                         NumberOfDivisions = int.Parse(meshLines[meshLines.Length - 1]);
                         break;
                     case -3:
                         NumberOfDivisions = int.Parse(meshLines[meshLines.Length - 2]);
-                        Weight = double.Parse(meshLines[meshLines.Length - 1]);
+                        Weight = double.Parse(meshLines[meshLines.Length - 1], CultureInfo.InvariantCulture);
                         break;
                     case -4:
                         // Unlike the binary reader, NumberOfDivisions is not read here.
-                        StartWeight = double.Parse(meshLines[meshLines.Length - 2]);
-                        EndWeight   = double.Parse(meshLines[meshLines.Length - 1]);
+                        StartWeight = double.Parse(meshLines[meshLines.Length - 2], CultureInfo.InvariantCulture);
+                        EndWeight   = double.Parse(meshLines[meshLines.Length - 1], CultureInfo.InvariantCulture);
                         break;
                     default:
                         throw new NotSupportedException();
