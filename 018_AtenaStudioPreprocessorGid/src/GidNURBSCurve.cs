@@ -4,6 +4,7 @@ using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -100,7 +101,7 @@ namespace AtenaStudio.Preprocessor.Gid
             EndPointId = int.Parse(curveLines[1]);
             ControlPointsCount = int.Parse(curveLines[2]);
             Degree = int.Parse(curveLines[3]);
-            Length = double.Parse(curveLines[4]);
+            Length = double.Parse(curveLines[4], CultureInfo.InvariantCulture);
 
             // Read control points of the curve
             var controlPoints = new List<CcPoint3d>();
@@ -109,9 +110,9 @@ namespace AtenaStudio.Preprocessor.Gid
                 // Like the other lines, control point lines are trimmed.
                 string[] pointLines = importer.stream.ReadLine().Trim().Split(' ');
                 lineNumber++;
-                double x = double.Parse(pointLines[0]);
-                double y = double.Parse(pointLines[1]);
-                double z = double.Parse(pointLines[2]);
+                double x = double.Parse(pointLines[0], CultureInfo.InvariantCulture);
+                double y = double.Parse(pointLines[1], CultureInfo.InvariantCulture);
+                double z = double.Parse(pointLines[2], CultureInfo.InvariantCulture);
                 controlPoints.Add(new CcPoint3d(x, y, z));
             }
             ControlPoints = controlPoints.ToArray();
@@ -124,7 +125,7 @@ namespace AtenaStudio.Preprocessor.Gid
             KnotVector = new double[knotVectorLines.Length];
             for (int i = 0; i < KnotVector.Length; i++)
             {
-                KnotVector[i] = double.Parse(knotVectorLines[i]);
+                KnotVector[i] = double.Parse(knotVectorLines[i], CultureInfo.InvariantCulture);
             }
 
             // Read weights of each control point
@@ -135,7 +136,7 @@ namespace AtenaStudio.Preprocessor.Gid
             {
                 // The first token is the rational flag and is dropped, leaving one weight per
                 // point.
-                Weights = Array.ConvertAll(weightLines, new Converter<string, double>(double.Parse));
+                Weights = Array.ConvertAll(weightLines, w => double.Parse(w, CultureInfo.InvariantCulture));
                 Weights = Weights.Skip(1).ToArray();
             }
             else
