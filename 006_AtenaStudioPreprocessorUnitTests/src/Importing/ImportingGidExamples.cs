@@ -206,6 +206,45 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             Assert.IsTrue(DataCenter.Instance.ElementTypes.Any(t => t.Name == "Beam" && t.ImportedId == 1));
         }
 
+        /// <summary>
+        /// GiD > Only geometry, an ASCII file read under a comma-decimal culture: points keep their
+        /// dot-decimal coordinates, and a volume whose surface is missing is skipped whole, so the
+        /// point after it is still read.
+        /// </summary>
+        [TestMethod]
+        public void ImportGeometry_CommaDecimalCultureAndVolumeWithMissingSurface_ReadsEveryPoint()
+        {
+            string geoFile = Path.Combine(Path.GetTempPath(), "ImportingGidGeometry.geo");
+            File.WriteAllLines(geoFile, new[]
+            {
+                "RAMSAN-ASCII-gid-v7", "ATENA-Static", "1",
+                "0", // no layers
+                "0", // no mesh data
+                "1 1 0 0 0 0 0 0 0", "1.5 2.5 0.5",
+                "9 2 0 0 0 0 0 0 0", "1", "7", "1", "0.5 0.5 0.5", // volume on a missing surface 7
+                "1 3 0 0 0 0 0 0 0", "4.5 0 0",
+                "0",
+            });
+            LoggingCenter.Instance.Clear();
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.GIDprojectImport);
+
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var importer = new GidImporterManager(ActiveState.Log);
+                importer.SetPath(geoFile);
+                importer.BackgroundWorker_DoWork(null, new DoWorkEventArgs("oneFile"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                File.Delete(geoFile);
+            }
+
+            CollectionAssert.AreEqual(new[] { 1.5, 4.5 }, DataCenter.Instance.GmPoints.Select(p => p.CcPoint.Location.X).ToArray());
+        }
+
         #region Static3D
         /// <summary>
         /// Each wrapper sets SpaceType before importGidExample is called, because importGidExample
