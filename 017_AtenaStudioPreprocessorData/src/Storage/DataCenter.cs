@@ -354,6 +354,10 @@ namespace AtenaStudio.Preprocessor.Data.Storage {
             pushHelpingDataToInstance(_helpingInstance.AmTasks, _instance.AmTasks, stamp, true);
             pushHelpingDataToInstance(_helpingInstance.AmFunctions, _instance.AmFunctions, stamp, true);
             pushHelpingDataToInstance(_helpingInstance._amConstructionProcesses, _instance._amConstructionProcesses, stamp, true);
+            pushHelpingDataToInstance(_helpingInstance.Profiles, _instance.Profiles, stamp, true);
+            // A plugin's name is its template key (Plugin.DeserializeFromProject) and the model holds
+            // one plugin per name, so a clashing plugin is dropped, not renamed.
+            pushHelpingDataToInstance(_helpingInstance.Plugins, _instance.Plugins, stamp, false, true);
 
             // The staging copy is emptied after the merge, so it starts blank the next time it is
             // activated.
