@@ -191,7 +191,7 @@ namespace AtenaStudio.Preprocessor.Gid
 
                         while (stream.ReadLine().Substring(0, 2) == "1 ")
                         {
-                            if (stream.ReadLine().Trim().Split(' ')[2] != "0")
+                            if (stream.ReadLine().Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[2] != "0")
                             {
                                 isSpace3D = true;
                                 break;
