@@ -3,7 +3,7 @@
 // RennoVex point at. It computes nothing: calls that would run an analysis, mesh, load or write
 // results report failure (0, null, false) to the managed callers, which take their own error paths.
 // The licence entry points always refuse: no licence, maintenance ended.
-// Compiled into the RennoVex assembly (see 011_RennoVex/RennoVex.csproj).
+// Compiled into the RennoVex assembly (see RennoVex/RennoVex.csproj).
 using System;
 using System.Runtime.InteropServices;
 using OpenTK.Graphics.OpenGL;
