@@ -159,22 +159,22 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
 
             // Id 3 is a surface monitor even though its name says CurveMonitor. The name is
             // asserted exactly as written in the document.
-            AmMonitor cm2 = DataCenter.Instance.AmMonitors[3];
-            Assert.AreEqual(cm2.Name, "CurveMonitor (2)");
-            Assert.AreEqual(cm2.AutomaticName, false);
-            Assert.AreEqual(cm2.Description, "Optional description");
-            Assert.AreEqual(cm2.SubjectType, MonitorSubject.Surface);
-            Assert.AreEqual(cm2.AssignedGeometry.First(), DataCenter.Instance.GmSurfaces[3]);
-            Assert.AreEqual(DataCenter.Instance.GmSurfaces[3].AmMonitors.First(), cm2);
-            Assert.AreEqual(cm2.OutputDataType, OutputDataType.Reactions);
-            Assert.AreEqual(cm2.DrawEachIteration, true);
-            Assert.AreEqual(cm2.Component1, true);
-            Assert.AreEqual(cm2.Component2, true);
-            Assert.AreEqual(cm2.Component3, true);
-            Assert.AreEqual(cm2.Component4, true);
-            Assert.AreEqual(cm2.Component5, true);
-            Assert.AreEqual(cm2.Component6, true);
-            Assert.AreEqual(cm2.MathOperation, MathOperation.Minimum);
+            AmMonitor surfaceMonitor = DataCenter.Instance.AmMonitors[3];
+            Assert.AreEqual(surfaceMonitor.Name, "CurveMonitor (2)");
+            Assert.AreEqual(surfaceMonitor.AutomaticName, false);
+            Assert.AreEqual(surfaceMonitor.Description, "Optional description");
+            Assert.AreEqual(surfaceMonitor.SubjectType, MonitorSubject.Surface);
+            Assert.AreEqual(surfaceMonitor.AssignedGeometry.First(), DataCenter.Instance.GmSurfaces[3]);
+            Assert.AreEqual(DataCenter.Instance.GmSurfaces[3].AmMonitors.First(), surfaceMonitor);
+            Assert.AreEqual(surfaceMonitor.OutputDataType, OutputDataType.Reactions);
+            Assert.AreEqual(surfaceMonitor.DrawEachIteration, true);
+            Assert.AreEqual(surfaceMonitor.Component1, true);
+            Assert.AreEqual(surfaceMonitor.Component2, true);
+            Assert.AreEqual(surfaceMonitor.Component3, true);
+            Assert.AreEqual(surfaceMonitor.Component4, true);
+            Assert.AreEqual(surfaceMonitor.Component5, true);
+            Assert.AreEqual(surfaceMonitor.Component6, true);
+            Assert.AreEqual(surfaceMonitor.MathOperation, MathOperation.Minimum);
 
             // Monitor Id 6 watches point 2. Monitor 5, on point 3, is loaded but not asserted.
             AmMonitor m2 = DataCenter.Instance.AmMonitors[6];
