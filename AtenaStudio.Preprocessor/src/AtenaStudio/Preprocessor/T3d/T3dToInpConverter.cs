@@ -103,7 +103,7 @@ namespace AtenaStudio.Preprocessor.T3d
         /// </summary>
         private void AddT3dContent()
         {
-            var flag = false;
+            var previousLineContinues = false;
             var t3dEntity = false;
             var flagExtraLine = false;
             int regionNoBefore = 0;
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.T3d
                     continue;
                 }
 
-                if (!flag)
+                if (!previousLineContinues)
                 {
                     var items = lowerTrimLine.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                     if (T3dEntities.Contains(items[0]))
@@ -154,8 +154,8 @@ namespace AtenaStudio.Preprocessor.T3d
 
                                 if (!lowerTrimLine.EndsWith("\\"))
                                 {
-                                    var matId = (100 * regionNoBefore);
-                                    mesh[mesh.Count - 1] += $" elemgroup {matId + 1} {matId + 2} {matId + 3} {matId + 4}";
+                                    var groupIdBase = (100 * regionNoBefore);
+                                    mesh[mesh.Count - 1] += $" elemgroup {groupIdBase + 1} {groupIdBase + 2} {groupIdBase + 3} {groupIdBase + 4}";
                                 }
                                 else
                                     flagExtraLine = true;
@@ -168,7 +168,7 @@ namespace AtenaStudio.Preprocessor.T3d
                 // Continuation lines are copied only while a block that started with a known
                 // entity is still open. Non-entity blocks are skipped together with their
                 // continuations.
-                if (flag & t3dEntity)
+                if (previousLineContinues & t3dEntity)
                 {
                     noMesh.Add(line);
 
@@ -177,22 +177,22 @@ namespace AtenaStudio.Preprocessor.T3d
 
                     if (!lowerTrimLine.EndsWith("\\"))
                     {
-                        flag = false;
+                        previousLineContinues = false;
                         t3dEntity = false;
 
                         if (flagExtraLine && mesh != null)
                         {
-                            var matId = (100 * regionNoBefore);
-                            mesh[mesh.Count - 1] += $" elemgroup {matId + 1} {matId + 2} {matId + 3} {matId + 4}";
+                            var groupIdBase = (100 * regionNoBefore);
+                            mesh[mesh.Count - 1] += $" elemgroup {groupIdBase + 1} {groupIdBase + 2} {groupIdBase + 3} {groupIdBase + 4}";
                             flagExtraLine = false;
                         }
                     }
                 }
 
                 if (lowerTrimLine.EndsWith("\\"))
-                    flag = true;
+                    previousLineContinues = true;
                 else
-                    flag = false;
+                    previousLineContinues = false;
             }
 
             foreach (var item in noMesh)
