@@ -319,20 +319,20 @@ namespace AtenaStudio.Preprocessor.T3d
 
             // Boundary faces are written before plain surfaces, each block followed by a blank
             // line only when it is not empty.
-            var bnd = DataCenter.Instance.GmSurfaces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Patch);
-            var bnds = DataCenter.Instance.GmSurfaces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Surface);
+            var patchFaces = DataCenter.Instance.GmSurfaces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Patch);
+            var surfaceFaces = DataCenter.Instance.GmSurfaces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Surface);
 
-            if (bnd.Count() > 0)
+            if (patchFaces.Count() > 0)
             {
-                foreach (var item in bnd)
+                foreach (var item in patchFaces)
                 {
                     sb.AppendLine(item.T3dString(createMesh));
                 }
                 sb.AppendLine();
             }
-            if (bnds.Count() > 0)
+            if (surfaceFaces.Count() > 0)
             {
-                foreach (var item in bnds)
+                foreach (var item in surfaceFaces)
                 {
                     sb.AppendLine(item.T3dString(createMesh));
                 }
@@ -361,30 +361,30 @@ namespace AtenaStudio.Preprocessor.T3d
                 // The solid is looked up by its id, so each id in the list must be a valid key or
                 // index of GmSolids.
                 var solid = DataCenter.Instance.GmSolids[item];
-                var bnd = solid.OuterBoundary.Faces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Patch);
-                var bnds = solid.OuterBoundary.Faces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Surface);
+                var patchFaces = solid.OuterBoundary.Faces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Patch);
+                var surfaceFaces = solid.OuterBoundary.Faces.Where(s => s.CcSurface.T3dFaceType == T3dFaceType.Surface);
 
                 sb.AppendFormat("region {0}", item);
-                if ( bnd.Count() > 0)
+                if ( patchFaces.Count() > 0)
                 {
                     sb.Append(" boundary patch");
-                    foreach (var k in bnd)
+                    foreach (var face in patchFaces)
                     {
                         // A patch face is written with a minus sign when its orientation flag is
                         // false; the surface branch below uses the opposite sign rule, so the two
                         // mappings must not be unified.
-                        sb.AppendFormat(" {0}{1}", solid.OuterBoundary.FacesOrientations[solid.OuterBoundary.Faces.IndexOf(k)] ? "" : "-", k.Id);
+                        sb.AppendFormat(" {0}{1}", solid.OuterBoundary.FacesOrientations[solid.OuterBoundary.Faces.IndexOf(face)] ? "" : "-", face.Id);
                     }
                 }
-                if (bnds.Count() > 0)
+                if (surfaceFaces.Count() > 0)
                 {
                     sb.Append(" boundary surface");
-                    foreach (var k in bnds)
+                    foreach (var face in surfaceFaces)
                     {
                         // Surface faces are negated when the orientation flag is true, the reverse
                         // of the patch rule above. The index is looked up in Faces so the flag
                         // matches the face's position, not its position in the filtered sequence.
-                        sb.AppendFormat(" {0}{1}", solid.OuterBoundary.FacesOrientations[solid.OuterBoundary.Faces.IndexOf(k)] ? "-" : "", k.Id);
+                        sb.AppendFormat(" {0}{1}", solid.OuterBoundary.FacesOrientations[solid.OuterBoundary.Faces.IndexOf(face)] ? "-" : "", face.Id);
                     }
                 }
                 if (createMesh)
