@@ -23,20 +23,20 @@ namespace AtenaStudio.Preprocessor.Extensions
             {
                 // Only items that are TreeViewItem containers are searched, so data-bound items
                 // that are not TreeViewItems are skipped.
-                var parents = treeView.Items.OfType<TreeViewItem>();
+                var children = treeView.Items.OfType<TreeViewItem>();
 
                 // Direct children are checked first, and only then are their subtrees searched.
                 // This gives the shallower match preference over deeper matches under earlier
                 // siblings.
-                foreach (var parent in parents)
+                foreach (var child in children)
                 {
-                    if (parent.Tag.ToString() == tagString)
-                        return parent;
+                    if (child.Tag.ToString() == tagString)
+                        return child;
                 }
 
-                foreach (var parent in parents)
+                foreach (var child in children)
                 {
-                    var item = GetTreeViewItemByTagString(parent, tagString);
+                    var item = GetTreeViewItemByTagString(child, tagString);
 
                     if (item != null)
                         return item;
@@ -69,17 +69,17 @@ namespace AtenaStudio.Preprocessor.Extensions
         {
             if (treeViewItem != null)
             {
-                var parents = treeViewItem.Items.OfType<TreeViewItem>();
+                var children = treeViewItem.Items.OfType<TreeViewItem>();
 
-                foreach (var parent in parents)
+                foreach (var child in children)
                 {
-                    if (parent.Tag.ToString() == tagString)
-                        return parent;
+                    if (child.Tag.ToString() == tagString)
+                        return child;
                 }
 
-                foreach (var parent in parents)
+                foreach (var child in children)
                 {
-                    var item = GetTreeViewItemByTagString(parent, tagString);
+                    var item = GetTreeViewItemByTagString(child, tagString);
 
                     if (item != null)
                         return item;
