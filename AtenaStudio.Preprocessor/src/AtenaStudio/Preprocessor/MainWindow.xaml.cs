@@ -46,8 +46,8 @@ namespace AtenaStudio.Preprocessor
     /// Keys pressed while Ctrl is held, collected so that one gesture can be run once Ctrl is
     /// released; cleared after each attempt to run it.
     /// </summary>
-    private List<Key> savedKeysAfterCancelPress = new List<Key>();
-    private bool savedShiftDownAfterCancelPress = false;
+    private List<Key> savedKeysWhileCtrlDown = new List<Key>();
+    private bool savedShiftDownWhileCtrlDown = false;
     #endregion
 
     public MainWindow()
@@ -112,12 +112,12 @@ namespace AtenaStudio.Preprocessor
             && e.Key != Key.LeftShift && e.Key != Key.RightShift
             )
           {
-            this.savedKeysAfterCancelPress.Add(e.Key);
+            this.savedKeysWhileCtrlDown.Add(e.Key);
           }
 
           if (ShiftDown)
           {
-            this.savedShiftDownAfterCancelPress = true;
+            this.savedShiftDownWhileCtrlDown = true;
           }
         }
       }
@@ -141,13 +141,13 @@ namespace AtenaStudio.Preprocessor
       }
       else
       {
-        if (this.savedKeysAfterCancelPress.Count > 0)
+        if (this.savedKeysWhileCtrlDown.Count > 0)
         {
           // The gesture is built from every key pressed during the Ctrl hold, so Ctrl+A then
           // Ctrl+B, without releasing Ctrl, forms one two-key gesture.
-          var executed = CommandGestures.ExecuteCommand(CommandGestures.SetupGesture(this.savedShiftDownAfterCancelPress, this.savedKeysAfterCancelPress));
-          this.savedKeysAfterCancelPress.Clear();
-          this.savedShiftDownAfterCancelPress = false;
+          var executed = CommandGestures.ExecuteCommand(CommandGestures.SetupGesture(this.savedShiftDownWhileCtrlDown, this.savedKeysWhileCtrlDown));
+          this.savedKeysWhileCtrlDown.Clear();
+          this.savedShiftDownWhileCtrlDown = false;
 
           if (executed)
           {
@@ -391,7 +391,7 @@ namespace AtenaStudio.Preprocessor
       string[] args = Environment.GetCommandLineArgs();
       string currentArgument = String.Empty;
       this.parameters = CommandLineParameters.None;
-      string atena2dImportPath = null;
+      string importPath = null;
       string projectFilePath = null;
       string importDirPath = null;
       string configFilePath = null;
@@ -477,7 +477,7 @@ namespace AtenaStudio.Preprocessor
             case "/gidbatch":
               // All import switches share one path, so when several are given the last value wins;
               // the switch flags still accumulate.
-              atena2dImportPath = currValue.Replace("\"", "");
+              importPath = currValue.Replace("\"", "");
               break;
             case "/d":
               importDirPath = currValue;
@@ -610,7 +610,7 @@ namespace AtenaStudio.Preprocessor
           ActiveState.ExecuteAfterImport = true;
         }
 
-        if (atena2dImportPath != null)
+        if (importPath != null)
         {
           string importToolName;
           bool batch = false;
@@ -672,22 +672,22 @@ namespace AtenaStudio.Preprocessor
 
           if (!batch)
           {
-            if (!File.Exists(atena2dImportPath))
+            if (!File.Exists(importPath))
             {
-              MessageBoxStd.ShowBox(MessageType.Error, "File doesn't exist", $"File import path \"{atena2dImportPath}\" doesn't exist.", MessageBoxButton.OK);
+              MessageBoxStd.ShowBox(MessageType.Error, "File doesn't exist", $"File import path \"{importPath}\" doesn't exist.", MessageBoxButton.OK);
               return;
             }
             else
             {
-              string name = Path.GetFileName(atena2dImportPath);
-              ImportCommand.Instance.Import(importToolName, name, atena2dImportPath, true);
+              string name = Path.GetFileName(importPath);
+              ImportCommand.Instance.Import(importToolName, name, importPath, true);
             }
           }
           else //batch
           {
-            if (!Directory.Exists(atena2dImportPath))
+            if (!Directory.Exists(importPath))
             {
-              MessageBoxStd.ShowBox(MessageType.Error, "Directory doesn't exist", $"Directory import path \"{atena2dImportPath}\" doesn't exist.", MessageBoxButton.OK);
+              MessageBoxStd.ShowBox(MessageType.Error, "Directory doesn't exist", $"Directory import path \"{importPath}\" doesn't exist.", MessageBoxButton.OK);
               return;
             }
 
@@ -716,10 +716,10 @@ namespace AtenaStudio.Preprocessor
 
             // Only files inside subfolders are imported; files directly in the batch folder are
             // skipped. Extensions are matched case-sensitively, so "x.CC2" is not taken.
-            foreach (var directories in Directory.GetDirectories(atena2dImportPath))
+            foreach (var directory in Directory.GetDirectories(importPath))
             {
-              DirectoryInfo di = new DirectoryInfo(directories);
-              List<string> fileNames = Directory.EnumerateFiles(directories, "*", SearchOption.AllDirectories).Where(s =>
+              DirectoryInfo di = new DirectoryInfo(directory);
+              List<string> fileNames = Directory.EnumerateFiles(directory, "*", SearchOption.AllDirectories).Where(s =>
                 // including case sensitive extension
                 s.EndsWith(batchExt)).ToList();
 
@@ -736,7 +736,7 @@ namespace AtenaStudio.Preprocessor
               }
             }
 
-            ImportBatchRunner runner = new ImportBatchRunner(importers, atena2dImportPath);
+            ImportBatchRunner runner = new ImportBatchRunner(importers, importPath);
             runner.StartRunImporters();
           }
         }
