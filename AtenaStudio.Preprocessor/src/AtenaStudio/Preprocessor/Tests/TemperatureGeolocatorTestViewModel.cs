@@ -490,9 +490,9 @@ namespace AtenaStudio.Preprocessor.Tests
                     }
                 }
 
-                double[] temperatures_typical = tmyDataMoy.Select((v) => (double)v.Hour).ToArray();
+                double[] typical_hours = tmyDataMoy.Select((v) => (double)v.Hour).ToArray();
                 double[] temperatures_typical_series = tmyDataMoy.Select((v) => v.TypicalTemperature).ToArray();
-                if (temperatures_typical.Length == 0)
+                if (typical_hours.Length == 0)
                 {
                     MessageBoxStd.Error("No typical temperature data found for the given date");
                     return;
@@ -512,16 +512,16 @@ namespace AtenaStudio.Preprocessor.Tests
                 delta /= 3600;
                 // T_s is the temperature at the casting time and becomes the first point of the
                 // curve.
-                double T_s = this.LinearInterpolate2D(delta, temperatures_typical, temperatures_typical_series);
+                double T_s = this.LinearInterpolate2D(delta, typical_hours, temperatures_typical_series);
 
                 int k = 0;
                 // k is the first hour after the casting time; with hours 1 to 24 and delta 12, k =
                 // 12, at hour 13.
-                for (k = 0; k < temperatures_typical.Length; k++) if (temperatures_typical[k] > delta) break;
+                for (k = 0; k < typical_hours.Length; k++) if (typical_hours[k] > delta) break;
 
                 // corrigee is the offset from the previous data hour to the casting time; 12:30
                 // gives 0.5.
-                double corrigee = delta - (k > 0 ? temperatures_typical[k - 1] : temperatures_typical[0] - (temperatures_typical[1] - temperatures_typical[0]));
+                double corrigee = delta - (k > 0 ? typical_hours[k - 1] : typical_hours[0] - (typical_hours[1] - typical_hours[0]));
 
                 List<double> T_temperature_series_1year = new List<double>(28);
                 // The day is rotated so that it starts at the first hour after casting and wraps
@@ -536,7 +536,7 @@ namespace AtenaStudio.Preprocessor.Tests
 
                 // The step is taken from the first two hours and is assumed to be the same
                 // throughout, 1 hour for hourly data.
-                double deltaT = temperatures_typical[1] - temperatures_typical[0];
+                double deltaT = typical_hours[1] - typical_hours[0];
                 List<double> TimeHeur = new List<double> { deltaT };
                 for (int i = 1; i < longCourbe_Ts_Finale.Count; i++) TimeHeur.Add(TimeHeur[i - 1] + deltaT);
                 // Times are shifted by corrigee and turned into seconds; with delta 12 and step 1,
