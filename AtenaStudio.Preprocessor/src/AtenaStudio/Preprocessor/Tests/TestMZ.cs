@@ -48,9 +48,9 @@ namespace AtenaStudio.Preprocessor.Tests
         /// </summary>
         public static void CreateSubmenus(MenuItem menuItem)
         {
-            var t = new MenuItem() { Header = "Spiral Curves Test" };
-            t.Click += GmSpiralCurvesTest_Click;
-            menuItem.Items.Add(t);
+            var spiralCurvesItem = new MenuItem() { Header = "Spiral Curves Test" };
+            spiralCurvesItem.Click += GmSpiralCurvesTest_Click;
+            menuItem.Items.Add(spiralCurvesItem);
             var elementTypesItem = new MenuItem() { Header = "Cube with element types" };
             elementTypesItem.Click += CubeWithElementTypesItem_Click;
             menuItem.Items.Add(elementTypesItem);
@@ -78,19 +78,19 @@ namespace AtenaStudio.Preprocessor.Tests
             // to the model.
             var gm1 = new GmPoint(0, 0, 0, null);
             var gm2 = new GmPoint(1, 0, 0, null);
-            // The radius is the distance from the origin to gm2, so x2 = 1.
-            var x2 = gm1.Location.DistanceTo(gm2.Location);
+            // The radius is the distance from the origin to gm2, so radius = 1.
+            var radius = gm1.Location.DistanceTo(gm2.Location);
             // Worked example: 3.3 turns * 2 * pi is about 20.73 rad. That is three full turns plus
             // 0.3 of a turn (108 degrees), so the end point sits at about (-0.31, 0.95).
             var angle = turns * 2 * Math.PI;
             // The end height is slope * turns = 0.5 * 3.3 = 1.65. The end point must match where
             // the spiral actually ends, or the curve's end points will not lie on it.
-            var gm3 = new GmPoint(x2 * Math.Cos(angle), x2 * Math.Sin(angle), slope * turns, null);
+            var gm3 = new GmPoint(radius * Math.Cos(angle), radius * Math.Sin(angle), slope * turns, null);
             DataCenter.Instance.GmPoints.Add(gm2);
             DataCenter.Instance.GmPoints.Add(gm3);
             // The spiral and its two end points use the same radius, slope and turns. Change them
             // together.
-            var c = new CcSpiralCurve(new CcSpiral(CcPlane.WorldXY, x2, slope, turns), gm2.CcPoint, gm3.CcPoint, -1);
+            var c = new CcSpiralCurve(new CcSpiral(CcPlane.WorldXY, radius, slope, turns), gm2.CcPoint, gm3.CcPoint, -1);
             DataCenter.Instance.GmCurves.Add(new GmSpiralCurve(c, null));
             // Link ids are refreshed only after every point and curve has been added.
             DataCenter.Instance.UpdateAllLinkIds();
