@@ -412,12 +412,12 @@ namespace AtenaStudio.Preprocessor.Tests
             testMenu.Items.Add(arcsCompositeLinesReinforcements);
 
 
-            var solidCurveAndPatchCurve30Item = new MenuItem
+            var arcsCompositeArcsReinforcements = new MenuItem
             {
                 Header = "Arcs - composite arc reinforcements"
             };
-            solidCurveAndPatchCurve30Item.Click += Arcs_arcsReinforcementsItem_Click;
-            testMenu.Items.Add(solidCurveAndPatchCurve30Item);
+            arcsCompositeArcsReinforcements.Click += Arcs_arcsReinforcementsItem_Click;
+            testMenu.Items.Add(arcsCompositeArcsReinforcements);
 
 
 

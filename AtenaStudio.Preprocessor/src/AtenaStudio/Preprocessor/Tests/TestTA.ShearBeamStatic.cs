@@ -132,22 +132,22 @@ namespace AtenaStudio.Preprocessor.Tests
          DataCenter.Instance.AmTasks.Add(task);
          // A new task view model provides an active interval, and the last one is configured here
          // as the loading interval.
-         var static1 = new AmTaskViewModel(task, false) { Description = "Static task" }.ActiveIntervals.Last();
-         static1.Name = "Load";
+         var loadInterval = new AmTaskViewModel(task, false) { Description = "Static task" }.ActiveIntervals.Last();
+         loadInterval.Name = "Load";
          // The interval runs in 40 steps with an interval multiplier of 40, and no results are
          // saved for it.
-         static1.NumberOfSteps = 40;
-         static1.IntervalMultiplier = 40;
-         static1.SavingMode = SavingMode.WithoutSaving;
+         loadInterval.NumberOfSteps = 40;
+         loadInterval.IntervalMultiplier = 40;
+         loadInterval.SavingMode = SavingMode.WithoutSaving;
          // Load cases 2, 4 and 10 are the same ones the conditions below are attached to. The
          // supports, the prescribed displacement and the contacts therefore all act during this
          // interval.
          var loadCase = DataCenter.Instance.AmLoadCases[2];
-         static1.AddLoadCaseExecute(loadCase);
+         loadInterval.AddLoadCaseExecute(loadCase);
          loadCase = DataCenter.Instance.AmLoadCases[4];
-         static1.AddLoadCaseExecute(loadCase);
+         loadInterval.AddLoadCaseExecute(loadCase);
          loadCase = DataCenter.Instance.AmLoadCases[10];
-         static1.AddLoadCaseExecute(loadCase);
+         loadInterval.AddLoadCaseExecute(loadCase);
       }
 
       private static void ShearBeam_Static_Conditions()
