@@ -41,7 +41,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
             InterfaceMaterial material = DataCenter.Instance.Materials.OfType<InterfaceMaterial>().Single();
 
             // A 2D interface type of an axisymmetric project has an axisymmetric geometry, under
-            // whose idealisation the writer sets the material (InpGenerator.3.cs).
+            // whose idealisation the writer sets the material (InpGenerator.MaterialsAndElementTypes.cs).
             object before = ActiveState.Idealisation;
             try
             {
