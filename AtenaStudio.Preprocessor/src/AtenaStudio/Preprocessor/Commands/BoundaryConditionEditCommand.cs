@@ -181,8 +181,7 @@ namespace AtenaStudio.Preprocessor.Commands
 						"value",
 					});
 
-				var command = ScriptManager.CreateScript(GetType().Name, parameters, "");
-				return command;
+				return ScriptManager.CreateScript(GetType().Name, parameters, "");
 			}
 			else
 				throw new ArgumentException("Unsupported parameter type.", nameof(parameter));

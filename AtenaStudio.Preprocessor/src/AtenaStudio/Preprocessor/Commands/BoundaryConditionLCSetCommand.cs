@@ -109,8 +109,7 @@ namespace AtenaStudio.Preprocessor.Commands
 						"loadCase",
 					});
 
-				var command = ScriptManager.CreateScript(GetType().Name, parameters, "");
-				return command;
+				return ScriptManager.CreateScript(GetType().Name, parameters, "");
 			}
 			else
 				throw new ArgumentException("Unsupported parameter type.", nameof(parameter));

@@ -253,8 +253,7 @@ namespace AtenaStudio.Preprocessor.Commands {
         public string ToScript(object parameter) {
             if (parameter is IEnumerable<GmCompoundCurve>) {
                 var parameters = ScriptHelper.CreateScriptBodyFromGeometryList(parameter as IEnumerable<GmCompoundCurve>, "curves", false);
-                var script = ScriptManager.CreateScript(GetType().Name, parameters);
-                return script;
+                return ScriptManager.CreateScript(GetType().Name, parameters);
             }
 
             throw new NotImplementedException();

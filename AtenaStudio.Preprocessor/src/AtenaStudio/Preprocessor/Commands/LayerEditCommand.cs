@@ -86,8 +86,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 string args = ConvertHelper.ToStringSeparatedByComma(new object[] { paramSet.Item1.Name, paramSet.Item2.Name, paramSet.Item3.ToString() },
                                                                      new string[] { "name", "parameter", "value" });
 
-                string script = ScriptManager.CreateScript(GetType().Name, args);
-                return script;
+                return ScriptManager.CreateScript(GetType().Name, args);
             }
 
             throw new ArgumentException("Unsupported parameter type.", nameof(parameter));

@@ -137,9 +137,7 @@ namespace AtenaStudio.Preprocessor.Commands {
                         new object[] { settings.Name, paramName, paramValueString },
                         new string[] { "name", "parameter", "value" });
 
-                string functionNameString = GetType().Name;
-                string scriptCode = ScriptManager.CreateScript(functionNameString, paramsString);
-                return scriptCode;
+                return ScriptManager.CreateScript(GetType().Name, paramsString);
             }
             else {
                 throw new NotSupportedException();

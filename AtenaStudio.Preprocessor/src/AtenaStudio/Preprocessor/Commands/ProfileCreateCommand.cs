@@ -82,8 +82,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         public override Boolean CanExecute(Object parameter)
         {
-            Boolean result = base.CanExecute(parameter);
-            return result;
+            return base.CanExecute(parameter);
         }
 
         public override void Undo(CommandStamp stamp)
