@@ -62,18 +62,16 @@ namespace AtenaStudio.Preprocessor.Commands {
         /// </summary>
         public string ToScript(object parameter) {
             if ( parameter is Tuple<Material, TemplateGenerator<Material>> ) {
-                Tuple<Material, TemplateGenerator<Material>> genTemplateParam_2 = parameter as Tuple<Material, TemplateGenerator<Material>>;
+                Tuple<Material, TemplateGenerator<Material>> materialAndSubGenerator = parameter as Tuple<Material, TemplateGenerator<Material>>;
 
                 string paramsString;
                 paramsString = ConvertHelper.ToStringSeparatedByComma(
                         new object[] {
-                            genTemplateParam_2.Item1.Name,
-                            genTemplateParam_2.Item2.Name },
+                            materialAndSubGenerator.Item1.Name,
+                            materialAndSubGenerator.Item2.Name },
                         new string[] { "material", "subGenerator" });
 
-                string functionNameString = GetType().Name;
-                string scriptCode = ScriptManager.CreateScript(functionNameString, paramsString);
-                return scriptCode;
+                return ScriptManager.CreateScript(GetType().Name, paramsString);
             }
             else {
                 throw new NotSupportedException();

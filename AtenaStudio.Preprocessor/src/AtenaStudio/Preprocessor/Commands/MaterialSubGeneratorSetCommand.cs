@@ -65,21 +65,19 @@ namespace AtenaStudio.Preprocessor.Commands {
         /// </summary>
         public string ToScript(object parameter) {
             if ( parameter is Tuple<GeneratorTemplateParameter<Material>, string> ) {
-                Tuple<GeneratorTemplateParameter<Material>, string> genTemplateParam_2 = parameter as Tuple<GeneratorTemplateParameter<Material>, string>;
+                Tuple<GeneratorTemplateParameter<Material>, string> parameterAndSubGenerator = parameter as Tuple<GeneratorTemplateParameter<Material>, string>;
 
                 string paramsString;
                 paramsString = ConvertHelper.ToStringSeparatedByComma(
                         new object[] {
-                            genTemplateParam_2.Item1.ParentObject.Name,
-                            genTemplateParam_2.Item1.Name,
-                            genTemplateParam_2.Item2 },
+                            parameterAndSubGenerator.Item1.ParentObject.Name,
+                            parameterAndSubGenerator.Item1.Name,
+                            parameterAndSubGenerator.Item2 },
                         new string[] { "material", "parameter", "subGenerator" });
 
                 // The function name is the class name, so renaming this class changes the recorded
                 // script and stops older scripts from resolving to this command.
-                string functionNameString = GetType().Name;
-                string scriptCode = ScriptManager.CreateScript(functionNameString, paramsString);
-                return scriptCode;
+                return ScriptManager.CreateScript(GetType().Name, paramsString);
             }
             else {
                 throw new NotSupportedException();
