@@ -1295,7 +1295,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         protected override void processScript<T>(T parameter)
         {
-            var parameters = (object)parameter as Tuple<EntitiesRotateMethods, EntitiesGroup, GmPoint, GmPoint, GmPoint, ValueOrExpression,
+            var parameters = parameter as Tuple<EntitiesRotateMethods, EntitiesGroup, GmPoint, GmPoint, GmPoint, ValueOrExpression,
             int, Tuple<bool, bool, bool, bool, bool, bool, AssignItemsEnum>>;
 
             EntitiesRotateMethods method = parameters.Item1;

@@ -1302,7 +1302,7 @@ namespace AtenaStudio.Preprocessor.Commands
         /// </summary>
         protected override void processScript<T>(T parameter)
         {
-            var data = (object)parameter as Tuple<EntitiesTranslateMethods, EntitiesGroup, GmPoint, GmPoint, ValueOrExpression, int, bool,
+            var data = parameter as Tuple<EntitiesTranslateMethods, EntitiesGroup, GmPoint, GmPoint, ValueOrExpression, int, bool,
                                             Tuple<bool, bool, bool, bool, bool, AssignItemsEnum>>;
 
             var method = data.Item1;
