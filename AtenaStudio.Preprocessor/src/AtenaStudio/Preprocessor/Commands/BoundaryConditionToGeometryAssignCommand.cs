@@ -162,17 +162,17 @@ namespace AtenaStudio.Preprocessor.Commands
             // TryParseScript gives an empty string.
             if (parameter is Tuple<AmCondition, IEnumerable<IProjectEntity>>)
             {
-                Tuple<AmCondition, IEnumerable<IProjectEntity>> tu = parameter as Tuple<AmCondition, IEnumerable<IProjectEntity>>;
+                Tuple<AmCondition, IEnumerable<IProjectEntity>> conditionAndGeometry = parameter as Tuple<AmCondition, IEnumerable<IProjectEntity>>;
 
-                var points = tu.Item2.OfType<GmPoint>();
-                var curves = tu.Item2.OfType<GmCurve>();
-                var surfaces = tu.Item2.OfType<GmSurface>();
-                var solids = tu.Item2.OfType<GmSolid>();
+                var points = conditionAndGeometry.Item2.OfType<GmPoint>();
+                var curves = conditionAndGeometry.Item2.OfType<GmCurve>();
+                var surfaces = conditionAndGeometry.Item2.OfType<GmSurface>();
+                var solids = conditionAndGeometry.Item2.OfType<GmSolid>();
 
                 // The condition name comes first, followed by the four geometry groups in the
                 // order TryParseScript reads them; changing this order breaks replay of existing
                 // scripts.
-                string script = ConvertHelper.ToStringSeparatedByComma<object>(new object[] { tu.Item1.Name }, new string[] { "name" }, new bool[1], true, -1, null);
+                string script = ConvertHelper.ToStringSeparatedByComma<object>(new object[] { conditionAndGeometry.Item1.Name }, new string[] { "name" }, new bool[1], true, -1, null);
                 script += ScriptHelper.CreateScriptBodyFromGeometryList(points, "points");
                 script += ScriptHelper.CreateScriptBodyFromGeometryList(curves, "curves");
                 script += ScriptHelper.CreateScriptBodyFromGeometryList(surfaces, "surfaces");
@@ -279,9 +279,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
         protected sealed override void processScript<T>(T parameter)
         {
-            var tu = (object)parameter as Tuple<AmCondition, List<IProjectEntity>>;
+            var conditionAndGeometry = parameter as Tuple<AmCondition, List<IProjectEntity>>;
             // Uses the stamp of the running script so the whole script undoes as one step.
-            assignGeometryToCondition(tu.Item1, tu.Item2.OfType<GmObject>(), ActiveState.StampOfScriptExecuteCommand, true);
+            assignGeometryToCondition(conditionAndGeometry.Item1, conditionAndGeometry.Item2.OfType<GmObject>(), ActiveState.StampOfScriptExecuteCommand, true);
             Exit();
         }
 
@@ -347,18 +347,18 @@ namespace AtenaStudio.Preprocessor.Commands
                 _condition.Id > 0 &&
                 _condition is AmFixedContact)
             {
-                var tmp = _condition as AmFixedContact;
-                if (tmp.TypeOfCondition == BcMasterSlave.Master)
+                var fixedContact = _condition as AmFixedContact;
+                if (fixedContact.TypeOfCondition == BcMasterSlave.Master)
                 {
                     _condition = null;
 
                     // The clone inherits the master's settings and load case; only its role and
                     // automatic name differ.
-                    var cc = tmp.CreateClone(Base.CloneTypes.WithoutLinks) as AmFixedContact;
-                    cc.TypeOfCondition = BcMasterSlave.Slave;
-                    cc.Name = cc.GetAutomaticName();
+                    var slaveContact = fixedContact.CreateClone(Base.CloneTypes.WithoutLinks) as AmFixedContact;
+                    slaveContact.TypeOfCondition = BcMasterSlave.Slave;
+                    slaveContact.Name = slaveContact.GetAutomaticName();
 
-                    BoundaryConditionCreateCommand.Instance.Execute(new Tuple<AmCondition, AmLoadCase>(cc, tmp.LoadCase));
+                    BoundaryConditionCreateCommand.Instance.Execute(new Tuple<AmCondition, AmLoadCase>(slaveContact, fixedContact.LoadCase));
                 }
             }
             else

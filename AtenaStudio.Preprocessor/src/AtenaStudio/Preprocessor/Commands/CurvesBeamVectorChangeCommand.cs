@@ -284,10 +284,10 @@ namespace AtenaStudio.Preprocessor.Commands
 
 		protected override void processScript<T>(T parameter)
 		{
-			// Assumes DoExecute already checked the tuple type; any other parameter would make nps
+			// Assumes DoExecute already checked the tuple type; any other parameter would make curvesAndBeamVector
 			// null.
-			Tuple<IEnumerable<GmSimpleCurve>, CcVectorVxDef, CcDirection, CcVector3d> nps = (object)parameter as Tuple<IEnumerable<GmSimpleCurve>, CcVectorVxDef, CcDirection, CcVector3d>;
-			this.changeBeamVectorOfCurves(nps.Item1, nps.Item2, nps.Item3, nps.Item4, ActiveState.StampOfScriptExecuteCommand);
+			Tuple<IEnumerable<GmSimpleCurve>, CcVectorVxDef, CcDirection, CcVector3d> curvesAndBeamVector = parameter as Tuple<IEnumerable<GmSimpleCurve>, CcVectorVxDef, CcDirection, CcVector3d>;
+			this.changeBeamVectorOfCurves(curvesAndBeamVector.Item1, curvesAndBeamVector.Item2, curvesAndBeamVector.Item3, curvesAndBeamVector.Item4, ActiveState.StampOfScriptExecuteCommand);
 			this.Exit();
 		}
 

@@ -44,30 +44,30 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter is Tuple<string, object>)
             {
                 var item = parameter as Tuple<string, object>;
-                string p1 = item.Item1;
-                object p2 = item.Item2;
-                string par = ConvertHelper.ToStringSeparatedByComma(
-                    new object[] { p1, p2}, new string[] { "parameter", "value" });
-                return ScriptManager.CreateScript(GetType().Name, par);
+                string parameterName = item.Item1;
+                object value = item.Item2;
+                string args = ConvertHelper.ToStringSeparatedByComma(
+                    new object[] { parameterName, value}, new string[] { "parameter", "value" });
+                return ScriptManager.CreateScript(GetType().Name, args);
             }
             if (parameter is Tuple<string, object, int>)
             {
                 var item = parameter as Tuple<string, object, int>;
-                string p1 = item.Item1;
-                object p2 = item.Item2;
-                int p3 = item.Item3;
-                string par = ConvertHelper.ToStringSeparatedByComma(
-                    new object[] { p1, p2, p3 }, new string[] { "parameter", "value", "index" });
-                return ScriptManager.CreateScript(GetType().Name, par);
+                string parameterName = item.Item1;
+                object value = item.Item2;
+                int index = item.Item3;
+                string args = ConvertHelper.ToStringSeparatedByComma(
+                    new object[] { parameterName, value, index }, new string[] { "parameter", "value", "index" });
+                return ScriptManager.CreateScript(GetType().Name, args);
             }
             if (parameter is Tuple<string, bool>)
             {
                 var item = parameter as Tuple<string, bool>;
-                string p1 = item.Item1;
-                bool p2 = item.Item2;
-                string par = ConvertHelper.ToStringSeparatedByComma(
-                    new object[] { p1, p2 }, new string[] { "parameter", "isEnabled" });
-                return ScriptManager.CreateScript(GetType().Name, par);
+                string parameterName = item.Item1;
+                bool isEnabled = item.Item2;
+                string args = ConvertHelper.ToStringSeparatedByComma(
+                    new object[] { parameterName, isEnabled }, new string[] { "parameter", "isEnabled" });
+                return ScriptManager.CreateScript(GetType().Name, args);
             }
             else
                 throw new NotImplementedException();

@@ -277,13 +277,13 @@ namespace AtenaStudio.Preprocessor.Commands
 
 		protected override void processScript<T>(T parameter)
 		{
-			var sss = parameter as Tuple<GmSurface, List<GmSimpleCurve>>;
+			var surfaceAndCurves = parameter as Tuple<GmSurface, List<GmSimpleCurve>>;
 
 			// Script replay uses the stamp of the running script command, so everything it creates
 			// is undone together with that command.
-			if (CmdHelperFunctions.TrimSurface(sss.Item1, sss.Item2, ActiveState.StampOfScriptExecuteCommand) is not null)
+			if (CmdHelperFunctions.TrimSurface(surfaceAndCurves.Item1, surfaceAndCurves.Item2, ActiveState.StampOfScriptExecuteCommand) is not null)
 			{
-				var script = ToScript(new Tuple<GmSurface, List<GmSimpleCurve>>(sss.Item1, sss.Item2));				
+				var script = ToScript(new Tuple<GmSurface, List<GmSimpleCurve>>(surfaceAndCurves.Item1, surfaceAndCurves.Item2));				
 				ScriptManager.Instance.ScriptHistory.AddScript(script);
 				RaiseForceToRedraw(null);
 			}
