@@ -148,8 +148,7 @@ namespace AtenaStudio.Preprocessor.INP
                 }
                 else
                 {
-                    int ppp = elType.GeometryInpId;
-                    sb.AppendLine(elType.Geometry.InpString(ppp));
+                    sb.AppendLine(elType.Geometry.InpString(elType.GeometryInpId));
                 }
             }
         }
@@ -426,8 +425,7 @@ namespace AtenaStudio.Preprocessor.INP
                             {
                                 // Reinforcement geometry passes true as the second flag so its
                                 // selection name matches the reinforcement naming.
-                                var st = el.T3dSelectionName(false, el.ElementType is REType ? true : false);
-                                sb.FormatAppendLine("   SOFT INSERT \"{0}\"", st);
+                                sb.FormatAppendLine("   SOFT INSERT \"{0}\"", el.T3dSelectionName(false, el.ElementType is REType ? true : false));
                             }
                             sb.AppendLine();
                         }

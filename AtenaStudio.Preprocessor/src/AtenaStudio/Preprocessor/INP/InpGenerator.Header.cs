@@ -116,7 +116,7 @@ namespace AtenaStudio.Preprocessor.INP
       // The title is joined into the format string itself, so any brace in the title is read as a
       // format item and can make formatting throw. Both {0} items pad the same single space
       // argument to the computed widths.
-      stringBuilder.FormatInvariantAppendLine("// == {0," + width.ToString() + "} " + title + "  {0," + width2.ToString() + "} ==", (object)" ");
+      stringBuilder.FormatInvariantAppendLine("// == {0," + width.ToString() + "} " + title + "  {0," + width2.ToString() + "} ==", " ");
       stringBuilder.AppendLine("// ==============================================================================================");
       return stringBuilder.ToString();
     }

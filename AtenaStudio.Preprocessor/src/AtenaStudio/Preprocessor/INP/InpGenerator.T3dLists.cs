@@ -67,7 +67,7 @@ public sealed partial class InpGenerator : ObservableObject
             // through its parent surfaces and a point through its parent curves. A null or empty
             // accepted-id list always fails, so solids and interfaces, which pass null, depend
             // only on their own state.
-            Predicate<(GmObject geometry, List<int> allParentIds)> day = delegate ((GmObject geometry, List<int> allParentIds) funcPair)
+            Predicate<(GmObject geometry, List<int> allParentIds)> passesThroughParent = delegate ((GmObject geometry, List<int> allParentIds) funcPair)
 			{
 				if (allParentIds == null || allParentIds.Count == 0)
                     return false;
@@ -105,7 +105,7 @@ public sealed partial class InpGenerator : ObservableObject
                     return true;
 
                 // ili
-                return day(pair); 
+                return passesThroughParent(pair); 
             }
 			else if (geometryFilter == T3dGeometryFilter.OnlyFrozenVisible)
 			{
@@ -118,7 +118,7 @@ public sealed partial class InpGenerator : ObservableObject
                     return true;
 
                 // ili
-                return day(pair);
+                return passesThroughParent(pair);
 			}
 			else if (geometryFilter == T3dGeometryFilter.OnlySelectedVisible)
 			{
@@ -131,7 +131,7 @@ public sealed partial class InpGenerator : ObservableObject
                     return true;
 
                 // ili
-                return day(pair);
+                return passesThroughParent(pair);
 			}
 
             // All_Not_Frozen
@@ -144,7 +144,7 @@ public sealed partial class InpGenerator : ObservableObject
                     return true;
 
                 // ili
-                return day(pair);
+                return passesThroughParent(pair);
             }
 
             // cisto radi detachovanja

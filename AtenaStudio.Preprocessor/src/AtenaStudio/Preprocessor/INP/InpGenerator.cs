@@ -602,16 +602,16 @@ namespace AtenaStudio.Preprocessor.INP
 			inpText.AppendLine(InsertTitle("Macro elements block"));
 
 			var solidsCount = mEleSolids.Count();
-			var jj = 0;
+			var writtenSolidsCount = 0;
 			foreach (var solid in mEleSolids)
 			{
 				inpText.AppendLine(solid.T3dString(isPreview));
-				jj++;
+				writtenSolidsCount++;
 
 				// The percentage uses floating-point division before truncation. For example, 3 of
 				// 4 solids gives (int)(100 * 0.75) = 75. Integer division would give 0 until the
 				// last solid.
-				worker?.ReportProgress((int)(100 * (jj / (double)solidsCount)), actionName);
+				worker?.ReportProgress((int)(100 * (writtenSolidsCount / (double)solidsCount)), actionName);
 			}
 
 			inpText.AppendLine();
