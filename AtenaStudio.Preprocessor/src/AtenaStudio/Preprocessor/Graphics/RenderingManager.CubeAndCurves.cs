@@ -394,8 +394,8 @@ namespace AtenaStudio.Preprocessor.Graphics
             Vector4d originWin = default;
             // If the origin cannot be projected to window coordinates, no axis is drawn; the early
             // return comes before any matrix push, so the modelview stack stays balanced.
-            if (!CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d((double)system.Origin.X,
-                (double)system.Origin.Y, (double)system.Origin.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out originWin))
+            if (!CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d(system.Origin.X,
+                system.Origin.Y, system.Origin.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out originWin))
                 return;
 
             Color4 colorRed = new Color4(red.R, red.G, red.B, red.A);
@@ -476,7 +476,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     // This return leaves the whole method, not just this curve: one midpoint that
                     // fails to project skips the arrows of every curve after it in the dictionary.
                     // Nothing has been pushed yet, so the matrix stack stays balanced.
-                    if (!CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d((double)curveMidPoint.X, (double)curveMidPoint.Y, (double)curveMidPoint.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out originWin)) return;
+                    if (!CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d(curveMidPoint.X, curveMidPoint.Y, curveMidPoint.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out originWin)) return;
 
                     GL.MatrixMode(MatrixMode.Modelview);
                     GL.PushMatrix();

@@ -340,8 +340,8 @@ namespace AtenaStudio.Preprocessor.Graphics
                 return;
 
             Vector4 viewport = PreScene.Camera.Viewport;
-            float width = (float)viewport[2];
-            float height = (float)viewport[3];
+            float width = viewport[2];
+            float height = viewport[3];
             var scale = 60f;
             var translate = 60f;
             var depth = -40f;

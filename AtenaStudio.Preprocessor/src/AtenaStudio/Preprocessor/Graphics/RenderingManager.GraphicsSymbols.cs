@@ -461,10 +461,9 @@ namespace AtenaStudio.Preprocessor.Graphics
             var viewport = PreScene.Camera.Viewport;
             var mvpMatrix = PreScene.Camera.MVPMatrix;
             Vector4d winVec;
-            double b = symbolsScale;
 
             // get world coordinates of the position. XY is not relevant for now, only winVec.Z is used for determining new X and Y counterparts
-            bool result = CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d((double)position.X, (double)position.Y, (double)position.Z, 1), mvpMatrix, viewport, out winVec);
+            bool result = CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d(position.X, position.Y, position.Z, 1), mvpMatrix, viewport, out winVec);
             if (!result)
                 return; // don't draw items behind the camera
 
@@ -473,7 +472,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             // The scale is taken from the caller's symbol size, so the symbol keeps the same pixel
             // size whatever the zoom. objA is not used here because the real position is
             // translated below.
-            var scaleFactor = GetWorldScaleForPixel(winVec, b, PreScene.Camera.InverseMVPMatrix, viewport, out objA);
+            var scaleFactor = GetWorldScaleForPixel(winVec, symbolsScale, PreScene.Camera.InverseMVPMatrix, viewport, out objA);
 
             GL.MatrixMode(MatrixMode.Modelview);
             GL.PushMatrix();
@@ -484,7 +483,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             if (keepFrontView)
             {
                 // the transformation (scaling) has to be applied to the position of the symbol - only translate, then scale, no rotation
-                var positionToCameraPos = Vector4d.Transform(new Vector4d((double)position.X, (double)position.Y, (double)position.Z, 1), PreScene.Camera.MVMatrix);
+                var positionToCameraPos = Vector4d.Transform(new Vector4d(position.X, position.Y, position.Z, 1), PreScene.Camera.MVMatrix);
                 GL.Translate(positionToCameraPos.X, positionToCameraPos.Y, positionToCameraPos.Z);
             }
             else
@@ -607,7 +606,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                 if (lcsAtPos != null)
                 {
                     CcPoint3d posAtLine = lcsAtPos.Origin;
-                    CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d((double)posAtLine.X, (double)posAtLine.Y, (double)posAtLine.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out posWin);
+                    CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d(posAtLine.X, posAtLine.Y, posAtLine.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out posWin);
                     // Positions outside the viewport in window pixels are skipped. The viewport
                     // vector holds width in Z and height in W.
                     if (posWin.X < 0 || posWin.X > viewPort.Z || posWin.Y < 0 || posWin.Y > viewPort.W)
@@ -651,7 +650,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                     var p = simpleCurve.PointAtNormalized(parametricPositions[i]);
                     //check if point is behind the camera
-                    CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d((double)p.X, (double)p.Y, (double)p.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out posWin);
+                    CcProjectionMatrix.TransformObjectCoordsToWindow(new Vector4d(p.X, p.Y, p.Z, 1), PreScene.Camera.MVPMatrix, PreScene.Camera.Viewport, out posWin);
                 }
                 else
                 {
@@ -661,9 +660,8 @@ namespace AtenaStudio.Preprocessor.Graphics
                 }
 
                 GL.PushMatrix();
-                var b = symbolsScale;
                 Vector4d objA;
-                var scaleFactor = GetWorldScaleForPixel(posWin, b, PreScene.Camera.InverseMVPMatrix, viewPort, out objA);
+                var scaleFactor = GetWorldScaleForPixel(posWin, symbolsScale, PreScene.Camera.InverseMVPMatrix, viewPort, out objA);
 
                 // The symbol is placed at the unprojected window position, which matches the curve
                 // point up to precision.
@@ -813,9 +811,8 @@ namespace AtenaStudio.Preprocessor.Graphics
 
                     GL.PushMatrix();
 
-                    var b = symbolsScale;
                     Vector4d objA;
-                    var scaleFactor = GetWorldScaleForPixel(winVec, b, PreScene.Camera.InverseMVPMatrix, viewport, out objA);
+                    var scaleFactor = GetWorldScaleForPixel(winVec, symbolsScale, PreScene.Camera.InverseMVPMatrix, viewport, out objA);
 
                     bool keepFrontView = keepFrontViewIfNeeded(projectObject);
                     if (keepFrontView)

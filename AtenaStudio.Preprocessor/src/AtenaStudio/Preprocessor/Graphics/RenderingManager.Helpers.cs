@@ -55,12 +55,11 @@ namespace AtenaStudio.Preprocessor.Graphics
                 GL.MatrixMode(MatrixMode.Modelview);
                 GL.PushMatrix();
 
-                double defaultScale = symbolsScale;
                 // Converts the window point back to world coordinates and returns the scale that
                 // makes the symbol cover the requested size in pixels at that depth.
                 double worldScale = GetWorldScaleForPixel(
                     new Vector4d(currentX, currentY, currentZ, 1),
-                    defaultScale,
+                    symbolsScale,
                     PreScene.Camera.InverseMVPMatrix,
                     viewport,
                     out Vector4d worldCurrentP);
