@@ -265,16 +265,16 @@ namespace AtenaStudio.Preprocessor.Graphics
         /// </summary>
         public static void GetColorFromId(int id, SelectionEntityType entityType, out float r, out float g, out float b, out float a)
         {
-            var temp_B = (id & 0xFF);
-            var temp_G = (id & 0xFF00) >> 8;
-            var temp_R = (id & 0xFF0000) >> 16;
+            var lowByte = (id & 0xFF);
+            var middleByte = (id & 0xFF00) >> 8;
+            var highByte = (id & 0xFF0000) >> 16;
             // The whole enum value goes into alpha, so type flags above 255 do not round-trip
             // through the colour buffer.
-            var temp_A = (int)entityType;
-            r = temp_B / 255.0f;
-            g = temp_G / 255.0f;
-            b = temp_R / 255.0f;
-            a = temp_A / 255.0f;
+            var typeValue = (int)entityType;
+            r = lowByte / 255.0f;
+            g = middleByte / 255.0f;
+            b = highByte / 255.0f;
+            a = typeValue / 255.0f;
         }
 
         public static SelectionEntityType MapToSelectionEntityType(GmObjectType gmObjectType)
