@@ -46,29 +46,29 @@ namespace AtenaStudio.Preprocessor.UserInterface {
 
             foreach (var item in items) {
                 if (item is IProjectEntity) {
-                    var temp = item as AmTask;
-                    if (temp != null && DataCenter.Instance.AmTasks.ContainsKey(temp.Id)) {
-                        addedOrRemovedFlag |= DataCenter.Instance.AmTasks[temp.Id].SetSelected(selectStatus);
+                    var amTask = item as AmTask;
+                    if (amTask != null && DataCenter.Instance.AmTasks.ContainsKey(amTask.Id)) {
+                        addedOrRemovedFlag |= DataCenter.Instance.AmTasks[amTask.Id].SetSelected(selectStatus);
                     }
-                    var temp1 = item as AmCondition;
-                    if (temp1 != null && DataCenter.Instance.AmConditions.ContainsKey(temp1.Id)) {
-                        addedOrRemovedFlag |= DataCenter.Instance.AmConditions[temp1.Id].SetSelected(selectStatus);
+                    var amCondition = item as AmCondition;
+                    if (amCondition != null && DataCenter.Instance.AmConditions.ContainsKey(amCondition.Id)) {
+                        addedOrRemovedFlag |= DataCenter.Instance.AmConditions[amCondition.Id].SetSelected(selectStatus);
                     }
-                    var temp2 = item as AmLoadCase;
-                    if (temp2 != null && DataCenter.Instance.AmLoadCases.ContainsKey(temp2.Id)) {
-                        addedOrRemovedFlag |= DataCenter.Instance.AmLoadCases[temp2.Id].SetSelected(selectStatus);
+                    var amLoadCase = item as AmLoadCase;
+                    if (amLoadCase != null && DataCenter.Instance.AmLoadCases.ContainsKey(amLoadCase.Id)) {
+                        addedOrRemovedFlag |= DataCenter.Instance.AmLoadCases[amLoadCase.Id].SetSelected(selectStatus);
                     }
-                    var temp3 = item as AmMonitor;
-                    if (temp3 != null && DataCenter.Instance.AmMonitors.ContainsKey(temp3.Id)) {
-                        addedOrRemovedFlag |= DataCenter.Instance.AmMonitors[temp3.Id].SetSelected(selectStatus);
+                    var amMonitor = item as AmMonitor;
+                    if (amMonitor != null && DataCenter.Instance.AmMonitors.ContainsKey(amMonitor.Id)) {
+                        addedOrRemovedFlag |= DataCenter.Instance.AmMonitors[amMonitor.Id].SetSelected(selectStatus);
                     }
-                    var temp4 = item as AmParameters;
-                    if (temp4 != null && DataCenter.Instance.AmParameters.ContainsKey(temp4.Id)) {
-                        addedOrRemovedFlag |= DataCenter.Instance.AmParameters[temp4.Id].SetSelected(selectStatus);
+                    var amParameters = item as AmParameters;
+                    if (amParameters != null && DataCenter.Instance.AmParameters.ContainsKey(amParameters.Id)) {
+                        addedOrRemovedFlag |= DataCenter.Instance.AmParameters[amParameters.Id].SetSelected(selectStatus);
                     }
-                    var temp5 = item as AmFunction;
-                    if (temp5 != null && DataCenter.Instance.AmFunctions.ContainsKey(temp5.Id)) {
-                        addedOrRemovedFlag |= DataCenter.Instance.AmFunctions[temp5.Id].SetSelected(selectStatus);
+                    var amFunction = item as AmFunction;
+                    if (amFunction != null && DataCenter.Instance.AmFunctions.ContainsKey(amFunction.Id)) {
+                        addedOrRemovedFlag |= DataCenter.Instance.AmFunctions[amFunction.Id].SetSelected(selectStatus);
                     }
 
                 }
