@@ -447,55 +447,55 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     if (viewports.Count() > 0)
                     {
                         var geometries = addedItems.OfType<GmObject>();
-                        List<string> tmp = new List<string>();
+                        List<string> hiddenKinds = new List<string>();
                         if (geometries.Any(g => g.GmObjectType == GmObjectType.Point))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowPoints))
                             {
-                                tmp.Add("points");
+                                hiddenKinds.Add("points");
                             }
                         }
                         if (geometries.Any(g => g.GmObjectType == GmObjectType.Curve))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowCurves))
                             {
-                                tmp.Add("curves");
+                                hiddenKinds.Add("curves");
                             }
                         }
                         if (geometries.Any(g => g.GmObjectType == GmObjectType.Surface))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowSurfaces))
                             {
-                                tmp.Add("surfaces");
+                                hiddenKinds.Add("surfaces");
                             }
                         }
                         if (geometries.Any(g => g.GmObjectType == GmObjectType.Solid))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowSolids))
                             {
-                                tmp.Add("solids");
+                                hiddenKinds.Add("solids");
                             }
                         }
                         if (geometries.Any(g => g.GmObjectType == GmObjectType.Interface2d))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowInterfaces2d))
                             {
-                                tmp.Add("interfaces 2d");
+                                hiddenKinds.Add("interfaces 2d");
                             }
                         }
                         if (geometries.Any(g => g.GmObjectType == GmObjectType.Interface3d))
                         {
                             if (viewports.All(mv => !mv.PreScene.Settings.ShowInterfaces3d))
                             {
-                                tmp.Add("interfaces 3d");
+                                hiddenKinds.Add("interfaces 3d");
                             }
                         }
-                        if (tmp.Count > 0)
+                        if (hiddenKinds.Count > 0)
                         {
                             // The hidden kinds are joined into one message, for example points and
                             // solids become "points, solids". The same text fills both
                             // placeholders of the message.
-                            string msg = tmp.ToArray().ToStringSeparatedByComma();
+                            string msg = hiddenKinds.ToArray().ToStringSeparatedByComma();
                             MessageBoxStd.Show(MessageType.Information,
                                 string.Format("Hidden {0} in all viewports", msg),
                                 string.Format("Selected {0} are invisible, because all viewports have {0} hidden.", msg));
@@ -1659,13 +1659,13 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     {
                         if (e.Name.ToString() == "RecentProject")
                         {
-                            var fp = e.Attribute("filepath");
-                            var at = e.Attribute("analysisType");
-                            if (fp != null && at != null)
+                            var filepathAttribute = e.Attribute("filepath");
+                            var analysisTypeAttribute = e.Attribute("analysisType");
+                            if (filepathAttribute != null && analysisTypeAttribute != null)
                             {
-                                string filepath = fp.Value;
+                                string filepath = filepathAttribute.Value;
                                 AnalysisType analysisType;
-                                if (File.Exists(filepath) && Enum.TryParse(at.Value, out analysisType))
+                                if (File.Exists(filepath) && Enum.TryParse(analysisTypeAttribute.Value, out analysisType))
                                 {
                                     DataCenter.Instance.RecentProjects.Add(filepath, analysisType);
                                 }
@@ -1725,12 +1725,12 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     {
                         if (e.Name.ToString() == "RecentImport")
                         {
-                            var attr1 = e.Attribute("filepath");
-                            var attr2 = e.Attribute("importType");
-                            if (attr1 != null && attr2 != null)
+                            var filepathAttribute = e.Attribute("filepath");
+                            var importTypeAttribute = e.Attribute("importType");
+                            if (filepathAttribute != null && importTypeAttribute != null)
                             {
-                                string filepath = attr1.Value;
-                                string importType = attr2.Value;
+                                string filepath = filepathAttribute.Value;
+                                string importType = importTypeAttribute.Value;
                                 if (File.Exists(filepath))
                                 {
                                     DataCenter.Instance.RecentImports.Add(filepath, importType);
