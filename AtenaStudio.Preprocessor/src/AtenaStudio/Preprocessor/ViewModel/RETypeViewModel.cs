@@ -1717,78 +1717,78 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 // The Id check keeps the current function from appearing twice, since it is
                 // inserted at the front separately.
-                var fbs = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForBondStrength.Id &&
+                var availableFunctions = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForBondStrength.Id &&
                   f.HorizontalSeries.Quantity == FunctionForBondStrength.HorizontalSeries.Quantity &&
                   f.VerticalSeries.Count == 1 && f.VerticalSeries[0].Quantity == FunctionForBondStrength.VerticalSeries[0].Quantity).ToList();
-                fbs.Insert(0, FunctionForBondStrength);
-                AvailableFunctionsForBondStrength = fbs.ToArray();
+                availableFunctions.Insert(0, FunctionForBondStrength);
+                AvailableFunctionsForBondStrength = availableFunctions.ToArray();
             }
 
             //Function for temparture influence 
             if (FunctionForTemperature != null)
             {
-                var fbs = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForTemperature.Id &&
+                var availableFunctions = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForTemperature.Id &&
                   f.HorizontalSeries.Quantity == FunctionForTemperature.HorizontalSeries.Quantity &&
                   f.VerticalSeries.Count == 1 && f.VerticalSeries[0].Quantity == FunctionForTemperature.VerticalSeries[0].Quantity).ToList();
-                fbs.Insert(0, FunctionForTemperature);
-                AvailableFunctionsForTemperature = fbs.ToArray();
+                availableFunctions.Insert(0, FunctionForTemperature);
+                AvailableFunctionsForTemperature = availableFunctions.ToArray();
             }
 
             //Function for corroosion influence 
             if (FunctionForCorrosion != null)
             {
-                var fbs = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForCorrosion.Id &&
+                var availableFunctions = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForCorrosion.Id &&
                   f.HorizontalSeries.Quantity == FunctionForCorrosion.HorizontalSeries.Quantity &&
                   f.VerticalSeries.Count == 1 && f.VerticalSeries[0].Quantity == FunctionForCorrosion.VerticalSeries[0].Quantity).ToList();
-                fbs.Insert(0, FunctionForCorrosion);
-                AvailableFunctionsForCorrosion = fbs.ToArray();
+                availableFunctions.Insert(0, FunctionForCorrosion);
+                AvailableFunctionsForCorrosion = availableFunctions.ToArray();
             }
 
             //Function for location influence 
             if (FunctionForLocation != null)
             {
-                var fbs = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForLocation.Id &&
+                var availableFunctions = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForLocation.Id &&
                   f.HorizontalSeries.Quantity == FunctionForLocation.HorizontalSeries.Quantity &&
                   f.VerticalSeries.Count == 1 && f.VerticalSeries[0].Quantity == FunctionForLocation.VerticalSeries[0].Quantity).ToList();
-                fbs.Insert(0, FunctionForLocation);
-                AvailableFunctionsForLocation = fbs.ToArray();
+                availableFunctions.Insert(0, FunctionForLocation);
+                AvailableFunctionsForLocation = availableFunctions.ToArray();
             }
 
             //Function for aging influence 
             if (FunctionForAging != null)
             {
-                var fbs = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForAging.Id &&
+                var availableFunctions = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForAging.Id &&
                   f.HorizontalSeries.Quantity == FunctionForAging.HorizontalSeries.Quantity &&
                   f.VerticalSeries.Count == 1 && f.VerticalSeries[0].Quantity == FunctionForAging.VerticalSeries[0].Quantity).ToList();
-                fbs.Insert(0, FunctionForAging);
-                AvailableFunctionsForAging = fbs.ToArray();
+                availableFunctions.Insert(0, FunctionForAging);
+                AvailableFunctionsForAging = availableFunctions.ToArray();
             }
             //Function for radiation time
             if (FunctionForRadiationTime != null)
             {
-                var fbs = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForRadiationTime.Id &&
+                var availableFunctions = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForRadiationTime.Id &&
                   f.HorizontalSeries.Quantity == FunctionForRadiationTime.HorizontalSeries.Quantity &&
                   f.VerticalSeries.Count == 1 && f.VerticalSeries[0].Quantity == FunctionForRadiationTime.VerticalSeries[0].Quantity).ToList();
-                fbs.Insert(0, FunctionForRadiationTime);
-                AvailableFunctionsForRadiationTime = fbs.ToArray();
+                availableFunctions.Insert(0, FunctionForRadiationTime);
+                AvailableFunctionsForRadiationTime = availableFunctions.ToArray();
             }
             //Function for radiation bond
             if (FunctionForRadiationBond != null)
             {
-                var fbs = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForRadiationBond.Id &&
+                var availableFunctions = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForRadiationBond.Id &&
                   f.HorizontalSeries.Quantity == FunctionForRadiationBond.HorizontalSeries.Quantity &&
                   f.VerticalSeries.Count == 1 && f.VerticalSeries[0].Quantity == FunctionForRadiationBond.VerticalSeries[0].Quantity).ToList();
-                fbs.Insert(0, FunctionForRadiationBond);
-                AvailableFunctionsForRadiationBond = fbs.ToArray();
+                availableFunctions.Insert(0, FunctionForRadiationBond);
+                AvailableFunctionsForRadiationBond = availableFunctions.ToArray();
             }
             //Function for slip after irradiation
             if (FunctionForRadiationSlip != null)
             {
-                var fbs = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForRadiationSlip.Id &&
+                var availableFunctions = DataCenter.Instance.AmFunctions.Where(f => f.Id != FunctionForRadiationSlip.Id &&
                   f.HorizontalSeries.Quantity == FunctionForRadiationSlip.HorizontalSeries.Quantity &&
                   f.VerticalSeries.Count == 1 && f.VerticalSeries[0].Quantity == FunctionForRadiationSlip.VerticalSeries[0].Quantity).ToList();
-                fbs.Insert(0, FunctionForRadiationSlip);
-                AvailableFunctionsForRadiationSlip = fbs.ToArray();
+                availableFunctions.Insert(0, FunctionForRadiationSlip);
+                AvailableFunctionsForRadiationSlip = availableFunctions.ToArray();
             }
         }
 
