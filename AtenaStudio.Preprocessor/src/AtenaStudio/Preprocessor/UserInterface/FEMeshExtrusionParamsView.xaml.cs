@@ -124,8 +124,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             }
 
             var dg = sender as DataGrid;
-            var b = copyButton;
-            WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(dg, editButton, b, deleteButton, assignGeometryButton);
+            WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(dg, editButton, copyButton, deleteButton, assignGeometryButton);
 
             // The cast assumes ChangeButtonsContentIfSelectedCellsChanged has just put an int into
             // the edit button's CommandParameter; it is then wrapped with the parameter type so

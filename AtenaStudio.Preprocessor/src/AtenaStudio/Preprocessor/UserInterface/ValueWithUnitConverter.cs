@@ -35,8 +35,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 var defaultUnit = UnitsConverter.GetDefaultUnitsFor(quantity);
                 // The unit's quantity gives its default unit, and the value is converted from that
                 // default unit to the requested one.
-                var res = UnitsConverter.Convert(quantity, defaultUnit, unit, valueInDefaultUnit);
-                return res;
+                return UnitsConverter.Convert(quantity, defaultUnit, unit, valueInDefaultUnit);
             }
 
             return value;
@@ -65,8 +64,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 var quantity = UnitsConverter.GetQuantityFor(unit);
                 var defaultUnit = UnitsConverter.GetDefaultUnitsFor(quantity);
                 // Reverse direction: from the displayed unit back to the default unit.
-                var res = UnitsConverter.Convert(quantity, unit, defaultUnit, valueInUnit);
-                return res;
+                return UnitsConverter.Convert(quantity, unit, defaultUnit, valueInUnit);
             }
 
             return value;
