@@ -33,16 +33,16 @@ namespace AtenaStudio.Preprocessor.UserInterface
       if(IsDisposing)
         return;
 
-      var pc = sender as DataGrid;
+      var dataGrid = sender as DataGrid;
 
-      WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(pc, null, null, deleteButton, null);
+      WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(dataGrid, null, null, deleteButton, null);
 
       // Edit is reset on every change and re-enabled only for exactly one selected row that is a
       // GmNurbsCurve; other curve kinds and multi-selection leave it disabled.
       editButton.IsEnabled = false;
-      if (pc.SelectedItems.Count == 1)
+      if (dataGrid.SelectedItems.Count == 1)
       {
-        var selectedItem = pc.SelectedItems[0];
+        var selectedItem = dataGrid.SelectedItems[0];
         if (selectedItem is GmNurbsCurve nt)
         {
           editButton.IsEnabled = true;

@@ -29,9 +29,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
       if (IsDisposing || ActiveState.ActiveCADCommand!= null && ((InteractiveCommand)ActiveState.ActiveCADCommand).DontReactOnSelectionChange)
         return;
 
-      var pc = sender as DataGrid;
+      var dataGrid = sender as DataGrid;
 
-      WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(pc, null, null, deleteButton, null);
+      WpfHelper.ChangeButtonsContentIfSelectedCellsChanged(dataGrid, null, null, deleteButton, null);
 
       if (WpfHelper.SelectIfRowsSelectionWasChanged(DataCenter.Instance.GmPoints, e))
       {
