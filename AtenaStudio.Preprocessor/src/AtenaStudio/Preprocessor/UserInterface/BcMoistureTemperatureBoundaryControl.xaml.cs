@@ -13,11 +13,11 @@ namespace AtenaStudio.Preprocessor.UserInterface
 
         private void Grid_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            var sd = sender as Grid;
+            var grid = sender as Grid;
             // The grid is sized from the parent's actual width minus its own left margin, so it
             // fills the rest of the row. For example, 600 minus 10 gives 590. The cast assumes the
             // sender is a Grid.
-            heatDataGrid.Width = sd.ActualWidth - heatDataGrid.Margin.Left;
+            heatDataGrid.Width = grid.ActualWidth - heatDataGrid.Margin.Left;
         }
     }
 }
