@@ -2952,8 +2952,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     !parameter.IsInsideOfGrid)
                 {
                     string labelOrName = (parameter.Label ?? parameter.Name) + "..";
-                    double? f = parameter.FontSize;
-                    Size size = WpfHelper.MeasureString(labelOrName, f, parameter.FontStyle, parameter.FontWeight);
+                    Size size = WpfHelper.MeasureString(labelOrName, parameter.FontSize, parameter.FontStyle, parameter.FontWeight);
                     if (maximalLength < size.Width)
                         maximalLength = (int)size.Width;
                 }
