@@ -223,8 +223,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     else
                     {
                         //return id of macro element
-                        var s = ConstructionProcess.MacroElement;
-                        return s.Id.ToString();
+                        return ConstructionProcess.MacroElement.Id.ToString();
                     }
                 }
                 else
@@ -324,8 +323,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     else
                     {
                         //return id of the element type of the macro element
-                        int i = ConstructionProcess.MacroElement.ElementType.Id;
-                        return i.ToString();
+                        return ConstructionProcess.MacroElement.ElementType.Id.ToString();
                     }
                 }
                 else
@@ -341,8 +339,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     else
                     {
                         //return ids of element types of solids
-                        var m = et.Select(e => e.Id).ToArray();
-                        return ConvertHelper.ToStringSeparatedByComma(m);
+                        return ConvertHelper.ToStringSeparatedByComma(et.Select(e => e.Id).ToArray());
                     }
                 }
             }
@@ -362,8 +359,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
                     else
                     {
                         //return id of the interface type of the macro element
-                        var s = ConstructionProcess.MacroElement.InterfaceType;
-                        return s.Id.ToString();
+                        return ConstructionProcess.MacroElement.InterfaceType.Id.ToString();
                     }
                 }
                 else
