@@ -28,9 +28,9 @@ namespace AtenaStudio.Preprocessor.UserInterface
         /// <summary>
         /// Selects the tree node whose tag matches the content type the collection view now shows.
         /// </summary>
-        private void CollectionVM_ContentChanged(UserControl arg1, object arg2, IEnumerable<IProjectEntity> arg3)
+        private void CollectionVM_ContentChanged(UserControl userControl, object dataContext, IEnumerable<IProjectEntity> selectedItems)
         {
-            if(!(arg2 is CollectionViewModel collectionViewModel))
+            if(!(dataContext is CollectionViewModel collectionViewModel))
             {
                 System.Diagnostics.Debugger.Break();
                 return;
