@@ -452,8 +452,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         {
             // The cast assumes the active boundary condition is an AmCondition; any other type
             // yields null and a NullReferenceException on reading Id.
-            int AmConditionId = AtenaStudio.Preprocessor.Settings.ActiveState.BoundaryCondition != null ? (AtenaStudio.Preprocessor.Settings.ActiveState.BoundaryCondition as AmCondition).Id : DataCenter.Instance.AmConditions.NextId;
-            string name = NamesHelper.GetSuitableName(AmConditionId + "_Time_mapping_function", DataCenter.Instance.AmFunctions.Select(c => c.Name));
+            int conditionId = AtenaStudio.Preprocessor.Settings.ActiveState.BoundaryCondition != null ? (AtenaStudio.Preprocessor.Settings.ActiveState.BoundaryCondition as AmCondition).Id : DataCenter.Instance.AmConditions.NextId;
+            string name = NamesHelper.GetSuitableName(conditionId + "_Time_mapping_function", DataCenter.Instance.AmFunctions.Select(c => c.Name));
             this.Function1 = new AmFunction(name);
             Function1.FunctionType = AmFunctionType.Total;
             Function1.CanChangeFunctionType = false;
