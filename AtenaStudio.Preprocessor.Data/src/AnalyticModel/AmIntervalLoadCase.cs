@@ -358,9 +358,9 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 Multiplier = result;
             }
             xAttribute = element.Attribute(nameof(Function));
-            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out int value2, MessageDisplayType.MLCenter, showErrorMessage: true))
+            if ((xAttribute != null) && ParserHelper.TryParse(xAttribute.Value, out int functionId, MessageDisplayType.MLCenter, showErrorMessage: true))
             {
-                _functionLinkId = value2;
+                _functionLinkId = functionId;
             }
             xAttribute = element.Attribute(nameof(StepNumbersText));
             if (xAttribute != null)

@@ -321,76 +321,76 @@ namespace AtenaStudio.Preprocessor.Data.T3d
             }
 
             attribute = element.Attribute("MirrorId");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out int value2, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out int mirrorId, MessageDisplayType.None))
             {
-                _mirrorId = value2;
+                _mirrorId = mirrorId;
             }
 
             attribute = element.Attribute("MirrorWeakSimple");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out FEMeshWeakSimpleDefinition value3, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out FEMeshWeakSimpleDefinition mirrorWeakSimple, MessageDisplayType.None))
             {
-                _mirrorWeakSimple = value3;
+                _mirrorWeakSimple = mirrorWeakSimple;
             }
 
             attribute = element.Attribute("MirrorOctree");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out FEMeshYesNoNotUsedDefinition value4, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out FEMeshYesNoNotUsedDefinition mirrorOctree, MessageDisplayType.None))
             {
-                _mirrorOctree = value4;
+                _mirrorOctree = mirrorOctree;
             }
 
             attribute = element.Attribute("MirrorSmooth");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out FEMeshYesNoNotUsedDefinition value5, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out FEMeshYesNoNotUsedDefinition mirrorSmooth, MessageDisplayType.None))
             {
-                _mirrorSmooth = value5;
+                _mirrorSmooth = mirrorSmooth;
             }
 
             attribute = element.Attribute("IsUsedDuplicate");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool value6, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool isUsedDuplicate, MessageDisplayType.None))
             {
-                _isUsedDuplicate = value6;
+                _isUsedDuplicate = isUsedDuplicate;
             }
 
             attribute = element.Attribute("DuplicateId");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out int value7, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out int duplicateId, MessageDisplayType.None))
             {
-                _duplicateId = value7;
+                _duplicateId = duplicateId;
             }
 
             attribute = element.Attribute("IsUsedOrigin");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool value8, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool isUsedOrigin, MessageDisplayType.None))
             {
-                _isUsedOrigin = value8;
+                _isUsedOrigin = isUsedOrigin;
             }
 
             attribute = element.Attribute("OriginX");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out double value9, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out double originX, MessageDisplayType.None))
             {
-                _originX = value9;
+                _originX = originX;
             }
 
             attribute = element.Attribute("OriginY");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out double value10, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out double originY, MessageDisplayType.None))
             {
-                _originY = value10;
+                _originY = originY;
             }
 
             attribute = element.Attribute("OriginZ");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out double value11, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out double originZ, MessageDisplayType.None))
             {
-                _originZ = value11;
+                _originZ = originZ;
             }
 
             attribute = element.Attribute("IsUsedEpsilon");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool value12, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out bool isUsedEpsilon, MessageDisplayType.None))
             {
-                _isUsedEpsilon = value12;
+                _isUsedEpsilon = isUsedEpsilon;
             }
 
             attribute = element.Attribute("Epsilon");
-            if (attribute != null && ParserHelper.TryParse(attribute.Value, out double value13, MessageDisplayType.None))
+            if (attribute != null && ParserHelper.TryParse(attribute.Value, out double epsilon, MessageDisplayType.None))
             {
                 // The field is assigned directly, so SetRules is not rerun for the loaded epsilon.
-                _epsilon = value13;
+                _epsilon = epsilon;
             }
         }
 
