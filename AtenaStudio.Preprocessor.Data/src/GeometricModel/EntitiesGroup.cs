@@ -1367,103 +1367,103 @@ public class EntitiesGroup
         }
         if (Curves != null && Curves.Count > 0)
         {
-            string value2 = ConvertHelper.ToStringSeparatedByComma(Curves.Select((GmCurve p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Curves ({0}): {1} \n", CurvesCount, value2);
+            string value = ConvertHelper.ToStringSeparatedByComma(Curves.Select((GmCurve p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Curves ({0}): {1} \n", CurvesCount, value);
         }
         if (Surfaces != null && Surfaces.Count > 0)
         {
-            string value3 = ConvertHelper.ToStringSeparatedByComma(Surfaces.Select((GmSurface p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Surfaces ({0}): {1} \n", SurfacesCount, value3);
+            string value = ConvertHelper.ToStringSeparatedByComma(Surfaces.Select((GmSurface p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Surfaces ({0}): {1} \n", SurfacesCount, value);
         }
         if (Solids != null && Solids.Count > 0)
         {
-            string value4 = ConvertHelper.ToStringSeparatedByComma(Solids.Select((GmSolid p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Solids ({0}): {1} \n", SolidsCount, value4);
+            string value = ConvertHelper.ToStringSeparatedByComma(Solids.Select((GmSolid p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Solids ({0}): {1} \n", SolidsCount, value);
         }
         if (Interfaces2d != null && Interfaces2d.Count > 0)
         {
-            string value5 = ConvertHelper.ToStringSeparatedByComma(Interfaces2d.Select((GmInterface2d p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Interfaces 2d ({0}): {1} \n", Interfaces2dCount, value5);
+            string value = ConvertHelper.ToStringSeparatedByComma(Interfaces2d.Select((GmInterface2d p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Interfaces 2d ({0}): {1} \n", Interfaces2dCount, value);
         }
         if (Interfaces3d != null && Interfaces3d.Count > 0)
         {
-            string value6 = ConvertHelper.ToStringSeparatedByComma(Interfaces3d.Select((GmInterface3d p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Interfaces 3d ({0}): {1} \n", Interfaces3dCount, value6);
+            string value = ConvertHelper.ToStringSeparatedByComma(Interfaces3d.Select((GmInterface3d p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Interfaces 3d ({0}): {1} \n", Interfaces3dCount, value);
         }
         if (Materials is { Count: > 0 })
         {
-            string value7 = ConvertHelper.ToStringSeparatedByComma(Materials.Select(p => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Materials ({0}): {1} \n", MaterialsCount, value7);
+            string value = ConvertHelper.ToStringSeparatedByComma(Materials.Select(p => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Materials ({0}): {1} \n", MaterialsCount, value);
         }
         if (ElementTypes is { Count: > 0 })
         {
-            string value8 = ConvertHelper.ToStringSeparatedByComma(ElementTypes.Select(p => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Element types ({0}): {1} \n", ElementTypesCount, value8);
+            string value = ConvertHelper.ToStringSeparatedByComma(ElementTypes.Select(p => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Element types ({0}): {1} \n", ElementTypesCount, value);
         }
         if (FEMeshSizeParameters != null && FEMeshSizeParameters.Count > 0)
         {
-            string value9 = ConvertHelper.ToStringSeparatedByComma(FEMeshSizeParameters.Select((FEMeshSizeParams p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("FEMesh size parameters ({0}): {1} \n", FEMeshSizeParametersCount, value9);
+            string value = ConvertHelper.ToStringSeparatedByComma(FEMeshSizeParameters.Select((FEMeshSizeParams p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("FEMesh size parameters ({0}): {1} \n", FEMeshSizeParametersCount, value);
         }
         if (FEMeshTypeParameters != null && FEMeshTypeParameters.Count > 0)
         {
-            string value10 = ConvertHelper.ToStringSeparatedByComma(FEMeshTypeParameters.Select((FEMeshTypeParams p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("FEMesh type parameters ({0}): {1} \n", FEMeshTypeParametersCount, value10);
+            string value = ConvertHelper.ToStringSeparatedByComma(FEMeshTypeParameters.Select((FEMeshTypeParams p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("FEMesh type parameters ({0}): {1} \n", FEMeshTypeParametersCount, value);
         }
         if (FEMeshAdvancedParameters != null && FEMeshAdvancedParameters.Count > 0)
         {
-            string value11 = ConvertHelper.ToStringSeparatedByComma(FEMeshAdvancedParameters.Select((FEMeshAdvancedParams p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("FEMesh advanced parameters ({0}): {1} \n", FEMeshAdvancedParametersCount, value11);
+            string value = ConvertHelper.ToStringSeparatedByComma(FEMeshAdvancedParameters.Select((FEMeshAdvancedParams p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("FEMesh advanced parameters ({0}): {1} \n", FEMeshAdvancedParametersCount, value);
         }
         if (FEMeshExtrusionParameters != null && FEMeshExtrusionParameters.Count > 0)
         {
-            string value12 = ConvertHelper.ToStringSeparatedByComma(FEMeshExtrusionParameters.Select((FEMeshExtrusionParams p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("FEMesh extrusion parameters ({0}): {1} \n", FEMeshExtrusionParametersCount, value12);
+            string value = ConvertHelper.ToStringSeparatedByComma(FEMeshExtrusionParameters.Select((FEMeshExtrusionParams p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("FEMesh extrusion parameters ({0}): {1} \n", FEMeshExtrusionParametersCount, value);
         }
         if (LoadCases != null && LoadCases.Count > 0)
         {
-            string value13 = ConvertHelper.ToStringSeparatedByComma(LoadCases.Select((AmLoadCase p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Load cases ({0}): {1} \n", LoadCasesCount, value13);
+            string value = ConvertHelper.ToStringSeparatedByComma(LoadCases.Select((AmLoadCase p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Load cases ({0}): {1} \n", LoadCasesCount, value);
         }
         if (BoundaryConditions != null && BoundaryConditions.Count > 0)
         {
-            string value14 = ConvertHelper.ToStringSeparatedByComma(BoundaryConditions.Select((AmCondition p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Boundary conditions ({0}): {1} \n", BoundaryConditionsCount, value14);
+            string value = ConvertHelper.ToStringSeparatedByComma(BoundaryConditions.Select((AmCondition p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Boundary conditions ({0}): {1} \n", BoundaryConditionsCount, value);
         }
         if (Monitors != null && Monitors.Count > 0)
         {
-            string value15 = ConvertHelper.ToStringSeparatedByComma(Monitors.Select((AmMonitor p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Monitors ({0}): {1} \n", MonitorsCount, value15);
+            string value = ConvertHelper.ToStringSeparatedByComma(Monitors.Select((AmMonitor p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Monitors ({0}): {1} \n", MonitorsCount, value);
         }
         if (Selections != null && Selections.Count > 0)
         {
-            string value16 = ConvertHelper.ToStringSeparatedByComma(Selections.Select((AmSelection p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Selections ({0}): {1} \n", SelectionsCount, value16);
+            string value = ConvertHelper.ToStringSeparatedByComma(Selections.Select((AmSelection p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Selections ({0}): {1} \n", SelectionsCount, value);
         }
         if (SolutionParameters != null && SolutionParameters.Count > 0)
         {
-            string value17 = ConvertHelper.ToStringSeparatedByComma(SolutionParameters.Select((AmParameters p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Solution parameters ({0}): {1} \n", SolutionParametersCount, value17);
+            string value = ConvertHelper.ToStringSeparatedByComma(SolutionParameters.Select((AmParameters p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Solution parameters ({0}): {1} \n", SolutionParametersCount, value);
         }
         if (Tasks != null && Tasks.Count > 0)
         {
-            string value18 = ConvertHelper.ToStringSeparatedByComma(Tasks.Select((AmTask p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Tasks ({0}): {1} \n", TasksCount, value18);
+            string value = ConvertHelper.ToStringSeparatedByComma(Tasks.Select((AmTask p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Tasks ({0}): {1} \n", TasksCount, value);
         }
         if (Functions != null && Functions.Count > 0)
         {
-            string value19 = ConvertHelper.ToStringSeparatedByComma(Functions.Select((AmFunction p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Functions ({0}): {1} \n", FunctionsCount, value19);
+            string value = ConvertHelper.ToStringSeparatedByComma(Functions.Select((AmFunction p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Functions ({0}): {1} \n", FunctionsCount, value);
         }
         if (GlobalParameters is { Count: > 0 })
         {
-            string value20 = ConvertHelper.ToStringSeparatedByComma(GlobalParameters.Select(p => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Global parameters ({0}): {1} \n", GlobalParametersCount, value20);
+            string value = ConvertHelper.ToStringSeparatedByComma(GlobalParameters.Select(p => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Global parameters ({0}): {1} \n", GlobalParametersCount, value);
         }
         if (ConstructionProcesses != null && ConstructionProcesses.Count > 0)
         {
-            string value21 = ConvertHelper.ToStringSeparatedByComma(ConstructionProcesses.Select((AmConstructionProcess p) => p.Id).ToArray(), null, null, true, maxValuesLength);
-            message.AppendFormat("Construction processes ({0}): {1} \n", ConstructionProcessesCount, value21);
+            string value = ConvertHelper.ToStringSeparatedByComma(ConstructionProcesses.Select((AmConstructionProcess p) => p.Id).ToArray(), null, null, true, maxValuesLength);
+            message.AppendFormat("Construction processes ({0}): {1} \n", ConstructionProcessesCount, value);
         }
     }
 }
