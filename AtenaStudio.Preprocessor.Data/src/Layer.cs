@@ -776,137 +776,113 @@ namespace AtenaStudio.Preprocessor.Data
         {
             var oldValue = _isDeleted;
             IsDeleted = deletionStatus;
-            var isUpdated = oldValue == _isDeleted ? false : true;
-            return isUpdated;
+            return oldValue == _isDeleted ? false : true;
         }
         public bool Delete()
         {
-            var isDeleted = SetDeleted(true);
-            return isDeleted;
+            return SetDeleted(true);
         }
         public bool Undelete()
         {
-            var isUndeleted = SetDeleted(false);
-            return isUndeleted;
+            return SetDeleted(false);
         }
         public bool SetLocked(bool lockStatus)
         {
             var oldValue = _isLocked;
             IsLocked = lockStatus;
-            var isUpdated = oldValue == _isLocked ? false : true;
-            return isUpdated;
+            return oldValue == _isLocked ? false : true;
         }
         public bool Lock()
         {
-            var isLocked = SetLocked(true);
-            return isLocked;
+            return SetLocked(true);
         }
         public bool Unlock()
         {
-            var isUnlocked = SetLocked(false);
-            return isUnlocked;
+            return SetLocked(false);
         }
         public bool SetSelected(bool selectionStatus)
         {
             var oldValue = _isSelected;
             IsSelected = selectionStatus;
-            var isUpdated = oldValue == _isSelected ? false : true;
-            return isUpdated;
+            return oldValue == _isSelected ? false : true;
         }
         public bool Select()
         {
-            var isSelected = SetSelected(true);
-            return isSelected;
+            return SetSelected(true);
         }
         public bool Unselect()
         {
-            var isUnselected = SetSelected(false);
-            return isUnselected;
+            return SetSelected(false);
         }
         public bool SetFrozen(bool freezingStatus)
         {
             var oldValue = _isFrozen;
             IsFrozen = freezingStatus;
-            var isUpdated = oldValue == _isFrozen ? false : true;
-            return isUpdated;
+            return oldValue == _isFrozen ? false : true;
         }
         public bool Freeze()
         {
-            var isFrozen = SetFrozen(true);
-            return isFrozen;
+            return SetFrozen(true);
         }
         public bool Unfreeze()
         {
-            var isUnfrozen = SetFrozen(false);
-            return isUnfrozen;
+            return SetFrozen(false);
         }
         public bool SetVisible(bool visibilityStatus)
         {
             var oldValue = _isVisible;
             IsVisible = visibilityStatus;
-            var isUpdated = oldValue == _isVisible ? false : true;
-            return isUpdated;
+            return oldValue == _isVisible ? false : true;
         }
         public bool Show()
         {
-            var isShown = SetVisible(true);
-            return isShown;
+            return SetVisible(true);
         }
         public bool Hide()
         {
-            var isHidden = SetVisible(false);
-            return isHidden;
+            return SetVisible(false);
         }
         public bool SetFocused(bool focusStatus)
         {
             var oldValue = _isFocused;
             IsFocused = focusStatus;
-            var isUpdated = oldValue == _isFocused ? false : true;
-            return isUpdated;
+            return oldValue == _isFocused ? false : true;
         }
         public bool Focus()
         {
-            var isFocused = SetFocused(true);
-            return isFocused;
+            return SetFocused(true);
         }
         public bool Unfocus()
         {
-            var isUnfocused = SetFocused(false);
-            return isUnfocused;
+            return SetFocused(false);
         }
         public bool Highlight()
         {
-            var isHighlighted = SetHighlighted(true);
-            return isHighlighted;
+            return SetHighlighted(true);
         }
         public bool Unhighlight()
         {
-            var isUnhighlighted = SetHighlighted(false);
-            return isUnhighlighted;
+            return SetHighlighted(false);
         }
         public bool SetHighlighted(bool highlightStatus)
         {
             var oldValue = _isHighlighted;
             IsHighlighted = highlightStatus;
-            var isUpdated = oldValue == _isHighlighted ? false : true;
-            return isUpdated;
+            return oldValue == _isHighlighted ? false : true;
         }
         public bool ShowLabel()
         {
-            var isShownLabel = SetShownLabel(true);
-            return isShownLabel;
+            return SetShownLabel(true);
         }
         public bool HideLabel()
         {
-            var isHiddenLabel = SetShownLabel(false);
-            return isHiddenLabel;
+            return SetShownLabel(false);
         }
         public bool SetShownLabel(bool showLabelStatus)
         {
             var oldValue = _isShownLabel;
             IsShownLabel = showLabelStatus;
-            var isUpdated = oldValue == _isShownLabel ? false : true;
-            return isUpdated;
+            return oldValue == _isShownLabel ? false : true;
         }
 
         public void Serialize(XmlWriter writer)
@@ -1023,8 +999,7 @@ namespace AtenaStudio.Preprocessor.Data
 
         public Layer CreateClone(CloneTypes type)
         {
-            Layer layer = new Layer(this, type);
-            return layer;
+            return new Layer(this, type);
         }
         /// <summary>
         /// Scans the global object lists and takes every object whose Layer is this layer or an
