@@ -166,8 +166,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
         public override object[] GetAvailableValues()
         {
-            object[] availableItems = AvailableLinkedItems;
-            return availableItems;
+            return AvailableLinkedItems;
         }
 
         public override void SetValue(object value)

@@ -240,8 +240,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
         public override object?[]? GetAvailableValues()
         {
-            object?[]? availableArray = AvailableLinkedItems;
-            return availableArray;
+            return AvailableLinkedItems;
         }
 
         /// <summary>

@@ -478,8 +478,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
         public string GetValueAsString()
         {
-            string realValue = Value.ToInvariantString();
-            return realValue;
+            return Value.ToInvariantString();
         }
 		/// <summary>
 		/// Publishes the current default-unit value as a global parameter under this parameter's

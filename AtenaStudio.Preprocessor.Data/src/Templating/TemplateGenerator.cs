@@ -154,8 +154,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
             public TemplateGenerator<T> Clone(T newParentObject)
             {
-                TemplateGenerator<T> clonedGenerator = new TemplateGenerator<T>(this, newParentObject);
-                return clonedGenerator;
+                return new TemplateGenerator<T>(this, newParentObject);
             }
 
             public bool IsVisibleTabSection(string tabSectionName)

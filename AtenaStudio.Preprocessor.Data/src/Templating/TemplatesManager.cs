@@ -1045,8 +1045,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             try
             {
-                var result = Plugin.DeserializeFromTemplate(pluginElement);
-                return result;
+                return Plugin.DeserializeFromTemplate(pluginElement);
             }
             catch (XmlException)
             {
@@ -1069,8 +1068,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             try
             {
-                var result = Material.DeserializeFromTemplate(materialElement);
-                return result;
+                return Material.DeserializeFromTemplate(materialElement);
             }
             catch (XmlException)
             {
@@ -1155,8 +1153,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         {
             try
             {
-                var result = TemplateGenerator<T>.DeserializeFromTemplate(generatorElement, isMine);
-                return result;
+                return TemplateGenerator<T>.DeserializeFromTemplate(generatorElement, isMine);
             }
             catch (XmlException)
             {

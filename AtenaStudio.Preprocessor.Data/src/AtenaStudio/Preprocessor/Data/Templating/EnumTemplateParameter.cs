@@ -132,8 +132,7 @@ namespace AtenaStudio.Preprocessor.Data.Templating
 
         public override object[] GetAvailableValues()
         {
-            var result = AvailableValues;
-            return result;
+            return AvailableValues;
         }
 
         public override string GetValueToInp()
