@@ -233,8 +233,7 @@ public sealed class MessageCenter : ObservableObject
     public MessageBoxResult StartEventMessage(string shortMessage, string detailedMessage = null, bool showBox = false)
     {
         _stopWatch.Start();
-        MessageBoxResult r = this.NewMessage(MessageType.Event, shortMessage, detailedMessage, showBox);
-        return r;
+        return this.NewMessage(MessageType.Event, shortMessage, detailedMessage, showBox);
     }
 
     /// <summary>
@@ -249,8 +248,7 @@ public sealed class MessageCenter : ObservableObject
 
         string message = MessageLoggingCenter.AppendElapsedTimeToMessage(shortMessage, ts, decimals);
 
-        MessageBoxResult r = this.NewMessage(messageType, message, detailedMessage, showBox, seeLog);
-        return r;
+        return this.NewMessage(messageType, message, detailedMessage, showBox, seeLog);
     }
 
     /// <summary>
@@ -259,14 +257,12 @@ public sealed class MessageCenter : ObservableObject
     /// </summary>
     public MessageBoxResult StartEventMessageWithoutTime(string shortMessage, string detailedMessage = null, bool showBox = false)
     {
-        MessageBoxResult r = this.NewMessage(MessageType.Event, shortMessage, detailedMessage, showBox);
-        return r;
+        return this.NewMessage(MessageType.Event, shortMessage, detailedMessage, showBox);
     }
 
     public MessageBoxResult EndEventMessageWithoutTime(string shortMessage, string detailedMessage = null, bool showBox = false)
     {
-        MessageBoxResult r = this.NewMessage(MessageType.Event, shortMessage, detailedMessage, showBox);
-        return r;
+        return this.NewMessage(MessageType.Event, shortMessage, detailedMessage, showBox);
     }
 
     public MessageBoxResult CommandMessage(
