@@ -1228,8 +1228,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 
             else
             {
-                bool isCalculator = shellReinfLayer.IsCalculator;
-                return isCalculator;
+                return shellReinfLayer.IsCalculator;
             }
         }
 
@@ -1485,8 +1484,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             }
             else
             {
-                bool isMaxBondStrength = element.ReBondType == REBondType.Bond || element.ReBondType == REBondType.CyclicBond;
-                return isMaxBondStrength;
+                return element.ReBondType == REBondType.Bond || element.ReBondType == REBondType.CyclicBond;
             }
         }
 
@@ -1502,8 +1500,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             {
                 // The slip unload coefficient applies only to CyclicBond, a subset of the types
                 // that show bond strength.
-                bool isSlipUnloadCoefficient = element.ReBondType == REBondType.CyclicBond;
-                return isSlipUnloadCoefficient;
+                return element.ReBondType == REBondType.CyclicBond;
             }
         }
 
@@ -1517,8 +1514,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             }
             else
             {
-                bool isWobbleCoefficient = element.ReBondType == REBondType.UnbondedTendon;
-                return isWobbleCoefficient;
+                return element.ReBondType == REBondType.UnbondedTendon;
             }
         }
 
@@ -1532,8 +1528,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             }
             else
             {
-                bool isDeviatorRadius = element.ReBondType == REBondType.ExternalCable;
-                return isDeviatorRadius;
+                return element.ReBondType == REBondType.ExternalCable;
             }
         }
 
