@@ -1431,8 +1431,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
 		public static AmFunction DeserializeFromTemplate(XElement element)
 		{
-			AmFunction function = deserializeCommon(element);
-			return function;
+			return deserializeCommon(element);
 		}
 		#endregion
 

@@ -142,8 +142,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                 return false;
             }
             string script_content = File.ReadAllText(fullScriptPath);
-            bool success = ScriptingEngine.Instance.Execute(script_content, false, out object result);
-            return success;
+            return ScriptingEngine.Instance.Execute(script_content, false, out object result);
         }
 
         /// <summary>
