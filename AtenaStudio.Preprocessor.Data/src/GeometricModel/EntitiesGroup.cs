@@ -148,15 +148,15 @@ public class EntitiesGroup
             {
                 return 0;
             }
-            int num = 0;
+            int count = 0;
             foreach (KeyValuePair<AmTask, List<AmInterval>> interval in Intervals)
             {
                 if (interval.Value != null)
                 {
-                    num += interval.Value.Count;
+                    count += interval.Value.Count;
                 }
             }
-            return num;
+            return count;
         }
     }
 
@@ -172,7 +172,7 @@ public class EntitiesGroup
             {
                 return 0;
             }
-            int num = 0;
+            int count = 0;
             foreach (KeyValuePair<AmTask, Dictionary<AmInterval, List<AmIntervalLoadCase>>> intervalLoadCase in IntervalLoadCases)
             {
                 if (intervalLoadCase.Value != null)
@@ -181,12 +181,12 @@ public class EntitiesGroup
                     {
                         if (item.Value != null)
                         {
-                            num += item.Value.Count;
+                            count += item.Value.Count;
                         }
                     }
                 }
             }
-            return num;
+            return count;
         }
     }
 
@@ -902,8 +902,8 @@ public class EntitiesGroup
     /// </summary>
     public bool Contains(IProjectEntity entity)
     {
-        CollectionDataTypes[] array = CollectionDataTypesMap.Convert(entity).ToArray();
-        foreach (CollectionDataTypes collectionDataTypes in array)
+        CollectionDataTypes[] collectionTypes = CollectionDataTypesMap.Convert(entity).ToArray();
+        foreach (CollectionDataTypes collectionDataTypes in collectionTypes)
         {
             switch (collectionDataTypes)
             {
