@@ -550,11 +550,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
             {
                 // Surplus layers are removed from the end, so the top rows and their edited flags
                 // are kept.
-                int num = SolidThickness.Count() - 1;
+                int lastIndex = SolidThickness.Count() - 1;
                 for (int i = 0; i > diffNum; i--)
                 {
-                    SolidThickness.RemoveAt(num + i);
-                    SolidThicknessUserEdited.RemoveAt(num + i);
+                    SolidThickness.RemoveAt(lastIndex + i);
+                    SolidThicknessUserEdited.RemoveAt(lastIndex + i);
                 }
             }
 
