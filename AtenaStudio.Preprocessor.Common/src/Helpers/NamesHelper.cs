@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.Helpers
 
     public static int GetMaxUsedNumber(string root, IEnumerable<string> names)
     {
-      int num = 0;
+      int maxNumber = 0;
 
       // Any name starting with root counts, such as "Loader". A suffix that does not parse,
       // including an empty one, counts as 0. " (2)" loses its brackets and parses as 2.
@@ -27,17 +27,17 @@ namespace AtenaStudio.Preprocessor.Helpers
                       Select(name => int.TryParse(name.Substring(root.Length).Replace("(", "").Replace(")", ""), out int n) ? n : 0).ToArray();
       if (nums.Length > 0)
       {
-        num = nums.Max();
+        maxNumber = nums.Max();
 
         // When only unnumbered matches exist, their count stands in for the highest number, so the
         // next name is still new.
-        if (num == 0)
+        if (maxNumber == 0)
         {
-          num = nums.Length;
+          maxNumber = nums.Length;
         }
       }
 
-      return num;
+      return maxNumber;
     }
     #endregion
   }
