@@ -438,11 +438,11 @@ namespace AtenaStudio.Preprocessor.Common
 
 			foreach (var item in quantityUnitsCoefficients)
 			{
-				foreach (var item2 in item.Value)
+				foreach (var unitCoefficient in item.Value)
 				{
 					// The match is case-sensitive. When several quantities share a unit name, the
 					// first one enumerated wins.
-					if (string.Compare(item2.Key, units, false) == 0)
+					if (string.Compare(unitCoefficient.Key, units, false) == 0)
 					{
 						quantity = item.Key;
 						break;
