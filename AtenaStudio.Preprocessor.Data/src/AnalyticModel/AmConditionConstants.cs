@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 		/// gives the default constraint interval an effectively unbounded range that can still be
 		/// stored in a float field.
 		/// </summary>
-		private const double RealMax = 3.4028234663852886e+38;
+		private const double RealMax = float.MaxValue;
 
 		// Constraint
 		public static readonly Dictionary<string, object> DefaultValuesConstraint =

@@ -26,7 +26,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// <summary>
         /// Same value as float.MaxValue, so accepted values stay within single-precision range.
         /// </summary>
-        private const double RealMax = 3.4028234663852886e38;
+        private const double RealMax = float.MaxValue;
 
         /// <summary>
         /// Each property carries an Error range and a narrower Warning range. A value inside the

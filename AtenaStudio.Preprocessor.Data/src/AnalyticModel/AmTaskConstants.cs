@@ -17,8 +17,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         /// Largest finite single-precision value, used to keep damping coefficients within what a
         /// 32-bit real can hold.
         /// </summary>
-        private const double RealMax = 3.4028234663852885981170418348452E38;
-        private const double RealMin = -3.4028234663852885981170418348452E38;
+        private const double RealMax = float.MaxValue;
+        private const double RealMin = float.MinValue;
 
         /// <summary> Default position for static analysis </summary>
         public static readonly Dictionary<string, object> DefaultValues = new Dictionary<string, object>
