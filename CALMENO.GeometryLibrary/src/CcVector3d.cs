@@ -444,10 +444,10 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         public int IsParallelTo(CcVector3d other, double angleTolerance)
         {
-            double num = Angle(this, other);
-            if (num <= angleTolerance)
+            double angle = Angle(this, other);
+            if (angle <= angleTolerance)
                 return 1;
-            return Math.PI - num <= angleTolerance ? -1 : 0;
+            return Math.PI - angle <= angleTolerance ? -1 : 0;
         }
 
         /// <summary>
@@ -518,37 +518,37 @@ namespace CALMENO.GeometryLibrary
             // Sets this vector to a perpendicular built by swapping the two largest-magnitude
             // components of other, negating one of them, and zeroing the third; the dot product is
             // then zero. For (0, 3, 4) the result is (0, -4, 3).
-            int index1, index2;
-            var index3 = 2;
-            double num2;
-            double num3;
+            int largestIndex, secondIndex;
+            var zeroIndex = 2;
+            double largest;
+            double negatedSecond;
             if (Math.Abs(other._y) > Math.Abs(other._x))
             {
                 if (Math.Abs(other._z) > Math.Abs(other._y))
                 {
-                    index1 = 2;
-                    index2 = 1;
-                    index3 = 0;
-                    num2 = other._z;
-                    num3 = -other._y;
+                    largestIndex = 2;
+                    secondIndex = 1;
+                    zeroIndex = 0;
+                    largest = other._z;
+                    negatedSecond = -other._y;
                 }
                 else
                 {
                     if (Math.Abs(other._z) >= Math.Abs(other._x))
                     {
-                        index1 = 1;
-                        index2 = 2;
-                        index3 = 0;
-                        num2 = other._y;
-                        num3 = -other._z;
+                        largestIndex = 1;
+                        secondIndex = 2;
+                        zeroIndex = 0;
+                        largest = other._y;
+                        negatedSecond = -other._z;
                     }
                     else
                     {
-                        index1 = 1;
-                        index2 = 0;
-                        index3 = 2;
-                        num2 = other._y;
-                        num3 = -other._x;
+                        largestIndex = 1;
+                        secondIndex = 0;
+                        zeroIndex = 2;
+                        largest = other._y;
+                        negatedSecond = -other._x;
                     }
                 }
             }
@@ -556,39 +556,39 @@ namespace CALMENO.GeometryLibrary
             {
                 if (Math.Abs(other._z) > Math.Abs(other._x))
                 {
-                    index1 = 2;
-                    index2 = 0;
-                    index3 = 1;
-                    num2 = other._z;
-                    num3 = -other._x;
+                    largestIndex = 2;
+                    secondIndex = 0;
+                    zeroIndex = 1;
+                    largest = other._z;
+                    negatedSecond = -other._x;
                 }
                 else
                 {
                     if (Math.Abs(other._z) > Math.Abs(other._y))
                     {
-                        index1 = 0;
-                        index2 = 2;
-                        index3 = 1;
-                        num2 = other._x;
-                        num3 = -other._z;
+                        largestIndex = 0;
+                        secondIndex = 2;
+                        zeroIndex = 1;
+                        largest = other._x;
+                        negatedSecond = -other._z;
                     }
                     else
                     {
-                        index1 = 0;
-                        index2 = 1;
-                        index3 = 2;
-                        num2 = other._x;
-                        num3 = -other._y;
+                        largestIndex = 0;
+                        secondIndex = 1;
+                        zeroIndex = 2;
+                        largest = other._x;
+                        negatedSecond = -other._y;
                     }
                 }
             }
 
-            this[index1] = num3;
-            this[index2] = num2;
-            this[index3] = 0.0;
+            this[largestIndex] = negatedSecond;
+            this[secondIndex] = largest;
+            this[zeroIndex] = 0.0;
             // Fails only when the largest component is zero, meaning other is the zero vector;
             // this vector is still overwritten with zeros.
-            return num2 != 0.0;
+            return largest != 0.0;
         }
 
         /// <summary>
@@ -661,8 +661,8 @@ namespace CALMENO.GeometryLibrary
         public CcVector3d ToUnitVector()
         {
             // Unitizes a copy of the struct, so this vector is not modified.
-            CcVector3d vector3d = this;
-            return vector3d.Unitize() ? vector3d : Unset;
+            CcVector3d copy = this;
+            return copy.Unitize() ? copy : Unset;
         }
 
         /// <summary>
@@ -826,33 +826,33 @@ namespace CALMENO.GeometryLibrary
         {
             // Scaled hypotenuse: the largest component is divided out before squaring to avoid
             // overflow or underflow. For (3, 4, 0) it computes 4·√(1 + 0.5625) = 5.
-            double num = Math.Abs(x);
-            double num2 = Math.Abs(y);
-            double num3 = Math.Abs(z);
-            double num4;
-            if (num2 >= num && num2 >= num3)
+            double largest = Math.Abs(x);
+            double other1 = Math.Abs(y);
+            double other2 = Math.Abs(z);
+            double temp;
+            if (other1 >= largest && other1 >= other2)
             {
-                num4 = num;
-                num = num2;
-                num2 = num4;
+                temp = largest;
+                largest = other1;
+                other1 = temp;
             }
-            else if (num3 >= num && num3 >= num2)
+            else if (other2 >= largest && other2 >= other1)
             {
-                num4 = num;
-                num = num3;
-                num3 = num4;
+                temp = largest;
+                largest = other2;
+                other2 = temp;
             }
             // The threshold is the smallest normal double; at or below it, scaling would lose
             // precision, so the largest component is returned directly, or 0 if it is zero or
             // invalid.
-            if (num > 2.2250738585072014e-308)
+            if (largest > 2.2250738585072014e-308)
             {
-                num4 = 1.0 / num;
-                num2 *= num4;
-                num3 *= num4;
-                return num * Math.Sqrt(1.0 + num2 * num2 + num3 * num3);
+                temp = 1.0 / largest;
+                other1 *= temp;
+                other2 *= temp;
+                return largest * Math.Sqrt(1.0 + other1 * other1 + other2 * other2);
             }
-            return (num > 0.0 && CcMath.IsValidDouble(num)) ? num : 0.0;
+            return (largest > 0.0 && CcMath.IsValidDouble(largest)) ? largest : 0.0;
         }
 
         #region IComparable Implementation
