@@ -722,7 +722,7 @@ namespace CALMENO.GeometryLibrary
             // A negative tolerance is replaced by one relative to the box size: the largest
             // diagonal component multiplied by roughly the square root of double epsilon.
             if (tolerance < 0)
-                tolerance = d.MaximumCoordinate * 1.490116119385e-08;
+                tolerance = d.MaximumCoordinate * CcMath.SqrtEpsilon;
             int rc = 0;
             // 4 means inverted on that axis; 0 to 3 counts the axes whose size is within
             // tolerance. Later axes are checked only if earlier ones are not inverted.

@@ -256,7 +256,7 @@ namespace CALMENO.GeometryLibrary
         /// Unset is recognised by its plane together with the sentinel radius that Unset is built
         /// with. GetArea returns the same sentinel for an invalid circle.
         /// </summary>
-        public bool IsUnset => _plane.IsUnset && _radius == -1.23432101234321E+308;
+        public bool IsUnset => _plane.IsUnset && _radius == CcMath.UnsetDouble;
 
         public bool IsValid
         {
@@ -279,7 +279,7 @@ namespace CALMENO.GeometryLibrary
 
         public bool Is2d => _plane.Is2d;
 
-        public static CcCircle Unset => new CcCircle(CcPlane.Unset, -1.23432101234321E+308);
+        public static CcCircle Unset => new CcCircle(CcPlane.Unset, CcMath.UnsetDouble);
 
         public static implicit operator Rhino.Geometry.Circle(CcCircle other) =>
             new Rhino.Geometry.Circle(other._plane, other._radius);
@@ -590,7 +590,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (!IsValid)
             {
-                return -1.23432101234321E+308;
+                return CcMath.UnsetDouble;
             }
 
             return Math.PI * _radius * _radius;

@@ -15,7 +15,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
     /// This sentinel marks an unset ellipse, so IsUnset checks for this exact value. Getters also
     /// return it on invalid input, so callers must test IsValid rather than the sign of the result.
     /// </summary>
-    private const double InvalidValue = -1.23432101234321e+308;
+    private const double InvalidValue = CcMath.UnsetDouble;
 
     internal CcPlane _plane;
     internal double _semiaxisX;

@@ -519,7 +519,7 @@ namespace CALMENO.GeometryLibrary
         {
             get
             {
-                return new CcEllipticArc(CcPlane.Unset, -1.23432101234321e+308, -1.23432101234321e+308, 0.0);
+                return new CcEllipticArc(CcPlane.Unset, CcMath.UnsetDouble, CcMath.UnsetDouble, 0.0);
             }
         }
         #endregion
@@ -570,7 +570,7 @@ namespace CALMENO.GeometryLibrary
             // Returns the unset sentinel, not zero, when invalid or in NoLength fast mode, so
             // callers can tell it apart from a degenerate arc.
             if (!IsValid || CcGlobals.FastMode.HasFlag(CcFastMode.NoLength))
-                return -1.23432101234321e+308;
+                return CcMath.UnsetDouble;
 
             if (AngleDomain.IsSingleton)
                 return 0;

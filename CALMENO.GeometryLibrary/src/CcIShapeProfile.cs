@@ -267,7 +267,7 @@ namespace CALMENO.GeometryLibrary
             };
             var roundingVector = new CcPoint3d(FilletRadius, 0);
             // The angle is 45 degrees in radians, so each component of the offset is r/√2.
-            roundingVector.Rotate(0.7853981633974483, CcVector3d.ZAxis, CcPoint3d.Zero);
+            roundingVector.Rotate(CcAngle.Deg45, CcVector3d.ZAxis, CcPoint3d.Zero);
             // Each offset points from its fillet centre back toward the corner it rounds, so the
             // sign pair changes by quadrant.
             return new[]{

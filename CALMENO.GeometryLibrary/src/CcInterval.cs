@@ -109,7 +109,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Interval with both ends unset.
         /// </summary>
-        public static CcInterval Unset => new CcInterval(-1.23432101234321e+308, -1.23432101234321e+308);
+        public static CcInterval Unset => new CcInterval(CcMath.UnsetDouble, CcMath.UnsetDouble);
 
         /// <summary>
         /// Interval (0, 1).

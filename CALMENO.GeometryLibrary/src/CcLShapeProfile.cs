@@ -194,7 +194,7 @@ namespace CALMENO.GeometryLibrary
             var roundingVector = new CcPoint3d(FilletRadius, 0);
             // The angle is 45 degrees in radians, so the vector becomes (r/√2, r/√2); with r = 10
             // that is about (7.07, 7.07).
-            roundingVector.Rotate(0.7853981633974483, CcVector3d.ZAxis, CcPoint3d.Zero);
+            roundingVector.Rotate(CcAngle.Deg45, CcVector3d.ZAxis, CcPoint3d.Zero);
             // Stepping back toward the inner corner from the centre gives the middle of the arc,
             // the third point CcCircularArcCurve.Create needs.
             return new[]{

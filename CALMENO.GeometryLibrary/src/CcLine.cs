@@ -133,7 +133,7 @@ namespace CALMENO.GeometryLibrary
             // Same failure sentinel as the ray; a line can legitimately return negative
             // parameters.
             if (!IsValid || !testPoint.IsValid)
-                return -1.23432101234321e+308;
+                return CcMath.UnsetDouble;
 
             var v = testPoint - _position;
 

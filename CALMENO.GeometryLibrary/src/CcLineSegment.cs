@@ -782,13 +782,13 @@ namespace CALMENO.GeometryLibrary
 
             // Each flag marks a direction component within about 1.49e-8 of zero.
             var axisX =
-                Math.Abs(dir._x) < 1.490116119385e-08;
+                Math.Abs(dir._x) < CcMath.SqrtEpsilon;
 
             var axisY =
-                Math.Abs(dir._y) < 1.490116119385e-08;
+                Math.Abs(dir._y) < CcMath.SqrtEpsilon;
 
             var axisZ =
-                Math.Abs(dir._z) < 1.490116119385e-08;
+                Math.Abs(dir._z) < CcMath.SqrtEpsilon;
 
             // A zero-length direction cannot define a plane: a plane at the start is returned with
             // false.

@@ -101,7 +101,7 @@ namespace CALMENO.GeometryLibrary
 
             // A horizontal Z keeps world Z as Y and sets X = Y × Z. Example: Z = (0.707, 0.707, 0)
             // gives X = (-0.707, 0.707, 0), and X × Y gives back Z.
-            if (CcMath.EpsilonEquals(zDirection.Z, 0.0, 2.3283064365386963E-10))
+            if (CcMath.EpsilonEquals(zDirection.Z, 0.0, CcMath.ZeroTolerance))
             {
                 _zAxis = zDirection;
                 _yAxis = CcVector3d.ZAxis;
@@ -111,7 +111,7 @@ namespace CALMENO.GeometryLibrary
             }
             // When Z lies in the world XZ plane, world Y is already perpendicular to it. So X = Y
             // × Z, and for Z = (a, 0, c) that is (c, 0, -a).
-            if (CcMath.EpsilonEquals(zDirection.Y, 0.0, 2.3283064365386963E-10))
+            if (CcMath.EpsilonEquals(zDirection.Y, 0.0, CcMath.ZeroTolerance))
             {
                 _zAxis = zDirection;
                 _yAxis = CcVector3d.YAxis;
@@ -122,7 +122,7 @@ namespace CALMENO.GeometryLibrary
             }
             // When Z lies in the world YZ plane, world X is kept and Y = Z × X. For Z = (0, b, c)
             // that is (0, c, -b), which keeps X × Y = Z.
-            if (CcMath.EpsilonEquals(zDirection.X, 0.0, 2.3283064365386963E-10))
+            if (CcMath.EpsilonEquals(zDirection.X, 0.0, CcMath.ZeroTolerance))
             {
                 _zAxis = zDirection;
                 _xAxis = CcVector3d.XAxis;

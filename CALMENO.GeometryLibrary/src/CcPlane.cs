@@ -892,7 +892,7 @@ namespace CALMENO.GeometryLibrary
 			plane = Unset;
 			// On every failure path the deviation stays at this negative value. Callers must check
 			// the return value before reading it.
-			maxDeviation = -1.23432101234321e+308;
+			maxDeviation = CcMath.UnsetDouble;
 			if (points == null)
 			{
 				return false;
@@ -987,7 +987,7 @@ namespace CALMENO.GeometryLibrary
 		public static bool FitPlaneToPointsEb(IEnumerable<CcPoint3d> points, out CcPlane plane, out double maxDeviation)
 		{
 			plane = Unset;
-			maxDeviation = -1.23432101234321e+308;
+			maxDeviation = CcMath.UnsetDouble;
 			if (points == null)
 			{
 				return false;
@@ -1101,7 +1101,7 @@ namespace CALMENO.GeometryLibrary
 		public static bool FitPlaneToPointsOrthoReg(IEnumerable<CcPoint3d> points, out CcPlane plane, out double maxDeviation)
 		{
 			plane = Unset;
-			maxDeviation = -1.23432101234321e+308;
+			maxDeviation = CcMath.UnsetDouble;
 			if (points == null)
 			{
 				return false;

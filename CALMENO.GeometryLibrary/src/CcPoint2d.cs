@@ -51,7 +51,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Returns a point whose coordinates are the unset value, a value that means invalid or unset.
         /// </summary>
-        public static CcPoint2d Unset => new CcPoint2d(-1.23432101234321e+308, -1.23432101234321e+308);
+        public static CcPoint2d Unset => new CcPoint2d(CcMath.UnsetDouble, CcMath.UnsetDouble);
 
         /// <summary>
         /// Returns a point whose coordinates are all zero.

@@ -228,7 +228,7 @@ namespace CALMENO.GeometryLibrary
                 else if (CcMath.IsValidDouble(_z))
                     smallest = Math.Abs(_z);
                 else
-                    smallest = -1.23432101234321e+308;
+                    smallest = CcMath.UnsetDouble;
 
                 return smallest;
             }
@@ -261,7 +261,7 @@ namespace CALMENO.GeometryLibrary
                 else if (CcMath.IsValidDouble(_z))
                     largest = Math.Abs(_z);
                 else
-                    largest = -1.23432101234321e+308;
+                    largest = CcMath.UnsetDouble;
 
                 return largest;
             }
@@ -278,7 +278,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         ///     Returns an unset point.
         /// </summary>
-        public static CcPoint3d Unset { get { return new CcPoint3d(-1.23432101234321e+308, -1.23432101234321e+308, -1.23432101234321e+308); } }
+        public static CcPoint3d Unset { get { return new CcPoint3d(CcMath.UnsetDouble, CcMath.UnsetDouble, CcMath.UnsetDouble); } }
         /// <summary>
         ///     Returns the Zero point.
         /// </summary>
@@ -1223,7 +1223,7 @@ namespace CALMENO.GeometryLibrary
             
             // A weight this close to zero would blow up the divide below. The point is then left
             // unchanged and false is returned.
-            if (CcMath.IsZero(rotatedVec.W, 2.3283064365386963e-10) == true) return false;
+            if (CcMath.IsZero(rotatedVec.W, CcMath.ZeroTolerance) == true) return false;
             // The setters are used here instead of the fields so that NeedToValidate is raised for
             // the new position.
             X = rotatedVec.X / rotatedVec.W;

@@ -95,7 +95,7 @@ namespace CALMENO.GeometryLibrary
             var second = b;
             first.Normalize();
             second.Normalize();
-            const double tolerance = 1.490116119385e-08;
+            const double tolerance = CcMath.SqrtEpsilon;
             return Math.Abs(first._x - second._x) <= tolerance &&
                    Math.Abs(first._y - second._y) <= tolerance &&
                    Math.Abs(first._z - second._z) <= tolerance &&

@@ -15,7 +15,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Maximum deviation of the points of this <see cref="CcPolygon"/> from its fitted <see cref="Plane"/>.
         /// </summary>
-        public double MaxPlaneDistance { get; private set; } = -1.23432101234321e+308;
+        public double MaxPlaneDistance { get; private set; } = CcMath.UnsetDouble;
 
         /// <summary>
         /// <see cref="CcPlane"/> of this <see cref="CcPolygon"/>.

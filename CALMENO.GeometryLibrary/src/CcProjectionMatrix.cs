@@ -96,7 +96,7 @@ namespace CALMENO.GeometryLibrary
         public static double MagicAngleDeg
         {
             // The factor 57.29577951308232 is 180/pi, converting radians to degrees.
-            get { return Math.Asin((1.0 / Math.Sqrt(3.0))) * 57.29577951308232; }
+            get { return Math.Asin((1.0 / Math.Sqrt(3.0))) * CcAngle.RadiansToDegreesFactor; }
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         public static float MagicAngleDegF
         {
-            get { return (float)(Math.Asin((1.0 / Math.Sqrt(3.0))) * 57.29577951308232); }
+            get { return (float)(Math.Asin((1.0 / Math.Sqrt(3.0))) * CcAngle.RadiansToDegreesFactor); }
         }
 
         public static Matrix4 IsoNE
@@ -528,7 +528,7 @@ namespace CALMENO.GeometryLibrary
 
         // A W near zero means the point lies on the eye plane and cannot be divided through; the
         // tolerance is 2^-32.
-        if (CcMath.IsZero(winVec.W, 2.3283064365386963e-10))
+        if (CcMath.IsZero(winVec.W, CcMath.ZeroTolerance))
           return false;
 
         double invW = 1.0 / winVec.W;
@@ -568,7 +568,7 @@ namespace CALMENO.GeometryLibrary
           v.W = 1.0;
 
           Vector4d.Transform(ref v, ref invMVPMatrix, out objVec);
-          if (CcMath.IsZero(objVec.W, 2.3283064365386963e-10))
+          if (CcMath.IsZero(objVec.W, CcMath.ZeroTolerance))
               return false;
 
           objVec.W = (1.0 / objVec.W);
@@ -637,7 +637,7 @@ namespace CALMENO.GeometryLibrary
           Vector4d endRes;
           Vector4d.Transform(ref endObjCoords, ref invMVPMatrix, out endRes);
 
-          if (CcMath.IsZero(startRes.W, 2.3283064365386963e-10) || CcMath.IsZero(endRes.W, 2.3283064365386963e-10))
+          if (CcMath.IsZero(startRes.W, CcMath.ZeroTolerance) || CcMath.IsZero(endRes.W, CcMath.ZeroTolerance))
           {
               ray = new CcRay(CcPoint3d.Unset, CcVector3d.Unset);
               return false;

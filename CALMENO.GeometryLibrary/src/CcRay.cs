@@ -114,7 +114,7 @@ namespace CALMENO.GeometryLibrary
 
             // A large negative sentinel marks failure, since every real result here is at least 0.
             if (!IsValid || !testPoint.IsValid)
-                return -1.23432101234321e+308;
+                return CcMath.UnsetDouble;
 
             var v = testPoint - Position;
 

@@ -358,7 +358,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Gets a value indicating whether the object is Unset.
         /// </summary>
-        public bool IsUnset => _plane.IsUnset && _circumradius == -1.23432101234321e+308 && _numSides == -1234321012;
+        public bool IsUnset => _plane.IsUnset && _circumradius == CcMath.UnsetDouble && _numSides == CcMath.UnsetInt;
 
         /// <summary>
         /// Gets a value indicating whether if the object is valid.
@@ -393,7 +393,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Return the unset instance of the <see cref="CcRegularPolygon"/> class.
         /// </summary>
-        public static CcRegularPolygon Unset => new CcRegularPolygon(CcPlane.Unset, -1.23432101234321e+308, -1234321012);
+        public static CcRegularPolygon Unset => new CcRegularPolygon(CcPlane.Unset, CcMath.UnsetDouble, CcMath.UnsetInt);
 
         #endregion
 

@@ -143,7 +143,7 @@ namespace CALMENO.GeometryLibrary
                 new CcPoint3d(-halfDimX + Radius , -halfDimY + Radius)
             };
             var roundingVector = new CcPoint3d(Radius, 0);
-            roundingVector.Rotate(0.7853981633974483, CcVector3d.ZAxis, CcPoint3d.Zero);
+            roundingVector.Rotate(CcAngle.Deg45, CcVector3d.ZAxis, CcPoint3d.Zero);
             // Here the offsets point outward toward each corner, away from the centre, so the
             // signs are opposite to those in the fillet-based sections.
             return new[]{

@@ -489,7 +489,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// The sentinel radius marks the value built by Unset.
         /// </summary>
-        public bool IsUnset => _plane.IsUnset && _radius == -1.23432101234321e+308;
+        public bool IsUnset => _plane.IsUnset && _radius == CcMath.UnsetDouble;
         /// <summary>
         /// Validation is cached: every setter and transform sets NeedToValidate, and the first read
         /// recomputes the cache. On a struct copy, the recomputed cache is stored only in that
@@ -518,7 +518,7 @@ namespace CALMENO.GeometryLibrary
         {
             get
             {
-                var p = CcPlane.Unset; return new CcSpiral(p, -1.23432101234321e+308, -1.23432101234321e+308, -1.23432101234321e+308);
+                var p = CcPlane.Unset; return new CcSpiral(p, CcMath.UnsetDouble, CcMath.UnsetDouble, CcMath.UnsetDouble);
             }
         }
 
@@ -604,7 +604,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (!IsValid)
             {
-                return -1.23432101234321e+308;
+                return CcMath.UnsetDouble;
             }
 
             return Math.PI * _radius * _radius;

@@ -1130,7 +1130,7 @@ namespace CALMENO.GeometryLibrary
                 // A face whose normal points straight down in 2D mode is written with its edges in
                 // reverse order and their signs flipped, so the record keeps the fixed normal 0 0
                 // 1.
-                if (CcMath.EpsilonEquals(this.Brep.Plane.Normal.Z, -1d, 2.3283064365386963e-10))
+                if (CcMath.EpsilonEquals(this.Brep.Plane.Normal.Z, -1d, CcMath.ZeroTolerance))
                 {
                     for (int fi = edges.Edges.Count() - 1; fi >= 0; fi--)// otoceni
                     {

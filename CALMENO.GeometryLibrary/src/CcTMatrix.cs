@@ -30,7 +30,7 @@ namespace CALMENO.GeometryLibrary
 		/// Sentinel written into every element of Unset. Validity of the elements is judged by
 		/// CcMath.IsValidDouble.
 		/// </summary>
-		private const double UnsetDouble = -1.23432101234321E+308;
+		private const double UnsetDouble = CcMath.UnsetDouble;
 		#endregion
 
 		#region Static fields

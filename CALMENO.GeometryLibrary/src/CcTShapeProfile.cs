@@ -223,7 +223,7 @@ namespace CALMENO.GeometryLibrary
                 new CcPoint3d(-halfWebThickness - FilletRadius , halfDepth - FlangeThickness - FilletRadius)
             };
             var roundingVector = new CcPoint3d(FilletRadius, 0);
-            roundingVector.Rotate(0.7853981633974483, CcVector3d.ZAxis, CcPoint3d.Zero);
+            roundingVector.Rotate(CcAngle.Deg45, CcVector3d.ZAxis, CcPoint3d.Zero);
             // Only the sign of X differs between the two arcs, since the centres mirror each other
             // across the web axis and both midpoints point up toward the flange.
             return new[]{

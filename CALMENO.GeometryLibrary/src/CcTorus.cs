@@ -194,7 +194,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Gets a value indicating whether the object is Unset.
         /// </summary>
-        public bool IsUnset => _placement.IsUnset && _majorRadius == -1.23432101234321e+308 && _minorRadius == -1.23432101234321e+308;
+        public bool IsUnset => _placement.IsUnset && _majorRadius == CcMath.UnsetDouble && _minorRadius == CcMath.UnsetDouble;
 
         /// <summary>
         /// Gets a value indicating whether if the object is valid.
@@ -224,7 +224,7 @@ namespace CALMENO.GeometryLibrary
         /// <summary>
         /// Return the unset instance of the <see cref="CcTorus"/> class.
         /// </summary>
-        public static CcTorus Unset => new CcTorus(CcLocalPlacement.Unset, -1.23432101234321e+308, -1.23432101234321e+308);
+        public static CcTorus Unset => new CcTorus(CcLocalPlacement.Unset, CcMath.UnsetDouble, CcMath.UnsetDouble);
 
         #endregion
 

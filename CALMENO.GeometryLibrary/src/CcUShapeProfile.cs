@@ -202,7 +202,7 @@ namespace CALMENO.GeometryLibrary
                 new CcPoint3d(-halfFlangeWidth +  WebThickness + FilletRadius, halfDepth - FlangeThickness - FilletRadius)
             };
             var roundingVector = new CcPoint3d(FilletRadius, 0);
-            roundingVector.Rotate(0.7853981633974483, CcVector3d.ZAxis, CcPoint3d.Zero);
+            roundingVector.Rotate(CcAngle.Deg45, CcVector3d.ZAxis, CcPoint3d.Zero);
             // Both midpoints step back toward the web (-X), one down and one up toward its flange.
             return new[]{
                 mPoints[0] + new CcPoint3d(-roundingVector.X, -roundingVector.Y),

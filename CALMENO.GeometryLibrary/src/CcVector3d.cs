@@ -187,7 +187,7 @@ namespace CALMENO.GeometryLibrary
         {
             // Compares the length with 1 within an absolute tolerance of about 1.49e-8, so a
             // slightly inexact normalized vector still counts as unit.
-            get { return Math.Abs(GetLengthHelper(_x, _y, _z) - 1.0) <= 1.490116119385e-08; }
+            get { return Math.Abs(GetLengthHelper(_x, _y, _z) - 1.0) <= CcMath.SqrtEpsilon; }
         }
 
         public bool IsUnset
@@ -279,7 +279,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         public static CcVector3d Unset
         {
-            get { return new CcVector3d(-1.23432101234321E+308, -1.23432101234321E+308, -1.23432101234321E+308); } 
+            get { return new CcVector3d(CcMath.UnsetDouble, CcMath.UnsetDouble, CcMath.UnsetDouble); } 
         }
 
         public static CcVector3d XAxis
@@ -754,7 +754,7 @@ namespace CALMENO.GeometryLibrary
             var radians = Angle(a, b);
             // 57.29577951308232 is 180/π. The Unset check never triggers because Atan2 never
             // returns that value.
-            return radians != -1.23432101234321E+308 ? radians * 57.29577951308232 : radians;
+            return radians != CcMath.UnsetDouble ? radians * CcAngle.RadiansToDegreesFactor : radians;
         }
 
         public static double Angle(CcVector3d a, CcVector3d b, CcPlane plane, bool counterclockwise)
@@ -845,7 +845,7 @@ namespace CALMENO.GeometryLibrary
             // The threshold is the smallest normal double; at or below it, scaling would lose
             // precision, so the largest component is returned directly, or 0 if it is zero or
             // invalid.
-            if (largest > 2.2250738585072014e-308)
+            if (largest > CcMath.PositiveDoubleMinValue)
             {
                 temp = 1.0 / largest;
                 other1 *= temp;

@@ -12,7 +12,7 @@ namespace CALMENO.GeometryLibrary
     /// </summary>
     public static string ToCoordString(this double value)
     {
-      if (value == -1.23432101234321e+308) return CcCommon.Unset;
+      if (value == CcMath.UnsetDouble) return CcCommon.Unset;
       if (value == double.NegativeInfinity) return "-" + CcCommon.Infinity;
       if (value == double.PositiveInfinity) return CcCommon.Infinity;
       return value.ToString(CultureInfo.InvariantCulture);
