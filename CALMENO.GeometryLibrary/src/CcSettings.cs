@@ -85,17 +85,17 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         public static void SetDefaultValues()
         {
-            MinimalLength = 0.001;
-            MinimalAngleDegrees = 1.0;
-            AngleTolerance = 0.00001;
-            CoordinateTolerance = 0.0005;
-            FractionalTolerance = 0.00001;
-            PlanarityTolerance = 0.0005;
+            MinimalLength = CcMath.MinimalLength;
+            MinimalAngleDegrees = CcAngle.MinimalAngleDegrees;
+            AngleTolerance = CcAngle.AngleTolerance;
+            CoordinateTolerance = CcMath.CoordinateTolerance;
+            FractionalTolerance = CcMath.FractionalTolerance;
+            PlanarityTolerance = CcMath.PlanarityTolerance;
             // This value equals 2^-32.
-            ZeroTolerance = 2.3283064365386963E-10;
+            ZeroTolerance = CcMath.ZeroTolerance;
             // This goes through the property setter so that
             // RoundingErrorTolerance_FractionalDigits is set to 15.
-            RoundingErrorTolerance = 1.0E-15;
+            RoundingErrorTolerance = CcMath.RoundingErrorTolerance;
             AccurateNumSegments = DefaultAccurateNumSegments;
             InaccurateNumSegments = DefaultInaccurateNumSegments;
             MaxTrianglesInBvhLeaf = DefaultMaxTrianglesInBvhLeaf;
