@@ -643,16 +643,16 @@ namespace CALMENO.GeometryLibrary
               return false;
           }
 
-          double num = (1.0f / startRes.W);
-          startRes.X *= num;
-          startRes.Y *= num;
-          startRes.Z *= num;
+          double invW = (1.0f / startRes.W);
+          startRes.X *= invW;
+          startRes.Y *= invW;
+          startRes.Z *= invW;
           startRes.W = 1.0;
 
-          num = (1.0f / endRes.W);
-          endRes.X *= num;
-          endRes.Y *= num;
-          endRes.Z *= num;
+          invW = (1.0f / endRes.W);
+          endRes.X *= invW;
+          endRes.Y *= invW;
+          endRes.Z *= invW;
           endRes.W = 1.0;
 
           CcPoint3d orig = new CcPoint3d(startRes.X, startRes.Y, startRes.Z);
