@@ -187,12 +187,12 @@ namespace CALMENO.GeometryLibrary
             newTrimSurface = null;
             newHoleSurfaces = null;
 
-            bool flag = true;
+            bool success = true;
 
             if( surface.T3dFaceType == T3dFaceType.Patch )
             {
-                flag = surface.AddHoleSurfacesAndUpdateMesh( holes, level );
-                if( flag )
+                success = surface.AddHoleSurfacesAndUpdateMesh( holes, level );
+                if( success )
                     UpdateBrepFromCells( surface );
             }
             else
@@ -225,7 +225,7 @@ namespace CALMENO.GeometryLibrary
                 UpdateBrepFromCells( trimSurface );
             }
 
-            return flag;
+            return success;
         }
 
         /// <summary>
