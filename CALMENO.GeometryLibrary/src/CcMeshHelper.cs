@@ -25,10 +25,10 @@ namespace CALMENO.GeometryLibrary
             // adds no normals and raises no error.
             int countOfNormals = normalsArrays.Where(a => a != null).Sum(a => a.Count());
             outNormals = new List<CcVector3d>(countOfNormals);
-            int num = normalsArrays.Count();
+            int arrayCount = normalsArrays.Count();
             // ElementAt on an array indexes directly, so this loop keeps the input order; the
             // output holds the normals of the first array, then the second, and so on.
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < arrayCount; i++)
             {
                 if (normalsArrays.ElementAt(i) != null)
                 {
@@ -248,8 +248,8 @@ namespace CALMENO.GeometryLibrary
 
             int offset = 0;
 
-            int num = verticesArrays.Count();
-            for (int i = 0; i < num; i++)
+            int arrayCount = verticesArrays.Count();
+            for (int i = 0; i < arrayCount; i++)
             {
                 // When a vertex list is null, its index lists are skipped too and the offset stays
                 // as it is, so later indices still point into the joined list.
@@ -314,9 +314,9 @@ namespace CALMENO.GeometryLibrary
             outVertices = new CcPointList(countOfVertices);
             outIndices = new List<int>(countOfIndices);
 
-            int num = verticesArrays.Count();
+            int arrayCount = verticesArrays.Count();
             int offset = 0;
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < arrayCount; i++)
             {
                 var verticesArray = verticesArrays.ElementAt(i);
                 var indicesArray = indicesArrays.ElementAt(i);
@@ -355,8 +355,8 @@ namespace CALMENO.GeometryLibrary
 
             outVertices = new CcPointList(countOfVertices);
 
-            int num = verticesArrays.Count();
-            for (int i = 0; i < num; i++)
+            int arrayCount = verticesArrays.Count();
+            for (int i = 0; i < arrayCount; i++)
             {
                 if (verticesArrays.ElementAt(i) != null)
                 {
