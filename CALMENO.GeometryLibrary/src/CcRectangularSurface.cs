@@ -266,16 +266,16 @@ namespace CALMENO.GeometryLibrary
             // An invalid frame clears the LCS list, so no local systems remain for this shell.
             if (!lcs.IsValid) { shellProperties.LCSs = null; return; }
 
-            CcPoint3d local1 = new CcPoint3d((1.0f - c) * DimU, (1.0f - c) * DimV, 0.0f);
-            CcPoint3d local2 = new CcPoint3d(c * DimU, (1.0f - c) * DimV, 0.0f);
-            CcPoint3d local3 = new CcPoint3d(c * DimU, c * DimV, 0.0f);
-            CcPoint3d local4 = new CcPoint3d((1.0f - c) * DimU, c * DimV, 0.0f);
+            CcPoint3d insetPoint1 = new CcPoint3d((1.0f - c) * DimU, (1.0f - c) * DimV, 0.0f);
+            CcPoint3d insetPoint2 = new CcPoint3d(c * DimU, (1.0f - c) * DimV, 0.0f);
+            CcPoint3d insetPoint3 = new CcPoint3d(c * DimU, c * DimV, 0.0f);
+            CcPoint3d insetPoint4 = new CcPoint3d((1.0f - c) * DimU, c * DimV, 0.0f);
 
             CcCoordinateSystem xy0 = CcCoordinateSystem.Create(Centroid, lcs);
-            CcCoordinateSystem xy1 = CcCoordinateSystem.Create(BasePlane.PointToWorld(local1), lcs);
-            CcCoordinateSystem xy2 = CcCoordinateSystem.Create(BasePlane.PointToWorld(local2), lcs);
-            CcCoordinateSystem xy3 = CcCoordinateSystem.Create(BasePlane.PointToWorld(local3), lcs);
-            CcCoordinateSystem xy4 = CcCoordinateSystem.Create(BasePlane.PointToWorld(local4), lcs);
+            CcCoordinateSystem xy1 = CcCoordinateSystem.Create(BasePlane.PointToWorld(insetPoint1), lcs);
+            CcCoordinateSystem xy2 = CcCoordinateSystem.Create(BasePlane.PointToWorld(insetPoint2), lcs);
+            CcCoordinateSystem xy3 = CcCoordinateSystem.Create(BasePlane.PointToWorld(insetPoint3), lcs);
+            CcCoordinateSystem xy4 = CcCoordinateSystem.Create(BasePlane.PointToWorld(insetPoint4), lcs);
 
             // Systems at the centroid and the four inset points share one orientation; invalid
             // ones are dropped, so the list can hold fewer than five.
