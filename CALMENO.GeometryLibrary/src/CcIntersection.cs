@@ -677,9 +677,9 @@ namespace CALMENO.GeometryLibrary
             {
                 var result = new Rhino.Geometry.Line();
                 // For crossing planes the library supplies the meeting line.
-                var result2 = Rhino.Geometry.Intersect.Intersection.PlanePlane(planeA, planeB, out result);
+                var intersects = Rhino.Geometry.Intersect.Intersection.PlanePlane(planeA, planeB, out result);
                 intersectionLine = (CcLineSegment)result;
-                return result2;
+                return intersects;
             }
         }
 
@@ -710,9 +710,9 @@ namespace CALMENO.GeometryLibrary
         public static Boolean LineBoundingBox(CcLineSegment line, CcBoundingBox box, Double tolerance, out CcInterval lineParameters)
         {
             var result = new Rhino.Geometry.Interval();
-            var result2 = Rhino.Geometry.Intersect.Intersection.LineBox(line, box, tolerance, out result);
+            var intersects = Rhino.Geometry.Intersect.Intersection.LineBox(line, box, tolerance, out result);
             lineParameters = (CcInterval)result;
-            return result2;
+            return intersects;
         }
 
         /// <summary>
