@@ -306,8 +306,7 @@ public struct CcEllipse : IEquatable<CcEllipse>,
             double min = Math.Min(_semiaxisX, _semiaxisY);
             // Abs keeps the root real even though max >= min already holds. For semiaxes 5 and 3,
             // sqrt(25 - 9) gives 4.
-            double W = Math.Sqrt(Math.Abs(max * max - min * min));
-            return W;
+            return Math.Sqrt(Math.Abs(max * max - min * min));
         }
     }
     public CcPoint3d Focus1

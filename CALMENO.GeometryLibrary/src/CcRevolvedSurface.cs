@@ -923,8 +923,7 @@ namespace CALMENO.GeometryLibrary
             {
                 arcPlane.Reverse(); // Reverse angle direction when Angle is larger than half circle
             }
-            CcCircularArc arc = new(arcPlane, radius, Angle);
-            return arc;
+            return new CcCircularArc(arcPlane, radius, Angle);
         }
 
         /// <summary>

@@ -419,8 +419,7 @@ namespace CALMENO.GeometryLibrary.RhinoExtensions
         previousSum += m * (majorAxis - minorAxis) * (majorAxis - minorAxis);
       }
       // For a circle the loop never runs, and this reduces to π(2r)²/(2r) = 2πr.
-      double cir = Math.PI * ((oldMajorAxis + oldMinorAxis) * (oldMajorAxis + oldMinorAxis) - previousSum) / (majorAxis + minorAxis);
-      return cir;
+      return Math.PI * ((oldMajorAxis + oldMinorAxis) * (oldMajorAxis + oldMinorAxis) - previousSum) / (majorAxis + minorAxis);
     }
 
     /// <summary>
