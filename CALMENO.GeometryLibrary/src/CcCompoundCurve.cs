@@ -47,7 +47,7 @@ namespace CALMENO.GeometryLibrary
             int i;
             foreach (var point in curve.SegmentVertices)
             {
-                SegmentVertices.Add(point.DuplicatePoint() as CcPoint);
+                SegmentVertices.Add(point.DuplicatePoint());
             }
             SegmentCurves = new List<CcSimpleCurve>();
 

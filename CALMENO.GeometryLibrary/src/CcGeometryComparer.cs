@@ -447,7 +447,7 @@ namespace CALMENO.GeometryLibrary
             // The sample count grows with the number of control points. For example, with 4 and 6
             // control points, iter is 13 and the loop takes 14 samples at parameters i/13 of each
             // domain.
-            int iter = (int)Math.Max(curve.ControlPointsCount, other.ControlPointsCount) * 2 + 1;
+            int iter = Math.Max(curve.ControlPointsCount, other.ControlPointsCount) * 2 + 1;
             CcInterval curveInterval = curve.Domain;
             CcInterval otherInterval = other.Domain;
             for (int i = 0; i <= iter; i++)

@@ -526,11 +526,11 @@ public static class CcGeometryOrganizer
             // Gathers the 2d interfaces attached directly to the parent curves.
             foreach (var parentCurve in pointToCollapse.Parents.OfType<CcSimpleCurve>().Where(s => s.ParentInterface != null))
             {
-                liinterface2d.Add((parentCurve as CcSimpleCurve).ParentInterface);
+                liinterface2d.Add(parentCurve.ParentInterface);
             }
             foreach (var parentCurve in pointToKeep.Parents.OfType<CcSimpleCurve>().Where(s => s.ParentInterface != null))
             {
-                liinterface2d2.Add((parentCurve as CcSimpleCurve).ParentInterface);
+                liinterface2d2.Add(parentCurve.ParentInterface);
             }
             if (liinterface2d.Intersect(liinterface2d2).Count() > 0)
             {

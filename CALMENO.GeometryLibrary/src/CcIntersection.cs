@@ -183,11 +183,11 @@ namespace CALMENO.GeometryLibrary
             {
                 if (surface.IsPlanar)
                 {
-                    return PlanarSurfacePlane((CcSurface)surface, plane, out intersections);
+                    return PlanarSurfacePlane(surface, plane, out intersections);
                 }
                 else if (!surface.IsPlanar)
                 {
-                    return NonPlanarSurfacePlane((CcSurface)surface, plane, out intersections);
+                    return NonPlanarSurfacePlane(surface, plane, out intersections);
                 }
             }
             return false;
