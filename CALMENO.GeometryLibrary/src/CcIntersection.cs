@@ -119,12 +119,12 @@ namespace CALMENO.GeometryLibrary
                     {
                         if (item is CcCompoundCurve)
                         {
-                            CcCompoundCurve item2 = (CcCompoundCurve)item;
-                            item2.ResolveLinksAfterDecomposing();
+                            CcCompoundCurve compound = (CcCompoundCurve)item;
+                            compound.ResolveLinksAfterDecomposing();
                             // Compound curves give their own vertices and segments, so the
                             // grouping below sees only simple curves.
-                            points.AddRange(item2.SegmentVertices);
-                            simpleCurves.AddRange(item2.SegmentCurves);
+                            points.AddRange(compound.SegmentVertices);
+                            simpleCurves.AddRange(compound.SegmentCurves);
                         }
                         else
                         {
