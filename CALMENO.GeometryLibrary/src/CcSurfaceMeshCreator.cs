@@ -1337,13 +1337,13 @@ namespace CALMENO.GeometryLibrary
                 return;
             }
 
-            var curve11 = new CcPolyline(arc);
-            curve11.AddRange(arcEnd.Approximate(quality, false));
-            curve11.AddRange(end.ToArray().Reverse());
-            curve11.AddRange(arc0.Approximate(quality, false).Reverse());
+            var selectionOutline = new CcPolyline(arc);
+            selectionOutline.AddRange(arcEnd.Approximate(quality, false));
+            selectionOutline.AddRange(end.ToArray().Reverse());
+            selectionOutline.AddRange(arc0.Approximate(quality, false).Reverse());
 
-            mesh.LinesSelectionVertices = curve11;
-            mesh.LinesSelectionIndices = BOHelper.CreateContinuosLinesIndices(curve11.Count, 0, false).ToList();
+            mesh.LinesSelectionVertices = selectionOutline;
+            mesh.LinesSelectionIndices = BOHelper.CreateContinuosLinesIndices(selectionOutline.Count, 0, false).ToList();
 
             CcGlobals.DisableFastMode();
         }
