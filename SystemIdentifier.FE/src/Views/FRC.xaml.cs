@@ -125,8 +125,8 @@ namespace SystemIdentifier.FE.Views
         public void Init(ProjectModel project)
         {
             Project                 = project;
-            var (resutls, frcConfig, measured) = FrcBusinessLogic.InitState(ProjectModel.Configuration(Project));
-            Project.InitialResults  = resutls;
+            var (results, frcConfig, measured) = FrcBusinessLogic.InitState(ProjectModel.Configuration(Project));
+            Project.InitialResults  = results;
             CharSize                = frcConfig.charSize;
             measuredLd              = measured;
             epsInfo.Text            = $"L_ch: {CharSize}";
@@ -222,10 +222,10 @@ namespace SystemIdentifier.FE.Views
             {
                 // The previously last iteration may have gained samples, so its series is replaced
                 // in place rather than added again.
-                var initialResults = Project.ModelIterations[startIdx];
-                var iterName       = IterationLabel(++startIdx, initialResults.errorEval.Value);
-                LoadDisplacementModel.UpdateLastSeries(MonitorValues(initialResults, dSelector.SelectedIndex), MonitorValues(initialResults, lSelector.SelectedIndex), iterName);
-                CrackDisplacementModel.UpdateLastSeries(MonitorValues(initialResults, dSelector.SelectedIndex), MonitorValues(initialResults, cSelector.SelectedIndex).Select(Math.Abs), iterName);
+                var lastRunResults = Project.ModelIterations[startIdx];
+                var iterName       = IterationLabel(++startIdx, lastRunResults.errorEval.Value);
+                LoadDisplacementModel.UpdateLastSeries(MonitorValues(lastRunResults, dSelector.SelectedIndex), MonitorValues(lastRunResults, lSelector.SelectedIndex), iterName);
+                CrackDisplacementModel.UpdateLastSeries(MonitorValues(lastRunResults, dSelector.SelectedIndex), MonitorValues(lastRunResults, cSelector.SelectedIndex).Select(Math.Abs), iterName);
             }
             Project.ModelIterations.Skip(startIdx).ToList().ForEach(i => {
                 var iterName = IterationLabel(++startIdx, i.errorEval.Value);
