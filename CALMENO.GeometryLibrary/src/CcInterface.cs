@@ -191,9 +191,7 @@ public abstract class CcInterface : CcGeometryBase
             return CcBoundingBox.Empty;
         }
 
-        CcBoundingBox boundingBox = this.Brep.BoundingBox;
-
-        return boundingBox;
+        return this.Brep.BoundingBox;
     }
 
     #endregion

@@ -289,9 +289,7 @@ public class CcInterface2d : CcInterface
         }
 
         // Create the resulting bounding box
-        CcBoundingBox boundingBox = this.Brep.BoundingBox;
-
-        return boundingBox;
+        return this.Brep.BoundingBox;
     }
 
     /// <summary>
@@ -471,9 +469,7 @@ public class CcInterface2d : CcInterface
         CcPlane plane2 = CcPlane.CreateFromXY(CcPoint3d.Zero, curveBOrientation == true ? -curveB.TangentAtMid : curveB.TangentAtMid, directionAB);
 
         // Calculate normal
-        CcVector3d normalAtCentroid = (plane1.ZAxis + plane2.ZAxis).ToUnitVector();
-
-        return normalAtCentroid;
+        return (plane1.ZAxis + plane2.ZAxis).ToUnitVector();
     }
 
     #endregion

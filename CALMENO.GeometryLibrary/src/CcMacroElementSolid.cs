@@ -102,9 +102,7 @@ namespace CALMENO.GeometryLibrary
             brep.OuterBoundary.FacesOrientations = CcSolidAnalyzer.GetOrientationsAccordingToT3d(surfaces);
 
             // Create solid through the CcSolidBrep overloaded method from this file
-            CcMacroElementSolid solid = Create(brep);
-
-            return solid;
+            return Create(brep);
         }
         // ------------------------------------------------
         // Create(.) from the list of CcMacroElementSolids

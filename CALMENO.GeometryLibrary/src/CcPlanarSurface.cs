@@ -158,9 +158,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (!IsValid) return null;
 
-            CcPlanarSurface newSurface = new CcPlanarSurface(this, copyHoles);
-
-            return newSurface;
+            return new CcPlanarSurface(this, copyHoles);
         }
 
         protected override bool GetIsValid()

@@ -763,9 +763,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (!IsValid) return null;
             // Highlight vertices are single precision, taken from ToVector3.
-            var bo = new HighlightBOData {PointsVertices = new[] { ToVector3() }};
-            
-            return bo;
+            return new HighlightBOData {PointsVertices = new[] { ToVector3() }};
         }
 
         #endregion

@@ -189,9 +189,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (!IsValid) return null;
 
-            CcRectangularSurface newSurface = new CcRectangularSurface(this, copyHoles);
-
-            return newSurface;
+            return new CcRectangularSurface(this, copyHoles);
         }
 
         protected override bool GetIsValid()

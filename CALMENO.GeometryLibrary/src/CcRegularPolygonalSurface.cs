@@ -162,9 +162,7 @@ namespace CALMENO.GeometryLibrary
         {
             if (!IsValid) return null;
 
-            CcRegularPolygonalSurface newSurface = new CcRegularPolygonalSurface(this, copyHoles);
-
-            return newSurface;
+            return new CcRegularPolygonalSurface(this, copyHoles);
         }
 
         protected override bool GetIsValid()

@@ -701,9 +701,7 @@ namespace CALMENO.GeometryLibrary
             // the length gives π. A zero radius divides by zero.
             var relLength = length / this.Length;
 
-            var par = relLength * (2.0 * Math.PI);
-
-            return par;
+            return relLength * (2.0 * Math.PI);
         }
 
         public CcVector3d NormalAt(double t)
@@ -743,9 +741,7 @@ namespace CALMENO.GeometryLibrary
         /// </summary>
         public bool MoveTo(CcPoint3d newCenter)
         {
-            var isValid = _plane.MoveTo(newCenter);
-
-            return isValid;
+            return _plane.MoveTo(newCenter);
         }
 
         /// <summary>

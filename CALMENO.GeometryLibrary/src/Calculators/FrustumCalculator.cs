@@ -18,25 +18,19 @@ namespace CALMENO.GeometryLibrary.Calculators {
     public static double GetFrustumHeight(double bottomRadius, double topRadius, double uncutHeight) {
       // Uncut height is the full cone height; a top radius equal to the bottom gives 0 and a
       // bottomRadius of 0 divides by zero. Example: R 4, r 2, H 10 gives 5.
-      double frustumHeight = uncutHeight - uncutHeight * topRadius / bottomRadius;
-
-      return frustumHeight;
+      return uncutHeight - uncutHeight * topRadius / bottomRadius;
     }
 
     public static double GetTopRadius(double bottomRadius, double uncutHeight, double frustumHeight) {
       // Linear taper: R 4, H 10, height 5 gives r 2. Requires a nonzero uncutHeight.
-      double topRadius = (uncutHeight - frustumHeight) / uncutHeight * bottomRadius;
-
-      return topRadius;
+      return (uncutHeight - frustumHeight) / uncutHeight * bottomRadius;
     }
 
     public static double GetUncutHeight(double bottomRadius, double topRadius, double frustumHeight) {
       // Slope is radius lost per unit height; equal radii give a zero slope and an infinite uncut
       // height. Example: R 4, r 2, h 5 gives slope 0.4 and uncut height 10.
       double slope = (bottomRadius - topRadius) / frustumHeight;
-      double uncutHeight = bottomRadius / slope;
-
-      return uncutHeight;
+      return bottomRadius / slope;
     }
 
     public static BoundingBox GetGlobalBoundingBox(Plane bottomPlane, double bottomRadius, double topRadius, double frustumHeight) {

@@ -467,9 +467,7 @@ namespace CALMENO.GeometryLibrary.RhinoExtensions
         double theta = Math.Sin(Math.PI * (i + 0.5) / (2 * n));
         sum += Math.Sqrt(1 - e * e * theta * theta) * step;
       }
-      double circ = sum * 4 * majorAxis;
-
-      return circ;
+      return sum * 4 * majorAxis;
     }
   }
 }
