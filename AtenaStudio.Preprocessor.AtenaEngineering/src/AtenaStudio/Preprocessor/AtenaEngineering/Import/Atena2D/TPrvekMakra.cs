@@ -18,23 +18,23 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 
 			public uint Read(FineBinaryReader ar)
 			{
-				uint num = ar.ReadUInt32();
-				uint num2 = 4u;
+				uint codeCount = ar.ReadUInt32();
+				uint maxCodeCount = 4u;
 				// More than 4 codes yields 0 without reading them. The stream is then out of step
 				// with the record.
-				if (num > num2)
+				if (codeCount > maxCodeCount)
 				{
 					return 0u;
 				}
-				if (num > 0)
+				if (codeCount > 0)
 				{
-					Set = new byte[num];
-					for (int i = 0; i < num; i++)
+					Set = new byte[codeCount];
+					for (int i = 0; i < codeCount; i++)
 					{
 						Set[i] = ar.ReadByte();
 					}
 				}
-				return num;
+				return codeCount;
 			}
 		}
 
@@ -63,31 +63,31 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 		{
 			// Per node, the record holds an int, a code set, a float and a point. 28 bytes per
 			// node bounds the count against the bytes left.
-			int num = ar.ReadInt32();
-			if (num > 0)
+			int nodeCount = ar.ReadInt32();
+			if (nodeCount > 0)
 			{
-				if (num > (ar.BaseStream.Length - ar.BaseStream.Position) / 28)
+				if (nodeCount > (ar.BaseStream.Length - ar.BaseStream.Position) / 28)
 				{
 					return false;
 				}
-				uzel = new int[num];
-				for (int i = 0; i < num; i++)
+				uzel = new int[nodeCount];
+				for (int i = 0; i < nodeCount; i++)
 				{
 					uzel[i] = ar.ReadInt32();
 				}
-				kod = new TKodyPrvku[num];
-				for (int j = 0; j < num; j++)
+				kod = new TKodyPrvku[nodeCount];
+				for (int j = 0; j < nodeCount; j++)
 				{
 					kod[j] = new TKodyPrvku();
 					kod[j].Read(ar);
 				}
-				uhel = new float[num];
-				for (int k = 0; k < num; k++)
+				uhel = new float[nodeCount];
+				for (int k = 0; k < nodeCount; k++)
 				{
 					uhel[k] = ar.ReadSingle();
 				}
-				polygon = new TXYPt[num];
-				for (int l = 0; l < num; l++)
+				polygon = new TXYPt[nodeCount];
+				for (int l = 0; l < nodeCount; l++)
 				{
 					polygon[l] = new TXYPt(0.0, 0.0, 0.0);
 					polygon[l].Read(ar);
@@ -95,14 +95,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 			}
 			teziste = new TXYPt(0.0, 0.0, 0.0);
 			teziste.Read(ar);
-			num = ar.ReadInt32();
+			int integrationPointCount = ar.ReadInt32();
 			// Each integration point is two doubles, which is 16 bytes.
-			if (num < 0 || num > (ar.BaseStream.Length - ar.BaseStream.Position) / 16)
+			if (integrationPointCount < 0 || integrationPointCount > (ar.BaseStream.Length - ar.BaseStream.Position) / 16)
 			{
 				return false;
 			}
-			integbody = new TXYPt[num];
-			for (int m = 0; m < num; m++)
+			integbody = new TXYPt[integrationPointCount];
+			for (int m = 0; m < integrationPointCount; m++)
 			{
 				integbody[m] = new TXYPt(0.0, 0.0, 0.0);
 				integbody[m].Read(ar);
