@@ -32,41 +32,41 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 			}
 			AmTaskStatic amTaskStatic = new AmTaskStatic();
 			amTaskStatic.Description = "Static task";
-			bool flag = false;
-			int num = 1;
-			int num2 = 1;
+			bool closesInterval = false;
+			int mergedStepCount = 1;
+			int intervalNumber = 1;
 			TPDCollection pDCollection = tFineObjectStream.ATData.vyp_kroky.PDCollection;
 			TFineObjectStream[] fItems = pDCollection.FItems;
-			int num3 = (int)pDCollection.FCount;
+			int stepCount = (int)pDCollection.FCount;
 			// Consecutive steps with the same load cases, parameters and coefficient are merged
 			// into one interval. The last step always closes an interval.
-			for (int k = 0; k < num3; k++)
+			for (int k = 0; k < stepCount; k++)
 			{
 				TATVypKrok aTVypKrok = fItems[k].ATVypKrok;
-				TLongintList lonints = aTVypKrok.ch_zatstavy.LongintList;
-				if (k + 1 < num3)
+				TLongintList loadCaseIndices = aTVypKrok.ch_zatstavy.LongintList;
+				if (k + 1 < stepCount)
 				{
-					TATVypKrok aTVypKrok2 = fItems[k + 1].ATVypKrok;
-					flag = !aTVypKrok.CompareA2Load(aTVypKrok2.ch_zatstavy.LongintList);
-					flag |= aTVypKrok.vy_parametry != aTVypKrok2.vy_parametry;
-					flag |= aTVypKrok.ch_koeficient != aTVypKrok2.ch_koeficient;
+					TATVypKrok nextATVypKrok = fItems[k + 1].ATVypKrok;
+					closesInterval = !aTVypKrok.CompareA2Load(nextATVypKrok.ch_zatstavy.LongintList);
+					closesInterval |= aTVypKrok.vy_parametry != nextATVypKrok.vy_parametry;
+					closesInterval |= aTVypKrok.ch_koeficient != nextATVypKrok.ch_koeficient;
 				}
 				else
 				{
-					flag = true;
+					closesInterval = true;
 				}
-				if (flag)
+				if (closesInterval)
 				{
-					AmInterval amInterval = new AmInterval(amTaskStatic, num2++);
-					// num counts the steps merged into this interval. For example, three equal
+					AmInterval amInterval = new AmInterval(amTaskStatic, intervalNumber++);
+					// mergedStepCount counts the steps merged into this interval. For example, three equal
 					// steps give NumberOfSteps 3 and a multiplier of 3 times the coefficient.
-					amInterval.NumberOfSteps = num;
+					amInterval.NumberOfSteps = mergedStepCount;
 					amInterval.SavingMode = SavingMode.SaveLastOne;
-					for (int i2 = 0; i2 < lonints.FCount; i2++)
+					for (int i2 = 0; i2 < loadCaseIndices.FCount; i2++)
 					{
 						// The stored long integers are used as positions in the load case list. An
 						// index out of range throws.
-						AmLoadCase loadCase = DataCenter.Instance.AmLoadCases.ElementAt(lonints.FItems[i2]);
+						AmLoadCase loadCase = DataCenter.Instance.AmLoadCases.ElementAt(loadCaseIndices.FItems[i2]);
 						AmIntervalLoadCase intervalLoadCase = new AmIntervalLoadCase(amInterval, loadCase);
 						amInterval.IntervalLoadCases.Add(intervalLoadCase);
 					}
@@ -76,18 +76,18 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 						where p.LoadType == LoadType.BodyForce
 						select p)
 					{
-						AmIntervalLoadCase intervalLoadCase2 = new AmIntervalLoadCase(amInterval, item);
-						amInterval.IntervalLoadCases.Add(intervalLoadCase2);
+						AmIntervalLoadCase bodyForceIntervalLoadCase = new AmIntervalLoadCase(amInterval, item);
+						amInterval.IntervalLoadCases.Add(bodyForceIntervalLoadCase);
 					}
 					AmParameters parameters = DataCenter.Instance.AmParameters.ElementAt(aTVypKrok.vy_parametry);
 					amInterval.SetParameters(parameters);
-					amInterval.IntervalMultiplier = aTVypKrok.ch_koeficient * (double)num;
+					amInterval.IntervalMultiplier = aTVypKrok.ch_koeficient * mergedStepCount;
 					amTaskStatic.Intervals.Add(amInterval);
-					// num is reset to 0 and then raised to 1 below, so the next interval starts
+					// mergedStepCount is reset to 0 and then raised to 1 below, so the next interval starts
 					// counting at one step.
-					num = 0;
+					mergedStepCount = 0;
 				}
-				num++;
+				mergedStepCount++;
 			}
 			DataCenter.Instance.AmTasks.Add(amTaskStatic, true, null);
 			return true;
