@@ -1176,14 +1176,14 @@ namespace AtenaStudio.Preprocessor.Gid
                         // Look up the target property by name on the concrete condition type. Map
                         // entries whose property this subclass does not have are skipped without a
                         // warning.
-                        PropertyInfo clearProperty = condition.GetType().GetProperty(propertyTypeTuple.Item1);
-                        if (clearProperty == null)
+                        PropertyInfo targetProperty = condition.GetType().GetProperty(propertyTypeTuple.Item1);
+                        if (targetProperty == null)
                             continue;
 
                         if (propertyTypeTuple.Item3 == typeof(string))
                         {
                             string stringValue = conProp.Value;
-                            clearProperty.SetValue(condition, stringValue);
+                            targetProperty.SetValue(condition, stringValue);
                         }
                         else if (propertyTypeTuple.Item3 == typeof(bool))
                         {
@@ -1200,14 +1200,14 @@ namespace AtenaStudio.Preprocessor.Gid
                             else if (conProp.Value == "FUNCTION_FROM_MATERIAL")
                                 boolValue = true;
 
-                            clearProperty.SetValue(condition, boolValue);
+                            targetProperty.SetValue(condition, boolValue);
                         }
                         else if (propertyTypeTuple.Item3 == typeof(int))
                         {
                             // int.Parse throws on an empty or non-numeric value, which stops the
                             // whole condition from being created.
                             int intValue = int.Parse(conProp.Value);
-                            clearProperty.SetValue(condition, intValue);
+                            targetProperty.SetValue(condition, intValue);
                         }
                         else if (propertyTypeTuple.Item3 == typeof(double))
                         {
@@ -1226,7 +1226,7 @@ namespace AtenaStudio.Preprocessor.Gid
                                     // The value is stored only when the unit text maps to a known
                                     // quantity. If the unit is unknown, the warning is logged and
                                     // the property keeps its default value.
-                                    clearProperty.SetValue(condition, dValue);
+                                    targetProperty.SetValue(condition, dValue);
 
                                     // The first lookup passes false and the second passes true. A
                                     // unit found only by the second lookup is still stored as it
@@ -1253,7 +1253,7 @@ namespace AtenaStudio.Preprocessor.Gid
                             }
                             else
                             {
-                                clearProperty.SetValue(condition, dValue);
+                                targetProperty.SetValue(condition, dValue);
                             }
                         }
                         else if (propertyTypeTuple.Item3 == typeof(CcVector3d))
@@ -1264,7 +1264,7 @@ namespace AtenaStudio.Preprocessor.Gid
                             // changed and is then written back whole. Each of the three
                             // Normal_Vector_* keys updates its own axis and keeps the others, so
                             // their order does not matter.
-                            CcVector3d vector = (CcVector3d)clearProperty.GetValue(condition);
+                            CcVector3d vector = (CcVector3d)targetProperty.GetValue(condition);
                             if (conProp.Key.Contains("Vector_x"))
                             {
                                 vector.X = dValue;
@@ -1278,7 +1278,7 @@ namespace AtenaStudio.Preprocessor.Gid
                                 vector.Z = dValue;
                             }
 
-                            clearProperty.SetValue(condition, vector);
+                            targetProperty.SetValue(condition, vector);
                         }
                         else if (propertyTypeTuple.Item3 == typeof(AmFunction))
                         {
@@ -1289,14 +1289,14 @@ namespace AtenaStudio.Preprocessor.Gid
 
                             if (function != null)
                             {
-                                clearProperty.SetValue(condition, function);
+                                targetProperty.SetValue(condition, function);
 
                                 // Functions read from "Incremental_FUNCTION_MAT" are forced to
                                 // Incremental. This changes the shared AmFunction object itself,
                                 // so every condition that uses it sees the new type.
                                 if (conProp.Key == "Incremental_FUNCTION_MAT")
                                 {
-                                    (clearProperty.GetValue(condition) as AmFunction).FunctionType = AmFunctionType.Incremental;
+                                    (targetProperty.GetValue(condition) as AmFunction).FunctionType = AmFunctionType.Incremental;
                                 }
                             }
                         }
@@ -1363,7 +1363,7 @@ namespace AtenaStudio.Preprocessor.Gid
                                 enumValue = conProp.Value.GetValueFromDescription<FireType>();
                             }
 
-                            clearProperty.SetValue(condition, enumValue);
+                            targetProperty.SetValue(condition, enumValue);
                         }
                         else if (propertyTypeTuple.Item3 == typeof(AmFixedContact) 
                                     || propertyTypeTuple.Item3 == typeof(AmFixed1dBeamToSolid)
@@ -1373,7 +1373,7 @@ namespace AtenaStudio.Preprocessor.Gid
                             // Connect*, so the value is inverted. "1" (do not connect) sets false,
                             // and every other value, including "0" or an empty string, sets true.
                             bool boolValue = conProp.Value == "1" ? false : true;
-                            clearProperty.SetValue(condition, boolValue);
+                            targetProperty.SetValue(condition, boolValue);
                         }
                         else if (propertyTypeTuple.Item3 == typeof(AmTemperature))
                         {
@@ -1451,9 +1451,9 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     // Two keys, "Output_Data" and "Data_Attribute", both target OutputDataType.
                     // Whichever is enumerated last wins.
-                    if (AmMonitorPropertyMap.TryGetValue(conProp.Key, out string outputTypeTuple))
+                    if (AmMonitorPropertyMap.TryGetValue(conProp.Key, out string monitorPropertyName))
                     {
-                        PropertyInfo setProperty = monitor.GetType().GetProperty(outputTypeTuple);
+                        PropertyInfo setProperty = monitor.GetType().GetProperty(monitorPropertyName);
                         // The branch depends on the property's actual type. Keys whose property
                         // has a type not handled here are ignored. GetProperty is not
                         // null-checked, so every name in AmMonitorPropertyMap must exist on
