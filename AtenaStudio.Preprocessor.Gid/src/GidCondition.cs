@@ -1182,8 +1182,7 @@ namespace AtenaStudio.Preprocessor.Gid
 
                         if (propertyTypeTuple.Item3 == typeof(string))
                         {
-                            string stringValue = conProp.Value;
-                            targetProperty.SetValue(condition, stringValue);
+                            targetProperty.SetValue(condition, conProp.Value);
                         }
                         else if (propertyTypeTuple.Item3 == typeof(bool))
                         {
@@ -1206,8 +1205,7 @@ namespace AtenaStudio.Preprocessor.Gid
                         {
                             // int.Parse throws on an empty or non-numeric value, which stops the
                             // whole condition from being created.
-                            int intValue = int.Parse(conProp.Value);
-                            targetProperty.SetValue(condition, intValue);
+                            targetProperty.SetValue(condition, int.Parse(conProp.Value));
                         }
                         else if (propertyTypeTuple.Item3 == typeof(double))
                         {
@@ -1312,10 +1310,7 @@ namespace AtenaStudio.Preprocessor.Gid
                                 var function = condition.GetType().GetProperty(propertyTypeTuple.Item2).GetValue(condition) as AmFunction;
                                 if (function != null)
                                 {
-                                    Enum functionEnum = null;
-
-                                    functionEnum = conProp.Value.GetValueFromDescription<AmFunctionType>();
-                                    function.FunctionType = (AmFunctionType)functionEnum;
+                                    function.FunctionType = conProp.Value.GetValueFromDescription<AmFunctionType>();
                                 }
                             }
                         }
