@@ -2,7 +2,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 {
     internal class T3DBase : TBsObject
     {
-        protected uint ap = 0;
+        protected uint ver_T3DBase = 0;
         public int Id;
         enum TEntityType
         {
@@ -14,11 +14,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            ap = ar.ReadVLI();							//Prior k 4FV0 zapsano uint
+            ver_T3DBase = ar.ReadVLI();							//Prior k 4FV0 zapsano uint
             Id = ar.ReadInt32();
             // Records with a version below 2 carry two extra booleans. They are read and discarded
             // to keep the stream aligned.
-            if (ap < 2)                        // osetreno kvuli prechodu na  UniCoding strings v 503
+            if (ver_T3DBase < 2)                        // osetreno kvuli prechodu na  UniCoding strings v 503
             {
                 ar.ReadBoolean();
                 ar.ReadBoolean();
@@ -32,7 +32,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override string ToString()
         {
             return base.ToString() + "TATBase :\n" +
-            "Version = " + ap + "\n";       // uint LVersion
+            "Version = " + ver_T3DBase + "\n";       // uint LVersion
         }
     }
 }

@@ -16,7 +16,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
     /// </summary>
     internal class T3DContactFace : T3DBase
     {
-        protected uint aq;
+        protected uint ver_T3DContactFace;
 
         public bool WithoutMesh;
 
@@ -107,10 +107,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            aq = ar.ReadVLI();
+            ver_T3DContactFace = ar.ReadVLI();
             // Records at version 2 or lower carry no mesh block, and T3DMeshContactFace relies on
             // this flag to skip it.
-            WithoutMesh = aq <= 2;
+            WithoutMesh = ver_T3DContactFace <= 2;
             FFace1 = ar.ReadInt32();
             FFace2 = ar.ReadInt32();
             FObject1 = ar.ReadInt32();
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             FPolygonsWithHoles = polygons.ToArray();
 
             // The number position is present only from version 2 on; older records leave it null.
-            if (aq >= 2u)
+            if (ver_T3DContactFace >= 2u)
             {
                 FNumberPosition = new TXYZPt(0.0, 0.0, 0.0);
                 FNumberPosition.Read(ar);
@@ -144,7 +144,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
         public override string ToString()
         {
-            return base.ToString() + "TATBase :\n" + "Version = " + aq + "\n";
+            return base.ToString() + "TATBase :\n" + "Version = " + ver_T3DContactFace + "\n";
         }
 
         /// <summary>

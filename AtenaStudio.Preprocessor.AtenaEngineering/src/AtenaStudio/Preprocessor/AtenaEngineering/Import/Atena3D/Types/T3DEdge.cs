@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             evbFace,
             evbObject
         }
-        protected uint at;
+        protected uint ver_T3DEdge;
         public int FVertex1;
         public int FVertex2;
         private int FHalfEdge1;
@@ -30,7 +30,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            at = ar.ReadVLI();
+            ver_T3DEdge = ar.ReadVLI();
             FVertex1 = ar.ReadInt32();
             FVertex2 = ar.ReadInt32();
             FHalfEdge1 = ar.ReadInt32();
@@ -38,7 +38,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             FVirtualHalfEdges.Read(ar, TBsObject.TATDataAttrKind.dk_A3HalfEdges, ReferencesFrom: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
             // Records older than version 2 store no binding, so the edge defaults to no binding
             // with number -1.
-            if (at < 2u)
+            if (ver_T3DEdge < 2u)
             {
                 FVirtualBinding = TEdgeVirtualBinding.evbNone;
                 FBindingNumber = -1;
@@ -55,7 +55,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
         public override string ToString()
         {
-            return base.ToString() + "TATBase :\n" + "Version = " + at + "\n";
+            return base.ToString() + "TATBase :\n" + "Version = " + ver_T3DEdge + "\n";
         }
     }
 }

@@ -13,7 +13,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
     /// </summary>
     internal class T3DFace : T3DBase
     {
-        protected uint av;
+        protected uint ver_T3DFace;
 
         private int FFaceEdge;
         private TXYZPt FNormalVector = new TXYZPt(0.0, 0.0, 0.0);
@@ -31,24 +31,24 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            av = ar.ReadVLI();
+            ver_T3DFace = ar.ReadVLI();
             FFaceEdge = ar.ReadInt32();
             FNormalVector.Read(ar);
             D = ar.ReadDouble();
             FPolygon = ar.ReadXYZPtDynArray();
             // Inner polygons start at version 2, and border edges and holes at version 3, which is
             // why the checks are nested.
-            if (av >= 2u)
+            if (ver_T3DFace >= 2u)
             {
                 FInnerPolygons = ar.ReadXYZPtDynArray2D();
-                if (av >= 3u)
+                if (ver_T3DFace >= 3u)
                 {
                     FBorderEdges.Read(ar, TBsObject.TATDataAttrKind.dk_A3Edges, ReferencesFrom: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
                     FFaceHoles.Read(ar, TBsObject.TATDataAttrKind.dk_A3Holes, ReferencesFrom: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
                 }
             }
             // Before version 4 the number position stays at the origin it was created with.
-            if (av >= 4u)
+            if (ver_T3DFace >= 4u)
             {
                 FNumberPosition.Read(ar);
             }
@@ -57,7 +57,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
         public override string ToString()
         {
-            return base.ToString() + "TATBase :\n" + "Version = " + av + "\n";
+            return base.ToString() + "TATBase :\n" + "Version = " + ver_T3DFace + "\n";
         }
     }
 }

@@ -18,7 +18,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             etHidden,
             etNontopology
         }
-        protected uint aw;
+        protected uint ver_T3DHalfEdge;
         private TEdgeType EdgeType;
         private int Vertex1;
         private int Vertex2;
@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            aw = ar.ReadVLI();
+            ver_T3DHalfEdge = ar.ReadVLI();
             EdgeType = (TEdgeType)ar.ReadInt32();
             Vertex1 = ar.ReadInt32();
             Vertex2 = ar.ReadInt32();
@@ -40,14 +40,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             NextEdge = ar.ReadInt32();
             // Version 1 has no owner edge field, so it defaults to 0 and Surface follows directly
             // after NextEdge.
-            OwnerEdge = ((aw >= 2u) ? ar.ReadInt32() : 0);
+            OwnerEdge = ((ver_T3DHalfEdge >= 2u) ? ar.ReadInt32() : 0);
             Surface = ar.ReadInt32();
             return true;
         }
 
         public override string ToString()
         {
-            return base.ToString() + "TATBase :\n" + "Version = " + aw + "\n";
+            return base.ToString() + "TATBase :\n" + "Version = " + ver_T3DHalfEdge + "\n";
         }
     }
 }

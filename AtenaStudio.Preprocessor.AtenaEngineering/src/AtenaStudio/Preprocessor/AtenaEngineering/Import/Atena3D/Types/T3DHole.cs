@@ -13,7 +13,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
     /// </summary>
     internal class T3DHole : T3DBase
     {
-        protected uint ax;
+        protected uint ver_T3DHole;
         private int FOwnerFace;
         private TBsFastObjectList FBorderEdges = new TBsFastObjectList();
 
@@ -25,7 +25,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            ax = ar.ReadVLI();
+            ver_T3DHole = ar.ReadVLI();
             FOwnerFace = ar.ReadInt32();
             // The border list is read as half-edges, not as edges.
             FBorderEdges.Read(ar, TBsObject.TATDataAttrKind.dk_A3HalfEdges, ReferencesFrom: true, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
@@ -37,7 +37,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
         public override string ToString()
         {
-            return base.ToString() + "TATBase :\n" + "Version = " + ax + "\n";
+            return base.ToString() + "TATBase :\n" + "Version = " + ver_T3DHole + "\n";
         }
     }
 }

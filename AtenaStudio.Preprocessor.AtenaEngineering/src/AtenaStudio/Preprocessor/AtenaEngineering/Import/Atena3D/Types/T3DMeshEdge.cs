@@ -6,13 +6,13 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
     /// </summary>
     internal class T3DMeshEdge : T3DEdge
     {
-        protected uint au;
+        protected uint ver_T3DMeshEdge;
         private int[] FFENodes;
         private int[] FElements3D;
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            au = ar.ReadVLI();
+            ver_T3DMeshEdge = ar.ReadVLI();
             FFENodes = ar.ReadIntegerDynArray();
             FElements3D = ar.ReadIntegerDynArray();
             return true;
@@ -20,7 +20,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
         public override string ToString()
         {
-            return base.ToString() + "TATBase :\n" + "Version = " + au + "\n";
+            return base.ToString() + "TATBase :\n" + "Version = " + ver_T3DMeshEdge + "\n";
         }
     }
 }

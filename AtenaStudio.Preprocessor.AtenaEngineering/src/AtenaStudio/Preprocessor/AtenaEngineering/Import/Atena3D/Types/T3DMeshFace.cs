@@ -30,8 +30,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
         public override string ToString()
         {
-            // This prints the base face version av, not ver_T3DMeshFace.
-            return base.ToString() + "TATBase :\n" + "Version = " + av + "\n";
+            // This prints the base face version ver_T3DFace, not ver_T3DMeshFace.
+            return base.ToString() + "TATBase :\n" + "Version = " + ver_T3DFace + "\n";
         }
     }
 }

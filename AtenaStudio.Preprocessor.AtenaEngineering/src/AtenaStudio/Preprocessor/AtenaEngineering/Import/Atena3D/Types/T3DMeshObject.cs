@@ -39,7 +39,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             motUnknown2D,
             motUnknown3D
         }
-        protected uint ay;
+        protected uint ver_T3DMeshObject;
         private TCC1DElement[] FElements1D;
         private TCC2DElement[] FElements2D;
         private TCC3DElement[] FElements3D;
@@ -168,15 +168,15 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(int i, FineBinaryReader ar)
         {
             base.Read(i, ar);
-            ay = ar.ReadVLI();
+            ver_T3DMeshObject = ar.ReadVLI();
             FElements1D = LoadPolePrvku1D(ar);
             FElements2D = LoadPolePrvku2D(ar);
             FElements3D = LoadPolePrvku3D(ar);
-            FFENodes = LoadFENodesArray(ar, ay);
+            FFENodes = LoadFENodesArray(ar, ver_T3DMeshObject);
             FFEHalfEdges = LoadPoleHranaKP(ar);
             FFEFaces = LoadPolePlochKP(ar);
             // Version 1 has two extra integers here that are read only to skip them.
-            if (ay < 2u)
+            if (ver_T3DMeshObject < 2u)
             {
                 ar.ReadInt32();
                 ar.ReadInt32();
@@ -185,15 +185,15 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             FFEHalfEdgesCount = ar.ReadUInt32();
             FOriginalFENodes = ar.ReadXYZPtDynArray();
             FOriginalInternalPoints = ar.ReadXYZPtDynArray2D();
-            if (ay >= 3u)
+            if (ver_T3DMeshObject >= 3u)
             {
                 FGroupIDs = new TBsFastIntegerVector();
                 FGroupIDs.Read(ar);
             }
             // The dimension is stored as an int but narrowed to a signed byte before the cast, so
             // a stored -2 maps to ed_none2.
-            FElementsDimension = ((ay < 4u) ? TElementDimension.ed_none2 : ((TElementDimension)(sbyte)ar.ReadInt32()));
-            if (ay >= 5u)
+            FElementsDimension = ((ver_T3DMeshObject < 4u) ? TElementDimension.ed_none2 : ((TElementDimension)(sbyte)ar.ReadInt32()));
+            if (ver_T3DMeshObject >= 5u)
             {
                 FCrossSectionObject = ar.ReadBoolean();
                 FMeshObjectType = (TMeshObjectType)ar.ReadInt32();
@@ -206,7 +206,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 
         public override string ToString()
         {
-            return base.ToString() + "TATBase :\n" + "Version = " + ay + "\n";
+            return base.ToString() + "TATBase :\n" + "Version = " + ver_T3DMeshObject + "\n";
         }
     }
 }

@@ -186,17 +186,17 @@ internal class TA3AttrLineSpring : TA3AttrSpring
 /// </summary>
 internal class TA3AttrSpring : TA3Attr
 {
-  protected uint be;
+  protected uint ver_TA3AttrSpring;
   protected int FMaterial;
 
   public override bool Read(FineBinaryReader ar)
   {
     base.Read(ar);
-    this.be = ar.ReadVLI();
+    this.ver_TA3AttrSpring = ar.ReadVLI();
     this.FMaterial = ar.ReadInt32();
     // Versions below 2 carry a trailing boolean that is read and dropped so the next record starts
     // at the right offset.
-    if (this.be < 2U)
+    if (this.ver_TA3AttrSpring < 2U)
       ar.ReadBoolean();
     return true;
   }

@@ -5,7 +5,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
     /// </summary>
     class TA3Base : TATBase
     {
-        protected uint bl;
+        protected uint ver_TA3Base;
         private TA3PropertyMacroelement FA3PropertyMacroelement;
         private TA3PropertyContact FA3PropertyContact;
         public TA3PropertyBarReinforcement FA3PropertyBarReinforcement;
@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             // Order: TATBase fields, then this block version, then the property matching DataKind,
             // then one trailing integer. Every derived reader relies on this layout.
             base.Read(ar);
-            bl = ar.ReadVLI();
+            ver_TA3Base = ar.ReadVLI();
             // Only the property matching DataKind is created and read. Other kinds, including
             // dk_None, read no property block.
             switch (DataKind)
@@ -123,7 +123,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         {
             return base.ToString() +
                 $"TATConstructionState :\n" +
-                $"LVersion = {bl}\n";
+                $"LVersion = {ver_TA3Base}\n";
         }
 
 

@@ -13,18 +13,18 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types;
 /// </summary>
 internal class TA3LoadAttr : TBsObject
 {
-  protected uint bf;
+  protected uint ver_TA3LoadAttr;
 
   public override bool Read(FineBinaryReader ar)
   {
     base.Read(ar);
-    this.bf = ar.ReadVLI();
+    this.ver_TA3LoadAttr = ar.ReadVLI();
     return true;
   }
 
   public override string ToString()
   {
-    return $"{base.ToString()}TATConstructionState :\nLVersion = {this.bf.ToString()}\n";
+    return $"{base.ToString()}TATConstructionState :\nLVersion = {this.ver_TA3LoadAttr.ToString()}\n";
   }
 }
 
@@ -59,7 +59,7 @@ internal class TA3LoadAttrContraction : TA3LoadAttr
 /// </summary>
 internal class TA3LoadAttrForce : TA3LoadAttr
 {
-  protected uint bg;
+  protected uint ver_TA3LoadAttrForce;
   private TA3CoordinateSystemType FCoordSystemType;
   private int FUserCoordSystem;
   public TA3LoadAttrForce.TA3LoadForceDirection FDirection;
@@ -131,7 +131,7 @@ internal class TA3LoadAttrForce : TA3LoadAttr
   public override bool Read(FineBinaryReader ar)
   {
     base.Read(ar);
-    this.bg = ar.ReadVLI();
+    this.ver_TA3LoadAttrForce = ar.ReadVLI();
     this.FCoordSystemType = (TA3CoordinateSystemType) ar.ReadUInt32();
     // The user coordinate system index is stored only for cst_User; for other types the field is
     // absent from the stream.
@@ -146,7 +146,7 @@ internal class TA3LoadAttrForce : TA3LoadAttr
 
   public override string ToString()
   {
-    return $"{base.ToString()}TATConstructionState :\nLVersion = {this.bg.ToString()}\n";
+    return $"{base.ToString()}TATConstructionState :\nLVersion = {this.ver_TA3LoadAttrForce.ToString()}\n";
   }
 
   public enum TA3LoadForceDirection
@@ -353,7 +353,7 @@ internal class TA3LoadAttrDeformation : TA3LoadAttrSupport
 /// </summary>
 internal class TA3LoadAttrSupport : TA3LoadAttr
 {
-  protected uint bh;
+  protected uint ver_TA3LoadAttrSupport;
   private TA3CoordinateSystemType FCoordSystemType;
   private int FUserCoordSystem;
   public bool FSupportX;
@@ -406,7 +406,7 @@ internal class TA3LoadAttrSupport : TA3LoadAttr
   public override bool Read(FineBinaryReader ar)
   {
     base.Read(ar);
-    this.bh = ar.ReadVLI();
+    this.ver_TA3LoadAttrSupport = ar.ReadVLI();
     this.FCoordSystemType = (TA3CoordinateSystemType) ar.ReadUInt32();
     if (this.FCoordSystemType == TA3CoordinateSystemType.cst_User)
       this.FUserCoordSystem = ar.ReadInt32();

@@ -5,7 +5,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
     /// </summary>
     class TA3Spring: TA3Base
     {
-        protected uint bm;
+        protected uint ver_TA3Spring;
 
         private int FTempMacroelement;
         private int FMacroOwnedBase;
@@ -21,7 +21,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             // Layout: TA3Base record, then the spring block version, the two ids, and from version
             // 2 an active flag.
             base.Read(ar, DataKind);
-            bm = ar.ReadVLI();
+            ver_TA3Spring = ar.ReadVLI();
             FTempMacroelement = ar.ReadInt32();
             FMacroOwnedBase = ar.ReadInt32();
             // Files before version 2 store no active flag; springs from them are treated as
@@ -36,7 +36,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         {
             return base.ToString() +
                 $"TATConstructionState :\n" +
-                $"LVersion = {bm}\n";
+                $"LVersion = {ver_TA3Spring}\n";
         }
     }
 }

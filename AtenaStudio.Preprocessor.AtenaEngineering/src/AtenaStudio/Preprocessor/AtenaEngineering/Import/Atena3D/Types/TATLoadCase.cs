@@ -25,7 +25,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             lcc_None = -1,
         };
 
-        protected uint bn;
+        protected uint ver_TATLoadCase;
         public TATLoadCaseCode FCode;
         protected string FName;
         protected double FCoefficient;
@@ -99,14 +99,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            bn = ar.ReadVLI();
+            ver_TATLoadCase = ar.ReadVLI();
             FCode = (TATLoadCaseCode)ar.ReadInt32();
             FName = ar.ReadString();
             FCoefficient = ar.ReadDouble();
             FMaxLoad = ar.ReadDouble();
             // The self-acting name flag exists only from version 2 on; older records default to
             // false.
-            if (bn > 1)
+            if (ver_TATLoadCase > 1)
             {
                 FNameSelfActing = ar.ReadBoolean();
             }
@@ -133,7 +133,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         {
             var s = base.ToString();
             s += "TA3LoadCase :\n" +
-                "LVersion = " + bn.ToString() + "\n" +
+                "LVersion = " + ver_TATLoadCase.ToString() + "\n" +
                 "FCode = " + FCode.ToString() + "\n" +
                 "FName = " + FName + "\n" +
                 "FCoefficient = " + FCoefficient.ToString() + "\n" +

@@ -15,7 +15,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
     /// </summary>
     internal class TATMaterial : TBsComObject
     {
-        protected uint am = 0;
+        protected uint ver_TATMaterial = 0;
 
         public string FName;
 
@@ -53,7 +53,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            am = ar.ReadVLI();
+            ver_TATMaterial = ar.ReadVLI();
             FName = ar.ReadString();
             return true;
         }
@@ -193,7 +193,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override string ToString()
         {
             return base.ToString() + "TATConstructionState :\n" +
-            "LVersion = " + am + "\n";      // uint LVersion
+            "LVersion = " + ver_TATMaterial + "\n";      // uint LVersion
         }
     }
 }

@@ -4,11 +4,11 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 {
     /// <summary>
     /// Holds the elastic constants shared by most material types. The record version is stored in
-    /// "an".
+    /// "ver_TATMaterialBasicParam".
     /// </summary>
     internal class TATMaterialBasicParam : TATMaterial
     {
-        protected uint an = 0;
+        protected uint ver_TATMaterialBasicParam = 0;
 
         public double FE;
         public double FMu;
@@ -18,7 +18,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            an = ar.ReadVLI();                  //Prior k 4FV0 zapsano uint
+            ver_TATMaterialBasicParam = ar.ReadVLI();                  //Prior k 4FV0 zapsano uint
             FE = ar.ReadDouble();               //+4F V0 Zmeneno z "f" na "d"
             FMu = ar.ReadDouble();              //+4F V0 Zmeneno z "f" na "d"
             FRho = ar.ReadDouble();             //+4F + Prepsano z. vlastne
@@ -52,7 +52,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override string ToString()
         {
             return base.ToString() + "TATConstructionState :\n" +
-            "LVersion = " + an + "\n";
+            "LVersion = " + ver_TATMaterialBasicParam + "\n";
         }
     }
 }

@@ -34,7 +34,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
     
     internal class TATMaterialReinforcement : TATMaterialBasicParam
     {
-        protected uint ao = 0;
+        protected uint ver_TATMaterialReinforcement = 0;
 
         enum TCCMaterialReinforcementType
         {
@@ -68,7 +68,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override bool Read(FineBinaryReader ar)
         {
             base.Read(ar);
-            ao = ar.ReadVLI();                  //Prior k 4FV0 zapsano uint
+            ver_TATMaterialReinforcement = ar.ReadVLI();                  //Prior k 4FV0 zapsano uint
             FMaterialReinforcementType = (TCCMaterialReinforcementType)ar.ReadInt32();
             FFunctionEStrain.Read(ar);
             FSigmaY = ar.ReadDouble();          // + Zmena zapisu 4FV0 zmenen na uint
@@ -76,7 +76,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             FEpsLim = ar.ReadDouble();          // + Zmena zapisu 4FV0 zmenen na uint
             // Records before version 2 have no flag and are taken as active in compression. From
             // version 2 on, the flag is stored as a word-sized bool.
-            if (ao < 2)
+            if (ver_TATMaterialReinforcement < 2)
                 FActiveInCompression = true;
             else
                 FActiveInCompression = ar.ReadWordBool();
@@ -87,7 +87,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
         public override string ToString()
         {
             return base.ToString() + "TATConstructionState :\n" +
-            "LVersion = " + ao + "\n";
+            "LVersion = " + ver_TATMaterialReinforcement + "\n";
         }
     }
 }
