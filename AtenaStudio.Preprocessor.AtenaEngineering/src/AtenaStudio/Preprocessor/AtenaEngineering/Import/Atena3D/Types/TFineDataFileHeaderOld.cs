@@ -41,14 +41,14 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 			// later versions.
 			if (HeaderVersion > 0)
 			{
-				uint num = ar.ReadUInt32();
+				uint programDataLength = ar.ReadUInt32();
 				// A zero length, or one longer than the rest of the stream, is rejected before any
 				// buffer is allocated.
-				if (num < 1 || num > ar.BaseStream.Length - ar.BaseStream.Position)
+				if (programDataLength < 1 || programDataLength > ar.BaseStream.Length - ar.BaseStream.Position)
 				{
 					return false;
 				}
-				FineDataFileProgramDataInfo = ar.ReadBytes((int)num);
+				FineDataFileProgramDataInfo = ar.ReadBytes((int)programDataLength);
 			}
 			// The block table lives at OffsetInfo; Blocks.Read restores the stream position
 			// afterwards.
