@@ -104,10 +104,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 		/// </summary>
 		public long GetBlockPosition(TBlockID blockID)
 		{
-			uint num = (uint)blockID;
+			uint ident = (uint)blockID;
 			for (int i = 0; i < Count; i++)
 			{
-				if (Blocks[i].Ident == num)
+				if (Blocks[i].Ident == ident)
 				{
 					return Blocks[i].StartPos;
 				}
@@ -121,10 +121,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
 		/// </summary>
 		public int GetBlockLength(TBlockID blockID)
 		{
-			uint num = (uint)blockID;
+			uint ident = (uint)blockID;
 			for (int i = 0; i < Count; i++)
 			{
-				if (Blocks[i].Ident == num)
+				if (Blocks[i].Ident == ident)
 				{
 					int result = -1;
 					if (i + 1 < Count)
