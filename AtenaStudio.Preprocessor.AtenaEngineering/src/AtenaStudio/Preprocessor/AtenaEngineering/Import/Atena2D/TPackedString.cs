@@ -8,17 +8,17 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 		{
 			// The first int is read and discarded only to move past it.
 			ar.ReadInt32();
-			int num = ar.ReadInt32();
+			int length = ar.ReadInt32();
 			// Zero or negative lengths leave Set null. Longer lengths are bounded by the bytes
 			// left in the stream.
-			if (num > 0)
+			if (length > 0)
 			{
-				if (num > ar.BaseStream.Length - ar.BaseStream.Position)
+				if (length > ar.BaseStream.Length - ar.BaseStream.Position)
 				{
 					return false;
 				}
-				Set = new byte[num];
-				for (int i = 0; i < num; i++)
+				Set = new byte[length];
+				for (int i = 0; i < length; i++)
 				{
 					Set[i] = ar.ReadByte();
 				}
