@@ -60,22 +60,22 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 			}
 			// Expects the 8-4-4-4-12 hex form. Malformed text throws from Split indexing or
 			// Convert.
-			string[] array = GUID.Split('-');
-			D1 = Convert.ToUInt32(array[0], 16);
-			D2 = Convert.ToUInt16(array[1], 16);
-			D3 = Convert.ToUInt16(array[2], 16);
+			string[] parts = GUID.Split('-');
+			D1 = Convert.ToUInt32(parts[0], 16);
+			D2 = Convert.ToUInt16(parts[1], 16);
+			D3 = Convert.ToUInt16(parts[2], 16);
 			if (D4 == null)
 			{
 				D4 = new byte[8];
 			}
-			D4[0] = Convert.ToByte(array[3].Substring(0, 2), 16);
-			D4[1] = Convert.ToByte(array[3].Substring(2, 2), 16);
-			D4[2] = Convert.ToByte(array[4].Substring(0, 2), 16);
-			D4[3] = Convert.ToByte(array[4].Substring(2, 2), 16);
-			D4[4] = Convert.ToByte(array[4].Substring(4, 2), 16);
-			D4[5] = Convert.ToByte(array[4].Substring(6, 2), 16);
-			D4[6] = Convert.ToByte(array[4].Substring(8, 2), 16);
-			D4[7] = Convert.ToByte(array[4].Substring(10, 2), 16);
+			D4[0] = Convert.ToByte(parts[3].Substring(0, 2), 16);
+			D4[1] = Convert.ToByte(parts[3].Substring(2, 2), 16);
+			D4[2] = Convert.ToByte(parts[4].Substring(0, 2), 16);
+			D4[3] = Convert.ToByte(parts[4].Substring(2, 2), 16);
+			D4[4] = Convert.ToByte(parts[4].Substring(4, 2), 16);
+			D4[5] = Convert.ToByte(parts[4].Substring(6, 2), 16);
+			D4[6] = Convert.ToByte(parts[4].Substring(8, 2), 16);
+			D4[7] = Convert.ToByte(parts[4].Substring(10, 2), 16);
 			return true;
 		}
 
