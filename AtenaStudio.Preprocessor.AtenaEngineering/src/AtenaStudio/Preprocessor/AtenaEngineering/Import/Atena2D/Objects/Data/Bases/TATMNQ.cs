@@ -51,16 +51,16 @@ internal class TATMNQ : TATRezBase
         base.Read(ar);
         Version = ar.ReadUInt32();
         Deleni = ar.ReadDouble();
-        var c = ar.ReadInt32();
+        var sectionVersion = ar.ReadInt32();
         // This value is read only to keep the stream aligned; it is not stored.
         ar.ReadInt32();
-        var e = ar.ReadInt32();
+        var count = ar.ReadInt32();
         // A zero count gives an empty array; a negative count throws before any section is read.
-        Rezy = new TATMNQRez[e];
-        for (var g = 0; g < e; g++)
+        Rezy = new TATMNQRez[count];
+        for (var g = 0; g < count; g++)
         {
             Rezy[g] = new TATMNQRez();
-            Rezy[g].Read(ar, c);
+            Rezy[g].Read(ar, sectionVersion);
         }
 
         // Version 0 files carry no extreme or result blocks, so FMax and FVysledky stay null.
@@ -69,69 +69,69 @@ internal class TATMNQ : TATRezBase
             ar.ReadInt32();
             // One slot per placement kind, so slot 0 holds node results and slot 1 holds element
             // node results.
-            var i = Enum.GetNames(typeof(TATMNQUmisteni)).Length;
-            FMax = new TATMNQExtrem[i][];
-            FVysledky = new TATMNQVysledek[i][][];
-            e = ar.ReadInt32();
+            var placementCount = Enum.GetNames(typeof(TATMNQUmisteni)).Length;
+            FMax = new TATMNQExtrem[placementCount][];
+            FVysledky = new TATMNQVysledek[placementCount][][];
+            count = ar.ReadInt32();
             // With zero entries the slot's arrays stay null even though the loop below then does
             // not run.
-            if (e > 0)
+            if (count > 0)
             {
-                FMax[0] = new TATMNQExtrem[e];
-                FVysledky[0] = new TATMNQVysledek[e][];
+                FMax[0] = new TATMNQExtrem[count];
+                FVysledky[0] = new TATMNQVysledek[count][];
             }
 
-            var m = 0;
-            while (m < e)
+            var nodeEntry = 0;
+            while (nodeEntry < count)
             {
-                var p = ar.ReadInt32();
+                var nodeResultCount = ar.ReadInt32();
                 // An entry with a zero result count has no extreme record either, leaving both of
                 // its slots null.
-                if (p > 0)
+                if (nodeResultCount > 0)
                 {
-                    FMax[0][m] = new TATMNQExtrem();
-                    FMax[0][m].Read(ar);
-                    FVysledky[0][m] = new TATMNQVysledek[p];
-                    for (var @as = 0; @as < p; @as++)
+                    FMax[0][nodeEntry] = new TATMNQExtrem();
+                    FMax[0][nodeEntry].Read(ar);
+                    FVysledky[0][nodeEntry] = new TATMNQVysledek[nodeResultCount];
+                    for (var nodeResult = 0; nodeResult < nodeResultCount; nodeResult++)
                     {
-                        FVysledky[0][m][@as] = new TATMNQVysledek();
-                        FVysledky[0][m][@as].Read(ar);
+                        FVysledky[0][nodeEntry][nodeResult] = new TATMNQVysledek();
+                        FVysledky[0][nodeEntry][nodeResult].Read(ar);
                     }
                 }
 
                 // The increment is checked so an overflowing counter throws instead of wrapping.
                 checked
                 {
-                    ++m;
+                    ++nodeEntry;
                 }
             }
 
-            e = ar.ReadInt32();
-            if (e > 0)
+            count = ar.ReadInt32();
+            if (count > 0)
             {
-                FMax[1] = new TATMNQExtrem[e];
-                FVysledky[1] = new TATMNQVysledek[e][];
+                FMax[1] = new TATMNQExtrem[count];
+                FVysledky[1] = new TATMNQVysledek[count][];
             }
 
-            var by = 0;
-            while (by < e)
+            var elementNodeEntry = 0;
+            while (elementNodeEntry < count)
             {
-                var @do = ar.ReadInt32();
-                if (@do > 0)
+                var elementNodeResultCount = ar.ReadInt32();
+                if (elementNodeResultCount > 0)
                 {
-                    FMax[1][by] = new TATMNQExtrem();
-                    FMax[1][by].Read(ar);
-                    FVysledky[1][by] = new TATMNQVysledek[@do];
-                    for (var ew = 0; ew < @do; ew++)
+                    FMax[1][elementNodeEntry] = new TATMNQExtrem();
+                    FMax[1][elementNodeEntry].Read(ar);
+                    FVysledky[1][elementNodeEntry] = new TATMNQVysledek[elementNodeResultCount];
+                    for (var elementNodeResult = 0; elementNodeResult < elementNodeResultCount; elementNodeResult++)
                     {
-                        FVysledky[1][by][ew] = new TATMNQVysledek();
-                        FVysledky[1][by][ew].Read(ar);
+                        FVysledky[1][elementNodeEntry][elementNodeResult] = new TATMNQVysledek();
+                        FVysledky[1][elementNodeEntry][elementNodeResult].Read(ar);
                     }
                 }
 
                 checked
                 {
-                    ++by;
+                    ++elementNodeEntry;
                 }
             }
         }
