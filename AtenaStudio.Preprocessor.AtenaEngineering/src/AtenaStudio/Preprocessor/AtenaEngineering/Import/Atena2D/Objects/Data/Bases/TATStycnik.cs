@@ -63,8 +63,7 @@ internal class TATStycnik : TATBase2D
         var geometrySubject = new GmPoint(tp_bod.X, tp_bod.Y, 0.0);
         geometrySubject.ImportedId = i;
         geometrySubject.Name = ch_cislo.ToString();
-        var geometrySubject2 = geometrySubject;
-        DataCenter.Instance.GmPoints.Add(geometrySubject2, true);
+        DataCenter.Instance.GmPoints.Add(geometrySubject, true);
         return true;
     }
 
