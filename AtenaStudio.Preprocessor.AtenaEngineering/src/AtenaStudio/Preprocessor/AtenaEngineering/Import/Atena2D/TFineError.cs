@@ -14,8 +14,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D
 		{
 			TGUID tGUID = new TGUID("");
 			tGUID.Read(ar);
-			TGUID tGUID2 = new TGUID("00000000-0000-0000-0000-000000000000");
-			if (tGUID == tGUID2)
+			TGUID emptyGuid = new TGUID("00000000-0000-0000-0000-000000000000");
+			if (tGUID == emptyGuid)
 			{
 				return true;
 			}
