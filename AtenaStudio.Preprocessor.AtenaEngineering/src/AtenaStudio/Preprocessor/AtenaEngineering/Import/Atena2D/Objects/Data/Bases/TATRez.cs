@@ -22,11 +22,11 @@ internal class TATRez : TATRezBase
         Version = ar.ReadUInt32();
         // The element count is read before an unused value; a negative count throws when the array
         // is allocated.
-        var c = ar.ReadInt32();
+        var elementCount = ar.ReadInt32();
         // This value is read only to keep the stream aligned.
         ar.ReadInt32();
-        Prvky = new TPrvekRezu[c];
-        for (var e = 0; e < c; e++)
+        Prvky = new TPrvekRezu[elementCount];
+        for (var e = 0; e < elementCount; e++)
         {
             Prvky[e] = new TPrvekRezu();
             Prvky[e].Read(ar);
