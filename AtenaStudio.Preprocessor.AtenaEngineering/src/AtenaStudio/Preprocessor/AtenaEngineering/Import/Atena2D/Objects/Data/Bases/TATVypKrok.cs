@@ -115,9 +115,9 @@ internal class TATVypKrok : TATBase2D
         vy_ulozit = ar.ReadBoolean();
         vy_spocteno = ar.ReadBoolean();
         // A zero count gives an empty deformation array; a negative one throws.
-        var c = ar.ReadInt32();
-        FDeformace = new TXYPt[c];
-        for (var e = 0; e < c; e++)
+        var deformationCount = ar.ReadInt32();
+        FDeformace = new TXYPt[deformationCount];
+        for (var e = 0; e < deformationCount; e++)
         {
             FDeformace[e] = new TXYPt(0.0, 0.0, 0.0);
             FDeformace[e].Read(ar);
