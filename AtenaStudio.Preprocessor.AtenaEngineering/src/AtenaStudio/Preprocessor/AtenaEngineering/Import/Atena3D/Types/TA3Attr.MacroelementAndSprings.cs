@@ -27,32 +27,32 @@ internal class TA3AttrMacroelement : TA3Attr, IBsFastObject
   public override bool Add(int MacroelementId)
   {
     Data.ElementTypes.BEProxyType beProxyType = new Data.ElementTypes.BEProxyType();
-    ((Data.ElementTypes.ElementType) beProxyType).ImportedId = MacroelementId;
+    beProxyType.ImportedId = MacroelementId;
     // Last() throws if no solid carries this imported id; when several do, the most recently added
     // one is used.
-    Data.GeometricModel.GmFacetedBrepSolid solid = (Data.GeometricModel.GmFacetedBrepSolid) ((IEnumerable<Data.GeometricModel.GmSolid>) Data.Storage.DataCenter.Instance.GmSolids).Where<Data.GeometricModel.GmSolid>((Func<Data.GeometricModel.GmSolid, bool>) (p => p.ImportedId == MacroelementId)).Last<Data.GeometricModel.GmSolid>();
-    ((Data.ElementTypes.ElementType) beProxyType).Name = ((Data.GeometricModel.GmObject) solid).Name;
-    Data.Storage.DataCenter.Instance.ElementTypes.Add((Data.ElementTypes.ElementType) beProxyType, true, (Commands.CommandStamp) null);
-    ((Data.GeometricModel.GmObject) solid).SetElementType((Data.ElementTypes.ElementType) beProxyType, false, true, (Commands.CommandStamp) null);
+    Data.GeometricModel.GmFacetedBrepSolid solid = (Data.GeometricModel.GmFacetedBrepSolid) Data.Storage.DataCenter.Instance.GmSolids.Where<Data.GeometricModel.GmSolid>(p => p.ImportedId == MacroelementId).Last<Data.GeometricModel.GmSolid>();
+    beProxyType.Name = solid.Name;
+    Data.Storage.DataCenter.Instance.ElementTypes.Add(beProxyType, true, null);
+    solid.SetElementType(beProxyType, false, true, null);
     // A negative standard basic material index means none is set, and the first plate basic layer
     // supplies the material instead.
     if (this.FStandardBasicMaterial >= 0)
     {
       // Material indices in the file are zero-based while imported ids are one-based, so index 0
       // matches ImportedId 1.
-      if (((IEnumerable<Data.Materials.Material>) Data.Storage.DataCenter.Instance.Materials).Where<Data.Materials.Material>((Func<Data.Materials.Material, bool>) (m => m.ImportedId == this.FStandardBasicMaterial + 1)).Count<Data.Materials.Material>() < 1)
+      if (Data.Storage.DataCenter.Instance.Materials.Where<Data.Materials.Material>(m => m.ImportedId == this.FStandardBasicMaterial + 1).Count<Data.Materials.Material>() < 1)
         return false;
-      Data.Materials.Material material = ((IEnumerable<Data.Materials.Material>) Data.Storage.DataCenter.Instance.Materials).Where<Data.Materials.Material>((Func<Data.Materials.Material, bool>) (m => m.ImportedId == this.FStandardBasicMaterial + 1)).Last<Data.Materials.Material>();
-      ((Data.ElementTypes.ElementType) beProxyType).SetMaterial(material, (Commands.CommandStamp) null);
+      Data.Materials.Material material = Data.Storage.DataCenter.Instance.Materials.Where<Data.Materials.Material>(m => m.ImportedId == this.FStandardBasicMaterial + 1).Last<Data.Materials.Material>();
+      beProxyType.SetMaterial(material, null);
     }
-    else if (this.FPlateBasicLayers != null && (long) this.FPlateBasicLayers.Count > 0L && this.PA3MacroelementPlateBasicLayer[0] != null)
+    else if (this.FPlateBasicLayers != null && this.FPlateBasicLayers.Count > 0L && this.PA3MacroelementPlateBasicLayer[0] != null)
     {
       // This branch also matches on ImportedId with the +1 offset, and returns false when nothing
       // matches.
-      if (((IEnumerable<Data.Materials.Material>) Data.Storage.DataCenter.Instance.Materials).Where<Data.Materials.Material>((Func<Data.Materials.Material, bool>) (m => m.ImportedId == this.PA3MacroelementPlateBasicLayer[0].Material + 1)).Count<Data.Materials.Material>() < 1)
+      if (Data.Storage.DataCenter.Instance.Materials.Where<Data.Materials.Material>(m => m.ImportedId == this.PA3MacroelementPlateBasicLayer[0].Material + 1).Count<Data.Materials.Material>() < 1)
         return false;
-      Data.Materials.Material material = ((IEnumerable<Data.Materials.Material>) Data.Storage.DataCenter.Instance.Materials).Where<Data.Materials.Material>((Func<Data.Materials.Material, bool>) (m => m.ImportedId == this.PA3MacroelementPlateBasicLayer[0].Material + 1)).Last<Data.Materials.Material>();
-      ((Data.ElementTypes.ElementType) beProxyType).SetMaterial(material, (Commands.CommandStamp) null);
+      Data.Materials.Material material = Data.Storage.DataCenter.Instance.Materials.Where<Data.Materials.Material>(m => m.ImportedId == this.PA3MacroelementPlateBasicLayer[0].Material + 1).Last<Data.Materials.Material>();
+      beProxyType.SetMaterial(material, null);
     }
     return true;
   }
@@ -82,7 +82,7 @@ internal class TA3AttrMacroelement : TA3Attr, IBsFastObject
       };
       List<TA3MacroelementStandardMaterial> standardMaterials = new List<TA3MacroelementStandardMaterial>();
       // A count of zero yields an empty array, and Add then skips the plate-layer branch.
-      for (long index = 0; index < (long) this.FStandardOtherMaterials.Count; ++index)
+      for (long index = 0; index < this.FStandardOtherMaterials.Count; ++index)
       {
         TA3MacroelementStandardMaterial standardMaterial = new TA3MacroelementStandardMaterial();
         standardMaterial.Read(ar, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
@@ -94,7 +94,7 @@ internal class TA3AttrMacroelement : TA3Attr, IBsFastObject
         Count = ar.ReadUInt32()
       };
       List<TA3MacroelementPlateBasicLayer> plateBasicLayers = new List<TA3MacroelementPlateBasicLayer>();
-      for (long index = 0; index < (long) this.FPlateBasicLayers.Count; ++index)
+      for (long index = 0; index < this.FPlateBasicLayers.Count; ++index)
       {
         TA3MacroelementPlateBasicLayer plateBasicLayer = new TA3MacroelementPlateBasicLayer();
         plateBasicLayer.Read(ar, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
@@ -106,7 +106,7 @@ internal class TA3AttrMacroelement : TA3Attr, IBsFastObject
         Count = ar.ReadUInt32()
       };
       List<TA3MacroelementPlateReinforcementLayer> plateReinforcementLayers = new List<TA3MacroelementPlateReinforcementLayer>();
-      for (long index = 0; index < (long) this.FPlateReinforcementLayers.Count; ++index)
+      for (long index = 0; index < this.FPlateReinforcementLayers.Count; ++index)
       {
         TA3MacroelementPlateReinforcementLayer plateReinforcementLayer = new TA3MacroelementPlateReinforcementLayer();
         plateReinforcementLayer.Read(ar, TBsObject.TATDataKind.dk_None, TATLoadCase.TATLoadCaseCode.lcc_None);
