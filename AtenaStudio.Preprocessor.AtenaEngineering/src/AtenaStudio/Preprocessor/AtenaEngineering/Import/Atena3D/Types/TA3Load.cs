@@ -93,8 +93,8 @@ internal class TA3LoadAttrForce : TA3LoadAttr
     double force)
   {
     AmLoadForce amLoadForce = new AmLoadForce(subjectType);
-    AmLoadCase amLoadCase = ((IEnumerable<AmLoadCase>) DataCenter.Instance.AmLoadCases).Where<AmLoadCase>((Func<AmLoadCase, bool>) (p => p.ImportedId == LoadCaseId)).Last<AmLoadCase>();
-    ((AmCondition) amLoadForce).SetLoadCase(amLoadCase, false, true, (Commands.CommandStamp) null);
+    AmLoadCase amLoadCase = DataCenter.Instance.AmLoadCases.Where<AmLoadCase>(p => p.ImportedId == LoadCaseId).Last<AmLoadCase>();
+    amLoadForce.SetLoadCase(amLoadCase, false, true, null);
     // All three components start disabled and zero, so only the axis named by FDirection is
     // active. lfd_Other leaves every component off.
     amLoadForce.ActivateForceX = false;
@@ -119,12 +119,12 @@ internal class TA3LoadAttrForce : TA3LoadAttr
         break;
     }
     amLoadForce.CoordinateSystem = this.GetCoordSystemType();
-    ((AmObject) amLoadForce).Name = $"{Name} {Geometry?.Id.ToString()} Force LC{LoadCaseId.ToString()}";
-    if (((AmObject) amLoadForce).Name == null)
+    amLoadForce.Name = $"{Name} {Geometry?.Id.ToString()} Force LC{LoadCaseId.ToString()}";
+    if (amLoadForce.Name == null)
       return false;
     if (Geometry != null)
-      ((AmCondition) amLoadForce).AddGeometrySubject(Geometry, true, (Commands.CommandStamp) null);
-    DataCenter.Instance.AmConditions.Add((AmCondition) amLoadForce, true, (Commands.CommandStamp) null);
+      amLoadForce.AddGeometrySubject(Geometry, true, null);
+    DataCenter.Instance.AmConditions.Add(amLoadForce, true, null);
     return true;
   }
 
@@ -314,8 +314,8 @@ internal class TA3LoadAttrDeformation : TA3LoadAttrSupport
     string Name)
   {
     AmDisplacement amDisplacement = new AmDisplacement(subjectType);
-    AmLoadCase amLoadCase = ((IEnumerable<AmLoadCase>) DataCenter.Instance.AmLoadCases).Where<AmLoadCase>((Func<AmLoadCase, bool>) (p => p.ImportedId == LoadCaseId)).Last<AmLoadCase>();
-    ((AmCondition) amDisplacement).SetLoadCase(amLoadCase, false, true, (Commands.CommandStamp) null);
+    AmLoadCase amLoadCase = DataCenter.Instance.AmLoadCases.Where<AmLoadCase>(p => p.ImportedId == LoadCaseId).Last<AmLoadCase>();
+    amDisplacement.SetLoadCase(amLoadCase, false, true, null);
     amDisplacement.ActivateDisplacementX = this.FSupportX;
     amDisplacement.DisplacementX = this.FDeformationX;
     amDisplacement.ActivateDisplacementY = this.FSupportY;
@@ -323,16 +323,16 @@ internal class TA3LoadAttrDeformation : TA3LoadAttrSupport
     amDisplacement.ActivateDisplacementZ = this.FSupportZ;
     amDisplacement.DisplacementZ = this.FDeformationZ;
     amDisplacement.CoordinateSystem = this.GetCoordSystemType();
-    ((AmObject) amDisplacement).Name = $"{Name} {Geometry?.Id.ToString()} Displacement LC{LoadCaseId.ToString()}";
-    if (((AmObject) amDisplacement).Name == null)
+    amDisplacement.Name = $"{Name} {Geometry?.Id.ToString()} Displacement LC{LoadCaseId.ToString()}";
+    if (amDisplacement.Name == null)
       return false;
     if (Geometry != null)
-      ((AmCondition) amDisplacement).AddGeometrySubject(Geometry, true, (Commands.CommandStamp) null);
-    DataCenter.Instance.AmConditions.Add((AmCondition) amDisplacement, true, (Commands.CommandStamp) null);
+      amDisplacement.AddGeometrySubject(Geometry, true, null);
+    DataCenter.Instance.AmConditions.Add(amDisplacement, true, null);
     // The remove and add pair leaves the condition in the load case only once, even if SetLoadCase
     // or the conditions collection has already registered it.
-    amLoadCase.RemoveCondition((AmCondition) amDisplacement, false, (Commands.CommandStamp) null);
-    amLoadCase.AddCondition((AmCondition) amDisplacement, false, (Commands.CommandStamp) null);
+    amLoadCase.RemoveCondition(amDisplacement, false, null);
+    amLoadCase.AddCondition(amDisplacement, false, null);
     return true;
   }
 
@@ -384,22 +384,22 @@ internal class TA3LoadAttrSupport : TA3LoadAttr
     string Name)
   {
     AmConstraint amConstraint = new AmConstraint(subjectType);
-    AmLoadCase amLoadCase = ((IEnumerable<AmLoadCase>) DataCenter.Instance.AmLoadCases).Where<AmLoadCase>((Func<AmLoadCase, bool>) (p => p.ImportedId == LoadCaseId)).Last<AmLoadCase>();
-    ((AmCondition) amConstraint).SetLoadCase(amLoadCase, false, true, (Commands.CommandStamp) null);
+    AmLoadCase amLoadCase = DataCenter.Instance.AmLoadCases.Where<AmLoadCase>(p => p.ImportedId == LoadCaseId).Last<AmLoadCase>();
+    amConstraint.SetLoadCase(amLoadCase, false, true, null);
     amConstraint.ActivateConstraintX = this.FSupportX;
     amConstraint.ActivateConstraintY = this.FSupportY;
     amConstraint.ActivateConstraintZ = this.FSupportZ;
     amConstraint.CoordinateSystem = this.GetCoordSystemType();
-    ((AmObject) amConstraint).Name = $"{Name} {Geometry?.Id.ToString()} Support LC{LoadCaseId.ToString()}";
-    if (((AmObject) amConstraint).Name == null)
+    amConstraint.Name = $"{Name} {Geometry?.Id.ToString()} Support LC{LoadCaseId.ToString()}";
+    if (amConstraint.Name == null)
       return false;
     if (Geometry != null)
-      ((AmCondition) amConstraint).AddGeometrySubject(Geometry, true, (Commands.CommandStamp) null);
-    DataCenter.Instance.AmConditions.Add((AmCondition) amConstraint, true, (Commands.CommandStamp) null);
+      amConstraint.AddGeometrySubject(Geometry, true, null);
+    DataCenter.Instance.AmConditions.Add(amConstraint, true, null);
     // The condition is removed and added again so the load case holds it exactly once after
     // SetLoadCase and the global add.
-    amLoadCase.RemoveCondition((AmCondition) amConstraint, false, (Commands.CommandStamp) null);
-    amLoadCase.AddCondition((AmCondition) amConstraint, false, (Commands.CommandStamp) null);
+    amLoadCase.RemoveCondition(amConstraint, false, null);
+    amLoadCase.AddCondition(amConstraint, false, null);
     return true;
   }
 
