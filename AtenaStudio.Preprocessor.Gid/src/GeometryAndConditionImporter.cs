@@ -563,7 +563,7 @@ namespace AtenaStudio.Preprocessor.Gid
             GmCurve gmCurve;
             if (circle is CcCircularArcCurve arcCurve)
             {
-                gmCurve = new GmCircularArcCurve(arcCurve as CcCircularArcCurve, null);
+                gmCurve = new GmCircularArcCurve(arcCurve, null);
             }
 
             else if (circle is CcCircleCurve circleCurve)
@@ -809,13 +809,13 @@ namespace AtenaStudio.Preprocessor.Gid
                 gmCurve.ImportedId = geometryHeader.ImportedId;
                 if (!Curves.ContainsKey(geometryHeader.ImportedId))
                 {
-                    Curves.Add(geometryHeader.ImportedId, (GmCurve)gmCurve);
+                    Curves.Add(geometryHeader.ImportedId, gmCurve);
                 }
 
 
                 SetLayers(geometryHeader.LayerId);
 
-                DataCenter.Instance.GmCurves.Add((GmCurve)gmCurve, true);
+                DataCenter.Instance.GmCurves.Add(gmCurve, true);
 
                 if (geometryHeader.MeshData != 0)
                 {
@@ -829,7 +829,7 @@ namespace AtenaStudio.Preprocessor.Gid
 
                 if (isPolyline)
                 {
-                    PolylineList.Add((GmCurve)gmCurve);
+                    PolylineList.Add(gmCurve);
                 }
 
             }
@@ -841,7 +841,7 @@ namespace AtenaStudio.Preprocessor.Gid
             CcGeometryBase geometry = IsBinary ? gidContactSurface.ReadBinary(this, ref byteNumber) : gidContactSurface.ReadASCII(this, ref lineNumber);
             if (geometry is CcInterface2d interface2d)
             {
-                GmInterface2d gmInterface2d = new GmInterface2d(interface2d as CcInterface2d, null, true, null, false);
+                GmInterface2d gmInterface2d = new GmInterface2d(interface2d, null, true, null, false);
                 gmInterface2d.ImportedId = geometryHeader.ImportedId;
                 if (!Interface2d.ContainsKey(geometryHeader.ImportedId)) { Interface2d.Add(geometryHeader.ImportedId, gmInterface2d); }
 
@@ -862,7 +862,7 @@ namespace AtenaStudio.Preprocessor.Gid
             CcGeometryBase geometry = IsBinary ? gidContactVolume.ReadBinary(this, ref byteNumber) : gidContactVolume.ReadASCII(this, ref lineNumber);
             if (geometry is CcInterface3d interface3d)
             {
-                GmInterface3d gmInterface3d = new GmInterface3d(interface3d as CcInterface3d, null, true, null, false);
+                GmInterface3d gmInterface3d = new GmInterface3d(interface3d, null, true, null, false);
                 gmInterface3d.ImportedId = geometryHeader.ImportedId;
                 if (!Interface3d.ContainsKey(geometryHeader.ImportedId)) { Interface3d.Add(geometryHeader.ImportedId, gmInterface3d); }
 
@@ -939,13 +939,13 @@ namespace AtenaStudio.Preprocessor.Gid
                             DataCenter.Instance.GmSurfaces.Add(gmTrimSurface);
                         }
 
-                        if ((ccTrimSurface as CcSurface).HasHoleSurfaces)
+                        if (ccTrimSurface.HasHoleSurfaces)
                         {
-                            foreach (CcHoleSurface ccHoleSurface in (ccTrimSurface as CcSurface).HoleSurfaces.OfType<CcHoleSurface>())
+                            foreach (CcHoleSurface ccHoleSurface in ccTrimSurface.HoleSurfaces.OfType<CcHoleSurface>())
                             {
                                 if (ccHoleSurface.Id < 0)
                                 {
-                                    GmHoleSurface gmHoleSurface = GmSurface.Create((CcSurface)ccHoleSurface, null) as GmHoleSurface;
+                                    GmHoleSurface gmHoleSurface = GmSurface.Create(ccHoleSurface, null) as GmHoleSurface;
                                     if (gmHoleSurface != null)
                                     {
                                         gmTrimSurface.AddHoleSurface(gmHoleSurface, false);
@@ -982,16 +982,16 @@ namespace AtenaStudio.Preprocessor.Gid
             CcGeometryBase geometry = IsBinary ? gidVolume.ReadBinary(this, ref byteNumber) : gidVolume.ReadASCII(this, ref lineNumber);
             if (geometry is CcSolid solid)
             {
-                CcSolid ccSolid = solid as CcSolid;
+                CcSolid ccSolid = solid;
                 GmSolid gmSolid;
 
                 if (ccSolid is CcFacetedBrepSolid facetedBrepSolid)
                 {
-                    gmSolid = new GmFacetedBrepSolid(facetedBrepSolid as CcFacetedBrepSolid, null, null, false);
+                    gmSolid = new GmFacetedBrepSolid(facetedBrepSolid, null, null, false);
                 }
                 else if (ccSolid is CcGeneralBrepSolid generalBrepSolid)
                 {
-                    gmSolid = new GmGeneralBrepSolid(generalBrepSolid as CcGeneralBrepSolid, null, null, false);
+                    gmSolid = new GmGeneralBrepSolid(generalBrepSolid, null, null, false);
                 }
                 else
                     return;
