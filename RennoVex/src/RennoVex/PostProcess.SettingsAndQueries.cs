@@ -199,7 +199,7 @@ namespace RennoVex
         }
 
         /// <summary>Releases the native object; none is held without the kernel.</summary>
-        private void vkw()
+        private void releaseNativeObject()
         {
         }
 

@@ -97,13 +97,13 @@ namespace RennoVex
             if (postProcessPtr == null)
                 return false;
 
-            bool flag = Module1.itc(postProcessPtr) != 0;
+            bool refreshed = Module1.itc(postProcessPtr) != 0;
 
             // Keeps this instance alive until the native call has returned, so a finalizer cannot
             // release the native object in the middle of the call.
             GC.KeepAlive(this);
 
-            return flag;
+            return refreshed;
         }
 
         /// <summary>
@@ -733,13 +733,13 @@ namespace RennoVex
             GC.KeepAlive(this);
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             // Native cleanup happens only on an explicit Dispose; a call with false does nothing.
-            if (!A_0)
+            if (!disposing)
                 return;
 
-            vkw();
+            releaseNativeObject();
         }
 
         public void Dispose()
