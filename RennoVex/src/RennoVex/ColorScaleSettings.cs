@@ -502,18 +502,12 @@ namespace RennoVex
 		/// </summary>
 		public void AllocateArrays()
 		{
-			int num = numberOfThresholds;
-			valueThresholds = new double[num];
-			num = numberOfThresholds;
-			valueThresholdsCheck = new bool[num];
-			num = numberOfThresholds;
-			colorThresholdsCheck = new bool[num];
-			num = numberOfThresholds;
-			redThresholds = new double[num];
-			num = numberOfThresholds;
-			greenThresholds = new double[num];
-			num = numberOfThresholds;
-			blueThresholds = new double[num];
+			valueThresholds = new double[numberOfThresholds];
+			valueThresholdsCheck = new bool[numberOfThresholds];
+			colorThresholdsCheck = new bool[numberOfThresholds];
+			redThresholds = new double[numberOfThresholds];
+			greenThresholds = new double[numberOfThresholds];
+			blueThresholds = new double[numberOfThresholds];
 		}
 
 		/// <summary>
