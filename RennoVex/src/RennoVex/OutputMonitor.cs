@@ -94,31 +94,31 @@ namespace RennoVex
             {
                 return null;
             }
-            int num = -1, num2 = -1;
+            int firstSeparator = -1, secondSeparator = -1;
             for (int i = 0; i < name.Length; i++)
             {
                 if (name[i] == '|')
                 {
-                    if (num < 0)
+                    if (firstSeparator < 0)
                     {
-                        num = i;
+                        firstSeparator = i;
                     }
                     else
                     {
                         // A third separator makes the name invalid, so the loop stops early with
                         // null.
-                        if (num2 >= 0)
+                        if (secondSeparator >= 0)
                         {
                             return null;
                         }
-                        num2 = i;
+                        secondSeparator = i;
                     }
                 }
             }
-            if (num >= 0 && num2 >= 0)
+            if (firstSeparator >= 0 && secondSeparator >= 0)
             {
                 // The second part starts at the second separator, so that '|' stays in the mask.
-                string text = name.Substring(0, num), text2 = name.Substring(num2, name.Length - num2);
+                string text = name.Substring(0, firstSeparator), text2 = name.Substring(secondSeparator, name.Length - secondSeparator);
                 return text + text2;
             }
             return null;
