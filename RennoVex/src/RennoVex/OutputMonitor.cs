@@ -118,8 +118,7 @@ namespace RennoVex
             if (firstSeparator >= 0 && secondSeparator >= 0)
             {
                 // The second part starts at the second separator, so that '|' stays in the mask.
-                string text = name.Substring(0, firstSeparator), text2 = name.Substring(secondSeparator, name.Length - secondSeparator);
-                return text + text2;
+                return name.Substring(0, firstSeparator) + name.Substring(secondSeparator, name.Length - secondSeparator);
             }
             return null;
         }
