@@ -278,7 +278,7 @@ namespace RennoVex
         {
             double x;
             double y;
-            double z = (double)orderNumber * Math.PI / (double)totalNumber;
+            double z = orderNumber * Math.PI / totalNumber;
             y = Math.Sin(z);
             x = Math.Cos(z);
             x_dir = 0.0;
@@ -286,10 +286,9 @@ namespace RennoVex
             z_dir = 0.0;
             if (majorAxis != -1)
             {
-                int num = majorAxis;
-                if (num != 0)
+                if (majorAxis != 0)
                 {
-                    if (num != 1)
+                    if (majorAxis != 1)
                     {
                         throw new ArgumentOutOfRangeException("majorAxis");
                     }
