@@ -278,9 +278,9 @@ namespace RennoVex
         {
             double x;
             double y;
-            double z = orderNumber * Math.PI / totalNumber;
-            y = Math.Sin(z);
-            x = Math.Cos(z);
+            double angle = orderNumber * Math.PI / totalNumber;
+            y = Math.Sin(angle);
+            x = Math.Cos(angle);
             x_dir = 0.0;
             y_dir = 0.0;
             z_dir = 0.0;
