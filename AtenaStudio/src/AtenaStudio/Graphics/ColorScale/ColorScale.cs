@@ -1626,18 +1626,18 @@ namespace AtenaStudio.Graphics.ColorScale
                     // used, and if both are fixed the conflict is resolved by shifting.
                     if (itemRelPos <= actRelPos && actRelPos <= actNextPos)
                     {
-                        var flag1 = ColorScaleItems[j].IsCheckedValue;
-                        var flag2 = ColorScaleItems[j + 1].IsCheckedValue;
+                        var isChecked = ColorScaleItems[j].IsCheckedValue;
+                        var isNextChecked = ColorScaleItems[j + 1].IsCheckedValue;
 
-                        if (!flag1 & flag2)
+                        if (!isChecked & isNextChecked)
                         {
                             actIndex = j;
                         }
-                        else if (flag1 && !flag2)
+                        else if (isChecked && !isNextChecked)
                         {
                             actIndex = j + 1;
                         }
-                        else if (flag1 && flag2)
+                        else if (isChecked && isNextChecked)
                         {
                             actIndex = resolveConflict(true, j);
                         }
@@ -1704,18 +1704,18 @@ namespace AtenaStudio.Graphics.ColorScale
 
                     if (itemRelPos <= actRelPos && actRelPos <= actNextPos)
                     {
-                        var flag1 = ColorScaleItems[j].IsCheckedColor;
-                        var flag2 = ColorScaleItems[j + 1].IsCheckedColor;
+                        var isChecked = ColorScaleItems[j].IsCheckedColor;
+                        var isNextChecked = ColorScaleItems[j + 1].IsCheckedColor;
 
-                        if (!flag1 & flag2)
+                        if (!isChecked & isNextChecked)
                         {
                             actIndex = j;
                         }
-                        else if (flag1 && !flag2)
+                        else if (isChecked && !isNextChecked)
                         {
                             actIndex = j + 1;
                         }
-                        else if (flag1 && flag2)
+                        else if (isChecked && isNextChecked)
                         {
                             actIndex = resolveConflict(false, j);
                         }
