@@ -32,20 +32,20 @@ namespace AtenaStudio.ViewModel
             // Empty lines are dropped, so blank lines do not shift the stages, but a trailing '\r'
             // stays on each field.
             var lines = result.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            bool flag0 = false;
+            bool separatorFound = false;
             int stage = -1;
             for(int i=0;i <lines.Length;i++)
 			{
                 var line = lines[i];
                 if(line.Contains("----"))
 				{
-                    flag0 = true;
+                    separatorFound = true;
                     // A later "----" line starts over at stage 0 and overwrites Quantities and
                     // Units, while Values keeps adding rows.
                     stage = 0;
 					continue;
 				}
-                if(flag0)
+                if(separatorFound)
 				{
                     switch(stage)
 					{
