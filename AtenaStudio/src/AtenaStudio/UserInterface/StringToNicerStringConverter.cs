@@ -149,11 +149,11 @@ namespace AtenaStudio.UserInterface
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            RennoVex.ElementGroup str = value as RennoVex.ElementGroup;
-            if (str == null) return null;
+            RennoVex.ElementGroup group = value as RennoVex.ElementGroup;
+            if (group == null) return null;
             // Gives "Type (ID)", with the material name appended only when it is not empty.
-            string result = str.Type + " (" + str.ID + ")";
-            if (!string.IsNullOrEmpty(str.MaterialName)) result += " " + str.MaterialName;
+            string result = group.Type + " (" + group.ID + ")";
+            if (!string.IsNullOrEmpty(group.MaterialName)) result += " " + group.MaterialName;
             return result;
         }
 
