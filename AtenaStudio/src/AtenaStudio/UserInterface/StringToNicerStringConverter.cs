@@ -23,8 +23,7 @@ namespace AtenaStudio.UserInterface
             if (!(value is string)) return null;
             if (targetType != typeof(string)) return null;
 
-            string str = (string)value;
-            return Convert(str);
+            return Convert((string)value);
         }
 
         public string Convert(string value)
