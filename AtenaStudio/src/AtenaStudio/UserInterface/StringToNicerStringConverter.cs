@@ -31,12 +31,12 @@ namespace AtenaStudio.UserInterface
             if (value == null) return string.Empty;
             // Runs of separators give no empty words, so "a__b" becomes "A B" with one space.
             string[] words = value.Split(new[] { '_', ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            System.Text.StringBuilder givenCast = new System.Text.StringBuilder();
+            System.Text.StringBuilder nicerString = new System.Text.StringBuilder();
             for (int i = 0; i < words.Length; i++)
             {
                 string word = words[i];
                 // ToLower first is needed because ToTitleCase leaves all-caps words unchanged.
-                if (word.Length > 2) givenCast.Append(CultureInfo.CurrentCulture.TextInfo.ToTitleCase(word.ToLower()));
+                if (word.Length > 2) nicerString.Append(CultureInfo.CurrentCulture.TextInfo.ToTitleCase(word.ToLower()));
                 else
                 {
                     // Short words at either end, often unit or axis tags, stay upper case; a
@@ -44,12 +44,12 @@ namespace AtenaStudio.UserInterface
                     if (i == 0 || i == words.Length - 1) word = word.ToUpper();
 
                     else word = word.ToLower();
-                    givenCast.Append(word);
+                    nicerString.Append(word);
                 }
                 // Spaces go only between words, never at the end.
-                if (i < words.Length - 1) givenCast.Append(' ');
+                if (i < words.Length - 1) nicerString.Append(' ');
             }
-            return givenCast.ToString();
+            return nicerString.ToString();
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
