@@ -79,15 +79,15 @@ namespace AtenaStudio.Utils
         {
             var nums = names.Where(name => name != null && name.StartsWith(root))
                             .Select(name => int.TryParse(name.Substring(root.Length).Replace("(", "").Replace(")", ""), out int n) ? n : 0).ToArray();
-            int num = 0;
+            int highestNumber = 0;
             if (nums.Length > 0)
             {
-                num = nums.Max();
+                highestNumber = nums.Max();
                 // Only unnumbered matches: their count stands in for the highest number.
-                if (num == 0)
-                    num = nums.Length;
+                if (highestNumber == 0)
+                    highestNumber = nums.Length;
             }
-            return num + 1 > 1 ? root + " (" + (num + 1).ToString() + ")" : root;
+            return highestNumber + 1 > 1 ? root + " (" + (highestNumber + 1).ToString() + ")" : root;
         }
 
         /// <summary>
