@@ -1220,16 +1220,16 @@ namespace AtenaStudio.ViewModel
 
 		private void addNewDiagramSeries(OutputMonitorComponent data)
 		{
-			int num;
+			int labelNumber;
 			// A new label number is one more than the highest existing number, not the count. For
 			// example, labels numbered 1 and 3 give 4, so removed numbers are never reused while
 			// higher ones exist.
 			if (DiagramSeries.Count == 0)
-				num = 1;
+				labelNumber = 1;
 			else
-				num = DiagramSeries.Select(s => AtenaStudio.ObjectModel.DiagramSeries.GetNumberFromLabel(s.Label)).Max() + 1;
+				labelNumber = DiagramSeries.Select(s => AtenaStudio.ObjectModel.DiagramSeries.GetNumberFromLabel(s.Label)).Max() + 1;
 
-			var newSeries = new DiagramSeries(AtenaStudio.ObjectModel.DiagramSeries.GetLabel(num));
+			var newSeries = new DiagramSeries(AtenaStudio.ObjectModel.DiagramSeries.GetLabel(labelNumber));
 			newSeries.Data = data;
 			DiagramSeries.Add(newSeries);
 			SelectedDiagramSeriesIndex = DiagramSeries.IndexOf(newSeries);
