@@ -47,12 +47,12 @@ namespace AtenaStudio.Graphics.ArcBallRotation
 
         #region Constants
 
-        public static double PI = 3.141592653589793d;
+        public static double PI = Math.PI;
         public static double HalfPI = 1.5707963267948966d;
-        public static double DoublePI = 6.283185307179586d;
-        public static float PIf = 3.141592653589793f;
+        public static double DoublePI = Math.Tau;
+        public static float PIf = MathF.PI;
         public static float HalfPIf = 1.5707963267948966f;
-        public static float DoublePIf = 6.283185307179586f;
+        public static float DoublePIf = MathF.Tau;
         public static float Sinus45Deg = 0.70710677f;
 
         #endregion Constants
