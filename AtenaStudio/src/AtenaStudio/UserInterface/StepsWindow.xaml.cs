@@ -17,7 +17,7 @@ namespace AtenaStudio.UserInterface
         {
             InitializeComponent();
 
-            // setting datacontext to null workaround - bugfix Redmine #13816
+            // setting datacontext to null workaround
             DataContextChanged += StepsWindow_DataContextChanged;
             // Assigning here raises DataContextChanged, so the columns are built once even before
             // a real view model arrives; the null argument is passed through as-is.
