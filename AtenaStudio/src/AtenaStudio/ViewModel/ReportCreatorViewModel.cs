@@ -2105,7 +2105,7 @@ namespace AtenaStudio.ViewModel
             }
             if (!string.IsNullOrWhiteSpace(filename) && File.Exists(filename))
             {
-                bool b = false;
+                bool canReplace = false;
                 FileStream stream = null;
                 try
                 {
@@ -2114,21 +2114,21 @@ namespace AtenaStudio.ViewModel
                     if (WindowManager.ReportMessage($"File \"{Path.GetFileName(filename)}\" already exists.\nDo you want to replace it?",
                         "File already exists!", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) == MessageBoxResult.OK)
                     {
-                        b = true;
+                        canReplace = true;
                     }
                 }
                 catch
                 {
                     WindowManager.ReportMessage($"File \"{Path.GetFileName(filename)}\" is already opened.\nClose the file if you want to replace it or choose another file name.",
                         "File is already opened!", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                    b = false;
+                    canReplace = false;
                 }
                 finally
                 {
                     if (stream != null)
                         stream.Close();
                 }
-                return b;
+                return canReplace;
             }
             return true;
         }
