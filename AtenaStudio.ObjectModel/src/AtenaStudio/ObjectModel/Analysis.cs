@@ -851,7 +851,7 @@ namespace AtenaStudio.ObjectModel
         /// </summary>
         public int GetNumberOfPreviousIterations(AnalysisStep step)
         {
-            double n = 0; int numbOfPrevIter = 0;
+            double stepNumber = 0; int numbOfPrevIter = 0;
             var timeMonitorComponent = Execution.GetTimeMonitor("noname", isIterationMonitor: true, returnSeconds: true);
             foreach (double d in timeMonitorComponent.GetValues())
             {
@@ -860,8 +860,8 @@ namespace AtenaStudio.ObjectModel
                 // values precede the boundary of the given step, or -1 if none matches.
                 if ((int)(d + 1e-10) != (int)(d - 1e-10))
                 {
-                    n = (int)(d + 1e-10);
-                    if (n == step.Number)
+                    stepNumber = (int)(d + 1e-10);
+                    if (stepNumber == step.Number)
                     {
                         return numbOfPrevIter;
                     }
@@ -872,15 +872,15 @@ namespace AtenaStudio.ObjectModel
         }
         public int GetNumberOfPreviousSteps(AnalysisStep step)
         {
-            double n = 0; int numbOfPrevSteps = 0;
+            double stepNumber = 0; int numbOfPrevSteps = 0;
             var timeMonitorComponent = Execution.GetTimeMonitor("noname", isIterationMonitor: false, returnSeconds: true);
             foreach (double d in timeMonitorComponent.GetValues())
             {
                 // Same boundary test as for iterations, counted over the step time monitor.
                 if ((int)(d + 1e-10) != (int)(d - 1e-10))
                 {
-                    n = (int)(d + 1e-10);
-                    if (n == step.Number)
+                    stepNumber = (int)(d + 1e-10);
+                    if (stepNumber == step.Number)
                     {
                         return numbOfPrevSteps;
                     }
