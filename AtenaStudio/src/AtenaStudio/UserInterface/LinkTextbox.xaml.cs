@@ -15,7 +15,7 @@ namespace AtenaStudio.UserInterface
 
         // Dependency property so the LinkedValue setting can be seen from the outside
         public static readonly DependencyProperty LinkedValueProperty =
-            DependencyProperty.Register("LinkedValue", typeof(double), typeof(LinkTextBox), new UIPropertyMetadata((double)0.0, new PropertyChangedCallback(linkedValueChanged)));
+            DependencyProperty.Register("LinkedValue", typeof(double), typeof(LinkTextBox), new UIPropertyMetadata(0.0, new PropertyChangedCallback(linkedValueChanged)));
 
         /// <summary>
         /// Shown and edited through the textbox's Text binding, which converts to and from the
