@@ -116,7 +116,7 @@ namespace AtenaStudio.UserInterface
             
             // The project is assumed to be non-null here, although the parse helpers check for
             // null.
-            var project = WindowManager.CurrentInstance.CurrentProject as ObjectModel.Project;
+            var project = WindowManager.CurrentInstance.CurrentProject;
             // serialization backward-compatibility
             int defaultActivities = 0;
             // The count is taken before parseActivities adds anything, so each view knows how many
@@ -164,7 +164,7 @@ namespace AtenaStudio.UserInterface
             if (activitiesElement == null) 
                 return;
 
-            var project = WindowManager.CurrentInstance.CurrentProject as ObjectModel.Project;
+            var project = WindowManager.CurrentInstance.CurrentProject;
             if (project == null)
                 return;
 
@@ -188,7 +188,7 @@ namespace AtenaStudio.UserInterface
             if (selectionsElement == null)
                 return;
 
-            var project = WindowManager.CurrentInstance.CurrentProject as ObjectModel.Project;
+            var project = WindowManager.CurrentInstance.CurrentProject;
             if (project == null)
                 return;
 
