@@ -997,7 +997,7 @@ namespace AtenaStudio.ViewModel
                     double winWidth = sw.structureView.SceneControl.Width;
                     double winHeight = sw.structureView.SceneControl.Height;
 
-                    sw.Scene.PostProcessObject.ScrollView((int)winWidth, (int)(-winHeight), (int)sw.structureView.SceneControl.Width, (int)sw.structureView.SceneControl.Height);
+                    sw.Scene.PostProcessObject.ScrollView((int)winWidth, (int)(-winHeight), sw.structureView.SceneControl.Width, sw.structureView.SceneControl.Height);
                     sw.Scene.InvokeRedraw(false, false);
                 }
             }
@@ -1270,7 +1270,7 @@ namespace AtenaStudio.ViewModel
                             {
                                 // Screenshots are keyed by step number. A later block for the same
                                 // number would overwrite the earlier image.
-                                ss.ScreenShots[stepToActivate.Number] = sceneControl.TakeScreenshot((int)sceneControl.Width, (int)sceneControl.Height);
+                                ss.ScreenShots[stepToActivate.Number] = sceneControl.TakeScreenshot(sceneControl.Width, sceneControl.Height);
                             }
 
                         }
