@@ -53,7 +53,7 @@ namespace AtenaStudio.ViewModel
         { 
             // This text is not updated when the evolution changes, so it must be rebuilt by
             // calling this before it is read.
-            Evolution1dOfForcesMomentsText_CSV = CutPlanesEditorViewModel.ConvertEvolution1DToSpreadsheetText(((ManagedContent)parent.StructureWindow).Title, ";", Evolution1d, Generator.ReferencePlane);
+            Evolution1dOfForcesMomentsText_CSV = CutPlanesEditorViewModel.ConvertEvolution1DToSpreadsheetText(parent.StructureWindow.Title, ";", Evolution1d, Generator.ReferencePlane);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace AtenaStudio.ViewModel
             {
                 // The title is read from the window through its AvalonDock ManagedContent base
                 // type each time it is requested.
-                return ((ManagedContent)this.StructureWindow).Title;
+                return this.StructureWindow.Title;
             }
         }
 

@@ -22,7 +22,7 @@ namespace AtenaStudio.ViewModel
             this.IsEnabled = true;
             // The title is captured once at construction and does not follow later renames of the
             // window.
-            this.Title = ((ManagedContent)window).Title;
+            this.Title = window.Title;
             this.AvailableEvolution1dDefinitions = new ObservableCollection<Evolution1dDefinition>();
             // The collection is filled once from the scene's post-processing object, and
             // evolutions added later are not picked up.
