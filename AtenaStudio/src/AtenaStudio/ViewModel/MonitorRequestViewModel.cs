@@ -306,7 +306,7 @@ namespace AtenaStudio.ViewModel
             }                    
         }
 
-        void analysis_TaskProgressChanged(RennoVex.TaskID tastID, int location, string text1, string text2)    
+        void analysis_TaskProgressChanged(RennoVex.TaskID taskID, int location, string text1, string text2)    
         {
           if (progressReportWindow != null && archivesCount > 0)
           {
