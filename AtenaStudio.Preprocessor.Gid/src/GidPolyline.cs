@@ -1,7 +1,6 @@
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Gid;
-using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

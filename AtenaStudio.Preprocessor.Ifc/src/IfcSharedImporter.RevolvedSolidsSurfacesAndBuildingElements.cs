@@ -11,7 +11,6 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.Utilities;
-using CALMENO.GeometryLibrary;
 using Xbim.Common;
 using Xbim.Common.Geometry;
 using Xbim.Ifc4.GeometricConstraintResource;

@@ -1,13 +1,5 @@
 using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
 using System.Collections.Generic;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
 
 namespace CALMENO.GeometryLibrary
 {

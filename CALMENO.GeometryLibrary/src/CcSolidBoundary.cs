@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
 
 namespace CALMENO.GeometryLibrary
 {

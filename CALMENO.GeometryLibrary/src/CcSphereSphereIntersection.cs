@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using Rhino;
 using Rhino.Geometry;
-using Rhino.Geometry;
 
 namespace CALMENO.GeometryLibrary
 {

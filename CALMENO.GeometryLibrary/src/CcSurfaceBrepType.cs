@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using Rhino;
 using Rhino.Geometry;
-using Rhino.Geometry;
 
 namespace CALMENO.GeometryLibrary
 {

@@ -6,7 +6,6 @@ using AtenaStudio.Preprocessor.Data.Material;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Storage.IO;
 using AtenaStudio.Preprocessor.EntityOptions;
-using AtenaStudio.Preprocessor.Commands;
 using CC.Base.Commands;
 using CC.Base.Log;
 using CALMENO.GeometryLibrary;

@@ -1,8 +1,6 @@
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Base;
-using AtenaStudio.Preprocessor.Base;
 
 namespace AtenaStudio.Preprocessor.Base
 {

@@ -1,6 +1,5 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Settings
 {

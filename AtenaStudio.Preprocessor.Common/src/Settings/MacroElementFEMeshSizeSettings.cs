@@ -11,8 +11,6 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Settings
 {

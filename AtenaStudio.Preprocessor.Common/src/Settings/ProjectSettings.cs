@@ -5,8 +5,6 @@ using System.Xml.Linq;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;

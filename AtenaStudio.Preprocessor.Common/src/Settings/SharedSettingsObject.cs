@@ -7,7 +7,6 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;

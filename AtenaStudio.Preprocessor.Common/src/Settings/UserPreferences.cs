@@ -11,7 +11,6 @@ using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Scripting;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Settings;
 
 using CsllInterface = CALMENO.GeometryLibrary.CcGlobals;
 using Common = AtenaStudio.Common;

@@ -5,8 +5,6 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 
 using AtenaStudio.Preprocessor.Data.Storage;
 using CALMENO.GeometryLibrary;

@@ -13,12 +13,9 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Data;
 

@@ -8,14 +8,10 @@ using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using System.Diagnostics;
-using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Helpers;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel

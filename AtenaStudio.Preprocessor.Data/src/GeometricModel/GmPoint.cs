@@ -14,18 +14,11 @@ using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor.Data;
 using System.IO;
 
 namespace AtenaStudio.Preprocessor.Data.GeometricModel

@@ -11,7 +11,6 @@ using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Data;
 

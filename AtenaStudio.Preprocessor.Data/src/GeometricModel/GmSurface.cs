@@ -20,7 +20,6 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 

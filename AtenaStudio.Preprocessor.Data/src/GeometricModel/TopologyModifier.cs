@@ -19,7 +19,6 @@ using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 

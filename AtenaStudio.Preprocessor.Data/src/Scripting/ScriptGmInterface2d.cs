@@ -2,7 +2,6 @@ using System.Text;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Data.Scripting
 {

@@ -1,5 +1,4 @@
 using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
@@ -11,8 +10,6 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using Python.Runtime;
-using AtenaStudio.Preprocessor.Commands;
-using AtenaStudio.Preprocessor.Commands;
 
 namespace AtenaStudio.Preprocessor.Data.Scripting
 {

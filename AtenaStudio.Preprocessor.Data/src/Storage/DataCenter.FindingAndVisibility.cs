@@ -6,7 +6,6 @@ using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Profiles;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.GlobalParameters;

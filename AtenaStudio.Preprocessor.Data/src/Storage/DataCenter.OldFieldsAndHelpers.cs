@@ -19,7 +19,6 @@ using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Data.Storage
 {

@@ -8,7 +8,6 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.T3d;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Interfaces;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Xml;

@@ -1,5 +1,4 @@
 using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
 using AtenaStudio.Common.Validation;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Templating;
@@ -24,10 +23,8 @@ using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 using AtenaStudio.Preprocessor.Attributes;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.Materials;
 using Xceed.Wpf.Toolkit.Panels;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Common;
 
 namespace AtenaStudio.Preprocessor.Data.Templating

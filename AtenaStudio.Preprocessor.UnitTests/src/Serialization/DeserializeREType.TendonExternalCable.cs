@@ -2,7 +2,6 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;

@@ -1,7 +1,4 @@
 using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
 using OpenTK;
 using System;
 using System.Collections.Generic;

@@ -3,17 +3,6 @@ using RennoVex;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Utils;
 using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ViewModel;
-using AtenaStudio.ObjectModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -26,9 +15,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shell;
 using ICSharpCode.AvalonEdit;
-using AtenaStudio.Utils;
 using AtenaStudio.UserInterface;
-using AtenaStudio.ObjectModel;
 
 namespace AtenaStudio.UserInterface
 {

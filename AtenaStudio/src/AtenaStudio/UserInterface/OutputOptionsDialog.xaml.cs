@@ -1,5 +1,4 @@
 using AtenaStudio.UserInterface;
-using AtenaStudio.UserInterface;
 using AtenaStudio.Utils;
 using AtenaStudio.ViewModel;
 using RennoVex;

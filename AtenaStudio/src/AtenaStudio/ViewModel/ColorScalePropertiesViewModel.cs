@@ -5,7 +5,6 @@ using System.Windows.Media;
 using AtenaStudio.Graphics;
 using AtenaStudio.Graphics.ColorScale;
 using AtenaStudio.ViewModel;
-using AtenaStudio.Graphics;
 using AtenaStudio.ObjectModel;
 using AtenaStudio.UserInterface;
 using AtenaStudio.Utils;

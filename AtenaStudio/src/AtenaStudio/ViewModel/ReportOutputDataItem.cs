@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using RennoVex;
 using CALMENO.GeometryLibrary;
-using RennoVex;
 using RLO = RennoVex;
 using DRC_Comm = RennoVex;
 using AvalonDock;

@@ -3,7 +3,6 @@ using AtenaStudio.UserInterface;
 using AtenaStudio.ObjectModel;
 using RennoVex;
 using AvalonDock;
-using RennoVex;
 
 namespace AtenaStudio.ViewModel
 {

@@ -8,7 +8,6 @@ using AtenaStudio.UserInterface;
 using AtenaStudio.Utils;
 using RennoVex;
 
-using RennoVex;
 using Xceed.Wpf.Toolkit;
 using Visibility = System.Windows.Visibility;
 

@@ -12,7 +12,6 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
 using System.Runtime;
-using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using System.Reflection;
 using System.Drawing.Design;
 

@@ -8,7 +8,6 @@ using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.Messaging;
 
 using System;

@@ -1,15 +1,10 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Scripting;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;

@@ -7,7 +7,6 @@ using AtenaStudio.Common;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Tools;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Graphics;
@@ -25,9 +24,7 @@ using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.GlobalParameters;
-using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

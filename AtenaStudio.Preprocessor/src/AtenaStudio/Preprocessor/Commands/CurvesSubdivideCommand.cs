@@ -12,7 +12,6 @@ using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,6 @@ using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
 using System.Linq;

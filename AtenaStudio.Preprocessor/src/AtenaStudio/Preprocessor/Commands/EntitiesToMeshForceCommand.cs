@@ -14,7 +14,6 @@ using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor.Data.Storage;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

@@ -8,7 +8,6 @@ using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Messaging;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

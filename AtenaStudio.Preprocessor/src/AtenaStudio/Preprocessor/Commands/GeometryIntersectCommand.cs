@@ -1,5 +1,4 @@
 using AtenaStudio.Common;
-using AtenaStudio.Common;
 using AtenaStudio.Graphics;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;

@@ -6,7 +6,6 @@ using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Enums;
@@ -21,7 +20,6 @@ using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Utils;
 using CALMENO.GeometryLibrary;
 using IronPython.Runtime;
-using AtenaStudio.Preprocessor.Data.GeometricModel;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

@@ -15,7 +15,6 @@ using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.UserInterface;
 
 using CALMENO.GeometryLibrary;
 
@@ -23,7 +22,6 @@ using Newtonsoft.Json.Linq;
 
 using OpenTK;
 using AtenaStudio.Preprocessor.Data.Scripting;
-using AtenaStudio.Preprocessor.UserInterface;
 using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 
 namespace AtenaStudio.Preprocessor.Commands

@@ -1,7 +1,6 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;

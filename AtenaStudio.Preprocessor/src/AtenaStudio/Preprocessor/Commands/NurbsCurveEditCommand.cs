@@ -15,7 +15,6 @@ using AtenaStudio.Preprocessor.Logging;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 using GlobalsOrtho = CALMENO.GeometryLibrary.CcGlobals;
 

@@ -16,7 +16,6 @@ using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.UserInterface;
 using CALMENO.GeometryLibrary;
 
 namespace AtenaStudio.Preprocessor.Commands

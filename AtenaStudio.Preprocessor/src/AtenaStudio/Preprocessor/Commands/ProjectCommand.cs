@@ -1,11 +1,6 @@
 using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;

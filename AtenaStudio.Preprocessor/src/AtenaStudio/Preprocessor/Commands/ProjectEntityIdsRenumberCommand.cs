@@ -14,7 +14,6 @@ using AtenaStudio.Preprocessor.GlobalParameters;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

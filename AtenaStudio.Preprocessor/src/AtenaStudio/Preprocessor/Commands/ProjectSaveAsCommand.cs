@@ -10,7 +10,6 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.UserInterface;
 
 using Microsoft.Win32;

@@ -11,7 +11,6 @@ using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.UserInterface;
 
 using MessageDisplayType = AtenaStudio.Preprocessor.Messaging.MessageDisplayType;
-using AtenaStudio.Preprocessor.UserInterface;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

@@ -8,8 +8,6 @@ using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Base;

@@ -1,8 +1,6 @@
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;

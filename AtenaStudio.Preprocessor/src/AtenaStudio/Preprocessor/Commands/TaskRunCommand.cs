@@ -4,21 +4,16 @@ using AtenaStudio.Common;
 using RennoVex;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
-using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.INP;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.ViewModel;
-using AtenaStudio.Preprocessor;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

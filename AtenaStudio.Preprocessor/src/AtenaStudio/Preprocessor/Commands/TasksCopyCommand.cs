@@ -7,9 +7,7 @@ using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Interfaces;
-using AtenaStudio.Preprocessor.Helpers;
 
 namespace AtenaStudio.Preprocessor.Commands 
 {

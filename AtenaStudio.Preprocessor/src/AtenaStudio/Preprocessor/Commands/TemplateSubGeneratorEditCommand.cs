@@ -1,24 +1,15 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Templating;
-using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using System;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Commands
 {

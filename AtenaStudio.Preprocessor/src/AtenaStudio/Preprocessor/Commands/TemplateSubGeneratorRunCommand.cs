@@ -1,14 +1,9 @@
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.Templating;
-using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;

@@ -6,7 +6,6 @@ using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;

@@ -1,13 +1,11 @@
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.GraphicsSymbols;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Graphics;
 using OpenTK;
 using OpenTK.Graphics;

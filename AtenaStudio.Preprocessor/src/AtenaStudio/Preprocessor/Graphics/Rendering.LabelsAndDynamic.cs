@@ -8,7 +8,6 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Graphics;
-using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using OpenTK.Graphics;

@@ -1,11 +1,9 @@
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Settings;
-using CALMENO.GeometryLibrary;
 using CALMENO.GeometryLibrary;
 using System;
 using System.Collections.Generic;
@@ -17,7 +15,6 @@ using QuickFont;
 using WPF = System.Windows.Media;
 using SD = System.Drawing;
 using OpenTK.Graphics;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Graphics;
 
 namespace AtenaStudio.Preprocessor.Graphics

@@ -1,19 +1,12 @@
 using System;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Graphics;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor;
-using CALMENO.GeometryLibrary;
 using CALMENO.GeometryLibrary;
 using OpenTK;
 using OpenTK.Graphics;
@@ -25,7 +18,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using AtenaStudio.Preprocessor.Data.T3d;
-using System.Collections.Specialized;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
 

@@ -1,30 +1,14 @@
 using AtenaStudio;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Collections;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
 using GShark.Collections;
 using GShark.Core;
 using GShark.Geometry;
@@ -36,7 +20,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
-using AtenaStudio.Preprocessor.Data;
 using Vector3 = GShark.Geometry.Vector3;
 
 namespace AtenaStudio.Preprocessor.Graphics {

@@ -1,16 +1,12 @@
 using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Materials;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Helpers;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AvalonDock.Layout;
 using CALMENO.GeometryLibrary;

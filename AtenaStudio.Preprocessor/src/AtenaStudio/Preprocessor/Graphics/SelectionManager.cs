@@ -16,7 +16,6 @@ using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
-using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using CALMENO.GeometryLibrary;
 using OpenTK;

@@ -14,10 +14,8 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.INP
 {

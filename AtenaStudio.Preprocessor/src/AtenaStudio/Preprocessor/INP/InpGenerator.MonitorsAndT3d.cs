@@ -16,7 +16,6 @@ using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.ElementTypes;
-using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.INP
 {

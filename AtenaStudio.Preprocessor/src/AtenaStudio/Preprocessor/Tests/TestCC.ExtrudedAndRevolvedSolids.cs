@@ -6,7 +6,6 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
 using CALMENO.GeometryLibrary;
 
 using Point = CALMENO.GeometryLibrary.CcPoint;
@@ -15,11 +14,8 @@ using SimpleCurve = CALMENO.GeometryLibrary.CcSimpleCurve;
 using LineCurve = CALMENO.GeometryLibrary.CcLineCurve;
 using Surface = CALMENO.GeometryLibrary.CcSurface;
 
-using AtenaStudio.Preprocessor;
 using AtenaStudio;
 using System.IO;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data;
 
 namespace AtenaStudio.Preprocessor.Tests

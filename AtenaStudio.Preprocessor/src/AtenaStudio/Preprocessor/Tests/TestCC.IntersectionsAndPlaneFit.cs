@@ -9,7 +9,6 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Collections;
 using System.Collections.Generic;
 using AtenaStudio.Preprocessor.Commands;
-using CALMENO.GeometryLibrary;
 using System.IO;
 
 namespace AtenaStudio.Preprocessor.Tests

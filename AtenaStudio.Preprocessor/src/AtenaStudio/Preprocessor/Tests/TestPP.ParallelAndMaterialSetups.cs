@@ -5,25 +5,13 @@ using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
 using AtenaStudio.Preprocessor;
 using System.Windows;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using CALMENO.GeometryLibrary;
-using AtenaStudio.Preprocessor.Data;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using CALMENO.GeometryLibrary;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Tools;
-using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.ViewModel;
 
 namespace AtenaStudio.Preprocessor.Tests

@@ -18,14 +18,8 @@ using CALMENO.GeometryLibrary;
 using System.IO;
 using System.Windows.Controls;
 using System.Windows;
-using AtenaStudio.Preprocessor.Settings;
-using AtenaStudio.Preprocessor.ViewModel;
 using Newtonsoft.Json;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor.ViewModel;
 using AtenaStudio.Common;
 using System.Windows.Threading;
 

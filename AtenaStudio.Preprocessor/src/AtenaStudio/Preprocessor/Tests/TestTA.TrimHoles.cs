@@ -11,11 +11,7 @@ using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Storage;
 using System.Linq;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.Data;
 using System.IO;
 using System.IO.Compression;
 

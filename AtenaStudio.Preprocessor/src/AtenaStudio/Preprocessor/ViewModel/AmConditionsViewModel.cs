@@ -12,7 +12,6 @@ using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Localization;
-using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using System.Windows.Controls;
 
 namespace AtenaStudio.Preprocessor.ViewModel

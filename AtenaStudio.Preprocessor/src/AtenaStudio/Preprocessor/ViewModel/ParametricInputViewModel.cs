@@ -8,7 +8,6 @@ using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.UserInterface;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,7 +1,6 @@
 using AtenaStudio.Localization;
 using AtenaStudio.Preprocessor.Common;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Utils;

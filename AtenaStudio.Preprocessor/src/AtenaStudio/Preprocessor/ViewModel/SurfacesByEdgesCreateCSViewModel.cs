@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using AtenaStudio.Preprocessor.Data;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.UserInterface;

@@ -3,14 +3,12 @@ using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Data.Templating;
 using AtenaStudio.Preprocessor.Data.Tools;
-using AtenaStudio.Preprocessor.Data;
 using AtenaStudio.Preprocessor.Extensions;
 using AtenaStudio.Preprocessor.Helpers;
 using AtenaStudio.Preprocessor.Interfaces;
 using AtenaStudio.Preprocessor.Messaging;
 using AtenaStudio.Preprocessor.Settings;
 using AtenaStudio.Preprocessor;
-using AtenaStudio.Preprocessor.UserInterface;
 using AtenaStudio.Preprocessor.UserInterface;
 using System;
 using System.Collections.Generic;
@@ -31,9 +29,6 @@ using UserControl = System.Windows.Controls.UserControl;
 using CheckBoxesControl = System.Windows.Controls.CheckBox;
 using AtenaStudio.Preprocessor.Data.Materials;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
-using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.UserInterface;
-using AtenaStudio.Preprocessor.Data.Templating;
 
 namespace AtenaStudio.Preprocessor.ViewModel
 {
