@@ -1,4 +1,0 @@
-namespace AtenaStudio.Preprocessor.Ifc.Import {
-	public sealed partial class IfcSharedImporter : IfcMainImporter {
-	}
-}
