@@ -266,31 +266,29 @@ namespace AtenaStudio.Preprocessor.Commands
 
             if (geometry.FEMeshTypeParams != null)
             {
-                // All four mesh parameter properties are cast to FEMeshParams only to read their
-                // Id.
-                sb.FormatAppendLine("FE mesh type params: {0}", ((FEMeshParams)geometry.FEMeshTypeParams).Id);
+                sb.FormatAppendLine("FE mesh type params: {0}", geometry.FEMeshTypeParams.Id);
             }
 
             if (geometry.FEMeshSizeParams != null)
             {
-                sb.FormatAppendLine("FE mesh size params: {0}", ((FEMeshParams)geometry.FEMeshSizeParams).Id);
+                sb.FormatAppendLine("FE mesh size params: {0}", geometry.FEMeshSizeParams.Id);
             }
 
             if (geometry.FEMeshAdvancedParams != null)
             {
-                sb.FormatAppendLine("FE mesh advanced params: {0}", ((FEMeshParams)geometry.FEMeshAdvancedParams).Id);
+                sb.FormatAppendLine("FE mesh advanced params: {0}", geometry.FEMeshAdvancedParams.Id);
             }
 
             if (geometry.FEMeshExtrusionParams != null)
             {
-                sb.FormatAppendLine("FE mesh extrusion params: {0}", ((FEMeshParams)geometry.FEMeshExtrusionParams).Id);
+                sb.FormatAppendLine("FE mesh extrusion params: {0}", geometry.FEMeshExtrusionParams.Id);
             }
 
             if (geometry.AmMonitors.Count() > 0)
             {
                 addItemsSeparatedByComma(
                     "Monitors: ", 
-                    geometry.AmMonitors.Select(a => ((AmObject)a).Id), 
+                    geometry.AmMonitors.Select(a => a.Id), 
                     sb
                     );
             }
@@ -299,7 +297,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 addItemsSeparatedByComma(
                     "Boundary conditions: ",
-                    geometry.AmConditions.Select(a => ((AmObject)a).Id),
+                    geometry.AmConditions.Select(a => a.Id),
                     sb
                     );
             }
@@ -330,7 +328,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
             addItemsSeparatedByComma(
                 "Parent curves: ",
-                point.ParentCurves.Select(c => ((GmObject)c).Id),
+                point.ParentCurves.Select(c => c.Id),
                 sb);
         }
 
@@ -422,7 +420,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 addItemsSeparatedByComma(
                     "Parent surfaces: ",
-                    ((GmSimpleCurve)curve).ParentSurfaces.Select(s => ((GmSurface)s).Id),
+                    ((GmSimpleCurve)curve).ParentSurfaces.Select(s => s.Id),
                     sb
                     );
             }
@@ -530,13 +528,13 @@ namespace AtenaStudio.Preprocessor.Commands
 
                     // Poly, polyline and rounded polyline curves are all shown as compound curves,
                     // so their segments and orientations are listed the same way.
-                    addSegmentsAndOrientation((CcCompoundCurve)polyCurve.CcPolyCurve, sb);
+                    addSegmentsAndOrientation(polyCurve.CcPolyCurve, sb);
 
                     break;
                 case CcCurveType.Polyline:
                     GmPolylineCurve polyline = (GmPolylineCurve)curve;
 
-                    addSegmentsAndOrientation((CcCompoundCurve)polyline.CcPolylineCurve, sb);
+                    addSegmentsAndOrientation(polyline.CcPolylineCurve, sb);
                     
                     List<string> polylineVertexStrings = new List<string>();
                     foreach (var vertex in polyline.CcPolylineCurve.Polyline)
@@ -552,7 +550,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 case CcCurveType.RoundedPolyline:
                     GmRoundedPolylineCurve roundedPolyline = (GmRoundedPolylineCurve)curve;
                     
-                    addSegmentsAndOrientation((CcCompoundCurve)roundedPolyline.CcRoundedPolylineCurve, sb);
+                    addSegmentsAndOrientation(roundedPolyline.CcRoundedPolylineCurve, sb);
 
                     List<string> rPolylineVertexStrings = new List<string>();
                     foreach (var vertex in roundedPolyline.CcRoundedPolylineCurve.Polyline)
@@ -664,7 +662,7 @@ namespace AtenaStudio.Preprocessor.Commands
             {
                 sb.FormatAppendLine(
                         "Trim background surface: {0}",
-                        ((surface as GmTrimSurface)!.BackgroundSurface as GmObject).Id
+                        (surface as GmTrimSurface)!.BackgroundSurface.Id
                         );
             }
             sb.FormatAppendLine(
