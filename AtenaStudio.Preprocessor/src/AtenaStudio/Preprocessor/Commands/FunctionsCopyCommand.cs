@@ -41,7 +41,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 ScriptManager.Instance.ScriptHistory.BeginBatchScript();
                 foreach (var entity in parameter as List<IProjectEntity>)
                 {
-                    var function = DataCenter.Instance.AmFunctions[entity.Id].CreateClone(CloneTypes.WithoutLinks) as AmFunction;
+                    var function = DataCenter.Instance.AmFunctions[entity.Id].CreateClone(CloneTypes.WithoutLinks);
                     var oldName = function.Name;
                     // The new name is picked before Add, so each copy in the same list already
                     // sees the names of the earlier copies and gets a different one.
@@ -67,7 +67,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 // An unknown old name makes FirstOrDefault return null and CreateClone throw;
                 // TryParseScript checks the name before this point.
-                AmFunction function = DataCenter.Instance.AmFunctions.FirstOrDefault(m => m.Name == oldName).CreateClone(CloneTypes.WithoutLinks) as AmFunction;
+                AmFunction function = DataCenter.Instance.AmFunctions.FirstOrDefault(m => m.Name == oldName).CreateClone(CloneTypes.WithoutLinks);
                 function.Name = newName;
                 // An undo entry is recorded only while a script run supplies a stamp.
                 DataCenter.Instance.AmFunctions.Add(function, ActiveState.StampOfScriptExecuteCommand != null, ActiveState.StampOfScriptExecuteCommand);

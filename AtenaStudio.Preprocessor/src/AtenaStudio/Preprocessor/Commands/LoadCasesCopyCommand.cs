@@ -56,7 +56,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // The name is chosen inside the loop, after earlier clones were added, so
                     // copying several cases of one load type still yields distinct names.
                     string newName = NamesHelper.GetSuitableName(loadCase.LoadType.GetName(), DataCenter.Instance.AmLoadCases.Select(lc => lc.Name));
-                    AmLoadCase clone = loadCase.CreateClone(Base.CloneTypes.WithoutLinks) as AmLoadCase;
+                    AmLoadCase clone = loadCase.CreateClone(Base.CloneTypes.WithoutLinks);
                     clone.Name = newName;
                     // Only this path revalidates the clone. The script path relies on the source
                     // already being valid.
@@ -86,7 +86,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // TryParseScript has already checked that the source exists. Called directly with
                 // an unknown name, loadCase is null and the next line throws.
                 var loadCase = DataCenter.Instance.AmLoadCases.FirstOrDefault(m => m.Name == loadCaseName);
-                AmLoadCase clone = loadCase.CreateClone(Base.CloneTypes.WithoutLinks) as AmLoadCase;
+                AmLoadCase clone = loadCase.CreateClone(Base.CloneTypes.WithoutLinks);
                 clone.Name = newLoadCaseName;
 
                 string script = ToScript(new Tuple<string, string>(loadCase.Name, clone.Name));

@@ -55,7 +55,7 @@ namespace AtenaStudio.Preprocessor.Commands
                     // The name is computed after previous clones were added, which keeps every
                     // generated name distinct within one batch.
                     string newName = NamesHelper.GetSuitableName(AmMonitor.RootName, DataCenter.Instance.AmMonitors.Select(m => m.Name));
-                    AmMonitor clone = monitor.CreateClone(Base.CloneTypes.WithoutLinks) as AmMonitor;
+                    AmMonitor clone = monitor.CreateClone(Base.CloneTypes.WithoutLinks);
                     clone.Name = newName;
                     // Revalidation happens only here. Script replay copies the source as it is.
                     clone.ValidateAllAndUpdateHasProperties();
@@ -82,7 +82,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // A missing source name makes monitor null, and the clone call throws.
                 // TryParseScript normally prevents this.
                 var monitor = DataCenter.Instance.AmMonitors.FirstOrDefault(m => m.Name == monitorName);
-                AmMonitor clone = monitor.CreateClone(Base.CloneTypes.WithoutLinks) as AmMonitor;
+                AmMonitor clone = monitor.CreateClone(Base.CloneTypes.WithoutLinks);
                 clone.Name = newMonitorName;
 
                 string script = ToScript(new Tuple<string, string>(monitor.Name, clone.Name));
