@@ -60,7 +60,7 @@ namespace AtenaStudio.Preprocessor.Commands
             // any other parameter type throws instead of being ignored.
             if (parameter is Tuple<FunctionTemplateParameter<Plugin>, AmFunction, AmFunction>)
             {
-                ((BaseCommand)TemplateFunctionChangeCommand<Plugin>.Instance).Execute(parameter);
+                TemplateFunctionChangeCommand<Plugin>.Instance.Execute(parameter);
                 // The script is written after the template command has run, so the history records
                 // the change only once it has been executed.
                 string script = ToScript(parameter);

@@ -55,10 +55,10 @@ namespace AtenaStudio.Preprocessor.Commands
             // Only a grid parameter is accepted; other parameter types throw.
             if (parameter is GridTemplateParameter<Plugin>)
             {
-                ((BaseCommand)TemplateGridAllRowsDeleteCommand<Plugin>.Instance).Execute(parameter);
+                TemplateGridAllRowsDeleteCommand<Plugin>.Instance.Execute(parameter);
                 // Clearing is recorded in the script history only when the template command did
                 // not report failure.
-                if (((BaseCommand)TemplateGridAllRowsDeleteCommand<Plugin>.Instance).ExecuteSuccess != false)
+                if (TemplateGridAllRowsDeleteCommand<Plugin>.Instance.ExecuteSuccess != false)
                 {
                     string script = ToScript(parameter);
                     ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);

@@ -54,10 +54,10 @@ namespace AtenaStudio.Preprocessor.Commands
             // Only a grid parameter is accepted; any other parameter type throws.
             if (parameter is GridTemplateParameter<Plugin>)
             {
-                ((BaseCommand)TemplateGridRowAddCommand<Plugin>.Instance).Execute(parameter);
+                TemplateGridRowAddCommand<Plugin>.Instance.Execute(parameter);
                 // The script is recorded only when the template command did not report failure, so
                 // a failed row addition leaves no entry in the history.
-                if (((BaseCommand)TemplateGridRowAddCommand<Plugin>.Instance).ExecuteSuccess != false)
+                if (TemplateGridRowAddCommand<Plugin>.Instance.ExecuteSuccess != false)
                 {
                     string script = ToScript(parameter);
                     ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);

@@ -58,10 +58,10 @@ namespace AtenaStudio.Preprocessor.Commands
             // delete; anything else throws.
             if (parameter is Tuple<GridTemplateParameter<Plugin>, int>)
             {
-                ((BaseCommand)TemplateGridRowDeleteCommand<Plugin>.Instance).Execute(parameter);
+                TemplateGridRowDeleteCommand<Plugin>.Instance.Execute(parameter);
                 // The script is recorded only when the template command did not report failure,
                 // for example when the index did not hit a row.
-                if (((BaseCommand)TemplateGridRowDeleteCommand<Plugin>.Instance).ExecuteSuccess != false)
+                if (TemplateGridRowDeleteCommand<Plugin>.Instance.ExecuteSuccess != false)
                 {
                     string script = ToScript(parameter);
                     ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
