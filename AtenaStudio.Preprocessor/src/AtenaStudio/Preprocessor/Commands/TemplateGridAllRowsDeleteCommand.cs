@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void processParamSet(GridTemplateParameter<T> parameter)
         {
-            T parentObject = (T)parameter.ParentObject;
+            T parentObject = parameter.ParentObject;
             // Inside a script, an already stored parent (positive id) is saved under the script
             // stamp before the change so undo can restore it.
             if (ActiveState.StampOfScriptExecuteCommand != null && parentObject.Id > 0)

@@ -55,7 +55,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void processParameter(GridTemplateParameter<T> parameter)
         {
-            var templated = (T)parameter.ParentObject;
+            var templated = parameter.ParentObject;
             // When a script is running and the object is already stored (Id above zero), its state
             // is saved under the script's stamp before the row is added, so undo can return to it.
             if (ActiveState.StampOfScriptExecuteCommand != null && templated.Id > 0)

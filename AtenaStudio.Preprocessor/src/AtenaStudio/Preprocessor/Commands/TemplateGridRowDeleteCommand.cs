@@ -54,7 +54,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void processParamSet(System.Tuple<GridTemplateParameter<T>, int> parameterSet)
         {
-            T parentObject = (T)parameterSet.Item1.ParentObject;
+            T parentObject = parameterSet.Item1.ParentObject;
             // A stored parent is saved under the script stamp first so a script undo restores the
             // deleted row.
             if (ActiveState.StampOfScriptExecuteCommand != null && parentObject.Id > 0)

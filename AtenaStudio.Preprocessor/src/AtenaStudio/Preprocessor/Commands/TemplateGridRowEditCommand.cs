@@ -72,7 +72,7 @@ namespace AtenaStudio.Preprocessor.Commands
             string newValue = parameterSet.Item3;
             string unit = parameterSet.Item4;
 
-            T parentObject = (T)parameter.ParentObject;
+            T parentObject = parameter.ParentObject;
             // The parent is saved under the script stamp before editing so undoing the script
             // restores the prior values.
             if (parentObject.Id > 0 && ActiveState.StampOfScriptExecuteCommand != null)
