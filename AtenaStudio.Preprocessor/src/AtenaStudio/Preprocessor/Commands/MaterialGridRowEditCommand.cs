@@ -97,7 +97,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				var matName = data.Item1.ParentObject.Name;
 				// The column's ParentGridParameter names the grid; the script stores grid and
 				// column names separately so parsing can find the column again.
-				var parName = ((TemplateParameter<Material>)data.Item1.ParentGridParameter).Name;
+				var parName = data.Item1.ParentGridParameter.Name;
 				var colName = data.Item1.Name;
 				var index = data.Item2;
 				var val = data.Item3;

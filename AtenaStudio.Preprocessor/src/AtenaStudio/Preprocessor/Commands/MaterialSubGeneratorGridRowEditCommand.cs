@@ -79,7 +79,7 @@ namespace AtenaStudio.Preprocessor.Commands
 
 				var matName = data.Item1.ParentObject.Name;
 				var genName = data.Item1.Name;
-				var parName = ((TemplateParameter<Material>)data.Item2.ParentGridParameter).Name;
+				var parName = data.Item2.ParentGridParameter.Name;
 				var colName = data.Item2.Name;
 				var index = data.Item3;
 				var val = data.Item4;
