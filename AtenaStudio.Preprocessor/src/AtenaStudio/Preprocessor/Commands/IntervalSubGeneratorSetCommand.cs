@@ -50,10 +50,9 @@ namespace AtenaStudio.Preprocessor.Commands {
             if(parameter is Tuple<GeneratorTemplateParameter<AmInterval>, string>) {
                 var tuple = parameter as Tuple<GeneratorTemplateParameter<AmInterval>, string>;                
                 
-                // The parameter is cast to its base template type to reach the owning interval and
-                // task; the argument order is task, interval, parameter, subGenerator.
+                // The argument order is task, interval, parameter, subGenerator.
                 string arguments = ConvertHelper.ToStringSeparatedByComma(new object[] {
-                    ((TemplateParameter<AmInterval>)tuple.Item1).ParentObject.Task.Name,((TemplateParameter<AmInterval>)tuple.Item1).ParentObject.Name,tuple.Item1.Name,tuple.Item2
+                    tuple.Item1.ParentObject.Task.Name,tuple.Item1.ParentObject.Name,tuple.Item1.Name,tuple.Item2
                 }, new string[] {
                 "task","interval","parameter","subGenerator"
                 });
