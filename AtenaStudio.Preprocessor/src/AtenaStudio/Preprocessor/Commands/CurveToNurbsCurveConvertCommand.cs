@@ -98,7 +98,7 @@ namespace AtenaStudio.Preprocessor.Commands
                 // A null result means the geometry library could not convert this curve; the loop
                 // reports it and moves on instead of failing the whole batch. The NURBS curve
                 // shares the source's end points, which the model already holds.
-                var nurbs = (curve as GmCurve).CcSimpleCurve.ToCcNurbsCurve(false);
+                var nurbs = curve.CcSimpleCurve.ToCcNurbsCurve(false);
                 if (nurbs == null)
                 {
                     MessageCenter.Instance.WarningMessage($"Curve {curve.Id} was not converted to a nurbs curve.");
