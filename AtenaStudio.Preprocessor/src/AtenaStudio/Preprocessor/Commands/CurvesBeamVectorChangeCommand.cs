@@ -255,7 +255,7 @@ namespace AtenaStudio.Preprocessor.Commands
 				return;
 			}
 			List<GmCurve> newCurvesToSelect;
-			if (!FindHelper.TryFindEntities(curveIds, (PreprocessorCollection<GmCurve>)DataCenter.Instance.GmCurves, out newCurvesToSelect))
+			if (!FindHelper.TryFindEntities(curveIds, DataCenter.Instance.GmCurves, out newCurvesToSelect))
 			{
 				return;
 			}
