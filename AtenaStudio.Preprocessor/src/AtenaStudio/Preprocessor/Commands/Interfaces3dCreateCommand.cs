@@ -197,13 +197,13 @@ namespace AtenaStudio.Preprocessor.Commands
             GmSurface[] selectedSurfaces = surface2 != null ? new GmSurface[] { surface1, surface2 } : new GmSurface[] { surface1 };
             // The script is recorded after a successful add only, so failed attempts never reach
             // the script history.
-            String script = ToScript(new Tuple<String, GmSurface[]>((newInterface3d as GmObject).Name, selectedSurfaces));
+            String script = ToScript(new Tuple<String, GmSurface[]>(newInterface3d.Name, selectedSurfaces));
             ScriptManager.Instance.ScriptHistory.AddScript(script);
 
             // Success messages are suppressed while a script runs, so batch execution does not
             // flood the user.
             if (!ActiveState.Scripting)
-                RegularMessages.SuccEntityWasAdded((newInterface3d as GmObject).ToString());
+                RegularMessages.SuccEntityWasAdded(newInterface3d.ToString());
 
             return true;
         }
