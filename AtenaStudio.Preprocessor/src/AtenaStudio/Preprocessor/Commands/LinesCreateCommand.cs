@@ -811,8 +811,8 @@ namespace AtenaStudio.Preprocessor.Commands
 
         private void addLine(GmLineCurve line)
         {
-            string script = ToScript(Tuple.Create(LinesCreateMethods.StartAndEndPoint, line.StartPoint as GmPoint,
-                line.EndPoint as GmPoint, line.Name));
+            string script = ToScript(Tuple.Create(LinesCreateMethods.StartAndEndPoint, line.StartPoint,
+                line.EndPoint, line.Name));
             ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
 
             DataCenter.Instance.GmCurves.Add(line, true, Stamp);
