@@ -256,7 +256,7 @@ namespace AtenaStudio.Preprocessor.Commands
 			// applied; it is added to history only if the read-back value differs from the old
 			// one, so no-op assignments leave no script line.
 			string script = ToScript(paramSet);
-			object target = propertyInfo.DeclaringType.IsInstanceOfType(task) ? (object)task : task.CalculationSettings;
+			object target = propertyInfo.DeclaringType.IsInstanceOfType(task) ? task : task.CalculationSettings;
 			object oldValue = propertyInfo.GetValue(target);
 			// The property may belong to the task or to its calculation settings; the setter runs
 			// on whichever object declares it, matching the lookup order used by ToScript and
