@@ -440,7 +440,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                         break;
 
                     case SceneControlMode.Place:
-                        BaseCommand command = (BaseCommand)ActiveState.ActiveCADCommand;
+                        BaseCommand command = ActiveState.ActiveCADCommand;
                         if (command == null)
                             break;
                         command.Execute(ActiveState.PointUnderCursor);

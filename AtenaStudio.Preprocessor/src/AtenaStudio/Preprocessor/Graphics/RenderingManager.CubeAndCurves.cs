@@ -502,7 +502,7 @@ namespace AtenaStudio.Preprocessor.Graphics
             {
                 if (cannotDrawEntityType(SelectionEntityType.NurbsCurveControlPoints)) return;
 
-                drawEditedNurbsCurveControlPolygons(gmNurbsCurve as GmNurbsCurve);
+                drawEditedNurbsCurveControlPolygons(gmNurbsCurve);
             }
             else
             {
