@@ -240,7 +240,7 @@ public sealed partial class InpGenerator : ObservableObject
         // Surfaces are kept when a parent solid is among the accepted regions or region holes, so
         // this list must be complete before the filter runs. Solids rejected above do not pull
         // their faces in through this route.
-        IEnumerable<GmSurface> surfaces = (IEnumerable<GmSurface>)DataCenter.Instance.GmSurfaces.Where(delegate (GmSurface s)
+        IEnumerable<GmSurface> surfaces = DataCenter.Instance.GmSurfaces.Where(delegate (GmSurface s)
 		{
 			return geometryFilterPredicate((s, allRegionIds)) && !s.IsHoleSurface && s.FixedToGeometryMesh == null && s.CcSurface != null && s.CcSurface.IsT3dVirtual == false;
 		});
