@@ -127,7 +127,7 @@ namespace AtenaStudio.Preprocessor.Tests
             function.HorizontalSeries.Unit = "sec";
             function.HorizontalSeries.Quantity = UnitsConverter.GetQuantityFor(function.HorizontalSeries.Unit);
 
-            AmFunctionSeries verticalSeries = function.VerticalSeries[0] as AmFunctionSeries;
+            AmFunctionSeries verticalSeries = function.VerticalSeries[0];
             verticalSeries.Name = "Typical temperature";
             verticalSeries.Unit = "°C";
             verticalSeries.Quantity = UnitsConverter.GetQuantityFor(verticalSeries.Unit);

@@ -29,13 +29,13 @@ namespace AtenaStudio.Preprocessor.Tests
 
             // DuplicateCurve is reached through the CcCurve base, so the results are cast back
             // with "as". A duplicate that is not a CcNurbsCurve would become null there.
-            var duplicateCurve_1 = ((CcCurve)nurbsCurve).DuplicateCurve();
+            var duplicateCurve_1 = nurbsCurve.DuplicateCurve();
             duplicateCurve_1.Translate(new CcVector3d(0, 1.5, 1.5));
             duplicateCurve_1.Brep.SetResolved();
             var translatedNurbs = new GmNurbsCurve(duplicateCurve_1 as CcNurbsCurve, "Translated", null, true);
             DataCenter.Instance.GmCurves.Add(translatedNurbs, false);
 
-            var duplicateCurve_2 = ((CcCurve)nurbsCurve).DuplicateCurve();
+            var duplicateCurve_2 = nurbsCurve.DuplicateCurve();
             // Rotate a copy by 120° (2π/3) about an axis parallel to Y through (1.5, 0, 0). The
             // original curve stays where it is.
             duplicateCurve_2.Rotate(Math.PI * 2.0 / 3.0, CcVector3d.YAxis, new CcPoint3d(1.5, 0, 0));

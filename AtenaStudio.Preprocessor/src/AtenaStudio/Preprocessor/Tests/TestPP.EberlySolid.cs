@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // the points and curves they reference.
             cps.UpdateAllLinkIds();
 
-            ((BaseCommand)ViewFitAllCommand.Instance).Execute(false);
+            ViewFitAllCommand.Instance.Execute(false);
         }
     }
 }

@@ -328,7 +328,7 @@ namespace AtenaStudio.Preprocessor.Tests
       // own geometry.
       CcSurface crv2 = nurbsSurface1.DuplicateSurface(false);
 
-      (crv2 as CcGeometryBase).Rotate(Math.PI / 4, CcVector3d.YAxis, new CcPoint3d(1.0, 1.0, 1.0));
+      crv2.Rotate(Math.PI / 4, CcVector3d.YAxis, new CcPoint3d(1.0, 1.0, 1.0));
 
       var nurbsSurface2 = new Data.GeometricModel.GmNurbsSurface(
         crv2 as CcNurbsSurface,

@@ -102,9 +102,9 @@ namespace AtenaStudio.Preprocessor.Tests
          // created them. Adding, removing or reordering materials shifts these positions.
          beamVM.SelectedMaterial = DataCenter.Instance.Materials[1];
          platesVM.SelectedMaterial = DataCenter.Instance.Materials[2];
-         ((ElementType)DataCenter.Instance.ElementTypes.BETypes[0]).SetMaterial(
+         DataCenter.Instance.ElementTypes.BETypes[0].SetMaterial(
              DataCenter.Instance.Materials[1], null);
-         ((ElementType)DataCenter.Instance.ElementTypes.BETypes[1]).SetMaterial(
+         DataCenter.Instance.ElementTypes.BETypes[1].SetMaterial(
              DataCenter.Instance.Materials[2], null);
       }
 
@@ -113,7 +113,7 @@ namespace AtenaStudio.Preprocessor.Tests
          // The `as` cast gives null if Materials[3] is not a ReinforcementMaterial. The element
          // type below still receives the uncast material.
          viewModel.Material = DataCenter.Instance.Materials[3] as ReinforcementMaterial;
-         ((ElementType)DataCenter.Instance.ElementTypes.RETypes[0]).SetMaterial(
+         DataCenter.Instance.ElementTypes.RETypes[0].SetMaterial(
              DataCenter.Instance.Materials[3], null);
       }
 

@@ -374,10 +374,10 @@ namespace AtenaStudio.Preprocessor.Tests
     		// The trim curves must be added in loop order, first arc then second, so that
     		// CcSurfaceCreator.Create receives a continuous closed boundary.
     		List<CcSimpleCurve> trimCurves = new List<CcSimpleCurve>();
-    		// The hard cast to GmCurve throws if curve 5 is not a GmSimpleCurve, because the "as"
+    		// This throws if curve 5 is not a GmSimpleCurve, because the "as"
     		// then yields null and the property access fails.
-    		trimCurves.Add(((GmCurve)(DataCenter.Instance.GmCurves[5] as GmSimpleCurve)).CcSimpleCurve);
-    		trimCurves.Add(((GmCurve)(DataCenter.Instance.GmCurves[6] as GmSimpleCurve)).CcSimpleCurve);			
+    		trimCurves.Add((DataCenter.Instance.GmCurves[5] as GmSimpleCurve).CcSimpleCurve);
+    		trimCurves.Add((DataCenter.Instance.GmCurves[6] as GmSimpleCurve).CcSimpleCurve);			
     		List<CcSurface> innerSurfaces = new List<CcSurface>();
     		CcSurface cS = CcSurfaceCreator.Create(trimCurves);
     		innerSurfaces.Add(cS);		

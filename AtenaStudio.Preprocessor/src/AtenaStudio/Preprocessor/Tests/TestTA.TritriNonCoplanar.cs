@@ -223,7 +223,7 @@ namespace AtenaStudio.Preprocessor.Tests
             // Surfaces in neighbouring pairs are never compared with each other.
             detectIntersections(pairs);
 
-            ((BaseCommand)Commands.ViewFitAllCommand.Instance).Execute(null);
+            Commands.ViewFitAllCommand.Instance.Execute(null);
         }
     }
 }
