@@ -358,7 +358,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             else
             {
                 (sender as Border).Background = new SolidColorBrush(materialColor);
-                BeamViewModel.SolidMaterialIds[cellId] = (Int32)BeamViewModel.SelectedMaterial.Id;
+                BeamViewModel.SolidMaterialIds[cellId] = BeamViewModel.SelectedMaterial.Id;
 
                 //Script
                 var scriptCommand = ElementGeometryMaterialToCellAssignCommand.Instance.ToScript(new Tuple<GeometryBeam, int, AtenaStudio.Preprocessor.Data.Materials.Material>(BeamViewModel.Geometry, cellId, BeamViewModel.SelectedMaterial));
@@ -389,7 +389,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             {
                 for (int k = 0; k < BeamViewModel.SolidWidthsNumber; k++)
                 {
-                    BeamViewModel.SolidMaterialIds[i] = (Int32)BeamViewModel.SelectedMaterial.Id;
+                    BeamViewModel.SolidMaterialIds[i] = BeamViewModel.SelectedMaterial.Id;
                     i += 1;
                 }
             }
@@ -412,7 +412,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 if (this.fiberRaster.Children[i] is Border && BeamViewModel.SolidMaterialIds[i] > 0)
                 {
                     (this.fiberRaster.Children[i] as Border).Background = new SolidColorBrush(materialColor);
-                    BeamViewModel.SolidMaterialIds[i] = (Int32)BeamViewModel.SelectedMaterial.Id;
+                    BeamViewModel.SolidMaterialIds[i] = BeamViewModel.SelectedMaterial.Id;
                 }
             }
 
@@ -431,7 +431,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 if (this.fiberRaster.Children[i] is Border && BeamViewModel.SolidMaterialIds[i] == 0)
                 {
                     (this.fiberRaster.Children[i] as Border).Background = new SolidColorBrush(materialColor);
-                    BeamViewModel.SolidMaterialIds[i] = (Int32)BeamViewModel.SelectedMaterial.Id;
+                    BeamViewModel.SolidMaterialIds[i] = BeamViewModel.SelectedMaterial.Id;
                 }
             }
 

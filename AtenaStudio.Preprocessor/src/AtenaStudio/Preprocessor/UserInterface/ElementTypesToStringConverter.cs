@@ -31,7 +31,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                     // Only curve types with cable geometry produce text.
                     if (elementType is RECurveType && (elementType as RECurveType).Geometry is GeometryCable)
                     {
-                        string functionValue = (elementType.GeometryCable as ObservableObject).PropertyLabels["FunctionForBondStrength"];
+                        string functionValue = elementType.GeometryCable.PropertyLabels["FunctionForBondStrength"];
                         text += $"({elementType.Id}, {functionValue})";
                         // The separator depends on position in the whole list, so a skipped last
                         // item leaves a trailing ", ".

@@ -26,7 +26,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
     {
       // Selection changes are ignored while disposing, or while the active CAD command asks not to
       // react, so that command keeps its own selection handling.
-      if (IsDisposing || ActiveState.ActiveCADCommand!= null && ((InteractiveCommand)ActiveState.ActiveCADCommand).DontReactOnSelectionChange)
+      if (IsDisposing || ActiveState.ActiveCADCommand!= null && ActiveState.ActiveCADCommand.DontReactOnSelectionChange)
         return;
 
       var dataGrid = sender as DataGrid;

@@ -104,7 +104,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             bcSolidButton.IsEnabled = false;
             bcReinfButton.IsEnabled = false;
 
-            var selectedMathModelId = (selected.First() as AmObject).Id;
+            var selectedMathModelId = selected.First().Id;
             // Iterates only the selected load case, so a subject is enabled only if that case
             // allows it; the id passed is the selected one.
             foreach (AmLoadCase loadCase in selected)

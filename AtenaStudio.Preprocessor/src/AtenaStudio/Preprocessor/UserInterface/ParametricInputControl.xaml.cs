@@ -118,7 +118,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
             textBoxName.Focus();
             // Dispatcher.Invoke runs synchronously on the UI thread, so the text is selected right
             // after focus is set.
-            Dispatcher.Invoke((Action)delegate () { textBoxName.SelectAll(); });
+            Dispatcher.Invoke(delegate () { textBoxName.SelectAll(); });
         }
         /// <summary>
         /// Accepts three forms, tried in order: a plain number, a definition containing "=" that

@@ -60,26 +60,24 @@ public partial class SelectionReporterView : UserControl
 		SelectionReporterTextBlock.Text = "(" + text + ")";
 		selectedEntitiesLabel.Text = $"Selected entities ({num}):";
 		setupTextBlocks(SelectedGlobalParametersCountBox, SelectedGlobalParameterIdsBox, DataCenter.Instance.SelectedGlobalParameters.Select((GlobalParameters.GlobalParameter p) => p.Id).ToArray());
-		// Geometry items are cast to their shared GmObject base to read Id; the same pattern
-		// applies to the mesh and analytic categories below.
-		setupTextBlocks(SelectedPointsCountBox, SelectedPointIdsBox, DataCenter.Instance.SelectedGmPoints.Select((Data.GeometricModel.GmPoint p) => ((Data.GeometricModel.GmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedCurvesCountBox, SelectedCurveIdsBox, DataCenter.Instance.SelectedGmCurves.Select((Data.GeometricModel.GmCurve p) => ((Data.GeometricModel.GmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedSurfacesCountBox, SelectedSurfaceIdsBox, DataCenter.Instance.SelectedGmSurfaces.Select((Data.GeometricModel.GmSurface p) => ((Data.GeometricModel.GmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedSolidsCountBox, SelectedSolidIdsBox, DataCenter.Instance.SelectedGmSolids.Select((Data.GeometricModel.GmSolid p) => ((Data.GeometricModel.GmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedInterfaces2dCountBox, SelectedInterfaces2dIdsBox, DataCenter.Instance.SelectedGmInterfaces2d.Select((Data.GeometricModel.GmInterface2d p) => ((Data.GeometricModel.GmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedInterfaces3dCountBox, SelectedInterfaces3dIdsBox, DataCenter.Instance.SelectedGmInterfaces3d.Select((Data.GeometricModel.GmInterface3d p) => ((Data.GeometricModel.GmObject)p).Id).ToArray());
+		setupTextBlocks(SelectedPointsCountBox, SelectedPointIdsBox, DataCenter.Instance.SelectedGmPoints.Select((Data.GeometricModel.GmPoint p) => p.Id).ToArray());
+		setupTextBlocks(SelectedCurvesCountBox, SelectedCurveIdsBox, DataCenter.Instance.SelectedGmCurves.Select((Data.GeometricModel.GmCurve p) => p.Id).ToArray());
+		setupTextBlocks(SelectedSurfacesCountBox, SelectedSurfaceIdsBox, DataCenter.Instance.SelectedGmSurfaces.Select((Data.GeometricModel.GmSurface p) => p.Id).ToArray());
+		setupTextBlocks(SelectedSolidsCountBox, SelectedSolidIdsBox, DataCenter.Instance.SelectedGmSolids.Select((Data.GeometricModel.GmSolid p) => p.Id).ToArray());
+		setupTextBlocks(SelectedInterfaces2dCountBox, SelectedInterfaces2dIdsBox, DataCenter.Instance.SelectedGmInterfaces2d.Select((Data.GeometricModel.GmInterface2d p) => p.Id).ToArray());
+		setupTextBlocks(SelectedInterfaces3dCountBox, SelectedInterfaces3dIdsBox, DataCenter.Instance.SelectedGmInterfaces3d.Select((Data.GeometricModel.GmInterface3d p) => p.Id).ToArray());
 		setupTextBlocks(SelectedMaterialsCountBox, SelectedMaterialIdsBox, DataCenter.Instance.SelectedMaterials.Select((Data.Materials.Material p) => p.Id).ToArray());
 		setupTextBlocks(SelectedElementTypesCountBox, SelectedElementTypesIdsBox, DataCenter.Instance.SelectedElementTypes.Select((Data.ElementTypes.ElementType p) => p.Id).ToArray());
-		setupTextBlocks(SelectedFEMeshSizeParamsCountBox, SelectedFEMeshSizeParamIdsBox, DataCenter.Instance.SelectedFEMeshSizeParams.Select((Data.T3d.FEMeshSizeParams p) => ((Data.T3d.FEMeshParams)p).Id).ToArray());
-		setupTextBlocks(SelectedFEMeshTypeParamsCountBox, SelectedFEMeshTypeParamIdsBox, DataCenter.Instance.SelectedFEMeshTypeParams.Select((Data.T3d.FEMeshTypeParams p) => ((Data.T3d.FEMeshParams)p).Id).ToArray());
-		setupTextBlocks(SelectedFEMeshAdvancedParamsCountBox, SelectedFEMeshAdvancedParamIdsBox, DataCenter.Instance.SelectedFEMeshAdvancedParams.Select((Data.T3d.FEMeshAdvancedParams p) => ((Data.T3d.FEMeshParams)p).Id).ToArray());
-		setupTextBlocks(SelectedFEMeshExtrusionParamsCountBox, SelectedFEMeshExtrusionParamIdsBox, DataCenter.Instance.SelectedFEMeshExtrusionParams.Select((Data.T3d.FEMeshExtrusionParams p) => ((Data.T3d.FEMeshParams)p).Id).ToArray());
-		setupTextBlocks(SelectedLoadCasesCountBox, SelectedLoadCaseIdsBox, DataCenter.Instance.SelectedAmLoadCases.Select((Data.AnalyticModel.AmLoadCase p) => ((Data.AnalyticModel.AmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedBoundaryConditionsCountBox, SelectedBoundaryConditionIdsBox, DataCenter.Instance.SelectedAmConditions.Select((Data.AnalyticModel.AmCondition p) => ((Data.AnalyticModel.AmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedMonitorsCountBox, SelectedMonitorIdsBox, DataCenter.Instance.SelectedAmMonitors.Select((Data.AnalyticModel.AmMonitor p) => ((Data.AnalyticModel.AmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedTasksCountBox, SelectedTaskIdsBox, DataCenter.Instance.SelectedAmTasks.Select((Data.AnalyticModel.AmTask p) => ((Data.AnalyticModel.AmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedSolutionParametersCountBox, SelectedSolutionParameterIdsBox, DataCenter.Instance.SelectedAmParameters.Select((Data.AnalyticModel.AmParameters p) => ((Data.AnalyticModel.AmObject)p).Id).ToArray());
-		setupTextBlocks(SelectedFunctionsCountBox, SelectedFunctionIdsBox, DataCenter.Instance.SelectedAmFunctions.Select((Data.AnalyticModel.AmFunction p) => ((Data.AnalyticModel.AmObject)p).Id).ToArray());
+		setupTextBlocks(SelectedFEMeshSizeParamsCountBox, SelectedFEMeshSizeParamIdsBox, DataCenter.Instance.SelectedFEMeshSizeParams.Select((Data.T3d.FEMeshSizeParams p) => p.Id).ToArray());
+		setupTextBlocks(SelectedFEMeshTypeParamsCountBox, SelectedFEMeshTypeParamIdsBox, DataCenter.Instance.SelectedFEMeshTypeParams.Select((Data.T3d.FEMeshTypeParams p) => p.Id).ToArray());
+		setupTextBlocks(SelectedFEMeshAdvancedParamsCountBox, SelectedFEMeshAdvancedParamIdsBox, DataCenter.Instance.SelectedFEMeshAdvancedParams.Select((Data.T3d.FEMeshAdvancedParams p) => p.Id).ToArray());
+		setupTextBlocks(SelectedFEMeshExtrusionParamsCountBox, SelectedFEMeshExtrusionParamIdsBox, DataCenter.Instance.SelectedFEMeshExtrusionParams.Select((Data.T3d.FEMeshExtrusionParams p) => p.Id).ToArray());
+		setupTextBlocks(SelectedLoadCasesCountBox, SelectedLoadCaseIdsBox, DataCenter.Instance.SelectedAmLoadCases.Select((Data.AnalyticModel.AmLoadCase p) => p.Id).ToArray());
+		setupTextBlocks(SelectedBoundaryConditionsCountBox, SelectedBoundaryConditionIdsBox, DataCenter.Instance.SelectedAmConditions.Select((Data.AnalyticModel.AmCondition p) => p.Id).ToArray());
+		setupTextBlocks(SelectedMonitorsCountBox, SelectedMonitorIdsBox, DataCenter.Instance.SelectedAmMonitors.Select((Data.AnalyticModel.AmMonitor p) => p.Id).ToArray());
+		setupTextBlocks(SelectedTasksCountBox, SelectedTaskIdsBox, DataCenter.Instance.SelectedAmTasks.Select((Data.AnalyticModel.AmTask p) => p.Id).ToArray());
+		setupTextBlocks(SelectedSolutionParametersCountBox, SelectedSolutionParameterIdsBox, DataCenter.Instance.SelectedAmParameters.Select((Data.AnalyticModel.AmParameters p) => p.Id).ToArray());
+		setupTextBlocks(SelectedFunctionsCountBox, SelectedFunctionIdsBox, DataCenter.Instance.SelectedAmFunctions.Select((Data.AnalyticModel.AmFunction p) => p.Id).ToArray());
 		setupTextBlocks(SelectedLayersCountBox, SelectedLayerIdsBox, DataCenter.Instance.SelectedLayers.Select((Data.Layer p) => p.Id).ToArray());
 	}
 }

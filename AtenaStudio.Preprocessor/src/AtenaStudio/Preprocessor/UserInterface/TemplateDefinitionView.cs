@@ -366,17 +366,17 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 IEnumerable<TemplateParameter<T>> parametersWithWarning;
                 if (typeof(T).IsAssignableFrom(typeof(Plugin)))
                 {
-                    parametersWithError = (((castedParam as TemplateParameter<T>).ParentObject as Plugin)
-                        .GetInvalidParameters(ErrorType.Error)).Where((p) => { return p.TabSection == (castedParam as TemplateParameter<T>).TabSection; }).OfType<TemplateParameter<T>>();
-                    parametersWithWarning = (((castedParam as TemplateParameter<T>).ParentObject as Plugin)
-                        .GetInvalidParameters(ErrorType.Warning)).Where((p) => { return p.TabSection == (castedParam as TemplateParameter<T>).TabSection; }).OfType<TemplateParameter<T>>();
+                    parametersWithError = ((castedParam.ParentObject as Plugin)
+                        .GetInvalidParameters(ErrorType.Error)).Where((p) => { return p.TabSection == castedParam.TabSection; }).OfType<TemplateParameter<T>>();
+                    parametersWithWarning = ((castedParam.ParentObject as Plugin)
+                        .GetInvalidParameters(ErrorType.Warning)).Where((p) => { return p.TabSection == castedParam.TabSection; }).OfType<TemplateParameter<T>>();
                 }
                 else if (typeof(T).IsAssignableFrom(typeof(Material)))
                 {
-                    parametersWithError = (((castedParam as TemplateParameter<T>).ParentObject as Material)
-                        .GetInvalidParameters(ErrorType.Error)).Where((p) => { return p.TabSection == (castedParam as TemplateParameter<T>).TabSection; }).OfType<TemplateParameter<T>>();
-                    parametersWithWarning = (((castedParam as TemplateParameter<T>).ParentObject as Material)
-                        .GetInvalidParameters(ErrorType.Warning)).Where((p) => { return p.TabSection == (castedParam as TemplateParameter<T>).TabSection; }).OfType<TemplateParameter<T>>();
+                    parametersWithError = ((castedParam.ParentObject as Material)
+                        .GetInvalidParameters(ErrorType.Error)).Where((p) => { return p.TabSection == castedParam.TabSection; }).OfType<TemplateParameter<T>>();
+                    parametersWithWarning = ((castedParam.ParentObject as Material)
+                        .GetInvalidParameters(ErrorType.Warning)).Where((p) => { return p.TabSection == castedParam.TabSection; }).OfType<TemplateParameter<T>>();
                 }
                 else
                 {
@@ -423,7 +423,7 @@ namespace AtenaStudio.Preprocessor.UserInterface
                 {
                     if (castedParam.ShowMesageBox)
                     {
-                        MessageBoxStd.Show(MessageType.Information, "Apply success", string.Format("Tab section \"{0}\" was successfully executed.", (castedParam as TemplateParameter<T>).TabSection));
+                        MessageBoxStd.Show(MessageType.Information, "Apply success", string.Format("Tab section \"{0}\" was successfully executed.", castedParam.TabSection));
                     }
                     // The tab control exists only in tabbed layout. selectNextTabItem ignores
                     // null, so single-section layouts do nothing here.
