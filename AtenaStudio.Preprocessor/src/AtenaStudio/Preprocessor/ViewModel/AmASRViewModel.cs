@@ -56,7 +56,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // ActiveState.TemplatedObject is set for the whole time the dialog is open and cleared
             // at the end. An exception inside the block skips the clearing line, because there is
             // no finally.
-            AtenaStudio.Preprocessor.Settings.ActiveState.TemplatedObject = (AmCondition)Model;
+            AtenaStudio.Preprocessor.Settings.ActiveState.TemplatedObject = Model;
 
             TemplateSubGenerateViewModel<AmCondition> vm = new TemplateSubGenerateViewModel<AmCondition>(Model.GenerateASRParameter);
 

@@ -292,7 +292,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             AmFunction function = this.IntervalLoadCase.Function;
             // The deep clone is the snapshot used to restore the function if the edit dialog is
             // cancelled, because the dialog edits the original instance in place.
-            AmFunction cloneFunction = function.CreateClone(CloneTypes.WithLinks) as AmFunction;
+            AmFunction cloneFunction = function.CreateClone(CloneTypes.WithLinks);
             // As the function edit command does inside a dialog, the function is saved under the
             // task's stamp, so that Undo of the task gives back the function as it was.
             CommandStamp commandStamp = (ActiveState.ExecutingCommand as UndoableCommand)?.Stamp;

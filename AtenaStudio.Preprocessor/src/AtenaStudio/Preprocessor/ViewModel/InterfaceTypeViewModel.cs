@@ -80,7 +80,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                 // Vytvori se script pro vytvoreni noveho interface typu se zvolenym materialem
 
-                ElementTypeCreateCommand commandElementTypeCreate = ElementTypeCreateCommand.Instance as ElementTypeCreateCommand;
+                ElementTypeCreateCommand commandElementTypeCreate = ElementTypeCreateCommand.Instance;
                 // The create command is scripted with the material chosen here, so the replayed
                 // script builds the same type that the dialog opens with. Edited types record no
                 // create command.

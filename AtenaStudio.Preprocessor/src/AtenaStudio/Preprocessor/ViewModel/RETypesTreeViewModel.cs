@@ -28,7 +28,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             SharedSettingsObject.AnalysisTypeChanged += AnalysisTypeChanged_Execute;
             SharedSettingsObject.SpaceTypeChanged += SpaceTypeChanged_Execute;
-            ((AVLObservableDictionary<int, ElementType>)DataCenter.Instance.ElementTypes).CollectionChanged += RETypes_CollectionChanged;
+            DataCenter.Instance.ElementTypes.CollectionChanged += RETypes_CollectionChanged;
         }
         #endregion Constructors
 
@@ -46,7 +46,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return ((SharedSettingsObject)ProjectSettings.Instance).AnalysisType == AnalysisType.GCode ?
+                return ProjectSettings.Instance.AnalysisType == AnalysisType.GCode ?
                       Visibility.Collapsed : Visibility.Visible;
             }
         }
@@ -58,7 +58,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             get
             {
-                return ((SharedSettingsObject)ProjectSettings.Instance).SpaceType == SpaceType.Axisymmetric ?
+                return ProjectSettings.Instance.SpaceType == SpaceType.Axisymmetric ?
                            Visibility.Visible : Visibility.Collapsed;
             }
         }
@@ -88,7 +88,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
         {
             SharedSettingsObject.AnalysisTypeChanged -= AnalysisTypeChanged_Execute;
             SharedSettingsObject.SpaceTypeChanged -= SpaceTypeChanged_Execute;
-            ((AVLObservableDictionary<int, ElementType>)DataCenter.Instance.ElementTypes).CollectionChanged -= RETypes_CollectionChanged;
+            DataCenter.Instance.ElementTypes.CollectionChanged -= RETypes_CollectionChanged;
             base.Dispose(disposing);
         }
     }

@@ -691,7 +691,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
                     (key1.HasValue ? dictionaryV1[key1] : undefinedV1).Add(solid);
 
-                    CcVector3d? key2 = ((GeometryBeam)geom3D).LocalAxisZ;
+                    CcVector3d? key2 = geom3D.LocalAxisZ;
 
                     if (key2.HasValue && !dictionaryV3.ContainsKey(key2))
                         dictionaryV3[key2] = new List<GmSolid>();

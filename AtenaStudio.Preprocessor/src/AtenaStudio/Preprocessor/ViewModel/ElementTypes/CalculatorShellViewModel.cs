@@ -102,12 +102,12 @@ namespace AtenaStudio.Preprocessor.ViewModel.ElementTypes
 
         public Material SelectedMaterial
         {
-            get { return ((ShellLayer)ShellReinfLayer).Material; }
+            get { return ShellReinfLayer.Material; }
             set
             {
-                if (((ShellLayer)ShellReinfLayer).Material != value)
+                if (ShellReinfLayer.Material != value)
                 {
-                    ((ShellLayer)ShellReinfLayer).Material = value;
+                    ShellReinfLayer.Material = value;
                     // Kept for the next new layer, also when the change comes from edit mode.
                     _prevSelectedMaterial = value;
 
@@ -385,7 +385,7 @@ namespace AtenaStudio.Preprocessor.ViewModel.ElementTypes
         {
             // Vector scripts refer to the element type of the geometry, not to the geometry
             // itself.
-            ElementType elementType = ((ElementGeometry)_tabShellViewModel.Geometry).ElementType;
+            ElementType elementType = _tabShellViewModel.Geometry.ElementType;
             string script = ElementGeometryReinfLayerVectorSetCommand.Instance.ToScript(new Tuple<ElementType, int, string, string, double>(elementType, _shellReinfElement.Id, "Vector", component, value));
             ScriptManager.Instance.ScriptHistory.AddScript(script, true, true);
         }
