@@ -272,7 +272,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects
 				// Unlike the other materials, this one is registered through the TATMaterial2D
 				// overload with an explicit null Material argument.
 				var ret = ATMaterial3DBiLinearSteelVonMises.Read(ar);
-				((TATMaterial2D)ATMaterial3DBiLinearSteelVonMises).AddMaterial("CC3DBiLinearSteelVonMises", (Material)null);
+				ATMaterial3DBiLinearSteelVonMises.AddMaterial("CC3DBiLinearSteelVonMises", (Material)null);
 				return ret;
 			}
 			else if (Name == "TATMaterialInterface")
