@@ -180,19 +180,19 @@ namespace AtenaStudio.Preprocessor.Messaging
             var count = buttonList.Count();
             if (count > 0 && !String.IsNullOrWhiteSpace(buttonList[0]))
             {
-                box.OkButton.Content = buttonList[0] as String;
+                box.OkButton.Content = buttonList[0];
             }
             if (count > 1 && !String.IsNullOrWhiteSpace(buttonList[1]))
             {
-                box.YesButton.Content = buttonList[1] as String;
+                box.YesButton.Content = buttonList[1];
             }
             if (count > 2 && !String.IsNullOrWhiteSpace(buttonList[2]))
             {
-                box.NoButton.Content = buttonList[2] as String;
+                box.NoButton.Content = buttonList[2];
             }
             if (count > 3 && !String.IsNullOrWhiteSpace(buttonList[3]))
             {
-                box.CancelButton.Content = buttonList[3] as String;
+                box.CancelButton.Content = buttonList[3];
             }
         }
 
