@@ -32,10 +32,9 @@ namespace AtenaStudio.Preprocessor.Base
 
         protected void OnPropertyErrorsChanged(string propertyName)
         {
-            // The call is cast to ViewModelBase so that its RaisePropertyChanged is the one used.
             ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
 
-            ((ViewModelBase)this).RaisePropertyChanged(nameof(HasErrors));
+            this.RaisePropertyChanged(nameof(HasErrors));
         }
 
         public System.Collections.IEnumerable GetErrors(string propertyName)
@@ -156,7 +155,7 @@ namespace AtenaStudio.Preprocessor.Base
                 _propertyErrors[propertyName].Clear();
             }
 
-            ((ViewModelBase)this).RaisePropertyChanged(nameof(HasErrors));
+            this.RaisePropertyChanged(nameof(HasErrors));
         }
 
         /// <summary>
@@ -170,7 +169,7 @@ namespace AtenaStudio.Preprocessor.Base
                 _propertyErrors.Clear();
             }
 
-            ((ViewModelBase)this).RaisePropertyChanged(nameof(HasErrors));
+            this.RaisePropertyChanged(nameof(HasErrors));
         }
     }
 }
