@@ -49,7 +49,7 @@ namespace AtenaStudio.Preprocessor.Collections
                 if (_tree.TryGetValue(key, out TValue oldValue))
                 {
                     _tree[key] = value;
-                    RaiseCollectionAndPropertyChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, (object)value, (object)oldValue));
+                    RaiseCollectionAndPropertyChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, oldValue));
                 }
                 else
                 {
@@ -61,7 +61,7 @@ namespace AtenaStudio.Preprocessor.Collections
         public void Add(TKey key, TValue value)
         {
             _tree.Add(key, value);
-            RaiseCollectionAndPropertyChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, (object)value));
+            RaiseCollectionAndPropertyChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, value));
         }
 
         public bool Remove(TKey key)
@@ -71,7 +71,7 @@ namespace AtenaStudio.Preprocessor.Collections
                 return false;
             }
             _tree.Remove(key);
-            RaiseCollectionAndPropertyChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, (object)value));
+            RaiseCollectionAndPropertyChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, value));
             return true;
         }
 
