@@ -30,7 +30,7 @@ namespace AtenaStudio.Preprocessor.Extensions
 					"Command method \"{0}\" has invalid argument(s): {1}.",
 					methodName,
 					args == null ? "none" : ConvertHelper.ToStringSeparatedByComma<object>(args),
-					(object)methodName);
+					methodName);
 
 				MessageLoggingCenter.Instance.ErrorMessage(message);
 			}
