@@ -509,17 +509,17 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
             // write geometry as attributes for future links
             if (Points.Count() > 0)
-                writer.WriteAttributeString("Points", Points.Select(p => (int)p.Id).ToArray().ToStringSeparatedByComma());
+                writer.WriteAttributeString("Points", Points.Select(p => p.Id).ToArray().ToStringSeparatedByComma());
             if (Curves.Count() > 0)
-                writer.WriteAttributeString("Curves", Curves.Select(p => (int)p.Id).ToArray().ToStringSeparatedByComma());
+                writer.WriteAttributeString("Curves", Curves.Select(p => p.Id).ToArray().ToStringSeparatedByComma());
             if (Surfaces.Count() > 0)
-                writer.WriteAttributeString("Surfaces", Surfaces.Select(p => (int)p.Id).ToArray().ToStringSeparatedByComma());
+                writer.WriteAttributeString("Surfaces", Surfaces.Select(p => p.Id).ToArray().ToStringSeparatedByComma());
             if (Solids.Count() > 0)
-                writer.WriteAttributeString("Solids", Solids.Select(p => (int)p.Id).ToArray().ToStringSeparatedByComma());
+                writer.WriteAttributeString("Solids", Solids.Select(p => p.Id).ToArray().ToStringSeparatedByComma());
             if (Interfaces2d.Count() > 0)
-                writer.WriteAttributeString("Interfaces2d", Interfaces2d.Select(p => (int)p.Id).ToArray().ToStringSeparatedByComma());
+                writer.WriteAttributeString("Interfaces2d", Interfaces2d.Select(p => p.Id).ToArray().ToStringSeparatedByComma());
             if (Interfaces3d.Count() > 0)
-                writer.WriteAttributeString("Interfaces3d", Interfaces3d.Select(p => (int)p.Id).ToArray().ToStringSeparatedByComma());
+                writer.WriteAttributeString("Interfaces3d", Interfaces3d.Select(p => p.Id).ToArray().ToStringSeparatedByComma());
 
             if (MacroElement != null)
                 writer.WriteAttributeString("MacroElement", MacroElement.Id.ToString());
