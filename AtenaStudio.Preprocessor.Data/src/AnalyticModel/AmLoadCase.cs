@@ -1075,7 +1075,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                 .Distinct();
             // The format string is spliced into the placeholder as "{0:fmt}". It must be a valid
             // numeric format specifier, or the surface load line will throw when it is formatted.
-            string valuesFormat = ((SharedSettingsObject)ProjectSettings.Instance).InpValuesFormat;
+            string valuesFormat = ProjectSettings.Instance.InpValuesFormat;
 
             foreach (var load in universalLoads)
             {
