@@ -246,7 +246,7 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
         /// </summary>
         public bool IsValid { get { return _isValid; } private set { SetProperty(ref _isValid, value); } }
 
-        public IProjectEntity AsIProjectEntity { get { return (IProjectEntity)this; } }
+        public IProjectEntity AsIProjectEntity { get { return this; } }
         public bool IsVisibleInCollection { get { return true; } }
 
         #endregion
