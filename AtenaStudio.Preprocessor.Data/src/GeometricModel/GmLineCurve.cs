@@ -19,7 +19,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             : this(CcLineCurve.Create(startPoint.CcPoint, endPoint.CcPoint), name, stamp, convertBrep) { }
 
         public GmLineCurve(CcLineCurve line, string name = null, AtenaStudio.Preprocessor.Commands.CommandStamp stamp = null, bool convertBrep = false)
-            : base((CcSimpleCurve)line, name, stamp, convertBrep) { }
+            : base(line, name, stamp, convertBrep) { }
 
         public GmLineCurve(GmLineCurve lineCurve, CloneTypes cloneType) : base(lineCurve, cloneType)
         {
