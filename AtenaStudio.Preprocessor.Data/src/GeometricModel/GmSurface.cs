@@ -2154,7 +2154,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     // A plain move applies PositionDelta and TranslationDelta together. The
                     // committed branch below uses their sum, so the preview and the result end at
                     // the same place.
-                    var newMesh = CcSurface.SurfaceMesh.Duplicate() as CcMesh;
+                    var newMesh = CcSurface.SurfaceMesh.Duplicate();
                     newMesh.Translate(parameters.PositionDelta, parameters.TranslationDelta);
                     DynamicMesh = newMesh as CcSurfaceMesh;
 
@@ -2264,7 +2264,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
         {
             if (parameters.IsDynamic)
             {                                
-                var newMesh = CcSurface.SurfaceMesh.Duplicate() as CcMesh;
+                var newMesh = CcSurface.SurfaceMesh.Duplicate();
                 newMesh.Scale(parameters.ScaleCenter, parameters.ScaleFactor);
                 DynamicMesh = newMesh as CcSurfaceMesh;
 
@@ -2328,7 +2328,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                 }
                 else
                 {
-                    var newMesh = CcSurface.SurfaceMesh.Duplicate() as CcMesh;
+                    var newMesh = CcSurface.SurfaceMesh.Duplicate();
                     newMesh.Rotate(parameters.Arc.Plane, parameters.Arc.Center, parameters.Arc.Angle);
                     DynamicMesh = newMesh as CcSurfaceMesh;
                     DBOData = ((DynamicMesh?.CreateBOData()) as SurfaceBOData);
