@@ -626,7 +626,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             }
             else
             {
-                stamp = ((UndoableCommand)ActiveState.ActiveInteractiveCommand).Stamp;
+                stamp = ActiveState.ActiveInteractiveCommand.Stamp;
             }
 
             DataCenter.Instance.SaveCcGeometryObjects(geometryCollection, stamp);
