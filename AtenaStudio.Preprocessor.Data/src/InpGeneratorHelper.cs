@@ -188,9 +188,7 @@ namespace AtenaStudio.Preprocessor.Data
 								sld.ElementGeometryId = sameEntry.Key;
 							}
 
-							// Reads TopSurface through the concrete properties type, so this cast
-							// throws if the shell properties are of another type.
-							topShellSurfaces.Add(((CcBeamShell3dProperties)shellProp).TopSurface.Id);
+							topShellSurfaces.Add(shellProp.TopSurface.Id);
 						}
 						else
 						{
