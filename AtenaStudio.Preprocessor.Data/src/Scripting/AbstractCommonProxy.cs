@@ -1004,7 +1004,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting
                 var originName = args[0].ToString();
                 // A missing origin name makes FirstOrDefault return null, and CreateClone then
                 // throws. The clone is not added to any collection.
-                var item = DataCenter.Instance.AmFunctions.FirstOrDefault(e => e.Name == originName).CreateClone(CloneTypes.WithLinks) as AmFunction;
+                var item = DataCenter.Instance.AmFunctions.FirstOrDefault(e => e.Name == originName).CreateClone(CloneTypes.WithLinks);
                 // The id can only be changed while the entity holds the entity id lock. The lock
                 // is taken, the id set, then the lock released by setting -1.
                 item.IdLock = AccessLocks.EntityIdLock;
