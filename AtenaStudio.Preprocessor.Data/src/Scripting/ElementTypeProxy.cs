@@ -176,7 +176,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       PropertyInfo determinedRecProp = recordsProp ?? recordsElTypeProp;
       if (determinedRecProp != null) {
         // GetValue is called on Geometry when it has the property, otherwise on the element type.
-        object recordsPropObject = determinedRecProp.GetValue(recordsProp != null ? (object)elType.Geometry : elType);
+        object recordsPropObject = determinedRecProp.GetValue(recordsProp != null ? elType.Geometry : elType);
         if (recordsPropObject is Data.AnalyticModel.AmFunction) {
           // Analytic function records case
           (recordsPropObject as Data.AnalyticModel.AmFunction).RemoveAllRecords();
@@ -207,7 +207,7 @@ namespace AtenaStudio.Preprocessor.Data.Scripting {
       if (recordsProp != null) {
         // The property may come from the element type when Geometry lacks it, so it is read from
         // whichever object declares it.
-        object recordsPropObject = recordsProp.GetValue(recordsProp.DeclaringType.IsInstanceOfType(elType.Geometry) ? (object)elType.Geometry : elType);
+        object recordsPropObject = recordsProp.GetValue(recordsProp.DeclaringType.IsInstanceOfType(elType.Geometry) ? elType.Geometry : elType);
 
         if (recordsPropObject is Data.AnalyticModel.AmFunction && args.Length == 3) {
           Data.AnalyticModel.AmFunction amf = recordsPropObject as Data.AnalyticModel.AmFunction;
