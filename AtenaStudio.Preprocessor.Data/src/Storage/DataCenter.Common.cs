@@ -367,9 +367,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 {
                     foreach (var item in tempLayer.ChildNodes)
                     {
-                        // A child that is not a Layer is pushed as null and makes the Pop above
-                        // fail on AllGeometry.
-                        layersStack.Push(item as Layer);
+                        layersStack.Push(item);
                     }
                 }
             }
