@@ -267,13 +267,13 @@ namespace AtenaStudio.Preprocessor.Data.Templating
             {
               if (!TemplatesManager.GetGeneratorTemplates<T>().TryGetValue(key, out template))
               {
-                MessageLoggingCenter.Instance.ErrorMessage(string.Format("Generator \"{0}\" of type \"{1}\" was not found in generator templates.", (object) name, (object) typeof (T).ToString()), (string) null, false, (Log) null);
+                MessageLoggingCenter.Instance.ErrorMessage(string.Format("Generator \"{0}\" of type \"{1}\" was not found in generator templates.", name, typeof (T).ToString()), (string) null, false, (Log) null);
                 return (TemplateGenerator<T>) null;
               }
             }
             else if (!TemplatesManager.GetSubGeneratorTemplates<T>().TryGetValue(key, out template))
             {
-              MessageLoggingCenter.Instance.ErrorMessage(string.Format("SubGenerator \"{0}\" of type \"{1}\" was not found in subgenerator templates.", (object) name, (object) typeof (T).ToString()), (string) null, false, (Log) null);
+              MessageLoggingCenter.Instance.ErrorMessage(string.Format("SubGenerator \"{0}\" of type \"{1}\" was not found in subgenerator templates.", name, typeof (T).ToString()), (string) null, false, (Log) null);
               return (TemplateGenerator<T>) null;
             }
             // The project element only overrides state. Structure, scripts and defaults always
