@@ -1398,7 +1398,7 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                         // Groups the flagged conditions by type into lines like "type (2): name1,
                         // name2". The Distinct removes the repeats the 2D branch can produce.
                         List<AmCondition> bycondition = conditionToDelete.Where(c => c.ConditionType == type).Distinct().ToList();
-                        question += string.Format("{0} ({1}): {2}\n", type.GetName(), bycondition.Count, ((string[])bycondition.Select(p => p.Name).ToArray()).ToStringSeparatedByComma());
+                        question += string.Format("{0} ({1}): {2}\n", type.GetName(), bycondition.Count, bycondition.Select(p => p.Name).ToArray().ToStringSeparatedByComma());
                     }
                     question += "\n";
                     question += Messages.AssignedBCMessageQuestion;
