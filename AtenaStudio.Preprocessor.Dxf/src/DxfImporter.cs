@@ -453,7 +453,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                 {
                     GmLineCurve gmLineCurve = new GmLineCurve(startpoint, endpoint);
                     DataCenter.Instance.GmCurves.Add(gmLineCurve);
-                    ccCurveSegments.Add((CcSimpleCurve)gmLineCurve.CcSimpleCurve);
+                    ccCurveSegments.Add(gmLineCurve.CcSimpleCurve);
                 }
                 else //create arc
                 {
@@ -470,7 +470,7 @@ namespace AtenaStudio.Preprocessor.Dxf
                     // The arc is defined through three points: start, the bulge midpoint and end.
                     GmCircularArcCurve gmCircularArcCurve = new GmCircularArcCurve(CcCircularArcCurve.Create(startpoint.CcPoint, perpoint, endpoint.CcPoint));
                     DataCenter.Instance.GmCurves.Add(gmCircularArcCurve);
-                    ccCurveSegments.Add((CcSimpleCurve)gmCircularArcCurve.CcSimpleCurve);
+                    ccCurveSegments.Add(gmCircularArcCurve.CcSimpleCurve);
                 }
                 startpoint = endpoint;
             }
@@ -489,7 +489,7 @@ namespace AtenaStudio.Preprocessor.Dxf
 
                 GmLineCurve gmLineCurve = new GmLineCurve(startpoint, endpoint);
                 DataCenter.Instance.GmCurves.Add(gmLineCurve);
-                ccCurveSegments.Add((CcSimpleCurve)gmLineCurve.CcSimpleCurve);
+                ccCurveSegments.Add(gmLineCurve.CcSimpleCurve);
                 startpoint = endpoint;
             }
 
@@ -508,7 +508,7 @@ namespace AtenaStudio.Preprocessor.Dxf
             //if the combined curve could be created, create and add the compound curve
             if (combinedCurve is CcCompoundCurve)
             {
-                GmCompoundCurve gmCompoundCurve = GmCompoundCurve.Create((CcCompoundCurve)combinedCurve);
+                GmCompoundCurve gmCompoundCurve = GmCompoundCurve.Create(combinedCurve);
 
                 if (gmCompoundCurve != null)
                 {
