@@ -87,7 +87,7 @@ namespace AtenaStudio.Preprocessor.Gid
             newLayer.IsVisible = gidLayer.IsVisible;
             newLayer.IsTransparent = gidLayer.IsTransparent;
             newLayer.Color = System.Windows.Media.Color.FromRgb(gidLayer.Red, gidLayer.Green, gidLayer.Blue);
-            ((PreprocessorCollection<Layer>)DataCenter.Instance.Layers).Add(newLayer, true, null);
+            DataCenter.Instance.Layers.Add(newLayer, true, null);
             // Refreshes the parent's links after the child has been added to the collection.
             parentLayer?.UpdateLinkIds();
             return newLayer;
