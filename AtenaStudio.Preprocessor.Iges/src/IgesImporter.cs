@@ -577,7 +577,7 @@ namespace AtenaStudio.Preprocessor.Iges
                             {
                                 for (int e = 0; e < bSrfOuterBndry.Edges.Count; e++)
                                 {
-                                    CcSimpleCurve osEdge = bSrfOuterBndry.Edges[e] as CcSimpleCurve;
+                                    CcSimpleCurve osEdge = bSrfOuterBndry.Edges[e];
                                     bool osOrient = bSrfOuterBndry.EdgesOrientations[e];
 
                                     bool edgeFound = false;
