@@ -113,13 +113,13 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             // different log would hide import errors from the check.
             IfcImporter ifcImporter = new IfcImporter(ActiveState.Log);
 
-            ((Importer)ifcImporter).SetPath(path);
+            ifcImporter.SetPath(path);
 
             // The worker method is called directly on this thread with a null sender, so the
             // import finishes synchronously before the next line. The argument string carries no
             // meaning here.
             DoWorkEventArgs doWorkEventArgs = new DoWorkEventArgs("");
-            ((Importer)ifcImporter).BackgroundWorker_DoWork(null, doWorkEventArgs);
+            ifcImporter.BackgroundWorker_DoWork(null, doWorkEventArgs);
 
             // Import is finalized before the error count is read, so errors raised during
             // finalization are also counted.
