@@ -111,17 +111,16 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             // fresh test has key 1.
             AmFunction func = DataCenter.Instance.AmFunctions[1];
 
-            // A new function has one vertical column. VerticalSeries holds a base type, so each
-            // access below casts to AmFunctionSeries.
+            // A new function has one vertical column.
             Assert.IsTrue(func.VerticalSeries.Count == 1);
 
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).Name == "y-axis");
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).Unit == "m");
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).MustBeMonotone == true);
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).Values.Count == 3);
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).Values[0] == 0);
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).Values[1] == 2);
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).Values[2] == 3);
+            Assert.IsTrue(func.VerticalSeries[0].Name == "y-axis");
+            Assert.IsTrue(func.VerticalSeries[0].Unit == "m");
+            Assert.IsTrue(func.VerticalSeries[0].MustBeMonotone == true);
+            Assert.IsTrue(func.VerticalSeries[0].Values.Count == 3);
+            Assert.IsTrue(func.VerticalSeries[0].Values[0] == 0);
+            Assert.IsTrue(func.VerticalSeries[0].Values[1] == 2);
+            Assert.IsTrue(func.VerticalSeries[0].Values[2] == 3);
 
             // The horizontal values are 0 and 1 from the starting rows, plus 2 from the added
             // record.
@@ -163,7 +162,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             // = 0, where sin(0) + 2*0 = 0. The vertical value is checked at the same index.
             Assert.AreEqual(func.HorizontalSeries.Values.Count, 15);
             Assert.AreEqual(func.HorizontalSeries.Values[7], 0);
-            Assert.AreEqual(((AmFunctionSeries)func.VerticalSeries[0]).Values[7], 0);
+            Assert.AreEqual(func.VerticalSeries[0].Values[7], 0);
 
             // Undo all the steps using the scripts and assert.
             ScriptingCommon.UndoLastAndAsserts(true);
@@ -217,12 +216,12 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(func.HorizontalSeries.Values.Count, 5);
             Assert.IsTrue(func.HorizontalSeries.Values[1] > 0.00210 && func.HorizontalSeries.Values[1] < 0.00220);
             Assert.IsTrue(func.HorizontalSeries.Values[3] > 0.00630 && func.HorizontalSeries.Values[1] < 0.00640);
-            Assert.AreEqual(((AmFunctionSeries)func.VerticalSeries[0]).Values.Count, 5);
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).Values[0] == 0);
+            Assert.AreEqual(func.VerticalSeries[0].Values.Count, 5);
+            Assert.IsTrue(func.VerticalSeries[0].Values[0] == 0);
             // Range checks are used instead of equality, because the generated values are not
             // round numbers.
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).Values[1] > 434.7 && ((AmFunctionSeries)func.VerticalSeries[0]).Values[1] < 434.8);
-            Assert.IsTrue(((AmFunctionSeries)func.VerticalSeries[0]).Values[3] > 454.1 && ((AmFunctionSeries)func.VerticalSeries[0]).Values[3] < 454.2);
+            Assert.IsTrue(func.VerticalSeries[0].Values[1] > 434.7 && func.VerticalSeries[0].Values[1] < 434.8);
+            Assert.IsTrue(func.VerticalSeries[0].Values[3] > 454.1 && func.VerticalSeries[0].Values[3] < 454.2);
 
 
             // Undo all the steps using the scripts and assert.
@@ -326,16 +325,16 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(generatedFunc1.HorizontalSeries.Values.Count, createdFunc1.HorizontalSeries.Values.Count);
             Assert.AreEqual(generatedFunc1.HorizontalSeries.Values[0], createdFunc1.HorizontalSeries.Values[0]);
             Assert.AreEqual(generatedFunc1.HorizontalSeries.MustBeMonotone, createdFunc1.HorizontalSeries.MustBeMonotone);
-            Assert.AreEqual(((AmFunctionSeries)generatedFunc1.VerticalSeries[0]).Values.Count, ((AmFunctionSeries)createdFunc1.VerticalSeries[0]).Values.Count);
-            Assert.AreEqual(((AmFunctionSeries)generatedFunc1.VerticalSeries[0]).Values[0], ((AmFunctionSeries)createdFunc1.VerticalSeries[0]).Values[0]);
-            Assert.AreEqual(((AmFunctionSeries)generatedFunc1.VerticalSeries[0]).MustBeMonotone, ((AmFunctionSeries)createdFunc1.VerticalSeries[0]).MustBeMonotone);
+            Assert.AreEqual(generatedFunc1.VerticalSeries[0].Values.Count, createdFunc1.VerticalSeries[0].Values.Count);
+            Assert.AreEqual(generatedFunc1.VerticalSeries[0].Values[0], createdFunc1.VerticalSeries[0].Values[0]);
+            Assert.AreEqual(generatedFunc1.VerticalSeries[0].MustBeMonotone, createdFunc1.VerticalSeries[0].MustBeMonotone);
 
             Assert.AreEqual(generatedFunc2.HorizontalSeries.Values.Count, createdFunc2.HorizontalSeries.Values.Count);
             Assert.AreEqual(generatedFunc2.HorizontalSeries.Values[1], createdFunc2.HorizontalSeries.Values[1]);
             Assert.AreEqual(generatedFunc2.HorizontalSeries.MustBeMonotone, createdFunc2.HorizontalSeries.MustBeMonotone);
-            Assert.AreEqual(((AmFunctionSeries)generatedFunc2.VerticalSeries[0]).Values.Count, ((AmFunctionSeries)createdFunc2.VerticalSeries[0]).Values.Count);
-            Assert.AreEqual(((AmFunctionSeries)generatedFunc2.VerticalSeries[0]).Values[1], ((AmFunctionSeries)createdFunc2.VerticalSeries[0]).Values[1]);
-            Assert.AreEqual(((AmFunctionSeries)generatedFunc2.VerticalSeries[0]).MustBeMonotone, ((AmFunctionSeries)createdFunc2.VerticalSeries[0]).MustBeMonotone);
+            Assert.AreEqual(generatedFunc2.VerticalSeries[0].Values.Count, createdFunc2.VerticalSeries[0].Values.Count);
+            Assert.AreEqual(generatedFunc2.VerticalSeries[0].Values[1], createdFunc2.VerticalSeries[0].Values[1]);
+            Assert.AreEqual(generatedFunc2.VerticalSeries[0].MustBeMonotone, createdFunc2.VerticalSeries[0].MustBeMonotone);
             
             // Undo all the steps using the scripts and assert.
             ScriptingCommon.UndoLastAndAsserts(true);
@@ -379,7 +378,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 
             // Check series
             Assert.AreEqual(func.HorizontalSeries.Values.Count, 4);
-            Assert.AreEqual(((AmFunctionSeries)func.VerticalSeries[0]).Values.Count, 4);
+            Assert.AreEqual(func.VerticalSeries[0].Values.Count, 4);
 
             Assert.AreEqual(func.Name, "Function1-editted");
             Assert.AreEqual(func.HorizontalSeries.Name, "x-xx");
@@ -387,11 +386,11 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(func.HorizontalSeries.StandardRangesRule.ToString(), "[0;2]");
             Assert.IsTrue(func.HorizontalSeries.MustBeMonotone == true);
 
-            Assert.AreEqual(((AmFunctionSeries)func.VerticalSeries[0]).Name, "y-yy");
-            Assert.AreEqual(((AmFunctionSeries)func.VerticalSeries[0]).Unit, "cm");
-            Assert.AreEqual(((AmFunctionSeries)func.VerticalSeries[0]).LimitRangesRule.ToString(), "[0;2]");
+            Assert.AreEqual(func.VerticalSeries[0].Name, "y-yy");
+            Assert.AreEqual(func.VerticalSeries[0].Unit, "cm");
+            Assert.AreEqual(func.VerticalSeries[0].LimitRangesRule.ToString(), "[0;2]");
             // This confirms that newSimple on column 1 did not also change the vertical series.
-            Assert.IsFalse(((AmFunctionSeries)func.VerticalSeries[0]).MustBeMonotone == true);
+            Assert.IsFalse(func.VerticalSeries[0].MustBeMonotone == true);
 
 
             // Undo all the steps using the scripts and assert.
