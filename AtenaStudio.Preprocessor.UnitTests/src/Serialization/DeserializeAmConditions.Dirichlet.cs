@@ -74,7 +74,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			sb.AppendLine("   </Layers>");
 			sb.AppendLine(" </Data>");
 
-			((SharedSettingsObject)ProjectSettings.Instance).AnalysisType = AnalysisType.Transport;
+			ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
 			// Reading, saving and reading again means every assertion below checks data that went
 			// through the serializer once, not only the first parse.
 			DeserializeHelper.DeserializeSerializeDeserialize(sb);
@@ -171,7 +171,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			sb.AppendLine("    </Layers>");
 			sb.AppendLine("  </Data>");
 
-			((SharedSettingsObject)ProjectSettings.Instance).AnalysisType = AnalysisType.Transport;
+			ProjectSettings.Instance.AnalysisType = AnalysisType.Transport;
 			// Same round trip as above, so the temperature assertions also check data that went
 			// through one save.
 			DeserializeHelper.DeserializeSerializeDeserialize(sb);
