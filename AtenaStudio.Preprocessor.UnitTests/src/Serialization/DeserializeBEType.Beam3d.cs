@@ -486,9 +486,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
 			Assert.IsTrue(beamType.Solids.Contains(DataCenter.Instance.GmSolids[2]));
 			Assert.IsTrue(beamType.Solids.Contains(DataCenter.Instance.GmSolids[3]));
 
-			Assert.AreEqual((DataCenter.Instance.GmSolids[1].ElementType as ElementType), beamType);
-			Assert.AreEqual((DataCenter.Instance.GmSolids[2].ElementType as ElementType), beamType);
-			Assert.AreEqual((DataCenter.Instance.GmSolids[3].ElementType as ElementType), beamType);
+			Assert.AreEqual(DataCenter.Instance.GmSolids[1].ElementType, beamType);
+			Assert.AreEqual(DataCenter.Instance.GmSolids[2].ElementType, beamType);
+			Assert.AreEqual(DataCenter.Instance.GmSolids[3].ElementType, beamType);
 
 			Assert.AreEqual(beamType.Linearity, GeometricalLinearity.Linear);
 			Assert.AreEqual(beamType.IgnoreNegativeJacobian, false);
