@@ -718,7 +718,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // Steels is a per-type list indexed from zero, unlike the Materials indexer, which is
             // keyed by Id.
             var m1 = DataCenter.Instance.Materials.Steels[0];
-            var grid1 = ((Material)m1).Parameters["Grid 2"] as GridTemplateParameter<Material>;
+            var grid1 = m1.Parameters["Grid 2"] as GridTemplateParameter<Material>;
             Assert.IsNotNull(grid1);
             
             // All five columns must survive, in the order in which they were built.
@@ -755,7 +755,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.IsTrue((CcVector3d)grid1.Columns[4].GridValues[2].Value == new CcVector3d(0, 0, 2));
             Assert.IsTrue((CcVector3d)grid1.Columns[4].GridValues[3].Value == new CcVector3d(0, 1, 0));
 
-            var vect1 = ((Material)m1).Parameters["MyVector"] as VectorTemplateParameter<Material>;
+            var vect1 = m1.Parameters["MyVector"] as VectorTemplateParameter<Material>;
             Assert.IsNotNull(vect1);
             // A single vector is stored as a bare "3, 2, 1" without parentheses.
             Assert.IsTrue(vect1.Value == new CcVector3d(3, 2, 1));
