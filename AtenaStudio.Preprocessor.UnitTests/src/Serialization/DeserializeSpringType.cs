@@ -735,11 +735,9 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             Assert.IsTrue(springSurfaceType.Surfaces.Contains(DataCenter.Instance.GmSurfaces[4]));
             Assert.IsTrue(springSurfaceType.Surfaces.Contains(DataCenter.Instance.GmSurfaces[1]));
 
-            // The "as" cast gives null for an entity that is not a GmSurface, and the SpringType
-            // access would then throw.
-            Assert.AreEqual((DataCenter.Instance.GmSurfaces[3] as GmSurface).SpringType, springSurfaceType);
-            Assert.AreEqual((DataCenter.Instance.GmSurfaces[4] as GmSurface).SpringType, springSurfaceType);
-            Assert.AreEqual((DataCenter.Instance.GmSurfaces[1] as GmSurface).SpringType, springSurfaceType);
+            Assert.AreEqual(DataCenter.Instance.GmSurfaces[3].SpringType, springSurfaceType);
+            Assert.AreEqual(DataCenter.Instance.GmSurfaces[4].SpringType, springSurfaceType);
+            Assert.AreEqual(DataCenter.Instance.GmSurfaces[1].SpringType, springSurfaceType);
 
             // Check extended properties
             Assert.AreEqual(springSurfaceType.Linearity, GeometricalLinearity.Linear);
