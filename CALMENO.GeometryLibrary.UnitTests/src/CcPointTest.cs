@@ -20,7 +20,7 @@ namespace CALMENO.GeometryLibrary.UnitTests.Points
             // run.
             CcMessageLog.Active = true;
             Assert.IsTrue(CcMessageLog.Active);
-            var test1 = CcPoint.Create(0, 0) as CcPoint;
+            var test1 = CcPoint.Create(0, 0);
             Assert.IsNotNull(test1);
             // The null check keeps a failed creation from surfacing as a null reference error in
             // place of the assertion failure above.
@@ -52,7 +52,7 @@ namespace CALMENO.GeometryLibrary.UnitTests.Points
             var test9 = CcPoint.Create(0, double.PositiveInfinity);
             Assert.IsNull(test9);
             
-            var test10 = CcPoint.Create(CcPoint3d.Zero) as CcPoint;
+            var test10 = CcPoint.Create(CcPoint3d.Zero);
             Assert.IsNotNull(test10);
             if (test10 != null)
             {
@@ -65,7 +65,7 @@ namespace CALMENO.GeometryLibrary.UnitTests.Points
             Assert.IsNull(test11);
 
             var test20 = CcPoint.Create(CcPoint3d.Zero);
-            var test21 = CcPoint.Create(test20) as CcPoint;
+            var test21 = CcPoint.Create(test20);
             Assert.IsNotNull(test21);
             if (test21 != null)
             {
