@@ -191,9 +191,9 @@ namespace CALMENO.GeometryLibrary
                 case CcCurveType.Polycurve:
                     // Polycurves and polylines are compared as compound curves, segment by
                     // segment.
-                    return IsGeometricallySameAs((CcCompoundCurve)(curve as CcPolyCurve), (CcCompoundCurve)(other as CcPolyCurve), ignoreOrientation, tolerance);
+                    return IsGeometricallySameAs(curve as CcPolyCurve, other as CcPolyCurve, ignoreOrientation, tolerance);
                 case CcCurveType.Polyline:
-                    return IsGeometricallySameAs((CcCompoundCurve)(curve as CcPolylineCurve), (CcCompoundCurve)(other as CcPolylineCurve), ignoreOrientation, tolerance);
+                    return IsGeometricallySameAs(curve as CcPolylineCurve, other as CcPolylineCurve, ignoreOrientation, tolerance);
                 case CcCurveType.RoundedPolyline:
                     return IsGeometricallySameAs(curve as CcRoundedPolylineCurve, other as CcRoundedPolylineCurve, ignoreOrientation, tolerance);
                 // Macro elements and unknown types are never considered equal.
