@@ -69,7 +69,7 @@ namespace CALMENO.GeometryLibrary
         /// Initializes a new instance of the triangulation class, to triangulate a convex or non-convex polyline.
         /// </summary>
         /// <param name="polyline">The polyline.</param>
-        public CcTriangulator(CcPolyline polyline) : this(new CcPolygon((IEnumerable<CcPoint3d>)polyline, false)) { }
+        public CcTriangulator(CcPolyline polyline) : this(new CcPolygon(polyline, false)) { }
 
         #endregion Constructor
 
