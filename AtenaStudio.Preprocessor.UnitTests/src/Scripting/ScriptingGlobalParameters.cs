@@ -128,5 +128,16 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
       Assert.IsTrue(ExpressionObject.TryFindParameterNamesInExpression("2*math.sqrt(a)+math.pi", out var names, MessageDisplayType.None));
       CollectionAssert.AreEqual(new[] { "a" }, names);
     }
+
+    /// <summary>
+    /// An expression may call the math functions only; a call of any other script name, such as
+    /// one a project file could hold, is rejected before the expression is run.
+    /// </summary>
+    [TestMethod]
+    public void ExpressionCallsOnlyMathFunctions()
+    {
+      Assert.IsTrue(ExpressionObject.CheckExpressionValidity("2*math.sqrt(a)+cos(b)", MessageDisplayType.None));
+      Assert.IsFalse(ExpressionObject.CheckExpressionValidity("eval(chr(49))", MessageDisplayType.None));
+    }
   }
 }

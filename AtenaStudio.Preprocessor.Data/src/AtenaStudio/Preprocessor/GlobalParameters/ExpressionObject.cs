@@ -56,6 +56,16 @@ namespace AtenaStudio.Preprocessor.GlobalParameters
                     RegularMessages.ErrorInvalidCharsInExpression(expression, matches.ToString(), displayType);
                     return false;
                 }
+                // The expression runs as script code, so only the math functions may be called:
+                // math.name, cos and sin. A "(" after any other name, a dot or ")" is a call of some
+                // other script object and is reported with the text before it.
+                string expressionForbiddenCallPattern = @"[a-zA-Z0-9_.]*(?<=[a-zA-Z0-9_.)])(?<!(?<![a-zA-Z0-9_.])(math\.[a-zA-Z][a-zA-Z0-9_]*|cos|sin))\(";
+                var call = Regex.Match(expression, expressionForbiddenCallPattern);
+                if (call.Success)
+                {
+                    RegularMessages.ErrorInvalidCharsInExpression(expression, call.Value, displayType);
+                    return false;
+                }
             }
             catch (Exception ex)
             {
