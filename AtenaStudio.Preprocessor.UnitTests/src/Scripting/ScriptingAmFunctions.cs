@@ -167,6 +167,29 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             // Undo all the steps using the scripts and assert.
             ScriptingCommon.UndoLastAndAsserts(true);
         }
+
+        /// <summary>
+        /// With one sample the function holds the single point at the lower bound.
+        /// </summary>
+        [TestMethod]
+        public void GenerateFunctionFromEquationWithOneSample()
+        {
+            StringBuilder scriptContent = new StringBuilder();
+            scriptContent.AppendLine("function(name = \"Function1\")");
+            scriptContent.AppendLine("functionDefinitionChange(name = \"Function1\", isCoordsDefinition = \"False\")");
+            scriptContent.AppendLine("functionEquation(name = \"Function1\", equation = \"2*x\", horizMin = \"1\", horizMax = \"3\", samplesCount = 1)");
+
+            // Execute the script
+            ScriptExecuteCommand.Instance.Execute(scriptContent.ToString());
+
+            AmFunction func = DataCenter.Instance.AmFunctions[1];
+            Assert.AreEqual(func.HorizontalSeries.Values.Count, 1);
+            Assert.AreEqual(func.HorizontalSeries.Values[0], 1);
+            Assert.AreEqual(func.VerticalSeries[0].Values[0], 2);
+
+            // Undo all the steps using the scripts and assert.
+            ScriptingCommon.UndoLastAndAsserts(true);
+        }
         #endregion
 
         #region ImportFunctionAndMoveRecords

@@ -71,9 +71,9 @@ namespace AtenaStudio.Preprocessor.Commands
 
                 toX = CcMathHelper.ApplyRoundingErrorTolerance(toX);
 
-                // With count 1 this divides by zero; with bounds 0 and 10 and count 5 the step is
-                // 2.5, giving 0, 2.5, 5, 7.5, 10.
-                double increment = (toX - fromX) / (count - 1);
+                // With count 1 the single sample is at the lower bound; with bounds 0 and 10 and
+                // count 5 the step is 2.5, giving 0, 2.5, 5, 7.5, 10.
+                double increment = count > 1 ? (toX - fromX) / (count - 1) : 0;
 
                 for (int i = 0; i < count; i++)
                 {
