@@ -319,7 +319,6 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (res)
 			{
 				Material editedParent = ActiveState.TemplatedObject as Material;
-				addFunctionsAfterEditting(editedParent);
 				
 				// Generating inside the edit window replaces TemplatedObject with an object that
 				// has no id; the saved material's id is put back on it before the collection is
@@ -333,6 +332,7 @@ namespace AtenaStudio.Preprocessor.Commands
 					editedParent.IdLock = AccessLocks.None;
 					DataCenter.Instance.Materials.Update(editedParent);
 				}
+				addFunctionsAfterEditting(editedParent);
 
 				editedParent.ValidateAllAndUpdateHasProperties();
 					
