@@ -70,13 +70,14 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         /// <summary>
-        /// Drops the view model so the next execution starts with a fresh one.
+        /// Drops the view model and preview so the next execution starts with fresh ones.
         /// </summary>
         protected override void EndCommand()
         {
             base.EndCommand();
 
             _viewModel = null;
+            _previewControl = null;
         }
 
         public override Boolean CanExecute(Object parameter)
@@ -182,7 +183,7 @@ namespace AtenaStudio.Preprocessor.Commands
         private void CreateNewProfile(CcProfileType type)
         {
             // Only circle profiles build a view model and preview; for other types the dialog is
-            // shown with whatever view model and preview the fields still hold, which may be null.
+            // shown with neither.
             if (type == CcProfileType.Circle)
             {
                 _viewModel = new CircleProfileViewModel();

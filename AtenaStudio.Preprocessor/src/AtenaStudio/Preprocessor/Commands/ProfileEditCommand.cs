@@ -59,13 +59,14 @@ namespace AtenaStudio.Preprocessor.Commands
         }
 
         /// <summary>
-        /// Drops the view model so the next execution starts with a fresh one.
+        /// Drops the view model and preview so the next execution starts with fresh ones.
         /// </summary>
         protected override void EndCommand()
         {
             base.EndCommand();
 
             _viewModel = null;
+            _previewControl = null;
         }
 
         public override void Undo(CommandStamp stamp)
