@@ -55,6 +55,21 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void ShellSolid_OnlyV3Changed_KeepsItsV1()
+        {
+            // The 3D shell box, then the shell vectors command with V1 left predefined and V3
+            // given by a vector, without top surfaces.
+            ScriptExecuteCommand.Instance.Execute(TaskInpAndRun.modelScript(TaskInpAndRun.YoungConcrete +
+                "elementGeometryChange(name = \"Young concrete\", geometryType = \"GeometryShell3D\")\n").ToString());
+            var v1Def = DataCenter.Instance.GmSolids[1].VectorV1Def;
+            ScriptExecuteCommand.Instance.Execute("solidsShellVectorsChange(solids = [1], modeV1 = None, vectorV1 = None, modeV3 = \"UserDefined\", vectorV3 = [0, 0, 1], topSurfaces = None)");
+
+            var solid = DataCenter.Instance.GmSolids[1];
+            Assert.AreEqual(v1Def, solid.VectorV1Def, "V1 is left as it was.");
+            Assert.AreEqual(CALMENO.GeometryLibrary.CcVectorVxDef.UserDefined, solid.VectorV3Def);
+        }
+
+        [TestMethod]
         public void BeTypeDialog_SurfaceTargetIn3d_TakesTheLayeredShell()
         {
             ScriptExecuteCommand.Instance.Execute("material(name = \"Concrete\", prototype = \"Elastic\", generator = \"Main\")");

@@ -559,7 +559,7 @@ namespace AtenaStudio.Preprocessor.Commands
                         {
                             CcVector3d? usedManualV3 = modeV3 == CcVectorVxDef.ElementType ?
                             ((s.ElementType.Geometry as GeometryShell3D).LocalAxisZ) : manualV3;
-                            s.SetShellVectorV1(modeV3, usedManualV3, stamp);
+                            s.SetShellVectorV3(modeV3, usedManualV3, stamp);
                         }
                     }
                 }
