@@ -10,6 +10,7 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
     using AtenaStudio.Preprocessor.Data.Storage;
     using AtenaStudio.Preprocessor.UnitTests.Common;
     using AtenaStudio.Preprocessor.UnitTests.Serialization;
+    using AtenaStudio.Preprocessor.UserInterface;
     using Microsoft.VisualStudio.TestTools.UnitTesting;
     using System;
     using System.Collections.Concurrent;
@@ -212,6 +213,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.IsTrue(DataCenter.Instance.ElementTypes[1] is SpringCurveType);
             Assert.IsTrue((DataCenter.Instance.ElementTypes[1].Geometry as GeometryCurveSpring).Thickness1 == 2);
             ScriptingCommon.UndoLastAndAsserts(true);
+        }
+
+        /// <summary>
+        /// Point springs shown alone, then the view ended by a restore that names the curve
+        /// springs: every spring type is visible again.
+        /// </summary>
+        [TestMethod]
+        public void TempShowPointSprings_EndedWithOtherMainType_ShowsAllAgain()
+        {
+            ScriptExecuteCommand.Instance.Execute(
+                "material(name = \"Spring\", prototype = \"Spring\", generator = \"Main\")\n" +
+                "elementType(name = \"Point\", type = \"SpringPointType\", material = \"Spring\")\n" +
+                "elementType(name = \"Curve\", type = \"SpringCurveType\", material = \"Spring\")");
+            // The command shows in the window manager's viewports (none here).
+            if (PreWindowManager.Instance == null)
+                new PreWindowManager(null, null);
+
+            SpringTypeMainTypeTempShowCommand.Instance.Execute(new Tuple<SpringMainType, bool>(SpringMainType.SpringPointType, true));
+            Assert.IsFalse(DataCenter.Instance.ElementTypes.Single(t => t.Name == "Curve").IsVisible);
+            SpringTypeMainTypeTempShowCommand.Instance.Execute(new Tuple<SpringMainType, bool>(SpringMainType.SpringCurveType, false));
+
+            Assert.IsTrue(DataCenter.Instance.ElementTypes.SpringTypes.All(t => t.IsVisible));
         }
 
         /// <summary>

@@ -56,9 +56,9 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (parameter is Tuple<BEMainType, bool>)
 			{
 				var data = parameter as Tuple<BEMainType, bool>;
-				_mainType = data.Item1;
 				if (data.Item2)
 				{
+					_mainType = data.Item1;
 					ActiveState.TempShowCommand = this;
 					this.showHideElementTypes(data.Item2);
 				}

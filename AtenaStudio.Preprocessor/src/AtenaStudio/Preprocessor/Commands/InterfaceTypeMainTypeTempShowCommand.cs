@@ -54,9 +54,9 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (parameter is Tuple<InterfaceMainType, bool>)
 			{
 				Tuple<InterfaceMainType, bool> data = parameter as Tuple<InterfaceMainType, bool>;
-				_mainType = data.Item1;
 				if (data.Item2)
 				{
+					_mainType = data.Item1;
 					ActiveState.TempShowCommand = this;
 					this.showHideElementTypes(data.Item2);
 				}

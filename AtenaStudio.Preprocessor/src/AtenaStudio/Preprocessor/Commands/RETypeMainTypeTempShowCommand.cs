@@ -54,9 +54,9 @@ namespace AtenaStudio.Preprocessor.Commands
 			if (parameter is Tuple<REMainType, bool>)
 			{
 				var data = parameter as Tuple<REMainType, bool>;
-				_mainType = data.Item1;
 				if (data.Item2)
 				{
+					_mainType = data.Item1;
 					ActiveState.TempShowCommand = this;
 					this.showHideElementTypes(data.Item2);
 				}

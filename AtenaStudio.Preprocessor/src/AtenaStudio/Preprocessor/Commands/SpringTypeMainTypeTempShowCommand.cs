@@ -55,12 +55,12 @@ namespace AtenaStudio.Preprocessor.Commands
             if (parameter is Tuple<SpringMainType, bool>)
             {
                 Tuple<SpringMainType, bool> param = parameter as Tuple<SpringMainType, bool>;
-                _mainType = param.Item1;
 
                 // A false flag in the tuple ends the temporary view instead of starting it, so the
                 // same command toggles both ways.
                 if (param.Item2)
                 {
+                    _mainType = param.Item1;
                     // Registering as the active temporary command lets Escape or another command
                     // end this view later through Exit.
                     ActiveState.TempShowCommand = this;
