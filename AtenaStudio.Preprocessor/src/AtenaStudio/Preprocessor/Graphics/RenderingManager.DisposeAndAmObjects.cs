@@ -121,10 +121,10 @@ namespace AtenaStudio.Preprocessor.Graphics {
                     int directionCounter = 0;
                     foreach(GmObject assignedGeo in amCond.AssignedGeometry) {
                         if(isVisible(assignedGeo)) {
-                            // VectorDirections is indexed by a counter that advances only for
-                            // visible geometry, so the n-th visible item takes the n-th direction,
-                            // not the direction at its own position in AssignedGeometry. Scalar
-                            // conditions ignore VectorDirections and always use the Z axis.
+                            // VectorDirections is parallel to AssignedGeometry, so the counter
+                            // advances for every item, visible or not, and each item takes the
+                            // direction at its own position. Scalar conditions ignore
+                            // VectorDirections and always use the Z axis.
                             CcVector3d vecDir = amCond.IsScalar ? CcVector3d.ZAxis : amCond.VectorDirections[directionCounter];
                             List<CcVector3d> directions = new List<CcVector3d>();
                             List<bool> isReverses = new List<bool>();
@@ -181,8 +181,8 @@ namespace AtenaStudio.Preprocessor.Graphics {
                                 bool isReverse = isReverses[i];
                                 drawGraphicsSymbols(assignedGeo, amCond, direction, symbolSpread, symbolColor, symbolLinesColor, isReverse);
                             }
-                            directionCounter++;
                         }
+                        directionCounter++;
                     }
                 }
             }
