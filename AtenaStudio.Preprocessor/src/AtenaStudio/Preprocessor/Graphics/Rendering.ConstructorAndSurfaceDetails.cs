@@ -226,7 +226,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
             // This query is lazy, so it is evaluated once by Any and again by the foreach. The
             // results stay consistent only if the surface collection does not change in between.
-            var surfaces = DataCenter.Instance.GmSurfaces.Where(s => isDrawableGeometry(s, true));
+            var surfaces = DataCenter.Instance.GmSurfaces.Where(s => isDrawableGeometry(s, true) && s.RBO != null);
 
             // No surfaces to be drawn
             if (!surfaces.Any())

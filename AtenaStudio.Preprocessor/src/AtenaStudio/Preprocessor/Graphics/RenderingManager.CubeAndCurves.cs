@@ -520,7 +520,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                     if (keyValuePair.Value.IsVisible)
                     {
                         GmCurve curve = keyValuePair.Key;
-                        if (isFrozen(curve)) continue;
+                        if (isFrozen(curve) || curve.RBO == null) continue;
 
                         curve.RBO.DrawControlLines();
                         curve.RBO.DrawControlPoints();

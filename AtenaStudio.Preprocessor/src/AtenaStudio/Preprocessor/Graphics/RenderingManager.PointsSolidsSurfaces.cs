@@ -628,7 +628,7 @@ namespace AtenaStudio.Preprocessor.Graphics
 
             foreach (KeyValuePair<GmSurface, RenderingProperties> ps in Surfaces)
             {
-                if (!ps.Value.IsVisible)
+                if (!ps.Value.IsVisible || ps.Key.RBO == null)
                     continue;
 
                 GmSurface s = ps.Key;
