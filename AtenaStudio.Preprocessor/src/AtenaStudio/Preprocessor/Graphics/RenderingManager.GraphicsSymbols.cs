@@ -325,8 +325,7 @@ namespace AtenaStudio.Preprocessor.Graphics
                             double minDist = Double.MaxValue;
                             CcPoint nearestSurfaceVertex = null;
                             // The nearest vertex is searched across all faces before the result is
-                            // kept. Because the add sits inside the face loop, an intermediate
-                            // best vertex can also be added, which yields extra guide lines.
+                            // kept, so only the overall nearest vertex gets a guide line.
                             foreach (GmSurface face in solid.OuterBoundary.Faces)
                             {
                                 foreach (GmPoint p in face.OuterBoundary.Vertices)
@@ -338,10 +337,10 @@ namespace AtenaStudio.Preprocessor.Graphics
                                         nearestSurfaceVertex = p.CcPoint;
                                     }
                                 }
-                                if (nearestSurfaceVertex != null)
-                                {
-                                    solidCorners.Add(nearestSurfaceVertex);
-                                }
+                            }
+                            if (nearestSurfaceVertex != null)
+                            {
+                                solidCorners.Add(nearestSurfaceVertex);
                             }
                         }
 
