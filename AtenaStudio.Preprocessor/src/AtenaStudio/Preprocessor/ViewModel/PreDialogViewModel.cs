@@ -114,13 +114,13 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         protected virtual void ApplyExecute()
         {
-            // State is saved before validation, so even values rejected by the message are kept as
-            // the restore point for Cancel.
-            SaveState();
             if (!ValidateAllAndShowMessage())
             {
                 return;
             }
+            // State is saved only once validation passes, so Cancel restores the last applied
+            // values and not ones the message rejected.
+            SaveState();
             ApplyExecuted?.Invoke(this, EventArgs.Empty);
         }
 
