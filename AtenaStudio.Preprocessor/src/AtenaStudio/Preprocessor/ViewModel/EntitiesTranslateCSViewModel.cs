@@ -43,8 +43,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
             // same translation state.
             _cadCommand = EntitiesTranslateCommand.Instance;
             _geometrySelectTemplateViewModel = new GeometrySelectTemplateViewModel(_cadCommand);
-            // In the 3D space types, the solid and 3D-interface selection options of the template
-            // are hidden.
+            // In the planar space types, the solid and 3D-interface selection options of the
+            // template are hidden.
             if (PreProject.Instance.SpaceType == SpaceType.Atena2D || PreProject.Instance.SpaceType == SpaceType.Axisymmetric)
             {
                 _geometrySelectTemplateViewModel.SelectSolidsVisibility = Visibility.Collapsed;
