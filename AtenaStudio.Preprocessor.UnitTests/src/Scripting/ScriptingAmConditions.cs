@@ -356,6 +356,17 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 		}
 
 		/// <summary>
+		/// With no load case to offer, the condition dialog still opens, without a condition.
+		/// </summary>
+		[TestMethod]
+		public void ConditionDialog_WithoutLoadCase_OpensWithoutCondition()
+		{
+			var viewModel = new AmConditionsViewModel(ConditionSubject.Point);
+
+			Assert.IsNull(viewModel.Condition);
+		}
+
+		/// <summary>
 		/// The conditions table's Show point conditions hides the others, the menu's Show curve
 		/// conditions then shows those alone; Restore (Esc) brings back every condition that was
 		/// visible.

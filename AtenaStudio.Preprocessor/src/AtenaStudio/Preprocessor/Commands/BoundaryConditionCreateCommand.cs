@@ -250,7 +250,8 @@ namespace AtenaStudio.Preprocessor.Commands
             ScriptManager.Instance.ScriptHistory.BeginBatchScript();
 
             viewModel = new AmConditionsViewModel(subject);
-            DataCenter.Instance.AmLoadCases.Save(viewModel.LoadCase, Stamp);
+            if (viewModel.LoadCase != null)
+                DataCenter.Instance.AmLoadCases.Save(viewModel.LoadCase, Stamp);
 
             // Displays the dialog and adds the condition into the repository.
             showDialogAndProcessResult(viewModel);

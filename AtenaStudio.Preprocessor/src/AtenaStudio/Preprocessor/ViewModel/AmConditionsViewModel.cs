@@ -743,8 +743,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         /// <summary>
         /// While the base rules run, ActiveState.ValidatedObject points at the condition, and it is
-        /// reset to null afterwards. The single &amp; makes sure the editor view model is always
-        /// validated too, even when the base check has already failed.
+        /// reset to null afterwards. The single &amp; makes sure the editor view model, when there
+        /// is one, is always validated too, even when the base check has already failed.
         /// </summary>
         public override bool ValidateAll()
         {
@@ -752,7 +752,7 @@ namespace AtenaStudio.Preprocessor.ViewModel
             var result = base.ValidateAll();
             ActiveState.ValidatedObject = null;
 
-            return this._modelViewModel.ValidateAll() & result;
+            return (this._modelViewModel?.ValidateAll() ?? true) & result;
         }
 
         protected override void SetLabels()
