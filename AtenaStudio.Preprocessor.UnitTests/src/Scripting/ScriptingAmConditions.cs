@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.Linq;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.ElementTypes;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.Scripting;
 using AtenaStudio.Preprocessor.Data.Storage;
@@ -431,6 +432,25 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 			// Cancelled; the next dialog starts on the type picked last.
 			viewModel = new AmConditionsViewModel(ConditionSubject.Surface, loadCase);
 			Assert.IsInstanceOfType(viewModel.Condition, typeof(AmShellSolidContact));
+		}
+
+		/// <summary>
+		/// An insulating layer without a material gets the one picked; picking it again records no
+		/// second step.
+		/// </summary>
+		[TestMethod]
+		public void InsulatingLayer_MaterialPickedTwiceForLayerWithout_IsSetAndRecordedOnce()
+		{
+			var layer = new InsulatingLayer(new AmMoistureTemperatureBoundary(ConditionSubject.Surface));
+			string material = AmMoistureTemperatureBoundary.MaterialLibrary.Keys.First();
+			var viewModel = new InsulatingLayerViewModel(layer);
+			int steps = ScriptManager.Instance.ScriptHistory.History.Count;
+
+			viewModel.Material = material;
+			viewModel.Material = material;
+
+			Assert.AreEqual(material, layer.Material);
+			Assert.AreEqual(steps + 1, ScriptManager.Instance.ScriptHistory.History.Count);
 		}
 	}
 }

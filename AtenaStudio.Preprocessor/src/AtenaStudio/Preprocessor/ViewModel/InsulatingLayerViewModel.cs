@@ -40,9 +40,9 @@ public class InsulatingLayerViewModel : ValidatedObject
         get => _layer.Material;
         set
         {
-            // The value is applied only when the layer already has a material. If the current
-            // material is null, the assignment is ignored and no script is recorded.
-            if (_layer.Material == null)
+            // The value is applied only when it changes the material. Picking the current material
+            // again records no script.
+            if (_layer.Material == value)
             {
                 return;
             }
