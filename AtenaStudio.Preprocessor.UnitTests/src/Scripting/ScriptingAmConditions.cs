@@ -435,6 +435,22 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 		}
 
 		/// <summary>
+		/// A used contact name picked for a fixed contact becomes its name and stays picked.
+		/// </summary>
+		[TestMethod]
+		public void FixedContactDialog_UsedContactNamePicked_StaysPicked()
+		{
+			ScriptExecuteCommand.Instance.Execute("loadCase(name = \"Supports - LC 1\", loadType = \"Supports\", loadCategory = \"Undefined\")");
+			var viewModel = new AmConditionsViewModel(ConditionSubject.Surface, DataCenter.Instance.AmLoadCases.Single());
+			viewModel.ConditionType = ConditionType.FixedContact;
+
+			viewModel.FixedContact.SelectedUsedContactName = "Contact 2";
+
+			Assert.AreEqual("Contact 2", viewModel.FixedContact.ContactName);
+			Assert.AreEqual("Contact 2", viewModel.FixedContact.SelectedUsedContactName);
+		}
+
+		/// <summary>
 		/// An insulating layer without a material gets the one picked; picking it again records no
 		/// second step.
 		/// </summary>

@@ -83,11 +83,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
             {
                 if (_selectedUsedContactName != value)
                 {
-                    _selectedUsedContactName = value;
                     // Picking a used name routes through ContactName so the script step and
-                    // cleanup run. ContactName then clears the backing field, so the selection
-                    // reads back as null after the change.
+                    // cleanup run. ContactName clears the backing field, so the pick is stored
+                    // after it.
                     ContactName = value;
+                    _selectedUsedContactName = value;
 
                     RaisePropertyChanged(() => SelectedUsedContactName);
                 }
@@ -103,8 +103,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 {
                     var oldContactName = Model.ContactName;
                     Model.ContactName = value;
-                    // Typing or choosing a name leaves the selection empty; the combo acts as a
-                    // one-shot picker, not a persistent choice.
+                    // Typing a name leaves the selection empty; a name picked in the combo is
+                    // stored again by SelectedUsedContactName after this setter returns.
                     _selectedUsedContactName = null;
                     // The old name is checked after the model is updated, so if this condition was
                     // its only user the name no longer appears as used. Only then is its entry

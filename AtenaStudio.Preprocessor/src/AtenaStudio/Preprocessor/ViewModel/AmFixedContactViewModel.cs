@@ -64,8 +64,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
                 // too.
                 if (_selectedUsedContactName != value)
                 {
-                    _selectedUsedContactName = value;
                     ContactName = value;
+                    _selectedUsedContactName = value;
 
                     RaisePropertyChanged(() => SelectedUsedContactName);
                 }

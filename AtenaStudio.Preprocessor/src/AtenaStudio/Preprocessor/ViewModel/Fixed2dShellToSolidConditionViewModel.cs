@@ -277,12 +277,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
             set
             {
                 // Picking a used name forwards it to ContactName, and that setter resets this
-                // field to null when the name actually changes. So the selection stays only if the
-                // picked name already equals ContactName.
+                // field to null when the name actually changes. So the pick is stored after it.
                 if (this._selectedUsedContactName != value)
                 {
-                    this._selectedUsedContactName = value;
                     this.ContactName = value;
+                    this._selectedUsedContactName = value;
                     this.RaisePropertyChanged<string>(() => SelectedUsedContactName);
                 }
             }
