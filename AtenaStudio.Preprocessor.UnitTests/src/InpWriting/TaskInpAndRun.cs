@@ -104,6 +104,21 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void TaskDialog_OpenedOnActivatingTheOnlyTypeOfItsKind_KeepsTheAction()
+        {
+            StringBuilder script = modelScript();
+            script.AppendLine(@"intervalEdit(task = ""Task"", interval = ""Interval 1"", parameter = ""ConstructionProcess"", value = ""True"")");
+            script.AppendLine(@"intervalConstructionProcessAdd(task = ""Task"", interval = ""Interval 1"", baseElementType = ""Young concrete"")");
+            script.AppendLine(@"intervalConstructionProcessEdit(task = ""Task"", interval = ""Interval 1"", constructionProcess = 1, parameter = ""Action"", value = ""Activate"")");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            // As Task > Edit opens the dialog on the saved task.
+            new AmTaskViewModel(DataCenter.Instance.AmTasks[1], true);
+
+            Assert.AreEqual(ConstructionProcessType.Activate, DataCenter.Instance.AmTasks[1].Intervals[0].ConstructionProcesses.Single().Action);
+        }
+
+        [TestMethod]
         public void TaskDialog_AddLoadCaseWithTheSelectedLoadCase_IntervalGetsIt_AndTheTaskValidates()
         {
             ScriptExecuteCommand.Instance.Execute(

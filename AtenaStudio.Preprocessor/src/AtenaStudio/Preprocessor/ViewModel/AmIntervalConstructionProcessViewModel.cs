@@ -21,8 +21,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
     public sealed class AmIntervalConstructionProcessViewModel: ValidatedObject
     {
         /// <summary>
-        /// Action values offered when the base type has no alternative to switch to; the setter of
-        /// Action forces Deactivate in that case.
+        /// Action values offered when the base type has no alternative to switch to; any other
+        /// action is then set to Deactivate through the setter of Action.
         /// </summary>
         private static List<int> ConstructionProcessFiltr = new List<int>() { (int)ConstructionProcessType.Inactivate, (int)ConstructionProcessType.Activate, 4 };
 
@@ -210,8 +210,8 @@ namespace AtenaStudio.Preprocessor.ViewModel
         /// Needs AvailableAnotherElementTypes already filled for the current base type, so callers
         /// must compute that list first. The count includes the group label when one was added, so
         /// with a label at least one real alternative type is needed to get the full action list.
-        /// Otherwise Action is reset through its setter, which records a script line and raises
-        /// notifications as a side effect of building the list.
+        /// Otherwise an action outside the short list is reset through its setter, which records a
+        /// script line and raises notifications as a side effect of building the list.
         /// </summary>
         private List<LocalizedEnumItem> GetConstructionProcess()
         {
@@ -220,8 +220,9 @@ namespace AtenaStudio.Preprocessor.ViewModel
             else
             {
                 // Runs through the Action setter, so even a constructor call can add a script
-                // entry when the current action is not already Deactivate.
-                Action = ConstructionProcessType.Inactivate;
+                // entry when the current action is not in the short list.
+                if (!ConstructionProcessFiltr.Contains((int)Action))
+                    Action = ConstructionProcessType.Inactivate;
                 return typeof(ConstructionProcessType).GetLocalized(ConstructionProcessFiltr.AsEnumerable()).ToList();
             }
         }
