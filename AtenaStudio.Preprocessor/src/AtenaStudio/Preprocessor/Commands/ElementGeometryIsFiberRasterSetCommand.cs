@@ -68,8 +68,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 }
                 else
                 {
-                    // With three arguments this line would be refused by TryParseScript, which
-                    // accepts exactly four.
+                    // Replaying this line still gives TryParseScript four arguments: the script
+                    // function passes the missing rebarMaterial as None.
                     script = new object[] { geometry.ElementType.Name, value.ToString(), solidMatID.Name }.ToStringSeparatedByComma(new string[] { "name", "value", "solidMaterial" });
                 }
 
