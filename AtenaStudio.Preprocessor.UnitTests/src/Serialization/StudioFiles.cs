@@ -31,6 +31,21 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
         }
 
         /// <summary>
+        /// A user scale saved before version 3 holds its colours in linear layout: with iso areas its last colour moves up one item.
+        /// </summary>
+        [TestMethod]
+        public void OldUserColorScaleWithIsoAreasLoadsInIsoAreaLayout() {
+            var element = new XElement("ColorScale", new XAttribute("VersionId", 2), new XAttribute("ColorScaleType", "User_defined"),
+                new XAttribute("ThresholdNumber", 3), new XAttribute("DrawIsoAreas", true),
+                new XElement("ColorScaleItem", new XAttribute("IsCheckedColor", true), new XAttribute("Color", "#FFFF0000")),
+                new XElement("ColorScaleItem", new XAttribute("IsCheckedColor", true), new XAttribute("Color", "#FF00FF00")),
+                new XElement("ColorScaleItem", new XAttribute("IsCheckedColor", true), new XAttribute("Color", "#FF0000FF")));
+
+            ColorScale loaded = ColorScale.DeserializeFrom(element, null, ResultType.Scalar);
+            Assert.AreEqual(System.Windows.Media.Colors.Blue, loaded.ColorScaleItems[1].ScaleColor);
+        }
+
+        /// <summary>
         /// Diagram properties' Cancel copies the state saved at open back onto the diagram (DiagramPropertiesViewModel.SaveState/RestoreState).
         /// </summary>
         [TestMethod]

@@ -924,7 +924,7 @@ namespace AtenaStudio.Graphics.ColorScale
                 // are converted to match the current iso-area handling.
                 if (cs.DrawIsoAreas && cs.ColorScaleType == ColorScaleTypes.User_defined && versionId < 3)
                 {
-                    cs.toLinearMode(true);
+                    cs.toIsoAreasMode(true);
                 }
 
                 // Items skipped while reading are filled by interpolation, and their labels made
