@@ -385,8 +385,8 @@ namespace AtenaStudio.ViewModel
                 }
                 else
                 {
-                    //Interrupt Method was set by ASAP,After step/Iteration commands
-                    //and interruption is executed immediatelly (doesn't ask for the method)
+                    //Interrupt Method was set by ASAP,After step/Iteration commands and the run
+                    //already polls it: the command, shown checked, withdraws it (None)
                     Execution.Current.Stop(StopExecutionMethod.None);
                 }
                 // The check marks are refreshed after every Stop call because the four interrupt
