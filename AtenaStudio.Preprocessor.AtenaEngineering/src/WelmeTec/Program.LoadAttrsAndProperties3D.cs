@@ -668,8 +668,8 @@ namespace WelmeTec
             TXYPt[] Items;
             /// <summary>
             /// The first variable-length integer is read and discarded, but it still has to be
-            /// consumed to keep the stream aligned. Each item is then read as a TXYPt, whatever the
-            /// stored item size says.
+            /// consumed to keep the stream aligned. Each item then takes its stored size, and only an
+            /// item of two doubles is read as a TXYPt.
             /// </summary>
             public override bool Read(FineBinaryReader ar)
             {
@@ -683,7 +683,7 @@ namespace WelmeTec
                 for (UInt32 i = 0; i < Count; i++)
                 {
                     TXYPt pt = new TXYPt(0, 0, 0);
-                    pt.Read(ar);
+                    if (StoredItemSize == 16) pt.Read(ar); else ar.ReadBytes((int)StoredItemSize);
                     points.Add(pt);
                 }
                 Items = points.ToArray();

@@ -73,5 +73,21 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             Assert.IsTrue(new TA3PlaneReinforcement().Read(new FineBinaryReader(ms)));
             Assert.AreEqual(ms.Length, ms.Position);
         }
+
+        /// <summary>
+        /// A 3D integer vector of two 4-byte items is read by its stored item size, so the stream
+        /// stands at its end.
+        /// </summary>
+        [TestMethod]
+        public void IntegerVector_OfTwoItems_IsReadToItsEnd()
+        {
+            var ms = new MemoryStream(new byte[] {
+                0, 0, 0,                    // object header and version
+                0, 0, 4, 2,                 // stored flag, item version, item size 4, count 2
+                1, 0, 0, 0, 2, 0, 0, 0 });  // the items
+
+            Assert.IsTrue(new TBsFastIntegerVector().Read(new FineBinaryReader(ms)));
+            Assert.AreEqual(ms.Length, ms.Position);
+        }
     }
 }

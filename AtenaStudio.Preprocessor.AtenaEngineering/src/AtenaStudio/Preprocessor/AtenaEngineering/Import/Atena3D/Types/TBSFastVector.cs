@@ -33,7 +33,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types
             for (int i = 0; i < Count; i++)
             {
                 Items[i] = new TXYPt(0, 0, 0);
-                Items[i].Read(ar);
+                // Each item takes its stored size; only an item of two doubles is a point.
+                if (StoredItemSize == 16) Items[i].Read(ar); else ar.ReadBytes((int)StoredItemSize);
             }
             return true;
         }
