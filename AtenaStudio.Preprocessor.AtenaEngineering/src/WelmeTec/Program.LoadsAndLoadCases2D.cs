@@ -90,9 +90,9 @@ namespace WelmeTec
         private class TATLiniePodpora : TATZatizeni
         {
             public UInt32 Version;
-            private int prvek;
-            private TTypPodepreni ch_podepreni_X;
-            private TTypPodepreni ch_podepreni_Y;
+            protected int prvek;
+            protected TTypPodepreni ch_podepreni_X;
+            protected TTypPodepreni ch_podepreni_Y;
 
             enum TSmerPodporyLinie { splGlobalni, splGlobalniNatoceny, splLokalni, splLokalniNatoceny, splRuzne };
 
@@ -167,8 +167,7 @@ namespace WelmeTec
 
         /// <summary>
         /// Line settlement: a line support record followed by its own version and the prescribed
-        /// displacement. The displacement is only read; Add is inherited, so the import creates a
-        /// plain support from it.
+        /// displacement, which Add sets on the curve as a node settlement does on its point.
         /// </summary>
         private class TATLiniePokles : TATLiniePodpora
         {
@@ -186,6 +185,34 @@ namespace WelmeTec
                 Version = ar.ReadUInt32();
                 ch_pokles = new TXYPt();
                 ch_pokles.Read(ar);
+
+                return true;
+            }
+
+            public override bool Add(int LoadCaseId)
+            {
+                if (DataCenter.Instance.GmCurves.Where(p => p.Id == prvek + 1).Count() == 0)
+                {
+                    return false;
+                }
+                var aLin_m1 = DataCenter.Instance.GmCurves.Where(p => p.Id == prvek + 1).Last();
+                AmLoadCase _mLoadCase = DataCenter.Instance.AmLoadCases.Where(p => p.Id == LoadCaseId).Last();
+
+                var m_nf = new AmDisplacement(ConditionSubject.csEdge);
+                ((AmCondition)m_nf).SetLoadCase(_mLoadCase, false, true);
+
+                // As for a node, a component is prescribed only when its support is tpPevne.
+                m_nf.ActivateDisplacementX = ch_podepreni_X == TTypPodepreni.tpPevne;
+                m_nf.DisplacementX = ch_pokles.X;
+                m_nf.ActivateDisplacementY = ch_podepreni_Y == TTypPodepreni.tpPevne;
+                m_nf.DisplacementY = ch_pokles.Y;
+
+                ((AmObject)m_nf).Name = "Line " + aLin_m1.Id.ToString() + " Displacement LC" + LoadCaseId.ToString();
+                ((AmCondition)m_nf).AddGeometrySubject(aLin_m1);
+
+                DataCenter.Instance.AmConditions.Add(m_nf);
+                _mLoadCase.RemoveCondition(m_nf);
+                _mLoadCase.AddCondition(m_nf);
 
                 return true;
             }

@@ -621,9 +621,8 @@ namespace WelmeTec
             /// <summary>
             /// Forwards a load case id to whichever support, settlement or force object the last
             /// Read created, chosen by the stored Name. Call it only after a Read whose name
-            /// matched one of these five types. Otherwise the field is null, or the name is not
-            /// listed, and false is returned. "TATLiniePokles" is read but has no branch here, so
-            /// it always returns false.
+            /// matched one of these six types. Otherwise the field is null, or the name is not
+            /// listed, and false is returned.
             /// </summary>
             public bool Add(int LoadCaseId)
             {
@@ -640,6 +639,11 @@ namespace WelmeTec
                 if (Name == "TATLiniePodpora")
                 {
                     return ATLiniePodpora.Add(LoadCaseId);
+                }
+
+                if (Name == "TATLiniePokles")
+                {
+                    return ATLiniePokles.Add(LoadCaseId);
                 }
 
                 if (Name == "TATStycnikSila")

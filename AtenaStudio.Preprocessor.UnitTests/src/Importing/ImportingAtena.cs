@@ -1,16 +1,21 @@
 using System.IO;
+using System.Linq;
 using System.Text;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using AtenaStudio.Preprocessor.Commands;
+using AtenaStudio.Preprocessor.Data.AnalyticModel;
+using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.Bases;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Lists;
 using AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena3D.Types;
+using AtenaStudio.Preprocessor.UnitTests.Common;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Importing
 {
     /// <summary>
-    /// Parts of the ATENA 2D import (.cc2) and 3D import that need no model.
+    /// Parts of the ATENA 2D import (.cc2) and 3D import, on records written in the test.
     /// </summary>
     [TestClass]
     public class ImportingAtena
@@ -88,6 +93,39 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
 
             Assert.IsTrue(new TBsFastIntegerVector().Read(new FineBinaryReader(ms)));
             Assert.AreEqual(ms.Length, ms.Position);
+        }
+
+        /// <summary>
+        /// A line settlement read from a settlement load case's line loads is added to that load
+        /// case as a displacement of the curve.
+        /// </summary>
+        [TestMethod]
+        public void LineSettlement_AddedToALoadCase_IsTaken()
+        {
+            CommonUnitTestsClass.TestClassInitialize();
+            CommonUnitTestsClass.TestInitialize(true);
+            ScriptExecuteCommand.Instance.Execute("line(startPoint = [0, 0, 0], endPoint = [1, 0, 0])\n" +
+                "loadCase(name = \"Settlement\", loadType = \"PrescribedDeformation\", loadCategory = \"Undefined\")");
+            var ms = new MemoryStream();
+            using (var writer = new BinaryWriter(ms, Encoding.ASCII, true))
+            {
+                writer.Write("TATLiniePokles".Length);
+                writer.Write(Encoding.ASCII.GetBytes("TATLiniePokles"));
+                writer.Write(new byte[20]);     // versions, reference and the index 0 of curve 1
+                writer.Write(1);                // fixed in X
+                writer.Write(1);                // fixed in Y
+                writer.Write(new byte[24]);     // direction, rotation and version
+                writer.Write(0.0);              // settlement in X
+                writer.Write(-0.01);            // settlement in Y
+            }
+            ms.Position = 0;
+            var stream = new TFineObjectStream();
+            stream.Read(new FineBinaryReader(ms));
+            var loadCase = DataCenter.Instance.AmLoadCases.Single(lc => lc.Name == "Settlement");
+
+            Assert.IsTrue(stream.Add(loadCase.Id));
+            Assert.AreEqual(-0.01, loadCase.AllConditions.OfType<AmDisplacement>().Single().DisplacementY);
+            CommonUnitTestsClass.TestCleanup();
         }
     }
 }

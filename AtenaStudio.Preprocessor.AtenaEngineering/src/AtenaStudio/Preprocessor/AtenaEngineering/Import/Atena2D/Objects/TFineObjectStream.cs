@@ -106,7 +106,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects
 		/// </summary>
 		public bool Add(int LoadCaseId)
 		{
-			// Only these five tags can be added to a load case. For any other tag, including one
+			// Only these six tags can be added to a load case. For any other tag, including one
 			// whose Read failed or was never attempted, this returns false and nothing is added.
 			if (Name == "TATStycnikPodpora")
 				return ATStycnikPodpora.Add(LoadCaseId);
@@ -114,6 +114,8 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects
 				return ATStycnikPokles.Add(LoadCaseId);
 			else if (Name == "TATLiniePodpora")
 				return ATLiniePodpora.Add(LoadCaseId);
+			else if (Name == "TATLiniePokles")
+				return ATLiniePokles.Add(LoadCaseId);
 			else if (Name == "TATStycnikSila")
 				return ATStycnikSila.Add(LoadCaseId);
 			else if (Name == "TATLinieSila")
@@ -354,8 +356,6 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects
 			else if (Name == "TATLiniePodpora")
 			{
 				ATLiniePodpora = new TATLiniePodpora();
-				// This record is kept in a public field, but Add has no branch for its tag, so
-				// Add(LoadCaseId) returns false for it.
 				return ATLiniePodpora.Read(ar);
 			}
 			else if (Name == "TATLiniePokles")

@@ -9,10 +9,10 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
     class TATLiniePodpora : TATZatizeni
     {
         public uint Version;
-        int prvek;
+        protected int prvek;
 
-        TTypPodepreni ch_podepreni_X;
-        TTypPodepreni ch_podepreni_Y;
+        protected TTypPodepreni ch_podepreni_X;
+        protected TTypPodepreni ch_podepreni_Y;
 
         enum TSmerPodporyLinie
         {
