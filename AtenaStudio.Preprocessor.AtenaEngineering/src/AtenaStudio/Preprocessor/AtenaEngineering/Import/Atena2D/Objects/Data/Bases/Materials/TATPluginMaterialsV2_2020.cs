@@ -503,7 +503,7 @@ namespace AtenaStudio.Preprocessor.AtenaEngineering.Import.Atena2D.Objects.Data.
             var material = CreateMaterial(AtenaStudio.Preprocessor.Data.Materials.MaterialType.Reinforcement);  //it executes functions OnChange
             if (material == null) return;
 
-            MaterialValue.Set(material, "Young's modulus", ch_E * 1.0e6, true, true);
+            MaterialValue.Set(material, "Young's modulus E_s", ch_E * 1.0e6, true, true);
             MaterialValue.Set(material, "Rho density", ch_Rho * (100.0 * 1000.0), true, true); //[kN.m^-3]
             MaterialValue.Set(material, "Thermal expansion", ch_Alpha, true, true);
             material.IsModified = true;
