@@ -187,8 +187,8 @@ namespace WelmeTec
                     {
                         gmSolid.ImportedId = i;
                         gmSolid.Name = "Macroelement " + i.ToString();
+                        DataCenter.Instance.GmSolids.Add(gmSolid);
                     }
-                    DataCenter.Instance.GmSolids.Add(gmSolid);
 
 
 
