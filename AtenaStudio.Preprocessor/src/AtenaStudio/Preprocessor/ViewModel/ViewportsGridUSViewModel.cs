@@ -621,14 +621,11 @@ namespace AtenaStudio.Preprocessor.ViewModel
 
         public override void ApplyChanges()
         {
-            // The error state checked here is the one left by the last axis update. The update
-            // below can set new errors but does not stop this save.
+            // The axes are rebuilt before they are read, so the saved X and Y are unit length and
+            // orthogonal, and the errors checked below are those of the directions as typed.
+            this.updateAxesExecute(null);
             if (this.HasErrorsInCoordinates)
                 return;
-
-            // The axes are rebuilt before they are read, so the saved X and Y are unit length and
-            // orthogonal.
-            this.updateAxesExecute(null);
 
             // Any pick in progress is ended without reading a point, so leaving the panel does not
             // keep the point selection restrictions active.
