@@ -7,6 +7,8 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Windows.Threading;
+using AtenaStudio.ObjectModel;
 using AtenaStudio.Preprocessor.Data.T3d;
 using AtenaStudio.Preprocessor.Commands;
 
@@ -91,9 +93,16 @@ namespace AtenaStudio.Preprocessor.UnitTests.Meshing
 
             ScriptExecuteCommand.Instance.Execute(cmdBuilder.ToString());
 
-            ManualResetEvent autoEvent = new ManualResetEvent(false);
-            T3dPreviewCommand.Instance.Execute(new Tuple<T3dMeshModes, T3dGeometryFilter>(T3dMeshModes.FEMesh, T3dGeometryFilter.All));
-            autoEvent.WaitOne();
+            // The INP and the run report back on this thread's dispatcher, so it is pumped until the
+            // run ends in any of its three ways.
+            var frame = new DispatcherFrame();
+            Action end = () => frame.Continue = false;
+            EventHandler created = (s, e) => { Analysis.Current.Finished += end; Analysis.Current.FinishedThroughError += end; Analysis.Current.InterruptedByUser += end; };
+            Analysis.NewInstanceCreated += created;
+            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() =>
+                T3dPreviewCommand.Instance.Execute(new Tuple<T3dMeshModes, T3dGeometryFilter>(T3dMeshModes.FEMesh, T3dGeometryFilter.All))));
+            Dispatcher.PushFrame(frame);
+            Analysis.NewInstanceCreated -= created;
 
             // The test passes if no error message that mentions t3d was raised during meshing.
             Assert.IsFalse(MessageCenter.Instance.Messages.Any(c => c.MessageType == MessageType.Error && c.ShortMessage.ToLower().Contains("t3d")));
