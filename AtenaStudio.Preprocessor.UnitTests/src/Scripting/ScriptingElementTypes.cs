@@ -698,10 +698,10 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             ScriptExecuteCommand.Instance.Execute(script.ToString());
             Assert.AreEqual(geom.SolidHeightsUserEdited[0], false);
             // The recomputed height must move back toward the earlier value. If 0.3 was larger
-            // than the old height, the new one must exceed the old; otherwise it must not exceed
-            // it.
+            // than the old height, the new one must fall below 0.3; otherwise it must not exceed
+            // the old height.
             if (oldHeight < 0.3)
-                Assert.IsTrue(geom.SolidHeights[0] > oldHeight);
+                Assert.IsTrue(geom.SolidHeights[0] < 0.3);
             else
                 Assert.IsTrue(geom.SolidHeights[0] <= oldHeight);
 
