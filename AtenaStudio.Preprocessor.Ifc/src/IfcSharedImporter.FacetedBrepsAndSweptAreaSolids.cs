@@ -380,8 +380,8 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
             string invalidSolidStr = string.Format("IfcExtrudedSolid solid ID={0} cannot be imported.", ifcSolid.EntityLabel);
             //Profile
             CcProfile profile;
-            // A profile passed in is one member of a composite profile being handled by a
-            // recursive call; otherwise the profile is looked up from the swept area.
+            // A profile passed in is one member of a composite profile being handled by the
+            // caller or by a recursive call; otherwise the profile is looked up from the swept area.
             if (ccProfile == null)
             {
                 profile = GetProfile(ifcSolid);
@@ -448,12 +448,23 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
         private AtnData.GeometricModel.GmSolid ImportIfcExtrudedAreaSolid(IIfcExtrudedAreaSolid ifcSolid, ref CcTMatrix tMatrix)
         {
-            // The extruded solid is wrapped and stored even when conversion returned null, for
-            // example for a composite profile or a failed surface.
-            var solid = new AtnData.GeometricModel.GmExtrudedSolid(IfcExtrudedAreaSolidToCcSolid(ifcSolid, ref tMatrix)) { ImportedId = ifcSolid.EntityLabel };
+            // Each member of a composite profile is extruded on its own: the first member's solid
+            // is returned, and the others are stored and, when there is a building element,
+            // registered as its geometries. A solid that cannot be converted is neither stored nor
+            // returned.
+            var compositeProfile = GetProfile(ifcSolid) as CcCompositeProfile;
+            AtnData.GeometricModel.GmSolid firstSolid = null;
+            foreach (var memberProfile in compositeProfile != null ? compositeProfile.Profiles : new List<CcProfile> { null })
+            {
+                var ccSolid = IfcExtrudedAreaSolidToCcSolid(ifcSolid, ref tMatrix, memberProfile);
+                if (ccSolid == null) continue;
+                var solid = new AtnData.GeometricModel.GmExtrudedSolid(ccSolid) { ImportedId = ifcSolid.EntityLabel };
 
-            AtnDataCenter.Instance.GmSolids.Add(solid);
-            return solid;
+                AtnDataCenter.Instance.GmSolids.Add(solid);
+                if (firstSolid == null) firstSolid = solid;
+                else if (IfcImportParams.IfcBuildingElementId != 0) PreBuildingElementGeometries.Add(solid, IfcImportParams.IfcBuildingElementId);
+            }
+            return firstSolid;
         }
 
         private AtnData.GeometricModel.GmSolid ImportIfcExtrudedAreaSolidTapered(IIfcExtrudedAreaSolidTapered solid, ref CcTMatrix tMatrix)
