@@ -210,7 +210,11 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
                 if (indexedPolyCurve.IsPolyline)
                 {
-                    holeCurves = (ifcHoleCurve as IIfcPolyline).ToCcPolylineCurve().SegmentCurves;
+                    // As for an IfcPolyline hole, each vertex is detached from the polyline that
+                    // carried the segments.
+                    CcCompoundCurve holePolyline = indexedPolyCurve.ToCcCurve() as CcCompoundCurve;
+                    holeCurves = holePolyline?.SegmentCurves;
+                    holePolyline?.SegmentVertices.ForEach(vertex => vertex.RemoveParent(holePolyline));
                     return;
                 }
 
