@@ -42,7 +42,7 @@ namespace AtenaStudio.Preprocessor.Ifc
                         }
                         // The store is closed only after the importer using it has been disposed.
                         _ifcStore.Close();
-                        return ActionResult.Failed;
+                        return ActionResult.Ok;
 
                     case XbimSchemaVersion.Ifc4:
                     case XbimSchemaVersion.Ifc4x1:
