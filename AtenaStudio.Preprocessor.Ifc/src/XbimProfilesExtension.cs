@@ -170,7 +170,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
         internal static void GetProfileHoleGeometry(IIfcCurve ifcHoleCurve, out List<CcSimpleCurve> holeCurves)
         {
             // Stays null when the hole curve is a two-point line or an unsupported type, or when
-            // the conversion fails. The caller still adds that null entry to its hole list.
+            // the conversion fails. The caller then rejects the profile.
             holeCurves = null;
             if (ifcHoleCurve is IIfcPolyline)
             {
@@ -357,12 +357,16 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
 
             // List of the curves for each hole, identified by their IfcCurves.
             List<List<CcSimpleCurve>> holeCurves = new List<List<CcSimpleCurve>>();
-            // One entry is added per inner curve, in input order, even when the conversion returns
-            // null, so hole positions stay aligned with InnerCurves.
+            // One entry is added per inner curve, in input order. An inner curve that cannot be
+            // converted rejects the profile, as an outer boundary that cannot be converted does.
             foreach (IIfcCurve innerCurve in ifcProfile.InnerCurves)
             {
                 List<CcSimpleCurve> holeCurve;
                 GetProfileHoleGeometry(innerCurve, out holeCurve);
+                if (holeCurve == null)
+                {
+                    return null;
+                }
                 holeCurves.Add(holeCurve);
             }
 
