@@ -295,12 +295,13 @@ namespace CALMENO.GeometryLibrary
                 var curve3 = outerCurves.ElementAt(2);
                 var curve4 = outerCurves.ElementAt(3);
 
-                // Non-NURBS edges are converted. The original edges are still passed on so the
-                // brep can later map its new edges back to them.
-                var nurbsCurve1 = curve1 as CcNurbsCurve ?? curve1.ToCcNurbsCurve(false);
-                var nurbsCurve2 = curve2 as CcNurbsCurve ?? curve2.ToCcNurbsCurve(false);
-                var nurbsCurve3 = curve3 as CcNurbsCurve ?? curve3.ToCcNurbsCurve(false);
-                var nurbsCurve4 = curve4 as CcNurbsCurve ?? curve4.ToCcNurbsCurve(false);
+                // Non-NURBS edges are converted and NURBS edges copied on the same vertices, so the
+                // edits below leave the original edges as they are. The original edges are still
+                // passed on so the brep can later map its new edges back to them.
+                var nurbsCurve1 = curve1.ToCcNurbsCurve(false);
+                var nurbsCurve2 = curve2.ToCcNurbsCurve(false);
+                var nurbsCurve3 = curve3.ToCcNurbsCurve(false);
+                var nurbsCurve4 = curve4.ToCcNurbsCurve(false);
 
                 return Create(nurbsCurve1, nurbsCurve2, nurbsCurve3, nurbsCurve4, new[] { curve1, curve2, curve3, curve4 });
             }
@@ -310,9 +311,9 @@ namespace CALMENO.GeometryLibrary
             var sideCurve = outerCurves.ElementAt(0);
             var baseCurve = outerCurves.ElementAt(1);
             var offsetCurve = outerCurves.ElementAt(2);
-            var sideNurbsCurve = sideCurve as CcNurbsCurve ?? sideCurve.ToCcNurbsCurve(false);
-            var baseNurbsCurve = baseCurve as CcNurbsCurve ?? baseCurve.ToCcNurbsCurve(false);
-            var offsetNurbsCurve = offsetCurve as CcNurbsCurve ?? offsetCurve.ToCcNurbsCurve(false);
+            var sideNurbsCurve = sideCurve.ToCcNurbsCurve(false);
+            var baseNurbsCurve = baseCurve.ToCcNurbsCurve(false);
+            var offsetNurbsCurve = offsetCurve.ToCcNurbsCurve(false);
             return Create(sideNurbsCurve, baseNurbsCurve, offsetNurbsCurve, new[] { sideCurve, baseCurve, offsetCurve });
         }
 

@@ -772,8 +772,8 @@ namespace CALMENO.GeometryLibrary
 			CcSimpleCurve curve0 = SurfaceBrep.OuterBoundary.Edges[index0];
 			CcSimpleCurve curve1 = SurfaceBrep.OuterBoundary.Edges[index2];
 
-			CcNurbsCurve nurbsCurve0 = curve0 as CcNurbsCurve ?? curve0.ToCcNurbsCurve(createNewBoundary);
-			CcNurbsCurve nurbsCurve2 = curve1 as CcNurbsCurve ?? curve1.ToCcNurbsCurve(createNewBoundary);
+			CcNurbsCurve nurbsCurve0 = curve0.ToCcNurbsCurve(createNewBoundary);
+			CcNurbsCurve nurbsCurve2 = curve1.ToCcNurbsCurve(createNewBoundary);
 
 			// Fixes a rounding problem of second or third floating point
 			double[] fixedKnots = CcNurbsCurve.FixToleranceErrorsInKnotVector(nurbsCurve0.Knots.ToArray());
