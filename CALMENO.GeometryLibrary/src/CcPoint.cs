@@ -237,7 +237,7 @@ namespace CALMENO.GeometryLibrary
                     if (!(patchSurface is CcNurbsSurface)) patchSurface = (patchSurface as IToCcNurbsSurface<CcSurface>).ToNurbsSurface(true);
                     (patchSurface as CcNurbsSurface).GetClosestParameter((GShark.Geometry.NurbsSurface)(patchSurface as CcNurbsSurface), Location, out var uv, out var tolerance);
 
-                    sb.AppendFormat(" uv {0:" + frmt + "} {1:" + frmt + "}", uv.U, uv.V);
+                    sb.AppendFormat(CultureInfo.InvariantCulture, " uv {0:" + frmt + "} {1:" + frmt + "}", uv.U, uv.V);
                 }
                 else
                 {
