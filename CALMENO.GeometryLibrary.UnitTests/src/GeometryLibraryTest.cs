@@ -251,6 +251,13 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void FullTurnAngleDomainKeepsItsLength()
+        {
+            Assert.AreEqual(2 * Math.PI, new CcAngleDomain(0, 2 * Math.PI).Angle, Tol);
+            Assert.AreEqual(0.0, new CcAngleDomain(2 * Math.PI, 2 * Math.PI).Angle, Tol);
+        }
+
+        [TestMethod]
         public void CoordinateIndexOutOfRangeThrows()
         {
             var point = new CcPoint3d(1, 2, 3);

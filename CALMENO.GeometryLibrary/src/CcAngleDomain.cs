@@ -190,11 +190,13 @@ namespace CALMENO.GeometryLibrary
 			// most one full turn past 2*PI.
 			this._t0 = CcAngle.Correct(_t0);
 			this._t1 = CcAngle.Correct(_t1);
-			// A value equal to 2*PI also wraps, so an end at 2*PI is stored as 0.
+			// A value equal to 2*PI also wraps, so an end at 2*PI is stored as 0, except after a
+			// start of 0, where it keeps the full turn. The end goes first, so a start of 2*PI is
+			// not yet 0 there.
+			if (_t1 >= CcAngle.DoublePI && _t0 != 0)
+				_t1 -= CcAngle.DoublePI;
 			if (_t0 >= CcAngle.DoublePI)
 				_t0 -= CcAngle.DoublePI;
-			if (_t1 >= CcAngle.DoublePI)
-				_t1 -= CcAngle.DoublePI;
 			// The domain always runs from start to end counter-clockwise, so a start past the end
 			// is moved one turn back and T0 may become negative. For example, start 5.0 and end
 			// 1.0 give T0 = 5.0 - 2*PI (about -1.283) and T1 = 1.0.
