@@ -1,4 +1,5 @@
 using CALMENO.GeometryLibrary;
+using CALMENO.GeometryLibrary.RhinoExtensions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using System;
 using System.Collections.Generic;
@@ -255,6 +256,14 @@ namespace CALMENO.GeometryLibrary.UnitTests
         {
             Assert.AreEqual(2 * Math.PI, new CcAngleDomain(0, 2 * Math.PI).Angle, Tol);
             Assert.AreEqual(0.0, new CcAngleDomain(2 * Math.PI, 2 * Math.PI).Angle, Tol);
+        }
+
+        [TestMethod]
+        public void PlaneSetOriginMovesTheCallersPlane()
+        {
+            var plane = Rhino.Geometry.Plane.WorldXY;
+            plane.SetOrigin(new Rhino.Geometry.Point3d(1, 2, 3));
+            Assert.AreEqual(3.0, plane.Origin.Z);
         }
 
         [TestMethod]

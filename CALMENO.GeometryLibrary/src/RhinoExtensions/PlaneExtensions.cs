@@ -148,7 +148,7 @@ namespace CALMENO.GeometryLibrary.RhinoExtensions
     /// </summary>
     /// <param name="plane"></param>
     /// <param name="origin"></param>
-    public static void SetOrigin(this Plane plane, Point3d origin)
+    public static void SetOrigin(this ref Plane plane, Point3d origin)
     {
       plane.Origin = origin;
     }
