@@ -267,6 +267,14 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void Vector3hReverseNegatesTheCallersVector()
+        {
+            var vector = new OpenTK.Vector3h(1f, 2f, 3f);
+            vector.Reverse();
+            Assert.AreEqual(-3f, (float)vector.Z);
+        }
+
+        [TestMethod]
         public void CoordinateIndexOutOfRangeThrows()
         {
             var point = new CcPoint3d(1, 2, 3);

@@ -3,7 +3,7 @@ using OpenTK;
 namespace CALMENO.GeometryLibrary
 {
 	/// <summary>
-	/// Vector3h is a struct passed by value, so these methods change only their own copy.
+	/// Vector3h is a struct, so these methods take it by reference and change the caller's vector.
 	/// </summary>
 	public static class OpenTKExtensions
 	{
@@ -13,9 +13,8 @@ namespace CALMENO.GeometryLibrary
 		/// Reverses (negates) the specified vector.
 		/// </summary>
 		/// <param name="vector">The vector.</param>
-		public static void Negate(this Vector3h vector)
+		public static void Negate(this ref Vector3h vector)
 		{
-			// Changes only a local copy, so the caller's vector is left unchanged.
 			vector.Reverse();
 		}
 
@@ -23,7 +22,7 @@ namespace CALMENO.GeometryLibrary
 		/// Reverses (negates) the specified vector.
 		/// </summary>
 		/// <param name="vector">The vector.</param>
-		public static void Reverse(this Vector3h vector)
+		public static void Reverse(this ref Vector3h vector)
 		{
 			vector.X = new Half(-(float)vector.X);
 			vector.Y = new Half(-(float)vector.Y);
