@@ -281,5 +281,13 @@ namespace CALMENO.GeometryLibrary.UnitTests
             Assert.AreEqual(3.0, point[2]);
             Assert.ThrowsException<Exceptions.CcIndexOutOfRangeException>(() => point[3]);
         }
+
+        [TestMethod]
+        public void EllipticArcFineApproximationKeepsLastPoint()
+        {
+            // 0.3 + 256 * (0.6 / 256) rounds to just past 0.9.
+            var arc = new CcEllipticArc(CcPlane.WorldXY, 2, 1, new CcInterval(0.3, 0.9));
+            Assert.AreEqual(257, arc.Approximate(256)?.Length);
+        }
     }
 }

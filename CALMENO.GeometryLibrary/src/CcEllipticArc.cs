@@ -177,6 +177,9 @@ namespace CALMENO.GeometryLibrary
                 (int i) =>
                 {
                     double angle = curve._angleDomain.T0 + i * angleDiff;
+                    // Rounding can put the last sample just past T1, where PointAt gives Unset.
+                    if (angle > curve._angleDomain.T1)
+                        angle = curve._angleDomain.T1;
                     CcPoint3d pt = curve.PointAt(angle);
                     if (pt.IsValid)
                         cDict.TryAdd(angle, pt);
