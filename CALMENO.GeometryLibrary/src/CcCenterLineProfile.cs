@@ -120,8 +120,8 @@ namespace CALMENO.GeometryLibrary
                     (inner.IsValid) && (outer.IsValid))
                 {
                     // Closing segments run from inner end to outer end and from outer start to
-                    // inner start. This order only joins into a loop if the two offsets run in
-                    // opposite directions.
+                    // inner start. Both offsets run the curve's way, and the segments share their
+                    // end vertices, so sorting the edges joins them into a loop, outer side reversed.
                     CcLineCurve connectEnd = CcLineCurve.Create(inner.VertexAtEnd, outer.VertexAtEnd);
                     CcLineCurve connectStart = CcLineCurve.Create(outer.VertexAtStart, inner.VertexAtStart);
 
