@@ -464,8 +464,8 @@ namespace CALMENO.GeometryLibrary
 
         #region PRIVATE
         /// <summary>
-        /// Returns -1 when any surface is hit on a boundary or not hit at all, so the caller
-        /// discards the ray rather than trusting a parity taken from a partial count.
+        /// Returns -1 when any surface is hit on a boundary, so the caller discards the ray rather
+        /// than trusting a parity taken from a partial count. A surface the ray misses adds 0.
         /// </summary>
         private static int CountIntersections(IEnumerable<CcSurfaceMesh> surfaceMeshes, CcRay testRay, double tolerance, List<CcTriangle> skipTriangles)
         {
