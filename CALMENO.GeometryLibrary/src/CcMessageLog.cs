@@ -1072,8 +1072,8 @@ namespace CALMENO.GeometryLibrary
 
         internal static void ValidatePolylineSelfIntersecting(CcPolyline polyline, bool highlightIntersection)
         {
-            // The self-intersection error is added only when intersection data comes back. A
-            // crossing reported without data adds no error.
+            // SelfIntersects reports a crossing only together with its intersection data, so each
+            // self-intersecting polyline gets the error below.
             if (polyline.SelfIntersects(out var polylineSelfIntersectingData))
             {
                 var error = "Polyline is self intersecting.";
