@@ -468,6 +468,7 @@ namespace WelmeTec
             {
                 // The prototype string is set first, before the individual parameters are written.
                 Material material = CreateMaterial(ID, MaterialType.InterfaceMaterial, "");
+                if (material == null) return;
                 SetValue(material, "Material_Prototype", "CC3DInterface", true, true);
                 SetValue(material, "Normal stiffness K NN", FKnn * 1e6, true, true);
                 SetValue(material, "Tangential stiffness K TT", FKtt * 1e6, true, true);
@@ -751,6 +752,7 @@ namespace WelmeTec
             public void AddMaterial(int ID, string type)
             {
                 Material material = CreateMaterial(ID, MaterialType.Steel, "");
+                if (material == null) return;
                 SetValue(material, "Yield strength Ys", FYield * 1e6, true, true);
                 SetValue(material, "Hardening modulus Hm", FHardening * 1e6, true, true);
                 SetValue(material, "Activate cyclic params", FBauschingerInput, true, true);
@@ -826,6 +828,7 @@ namespace WelmeTec
             public void AddMaterial(int ID, string type)
             {
                 Material material = CreateMaterial(ID, MaterialType.ExtPinSpring, "");
+                if (material == null) return;
                 SetValue(material, "Initial stiffness K", FK * 1e6, true, true);
                 base.AddMaterial(ID, type, material);
             }
