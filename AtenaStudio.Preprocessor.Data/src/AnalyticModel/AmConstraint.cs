@@ -453,11 +453,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                             // DisplacementDirection goes on the slave line instead.
                             if (F2Coefficient != 0)
                             {
-                                stringBuilder.FormatInvariantAppend("dof 2 * {0:" + valuesFormat + "} ", F2Coefficient);
+                                stringBuilder.FormatInvariantAppend("dof 2 * {0:" + valuesFormat + "} ", -1 * F2Coefficient / F1Coefficient);
                             }
                             if (F3Coefficient != 0)
                             {
-                                stringBuilder.FormatInvariantAppend("dof 3 * {0:" + valuesFormat + "} ", F3Coefficient);
+                                stringBuilder.FormatInvariantAppend("dof 3 * {0:" + valuesFormat + "} ", -1 * F3Coefficient / F1Coefficient);
                             }
                             // This call is the plain FormatAppendLine, not the invariant variant
                             // used elsewhere, though the literal holds no format arguments.
@@ -472,11 +472,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         {
                             if (F1Coefficient != 0)
                             {
-                                stringBuilder.FormatInvariantAppend("dof 1 * {0:" + valuesFormat + "} ", F1Coefficient);
+                                stringBuilder.FormatInvariantAppend("dof 1 * {0:" + valuesFormat + "} ", -1 * F1Coefficient / F2Coefficient);
                             }
                             if (F3Coefficient != 0)
                             {
-                                stringBuilder.FormatInvariantAppend("dof 3 * {0:" + valuesFormat + "} ", F3Coefficient);
+                                stringBuilder.FormatInvariantAppend("dof 3 * {0:" + valuesFormat + "} ", -1 * F3Coefficient / F2Coefficient);
                             }
                             stringBuilder.FormatAppendLine("VALUE 0.0");
 
@@ -489,11 +489,11 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         {
                             if (F1Coefficient != 0)
                             {
-                                stringBuilder.FormatInvariantAppend("dof 1 * {0:" + valuesFormat + "} ", F1Coefficient);
+                                stringBuilder.FormatInvariantAppend("dof 1 * {0:" + valuesFormat + "} ", -1 * F1Coefficient / F3Coefficient);
                             }
                             if (F2Coefficient != 0)
                             {
-                                stringBuilder.FormatInvariantAppend("dof 2 * {0:" + valuesFormat + "} ", F2Coefficient);
+                                stringBuilder.FormatInvariantAppend("dof 2 * {0:" + valuesFormat + "} ", -1 * F2Coefficient / F3Coefficient);
                             }
                             stringBuilder.FormatAppendLine("VALUE 0.0");
 

@@ -337,10 +337,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         if (DisplacementDirection == RotationDisplacementDirection.ux)
                         {
                             if (F2Coefficient != 0)
-                                inpString.FormatInvariantAppend("dof 5 * {0:" + format + "} ", F2Coefficient);
+                                inpString.FormatInvariantAppend("dof 5 * {0:" + format + "} ", -1 * F2Coefficient / F1Coefficient);
 
                             if (F3Coefficient != 0)
-                                inpString.FormatInvariantAppend("dof 6 * {0:" + format + "} ", F3Coefficient);
+                                inpString.FormatInvariantAppend("dof 6 * {0:" + format + "} ", -1 * F3Coefficient / F1Coefficient);
 
                             // FormatAppendLine, not the invariant form, is used here. Only the
                             // fixed text "VALUE 0.0" is written.
@@ -350,10 +350,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         else if (DisplacementDirection == RotationDisplacementDirection.uy)
                         {
                             if (F1Coefficient != 0)
-                                inpString.FormatInvariantAppend("dof 4 * {0:" + format + "} ", F1Coefficient);
+                                inpString.FormatInvariantAppend("dof 4 * {0:" + format + "} ", -1 * F1Coefficient / F2Coefficient);
 
                             if (F3Coefficient != 0)
-                                inpString.FormatInvariantAppend("dof 6 * {0:" + format + "} ", F3Coefficient);
+                                inpString.FormatInvariantAppend("dof 6 * {0:" + format + "} ", -1 * F3Coefficient / F2Coefficient);
 
                             inpString.FormatAppendLine("VALUE 0.0");
                             inpString.FormatInvariantAppendLine("      slave node  SELECTION \"{0}{1}\" dof 5 VALUE 0.0", item.SelectionName(CanAssignOnlyToSelection), elTypeStrSurf);
@@ -361,10 +361,10 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                         else if (DisplacementDirection == RotationDisplacementDirection.uz)
                         {
                             if (F1Coefficient != 0)
-                                inpString.FormatInvariantAppend("dof 4 * {0:" + format + "} ", F1Coefficient);
+                                inpString.FormatInvariantAppend("dof 4 * {0:" + format + "} ", -1 * F1Coefficient / F3Coefficient);
 
                             if (F2Coefficient != 0)
-                                inpString.FormatInvariantAppend("dof 5 * {0:" + format + "} ", F2Coefficient);
+                                inpString.FormatInvariantAppend("dof 5 * {0:" + format + "} ", -1 * F2Coefficient / F3Coefficient);
 
                             inpString.FormatAppendLine("VALUE 0.0");
                             inpString.FormatInvariantAppendLine("      slave node  SELECTION \"{0}{1}\" dof 6 VALUE 0.0", item.SelectionName(CanAssignOnlyToSelection), elTypeStrSurf);

@@ -135,6 +135,20 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void InclinedPlaneSupport_WithSlaveY_WritesThePlaneOfSlaveX()
+        {
+            // Vector (1, 2, 0): slave ux writes ux = 2 uy, so slave uy writes uy = 0.5 ux.
+            AmCondition support = createAndAssign(ConditionSubject.Point, "Supports", ConditionType.Constraint, "points", 1, vm =>
+            {
+                vm.Constraint.SelectedCoordinateSystem = BcCoordinateSystem.InclinedPlane;
+                vm.Constraint.Vector_Y = 2;
+                vm.Constraint.SelectedDisplacement = DisplacementDirection.uy;
+            });
+
+            StringAssert.Contains(support.InpString(), "dof 1 * 0.5 VALUE 0.0");
+        }
+
+        [TestMethod]
         public void UniversalForce_OnAPoint_DefinesTheSelectionsItNames()
         {
             createAndAssign(ConditionSubject.Point, "Forces", ConditionType.LoadForceUniversally, "points", 1,
