@@ -124,9 +124,12 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
 
             this.BarEnd = cable.BarEnd;
 
+            this.IsActiveDependencyFunctions = cable.IsActiveDependencyFunctions;
             this.IsActiveTemperature = cable.IsActiveTemperature;
             this.IsActiveCorrosion = cable.IsActiveCorrosion;
             this.IsActiveLocation = cable.IsActiveLocation;
+            this.IsActiveAging = cable.IsActiveAging;
+            this.IsActiveRadiation = cable.IsActiveRadiation;
 
             this._reinforcementPerimeter = cable.ReinforcementPerimeter;
             this.ReinforcementPerimeterUnit = cable.ReinforcementPerimeterUnit;

@@ -71,6 +71,20 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void CopiedBondedBarWithAging_WritesItsAgingFunction()
+        {
+            // A bonded bar with aging switched on, copied (as the Copy button of its table) onto
+            // the second line.
+            string inp = TaskInpAndRun.writeInp(barsInBox(
+                "elementTypeEdit(name = \"Bar 1\", parameter = \"ReBondType\", value = \"Bond\")\n" +
+                "elementGeometryEdit(name = \"Bar 1\", parameter = \"IsActiveAging\", value = \"True\")\n" +
+                "elementTypeCopy(name = \"Bar 1\", newName = \"Bar 2\")"));
+
+            var bar = DataCenter.Instance.ElementTypes.Single(t => t.Name == "Bar 2");
+            StringAssert.Matches(inp, new Regex($@"GEOMETRY ID {bar.GeometryInpId} NAME ""RE #{bar.Id} Bar 2""[^;]*FUNCTION AGING "));
+        }
+
+        [TestMethod]
         public void NamedBeamShellContact_WritesItsRowsDistance()
         {
             // A row of Project settings > Fixed beam-shell contacts, and a beam-to-solid contact
