@@ -28,7 +28,7 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
 			: base( geometry, material ) {}
 
 		public ShellSolidLayer( ShellSolidLayer layer )
-			: base( layer ) {}
+			: base( layer ) { _thickness = layer.Thickness; }
 
 		public override ShellLayer CreateClone( CloneTypes type )
 		{
