@@ -330,6 +330,13 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
                     split = SortTrianglesSpatialMedian(node, axis);
                     pos = node.Box.Center[axis];
 
+                    // A midpoint that leaves every item on one side would give an empty child, so
+                    // the object median is used instead.
+                    if (split == node.Last || split == node.First - 1)
+                    {
+                        split = SortTrianglesObjectMedian(node, axis);
+                    }
+
                     break;
                 case CcBvhSplitType.ObjectMedian:
                     split = SortTrianglesObjectMedian(node, axis);

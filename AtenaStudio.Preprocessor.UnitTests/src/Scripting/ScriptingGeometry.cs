@@ -437,5 +437,28 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(1.0, end.X, 1e-9);
             Assert.AreEqual(2.0, end.Y, 1e-9);
         }
+
+        /// <summary>
+        /// Every item centre lies below the midpoint of the BVH box (a long triangle and 29 short
+        /// lines at its narrow end), yet the spatial median split gives two children with items.
+        /// </summary>
+        [TestMethod]
+        public void BvhSpatialMedianWithAllCentresBelowMidpoint()
+        {
+            var script = new StringBuilder();
+            script.AppendLine("line(startPoint = [0, 0, 0], endPoint = [10, 0, 0]) # id = 1");
+            script.AppendLine("line(startPoint = 2, endPoint = [0, 1, 0]) # id = 2");
+            script.AppendLine("line(startPoint = 3, endPoint = 1) # id = 3");
+            script.AppendLine("surfaceByEdges(edges = [1, 2, 3]) # id = 1");
+            for (int i = 0; i < 29; i++)
+                script.AppendLine(FormattableString.Invariant($"line(startPoint = [0, {2 + i / 10.0}, 0], endPoint = [0.1, {2 + i / 10.0}, 0])"));
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            var leafs = new[] { new GmBvhLeaf(DataCenter.Instance.GmSurfaces[1]) }
+                .Concat(DataCenter.Instance.GmCurves.Where(c => c.Id > 3).Select(c => new GmBvhLeaf(c))).ToArray();
+            var root = (CcBvhInteriorNode)new GmBvh(leafs, CcBvhSplitType.SpatialMedian).Root;
+
+            Assert.IsTrue(root.Front.Count() > 0 && root.Back.Count() > 0);
+        }
     }
 }
