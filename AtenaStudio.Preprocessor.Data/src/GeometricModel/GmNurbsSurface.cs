@@ -479,17 +479,17 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 							{
 								CcSimpleCurve curve = sortedCurves[ j ];
 								_ = curveOrients[ j ];
-								// A match found without regard to orientation keeps the edge's own
-								// orientation. A match found only when orientation is considered
+								// A match in the edge's own direction keeps the edge's orientation. A
+								// match found only when orientation is ignored runs the other way and
 								// gets the opposite flag.
-								if ( curve.IsGeometricallySameAs( boundaryCurve, ignoreOrientation: true ) )
+								if ( curve.IsGeometricallySameAs( boundaryCurve, ignoreOrientation: false ) )
 								{
 									CcNurbsSurface.ReplaceOuterBoundaryEdge( curve, i, boundaryCurveOrientation );
 									found = true;
 									break;
 								}
 
-								if ( curve.IsGeometricallySameAs( boundaryCurve, ignoreOrientation: false ) )
+								if ( curve.IsGeometricallySameAs( boundaryCurve, ignoreOrientation: true ) )
 								{
 									CcNurbsSurface.ReplaceOuterBoundaryEdge( curve, i, !boundaryCurveOrientation );
 									found = true;

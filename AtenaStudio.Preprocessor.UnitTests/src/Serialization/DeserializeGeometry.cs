@@ -347,6 +347,81 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
         }
 
         /// <summary>
+        /// A flat NURBS surface whose boundary curve 3 runs against the generated edge it replaces.
+        /// The edge must take the opposite orientation, so the loop still runs end to start.
+        /// </summary>
+        [TestMethod]
+        public void DeserializeNurbsSurfaceWithReversedBoundaryCurve()
+        {
+            var sb = new System.Text.StringBuilder();
+            sb.AppendLine(@"<Data>
+    <Geometry>
+      <Points>
+        <Point Id=""1"" Flag=""1"" Layer=""1"" XYZ=""0, 0, 0"" Curves=""1, 4"" />
+        <Point Id=""2"" Flag=""1"" Layer=""1"" XYZ=""1, 0, 0"" Curves=""1, 2"" />
+        <Point Id=""3"" Flag=""1"" Layer=""1"" XYZ=""1, 1, 0"" Curves=""2, 3"" />
+        <Point Id=""4"" Flag=""1"" Layer=""1"" XYZ=""0, 1, 0"" Curves=""3, 4"" />
+      </Points>
+      <Curves>
+        <NurbsCurve Id=""1"" Flag=""1"" Layer=""1"" S=""1"" E=""2"" Surfaces=""1"" Degree=""1"">
+          <Knots Values=""0, 1"" />
+          <ControlPoints>
+            <ControlPoint X=""0"" Y=""0"" Z=""0"" Weight=""1"" />
+            <ControlPoint X=""1"" Y=""0"" Z=""0"" Weight=""1"" />
+          </ControlPoints>
+        </NurbsCurve>
+        <NurbsCurve Id=""2"" Flag=""1"" Layer=""1"" S=""2"" E=""3"" Surfaces=""1"" Degree=""1"">
+          <Knots Values=""0, 1"" />
+          <ControlPoints>
+            <ControlPoint X=""1"" Y=""0"" Z=""0"" Weight=""1"" />
+            <ControlPoint X=""1"" Y=""1"" Z=""0"" Weight=""1"" />
+          </ControlPoints>
+        </NurbsCurve>
+        <NurbsCurve Id=""3"" Flag=""1"" Layer=""1"" S=""3"" E=""4"" Surfaces=""1"" Degree=""1"">
+          <Knots Values=""0, 1"" />
+          <ControlPoints>
+            <ControlPoint X=""1"" Y=""1"" Z=""0"" Weight=""1"" />
+            <ControlPoint X=""0"" Y=""1"" Z=""0"" Weight=""1"" />
+          </ControlPoints>
+        </NurbsCurve>
+        <NurbsCurve Id=""4"" Flag=""1"" Layer=""1"" S=""1"" E=""4"" Surfaces=""1"" Degree=""1"">
+          <Knots Values=""0, 1"" />
+          <ControlPoints>
+            <ControlPoint X=""0"" Y=""0"" Z=""0"" Weight=""1"" />
+            <ControlPoint X=""0"" Y=""1"" Z=""0"" Weight=""1"" />
+          </ControlPoints>
+        </NurbsCurve>
+      </Curves>
+      <Surfaces>
+        <NurbsSurface Id=""1"" Flag=""1"" Layer=""1"" OuterBoundaryEdges=""1, 2, 3, 4"" IsRational=""False"" OrderU=""2"" OrderV=""2"" ControlPointsCountU=""2"" ControlPointsCountV=""2"">
+          <ControlPoints>
+            <ControlPoint X=""0"" Y=""0"" Z=""0"" Weight=""1"" />
+            <ControlPoint X=""1"" Y=""0"" Z=""0"" Weight=""1"" />
+            <ControlPoint X=""0"" Y=""1"" Z=""0"" Weight=""1"" />
+            <ControlPoint X=""1"" Y=""1"" Z=""0"" Weight=""1"" />
+          </ControlPoints>
+          <KnotsU Values=""0, 1"" />
+          <KnotsV Values=""0, 1"" />
+        </NurbsSurface>
+      </Surfaces>
+    </Geometry>
+    <Layers>
+      <Layer Id=""1"" Name=""Layer 1"" Flag=""1"" OrderIndex=""1"" IsTransparent=""False"" Color=""#FF808080"" IsActive=""True"" Points=""1, 2, 3, 4"" Curves=""1, 2, 3, 4"" Surfaces=""1"" />
+    </Layers>
+ </Data>");
+            DeserializeHelper.DeserializeSerializeDeserialize(sb);
+
+            var boundary = DataCenter.Instance.GmSurfaces[1].CcSurface.SurfaceBrep.OuterBoundary;
+            for (int i = 0; i < 4; i++)
+            {
+                int next = (i + 1) % 4;
+                var end = boundary.EdgesOrientations[i] ? boundary.Edges[i].PointAtEnd : boundary.Edges[i].PointAtStart;
+                var start = boundary.EdgesOrientations[next] ? boundary.Edges[next].PointAtStart : boundary.Edges[next].PointAtEnd;
+                Assert.IsTrue(end.DistanceTo(start) < 1e-9);
+            }
+        }
+
+        /// <summary>
         /// Points, a curve and points again fixed to the mesh of a surface, a curve and a solid.
         /// The FixedToMesh attribute names the target by a type prefix and an Id ("Srf-1", "C-6",
         /// "Sld-1"). The links must be rebuilt in both directions after the reload.
