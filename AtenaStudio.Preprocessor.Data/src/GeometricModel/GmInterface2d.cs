@@ -372,9 +372,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			if (crossLink && (FirstCurve != null))
 			{
 				CcInterface2d.ReplaceFirstGeometry(curve.CcCurve);
-				// Runs after LoadLinksFromCcGeometry would have, but uses the old FirstCurve,
-				// which is still set here.
-				FirstCurve.SetParentInterface(this, false, stamp);
+				(curve as GmSimpleCurve).SetParentInterface(this, false, stamp);
 				LoadLinksFromCcGeometry();
 			}
 		}
@@ -389,7 +387,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 			if (crossLink && (SecondCurve != null))
 			{
 				CcInterface2d.ReplaceSecondGeometry(curve.CcCurve);
-				SecondCurve.SetParentInterface(this, false, stamp);
+				(curve as GmSimpleCurve).SetParentInterface(this, false, stamp);
 				LoadLinksFromCcGeometry();
 			}
 		}

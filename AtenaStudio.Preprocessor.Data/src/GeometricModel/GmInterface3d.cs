@@ -527,9 +527,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (crossLink && FirstSurface != null)
             {
                 CcInterface3d.ReplaceFirstGeometry(surface.CcSurface);
-                // The parent link is set on the surface that was current before the replacement;
-                // the given surface is picked up only when LoadLinksFromCcGeometry runs next.
-                FirstSurface.SetParentInterface(this, false, stamp);
+                surface.SetParentInterface(this, false, stamp);
 
                 LoadLinksFromCcGeometry();
             }
@@ -551,7 +549,7 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
             if (crossLink && SecondSurface != null)
             {
                 CcInterface3d.ReplaceSecondGeometry(surface.CcSurface);
-                SecondSurface.SetParentInterface(this, false, stamp);
+                surface.SetParentInterface(this, false, stamp);
 
                 LoadLinksFromCcGeometry();
             }

@@ -257,6 +257,33 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(1, DataCenter.Instance.GmInterfaces2d.Count);
         }
 
+        /// <summary>
+        /// A curve set as the first curve of an interface with crossLink gets that interface as
+        /// its parent.
+        /// </summary>
+        [TestMethod]
+        public void SetFirstCurveOfInterface2dLinksNewCurve()
+        {
+            var script = new StringBuilder();
+            script.AppendLine("line(startPoint = [1.7, -1.9, 0], endPoint = [0.6, -2.1, 0]) # id = 1");
+            script.AppendLine("line(startPoint = 2, endPoint = [0.4, 0.1, 0]) # id = 2");
+            script.AppendLine("line(startPoint = 3, endPoint = [1.7, 0.5, 0]) # id = 3");
+            script.AppendLine("line(startPoint = 4, endPoint = 1) # id = 4");
+            script.AppendLine("line(startPoint = 1, endPoint = [3.4, -0.8, 0]) # id = 5");
+            script.AppendLine("line(startPoint = 5, endPoint = 4) # id = 6");
+            script.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4]) # id = 1");
+            script.AppendLine("surfaceByEdges(edges = [5, 6, 4]) # id = 2");
+            script.AppendLine("interface2d(curves = 4)");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            GmInterface2d interface2d = DataCenter.Instance.GmInterfaces2d[1];
+            var curve = (GmSimpleCurve)DataCenter.Instance.GmCurves[1];
+            interface2d.SetFirstCurve(curve, true);
+
+            Assert.AreSame(curve, interface2d.FirstCurve);
+            Assert.AreSame(interface2d, curve.ParentInterface);
+        }
+
         #endregion
         #region Interfaces (3d)
 
