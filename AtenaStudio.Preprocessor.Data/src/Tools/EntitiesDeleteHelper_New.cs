@@ -593,7 +593,6 @@ namespace AtenaStudio.Preprocessor.Data.Tools
         /// Picks the geometry that becomes invalid when the space type changes. That is any point,
         /// curve or surface whose mesh is not allowed in the target space. Curves on a deleted
         /// point go too, and so do surfaces whose outer boundary has a deleted curve.
-        /// originSpaceType is not used.
         /// </summary>
         public static EntitiesGroup GetGeometryToDelete(SpaceType originSpaceType, SpaceType targetSpaceType)
         {
@@ -625,9 +624,9 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                     return false;
                 })
                 .ToList();
-            // When switching to DoubleDimension or TripleDimension, every solid and every 2D and
-            // 3D interface is marked, whatever its own mesh.
-            if (targetSpaceType == SpaceType.Atena2D || targetSpaceType == SpaceType.Atena3D)
+            // When switching from another space type to 2D or axisymmetric, every solid and every
+            // 2D and 3D interface is marked, whatever its own mesh.
+            if (originSpaceType != targetSpaceType && (targetSpaceType == SpaceType.Atena2D || targetSpaceType == SpaceType.Axisymmetric))
             {
                 group.Solids = DataCenter.Instance.GmSolids.Values.ToList();
                 group.Interfaces2d = DataCenter.Instance.GmInterfaces2d.Values.ToList();

@@ -7,6 +7,8 @@ using AtenaStudio.Preprocessor.Data.Storage;
 using AtenaStudio.Preprocessor.Data.GeometricModel;
 using AtenaStudio.Preprocessor.Data.AnalyticModel;
 using AtenaStudio.Preprocessor.Data;
+using AtenaStudio.Preprocessor.Data.Tools;
+using AtenaStudio.Preprocessor.Settings;
 
 namespace AtenaStudio.Preprocessor.UnitTests.Scripting
 {
@@ -386,6 +388,48 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(int2.SecondSurface, DataCenter.Instance.GmSurfaces[9]);
             ScriptingCommon.UndoLastAndAsserts(true);
             #endregion
+        }
+
+        /// <summary>
+        /// A change that stays in 3D (only the analysis type changes) marks no solid for deletion.
+        /// </summary>
+        [TestMethod]
+        public void SpaceTypeStaying3d_MarksNoSolidToDelete()
+        {
+            var script = new StringBuilder();
+            script.AppendLine("line(startPoint = [1, -1, 0], endPoint = [0, -1, 0]) # id = 1");
+            script.AppendLine("line(startPoint = 2, endPoint = [0, 0, 0]) # id = 2");
+            script.AppendLine("line(startPoint = 3, endPoint = [1, 0, 0]) # id = 3");
+            script.AppendLine("line(startPoint = 4, endPoint = 1) # id = 4");
+            script.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4]) # id = 1");
+            script.AppendLine("translate(startPoint = [0, 0, 0], endPoint = [0, 0, 1], copies = 1, collapse = \"True\", extrude = \"True\", keepParametric = \"True\", createSurfaces = \"True\", createSolids = \"True\", surfaces = [1])");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            Assert.AreEqual(1, DataCenter.Instance.GmSolids.Count);
+            Assert.AreEqual(0, EntitiesDeleteHelper_New.GetGeometryToDelete(SpaceType.Atena3D, SpaceType.Atena3D).SolidsCount);
+        }
+
+        /// <summary>
+        /// A change that stays in 2D (only the analysis type changes) marks no 2D interface for
+        /// deletion.
+        /// </summary>
+        [TestMethod]
+        public void SpaceTypeStaying2d_MarksNoInterface2dToDelete()
+        {
+            var script = new StringBuilder();
+            script.AppendLine("line(startPoint = [1, -1, 0], endPoint = [0, -1, 0]) # id = 1");
+            script.AppendLine("line(startPoint = 2, endPoint = [0, 0, 0]) # id = 2");
+            script.AppendLine("line(startPoint = 3, endPoint = [1, 0, 0]) # id = 3");
+            script.AppendLine("line(startPoint = 4, endPoint = 1) # id = 4");
+            script.AppendLine("line(startPoint = 1, endPoint = [2, 0, 0]) # id = 5");
+            script.AppendLine("line(startPoint = 5, endPoint = 4) # id = 6");
+            script.AppendLine("surfaceByEdges(edges = [1, 2, 3, 4]) # id = 1");
+            script.AppendLine("surfaceByEdges(edges = [5, 6, 4]) # id = 2");
+            script.AppendLine("interface2d(curves = 4)");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            Assert.AreEqual(1, DataCenter.Instance.GmInterfaces2d.Count);
+            Assert.AreEqual(0, EntitiesDeleteHelper_New.GetGeometryToDelete(SpaceType.Atena2D, SpaceType.Atena2D).Interfaces2dCount);
         }
 
         #endregion
