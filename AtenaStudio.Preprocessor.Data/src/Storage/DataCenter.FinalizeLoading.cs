@@ -38,6 +38,11 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             TopologyModifier.SubdivideAllClosedCurvesToTwoParts(null);
             EntitiesDeleteHelper_New.DeleteInvalidGeometry();
 
+            // Captured before the cleanup below and the flags are cleared; it decides below
+            // whether interfaces are made extrudable (not after a materials-only import, which
+            // brings no geometry).
+            var wasImporting = ActiveState.Importing && ActiveState.Log?.LogType != LogType.GIDmaterialsImport;
+
             // delete unused entities after importing
             if (ActiveState.Log != null && ActiveState.Log.LogType != LogType.GeometryControl && ActiveState.Log.LogType != LogType.GeometryRepair && ActiveState.Log.LogType != LogType.GIDmaterialsImport && ActiveState.Importing)
             {
@@ -72,7 +77,7 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 }
 
                 // Importing is cleared before the deletions run, so the delete helper works in
-                // normal mode; this also makes wasImporting below false on this path.
+                // normal mode.
                 ActiveState.Importing = false;
 
                 // Solution parameters are collected only after the load cases are deleted, so
@@ -122,9 +127,6 @@ namespace AtenaStudio.Preprocessor.Data.Storage
 
             #endregion
 
-            // Captured before the flags are cleared; it decides below whether interfaces are made
-            // extrudable (not after a materials-only import, which brings no geometry).
-            var wasImporting = ActiveState.Importing && ActiveState.Log?.LogType != LogType.GIDmaterialsImport;
             ActiveState.Importing = false;
             ActiveState.Deserializing = false;
             ActiveState.DeserializingImportingWorker = null;
@@ -189,8 +191,6 @@ namespace AtenaStudio.Preprocessor.Data.Storage
             
             UpdateAllLinkIds();
 
-            // Runs only when the earlier cleanup branch did not clear Importing, because that
-            // branch sets it to false before this value is read.
             if (wasImporting)
             {
                 TopologyModifier.MakeExtrudable(null, Instance.GmInterfaces3d, null, out List<GmObject> fixedInterfaces3d, out List<GmObject> unfixedInterfaces3d, out List<GmObject> alreadyExtrudableInterfaces3d, out string idString);

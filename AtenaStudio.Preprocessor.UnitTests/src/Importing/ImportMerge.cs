@@ -77,6 +77,29 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         }
 
         [TestMethod]
+        public void Import_ChecksTheProjects3dInterfacesExtrudable()
+        {
+            ScriptExecuteCommand.Instance.Execute(string.Join("\n",
+                "line(startPoint = [1.5, -1.5, 0], endPoint = [0.5, -1.5, 0])",
+                "line(startPoint = 2, endPoint = [0.5, -0.5, 0])",
+                "line(startPoint = 3, endPoint = [1.5, -0.5, 0])",
+                "line(startPoint = 4, endPoint = 1)",
+                "line(startPoint = 1, endPoint = [1.5, -2, 0])",
+                "line(startPoint = 5, endPoint = [0.5, -2, 0])",
+                "line(startPoint = 6, endPoint = 2)",
+                "surfaceByEdges(edges = [6, 7, 1, 5])",
+                "surfaceByEdges(edges = [1, 2, 3, 4])",
+                "translate(startPoint = [0, -0.3, 0.3], endPoint = [0, -0.3, 1], copies = 1, collapse = \"True\", extrude = \"True\", keepParametric = \"True\", createSurfaces = \"True\", createSolids = \"True\", surfaces = [2, 1])",
+                "interface3d(surfaces = 4)"));
+            Assert.AreEqual(1, DataCenter.Instance.GmInterfaces3d.Count);
+
+            importDxf(null);
+
+            Assert.IsTrue(LoggingCenter.Instance.DxfImportLogs.Last().Records.Any(r => r.ShortMessage.Contains("interfaces 3d")),
+                "The import reports its extrudable check of the 3D interface.");
+        }
+
+        [TestMethod]
         public void PointCreated_ThenImport_Undo_NextTwoPointsAreCreated()
         {
             PointsCreateCommand.Instance.CurrentPoint.SetLocation(new CcPoint3d(5, 5, 0));
