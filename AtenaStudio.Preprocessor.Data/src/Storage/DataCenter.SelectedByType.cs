@@ -116,9 +116,9 @@ namespace AtenaStudio.Preprocessor.Data.Storage
                 case EntityDataTypes.GmNurbsCurve: return SelectedGmCurves.OfType<GmNurbsCurve>();
                 //Geometria - powierzchnie
                 case EntityDataTypes.GmSurface: return SelectedGmSurfaces;
-                case EntityDataTypes.GmPlanarSurface: return SelectedGmSurfaces;
+                case EntityDataTypes.GmPlanarSurface: return SelectedGmSurfaces.OfType<GmPlanarSurface>();
                 case EntityDataTypes.GmPolygonalSurface: return SelectedGmSurfaces.OfType<GmPolygonalSurface>();
-                case EntityDataTypes.GmTrimSurface: return SelectedGmSurfaces;
+                case EntityDataTypes.GmTrimSurface: return SelectedGmSurfaces.OfType<GmTrimSurface>();
                 case EntityDataTypes.GmRuledSurface: return SelectedGmSurfaces.OfType<GmRuledSurface>();
                 // Geometria - bryły
                 case EntityDataTypes.GmSolid: return SelectedGmSolids;

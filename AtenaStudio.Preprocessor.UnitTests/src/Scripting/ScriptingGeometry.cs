@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using AtenaStudio.Preprocessor.Base;
 using AtenaStudio.Preprocessor.Common;
+using AtenaStudio.Preprocessor.Collections;
 using AtenaStudio.Preprocessor.Commands;
 using AtenaStudio.Preprocessor.UnitTests.Common;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
@@ -459,6 +460,19 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             var root = (CcBvhInteriorNode)new GmBvh(leafs, CcBvhSplitType.SpatialMedian).Root;
 
             Assert.IsTrue(root.Front.Count() > 0 && root.Back.Count() > 0);
+        }
+
+        /// <summary>
+        /// Asking the selection for planar surfaces leaves a selected circular surface out.
+        /// </summary>
+        [TestMethod]
+        public void SelectedPlanarSurfaces_LeaveOutACircularSurface()
+        {
+            ScriptExecuteCommand.Instance.Execute("circularArc(method = \"StartInteriorEnd\", startPoint = [0, 0.5, 0], interiorPoint = [-1.5, 0.5, 0], endPoint = [-1.5, -0.5, 0], createCircle = \"True\", createCircularSurface = \"True\")");
+            DataCenter.Instance.SelectAllGmObjects();
+
+            Assert.IsInstanceOfType(DataCenter.Instance.SelectedGmSurfaces.Single(), typeof(GmCircularSurface));
+            Assert.AreEqual(0, DataCenter.Instance.GetSelectedObjects(EntityDataTypes.GmPlanarSurface).Count());
         }
     }
 }
