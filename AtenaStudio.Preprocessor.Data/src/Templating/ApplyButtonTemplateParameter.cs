@@ -177,8 +177,8 @@ namespace AtenaStudio.Preprocessor.Data.Templating
         /// </summary>
         public bool ExecuteApplyFunction(int row, int col)
         {
-            // A null script means no apply function is set or this is the commit stage with no
-            // group, so nothing runs and false is returned.
+            // A null script means no apply function is set, so nothing runs and false is
+            // returned.
             var applyScript = GetApplyScript(row, col);
 
             if (applyScript != null)
