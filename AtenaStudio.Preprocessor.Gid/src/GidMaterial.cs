@@ -1062,9 +1062,7 @@ namespace AtenaStudio.Preprocessor.Gid
                     }
                 }
             }
-            // This checks the literal "SBETA", while PrototypeMap produces "CCSBETAMaterial". The
-            // block therefore runs only for a template whose prototype is exactly "SBETA".
-            if (material.Prototype == "SBETA")
+            if (material.Prototype == "CCSBETAMaterial")
             {
                 if (DataFromFile.TryGetValue("Tension_Strength-FT", out string fc))
                 {

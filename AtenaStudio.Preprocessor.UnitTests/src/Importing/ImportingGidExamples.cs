@@ -177,6 +177,34 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         }
 
         /// <summary>
+        /// GiD > Only materials: an SBETA concrete gets its SBETA parameters from the file.
+        /// </summary>
+        [TestMethod]
+        public void ImportMaterials_SbetaConcrete_GetsItsSbetaParameters()
+        {
+            string matFile = Path.Combine(Path.GetTempPath(), "ImportingGidSbeta.mat");
+            File.WriteAllLines(matFile, new[]
+            {
+                "NUMBER: 1 MATERIAL: Sbeta",
+                "QUESTION: Material_Prototype",
+                "VALUE: CCSBETAMaterial",
+                "QUESTION: Compressive_to_Cracks-COMPRED",
+                "VALUE: 0.65",
+                "END MATERIAL",
+            });
+            LoggingCenter.Instance.Clear();
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.GIDmaterialsImport);
+
+            var importer = new GidImporterManager(ActiveState.Log);
+            importer.SetPath(matFile);
+            importer.BackgroundWorker_DoWork(null, new DoWorkEventArgs("oneFile"));
+            File.Delete(matFile);
+
+            var material = DataCenter.Instance.Materials.Single(m => m.Name == "Sbeta");
+            Assert.AreEqual(0.65, (double)material.Parameters["Compressive to cracks COMPRED"].GetValue(), 1e-9);
+        }
+
+        /// <summary>
         /// GiD > Only materials: a 3D beam whose base material is not in the file still gets its
         /// element type.
         /// </summary>
