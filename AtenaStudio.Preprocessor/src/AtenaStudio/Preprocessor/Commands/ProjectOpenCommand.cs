@@ -216,15 +216,29 @@ namespace AtenaStudio.Preprocessor.Commands
 
             // Runs on the thread that started the worker. When opening, the project file is parsed
             // a second time here so the window layout can be restored on the UI thread. A file
-            // without a root "Project" element keeps the current layout.
+            // without a root "Project" element keeps the current layout, and so does a file that
+            // cannot be read, whose error the load has logged. Such a file, or an open the user
+            // cancelled, is not recorded as opened.
             worker.RunWorkerCompleted += (s, e) =>
             {
+                Boolean opened = !import && !e.Cancelled;
                 if(!import)
                 {
-                    XElement projectElement = XDocument.Load(projectFileNameToOpenOrImport, LoadOptions.SetLineInfo).Element("Project");
+                    XElement projectElement = null;
+                    try
+                    {
+                        projectElement = XDocument.Load(projectFileNameToOpenOrImport, LoadOptions.SetLineInfo).Element("Project");
+                    }
+                    catch (Exception)
+                    {
+                    }
                     if (projectElement != null)
                     {
                         PreWindowManager.Instance.LoadLayout(projectElement);
+                    }
+                    else
+                    {
+                        opened = false;
                     }
                 }
 
@@ -296,7 +310,8 @@ namespace AtenaStudio.Preprocessor.Commands
                 if(!import)
                 {
                     AnalysisType analysisType = PreProject.Instance.AnalysisType;
-                    DataCenter.Instance.RecentProjects.Add(projectFileNameToOpenOrImport, analysisType);
+                    if (opened)
+                        DataCenter.Instance.RecentProjects.Add(projectFileNameToOpenOrImport, analysisType);
                     ProjectAutoSaveUSViewModel.RestartOrStopAutoSave();
                     
                     PreWindowManager.Instance.SaveRecentProjects();
