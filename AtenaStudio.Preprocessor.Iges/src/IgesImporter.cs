@@ -84,6 +84,11 @@ namespace AtenaStudio.Preprocessor.Iges
             // Import Iges according to specification
 
             load(e);
+            // A cancelled import adds nothing to the project.
+            if (e.Cancel)
+            {
+                return;
+            }
 
             // Performs basic validation of import mesh model.
             validate();
@@ -118,7 +123,7 @@ namespace AtenaStudio.Preprocessor.Iges
                     while ((line = reader.ReadLine()) != null)
                     {
                         // Cancellation is checked before each line. It leaves a partly loaded
-                        // model, and validate and convert still run on it.
+                        // model, which validate and convert then skip.
                         if (ActiveState.DeserializingImportingWorker != null && ActiveState.DeserializingImportingWorker.CancellationPending)
                         {
                             args.Cancel = true;

@@ -134,6 +134,45 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
             Assert.AreEqual(1.0, point.Y, 1e-12);
         }
 
+        /// <summary>
+        /// Cancel pressed once the first of two points is read: the import adds no point.
+        /// </summary>
+        [TestMethod]
+        public void Import_CancelledWhileLoading_AddsNothing()
+        {
+            string filePath = Path.Combine(Path.GetTempPath(), "ImportingIgesCancelled.igs");
+            File.WriteAllLines(filePath, new[]
+            {
+                "Two points".PadRight(72) + "S      1",
+                "1H,,1H;;".PadRight(72) + "G      1",
+                "     116       1       0       0       0       0       0       000000000D      1",
+                "     116       0       0       1       0                               0D      2",
+                "     116       2       0       0       0       0       0       000000000D      3",
+                "     116       0       0       1       0                               0D      4",
+                "116,1.,0.,0.;".PadRight(64) + "       1P      1",
+                "116,2.,0.,0.;".PadRight(64) + "       3P      2",
+                "S      1G      1D      4P      2".PadRight(72) + "T      1",
+            });
+            Data.Storage.DataCenter.Instance.Clear(true, true);
+            Settings.ActiveState.Log = Logging.LoggingCenter.Instance.CreateLog(Logging.LogType.IgesImport, null);
+            var importer = new Iges.IgesImporter(Settings.ActiveState.Log);
+            importer.SetPath(filePath);
+            // The progress reaches 7 when the first point's parameter line has been read.
+            System.ComponentModel.PropertyChangedEventHandler cancel = (s, a) =>
+            {
+                if (a.PropertyName == "Value" && Messaging.ProgressReporterController.Instance.Value == 7)
+                    importer.BackgroundWorker.CancelAsync();
+            };
+            Messaging.ProgressReporterController.Instance.PropertyChanged += cancel;
+            var e = new System.ComponentModel.DoWorkEventArgs("");
+            importer.BackgroundWorker_DoWork(null, e);
+            Messaging.ProgressReporterController.Instance.PropertyChanged -= cancel;
+            File.Delete(filePath);
+
+            Assert.IsTrue(e.Cancel);
+            Assert.AreEqual(0, Data.Storage.DataCenter.Instance.GmPoints.Count);
+        }
+
         [TestMethod]
         public void Import_Cube()
         {
