@@ -34,9 +34,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes
         {
             get
             {
-                // Unlike curve types, a solid reinforcement type needs a material that is not a
-                // reinforcement material, for example the surrounding matrix material.
-                return _material != null && !(_material is ReinforcementMaterial);
+                // As for curve types, a solid reinforcement type needs a reinforcement material.
+                return _material != null && _material is ReinforcementMaterial;
             }
         }
     }
