@@ -1271,8 +1271,8 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
         }
 
         /// <summary>
-        /// Copying to a truss transfers only the area and its unit. Radiation functions are not
-        /// copied to another cable.
+        /// Copying to a truss transfers only the area and its unit. Radiation functions and their
+        /// switch are not copied to another cable.
         /// </summary>
         public override void CopyPropertiesTo(ElementGeometry elGeometry) {
             base.CopyPropertiesTo(elGeometry);
@@ -1302,6 +1302,11 @@ namespace AtenaStudio.Preprocessor.Data.ElementTypes {
                 (elGeometry as GeometryCable).FunctionForCorrosion = this.FunctionForCorrosion;
                 (elGeometry as GeometryCable).FunctionForLocation = this.FunctionForLocation;
                 (elGeometry as GeometryCable).FunctionForAging = this.FunctionForAging;
+                (elGeometry as GeometryCable).IsActiveDependencyFunctions = this.IsActiveDependencyFunctions;
+                (elGeometry as GeometryCable).IsActiveTemperature = this.IsActiveTemperature;
+                (elGeometry as GeometryCable).IsActiveCorrosion = this.IsActiveCorrosion;
+                (elGeometry as GeometryCable).IsActiveLocation = this.IsActiveLocation;
+                (elGeometry as GeometryCable).IsActiveAging = this.IsActiveAging;
 
                 (elGeometry as GeometryCable)._reinforcementPerimeter = this.ReinforcementPerimeter;
                 (elGeometry as GeometryCable).ReinforcementPerimeterUnit = this.ReinforcementPerimeterUnit;

@@ -85,6 +85,19 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void BondedBarWithAging_KeepsItAfterItsBondTypeChanges()
+        {
+            // Changing the bond type makes a new geometry, which takes the old one's properties.
+            string inp = TaskInpAndRun.writeInp(barsInBox(
+                "elementTypeEdit(name = \"Bar 1\", parameter = \"ReBondType\", value = \"Bond\")\n" +
+                "elementGeometryEdit(name = \"Bar 1\", parameter = \"IsActiveAging\", value = \"True\")\n" +
+                "elementTypeEdit(name = \"Bar 1\", parameter = \"ReBondType\", value = \"CyclicBond\")"));
+
+            var bar = DataCenter.Instance.ElementTypes.Single(t => t.Name == "Bar 1");
+            StringAssert.Matches(inp, new Regex($@"GEOMETRY ID {bar.GeometryInpId} NAME ""RE #{bar.Id} Bar 1""[^;]*FUNCTION AGING "));
+        }
+
+        [TestMethod]
         public void NamedBeamShellContact_WritesItsRowsDistance()
         {
             // A row of Project settings > Fixed beam-shell contacts, and a beam-to-solid contact
