@@ -103,8 +103,8 @@ public sealed partial class InpGenerator : ObservableObject
             // Point reinforcements
             var gmPoints = DataCenter.Instance.GmPoints
                 .Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.REType);
-            // With no point reinforcements the point map keeps its earlier contents, because it is
-            // cleared only after this check.
+            // With no point reinforcements the point map stays empty, as CreateReinforcementDictionaries
+            // cleared it.
             if (gmPoints.Count() == 0)
                 return;
             var reqOps = DataCenter.Instance.GmSurfaces.Count() * gmPoints.Count();
@@ -368,7 +368,7 @@ public sealed partial class InpGenerator : ObservableObject
             // Point reinforcements are keyed by point id, so they are matched against the macro
             // joint ids directly.
             foreach (var item in _reinforcementPoints
-                         .Where(item => reinfMacroJoints.ContainsKey(item.Key)))
+                         .Where(item => DataCenter.Instance.GmPoints[item.Key].ElementType == reinf && reinfMacroJoints.ContainsKey(item.Key)))
             {
                 if (reinf.Id == groupID)
                 {
@@ -380,7 +380,7 @@ public sealed partial class InpGenerator : ObservableObject
                 }
 
                 groupID = reinf.Id;
-                // Add throws if the same point is written again for another RE type.
+                // Each point is written once, under the RE type assigned to it.
                 ElementType.ElementGroupPointDictionary.Add(item.Key, counter);
                 sb.FormatAppendLine("ELEMENT GROUP ID {0} TYPE {1} MATERIAL {2} GEOMETRY {3};",
                     counter + 1, reinf.BaseInpTypeId, reinf.Material.GetInpId(reinf.Geometry.Idealisation),

@@ -417,6 +417,7 @@ namespace AtenaStudio.Preprocessor.INP
             _reinforcementCurves.Clear();
             _reinforcedSurfaces.Clear();
             _reinforcedSolids.Clear();
+            _reinforcementPoints.Clear();
 
             // The query is deferred and runs again for each Count() and for the loop.
             var curves = DataCenter.Instance.GmCurves.Where(c => c.ElementType != null && c.ElementType.ElementMainType == ElementMainType.REType);
