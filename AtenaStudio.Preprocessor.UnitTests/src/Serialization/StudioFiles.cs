@@ -46,6 +46,22 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization {
         }
 
         /// <summary>
+        /// With a single fixed colour at the top, a new threshold count gives every item below it that colour.
+        /// </summary>
+        [TestMethod]
+        public void UserColorScaleWithOneFixedColourFillsItsNewItems() {
+            var element = new XElement("ColorScale", new XAttribute("VersionId", 3), new XAttribute("ColorScaleType", "User_defined"),
+                new XAttribute("ThresholdNumber", 3), new XAttribute("DrawIsoAreas", false),
+                new XElement("ColorScaleItem", new XAttribute("IsCheckedColor", true), new XAttribute("Color", "#FFFF0000")),
+                new XElement("ColorScaleItem", new XAttribute("IsCheckedColor", false), new XAttribute("Color", "#FFFF0000")),
+                new XElement("ColorScaleItem", new XAttribute("IsCheckedColor", false), new XAttribute("Color", "#FFFF0000")));
+
+            ColorScale loaded = ColorScale.DeserializeFrom(element, null, ResultType.Scalar);
+            loaded.ThresholdNumber = 5;
+            Assert.AreEqual(System.Windows.Media.Colors.Red, loaded.ColorScaleItems.Last().ScaleColor);
+        }
+
+        /// <summary>
         /// Diagram properties' Cancel copies the state saved at open back onto the diagram (DiagramPropertiesViewModel.SaveState/RestoreState).
         /// </summary>
         [TestMethod]

@@ -1167,7 +1167,7 @@ namespace AtenaStudio.Graphics.ColorScale
 
             // Slots after the last fixed colour take that colour, up to the last colourable slot.
             // In iso-area mode the final, transparent slot is excluded.
-            if (lastChecked != firstChecked && lastChecked.Id < ColorScaleItems.Count - 1 - IsoAreasReduction)
+            if (lastChecked.Id < ColorScaleItems.Count - 1 - IsoAreasReduction)
             {
                 for (var i = lastChecked.Id; i < ColorScaleItems.Count - IsoAreasReduction; i++)
                 {
