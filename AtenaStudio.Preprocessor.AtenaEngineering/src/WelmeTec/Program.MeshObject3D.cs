@@ -165,8 +165,10 @@ namespace WelmeTec
                         List<GmLineCurve> l_list = new List<GmLineCurve>();
                         foreach (int edgeindex in face.FBorderEdges.A3MacroLineID)
                         {
-                            TA3MacroLine line = FEdges.A3MacroLine[edgeindex];
-                            GmLineCurve l = (GmLineCurve)DataCenter.Instance.GmCurves.Where(p => p.ImportedId == line.FNumber).Last();
+                            // Below version 2 the object has no edge list, and its curves carry
+                            // the border edge id as imported id.
+                            int lineNumber = bm < 2 ? edgeindex : FEdges.A3MacroLine[edgeindex].FNumber;
+                            GmLineCurve l = (GmLineCurve)DataCenter.Instance.GmCurves.Where(p => p.ImportedId == lineNumber).Last();
                             l_list.Add(l);
                             
                             
