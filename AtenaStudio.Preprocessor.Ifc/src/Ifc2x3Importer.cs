@@ -150,7 +150,7 @@ namespace AtenaStudio.Preprocessor.Ifc.Import
                     }
                     else if (ifcBE is IfcMember)
                     {
-                        eType = new BEFootingType(BEFootingSubtype.Footing, ifcBE.Name);
+                        eType = new BEMemberType(BEMemberSubtype.Member, ifcBE.Name);
                     }
                     else if (ifcBE is IfcPile)
                     {
