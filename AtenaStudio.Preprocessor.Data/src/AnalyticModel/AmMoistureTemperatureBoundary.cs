@@ -880,7 +880,8 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
                 // In 3D a surface needs a parent solid with an element type, and a curve needs a
                 // parent surface with one, unless CanAssignOnlyToSelection allows assigning to the
-                // selection alone. The first such parent found supplies the selection name.
+                // selection alone. The first such parent found supplies the selection name, and
+                // without one the geometry's own selection is named.
                 if (PreProject.Instance.SpaceType == SpaceType.Atena3D && geom is GmSurface)
                 {
                     GmSurface attachedSurface = geom as GmSurface;
@@ -913,7 +914,7 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
                     // 3D geometry is addressed as SURFACE nodes and 2D as EDGE nodes.
                     var nodeType = PreProject.Instance.SpaceType == SpaceType.Atena3D ? "SURFACE" : "EDGE";
 
-                    result.FormatInvariantAppendLine("   LOAD MOIST_TEMP_BOUNDARY GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" NODES \"$N${1}_&T\" {2} ", attachedSolid.T3dSelectionName(), geom.T3dPrefixWithId, nodeType);
+                    result.FormatInvariantAppendLine("   LOAD MOIST_TEMP_BOUNDARY GROUP SELECTION \"{0}_&G\" ELEMENT SELECTION \"{0}\" NODES \"$N${1}_&T\" {2} ", (attachedSolid ?? geom).T3dSelectionName(), geom.T3dPrefixWithId, nodeType);
 
                     // The solver receives an explicit ACCOUNT or NEGLECT line for each gradient.
                     // When heat is off, both heat gradients are still written as NEGLECT.
