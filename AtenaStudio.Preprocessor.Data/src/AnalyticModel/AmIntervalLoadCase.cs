@@ -287,12 +287,12 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
 
         /// <summary>
         /// Returns 0 while loading, importing or running undo or redo, when the interval or load
-        /// case may not be linked yet. This 0 fails the FinalMultiplier rule, whose ranges exclude
-        /// zero.
+        /// case may not be linked yet, and when no load case is linked. This 0 fails the
+        /// FinalMultiplier rule, whose ranges exclude zero.
         /// </summary>
         private double FinalMultiplierResult()
         {
-            if (ActiveState.Deserializing || ActiveState.Importing || ActiveState.UndoRedoInProcess)
+            if (ActiveState.Deserializing || ActiveState.Importing || ActiveState.UndoRedoInProcess || LoadCase == null)
                 return 0;
 
             // Example: entry 2, load case 1.5 and interval 3 give 9. When the interval defines its
@@ -310,13 +310,13 @@ namespace AtenaStudio.Preprocessor.Data.AnalyticModel
         }
 
         /// <summary>
-        /// Entries of NATM and spring load cases are never written. The spring load case is not
-        /// written either; on loading, AddLoadCaseForSpring makes it again with its entry in every
-        /// interval. The load case must not be null here.
+        /// Entries of NATM and spring load cases are never written, nor an entry whose load case
+        /// was not found. The spring load case is not written either; on loading,
+        /// AddLoadCaseForSpring makes it again with its entry in every interval.
         /// </summary>
         public override void Serialize(XmlWriter writer)
         {
-            if (LoadCase.LoadType == LoadType.NATMSupportForces || LoadCase.LoadType == LoadType.NATMSupport || LoadCase.LoadType == LoadType.Spring)
+            if (LoadCase == null || LoadCase.LoadType == LoadType.NATMSupportForces || LoadCase.LoadType == LoadType.NATMSupport || LoadCase.LoadType == LoadType.Spring)
                 return;
 
             var attrib = AttributeHelper.GetAttribute<SerializeNameAttribute>(GetType(), true);

@@ -549,4 +549,42 @@ public class ScriptingAmTasks
 
         Assert.AreEqual(0.5 / 1.4, interval.GetIncrement(intervalLoadCase, 2), 1e-12);
     }
+
+    /// <summary>
+    /// An interval entry whose load case the project does not hold when it is linked is not
+    /// valid, and checking it throws nothing.
+    /// </summary>
+    [TestMethod]
+    public void IntervalLoadCase_WhoseLoadCaseIsNotFound_IsNotValid()
+    {
+        ScriptExecuteCommand.Instance.Execute("task(name = \"Task 1\")\ninterval(task = \"Task 1\", interval = \"Interval 1\")");
+        var interval = DataCenter.Instance.AmTasks[1].Intervals.First(i => i.Name == "Interval 1");
+        var intervalLoadCase = AmIntervalLoadCase.DeserializeFromProject(
+            System.Xml.Linq.XElement.Parse("<IntervalLoadCase Id=\"9\" IsActive=\"True\" LoadCase=\"9\" Multiplier=\"1\" />"), interval);
+        intervalLoadCase.Link();
+
+        Assert.IsFalse(intervalLoadCase.IsValid);
+    }
+
+    /// <summary>
+    /// A project whose interval holds an entry with no load case found saves, and the entry is
+    /// left out of the file.
+    /// </summary>
+    [TestMethod]
+    public void IntervalLoadCase_WhoseLoadCaseIsNotFound_IsLeftOutOnSave()
+    {
+        ScriptExecuteCommand.Instance.Execute("task(name = \"Task 1\")\ninterval(task = \"Task 1\", interval = \"Interval 1\")");
+        var interval = DataCenter.Instance.AmTasks[1].Intervals.First(i => i.Name == "Interval 1");
+        var intervalLoadCase = AmIntervalLoadCase.DeserializeFromProject(
+            System.Xml.Linq.XElement.Parse("<IntervalLoadCase Id=\"9\" IsActive=\"True\" LoadCase=\"9\" Multiplier=\"1\" />"), interval);
+        intervalLoadCase.Link();
+        interval.IntervalLoadCases.Add(intervalLoadCase);
+
+        var text = new StringBuilder();
+        using (var writer = System.Xml.XmlWriter.Create(text))
+            DataCenter.Instance.Serialize(writer);
+
+        StringAssert.Contains(text.ToString(), "Interval 1");
+        Assert.IsFalse(text.ToString().Contains("<IntervalLoadCase "));
+    }
 }
