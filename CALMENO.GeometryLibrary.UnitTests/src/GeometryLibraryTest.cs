@@ -289,5 +289,15 @@ namespace CALMENO.GeometryLibrary.UnitTests
             var arc = new CcEllipticArc(CcPlane.WorldXY, 2, 1, new CcInterval(0.3, 0.9));
             Assert.AreEqual(257, arc.Approximate(256)?.Length);
         }
+
+        [TestMethod]
+        public void DoubledCurveWithFreeEndIsRejected()
+        {
+            // A triangle with a slit whose inner end touches nothing.
+            var p = new[] { new CcPoint(new CcPoint3d(0, 0, 0)), new CcPoint(new CcPoint3d(4, 0, 0)), new CcPoint(new CcPoint3d(0, 4, 0)), new CcPoint(new CcPoint3d(1, 1, 0)) };
+            var slit = new CcLineCurve(p[0], p[3]);
+            var loop = new CcSimpleCurve[] { slit, new CcLineCurve(p[0], p[1]), new CcLineCurve(p[1], p[2]), new CcLineCurve(p[2], p[0]), slit };
+            Assert.IsNull(CcCurvesHelper.SortCurvesWithDuplicatedCurve(loop, out _, out _));
+        }
     }
 }

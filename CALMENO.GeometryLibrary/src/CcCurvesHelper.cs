@@ -69,15 +69,14 @@ namespace CALMENO.GeometryLibrary
                 var vertexCount = vertexCurves.Count();
                 // A dead end in the first pass is accepted only when the curves walked since the
                 // doubled one close a loop, meaning the first and last share a vertex. If this
-                // happens on the very first step, trianglePlaneCurves is still empty and First()
-                // throws.
+                // happens on the very first step, no curve was walked and the input is rejected.
                 if (vertexCount == 0)
                 {
-                    var t1 = trianglePlaneCurves.First();
-                    var t2 = trianglePlaneCurves.Last();
+                    var t1 = trianglePlaneCurves.FirstOrDefault();
+                    var t2 = trianglePlaneCurves.LastOrDefault();
 
-                    if (t1.VertexAtStart == t2.VertexAtStart || t1.VertexAtEnd == t2.VertexAtStart ||
-                        t1.VertexAtStart == t2.VertexAtEnd || t1.VertexAtEnd == t2.VertexAtEnd)
+                    if (t1 != null && (t1.VertexAtStart == t2.VertexAtStart || t1.VertexAtEnd == t2.VertexAtStart ||
+                        t1.VertexAtStart == t2.VertexAtEnd || t1.VertexAtEnd == t2.VertexAtEnd))
                         break;
                     else
                     {
