@@ -291,6 +291,13 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void EllipticArcWithNegativeSweepIsInvalid()
+        {
+            var arc = new CcEllipticArc(CcPlane.WorldXY, 2, 1, new CcInterval(0, -Math.PI / 2));
+            Assert.IsFalse(arc.GetBoundingBox(true).IsValid);
+        }
+
+        [TestMethod]
         public void DoubledCurveWithFreeEndIsRejected()
         {
             // A triangle with a slit whose inner end touches nothing.

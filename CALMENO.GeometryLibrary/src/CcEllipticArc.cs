@@ -739,7 +739,7 @@ namespace CALMENO.GeometryLibrary
         }
 
         /// <summary>
-        /// Requires a valid plane, positive semiaxes and a domain within 0..Tau.
+        /// Requires a valid plane, positive semiaxes and a domain within 0..Tau with T0 &lt;= T1.
         /// </summary>
         public bool GetIsValid()
         {
@@ -747,6 +747,7 @@ namespace CALMENO.GeometryLibrary
                 !CcSettings.IsValidPositiveDouble(_semiaxisX) ||
                 !CcSettings.IsValidPositiveDouble(_semiaxisY) ||
                 _angleDomain.T0 < 0 ||
+                _angleDomain.T0 > _angleDomain.T1 ||
                 _angleDomain.T1 > CcAngle.DoublePI)
                 return false;
 
