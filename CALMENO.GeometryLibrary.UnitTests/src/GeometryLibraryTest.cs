@@ -298,6 +298,14 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void PointInsideAFaceLiesOnTheSolidsSurface()
+        {
+            var point = new CcPoint3d(1, 2.5, 1);
+            var box = CcSolidCreator.CreateSolid(CcBlockSolid.Create(CcPlane.WorldXY, 4, 3, 1).SolidBrep.OuterBoundary.Faces);
+            Assert.AreEqual(PointRelation.OnSurface, box.GetPointRelation(ref point, CcSettings.CoordinateTolerance));
+        }
+
+        [TestMethod]
         public void DoubledCurveWithFreeEndIsRejected()
         {
             // A triangle with a slit whose inner end touches nothing.

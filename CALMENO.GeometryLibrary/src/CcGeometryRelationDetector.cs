@@ -328,6 +328,9 @@ namespace CALMENO.GeometryLibrary
                         pointRelation == PointRelation.OnEdge ||
                         pointRelation == PointRelation.OnSurface)
                         return pointRelation;
+                    // A point inside a face's mesh lies on the solid's surface.
+                    if (pointRelation == PointRelation.Inside)
+                        return PointRelation.OnSurface;
                 }
             }
 
