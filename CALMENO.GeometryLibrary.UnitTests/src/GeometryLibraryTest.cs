@@ -306,6 +306,21 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void BeamEndsArePairJoinedByFourLines()
+        {
+            // A 4x3x1 box whose edge at the origin is split in two, so top and bottom are joined by five lines.
+            var p = new[] { (0, 0, 0), (4, 0, 0), (4, 3, 0), (0, 3, 0), (0, 0, 1), (4, 0, 1), (4, 3, 1), (0, 3, 1), (0, 0, 0.5) }
+                .Select(c => new CcPoint(new CcPoint3d(c.Item1, c.Item2, c.Item3))).ToArray();
+            CcSimpleCurve L(int a, int b) => new CcLineCurve(p[a], p[b]);
+            var e = new[] { L(0, 1), L(1, 2), L(2, 3), L(3, 0), L(4, 5), L(5, 6), L(6, 7), L(7, 4), L(0, 8), L(1, 5), L(2, 6), L(3, 7), L(8, 4) };
+            var solid = CcSolidCreator.CreateSolid(CcSurfaceCreator.Create(e[0], e[1], e[2], e[3]), CcSurfaceCreator.Create(e[4], e[5], e[6], e[7]),
+                CcSurfaceCreator.Create(e[0], e[9], e[4], e[12], e[8]), CcSurfaceCreator.Create(e[1], e[10], e[5], e[9]),
+                CcSurfaceCreator.Create(e[2], e[11], e[6], e[10]), CcSurfaceCreator.Create(e[3], e[8], e[12], e[7], e[11]));
+            Assert.IsTrue(CcHexaTopologyExplorer.ExploreBeam3d(solid, CcVector3d.XAxis, CcVector3d.ZAxis, out _, out _, out _, out _));
+            Assert.IsFalse(CcHexaTopologyExplorer.ExploreBeam3d(solid, CcVector3d.ZAxis, CcVector3d.XAxis, out _, out _, out _, out _));
+        }
+
+        [TestMethod]
         public void DoubledCurveWithFreeEndIsRejected()
         {
             // A triangle with a slit whose inner end touches nothing.

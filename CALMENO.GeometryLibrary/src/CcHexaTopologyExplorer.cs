@@ -482,7 +482,7 @@ namespace CALMENO.GeometryLibrary
                 return false;
             }
 
-            availableFrontBackSurfaces = new Dictionary<CcSurface, CcSurface>(oppositeSurfaces);
+            availableFrontBackSurfaces = getExtrudableSurfaces(oppositeSurfaces, solid);
 
             return true;
         }
