@@ -321,6 +321,14 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void NurbsSurfaceCannotBeSubdivided()
+        {
+            var surface = CcNurbsSurface.Create(false, 2, 2, 2, 2, new[] { new CcControlPoint(0, 0, 0), new CcControlPoint(0, 1, 0), new CcControlPoint(1, 0, 0), new CcControlPoint(1, 1, 0) });
+            var edges = surface.SurfaceBrep.OuterBoundary.Edges;
+            Assert.IsFalse(CcSubdivision.CanSubdivide(surface, edges[0], edges[2], 2));
+        }
+
+        [TestMethod]
         public void DoubledCurveWithFreeEndIsRejected()
         {
             // A triangle with a slit whose inner end touches nothing.

@@ -577,6 +577,8 @@ namespace CALMENO.GeometryLibrary
                 return false;
 
             var subCurves = GetSubdivisionCurves(surface, firstCurve, secondCurve, divisions);
+            if (subCurves == null)
+                return false;
 
             foreach (var crv in surface.SurfaceBrep.OuterBoundary.Edges)
             {
