@@ -329,6 +329,16 @@ namespace CALMENO.GeometryLibrary.UnitTests
         }
 
         [TestMethod]
+        public void ReversedEllipticArcRunsBackOverTheSamePoints()
+        {
+            var arc = new CcEllipticArc(CcPlane.WorldXY, 2, 1, new CcInterval(0.3, 0.9));
+            var reversed = arc.CreateReversed();
+            Assert.IsTrue(reversed.IsValid && reversed.StartPoint.EpsilonEquals(arc.EndPoint, 1e-9) && reversed.EndPoint.EpsilonEquals(arc.StartPoint, 1e-9));
+            arc.Reverse();
+            Assert.IsTrue(arc.GetIsValid() && arc.StartPoint.EpsilonEquals(reversed.StartPoint, 1e-9));
+        }
+
+        [TestMethod]
         public void DoubledCurveWithFreeEndIsRejected()
         {
             // A triangle with a slit whose inner end touches nothing.

@@ -684,14 +684,18 @@ namespace CALMENO.GeometryLibrary
         {
             _plane.Reverse();
             _angleDomain.Reverse();
+            // The reversed plane negates the angles, so a full turn keeps the domain within 0..Tau.
+            _angleDomain = new CcInterval(_angleDomain.T0 + CcAngle.DoublePI, _angleDomain.T1 + CcAngle.DoublePI);
         }
 
         public CcEllipticArc CreateReversed()
         {
             CcInterval angleDom = _angleDomain;
             angleDom.Reverse();
+            CcPlane plane = _plane;
+            plane.Reverse();
 
-            return new CcEllipticArc(_plane, _semiaxisX, _semiaxisY, angleDom);
+            return new CcEllipticArc(plane, _semiaxisX, _semiaxisY, new CcInterval(angleDom.T0 + CcAngle.DoublePI, angleDom.T1 + CcAngle.DoublePI));
         }
 
         public CcEllipticArc CopyParallel(CcVector3d vec)
