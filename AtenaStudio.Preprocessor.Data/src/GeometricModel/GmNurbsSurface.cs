@@ -55,11 +55,12 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 		}
 
 		/// <summary>
-		/// The clone constructor copies through the base only; the control point lists are not
-		/// rebuilt here.
+		/// The clone constructor rebuilds the control point lists from the copied geometry, so the
+		/// clone shares no control point with the source.
 		/// </summary>
 		public GmNurbsSurface( GmNurbsSurface surface, CloneTypes cloneType ) : base( surface, cloneType )
 		{
+			UpdateControlPoints();
 		}
 
 		#endregion

@@ -1071,6 +1071,19 @@ namespace AtenaStudio.Preprocessor.UnitTests.UndoRedo
             Scripting.ScriptingCommon.UndoLastAndAsserts(true);
         }
 
+        /// <summary>
+        /// The copy of a NURBS surface kept for undo has its control points, so the surface that
+        /// Undo puts back can be edited: a 3 by 3 grid has one inner control point.
+        /// </summary>
+        [TestMethod]
+        public void NurbsSurfaceUndoCopyHasControlPoints()
+        {
+            var points = Enumerable.Range(0, 9).Select(i => new CcControlPoint(new CcPoint3d(i % 3, i / 3, i == 4 ? 1 : 0), 1));
+            var surface = new GmNurbsSurface(CcNurbsSurface.Create(false, 3, 3, 3, 3, points), null, null, true, true);
+            var copy = (GmNurbsSurface)surface.CreateClone(Base.CloneTypes.WithLinkIds);
+            Assert.AreEqual(1, copy.InteractiveParts.Count());
+        }
+
         #region Layers
         /// <summary>
         /// Activating a layer in the Layers pane saves it and the active layer; its Undo restores
