@@ -506,6 +506,9 @@ namespace AtenaStudio.Preprocessor.Data.GeometricModel
 							}
 						}
 
+						// The control points are read from the rebuilt geometry.
+						UpdateControlPoints();
+
 						// The second sorted curve is passed on when there is more than one curve;
 						// otherwise null is passed.
 						CcSimpleCurve sizeLine = sortedCurves.Count > 1 ? sortedCurves[ 1 ] : null;

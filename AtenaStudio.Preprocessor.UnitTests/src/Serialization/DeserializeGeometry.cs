@@ -327,6 +327,8 @@ namespace AtenaStudio.Preprocessor.UnitTests.Serialization
             // stored apart from the coordinates, so a lost weight would not show in the
             // coordinates.
             Assert.AreEqual(lastControl.Weight, 1);
+            // The loaded surface offers its inner control points for editing: 4 by 4 of the 6 by 6.
+            Assert.AreEqual(16, srf4.InteractiveParts.Count());
 
             // Solid 1 must come back as the general B-rep class. A cast to GmGeneralBrepSolid that
             // yields null means the solid type was not kept.
