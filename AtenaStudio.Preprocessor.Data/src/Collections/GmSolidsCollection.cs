@@ -107,8 +107,8 @@ namespace AtenaStudio.Preprocessor.Data.Collections
         }
 
         /// <summary>
-        /// Returns every solid whose point relation is one of the four combined directions; an
-        /// empty list when none match.
+        /// Returns every solid that holds the point inside or on its boundary; an empty list when
+        /// none match.
         /// </summary>
         public List<GmSolid> FindSolidsSurroundingPoint(GmPoint point, double tolerance)
         {
@@ -116,8 +116,7 @@ namespace AtenaStudio.Preprocessor.Data.Collections
             foreach (GmSolid item in this)
             {
                 CALMENO.GeometryLibrary.PointRelation pointRelation = item.GetPointRelation(point, tolerance);
-                // Solids use the combined two-direction relations, unlike curves, which use the
-                // single "or" relations.
+                // A point on a face, edge or vertex counts as surrounded, as well as an inner one.
                 if (pointRelation == CALMENO.GeometryLibrary.PointRelation.Inside
                     || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnSurface
                         || pointRelation == CALMENO.GeometryLibrary.PointRelation.OnEdge
