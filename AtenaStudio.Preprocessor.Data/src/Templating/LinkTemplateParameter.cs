@@ -192,45 +192,48 @@ namespace AtenaStudio.Preprocessor.Data.Templating
                         // A name lookup tries each entity set in turn and takes the first match.
                         // Because of that, equal names in different sets resolve to the earliest
                         // set in this order.
+                        IProjectEntity projectEntity = null;
                         Material material = DataCenter.Instance.Materials.FirstOrDefault(m => m.Name == value.ToString());
                         if (material != null)
-                            LinkedItem = material;
-                        if (LinkedItem == null)
+                            projectEntity = material;
+                        if (projectEntity == null)
                         {
                             ElementType elType = DataCenter.Instance.ElementTypes.FirstOrDefault(el => el.Name == value.ToString());
                             if (elType != null)
-                                LinkedItem = elType;
+                                projectEntity = elType;
                         }
-                        if (LinkedItem == null)
+                        if (projectEntity == null)
                         {
                             AmParameters param = DataCenter.Instance.AmParameters.FirstOrDefault(p => p.Name == value.ToString());
                             if (param != null)
-                                LinkedItem = param;
+                                projectEntity = param;
                         }
-                        if (LinkedItem == null)
+                        if (projectEntity == null)
                         {
                             AmLoadCase param = DataCenter.Instance.AmLoadCases.FirstOrDefault(p => p.Name == value.ToString());
                             if (param != null)
-                                LinkedItem = param;
+                                projectEntity = param;
                         }
-                        if (LinkedItem == null)
+                        if (projectEntity == null)
                         {
                             AmMonitor param = DataCenter.Instance.AmMonitors.FirstOrDefault(p => p.Name == value.ToString());
                             if (param != null)
-                                LinkedItem = param;
+                                projectEntity = param;
                         }
-                        if (LinkedItem == null)
+                        if (projectEntity == null)
                         {
                             AmCondition param = DataCenter.Instance.AmConditions.FirstOrDefault(p => p.Name == value.ToString());
                             if (param != null)
-                                LinkedItem = param;
+                                projectEntity = param;
                         }
-                        if (LinkedItem == null)
+                        if (projectEntity == null)
                         {
                             AmTask param = DataCenter.Instance.AmTasks.FirstOrDefault(p => p.Name == value.ToString());
                             if (param != null)
-                                LinkedItem = param;
+                                projectEntity = param;
                         }
+                        if (projectEntity != null)
+                            LinkedItem = projectEntity;
                     }
                 }
                 else

@@ -218,5 +218,21 @@ namespace AtenaStudio.Preprocessor.UnitTests.Scripting
             Assert.AreEqual(ScriptManager.Instance.ScriptHistory.History.Count, 3);
             ScriptingCommon.UndoLastAndAsserts(true);
         }
+
+        /// <summary>
+        /// A link parameter set by name to a load case replaces the load case it already links.
+        /// </summary>
+        [TestMethod]
+        public void LinkParameterSetByNameReplacesLinkedLoadCase()
+        {
+            StringBuilder script = new StringBuilder();
+            script.AppendLine("loadCase(name = \"Forces - LC 1\", loadType = \"Forces\", loadCategory = \"LiveLoad\") # id = 1");
+            script.AppendLine("loadCase(name = \"Forces - LC 2\", loadType = \"Forces\", loadCategory = \"LiveLoad\") # id = 2");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+            LinkTemplateParameter<Material> link = new LinkTemplateParameter<Material>("Link", null, null, null);
+            link.SetValue("Forces - LC 1");
+            link.SetValue("Forces - LC 2");
+            Assert.AreEqual(link.LinkedItem, DataCenter.Instance.AmLoadCases[2]);
+        }
     }
 }
