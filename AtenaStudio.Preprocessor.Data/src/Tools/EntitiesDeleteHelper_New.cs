@@ -1367,13 +1367,11 @@ namespace AtenaStudio.Preprocessor.Data.Tools
                         conditionToDelete = conditionToKeep.Where(c => c.AssignedGeometry.Any(g => g is GmCurve)).ToList();
                         foreach (AmCondition condition in conditionToVerify)
                         {
-                            foreach (var geometry in condition.AssignedGeometry)
+                            foreach (var geometry in condition.AssignedGeometry.OfType<GmSimpleCurve>())
                             {
-                                // For 1D beam types, each assigned object is cast to
-                                // GmSimpleCurve. A condition is flagged when none of its parent
-                                // surfaces, and none of their solids, has an element type. If the
-                                // object is not a simple curve, the cast gives null and this line
-                                // throws.
+                                // For 1D beam types, a condition is flagged once for each assigned
+                                // simple curve none of whose parent surfaces, and none of their
+                                // solids, has an element type.
                                 if ((geometry as GmSimpleCurve).ParentSurfaces.Any(c => c.ElementType != null) == false)
                                 {
                                     if ((geometry as GmSimpleCurve).ParentSurfaces.Any(c => c.ParentSolids.Any(s => s.ElementType != null)) == false)

@@ -581,6 +581,20 @@ namespace AtenaStudio.Preprocessor.UnitTests.InpWriting
         }
 
         [TestMethod]
+        public void Beam1dTypeWithSupportOnItsEndPoint_IsDeleted()
+        {
+            StringBuilder script = beam1dScript();
+            script.AppendLine(@"elementTypeToGeometryAssign(name = ""Beam"", curves = [1])");
+            script.AppendLine(@"loadCase(name = ""Supports"", loadType = ""Supports"", loadCategory = ""Undefined"")");
+            script.AppendLine(@"condition(name = ""Pin"", subjectType = ""Point"", conditionType = ""Constraint"", loadCase = ""Supports"")");
+            script.AppendLine(@"conditionToGeometryAssign(name = ""Pin"", points = [1])");
+            ScriptExecuteCommand.Instance.Execute(script.ToString());
+
+            ScriptExecuteCommand.Instance.Execute("delete(elementTypes = [1])");
+            Assert.AreEqual(0, DataCenter.Instance.ElementTypes.Count);
+        }
+
+        [TestMethod]
         public void StudioBatchFile_CarriesTurboAndExistingProject_AndExecutesOnlyWhenAsked()
         {
             ScriptExecuteCommand.Instance.Execute(@"task(name = ""Task"")");
