@@ -395,8 +395,11 @@ namespace AtenaStudio.Preprocessor.Gid
             if (this.DataFromFile.TryGetValue($"{prefix}_Material_Prototype", out string prototype))
             {
                 Material mat = this.GenerateMaterial("CCReinforcement");
+                // CreateReinforcementMaterial first writes GidPrototype ("CCCombinedMaterial"
+                // here) into "Material_Prototype", so the translation below comes after it.
+                this.CreateReinforcementMaterial(mat, $"{prefix}_");
                 // The smeared prototype names are translated to their non-smeared counterparts.
-                // Any other value keeps what CreateReinforcementMaterial writes below.
+                // Any other value keeps what CreateReinforcementMaterial wrote above.
                 if (prototype == "CCCyclingSmearedReinf")
                 {
                     this.SetValue(mat, "Material_Prototype", "CCCyclingReinforcement");
@@ -405,10 +408,6 @@ namespace AtenaStudio.Preprocessor.Gid
                 {
                     this.SetValue(mat, "Material_Prototype", "CCSteelDRC");
                 }
-                // CreateReinforcementMaterial first writes GidPrototype ("CCCombinedMaterial"
-                // here) into "Material_Prototype". That overwrites the translated value set just
-                // above whenever the template has that parameter.
-                this.CreateReinforcementMaterial(mat, $"{prefix}_");
                 mat.Name = mat.Name + "_" + prefix;
                 if (preMaterial.Parameters.TryGetValue("Reinforcement", out TemplateParameter<Material> reinforcement))
                 {

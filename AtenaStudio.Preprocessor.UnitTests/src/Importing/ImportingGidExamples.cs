@@ -205,6 +205,37 @@ namespace AtenaStudio.Preprocessor.UnitTests.Importing
         }
 
         /// <summary>
+        /// GiD > Only materials: a combined material's cycling smeared reinforcement gets the
+        /// cycling reinforcement prototype.
+        /// </summary>
+        [TestMethod]
+        public void ImportMaterials_CombinedWithCyclingSmearedReinforcement_KeepsItsPrototype()
+        {
+            string matFile = Path.Combine(Path.GetTempPath(), "ImportingGidCombined.mat");
+            File.WriteAllLines(matFile, new[]
+            {
+                "NUMBER: 1 MATERIAL: Combined",
+                "QUESTION: Material_Prototype",
+                "VALUE: CCCombinedMaterial",
+                "QUESTION: Activate_Smeared_Reinf_01",
+                "VALUE: 1",
+                "QUESTION: Reinf_01_Material_Prototype",
+                "VALUE: CCCyclingSmearedReinf",
+                "END MATERIAL",
+            });
+            LoggingCenter.Instance.Clear();
+            ActiveState.Log = LoggingCenter.Instance.CreateLog(LogType.GIDmaterialsImport);
+
+            var importer = new GidImporterManager(ActiveState.Log);
+            importer.SetPath(matFile);
+            importer.BackgroundWorker_DoWork(null, new DoWorkEventArgs("oneFile"));
+            File.Delete(matFile);
+
+            var reinforcement = DataCenter.Instance.Materials.Single(m => m.Name == "Combined_Reinf_01");
+            Assert.AreEqual("CCCyclingReinforcement", reinforcement.Parameters["Material_Prototype"].GetValue());
+        }
+
+        /// <summary>
         /// GiD > Only materials: a 3D beam whose base material is not in the file still gets its
         /// element type.
         /// </summary>
